@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EnemyHP : MonoBehaviour {
+
+	// 親
+	public Transform parent;
+}

@@ -1,0 +1,99 @@
+using UnityEngine;
+using System;
+
+public class AwardAreaState_VoteArt : AwardAreaState
+{
+  private ArtVoteWindowController m_ctrl;
+
+  public override void Enter( AwardManager manager )
+  {
+    base.Enter( manager );
+    Initialize();
+  }
+
+  private void Initialize()
+  {
+    RequestPriseAction();
+  }
+
+
+  private void RequestPriseAction()
+  {
+    var act = new AwardVoteEventAction();
+    act.OnComplete += OnCompleteRequestAction;
+    act.PrepareData( EL_Singleton<AwardResourceDataManager>.I.GetArtRankingId() );
+    act.Connect();
+  }
+
+
+  private void OnCompleteRequestAction( int result )
+  {
+    if ( result < 0 )
+    {
+      EL_Singleton<DialogManager>.GetInstance()
+        .InvokeNetworkErrorDialog( DialogManager.DialogType.OKCancel_LowServer
+        , result
+        , ( _result ) =>
+        {
+          if ( _result == DialogManager.RESULT_CANCEL )
+          {
+            EL_Singleton<AwardManager>.I.PushNextAreaState( EL_Singleton<AwardManager>.I.GetPrevStateType() );
+          }
+          else
+          {
+            RequestPriseAction();
+          }
+        } , GameDefine.User.ID.ALL );
+      return;
+    }
+
+    if ( EL_Singleton<AwardResourceDataManager>.I.GetDownloadAsset( EL_Singleton<AwardResourceDataManager>.I.GetArtAssetData().FileName ) == null )
+    {
+      EL_Singleton<AwardResourceDataManager>.I.DownloadRequest_ArtWindowAsset( () =>
+      {
+        InitializeUI();
+      } );
+    }
+    else
+    {
+      InitializeUI();
+    }
+  }
+
+
+  private void InitializeUI()
+  {
+    var uiManager = EL_Singleton<AwardUIManager>.GetInstance();
+
+    bool isSucceeded = false;
+    if ( uiManager.HasController( typeof( ArtVoteWindowController ) ) )
+    {
+      m_ctrl = uiManager.GetController<ArtVoteWindowController>();
+      isSucceeded = m_ctrl.Initialize();
+      if ( !isSucceeded )
+      {
+        OpenErrorDialog();
+      }
+    }
+    else
+    {
+      var newObject = new GameObject();
+      newObject.name = "ArtVoteWindowController";
+      var transform = newObject.transform;
+      transform.parent = EL_Singleton<AwardUIManager>.I.UiRootObj.transform;
+      Utils.InitTransform( transform );
+      m_ctrl = newObject.AddComponent<ArtVoteWindowController>();
+      uiManager.RegisterWindowController( m_ctrl );
+      isSucceeded = m_ctrl.Initialize();
+      if ( !isSucceeded )
+      {
+        OpenErrorDialog();
+      }
+    }
+  }
+
+  public override Type GetNextState()
+  {
+    return EL_Singleton<AwardManager>.I.GetTopState();
+  }
+}

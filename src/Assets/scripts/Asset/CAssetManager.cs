@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum AssetResultCode
+{
+	Succeeded,
+	TimeOut,
+	Error
+}

@@ -1,0 +1,7 @@
+public enum DifficultyMode {
+    Normal,
+    Easy,
+    Hard,
+    Extra,
+    Max,
+}

@@ -1,0 +1,64 @@
+using UnityEngine;
+using System;
+
+public class GalleryDataAction : AbstractNetworkAction
+{
+	public Action<int> onComplete;
+
+	/// <summary>
+	/// コネクトの情報を取得
+	/// </summary>
+	public override void Connect()
+	{
+		// サーバーにデータを送るクラスのリストに追加
+		NetworkRequestManager.GetInstance().AddAction(this);
+
+		// URL結合
+		url = HOST + "/gallery";
+
+		// コネクト
+		openConnection();
+
+		IteratorTasks.Task<WWW> www = new IteratorTasks.Task<WWW>(WaitForNetworkConnection);
+		IteratorTasks.Task<WWW> task = www.OnComplete((t) =>
+		{
+			if (t.Error != null)
+			{
+				m_networkQuestStatus = NetworkRequestManager.GetInstance().ExceptionHandler(t.Error);
+				OnRequestComplete(m_networkQuestStatus);
+			}
+		});
+
+		m_networkQuestStatus = 1;
+		NetworkRequestManager.GetInstance().Task(task);
+	}
+
+	protected override void doAction(JSONObject jsonObject)
+	{
+		int result = (int)jsonObject.GetField(RESULTDATA).n;
+		if (0 <= result)
+		{
+			GalleryData data = new GalleryData();
+			data.json2Data(jsonObject);
+			if (data.validateData())
+			{
+				GameManager.GetInstance().SetGalleryData(data);
+			}
+			else
+			{
+				result = -1;
+			}
+		}
+		OnRequestComplete(result);
+	}
+
+	private void OnRequestComplete(int result)
+	{
+		m_networkQuestStatus = 2;
+		NetworkRequestManager.GetInstance().RemoveAction(this);
+		if (onComplete != null)
+		{
+			onComplete(result);
+		}
+	}
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+using System;
+
+public class GoldDungeonBuyAction : AbstractNetworkAction
+{
+	public event Action<int> OnComplete = (a) => { };
+
+	/// <summary>
+	/// コネクトの情報を取得
+	/// </summary>
+	public override void Connect()
+	{
+		// サーバーにデータを送るクラスのリストに追加
+		NetworkRequestManager.GetInstance().AddAction(this);
+
+		// URL結合
+		url = HOST + "/golddungeon/buy-product";
+
+		// コネクト
+		openConnection();
+
+		IteratorTasks.Task<WWW> www = new IteratorTasks.Task<WWW>(WaitForNetworkConnection);
+		IteratorTasks.Task<WWW> task = www.OnComplete((t) =>
+		{
+			if (t.Error != null)
+			{
+				m_networkQuestStatus = NetworkRequestManager.GetInstance().ExceptionHandler(t.Error);
+				OnRequestComplete(m_networkQuestStatus);
+			}
+		});
+
+		m_networkQuestStatus = 1;
+		NetworkRequestManager.GetInstance().Task(task);
+	}
+
+	protected override void doAction(JSONObject jsonObject)
+	{
+		GoldDungeonBuyProduct data = new GoldDungeonBuyProduct();
+		data.json2Data(jsonObject);
+		GameManager.GetInstance().SetGoldDungeonBuyProduct(data);
+		int result = (int)jsonObject.GetField(RESULTDATA).n;
+		OnRequestComplete(result);
+	}
+
+	private void OnRequestComplete(int result)
+	{
+		m_networkQuestStatus = 2;
+		NetworkRequestManager.GetInstance().RemoveAction(this);
+		OnComplete(result);
+	}
+}

@@ -1,0 +1,5 @@
+public enum EffectPriority
+{
+    FIX = -1,
+    LOW = 0,
+}

@@ -1,0 +1,41 @@
+using UnityEngine;
+using System.Collections;
+
+/*
+ * ステータスガード
+ */
+public class SupporterBattleActionStatusGuard : SupporterActionBase
+{
+    #region Protected Method
+
+    protected override IEnumerator ActionRoutine(float delay, System.Action onEnd)
+    {
+        yield return new WaitForSeconds(delay);
+        // 演出完了待機
+        if (this.BundleCtrl != null)
+        {
+            bool isWait = true;
+            this.BundleCtrl.Play(() =>
+            {
+                isWait = false;
+            }
+            );
+            while (isWait)
+            {
+                yield return 0;
+            }
+        }
+        SkillData skill = this.Param.skillData;
+
+        EL_Singleton<DeckManager>.GetInstance().SetupStatusGuard(skill.MakeAttributeBit(), skill.param, skill.param2);
+
+        yield return new WaitForSeconds(1.0f);
+
+        if (onEnd != null)
+        {
+            onEnd();
+        }
+    }
+
+    #endregion
+}

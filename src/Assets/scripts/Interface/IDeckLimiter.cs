@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IDeckLimiter {
+
+    bool CheckDeckLimit( int deckNo );
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public interface IEffectTarget
+{
+    GameObject EffectTarget
+    {
+        get;
+    }
+}

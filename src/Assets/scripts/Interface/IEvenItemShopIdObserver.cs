@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface IEventItemShopIdObserver {
+    void OnChangeEventItemShopId( int shopId );
+}

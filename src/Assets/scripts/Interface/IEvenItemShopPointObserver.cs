@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface IEventItemShopPointObserver {
+    void OnChangeEventItemShopPoint( int currentPoint );
+}

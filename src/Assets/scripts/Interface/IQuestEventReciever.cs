@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IQuestEventReciever {
+
+    void RecieveNotification( EventData data );
+}

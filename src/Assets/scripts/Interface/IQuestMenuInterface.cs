@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IQuestMenu {
+
+    void Init();
+    bool CheckRetired();
+    bool CheckCancelRetired();
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public interface IScoreAttackController
+{
+
+    GameObject EffectTarget
+    {
+        get;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ISupporterUI {
+
+    void SetButtonEnabled( bool isEnable );
+}

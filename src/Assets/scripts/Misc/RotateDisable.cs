@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RotateDisable : MonoBehaviour
+{
+	private void Update()
+	{
+		gameObject.transform.localRotation = Quaternion.identity;
+	}
+}

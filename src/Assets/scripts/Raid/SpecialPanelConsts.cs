@@ -1,0 +1,30 @@
+public enum SPBUFFTYPE
+{
+    None,
+    AtkUpBoost,
+    Guard,
+    Regeneration,
+    Reraise,
+    StatusGuard,
+    StatusUpHp,
+    StatusUpAtk,
+}
+
+public enum SPPANELPARAMTYPE
+{
+    None,
+    Percent,
+    Value,
+}
+
+public enum SPPANELTYPE
+{
+    None,
+    RecoverHp,
+    AtkUp,
+    GuardUp,
+    NumChainUp,
+    SkillBoost,
+    ScoreDown,
+    AddRemainTime,
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Coop2PReflectionFinishData : Coop2PSocketDataBase
+{
+
+	public bool IsFinishReflectionAttack
+	{
+		get; set;
+	}
+}

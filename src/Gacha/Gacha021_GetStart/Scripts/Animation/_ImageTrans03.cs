@@ -1,0 +1,65 @@
+using UnityEngine;
+
+public class _ImageTrans03 : MonoBehaviour {
+
+	exSprite	sprite;
+	bool		isActive;
+
+
+	//-----------------------------------------------
+	// 初期化.
+	
+	void Awake () {
+		sprite = gameObject.GetComponent<exSprite>();
+		isActive = false;
+	}
+
+	void Start () {
+	}
+
+	//-----------------------------------------------
+	// ステータスPingPong.
+
+	// ボタンのステータスアイコンのアルファをPingPong.	
+	void SetAlphaPingPong(){
+		iTween.ValueTo(gameObject, iTween.Hash(
+			"from", 0.9f, 
+			"to", 0.0f,
+			"time", 0.5f, 
+			"onupdate", "UpdateFader",
+			"looptype", iTween.LoopType.pingPong
+		));
+	}	
+		
+	void UpdateFader(float param) {
+		if(isActive){
+			sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, param);
+			sprite.Commit();
+		}
+	}
+
+	// 再生.
+	
+	public void play(){
+		// 点滅開始.
+		isActive = true;
+
+		var tweens = GetComponents<iTween>();
+		foreach (var r in tweens) {
+			r.Restart();
+		}
+
+		if (tweens.Length == 0) {
+			SetAlphaPingPong ();
+		}
+	}
+	
+	public void stop(){
+		sprite.color = new Color( 1.0f, 1.0f, 1.0f, 0.0f );
+		iTween.Stop( gameObject );
+		isActive = false;	// 点滅停止.
+	}
+
+	//-----------------------------------------------
+
+}

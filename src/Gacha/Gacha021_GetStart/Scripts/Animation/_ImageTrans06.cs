@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class _ImageTrans06 : MonoBehaviour {
+
+	exSprite	sprite;
+
+
+	//-----------------------------------------------
+	// 初期化.
+	
+	void Awake () {
+		sprite = gameObject.GetComponent<exSprite>();
+	}
+
+	void Start () {
+		//-------------------
+		// アルファをPingPong.
+		SetAlphaPingPong();
+	}
+
+	//-----------------------------------------------
+	// ステータスPingPong.
+
+	// ボタンのステータスアイコンのアルファをPingPong.	
+	void SetAlphaPingPong(){
+		iTween.ValueTo(gameObject, iTween.Hash(
+			"from", 0.4f, 
+			"to", 0.15f,
+			"time", 2.0f, 
+			"onupdate", "UpdateFader",
+			"looptype", iTween.LoopType.pingPong
+		));
+	}	
+		
+	void UpdateFader(float param) {
+		sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, param);
+		sprite.Commit();
+	}	
+
+	//-----------------------------------------------
+
+}

@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public class MultiAnswerQuizData
+{
+}

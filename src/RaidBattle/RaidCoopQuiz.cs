@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class RaidCoopQuiz : MonoBehaviour
+{
+    public void Initialize()
+    {
+    }
+}

@@ -1,0 +1,4 @@
+public class Coop2PGenreSelectData : Coop2PSocketDataBase
+{
+	public int genreNo;			// ガチャトドンのジャンルNO
+}

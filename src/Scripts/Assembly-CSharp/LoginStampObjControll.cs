@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class LoginStampObjControll : MonoBehaviour
+{
+	
+	void Start ()
+	{
+	}
+
+	void Update ()
+	{
+	}
+}

@@ -1,0 +1,81 @@
+using System;
+using UnityEngine;
+
+public class Cmd_DlImgPosition : Command {
+	// ターゲットデータ
+	private CommandTargetData[] targetDataArray;
+
+	// 対象画像インデックス
+	private int targetImgIndex;
+
+	// ポジション
+	private Vector3 position;
+	
+	/// <summary>
+	/// コンストラクタ.
+	/// </summary>
+	/// <param name="_owner">オーナー.</param>
+	public Cmd_DlImgPosition(TalkStoryManager _owner) : base(_owner) {
+		// 処理なし
+	}
+
+	/// <summary>
+	/// パラメータ解析.
+	/// </summary>
+	/// <param name="items">Items.</param>
+	public void ParseParameter(String[] items) {
+		// 引数最終位置を初期化
+		int index = 1;
+
+		// ターゲットデータ
+		string targetData = TalkStoryUtil.GetParamString(items, index);
+		this.targetDataArray = TalkStoryUtil.ParseTargetDatas(targetData);
+		index++;
+
+		// 対象画像インデックスを取得
+		int.TryParse(TalkStoryUtil.GetParamString(items, index), out this.targetImgIndex);
+		index++;
+
+		// ポジション設定
+		float x = 0f;
+		float y = 0f;
+		float z = 0f;
+		float.TryParse(TalkStoryUtil.GetParamString(items, index), out x);
+		index++;
+		float.TryParse(TalkStoryUtil.GetParamString(items, index), out y);
+		index++;
+		float.TryParse(TalkStoryUtil.GetParamString(items, index), out z);
+		index++;
+		this.position = new Vector3(x, y, z);
+	}
+
+	/// <summary>
+	/// 実行.
+	/// </summary>
+	public override void Play() {
+		if (this.targetDataArray != null && this.targetDataArray.Length > 0) {
+			int length = this.targetDataArray.Length;
+			for (int i = 0; i < length; i++) {
+				TalkTarget.TARGET target = this.targetDataArray[i].target;
+				TalkTarget.Layer layer = this.targetDataArray[i].layer;
+
+				// L
+				if ((target & TalkTarget.TARGET.L) != TalkTarget.TARGET.NONE) {
+					owner.TargetLeft.SaveImageAndLayerPosition(layer, this.targetImgIndex, this.position);
+				}
+
+				// C
+				if ((target & TalkTarget.TARGET.C) != TalkTarget.TARGET.NONE) {
+					owner.TargetCenter.SaveImageAndLayerPosition(layer, this.targetImgIndex, this.position);
+				}
+
+				// R
+				if ((target & TalkTarget.TARGET.R) != TalkTarget.TARGET.NONE) {
+					owner.TargetRight.SaveImageAndLayerPosition(layer, this.targetImgIndex, this.position);
+				}
+			}
+		}
+
+		owner.Next();
+	}
+}

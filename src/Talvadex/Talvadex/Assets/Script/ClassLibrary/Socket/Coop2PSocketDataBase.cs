@@ -1,0 +1,8 @@
+using System;
+using GameDataEditor;
+
+[Serializable]
+public class Coop2PSocketDataBase {
+
+	public virtual void Deserialize(JSONObject jsonObj){}
+}

@@ -1,0 +1,3 @@
+public class Coop2PSkillDataBase : RaidSkillData
+{
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class Coop2PSkillSupportData : Coop2PSkillDataBase
+{
+    public SkillData skillData;
+}

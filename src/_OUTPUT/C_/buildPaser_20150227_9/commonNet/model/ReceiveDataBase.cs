@@ -1,0 +1,9 @@
+public abstract class ReceiveDataBase
+{
+
+    //-------------------------------
+    // Function
+    //-------------------------------
+    public abstract void Deserialize(JSONObject jsonObj);
+
+}
