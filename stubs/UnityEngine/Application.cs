@@ -1,0 +1,215 @@
+// Stands in for the Unity engine (Time, Debug, Application, Screen, SystemInfo): a plain stand-in, not the engine.
+// Time advances with the player loop (UnityEngine.StandIn.Host.Step); scenes come from the table the host fills.
+using System;
+using System.Collections.Generic;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		static float s_TimeScale = 1f;
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float realtimeSinceStartup { get; private set; }
+		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float maximumDeltaTime { get; set; } = 0.3333333f;
+		public static int frameCount { get; private set; }
+		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = Math.Max(0f, value); } }
+		// the game's engine: the time scale as it is set, for waits and animations that run on real time
+		public static float rawTimeScale { get { return s_TimeScale; } set { timeScale = value; } }
+
+		static float s_LevelLoadTime;
+		internal static void LevelLoaded() { s_LevelLoadTime = time; }
+
+		internal static void Advance(float dt)
+		{
+			frameCount++;
+			unscaledDeltaTime = dt;
+			deltaTime = Math.Min(dt, maximumDeltaTime) * s_TimeScale;
+			time += deltaTime;
+			unscaledTime += dt;
+			realtimeSinceStartup += dt;
+		}
+		internal static void Reset()
+		{
+			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = s_LevelLoadTime = 0f;
+			frameCount = 0;
+			s_TimeScale = 1f;
+		}
+	}
+
+	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+	public static class Debug
+	{
+		public static bool isDebugBuild { get { return true; } }
+		public static void Log(object message) { Write(LogType.Log, message, null); }
+		public static void Log(object message, Object context) { Write(LogType.Log, message, context); }
+		public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
+		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, context); }
+		public static void LogError(object message) { Write(LogType.Error, message, null); }
+		public static void LogError(object message, Object context) { Write(LogType.Error, message, context); }
+		public static void LogAssertion(object message) { Write(LogType.Assert, message, null); }
+		public static void LogAssertion(object message, Object context) { Write(LogType.Assert, message, context); }
+		public static void LogException(Exception exception) { LogException(exception, null); }
+		public static void LogException(Exception exception, Object context)
+		{
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, context, exception.ToString());
+		}
+		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+		public static void Assert(bool condition) { if (!condition) LogAssertion("Assertion failed"); }
+		public static void Assert(bool condition, object message) { if (!condition) LogAssertion(message); }
+		public static void Break() { }
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+
+		static void Write(LogType type, object message, Object context, string stackTrace = null)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			Host.Write(type, text, stackTrace ?? "");
+			Application.Report(text, stackTrace ?? "", type);
+		}
+	}
+
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16
+	}
+	public enum SystemLanguage { Japanese = 22, English = 10, Unknown = 42 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+
+	public static class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		static LogCallback s_LogCallback;
+		public static event LogCallback logMessageReceived { add { s_LogCallback += value; } remove { s_LogCallback -= value; } }
+		[Obsolete] public static void RegisterLogCallback(LogCallback handler) { s_LogCallback = handler; }
+		internal static void Report(string condition, string stackTrace, LogType type)
+		{
+			LogCallback cb = s_LogCallback;
+			if (cb != null) cb(condition, stackTrace, type);
+		}
+
+		// as Unity's editor reports it
+		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxEditor; } }
+		public static bool isEditor { get { return true; } }
+		public static bool isMobilePlatform { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static string persistentDataPath { get { return Host.PersistentDataPath; } }
+		public static string temporaryCachePath { get { return Host.TemporaryCachePath; } }
+		public static string dataPath { get { return Host.PersistentDataPath; } }
+		public static string streamingAssetsPath { get { return System.IO.Path.Combine(Host.PersistentDataPath, "StreamingAssets"); } }
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; }
+		public static string version { get { return Host.Version; } }
+		public static string unityVersion { get { return "4.6.9f1"; } }
+		public static string bundleIdentifier { get { return Host.BundleIdentifier; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.Japanese; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+		public static void Quit() { Debug.Log("Application.Quit"); Host.QuitRequested = true; }
+
+		// scenes: the table the host fills (Host.AddScene)
+		static readonly List<string> s_SceneNames = new List<string>();
+		static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
+		static string s_LoadedLevelName = "";
+		static int s_LoadedLevel = -1;
+		static string s_Pending;
+		static AsyncOperation s_PendingOp;
+
+		public static string loadedLevelName { get { return s_LoadedLevelName; } }
+		public static int loadedLevel { get { return s_LoadedLevel; } }
+		public static int levelCount { get { return s_SceneNames.Count; } }
+		public static bool isLoadingLevel { get { return s_Pending != null; } }
+
+		internal static void AddScene(string name, Action populate)
+		{
+			if (!s_Scenes.ContainsKey(name)) s_SceneNames.Add(name);
+			s_Scenes[name] = populate;
+		}
+		internal static void ClearScenes()
+		{
+			s_SceneNames.Clear(); s_Scenes.Clear();
+			s_LoadedLevelName = ""; s_LoadedLevel = -1; s_Pending = null; s_PendingOp = null;
+		}
+
+		static string NameOf(int index) { return index >= 0 && index < s_SceneNames.Count ? s_SceneNames[index] : null; }
+
+		// the load happens at the end of this frame
+		public static void LoadLevel(string name)
+		{
+			if (!s_Scenes.ContainsKey(name)) { Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings."); return; }
+			s_Pending = name;
+			s_PendingOp = null;
+			if (!PlayerLoop.s_InFrame) FinishLoadIfAsked();
+		}
+		public static void LoadLevel(int index) { LoadLevel(NameOf(index) ?? ("#" + index)); }
+		public static AsyncOperation LoadLevelAsync(string name)
+		{
+			AsyncOperation op = new AsyncOperation();
+			if (!s_Scenes.ContainsKey(name)) { Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings."); op.m_Done = true; return op; }
+			op.m_Progress = 0.9f;
+			s_Pending = name;
+			s_PendingOp = op;
+			return op;
+		}
+		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(NameOf(index) ?? ("#" + index)); }
+
+		internal static void FinishLoadIfAsked()
+		{
+			if (s_Pending == null) return;
+			if (s_PendingOp != null && !s_PendingOp.allowSceneActivation) return;
+			string name = s_Pending;
+			AsyncOperation op = s_PendingOp;
+			s_Pending = null;
+			s_PendingOp = null;
+			LoadNow(name);
+			if (op != null) { op.m_Progress = 1f; op.m_Done = true; }
+		}
+
+		internal static void LoadNow(string name)
+		{
+			PlayerLoop.DestroySceneObjects();
+			s_LoadedLevelName = name;
+			s_LoadedLevel = s_SceneNames.IndexOf(name);
+			Time.LevelLoaded();
+			Host.OnSceneLoaded(name);
+			s_Scenes[name]?.Invoke();
+			PlayerLoop.SendToAll("OnLevelWasLoaded", s_LoadedLevel);
+		}
+	}
+
+	public static class Screen
+	{
+		public static int width { get { return Host.ScreenWidth; } }
+		public static int height { get { return Host.ScreenHeight; } }
+		public static float dpi { get { return 160f; } }
+		public static bool fullScreen { get; set; }
+		public static int sleepTimeout { get; set; }
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+		public static void SetResolution(int width, int height, bool fullscreen) { Host.ScreenWidth = width; Host.ScreenHeight = height; }
+	}
+	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+	public static class SystemInfo
+	{
+		public static int systemMemorySize { get { return 4096; } }
+		public static bool supportsRenderTextures { get { return true; } }
+		public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return true; }
+		public static string deviceUniqueIdentifier { get { return "0123456789abcdef0123456789abcdef01234567"; } }
+		public static string deviceModel { get { return "StandIn"; } }
+		public static string operatingSystem { get { return "Linux"; } }
+	}
+}

@@ -1,0 +1,102 @@
+// Stands in for the Unity engine: the host's side of the engine stand-in (not Unity's API; no game file sees it).
+//
+// UnityEngine.StandIn.Host, the API that stubs/Player and the tests call:
+//   void AddScene(string name, Action populate)   what Application.LoadLevel(name) builds (populate makes the scene's objects)
+//   void LoadScene(string name)                   loads a scene of the table at once (the first scene)
+//   void Step(float deltaTime)                    one frame of the player loop; Time advances by deltaTime
+//   bool RunUntil(Func<bool> done, float maxSeconds, float deltaTime = 1/30f)
+//                                                 steps until done() is true (true) or maxSeconds of game time pass (false)
+//   void Reset()                                  destroys every object; clears scenes, coroutines, invokes, time, input,
+//                                                 loaded placeholders and the PlayerPrefs cache (for tests in one process)
+//   event Action<string> SceneLoaded              each scene change, with the scene's name
+//   event Action<LogType, string> Logged          each Debug.Log/LogWarning/LogError/LogException
+//   settings: PersistentDataPath, TemporaryCachePath (folders; made when set), ScreenWidth, ScreenHeight,
+//             ResourcesPath (a folder read by Resources.Load before it falls back to blank placeholders),
+//             Version, BundleIdentifier (Application.version, bundleIdentifier),
+//             LogToConsole (Debug.Log prints to the console; true by default), QuitRequested (set by Application.Quit)
+//   input: Touches (the touches that Input reports this frame), MousePosition, MouseButtons (held buttons)
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine.StandIn
+{
+	public static class Host
+	{
+		static string s_PersistentDataPath, s_TemporaryCachePath;
+
+		public static string PersistentDataPath
+		{
+			get { if (s_PersistentDataPath == null) PersistentDataPath = Path.Combine(Path.GetTempPath(), "unity-standin", "persistent"); return s_PersistentDataPath; }
+			set { s_PersistentDataPath = value; Directory.CreateDirectory(value); PlayerPrefs.Unload(); }
+		}
+		public static string TemporaryCachePath
+		{
+			get { if (s_TemporaryCachePath == null) TemporaryCachePath = Path.Combine(Path.GetTempPath(), "unity-standin", "cache"); return s_TemporaryCachePath; }
+			set { s_TemporaryCachePath = value; Directory.CreateDirectory(value); }
+		}
+		public static string ResourcesPath { get; set; }
+		public static int ScreenWidth { get; set; } = 640;
+		public static int ScreenHeight { get; set; } = 1136;
+		public static string Version { get; set; } = "1.0.0";
+		public static string BundleIdentifier { get; set; } = "com.example.game";
+		public static bool LogToConsole { get; set; } = true;
+		public static bool QuitRequested { get; set; }
+
+		public static event Action<string> SceneLoaded;
+		public static event Action<LogType, string> Logged;
+
+		public static readonly List<Touch> Touches = new List<Touch>();
+		public static Vector3 MousePosition { get; set; }
+		public static readonly HashSet<int> MouseButtons = new HashSet<int>();
+
+		public static void AddScene(string name, Action populate) { Application.AddScene(name, populate); }
+		public static void LoadScene(string name) { Application.LoadNow(name); }
+
+		public static void Step(float deltaTime)
+		{
+			Input.BeginFrame();
+			PlayerLoop.Step(deltaTime);
+		}
+
+		public static bool RunUntil(Func<bool> done, float maxSeconds, float deltaTime = 1f / 30f)
+		{
+			float elapsed = 0f;
+			while (!done())
+			{
+				if (elapsed >= maxSeconds) return false;
+				Step(deltaTime);
+				elapsed += deltaTime;
+			}
+			return true;
+		}
+
+		public static void Reset()
+		{
+			PlayerLoop.Reset();
+			Application.ClearScenes();
+			Time.Reset();
+			Resources.Clear();
+			PlayerPrefs.Unload();
+			Touches.Clear();
+			MouseButtons.Clear();
+			MousePosition = Vector3.zero;
+			QuitRequested = false;
+		}
+
+		internal static void OnSceneLoaded(string name)
+		{
+			Action<string> h = SceneLoaded;
+			if (h != null) h(name);
+		}
+
+		internal static void Write(LogType type, string text, string stackTrace)
+		{
+			Action<LogType, string> h = Logged;
+			if (h != null) h(type, text);
+			if (!LogToConsole) return;
+			if (type == LogType.Log) Console.WriteLine(text);
+			else Console.WriteLine(type + ": " + text + (type == LogType.Exception && stackTrace.Length > 0 ? "\n" + stackTrace : ""));
+		}
+	}
+}

@@ -1,0 +1,9 @@
+// Stands in for the Unity engine's Standard Assets (Image Effects): a plain stand-in, not the engine. Nothing is drawn.
+using UnityEngine;
+
+public static class ImageEffects
+{
+	public static void RenderDistortion(Material material, RenderTexture source, RenderTexture destination, float angle, Vector2 center, Vector2 radius) { }
+	public static void Blit(RenderTexture source, RenderTexture dest) { }
+	public static void BlitWithMaterial(Material material, RenderTexture source, RenderTexture dest) { }
+}
