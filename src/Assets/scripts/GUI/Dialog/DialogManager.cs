@@ -21,11 +21,81 @@ public class DialogManager : EL_Singleton<DialogManager>
 
 	public enum DIALOG_TYPE
 	{
+		/// <summary>OKのダイアログ</summary>
+		OK						= TYPE_OK,
+		/// <summary>YESのみのダイアログ</summary>
+		YES_ONLY				= TYPE_OK,
+		/// <summary>OK(閉じる)のダイアログ</summary>
+		OK_CLOSE				= TYPE_OK,
+		/// <summary>Yes/Noのダイアログ</summary>
+		YES_NO					= TYPE_YESNO,
+		/// <summary>OK/キャンセルのダイアログ</summary>
+		OK_CANCEL				= TYPE_YESNO,
+		/// <summary>決定/キャンセルのダイアログ</summary>
+		DECISION				= TYPE_YESNO,
+		/// <summary>リトライ(YES)/閉じる(NO)のダイアログ</summary>
+		RETRY					= TYPE_YESNO,
 		/// <summary>エクサウェイクを削除しますか？ ダイアログ</summary>
 		EXAWAKE_DELETE_YESNO	= 6,
 		/// <summary>撤退/リトライダイアログ</summary>
 		RETRY_ON_RETIRE			= 7,
 	}
+
+	/// <summary>ダイアログのボタン構成</summary>
+	public enum FORM
+	{
+		ONE_BUTTON	= TYPE_OK,
+		TWO_BUTTON	= TYPE_YESNO,
+	}
+
+	/// <summary>ポップアップの種類</summary>
+	public enum POPUP_KIND
+	{
+		/// <summary>閉じるのみ</summary>
+		ONLY_CLOSE		= TYPE_OK,
+		/// <summary>閉じる/リトライ</summary>
+		CLOSE_AND_RETRY	= TYPE_YESNO,
+	}
+
+	/// <summary>エラーダイアログの種類</summary>
+	public enum ERROR_TYPE
+	{
+		/// <summary>OKで閉じるだけ</summary>
+		EASY			= TYPE_OK,
+		/// <summary>リトライのみ</summary>
+		RETRY			= TYPE_OK,
+		/// <summary>リトライ/キャンセル</summary>
+		RETRY_CANCEL	= TYPE_YESNO,
+	}
+
+	/// <summary>通信エラーの種類(ダイアログの種類に対応)</summary>
+	public enum NETWORK_ERROR_TYPE
+	{
+		/// <summary>結果の通信. リトライのみ</summary>
+		QUEST_RESULT	= TYPE_OK,
+		/// <summary>バトル中の通信. リトライのみ</summary>
+		BATTLE			= TYPE_OK,
+		/// <summary>その他の画像. リトライ(YES)/致命的エラー(NO)</summary>
+		OTHER_IMAGES	= TYPE_YESNO,
+		/// <summary>リトライ(YES)/タイトルへ(NO)</summary>
+		RETRY_OR_TITLE	= TYPE_YESNO,
+	}
+
+	/// <summary>ダイアログを閉じた時のボタン</summary>
+	public enum DialogState
+	{
+		BUTTON_NO	= RESULT_NO,
+		BUTTON_YES	= RESULT_YES,
+	}
+
+	/// <summary>YES(1)で閉じた</summary>
+	public const int RETURN_YES		= RESULT_YES;
+	/// <summary>NO(0)で閉じた</summary>
+	public const int RETURN_NO		= RESULT_NO;
+	/// <summary>YES(1)が選ばれた</summary>
+	public const int SELECT_RESULT_YES	= RESULT_YES;
+	/// <summary>NO(0)が選ばれた</summary>
+	public const int SELECT_RESULT_NO	= RESULT_NO;
 
     /// <summary>
     /// ダイアログの表示入力を表すタイプ.
@@ -103,6 +173,21 @@ public class DialogManager : EL_Singleton<DialogManager>
 	public void SetDialogInfo(int _type, string _header, string _text) {
 		SetDialogInfo(_type, _header, _text, false);
     }
+	public void SetDialogInfo(DIALOG_TYPE _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(FORM _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(DialogData.STYLE _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(DialogParam.LAYOUT _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(DIALOG_TYPE _type, string _header, string _text, CardCellBase[] _preciousCells) {
+		SetDialogInfo((int)_type, _header, _text, _preciousCells);
+	}
     public void SetDialogInfo(int _type, string _header, string _text, bool isScaleMode) {
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, isScaleMode));
@@ -269,6 +354,30 @@ public class DialogManager : EL_Singleton<DialogManager>
 	/// ネットワークエラー時に表示するダイアログを設定.
 	/// サブエラーコードは必要な場合のみ指定
 	/// </summary>
+	public Dialog InvokeNetworkErrorDialog(DIALOG_TYPE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(DialogData.STYLE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(FORM type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(POPUP_KIND type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(ERROR_TYPE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(NETWORK_ERROR_TYPE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
 	public Dialog InvokeNetworkErrorDialog(int type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
 
         GameObject objDialog = (GameObject)GameObject.Instantiate(UnityEngine.Resources.Load("Prefabs/System/Dialog"));
