@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Interface;
 
 
 public class DialogBase : MonoBehaviour {

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Interface;
-using Network;
-using DataTable;
 
 /// <summary>
 /// ダイアログ類を管理するマネージャです。
@@ -122,6 +119,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	/// <summary>保持しているダイアログクラス(同時に表示できるのは１つまで)</summary>
 	private DialogBase 		dialog = null;
 	
+	private static readonly string DIALOG_PREFAB_PATH = "Prefabs/System/Dialog";
 	private static readonly string CANCEL_BUTTON_PREFAB_PATH = "Prefabs/Common/ButtonCancel";
 
 	/// <summary>
@@ -153,6 +151,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	/// ダイアログクラスにdialogInfoをセットして開く.
 	/// </summary>
 	public void SetDialogInfo(DialogInfo dialogInfo) {
+		PrepareDialog();
 		if(dialog != null)
 		{
 			dialog.SetDialogInfo(dialogInfo);
@@ -189,6 +188,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 		SetDialogInfo((int)_type, _header, _text, _preciousCells);
 	}
     public void SetDialogInfo(int _type, string _header, string _text, bool isScaleMode) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, isScaleMode));
             dialog.Open();
@@ -207,6 +207,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	/// <param name="_text">ダイアログ内で表示する情報.</param>
 	/// <param name="enemy">敵情報.</param>
     public void SetDialogInfo(int _type, string _text, Enemy enemy, DeckManager.DeckAnalyzeState _analyzeState) {
+		PrepareDialog();
 		if(dialog != null) {
 			dialog.SetDialogInfo(new DialogInfo(_type, _text, enemy, _analyzeState));
 			dialog.Open();
@@ -225,6 +226,7 @@ public class DialogManager : EL_Singleton<DialogManager>
     /// <param name="_text">Text.</param>
     /// <param name="card">使用スキル効果情報.</param>
     public void SetDialogInfo(int _type, string _header, string _text, Card card, bool canAnalyze) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, card, canAnalyze));
             dialog.Open();
@@ -237,6 +239,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	}
 
     public void SetDialogInfo(int _type, string _header, string _text, bool isAdSS, bool setSKillIcon) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, isAdSS, setSKillIcon));
             dialog.Open();
@@ -248,6 +251,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	
 	public void SetDialogInfo(int _type, string _header, string _text, bool isAdSS, bool setSKillIcon,
 								Card card, bool canAnalyze) {
+		PrepareDialog();
 		if(dialog != null) {
 			dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, isAdSS, setSKillIcon, card, canAnalyze));
 			dialog.Open();
@@ -258,6 +262,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	}
 
     public void SetDialogInfo(int _type, string _header, string _textUpper, string _textBottom, int skillState) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _textUpper, _textBottom, skillState));
             dialog.Open();
@@ -270,6 +275,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 
     public void SetDialogInfo(int _type, string _header, string _textUpper, string _textBottom, int skillState
                                     , Card card, bool canAnalyze) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _textUpper, _textBottom, skillState, card, canAnalyze));
             dialog.Open();
@@ -288,6 +294,7 @@ public class DialogManager : EL_Singleton<DialogManager>
     /// <param name="_itemValue">アイテム値.</param>
     /// <param name="_itemName">アイテム名.</param>
     public void SetDialogInfo(int _type, string _header, string _text, int _itemValue, string _itemName) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, _itemValue, _itemName));
             dialog.Open();
@@ -298,6 +305,7 @@ public class DialogManager : EL_Singleton<DialogManager>
     }
     
     public void SetDialogInfo(int _type, string _header, string _text, CardCellBase[] _preciousCells) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, _preciousCells));
             dialog.Open();
@@ -306,6 +314,17 @@ public class DialogManager : EL_Singleton<DialogManager>
         if(OnOpenDialogEvent != null)
             OnOpenDialogEvent();
     }
+
+	/// <summary>
+	/// 表示するダイアログが無ければ生成する (生成したダイアログはAwakeでAttachされる).
+	/// </summary>
+	private void PrepareDialog()
+	{
+		if(dialog == null)
+		{
+			((GameObject)GameObject.Instantiate(UnityEngine.Resources.Load(DIALOG_PREFAB_PATH))).GetComponent<Dialog>();
+		}
+	}
 
 	public DialogBase GetDialog()
 	{
