@@ -25,3 +25,18 @@ public class DialogParam
 		MESSAGE_ONLY	= DialogManager.TYPE_OK,
 	}
 }
+
+/// <summary>
+/// ダイアログの共通定義.
+/// </summary>
+public abstract class AbstractDialog
+{
+	/// <summary>ボタンの構成 (DialogManager.TYPE_*と同じ値)</summary>
+	public enum ButtonType
+	{
+		/// <summary>YES(OK)のみ</summary>
+		Yes		= DialogManager.TYPE_OK,
+		/// <summary>YESとNO</summary>
+		YesNo	= DialogManager.TYPE_YESNO,
+	}
+}

@@ -381,6 +381,10 @@ public class DialogManager : EL_Singleton<DialogManager>
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
 
+	public Dialog InvokeNetworkErrorDialog(AbstractDialog.ButtonType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
 	public Dialog InvokeNetworkErrorDialog(FORM type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
