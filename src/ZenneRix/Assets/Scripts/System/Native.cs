@@ -82,7 +82,7 @@ public class Native
 
 	public static void PostClipboard(string text, Action onComplete)
 	{
-		GUIUtility.systemCopyBuffer = text;
+		Debug.Log("Native.PostClipboard: " + text);
 		if (onComplete != null)
 		{
 			onComplete();
