@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using CallBack;
 
 public class EX2D_GUIController : EL_Singleton<EX2D_GUIController> {
 

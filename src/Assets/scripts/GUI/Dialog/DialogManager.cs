@@ -78,6 +78,19 @@ public class DialogManager : EL_Singleton<DialogManager>
 		RETRY_OR_TITLE	= TYPE_YESNO,
 	}
 
+	/// <summary>ダイアログの種類</summary>
+	public enum DialogKind
+	{
+		Yes_No	= TYPE_YESNO,
+	}
+
+	/// <summary>ダイアログを閉じた時の結果</summary>
+	public enum ResultDetail
+	{
+		NO	= RESULT_NO,
+		YES	= RESULT_YES,
+	}
+
 	/// <summary>ダイアログを閉じた時のボタン</summary>
 	public enum DialogState
 	{
@@ -173,6 +186,9 @@ public class DialogManager : EL_Singleton<DialogManager>
 		SetDialogInfo(_type, _header, _text, false);
     }
 	public void SetDialogInfo(DIALOG_TYPE _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(DialogKind _type, string _header, string _text) {
 		SetDialogInfo((int)_type, _header, _text, false);
 	}
 	public void SetDialogInfo(FORM _type, string _header, string _text) {
