@@ -557,6 +557,173 @@ public partial class GameManager : EL_Singleton<GameManager>
 	#endregion
 
 	//--------------------------------------------------------------
+	// デッキ画面から戻る時のデータ
+	//--------------------------------------------------------------
+	#region back_from_deck
+
+	/// <summary>デッキ画面へ移る前のシーン</summary>
+	public enum PreviousScene
+	{
+		PreviousSceneNone = 0,
+		PreviousSceneQuest,
+		PreviousSceneRaid,
+		PreviousSceneEventPortal,
+		PreviousSceneTournament,
+		PreviousSceneTowerDungeon,
+	}
+
+	private PreviousScene m_PreviousScene = PreviousScene.PreviousSceneNone;
+
+	/// <summary>
+	/// デッキ画面から戻るためのデータを消す.
+	/// </summary>
+	public void ResetBackFromDeckData()
+	{
+		m_IsFromDeckScene = false;
+		m_PreviousScene = PreviousScene.PreviousSceneNone;
+		m_NowSelectedDeckNo = 0;
+		m_NowStageIndex = 0;
+		m_NowQuestIndex = 0;
+		m_NowMRRoomIndex = 0;
+		m_IsEvent = false;
+	}
+
+	#endregion
+
+	//--------------------------------------------------------------
+	// デッキのカード画像(小)
+	//--------------------------------------------------------------
+	#region deck_texture
+
+	/// <summary>
+	/// デッキ番号のカード一覧.
+	/// </summary>
+	public UserDeckData[] GetUserDeck(int deckNo)
+	{
+		if(userMultiDeckData == null || deckNo < 0 || deckNo >= userMultiDeckData.Length)
+		{
+			return null;
+		}
+		return userMultiDeckData[deckNo];
+	}
+
+	/// <summary>
+	/// 全デッキのリーダーカードの画像(小)を読み込む.
+	/// </summary>
+	public void LoadUserDeckSmallTexturesOfLeaderCards(System.Action onComplete)
+	{
+		List<UserDeckData> cards = new List<UserDeckData>();
+		if(userMultiDeckData != null)
+		{
+			foreach(UserDeckData[] deck in userMultiDeckData)
+			{
+				if(deck != null && deck.Length > 0 && deck[0] != null)
+				{
+					cards.Add(deck[0]);
+				}
+			}
+		}
+		LoadUserDeckSmallTextures(cards, onComplete);
+	}
+
+	/// <summary>
+	/// 全デッキの全カードの画像(小)を読み込む.
+	/// </summary>
+	public void LoadAllUserDeckSmallTextures(System.Action onComplete)
+	{
+		List<UserDeckData> cards = new List<UserDeckData>();
+		if(userMultiDeckData != null)
+		{
+			foreach(UserDeckData[] deck in userMultiDeckData)
+			{
+				if(deck == null)
+				{
+					continue;
+				}
+				foreach(UserDeckData card in deck)
+				{
+					if(card != null)
+					{
+						cards.Add(card);
+					}
+				}
+			}
+		}
+		LoadUserDeckSmallTextures(cards, onComplete);
+	}
+
+	/// <summary>
+	/// リーダー以外のカードの画像(小)を解放する.
+	/// </summary>
+	public void ReleaseUserDeckSmallTextureExceptLeaderCard()
+	{
+		if(userMultiDeckData == null)
+		{
+			return;
+		}
+		foreach(UserDeckData[] deck in userMultiDeckData)
+		{
+			if(deck == null)
+			{
+				continue;
+			}
+			for(int i = 1; i < deck.Length; i++)
+			{
+				if(deck[i] != null)
+				{
+					Utils.DestroyTexture(ref deck[i].smallTexture);
+				}
+			}
+		}
+	}
+
+	private void LoadUserDeckSmallTextures(List<UserDeckData> cards, System.Action onComplete)
+	{
+		List<UserDeckData> targets = new List<UserDeckData>();
+		List<string> paths = new List<string>();
+		foreach(UserDeckData card in cards)
+		{
+			if(card.smallTexture == null && !string.IsNullOrEmpty(card.smallImg))
+			{
+				targets.Add(card);
+				paths.Add(Utils.GetCardIconPath(card.smallImg));
+			}
+		}
+		if(paths.Count <= 0)
+		{
+			if(onComplete != null)
+			{
+				onComplete();
+			}
+			return;
+		}
+		NetworkRequestManager.GetInstance().requestImagesByPath(paths, (int result, Texture2D[] textures) => {
+			if(result < 0 || textures == null)
+			{
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
+					{
+						if(_result == DialogManager.RESULT_NO)
+							ChangeScene(SceneState.FATAL);
+						else
+							LoadUserDeckSmallTextures(cards, onComplete);
+					}
+				);
+				return;
+			}
+			for(int i = 0; i < targets.Count && i < textures.Length; i++)
+			{
+				targets[i].setTextureBySizeType(textures[i], 0);
+			}
+			if(onComplete != null)
+			{
+				onComplete();
+			}
+		});
+	}
+
+	#endregion
+
+	//--------------------------------------------------------------
 	// データの出し入れ
 	//--------------------------------------------------------------
 	#region accessor
