@@ -256,7 +256,7 @@ public class ResourceManager : EL_Singleton<ResourceManager>
             delegate( List<WWW> wwwResultList, AssetResultCode resultCode )
             {
                 // 結果が取得できていないならエラー終了.
-                if ( resultCode != AssetResultCode.Success
+                if ( resultCode != AssetResultCode.Succeeded
                      || wwwResultList == null
                      || wwwResultList.Count <= 0 )
                 {
