@@ -1,0 +1,47 @@
+using System;
+using UnityEngine;
+
+public class Cmd_DlEffectRotation : Command {
+	// エフェクトのファイル名
+	private string fileName = string.Empty;
+
+	// エフェクトの回転
+	private Vector3 value;
+
+	/// <summary>
+	/// コンストラクタ.
+	/// </summary>
+	/// <param name="_owner">オーナー.</param>
+	public Cmd_DlEffectRotation(TalkStoryManager _owner) : base(_owner) {
+		// 処理なし
+	}
+
+	/// <summary>
+	/// パラメータ解析.
+	/// DLEFFECTROTATION,[ファイル名],[X],[Y],[Z]
+	/// </summary>
+	/// <param name="items">Items.</param>
+	public void ParseParameter(String[] items) {
+		int index = 1;
+		this.fileName = TalkStoryUtil.GetParamString(items, index).Trim();
+		index++;
+
+		float x = 0f;
+		float y = 0f;
+		float z = 0f;
+		float.TryParse(TalkStoryUtil.GetParamString(items, index), out x);
+		index++;
+		float.TryParse(TalkStoryUtil.GetParamString(items, index), out y);
+		index++;
+		float.TryParse(TalkStoryUtil.GetParamString(items, index), out z);
+		this.value = new Vector3(x, y, z);
+	}
+
+	/// <summary>
+	/// 実行 : 以降に生成するエフェクトの回転を記憶する.
+	/// </summary>
+	public override void Play() {
+		owner.SetEffectRotation(this.fileName, this.value);
+		owner.Next();
+	}
+}
