@@ -123,23 +123,37 @@ public class ABPController : MonoBehaviour
 		Vector3 result = new Vector3(x, y, z);
 		return result;
 	}
+
+	public T GetObject<T>(GameObject obj, string key) where T : Object
+	{
+		foreach(AssetBundleParameter param in GetParams(obj))
+		{
+			Object value;
+			if(param != null && param.TryGetObject(key, out value))
+			{
+				return value as T;
+			}
+		}
+		return null;
+	}
 	#endregion
 
-	private bool TryGetValue<T>(GameObject obj, T key, out string value)
+	private AssetBundleParameter[] GetParams(GameObject obj)
 	{
-		AssetBundleParameter[] paramList;
 		if(obj == gameObject)
 		{
 			if(m_params == null)
 			{
 				Initialize();
 			}
-			paramList = m_params;
+			return m_params;
 		}
-		else
-		{
-			paramList = (obj != null) ? obj.GetComponentsInChildren<AssetBundleParameter>(true) : new AssetBundleParameter[0];
-		}
+		return (obj != null) ? obj.GetComponentsInChildren<AssetBundleParameter>(true) : new AssetBundleParameter[0];
+	}
+
+	private bool TryGetValue<T>(GameObject obj, T key, out string value)
+	{
+		AssetBundleParameter[] paramList = GetParams(obj);
 
 		string keyString = key.ToString();
 		for(int i = 0; i < paramList.Length; ++i)

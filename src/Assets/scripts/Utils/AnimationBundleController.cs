@@ -94,6 +94,27 @@ public class AnimationBundleController : MonoBehaviour
 		return m_animator.GetCurrentAnimatorStateInfo(0).IsName(name);
 	}
 
+	/// <summary>
+	/// 演出の長さ ( 秒 )
+	/// </summary>
+	public float GetLength()
+	{
+		if(!m_isInitialized)
+		{
+			Initialize();
+		}
+
+		if(m_animator != null)
+		{
+			return m_animator.GetCurrentAnimatorStateInfo(0).length;
+		}
+		if(m_animation != null && m_animation.clip != null)
+		{
+			return m_animation.clip.length;
+		}
+		return 0.0f;
+	}
+
 	private IEnumerator WaitForEnd(System.Action onEnd)
 	{
 		// 再生開始を反映させる

@@ -14,8 +14,18 @@ public class AssetBundleParameter : MonoBehaviour
 		public string value = string.Empty;
 	}
 
+	[Serializable]
+	public class ObjectParam
+	{
+		public string key = string.Empty;
+		public UnityEngine.Object value;
+	}
+
 	[SerializeField]
 	private Param[] m_params = new Param[0];
+
+	[SerializeField]
+	private ObjectParam[] m_objectParams = new ObjectParam[0];
 
 	/// <summary>
 	/// キーに対応する値を取得する
@@ -27,6 +37,23 @@ public class AssetBundleParameter : MonoBehaviour
 			if(m_params[i] != null && m_params[i].key == key)
 			{
 				value = m_params[i].value;
+				return true;
+			}
+		}
+		value = null;
+		return false;
+	}
+
+	/// <summary>
+	/// キーに対応するオブジェクト ( テクスチャなど ) を取得する
+	/// </summary>
+	public bool TryGetObject(string key, out UnityEngine.Object value)
+	{
+		for(int i = 0; i < m_objectParams.Length; ++i)
+		{
+			if(m_objectParams[i] != null && m_objectParams[i].key == key)
+			{
+				value = m_objectParams[i].value;
 				return true;
 			}
 		}

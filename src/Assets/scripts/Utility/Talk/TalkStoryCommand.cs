@@ -22,7 +22,7 @@ public class Cmd_Img : Command
 	/// <summary>
 	/// コマンドのパラメータを解析し初期化する.
 	/// </summary>
-	public bool ParseParameter(string[] items, bool isRemote)
+	public bool ParseParameter(string[] items, bool isRemote = false)
 	{
 		this.is_remote_image = isRemote;
 		int idx = 1;
