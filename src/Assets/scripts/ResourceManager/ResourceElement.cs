@@ -76,7 +76,7 @@ public class ResourceElement
 		{
 			return m_assetBundle.mainAsset;
 		}
-		return null;
+		return m_resource;
 	}
 
 	public Object GetAssetByName ( string targetPath )
