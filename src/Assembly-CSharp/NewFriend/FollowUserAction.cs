@@ -85,7 +85,7 @@ public class FollowUserAction : AbstractNetworkAction
 		}
 		else
 		{
-			NetworkRequestManager.requestAddFollowUserStatus = RequestStatus.ERROR;
+			NetworkRequestManager.requestAddFollowUserStatus = NetworkRequestManager.NETWORKREQUESTSTATUS_SYSTEMERROR;
 		}
 	}
 

@@ -386,7 +386,8 @@ public abstract class AbstractNetworkAction
         set { m_domain = value; }
     }
 
-    protected abstract void doAction(JSONObject jsonObject);
+    protected virtual void doAction(JSONObject jsonObject) { doAction(jsonObject.print()); }
+    protected virtual void doAction(string rawDecryptedData) {}
 
     private static string m_ServerVersion = "1.0";
     public static string ServerVersion
@@ -575,7 +576,7 @@ public abstract class AbstractNetworkAction
         return jsonText;
     }
 
-    private JSONObject decrypt2JSON(string jsonText)
+    protected JSONObject decrypt2JSON(string jsonText)
     {
         JSONObject jsonObject = new JSONObject(jsonText);
         return jsonObject;

@@ -25,7 +25,7 @@ public class EventPortalAction : AbstractNetworkAction
 		{
 			if(t.Error != null)
 			{
-				m_networkQuestStatus = NetworkRequestManager.GetInstance().ExceptionHandler(t.Error);
+				m_networkQuestStatus = NetworkRequestManager.ExceptionHandler(t.Error);
 				this.OnRequestComplete (m_networkQuestStatus);
 			}
 		});

@@ -29,7 +29,7 @@ public class BulkEvolveStatusAction : AbstractNetworkAction
 		                       {
 			if(t.Error != null)
 			{
-				m_networkQuestStatus = NetworkRequestManager.GetInstance().ExceptionHandler(t.Error);
+				m_networkQuestStatus = NetworkRequestManager.ExceptionHandler(t.Error);
 				OnRequestComplete(m_networkQuestStatus);
 				return;
 			}

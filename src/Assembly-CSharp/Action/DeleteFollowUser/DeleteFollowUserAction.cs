@@ -57,7 +57,7 @@ public class DeleteFollowUserAction : AbstractNetworkAction
 		}
 		else
 		{
-			NetworkRequestManager.requestDeleteFollowUserStatus = RequestStatus.ERROR;
+			NetworkRequestManager.requestDeleteFollowUserStatus = NetworkRequestManager.NETWORKREQUESTSTATUS_SYSTEMERROR;
 		}
 	}
 

@@ -58,7 +58,7 @@ public class DeleteFollowerUserAction : AbstractNetworkAction
 		}
 		else
 		{
-			NetworkRequestManager.requestDeleteFollowerUserStatus = RequestStatus.ERROR;
+			NetworkRequestManager.requestDeleteFollowerUserStatus = NetworkRequestManager.NETWORKREQUESTSTATUS_SYSTEMERROR;
 		}
 	}
 

@@ -81,7 +81,7 @@ public partial class NetworkRequestManager
 		);
 
 		requestQuestStepDataStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine( task );
+		gameObject.StartCoroutine( task );
 	}
 
 	public void recieveQuestStepData(int resultu, QuestStepResultData resultData)
@@ -134,7 +134,7 @@ public partial class NetworkRequestManager
 		);
 
 		requestWorldDataStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine( task );
+		gameObject.StartCoroutine( task );
 	}
 
 	public void recieveWorldData(int result, ArrayList worldDataList)
@@ -191,7 +191,7 @@ public partial class NetworkRequestManager
 		);
 
 		requestAreaDataListStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine( task );
+		gameObject.StartCoroutine( task );
 	}
 
 
@@ -271,7 +271,7 @@ public partial class NetworkRequestManager
 		);
 
 		requestStageDataListStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine( task );
+		gameObject.StartCoroutine( task );
 	}
 
 	public void recieveStageDataList(int result, ArrayList stageDataList, int smAreaComp, bool areaClearFlg, int areaClearMode)
@@ -380,7 +380,7 @@ public partial class NetworkRequestManager
 
 
 
-		((GetPostAction)questAction).preparePostData (parameterList);
+		((AbstractNetworkAction)questAction).preparePostData (parameterList);
 
 		questAction.request2Server ();
 
@@ -404,7 +404,7 @@ public partial class NetworkRequestManager
 		);
 
 		requestQuestDataListStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine( task );
+		gameObject.StartCoroutine( task );
 	}
 
 	public void recieveQuestDataList(int result, ArrayList questDataList)
@@ -451,7 +451,7 @@ public partial class NetworkRequestManager
 		);
 
 		this.requestAreaAwakeFacilityDataStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 
 	public void retrieveAreaAwakeFacilityData(int result, AreaAwakeFacilityEventData data)
@@ -507,7 +507,7 @@ public partial class NetworkRequestManager
 			});
 
 		this.requestImproveAreaAwakeFacilityDataStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 
 
@@ -556,7 +556,7 @@ public partial class NetworkRequestManager
 		);
 
 		this.requestEventExpansionSceneStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 
 	public void ReceiveEventExpansionSceneData(int result, EventExpansionSceneData data)
@@ -606,7 +606,7 @@ public partial class NetworkRequestManager
 		);
 
 		this.requestEventExpansionSceneStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 
 
@@ -633,7 +633,7 @@ public partial class NetworkRequestManager
 		);
 
 		requestGrowUpAvatarDataStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine (task);
+		gameObject.StartCoroutine (task);
 	}
 	
 	private static GrowUpAvatarAction MakeGrowUpAvatarAction(int eventId, int avatarId, int growthId)
@@ -687,7 +687,7 @@ public partial class NetworkRequestManager
 		);
 
 		requestGrowUpCharacterDataStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine (task);
+		gameObject.StartCoroutine (task);
 	}
 	
 	
@@ -727,7 +727,7 @@ public partial class NetworkRequestManager
 		);
 
 		requestDefenderQuestDataStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine (task);
+		gameObject.StartCoroutine (task);
 	}
 
 
@@ -867,7 +867,7 @@ public partial class NetworkRequestManager
 		);
 
 		requestUserDeckDataListStatus = NETWORKREQUESTSTATUS_ONGOING;
-		this.gameObject.StartCoroutine( task );
+		gameObject.StartCoroutine( task );
 	}
 
 	public void recieveUserDeckData(int result, ArrayList userDeckDataList)

@@ -49,7 +49,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestEventDungeonTalkScriptStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestEventDungeonTalkScriptStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(eventDungeonTalkScriptDelegate != null){
                     eventDungeonTalkScriptDelegate(requestEventDungeonTalkScriptStatus, new List<TalkScriptData>(), false);
                     eventDungeonTalkScriptDelegate = null;
@@ -91,7 +91,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestTopBannerEventDataStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestTopBannerEventDataStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(topBannerEventDataDelegate != null){
                     topBannerEventDataDelegate(requestTopBannerEventDataStatus, new TopBannerEventData());
                     topBannerEventDataDelegate = null;
@@ -145,7 +145,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestBattleLogSendStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestBattleLogSendStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(battleLogSendDelegate != null){
                     battleLogSendDelegate(requestBattleLogSendStatus, null, null, null, null, null, null, new ArrayList(), null, null, null, null, null, null, -1);
                     battleLogSendDelegate = null;
@@ -185,7 +185,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestUserStatusStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestUserStatusStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(userStatusDelegate != null){
                     userStatusDelegate(requestUserStatusStatus, null);
                     userStatusDelegate = null;
@@ -226,7 +226,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestUserCommentUpdateStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestUserCommentUpdateStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(userCommentUpdateDelegate != null){
                     userCommentUpdateDelegate(requestUserCommentUpdateStatus);
                     userCommentUpdateDelegate = null;
@@ -267,7 +267,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestUserNameUpdateStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestUserNameUpdateStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(userNameUpdateDelegate != null){
                     userNameUpdateDelegate(requestUserNameUpdateStatus);
                     userNameUpdateDelegate = null;
@@ -313,7 +313,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestBattleLogSendStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestBattleLogSendStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(battleLogSendDelegate != null){
                     battleLogSendDelegate(requestBattleLogSendStatus, null, null, null, null, null, null, new ArrayList(), null, null, null, null, null, null, -1);
                     battleLogSendDelegate = null;
@@ -360,7 +360,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestBattleLogSendStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestBattleLogSendStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(battleLogSendDelegate != null){
                     battleLogSendDelegate(requestBattleLogSendStatus, null, null, null, null, null, null, new ArrayList(), null, null, null, null, null, null, -1);
                     battleLogSendDelegate = null;
@@ -416,7 +416,7 @@ public partial class NetworkRequestManager {
         requestAdditionalQuizStatus = STATUS_CONNECTING;
         additionalQuizDelegate = _additionalQuizDelegate;
 
-        AdditionalQuizAction action = new AdditionalQuizAction();
+        AdditionalYesNoQuizAction action = new AdditionalYesNoQuizAction();
         action.preparePostData(questId, quizLogDataList);
 
         action.request2Server();
@@ -425,7 +425,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestAdditionalQuizStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestAdditionalQuizStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(additionalQuizDelegate != null){
                     additionalQuizDelegate( requestAdditionalQuizStatus, new ArrayList());
                     additionalQuizDelegate = null;
@@ -461,7 +461,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestAdditionalQuizStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestAdditionalQuizStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(additionalQuizDelegate != null){
                     additionalQuizDelegate(requestAdditionalQuizStatus, new ArrayList());
                     additionalQuizDelegate = null;
@@ -497,7 +497,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestGoodGenreQuizStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestGoodGenreQuizStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(goodGenreQuizDelegate != null){
                     goodGenreQuizDelegate(requestGoodGenreQuizStatus, new ArrayList());
                     goodGenreQuizDelegate = null;
@@ -535,7 +535,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestStampGetStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestStampGetStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(stampGetDelegate != null){
                     stampGetDelegate(requestStampGetStatus, 0, 0, new ArrayList(), new ArrayList(), 0, null);
                     stampGetDelegate = null;
@@ -568,7 +568,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestLoginQuizDataStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestLoginQuizDataStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if (onRecieveLoginQuizData != null) {
                     onRecieveLoginQuizData(requestLoginQuizDataStatus, new LoginQuizData());
                     onRecieveLoginQuizData = null;
@@ -627,7 +627,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestLoginQuizResultDataStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestLoginQuizResultDataStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if (onRecieveLoginQuizResultData != null) {
                     onRecieveLoginQuizResultData(requestLoginQuizResultDataStatus, new LoginQuizResultData());
                     onRecieveLoginQuizResultData = null;
@@ -660,7 +660,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestLoginQuizRewardStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestLoginQuizRewardStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if (loginQuizRewardDelegate != null) {
                     loginQuizRewardDelegate(requestLoginQuizRewardStatus, 0, new List<LoginQuizRewardData>());
                     loginQuizRewardDelegate = null;
@@ -700,7 +700,7 @@ public partial class NetworkRequestManager {
         Task<WWW> loadWwwTask = new Task<WWW>(action.WaitForNetworkConnection);
         Task task = loadWwwTask.OnComplete( (Task<WWW> t) => {
             if (t.Error != null) {
-                requestNotificationRegistrationStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestNotificationRegistrationStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(notificationRegistrationDelegate != null){
                     notificationRegistrationDelegate(requestNotificationRegistrationStatus);
                     notificationRegistrationDelegate = null;
@@ -733,7 +733,7 @@ public partial class NetworkRequestManager {
 
         Task task = loadWwwTask.OnComplete((Task<WWW> t) => {
             if (t.Error != null) {
-                requestFollowerFollowingNumStatus = AbstractNetworkRequestManager.ExceptionHandler(t.Error);
+                requestFollowerFollowingNumStatus = NetworkRequestManager.ExceptionHandler(t.Error);
                 if(followerFollowingNumDelegate != null){
                     followerFollowingNumDelegate(requestFollowerFollowingNumStatus, null );
                     followerFollowingNumDelegate = null;

@@ -24,7 +24,7 @@ public class GalleryDataAction : AbstractNetworkAction
 		{
 			if (t.Error != null)
 			{
-				m_networkQuestStatus = NetworkRequestManager.GetInstance().ExceptionHandler(t.Error);
+				m_networkQuestStatus = NetworkRequestManager.ExceptionHandler(t.Error);
 				OnRequestComplete(m_networkQuestStatus);
 			}
 		});

@@ -8,9 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public partial class NetworkRequestManager
 {
-	public delegate void EventDungeonStepDelegate(int result, QuestStepResultData resultData);
 	
-    public delegate void DelegateRaidStep(int result, QuestStepResultData resultData);
 
     #region QSD2pCoop　(協力バトルダメージ計算用データ)
     public void requestCoop2PDungeonStep(QuestDataForEventDungeon questData, 
@@ -389,7 +387,7 @@ public partial class NetworkRequestManager
 		
 		actionData.Add(new PostData("dif",_difficulty));
 
-		if(_searchingType == (int)eRaidSearchingTypeConstants.PASS) {
+		if(_searchingType == (int)RaidRoomList.SEARCHING_TYPE.NEARING) {
 			actionData.Add(new PostData("isPass", "1"));
 		}
 		
@@ -588,7 +586,7 @@ public partial class NetworkRequestManager
 		// 送信する情報を生成
 		ArrayList		actionData = new ArrayList();
 
-		if(_searchingType == (int)eRaidSearchingTypeConstants.PASS) {
+		if(_searchingType == (int)RaidRoomList.SEARCHING_TYPE.NEARING) {
 			actionData.Add(new PostData(m_raidRoomListAction.POST_DATA_IS_PASS, "1"));
 			actionData.Add(new PostData(m_raidRoomListAction.POST_DATA_PASS_CODE, pass));
 		}

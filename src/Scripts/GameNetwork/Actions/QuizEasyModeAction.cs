@@ -30,7 +30,7 @@ public class QuizEasyModeAction : AbstractNetworkAction
 		{
 			if (t.Error != null)
 			{
-				m_networkQuestStatus = NetworkRequestManager.GetInstance().ExceptionHandler(t.Error);
+				m_networkQuestStatus = NetworkRequestManager.ExceptionHandler(t.Error);
 				var data = new ReceiveData();
 				data.result = m_networkQuestStatus;
 				OnRequestComplete(data);

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public partial class NetworkRequestManager : MonoBehaviour
+public partial class NetworkRequestManager
 {
 	#region ClearDeckByQuest
 	/////////////////////////////////// クエスト用クリアーデッキ取得
@@ -46,7 +46,7 @@ public partial class NetworkRequestManager : MonoBehaviour
 		});
 		requestClearDeckPostFavoriteStatus = NETWORKREQUESTSTATUS_REQUESTED;
 		task.Cancellation = new IteratorTasks.CancellationTokenSource();
-		StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 	/**
 	 * クリアデッキのポスト通信おくり終わった時に呼び出す
@@ -91,7 +91,7 @@ public partial class NetworkRequestManager : MonoBehaviour
         });
         requestFavoriteClearDeckStatus = NETWORKREQUESTSTATUS_REQUESTED;
         task.Cancellation = new IteratorTasks.CancellationTokenSource();
-        StartCoroutine(task);
+        gameObject.StartCoroutine(task);
 	}
 	
 	/**
@@ -137,7 +137,7 @@ public partial class NetworkRequestManager : MonoBehaviour
         });
         requestEvolMapStatus = NETWORKREQUESTSTATUS_REQUESTED;
         task.Cancellation = new IteratorTasks.CancellationTokenSource();
-        StartCoroutine(task);
+        gameObject.StartCoroutine(task);
 	}
 	
 	/**
@@ -181,7 +181,7 @@ public partial class NetworkRequestManager : MonoBehaviour
 		});
         requestClearDeckPostStatus = NETWORKREQUESTSTATUS_REQUESTED;
 		task.Cancellation = new IteratorTasks.CancellationTokenSource();
-		StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 	/**
 	 * クリアデッキのポスト通信おくり終わった時に呼び出す
@@ -226,7 +226,7 @@ public partial class NetworkRequestManager : MonoBehaviour
         });
         requestReserveCardListStatus = NETWORKREQUESTSTATUS_REQUESTED;
         task.Cancellation = new IteratorTasks.CancellationTokenSource();
-        StartCoroutine(task);
+        gameObject.StartCoroutine(task);
     }
 
     /**
@@ -274,7 +274,7 @@ public partial class NetworkRequestManager : MonoBehaviour
         });
         requestSetReserveCardStatus = NETWORKREQUESTSTATUS_REQUESTED;
         task.Cancellation = new IteratorTasks.CancellationTokenSource();
-        StartCoroutine(task);
+        gameObject.StartCoroutine(task);
     }
 
     /**
@@ -434,7 +434,7 @@ public partial class NetworkRequestManager : MonoBehaviour
 			}
 		});
 		requestCardSellStatus = NETWORKREQUESTSTATUS_REQUESTED;
-		StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 
 	/**
@@ -491,7 +491,7 @@ public partial class NetworkRequestManager : MonoBehaviour
 			}
 		});
 		requestCardWarehouseStatus = NETWORKREQUESTSTATUS_REQUESTED;
-		StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 	
 	/**
@@ -550,7 +550,7 @@ public partial class NetworkRequestManager : MonoBehaviour
 		});
 
 		requestCardWarehouseDrawStatus = NETWORKREQUESTSTATUS_REQUESTED;
-		StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 	
 	/**
@@ -623,7 +623,7 @@ public partial class NetworkRequestManager : MonoBehaviour
 			}
 		});
         requestCardCompoStatus = NETWORKREQUESTSTATUS_REQUESTED;
-		StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 	
 	/**
@@ -674,7 +674,7 @@ public partial class NetworkRequestManager : MonoBehaviour
 			}
 		});
 		requestCardDecompoStatus = NETWORKREQUESTSTATUS_REQUESTED;
-		StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 	
 	/**
@@ -722,7 +722,7 @@ public partial class NetworkRequestManager : MonoBehaviour
 			}
 		});
 		requestCardDecompoDstStatus = NETWORKREQUESTSTATUS_REQUESTED;
-		StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 	
 	/**
@@ -769,7 +769,7 @@ public partial class NetworkRequestManager : MonoBehaviour
             }
         });
         requestCardResetManaStatus = NETWORKREQUESTSTATUS_REQUESTED;
-        StartCoroutine(task);
+        gameObject.StartCoroutine(task);
     }
 
     /**
@@ -822,7 +822,7 @@ public partial class NetworkRequestManager : MonoBehaviour
 			}
 		});
 		requestCardDetachExAwakeStatus = NETWORKREQUESTSTATUS_REQUESTED;
-		StartCoroutine(task);
+		gameObject.StartCoroutine(task);
 	}
 	
 	/**

@@ -115,7 +115,7 @@ public partial class NetworkRequestManager
 
 		if (imageTasks.Length > 0 && imageTasks != null) {
 			requestImageStatus = 1;
-			gameObject.StartCoroutine (Task.WhenAll (imageTasks));
+			gameObject.StartCoroutine (IteratorTasks.Task.WhenAll (imageTasks));
 			return (true);
 		}
 		return (false);
@@ -239,7 +239,7 @@ public partial class NetworkRequestManager
 
 		if (imageTasks.Length > 0) {
 			requestImageStatus = 1;
-			gameObject.StartCoroutine (Task.WhenAll (imageTasks));
+			gameObject.StartCoroutine (IteratorTasks.Task.WhenAll (imageTasks));
 		}
 	}
 
@@ -263,7 +263,7 @@ public partial class NetworkRequestManager
 		Texture2D[] texture2DList = new Texture2D[imageCount];
 
 		for (int count = 0; count < imagePathArray.Length; count++) {
-			RequestImageAction requestImageAct = new TipsImageAction ();
+			TipsImageAction requestImageAct = new TipsImageAction ();
 			requestImageAct.setImagePath (imagePathArray [count]);
 			requestImageAct.index = count;
 			requestImageAct.request2Server ();
@@ -281,7 +281,7 @@ public partial class NetworkRequestManager
 
 		if (imageTasks.Length > 0) {
 			requestNoErrorImageStatus = 1;
-			gameObject.StartCoroutine (Task.WhenAll (imageTasks));
+			gameObject.StartCoroutine (IteratorTasks.Task.WhenAll (imageTasks));
 		}
 	}
 
@@ -366,7 +366,7 @@ public partial class NetworkRequestManager
 
 		if (imageTasks.Count > 0) {
 			requestImageStatus = 1;
-			gameObject.StartCoroutine (Task.WhenAll (imageTasks.ToArray ()));
+			gameObject.StartCoroutine (IteratorTasks.Task.WhenAll (imageTasks.ToArray ()));
 		} else {
 			onFinished (2);
 		}
@@ -694,7 +694,7 @@ public partial class NetworkRequestManager
 		DungeonTextureCount textureCount = new DungeonTextureCount ();
 		ArrayList taskList = CreateDungeonImageRequestList (texList, texNameList, dir, OnComplete, textureCount, reqRetryCnt);
 		if (taskList.Count > 0) {
-			gameObject.StartCoroutine (Task.WhenAll ((Task[])taskList.ToArray (typeof(Task))));
+			gameObject.StartCoroutine (IteratorTasks.Task.WhenAll ((Task[])taskList.ToArray (typeof(Task))));
 			return true;
 		}
 		return false;
@@ -710,7 +710,7 @@ public partial class NetworkRequestManager
 		taskList.AddRange (battleTaskList);
 		taskList.AddRange (dungeonTaskList);
 		if (taskList.Count > 0) {
-			gameObject.StartCoroutine (Task.WhenAll ((Task[])taskList.ToArray (typeof(Task))));
+			gameObject.StartCoroutine (IteratorTasks.Task.WhenAll ((Task[])taskList.ToArray (typeof(Task))));
 			return true;
 		}
 		return false;

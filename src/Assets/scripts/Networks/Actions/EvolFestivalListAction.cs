@@ -25,7 +25,7 @@ public class EvolFestivalListAction : AbstractNetworkAction
 		IteratorTasks.Task task = NetworkConnectCheckTask.OnComplete(delegate(IteratorTasks.Task<WWW> t) {
 			if (t.Error != null)
 			{
-				m_networkQuestStatus = NetworkRequestManager.GetInstance().ExceptionHandler(t.Error);
+				m_networkQuestStatus = NetworkRequestManager.ExceptionHandler(t.Error);
 				OnRequestComplete(m_networkQuestStatus);
 			}
 		});

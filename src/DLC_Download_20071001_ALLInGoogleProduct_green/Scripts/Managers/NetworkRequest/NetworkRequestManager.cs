@@ -511,7 +511,7 @@ public partial class NetworkRequestManager {
 	* @brief エラーハンドラ
 	* 
 	*/
-	public int ExceptionHandler(IteratorTasks.AggregateException aggregateException)
+	public static int ExceptionHandler(IteratorTasks.AggregateException aggregateException)
 	{
 		foreach (System.Exception e in aggregateException.Exceptions) {
 			System.Type exceptionType = e.GetType();
@@ -556,7 +556,7 @@ public partial class NetworkRequestManager {
 		}
 		return NETWORKREQUESTSTATUS_SYSTEMERROR;
 	}
-	private void retryImage(RequestImageAction imageAction) {
+	private static void retryImage(RequestImageAction imageAction) {
 		if (imageAction.retryCount < 2) {
 			IteratorTasks.Task task = new IteratorTasks.Task<WWW>(imageAction.WaitForNetworkConnection)
 			.OnComplete( t => {
@@ -697,10 +697,11 @@ public partial class NetworkRequestManager {
 		AdditionalTipsAction action = new AdditionalTipsAction();
 		action.request2Server();
 
+		TipsDownloadState state = new TipsDownloadState();
+		state.additionalTipsAction = action;
+		state.owner = this;
 		IteratorTasks.Task task = new IteratorTasks.Task<WWW>(action.WaitForNetworkConnection)
-			.OnComplete( t => 
-			{
-			});
+			.OnComplete(state.OnTipsReceived);
 
 		requestTipsDownloadStatus = 1;
 		gameObject.StartCoroutine(task);
@@ -814,11 +815,11 @@ public partial class NetworkRequestManager {
 		{
 			if(VoteUtils.IsVoteResult(stageData.assetName))
 			{
-				ListPostData.Add(new PostData("vsts", (int)(Definitions.STATUS_MESSAGE_SCENE.VOTE_RESULT)));
+				ListPostData.Add(new PostData("vsts", (int)(VoteConsts.CONTEST_STATUS.RESULT)));
 			}
 			else
 			{
-				ListPostData.Add(new PostData("vsts", (int)(Definitions.STATUS_MESSAGE_SCENE.VOTE)));
+				ListPostData.Add(new PostData("vsts", (int)(VoteConsts.CONTEST_STATUS.OPEN)));
 			}
 		}
 

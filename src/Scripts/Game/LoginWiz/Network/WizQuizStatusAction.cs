@@ -18,7 +18,7 @@ public class WizQuizStatusAction : AbstractNetworkAction
 		var waitor = new Task<WWW>( WaitForNetworkConnection )
 			.OnComplete((t) => {
 				if( t.Error != null ) {
-					m_networkQuestStatus = NetworkRequestManager.GetInstance().ExceptionHandler(t.Error);
+					m_networkQuestStatus = NetworkRequestManager.ExceptionHandler(t.Error);
 					OnRequestComplete(m_networkQuestStatus);
 				}
 			});

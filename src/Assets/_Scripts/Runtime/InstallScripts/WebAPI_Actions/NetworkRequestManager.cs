@@ -7,23 +7,10 @@ using IteratorTasks;
 public partial class NetworkRequestManager
 {
 	
-	public delegate void CardEvolveDelegate(int totalMoney, ComposedCardData composedCardData, ArrayList userCardDataList, int addPlace);
 
 	
-	public delegate void AddFollowUserDelegate(int status, UserStatusData userStatusData, FriendTotalNumData friendTotalNumData, ArrayList friendFollowStatusDataList);
-	public delegate void DeleteFollowUserDelegate(int status, UserStatusData userStatusData, FriendTotalNumData friendTotalNumData);
-	public delegate void DeleteFollowerUserDelegate(int status, UserStatusData userStatusData, FriendTotalNumData friendTotalNumData);
 
-	public delegate void ListFriendDelegate(int maxPage, ArrayList friendDataList, FriendTotalNumData friendTotalNumData);
-	public delegate void FriendDetailDelegate(int result, UserData userData, UserStatusData userStatusData, ArrayList userQuizRecordDataList, UserBattleRecordData userBattleRecordData, int friendFollowingNum, bool isFollowing, bool isFollower, ArrayList pvnRecordDataList, bool messagePossibility, bool greetingFlag, int bestGenreId, UserDeckData leaderCardDetail);
-	public delegate void FriendCandidateListDelegate(int result, int pageMax, ArrayList friendCandidateList);
-	public delegate void SendGreetingDelegate(int result, int pointTotal);
 	
-	public delegate void ListMessageSendFriendDelegate(int result, ArrayList friendDataList, int pageMax);
-	//カード進化素材を取得するデリゲート
-	public delegate void CardBulkEvolveRequestMaterialDelegate(int result, CardBulkEvolveRequestMaterialData data);
-	//カード進化するデリゲート
-	public delegate void CardBulkEvolveDelegate(int result,RecieveCardEvolveData data);
 
 
 	public void requestCardEvolve(long baseUserCardId, int materialBaseCardID, int selectNextCardID, ArrayList cardIdList, ArrayList materiaBoxCardIDs, ArrayList materiaBoxCardCount, ArrayList materiaBoxCardholdCount, CardEvolveDelegate _cardEvolveDelegate, CardEvolveErrorDelegate _cardEvolveErrorDelegate)

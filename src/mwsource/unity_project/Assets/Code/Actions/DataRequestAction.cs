@@ -43,6 +43,12 @@ public class DataRequestAction : AbstractNetworkAction
 	//設定値
 	public static readonly string DATA_RESPONSE = "/dataresponse?rt=";
 
+	//リクエストキー(値はリクエストタイプの番号)
+	public enum RequestKey
+	{
+		UserStatus = 8,
+	}
+
 	//会話ResultJSONデータ
 	public static readonly string PVN_ENDING_TALK_DATA = "pvnEvntOlyClsTks";
 	private readonly string GOLD_DUNGEON_AREA_DATA = "gldD";
