@@ -464,7 +464,7 @@ public partial class Enemy : Character
 
 				EnemyAction_Skill action_Skill = new EnemyAction_Skill(this);
 				action_Skill.skillData = new EnemySkillData();
-				action_Skill.skillData.type = EnemySkillData.Type.GreatStab;
+				action_Skill.skillData.type = (int)EnemySkillData.Type.GreatStab;
 				action_Skill.skillData.targetNum =
 					srcAtk.targets != null ? srcAtk.targets.Length : DeckManager.I.GetCardList().Count;
 

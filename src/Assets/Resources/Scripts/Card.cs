@@ -74,7 +74,7 @@ public partial class Card : Character
     private int GetPowerUpAttackParam()
     {
         int powerUpAttackValue = 0;
-        var buff = this.GetBuff(Buff.BuffType.PowerUp);
+        var buff = this.GetBuff(BuffType.PowerUp);
         if (buff != null)
         {
             powerUpAttackValue = buff.value2;
@@ -87,7 +87,7 @@ public partial class Card : Character
     public int GetPowerUpHpParam()
     {
         int powerUpHpValue = 0;
-        var buff = this.GetBuff(Buff.BuffType.PowerUp);
+        var buff = this.GetBuff(BuffType.PowerUp);
         if (buff != null)
         {
             powerUpHpValue = buff.value;
@@ -180,7 +180,7 @@ public partial class Card : Character
         for(int i = 0; i < buffCount; ++i)
         {
             var buff = buffArray[i];
-            if (buff.type != Character.Buff.BuffType.PowerUp)
+            if (buff.type != BuffType.PowerUp)
             {
                 continue;
             }
@@ -560,10 +560,10 @@ public partial class Card : Character
 
             SPBUFFTYPE spBuffType = (SPBUFFTYPE)spBuffData.Type;
             bool isEndless  = spBuffData.Turn == -1;
-            Buff.BuffType  cardBuffType     = SpBuffTypeToCardBuffType( spBuffType );
+            BuffType  cardBuffType     = SpBuffTypeToCardBuffType( spBuffType );
             bool           isEnableOverride = IsEnableOverwriteSpBuff( spBuffType );
 
-            if ( cardBuffType == Buff.BuffType.Invalid )
+            if ( cardBuffType == BuffType.Invalid )
             {
                 continue;
             }
@@ -582,7 +582,7 @@ public partial class Card : Character
                     //Pre. value
                     float preHpRatio = Utils.CalcHpRatioForSpecialSkillWindow( this );
 
-                    Character.Buff newBuff  = SetupBuff( cardBuffType, value, ratioType,
+                    Buff newBuff  = SetupBuff( cardBuffType, value, ratioType,
                                                          31, spTurn, value2, isEndless,
                                                          -1, isAttribute, isResume, spValue2,
                                                          userCardId, false, false, false );
@@ -611,7 +611,7 @@ public partial class Card : Character
                     int spValue2     = ratioValue2;
                     int spTurn       = ! isEndless ? numTurn : -1;
                     bool isAttribute = true;
-                    Character.Buff newBuff = SetupBuff( cardBuffType, value, ratioType,
+                    Buff newBuff = SetupBuff( cardBuffType, value, ratioType,
                                                         31, spTurn, value2, isEndless,
                                                         -1, isAttribute, isResume, spValue2,
                                                         userCardId, false, false, false );
@@ -667,10 +667,10 @@ public partial class Card : Character
             SPBUFFTYPE spBuffType = (SPBUFFTYPE)spBuffData.Type;
             bool       isEndless  = spBuffData.Turn == -1;
 
-            Character.Buff.BuffType  cardBuffType = SpBuffTypeToCardBuffType( spBuffType );
+            BuffType  cardBuffType = SpBuffTypeToCardBuffType( spBuffType );
             bool                     isEnableOverride = IsEnableOverwriteSpBuff( spBuffType );
 
-            if ( cardBuffType == Character.Buff.BuffType.Invalid)
+            if ( cardBuffType == BuffType.Invalid)
             {
                 continue;
             }
@@ -705,7 +705,7 @@ public partial class Card : Character
                     //Pre. value
                     float preHpRatio = Utils.CalcHpRatioForSpecialSkillWindow( this );
 
-                    Character.Buff newBuff  = SetupBuff( cardBuffType, value, ratioType,
+                    Buff newBuff  = SetupBuff( cardBuffType, value, ratioType,
                                                          31, spTurn, value2, isEndless,
                                                          -1, isAttribute, isResume, spValue2,
                                                          owner.param.id, false, false, false);
@@ -734,7 +734,7 @@ public partial class Card : Character
                     int   spValue2    = ratioValue2;
                     int   spTurn      = ! isEndless ? numTurn : -1;
                     bool  isAttribute = true;
-                    Character.Buff newBuff = SetupBuff( cardBuffType, value, ratioType,
+                    Buff newBuff = SetupBuff( cardBuffType, value, ratioType,
                                                         31,spTurn, value2, isEndless, -1,
                                                         isAttribute, isResume, spValue2,
                                                         owner.param.id, false, false, false );
@@ -782,31 +782,31 @@ public partial class Card : Character
         }
     }
 
-    public static Character.Buff.BuffType SpBuffTypeToCardBuffType(SPBUFFTYPE type)
+    public static BuffType SpBuffTypeToCardBuffType(SPBUFFTYPE type)
     {
-        Buff.BuffType result = Buff.BuffType.Invalid;
+        BuffType result = BuffType.Invalid;
         switch (type)
         {
         case SPBUFFTYPE.AtkUpBoost:
-            result = Character.Buff.BuffType.AttackBoost;
+            result = BuffType.AttackBoost;
             break;
         case SPBUFFTYPE.Guard:
-            result = Character.Buff.BuffType.Guard;
+            result = BuffType.Guard;
             break;
         case SPBUFFTYPE.Regeneration:
-            result = Character.Buff.BuffType.Regeneration;
+            result = BuffType.Regeneration;
             break;
         case SPBUFFTYPE.StatusGuard:
-            result = Character.Buff.BuffType.StatusGuard;
+            result = BuffType.StatusGuard;
             break;
         case SPBUFFTYPE.Reraise:
-            result = Character.Buff.BuffType.Reraise;
+            result = BuffType.Reraise;
             break;
         case SPBUFFTYPE.StatusUpHp:
-            result = Character.Buff.BuffType.PowerUp;
+            result = BuffType.PowerUp;
             break;
         case SPBUFFTYPE.StatusUpAtk:
-            result = Character.Buff.BuffType.PowerUp;
+            result = BuffType.PowerUp;
             break;
         }
 
@@ -825,7 +825,7 @@ public partial class Card : Character
         return true;
     }
 
-    private Buff SearchSpParentBuff(Character.Buff.BuffType targetType)
+    private Buff SearchSpParentBuff(BuffType targetType)
     {
         if (this.buffs.IsNullOrEmpty())
         {
@@ -854,7 +854,7 @@ public partial class Card : Character
         return null;
     }
 
-    private Buff SearchSpChildBuff(Character.Buff.BuffType targetType, Int64 ownerId = -1)
+    private Buff SearchSpChildBuff(BuffType targetType, Int64 ownerId = -1)
     {
         if (this.buffs.IsNullOrEmpty())
         {
@@ -907,14 +907,14 @@ public partial class Card : Character
 
     private void RemoveSpSupportBuffWithOtherCards()
     {
-        var buff = this.GetBuff(Character.Buff.BuffType.SpSupport);
+        var buff = this.GetBuff(BuffType.SpSupport);
         if (buff == null)
         {
             return;
         }
 
         //Dev. Remove sp-buff
-        this.DestroyBuff(Character.Buff.BuffType.SpSupport, true);
+        this.DestroyBuff(BuffType.SpSupport, true);
 
         this.RemoveEffectSpSupportFaceLoop();
 
@@ -951,7 +951,7 @@ public partial class Card : Character
             this.m_effectSpSupportFaceLoopOther = null;
         }
 
-        if (this.GetBuff(Character.Buff.BuffType.SpSupport) == null)
+        if (this.GetBuff(BuffType.SpSupport) == null)
         {
             this.RemoveEffectSpSupportFaceLoopMain();
         }
@@ -967,14 +967,14 @@ public partial class Card : Character
         }
     }
 
-    private void DestroySpSupportBuffByCurse(List<Character.Buff.BuffType> buffTypeList)
+    private void DestroySpSupportBuffByCurse(List<BuffType> buffTypeList)
     {
         if (buffTypeList == null)
         {
-            buffTypeList = new List<Character.Buff.BuffType>();
+            buffTypeList = new List<BuffType>();
         }
 
-        List<Character.Buff> destroyTargetList = new List<Buff>();
+        List<Buff> destroyTargetList = new List<Buff>();
 
         foreach (var buff in this.buffs)
         {

@@ -31,6 +31,14 @@ public partial class DeckManager : EL_Singleton<DeckManager>
         OffQuizUI,                  // Quiz以外でUIを表現したいとき
         QuestionStart,              // クイズ出題（常時隠したままをゲームオーバー時のみ解除）
         Max,
+        Correct = Collect,
+        Incorrect = Incollect,
+        Mistake = Incollect,
+        UnCorrect_QuestionOut = Incollect_QuestionOut,
+        Draw_QuestionOut = Collect_QuestionOut,  // 描画パネル(NewSpotPicture)正解時
+        Gamble = Collect,
+        GachaCorrect = Collect,
+        GachaMistake = Incollect,
     }
     private enum EffectState
     {

@@ -157,6 +157,7 @@ public class EnemySkillData : AbstractData
         BLANK125                = 125,
         BLANK126                = 126,
         BLANK127                = 127,
+        GreatStab               = 128,  // 捕食攻撃をスキルとして扱う(クライアント側)
     }
 
     public enum ConfuseType {

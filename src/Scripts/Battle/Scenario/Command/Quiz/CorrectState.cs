@@ -11,6 +11,16 @@ namespace Quiz
 
         Incorrect = 2,
 
-        Max       = 3
+        Max       = 3,
+
+        // 未回答(判定前)
+        NoAnswer     = Unsettled,
+        NotAnswered  = Unsettled,
+        Wait         = Unsettled,
+        NONE_        = Unsettled,
+        NOT_EXECUTE  = Unsettled,
+        Not_Selected = Unsettled,
+
+        Error     = -1
     };
 }

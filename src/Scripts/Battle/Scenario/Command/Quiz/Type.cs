@@ -19,6 +19,9 @@ namespace Quiz
         PanelQTE = 15,
         BlankPicture,
         SpotPicture,
-        Max
+        NewSpotPicture,
+        SingleQTE,
+        Max,
+        Default = Answers4
     }
 }
