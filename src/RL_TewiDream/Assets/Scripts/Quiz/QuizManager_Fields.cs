@@ -128,7 +128,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 	//################################################################
 	private ArrayList quizStack;
 	private ArrayList goodGenreQuizStack;
-	private List<QuizInfo> quizInfoList;
+	public List<QuizInfo> quizInfoList;
 	private List<QuizData> additionalCurrentQuizList;
 	private QuizData currentQuiz;
 	private Quiz.Base m_question;
@@ -228,6 +228,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 	private bool m_isProcessingAngryFromReflection;
 	private bool m_isProcessingRewindQuizAction;
 	private bool m_isProcessResetInverseAttrEffect;
+	private bool m_isPassedReflectionState;
 	private bool IsProcessResetInverseAttrEffect { get { return m_isProcessResetInverseAttrEffect; } }
 	private bool m_isSomeoneWillDestroyInverseAttrBuff;
 	private bool IsSomeoneWillDestroyInverseAttrBuff { get { return m_isSomeoneWillDestroyInverseAttrBuff; } }
