@@ -34,7 +34,6 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 	public Shader m_ShaderTurn;
 	public Shader m_ShaderTurnBg;
 	public GameObject m_cardAttackEffectExt;
-	public EnemyStateObserver StateObserver;
 
 	public int estimateAllBarrierValue;
 	public int AllBarrierValue;
