@@ -1,0 +1,330 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// ゲームマネージャ シーン遷移.
+/// ChangeSceneで予約されたシーンへ、通信(SetNetworkRequest)とフェードアウトの完了を待って切り替えます.
+/// </summary>
+public partial class GameManager : EL_Singleton<GameManager>
+{
+	/// <summary>
+	/// ゲームマネージャの状態.
+	/// </summary>
+	public enum State
+	{
+		IDLE,					// 待機中
+		NETWORKREQUEST,			// 遷移先シーンの通信中
+		CHANGE_SCENE,			// シーン切り替え
+		PRELOAD_FOR_RESUME,		// レジューム前の読み込み中
+	}
+
+	/// <summary>
+	/// シーン.
+	/// </summary>
+	public enum SceneState
+	{
+		NONE,
+		TITLE_MAIN,
+		PROLOGUE,
+		WORLD,
+		AREA,
+		EVENT_QUEST_AREA,
+		QUEST,
+		QUEST_MAP,
+		BATTLE,
+		RESULT,
+		RETRY_QUEST,
+		CARD_MAIN,
+		CARD_DECK,
+		SHOP_MAIN,
+		GACHA_MAIN,
+		FRIEND_MAIN,
+		GUILD_MAIN,
+		PRESENT_MAIN,
+		SERIAL_CODE,
+		RAID_BATTLE,
+		REBOOT_RAID_BATTLE,
+		EVENT_VOTE,
+		GOLD_DUNGEON,
+		PRIZE_BOX,
+		EVENT_PORTAL,
+		TOWER_DUNGEON,
+		TOWER_MAIN,
+		TOURNAMENT,
+		TORNAMENT_CHOOSE_ENE_PANEL,
+		EVENT_AREA_EXPANSION_SCENE,
+		EVENT_EXPANSION_SCENE,
+		EVENT_IDOL_CATS2,
+		GP_AWARDS,
+		GALLERY,
+		COLLECTION,
+		FIELD,
+		QuestMap,
+		TournamentQuestMap,
+		TournamentQuizFailed,
+		TreasureQuest,
+		Gotcharm,
+		BattleLoad,
+		SOFTWARE_RESET,
+		FATAL,
+		NUM
+	}
+
+	/// <summary>
+	/// レイヤー.
+	/// </summary>
+	public enum Layer
+	{
+		Default	= 0,
+		World	= 8,
+	}
+
+	// ゲームマネージャの状態
+	public State CurrentState = State.IDLE;
+
+	// シーン
+	private SceneState currentScene = SceneState.NONE;
+	private SceneState nextScene = SceneState.NONE;
+	private SceneState prevScene = SceneState.NONE;
+
+	// 初回のタイトル表示か
+	public bool isFirstTitle = true;
+
+	// GUIのルート
+	public GameObject GuiManager;
+	// GUIカメラ
+	public Camera UICamera;
+	// フィールドカメラ
+	public Camera FieldCamera;
+
+	// 各シーンのオブジェクト
+	private GameObject titleMain;
+	private GameObject prologue;
+	private GameObject world;
+	private GameObject area;
+	private GameObject quest;
+	private GameObject resultMain;
+	private GameObject cardMain;
+	private GameObject shopMain;
+	private GameObject gachaMain;
+	private GameObject friendMain;
+	private GameObject guildMain;
+	private GameObject presentMain;
+	private GameObject serialCode;
+	private GameObject prizeBoxMain;
+	private GameObject topMenu;
+	private GameObject bottomMenu;
+	private GameObject m_voteMain;
+	private GameObject m_voteResult;
+	private GameObject m_goldDungeon;
+	private GameObject m_eventPortal;
+	private GameObject m_towerDungeon;
+	private GameObject m_raidBattleMain;
+	private GameObject m_NpcManageObj;
+	private Component m_raidLoadingObj;
+	private CameraAttachObjectController m_battleCamAttachObjCtrl;
+
+	// 戦闘
+	private GameObject m_battleField;
+	private GameObject _battleUI;
+	private BattleUI m_battleUI;
+
+	/// <summary>
+	/// 戦闘UIのオブジェクト.
+	/// </summary>
+	public GameObject battleUI
+	{
+		get { return _battleUI; }
+	}
+
+	public static GameManager Instance
+	{
+		get { return GetInstance(); }
+	}
+
+	public BattleUI GetBattleUI()
+	{
+		return m_battleUI;
+	}
+
+	public GameObject GetBattleField()
+	{
+		return m_battleField;
+	}
+
+	public SceneState GetCurrentScene()
+	{
+		return currentScene;
+	}
+
+	public SceneState GetNextScene()
+	{
+		return nextScene;
+	}
+
+	public SceneState GetPrevScene()
+	{
+		return prevScene;
+	}
+
+	public bool IsSoftwareReset()
+	{
+		return m_isSoftwareReset;
+	}
+
+	protected override void Awake()
+	{
+		base.Awake();
+		DontDestroyOnLoad(gameObject);
+	}
+
+	void Start()
+	{
+		ChangeScene( SceneState.TITLE_MAIN );
+	}
+
+	void Update()
+	{
+		switch( CurrentState )
+		{
+		case State.CHANGE_SCENE:
+			// フェードアウトが終わってから切り替えます
+			if( EL_Singleton<FaderManager>.GetInstance().isFade( FaderManager.TYPE.MASTER ) )
+			{
+				CurrentState = State.IDLE;
+				DestroyScene( currentScene );
+				currentScene = nextScene;
+				InvokeScene( nextScene );
+			}
+			break;
+		}
+	}
+
+	/// <summary>
+	/// 遷移先のシーンに必要な通信を行います.
+	/// 通信が終わるとCurrentStateをCHANGE_SCENEにします.
+	/// </summary>
+	private void SetNetworkRequest()
+	{
+		switch( nextScene )
+		{
+		case SceneState.WORLD:
+			NetworkRequestManager.GetInstance().requestAreaDataList( nextWorldId, AbstractNetworkAction.userId, DelegateAreaDataList, false );
+			break;
+
+		default:
+			CurrentState = State.CHANGE_SCENE;
+			break;
+		}
+	}
+
+	// エリア一覧のリクエストが終了した時に呼び出されるデリゲート.
+	private void DelegateAreaDataList( int result, NetworkRequestManager.ResponseAreaData data )
+	{
+		if( result < 0 || data.areaDataList == null ) {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
+				DialogManager.NetworkErrCallFunc.AREA_LIST,
+				result,
+				(int _result) => {
+					if( _result == 0 ) {
+						ChangeScene( SceneState.FATAL );
+					} else {
+						NetworkRequestManager.GetInstance().requestAreaDataList( nextWorldId, AbstractNetworkAction.userId, DelegateAreaDataList, false );
+					}
+				});
+			return;
+		}
+
+		SetAreaDataList( data.areaDataList );
+		SetEventQuestAreaList( data.eventQuestAreaList );
+		SetWorldObjectBannerList( data.worldObjectBannerDataList );
+		SetWorldWebViewIconDataList( data.worldWebViewIconDataList );
+		SetWorldItemShopDataList( data.worldItemShopDataList );
+		currentWorldId = nextWorldId;
+
+		CurrentState = State.CHANGE_SCENE;
+	}
+
+	/// <summary>
+	/// シーンを呼び出します.
+	/// </summary>
+	private void InvokeScene( SceneState scene )
+	{
+		switch( scene )
+		{
+		case SceneState.TITLE_MAIN:			InvokeTitleMain();			break;
+		case SceneState.PROLOGUE:			InvokePrologue();			break;
+		case SceneState.WORLD:				InvokeWorld();				break;
+		case SceneState.AREA:				InvokeArea();				break;
+		case SceneState.EVENT_QUEST_AREA:	InvokeEventQuestArea();		break;
+		case SceneState.QUEST:				InvokeQuest( false );		break;
+		case SceneState.BATTLE:				InvokeBattle( false );		break;
+		case SceneState.RESULT:				InvokeResult();				break;
+		case SceneState.CARD_MAIN:			InvokeCardMain();			break;
+		case SceneState.CARD_DECK:			InvokeCardDeck();			break;
+		case SceneState.SHOP_MAIN:			InvokeShopMain();			break;
+		case SceneState.GACHA_MAIN:			InvokeGachaMain();			break;
+		case SceneState.FRIEND_MAIN:		InvokeFriendMain();			break;
+		case SceneState.GUILD_MAIN:			InvokeGuildMain();			break;
+		case SceneState.PRESENT_MAIN:		InvokePresentMain();		break;
+		case SceneState.SERIAL_CODE:		InvokeSerialCode();			break;
+		case SceneState.RAID_BATTLE:
+		case SceneState.REBOOT_RAID_BATTLE:	InvokeRaidBattle();			break;
+		case SceneState.EVENT_VOTE:			InvokeEventVoteMain();		break;
+		case SceneState.GOLD_DUNGEON:		InvokeGoldDungeon();		break;
+		case SceneState.PRIZE_BOX:			InvokePrizeBox();			break;
+		case SceneState.EVENT_PORTAL:		InvokeEventPortal();		break;
+		case SceneState.TOWER_DUNGEON:		InvokeTowerDungeon();		break;
+		case SceneState.SOFTWARE_RESET:		InvokeSoftWareReset();		break;
+		case SceneState.FATAL:				InvokeFatal();				break;
+		}
+	}
+
+	/// <summary>
+	/// シーンを破棄します.
+	/// </summary>
+	private void DestroyScene( SceneState scene )
+	{
+		switch( scene )
+		{
+		case SceneState.TITLE_MAIN:			DestroyTitleMain();			break;
+		case SceneState.PROLOGUE:			DestroyPrologue();			break;
+		case SceneState.WORLD:				DestroyWorld();				break;
+		case SceneState.AREA:
+		case SceneState.EVENT_QUEST_AREA:	DestroyArea();				break;
+		case SceneState.QUEST:				DestroyQuest();				break;
+		case SceneState.BATTLE:
+			DestroyBattle();
+			DestroyQuest();
+			break;
+		case SceneState.RESULT:				DestroyResult();			break;
+		case SceneState.CARD_MAIN:
+		case SceneState.CARD_DECK:			DestroyCardMain();			break;
+		case SceneState.SHOP_MAIN:			DestroyShopMain();			break;
+		case SceneState.GACHA_MAIN:			DestroyGachaMain();			break;
+		case SceneState.FRIEND_MAIN:		DestroyFriendMain();		break;
+		case SceneState.GUILD_MAIN:			DestroyGuildMain();			break;
+		case SceneState.PRESENT_MAIN:		DestroyPresentMain();		break;
+		case SceneState.SERIAL_CODE:		DestroySerialCode();		break;
+		case SceneState.RAID_BATTLE:
+		case SceneState.REBOOT_RAID_BATTLE:	DestroyRaidBattle();		break;
+		case SceneState.EVENT_VOTE:
+			DestroyVoteMain();
+			DestroyVoteResult();
+			break;
+		case SceneState.GOLD_DUNGEON:		DestroyGoldDungeon();		break;
+		case SceneState.PRIZE_BOX:			DestroyPrizeBox();			break;
+		case SceneState.EVENT_PORTAL:		DestroyEventPortal();		break;
+		case SceneState.TOWER_DUNGEON:		DestroyTowerDungeon();		break;
+		}
+	}
+
+	/// <summary>
+	/// レジューム先のシーンで使うBGMをダウンロードします.
+	/// </summary>
+	private void RequestDownloadBGM()
+	{
+		CurrentState = State.CHANGE_SCENE;
+	}
+}
