@@ -47,6 +47,8 @@ namespace UnityEngine
 	{
 		public float density { get; set; } = 1f;
 		public float pressure { get; set; }
+		public Vector3 randomAcceleration { get; set; }
+		public float stretchingStiffness { get; set; } = 1f;
 		public void AddForceAtPosition(Vector3 force, Vector3 position, float radius) { }
 	}
 	public sealed class PhysicMaterial : Object { }
