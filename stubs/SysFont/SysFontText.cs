@@ -145,12 +145,12 @@ public class SysFontText : MonoBehaviour
 // a SysFontText whose quad the caller sizes (the height that its text is drawn to fit)
 public class SysFontText_exDiv : SysFontText
 {
-	public bool IsUserVertex { get; set; }
+	float m_vertexHeight;
 
-	public float VertexHeight { get; private set; }
+	public bool IsUserVertex { get; set; }
 
 	public void ReCalcVertex(float height)
 	{
-		VertexHeight = height;
+		m_vertexHeight = height;
 	}
 }
