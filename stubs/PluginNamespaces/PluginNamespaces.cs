@@ -1,0 +1,18 @@
+// Stands in for the namespaces of plug-ins that files of src/ name in a using and use nothing from:
+// a namespace exists in an assembly only through a type, so each holds one marker and nothing else.
+//   ExitGames.Client.Photon  Photon networking SDK   (GameManager.2.cs)
+//   SimpleJSON               SimpleJSON parser       (GameManager.2.cs)
+//   SimpleJson               SimpleJson parser       (WorldObjectBanner.cs)
+//   MiniJSON                 MiniJSON parser         (NetworkRequestManager.cs of mainpj/newbu)
+//   Boomlagoon.JSON          Boomlagoon JSON parser  (Enemy.cs of Survivor4)
+//   M4u                      M4u (MVVM for Unity)    (PlayersStatus.cs)
+//   RSG                      RSG Promise library     (QuestEventMediator.cs)
+//   MadLevelManager          Mad Level Manager       (Card.cs of PelraLio)
+namespace ExitGames.Client.Photon { public static class PhotonMarker { } }
+namespace SimpleJSON { public static class SimpleJSONMarker { } }
+namespace SimpleJson { public static class SimpleJsonMarker { } }
+namespace MiniJSON { public static class MiniJSONMarker { } }
+namespace Boomlagoon.JSON { public static class BoomlagoonJSONMarker { } }
+namespace M4u { public static class M4uMarker { } }
+namespace RSG { public static class RSGMarker { } }
+namespace MadLevelManager { public static class MadLevelManagerMarker { } }
