@@ -34,7 +34,7 @@ public class AnimationBundleController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 最初から再生し、終わったら onEnd を呼ぶ ( ループする演出は終わらない )
+	/// 再生し、終わったら onEnd を呼ぶ ( ループする演出は終わらない )
 	/// </summary>
 	public void Play(System.Action onEnd)
 	{
@@ -48,14 +48,13 @@ public class AnimationBundleController : MonoBehaviour
 			StopCoroutine(m_playCoroutine);
 		}
 
+		// Animator は有効になった時に最初のステートから再生される
 		if(m_animator != null)
 		{
 			m_animator.enabled = true;
-			m_animator.Play(0, 0, 0.0f);
 		}
-		else if(m_animation != null)
+		else if(m_animation != null && !m_animation.isPlaying)
 		{
-			m_animation.Stop();
 			m_animation.Play();
 		}
 		m_playCoroutine = StartCoroutine(WaitForEnd(onEnd));
