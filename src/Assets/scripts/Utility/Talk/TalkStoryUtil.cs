@@ -85,12 +85,6 @@ public class TalkStoryUtil
 
 		EL_Singleton<TalkStoryManager>.GetInstance().Open(string.Empty, owner, delegate()
 		{
-			// 会話を閉じる時にかけたマスクを外す
-			if (needFadeOut)
-			{
-				EL_Singleton<FaderManager>.GetInstance().FadeOut_MaskingMenu(null);
-			}
-
 			if (onEnd != null)
 			{
 				onEnd();
