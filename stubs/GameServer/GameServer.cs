@@ -1,0 +1,269 @@
+// Stand-in for the game's HTTP server. It speaks the client's protocol (AbstractNetworkAction): it reads the
+// form field `data` that the client encrypts, answers each API path with the JSON file of that path from a data
+// folder, encrypts and compresses the answer as the client's decryptWWW expects for the client's version, sends
+// the checksum headers the client checks, and logs each request. It computes nothing of the game's: the answers
+// are the files (or a test's overrides), with their result codes as they hold them.
+//
+// Data folder layout (for a request to /a/b?x=1):
+//   a/b@x=1.json   the answer to that path and query
+//   a/b.json       the answer to that path
+//   a/b            a file named as the path itself is sent unchanged (images, the plain splash answer)
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace GameServer
+{
+	public class GameServer
+	{
+		// One logged request: the path with its query, the form fields and the decrypted `data` field.
+		public class Request
+		{
+			public string Path;
+			public string Query;
+			public Dictionary<string, string> Form = new Dictionary<string, string>();
+			public string Data;
+			public int Status;
+		}
+
+		public static string DefaultDataFolder
+		{
+			get { return Path.Combine(AppContext.BaseDirectory, "data"); }
+		}
+
+		public string DataFolder { get; private set; }
+		public int Port { get; private set; }
+		public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
+
+		// The client version used for a request that sends no `ver` field (until one has been seen).
+		public string ClientVersion = "3.1.7";
+		public TextWriter Log = Console.Out;
+
+		private readonly List<Request> requests = new List<Request>();
+		private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
+		private readonly Dictionary<string, byte[]> rawAnswers = new Dictionary<string, byte[]>();
+		private readonly List<string> keys = new List<string>();
+		private string currentKey = Protocol.DEFAULT_KEY;
+		private readonly object gate = new object();
+		private HttpListener listener;
+		private Task loop;
+
+		public GameServer(string dataFolder = null, int port = 0)
+		{
+			DataFolder = dataFolder ?? DefaultDataFolder;
+			Port = port;
+			keys.Add(Protocol.DEFAULT_KEY);
+			// Keys that the answers hand out (nHash) are the keys the client encrypts with afterwards.
+			if (Directory.Exists(DataFolder))
+			{
+				foreach (string file in Directory.GetFiles(DataFolder, "*.json", SearchOption.AllDirectories))
+				{
+					AddKeyOf(File.ReadAllText(file));
+				}
+			}
+		}
+
+		public IReadOnlyList<Request> Requests
+		{
+			get { lock (gate) { return requests.ToArray(); } }
+		}
+
+		// Answers the path (with "?query" for that query only) with this JSON instead of the data folder's file.
+		public void SetAnswer(string path, string json)
+		{
+			lock (gate) { answers[path] = json; rawAnswers.Remove(path); AddKeyOf(json); }
+		}
+
+		// Answers the path with these bytes as they are, unencrypted.
+		public void SetRawAnswer(string path, byte[] body)
+		{
+			lock (gate) { rawAnswers[path] = body; answers.Remove(path); }
+		}
+
+		public GameServer Start()
+		{
+			if (Port == 0)
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
+			listener = new HttpListener();
+			listener.Prefixes.Add(BaseUrl + "/");
+			listener.Start();
+			loop = Task.Run(Serve);
+			WriteLog("game server on " + BaseUrl + ", data " + DataFolder);
+			return this;
+		}
+
+		public void Stop()
+		{
+			if (listener == null) return;
+			listener.Close();
+			listener = null;
+			try { loop.Wait(1000); } catch (AggregateException) { }
+		}
+
+		private async Task Serve()
+		{
+			while (listener != null && listener.IsListening)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = await listener.GetContextAsync();
+				}
+				catch (Exception)
+				{
+					return;
+				}
+				_ = Task.Run(() => Handle(context));
+			}
+		}
+
+		private void Handle(HttpListenerContext context)
+		{
+			Request request = new Request();
+			request.Path = context.Request.Url.AbsolutePath;
+			request.Query = context.Request.Url.Query.TrimStart('?');
+			try
+			{
+				byte[] body;
+				using (MemoryStream ms = new MemoryStream())
+				{
+					context.Request.InputStream.CopyTo(ms);
+					body = ms.ToArray();
+				}
+				request.Form = Form.Parse(context.Request.ContentType, body);
+				Answer(context.Response, request);
+			}
+			catch (Exception e)
+			{
+				request.Status = 500;
+				context.Response.StatusCode = 500;
+				WriteLog("  error: " + e.Message);
+			}
+			finally
+			{
+				context.Response.Close();
+			}
+		}
+
+		private void Answer(HttpListenerResponse response, Request request)
+		{
+			string version;
+			string key;
+			lock (gate)
+			{
+				if (request.Form.TryGetValue("ver", out version)) ClientVersion = version;
+				version = ClientVersion;
+				key = currentKey;
+				string data;
+				if (request.Form.TryGetValue("data", out data))
+				{
+					foreach (string k in new[] { currentKey }.Concat(keys))
+					{
+						request.Data = Protocol.DecryptRequest(k, data);
+						if (request.Data != null) { key = k; break; }
+					}
+				}
+				requests.Add(request);
+			}
+			string full = request.Query.Length > 0 ? request.Path + "?" + request.Query : request.Path;
+			WriteLog(full + (request.Data != null ? " " + request.Data : ""));
+
+			byte[] raw = FindRaw(full, request.Path);
+			if (raw != null)
+			{
+				Send(response, request, raw, null);
+				return;
+			}
+			string json = FindJson(full, request.Path, request.Query);
+			if (json == null)
+			{
+				request.Status = 404;
+				response.StatusCode = 404;
+				WriteLog("  no answer for " + full);
+				return;
+			}
+
+			JsonNode node = JsonNode.Parse(json);
+			if (node is JsonObject obj && !obj.ContainsKey("Version"))
+			{
+				obj["Version"] = version;
+			}
+			string text = node.ToJsonString(new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
+			byte[] encoded = Protocol.EncodeAnswer(Protocol.VersionNumber(version), key, text);
+			Send(response, request, encoded, Protocol.ChecksumHeaders(encoded));
+			lock (gate) { AddKeyOf(text, true); }
+		}
+
+		private void Send(HttpListenerResponse response, Request request, byte[] body, Dictionary<string, string> headers)
+		{
+			request.Status = 200;
+			response.StatusCode = 200;
+			if (headers != null)
+			{
+				foreach (var h in headers) response.Headers[h.Key] = h.Value;
+			}
+			response.ContentLength64 = body.Length;
+			response.OutputStream.Write(body, 0, body.Length);
+		}
+
+		private byte[] FindRaw(string full, string path)
+		{
+			lock (gate)
+			{
+				byte[] body;
+				if (rawAnswers.TryGetValue(full, out body) || rawAnswers.TryGetValue(path, out body)) return body;
+			}
+			string file = DataFile(path);
+			return file != null && File.Exists(file) ? File.ReadAllBytes(file) : null;
+		}
+
+		private string FindJson(string full, string path, string query)
+		{
+			lock (gate)
+			{
+				string json;
+				if (answers.TryGetValue(full, out json) || answers.TryGetValue(path, out json)) return json;
+			}
+			string file = DataFile(path);
+			if (file == null) return null;
+			if (query.Length > 0 && File.Exists(file + "@" + query + ".json")) return File.ReadAllText(file + "@" + query + ".json");
+			return File.Exists(file + ".json") ? File.ReadAllText(file + ".json") : null;
+		}
+
+		private string DataFile(string path)
+		{
+			string root = Path.GetFullPath(DataFolder);
+			string file = Path.GetFullPath(Path.Combine(root, path.Trim('/')));
+			return file.StartsWith(root + Path.DirectorySeparatorChar) ? file : null;
+		}
+
+		// A key that an answer hands out as nHash; with `use`, the client encrypts with it from now on.
+		private void AddKeyOf(string json, bool use = false)
+		{
+			JsonObject obj;
+			try { obj = JsonNode.Parse(json) as JsonObject; } catch (JsonException) { return; }
+			if (obj == null || !obj.ContainsKey("nHash") || !(obj["nHash"] is JsonValue)) return;
+			string key = obj["nHash"].GetValue<string>();
+			if (!keys.Contains(key)) keys.Add(key);
+			if (use) currentKey = key;
+		}
+
+		private void WriteLog(string line)
+		{
+			lock (gate) { if (Log != null) Log.WriteLine("[GameServer] " + line); }
+		}
+	}
+}
