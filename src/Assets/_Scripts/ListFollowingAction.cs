@@ -37,7 +37,7 @@ public class ListFollowingAction : AbstractNetworkAction
 		if(jsonObject.HasField(RESULTDATA))
 		{
 			int crResultData = (int)jsonObject.GetField(RESULTDATA).n;
-			if(crResultData == (int)BaseNetworkManager.SERVER_ERROR_CODE.SE_PLAYER_ERROR)
+			if(crResultData == RESULT_SERVERERROR)
 			{
 				onErrorStatus();
 				if(listFriendErrorDelegate != null)

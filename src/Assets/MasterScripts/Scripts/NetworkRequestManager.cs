@@ -1,12 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AssemblyCSharp;
 using IteratorTasks;
-using Monster;
-using MonsterStrike.Common.Chat;
 using UnityEngine;
-using ServerDataDefine.EventTypes.EventCounter;
 
 public partial class NetworkRequestManager
 {

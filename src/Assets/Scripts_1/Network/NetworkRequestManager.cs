@@ -3,25 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using IteratorTasks;
-using MultiBattle;
-using DeckEdit;
-using SelectQuest;
-using TowerDefenseSprite;
-using TowerUpgrade;
-using GachaAnimMode;
-using Grimoire;
-using TowerEdit;
-using StoryEvent;
-using DailyGacha;
-using MainMenu;
-using ResultMode;
-using ResurrectionShop;
-using MultipleApp;
-using MultipleShop;
-using MultipleTransaction;
-using FriendRecommend;
-using FriendRequestReceive;
-using HoldMagicStoneList;
 
 public partial class NetworkRequestManager {
     #region EVENT_DUNGEON_TALKSCRIPT

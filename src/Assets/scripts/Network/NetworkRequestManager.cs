@@ -30,6 +30,31 @@ public partial class NetworkRequestManager {
     private const string RAID_QUEST_ID = AbstractNetworkAction.POSRDATA_EVENTQUESTID;
     private const string RAID_CHANGE_DECK = "isChangeDeck";
 
+    // 通信アクションの状態
+    public enum MANAGER_QUEST_STATUS {
+        REQUEST_PROCESSING = 1,
+        END = 2,
+    }
+
+    // ダンジョン画像の取得数
+    public class DungeonTextureCount {
+        public int retrievedCount;
+        public int index;
+    }
+
+    // 追加Tips (AdditionalTipsActionで取得したもの)
+    public static class TipsCommon {
+        private static List<TipsData> m_tipsList = new List<TipsData>();
+
+        public static void AddTips(List<TipsData> tipsList) {
+            m_tipsList.AddRange(tipsList);
+        }
+
+        public static IEnumerable<TipsData> GetImageContainTipsList() {
+            return m_tipsList.FindAll(tips => tips.ContainsImg());
+        }
+    }
+
     private static NetworkRequestManager manager;
     private static MonoBehaviour gameObject;
     private List<AbstractNetworkAction> m_ActionList = new List<AbstractNetworkAction>();
@@ -626,7 +651,7 @@ public partial class NetworkRequestManager {
         gameObject.StartCoroutine(task);
     }
 
-    public void recieveAuthQuizAccount(int status, AdvancedUserData advancedUserData) {
+    public void recieveAuthQuizAccount(int status, AdvancedUserData advancedUserData = null) {
         if (authQuizAccountDelegate != null) {
             authQuizAccountDelegate(status, advancedUserData);
             authQuizAccountDelegate = null;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Network;
 
 public class CheckContinueAction : AbstractNetworkAction
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Network;
 /// <summary>
 /// 成人利用判定APIをコールする
 /// </summary>

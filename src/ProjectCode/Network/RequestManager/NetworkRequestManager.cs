@@ -125,7 +125,7 @@ public partial class NetworkRequestManager
 	/// <summary>
 	/// 通信で受け取った値を、リクエストしたクラスへ渡す.
 	/// </summary>
-	public void ReceiveRaidAreaData(int result, UserStatusData userData, RaidAreaData data) {
+	public void ReceiveRaidAreaData(int result, UserStatusData userData = null, RaidAreaData data = null) {
 		if (m_OnCompleteRaidAreaData != null) {
 			m_OnCompleteRaidAreaData(result, userData, data);
 			m_OnCompleteRaidAreaData = null;
@@ -181,7 +181,7 @@ public partial class NetworkRequestManager
 	/// <summary>
 	/// 通信で受け取った値を、リクエストしたクラスへ渡す.
 	/// </summary>
-	public void ReceiveRaidBossInfoData(int result, RaidBossInfo data) {
+	public void ReceiveRaidBossInfoData(int result, RaidBossInfo data = null) {
 		if (m_OnCompleteRaidBossInfo != null) {
 			m_OnCompleteRaidBossInfo(result, data);
 			m_OnCompleteRaidBossInfo = null;
@@ -284,7 +284,7 @@ public partial class NetworkRequestManager
 	/// </summary>
 	/// <param name="_result">レスポンス結果</param>
 	/// <param name="_evData">取得データ</param>
-	public void ReceiveRaidChecker(int result, UserStatusData data)
+	public void ReceiveRaidChecker(int result, UserStatusData data = null)
 	{
 		EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(data, true);
 		
@@ -352,7 +352,7 @@ public partial class NetworkRequestManager
 	/// </summary>
 	/// <param name="_result">レスポンス結果</param>
 	/// <param name="_evData">取得データ</param>
-	public void ReceiveRaidEnemyEventData(int _result, RaidAnimEventData _evData)
+	public void ReceiveRaidEnemyEventData(int _result, RaidAnimEventData _evData = null)
 	{
 		if (OnRaidAnimEvent != null) {
 			// リクエストをしたクラスへ通知
@@ -425,7 +425,7 @@ public partial class NetworkRequestManager
 	/// </summary>
 	/// <param name="_result">レスポンス結果</param>
 	/// <param name="_evData">取得データ</param>
-	public void ReceiveRaidCreateRoom(int result, int secondaryResult, RaidRoomData data)
+	public void ReceiveRaidCreateRoom(int result, int secondaryResult, RaidRoomData data = null)
 	{
 		if(OnRaidCreateRoom != null) {
 			OnRaidCreateRoom(result, secondaryResult, data);
@@ -493,7 +493,7 @@ public partial class NetworkRequestManager
 	/// </summary>
 	/// <param name="_result">レスポンス結果</param>
 	/// <param name="_roomData">取得データ</param>
-	public void ReceiveRaidJoinRoom(int result, RaidRoomData data)
+	public void ReceiveRaidJoinRoom(int result, RaidRoomData data = null)
 	{
 		if(OnRaidJoinRoom != null) {
 			OnRaidJoinRoom(result, data);
@@ -630,7 +630,7 @@ public partial class NetworkRequestManager
 	/// </summary>
 	/// <param name="_result">レスポンス結果</param>
 	/// <param name="_evData">取得データ</param>
-	public void ReceiveRaidGetRoomList(int result, RaidRoomListData data)
+	public void ReceiveRaidGetRoomList(int result, RaidRoomListData data = null)
 	{
 		if(OnRaidRoomList != null) {
 			OnRaidRoomList(result, data);
@@ -692,7 +692,7 @@ public partial class NetworkRequestManager
 	/// </summary>
 	/// <param name="_result">レスポンス結果</param>
 	/// <param name="_evData">取得データ</param>
-	public void ReceiveRaidGetRoomInfo(int result, RaidRoomInfoData data)
+	public void ReceiveRaidGetRoomInfo(int result, RaidRoomInfoData data = null)
 	{
 		if(OnRaidRoomInfo != null) {
 			OnRaidRoomInfo(result, data);
@@ -752,7 +752,7 @@ public partial class NetworkRequestManager
 	/// </summary>
 	/// <param name="_result">レスポンス結果</param>
 	/// <param name="_evData">取得データ</param>
-	public void ReceiveRaidLockRoom(int result, RaidLockRoomData data)
+	public void ReceiveRaidLockRoom(int result, RaidLockRoomData data = null)
 	{
 		if(OnRaidLockRoom != null) {
 			OnRaidLockRoom(result, data);

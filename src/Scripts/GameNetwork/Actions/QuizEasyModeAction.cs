@@ -37,7 +37,7 @@ public class QuizEasyModeAction : AbstractNetworkAction
 			}
 		});
 
-		m_networkQuestStatus = NetworkQuestStatus.PROGRESSING;
+		m_networkQuestStatus = (int)NetworkRequestManager.MANAGER_QUEST_STATUS.REQUEST_PROCESSING;
 
 		NetworkRequestManager.GetInstance().Task(task2);
 	}
@@ -53,7 +53,7 @@ public class QuizEasyModeAction : AbstractNetworkAction
 
 	private void OnRequestComplete(ReceiveData data)
 	{
-		m_networkQuestStatus = NetworkQuestStatus.COMPLETE;
+		m_networkQuestStatus = (int)NetworkRequestManager.MANAGER_QUEST_STATUS.END;
 		NetworkRequestManager.GetInstance().RemoveAction(this);
 
 		if (m_onComplete != null)

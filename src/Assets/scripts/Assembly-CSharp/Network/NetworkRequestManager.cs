@@ -16,7 +16,7 @@ public partial class NetworkRequestManager
 		int id = 0;
 		if (currentAreaData != null)
 		{
-			id = VoteUtils.GetContestIdByAreaId((AREA_ID)currentAreaData.id);
+			id = VoteUtils.GetContestIdByAreaId(currentAreaData.id);
 			if (id == 0)
 			{
 				id = VoteUtils.GetContestIdByEventAreaType(currentAreaData.eventAreaType);

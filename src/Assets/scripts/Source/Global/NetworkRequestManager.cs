@@ -247,7 +247,7 @@ public partial class NetworkRequestManager
 		gameObject.StartCoroutine(task);
 	}
 
-	public void receiveRaidCloseRoom(int result, RaidCloseRoomData _data)
+	public void receiveRaidCloseRoom(int result, RaidCloseRoomData _data = null)
 	{
 		if (OnRaidCloseRoom != null)
 		{
@@ -282,7 +282,7 @@ public partial class NetworkRequestManager
 		requestRaidReconnectStatus = 1;
 		gameObject.StartCoroutine(task);
 	}
-	public void ReceiveRaidReconnect(int _result, RaidReconnectData _data)
+	public void ReceiveRaidReconnect(int _result, RaidReconnectData _data = null)
 	{
 		if (OnRaidReconnect != null)
 		{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Network;
 
 /// <summary>
 /// クリアデッキを特定クエストで取得するアクション

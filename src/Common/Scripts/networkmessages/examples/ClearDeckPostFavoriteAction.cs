@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Network;
 using System.Text;
 
 public class ClearDeckPostFavoriteAction : AbstractNetworkAction

@@ -757,29 +757,12 @@ public partial class NetworkRequestManager {
 		requestImageAct.setImagePath("tips", tips.ImgName.ToString());
 		requestImageAct.request2Server();
 
+		TipsImageState state = new TipsImageState();
+		state.requestImageAct = requestImageAct;
+		state.tips = tips;
+		state.onEnd = onEnd;
 		IteratorTasks.Task task = new IteratorTasks.Task<WWW>(requestImageAct.WaitForNetworkConnection)
-			.OnComplete(t => {
-				// 画像が取れていないものがある場合、リトライする
-				// (リクエスト時にエラーを返さないように)
-				if((requestImageAct != null && requestImageAct.imgTexture == null)
-					|| t.Error != null) {
-					if (t.Error != null)
-					{
-						requestTipsImageStatus = ExceptionHandler(t.Error);
-					}
-
-					if (requestImageAct.retryCount < 2) {
-						ImageSave.save(ImageSave.CacheType.TIPS, tips.ImgName.ToString(), requestImageAct.imgTexture);
-					}
-
-				} else {
-					ImageSave.save(ImageSave.CacheType.TIPS, tips.ImgName.ToString(), requestImageAct.imgTexture);
-				}
-				if(onEnd != null)
-				{
-					onEnd();
-				}
-			});
+			.OnComplete(state.OnTipsImageReceived);
 		gameObject.StartCoroutine(task);
 	}
 

@@ -155,7 +155,7 @@ public class RequestImageAction : AbstractNetworkAction
 		if (url == AbstractNetworkAction.IMGHOST + "/img/" || !urlContainsExpectedExtensions() )
 		{	
 			bDone = 2;
-			doAction(null);
+			doAction((JSONObject)null);
 			completed(wwwData);
 			disposeWWW();
 			yield break;
@@ -181,7 +181,7 @@ public class RequestImageAction : AbstractNetworkAction
 		if (bDone != 1)
 		{
 			bDone = 2;
-			doAction(null);
+			doAction((JSONObject)null);
 			completed(wwwData);
 			disposeWWW();
 		}

@@ -99,7 +99,7 @@ public class TipsImageAction : AbstractNetworkAction
 		if (url == AbstractNetworkAction.IMGHOST + "/img/" || !urlContainsExpectedExtensions() )
 		{	
 			bDone = 2;
-			doAction(null);
+			doAction((JSONObject)null);
 			completed(wwwData);
 			disposeWWW();
 			yield break;
@@ -115,7 +115,7 @@ public class TipsImageAction : AbstractNetworkAction
 		if (bDone != 1)
 		{
 			bDone = 2;
-			doAction(null);
+			doAction((JSONObject)null);
 			completed(wwwData);
 			disposeWWW();
 		}

@@ -695,6 +695,23 @@ public class QuestStepAction : AbstractNetworkAction
         recieveQuestStepData(jsonObject, resultu, responseData);
     }
 
+    //Yes/Noクイズのデータ抽出
+    public static List<YesNoQuizData> MakeYesNoQuizArray(ArrayList jsonArray)
+    {
+        List<YesNoQuizData> quizDataArray = new List<YesNoQuizData>();
+        for (int i = 0; i < jsonArray.Count; i++)
+        {
+            JSONObject json = (JSONObject)jsonArray[i];
+            YesNoQuizData quizData = new YesNoQuizData();
+            quizData.id = json.GetInt("id");
+            quizData.text = json.GetString("text");
+            quizData.type = json.GetInt("type");
+            quizData.ri = json.GetInt("ri");
+            quizDataArray.Add(quizData);
+        }
+        return quizDataArray;
+    }
+
     //1人用クイズのデータ抽出
     public static List<MultiAnswerQuizData> MakeMultiAnswerQuizArray(ArrayList jsonArray)
     {

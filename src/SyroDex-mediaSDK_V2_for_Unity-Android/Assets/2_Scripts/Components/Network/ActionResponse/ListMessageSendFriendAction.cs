@@ -1,5 +1,4 @@
 using System.Collections;
-using MainApp;
 
 public class ListMessageSendFriendAction : AbstractNetworkAction
 {

@@ -84,7 +84,7 @@ public class NewGamePlusAction : AbstractNetworkAction
             PlayerPrefs.SetString(AbstractNetworkAction.NETWORKHASH, nHJson.str);
 
             //全局变量重新赋值
-            AbstractNetworkAction.sKy = nHJson.str;
+            sKy = nHJson.str;
         }
         PlayerPrefs.Save();
         NetworkRequestManager.GetInstance().recieveNewGamePlus(result);
