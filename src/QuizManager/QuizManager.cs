@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SkillData = CostData.CostInfo.SkillData;
 
 /// <summary>
 /// クイズの遷移処理

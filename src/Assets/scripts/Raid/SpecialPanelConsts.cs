@@ -27,4 +27,7 @@ public enum SPPANELTYPE
     SkillBoost,
     ScoreDown,
     AddRemainTime,
+    NONE = None,
+    GOLD = GuardUp,
+    TimeUp = AddRemainTime,
 }
