@@ -1,7 +1,4 @@
 using UnityEngine;
-using Interface;
-using Network;
-using DataTable;
 
 /// <summary>
 /// ダイアログ類を管理するマネージャです。
@@ -21,11 +18,94 @@ public class DialogManager : EL_Singleton<DialogManager>
 
 	public enum DIALOG_TYPE
 	{
+		/// <summary>OKのダイアログ</summary>
+		OK						= TYPE_OK,
+		/// <summary>YESのみのダイアログ</summary>
+		YES_ONLY				= TYPE_OK,
+		/// <summary>OK(閉じる)のダイアログ</summary>
+		OK_CLOSE				= TYPE_OK,
+		/// <summary>Yes/Noのダイアログ</summary>
+		YES_NO					= TYPE_YESNO,
+		/// <summary>OK/キャンセルのダイアログ</summary>
+		OK_CANCEL				= TYPE_YESNO,
+		/// <summary>決定/キャンセルのダイアログ</summary>
+		DECISION				= TYPE_YESNO,
+		/// <summary>リトライ(YES)/閉じる(NO)のダイアログ</summary>
+		RETRY					= TYPE_YESNO,
 		/// <summary>エクサウェイクを削除しますか？ ダイアログ</summary>
 		EXAWAKE_DELETE_YESNO	= 6,
 		/// <summary>撤退/リトライダイアログ</summary>
 		RETRY_ON_RETIRE			= 7,
 	}
+
+	/// <summary>ダイアログのボタン構成</summary>
+	public enum FORM
+	{
+		ONE_BUTTON	= TYPE_OK,
+		TWO_BUTTON	= TYPE_YESNO,
+	}
+
+	/// <summary>ポップアップの種類</summary>
+	public enum POPUP_KIND
+	{
+		/// <summary>閉じるのみ</summary>
+		ONLY_CLOSE		= TYPE_OK,
+		/// <summary>閉じる/リトライ</summary>
+		CLOSE_AND_RETRY	= TYPE_YESNO,
+	}
+
+	/// <summary>エラーダイアログの種類</summary>
+	public enum ERROR_TYPE
+	{
+		/// <summary>OKで閉じるだけ</summary>
+		EASY			= TYPE_OK,
+		/// <summary>リトライのみ</summary>
+		RETRY			= TYPE_OK,
+		/// <summary>リトライ/キャンセル</summary>
+		RETRY_CANCEL	= TYPE_YESNO,
+	}
+
+	/// <summary>通信エラーの種類(ダイアログの種類に対応)</summary>
+	public enum NETWORK_ERROR_TYPE
+	{
+		/// <summary>結果の通信. リトライのみ</summary>
+		QUEST_RESULT	= TYPE_OK,
+		/// <summary>バトル中の通信. リトライのみ</summary>
+		BATTLE			= TYPE_OK,
+		/// <summary>その他の画像. リトライ(YES)/致命的エラー(NO)</summary>
+		OTHER_IMAGES	= TYPE_YESNO,
+		/// <summary>リトライ(YES)/タイトルへ(NO)</summary>
+		RETRY_OR_TITLE	= TYPE_YESNO,
+	}
+
+	/// <summary>ダイアログの種類</summary>
+	public enum DialogKind
+	{
+		Yes_No	= TYPE_YESNO,
+	}
+
+	/// <summary>ダイアログを閉じた時の結果</summary>
+	public enum ResultDetail
+	{
+		NO	= RESULT_NO,
+		YES	= RESULT_YES,
+	}
+
+	/// <summary>ダイアログを閉じた時のボタン</summary>
+	public enum DialogState
+	{
+		BUTTON_NO	= RESULT_NO,
+		BUTTON_YES	= RESULT_YES,
+	}
+
+	/// <summary>YES(1)で閉じた</summary>
+	public const int RETURN_YES		= RESULT_YES;
+	/// <summary>NO(0)で閉じた</summary>
+	public const int RETURN_NO		= RESULT_NO;
+	/// <summary>YES(1)が選ばれた</summary>
+	public const int SELECT_RESULT_YES	= RESULT_YES;
+	/// <summary>NO(0)が選ばれた</summary>
+	public const int SELECT_RESULT_NO	= RESULT_NO;
 
     /// <summary>
     /// ダイアログの表示入力を表すタイプ.
@@ -52,6 +132,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	/// <summary>保持しているダイアログクラス(同時に表示できるのは１つまで)</summary>
 	private DialogBase 		dialog = null;
 	
+	private static readonly string DIALOG_PREFAB_PATH = "Prefabs/System/Dialog";
 	private static readonly string CANCEL_BUTTON_PREFAB_PATH = "Prefabs/Common/ButtonCancel";
 
 	/// <summary>
@@ -83,6 +164,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	/// ダイアログクラスにdialogInfoをセットして開く.
 	/// </summary>
 	public void SetDialogInfo(DialogInfo dialogInfo) {
+		PrepareDialog();
 		if(dialog != null)
 		{
 			dialog.SetDialogInfo(dialogInfo);
@@ -103,7 +185,26 @@ public class DialogManager : EL_Singleton<DialogManager>
 	public void SetDialogInfo(int _type, string _header, string _text) {
 		SetDialogInfo(_type, _header, _text, false);
     }
+	public void SetDialogInfo(DIALOG_TYPE _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(DialogKind _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(FORM _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(DialogData.STYLE _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(DialogParam.LAYOUT _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(DIALOG_TYPE _type, string _header, string _text, CardCellBase[] _preciousCells) {
+		SetDialogInfo((int)_type, _header, _text, _preciousCells);
+	}
     public void SetDialogInfo(int _type, string _header, string _text, bool isScaleMode) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, isScaleMode));
             dialog.Open();
@@ -122,6 +223,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	/// <param name="_text">ダイアログ内で表示する情報.</param>
 	/// <param name="enemy">敵情報.</param>
     public void SetDialogInfo(int _type, string _text, Enemy enemy, DeckManager.DeckAnalyzeState _analyzeState) {
+		PrepareDialog();
 		if(dialog != null) {
 			dialog.SetDialogInfo(new DialogInfo(_type, _text, enemy, _analyzeState));
 			dialog.Open();
@@ -140,6 +242,7 @@ public class DialogManager : EL_Singleton<DialogManager>
     /// <param name="_text">Text.</param>
     /// <param name="card">使用スキル効果情報.</param>
     public void SetDialogInfo(int _type, string _header, string _text, Card card, bool canAnalyze) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, card, canAnalyze));
             dialog.Open();
@@ -152,6 +255,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	}
 
     public void SetDialogInfo(int _type, string _header, string _text, bool isAdSS, bool setSKillIcon) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, isAdSS, setSKillIcon));
             dialog.Open();
@@ -163,6 +267,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	
 	public void SetDialogInfo(int _type, string _header, string _text, bool isAdSS, bool setSKillIcon,
 								Card card, bool canAnalyze) {
+		PrepareDialog();
 		if(dialog != null) {
 			dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, isAdSS, setSKillIcon, card, canAnalyze));
 			dialog.Open();
@@ -173,6 +278,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 	}
 
     public void SetDialogInfo(int _type, string _header, string _textUpper, string _textBottom, int skillState) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _textUpper, _textBottom, skillState));
             dialog.Open();
@@ -185,6 +291,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 
     public void SetDialogInfo(int _type, string _header, string _textUpper, string _textBottom, int skillState
                                     , Card card, bool canAnalyze) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _textUpper, _textBottom, skillState, card, canAnalyze));
             dialog.Open();
@@ -203,6 +310,7 @@ public class DialogManager : EL_Singleton<DialogManager>
     /// <param name="_itemValue">アイテム値.</param>
     /// <param name="_itemName">アイテム名.</param>
     public void SetDialogInfo(int _type, string _header, string _text, int _itemValue, string _itemName) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, _itemValue, _itemName));
             dialog.Open();
@@ -213,6 +321,7 @@ public class DialogManager : EL_Singleton<DialogManager>
     }
     
     public void SetDialogInfo(int _type, string _header, string _text, CardCellBase[] _preciousCells) {
+        PrepareDialog();
         if (dialog != null) {
             dialog.SetDialogInfo(new DialogInfo(_type, _header, _text, _preciousCells));
             dialog.Open();
@@ -221,6 +330,17 @@ public class DialogManager : EL_Singleton<DialogManager>
         if(OnOpenDialogEvent != null)
             OnOpenDialogEvent();
     }
+
+	/// <summary>
+	/// 表示するダイアログが無ければ生成する (生成したダイアログはAwakeでAttachされる).
+	/// </summary>
+	private void PrepareDialog()
+	{
+		if(dialog == null)
+		{
+			((GameObject)GameObject.Instantiate(UnityEngine.Resources.Load(DIALOG_PREFAB_PATH))).GetComponent<Dialog>();
+		}
+	}
 
 	public DialogBase GetDialog()
 	{
@@ -269,6 +389,34 @@ public class DialogManager : EL_Singleton<DialogManager>
 	/// ネットワークエラー時に表示するダイアログを設定.
 	/// サブエラーコードは必要な場合のみ指定
 	/// </summary>
+	public Dialog InvokeNetworkErrorDialog(DIALOG_TYPE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(DialogData.STYLE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(AbstractDialog.ButtonType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(FORM type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(POPUP_KIND type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(ERROR_TYPE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(NETWORK_ERROR_TYPE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
 	public Dialog InvokeNetworkErrorDialog(int type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
 
         GameObject objDialog = (GameObject)GameObject.Instantiate(UnityEngine.Resources.Load("Prefabs/System/Dialog"));
