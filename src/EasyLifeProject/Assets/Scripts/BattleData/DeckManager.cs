@@ -6,15 +6,6 @@ using UnityEngine;
 
 public partial class DeckManager : EL_Singleton<DeckManager> {
 
-	public enum State
-	{
-		Wait,			// 待機中
-		CardMoveStart,	// カードの移動開始
-		CardMove,		// カードの移動中
-		CardTurnStart,	// カードをめくる開始
-		CardTurn,		// カードをめくり中
-	}
-
 	// カードの数
     public const int DECK_MAX = 5;
 
@@ -275,17 +266,6 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
     private const float LEGEND_FINISH_WAIT_TIMER = 1.5f;
     private const float LEGEND_FINISH_WAIT_TIMER_ADDITIONAL = 0.3f;
     #endregion
-
-    enum EffectState
-    {
-        None,
-        InvokeLegendMode,
-        InvokeLegendBuff,
-        InvokeLegendBuffAdditionalEffect,
-        InvokeBattleStartAwake,
-        InvokeDeathAwake,
-        InvokeRewindQuizAwake,
-    }
 
     EffectState m_effectState = EffectState.None;
     GameObject m_effectFader = null;
