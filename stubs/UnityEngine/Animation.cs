@@ -9,34 +9,16 @@ namespace UnityEngine
 {
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
-	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
 
-	public sealed class AnimationEvent
-	{
-		public string functionName { get; set; } = "";
-		public float time { get; set; }
-		public float floatParameter { get; set; }
-		public int intParameter { get; set; }
-		public string stringParameter { get; set; } = "";
-		public Object objectReferenceParameter { get; set; }
-	}
 
 	public sealed class AnimationClip : Object
 	{
-		readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
-		public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events.Clear(); m_Events.AddRange(value); } }
-		public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
 		{
 			if (curve != null && curve.length > 0) length = Math.Max(length, curve[curve.length - 1].time);
 		}
-		public void ClearCurves() { }
 	}
 
 	public sealed class AnimationState : IEnumerable
@@ -52,9 +34,7 @@ namespace UnityEngine
 		public AnimationClip clip { get; private set; }
 		public string name { get; set; }
 		public float length { get { return clip == null ? 0f : clip.length; } }
-		public float weight { get; set; } = 1f;
 		public int layer { get; set; }
-		public AnimationBlendMode blendMode { get; set; }
 		public WrapMode wrapMode { get; set; }
 		WrapMode Wrap { get { WrapMode w = wrapMode != WrapMode.Default ? wrapMode : m_Animation.wrapMode != WrapMode.Default ? m_Animation.wrapMode : clip != null ? clip.wrapMode : WrapMode.Default; return w; } }
 		bool Looping { get { WrapMode w = Wrap; return w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever; } }
@@ -79,7 +59,6 @@ namespace UnityEngine
 			get { return length > 0f ? time / length : 1f; }
 			set { time = value * length; }
 		}
-		public float normalizedSpeed { get { return length > 0f ? speed / length : speed; } set { speed = value * length; } }
 
 		internal void Play() { m_TimeAtStart = m_Speed < 0f ? length : 0f; m_StartTime = Time.time; m_Enabled = true; }
 		internal void Stop() { m_Enabled = false; m_TimeAtStart = 0f; }
@@ -92,9 +71,6 @@ namespace UnityEngine
 		}
 		internal bool Playing { get { return enabled; } }
 
-		public void AddMixingTransform(Transform mix) { }
-		public void AddMixingTransform(Transform mix, bool recursive) { }
-		public void RemoveMixingTransform(Transform mix) { }
 		public IEnumerator GetEnumerator() { return new object[0].GetEnumerator(); }
 	}
 
@@ -108,9 +84,6 @@ namespace UnityEngine
 		public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; if (value != null && GetClip(value.name) == null) AddClip(value, value.name); } }
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
-		public bool animatePhysics { get; set; }
-		public AnimationCullingType cullingType { get; set; }
-		public Bounds localBounds { get; set; }
 
 		List<AnimationState> States
 		{
@@ -157,19 +130,11 @@ namespace UnityEngine
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-		public AnimationState CrossFadeQueued(string animation) { return PlayQueued(animation); }
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) { return PlayQueued(animation, queue, mode); }
-		public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
-		{
-			Play(animation, mode);
-			return Find(animation);
-		}
-		public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f) { AnimationState s = FindOrBlank(animation); if (s != null) s.weight = targetWeight; }
+		public AnimationState CrossFadeQueued(string animation) { Play(animation); return Find(animation); }
 		public void Stop() { foreach (AnimationState s in States) s.Stop(); }
 		public void Stop(string name) { AnimationState s = Find(name); if (s != null) s.Stop(); }
 		public void Rewind() { foreach (AnimationState s in States) s.time = 0f; }
 		public void Rewind(string name) { AnimationState s = Find(name); if (s != null) s.time = 0f; }
-		public void Sample() { }
 
 		public AnimationClip GetClip(string name)
 		{
@@ -199,13 +164,12 @@ namespace UnityEngine
 	[Serializable]
 	public struct Keyframe
 	{
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; tangentMode = 0; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; tangentMode = 0; }
+		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 		public float time { get; set; }
 		public float value { get; set; }
 		public float inTangent { get; set; }
 		public float outTangent { get; set; }
-		public int tangentMode { get; set; }
 	}
 
 	[Serializable]
@@ -218,8 +182,6 @@ namespace UnityEngine
 		public Keyframe[] keys { get { return m_Keys.ToArray(); } set { m_Keys = new List<Keyframe>(value); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); } }
 		public int length { get { return m_Keys.Count; } }
 		public Keyframe this[int index] { get { return m_Keys[index]; } }
-		public WrapMode preWrapMode { get; set; }
-		public WrapMode postWrapMode { get; set; }
 
 		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 		public int AddKey(Keyframe key)
@@ -230,9 +192,6 @@ namespace UnityEngine
 			m_Keys.Insert(i, key);
 			return i;
 		}
-		public int MoveKey(int index, Keyframe key) { m_Keys.RemoveAt(index); return AddKey(key); }
-		public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
-		public void SmoothTangents(int index, float weight) { }
 
 		// Hermite interpolation between keys, with their tangents
 		public float Evaluate(float time)
@@ -240,19 +199,8 @@ namespace UnityEngine
 			if (m_Keys.Count == 0) return 0f;
 			Keyframe first = m_Keys[0], last = m_Keys[m_Keys.Count - 1];
 			if (m_Keys.Count == 1) return first.value;
-			float span = last.time - first.time;
-			if (time > last.time)
-			{
-				if (postWrapMode == WrapMode.Loop && span > 0f) time = first.time + Mathf.Repeat(time - first.time, span);
-				else if (postWrapMode == WrapMode.PingPong && span > 0f) time = first.time + Mathf.PingPong(time - first.time, span);
-				else return last.value;
-			}
-			if (time < first.time)
-			{
-				if (preWrapMode == WrapMode.Loop && span > 0f) time = first.time + Mathf.Repeat(time - first.time, span);
-				else if (preWrapMode == WrapMode.PingPong && span > 0f) time = first.time + Mathf.PingPong(time - first.time, span);
-				else return first.value;
-			}
+			if (time >= last.time) return last.value;
+			if (time <= first.time) return first.value;
 			int i = 1;
 			while (i < m_Keys.Count - 1 && m_Keys[i].time < time) i++;
 			Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
@@ -276,13 +224,7 @@ namespace UnityEngine
 	}
 
 	public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-	public enum AnimatorCullingMode { AlwaysAnimate = 0, BasedOnRenderers = 1, CullUpdateTransforms = 1, CullCompletely = 2 }
 
-	public class RuntimeAnimatorController : Object
-	{
-		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
-	}
-	public sealed class Avatar : Object { }
 
 	public struct AnimatorStateInfo
 	{
@@ -291,24 +233,14 @@ namespace UnityEngine
 		internal bool m_Loop;
 		public bool IsName(string name) { return Animator.StringToHash(name) == m_Name; }
 		public int nameHash { get { return m_Name; } }
-		public int fullPathHash { get { return m_Name; } }
-		public int shortNameHash { get { return m_Name; } }
 		public float normalizedTime { get { return m_NormalizedTime; } }
 		public float length { get { return m_Length; } }
 		public float speed { get { return 1f; } }
-		public int tagHash { get { return 0; } }
-		public bool IsTag(string tag) { return false; }
 		public bool loop { get { return m_Loop; } }
 	}
 	public struct AnimationInfo
 	{
 		public AnimationClip clip { get; internal set; }
-		public float weight { get; internal set; }
-	}
-	public struct AnimatorClipInfo
-	{
-		public AnimationClip clip { get; internal set; }
-		public float weight { get; internal set; }
 	}
 
 	// a state machine without its controller asset: Play keeps the state's name; a state of length 0 is at its end at once
@@ -320,14 +252,8 @@ namespace UnityEngine
 		int m_State;
 		float m_StateStart;
 
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public Avatar avatar { get; set; }
 		public float speed { get; set; } = 1f;
 		public AnimatorUpdateMode updateMode { get; set; }
-		public AnimatorCullingMode cullingMode { get; set; }
-		public bool applyRootMotion { get; set; }
-		public int layerCount { get { return 1; } }
-		public bool isInitialized { get { return true; } }
 
 		public static int StringToHash(string name)
 		{
@@ -359,16 +285,10 @@ namespace UnityEngine
 		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 		public AnimationInfo[] GetCurrentAnimationClipState(int layerIndex) { return new AnimationInfo[0]; }
-		public AnimationInfo[] GetNextAnimationClipState(int layerIndex) { return new AnimationInfo[0]; }
-		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
 		public bool IsInTransition(int layerIndex) { return false; }
-		public float GetLayerWeight(int layerIndex) { return 1f; }
-		public void SetLayerWeight(int layerIndex, float weight) { }
 
 		public void SetTrigger(string name) { m_Bools[StringToHash(name)] = true; }
 		public void SetTrigger(int id) { m_Bools[id] = true; }
-		public void ResetTrigger(string name) { m_Bools[StringToHash(name)] = false; }
-		public void ResetTrigger(int id) { m_Bools[id] = false; }
 		public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
 		public void SetBool(int id, bool value) { m_Bools[id] = value; }
 		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
@@ -384,7 +304,5 @@ namespace UnityEngine
 		public float GetFloat(int id) { float v; return m_Floats.TryGetValue(id, out v) ? v : 0f; }
 
 		public void Update(float deltaTime) { }
-		public void Rebind() { }
-		public void StopPlayback() { }
 	}
 }

@@ -14,10 +14,6 @@ namespace UnityEngine
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static int frameCount { get; private set; }
 		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = Math.Max(0f, value); } }
 		// the game's engine: the time scale as it is set, for waits and animations that run on real time
@@ -30,7 +26,7 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = dt;
-			deltaTime = Math.Min(dt, maximumDeltaTime) * s_TimeScale;
+			deltaTime = dt * s_TimeScale;
 			time += deltaTime;
 			unscaledTime += dt;
 			realtimeSinceStartup += dt;
@@ -47,7 +43,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Write(LogType.Log, message, null); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message, context); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
@@ -61,17 +56,6 @@ namespace UnityEngine
 		{
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, context, exception.ToString());
 		}
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-		public static void Assert(bool condition) { if (!condition) LogAssertion("Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) LogAssertion(message); }
-		public static void Break() { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 
 		static void Write(LogType type, object message, Object context, string stackTrace = null)
 		{
@@ -85,8 +69,6 @@ namespace UnityEngine
 	{
 		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16
 	}
-	public enum SystemLanguage { Japanese = 22, English = 10, Unknown = 42 }
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application
 	{
@@ -102,20 +84,10 @@ namespace UnityEngine
 
 		// as Unity's editor reports it
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxEditor; } }
-		public static bool isEditor { get { return true; } }
-		public static bool isMobilePlatform { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static string persistentDataPath { get { return Host.PersistentDataPath; } }
 		public static string temporaryCachePath { get { return Host.TemporaryCachePath; } }
-		public static string dataPath { get { return Host.PersistentDataPath; } }
-		public static string streamingAssetsPath { get { return System.IO.Path.Combine(Host.PersistentDataPath, "StreamingAssets"); } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string version { get { return Host.Version; } }
-		public static string unityVersion { get { return "4.6.9f1"; } }
-		public static string bundleIdentifier { get { return Host.BundleIdentifier; } }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.Japanese; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		public static void Quit() { Debug.Log("Application.Quit"); Host.QuitRequested = true; }
@@ -130,8 +102,6 @@ namespace UnityEngine
 
 		public static string loadedLevelName { get { return s_LoadedLevelName; } }
 		public static int loadedLevel { get { return s_LoadedLevel; } }
-		public static int levelCount { get { return s_SceneNames.Count; } }
-		public static bool isLoadingLevel { get { return s_Pending != null; } }
 
 		internal static void AddScene(string name, Action populate)
 		{
@@ -194,22 +164,13 @@ namespace UnityEngine
 	{
 		public static int width { get { return Host.ScreenWidth; } }
 		public static int height { get { return Host.ScreenHeight; } }
-		public static float dpi { get { return 160f; } }
-		public static bool fullScreen { get; set; }
-		public static int sleepTimeout { get; set; }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static void SetResolution(int width, int height, bool fullscreen) { Host.ScreenWidth = width; Host.ScreenHeight = height; }
 	}
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public static class SystemInfo
 	{
+		public static string deviceUniqueIdentifier { get { return "0123456789abcdef0123456789abcdef01234567"; } }
 		public static int systemMemorySize { get { return 4096; } }
 		public static bool supportsRenderTextures { get { return true; } }
 		public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return true; }
-		public static string deviceUniqueIdentifier { get { return "0123456789abcdef0123456789abcdef01234567"; } }
-		public static string deviceModel { get { return "StandIn"; } }
-		public static string operatingSystem { get { return "Linux"; } }
 	}
 }

@@ -14,20 +14,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_Until;
-		public WaitForSecondsRealtime(float time) { m_Until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_Until; } }
-	}
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
 
 	// something a coroutine waits on until it is done (WWW, AsyncOperation)
 	internal interface IPolledYield { bool Done { get; } }
@@ -105,7 +91,7 @@ namespace UnityEngine
 				inner.m_Waiting = c;
 				c.m_Wait = inner;
 			}
-			else if (y is IEnumerator nested && !(y is CustomYieldInstruction))
+			else if (y is IEnumerator nested)
 			{
 				Coroutine child = new Coroutine { m_Owner = c.m_Owner, m_Routine = nested };
 				c.m_Wait = child;
@@ -124,7 +110,6 @@ namespace UnityEngine
 			if (w is Coroutine) return false;
 			if (c.m_WaitFrame >= Time.frameCount) return false;
 			if (w is WaitForSeconds) return Time.time >= c.m_WaitUntil;
-			if (w is CustomYieldInstruction cy) return !cy.keepWaiting;
 			if (w is IPolledYield p) return p.Done;
 			return true;
 		}

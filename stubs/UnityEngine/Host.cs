@@ -12,7 +12,6 @@
 //   event Action<LogType, string> Logged          each Debug.Log/LogWarning/LogError/LogException
 //   settings: PersistentDataPath, TemporaryCachePath (folders; made when set), ScreenWidth, ScreenHeight,
 //             ResourcesPath (a folder read by Resources.Load before it falls back to blank placeholders),
-//             Version, BundleIdentifier (Application.version, bundleIdentifier),
 //             LogToConsole (Debug.Log prints to the console; true by default), QuitRequested (set by Application.Quit)
 //   input: Touches (the touches that Input reports this frame), MousePosition, MouseButtons (held buttons)
 using System;
@@ -38,8 +37,6 @@ namespace UnityEngine.StandIn
 		public static string ResourcesPath { get; set; }
 		public static int ScreenWidth { get; set; } = 640;
 		public static int ScreenHeight { get; set; } = 1136;
-		public static string Version { get; set; } = "1.0.0";
-		public static string BundleIdentifier { get; set; } = "com.example.game";
 		public static bool LogToConsole { get; set; } = true;
 		public static bool QuitRequested { get; set; }
 

@@ -9,10 +9,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
-		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get; set; }
-		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
 	}
@@ -36,8 +32,6 @@ namespace UnityEngine
 	}
 	public sealed class MeshCollider : Collider
 	{
-		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 	}
 	public class Cloth : Component
 	{
@@ -45,21 +39,8 @@ namespace UnityEngine
 	}
 	public sealed class InteractiveCloth : Cloth
 	{
-		public float density { get; set; } = 1f;
-		public float pressure { get; set; }
 		public Vector3 randomAcceleration { get; set; }
 		public float stretchingStiffness { get; set; } = 1f;
-		public void AddForceAtPosition(Vector3 force, Vector3 position, float radius) { }
-	}
-	public sealed class PhysicMaterial : Object { }
-	public sealed class Rigidbody : Component
-	{
-		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
-		public float mass { get; set; } = 1f;
-		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
-		public void AddForce(Vector3 force) { }
 	}
 
 	public struct RaycastHit
@@ -69,7 +50,6 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
 	public sealed class Collision
@@ -77,15 +57,10 @@ namespace UnityEngine
 		public Collider collider { get; internal set; }
 		public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Vector3 relativeVelocity { get; internal set; }
 	}
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
-		public const int IgnoreRaycastLayer = 4;
-		public const int AllLayers = -1;
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
 		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
@@ -105,9 +80,6 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) { return new RaycastHit[0]; }
-		public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
 	}
 
 	// layers: the built-in ones, then the game's as they are first named
@@ -129,7 +101,6 @@ namespace UnityEngine
 			s_Names.Add(layerName);
 			return s_Names.Count - 1;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Count ? s_Names[layer] ?? "" : ""; }
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;
@@ -142,40 +113,31 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325 }
 
 	public enum LocationServiceStatus { Stopped = 0, Initializing = 1, Running = 2, Failed = 3 }
+	// no location device: Start fails
 	public struct LocationInfo
 	{
 		public float latitude { get; set; }
 		public float longitude { get; set; }
-		public float altitude { get; set; }
-		public float horizontalAccuracy { get; set; }
-		public float verticalAccuracy { get; set; }
-		public double timestamp { get; set; }
 	}
-	// no location device: Start fails
 	public sealed class LocationService
 	{
-		LocationServiceStatus m_Status = LocationServiceStatus.Stopped;
-		public bool isEnabledByUser { get { return false; } }
-		public LocationServiceStatus status { get { return m_Status; } }
 		public LocationInfo lastData { get { return new LocationInfo(); } }
+		LocationServiceStatus m_Status = LocationServiceStatus.Stopped;
+		public LocationServiceStatus status { get { return m_Status; } }
 		public void Start() { m_Status = LocationServiceStatus.Failed; }
 		public void Start(float desiredAccuracyInMeters) { Start(); }
 		public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) { Start(); }
 		public void Stop() { m_Status = LocationServiceStatus.Stopped; }
 	}
 
-	public enum DeviceOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, FaceUp = 5, FaceDown = 6 }
 
 	public static class Input
 	{
@@ -195,27 +157,13 @@ namespace UnityEngine
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static int touchCount { get { return Host.Touches.Count; } }
 		public static Touch[] touches { get { return Host.Touches.ToArray(); } }
-		public static Touch GetTouch(int index) { return Host.Touches[index]; }
-		public static bool touchSupported { get { return false; } }
 		public static Vector3 mousePosition { get { return Host.MousePosition; } }
 		public static bool GetMouseButton(int button) { return s_Held.Contains(button); }
 		public static bool GetMouseButtonDown(int button) { return s_Down.Contains(button); }
 		public static bool GetMouseButtonUp(int button) { return s_Up.Contains(button); }
-		public static bool anyKey { get { return s_Held.Count > 0; } }
-		public static bool anyKeyDown { get { return s_Down.Count > 0; } }
-		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetKey(string name) { return false; }
 		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetButton(string buttonName) { return false; }
-		public static bool GetButtonDown(string buttonName) { return false; }
-		public static float GetAxis(string axisName) { return 0f; }
-		public static Vector3 acceleration { get { return new Vector3(0f, 0f, -1f); } }
-		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
 		public static LocationService location { get { return s_Location; } }
-		public static string inputString { get { return ""; } }
-		public static bool imeIsSelected { get { return false; } }
 	}
 
 	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
@@ -224,10 +172,8 @@ namespace UnityEngine
 	{
 		public string text { get; set; }
 		public bool active { get; set; }
-		public bool done { get { return true; } }
 		public bool wasCanceled { get { return false; } }
-		public static bool hideInput { get; set; }
-		public static bool visible { get { return false; } }
+		public bool done { get { return true; } }
 		public static TouchScreenKeyboard Open(string text) { return new TouchScreenKeyboard { text = text }; }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType) { return Open(text); }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection) { return Open(text); }

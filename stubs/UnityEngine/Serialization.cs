@@ -44,7 +44,7 @@ namespace UnityEngine
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
 			if (typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.IsArray || t.IsGenericType || t.IsInterface || t.IsPointer || typeof(Delegate).IsAssignableFrom(t)) return false;
-			if (t.Assembly == typeof(Object).Assembly) return t.IsValueType || t == typeof(AnimationCurve) || t == typeof(Gradient) || t == typeof(RectOffset) || t == typeof(GUIStyle);
+			if (t.Assembly == typeof(Object).Assembly) return t.IsValueType || t == typeof(AnimationCurve) || t == typeof(RectOffset);
 			if (t.Assembly == typeof(object).Assembly || t.IsAbstract) return false;
 			return (t.Attributes & TypeAttributes.Serializable) != 0;
 		}
@@ -258,7 +258,7 @@ namespace UnityEngine
 
 		static void FillPlain(object o, GameObject owner, int depth)
 		{
-			if (o.GetType() == typeof(AnimationCurve) || o.GetType() == typeof(Gradient) || o.GetType() == typeof(RectOffset) || o.GetType() == typeof(GUIStyle)) return;
+			if (o.GetType() == typeof(AnimationCurve) || o.GetType() == typeof(RectOffset)) return;
 			foreach (FieldInfo f in Serialized.Fields(o.GetType()))
 			{
 				object v = f.GetValue(o);

@@ -4,6 +4,4 @@ using UnityEngine;
 public static class ImageEffects
 {
 	public static void RenderDistortion(Material material, RenderTexture source, RenderTexture destination, float angle, Vector2 center, Vector2 radius) { }
-	public static void Blit(RenderTexture source, RenderTexture dest) { }
-	public static void BlitWithMaterial(Material material, RenderTexture source, RenderTexture dest) { }
 }

@@ -87,8 +87,6 @@ namespace UnityEngine
 		public bool isDone { get { return m_Done; } }
 		bool IPolledYield.Done { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0.5f; } }
-		public float uploadProgress { get { return m_Done ? 1f : 0.5f; } }
-		public int bytesDownloaded { get { return m_Done ? m_Bytes.Length : 0; } }
 		public int size { get { return m_Done ? m_Bytes.Length : 0; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
@@ -98,10 +96,6 @@ namespace UnityEngine
 		public Texture2D textureNonReadable { get { return texture; } }
 		public AssetBundle assetBundle { get { return new AssetBundle(); } }
 		public AudioClip audioClip { get { return AudioClip.Blank(url); } }
-		public AudioClip GetAudioClip(bool threeD) { return audioClip; }
-		public AudioClip GetAudioClip(bool threeD, bool stream) { return audioClip; }
-		public void LoadImageIntoTexture(Texture2D tex) { }
-		public ThreadPriority threadPriority { get; set; }
 
 		public void Dispose()
 		{
@@ -139,7 +133,6 @@ namespace UnityEngine
 		static bool IsHex(char c) { return Uri.IsHexDigit(c); }
 	}
 
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
 	public sealed class WWWForm
 	{
