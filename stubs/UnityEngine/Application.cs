@@ -67,7 +67,7 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11
 	}
 
 	public static class Application
@@ -83,7 +83,7 @@ namespace UnityEngine
 		}
 
 		// as Unity's editor reports it
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxEditor; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsEditor; } }
 		public static bool isPlaying { get { return true; } }
 		public static string persistentDataPath { get { return Host.PersistentDataPath; } }
 		public static string temporaryCachePath { get { return Host.TemporaryCachePath; } }

@@ -29,6 +29,12 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+			{
+				m_Task = Task.Run(() => ReadFile(url.Substring(7)));
+				lock (s_Pending) s_Pending.Add(m_Task);
+				return;
+			}
 			HttpRequestMessage req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
 			if (postData != null)
 			{
@@ -47,6 +53,14 @@ namespace UnityEngine
 				}
 			m_Task = Send(req);
 			lock (s_Pending) s_Pending.Add(m_Task);
+		}
+
+		// a file:// URL reads the local file
+		void ReadFile(string path)
+		{
+			try { m_Bytes = File.ReadAllBytes(Uri.UnescapeDataString(path)); }
+			catch (Exception) { m_Error = "Couldn't open file " + path; }
+			finally { m_Done = true; }
 		}
 
 		async Task Send(HttpRequestMessage req)
