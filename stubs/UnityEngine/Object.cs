@@ -104,7 +104,7 @@ namespace UnityEngine
 				if (!g.activeInHierarchy) continue;
 				if (type.IsAssignableFrom(typeof(GameObject))) { found.Add(g); continue; }
 				foreach (Component c in g.m_Components)
-					if (type.IsInstanceOfType(c) && !(c is Behaviour b && !b.enabled)) found.Add(c);
+					if (type.IsInstanceOfType(c) && !c.m_Destroyed) found.Add(c);
 			}
 			return found.ToArray();
 		}
