@@ -7,7 +7,8 @@
 //   bool RunUntil(Func<bool> done, float maxSeconds, float deltaTime = 1/30f)
 //                                                 steps until done() is true (true) or maxSeconds of game time pass (false)
 //   void Reset()                                  destroys every object; clears scenes, coroutines, invokes, time, input,
-//                                                 loaded placeholders and the PlayerPrefs cache (for tests in one process)
+//                                                 loaded placeholders, the PlayerPrefs cache and the handlers of
+//                                                 SceneLoaded and Logged (for tests that run one after another in one process)
 //   event Action<string> SceneLoaded              each scene change, with the scene's name
 //   event Action<LogType, string> Logged          each Debug.Log/LogWarning/LogError/LogException
 //   settings: PersistentDataPath, TemporaryCachePath (folders; made when set), ScreenWidth, ScreenHeight,
@@ -79,6 +80,8 @@ namespace UnityEngine.StandIn
 			MouseButtons.Clear();
 			MousePosition = Vector3.zero;
 			QuitRequested = false;
+			SceneLoaded = null;
+			Logged = null;
 		}
 
 		internal static void OnSceneLoaded(string name)

@@ -9,12 +9,12 @@ namespace UnityEngine
 	internal static class Messages
 	{
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		static readonly Dictionary<string, MethodInfo[]> s_Cache = new Dictionary<string, MethodInfo[]>();
+		static readonly Dictionary<(Type, string), MethodInfo[]> s_Cache = new Dictionary<(Type, string), MethodInfo[]>();
 
 		// the methods of that name, from the most derived class up (private ones of base classes too)
 		internal static MethodInfo[] Find(Type type, string name)
 		{
-			string key = type.AssemblyQualifiedName + ":" + name;
+			(Type, string) key = (type, name);
 			MethodInfo[] found;
 			if (s_Cache.TryGetValue(key, out found)) return found;
 			List<MethodInfo> l = new List<MethodInfo>();

@@ -12,7 +12,7 @@ namespace UnityEngine
 {
 	public sealed class WWW : IDisposable, IPolledYield
 	{
-		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = true }) { Timeout = TimeSpan.FromSeconds(100) };
+		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseCookies = false, UseProxy = false, AllowAutoRedirect = true }) { Timeout = TimeSpan.FromSeconds(100) };
 		static readonly List<Task> s_Pending = new List<Task>();
 
 		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
