@@ -107,13 +107,13 @@ public class iTween : MonoBehaviour
 	// every tween in the scene
 	public static void Stop()
 	{
-		foreach(iTween item in Live(null)) item.StopTween();
+		foreach(iTween item in All()) item.StopTween();
 	}
 
 	// every tween of a kind ("move", "MoveTo", ...) in the scene
 	public static void Stop(string type)
 	{
-		foreach(iTween item in Live(null))
+		foreach(iTween item in All())
 		{
 			if(item.IsType(type)) item.StopTween();
 		}
@@ -121,7 +121,7 @@ public class iTween : MonoBehaviour
 
 	public static void Stop(GameObject target)
 	{
-		foreach(iTween item in Live(target)) item.StopTween();
+		foreach(iTween item in On(target)) item.StopTween();
 	}
 
 	public static void Stop(GameObject target, bool includechildren)
@@ -133,7 +133,7 @@ public class iTween : MonoBehaviour
 
 	public static void Stop(GameObject target, string type)
 	{
-		foreach(iTween item in Live(target))
+		foreach(iTween item in On(target))
 		{
 			if(item.IsType(type)) item.StopTween();
 		}
@@ -141,7 +141,7 @@ public class iTween : MonoBehaviour
 
 	public static void StopByName(string name)
 	{
-		foreach(iTween item in Live(null))
+		foreach(iTween item in All())
 		{
 			if(item._name == name) item.StopTween();
 		}
@@ -149,7 +149,7 @@ public class iTween : MonoBehaviour
 
 	public static void StopByName(GameObject target, string name)
 	{
-		foreach(iTween item in Live(target))
+		foreach(iTween item in On(target))
 		{
 			if(item._name == name) item.StopTween();
 		}
@@ -158,7 +158,7 @@ public class iTween : MonoBehaviour
 	// sets every tween of the object to its end at once, as if its time had run out
 	public static void Complete(GameObject target)
 	{
-		foreach(iTween item in Live(target))
+		foreach(iTween item in On(target))
 		{
 			if(!item.isRunning) item.TweenStart();
 			item.Apply(item.reverse ? 0f : 1f);
@@ -170,21 +170,21 @@ public class iTween : MonoBehaviour
 
 	public static void Pause(GameObject target, bool includechildren)
 	{
-		foreach(iTween item in Live(target)) item.isPaused = true;
+		foreach(iTween item in On(target)) item.isPaused = true;
 		if(!includechildren) return;
 		foreach(Transform child in target.transform) Pause(child.gameObject, true);
 	}
 
 	public static void Resume(GameObject target, bool includechildren)
 	{
-		foreach(iTween item in Live(target)) item.isPaused = false;
+		foreach(iTween item in On(target)) item.isPaused = false;
 		if(!includechildren) return;
 		foreach(Transform child in target.transform) Resume(child.gameObject, true);
 	}
 
 	public static void Resume(GameObject target, string type, bool includechildren)
 	{
-		foreach(iTween item in Live(target))
+		foreach(iTween item in On(target))
 		{
 			if(item.IsType(type)) item.isPaused = false;
 		}
@@ -210,14 +210,18 @@ public class iTween : MonoBehaviour
 
 	//---- set-up ----
 
-	static List<iTween> Live(GameObject target)
+	// the tweens that run in the scene
+	static List<iTween> All()
 	{
-		tweens.RemoveAll(t => t == null);
-		List<iTween> list = new List<iTween>();
-		foreach(iTween t in tweens)
-		{
-			if(target == null || t.gameObject == target) list.Add(t);
-		}
+		tweens.RemoveAll(t => t == null || t.isDisposed);
+		return new List<iTween>(tweens);
+	}
+
+	// the tweens that run on an object
+	static List<iTween> On(GameObject target)
+	{
+		List<iTween> list = new List<iTween>(target.GetComponents<iTween>());
+		list.RemoveAll(t => t.isDisposed);
 		return list;
 	}
 
