@@ -93,8 +93,8 @@ namespace ExtensionsModule
 			return result;
 		}
 
-		// 文字列配列 (キーが無い時は null)。isConvert で \uXXXX を戻す、isEncode はその前に URL エスケープを戻す
-		public static string[] GetStringArray(this JSONObject json, string key, bool isConvert = true, bool isEncode = false)
+		// 文字列配列 (キーが無い時は null)。isConvert で \uXXXX を戻す、isNewLine で「\n」を改行にする
+		public static string[] GetStringArray(this JSONObject json, string key, bool isConvert = true, bool isNewLine = false)
 		{
 			JSONObject obj = json.GetField(key);
 			if(obj == null || obj.type != JSONObject.Type.ARRAY) return null;
@@ -102,7 +102,7 @@ namespace ExtensionsModule
 			for(int i = 0; i < result.Length; i++)
 			{
 				string str = obj[i].str ?? string.Empty;
-				result[i] = isConvert ? AbstractData.convertJSONUnicode2UTF8WithoutEncoding(str, isEncode) : str;
+				result[i] = isConvert ? AbstractData.convertJSONUnicode2UTF8WithoutEncoding(str, isNewLine) : str;
 			}
 			return result;
 		}
