@@ -221,7 +221,7 @@ public class iTween : MonoBehaviour
 	static List<iTween> On(GameObject target)
 	{
 		List<iTween> list = new List<iTween>(target.GetComponents<iTween>());
-		list.RemoveAll(t => t.isDisposed);
+		list.RemoveAll(t => t.isDisposed || t.args == null);
 		return list;
 	}
 
@@ -304,16 +304,17 @@ public class iTween : MonoBehaviour
 
 	//---- the player loop ----
 
+	// (an iTween that no call launched has no arguments and does nothing)
 	void Start()
 	{
-		if(isDisposed) return;
+		if(isDisposed || args == null) return;
 		delayLeft = delay;
 		if(delayLeft <= 0f) TweenStart();
 	}
 
 	void Update()
 	{
-		if(isPaused || isDisposed) return;
+		if(isPaused || isDisposed || args == null) return;
 		float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
 		if(!isRunning)
 		{
