@@ -44,7 +44,7 @@ namespace GameServer
 		public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
 
 		// The client version used for a request that sends no `ver` field (until one has been seen).
-		public string ClientVersion = "3.1.7";
+		public string ClientVersion = "1.0.0";
 		public TextWriter Log = Console.Out;
 
 		private readonly List<Request> requests = new List<Request>();
