@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
+using MiniJSON;
 using IteratorTasks;
 #if UNITY_EDITOR
 using UnityEditor;
