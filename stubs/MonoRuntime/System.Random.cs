@@ -5,7 +5,7 @@
 // source takes precedence over the framework's System.Random, as Unity's own mscorlib did.
 namespace System
 {
-	public class Random
+	internal class Random
 	{
 		private const int MBIG = int.MaxValue;
 		private const int MSEED = 161803398;
