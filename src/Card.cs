@@ -3,10 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using TcpProtocol;
-using TcpProtocol.User;
-using TcpProtocol.MasterData;
-using GAME;
 
 //-------------------------------------------------------------------
 // カードのキャラクター

@@ -782,13 +782,13 @@ public abstract class SpecialSkill_Base
         int throughType = _card.GetSpSkillThroughType();
         switch (throughType)
         {
-        case SkillData.ThroughType.CounterBonus:
+        case (int)SkillData.ThroughType.None:
         default:
             // カウンターボーナスなどはBuffIcon削除を行わない
             this.SetState(State.Finish);
             break;
             
-        case SkillData.ThroughType.WillPower:
+        case (int)SkillData.ThroughType.SkillCounter:
             _card.InvokeThroughEffectOUT(this);
             this.SetState(State.ThroughEffect); 
             break;
@@ -833,7 +833,7 @@ public abstract class SpecialSkill_Base
 		int throughType = _card.GetSpSkillThroughType();
 		switch (throughType)
 		{
-			case SkillData.ThroughType.WillPower:
+			case (int)SkillData.ThroughType.SkillCounter:
 				{
                     if (!m_isAlreadyPalyThoughEffect)
                     {

@@ -1031,4 +1031,11 @@ class SpecialSkill_DeckSubAttrAttack : Card.SpecialSKill_CmdBase
 		ATK2,
 		MAX
 	}
+
+	//!< アニメーションイベント(SPACTION-番号)の処理.
+	private enum SPACTION_TYPE
+	{
+		DestroyChargeObj = 0,
+		AddSSDamage,
+	}
 }

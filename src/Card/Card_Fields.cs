@@ -83,7 +83,9 @@ public partial class Card : Character
 	private GameObject mahoujinEffect;
 	private GameObject apearEffect;
 	private GameObject m_particleEffect;
+	[NonSerialized]
 	public GameObject specialSkillValidEffect;
+	[NonSerialized]
 	public GameObject advancedSpecialSkillValidEffect;
 	private GameObject atkEffect;
 	private GameObject hpEffect;
@@ -133,6 +135,7 @@ public partial class Card : Character
 	public int reduceGuardParam;
 	public int reduceGuardParamType;
 	//!< 攻撃対象.
+	[NonSerialized]
 	public Enemy target;
 	private List<Enemy> targets = new List<Enemy>();
 	private AttackType _attackType = AttackType.Single;
@@ -158,7 +161,9 @@ public partial class Card : Character
 	#endregion
 
 	#region 手動ターゲット
+	[NonSerialized]
 	public Enemy manualTarget;
+	[NonSerialized]
 	public Enemy manualSubTarget;
 	public bool isTargeting;
 	public bool isSubTargeting;

@@ -95,7 +95,7 @@ public partial class Card : Character {
 				CalcAndShowDamage();
 
 				// 氷魔法であれば画面全体に霜を描く 
-				if (_card.GetSkillAttr() == Card.Attribute.Water) {
+				if (_card.GetSkillAttr() == (int)Card.Attribute.Water) {
 					GameObject screenFrost = (GameObject)(Instantiate(Resources.Load("Prefabs/Battle/Effect/" + "ScreenFrost")));
 					screenFrost.transform.parent = GameManager.GetInstance().BattleCamera.transform;
 					screenFrost.transform.localPosition = new Vector3(0f, 0f, 1f);
@@ -165,15 +165,15 @@ public partial class Card : Character {
 			string strEffectPath = "Prefabs/Battle/Effect/";
 
 			switch(_card.GetSkillAttr()) {
-				case Card.Attribute.Fire:
+				case (int)Card.Attribute.Fire:
 					strEffectPath += "eff_enemy_BreakAttack_Fire";
 					break;
 
-				case Card.Attribute.Water:
+				case (int)Card.Attribute.Water:
 					strEffectPath += "eff_enemy_BreakAttack_Water";
 					break;
 
-				case Card.Attribute.Thunder:
+				case (int)Card.Attribute.Thunder:
 					strEffectPath += "eff_enemy_BreakAttack_Thunder";
 					break;
 			}
@@ -246,15 +246,15 @@ public partial class Card : Character {
 		private Color GetAttrBGColor(int attr) {
 			Color BGColor = new Color(0f, 0f, 0f);
 			switch(attr) {
-				case Card.Attribute.Fire:
+				case (int)Card.Attribute.Fire:
 					BGColor = new Color(0.5f, 0.25f, 0.25f);
 					break;
 
-				case Card.Attribute.Water:
+				case (int)Card.Attribute.Water:
 					BGColor = new Color(0.25f, 0.25f, 0.5f);
 					break;
 
-				case Card.Attribute.Thunder:
+				case (int)Card.Attribute.Thunder:
 					BGColor = new Color(0.5f, 0.5f, 0.25f);
 					break;
 			}

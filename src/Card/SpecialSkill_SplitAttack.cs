@@ -282,11 +282,11 @@ public partial class Card : Character {
 		/// </summary>
 		private string GetAssetBundleName( int attr ) {
 			switch( attr ) {
-				case AttributeUtility.Fire:		return "EF_SplitAttack_Fire_77vktiw6";
-				case AttributeUtility.Water:	return "EF_SplitAttack_Water_ff9orvwe";
-				case AttributeUtility.Thunder:	return "EF_SplitAttack_Thunder_oyszsc9q";
-				case AttributeUtility.Dark:		return "EF_SplitAttack_Dark_amss9wqr";
-				case AttributeUtility.Light:	return "EF_SplitAttack_Light_x653qo8y";
+				case (int)Card.Attribute.FIRE:		return "EF_SplitAttack_Fire_77vktiw6";
+				case (int)Card.Attribute.WATER:	return "EF_SplitAttack_Water_ff9orvwe";
+				case (int)Card.Attribute.THUNDER:	return "EF_SplitAttack_Thunder_oyszsc9q";
+				case (int)Card.Attribute.DARK:		return "EF_SplitAttack_Dark_amss9wqr";
+				case (int)Card.Attribute.LIGHT:	return "EF_SplitAttack_Light_x653qo8y";
 			}
 			return "ERROR";
 		}

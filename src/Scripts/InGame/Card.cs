@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Cryptography;
-using ServerDataDefine;
 
 public partial class Card : Character
 {

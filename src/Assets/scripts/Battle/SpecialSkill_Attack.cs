@@ -462,13 +462,13 @@ public class SpecialSkill_Attack : SpecialSkill_Base
 	{
 		string prefabName = string.Empty;
 		switch( _card.param.attr ){
-		case (int)CharaParam.Attr.Fire:
+		case (int)Card.Attribute.FIRE:
             prefabName = "MahoujinFire";
 			break;
-		case (int)CharaParam.Attr.Water:
+		case (int)Card.Attribute.WATER:
 			prefabName = "MahoujinWater";
 			break;
-		case (int)CharaParam.Attr.Thunder:
+		case (int)Card.Attribute.THUNDER:
 			prefabName = "MahoujinThunder";
 			break;
 		}
@@ -822,19 +822,19 @@ public class SpecialSkill_Attack : SpecialSkill_Base
 			string prefabPath = "Prefabs/Battle/Effect/";
 			switch( _owner._card.GetAttr() )
 			{
-			case (int)CharaParam.Attr.Fire:
+			case (int)Card.Attribute.FIRE:
 				prefabPath += "LGND_SS2_BomOne_Fire2";
 				break;
-			case (int)CharaParam.Attr.Water:
+			case (int)Card.Attribute.WATER:
 				prefabPath += "LGND_SS2_BomOne_Water2";
 				break;
-			case (int)CharaParam.Attr.Thunder:
+			case (int)Card.Attribute.THUNDER:
 				prefabPath += "LGND_SS2_BomOne_Thunder2";
 				break;
-			case (int)CharaParam.Attr.Dark:
+			case (int)Card.Attribute.DARK:
 				prefabPath += "LGND_SS2_BomOne_Fire2";
 				break;
-            case (int)CharaParam.Attr.Light:
+            case (int)Card.Attribute.LIGHT:
                 prefabPath += "LGND_SS2_BomOne_Thunder2";
                 break;
             }

@@ -465,13 +465,13 @@ public partial class Card
 			string bundleName = string.Empty;
 			switch(attr)
 			{
-			case (int)GameDefine.Attribute.FIRE:
+			case (int)Card.Attribute.FIRE:
 				bundleName = "EF_DeckAttrAttack_Fire_6vnhz1zn";
 				break;
-			case (int)GameDefine.Attribute.WATER:
+			case (int)Card.Attribute.WATER:
 				bundleName = "EF_DeckAttrAttack_Water_dns0pvpw";
 				break;
-			case (int)GameDefine.Attribute.THUNDER:
+			case (int)Card.Attribute.THUNDER:
 				bundleName = "EF_DeckAttrAttack_Thunder_d8jup1sf";
 				break;
 			}
@@ -484,13 +484,13 @@ public partial class Card
 			
 			switch(attr)
 			{
-			case (int)GameDefine.Attribute.FIRE:
+			case (int)Card.Attribute.FIRE:
 				effName = EF_SS_DECKATTRATTACK_ATTR_PREFIX + EF_SS_DECKATTRATTACK_ATTR_FIRE;
 				break;
-			case (int)GameDefine.Attribute.WATER:
+			case (int)Card.Attribute.WATER:
 				effName = EF_SS_DECKATTRATTACK_ATTR_PREFIX + EF_SS_DECKATTRATTACK_ATTR_WATER;
 				break;
-			case (int)GameDefine.Attribute.THUNDER:
+			case (int)Card.Attribute.THUNDER:
 				effName = EF_SS_DECKATTRATTACK_ATTR_PREFIX + EF_SS_DECKATTRATTACK_ATTR_THUNDER;
 				break;
 			}
@@ -620,7 +620,7 @@ public partial class Card
 			// ダメージパラメータの取得 苦肉.
 			int iDmgRate	= 0;
 			int iDmgFixed	= 0;
-			if(skillData.paramType == (int)SkillData.PARAM_TYPE.Damage)
+			if(skillData.paramType == SkillData.PARAM_PERCENT)
 			{
 				iDmgRate	= dmgParam;
 				iDmgFixed	= _card.CalcFinalAdvAttack();

@@ -39,23 +39,23 @@ public partial class Card : Character {
 			battleSkillManager.ClearBundleResourceList();
 			switch (m_mainAttr)
 			{
-				case (int)Element.Fire:
+				case (int)Card.Attribute.FIRE:
 					eftAtkAssetName = "EF_CH_ChainSlash_Fire_cuwnqw3j9a";
 					xslAtkAssetName = "EF_CH_ChainSlash_Slash_Fire_dfo1wwolap";
 					break;
-				case (int)Element.Water:
+				case (int)Card.Attribute.WATER:
 					eftAtkAssetName = "EF_CH_ChainSlash_Water_5stp1r25bm";
 					xslAtkAssetName = "EF_CH_ChainSlash_Slash_Water_zcnlc9pw5n";
 					break;
-				case (int)Element.Earth:
+				case (int)Card.Attribute.THUNDER:
 					eftAtkAssetName = "EF_CH_ChainSlash_Thunder_dvk1uzr6ci";
 					xslAtkAssetName = "EF_CH_ChainSlash_Slash_Thunder_qhfudrf05y";
 					break;
-				case (int)Element.Dark:
+				case (int)Card.Attribute.DARK:
 					eftAtkAssetName = "EF_CH_ChainSlash_Dark_ajynls9vdi";
 					xslAtkAssetName = "EF_CH_ChainSlash_Slash_Dark_xd9p2cacdd";
 					break;
-				case (int)Element.Light:
+				case (int)Card.Attribute.LIGHT:
 					eftAtkAssetName = "EF_CH_ChainSlash_Light_3wf4sv955x";
 					xslAtkAssetName = "EF_CH_ChainSlash_Slash_Light_im73e85349";
 					break;
@@ -79,19 +79,19 @@ public partial class Card : Character {
 			{
 				switch (m_subAttr)
 				{
-					case (int)Element.Fire:
+					case (int)Card.Attribute.FIRE:
 						xslDmgAssetName = "EF_CH_ChainSlash_Slash_Fire_dfo1wwolap";
 						break;
-					case (int)Element.Water:
+					case (int)Card.Attribute.WATER:
 						xslDmgAssetName = "EF_CH_ChainSlash_Slash_Water_zcnlc9pw5n";
 						break;
-					case (int)Element.Earth:
+					case (int)Card.Attribute.THUNDER:
 						xslDmgAssetName = "EF_CH_ChainSlash_Slash_Thunder_qhfudrf05y";
 						break;
-					case (int)Element.Dark:
+					case (int)Card.Attribute.DARK:
 						xslDmgAssetName = "EF_CH_ChainSlash_Slash_Dark_xd9p2cacdd";
 						break;
-					case (int)Element.Light:
+					case (int)Card.Attribute.LIGHT:
 						xslDmgAssetName = "EF_CH_ChainSlash_Slash_Light_im73e85349";
 						break;
 					default:

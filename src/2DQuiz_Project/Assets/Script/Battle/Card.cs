@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using renroza;
 
 public partial class Card : Character
 {
@@ -721,7 +720,7 @@ public partial class Card : Character
 			
 			List<Card> cardList = null;
 			
-			if (m_skillData.target == (int)SkillData.Target.MemberAll)
+			if (m_skillData.target == (int)SkillData.Target.Party)
 			{
 				var deckManager = EL_Singleton<DeckManager>.GetInstance();
 				cardList = deckManager.GetCardList();
@@ -773,7 +772,7 @@ public partial class Card : Character
 			//デフォルト値かどうかの判断に使用。
 			bool isDefaultValue = (value == -1);
 
-			if (m_skillData.target == (int)SkillData.Target.MemberAll)
+			if (m_skillData.target == (int)SkillData.Target.Party)
 			{
 				var deckManager = EL_Singleton<DeckManager>.GetInstance();
 				var list = deckManager.GetCardList();
@@ -902,7 +901,7 @@ public partial class Card : Character
 			switch (target)
 			{
 				// 自分
-				case SkillData.Target.Self:
+				case SkillData.Target.Own:
 					_card.SetupBuff(Card.BuffType.ActionReflection, turn, type, attr, value, 0, false, -1, true, false, 0, -1L, false, true, false);
 					break;
 			}
@@ -941,7 +940,7 @@ public partial class Card : Character
 		{
 			_counter = 0.5f;
 
-			if (m_skillData.target != (int)SkillData.Target.Self)
+			if (m_skillData.target != (int)SkillData.Target.Own)
 			{
 				base.SetupHealLine();
 			}
@@ -1008,7 +1007,7 @@ public partial class Card : Character
 			enemyTurn = enemyTurn + upperSkillData.param4;
 			
 			// 自分のみ
-			if (m_skillData.target == (int)SkillData.Target.Self)
+			if (m_skillData.target == (int)SkillData.Target.Own)
 			{
 				deckManager.SetupSpecialBerserk(_card, atk, type, targetAttr, enemyTurn, hp, cri);
 			}
@@ -1022,7 +1021,7 @@ public partial class Card : Character
 				deckManager.SetupSpecialBerserkLeftRight(_card, targetAttr, atk, type, targetAttr, enemyTurn, hp, cri, false);
 			}
 			// 全員
-			else if (m_skillData.target == (int)SkillData.Target.MemberAll)
+			else if (m_skillData.target == (int)SkillData.Target.Party)
 			{
 				deckManager.SetupSpecialBerserk(targetAttr, atk, type, targetAttr, enemyTurn, hp, cri, false);
 			}

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using mChart;
 
 #region SpecialSkill
 
@@ -26,7 +25,7 @@ public partial class Card : Character
             var calcedAttack = 0;
             var levelAwake = _card.CalcSpecialSkillParamUp(SkillData.Type.ChainSlash);
             int param1AwakePlus = levelAwake.param;
-            if (skillData.paramType == SkillData.ParamType.RECOVERY) {
+            if (skillData.paramType == SkillData.PARAM_PERCENT) {
                 // 回復量の場合はアドバンス補正UP後の回復量
                 calcedAttack = _card.CalcFinalAdvAttack();
                 attackUp = (attack / 100.0f * SSParam2 + (param1AwakePlus / 100.0f) + attackUp) / SSParam2;
@@ -761,7 +760,7 @@ public partial class Card : Character
             _card.GetAttackUpBuff(out atkUp, out atkFrom);
 
             int atkParam = 0;
-            if (_card.param.spSkillData.paramType == SkillData.ParamType.RECOVERY)
+            if (_card.param.spSkillData.paramType == SkillData.PARAM_PERCENT)
             {
                 // 回復量の場合はアドバンス補正UP後の回復量
                 atkParam = _card.CalcFinalAdvAttack();

@@ -146,9 +146,9 @@ public partial class Card
 						if (cardRenderer != null && cardRenderer.materials != null && cardRenderer.materials.Length > 0)
 						{
 							Texture2D bigTexture = card.param.bigTexture;
-							if (Card.IsChangeDefaultCardTexture())
+							if (IsChangeDefaultCardTexture())
 							{
-								Texture2D changeCardTexture = Card.GetChangeCardTexture();
+								Texture2D changeCardTexture = GetChangeCardTexture();
 								if (changeCardTexture != null)
 								{
 									bigTexture = changeCardTexture;

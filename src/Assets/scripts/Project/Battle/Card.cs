@@ -782,7 +782,7 @@ public partial class Card : Character
 			SkillData skillData = _card.param.spSkillData;
 
 			// Attack用のターゲットをリストアップしておく。
-			bool isAttackTargetAll = ( skillData.target == (int)SkillData.Target.EnemyAll );
+			bool isAttackTargetAll = ( skillData.target == (int)SkillData.Target.All );
 			GameManager gameMgr = EL_Singleton< GameManager >.I;
 			if( gameMgr.IsDefender() || gameMgr.IsSingle3dBattle() ) {
 				EL_Singleton< QuizManager >.I.SetEnemyUIActivateFlag( false );

@@ -481,7 +481,7 @@ public partial class Card : Character {
 		}
 		//------------------------------------------------------------------------
 		private bool IsTargetAll(){
-			return _card.param.spSkillData.target == (int)(SkillData.TargetType.Some_1);
+			return _card.param.spSkillData.target == (int)(SkillData.Target.All);
 		}
 		//------------------------------------------------------------------------
 		private void AddSSDamage(Enemy target, int attr, int attack, bool isLast) {
@@ -493,7 +493,7 @@ public partial class Card : Character {
 
 			int attr_attack = 0;
 
-			if(_card.param.spSkillData.paramType == (int)(SnapCardParam.PARAM_TYPE.RATE)) {
+			if(_card.param.spSkillData.paramType == SkillData.PARAM_PERCENT) {
 				attr_attack = _card.CalcFinalAdvAttack();
 				paramUp += attack * 0.01f;
 			} else {

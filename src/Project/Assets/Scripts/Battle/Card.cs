@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using battle;
 
 public partial class Card : Character {
 	//-------------------------------------
@@ -19,11 +18,11 @@ public partial class Card : Character {
 		if (param.IsAdSSActiveFlag && param.GetAdvancedAnswerSkillList() != null) {
 			assetPath = "Prefabs/Battle/Effect/EffAS2_";
 			switch (GetAttr()) {
-			case (int)CardAttr.Fire:  assetPath += "F"; break;
-			case (int)CardAttr.Water: assetPath += "W"; break;
-			case (int)CardAttr.Thunder: assetPath += "T"; break;
-			case (int)CardAttr.Wood:  assetPath += "D"; break;
-			case (int)CardAttr.Light: assetPath += "L"; break;
+			case (int)Card.Attribute.FIRE:  assetPath += "F"; break;
+			case (int)Card.Attribute.WATER: assetPath += "W"; break;
+			case (int)Card.Attribute.THUNDER: assetPath += "T"; break;
+			case (int)Card.Attribute.DARK:  assetPath += "D"; break;
+			case (int)Card.Attribute.LIGHT: assetPath += "L"; break;
 			}
 			as_invoke = (GameObject)GameObject.Instantiate(Resources.Load ( assetPath ));
 		}
@@ -311,23 +310,23 @@ public partial class Card : Character {
 				List<UserDeckData> userDeckDataList = DeckManager.I.GetDeckData();
 				foreach (UserDeckData data in userDeckDataList) {
 					switch (data.BasisAttr) {
-					case (int)CardAttr.Fire: {
+					case (int)Card.Attribute.FIRE: {
 						has_fire = true;
 						break;
 					}
-					case (int)CardAttr.Wood: {
+					case (int)Card.Attribute.DARK: {
 						has_wood  = true;
 						break;
 					}
-					case (int)CardAttr.Thunder: {
+					case (int)Card.Attribute.THUNDER: {
 						has_thunder  = true;
 						break;
 					}
-					case (int)CardAttr.Water: {
+					case (int)Card.Attribute.WATER: {
 						has_wind = true;
 						break;
 					}
-					case (int)CardAttr.Light: {
+					case (int)Card.Attribute.LIGHT: {
 						has_light = true;
 						break;
 					}

@@ -49,6 +49,7 @@ public partial class Card : Character
 
                 private enum ComboAnimId
                 {
+                        NONE = -1,
                         Loop = 0,
                         CountUp,
                         CountUp2,
@@ -340,7 +341,7 @@ public partial class Card : Character
                                 SkillData skillData = card.param.spSkillData;
 
                                 List<Enemy> targetList = new List<Enemy>();
-                                if (skillData.target == (int)SkillData.Target.ENEMY_ALL) {
+                                if (skillData.target == (int)SkillData.Target.All) {
                                         var allEnemy = EL_Singleton<EnemyManager>.GetInstance().GetAllEnemy();
                                         foreach (var e in allEnemy) {
                                                 if (e != null && e.IsDead() == false) {
@@ -410,7 +411,7 @@ public partial class Card : Character
 
                                                         // [ダメージ計算]
                                                         int skillDamage = 0;
-                                                        if (skillData.paramType == (int)SkillData.ParamType.ATTACK_RATIO) {
+                                                        if (skillData.paramType == SkillData.PARAM_PERCENT) {
                                                                 skillDamage = _card.CalcFinalAdvAttack();
                                                                 rate += (param - 100) / 100f;
                                                         } else {
@@ -541,7 +542,7 @@ public partial class Card : Character
 
                         int aliveCharaNum = EL_Singleton<DeckManager>.GetInstance().CalcNumAliveCharacter();
                         int baseParam = SSParam;
-                        SkillData awakeAddSkill = _card.CalcSpecialSkillParamUp(Card.SkillData.Type.ReduceReboundAttack);         // 覚醒ボーナス
+                        SkillData awakeAddSkill = _card.CalcSpecialSkillParamUp(SkillData.Type.ReduceReboundAttack);         // 覚醒ボーナス
                         baseParam += awakeAddSkill.param;
 
                         // 背景暗転
@@ -645,7 +646,7 @@ public partial class Card : Character
                         {
                                 SkillData skillData = _card.param.spSkillData;
                                 List<Enemy> targetList = new List<Enemy>();
-                                if (skillData.target == (int)SkillData.Target.ENEMY_ALL) {
+                                if (skillData.target == (int)SkillData.Target.All) {
                                         var allEnemy = EL_Singleton<EnemyManager>.GetInstance().GetAllEnemy();
                                         foreach (var e in allEnemy) {
                                                 if (e != null && e.IsDead() == false) {
@@ -724,12 +725,12 @@ public partial class Card : Character
                                                         float rate = 0;
                                                         _card.GetAttackUpBuff(out rate, out atkUp);
                                                         SkillData data = _card.param.spSkillData;
-                                                        if (data.paramType == (int)SkillData.ParamType.ATTACK_RATIO) {
+                                                        if (data.paramType == SkillData.PARAM_PERCENT) {
                                                                 param = _card.CalcFinalAdvAttack();
                                                                 float applyParam = baseParam / 100f;      // 攻撃倍率計算
                                                                 applyParam *= aliveCharaNum;                                    // 人数分を掛ける
                                                                 rate += applyParam;
-                                                        } else if (data.paramType == (int)SkillData.ParamType.FIX_VALUE) {
+                                                        } else if (data.paramType == SkillData.PARAM_VALUE) {
                                                                 param = baseParam;
                                                                 param *= aliveCharaNum;                                         // 人数分を掛ける
                                                                 rate += 1;
@@ -785,7 +786,7 @@ public partial class Card : Character
                         base.OnReturn();
 
                         // HP全体に固定ダメージ
-                        SkillData awakeSkill = _card.CalcSpecialSkillParamUp(Card.SkillData.Type.ReduceReboundAttack);         // 覚醒ボーナス
+                        SkillData awakeSkill = _card.CalcSpecialSkillParamUp(SkillData.Type.ReduceReboundAttack);         // 覚醒ボーナス
                         int hpReduceParam = SSParam2 + awakeSkill.param2;        // 覚醒ボーナス
                         if (hpReduceParam > 0) {
                                 DeckManager.GetInstance().PartyHpReduce(1, SSParam2 + awakeSkill.param2, false);

@@ -37,7 +37,7 @@ public partial class Card : Character {
 						int attribute = skillData.MakeAttributeBit();
 						int atkVal = ASParam + asParam.param;
 						if ( ( attribute & ( 1 << target.GetAttr() ) ) != 0 ) {
-							if ( skillData.paramType == SkillData.ParamType.PerCent ) {
+							if ( skillData.paramType == SkillData.PARAM_PERCENT ) {
 								atkUpPercentageAS += atkVal / 100.0f;
 							} else {
 								atkUpValueAS += atkVal;
@@ -47,7 +47,7 @@ public partial class Card : Character {
 					break;
 					case SkillData.Type.DyingPowerUp: {
 						// 火事場覚醒
-						if ( skillData.paramType == SkillData.ParamType.PerCent ) {
+						if ( skillData.paramType == SkillData.PARAM_PERCENT ) {
 							atkUpPercentageAS += ( ASParam2 / 100.0f );
 						} else {
 							atkUpValueAS += ASParam2;
@@ -61,7 +61,7 @@ public partial class Card : Character {
 
 						// ComboNumはAS開始時の値。プレイヤの攻撃でこの値は変わらない（敵からの攻撃、攻撃再で変わる）
 						if ( comboNum >= comboUpThreshold ) {
-							if ( skillData.paramType == SkillData.ParamType.PerCent ) {
+							if ( skillData.paramType == SkillData.PARAM_PERCENT ) {
 								atkUpPercentageAS += ( comboUpValue / 100.0f );
 							} else {
 								atkUpValueAS += comboUpValue;
@@ -72,7 +72,7 @@ public partial class Card : Character {
 					case SkillData.Type.GanbleAttack: {
 						int startRatio = ASParam + asParam.param;
 						int endRatio = ASParam2 + asParam.param2;
-						if ( skillData.paramType == SkillData.ParamType.PerCent ) {
+						if ( skillData.paramType == SkillData.PARAM_PERCENT ) {
 							atkUpPercentageAS += UnityEngine.Random.Range( startRatio, endRatio ) / 100.0f;
 						} else {
 							atkUpValueAS += UnityEngine.Random.Range( startRatio, endRatio );
@@ -86,7 +86,7 @@ public partial class Card : Character {
 							 ASParam4 == target.param.breedNum ) {
 
 							int atkVal = ASParam + asParam.param;
-							if ( skillData.paramType == SkillData.ParamType.PerCent ) {
+							if ( skillData.paramType == SkillData.PARAM_PERCENT ) {
 								atkUpPercentageAS += atkVal / 100.0f;
 							} else {
 								atkUpValueAS += atkVal;
@@ -103,7 +103,7 @@ public partial class Card : Character {
 							damageRatio = ASParam2 + asParam.param2;
 						}
 
-						if ( skillData.paramType == SkillData.ParamType.PerCent ) {
+						if ( skillData.paramType == SkillData.PARAM_PERCENT ) {
 							atkUpPercentageAS += damageRatio / 100.0f;
 						} else {
 							atkUpValueAS += damageRatio;
@@ -147,7 +147,7 @@ public partial class Card : Character {
 						}
 
 						// ダメージUP加算
-						if ( skillData.paramType == SkillData.ParamType.PerCent ) {
+						if ( skillData.paramType == SkillData.PARAM_PERCENT ) {
 							atkUpPercentageAS += damageRatio / 100.0f;
 						} else {
 							atkUpValueAS += damageRatio;

@@ -299,19 +299,19 @@ public partial class Card : Character
 				string augObjKey = "LG_Mode_Fire";
 				switch(card.param.attr)
 				{
-				case (int)Enemy.Attribute.FIRE:
+				case (int)Card.Attribute.FIRE:
 					augObjKey = "LG_Mode_Fire";	
 					break;
-				case (int)Enemy.Attribute.WATER:
+				case (int)Card.Attribute.WATER:
 					augObjKey = "LG_Mode_Water";	
 					break;
-				case (int)Enemy.Attribute.THUNDER:
+				case (int)Card.Attribute.THUNDER:
 					augObjKey = "LG_Mode_Thunder";	
 					break;
-				case (int)Enemy.Attribute.DARK:
+				case (int)Card.Attribute.DARK:
 					augObjKey = "LG_Mode_Dark";	
 					break;
-				case (int)Enemy.Attribute.LIGHT:
+				case (int)Card.Attribute.LIGHT:
 					augObjKey = "LG_Mode_Light";	
 					break;
 				}
@@ -391,7 +391,7 @@ public partial class Card : Character
 				}
 
 				Enemy.Damage dmg = new Enemy.Damage();
-				dmg.attr = (int)Enemy.Attribute.LIGHT;
+				dmg.attr = (int)Card.Attribute.LIGHT;
 				dmg.val = (int)_card.param.attack;
 				enemy.AddExternalConstDamage(dmg);
 			}
@@ -516,7 +516,7 @@ public partial class Card : Character
 			SkillData skillData = card.param.spSkillData;
 			
 			m_targetList = new List<Enemy>();
-			if(skillData.target == (int)SkillData.TargetType.ALL)
+			if(skillData.target == (int)SkillData.Target.All)
 			{
 				// 全員
 				Enemy[] enemys = enemyMgr.GetAllEnemy();
@@ -665,15 +665,15 @@ public partial class Card : Character
 				GameObject obj = null;
 				switch(_card.param.attr)
 				{
-				case (int)Enemy.Attribute.FIRE:					
+				case (int)Card.Attribute.FIRE:					
 					// 赤
 					obj = (GameObject)Instantiate (Resources.Load ("Prefabs/Battle/Effect/MahoujinFire"));
 					break;
-				case (int)Enemy.Attribute.WATER:					
+				case (int)Card.Attribute.WATER:					
 					// 緑
 					obj = (GameObject)Instantiate (Resources.Load ("Prefabs/Battle/Effect/MahoujinWater"));
 					break;
-				case (int)Enemy.Attribute.THUNDER:
+				case (int)Card.Attribute.THUNDER:
 					// 青
 					obj = (GameObject)Instantiate (Resources.Load ("Prefabs/Battle/Effect/MahoujinThunder"));
 					break;

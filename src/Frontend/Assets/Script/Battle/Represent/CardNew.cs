@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
-using ServerDataDefine;
-using Friend;
 
 /// <summary>
 /// カードクラス
@@ -152,7 +150,7 @@ public partial class Card : Character
 
         private bool IsTargetAll()
         {
-            return _card.param.spSkillData.target == (int)SkillData.Target.Enemy_All;
+            return _card.param.spSkillData.target == (int)SkillData.Target.All;
         }
     }
 
@@ -892,7 +890,7 @@ public partial class Card : Character
             _card.GetAttackUpBuff(out execUpValue, out buffMag);
 
             int selfIncreaseValue = 0;
-            if (_card.param.spSkillData.paramType == (int)SkillData.TargetType.InitialValue)
+            if (_card.param.spSkillData.paramType == SkillData.PARAM_PERCENT)
             {
                 selfIncreaseValue = _card.CalcFinalAdvAttack();
             }

@@ -2,12 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Elf;
-using TcpSocket;
-using Er;
-using Er.Skill;
-using TECS;
-using SEAT;
 
 public partial class Card : Character
 {
@@ -810,11 +804,11 @@ public partial class Card : Character
         Card.Buff buff = GetBuff(Card.BuffType.Confuse);
         if (buff != null)
         {
-            if (buff.valueType == Card.Buff.ValueType.Constant)
+            if (buff.valueType == SkillData.PARAM_VALUE)
             {
                 cumadd = buff.value;
             }
-            else if (buff.valueType == Card.Buff.ValueType.Percentage)
+            else if (buff.valueType == SkillData.PARAM_PERCENT)
             {
                 cupadd = buff.value;
             }

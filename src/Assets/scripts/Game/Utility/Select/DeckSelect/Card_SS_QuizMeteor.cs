@@ -574,7 +574,7 @@ public partial class Card
             int sp = SSParam;
 
             int power = 0;
-            if (spData.paramType == (int)Card.SkillData.ParamType.ADVANCED_ATTACK)
+            if (spData.paramType == SkillData.PARAM_PERCENT)
             {
                 power = _card.CalcFinalAdvAttack();
 
@@ -586,7 +586,7 @@ public partial class Card
             }
 
             _card.targetCount = 1;
-            SkillData.ContructParam p = EnemyManager.I.MakeSpSkillDamageParam(_card, target, attr, power, addRate, extraAttack, sp, 0, (Card.SkillData.Type)spData.type, Enemy.Damage.EffectType.Invalid, false);
+            SkillData.ContructParam p = EnemyManager.I.MakeSpSkillDamageParam(_card, target, attr, power, addRate, extraAttack, sp, 0, (SkillData.Type)spData.type, Enemy.Damage.EffectType.Invalid, false);
             p.isLast = isLastAttack;
             target.AddSSDamage(p, false);
         }
@@ -929,7 +929,7 @@ public partial class Card
         /// </summary>
         bool IsTargetAll()
         {
-            return _card.param.spSkillData.target == (int)SkillData.Target.ALL;
+            return _card.param.spSkillData.target == (int)SkillData.Target.All;
         }
     }
 }
