@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityTCP;
 
 public class Coop2PModelBase : WebSocketBase
 {

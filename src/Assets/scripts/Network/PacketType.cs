@@ -103,8 +103,19 @@ public enum PACKET_TYPE_DETAIL
     KILL_MEMBER = 10004,
     CHANGE_TIME_OUT = 10006,
     SERVER_PACKET_START_ID = 100000,
+    CONFIRM_PACKET = SERVER_PACKET_START_ID,
     MEMBER_LOGIN_STATUS = 100003,
     SERVER_INIT,
     MEMBER_LOGIN_STATUS_LOCAL,
     INVALID_CONNECTION,
+}
+
+public class PacketCommonData
+{
+    // ログイン状態 (ls)
+    public enum PacketStatus
+    {
+        LOGOUT = 0,
+        LOGIN = 1,
+    }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BestHTTP;
 using UnityEngine;
 using System.Text;
-using Network;
 
 using PACKET_INFO = JSONObject;
 
