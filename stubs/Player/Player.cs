@@ -1,0 +1,128 @@
+// Stands in for the host: what Unity's player does for this game around its scripts. It makes the first scene's
+// object (SplashScreen), tells the engine stand-in what the scene "Main" holds, points the game's HOST and IMGHOST
+// at the game-server stand-in (a setting: --host URL, else the stand-in is started here on 127.0.0.1 with its
+// default data), runs the player loop until the world map is shown or --seconds pass, and prints each scene change
+// and each API path that the game calls.
+//
+// Usage: Player [--host URL] [--data FOLDER] [--port N] [--seconds N] [--quiet]
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static class Player
+{
+	// The folder of src/ that Resources.Load reads (the string table).
+	public static string ResourcesFolder
+	{
+		get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
+	}
+
+	/// <summary>
+	/// Boots the game as Unity's player does: the scene table, the settings and the first scene's object.
+	/// </summary>
+	public static void Boot(string host, string persistentDataPath)
+	{
+		Host.Reset();
+		Host.PersistentDataPath = Path.Combine(persistentDataPath, "persistent");
+		Host.TemporaryCachePath = Path.Combine(persistentDataPath, "cache");
+		Host.ResourcesPath = ResourcesFolder;
+		AbstractNetworkAction.HOST = host;
+		AbstractNetworkAction.IMGHOST = host;
+
+		Host.AddScene("Main", BuildMain);
+
+		GameObject splash = new GameObject("SplashScreen");
+		splash.AddComponent<MeshRenderer>();
+		splash.AddComponent<SplashScreen>();
+	}
+
+	// The resident objects of the scene "Main" that the code looks up there.
+	private static void BuildMain()
+	{
+		GameObject gameManager = new GameObject("GameManager");
+		GameObject gui = new GameObject("GuiManager");
+		gui.transform.parent = gameManager.transform;
+		GameObject uiCamera = new GameObject("UICamera");
+		uiCamera.transform.parent = gameManager.transform;
+		GameObject fieldCamera = new GameObject("FieldCamera");
+		fieldCamera.transform.parent = gameManager.transform;
+
+		GameManager manager = gameManager.AddComponent<GameManager>();
+		manager.GuiManager = gui;
+		manager.UICamera = uiCamera.AddComponent<Camera>();
+		manager.FieldCamera = fieldCamera.AddComponent<Camera>();
+
+		new GameObject("FaderManager").AddComponent<FaderManager>();
+		new GameObject("DialogManager").AddComponent<DialogManager>();
+		new GameObject("SoundManager").AddComponent<SoundManager>();
+		new GameObject("PlayersStatus").AddComponent<PlayersStatus>();
+		gui.AddComponent<EX2D_GUIController>();
+	}
+
+	/// <summary>
+	/// The world map is shown: the scene is WORLD and its bottom menu stands.
+	/// </summary>
+	public static bool IsWorldShown()
+	{
+		return EL_Singleton<GameManager>.IsValid()
+			&& EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.WORLD
+			&& EL_Singleton<BottomMenuManager>.IsValid();
+	}
+
+	/// <summary>
+	/// Taps the title screen, as the player does to log in.
+	/// </summary>
+	public static void TapTitle()
+	{
+		if (EL_Singleton<TitleManager>.IsValid())
+		{
+			TitleManager title = EL_Singleton<TitleManager>.I;
+			title.SendMessage("OnButtonPressed", title.GetComponentInChildren<EX2D_Button>(), SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	public static int Main(string[] args)
+	{
+		string host = null, data = null;
+		int port = 8080;
+		float seconds = 120f;
+		bool quiet = false;
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--host") host = args[++i];
+			else if (args[i] == "--data") data = args[++i];
+			else if (args[i] == "--port") port = int.Parse(args[++i]);
+			else if (args[i] == "--seconds") seconds = float.Parse(args[++i]);
+			else if (args[i] == "--quiet") quiet = true;
+		}
+
+		GameServer.GameServer server = null;
+		if (host == null)
+		{
+			server = new GameServer.GameServer(data, port).Start();
+			host = server.BaseUrl;
+		}
+
+		Host.LogToConsole = !quiet;
+		Host.SceneLoaded += name => Console.WriteLine("[scene] " + name);
+		Host.Requested += url => Console.WriteLine("[api] " + new Uri(url).AbsolutePath);
+		Boot(host, Path.Combine(Path.GetTempPath(), "player"));
+
+		GameManager.SceneState shown = GameManager.SceneState.NONE;
+		bool reached = Host.RunUntil(() =>
+		{
+			if (EL_Singleton<GameManager>.IsValid() && EL_Singleton<GameManager>.I.GetCurrentScene() != shown)
+			{
+				shown = EL_Singleton<GameManager>.I.GetCurrentScene();
+				Console.WriteLine("[scene] " + shown);
+			}
+			TapTitle();
+			return IsWorldShown();
+		}, seconds);
+
+		Console.WriteLine(reached ? "[player] the world map is shown" : "[player] stopped after " + seconds + " s");
+		if (server != null) server.Stop();
+		return reached ? 0 : 1;
+	}
+}
