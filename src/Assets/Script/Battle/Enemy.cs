@@ -472,7 +472,7 @@ public partial class Enemy : Character
             currentCard = LegendEnemyCard;
         }
 
-        if (param.attr == (int)Elements.Element.None) {
+        if (param.attr == Consts.ATTR_NONE) {
             //ノンエレメントボスならば属性アイコン生成
             CreateChangeAttributeIcon(currentCard.transform, param.attr);
             if (!isResume && EL_Singleton<QuestManager>.I.IsFirstBattle()) {
@@ -613,12 +613,12 @@ public partial class Enemy : Character
 
             string iconResourceName;
             switch (attr) { // EnemyData.param.attr
-                case (Int32)Elements.Element.Fire:      iconResourceName = "genre_Sphere3";   break;
-                case (Int32)Elements.Element.Aqua:      iconResourceName = "genre_Sphere1";  break;
-                case (Int32)Elements.Element.Wood:      iconResourceName = "genre_Sphere2";   break;
-                case (Int32)Elements.Element.Moon:      iconResourceName = "genre_Sphere8";   break;
-                case (Int32)Elements.Element.Sun:       iconResourceName = "genre_Sphere16";  break;
-                case (Int32)Elements.Element.None:      iconResourceName = "no_attribute";    break;
+                case Consts.ATTR_INDEX_F:      iconResourceName = "genre_Sphere3";   break;
+                case Consts.ATTR_INDEX_W:      iconResourceName = "genre_Sphere1";  break;
+                case Consts.ATTR_INDEX_T:      iconResourceName = "genre_Sphere2";   break;
+                case Consts.ATTR_INDEX_D:      iconResourceName = "genre_Sphere8";   break;
+                case Consts.ATTR_INDEX_L:       iconResourceName = "genre_Sphere16";  break;
+                case Consts.ATTR_NONE:      iconResourceName = "no_attribute";    break;
                 default:                                iconResourceName = "genre_Sphere3";   break;
             }
             exSprite spr = m_changeAttrIconTrans.GetComponent<exSprite>();
@@ -701,7 +701,7 @@ public partial class Enemy : Character
         }
 
         //絶対防御とフュリアスモードと非属性は色替えしない
-        if (targetCard != null && !IsAbsoluteDefense() && !IsAngryMode() && param.attr != (int)Elements.Element.None) {
+        if (targetCard != null && !IsAbsoluteDefense() && !IsAngryMode() && param.attr != Consts.ATTR_NONE) {
             targetCard.renderer.material.shader = Shader.Find("Custom/CardChara");
             targetCard.renderer.material.color = Color.white;
             iTween.ColorTo(targetCard, iTween.Hash(
@@ -764,7 +764,7 @@ public partial class Enemy : Character
 
         yield return new WaitForSeconds(TIME_DEATHWARRANT_COUNTING_COLOR_TO);
 
-        if (targetCard != null && !IsAbsoluteDefense() && !IsAngryMode() && param.attr != (int)Elements.Element.None) {
+        if (targetCard != null && !IsAbsoluteDefense() && !IsAngryMode() && param.attr != Consts.ATTR_NONE) {
             iTween.ColorTo(targetCard, iTween.Hash(
                                         "color", new Color(1f, 1f, 1f),
                                         "namedcolorvalue", "_Color",
@@ -907,7 +907,7 @@ public partial class Enemy : Character
         }
 
         // 無属性以外で適用
-        if (param.attr != (int)Elements.Element.None) {
+        if (param.attr != Consts.ATTR_NONE) {
             // 攻撃属性で判定
             if ((attrBit & (1 << param.attr)) == 0) {
                 return false;

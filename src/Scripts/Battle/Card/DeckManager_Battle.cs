@@ -252,19 +252,32 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 	#endregion
 
 	#region 反射
+	//!< 跳ね返しの相手を受け付けたカード.
+	List<Card> m_reflectionReservedCardList = new List<Card>();
+
+	//!< 跳ね返しの相手を受け付けたカードを覚える(PrepareReflection で跳ね返す).
+	public void ReserveReflection(Card card)
+	{
+		if (!m_reflectionReservedCardList.Contains(card))
+		{
+			m_reflectionReservedCardList.Add(card);
+		}
+	}
+
 	//!< 跳ね返すカードをまとめる.
 	public void PrepareReflection()
 	{
 		m_reflectionCardList.Clear();
 		m_reflectionCount = 0;
-		foreach (var card in m_cards)
+		foreach (var card in m_reflectionReservedCardList)
 		{
-			if (card.IsDead() || !card.HasReflectionTarget())
+			if (card.IsDead())
 			{
 				continue;
 			}
 			m_reflectionCardList.Add(card);
 		}
+		m_reflectionReservedCardList.Clear();
 	}
 
 	public bool HasReflection()

@@ -128,9 +128,9 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 	//################################################################
 	private ArrayList quizStack;
 	private ArrayList goodGenreQuizStack;
-	public List<QuizInfo> quizInfoList;
+	public QuizInfo[] quizInfoList = new QuizInfo[0];
 	private List<QuizData> additionalCurrentQuizList;
-	private QuizData currentQuiz;
+	public QuizData currentQuiz;
 	private Quiz.Base m_question;
 	private Quiz.Base CurrentQuestion { get { return m_question; } }
 	private SingleColor[] singleColorStack;

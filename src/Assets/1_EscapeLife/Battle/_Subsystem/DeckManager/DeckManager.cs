@@ -579,6 +579,7 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 			}
 
 			card.AddReflectionAttack(buff, enemy);
+			ReserveReflection(card);
 		}
 	}
 

@@ -404,7 +404,9 @@ public partial class Enemy : Character
     {
         Magic,
         Tackle,
-        Max
+        Max,
+        Normal = Magic,
+        NORMAL = Magic,
     }
     public enum BuffType
     {
