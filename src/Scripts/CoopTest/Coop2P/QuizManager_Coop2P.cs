@@ -8,7 +8,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 {
 	//2pcoop
 	private int		m_raidAddQuizNum	= 0;
-	private int		QuizNum	= 0;
+	public int		QuizNum	= -1;
 
 	public void SetCoop2PResumeState(State next)
 	{

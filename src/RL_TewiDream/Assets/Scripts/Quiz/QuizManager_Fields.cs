@@ -13,7 +13,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 	//################################################################
 	public const float kDefaultQuizTime = 10.0f;
 	private const float kDefaultGoodLimitTime = 3.0f;
-	private const float DefaultQuizTime = kDefaultQuizTime;
+	public const float DefaultQuizTime = kDefaultQuizTime;
 	private const float PANEL_IN_TIME = 0.3f;
 	private const float PANEL_SELECT_ACT_INTERVAL = 0.1f;
 	private const float PLAY_CAMERA_FOR_QUIZSTATE_MOVE_DURATION = 0.5f;
