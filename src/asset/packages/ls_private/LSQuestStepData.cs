@@ -47,7 +47,7 @@ public class LSTreasureQuizData
 	public int genre;
 	public int difficulty;
 	public int answerRatio;
-	public int timelimit;
+	public float timelimit;
 	public int attr;
 	public bool isBoostAttr;
 	public int spPanelType;				// 旧形式
