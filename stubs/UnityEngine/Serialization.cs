@@ -49,7 +49,6 @@ namespace UnityEngine
 			return (t.Attributes & TypeAttributes.Serializable) != 0;
 		}
 		internal static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
-		internal static bool IsPlainClass(Type t) { return !t.IsValueType && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && !IsList(t); }
 
 		internal static object NewPlain(Type t)
 		{
@@ -271,6 +270,8 @@ namespace UnityEngine
 		{
 			if (typeof(ScriptableObject).IsAssignableFrom(type) && depth > 2) return null;
 			if (owner == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) return null;
+			// a reference of no particular type is most often a prefab
+			if (type == typeof(Object)) return Placeholders.BlankPrefab(name);
 			if (type == typeof(GameObject) || type == typeof(Transform))
 			{
 				GameObject child = Child(name, owner);
@@ -297,7 +298,7 @@ namespace UnityEngine
 		internal static Object BlankAsset(Type type, string name)
 		{
 			Object o = null;
-			if (type == typeof(Object) || type == typeof(Texture) || type == typeof(Texture2D)) o = new Texture2D(8, 8);
+			if (type == typeof(Texture) || type == typeof(Texture2D)) o = new Texture2D(8, 8);
 			else if (type == typeof(AudioClip)) o = AudioClip.Blank(name);
 			else if (type == typeof(Material)) o = new Material(Shader.Find("Diffuse"));
 			else if (type == typeof(Shader)) o = Shader.Find(name);
