@@ -50,23 +50,9 @@ namespace UnityEngine
 		public static implicit operator bool(Object exists) { return IsAlive(exists); }
 
 		// Instantiate copies a GameObject with its children, components and their serialized field values.
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = Cloner.Clone(original, null);
-			Transform t = TransformOf(o);
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
-
-		static Transform TransformOf(Object o)
-		{
-			if (o is GameObject g) return g.transform;
-			if (o is Component c) return c.transform;
-			return null;
-		}
+		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null); }
+		// the copy is placed before its scripts wake
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, position, rotation); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t)

@@ -60,13 +60,13 @@ namespace UnityEngine
 	// Instantiate: a copy of an object, of a GameObject with its children and components
 	internal static class Cloner
 	{
-		internal static Object Clone(Object original, Transform parent)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject g) return CloneTree(g, parent);
+			if (original is GameObject g) return CloneTree(g, position, rotation);
 			if (original is Component c)
 			{
-				GameObject copy = CloneTree(c.m_GameObject, parent, c);
+				GameObject copy = CloneTree(c.m_GameObject, position, rotation);
 				return copy.m_Components[c.m_GameObject.m_Components.IndexOf(c)];
 			}
 			Object o = original.ShallowCopy();
@@ -74,7 +74,7 @@ namespace UnityEngine
 			return o;
 		}
 
-		static GameObject CloneTree(GameObject original, Transform parent, Component want = null)
+		static GameObject CloneTree(GameObject original, Vector3? position, Quaternion? rotation)
 		{
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceComparer.Instance);
 			GameObject root = CopyObjects(original, map);
@@ -83,16 +83,9 @@ namespace UnityEngine
 				if (p.Key is Component src && !(src is Transform)) CopyFields(src, (Component)p.Value, map);
 			Transform rt = root.transform;
 			Transform ot = original.transform;
-			if (parent != null)
-			{
-				rt.m_Parent = parent;
-				parent.m_Children.Add(rt);
-				rt.localPosition = ot.localPosition; rt.localRotation = ot.localRotation; rt.localScale = ot.localScale;
-			}
-			else
-			{
-				rt.localPosition = ot.position; rt.localRotation = ot.rotation; rt.localScale = ot.localScale;
-			}
+			rt.localPosition = position ?? ot.position;
+			rt.localRotation = rotation ?? ot.rotation;
+			rt.localScale = ot.localScale;
 			// now the copy joins the scene: Awake and OnEnable for what is active
 			List<GameObject> all = new List<GameObject>(rt.Subtree());
 			foreach (GameObject go in all)
