@@ -51,6 +51,7 @@ namespace UnityEngine
 
 		// Instantiate copies a GameObject with its children, components and their serialized field values.
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null); }
 		// the copy is placed before its scripts wake
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, position, rotation); }
 
