@@ -26,13 +26,16 @@ namespace UnityEngine
 			return found;
 		}
 
-		static MethodInfo Pick(Type type, string name, object arg, bool argGiven)
+		// the method that takes the value (or any reference when the value is null), else the one that takes nothing;
+		// a message of the loop (no value) goes only to a method that takes nothing
+		static MethodInfo Pick(Type type, string name, object arg, bool argGiven, bool loop = false)
 		{
 			MethodInfo noArg = null;
 			foreach (MethodInfo m in Find(type, name))
 			{
 				ParameterInfo[] ps = m.GetParameters();
 				if (ps.Length == 0) { if (noArg == null) noArg = m; continue; }
+				if (loop && !argGiven) continue;
 				if (arg == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(arg)) return m;
 				if (!argGiven && ps[0].IsOptional) return m;
 			}
@@ -58,11 +61,11 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static bool Call(MonoBehaviour mb, string name) { return Call(mb, name, null, false); }
-		internal static bool Call(MonoBehaviour mb, string name, object arg) { return Call(mb, name, arg, true); }
-		static bool Call(MonoBehaviour mb, string name, object arg, bool argGiven)
+		internal static bool Call(MonoBehaviour mb, string name) { return Call(mb, name, null, false, true); }
+		internal static bool Call(MonoBehaviour mb, string name, object arg) { return Call(mb, name, arg, true, true); }
+		static bool Call(MonoBehaviour mb, string name, object arg, bool argGiven, bool loop)
 		{
-			MethodInfo m = Pick(mb.GetType(), name, arg, argGiven);
+			MethodInfo m = Pick(mb.GetType(), name, arg, argGiven, loop);
 			if (m == null) return false;
 			object r = Invoke(mb, m, arg);
 			// a message written as a coroutine (Start, OnEnable, ...) runs as one
@@ -88,7 +91,7 @@ namespace UnityEngine
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.m_Destroyed) continue;
-				if (Call(mb, name, arg, arg != null)) any = true;
+				if (Call(mb, name, arg, arg != null, false)) any = true;
 			}
 			return any;
 		}
