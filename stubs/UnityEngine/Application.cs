@@ -19,8 +19,6 @@ namespace UnityEngine
 		// the game's engine: the time scale as it is set, for waits and animations that run on real time
 		public static float rawTimeScale { get { return s_TimeScale; } set { timeScale = value; } }
 
-		static float s_LevelLoadTime;
-		internal static void LevelLoaded() { s_LevelLoadTime = time; }
 
 		internal static void Advance(float dt)
 		{
@@ -33,7 +31,7 @@ namespace UnityEngine
 		}
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = s_LevelLoadTime = 0f;
+			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
 			frameCount = 0;
 			s_TimeScale = 1f;
 		}
@@ -93,28 +91,22 @@ namespace UnityEngine
 		public static void Quit() { Debug.Log("Application.Quit"); Host.QuitRequested = true; }
 
 		// scenes: the table the host fills (Host.AddScene)
-		static readonly List<string> s_SceneNames = new List<string>();
 		static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
 		static string s_LoadedLevelName = "";
-		static int s_LoadedLevel = -1;
 		static string s_Pending;
 		static AsyncOperation s_PendingOp;
 
 		public static string loadedLevelName { get { return s_LoadedLevelName; } }
-		public static int loadedLevel { get { return s_LoadedLevel; } }
 
 		internal static void AddScene(string name, Action populate)
 		{
-			if (!s_Scenes.ContainsKey(name)) s_SceneNames.Add(name);
 			s_Scenes[name] = populate;
 		}
 		internal static void ClearScenes()
 		{
-			s_SceneNames.Clear(); s_Scenes.Clear();
-			s_LoadedLevelName = ""; s_LoadedLevel = -1; s_Pending = null; s_PendingOp = null;
+			s_Scenes.Clear();
+			s_LoadedLevelName = ""; s_Pending = null; s_PendingOp = null;
 		}
-
-		static string NameOf(int index) { return index >= 0 && index < s_SceneNames.Count ? s_SceneNames[index] : null; }
 
 		// the load happens at the end of this frame
 		public static void LoadLevel(string name)
@@ -124,7 +116,6 @@ namespace UnityEngine
 			s_PendingOp = null;
 			if (!PlayerLoop.s_InFrame) FinishLoadIfAsked();
 		}
-		public static void LoadLevel(int index) { LoadLevel(NameOf(index) ?? ("#" + index)); }
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			AsyncOperation op = new AsyncOperation();
@@ -134,7 +125,6 @@ namespace UnityEngine
 			s_PendingOp = op;
 			return op;
 		}
-		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(NameOf(index) ?? ("#" + index)); }
 
 		internal static void FinishLoadIfAsked()
 		{
@@ -152,11 +142,8 @@ namespace UnityEngine
 		{
 			PlayerLoop.DestroySceneObjects();
 			s_LoadedLevelName = name;
-			s_LoadedLevel = s_SceneNames.IndexOf(name);
-			Time.LevelLoaded();
 			Host.OnSceneLoaded(name);
 			s_Scenes[name]?.Invoke();
-			PlayerLoop.SendToAll("OnLevelWasLoaded", s_LoadedLevel);
 		}
 	}
 

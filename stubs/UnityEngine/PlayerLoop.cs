@@ -207,12 +207,6 @@ namespace UnityEngine
 				if (!g.m_DontDestroyOnLoad) DestroyNow(g);
 		}
 
-		internal static void SendToAll(string message, object arg)
-		{
-			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-				if (Runs(mb)) Messages.Call(mb, message, arg);
-		}
-
 		internal static void Reset()
 		{
 			foreach (GameObject g in Roots()) DestroyNow(g);
