@@ -7,10 +7,11 @@
 //   bool RunUntil(Func<bool> done, float maxSeconds, float deltaTime = 1/30f)
 //                                                 steps until done() is true (true) or maxSeconds of game time pass (false)
 //   void Reset()                                  destroys every object; clears scenes, coroutines, invokes, time, input,
-//                                                 loaded placeholders, the PlayerPrefs cache and the handlers of
-//                                                 SceneLoaded and Logged (for tests that run one after another in one process)
+//                                                 loaded placeholders and the PlayerPrefs cache (for tests that run one
+//                                                 after another in one process); the host's handlers below stay
 //   event Action<string> SceneLoaded              each scene change, with the scene's name
 //   event Action<LogType, string> Logged          each Debug.Log/LogWarning/LogError/LogException
+//   event Action<string> Requested                each URL that a WWW asks for (HTTP or file://)
 //   settings: PersistentDataPath, TemporaryCachePath (folders; made when set), ScreenWidth, ScreenHeight,
 //             ResourcesPath (a folder read by Resources.Load before it falls back to blank placeholders),
 //             LogToConsole (Debug.Log prints to the console; true by default), QuitRequested (set by Application.Quit)
@@ -43,6 +44,7 @@ namespace UnityEngine.StandIn
 
 		public static event Action<string> SceneLoaded;
 		public static event Action<LogType, string> Logged;
+		public static event Action<string> Requested;
 
 		public static readonly List<Touch> Touches = new List<Touch>();
 		public static Vector3 MousePosition { get; set; }
@@ -80,14 +82,18 @@ namespace UnityEngine.StandIn
 			MouseButtons.Clear();
 			MousePosition = Vector3.zero;
 			QuitRequested = false;
-			SceneLoaded = null;
-			Logged = null;
 		}
 
 		internal static void OnSceneLoaded(string name)
 		{
 			Action<string> h = SceneLoaded;
 			if (h != null) h(name);
+		}
+
+		internal static void OnRequested(string url)
+		{
+			Action<string> h = Requested;
+			if (h != null) h(url);
 		}
 
 		internal static void Write(LogType type, string text, string stackTrace)

@@ -29,6 +29,7 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			StandIn.Host.OnRequested(url);
 			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
 				m_Task = Task.Run(() => ReadFile(url.Substring(7)));
