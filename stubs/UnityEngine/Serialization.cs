@@ -217,6 +217,9 @@ namespace UnityEngine
 			if (s_Filling == null) s_Filling = new List<Component>();
 			if (s_Filling.Count > 8) return;
 			s_Filling.Add(c);
+			// the engine's own holders: a blank clip, as a saved prefab holds one
+			if (c is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = c.name };
+			if (c is AudioSource audio && audio.clip == null) audio.clip = AudioClip.Blank(c.name);
 			try
 			{
 				foreach (FieldInfo f in Serialized.Fields(c.GetType()))
