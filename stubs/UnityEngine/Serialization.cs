@@ -220,6 +220,7 @@ namespace UnityEngine
 			// the engine's own holders: a blank clip, as a saved prefab holds one
 			if (c is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = c.name };
 			if (c is AudioSource audio && audio.clip == null) audio.clip = AudioClip.Blank(c.name);
+			if (c is Renderer r && r.sharedMaterial == null) r.sharedMaterial = (Material)BlankAsset(typeof(Material), c.name);
 			try
 			{
 				foreach (FieldInfo f in Serialized.Fields(c.GetType()))
@@ -296,7 +297,7 @@ namespace UnityEngine
 			Object o = null;
 			if (type == typeof(Texture) || type == typeof(Texture2D)) o = new Texture2D(8, 8);
 			else if (type == typeof(AudioClip)) o = AudioClip.Blank(name);
-			else if (type == typeof(Material)) o = new Material(Shader.Find("Diffuse"));
+			else if (type == typeof(Material)) o = new Material(Shader.Find("Diffuse")) { mainTexture = new Texture2D(8, 8) };
 			else if (type == typeof(Shader)) o = Shader.Find(name);
 			else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) { o = ScriptableObject.CreateInstance(type); FillPlain(o, null, 1); }
 			else if (!type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
