@@ -426,7 +426,7 @@ public partial class Card : Character
 	public int GetMaxDamageAccumulatedValue()
 	{
 		SkillData skillData = GetSpSkillData();
-		if (skillData == null || skillData.type != (int)SkillData.ACTION_TYPE.DAMAGE_ACCUMULATION || IsCopyActionSkill())
+		if (skillData == null || skillData.type != (int)SkillData.Type.DamageAccumulationAttack || IsCopyActionSkill())
 		{
 			return 0;
 		}
@@ -450,7 +450,7 @@ public partial class Card : Character
 		}
 
 		SkillData skillData = GetSpSkillData();
-		if (skillData == null || skillData.type != (int)SkillData.ACTION_TYPE.DAMAGE_ACCUMULATION || IsCopyActionSkill())
+		if (skillData == null || skillData.type != (int)SkillData.Type.DamageAccumulationAttack || IsCopyActionSkill())
 		{
 			ResetDamageAccumulatedValue();
 			return;

@@ -578,7 +578,7 @@ public partial class Card : Character {
                 yield return new WaitForEndOfFrame();
             }
 
-            GameObject effectOneShot = _card.CreateSpSupportEffect( "EF_CH_SpecialSupport_3D_CharaAll", showSE: true );
+            GameObject effectOneShot = _card.CreateSpSupportEffect( "EF_CH_SpecialSupport_3D_CharaAll", isAttachNotify: true );
             if( effectOneShot != null ) {
                 Transform trs = effectOneShot.transform;
                 trs.localPosition = Vector3.zero;

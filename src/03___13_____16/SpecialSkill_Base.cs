@@ -1093,7 +1093,7 @@ public abstract class SpecialSkill_Base
 
     private bool IsSpSkillTargetSingleEnemy()
     {
-        if ((SkillData.Target)_card.param.spSkillData.target == SkillData.Target.EnemySingle)
+        if ((SkillData.Target)_card.param.spSkillData.target == SkillData.Target.One)
         {
             return true;
         }

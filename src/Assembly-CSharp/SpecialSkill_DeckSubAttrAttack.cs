@@ -135,7 +135,7 @@ class SpecialSkill_DeckSubAttrAttack : Card.SpecialSKill_CmdBase
 
 		// スキルデータの取得
 		SkillData skillData = _card.param.spSkillData;
-		bool isTargetAll = (skillData.target == (int)SkillData.Target.ALL);
+		bool isTargetAll = (skillData.target == (int)SkillData.Target.All);
 
 		// 攻撃をする側が防衛ルームプレイヤ側だった場合
 		if( GameManager.I.IsDefender() ||
@@ -768,7 +768,7 @@ class SpecialSkill_DeckSubAttrAttack : Card.SpecialSKill_CmdBase
 
 		int finalParam = 0;
 
-		if (skillData.paramType == (int)SkillData.ParamType.ADVANTAGE_ATTACK)
+		if (skillData.paramType == SkillData.PARAM_PERCENT)
 		{
 			finalParam = _card.CalcFinalAdvAttack();
 

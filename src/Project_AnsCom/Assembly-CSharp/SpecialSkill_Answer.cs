@@ -30,28 +30,28 @@ class SpecialSkill_Answer : SpecialSkill_Base
         if ( quizManager != null )
         {
             int quizType = quizManager.GetCurrentQuizType();
-            if ( quizType == ( int )QuizManager.QuestType.ChangeChara )
+            if ( quizType == ( int )Quiz.Type.ChangeChara )
             {
                 // チェンジキャラクイズの場合
                 SetUpOnChangeCharaQuiz();
             }
-            else if ( quizType == ( int )QuizManager.QuestType.Timing )
+            else if ( quizType == ( int )Quiz.Type.Slide )
             {
                 SetUpOnSlideQuiz();
             }
-            else if ( quizType == ( int )QuizManager.QuestType.LineMatching )
+            else if ( quizType == ( int )Quiz.Type.LineMatching )
             {
                 SetUpOnLineMatching();
             }
-            else if ( quizType == ( int )QuizManager.QuestType.MultiAnswers )
+            else if ( quizType == ( int )Quiz.Type.Multi )
             {
                 SetUpOnMultiAnswers();
             }
-            else if (quizType == (int)QuizManager.QuestType.JudgeGroup )
+            else if (quizType == (int)Quiz.Type.JudgeGroup )
             {
                 SetUpOnJudgeGroup();
             }
-            else if ( quizType == ( int )QuizManager.QuestType.TraceChara )
+            else if ( quizType == ( int )Quiz.Type.TraceChara )
             {
                 SetUpOnTraceChara();
             }

@@ -1104,7 +1104,7 @@ public partial class Card : Character
         _attackType = AttackType.Single;
         _attackTargetDamping = SkillData.TargetDamping.TargetCount;
 
-        Utils.DeactivateChildren(ball.line.gameObject);
+        Utils.DeactivateChildren(ball.line.gameObject, false);
 
         // スキル演出用-------------------------------
         // 実行スキル用

@@ -201,7 +201,7 @@ public partial class Card : Character
     {
         SkillData skilData = GetSpSkillData();
         if (skilData == null
-            || skilData.type != SkillData.SkillType.RecoverAccumulated
+            || skilData.type != (int)SkillData.Type.RecoverAccumulationAttack
             || IsCopyActionSkill())
         {
             return 0;
@@ -228,7 +228,7 @@ public partial class Card : Character
         //お不正データの場合初期化する.
         SkillData skilData = GetSpSkillData();
         if (skilData == null
-            || skilData.type != SkillData.SkillType.RecoverAccumulated
+            || skilData.type != (int)SkillData.Type.RecoverAccumulationAttack
             || IsCopyActionSkill())
         {
             ResetRecoverAccumulatedValue();

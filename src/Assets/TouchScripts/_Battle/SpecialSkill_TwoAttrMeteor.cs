@@ -188,7 +188,7 @@ class SpecialSkill_TwoAttrMeteor : SpecialSkill_HPReduceAttack
 		int subAttr = _card.param.GetSubAttribute();
 
 		_card.GetAttackUpBuff(out m_tmpPercentage, out m_tmpValue);
-		if (m_spSkillData.paramType == (int)SkillData.ParamType.StaticAttackUpAS)
+		if (m_spSkillData.paramType == SkillData.PARAM_PERCENT)
 		{
 			m_tmpAttack = _card.CalcFinalAdvAttack();
 		}
@@ -628,6 +628,6 @@ class SpecialSkill_TwoAttrMeteor : SpecialSkill_HPReduceAttack
 	/// </summary>
 	private bool IsAttackAll()
 	{
-		return m_spSkillData.target == (int)SkillData.Target.AllCard;
+		return m_spSkillData.target == (int)SkillData.Target.All;
 	}
 }

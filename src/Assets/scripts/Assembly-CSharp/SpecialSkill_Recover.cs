@@ -150,11 +150,11 @@ public class SpecialSkill_Recover : SpecialSkill_Base
 		}
 		if (SkillData.IsTargetPartyMemberSingle(_card.param.spSkillData.target) && EL_Singleton<QuizManager>.GetInstance() != null)
 		{
-			EL_Singleton<DeckManager>.I.Recover(EL_Singleton<QuizManager>.I.GetSkillSingleTarget(), _card.param.spSkillData.paramType, num, MakeAttributeBit());
+			EL_Singleton<DeckManager>.I.Recover(EL_Singleton<QuizManager>.I.GetSkillSingleTarget(), _card.param.spSkillData.paramType, num, MakeAttributeBit(), true);
 		}
 		else
 		{
-			EL_Singleton<DeckManager>.GetInstance().RecoverParty(_card.param.spSkillData.paramType, num, MakeAttributeBit());
+			EL_Singleton<DeckManager>.GetInstance().RecoverParty(_card.param.spSkillData.paramType, num, MakeAttributeBit(), true);
 		}
 		if (_card.healFlash != null)
 		{

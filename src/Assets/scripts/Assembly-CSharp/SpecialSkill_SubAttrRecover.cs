@@ -12,7 +12,7 @@ public class SpecialSkill_SubAttrRecover : SpecialSkill_Recover
 		SkillData skillData = _card.CalcSpecialSkillParamUp(SkillData.Type.SubAttrRecover);
 		num += skillData.param;
 		num2 += skillData.param3;
-		EL_Singleton<DeckManager>.GetInstance().SubAttrPartyRecover(_card.param.spSkillData.paramType, num, num2, MakeAttributeBit(), sSParam);
+		EL_Singleton<DeckManager>.GetInstance().SubAttrPartyRecover(_card.param.spSkillData.paramType, num, num2, MakeAttributeBit(), sSParam, true);
 		if (_card.healFlash != null)
 		{
 			_card.healFlash.transform.parent = _card.CardCharaBig.gameObject.transform;

@@ -496,19 +496,19 @@ public class SpecialSkill_Attack : SpecialSkill_Base
 		
 		int attr = -1;
 		if( skillData.fire != 0 ){
-			attr = (int)SkillData.Attr.Fire;
+			attr = (int)Card.Attribute.FIRE;
 		}
 		else if( skillData.water != 0 ){
-			attr = (int)SkillData.Attr.Water;
+			attr = (int)Card.Attribute.WATER;
 		}
 		else if( skillData.thunder != 0 ){
-			attr = (int)SkillData.Attr.Thunder;
+			attr = (int)Card.Attribute.THUNDER;
 		}
 		else if( skillData.dark != 0 ) { // 闇
-			attr = (int)SkillData.Attr.Dark;
+			attr = (int)Card.Attribute.DARK;
 		}
 		else if( skillData.light != 0 ) { // 光
-			attr = (int)SkillData.Attr.Light;
+			attr = (int)Card.Attribute.LIGHT;
 		}
 
         _card.targetCount = 1;
@@ -564,19 +564,19 @@ public class SpecialSkill_Attack : SpecialSkill_Base
 
 			int attr;
 			if( _card.param.spSkillData.fire != 0 ){
-				attr = (int)SkillData.Attr.Fire;
+				attr = (int)Card.Attribute.FIRE;
 			}
 			else if( _card.param.spSkillData.water != 0 ){
-				attr = (int)SkillData.Attr.Water;
+				attr = (int)Card.Attribute.WATER;
 			}
 			else if( _card.param.spSkillData.thunder != 0 ){
-				attr = (int)SkillData.Attr.Thunder;
+				attr = (int)Card.Attribute.THUNDER;
 			}
 			else if( _card.param.spSkillData.dark != 0 ) { // 闇
-				attr = (int)SkillData.Attr.Dark;
+				attr = (int)Card.Attribute.DARK;
 			}
 			else if( _card.param.spSkillData.light != 0 ) { // 光
-				attr = (int)SkillData.Attr.Light;
+				attr = (int)Card.Attribute.LIGHT;
 			}
 			else {
 				attr = -1;

@@ -43,7 +43,7 @@ public abstract class SpecialSkill_AccumulationAttack : Card.SpecialSKill_CmdBas
         }
 
         // ターゲットの構築
-        if ( skillData.target == ( int )SkillData.TargetType.ALL )
+        if ( skillData.target == ( int )SkillData.Target.All )
         {
             Enemy[] enemys = EL_Singleton<EnemyManager>.I.GetAllEnemy();
             for ( int i = 0; i < enemys.Length; ++i )
@@ -240,7 +240,7 @@ public abstract class SpecialSkill_AccumulationAttack : Card.SpecialSKill_CmdBas
         int effectIntValue = 0;
         int effectPassValue = Mathf.FloorToInt( effectValue );
         //全パラメータ共通化
-        if ( skillData.paramType == ( int )SkillData.PramType.RATE )
+        if ( skillData.paramType == SkillData.PARAM_PERCENT )
         {
             effectIntValue = this._card.CalcFinalAdvAttack();
             ExAttBuff += effectValue / 100.0f;

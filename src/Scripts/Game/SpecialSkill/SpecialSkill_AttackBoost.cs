@@ -1,5 +1,4 @@
 using UnityEngine;
-using Active;
 
 /// <summary>
 /// 攻撃ブーストスキル
@@ -29,7 +28,7 @@ class SpecialSkill_AttackBoost : SpecialSkill_Recover {
     protected override void SetupHealLine()
     {
         SkillData skillData = _card.param.spSkillData;
-        if (skillData.target == SkillData.TargetType.CardChara) {
+        if (skillData.target == (int)SkillData.Target.Own) {
             // 自分のキャラに効果
             _card.AttackUpEffectOnCardChara();
         } else {
@@ -70,7 +69,7 @@ class SpecialSkill_AttackBoost : SpecialSkill_Recover {
         switch (m_state)
         {
             case 1:
-                 if (_card.param.spSkillData.target != SkillData.TargetType.CardChara)
+                 if (_card.param.spSkillData.target != (int)SkillData.Target.Own)
                  {
                      if (base.Action())
                      {
@@ -113,7 +112,7 @@ class SpecialSkill_AttackBoost : SpecialSkill_Recover {
             param += skill_rate.param;
             param5 += skill_rate.param3;
 
-            if (skillData.target == SkillData.TargetType.CardChara)
+            if (skillData.target == (int)SkillData.Target.Own)
             {
                 manager.SetupSpecialAttackBoost(_card, param, param2, attribute, param5);
             }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Active;
 
 /// <summary>
 /// 属性シャッフルスキル

@@ -200,10 +200,10 @@ public class SpecialSkill_MultiAttrPowerUp : SpecialSkill_Recover
 		// パワーアップルート
 		if (0 == param.target)
 		{
-			dm.SetupSpecialPowerUp(_card, type, powerUpValue, times, attackValue, (int)DeckManager.Attr.ALL, -1, isDispAtk);
+			dm.SetupSpecialPowerUp(_card, type, powerUpValue, times, attackValue, Consts.CARD_ATTR_BIT_FWTDL, -1, isDispAtk);
 			if (0 < attackBitAttr)
 			{
-				dm.SetupSpecialAttackBoost(_card, attackBitAttr, 1, (int)DeckManager.Attr.ALL, animNo);
+				dm.SetupSpecialAttackBoost(_card, attackBitAttr, 1, Consts.CARD_ATTR_BIT_FWTDL, animNo);
 			}
 		}
 		else if (1 == param.target)

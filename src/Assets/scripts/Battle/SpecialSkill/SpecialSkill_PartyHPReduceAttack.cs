@@ -164,7 +164,7 @@ class SpecialSkill_PartyHPReduceAttack : SpecialSkill_Attack
 	{
 		_card.CardCharaBig.GetComponent<BattleCameraRotateXY>().enabled = true;
 		Enemy target = null;
-		if (_card.param.spSkillData.target == (int)SkillData.Target.ENEMY_ALL)
+		if (_card.param.spSkillData.target == (int)SkillData.Target.All)
 		{
 			foreach (Enemy e in EL_Singleton<EnemyManager>.GetInstance().enemys)
 			{
@@ -208,7 +208,7 @@ class SpecialSkill_PartyHPReduceAttack : SpecialSkill_Attack
 	private void PrepareAttackEffectClaw()
 	{
 		EnemyManager em = EL_Singleton<EnemyManager>.GetInstance();
-		if (_card.param.spSkillData.target == (int)SkillData.Target.ENEMY_ALL)
+		if (_card.param.spSkillData.target == (int)SkillData.Target.All)
 		{
 			float emissionTimer = 0.0f;
 			bool _isAlive = false;

@@ -12,7 +12,7 @@ class SpecialSkill_PercentageAttack : SpecialSkill_Attack
 		Enemy targetEnemy = null;
 
 		_card.targetCount = 1;
-		if (_card.param.spSkillData.target == (int)SkillData.Target.STATUS)
+		if (_card.param.spSkillData.target == (int)SkillData.Target.One)
 		{
 			targetEnemy = _card.GetFinalTarget();
 		}

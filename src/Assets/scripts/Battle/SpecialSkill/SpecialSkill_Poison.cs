@@ -42,7 +42,7 @@ class SpecialSkill_Poison : SpecialSkill_Attack
 					effectRate += param.param;
 					SkillData skill_param = _card.param.spSkillData;
 					int hpReducePercent = SSParam3 + param.param3;
-					e.SetupBuff(Enemy.BuffType.Poison, effectRate, skill_param.paramType, (int)DeckManager.Attr.ALL, hpReducePercent);
+					e.SetupBuff(Enemy.BuffType.Poison, effectRate, skill_param.paramType, Consts.CARD_ATTR_BIT_FWTDL, hpReducePercent);
 					e.CheckSkillCounter(_card, SkillData.Type.Poison);
 				}
 			}

@@ -12,7 +12,7 @@ public partial class Card : Character
     {
         // 敵選択後に呼ぶ
         private SkillData.ContructParam CalcContractParam(
-            SkillData skillData, Enemy target, bool isSub
+            SkillData skillData, Enemy target, bool isSub = false
         )
         {
             // 攻撃力計算
@@ -88,7 +88,7 @@ public partial class Card : Character
         #endregion
 
         #region Target
-        private Enemy GetSlashFinalTarget(bool isSub)
+        private Enemy GetSlashFinalTarget(bool isSub = false)
         {
             var enemy = _card.ManualTarget;
             var fromSelect = !_card.isTargeting;

@@ -488,7 +488,7 @@ public partial class Card : Character {
 				attackType        = AttackType.All;
 				this.reduceGuardParam   = ASParam2;
 				reduceGuardParamType    = skillData.paramType;
-				attackTargetDamping = (SkillData.TargetDamping) ((skillData.type == (int)SkillData.Type.ASAttackAllSplit) ? (int)SkillData.TargetDamping.TargetCount : (int)SkillData.TargetDamping.AttackValue);
+				attackTargetDamping = (SkillData.TargetDamping) ((skillData.type == (int)SkillData.Type.ASAttackAllSplit) ? (int)SkillData.TargetDamping.TargetCount : (int)SkillData.TargetDamping.None);
 				break;
 			}
 			case SkillData.Type.AttributeAttackUp:	// 属性攻撃力UP（属性強化SS対応用）

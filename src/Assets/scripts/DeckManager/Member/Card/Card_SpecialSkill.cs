@@ -518,7 +518,7 @@ public partial class Card : Character
         }
 
         /********************************************************************/
-        private class SpecialSkill_ReduceReboundAttack : SpecialSKill_CmdBase
+        private partial class SpecialSkill_ReduceReboundAttack : SpecialSKill_CmdBase
         {
                 const float EFFECT_START_TIME = 0;
                 const float BEAM_EFFECT_TIME = 4.43f;

@@ -680,7 +680,7 @@ public partial class Card : Character
         private void CommandPreAction()
         {
             m_calcDamageCount = 0;
-            for (int i = 0; i < m_quizManager.quizInfoList.Length; i++) 
+            for (int i = 0; i < m_quizManager.quizInfoList.Count; i++) 
             {
                 if (m_quizManager.CheckGenrePanelAbnormal(i))
                     continue;
@@ -694,7 +694,7 @@ public partial class Card : Character
             m_firstEffectParent.SetActive(true);
 
             GameObject cardRes = m_firstEffectParent.transform.Find("01_Card").gameObject;
-            Utils.SetTexture(cardRes, "Card", _card.param.bigTexture);
+            Utils.SetTexture(cardRes, "Card", _card.param.bigTexture, "_MainTex");
 
             m_locatorRoot = m_secondEffectParent.transform.Find(LOCATOR_ROOT_NAME).gameObject;
             m_blurLocatorRoot = m_locatorRoot.transform.Find(BLUR_ROOT_NAME).gameObject;

@@ -258,7 +258,8 @@ public class SkillData : AbstractData
         ///<summary>パネル爆弾</summary>
         PanelBomber,
         // 119
-        BLANK119,
+        /// <summary>ヘイスト(チャージ済み)</summary>
+        HasteCharged,
         // 120
         BLANK120,
         // 121
@@ -603,7 +604,8 @@ public class SkillData : AbstractData
         SingleAttrCountRate,
         IsFinalAttack, // 最後の攻撃か
         DeckAttrCountRate,
-        MainSubAttrMatchCountRate
+        MainSubAttrMatchCountRate,
+        DefeatEnemyCount, // スペシャルスキルで倒した敵の数
     }
 
     public enum VALUE_TYPE

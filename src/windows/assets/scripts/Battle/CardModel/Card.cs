@@ -760,7 +760,7 @@ public partial class Card : Character
                 }
                 break;
 
-            case EnemySkillData.ConfuseType.OnlyEnemy:
+            case EnemySkillData.ConfuseType.RandomEnemy:
                 TargetCardByConfuse = null;
                 break;
 
@@ -1180,7 +1180,7 @@ public partial class Card : Character
         BGColorTweener btc = EL_Singleton<BGColorTweener>.GetInstance();
         if (btc != null)
         {
-            btc.TweenMulBGColorFromDefault(inColor, intervalFrame1);
+            btc.TweenMulBGColorFromDefault(inColor, intervalFrame1, 0f);
             btc.TweenMulBGColorToDefault(inColor, intervalFrame2, keepFrame + intervalFrame1);
         }
     }
