@@ -7,12 +7,12 @@
 //   bool RunUntil(Func<bool> done, float maxSeconds, float deltaTime = 1/30f)
 //                                                 steps until done() is true (true) or maxSeconds of game time pass (false)
 //   void Reset()                                  destroys every object; clears scenes, coroutines, invokes, time, input,
-//                                                 loaded placeholders and the PlayerPrefs cache (for tests in one process)
+//                                                 loaded placeholders, the PlayerPrefs cache and the handlers of
+//                                                 SceneLoaded and Logged (for tests that run one after another in one process)
 //   event Action<string> SceneLoaded              each scene change, with the scene's name
 //   event Action<LogType, string> Logged          each Debug.Log/LogWarning/LogError/LogException
 //   settings: PersistentDataPath, TemporaryCachePath (folders; made when set), ScreenWidth, ScreenHeight,
 //             ResourcesPath (a folder read by Resources.Load before it falls back to blank placeholders),
-//             Version, BundleIdentifier (Application.version, bundleIdentifier),
 //             LogToConsole (Debug.Log prints to the console; true by default), QuitRequested (set by Application.Quit)
 //   input: Touches (the touches that Input reports this frame), MousePosition, MouseButtons (held buttons)
 using System;
@@ -38,8 +38,6 @@ namespace UnityEngine.StandIn
 		public static string ResourcesPath { get; set; }
 		public static int ScreenWidth { get; set; } = 640;
 		public static int ScreenHeight { get; set; } = 1136;
-		public static string Version { get; set; } = "1.0.0";
-		public static string BundleIdentifier { get; set; } = "com.example.game";
 		public static bool LogToConsole { get; set; } = true;
 		public static bool QuitRequested { get; set; }
 
@@ -82,6 +80,8 @@ namespace UnityEngine.StandIn
 			MouseButtons.Clear();
 			MousePosition = Vector3.zero;
 			QuitRequested = false;
+			SceneLoaded = null;
+			Logged = null;
 		}
 
 		internal static void OnSceneLoaded(string name)

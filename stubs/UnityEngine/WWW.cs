@@ -12,7 +12,7 @@ namespace UnityEngine
 {
 	public sealed class WWW : IDisposable, IPolledYield
 	{
-		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = true }) { Timeout = TimeSpan.FromSeconds(100) };
+		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseCookies = false, UseProxy = false, AllowAutoRedirect = true }) { Timeout = TimeSpan.FromSeconds(100) };
 		static readonly List<Task> s_Pending = new List<Task>();
 
 		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
@@ -29,6 +29,12 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+			{
+				m_Task = Task.Run(() => ReadFile(url.Substring(7)));
+				lock (s_Pending) s_Pending.Add(m_Task);
+				return;
+			}
 			HttpRequestMessage req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
 			if (postData != null)
 			{
@@ -47,6 +53,14 @@ namespace UnityEngine
 				}
 			m_Task = Send(req);
 			lock (s_Pending) s_Pending.Add(m_Task);
+		}
+
+		// a file:// URL reads the local file
+		void ReadFile(string path)
+		{
+			try { m_Bytes = File.ReadAllBytes(Uri.UnescapeDataString(path)); }
+			catch (Exception) { m_Error = "Couldn't open file " + path; }
+			finally { m_Done = true; }
 		}
 
 		async Task Send(HttpRequestMessage req)
@@ -87,8 +101,6 @@ namespace UnityEngine
 		public bool isDone { get { return m_Done; } }
 		bool IPolledYield.Done { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0.5f; } }
-		public float uploadProgress { get { return m_Done ? 1f : 0.5f; } }
-		public int bytesDownloaded { get { return m_Done ? m_Bytes.Length : 0; } }
 		public int size { get { return m_Done ? m_Bytes.Length : 0; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
@@ -98,10 +110,6 @@ namespace UnityEngine
 		public Texture2D textureNonReadable { get { return texture; } }
 		public AssetBundle assetBundle { get { return new AssetBundle(); } }
 		public AudioClip audioClip { get { return AudioClip.Blank(url); } }
-		public AudioClip GetAudioClip(bool threeD) { return audioClip; }
-		public AudioClip GetAudioClip(bool threeD, bool stream) { return audioClip; }
-		public void LoadImageIntoTexture(Texture2D tex) { }
-		public ThreadPriority threadPriority { get; set; }
 
 		public void Dispose()
 		{
@@ -139,7 +147,6 @@ namespace UnityEngine
 		static bool IsHex(char c) { return Uri.IsHexDigit(c); }
 	}
 
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
 	public sealed class WWWForm
 	{
