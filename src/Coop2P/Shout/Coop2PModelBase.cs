@@ -2,6 +2,11 @@ using System.Collections.Generic;
 
 public class Coop2PModelBase : WebSocketBase
 {
+	public static readonly string PKT_C2_STATE = "c2st";							// 状態
+	public static readonly string PKT_C2_RECEIVE_ID = "c2rid";						// 受信者ID
+	public static readonly string PKT_C2_ENEMY_INDEX = "c2ei";						// 敵の番号
+	public static readonly string PKT_C2_FINISHED_MEMBER_REFLECTION = "c2fmr";		// メンバーの反射攻撃送信完了
+
 	public int RoomID
 	{
 		get;

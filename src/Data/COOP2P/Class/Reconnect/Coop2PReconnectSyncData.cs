@@ -69,6 +69,7 @@ public class Coop2PReconnectSyncData : Coop2PSocketDataBase
 			{
 				for(int i = 0; i < m_quizList.Count; ++i)
 				{
+					quizModel.data = m_quizList[i];
 					QuizArray.Add(quizModel.Serialize(isHostSave));
 				}
 			}

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using RaidDamageSimulator;
+using static RaidDamageSimulator;
 
 public class RaidSkillAttackData : RaidSkillData
 {

@@ -1,0 +1,16 @@
+// スタンプシャウト
+public class NewShoutData : ReceiveDataBase
+{
+	public int shoutID;		// スタンプID
+	public int shoutType;	// スタンプの種類
+
+	public NewShoutData()
+	{
+	}
+
+	public override void Deserialize( JSONObject jsonObj )
+	{
+		shoutID = jsonObj.GetInt( WebSocketBase.PKT_K_NEW_SHOUT_ID, 0 );
+		shoutType = jsonObj.GetInt( WebSocketBase.PKT_K_NEW_SHOUT_TYPE, 0 );
+	}
+}
