@@ -49,14 +49,14 @@ public class ExAwakeSupporterSkill_ChainSlash : ExAwakeSupporterSkillBase {
       ExAwakeSupporterSkillActionBase attackAction = new ExAwakeSupporterSkillActionBase();
       int currentStepAddChainNum = slashChainNum[i];
 
-      if (m_skillData.target == (int)SkillData.Target.ALL) {
+      if (m_skillData.target == (int)SkillData.Target.All) {
         System.Collections.Generic.List<Enemy> targetList = new System.Collections.Generic.List<Enemy>();
         var allEnemies = EnemyManager.I.GetAllEnemy();
         for (int j = 0, jMax = allEnemies.Length; j < jMax; ++j) {
           var enemy = allEnemies[j];
           if (!enemy.IsDead() && !enemy.IsDeathContruct()) {
             int singleSlashDamage = Utils.CalculateSSDamageIgnoreCombo(m_skillData.param, 0, skillAttr, enemy.param.attr, 1.0f, SkillData.Type.Attack);
-            int fixedSingleSlashDamage = enemy.FixDamageWithBuff(singleSlashDamage, skillAttr);
+            int fixedSingleSlashDamage = enemy.FixDamageWithBuff(singleSlashDamage, skillAttr, false, null);
             enemy.contractDamage += fixedSingleSlashDamage;
           }
           targetList.Add(enemy);
@@ -83,7 +83,7 @@ public class ExAwakeSupporterSkill_ChainSlash : ExAwakeSupporterSkillBase {
             }
           }
         });
-      } else if (m_skillData.target == (int)SkillData.Target.ONE) {
+      } else if (m_skillData.target == (int)SkillData.Target.One) {
         Enemy target = GetFinalTarget(skillAttr);
         if (EnemyManager.I.IsDeadOrDeathContractWithoutRevival() && bufferdTargetForEnemyDead != null) {
           target = bufferdTargetForEnemyDead;
@@ -95,7 +95,7 @@ public class ExAwakeSupporterSkill_ChainSlash : ExAwakeSupporterSkillBase {
         
         if (!target.IsDead() && !target.IsDeathContruct()) {
           int singleSlashDamage = Utils.CalculateSSDamageIgnoreCombo(m_skillData.param, 0, skillAttr, target.param.attr, 1.0f, SkillData.Type.Attack);
-          int fixedSingleSlashDamage = target.FixDamageWithBuff(singleSlashDamage, skillAttr);
+          int fixedSingleSlashDamage = target.FixDamageWithBuff(singleSlashDamage, skillAttr, false, null);
           target.contractDamage += fixedSingleSlashDamage;
         }
 

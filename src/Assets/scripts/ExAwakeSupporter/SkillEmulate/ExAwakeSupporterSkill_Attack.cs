@@ -23,7 +23,7 @@ public class ExAwakeSupporterSkill_Attack : ExAwakeSupporterSkillBase {
     bool needDamageEffect = !setupParam.isImmediate;
     targetList = new System.Collections.Generic.List<Enemy>();
 
-    if (m_skillData.target == (int)SkillData.Target.ALL) {
+    if (m_skillData.target == (int)SkillData.Target.All) {
       var allEnemies = EnemyManager.GetInstance().GetAllEnemy();
       for (int i = 0, iMax = allEnemies.Length; i < iMax; ++i) {
         var enemy = allEnemies[i];
@@ -32,7 +32,7 @@ public class ExAwakeSupporterSkill_Attack : ExAwakeSupporterSkillBase {
         }
         targetList.Add(enemy);
       }
-    } else if (m_skillData.target == (int)SkillData.Target.ONE) {
+    } else if (m_skillData.target == (int)SkillData.Target.One) {
       Enemy tempTarget = null;
       var aliveCard = DeckManager.I.GetAliveCards();
       if (aliveCard != null && aliveCard.Count > 0) {

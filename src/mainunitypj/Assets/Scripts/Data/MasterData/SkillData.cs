@@ -261,7 +261,8 @@ public class SkillData : AbstractData
         /// <summary>ヘイスト(チャージ済み)</summary>
         HasteCharged,
         // 120
-        BLANK120,
+        /// <summary>宝集め: 集めた値でダメージ(援軍スキル)</summary>
+        CollectTreasureUseSkill,
         // 121
         BLANK121,
         // 122
