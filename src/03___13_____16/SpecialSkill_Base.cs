@@ -694,25 +694,25 @@ public abstract class SpecialSkill_Base
 
                 case Card.PostActionType.HpRecoverOwnValue:
                     {
-                        thisCard.RecoverHp(postActionValue, ItemData.SrcType.Status);
+                        thisCard.RecoverHp(postActionValue, Consts.CARD_ATTR_BIT_FWTDL, true, true);
                         break;
                     }
 
                 case Card.PostActionType.HpRecoverOwnPercentage:
                     {
-                        thisCard.RecoverHp((int)((deckData.health * (postActionValue / 100f))), ItemData.SrcType.Status);
+                        thisCard.RecoverHp((int)((deckData.health * (postActionValue / 100f))), Consts.CARD_ATTR_BIT_FWTDL, true, true);
                         break;
                     }
 
                 case Card.PostActionType.HpRecoverPartyValue:
                     {
-                        deckManager.RecoverParty(2, postActionValue, ItemData.SrcType.Status);
+                        deckManager.RecoverParty(2, postActionValue, Consts.CARD_ATTR_BIT_FWTDL, true);
                         break;
                     }
 
                 case Card.PostActionType.HpRecoverPartyPercentage:
                 {
-                    deckManager.RecoverParty(1, postActionValue, ItemData.SrcType.Status);
+                    deckManager.RecoverParty(1, postActionValue, Consts.CARD_ATTR_BIT_FWTDL, true);
                     break;
                 }
                 

@@ -13,6 +13,13 @@ public class Ball : MonoBehaviour
 		BALL = 4,
 	}
 
+	//!< Setup の第1引数(線の頂点数)に使う定数.
+	public static class TYPE
+	{
+		//!< 通常の(パーティ・システム用の)ライン.
+		public const int ORDINARY_SYS_PARTY = (int)Route.BALL;
+	}
+
 	public GameObject ball;
 	public LineRenderer line;
 

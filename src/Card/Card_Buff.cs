@@ -364,10 +364,32 @@ public partial class Card : Character
 		return GetPowerUpHpParam() + GetCurseHpParam() + GetInverseAttrHpParam();
 	}
 
-	//!< 呪い中でもガードできるバフか.
+	//!< 呪いからバフを守る覚醒スキル(GuardBuffFromCurse): param = 守るバフの種類(BuffType),
+	//!< 能力アップのときは param2 = 1: HPだけ守る, 2: 攻撃力だけ守る, それ以外: 両方守る.
+	private const int GUARD_CURSE_POWERUP_ONLY_HP = 1;
+	private const int GUARD_CURSE_POWERUP_ONLY_ATK = 2;
+
+	private SkillData SearchGuardBuffFromCurseAwake(BuffType type)
+	{
+		List<SkillData> skills = SearchAwakeSkillWithAdvAwakeSkill(SkillData.AwakeType.GuardBuffFromCurse);
+		if (skills == null)
+		{
+			return null;
+		}
+		for (int i = 0; i < skills.Count; i++)
+		{
+			if (skills[i] != null && skills[i].param == (int)type)
+			{
+				return skills[i];
+			}
+		}
+		return null;
+	}
+
+	//!< 呪い中でもガードできるバフか(呪いで消されない).
 	public bool IsEnableGuardBuffFromCurse(BuffType type)
 	{
-		return type == BuffType.PowerUp && HasAwakeGuardPowerUpBuffOnlyHPorATK();
+		return SearchGuardBuffFromCurseAwake(type) != null;
 	}
 
 	//!< 能力アップのHP・攻撃力のどちらかが守られている.
@@ -376,23 +398,35 @@ public partial class Card : Character
 		return GetPowerUpBuffGuardTypeFromCurse() != GuardPowerUpBuffType.NONE;
 	}
 
+	//!< 能力アップの片側(HPか攻撃力)だけを呪いから守る覚醒スキルを持つ.
 	public bool HasAwakeGuardPowerUpBuffOnlyHPorATK()
 	{
-		return HasAwakeSkill(SkillData.AwakeType.ChainProtection);
+		SkillData skill = SearchGuardBuffFromCurseAwake(BuffType.PowerUp);
+		if (skill == null)
+		{
+			return false;
+		}
+		return skill.param2 == GUARD_CURSE_POWERUP_ONLY_HP || skill.param2 == GUARD_CURSE_POWERUP_ONLY_ATK;
 	}
 
 	//!< 呪いから守られる能力アップの側.
 	public GuardPowerUpBuffType GetPowerUpBuffGuardTypeFromCurse()
 	{
-		Buff buff = GetBuff(BuffType.PowerUp);
-		if (buff == null || !HasAwakeGuardPowerUpBuffOnlyHPorATK())
+		SkillData skill = SearchGuardBuffFromCurseAwake(BuffType.PowerUp);
+		if (skill == null)
 		{
 			return GuardPowerUpBuffType.NONE;
 		}
-		return buff.value != 0 ? GuardPowerUpBuffType.GUARD_ONLY_HP : GuardPowerUpBuffType.GUARD_ONLY_ATK;
+		switch (skill.param2)
+		{
+			case GUARD_CURSE_POWERUP_ONLY_HP: return GuardPowerUpBuffType.GUARD_ONLY_HP;
+			case GUARD_CURSE_POWERUP_ONLY_ATK: return GuardPowerUpBuffType.GUARD_ONLY_ATK;
+		}
+		return GuardPowerUpBuffType.NONE;
 	}
 
-	//!< 呪いで守られた側だけ能力アップを残す.
+	//!< 呪い(isGuard=true)・奪取(isGuard=false)で, 守られていない側の能力アップを消す.
+	//!< 能力アップの value は攻撃力, value2 はHP.
 	public void SetPowerUpStatusByGuardBuffFromCurse(bool isGuard)
 	{
 		Buff buff = GetBuff(BuffType.PowerUp);
@@ -400,19 +434,24 @@ public partial class Card : Character
 		{
 			return;
 		}
-		if (!isGuard)
+		switch (GetPowerUpBuffGuardTypeFromCurse())
 		{
-			switch (GetPowerUpBuffGuardTypeFromCurse())
-			{
-				case GuardPowerUpBuffType.GUARD_ONLY_HP:
-					buff.value2 = 0;
-					break;
-				case GuardPowerUpBuffType.GUARD_ONLY_ATK:
-					buff.value = 0;
-					break;
-			}
+			case GuardPowerUpBuffType.GUARD_ONLY_HP:
+				buff.value = 0;		// 攻撃力の側を消す
+				break;
+			case GuardPowerUpBuffType.GUARD_ONLY_ATK:
+				buff.value2 = 0;	// HPの側を消す
+				break;
+			default:
+				return;
+		}
+		if (buff.value == 0 && buff.value2 == 0)
+		{
+			DestroyBuffDirect(buff, true, false);
+			return;
 		}
 		ResetPowerUpBuffEffect();
+		UpdateHpGage();
 	}
 
 	//!< スキル反射: 弱体を受けたときに、弱体をかけた敵を跳ね返しの対象にする.

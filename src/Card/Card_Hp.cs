@@ -148,11 +148,6 @@ public partial class Card : Character
 		}
 	}
 
-	public void RecoverHp(int value, ItemData.SrcType srcType)
-	{
-		RecoverHp(value, 0, false, true);
-	}
-
 	//!< 回復量にバフを反映する.
 	public int GetRecoverValueWithBuff(int value, bool isSimulate)
 	{

@@ -21,13 +21,13 @@ public partial class Card : Character {
 
 		public override IEnumerator OnYieldAction() {
 			if (SoundManager.GetInstance().IsPlayingSE(SoundManager.SE.Composition) == false) {
-				SoundManager.GetInstance().PlaySE (SoundManager.SE.Composition, 3, isCutOff: false, isOneShot: false, isPlayNotExist: false, OneShotSE.SE_TYPE.NORMAL);
+				SoundManager.GetInstance().PlaySE (SoundManager.SE.Composition, 3, false, false, false, OneShotSE.SE_TYPE.NORMAL);
 			}
 
 			yield return new WaitForSeconds(1.4f);
 
 			if (SoundManager.GetInstance ().IsPlayingSE (SoundManager.SE.Evolution) == false) {
-				SoundManager.GetInstance().PlaySE (SoundManager.SE.Evolution, 4, isCutOff: false, isOneShot: false, isPlayNotExist: false, OneShotSE.SE_TYPE.NORMAL);
+				SoundManager.GetInstance().PlaySE (SoundManager.SE.Evolution, 4, false, false, false, OneShotSE.SE_TYPE.NORMAL);
 			}
 		}
 	}
