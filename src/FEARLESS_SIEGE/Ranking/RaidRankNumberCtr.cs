@@ -3,7 +3,7 @@ using System.Collections;
 
 public class RaidRankNumberCtr : MonoBehaviour {
 
-	private ArrayList m_valueList = new ArrayList();
+	protected ArrayList m_valueList = new ArrayList();
 	public enum Align
 	{
 		ALIGN_RIGHT = 0,
@@ -79,7 +79,7 @@ public class RaidRankNumberCtr : MonoBehaviour {
 	
 	}
 
-	private float getPosition( Align align, int pos, int digit, float scale )
+	protected float getPosition( Align align, int pos, int digit, float scale )
 	{
 		float result = 0.0f;
 		switch( align )

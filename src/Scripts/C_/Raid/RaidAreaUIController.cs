@@ -9,6 +9,20 @@ using System.Linq;
 /// </summary>
 public class RaidAreaUIController : EL_Singleton<RaidAreaUIController>
 {
+    /// <summary>
+    /// ダイアログ種別（ボタンの数）
+    /// </summary>
+    public static class DialogType
+    {
+        public const int OK = 1;
+        public const int OK_CANCEL = 2;
+    }
+
+    public static class RaidAreaDialogType
+    {
+        public const int TWO_BUTTON = DialogType.OK_CANCEL;
+    }
+
     private List<MonoBehaviour> m_UIList = new List<MonoBehaviour>();
 
     protected override void Initialize()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RaidWebSocketProxyDefine;
 
 public class RaidAreaDataHolder : EL_Singleton<RaidAreaDataHolder> {
 

@@ -1,5 +1,4 @@
 using System;
-using GameDataEditor;
 
 [Serializable]
 public class Coop2PSocketDataBase {

@@ -1,6 +1,5 @@
 using System;
 
-using GameDataEditor;
 
 [Serializable]
 public class Coop2PTurnEndData : Coop2PSocketDataBase

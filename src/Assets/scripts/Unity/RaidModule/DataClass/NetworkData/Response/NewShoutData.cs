@@ -1,6 +1,11 @@
 // スタンプシャウト
 public class NewShoutData : ReceiveDataBase
 {
+	public enum ShoutType
+	{
+		RAID_ROOM = ShoutChoice.SHOUT_TYPE.COMMON_SHOUT,	// 討伐ルームで送るスタンプ
+	}
+
 	public int shoutID;		// スタンプID
 	public int shoutType;	// スタンプの種類
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using SMVC.Views;
-using SMVC.Events;
 
 public class RaidAreaRoomLock : AreaState
 {
