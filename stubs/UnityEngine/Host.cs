@@ -7,12 +7,13 @@
 //   bool RunUntil(Func<bool> done, float maxSeconds, float deltaTime = 1/30f)
 //                                                 steps until done() is true (true) or maxSeconds of game time pass (false)
 //   void Reset()                                  destroys every object; clears scenes, coroutines, invokes, time, input,
-//                                                 loaded placeholders and the PlayerPrefs cache (for tests in one process)
+//                                                 loaded placeholders and the PlayerPrefs cache (for tests that run one
+//                                                 after another in one process); the host's handlers below stay
 //   event Action<string> SceneLoaded              each scene change, with the scene's name
 //   event Action<LogType, string> Logged          each Debug.Log/LogWarning/LogError/LogException
+//   event Action<string> Requested                each URL that a WWW asks for (HTTP or file://)
 //   settings: PersistentDataPath, TemporaryCachePath (folders; made when set), ScreenWidth, ScreenHeight,
 //             ResourcesPath (a folder read by Resources.Load before it falls back to blank placeholders),
-//             Version, BundleIdentifier (Application.version, bundleIdentifier),
 //             LogToConsole (Debug.Log prints to the console; true by default), QuitRequested (set by Application.Quit)
 //   input: Touches (the touches that Input reports this frame), MousePosition, MouseButtons (held buttons)
 using System;
@@ -38,13 +39,12 @@ namespace UnityEngine.StandIn
 		public static string ResourcesPath { get; set; }
 		public static int ScreenWidth { get; set; } = 640;
 		public static int ScreenHeight { get; set; } = 1136;
-		public static string Version { get; set; } = "1.0.0";
-		public static string BundleIdentifier { get; set; } = "com.example.game";
 		public static bool LogToConsole { get; set; } = true;
 		public static bool QuitRequested { get; set; }
 
 		public static event Action<string> SceneLoaded;
 		public static event Action<LogType, string> Logged;
+		public static event Action<string> Requested;
 
 		public static readonly List<Touch> Touches = new List<Touch>();
 		public static Vector3 MousePosition { get; set; }
@@ -88,6 +88,12 @@ namespace UnityEngine.StandIn
 		{
 			Action<string> h = SceneLoaded;
 			if (h != null) h(name);
+		}
+
+		internal static void OnRequested(string url)
+		{
+			Action<string> h = Requested;
+			if (h != null) h(url);
 		}
 
 		internal static void Write(LogType type, string text, string stackTrace)

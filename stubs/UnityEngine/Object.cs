@@ -7,25 +7,10 @@ namespace UnityEngine
 {
 	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
-	public class UnityException : Exception
-	{
-		public UnityException() { }
-		public UnityException(string message) : base(message) { }
-	}
 	public class MissingReferenceException : Exception
 	{
 		public MissingReferenceException() { }
 		public MissingReferenceException(string message) : base(message) { }
-	}
-	public class MissingComponentException : Exception
-	{
-		public MissingComponentException() { }
-		public MissingComponentException(string message) : base(message) { }
-	}
-	public class UnassignedReferenceException : Exception
-	{
-		public UnassignedReferenceException() { }
-		public UnassignedReferenceException(string message) : base(message) { }
 	}
 
 	public class Object
@@ -65,23 +50,10 @@ namespace UnityEngine
 		public static implicit operator bool(Object exists) { return IsAlive(exists); }
 
 		// Instantiate copies a GameObject with its children, components and their serialized field values.
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = Cloner.Clone(original, null);
-			Transform t = TransformOf(o);
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
-
-		static Transform TransformOf(Object o)
-		{
-			if (o is GameObject g) return g.transform;
-			if (o is Component c) return c.transform;
-			return null;
-		}
+		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null); }
+		// the copy is placed before its scripts wake
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, position, rotation); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t)
@@ -119,7 +91,7 @@ namespace UnityEngine
 				if (!g.activeInHierarchy) continue;
 				if (type.IsAssignableFrom(typeof(GameObject))) { found.Add(g); continue; }
 				foreach (Component c in g.m_Components)
-					if (type.IsInstanceOfType(c) && !(c is Behaviour b && !b.enabled)) found.Add(c);
+					if (type.IsInstanceOfType(c) && !c.m_Destroyed) found.Add(c);
 			}
 			return found.ToArray();
 		}

@@ -44,12 +44,11 @@ namespace UnityEngine
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
 			if (typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.IsArray || t.IsGenericType || t.IsInterface || t.IsPointer || typeof(Delegate).IsAssignableFrom(t)) return false;
-			if (t.Assembly == typeof(Object).Assembly) return t.IsValueType || t == typeof(AnimationCurve) || t == typeof(Gradient) || t == typeof(RectOffset) || t == typeof(GUIStyle);
+			if (t.Assembly == typeof(Object).Assembly) return t.IsValueType || t == typeof(AnimationCurve) || t == typeof(RectOffset);
 			if (t.Assembly == typeof(object).Assembly || t.IsAbstract) return false;
 			return (t.Attributes & TypeAttributes.Serializable) != 0;
 		}
 		internal static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
-		internal static bool IsPlainClass(Type t) { return !t.IsValueType && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && !IsList(t); }
 
 		internal static object NewPlain(Type t)
 		{
@@ -61,13 +60,13 @@ namespace UnityEngine
 	// Instantiate: a copy of an object, of a GameObject with its children and components
 	internal static class Cloner
 	{
-		internal static Object Clone(Object original, Transform parent)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject g) return CloneTree(g, parent);
+			if (original is GameObject g) return CloneTree(g, position, rotation);
 			if (original is Component c)
 			{
-				GameObject copy = CloneTree(c.m_GameObject, parent, c);
+				GameObject copy = CloneTree(c.m_GameObject, position, rotation);
 				return copy.m_Components[c.m_GameObject.m_Components.IndexOf(c)];
 			}
 			Object o = original.ShallowCopy();
@@ -75,7 +74,7 @@ namespace UnityEngine
 			return o;
 		}
 
-		static GameObject CloneTree(GameObject original, Transform parent, Component want = null)
+		static GameObject CloneTree(GameObject original, Vector3? position, Quaternion? rotation)
 		{
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceComparer.Instance);
 			GameObject root = CopyObjects(original, map);
@@ -84,16 +83,9 @@ namespace UnityEngine
 				if (p.Key is Component src && !(src is Transform)) CopyFields(src, (Component)p.Value, map);
 			Transform rt = root.transform;
 			Transform ot = original.transform;
-			if (parent != null)
-			{
-				rt.m_Parent = parent;
-				parent.m_Children.Add(rt);
-				rt.localPosition = ot.localPosition; rt.localRotation = ot.localRotation; rt.localScale = ot.localScale;
-			}
-			else
-			{
-				rt.localPosition = ot.position; rt.localRotation = ot.rotation; rt.localScale = ot.localScale;
-			}
+			rt.localPosition = position ?? ot.position;
+			rt.localRotation = rotation ?? ot.rotation;
+			rt.localScale = ot.localScale;
 			// now the copy joins the scene: Awake and OnEnable for what is active
 			List<GameObject> all = new List<GameObject>(rt.Subtree());
 			foreach (GameObject go in all)
@@ -225,6 +217,10 @@ namespace UnityEngine
 			if (s_Filling == null) s_Filling = new List<Component>();
 			if (s_Filling.Count > 8) return;
 			s_Filling.Add(c);
+			// the engine's own holders: a blank clip, as a saved prefab holds one
+			if (c is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = c.name };
+			if (c is AudioSource audio && audio.clip == null) audio.clip = AudioClip.Blank(c.name);
+			if (c is Renderer r && r.sharedMaterial == null) r.sharedMaterial = (Material)BlankAsset(typeof(Material), c.name);
 			try
 			{
 				foreach (FieldInfo f in Serialized.Fields(c.GetType()))
@@ -258,7 +254,7 @@ namespace UnityEngine
 
 		static void FillPlain(object o, GameObject owner, int depth)
 		{
-			if (o.GetType() == typeof(AnimationCurve) || o.GetType() == typeof(Gradient) || o.GetType() == typeof(RectOffset) || o.GetType() == typeof(GUIStyle)) return;
+			if (o.GetType() == typeof(AnimationCurve) || o.GetType() == typeof(RectOffset)) return;
 			foreach (FieldInfo f in Serialized.Fields(o.GetType()))
 			{
 				object v = f.GetValue(o);
@@ -271,6 +267,8 @@ namespace UnityEngine
 		{
 			if (typeof(ScriptableObject).IsAssignableFrom(type) && depth > 2) return null;
 			if (owner == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) return null;
+			// a reference of no particular type is most often a prefab
+			if (type == typeof(Object)) return Placeholders.BlankPrefab(name);
 			if (type == typeof(GameObject) || type == typeof(Transform))
 			{
 				GameObject child = Child(name, owner);
@@ -297,9 +295,9 @@ namespace UnityEngine
 		internal static Object BlankAsset(Type type, string name)
 		{
 			Object o = null;
-			if (type == typeof(Object) || type == typeof(Texture) || type == typeof(Texture2D)) o = new Texture2D(8, 8);
+			if (type == typeof(Texture) || type == typeof(Texture2D)) o = new Texture2D(8, 8);
 			else if (type == typeof(AudioClip)) o = AudioClip.Blank(name);
-			else if (type == typeof(Material)) o = new Material(Shader.Find("Diffuse"));
+			else if (type == typeof(Material)) o = new Material(Shader.Find("Diffuse")) { mainTexture = new Texture2D(8, 8) };
 			else if (type == typeof(Shader)) o = Shader.Find(name);
 			else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) { o = ScriptableObject.CreateInstance(type); FillPlain(o, null, 1); }
 			else if (!type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)

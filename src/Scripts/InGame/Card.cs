@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Cryptography;
-using ServerDataDefine;
 
 public partial class Card : Character
 {
@@ -1106,7 +1104,7 @@ public partial class Card : Character
         _attackType = AttackType.Single;
         _attackTargetDamping = SkillData.TargetDamping.TargetCount;
 
-        Utils.DeactivateChildren(ball.line.gameObject);
+        Utils.DeactivateChildren(ball.line.gameObject, false);
 
         // スキル演出用-------------------------------
         // 実行スキル用

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
-using ServerDataDefine;
-using Friend;
 
 /// <summary>
 /// カードクラス
@@ -152,7 +150,7 @@ public partial class Card : Character
 
         private bool IsTargetAll()
         {
-            return _card.param.spSkillData.target == (int)SkillData.Target.Enemy_All;
+            return _card.param.spSkillData.target == (int)SkillData.Target.All;
         }
     }
 
@@ -682,7 +680,7 @@ public partial class Card : Character
         private void CommandPreAction()
         {
             m_calcDamageCount = 0;
-            for (int i = 0; i < m_quizManager.quizInfoList.Length; i++) 
+            for (int i = 0; i < m_quizManager.quizInfoList.Count; i++) 
             {
                 if (m_quizManager.CheckGenrePanelAbnormal(i))
                     continue;
@@ -696,7 +694,7 @@ public partial class Card : Character
             m_firstEffectParent.SetActive(true);
 
             GameObject cardRes = m_firstEffectParent.transform.Find("01_Card").gameObject;
-            Utils.SetTexture(cardRes, "Card", _card.param.bigTexture);
+            Utils.SetTexture(cardRes, "Card", _card.param.bigTexture, "_MainTex");
 
             m_locatorRoot = m_secondEffectParent.transform.Find(LOCATOR_ROOT_NAME).gameObject;
             m_blurLocatorRoot = m_locatorRoot.transform.Find(BLUR_ROOT_NAME).gameObject;
@@ -892,7 +890,7 @@ public partial class Card : Character
             _card.GetAttackUpBuff(out execUpValue, out buffMag);
 
             int selfIncreaseValue = 0;
-            if (_card.param.spSkillData.paramType == (int)SkillData.TargetType.InitialValue)
+            if (_card.param.spSkillData.paramType == SkillData.PARAM_PERCENT)
             {
                 selfIncreaseValue = _card.CalcFinalAdvAttack();
             }

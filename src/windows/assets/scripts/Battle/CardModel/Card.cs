@@ -2,12 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Elf;
-using TcpSocket;
-using Er;
-using Er.Skill;
-using TECS;
-using SEAT;
 
 public partial class Card : Character
 {
@@ -766,7 +760,7 @@ public partial class Card : Character
                 }
                 break;
 
-            case EnemySkillData.ConfuseType.OnlyEnemy:
+            case EnemySkillData.ConfuseType.RandomEnemy:
                 TargetCardByConfuse = null;
                 break;
 
@@ -810,11 +804,11 @@ public partial class Card : Character
         Card.Buff buff = GetBuff(Card.BuffType.Confuse);
         if (buff != null)
         {
-            if (buff.valueType == Card.Buff.ValueType.Constant)
+            if (buff.valueType == SkillData.PARAM_VALUE)
             {
                 cumadd = buff.value;
             }
-            else if (buff.valueType == Card.Buff.ValueType.Percentage)
+            else if (buff.valueType == SkillData.PARAM_PERCENT)
             {
                 cupadd = buff.value;
             }
@@ -1186,7 +1180,7 @@ public partial class Card : Character
         BGColorTweener btc = EL_Singleton<BGColorTweener>.GetInstance();
         if (btc != null)
         {
-            btc.TweenMulBGColorFromDefault(inColor, intervalFrame1);
+            btc.TweenMulBGColorFromDefault(inColor, intervalFrame1, 0f);
             btc.TweenMulBGColorToDefault(inColor, intervalFrame2, keepFrame + intervalFrame1);
         }
     }
