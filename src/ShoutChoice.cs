@@ -14,3 +14,9 @@ public enum RaidShoutType
 {
 	STAMP = ShoutChoice.SHOUT_TYPE.COMMON_SHOUT,
 }
+
+// 送るスタンプの種類
+public static class RaidShoutConst
+{
+	public const int SHOUT_NEW_TYPE_STAMP = ShoutChoice.SHOUT_TYPE.COMMON_SHOUT;
+}

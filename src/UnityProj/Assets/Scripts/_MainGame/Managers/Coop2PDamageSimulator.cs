@@ -302,7 +302,7 @@ public class Coop2PDamageSimulator
 						{
 							Card supportCard = cardList[j];
 							CardStatus supportStatus = statuses[j];
-							if(card.state != CHARA_STATE.DEAD && (supportGutsUpAttr & (1 << supportCard.param.attr)) != 0)
+							if(card.state != Card.State.DEAD && (supportGutsUpAttr & (1 << supportCard.param.attr)) != 0)
 							{
 								supportStatus.atkUpPercentageAS += supportGutsUpPercentage;
 								supportStatus.atkUpValueAS += supportGutsUpValue;

@@ -5,6 +5,12 @@ using System.Collections.Generic;
 
 public class Coop2PUI : MonoBehaviour 
 {
+	// 表現を出すメンバー番号
+	public static class ShoutType
+	{
+		public const int Default = 0;
+	}
+
 	public class PartyInfo
 	{
 		public string name;         // 名前
