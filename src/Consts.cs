@@ -265,7 +265,12 @@ public class Consts : MonoBehaviour
 		STORY_8_STG15_04_BOSS_AFTER,
 		STORY_8_STG15_END,
 		MAX,
-		COMPLETE = 33
+		COMPLETE = 33,
+		// 別の版の名前
+		BATTLE_SKILLAUTO = FRIEND_OPEN,
+		BATTLE_TATE = TOURNAMENT_OPEN,
+		TOWER_END = TOURNAMENT_CLEAR,
+		AFTER_GAMECLEAR_TUTORIAL = COMPLETE
 	}
 
 	public enum ATTR_INDEX
@@ -387,6 +392,7 @@ public class Consts : MonoBehaviour
 
 	public enum GACHA_ID
 	{
+		NONE = -1,
 		TUTORIAL,
 		FRIEND,
 		CRYSTAL,
@@ -912,6 +918,47 @@ public class Consts : MonoBehaviour
 	{
 		return RARITY.L == (RARITY)_rarity;
 	}
+
+	// 属性(Utils の名前)
+	public const int FIRE = ATTR_F;
+	public const int WATER = ATTR_W;
+	public const int THUNDER = ATTR_T;
+	public const int DARK = ATTR_INDEX_D;
+	public const int LIGHT = ATTR_INDEX_L;
+	public const int NONE_ATTR = ATTR_NONE;
+	public const int FIRE_WATER = ATTR_FW;
+	public const int FIRE_THUNDER = ATTR_FT;
+	public const int WATER_THUNDER = ATTR_WT;
+	public const int ALL_ATTR = ATTR_FWT;
+	public const int FIRE_BIT = CARD_ATTR_BIT_F;
+	public const int WATER_BIT = CARD_ATTR_BIT_W;
+	public const int THUNDER_BIT = CARD_ATTR_BIT_T;
+	public const int DARK_BIT = CARD_ATTR_BIT_D;
+	public const int LIGHT_BIT = CARD_ATTR_BIT_L;
+
+	// 強化の付与色(属性の色)
+	public const int POWERUP_APPEND_COLOR_TYPE_FIRE = ATTR_F;
+	public const int POWERUP_APPEND_COLOR_TYPE_WATER = ATTR_W;
+	public const int POWERUP_APPEND_COLOR_TYPE_THUNDER = ATTR_T;
+
+	// レアリティ(Utils の名前)
+	public const int RARITY_C = (int)RARITY.C;
+	public const int RARITY_CP = (int)RARITY.C_PLUS;
+	public const int RARITY_B = (int)RARITY.B;
+	public const int RARITY_BP = (int)RARITY.B_PLUS;
+	public const int RARITY_A = (int)RARITY.A;
+	public const int RARITY_AP = (int)RARITY.A_PLUS;
+	public const int RARITY_S = (int)RARITY.S;
+	public const int RARITY_SP = (int)RARITY.S_PLUS;
+	public const int RARITY_SS = (int)RARITY.SS;
+	public const int RARITY_SSP = (int)RARITY.SS_PLUS;
+	public const int RARITY_LEGEND = (int)RARITY.L;
+
+	// スキルの値の種類
+	public const int PERCENT = SkillData.PARAM_PERCENT;
+	public const int DIRECT_VALUE = SkillData.PARAM_VALUE;
+
+	public const int NUMERAL_ZERO = 0;
 
 	public static bool IsLrare(RARITY _rarity)
 	{

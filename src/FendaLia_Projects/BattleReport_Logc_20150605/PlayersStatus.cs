@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using MasterDataTable;
 
 public partial class PlayersStatus : EL_Singleton<PlayersStatus> {
 
@@ -506,8 +505,8 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus> {
         
         //KonySketchMapのレイアウト情報保存処理
         if(GameManager.IsValid()){
-            MasterDataTable.AreaData areaData = GameManager.GetInstance().GetCurrentAreaData();
-            if(areaData != null && areaData.eventAreaType == (int)MasterDataTable.EventAreaType.Sketch){
+            AreaData areaData = GameManager.GetInstance().GetCurrentAreaData();
+            if(areaData != null && areaData.eventAreaType == (int)AreaData.AREA_EVENT_TYPE.KONY){
                 if(KonySketchMapUIManager.IsValid() == true){
                     this.SetKonySketchMapLayout(KonySketchMapUIManager.I.GetListData());
                 }
@@ -578,11 +577,11 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus> {
 
     private void ResetLastExecSpSkillData() {
         m_lastExecSpSkillUserCardID = -1L;
-        m_lastExecSpSkillType = (int)SkillTable.SKILL_TYPE.LEADER;
+        m_lastExecSpSkillType = (int)SkillData.Type.None;
         m_lastExecSpSkillID = 0;
         m_lastExecSpSkillRarity = 0;
-        m_lastExecSpSkillMainAttr = (int)PlayerItem.ATTRIBUTE.NONE;
-        m_lastExecSpSkillSubAttr = (int)PlayerItem.ATTRIBUTES.NONE;
+        m_lastExecSpSkillMainAttr = Consts.ATTR_NONE;
+        m_lastExecSpSkillSubAttr = Consts.ATTR_NONE;
 
         Game.SaveData.SetInt("LAST_EXEC_SPSKILL_TYPE", m_lastExecSpSkillType);
         Game.SaveData.SetInt("LAST_EXEC_SPSKILLID", m_lastExecSpSkillID);

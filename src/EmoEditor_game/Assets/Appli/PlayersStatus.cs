@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using Velrilin.Resources;
-using LC.Moon;
 using BestHTTP.Extensions;
 using HTTP = BestHTTP;
 
@@ -826,7 +824,7 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 
     public DifficultyMode GetUserDifficultyMode()
     {
-        return (DifficultyMode)Game.SaveData.GetIntNotEncrypt(KEY_USER_DIFFICULTY_MODE, (int)DifficultyMode.None);
+        return (DifficultyMode)Game.SaveData.GetIntNotEncrypt(KEY_USER_DIFFICULTY_MODE, (int)DifficultyMode.Normal);
     }
 
     public void SetUserAreaDifficultyMode(DifficultyMode mode, Consts.EVENT_AREA_TYPE eventAreaType)
@@ -840,7 +838,7 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
     {
         return (DifficultyMode)Game.SaveData.GetIntNotEncrypt(
             string.Format(KEY_USER_AREA_DIFFICULTY_MODE, (int)eventAreaType),
-            (int)DifficultyMode.None);
+            (int)DifficultyMode.Normal);
     }
 
     public void SetCardEvolHintEnabled(int _val)

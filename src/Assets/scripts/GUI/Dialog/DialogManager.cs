@@ -78,6 +78,13 @@ public class DialogManager : EL_Singleton<DialogManager>
 		RETRY_OR_TITLE	= TYPE_YESNO,
 	}
 
+	/// <summary>通信エラーを出した通信(ダイアログの種類に対応)</summary>
+	public enum NetworkErrCallFunc
+	{
+		/// <summary>エリア一覧. リトライ(YES)/致命的エラー(NO)</summary>
+		AREA_LIST	= TYPE_YESNO,
+	}
+
 	/// <summary>ダイアログの種類</summary>
 	public enum DialogKind
 	{
@@ -414,6 +421,10 @@ public class DialogManager : EL_Singleton<DialogManager>
 	}
 
 	public Dialog InvokeNetworkErrorDialog(NETWORK_ERROR_TYPE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(NetworkErrCallFunc type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
 

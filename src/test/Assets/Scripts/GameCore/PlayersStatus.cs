@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
-using ModuleSupport;
 
 public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 {
