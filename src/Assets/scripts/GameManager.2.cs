@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using System.Security.Cryptography;
 using SimpleJSON;
-using Aldenia.Microsoft;
 
 public partial class GameManager : EL_Singleton<GameManager>
 {

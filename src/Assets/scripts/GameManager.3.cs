@@ -710,7 +710,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		}
 
 		if ( m_defDamageRankingData != null && m_defDamageRankingData.iconResData != null ){
-			StartCoroutine( m_defDamageRankingData.iconResData.LoadMVPTextureASync() );
+			StartCoroutine( m_defDamageRankingData.iconResData.LoadMVPTextureASync(null) );
 		}
 
 		if( _qReward != null && questReward.cardDataList.Count > 0)

@@ -192,7 +192,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public delegate void OnRequestPresentListDelegate();
 
 	private static FaderManager.OnFaderCompleteDelegate dzj;
-	private List<MultiAnswerQuizData> m_currentMultiAnswerQuizDataList;
+	private List<MultiAnswerQuizData> currentMultiAnswerQuizDataList;
 
 	public CameraAttachObjectController BattleCamAttachObjCtrl;
 	public Camera BattleCamera;
@@ -333,8 +333,8 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private ArrayList m_coopQuizDataList;
 	private ArrayList m_coopSpotPictureQuizDataList;
 	private ArrayList m_coopYesNoQuizDataList;
-	private ArrayList m_currentEnemyDataList;
-	private ArrayList m_currentQuizDataList;
+	private ArrayList currentEnemyDataList;
+	private ArrayList currentQuizDataList;
 	private ArrayList m_currentSSQuizInfosList;
 	private CutInEffectData m_cutInEffectData;
 	private Texture2D[] m_defBanner;
@@ -376,9 +376,9 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private DataRequestAction.GoldDungeonAreaData m_goldDungeonAreaData;
 	private Dictionary<string, ResourceHolder> m_goldDungeonAssets;
 	private GoldDungeonBuyProduct m_goldDungeonBuyProduct;
-	private GoldDungeonGroupInfo m_goldDungeonGroupInfo;
+	private GoldDungeonGroupInfo m_GoldDungeonGroupInfo;
 	private GoldDungeonGroupList m_goldDungeonGroupList;
-	private GoldDungeonProductInfo m_goldDungeonProductInfo;
+	private GoldDungeonProductInfo m_GoldDungeonProductInfo;
 	private GuildMasterData m_guildMasterData;
 	private string m_helperVersion;
 	private HelperData[] m_helpers;
@@ -418,11 +418,11 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private PvnBestScoreData m_pvnBestScoreData;
 	private PvnData m_pvnData;
 	private PvnEventEndingTalk m_pvnEndingTalkData;
-	private PvnEvData m_pvnEvData;
+	private PvnEvData pvnEvData;
 	private int[] m_pvnLastRank;
 	private ArrayList m_pvnMatchUserDataList;
 	private Texture2D[] m_pvnMatchUserTexture;
-	private PvnOlyEvData m_pvnOlyEvData;
+	private PvnOlyEvData pvnOlyEvData;
 	private int m_pvnOlyShopPoint;
 	private string m_pvnRankUpComment;
 	private PvnEvResultData m_pvnResultData;
@@ -441,11 +441,11 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private int m_raidSkillCommonAssetVerId;
 	private RaidSubmissionResultReceiveData m_raidSmResultRecvData;
 	private RaidSubmissionResultReceiveData m_raidSubmissionResultReceiveData;
-	private RaidRoomData m_rematchRoomData;
+	private RaidRoomData m_raidRematchRoomData;
 	private RepopEnemyData m_repopEnemyData;
 	private ResourceHolder m_resourceHolderAreaBG;
 	private ResourceHolder m_resourceHolderPortalMapModel;
-	private Texture2D[] m_resultCardTextures;
+	private Texture2D[] resultCardTextures;
 	private RevivalEffectData m_revivalEffectData;
 	private RevivalEnemyData m_revivalEnemyData;
 	private RewardAdData m_rewardAdData;
@@ -730,12 +730,12 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public void SetCurrentMultiAnswerQuizDataList(MultiAnswerQuizData[] data)
 	{
-		m_currentMultiAnswerQuizDataList = (data != null) ? new List<MultiAnswerQuizData>(data) : null;
+		currentMultiAnswerQuizDataList = (data != null) ? new List<MultiAnswerQuizData>(data) : null;
 	}
 
 	public List<MultiAnswerQuizData> GetCurrentMultiAnswerQuizDataList()
 	{
-		return m_currentMultiAnswerQuizDataList;
+		return currentMultiAnswerQuizDataList;
 	}
 
 	public ActScoreQuestData GetActScoreQuestData()
@@ -840,17 +840,17 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public ArrayList GetCurrentEnemyDataList()
 	{
-		return m_currentEnemyDataList;
+		return currentEnemyDataList;
 	}
 
 	public ArrayList GetCurrentQuizDataList()
 	{
-		return m_currentQuizDataList;
+		return currentQuizDataList;
 	}
 
 	public void SetCurrentQuizDataList(ArrayList data)
 	{
-		m_currentQuizDataList = data;
+		currentQuizDataList = data;
 	}
 
 	public DefenceDamageRankingData GetDefDamageRankingData()
@@ -965,12 +965,12 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public GoldDungeonProductInfo GetGoldDungeonProductInfo()
 	{
-		return m_goldDungeonProductInfo;
+		return m_GoldDungeonProductInfo;
 	}
 
 	public void SetGoldDungeonProductInfo(GoldDungeonProductInfo data)
 	{
-		m_goldDungeonProductInfo = data;
+		m_GoldDungeonProductInfo = data;
 	}
 
 	public GuildMasterData GetGuildMasterData()
@@ -1085,7 +1085,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public PvnEvData GetPvnEvData()
 	{
-		return m_pvnEvData;
+		return pvnEvData;
 	}
 
 	public PvnOlyConsts.Medal GetPvnLastGetMedal()
@@ -1125,7 +1125,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public PvnOlyEvData GetPvnOlyEvData()
 	{
-		return m_pvnOlyEvData;
+		return pvnOlyEvData;
 	}
 
 	public string GetPvnRankUpComment()
@@ -1175,12 +1175,12 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public Texture2D[] GetResultCardTextures()
 	{
-		return m_resultCardTextures;
+		return resultCardTextures;
 	}
 
 	public void SetResultCardTextures(Texture2D[] data)
 	{
-		m_resultCardTextures = data;
+		resultCardTextures = data;
 	}
 
 	public int GetSelectBossID()
@@ -1280,7 +1280,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public void SetGoldDungeonGroupInfo(GoldDungeonGroupInfo data)
 	{
-		m_goldDungeonGroupInfo = data;
+		m_GoldDungeonGroupInfo = data;
 	}
 
 	public void SetHelperVersion(string data)
@@ -1325,7 +1325,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public void SetRematchRoomData(RaidRoomData data)
 	{
-		m_rematchRoomData = data;
+		m_raidRematchRoomData = data;
 	}
 
 	public void SetTopBannerTexture(Texture2D data)

@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using SMManager = SceneModelManager;
 using ex2D;
 using env2d = ex2D.Environment;
-using env3d = Environment;
 
 #if !(UNITY_EDITOR)
 #endif
@@ -342,7 +340,7 @@ public partial class GameManager : EL_Singleton<GameManager> {
         // レイドボスの初期化
         if(IsDefender() || IsSingle3dBattle()) {
             if(is_resume == false) {
-                for(int i = 0; i < _enemyManager.enemys.Count; ++i) {
+                for(int i = 0; i < _enemyManager.enemys.Length; ++i) {
                     var enemy = _enemyManager.enemys[i];
                     if(enemy.RaidEnemyCtrl != null) {
                         enemy.RaidEnemyCtrl.InitializePartsData();
