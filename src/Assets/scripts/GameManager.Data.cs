@@ -50,15 +50,16 @@ public partial class GameManager : EL_Singleton<GameManager>
 		CLOSE,
 	}
 
-	/// <summary>バトルログのチート判定の種類</summary>
+	/// <summary>バトルログのチート判定の種類(ビットで重ねる)</summary>
+	[Flags]
 	public enum CheatPattern
 	{
 		None = 0,
-		AttackFalsification,
-		MaxHPFalsification,
-		QuizStatusValueMismatch,
-		SpecialSkillTurnFalsification,
-		SpecialSkillTurnFocusChangeParamMismatch,
+		AttackFalsification = 1 << 0,
+		MaxHPFalsification = 1 << 1,
+		QuizStatusValueMismatch = 1 << 2,
+		SpecialSkillTurnFalsification = 1 << 3,
+		SpecialSkillTurnFocusChangeParamMismatch = 1 << 4,
 	}
 
 	private QUEST_MODE m_questMode = QUEST_MODE.NORMAL;

@@ -334,6 +334,167 @@ public partial class GameManager : EL_Singleton<GameManager>
 		return data;
 	}
 
+	/// <summary>
+	/// コニーイベントの情報を今のエリアに反映する(中身の更新).
+	/// </summary>
+	public void DelegateKonyEventData(KonyEventAreaData data)
+	{
+		if(currentAreaData != null)
+		{
+			currentAreaData.konyEventData = data;
+		}
+	}
+
+	/// <summary>
+	/// 通信の待ち(ロード中)にする.
+	/// </summary>
+	public void SetLoading(bool isLoading)
+	{
+		m_isLoading = isLoading;
+	}
+
+	/// <summary>
+	/// エリアの背景がダウンロードしたマップ(アセットバンドル)か.
+	/// </summary>
+	public bool IsTalkBgMapDownload()
+	{
+		return currentAreaData != null && !string.IsNullOrEmpty(currentAreaData.bgAssetName);
+	}
+
+	/// <summary>
+	/// 会話の後ろに背景の画像を出すか(ダウンロードしたマップは会話の後ろに出せない).
+	/// </summary>
+	public bool IsNeedTalkBackImg()
+	{
+		return IsTalkBgMapDownload();
+	}
+
+	/// <summary>
+	/// エリアの会話のUIタイプ(1=MAP, 2=クエスト選択)か.
+	/// </summary>
+	public bool IsTalkStoryNewUI(int uiType)
+	{
+		return currentAreaData != null && currentAreaData.talkUiType == uiType;
+	}
+
+	/// <summary>
+	/// イベントクエストのトップバナー(通常と2人協力)を読み込んでおく.
+	/// </summary>
+	public void LoadAllImagesOfEventQuest(System.Action onComplete)
+	{
+		List<string> pathList = new List<string>();
+		if(!string.IsNullOrEmpty(eventQuestTopBannerPath) && !dungeonDataBannerImageCache.ContainsKey(eventQuestTopBannerPath))
+		{
+			pathList.Add(eventQuestTopBannerPath);
+		}
+		if(!string.IsNullOrEmpty(m_coop2pEventTopBannnerPath) && !dungeonDataBannerImageCache.ContainsKey(m_coop2pEventTopBannnerPath) && !pathList.Contains(m_coop2pEventTopBannnerPath))
+		{
+			pathList.Add(m_coop2pEventTopBannnerPath);
+		}
+		if(pathList.Count <= 0)
+		{
+			onComplete();
+			return;
+		}
+		NetworkRequestManager.GetInstance().requestImagesByPath(pathList, (int result, Texture2D[] textureArray) => {
+			if(result < 0 || textureArray == null)
+			{
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
+					{
+						if(_result == DialogManager.RESULT_NO)
+							ChangeScene(SceneState.FATAL);
+						else
+							LoadAllImagesOfEventQuest(onComplete);
+					}
+				);
+				return;
+			}
+			for(int i = 0; i < pathList.Count && i < textureArray.Length; i++)
+			{
+				dungeonDataBannerImageCache[pathList[i]] = textureArray[i];
+			}
+			if(!string.IsNullOrEmpty(eventQuestTopBannerPath) && dungeonDataBannerImageCache.ContainsKey(eventQuestTopBannerPath))
+			{
+				eventQuestTopBanner = dungeonDataBannerImageCache[eventQuestTopBannerPath];
+			}
+			if(!string.IsNullOrEmpty(m_coop2pEventTopBannnerPath) && dungeonDataBannerImageCache.ContainsKey(m_coop2pEventTopBannnerPath))
+			{
+				m_coop2pEventTopBannerTexture = dungeonDataBannerImageCache[m_coop2pEventTopBannnerPath];
+			}
+			onComplete();
+		}, 0, false);
+	}
+
+	/// <summary>
+	/// モデルの子のマテリアルに、名前の合うテクスチャを貼る.
+	/// </summary>
+	public static void SetModelChildTexture(Transform parent, Texture2D[] textureList, int textureNum)
+	{
+		if(parent == null || textureList == null)
+		{
+			return;
+		}
+		foreach(Renderer renderer in parent.GetComponentsInChildren<Renderer>(true))
+		{
+			foreach(Material material in renderer.materials)
+			{
+				for(int i = 0; i < textureNum && i < textureList.Length; i++)
+				{
+					Texture2D texture = textureList[i];
+					if(texture != null && material.name.IndexOf(texture.name) >= 0)
+					{
+						material.mainTexture = texture;
+						break;
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// クエスト開始時に保存したデッキと今のデッキを比べて、書き換えを見つける.
+	/// </summary>
+	public void CheckDeckParamMightCheatUser()
+	{
+		PlayersStatus playersStatus = EL_Singleton<PlayersStatus>.GetInstance();
+		string deckStr = Game.SaveData.GetString(PlayersStatus.DECK_DATA_LS, string.Empty);
+		if(userDeckDataList != null && !string.IsNullOrEmpty(deckStr))
+		{
+			JSONObject json = new JSONObject(deckStr);
+			JSONObject lengthField = json.GetField("USER_DECK_LENGTH");
+			int length = (lengthField != null) ? (int)lengthField.n : 0;
+			for(int i = 0; i < length && i < userDeckDataList.Count; i++)
+			{
+				UserDeckData card = (UserDeckData)userDeckDataList[i];
+				JSONObject attackField = json.GetField("ATTACK" + i);
+				JSONObject healthField = json.GetField(json.HasField("INIT_HPMAX" + i) ? "INIT_HPMAX" + i : "HEALTH" + i);
+				if(card == null || attackField == null || healthField == null)
+				{
+					continue;
+				}
+				int attack = PlayersStatus.GetDecryptionInt((int)attackField.n);
+				int health = PlayersStatus.GetDecryptionInt((int)healthField.n);
+				int nowHealth = (card.m_initHealth != null) ? (int)card.m_initHealth : (int)card.health;
+				if((int)card.attack != attack)
+				{
+					cheatPattern |= CheatPattern.AttackFalsification;
+					attackMismatchLog += card.id + ":" + attack + "/" + (int)card.attack + ",";
+				}
+				if(nowHealth != health)
+				{
+					cheatPattern |= CheatPattern.MaxHPFalsification;
+					maxHPMismatchLog += card.id + ":" + health + "/" + nowHealth + ",";
+				}
+			}
+		}
+		string log;
+		if(playersStatus.HasQuizStatusValue() && !playersStatus.CheckQuizStatusValue(out log))
+		{
+			cheatPattern |= CheatPattern.QuizStatusValueMismatch;
+			quizStatusLogMismatchLog = log;
+		}
+	}
+
 	#endregion
 
 	//--------------------------------------------------------------
