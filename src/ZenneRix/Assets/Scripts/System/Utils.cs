@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using System.Reflection;
 
 using UnityEngine;
-using Brarovik.ScreenSafeArea;
+using static Brarovik.ScreenSafeArea;
 using MsgPack;
 
 /**
@@ -1068,7 +1068,7 @@ public class Utils
 		int damage = baseDamage;
 		if(IsValidAttrForBuff(damageAttr, enemyBuff, isSSNonAttrAttack))
 		{
-			if(enemyBuff.valueType == Enemy.Buff.CALC_TYPE_VALUE)
+			if(enemyBuff.valueType == Consts.DIRECT_VALUE)
 			{
 				damage -= enemyBuff.value;
 			}
@@ -1112,7 +1112,7 @@ public class Utils
 		int damage = baseDamage;
 		if(IsValidAttrForBuff(damageAttr, enemyBuff, isSSNonAttrAttack))
 		{
-			if(enemyBuff.valueType == Enemy.Buff.CALC_TYPE_VALUE)
+			if(enemyBuff.valueType == Consts.DIRECT_VALUE)
 			{
 				damage += enemyBuff.value;
 			}
@@ -1143,7 +1143,7 @@ public class Utils
 		int damage = baseDamage;
 		if(((1 << damageAttr) & enemyBuff.attr) != 0) // 完全吸収
 		{
-			if(enemyBuff.valueType == Enemy.Buff.CALC_TYPE_VALUE)
+			if(enemyBuff.valueType == Consts.DIRECT_VALUE)
 			{
 				damage = -enemyBuff.value;
 			}
@@ -2691,16 +2691,16 @@ public class Utils
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
 
-		dialog.SetDialogInfo((int)DialogInfo.BUTTON_TYPE.OK_NO, null, message);
+		dialog.SetDialogInfo(DialogManager.TYPE_YESNO, null, message);
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate((_result) =>
 						{
-							if(_result == (int)DialogInfo.BACK_BUTTON_TYPE.OK)
+							if(_result == DialogManager.RESULT_YES)
 							{
 #if USE_ANDROID_NATIVE_PLUGIN
 							Native.launchMyselfMarket();
 #else
-								iPhoneNative.RequestOpenAppStore();
+								Native.launchMyselfMarket();
 #endif
 							return;
 							}
@@ -2721,7 +2721,7 @@ public class Utils
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
 
-		dialog.SetDialogInfo((int)DialogInfo.BUTTON_TYPE.OK_NO, null, GameString.GetString("STAGE_ERROR_CARD_NUM"));
+		dialog.SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("STAGE_ERROR_CARD_NUM"));
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate((result) =>
 						{
@@ -2730,7 +2730,7 @@ public class Utils
 								OnClickAction(result);
 							}
 
-							if(result == (int)DialogInfo.BACK_BUTTON_TYPE.OK)
+							if(result == DialogManager.RESULT_YES)
 							{
 								EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.CARD_MAIN);
 							}
@@ -2747,7 +2747,7 @@ public class Utils
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
 
-		dialog.SetDialogInfo((int)DialogInfo.BUTTON_TYPE.OK, null, GameString.GetString("STAGE_ERROR_MP_MAX_NEW"));
+		dialog.SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("STAGE_ERROR_MP_MAX_NEW"));
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate( result =>
 			{
@@ -2767,7 +2767,7 @@ public class Utils
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
 
-		dialog.SetDialogInfo((int)DialogInfo.BUTTON_TYPE.OK, null, GameString.GetString("STAGE_ERROR_RANK"));
+		dialog.SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("STAGE_ERROR_RANK"));
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate( result =>
 			{
@@ -2784,7 +2784,7 @@ public class Utils
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
 
-		dialog.SetDialogInfo((int)DialogInfo.BUTTON_TYPE.OK_NO, null, string.Format(GameString.GetString("STAGE_ERROR_MP"), EL_Singleton<PlayersStatus>.GetInstance().Crystal));
+		dialog.SetDialogInfo(DialogManager.TYPE_YESNO, null, string.Format(GameString.GetString("STAGE_ERROR_MP"), EL_Singleton<PlayersStatus>.GetInstance().Crystal));
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate(result =>
 			{
@@ -2823,7 +2823,7 @@ public class Utils
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
 
-		dialog.SetDialogInfo((int)DialogInfo.BUTTON_TYPE.OK, title, message);
+		dialog.SetDialogInfo(DialogManager.TYPE_OK, title, message);
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate((_result) =>
 						{
@@ -2850,7 +2850,7 @@ public class Utils
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
 
-		dialog.SetDialogInfo((int)DialogInfo.BUTTON_TYPE.OK_NO, title, message);
+		dialog.SetDialogInfo(DialogManager.TYPE_YESNO, title, message);
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate((_result) =>
 						{
@@ -2869,7 +2869,7 @@ public class Utils
 	/// <param name="OnClickOK">バッグボタンの処理内容(0:Yes 1:No)</param>
 	public static void ShowSimpleYesNoDialogBasic(string title, string message, Action<int> OnClickOK = null)
 	{
-		ShowSimpleDialogBasic(title, message, (int)DialogInfo.BUTTON_TYPE.OK_NO, OnClickOK);
+		ShowSimpleDialogBasic(title, message, DialogManager.TYPE_YESNO, OnClickOK);
 	}
 
 	/// <summary>
@@ -2877,7 +2877,7 @@ public class Utils
 	/// </summary>
 	public static void ShowSimpleOkDialogBasic(string message, Action<int> OnClickOK = null)
 	{
-		ShowSimpleDialogBasic(null, message, (int)DialogInfo.BUTTON_TYPE.OK, OnClickOK);
+		ShowSimpleDialogBasic(null, message, DialogManager.TYPE_OK, OnClickOK);
 	}
 
 	/// <summary>
@@ -2885,7 +2885,7 @@ public class Utils
 	/// </summary>
 	public static void ShowSimpleOkDialogBasic(string title, string message, Action<int> OnClickOK = null)
 	{
-		ShowSimpleDialogBasic(title, message, (int)DialogInfo.BUTTON_TYPE.OK, OnClickOK);
+		ShowSimpleDialogBasic(title, message, DialogManager.TYPE_OK, OnClickOK);
 	}
 
 	/// <summary>
@@ -2917,7 +2917,7 @@ public class Utils
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog/ImageDialogBasic"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
 
-		dialog.SetDialogInfo(new DialogInfo((int)DialogInfo.BUTTON_TYPE.OK, title, message, imageTexture, true));
+		dialog.SetDialogInfo(new DialogInfo(DialogManager.TYPE_OK, title, message, imageTexture, true));
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate((_result) =>
 						{
@@ -2937,11 +2937,11 @@ public class Utils
 	public static void ShowLowQualityDialog(Action OnClick = null)
 	{
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogInfo.BUTTON_TYPE.OK, null, GameString.GetString("RAID_AREA_LOW_MEMORY_MESSAGE"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("RAID_AREA_LOW_MEMORY_MESSAGE"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((_result) =>
 		{
-			if(_result == (int)DialogInfo.BACK_BUTTON_TYPE.OK)
+			if(_result == DialogManager.RESULT_YES)
 			{
 				if(OnClick != null)
 				{
@@ -2960,7 +2960,7 @@ public class Utils
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog/RewardDialog"));
 
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
-		dialog.SetDialogInfo(new DialogInfo((int)DialogInfo.BUTTON_TYPE.OK, "", text, rewards, true));
+		dialog.SetDialogInfo(new DialogInfo(DialogManager.TYPE_OK, "", text, rewards, true));
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate((_result) =>
 						{
@@ -3775,7 +3775,7 @@ public class Utils
 			return;
 		}
 
-		if(EL_Singleton<PlayersStatus>.I.GetCostOverEntryAlertStatus() != PlayersStatus.CostOverEntryAlertStatus.CHECK)
+		if(EL_Singleton<PlayersStatus>.I.GetCostOverEntryAlertStatus() != (int)PlayersStatus.CostOverEntryAlertStatus.SHOW_DIALOG)
 		{
 			if(onPressedOK != null)
 			{
@@ -3808,9 +3808,9 @@ public class Utils
 				dialog.SetText(null, text);
 				dialog.Open((int result, int neverAskResult) =>
 				{
-					if(result == (int)DialogInfo.BACK_BUTTON_TYPE.OK) // 出陣する
+					if(result == DialogManager.RESULT_YES) // 出陣する
 					{
-						if(neverAskResult == CheckBoxDialog.CHECKBOX_RET_CHECK)
+						if(neverAskResult == (int)CheckBoxDialog.CheckBoxDisplayType.NEVERAGAIN)
 						{
 							EL_Singleton<PlayersStatus>.I.SetCostOverEntryAlertStatus(PlayersStatus.CostOverEntryAlertStatus.NEVER_ASK);
 						}
@@ -3819,7 +3819,7 @@ public class Utils
 							onPressedOK();
 						}
 					}
-					else if(result == (int)DialogInfo.BACK_BUTTON_TYPE.CANCEL) // 出陣しない
+					else if(result == DialogManager.RESULT_NO) // 出陣しない
 					{
 						if(onPressedNO != null)
 						{
