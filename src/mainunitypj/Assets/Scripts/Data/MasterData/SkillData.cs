@@ -258,9 +258,11 @@ public class SkillData : AbstractData
         ///<summary>パネル爆弾</summary>
         PanelBomber,
         // 119
-        BLANK119,
+        /// <summary>ヘイスト(チャージ済み)</summary>
+        HasteCharged,
         // 120
-        BLANK120,
+        /// <summary>宝集め: 集めた値でダメージ(援軍スキル)</summary>
+        CollectTreasureUseSkill,
         // 121
         BLANK121,
         // 122
@@ -603,7 +605,8 @@ public class SkillData : AbstractData
         SingleAttrCountRate,
         IsFinalAttack, // 最後の攻撃か
         DeckAttrCountRate,
-        MainSubAttrMatchCountRate
+        MainSubAttrMatchCountRate,
+        DefeatEnemyCount, // スペシャルスキルで倒した敵の数
     }
 
     public enum VALUE_TYPE
