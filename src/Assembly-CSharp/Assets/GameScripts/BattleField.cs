@@ -273,7 +273,7 @@ public class BattleField : EL_Singleton<BattleField>
 				str = str + "BTL24_SkyCloud";
 				break;
 
-			case QuestData.FIELD_MODEL.GLICO:
+			case QuestData.FIELD_MODEL.RALTETRO:
 				str = str + "BTL31_Glico";
 				break;
 

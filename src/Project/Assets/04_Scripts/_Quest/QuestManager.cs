@@ -560,6 +560,7 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 		StartCoroutine(WaitTimeSpawn(3.0f, () => {
 			state = 5;
+			this.SetBattle();
 		}));
 
 		var soundManeger = EL_Singleton<SoundManager>.GetInstance();
@@ -757,7 +758,7 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 			};
 		}
 
-		if (EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= Consts.TUTORIAL_ID.END) {
+		if (EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= Consts.TUTORIAL_ID.COMPLETE) {
             var idx = -1;
             for (var i=0;i<m_NaviInfoList.Length;i++) {
                 if (i <= m_lastUpdateNaviIndex) { // 最終更新より古いものは見ない。

@@ -3,13 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
-using GalriNiaNet;
-using PacketStruct;
-using NetStruct;
-using Axis.UI.MainPage;
-using Axis.Plugins.ABM;
-using Axis.Debug;
-using Axis.Util;
 
 public partial class QuestManager : EL_Singleton<QuestManager>
 {

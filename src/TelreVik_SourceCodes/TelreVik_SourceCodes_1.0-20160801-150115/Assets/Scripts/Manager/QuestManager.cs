@@ -196,7 +196,7 @@ public partial class QuestManager : EL_Singleton<QuestManager> {
 			path += "FLD24_SkyCloud";
 			m_mapType = MapType.SKY;
 			break;
-		case QuestData.FIELD_MODEL.GLICO:		// グリコ
+		case QuestData.FIELD_MODEL.RALTETRO:		// グリコ
 			path += "FLD31_Glico";
 			m_mapType = MapType.LONG;
 			break;

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// デバッグ表示しているボス演出の目印
+/// </summary>
+public class DebugBoss : MonoBehaviour
+{
+}
