@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Ex.GUI;
+
 
 using Quiz;
 
@@ -404,8 +404,8 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		QuestData qd = GameManager.I.GetCurrentQuestData();
 		if ( qd != null )
 		{
-			int useCount = qd.GetCountUseAwakeSkill( (int)Awake.TYPE.AVOIDREWIND );
-			qd.SetCountUseAwakeSkill( (int)Awake.TYPE.AVOIDREWIND, useCount + 1 );
+			int useCount = qd.GetCountUseAwakeSkill( (int)SkillData.AwakeType.RewindQuiz );
+			qd.SetCountUseAwakeSkill( (int)SkillData.AwakeType.RewindQuiz, useCount + 1 );
 		}
 
 		// 解答券の復帰対処
@@ -431,7 +431,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 					if ( EventPvnBattleManager.GetInstance() != null )
 					{
 						EventPvnBattleManager evtPvnMan = EventPvnBattleManager.GetInstance();
-						evtPvnMan.SetState( EventPvnBattleManager.STATE.START );
+						evtPvnMan.SetState( EventPvnBattleManager.STATE_INIT );
 						evtPvnMan.CloseClearWindow();
 						evtPvnMan.DestroyFlactalWindow();
 						evtPvnMan.SetStartPosition();
@@ -990,10 +990,11 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
 		foreach ( var camera in userViewCameras )
 		{
-			loopCountStopByCameraObj = battleSkillManager.SearchAndInstantiate( "Root", camera );
+			loopCountStopByCameraObj = battleSkillManager.SearchAndInstantiate( "Root" );
 			// 見つからなければおしまい
 			if ( loopCountStopByCameraObj != null )
 			{
+				Utils.SetLayerChildren( loopCountStopByCameraObj, camera.gameObject.layer );
 				loopCountStopObjList.Add( loopCountStopByCameraObj );
 			}
 		}
@@ -1057,9 +1058,10 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		{
 			foreach ( var camera in userViewCameras )
 			{
-				outCountStopObj = battleSkillManager.SearchAndInstantiate( "Root_Out", camera );
+				outCountStopObj = battleSkillManager.SearchAndInstantiate( "Root_Out" );
 				if ( outCountStopObj != null )
 				{
+					Utils.SetLayerChildren( outCountStopObj, camera.gameObject.layer );
 					// Group配下につける
 					SetCountStopPos( outCountStopObj );
 

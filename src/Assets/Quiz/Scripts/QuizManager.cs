@@ -356,7 +356,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
         {
             return ( currentQuiz != null
                 && currentQuiz.state == QuizData.State.Selected
-                && currentQuiz.type == (int)Deck.QuizType.SELECT_OBJECT
+                && currentQuiz.type == (int)Quiz.Type.SingleQTE
                 && currentQuiz.qteNo == qteData.qteNo );
         }
 
@@ -444,7 +444,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
                 else
                 {
                     int att_diff = Utils.CalculateSingleQTEDamageWithAttr(damage.val, damage.attr, enemy.GetAttr());
-                    enemy.AddDamageWithContractDamage(null, att_diff, damage.attr, Card.AttackType.All);
+                    enemy.AddDamageWithContractDamage(null, att_diff, damage.attr, Card.AttackType.All, false);
                 }
             }
         }
@@ -1059,7 +1059,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
         // chain増加.
         if (deckMgr.ASVariableComboNum > 0)
         {
-            questMgr.AddComboNum(chainValue);
+            questMgr.AddComboNum(chainValue, true);
         }
         // chain減少.
         else if (deckMgr.ASVariableComboNum < 0)
@@ -1071,7 +1071,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
                 battleUI.RequestChainCountDown(questMgr.comboNum, chain);
             }
 
-            questMgr.SetComboNum(chain);
+            questMgr.SetComboNum(chain, true);
         }
     }
 

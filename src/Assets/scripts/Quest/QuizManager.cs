@@ -652,7 +652,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
             }
             if(idList.Count > 0)
             {
-                EL_Singleton<NetworkRequestManager>.GetInstance().requestImagesByPath(list,
+                NetworkRequestManager.GetInstance().requestImagesByPath(list,
                     (int result, Texture2D[] textureArray) =>
                     {
                         if(result < 0 || textureArray == null)

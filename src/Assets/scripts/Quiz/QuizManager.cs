@@ -80,16 +80,16 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 
 	public void OnAnswerRecationNotOnlyMoveByQuizType(QuizData quizData, bool _isCorrect){
 
-		if (GetCurrentQuizType () == QuizType.LINE_MATCHING){
+		if (GetCurrentQuizType () == (int)Quiz.Type.LineMatching){
 			OnAnswerReaction_At_LineMatchingQuiz (quizData, _isCorrect, true, false);
 			return;
-		} else if (GetCurrentQuizType () == QuizType.MULTI_ANSWER){
+		} else if (GetCurrentQuizType () == (int)Quiz.Type.QSMultiAnswers){
 			OnAnswerReaction_At_MultiAnswerQuiz (quizData, _isCorrect, true, false);
 			return;
-		} else if (GetCurrentQuizType () == QuizType.JUDGMENT){
+		} else if (GetCurrentQuizType () == (int)Quiz.Type.JudgeGroup){
 			OnAnswerReaction_At_JudgeGroupQuiz (quizData, _isCorrect, true, false);
 			return;
-		} else if (GetCurrentQuizType () == QuizType.TRACE_CHARA){
+		} else if (GetCurrentQuizType () == (int)Quiz.Type.TraceChara){
 			OnAnswerReaction_At_TraceCharaQuiz (quizData, _isCorrect, true, false);
 			return;
 		}
@@ -98,10 +98,10 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 	// 設計書通りなら1.5秒待機するクイズ
 	private bool IsNeedDelay(){
 		switch (GetCurrentQuizType ()) {
-		case QuizType.MULTI_ANSWER:
-		case QuizType.LINE_MATCHING:
-		case QuizType.JUDGMENT:
-		case QuizType.TRACE_CHARA:
+		case (int)Quiz.Type.QSMultiAnswers:
+		case (int)Quiz.Type.LineMatching:
+		case (int)Quiz.Type.JudgeGroup:
+		case (int)Quiz.Type.TraceChara:
 			return true;
 		default:
 			return false;
@@ -543,7 +543,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 		for(int cnt = 0 ; cnt < typeList.Count ; cnt++){
 			// まるつけ無しタイプのパネルはここではやらない
 			SPPANELTYPE spPanel = (SPPANELTYPE)typeList[cnt];
-			if(GetSpecialPanelActTiming(spPanel) != SPPANEL_ACT_TIMING.AT_MARUTSUKE){
+			if(GetSpecialPanelActTiming(spPanel) != SpPanelActTiming.AfterCorrect){
 				continue;
 			}
 			Vector3 iconPosition = m_MultipleQuizUI.GetIconPositionByType(spPanel);

@@ -30,4 +30,7 @@ public enum SPPANELTYPE
     NONE = None,
     GOLD = GuardUp,
     TimeUp = AddRemainTime,
+    NOTSET = None,
+    DEATON = NumChainUp,
+    HITORIDE_PANEL = ScoreDown,
 }

@@ -291,7 +291,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
     private IEnumerator _RaidSSPartyATFiled(RaidSkillPartyATFiledData skill)
     {
         SkillData skillData = skill.skillData;
-        if (skillData.target != (int)SkillData.Target.None)
+        if (skillData.target != (int)SkillData.Target.UNDEFINED)
         {
             int targetAttr = skillData.MakeAttributeBit();
             int attackValue = skillData.param;
@@ -430,7 +430,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
                     int reflectionParamType = skillData.paramType;
                     int reflectionBuffTurn = skillData.param2;
                     int reflectionType = skillData.param3;
-                    if(skillData.target == (int)SkillData.Target.PartyAll)
+                    if(skillData.target == (int)SkillData.Target.Party)
                     {
                         if (reflectionType == 0)
                         {
@@ -552,7 +552,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
             case SkillData.Type.Resurrection:
                 {
                     DeckManager deckMan = EL_Singleton<DeckManager>.GetInstance();
-                    bool isResurrected = (deckMan.ResurrectionWithRecoverHp(tmpAttr, skillData.paramType, skillData.param, skillData.param2) > 0);
+                    bool isResurrected = (deckMan.ResurrectionWithRecoverHp(tmpAttr, skillData.paramType, skillData.param, skillData.param2, null) > 0);
                     if (isResurrected && EL_Singleton<GameManager>.GetInstance().IsDefender())
                     {
                         EL_Singleton<QuizManager>.GetInstance().SendEffectiveMemberSS();
@@ -684,7 +684,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
                     break;
                 }
             // 攻撃強化設置
-            case SkillData.Type.ChainAttackUp:
+            case SkillData.Type.ChainEnhance:
                 {
                     EL_Singleton<FieldBuffManager>.GetInstance().SetChainEnhanceOnField(
                         skillData.param,

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Star;
 
 public class FieldBuffManager : EL_Singleton<FieldBuffManager>
 {
@@ -143,7 +142,7 @@ public class FieldBuffManager : EL_Singleton<FieldBuffManager>
 	/// </summary>
 	public void DestroyBuffAll( bool ignoreFLDAttack = false, bool resetAwakeChainProtection = false )
 	{
-		Star.GameManager gmgr = EL_Singleton<Star.GameManager>.GetInstance();
+		GameManager gmgr = EL_Singleton<GameManager>.GetInstance();
 		if( gmgr == null ){ return; }
 
 
@@ -995,7 +994,7 @@ public class FieldBuffManager : EL_Singleton<FieldBuffManager>
 				atkEffect = bsm.SearchAndInstantiate( "Atk" );
 			}
 			if( EL_Singleton<GameManager>.GetInstance().IsDefender() ){
-				EL_Singleton<Star.QuizManager>.I.HideMemberAll();	// カード非表示（敵の画像をコアキャラが隠さないように）
+				EL_Singleton<QuizManager>.I.HideMemberAll();	// カード非表示（敵の画像をコアキャラが隠さないように）
 			}
 		}
 
@@ -1018,7 +1017,7 @@ public class FieldBuffManager : EL_Singleton<FieldBuffManager>
 				Camera	exCamera	= atkEffect.GetComponentInChildren<Camera>();
 				if( exCamera != null ){
 					EL_Singleton<DeckManager>.I.SetExternalCamera( exCamera );
-					EL_Singleton<Star.PostEffectController>.I.Register( exCamera );
+					EL_Singleton<PostEffectController>.I.Register( exCamera );
 					Utils.DisableCullingMaskForSpecialSkillLayer(exCamera);
 				}
 
@@ -1042,7 +1041,7 @@ public class FieldBuffManager : EL_Singleton<FieldBuffManager>
 					EL_Singleton<BattleField>.I.ShowBattleField();
 				}
 				if( EL_Singleton<GameManager>.GetInstance().IsDefender() ){
-					EL_Singleton<Star.QuizManager>.I.ShowMemberAll();	// カード表示
+					EL_Singleton<QuizManager>.I.ShowMemberAll();	// カード表示
 				}
 			}
 
@@ -1079,15 +1078,15 @@ public class FieldBuffManager : EL_Singleton<FieldBuffManager>
 			}
 		}
 		if( EL_Singleton<GameManager>.GetInstance().IsDefender() ) {
-			EL_Singleton<Star.QuizManager>.GetInstance().OnFinishBurstAttack(damageList);
+			EL_Singleton<QuizManager>.GetInstance().OnFinishBurstAttack(damageList);
 		}
 		if( EL_Singleton<GameManager>.GetInstance().IsCoop2P() ) {
-			EL_Singleton<Star.QuizManager>.GetInstance().OnFinishCoop2PBurstAttack(coopDamageList);
+			EL_Singleton<QuizManager>.GetInstance().OnFinishCoop2PBurstAttack(coopDamageList);
 		}
 
 		yield return new WaitForSeconds(1f);
 
-		EL_Singleton<Star.QuizManager>.GetInstance().IsProcessingBuff = false;
+		EL_Singleton<QuizManager>.GetInstance().IsProcessingBuff = false;
 
 		yield return new WaitForEndOfFrame();
 	}

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 
-using Elements;
 using Quiz;
-using server;
 
 public partial class QuizManager : EL_Singleton< QuizManager > {
 
@@ -365,7 +363,7 @@ public partial class QuizManager : EL_Singleton< QuizManager > {
     List<int> spd_alllist = GetCurrentPanelTypes( true );
     for( int ii = 0 ; ii < spd_alllist.Count ; ++ii ) {
       SPPANELTYPE sppanelType = ( SPPANELTYPE )spd_alllist[ ii ];
-      if( GetSpecialPanelActTiming( sppanelType ) != SpecialPanelActTiming.Immediate ) {
+      if( GetSpecialPanelActTiming( sppanelType ) != SpPanelActTiming.AfterCorrect ) {
         continue;
       }
       Vector3 localPos = ( ( SingleRaidBattleUI )m_raidUI ).GetIconPositionByType( sppanelType );

@@ -37,7 +37,7 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 
 	#region ヘイスト
 	//!< ヘイスト: 指定の属性の味方(使用者以外)のスペシャルスキルを溜める.
-	public void SetupSpecialHaste(Card card, int param, int attrBit, bool isIgnoreOwner = true)
+	public void SetupSpecialHaste(Card card, int param, int attrBit, bool isIgnoreOwner = true, bool isSendEffectiveMember = true)
 	{
 		foreach (var target in GetAliveCardsByAttrBit(attrBit))
 		{
@@ -47,7 +47,10 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 			}
 			AddHasteTurn(target, param);
 		}
-		SendEffectiveMemberSSIfDefender();
+		if (isSendEffectiveMember)
+		{
+			SendEffectiveMemberSSIfDefender();
+		}
 	}
 
 	//!< ヘイスト: 単体.

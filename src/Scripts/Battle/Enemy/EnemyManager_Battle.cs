@@ -1096,4 +1096,181 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 		return GetUnSupporterListByType(eventType).Count > 0;
 	}
 	#endregion
+
+	#region 予測値
+	//!< アンサースキルでステータスが変わったので、バリアの予測値を今の値に合わせる.
+	public void AdjustEstimateBarrierValue()
+	{
+		estimateAllBarrierValue = AllBarrierValue;
+		for (int i = 0; i < m_enemyNum; i++)
+		{
+			enemys[i].param.estimateBarrierValue = enemys[i].BarrierValue;
+		}
+	}
+
+	//!< 絶対レイヤーの予測値を今の値に合わせる.
+	public void AdjustEstimateAbsoluteLayerBlockValue()
+	{
+		for (int i = 0; i < m_enemyNum; i++)
+		{
+			enemys[i].param.estimateAbsoluteLayerBlockValue = enemys[i].AbsoluteLayerBlockValue;
+		}
+	}
+
+	//!< 属性軽減ガードの予測用の攻撃回数を今の回数に合わせる.
+	public void AdjustSimulateAttrIncreaseGuardValue()
+	{
+		for (int i = 0; i < m_enemyNum; i++)
+		{
+			enemys[i].param.simulateIncreaseGuardAttackCount = enemys[i].param.increaseGuardAttackCount;
+		}
+	}
+	#endregion
+
+	#region レイド
+	//!< レイドの敵(レイドのモデルを持つ敵).
+	public Enemy[] GetRaidEnemys()
+	{
+		List<Enemy> list = new List<Enemy>();
+		for (int i = 0; i < m_enemyNum; i++)
+		{
+			if (enemys[i] != null && enemys[i].RaidEnemyCtrl != null)
+			{
+				list.Add(enemys[i]);
+			}
+		}
+		return list.ToArray();
+	}
+
+	public Enemy GetRaidEnemy()
+	{
+		Enemy[] raidEnemys = GetRaidEnemys();
+		return raidEnemys.Length > 0 ? raidEnemys[0] : null;
+	}
+
+	public Enemy GetRaidEnemyByIndex(int index)
+	{
+		foreach (Enemy enemy in GetRaidEnemys())
+		{
+			if (enemy.RaidEnemyCtrl.enemyIndex == index)
+			{
+				return enemy;
+			}
+		}
+		return null;
+	}
+
+	//!< index 以外のレイドの敵.
+	public Enemy[] GetraidEnemyIgnoreIndex(int index)
+	{
+		return Array.FindAll(GetRaidEnemys(), enemy => enemy.RaidEnemyCtrl.enemyIndex != index);
+	}
+
+	public Enemy[] GetRaidAliveEnemys()
+	{
+		return Array.FindAll(GetRaidEnemys(), enemy => !enemy.IsRaidEnemyDead());
+	}
+
+	public Enemy[] GetRaidEnemysIsDead()
+	{
+		return Array.FindAll(GetRaidEnemys(), enemy => enemy.IsRaidEnemyDead());
+	}
+
+	public Enemy[] GetRaidAngryEnemys()
+	{
+		return Array.FindAll(GetRaidEnemys(), enemy => enemy.IsAngryMode());
+	}
+
+	//!< 倒れたが、まだ倒れる処理を終えていない敵がいるか.
+	public bool IsRaidEnemyDeadAnyOne()
+	{
+		return Array.Exists(GetRaidEnemys(), enemy => enemy.IsRaidEnemyDead() && !enemy.IsRaidEnemyDeadFinished());
+	}
+
+	public bool IsRaidEnemyAllDeath()
+	{
+		return Array.TrueForAll(GetRaidEnemys(), enemy => enemy.IsRaidEnemyDead());
+	}
+
+	public bool IsRaidEnemyStun()
+	{
+		return Array.Exists(GetRaidEnemys(), enemy => enemy.IsRaidEnemyStun());
+	}
+
+	public bool IsStunWaitAnyone()
+	{
+		return Array.Exists(GetRaidEnemys(), enemy => enemy.IsStunWait());
+	}
+
+	public bool IsRaidEnemyPlaying(RaidBaseCharacter.AnimationType type)
+	{
+		return Array.Exists(GetRaidEnemys(), enemy => enemy.RaidEnemyCtrl.IsPlaying(type));
+	}
+
+	//!< 玉砕レイドのボス.
+	public Enemy GetMassiveRaidBoss()
+	{
+		return (m_enemyNum > 0) ? enemys[0] : null;
+	}
+
+	public void SetupRaidEnemyModel(ArrayList enemyDataList, RaidAnimEventData evData)
+	{
+		for (int i = 0; i < m_enemyNum && i < enemyDataList.Count; i++)
+		{
+			enemys[i].SetupRaidEnemyModel((EnemyData)enemyDataList[i], evData, i);
+		}
+	}
+
+	//!< レイドの敵の配置をモデルの設定から決める.
+	public void SetupRaidEnemyFromABP()
+	{
+		SetRaidPos();
+	}
+
+	//!< 敵のデータが入ってから、もう一度モデルの設定で配置する.
+	public void SetupRaidEnemyFromABPAfterEnemyDataInit()
+	{
+		SetRaidPos();
+	}
+
+	public void SetRaidPos()
+	{
+		foreach (Enemy enemy in GetRaidEnemys())
+		{
+			enemy.RaidEnemyCtrl.ReSetupTransform();
+		}
+	}
+
+	public void SetRaidAnimationRate(float rate)
+	{
+		foreach (Enemy enemy in GetRaidEnemys())
+		{
+			foreach (Animation anim in enemy.RaidEnemyCtrl.GetComponentsInChildren<Animation>())
+			{
+				foreach (AnimationState animState in anim)
+				{
+					animState.speed = rate;
+				}
+			}
+		}
+	}
+
+	public void SetupPreemptiveAttack_Raid()
+	{
+		SetupPreemptiveAttack();
+	}
+
+	//!< 再接続: 敵の状態を戻す.
+	public void LoadRaidEnemyData(RaidReconnectSyncData data)
+	{
+		foreach (Enemy enemy in GetRaidEnemys())
+		{
+			int index = enemy.RaidEnemyCtrl.enemyIndex;
+			if (index < data.m_enemyDataList.Count)
+			{
+				enemy.RaidSetupReconnect(data.m_enemyDataList[index]);
+			}
+		}
+	}
+	#endregion
 }

@@ -258,6 +258,11 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		Great,
 		Good,
 		Normal,
-		Max
+		Max,
+		// 別の版の名前
+		Slow = Normal,
+		RYOUGAN = Normal,
+		NORMAL = Normal,
+		OVER = Great
 	}
 }

@@ -5,6 +5,20 @@ using System.Collections.Generic;
 public class ChangeCharaQuizManager : TresureQuizBase {
 
 	private const float LIMIT = 20.0f;
+
+	private enum STATE {
+		DEFAULT		= STATE_INIT,
+		INVOKE		= STATE_INVOKE,
+		PLAY		= STATE_QUIZ,
+		WAIT		= STATE_PRE,
+		CORRECT		= STATE_COLLECT,
+		INCORRECT	= STATE_INCOLLECT,
+		DROP		= STATE_OUT,
+		NEXT		= STATE_FINISH,
+		CONFIRM		= STATE_MENU,
+		RETIRED		= STATE_RETIRE,
+		STOP		= STATE_MOVING,
+	}
 	
 	public GameObject panel;
 	public SysFontText questionText;

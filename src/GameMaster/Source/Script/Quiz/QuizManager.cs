@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using SMVC.Extension;
-using SMEX.Profile;
 
 public partial class QuizManager : EL_Singleton<QuizManager> {
     // == method ==

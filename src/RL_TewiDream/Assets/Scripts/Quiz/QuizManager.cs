@@ -687,7 +687,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                             switch (mode)
                             {
                                 case GameManager.PVN_EX_MODE.HIGH_QUIZ:
-                                    EL_Singleton<EventPvnBattleManager>.GetInstance().SetState(EventPvnBattleManager.STATE.QUIZ);
+                                    EL_Singleton<EventPvnBattleManager>.GetInstance().SetState(EventPvnBattleManager.STATE_QUIZ);
                                     break;
                                 default:
                                     if (EL_Singleton<PvnBattleManager>.IsValid())
@@ -1055,7 +1055,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                             case GameManager.PVN_EX_MODE.HIGH_QUIZ:
                                 if (EL_Singleton<EventPvnBattleManager>.GetInstance() != null)
                                 {
-                                    EL_Singleton<EventPvnBattleManager>.GetInstance().SetState(EventPvnBattleManager.STATE.ANSWER);
+                                    EL_Singleton<EventPvnBattleManager>.GetInstance().SetState(EventPvnBattleManager.STATE_IDLE);
                                 }
                                 break;
                             default:

@@ -105,7 +105,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 	private float m_effectDelay;
 	private float m_changeStateTime;
 	private float m_rebornEffectTime;
-	private float m_totalQuizTime;
+	private static float m_totalQuizTime;
 	private float m_memberQuizTime;
 	private float m_invokeASLimitTime;
 	private float m_extendASInvokeTime;

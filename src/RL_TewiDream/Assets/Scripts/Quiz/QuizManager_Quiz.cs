@@ -376,19 +376,14 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			}
 			return;
 		}
-		m_displayQuestionText = text;
+		QuestionText = text;
 		GetTargetQuizSysFont().Text = string.Empty;
 		iTween.ValueTo(gameObject, iTween.Hash("name", m_questionTextItweenName, "from", 0f, "to", (float)text.Length,
-			"time", text.Length * QUESTION_TEXT_CHAR_TIME, "onupdate", "OnUpdateQuestionText", "onupdatetarget", gameObject));
+			"time", text.Length * QUESTION_TEXT_CHAR_TIME, "onupdate", "OnUpdate", "onupdatetarget", gameObject));
 	}
 
-	private string m_displayQuestionText = string.Empty;
-
-	private void OnUpdateQuestionText(float length)
-	{
-		int count = Mathf.Clamp((int)length, 0, m_displayQuestionText.Length);
-		GetTargetQuizSysFont().Text = m_displayQuestionText.Substring(0, count);
-	}
+	//!< 1文字ずつ出している問題文.
+	private string QuestionText = string.Empty;
 
 	//!< ジャンルの名前.
 	public string GetGenreString(int genre)

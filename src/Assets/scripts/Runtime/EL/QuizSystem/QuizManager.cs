@@ -3,8 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using Quiz;
-using Miscellaneous;
-using EL;
 
 public partial class QuizManager : EL_Singleton<QuizManager>
 {
@@ -858,8 +856,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 						(skillData
 						.param1,
 						skillData.param2,
-						isRawPanelTypes:true,
-						isOnlyRealPanelTypes: false,
+						isEnemySkill: true,
 						isUnSupporter: isUnSupporter);
 		if(m_spPanelResultList == null)
 		{

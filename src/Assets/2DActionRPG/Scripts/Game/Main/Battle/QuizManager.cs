@@ -17,7 +17,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		this.SetState(State.SpecialSkillDialog);
 		GameObject dialog = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/System/SupporterSkillDialog"));
 		dialog.transform.parent = EL_Singleton<GameManager>.GetInstance().GuiManager.transform;
-		dialog.transform.localPosition = this.DialogPosition;
+		dialog.transform.localPosition = QuizManager.DialogPosition;
 		string supporterTitle = supporterSkill.name;
 		string supporterBody = supporterSkill.text;
 		if (!string.IsNullOrEmpty(supporterBody))
@@ -37,7 +37,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			}
 
 			this.SetState(State.SpecialSkill);
-			supporter.StartBattleAction();
+			supporter.StartBattleAction(0f);
 			supporter.DeactiveButtonStarting();
 		};
 
@@ -47,9 +47,9 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			{
 				this.SetState(state_backup);
 			}
-			else if (_result == (int)Ga_Dialog.DIALOG_RESULT.YES)
+			else if (_result == DialogManager.RESULT_YES)
 			{
-				if (supporterSkill.target == (uint)SkillData.TargetType.PartyMemberSelect)
+				if (supporterSkill.target == (int)SkillData.Target.PartyMemberSingle)
 				{
 					this.OpenSelectSupporterSkillTargetDialog(supporter, onStartBattleAction, delegate()
 						{
@@ -68,7 +68,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			else
 			{
 				this.SetState(state_backup);
-			}	// endif (_result == (int)Ga_Dialog.DIALOG_RESULT.YES)
+			}	// endif (_result == DialogManager.RESULT_YES)
 		});
 	}
 
@@ -82,7 +82,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		this.SetState(State.SpecialSkillDialog);
 		GameObject dialog = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/System/SupporterSkillDialogCPC"));
 		dialog.transform.parent = EL_Singleton<GameManager>.GetInstance().GuiManager.transform;
-		dialog.transform.localPosition = this.DialogPosition;
+		dialog.transform.localPosition = QuizManager.DialogPosition;
 		DeckManager deckManager = EL_Singleton<DeckManager>.GetInstance();
 		var supporterList = deckManager.GetSupporterList();
 		QuestStepData stepData = EL_Singleton<GameManager>.I.GetCurrentQuestStepData();
@@ -91,7 +91,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		bool isEnabled = supporter.IsSpSkillActive();
 		DialogManager dialogManager = EL_Singleton<DialogManager>.GetInstance();
 		DialogInfo info = new DialogInfo(
-			(int)Ga_Dialog.DIALOG_BUTTON_TYPE.BUTTON_TYPE_YES_NO,
+			DialogManager.TYPE_YESNO,
 			string.Empty,
 			string.Empty,
 			isEnabled);
@@ -105,7 +105,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			}
 			else if (isEnabled)
 			{
-				if (_result == (int)Ga_Dialog.DIALOG_RESULT.YES)
+				if (_result == DialogManager.RESULT_YES)
 				{
 					if (this.state_backup == QuizManager.State.Quiz && this.IsExAwakeSupporterQuiz())
 					{
@@ -115,13 +115,13 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 					this.SetState(State.SpecialSkill);
 					int uiType = stepData.eventInfo.currentUiType;
 					supporter = (0 > uiType || uiType >= supporterList.Count) ? supporterList[0] : supporterList[uiType];
-					supporter.StartBattleAction();
+					supporter.StartBattleAction(0f);
 					supporterList[0].DeactiveButtonStarting();
 				}
 				else
 				{
 					this.SetState(state_backup);
-				}	// endif (_result == (int)Ga_Dialog.DIALOG_RESULT.YES)
+				}	// endif (_result == DialogManager.RESULT_YES)
 			}
 			else
 			{
@@ -159,10 +159,10 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
         switch (skilldata.target)
         {
-            case (uint)SkillData.TargetType.PartyMemberSelect:
+            case (int)SkillData.Target.PartyMemberSingle:
                 OpenSupporterSkillPartyMemberSelectDialog(supporter, delay);
                 break;
-            case (uint)SkillData.TargetType.SelectEnemies:
+            case (int)SkillData.Target.SelectEnemies:
                 OpenSupporterSkillSelectEnemiesView(supporter, selectEnemiesViewParam, delay);
                 break;
             default:
@@ -226,7 +226,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
                 return;
             }
 
-            if (_result == (int)SelectEnemiesView.RESULT.OK)
+            if (_result == DialogManager.RESULT_YES)
             {
                 supporter.SetSelectedEnemies(selectedEnemies);
                 InvokeSupporterSkill(supporter, delay);
@@ -359,7 +359,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 				else if (isSkillCharge)
 				{
 					// レアリティ(赤)の場合のアイコンチェック
-					if (_deckArray[i].param.rarity == (int)Consts.ServerConst.MONSTER_RARITY.SSS)
+					if (_deckArray[i].param.rarity == (int)Consts.RARITY.L)
 					{
 						if (_deckArray[i].IsAdsSkillActive())
 						{
@@ -414,7 +414,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		// ダイアログを開く
 		GameObject dialogObj = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		dialogObj.transform.parent = EL_Singleton<GameManager>.GetInstance().GuiManager.transform;
-		dialogObj.transform.localPosition = this.DialogPosition;
+		dialogObj.transform.localPosition = QuizManager.DialogPosition;
 		state_backup = state;
 		SetState(State.SpecialSkillDialog);
 
@@ -434,7 +434,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		}
 
 		DialogManager dialogManager = EL_Singleton<DialogManager>.GetInstance();
-		dialogManager.SetDialogInfo((int)Ga_Dialog.DIALOG_BUTTON_TYPE.BUTTON_TYPE_YES, title, body, (Card)null, false);
+		dialogManager.SetDialogInfo(DialogManager.TYPE_OK, title, body, (Card)null, false);
 		dialogManager.SetAutoDestroy(true);
 		dialogManager.SetOnCloseCompleteDelegate(delegate(int result)
 		{
@@ -448,7 +448,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		this.state_backup = this.state;
 		this.SetState(QuizManager.State.SpecialSkill);
 
-		supporter.StartBattleAction();
+		supporter.StartBattleAction(0f);
 		supporter.DeactiveButtonStarting();
 	}
 
@@ -1110,7 +1110,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		{
 			case (int)SkillData.Type.Dispel:
 			case (int)SkillData.Type.BreakAttack:
-				if ((skillData.param & (1 << (int)SkillData.Param.EFFECT_DISPEL)) == 0)
+				if (skillData.param == 0)
 				{
 					return isSpSkillAvailable;
 				}

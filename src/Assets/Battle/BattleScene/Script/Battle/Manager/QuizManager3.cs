@@ -32,7 +32,7 @@ public partial class QuizManager
 
         if (false == m_isAllReadyShowSelector)
         {
-            if (null != m_question && Question.CorrectState.NONE != m_question.GetCorrectState())
+            if (null != m_question && Quiz.CorrectState.NotAnswered != m_question.GetCorrectState())
             {//解答を行ったのでセレクター表示
                 m_isAllReadyShowSelector = true;
                 int selectNo = GetAnswerInfo();
@@ -58,7 +58,7 @@ public partial class QuizManager
                                 Coop2PManager.I.IsResume,
                                 true);
 
-                SendSyncBattleData();
+                SendSyncBattleData(false);
                 Coop2PManager.I.SetStateWithSendMember(Coop2PManager.State.SyncBattleData);
             }
             else
@@ -67,7 +67,7 @@ public partial class QuizManager
             }
         }
 
-        SetupSyncQuizData();
+        SetupSyncQuizData(true);
         SetupSyncBattleData();
         FinishDataSync_Coop2P();
 
@@ -494,7 +494,7 @@ public partial class QuizManager
         {
             return;
         }
-        dialogManager.CloseAllDialogImmediately();
+        dialogManager.CloseAllDialogImmediately(DialogManager.RESULT_NO);
     }
 
     private void SetMovePanelUIOutBottom(bool isOutside)
@@ -586,7 +586,7 @@ public partial class QuizManager
             return;
         }
 
-        if (EnemyPassiveManager.I.IsUsePassive(EnemyPassiveManager.ActionTiming.Defence))
+        if (EnemyPassiveManager.I.IsUsePassive(EnemyPassiveManager.ActionTiming.Defence, false))
         {
             StartCoroutine(PassiveRoutine(EnemyPassiveManager.ActionTiming.Defence));
             state_backup = State.Defense;

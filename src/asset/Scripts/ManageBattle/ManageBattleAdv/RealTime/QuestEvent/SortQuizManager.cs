@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TcpProtocol.Beans;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
