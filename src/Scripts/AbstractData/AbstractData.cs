@@ -34,6 +34,24 @@ public abstract class AbstractData
 	}
 
 	/**
+	 * アプリのバージョンを数値にする ("1.5.5" → 155)
+	 */
+	protected static int getVersionName2Int()
+	{
+		string vS = NetworkNative.getNativeVersionName();
+		string vSRemDot = vS.Replace(".", string.Empty); // remove dot.
+		return Convert.ToInt32(vSRemDot);
+	}
+
+	/**
+	 * 短いキーのJSONを受け取るバージョンか (圧縮を見直したバージョンから)
+	 */
+	protected static bool isShortJsonVersion()
+	{
+		return getVersionName2Int() >= AbstractNetworkAction.REVISED_COMPRESS;
+	}
+
+	/**
 	 * int値の取得 (文字列で来た場合は変換する)
 	 */
 	protected int getJsonIntField(JSONObject jsonObject, string name, int defaultValue = 0)
