@@ -121,6 +121,15 @@ public class UserDeckData : CardData
 	private static string KEY_EVO_HAVE_TYPE   = "evoHave";
 
 
+	/**
+	 * コピーしたスペシャルスキルの種別
+	 */
+	public enum COPY_ACTION_TYPE
+	{
+		SKILL_TYPE_FRIEND = 0,		// フレンド
+		SKILL_TYPE_SUPPORT,			// サポート
+	}
+
 	public class CopyActInfo{
 		public int usageCount;		//スペシャルスキル効果回数
 		public int spSkillID;		//スペシャルスキルID

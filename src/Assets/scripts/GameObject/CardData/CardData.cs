@@ -8,6 +8,18 @@ using UnityEngine;
  */
 public class CardData : AbstractData
 {
+	/**
+	 * 属性 (attr の値)
+	 */
+	public enum Attribute
+	{
+		NONE = -1,
+		FIRE = 0,
+		WATER,
+		THUNDER,
+		DARK,
+		LIGHT,
+	}
 
 	/**
 	 * 攻撃エフェクトの種類

@@ -279,7 +279,9 @@ public class SkillData : AbstractData
         // 128
         /// <summary>スキルの種類の最大値。</summary>
         Max,
-        Invalid = 129
+        Invalid = 129,
+        /// <summary>行動をコピー (CopyAction の別名)</summary>
+        COPY_MAGIC = CopyAction
     }
 
     /// <summary>
@@ -505,7 +507,22 @@ public class SkillData : AbstractData
         BLANK124,
         BLANK125,
         BLANK126,
-        BLANK127
+        BLANK127,
+        /// <summary>EX覚醒</summary>
+        EX_AWAKE,
+        /// <summary>チャージブースト</summary>
+        ChargeBoostTo
+    }
+
+    /// <summary>
+    /// 効果値の種類
+    /// </summary>
+    public enum ParamType
+    {
+        /// <summary>割合(%)</summary>
+        PARAM_TYPE_RATIO = 1,
+        /// <summary>数値</summary>
+        AbsoluteValue = 2,
     }
 
     public enum AwakeCategory
