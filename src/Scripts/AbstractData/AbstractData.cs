@@ -43,12 +43,15 @@ public abstract class AbstractData
 		return Convert.ToInt32(vSRemDot);
 	}
 
+	/** 短いキーのJSONになったバージョン (通信の圧縮を見直したバージョン) */
+	const int SHORT_JSON_VERSION = 116;
+
 	/**
-	 * 短いキーのJSONを受け取るバージョンか (圧縮を見直したバージョンから)
+	 * 短いキーのJSONを受け取るバージョンか
 	 */
 	protected static bool isShortJsonVersion()
 	{
-		return getVersionName2Int() >= AbstractNetworkAction.REVISED_COMPRESS;
+		return getVersionName2Int() >= SHORT_JSON_VERSION;
 	}
 
 	/**
