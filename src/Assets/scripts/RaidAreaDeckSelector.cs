@@ -82,7 +82,7 @@ public class RaidAreaDeckSelector : MonoBehaviour, RaidAreaUIInterface {
 		RaidAreaSubmissionDialog dialog = obj.GetComponent<RaidAreaSubmissionDialog>();
 		dialog.transform.SetParent(EL_Singleton<RaidAreaUIController>.I.transform, false);
 		dialog.Open(questData.raidSubmissionRecvData, OnCloseSubmissionDialog);
-		EL_Singleton<RaidAreaUIController>.I.RegisterUI<RaidAreaSubmissionDialog>(dialog);
+		EL_Singleton<RaidAreaUIController>.I.RegisterUI(dialog);
 	}
 	
 	/// <summary>
