@@ -24,6 +24,10 @@ public class DialogManager : EL_Singleton<DialogManager>
 		YES_ONLY				= TYPE_OK,
 		/// <summary>OK(閉じる)のダイアログ</summary>
 		OK_CLOSE				= TYPE_OK,
+		/// <summary>ボタン1つのダイアログ</summary>
+		ONE_BUTTON				= TYPE_OK,
+		/// <summary>Yes/Noのダイアログ</summary>
+		YESNO					= TYPE_YESNO,
 		/// <summary>Yes/Noのダイアログ</summary>
 		YES_NO					= TYPE_YESNO,
 		/// <summary>OK/キャンセルのダイアログ</summary>
@@ -84,6 +88,72 @@ public class DialogManager : EL_Singleton<DialogManager>
 		/// <summary>エリア一覧. リトライ(YES)/致命的エラー(NO)</summary>
 		AREA_LIST	= TYPE_YESNO,
 	}
+
+	/// <summary>ダイアログの種類(OKのみ/OKとキャンセル)</summary>
+	public enum DialogType
+	{
+		SIMPLE				= TYPE_OK,
+		OK					= TYPE_OK,
+		CANCEL_OK			= TYPE_YESNO,
+		OKCancel_LowServer	= TYPE_YESNO,
+	}
+
+	/// <summary>ダイアログの種類(OKのみ)</summary>
+	public enum T_DlgType
+	{
+		OK	= TYPE_OK,
+	}
+
+	/// <summary>ダイアログの種類(OKのみ)</summary>
+	public enum ModeOption
+	{
+		OK	= TYPE_OK,
+	}
+
+	/// <summary>通信エラーの種類. どれもリトライ(YES)/中止(NO)</summary>
+	public enum NetworkErrorType
+	{
+		TIMEOUT					= TYPE_YESNO,
+		RETRY_OR_QUIT			= TYPE_YESNO,
+		RECEIVE_ERROR			= TYPE_YESNO,
+		INVOLVE_NETWORK_ERROR	= TYPE_YESNO,
+		RECONNECT_INITIAL		= TYPE_YESNO,
+		RETRY_TITLE				= TYPE_YESNO,
+	}
+
+	/// <summary>通信エラーのダイアログを閉じた時の結果</summary>
+	public enum NetworkErrorResult
+	{
+		QUIT	= RESULT_NO,
+		RETRY	= RESULT_YES,
+	}
+
+	/// <summary>通信エラー(メンテナンスなど). リトライ(YES)/致命的エラー(NO)</summary>
+	public enum NetworkDialogType
+	{
+		MAINTENANCE	= TYPE_YESNO,
+	}
+
+	/// <summary>タイムアウトのダイアログ(ボタン2つ)</summary>
+	public enum TimeoutDialogType
+	{
+		BUTTON2_DIALOG	= TYPE_YESNO,
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/中止(NO)</summary>
+	public enum ErrorConnectType
+	{
+		RETRY	= TYPE_YESNO,
+	}
+
+	/// <summary>通信エラー(HTTP). リトライ(YES)/致命的エラー(NO)</summary>
+	public enum DialogNumber
+	{
+		JAVA_HTTP	= TYPE_YESNO,
+	}
+
+	/// <summary>リトライ(YES)で閉じた</summary>
+	public const int RETRY			= RESULT_YES;
 
 	/// <summary>ダイアログの種類</summary>
 	public enum DialogKind
@@ -194,6 +264,15 @@ public class DialogManager : EL_Singleton<DialogManager>
     }
 	public void SetDialogInfo(DIALOG_TYPE _type, string _header, string _text) {
 		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(DialogType _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text);
+	}
+	public void SetDialogInfo(T_DlgType _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text);
+	}
+	public void SetDialogInfo(ModeOption _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text);
 	}
 	public void SetDialogInfo(DialogKind _type, string _header, string _text) {
 		SetDialogInfo((int)_type, _header, _text, false);
@@ -421,6 +500,30 @@ public class DialogManager : EL_Singleton<DialogManager>
 	}
 
 	public Dialog InvokeNetworkErrorDialog(NETWORK_ERROR_TYPE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(DialogType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(NetworkErrorType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(NetworkDialogType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(TimeoutDialogType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(ErrorConnectType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(DialogNumber type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
 

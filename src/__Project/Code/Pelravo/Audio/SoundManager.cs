@@ -353,6 +353,13 @@ public class SoundManager : EL_Singleton<SoundManager>
         ASDamageEnhanceMAX,             //ASのダメージアップ最大時演出用SE(ダメージがMAXになる)
 
         Max,
+
+        // 別の名前
+        CLICK_SYSTEM = Decide,
+        CANCEL_SYSTEM = Cancel,
+        SYS_523 = Decide,
+        SYS_550 = Cancel,
+        SE_END = Max,
     }
     #endregion Enums
 
