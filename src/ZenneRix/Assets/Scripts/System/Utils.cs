@@ -25,6 +25,7 @@ public class Utils
         AndroidScreenType_16_9      = 1,        ///< 16:9 1280 x  720
         AndroidScreenType_16_10     = 2,        ///< 16:10 1280 x  800
         AndroidScreenTypeOther      = 3,        ///< その他
+        AS_16_10                    = AndroidScreenType_16_10,
     };
 
     public enum IosScreenType
@@ -119,7 +120,7 @@ public class Utils
 		}
 	}
 
-	public static void AnimationPlayAll(GameObject obj, bool is_play, string[] ignore_object_name_array = null)
+	public static void AnimationPlayAll(GameObject obj, bool is_play = true, string[] ignore_object_name_array = null)
 	{
 		// アニメーション
 		Animation[] anime_array = obj.transform.GetComponentsInChildren<Animation>();
@@ -605,7 +606,7 @@ public class Utils
 	/**
 	 * @brief 与えられたObjectの自身含む子オブジェクト全てのActive状態を操作する.
 	 */
-	public static void DeactivateChildren(GameObject g, bool a)
+	public static void DeactivateChildren(GameObject g, bool a = false)
 	{
 		if(g == null)
 			return;
