@@ -14,17 +14,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	//--------------------------------------------------------------
 	#region save_key
 
-	public const string FIRST							= "FIRST";
-	public const string HAS_SAVEDATA					= "HAS_SAVEDATA";
-	public const string APP_VERSION_NAME				= "APP_VERSION_NAME";
-	public const string PGS_AUTO_LOGIN					= "PGS_AUTO_LOGIN";
-	public const string CONTINUE_TOKEN					= "CONTINUE_TOKEN";
-	public const string CURRENT_WORLD_ID				= "CURRENT_WORLD_ID";
-	public const string CURRENT_AREA_ID					= "CURRENT_AREA_ID";
-	public const string COMING_SOON_VIEWED				= "COMING_SOON_VIEWED";
-	public const string COMING_SOON_VIEWED_WORLDID		= "COMING_SOON_VIEWED_WORLDID";
-	public const string EXP								= "EXP";
-	public const string QUEST_MODE						= "QUEST_MODE";
 	public const string QUEST_DATA_LS					= "QUEST_DATA_LS";
 	public const string QUEST_STEP_DATA_LS				= "QUEST_STEP_DATA_LS";
 	public const string QUIZ_DATA_LS					= "QUIZ_DATA_LS";
@@ -34,72 +23,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	public const string RAID_SHOUT_LOG_LS				= "RAID_SHOUT_LOG_LS";
 	public const string RAID_ADDITIONAL_REWARD_REQUEST_COUNT = "RAID_ADDITIONAL_REWARD_REQUEST_COUNT";
 	public const string TREASURE_RESULT_DATA_LS			= "TREASURE_RESULT_DATA_LS";
-	public const string BATTLE_QUIZ_NUM					= "BATTLE_QUIZ_NUM";
-	public const string BUFF_DATA_LS					= "BUFF_DATA_LS";
-	public const string ENEMY_BUFF_DATA_LS				= "ENEMY_BUFF_DATA_LS";
-	public const string FIELD_BUFF_DATA_LS				= "FIELD_BUFF_DATA_LS";
-	public const string ANSWER_SKILL_DATA_LS			= "ANSWER_SKILL_DATA_LS";
-	public const string ACTION_AWAKE_SKILL_DATA_LS		= "ACTION_AWAKE_SKILL_DATA_LS";
-	public const string DEATH_AWAKE_DATAKEYLIST_LS		= "DEATH_AWAKE_DATAKEYLIST_LS";
-	public const string DEATH_AWAKE_DATAVALUELIST_LS	= "DEATH_AWAKE_DATAVALUELIST_LS";
-	public const string TALK_IN_BATTLE_DATA_LS			= "TALK_IN_BATTLE_DATA_LS";
-	public const string CRRENT_SINGLE_QTE_NO_LS			= "CRRENT_SINGLE_QTE_NO_LS";
-	public const string SINGLERAID_MAP_INDEX_LS			= "SINGLERAID_MAP_INDEX_LS";
-	public const string SINGLERAID_ENEMY_DATA_LS		= "SINGLERAID_ENEMY_DATA_LS";
-	public const string QUIZINFOS_STACKID_1_LS			= "QUIZINFOS_STACKID_1_LS";
-	public const string QUIZINFOS_STACKID_2_LS			= "QUIZINFOS_STACKID_2_LS";
-	public const string QUIZINFOS_STACKID_3_LS			= "QUIZINFOS_STACKID_3_LS";
-	public const string QUIZINFOS_STACKID_4_LS			= "QUIZINFOS_STACKID_4_LS";
-	public const string SINGLE_COLOR_STACK				= "SINGLE_COLOR_STACK";
-	public const string GOOD_GENRE_QUIZ_DATA			= "GOOD_GENRE_QUIZ_DATA";
-	public const string MULIPLE_QUIZ_STICK_INFO			= "MULIPLE_QUIZ_STICK_INFO";
-	public const string COOP_OVERRIDE_QUIZ_PANEL_INFO	= "COOP_OVERRIDE_QUIZ_PANEL_INFO";
-	public const string ESCAPED_ENEMY_ID_LIST			= "ESCAPED_ENEMY_ID_LIST";
-	public const string EVENT_PORTAL_AREA_ID			= "EVENT_PORTAL_AREA_ID";
-	public const string EVENT_PORTAL_AREA_TYPE			= "EVENT_PORTAL_AREA_TYPE";
-	public const string PVN_DATA						= "PVN_DATA";
-	public const string PVN_DATA_LS						= "PVN_DATA_LS";
-	public const string KEY_PVN_BATTLE_NUM				= "PVN_BATTLE_NUM";
-	public const string KEY_PVN_MAX_BATTLE_NUM			= "PVN_MAX_BATTLE_NUM";
-	public const string KEY_PVN_SEND_LOG_HIT			= "PVN_LOG_HIT";
-	public const string KEY_SM_PARAM_DATA				= "SM_PARAM_DATA";
-	public const string KEY_SM_EX_QUIZ_COMBO_COUNT		= "SM_EX_QUIZ_COMBO_COUNT";
-	public const string KEY_SM_EX_QUIZ_JUNRE_LIST		= "SM_EX_QUIZ_JUNRE_LIST";
-	public const string KEY_SM_EX_QUIZ_SUBJUNRE_LIST	= "SM_EX_QUIZ_SUBJUNRE_LIST";
-	public const string KEY_SM_COUNTUP_QUIZ_DARK_COUNT	= "SM_COUNTUP_QUIZ_DARK_COUNT";
-	public const string KEY_SM_COUNTUP_QUIZ_LIGHT_COUNT	= "SM_COUNTUP_QUIZ_LIGHT_COUNT";
-	public const string MISSION_TYPE_ID_KEY				= "MISSION_TYPE_ID_";
-	public const string MISSION_TYPE_CORRECT_NUM_KEY	= "MISSION_TYPE_CORRECT_NUM_";
-	public const string RAIDAREA_FIRSTIN_TALK_EVID		= "RAIDAREA_FIRSTIN_TALK_EVID";
-	public const string KEY_AWARD_PAGE_VIEW_KEY			= "AWARD_PAGE_VIEW";
-	public const string KEY_AWARD_PAGE_VIEW_2018_KEY	= "AWARD_PAGE_VIEW_2018";
-	public const string ESTERELLA_AREA_FIRST_ENTRY		= "ESTERELLA_AREA_FIRST_ENTRY";
-	public const string KEY_FRIEND_FOLLOW_URL_SAVE_DATA	= "FRIEND_FOLLOW_URL_SAVE_DATA";
-	public const string EMO_WINDOW_TYPE_KEY				= "EMO_WINDOW_TYPE";
-	public const string TIMESCALE_SETTING_DATA			= "TIMESCALE_SETTING_DATA";
-	public const string TIMESCALE_CHANGE_COUNT			= "TIMESCALE_CHANGE_COUNT";
-	public const string CLEAR_DECK_FAVORITE_SELECT_ID	= "CLEAR_DECK_FAVORITE_SELECT_ID";
-	public const string CLEAR_DECK_SHOWED_FAVORITE_OVERFLOW_FIRST_WARNING = "CLEAR_DECK_SHOWED_FAVORITE_OVERFLOW_FIRST_WARNING";
-	public const string FAVORITE_FIRST					= "FAVORITE_FIRST";
-	public const string FAVORITE_CARD_PREFIX			= "FAVORITE_CARD_";
-	public const string DEFENDER_TUTORIAL_STATUS		= "DEFENDER_TUTORIAL_STATUS";
-	public const string RAID_EVENT_TALLK_STATUS			= "RAID_EVENT_TALLK_STATUS";
-	public const string KEY_USER_DIFFICULTY_MODE		= "USER_DIFFICULTY_MODE";
-	public const string KEY_USER_AREA_DIFFICULTY_MODE	= "USER_AREA_DIFFICULTY_MODE_{0}";
-	public const string CARD_EVOL_HINT_FLAG				= "CARD_EVOL_HINT_FLAG";
-	public const string VIEW_NEW_GAME_PLUS				= "VIEW_NEW_GAME_PLUS";
-	public const string NEW_GAME_PLUS_COUNT				= "NEW_GAME_PLUS_COUNT";
-	public const string VIEW_TIPS_FLAG					= "VIEW_TIPS_FLAG";
-	public const string VIEW_TIPS_FADEIN_DELAY			= "VIEW_TIPS_FADEIN_DELAY";
-	public const string DECK_PLUS_STATUS_FLAG			= "DECK_PLUS_STATUS_FLAG";
-	public const string QUEST_MENU_PLUS_FLAG			= "QUEST_MENU_PLUS_FLAG";
-	public const string PVN_CONTINUE_DISABLED			= "PVN_CONTINUE_DISABLED";
-	public const string SELECTED_WAREHOUSE_NO			= "SELECTED_WAREHOUSE_NO";
-	public const string PRE_QUIZ_STATUS_VALUE			= "QSV";
-	public const string QUIZ_STATUS_VALUE				= "QUIZ_STATUS_VALUE";
-	public const string DECK_DATA_LS					= "DECK_DATA_LS";
-	public const string KONY_HAS_EVENT_UI_SAVEDATA		= "KONY_HAS_EVENT_UI_SAVEDATA";
-	public const string KONY_SKETCHMAP_LAYOUT_SAVEDATA	= "KONY_SKETCHMAP_LAYOUT_SAVEDATA";
 
 	#endregion
 
@@ -109,7 +32,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	#region status_type
 
 	/// <summary>コンティニューの値がこれならフリー</summary>
-	public const int CONTINUE_VALUE_FREE = 0;
 
 	/// <summary>お気に入りのクリアデッキ</summary>
 	public enum CLEAR_DECK_FAVORITE_STATUS
@@ -167,15 +89,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 		Stamp,
 	}
 
-	/// <summary>追加倉庫</summary>
-	public class WarehouseExt
-	{
-		public int m_warehouseNo;
-		public int m_warehouseStatus;
-		public int m_warehouseNowCard;
-		public int m_warehouseMaxCard;
-	}
-
 	#endregion
 
 	//--------------------------------------------------------------
@@ -189,56 +102,15 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	}
 
 	public int UserId;
-	public string UserName = string.Empty;
 	public string Comment = string.Empty;
-	public int Level;
-	public int Exp;
-	public int MaxExp;
-	public int NowLevelStartExp;
-	public int Last_Exp;
-	public int Last_MaxExp;
-	public int Last_NowLevelStartExp;
-	public int Money;
-	public int Crystal;
-	public int FriendPoint;
-	public int Stamina;
-	public int MaxStamina;
-	public int StaminaView;
-	public int SecondsBeforeNextRecovery;
-	public int SecondsBeforeFullRecovery;
-	public int UserMaxCard;
-	public int UserNowCard;
-	public int PresentNum;
-	public int MessageTotalNum;
 	public int UserCostMax;
-	public int UserStatus;
-	public int GuildRank;
 	public int GuildRankPoint;
-	public string UserRankName = string.Empty;
 	public string InviteCode = string.Empty;
 	public bool FriendMask;
-	public bool UserParentStatus;
 	public bool HasParentPass;
-	public Consts.TUTORIAL_ID TutorialId;
-	public int TutorialIdSub;
-	private Consts.TUTORIAL_ID TutorialId_Temp;
-	private int TutorialIdSub_Temp;
-	private OnTutorialProgressCompleteDelegate onTutorialProgressCompleteDelegate;
-	public UserStatusData.VISIABLE_WORLD_STATUS visiableWorld2;
-	public UserStatusData.FOLLOW_BLOCK_STATUS followBlockStatus;
-	public UserStatusData.RELEASE_ALLAREA_STATUS releaseAllAreaStatus;
-	public UserStatusData.SAME_EVOL_MATERIAL_ALLOCATION_STATUS sameEvolMaterialAllocationStatus;
-	private UserStatusData.SELECT_GENRE_BIT m_selectGenre = UserStatusData.DEFAULT_SELECT_GENRE;
-	private int m_materialBoxStatus;
 
 	// サーバー時刻(受信時)と受信からの経過秒
-	public DateTime ServerTime = DateTime.Now;
-	public DateTime refreshTime = DateTime.Now;
-	public int t_time;
 	// スタミナ1回復の秒数
-	private int TIME_CYCLE;
-	private float m_receivedRealtime;
-	private bool IsSetUserStatusData;
 
 	// サーバーの設定
 	public int shopStatus;
@@ -251,13 +123,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	public bool isDefenceNormal;
 	public bool isTournamentEvent;
 	public bool isInvalidDefenceVersion;
-	public int warehouseStatus;
-	public int warehouseNo;
-	public int warehouseNowCard;
-	public int warehouseMaxCard;
-	public List<WarehouseExt> warehouseExt;
-	public int bulkEvolveStatus;
-	public int bulkEvolveFilterStatus;
 	public int bulkEvolUserOpenStatus;
 	public int cardSkillFilterStatus;
 	private int cardBaseFilterStatus;
@@ -271,8 +136,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	public float clearDeckSleepTime;
 	public int retryStatus;
 	public int continueValue;
-	public int missionStatus;
-	public int isAgeLimitOver;
 	public int showCardHpStatus;
 	public int loginQuizVer;
 	public bool crdCllctn2ApiFlg;
@@ -281,7 +144,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	public int sessionReportInterval;
 	public int assetBundleErrorSendDataMax;
 	public float assetBundleErrorSendInterval;
-	public bool isEnableExAwakeEvol;
 	public bool IsEnableSendAssetBundleErrorLog;
 	public bool IsEnableSendSkipKPI;
 	public bool IsEnableRaidPostCalcDamageEnemyBuff;
@@ -322,27 +184,14 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	public bool isLastOpenTalkQuest;
 	public bool isLastQuestRetired;
 	public bool needNotificationFriendMoveFlag;
-	public int currentWorldId = 1;
-	public int currentAreaId = 1;
 	public int currentStageId = -1;
 	public int currentEventPoint;
 	public int currentGateEnemyId;
-	public int m_ComingSoonViewed;
-	public int m_ComingSoonViewedWroldId = 1;
 	public RegisterUserParam register_user_param;
-	public string ContinueToken;
 
 	// 引き継ぎアカウント
-	private string googleAccount = string.Empty;
-	private string quizAccount = string.Empty;
-	private bool isPasswordSet;
-	private int secretQuestionType;
-	private string secretQuestionAnswer = string.Empty;
-	private bool isFavoriteFirst = true;
 
 	// アプリの中断
-	private bool soundResumeFlag;
-	private DateTime pauseTimer = DateTime.Now;
 	private UnityAction m_onPauseHandler = delegate {};
 	private UnityAction m_onResumeHandler = delegate {};
 
@@ -351,85 +200,22 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 		LoadCommonData();
 	}
 
-	void Update()
-	{
-		if(IsSetUserStatusData)
-		{
-			t_time = (int)(Time.realtimeSinceStartup - m_receivedRealtime);
-		}
-		life_view_update();
-	}
-
 	/// <summary>
-	/// ユーザーステータスを通信で取り直す.
+	/// ユーザーステータス(SetUserStatusData)の残り: ID、コメント、チュートリアルと、
+	/// ユーザーステータスに付いてくるサーバーの設定.
 	/// </summary>
-	public void NetworkRequest_UserStatusData(OnUserStatusDataCompleteDelegate handle = null)
+	private void SetUserStatusSettings(UserStatusData data)
 	{
-		NetworkRequestManager.GetInstance().requestUserStatus(AbstractNetworkAction.userId, (int result, UserStatusData userStatusData) => {
-			if(result >= 0 && userStatusData != null)
-			{
-				SetUserStatusData(userStatusData);
-			}
-			if(handle != null)
-			{
-				handle(result);
-			}
-		});
-	}
-
-	/// <summary>
-	/// ユーザーステータスを反映する.
-	/// </summary>
-	/// <param name="isUpdateMenu">上部/下部メニューの表示も更新する</param>
-	public void SetUserStatusData(UserStatusData data, bool isUpdateMenu = false)
-	{
-		if(data == null)
-		{
-			return;
-		}
-
 		UserId = data.userId;
-		UserName = data.name;
 		Comment = data.appealComment;
-		Level = data.level;
-		Exp = data.exp;
-		MaxExp = data.maxExp;
-		NowLevelStartExp = data.nowLevelStartExp;
-		Money = data.money;
-		Crystal = data.crystal;
-		FriendPoint = data.point;
-		Stamina = data.action;
-		StaminaView = data.action;
-		MaxStamina = data.actionMax;
-		TIME_CYCLE = data.actionRecoverTime;
-		UserMaxCard = data.maxCard;
-		UserNowCard = data.nowCard;
-		PresentNum = data.presentNum;
-		MessageTotalNum = data.messageNum;
 		TutorialId = (Consts.TUTORIAL_ID)data.tutorialId;
-		m_materialBoxStatus = (int)data.materialBoxStatus;
-		followBlockStatus = data.followBlockStatus;
-		releaseAllAreaStatus = data.releaseAllAreaStatus;
-		sameEvolMaterialAllocationStatus = data.sameEvolMaterialAllocationStatus;
-		m_selectGenre = data.selectGenre;
-		visiableWorld2 = data.visiableWorld2;
-		ServerTime = data.nowTime;
-		refreshTime = data.refreshTime;
-		t_time = 0;
-		m_receivedRealtime = Time.realtimeSinceStartup;
-		SecondsBeforeNextRecovery = 0;
-		SecondsBeforeFullRecovery = 0;
 
-		// ユーザーステータスに付いてくるサーバーの設定
 		JSONObject json = data.LastUserStatusJSONObject;
 		UserStatus = GetStatusInt(json, "status", UserStatus);
 		UserCostMax = GetStatusInt(json, "costMax", UserCostMax);
-		GuildRank = GetStatusInt(json, "guildRank", GuildRank);
 		GuildRankPoint = GetStatusInt(json, "guildRankPoint", GuildRankPoint);
-		UserRankName = GetStatusString(json, "rankName", UserRankName);
 		InviteCode = GetStatusString(json, "inviteCode", InviteCode);
 		FriendMask = GetStatusInt(json, "friendMask", FriendMask ? 1 : 0) == 1;
-		UserParentStatus = GetStatusInt(json, "parentStatus", UserParentStatus ? 1 : 0) == 1;
 		HasParentPass = GetStatusInt(json, "parentPass", HasParentPass ? 1 : 0) == 1;
 		shopStatus = GetStatusInt(json, "shopStatus", shopStatus);
 		newUI = GetStatusInt(json, "newUI", newUI);
@@ -447,10 +233,10 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 		warehouseMaxCard = GetStatusInt(json, "warehouseMaxCard", warehouseMaxCard);
 		if(json != null && json.HasField("warehouseExt"))
 		{
-			warehouseExt = new List<WarehouseExt>();
+			warehouseExt = new List<WarehouseExtInfo>();
 			foreach(JSONObject ext in json.GetField("warehouseExt").list)
 			{
-				WarehouseExt item = new WarehouseExt();
+				WarehouseExtInfo item = new WarehouseExtInfo();
 				item.m_warehouseNo = GetStatusInt(ext, "warehouseNo", 0);
 				item.m_warehouseStatus = GetStatusInt(ext, "warehouseStatus", 0);
 				item.m_warehouseNowCard = GetStatusInt(ext, "warehouseNowCard", 0);
@@ -515,14 +301,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 		m_isSearchableCard = GetStatusFlag(json, "searchableCard", m_isSearchableCard);
 		m_levelType = GetStatusInt(json, "levelType", m_levelType);
 		m_purchaseTutorialId = (Consts.TUTORIAL_ID)GetStatusInt(json, "purchaseTutorialId", (int)m_purchaseTutorialId);
-
-		IsSetUserStatusData = true;
-		life_view_update();
-
-		if(isUpdateMenu)
-		{
-			RefreshMenu();
-		}
 	}
 
 	private static int GetStatusInt(JSONObject json, string key, int defaultValue)
@@ -580,21 +358,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 		}
 	}
 
-	/// <summary>
-	/// リザルト演出用に今の経験値を取っておく.
-	/// </summary>
-	public void SetupLastExpData()
-	{
-		Last_Exp = Exp;
-		Last_MaxExp = MaxExp;
-		Last_NowLevelStartExp = NowLevelStartExp;
-	}
-
-	public bool IsOverCardLimit
-	{
-		get { return UserNowCard > UserMaxCard; }
-	}
-
 	public void SetWorldId(int worldId)
 	{
 		currentWorldId = worldId;
@@ -608,26 +371,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	public void SetStageId(int stageId)
 	{
 		currentStageId = stageId;
-	}
-
-	public int getMaterialBoxStatus()
-	{
-		return m_materialBoxStatus;
-	}
-
-	public void setMaterialBoxStatus(int status)
-	{
-		m_materialBoxStatus = status;
-	}
-
-	public UserStatusData.SELECT_GENRE_BIT getSelectGenre()
-	{
-		return m_selectGenre;
-	}
-
-	public void setSelectGenre(UserStatusData.SELECT_GENRE_BIT selectGenre)
-	{
-		m_selectGenre = selectGenre;
 	}
 
 	public int getCardSkillFilterStatus()
@@ -661,8 +404,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	public int getIsNewGacha()								{ return m_isNewGacha; }
 	public bool IsCoop2PEnable()							{ return m_isCoop2PEnable; }
 	public float Coop2PGenreSelectLimitTime()				{ return m_coop2PGenreSelectLimitTime; }
-	public bool IsEnableReleaseAllArea()					{ return m_isEnableReleaseAllArea; }
-	public bool IsEnableSelectGenre()						{ return m_isEnableSelectGenre; }
 	public bool IsEnableStandardMaterial()					{ return m_isEnableStandardMaterial; }
 	public bool IsTalkMemoreisOpen()						{ return m_isTalkMemoriesOpen; }
 	public bool IsSearchableCard()							{ return m_isSearchableCard; }
@@ -832,9 +573,6 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 
 	public ArrayList quizLog = new ArrayList();
 	public JSONObject questPrepaidData;
-	public long[] deckCardID = new long[0];
-	public long escapeCardID = -1L;
-	public int saversIndex;
 	public int isSaverFollow;
 	public int isSaverFollower;
 
@@ -845,57 +583,16 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	public List<int> dropCardList = new List<int>();
 
 	// PvN
-	public int pvnPlayerNum;
-	public int pvnBattleCnt;
-	public int pvnMaxBattleCnt;
-	public int pvnRule;
-	public int pvnMyTotalTurn;
-	public float pvnMyTotalTime;
-	public float pvnMyBestTime;
-	public int pvnMyTotalCardDeadCnt;
-	public string pvnSendLogTime = string.Empty;
-	public string pvnSendLogCollect = string.Empty;
-	public string pvnSendLogHit = string.Empty;
-	public int[] pvnTotalTurn = new int[0];
-	public float[] pvnTotalTime = new float[0];
-	private BackupUserPvnLogData m_backupUserPvnLogData;
-	private int m_MusouSkillCount;
 
 	// 最後に発動したスペシャルスキル
-	private long m_lastExecSpSkillUserCardID = -1L;
-	private int m_lastExecSpSkillType;
-	private int m_lastExecSpSkillID;
-	private int m_lastExecSpSkillRarity;
-	private int m_lastExecSpSkillMainAttr;
-	private int m_lastExecSpSkillSubAttr;
 
 	// AS発動時間の拡張
-	private float extendASInvokeTime;
-	private int extendASInvokeNumTurn;
 
 	private bool m_isCorrectQuestion;
 	private bool m_isUnsettledQuestion;
 	private bool m_isRequestRarelyLegendModeAwakeCountUp;
-	private RaidAreaDataHolder.FilterInfo m_RaidRoomFilterInfo;
 
 	// 素材ボックス・贈り物のフィルター
-	private int materialBoxFilterCategoryID = 1;
-	private string materialBoxFilterEvolType = (-1).ToString();
-	private string materialBoxFilterAttr = (-1).ToString();
-	private int materialBoxSortID;
-	private int materialBoxSortOrder = 1;
-	private int exAwakeEquipFilterCategoryID = 1;
-	private string exAwakeEquipFilterAttr = (-1).ToString();
-	private int exAwakeEquipSortID;
-	private int exAwakeEquipSortOrder = 1;
-	private int exAwakeSupporterFilterCategoryID = 1;
-	private string exAwakeSupporterFilterAttr = (-1).ToString();
-	private int exAwakeSupporterSortID;
-	private int exAwakeSupporterSortOrder = 1;
-	private int showMaterialTypeID;
-	public int presentFilterCategoryID = 1;
-	public string presentFilterAttr = (-1).ToString();
-	public string presentFilterEvolType = (-1).ToString();
 
 	public int MaterialBoxFilterCategoryID
 	{

@@ -120,7 +120,7 @@ public partial class PlayersStatus
 	public int bulkEvolveStatus;
 	public int bulkEvolveFilterStatus;
 	public bool isEnableExAwakeEvol;
-	public bool isFavoriteFirst;
+	public bool isFavoriteFirst = true;
 
 	// 引き継ぎ
 	public string googleAccount = string.Empty;

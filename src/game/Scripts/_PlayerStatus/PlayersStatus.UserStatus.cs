@@ -118,6 +118,8 @@ public partial class PlayersStatus
 		m_materialBoxStatus = (int)userStatusData.materialBoxStatus;
 		m_selectGenre = userStatusData.selectGenre;
 
+		SetUserStatusSettings(userStatusData);
+
 		IsSetUserStatusData = true;
 		life_view_update();
 	}
