@@ -293,6 +293,41 @@ public class Consts : MonoBehaviour
 		LIGHT = ATTR_INDEX_L
 	}
 
+	// 2人協力のクエスト(QuestData.twMnClQst)
+	public enum QUEST_COOP2P
+	{
+		ALL_PLAYER = 0,
+		ONLY2P = 2
+	}
+
+	// 会話のみのクエスト(QuestData.onlyTalkFlg)
+	public enum QUEST_ONLY_TALK_STATE
+	{
+		OFF = 0,
+		ON = 1
+	}
+
+	// かんたんクイズの設定(PlayersStatus.EASY_QUIZ の並び)
+	public enum QUIZ_EASY_MODE_CONFIG
+	{
+		NOT_OPEN = 0,
+		OFF = 1,
+		ON = 2
+	}
+
+	// ダイアログを閉じたボタン
+	public enum DIALOG_RESULT
+	{
+		NO = DialogManager.RESULT_NO,
+		YES = DialogManager.RESULT_YES
+	}
+
+	// 魔法石を使う種類
+	public enum USING_CRYSTAL_TYPE
+	{
+		PRIVATE_MP = UsingCrystalAction.ACTION_HEAL
+	}
+
 	// カード画像の大きさ(画像ファイルの番号の並び)
 	public enum CardSizeKind
 	{

@@ -816,6 +816,11 @@ public class SoundManager : EL_Singleton<SoundManager>
 
     #region Make list
 
+    public static SoundManager Instance
+    {
+        get { return GetInstance(); }
+    }
+
     public static string MakeBgmString(BGM index)
     {
         return string.Format("bgm_BGM{0:000}", (int)index);
