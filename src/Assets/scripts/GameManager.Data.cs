@@ -490,7 +490,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private SoundManager.BgmParam m_worldBGMParam;
 	private string m_worldContestButtonIconName;
 	private int m_worldContestId;
-	private WorldDownloadInfo m_worldDownloadInfo;
+	private WorldDownloadInfo m_worldDownloadInfo = new WorldDownloadInfo();
 	private Queue<WorldStampLoginBonusData> m_worldStampLoginBonusDataQueue;
 	private float m_worldViewPointX;
 	private int mainDeckNo;

@@ -157,6 +157,8 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public string GetRaidSaveLog()									{ return m_raidSaveLog; }
 	public int GetRematchQuestID()									{ return m_rematchQuestID; }
 	public bool IsRaidAgainFlag()									{ return m_raidAgainFlag; }
+	public RaidRoomData GetRematchRoomData()						{ return m_raidRematchRoomData; }
+	public bool IsRematchHost()										{ return m_isRematchHost; }
 	public void ActivateRematchHostFlag()							{ m_isRematchHost = true; }
 	public void SetRaidMvpFlag(int isMvp)							{ m_isRaidMvp = isMvp != 0; }
 	public List<SingleQteData> GetSingleQteData()					{ return m_wholeSingleQteList; }

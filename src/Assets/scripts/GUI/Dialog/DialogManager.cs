@@ -152,6 +152,15 @@ public class DialogManager : EL_Singleton<DialogManager>
 		JAVA_HTTP	= TYPE_YESNO,
 	}
 
+	/// <summary>エラーのダイアログの種類(共闘のダイアログにも渡す)</summary>
+	public static class ErrorCodeType
+	{
+		/// <summary>ボタン1つ</summary>
+		public const int ONE_SELECT_DIALOG	= TYPE_OK;
+		/// <summary>リトライ(YES)/中止(NO)</summary>
+		public const int RETRY				= TYPE_YESNO;
+	}
+
 	/// <summary>リトライ(YES)で閉じた</summary>
 	public const int RETRY			= RESULT_YES;
 
