@@ -152,6 +152,197 @@ public class DialogManager : EL_Singleton<DialogManager>
 		JAVA_HTTP	= TYPE_YESNO,
 	}
 
+	//--- 別の名前のダイアログの種類と結果 (値は TYPE_* と RESULT_*) ---
+
+	/// <summary>ボタンの数</summary>
+	public enum ButtonType
+	{
+		ONE			= TYPE_OK,
+		TWO			= TYPE_YESNO,
+		kOK			= TYPE_OK,
+		kOKCancel	= TYPE_YESNO,
+	}
+
+	/// <summary>ダイアログの種類</summary>
+	public static class TYPE
+	{
+		public const int OK = TYPE_OK;
+		public const int YES_NO = TYPE_YESNO;
+		public const int YES_NO1 = TYPE_YESNO;
+		public const int RETRYABLE = TYPE_YESNO;
+		public const int RETIRE_RETRY = (int)DIALOG_TYPE.RETRY_ON_RETIRE;
+	}
+
+	/// <summary>ダイアログの種類</summary>
+	public static class Type
+	{
+		public const int OK = TYPE_OK;
+		public const int CLOSE = TYPE_OK;
+		public const int CLOSE_RETRY = TYPE_YESNO;
+		public const int ALERT_CONFIRM = TYPE_YESNO;
+	}
+
+	/// <summary>ボタンの数</summary>
+	public static class buttonKind
+	{
+		public const int ONE = TYPE_OK;
+		public const int TWO = TYPE_YESNO;
+	}
+
+	/// <summary>ボタンの並び</summary>
+	public static class ButtonLayout
+	{
+		public const int CLOSE = TYPE_OK;
+		public const int RETRY_CLOSE = TYPE_YESNO;
+	}
+
+	/// <summary>ボタンの数(共闘のダイアログにも渡す)</summary>
+	public static class MODE
+	{
+		public const int ONE_BUTTON = TYPE_OK;
+		public const int TWO_BUTTON = TYPE_YESNO;
+	}
+
+	/// <summary>ダイアログの種類</summary>
+	public static class TAP_TYPE
+	{
+		public const int OK = TYPE_OK;
+	}
+
+	/// <summary>ダイアログの種類</summary>
+	public static class BUTTON_TYPE
+	{
+		public const int OK = TYPE_OK;
+		public const int YES_NO = TYPE_YESNO;
+	}
+
+	/// <summary>ダイアログの種類</summary>
+	public static class GetDialogType
+	{
+		public const int OK = TYPE_OK;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/中止(NO)</summary>
+	public static class ErrorDialogType
+	{
+		public const int RETRY = TYPE_YESNO;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/閉じる(NO)</summary>
+	public static class NetErrDialogType
+	{
+		public const int RETRY_CLOSE = TYPE_YESNO;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/終了(NO)</summary>
+	public static class DialogMode
+	{
+		public const int RETRY_OR_FINISH = TYPE_YESNO;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/中止(NO)</summary>
+	public static class NetMode
+	{
+		public const int RETRY = TYPE_YESNO;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/中止(NO)</summary>
+	public static class NetworErrorDialogType
+	{
+		public const int RETRY = TYPE_YESNO;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/中止(NO)</summary>
+	public static class NETWORK_ERR_TYPE
+	{
+		public const int RETRY = TYPE_YESNO;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/中止(NO)</summary>
+	public static class NetworkErrorDialogType
+	{
+		public const int Connect = TYPE_YESNO;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/中止(NO)</summary>
+	public static class NetworkErrorTypeWithRetry
+	{
+		public const int ASSET_DOWNLOAD_ERROR = TYPE_YESNO;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/タイトルへ(NO)</summary>
+	public static class ConnectionErrorDialogType
+	{
+		public const int Retry_Title = TYPE_YESNO;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/中止(NO)</summary>
+	public static class NetworkErrorConnectionType
+	{
+		public const int COMMON_API = TYPE_YESNO;
+	}
+
+	/// <summary>タイムアウト. 閉じるのみ</summary>
+	public static class NetworkErrorDialogTimeoutType
+	{
+		public const int DIALOG_ONLY_CANCEL = TYPE_OK;
+	}
+
+	/// <summary>通信エラー. リトライ(YES)/中止(NO)</summary>
+	public static class ErrorKind
+	{
+		public const int Conncet = TYPE_YESNO;
+	}
+
+	/// <summary>閉じたボタン</summary>
+	public static class RESPONSE
+	{
+		public const int OK = RESULT_YES;
+		public const int YES = RESULT_YES;
+		public const int NO = RESULT_NO;
+	}
+
+	/// <summary>閉じたボタン</summary>
+	public static class CHOISE_BOTTON
+	{
+		public const int YES = RESULT_YES;
+		public const int NO = RESULT_NO;
+	}
+
+	/// <summary>閉じたボタン</summary>
+	public static class RESULT_TYPE
+	{
+		public const int YES = RESULT_YES;
+		public const int NO = RESULT_NO;
+	}
+
+	/// <summary>閉じたボタン</summary>
+	public static class DialogButtonIndex
+	{
+		public const int OK = RESULT_YES;
+		public const int CANCEL = RESULT_NO;
+	}
+
+	/// <summary>通信エラーのダイアログを閉じたボタン</summary>
+	public static class NetworkErrorDialogResult
+	{
+		public const int RETRY = RESULT_YES;
+		public const int CANCEL = RESULT_NO;
+	}
+
+	public const int RESULT_OK = RESULT_YES;
+	public const int RESULT_CANCEL = RESULT_NO;
+	public const int RESULT_BUTTON_CANCEL = RESULT_NO;
+	public const int CANCEL = RESULT_NO;
+	public const int PUSH_BUTTON_YES = RESULT_YES;
+	public const int PUSH_BUTTON_NO = RESULT_NO;
+	public const int PUSH_BUTTON_RETRY = RESULT_YES;
+	public const int NETWORK_ERROR_RETRY = RESULT_YES;
+	public const int DIALOG_RESPONSE_YES = RESULT_YES;
+	public const int DIALOG_RESPONSE_YESNO = TYPE_YESNO;
+	public const int DIALOG_SMALL = TYPE_OK;
+	public const int DIALOG_SMALL_2BUTTON = TYPE_YESNO;
+
 	/// <summary>エラーのダイアログの種類(共闘のダイアログにも渡す)</summary>
 	public static class ErrorCodeType
 	{
@@ -273,6 +464,9 @@ public class DialogManager : EL_Singleton<DialogManager>
     }
 	public void SetDialogInfo(DIALOG_TYPE _type, string _header, string _text) {
 		SetDialogInfo((int)_type, _header, _text, false);
+	}
+	public void SetDialogInfo(ButtonType _type, string _header, string _text) {
+		SetDialogInfo((int)_type, _header, _text);
 	}
 	public void SetDialogInfo(DialogType _type, string _header, string _text) {
 		SetDialogInfo((int)_type, _header, _text);
@@ -509,6 +703,10 @@ public class DialogManager : EL_Singleton<DialogManager>
 	}
 
 	public Dialog InvokeNetworkErrorDialog(NETWORK_ERROR_TYPE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(ButtonType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
 
