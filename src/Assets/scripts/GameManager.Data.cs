@@ -43,6 +43,21 @@ public partial class GameManager : EL_Singleton<GameManager>
 		HIGH_QUIZ,	//!< 高難度クイズ
 	}
 
+	/// <summary>イベントダンジョン一覧の遊び方(サーバーの evntDngnPlayType, Consts.EVENT_DUNGEON_PLAY_TYPE と同じ値)</summary>
+	public enum EVENT_DUNGEON_PLAY_TYPE
+	{
+		NONE = Consts.EVENT_DUNGEON_PLAY_TYPE.NONE,
+		DIETRICH2 = Consts.EVENT_DUNGEON_PLAY_TYPE.DIETRICH2,
+		AI = Consts.EVENT_DUNGEON_PLAY_TYPE.AI,
+		GATLIN = Consts.EVENT_DUNGEON_PLAY_TYPE.GATLIN,
+		COLLECT_TREASURE_USE_SKILL = Consts.EVENT_DUNGEON_PLAY_TYPE.COLLECT_TREASURE_USE_SKILL,
+		SYNCHRO_RATE_PANEL = Consts.EVENT_DUNGEON_PLAY_TYPE.SYNCHRO_RATE_PANEL,
+		TURNSTART_ACTION = Consts.EVENT_DUNGEON_PLAY_TYPE.TURNSTART_ACTION,
+		CORRECT_QUIZ_FOR_USE_SKILL = Consts.EVENT_DUNGEON_PLAY_TYPE.CORRECT_QUIZ_FOR_USE_SKILL,
+		CPC = Consts.EVENT_DUNGEON_PLAY_TYPE.CPC,
+		HAGAN_PANIC = Consts.EVENT_DUNGEON_PLAY_TYPE.HAGAN_PANIC,
+	}
+
 	/// <summary>会話スクリプトのUIの開閉</summary>
 	public enum TAKLSCRIPT_UITYPE
 	{
@@ -249,7 +264,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public int defenderTotalDamageNum;
 	private List<DungeonData> dungeonDataList;
 	public string eventBannerAssetName;
-	public Consts.EVENT_DUNGEON_PLAY_TYPE eventDungeonPlayType;
+	public EVENT_DUNGEON_PLAY_TYPE eventDungeonPlayType;
 	private ArrayList eventQuestAreaList;
 	public Texture2D eventQuestTopBanner;
 	private int eventQuestTopBannerEventDungeonId;
@@ -871,7 +886,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public Consts.EVENT_DUNGEON_PLAY_TYPE GetEventDungeonPlayType()
 	{
-		return eventDungeonPlayType;
+		return (Consts.EVENT_DUNGEON_PLAY_TYPE)eventDungeonPlayType;
 	}
 
 	public EventExpansionSceneData GetEventExpansionSceneData()
