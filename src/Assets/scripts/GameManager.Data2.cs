@@ -704,7 +704,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		}
 		if(pathList.Count <= 0)
 		{
-			CurrentState = State.CHANGE_SCENE;
+			CheckDownloadGachaResource();
 			return;
 		}
 		NetworkRequestManager.GetInstance().requestImagesByPath(pathList, (int result, Texture2D[] textureArray) => {
@@ -722,7 +722,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 			}
 			Utils.DestroyTexture(ref gachaBannerDataTexture);
 			gachaBannerDataTexture = textureArray;
-			CurrentState = State.CHANGE_SCENE;
+			CheckDownloadGachaResource();
 		}, 0, false);
 	}
 

@@ -213,6 +213,55 @@ public partial class GameManager : EL_Singleton<GameManager>
 			NetworkRequestManager.GetInstance().requestAreaDataList( nextWorldId, AbstractNetworkAction.userId, DelegateAreaDataList, false );
 			break;
 
+		case SceneState.AREA:
+		case SceneState.EVENT_QUEST_AREA:
+			if( nextAreaData != null ) {
+				currentAreaData = nextAreaData;
+			}
+			RequestStageDataList();
+			break;
+
+		case SceneState.PROLOGUE:
+			NetworkRequestManager.GetInstance().requestTutorialChoosingCardList( DelegateTutorialChoosingCardList );
+			break;
+
+		case SceneState.SERIAL_CODE:
+			NetworkRequestManager.GetInstance().requestSendSerialList( DelegateSerialList );
+			break;
+
+		case SceneState.GACHA_MAIN:
+			NetworkRequestManager.GetInstance().requestGachaListData( DelegateGachaDataList );
+			break;
+
+		case SceneState.GUILD_MAIN:
+			NetworkRequestManager.GetInstance().requestGuildInfo( EL_Singleton<PlayersStatus>.GetInstance().currentAreaId, DelegateGuildInfo );
+			break;
+
+		case SceneState.PRIZE_BOX:
+			CheckDownloadPrizeBoxResource();
+			break;
+
+		case SceneState.GOLD_DUNGEON:
+			{
+				GoldDungeonAreaAction action = new GoldDungeonAreaAction();
+				action.OnComplete += OnGoldDungeonAreaRequestComplete;
+				action.Connect();
+			}
+			break;
+
+		case SceneState.EVENT_PORTAL:
+			{
+				EventPortalAction action = new EventPortalAction();
+				action.OnComplete += OnEventPortalAreaRequestComplete;
+				action.Connect();
+			}
+			break;
+
+		case SceneState.RAID_BATTLE:
+		case SceneState.REBOOT_RAID_BATTLE:
+			NetworkRequestManager.GetInstance().RequestRaidAreaData( OnRequestRaidAreaData, HasRematchRoomData, getIsFromeDeckScene() );
+			break;
+
 		default:
 			CurrentState = State.CHANGE_SCENE;
 			break;
@@ -241,9 +290,75 @@ public partial class GameManager : EL_Singleton<GameManager>
 		SetWorldObjectBannerList( data.worldObjectBannerDataList );
 		SetWorldWebViewIconDataList( data.worldWebViewIconDataList );
 		SetWorldItemShopDataList( data.worldItemShopDataList );
+		bannerDataList = data.bannerDataList;
+		if( data.dungeonDataList != null ) {
+			dungeonDataList = new List<DungeonData>();
+			foreach( DungeonData dungeon in data.dungeonDataList ) {
+				dungeonDataList.Add( dungeon );
+			}
+		}
+		m_pvnEvPresentPersonal = data.personalPresent;
+		m_pvnEvPresentTotal = data.totalPresent;
+		m_pvnEvTeamPresent = data.pvnEvTeamPresent;
+		pvnEvPresent = data.pvnEventPresent;
+		m_pvnEndingTalkData = data.pvnEventEndingTalk;
+		m_goldDungeonAreaData = data.goldDungeonAreaData;
+		m_eventPortalAreaData = data.eventPortalAreaData;
+
+		m_worldDownloadInfo.worldMap = data.worldImage;
+		m_worldDownloadInfo.nextStory = data.nextStoryImage;
+		m_worldDownloadInfo.worldAssetName = data.worldAssetName;
+		m_worldDownloadInfo.worldAssetVersion = data.worldAssetVersion;
+		m_worldBGMParam = data.wldSpecialBgm;
+		m_firstWorldOpenEffect = data.firstWorldOpenEffect;
+		m_firstWorldOpenEffectVersion = data.firstWorldOpenEffectVersion;
+		m_worldContestId = data.worldContestId;
+		m_worldContestButtonIconName = data.worldContestButtonIconName;
+		m_needNotificationRaidMoveFlag = data.needNotificationRaidMoveFlag;
+		m_isEnableCustomWorldViewPoint = data.isEnableWorldViewPoint;
+		m_worldViewPointX = data.worldViewPointX;
 		currentWorldId = nextWorldId;
 
 		CurrentState = State.CHANGE_SCENE;
+	}
+
+	// エリアのステージ一覧をリクエストします.
+	private void RequestStageDataList()
+	{
+		NetworkRequestManager.GetInstance().requestStageDataList( currentAreaData.worldId, currentAreaData.id, AbstractNetworkAction.userId,
+			DelegateStageDataList, DelegateCatMessageDataList, null, DelegateStageImage, DelegateKonyEventData, null, null, null, null, null );
+	}
+
+	// ステージ一覧のリクエストが終了した時に呼び出されるデリゲート.
+	private void DelegateStageDataList( int result, ArrayList _stageDataList, int smCompArea, bool areaClearFlg, int areaClearMode )
+	{
+		if( result < 0 ) {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
+				DialogManager.NetworkErrCallFunc.AREA_LIST,
+				result,
+				(int _result) => {
+					if( _result == 0 ) {
+						ChangeScene( SceneState.FATAL );
+					} else {
+						RequestStageDataList();
+					}
+				});
+			return;
+		}
+
+		stageDataList = (StageData[])_stageDataList.ToArray( typeof(StageData) );
+		CurrentState = State.CHANGE_SCENE;
+	}
+
+	// ネコのメッセージ.
+	private void DelegateCatMessageDataList( ArrayList catMessageDataList )
+	{
+		catMessageData = (CatMessageData[])catMessageDataList.ToArray( typeof(CatMessageData) );
+	}
+
+	// ステージの画像(エラー時のみ呼ばれます).
+	private void DelegateStageImage( int status )
+	{
 	}
 
 	/// <summary>
