@@ -40,7 +40,7 @@ public class CollectTreasureEventBanner : EventTopBannerBase
         GameObject pointRule1 = gameObject.FindChildWithAll ("CollectTreasureEventValueFont", true);
         if (pointRule1 != null) 
         {
-            if(m_collectTreasureEventTop.designType == ActScoreEventTop.DESIGN_TYPE.DESIGN_TYPE_DEFAULT)
+            if(m_collectTreasureEventTop.designType == ActScoreEventTop.DESIGN_TYPE.DESIGN_TYPE_NORMAL)
             {
                 m_valueFont = pointRule1.GetComponent< exSpriteFont >();
                 m_valueFont.text = m_collectTreasureEventTop.currentValue.ToString();
