@@ -14,7 +14,7 @@ public class VoteWindowController : AbstractAwardWindowController
     private int m_targetContestId = -1;
     private int m_targetCharaId   = -1;
 
-    private FakeSimpleDialog                m_baseDialog;
+    private SimpleDialog                m_baseDialog;
     private VoteDialogWindow                m_window;
 
     private AwardUIButton                   m_minusButton;
@@ -38,7 +38,7 @@ public class VoteWindowController : AbstractAwardWindowController
 
     protected int TargetCharaId { get { return m_targetCharaId; } }
 
-    protected FakeSimpleDialog BaseDialog { get { return m_baseDialog; } }
+    protected SimpleDialog BaseDialog { get { return m_baseDialog; } }
 
     protected VoteDialogWindow Window     { get { return m_window; } }
 
@@ -70,8 +70,8 @@ public class VoteWindowController : AbstractAwardWindowController
         Utils.InitTransform(trans_dlg);
         trans_dlg.localPosition = SIMPLE_DIALOG_POSITION;
 
-        m_baseDialog = go_dlg.GetComponent<FakeSimpleDialog>() as FakeSimpleDialog;
-        BaseDialog.Init(480.0f, 600.0f, FakeSimpleDialog.BackGroundBorderType.DEFAULT, OnPressedBackButton, false);
+        m_baseDialog = go_dlg.GetComponent<SimpleDialog>() as SimpleDialog;
+        BaseDialog.Init(480.0f, 600.0f, SimpleDialog.BackGroundBorderType.DEFAULT, OnPressedBackButton, false);
 
         AwardResourceDataManager awardResourceDataManager = EL_Singleton<AwardResourceDataManager>.GetInstance();
 

@@ -14,8 +14,8 @@ public class AwardCurrentInfoDialogWindowController : AbstractAwardWindowControl
 
 
 	// ベースとなるダイアログ
-	private FakeSimpleDialog m_baseDialog;
-	protected FakeSimpleDialog BaseDialog { get { return m_baseDialog; } }
+	private SimpleDialog m_baseDialog;
+	protected SimpleDialog BaseDialog { get { return m_baseDialog; } }
 
 	// ウィンドウ
 	private CurrentInfoWindow m_window;
@@ -103,8 +103,8 @@ public class AwardCurrentInfoDialogWindowController : AbstractAwardWindowControl
 		dialogTrans.parent = this.transform;
 		Utils.InitTransform(dialogTrans);
 		dialogTrans.localPosition = Vector3.forward * -400f;
-		m_baseDialog = dialogObj.GetComponent<FakeSimpleDialog>();
-		BaseDialog.Init(480, 580, FakeSimpleDialog.BackGroundBorderType.DEFAULT, OnPressedBackButton, false);
+		m_baseDialog = dialogObj.GetComponent<SimpleDialog>();
+		BaseDialog.Init(480, 580, SimpleDialog.BackGroundBorderType.DEFAULT, OnPressedBackButton, false);
 
 		BottomMenuManager.I.SetAllButtonEnable();
 
