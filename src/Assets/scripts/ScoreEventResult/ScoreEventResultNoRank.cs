@@ -159,7 +159,7 @@ public class ScoreEventResultNoRank : MonoBehaviour
                 newRewardData.nextPoint = rankData.nextRankPoint;
                 newRewardData.cardData = rankData.cardData;
 
-                if (newRewardData.type == (int)Consts.PRESENT_TYPE.CHARACTER && newRewardData.cardData != null)
+                if (newRewardData.type == (int)Consts.PRESENT_TYPE.CARD && newRewardData.cardData != null)
                 {
                     //角色は数量とする
                     newRewardData.itemCnt = 1;
@@ -182,7 +182,7 @@ public class ScoreEventResultNoRank : MonoBehaviour
                 newRewardData.nextPoint = rankData.nextRankPoint;
                 newRewardData.cardData = rankData.cardData;
 
-                if (newRewardData.type == (int)Consts.PRESENT_TYPE.CHARACTER && newRewardData.cardData != null)
+                if (newRewardData.type == (int)Consts.PRESENT_TYPE.CARD && newRewardData.cardData != null)
                 {
                     //角色は数量とする
                     newRewardData.itemCnt = 1;
@@ -238,7 +238,7 @@ public class ScoreEventResultNoRank : MonoBehaviour
                         {
                             ScoreEventResultItemData rewardData = m_rewardList[rewardIndex];
 
-                            if (rewardData.type == (int)Consts.PRESENT_TYPE.CHARACTER && rewardData.cardData != null)
+                            if (rewardData.type == (int)Consts.PRESENT_TYPE.CARD && rewardData.cardData != null)
                             {
                                 rewardData.cardTexture = texList[count];
                                 count++;
@@ -336,7 +336,7 @@ public class ScoreEventResultNoRank : MonoBehaviour
         m_nextRewardItemIcon.Commit();
 
         //角色だけは数量を表示しない
-        if (nextRewardItemData.type == (int)Consts.PRESENT_TYPE.CHARACTER)
+        if (nextRewardItemData.type == (int)Consts.PRESENT_TYPE.CARD)
         {
             m_nextRewardItemCount.gameObject.SetActive(false);
         }

@@ -510,7 +510,7 @@ public class PointResultBase : MonoBehaviour
 	}
 
 	// 数値をカウントさせる
-	protected void CountAnimation(int fromValue, int toValue, float thresholdTime, float limitTime)
+	protected void CountAnimation(int fromValue, int toValue, float thresholdTime, float limitTime = 1f)
 	{
 		float time = Mathf.Min(toValue * thresholdTime, limitTime);
 		iTween.ValueTo(gameObject, iTween.Hash("from", fromValue,
@@ -523,7 +523,7 @@ public class PointResultBase : MonoBehaviour
 	}
 
 
-	protected void CountAnimationFloat(float fromValue, float toValue, float thresholdTime, float limitTime)
+	protected void CountAnimationFloat(float fromValue, float toValue, float thresholdTime, float limitTime = 1f)
 	{
 		float time = Mathf.Min(toValue * thresholdTime, limitTime);
 		iTween.ValueTo(gameObject, iTween.Hash("from", fromValue,

@@ -268,7 +268,7 @@ public class TimeAttackEventResult : MonoBehaviour
         if (!string.IsNullOrEmpty(m_actScoreQuestData.resultMessage))
         {
             UnityEngine.GameObject dialog = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            DialogManager.GetInstance().SetDialogInfo((int)DialogWindow.TYPE.OK, null, m_actScoreQuestData.resultMessage);
+            DialogManager.GetInstance().SetDialogInfo((int)DialogManager.DialogType.OK, null, m_actScoreQuestData.resultMessage);
             DialogManager.GetInstance().SetAutoDestroy(true);
             DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) =>
             {

@@ -238,7 +238,7 @@ public class ScoreEventResult : MonoBehaviour
 		{
 			flag = false;
 		}
-		if (EL_Singleton<GameManager>.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN || EL_Singleton<PlayersStatus>.GetInstance().retryStatus != RetryStatus.ON || !string.IsNullOrEmpty(EL_Singleton<GameManager>.GetInstance().GetStageClearTalkText()) || !flag)
+		if (EL_Singleton<GameManager>.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN || EL_Singleton<PlayersStatus>.GetInstance().retryStatus != (int)PlayersStatus.RETRY_STATUS.YES || !string.IsNullOrEmpty(EL_Singleton<GameManager>.GetInstance().GetStageClearTalkText()) || !flag)
 		{
 			EX2D_Button component = this.m_buttomRetry.GetComponent<EX2D_Button>();
 			if (component != null)
