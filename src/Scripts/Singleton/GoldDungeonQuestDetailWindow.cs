@@ -355,7 +355,7 @@ public class GoldDungeonQuestDetailWindow : MonoBehaviour
 		{
 			EL_Singleton<DialogManager>.GetInstance()
 				.InvokeNetworkErrorDialog( 
-				                          DialogBase.ButtonType.Retry, 
+				                          DialogManager.DIALOG_TYPE.RETRY, 
 				                          result, 
 				                          ( int i ) => 
 				                          {

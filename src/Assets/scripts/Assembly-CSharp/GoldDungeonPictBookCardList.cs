@@ -544,7 +544,7 @@ public class GoldDungeonPictBookCardList : IPictBookScene
 		component.Initialize(initData, delegate(PageChangeDialog.Result _result, int _num)
 		{
 			EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, base.gameObject);
-			if (_result == PageChangeDialog.Result.OK && _num != now && _onOK != null)
+			if (_result == PageChangeDialog.Result.Ok && _num != now && _onOK != null)
 			{
 				_onOK(_num);
 				_onOK = null;

@@ -272,7 +272,7 @@ public class GoldDungeonManager : EL_Singleton<GoldDungeonManager>
                 if (result < 0)
                 {
                     EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                        NetworkErrorDialog.BUTTON_TYPE.RETRY_TITLE,
+                        DialogManager.NetworkErrorType.RETRY_TITLE,
                         result,
                         (_result) =>
                         {
@@ -299,7 +299,7 @@ public class GoldDungeonManager : EL_Singleton<GoldDungeonManager>
                 if (result < 0)
                 {
                     EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                        NetworkErrorDialog.BUTTON_TYPE.RETRY_TITLE,
+                        DialogManager.NetworkErrorType.RETRY_TITLE,
                         result,
                         (_result) =>
                         {

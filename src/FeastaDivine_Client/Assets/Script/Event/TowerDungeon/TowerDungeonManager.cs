@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using MasterDataTable;
 
 public class TowerDungeonManager : EL_Singleton<TowerDungeonManager>
 {
@@ -255,7 +254,7 @@ public class TowerDungeonManager : EL_Singleton<TowerDungeonManager>
 			{
 				// 任務通信エラーハンドリングのため
 				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-					NetworkErrorMestType.RETRY_TITLE, _result, 
+					DialogManager.NetworkErrorType.RETRY_TITLE, _result, 
 					(int _r) =>
 					{
 						if(_r == DialogManager.RETRY)
@@ -417,7 +416,7 @@ public class TowerDungeonManager : EL_Singleton<TowerDungeonManager>
 		// 異常時は、リトライ表示し接続を行う
 		if( result < 0 )
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorMestType.RETRY_TITLE, result, 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NetworkErrorType.RETRY_TITLE, result, 
 			                                                                   (int _result) =>
 			                                                                   {
 				// 終了所理のシステム値を取得し、UI表示を行う

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MasterDataTable;
 
 public class TowerDungeonQuestList : RaidScrollList
 {	

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ValraLix;
-using MasterDataTable;
 
 public class TowerDungeonResourceManager : MonoBehaviour
 {

@@ -314,7 +314,7 @@ public class AwardVoteCharaWindowControllerBase : AbstractAwardWindowController
 			{
 				EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
 
-				if(_result == PageChangeDialog.Result.OK && _num != now) {
+				if(_result == PageChangeDialog.Result.Ok && _num != now) {
 					// OK
 					if(_onOK != null) {
 						_onOK(_num);

@@ -388,7 +388,7 @@ public class TowerDungeonUIController : MonoBehaviour
         {
             Utils.OpenRankErrorDialog(OnQuestConfirmComplete);
         }
-        else if (errorCode != Game.Error.Code.OK)
+        else if (errorCode != Game.Error.Code.NONE)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(1, (int)errorCode, (int ret) =>
             {
@@ -459,7 +459,7 @@ public class TowerDungeonUIController : MonoBehaviour
                     NOHELPER_USER_ID, m_token, OnQuestStepDataComplete, false, 0, 0, 1, string.Empty, floorLevel);
                 }
             },
-            cancelButtonIndex: 0);
+            0);
             return;
         }
         else
@@ -679,7 +679,7 @@ public class TowerDungeonUIController : MonoBehaviour
                     NetworkRequestManager.GetInstance().requestUsingCrystal((int)Consts.USING_CRYSTAL_TYPE.PRIVATE_MP, OnUsingCrystalComplete);
                 }
             },
-            cancelButtonIndex: 0);
+            0);
         }
         else
         {
