@@ -100,7 +100,7 @@ public class EventExtentionBanner : EventTopBannerBase
 
         switch (m_eventExtentionTopData.subType)
         {
-            case EventExtentionTopData.ACTION_TYPE.COLLECTION_SHORT_CUT:
+            case (int)EventExtentionTopData.SubType.COLLECTION:
                 gameManager.ChangeScene(GameManager.SceneState.COLLECTION);
                 break;
 
