@@ -102,10 +102,6 @@ public class UserStatusData : AbstractData
 	public const string SELECT_GENRE = "choiceQuizGenre";
 	public const string SAME_EVOL_MATERIAL_ALLOCATION = "smEvlMtrlBox";
 	public const string VISIABLE_WORLD2 = "vsblWorld2";
-	public const string GUILD_RANK = "guildRank";
-	public const string RANK_NAME = "rankName";
-	public const string AGE_LIMIT_OVER = "ageLimitOver";
-	public const string PARENT_STATUS = "parentStatus";
 
 	/** ユーザーID */
 	public int userId;
@@ -153,13 +149,6 @@ public class UserStatusData : AbstractData
 	public SAME_EVOL_MATERIAL_ALLOCATION_STATUS sameEvolMaterialAllocationStatus = SAME_EVOL_MATERIAL_ALLOCATION_STATUS.DISABLE;
 	public SELECT_GENRE_BIT selectGenre = DEFAULT_SELECT_GENRE;
 	public VISIABLE_WORLD_STATUS visiableWorld2 = VISIABLE_WORLD_STATUS.OFF;
-	/** 団体戦の階級 */
-	public int guildRank;
-	public string rankName = string.Empty;
-	/** 年齢制限 (0:未成年 1:成年 -1:未入力) */
-	public int ageLimitOver = -1;
-	/** 保護者パスワードを設定しているか */
-	public bool parentStatus;
 
 	/** 最後に読んだユーザーステータスのJSON */
 	public JSONObject LastUserStatusJSONObject { get; private set; }
@@ -202,10 +191,6 @@ public class UserStatusData : AbstractData
 		releaseAllAreaStatus = (RELEASE_ALLAREA_STATUS)getJsonIntField(jsonObject, RELEASE_ALLAREA_STATUS_KEY, (int)RELEASE_ALLAREA_STATUS.DISABLE);
 		sameEvolMaterialAllocationStatus = (SAME_EVOL_MATERIAL_ALLOCATION_STATUS)getJsonIntField(jsonObject, SAME_EVOL_MATERIAL_ALLOCATION, (int)SAME_EVOL_MATERIAL_ALLOCATION_STATUS.DISABLE);
 		visiableWorld2 = (VISIABLE_WORLD_STATUS)getJsonIntField(jsonObject, VISIABLE_WORLD2, 0);
-		guildRank = getJsonIntField(jsonObject, GUILD_RANK, 0);
-		rankName = convertJSONUnicode2UTF8(getJsonStrField(jsonObject, RANK_NAME));
-		ageLimitOver = getJsonIntField(jsonObject, AGE_LIMIT_OVER, -1);
-		parentStatus = getJsonBoolField(jsonObject, PARENT_STATUS, false);
 
 		// ジャンルはクイズジャンルIDのカンマ区切り
 		if (jsonObject != null && jsonObject.HasField(SELECT_GENRE))
