@@ -178,18 +178,18 @@ class SpecialSkill_DeckSubAttrAttack : Card.SpecialSKill_CmdBase
 		if (!string.IsNullOrEmpty("EF_DeckSubAttrAttack_374i8bgr"))
 		{
 			// エフェクトファイル
-			battleSkillMgr.MakeBundleResourceList("EF_DeckSubAttrAttack_374i8bgr", ADspecialExist: false);
+			battleSkillMgr.MakeBundleResourceList("EF_DeckSubAttrAttack_374i8bgr");
 		}
 		// 周囲の黒いやつ
 		if (!string.IsNullOrEmpty("EF_DeckSubAttrAttack_Other_1by1xpn6"))
 		{
 			// リソースファイル
-			battleSkillMgr.MakeBundleResourceList("EF_DeckSubAttrAttack_Other_1by1xpn6", ADspecialExist: false);
+			battleSkillMgr.MakeBundleResourceList("EF_DeckSubAttrAttack_Other_1by1xpn6");
 		}
 		if (!string.IsNullOrEmpty(assetName))
 		{
 			// リソースファイル
-			battleSkillMgr.MakeBundleResourceList(assetName, ADspecialExist: false);
+			battleSkillMgr.MakeBundleResourceList(assetName);
 		}
 
 		// エフェクト実体は取得しておき、使用時にインスタンス化する

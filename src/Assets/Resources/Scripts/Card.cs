@@ -469,7 +469,7 @@ public partial class Card : Character
         this.ApplySpBuffParam(owner.param.id, spSupportData, numTurn, isResume);
 
         var awakeSkillList = owner.SearchAwakeSkillWithAdvAwakeSkill(SkillData.AwakeType.SPSupportParamUp2);
-        if ( ! awakeSkillList.IsNullOrEmpty() )
+        if ( awakeSkillList != null && awakeSkillList.Count > 0 )
         {
             foreach ( var skillData in awakeSkillList )
             {
@@ -827,7 +827,7 @@ public partial class Card : Character
 
     private Buff SearchSpParentBuff(BuffType targetType)
     {
-        if (this.buffs.IsNullOrEmpty())
+        if (this.buffs == null || this.buffs.Count == 0)
         {
             return null;
         }
@@ -856,7 +856,7 @@ public partial class Card : Character
 
     private Buff SearchSpChildBuff(BuffType targetType, Int64 ownerId = -1)
     {
-        if (this.buffs.IsNullOrEmpty())
+        if (this.buffs == null || this.buffs.Count == 0)
         {
             return null;
         }
@@ -890,7 +890,7 @@ public partial class Card : Character
 
     private bool HasSpBuff()
     {
-        if (this.buffs.IsNullOrEmpty())
+        if (this.buffs == null || this.buffs.Count == 0)
         {
             return false;
         }

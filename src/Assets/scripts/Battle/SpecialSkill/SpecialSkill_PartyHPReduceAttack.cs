@@ -334,7 +334,7 @@ class SpecialSkill_PartyHPReduceAttack : SpecialSkill_Attack
 		}
 		_card.targetCount = 1;
 		EnemyManager em = EL_Singleton<EnemyManager>.GetInstance();
-		em.SetupSpecialSkillAttackSingle(_card, targetEnemy, attr, attack, attackUpRate, attackUpValue, ssParam, SSParam2, new SkillData.Type?((SkillData.Type)param.type), new Enemy.Damage.EffectType?(Enemy.Damage.EffectType.ClawH), false);
+		em.SetupSpecialSkillAttackSingle(_card, targetEnemy, attr, attack, attackUpRate, attackUpValue, ssParam, SSParam2, (SkillData.Type)param.type, Enemy.Damage.EffectType.ClawH, false);
 		if (!m_isCalculatedDamage)
 		{
 			List<Card> cardList = EL_Singleton<DeckManager>.GetInstance().GetCardList();

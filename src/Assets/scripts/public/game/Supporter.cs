@@ -207,7 +207,8 @@ public class Supporter : Character
 		}
 
 		// ボスかどうか.
-		if( condition.isBossOnly && EL_Singleton<QuestManager>.GetInstance().state != QuestManager.State.BOSS )
+		int questState = EL_Singleton<QuestManager>.GetInstance().state;
+		if( condition.isBossOnly && questState != QuestManager.STATE_BOSS && questState != QuestManager.STATE_BOSS_ENCOUNT )
 		{
 			return false;
 		}

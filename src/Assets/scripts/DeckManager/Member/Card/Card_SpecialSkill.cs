@@ -423,7 +423,7 @@ public partial class Card : Character
                                                                 _card, target, card.param.attr, skillDamage,
                                                                 rate, atkUp, param, 0, SkillData.Type.Attack,
                                                                 Enemy.Damage.EffectType.Invalid);
-                                                        target.AddSSDamage(cnt);
+                                                        target.AddSSDamage(cnt, true);
                                                 };
                                                 commandList.Add(c);
                                         }
@@ -748,7 +748,7 @@ public partial class Card : Character
                                                                 0,
                                                                 (SkillData.Type)skillData.type,
                                                                 Enemy.Damage.EffectType.Invalid);
-                                                        target.AddSSDamage(damageInfo);
+                                                        target.AddSSDamage(damageInfo, true);
                                                 };
                                                 this.m_commandList.Add(cmd);
                                         }

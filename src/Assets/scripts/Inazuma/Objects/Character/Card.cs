@@ -169,8 +169,8 @@ public partial class Card : Character {
 		int fixedVal = 0;
 		float fixedPercentage = 0;
 		QuizManager quizMng = EL_Singleton<QuizManager>.GetInstance();
-		fixedPercentage = quizMng.GetCurrentPanelValueMax( (int)Panel.SelectPanelData.Type.ATTACK, (int)Panel.SelectPanelData.ValueType.PERCENT ) / 100.0f;
-		fixedVal = quizMng.GetCurrentPanelValueMax( (int)Panel.SelectPanelData.Type.ATTACK, (int)Panel.SelectPanelData.ValueType.VALUE );
+		fixedPercentage = quizMng.GetCurrentPanelValueMax( (int)SPPANELTYPE.AtkUp, (int)SPPANELPARAMTYPE.Percent ) / 100.0f;
+		fixedVal = quizMng.GetCurrentPanelValueMax( (int)SPPANELTYPE.AtkUp, (int)SPPANELPARAMTYPE.Value );
 
 		// 副属性攻撃には副属性ステータスを。
 		int attack = baseAttack;

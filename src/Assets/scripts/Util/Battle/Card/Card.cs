@@ -749,7 +749,7 @@ public partial class Card : Character
 				                                                                 atkPlus,
 				                                                                 0,
 				                                                                 SkillData.Type.Attack);
-				target.AddSSDamage(param);
+				target.AddSSDamage(param, true);
 			}
 		}
 		/// <summary>効果</summary>

@@ -680,7 +680,7 @@ public partial class Card : Character
         private void CommandPreAction()
         {
             m_calcDamageCount = 0;
-            for (int i = 0; i < m_quizManager.quizInfoList.Count; i++) 
+            for (int i = 0; i < m_quizManager.quizInfoList.Length; i++) 
             {
                 if (m_quizManager.CheckGenrePanelAbnormal(i))
                     continue;
