@@ -300,7 +300,7 @@ public class VoteWindowController : AbstractAwardWindowController
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
         (result)=>
         {
-            if (result == (int)DialogManager.result.DIALOG_RESULT_OK)
+            if (result == DialogManager.RESULT_OK)
             {
                 VoteSendData sendData = new VoteSendData();
                 sendData.charaId = this.TargetCharaId;
@@ -324,7 +324,7 @@ public class VoteWindowController : AbstractAwardWindowController
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_SMALL_2BUTTON, result,
             (_result) => 
             {
-                if(_result == (int)DialogManager.result.DIALOG_RESULT_CANCEL)
+                if(_result == DialogManager.RESULT_CANCEL)
                 {
                     // 投票ダイアログを閉じる
                     EL_Singleton<AwardUIManager>.I.UnRegisterController<VoteWindowController>();

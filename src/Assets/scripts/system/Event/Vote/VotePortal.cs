@@ -131,9 +131,9 @@ public class VotePortal : MonoBehaviour
 		NetworkRequestManager.GetInstance().requestImagesByPath(pathList.ToArray(), delegate(int result, Texture2D[] texList) {
 			// リトライ処理
 			if (result < 0 || texList == null || texList.Length <= 0) {
-				DialogManager.GetInstance().InvokeNetworkErrorDialog(NetworkRequestManager.ERROR_TYPE.CONNECT, result,
+				DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.NetworkErrorType.RETRY_OR_QUIT, result,
 																	 delegate(int ret) {
-					if (ret == DialogNetworkError.RETRY_TAG) {	// 再挑戦
+					if (ret == DialogManager.RESULT_YES) {	// 再挑戦
 						RequestDownloadImage();
 					} else {
 						// エラー発生以降の処理は不明なので、ゲームは終了
@@ -161,9 +161,9 @@ public class VotePortal : MonoBehaviour
 		NetworkRequestManager.GetInstance().requestImagesByPath(pathList, delegate(int result, Texture2D[] texList) {
 			// リトライ処理
 			if (result < 0 || texList == null || texList.Length <= 0) {
-				DialogManager.GetInstance().InvokeNetworkErrorDialog(NetworkRequestManager.ERROR_TYPE.CONNECT, result,
+				DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.NetworkErrorType.RETRY_OR_QUIT, result,
 				                                                     delegate(int ret) {
-					if (ret == DialogNetworkError.RETRY_TAG) {	// 再挑戦
+					if (ret == DialogManager.RESULT_YES) {	// 再挑戦
 						RequestDownloadFaceIconImages(voteInfo, targetType);
 					} else {
 						// エラー発生以降の処理は不明なので、ゲームは終了
@@ -212,9 +212,9 @@ public class VotePortal : MonoBehaviour
 		NetworkRequestManager.GetInstance().requestImagesByPath(pathList.ToArray(), delegate(int result, Texture2D[] texList) {
 			// リトライ処理
 			if (result < 0 || texList == null || texList.Length <= 0) {
-				DialogManager.GetInstance().InvokeNetworkErrorDialog(NetworkRequestManager.ERROR_TYPE.CONNECT, result,
+				DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.NetworkErrorType.RETRY_OR_QUIT, result,
 				                                                     delegate(int ret) {
-					if (ret == DialogNetworkError.RETRY_TAG) {	// 再挑戦
+					if (ret == DialogManager.RESULT_YES) {	// 再挑戦
 						RequestDownloadEntryDetailImages();
 					} else {
 						// エラー発生以降の処理は不明なので、ゲームは終了

@@ -95,7 +95,7 @@ public class VoteResult : MonoBehaviour
 			if( (0 > result) || ( null == texList ) || ( 0 >= texList.Length ) )
 			{
 				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-							NetworkRequestManager.NetworkErrorType.UNKNOWN_ERROR,
+							DialogManager.NetworkErrorType.RETRY_OR_QUIT,
 							result,
 							(ret) => {
 								if( 1 == ret )
@@ -132,7 +132,7 @@ public class VoteResult : MonoBehaviour
 					( null == texList ) || ( 0 >= texList.Length ) )
 				{
 					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-						NetworkRequestManager.NetworkErrorType.UNKNOWN_ERROR,
+						DialogManager.NetworkErrorType.RETRY_OR_QUIT,
 						result,
 						(ret) => {
 							if( 1 == ret )
