@@ -194,8 +194,8 @@ public class EsterellaEventAreaManager : AssetBundleAreaManager {
 			isDownloadedTexture = true;
 			//! エラーエンド
 			if (_result < 0) {
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogBoxBase.NETWORK_ERROR_TYPE.LOERRDAT, _result,	(int ret) => {
-					if(ret == DialogBoxCommon.BUTTON_ID_RETRY) {
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, _result,	(int ret) => {
+					if(ret == DialogManager.RESULT_YES) {
 						RequestTextures();
 					} else {
 						EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
@@ -340,9 +340,9 @@ public class EsterellaEventAreaManager : AssetBundleAreaManager {
 	{	
 		if (result < 0) {
 			EL_Singleton<EX2D_GUIController>.I.enable = true;
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogBoxBase.NETWORK_ERROR_TYPE.LOERRDAT, result,      (int _result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result,      (int _result) =>
 			                                                                   {
-				if( _result == DialogBoxCommon.BUTTON_ID_RETRY ) {
+				if( _result == DialogManager.RESULT_YES ) {
 					int boxId = m_AreaData.esterellaEventData.boxId;
 					NetworkRequestManager.GetInstance().RequestPrizeBox(OnPrizeBox, boxId);
 				} else {

@@ -213,9 +213,9 @@ public class EventPortalManager : EL_Singleton< EventPortalManager >
 		m_mapCtl = prefabModel.AddComponent< EventPortalMapController >();
 		m_mapCtl.RequestInitialize (m_eventPortalData.mapAssetName, m_eventPortalData.mapAssetVer, ( int result ) => {
 			if (result == -1) {
-				EL_Singleton< DialogManager >.GetInstance().InvokeNetworkErrorDialog(DialogBoxBase.NETWORK_ERROR_TYPE.LOERRDAT, result,
+				EL_Singleton< DialogManager >.GetInstance().InvokeNetworkErrorDialog(DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result,
 				                                                                     (int _result) => {
-					if(_result == DialogBoxCommon.BUTTON_ID_RETRY) {
+					if(_result == DialogManager.RESULT_YES) {
 						RequestMapModel();
 					} else {
 						EL_Singleton< GameManager >.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
