@@ -311,7 +311,7 @@ public class FriendManager : EL_Singleton<FriendManager> {
         if (status == -50000)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-			ErrorDialog.ErrorCategory.FRIEND, status, delegate( int _result ) {
+			DialogManager.DIALOG_TYPE.OK, status, delegate( int _result ) {
                 SearchComplete(ERROR_USER_NOT_FOUND);
             });
         }
@@ -326,7 +326,7 @@ public class FriendManager : EL_Singleton<FriendManager> {
         if (result == ERROR_USER_NOT_FOUND) {
 		} else if (result < 0) {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-			ErrorDialog.ErrorCategory.FRIEND, result, _result => {
+			DialogManager.DIALOG_TYPE.OK, result, _result => {
 				SearchComplete( ERROR_USER_NOT_FOUND );
 			});
             return;
@@ -416,7 +416,7 @@ public class FriendManager : EL_Singleton<FriendManager> {
 		
 		if (result < 0) {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-			ErrorDialog.ErrorCategory.FRIEND, result, _result => {
+			DialogManager.DIALOG_TYPE.OK, result, _result => {
 				if (onProfileCloseCompleteDelegate != null) {
 					onProfileCloseCompleteDelegate.Invoke();
 				}
@@ -648,7 +648,7 @@ public class FriendManager : EL_Singleton<FriendManager> {
         else if (result < 0)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-			ErrorDialog.ErrorCategory.FRIEND, result, _result => {
+			DialogManager.DIALOG_TYPE.OK, result, _result => {
 				state = STATE.NONE;
 				if (onProfileFollowOnDelegate != null) {
 					onProfileFollowOnDelegate.Invoke( result, userStatusData, friendTotalNumData, friendFollowStatusDataList );

@@ -408,7 +408,7 @@ public class BottomMenuManager : EL_Singleton<BottomMenuManager>
 
         if (EL_Singleton<EditCardManager>.GetInstance() != null)
         {
-            if (EL_Singleton<EditCardManager>.GetInstance().CurrentCategory == EditCardManager.CARDCATEGORY.USUALLY)
+            if (EL_Singleton<EditCardManager>.GetInstance().CurrentCategory == EditCardManager.Category.SELECT_SCENE)
             {
                 id = ID.NONE;
             }

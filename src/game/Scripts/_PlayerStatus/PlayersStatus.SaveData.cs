@@ -43,7 +43,7 @@ public partial class PlayersStatus
 	public const string HAS_SAVEDATA = "HAS_SAVEDATA";
 	public const string KEY_AWARD_PAGE_VIEW_2018_KEY = "KEY_AWARD_PAGE_VIEW_2018_KEY";
 	public const string KEY_AWARD_PAGE_VIEW_KEY = "KEY_AWARD_PAGE_VIEW_KEY";
-	public const string KEY_FRIEND_FOLLOW_URL_SAVE_DATA = "KEY_FRIEND_FOLLOW_URL_SAVE_DATA";
+	public const string KEY_FRIEND_FOLLOW_URL_SAVE_DATA = "FRIEND_FOLLOW_URL";
 	public const string KEY_PVN_BATTLE_NUM = "KEY_PVN_BATTLE_NUM";
 	public const string KEY_PVN_MAX_BATTLE_NUM = "KEY_PVN_MAX_BATTLE_NUM";
 	public const string KEY_PVN_SEND_LOG_HIT = "KEY_PVN_SEND_LOG_HIT";

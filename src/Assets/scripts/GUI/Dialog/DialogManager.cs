@@ -26,6 +26,9 @@ public class DialogManager : EL_Singleton<DialogManager>
 		OK_CLOSE				= TYPE_OK,
 		/// <summary>ボタン1つのダイアログ</summary>
 		ONE_BUTTON				= TYPE_OK,
+		/// <summary>ボタン1つ/2つのダイアログ</summary>
+		BUTTON_1				= TYPE_OK,
+		BUTTON_2				= TYPE_YESNO,
 		/// <summary>Yes/Noのダイアログ</summary>
 		YESNO					= TYPE_YESNO,
 		/// <summary>Yes/Noのダイアログ</summary>

@@ -12,7 +12,10 @@ public class PageChangeDialog : MonoBehaviour
 	public enum Result
 	{
 		Ok,
-		Cancel
+		Cancel,
+		OK = Ok,
+		YES = Ok,
+		CLOSE = Cancel,
 	}
 
 	/// <summary>
