@@ -729,6 +729,12 @@ public class Consts : MonoBehaviour
 
 	public const int ADVANCED_PASSWORD_LENGTH_MIN = 6;
 
+	// 保護者の暗証番号の桁数
+	public const int USER_PASSWORD_LENGTH = 4;
+
+	// 課金ストッパー(ConfigStatus_STOPPER)がONの値
+	public const int StopperState_ON = 1;
+
 	public const int CLEAR_DECK_MAX_LENGTH = 50;
 
 	public const int MANAELEMENT_CARDID = 3714;

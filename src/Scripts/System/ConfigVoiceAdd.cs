@@ -465,7 +465,7 @@ public class ConfigVoiceAdd : ConfigBase
 	
 	
 	// Callback on a button pressed
-	public void OnButtonPressed_Close (EX2D_Button button){
+	public override void OnButtonPressed_Close (EX2D_Button button){
 		
 		//既に要求を送っていたらイベントを抑制
 		if(IsRequest)

@@ -145,7 +145,7 @@ public class FriendMessage : MonoBehaviour {
 			FriendList _list	= obj_list[ii].GetComponent<FriendList>();
 			_height				+= _list.GetHeight();
 			_height += list_line_height;
-			FriendData _data	= _info.data_list[ii];
+			FriendData _data	= (FriendData)_info.data_list[ii];
 
 			_list.Setup(_data, _info.texture_array[ii], true, true, false);
 			_list.SetButtonType(FriendList.BUTTON_TYPE.NONE, FriendList.BUTTON_STATE.NONE);
@@ -231,7 +231,7 @@ public class FriendMessage : MonoBehaviour {
 		FriendManager.FriendInfo _info = EL_Singleton<FriendManager>.GetInstance().GetFriendInfo();
 		List<int> _breeze_list = new List<int>();
 		for(int ii=0; ii<_info.data_list.Count; ii++) {
-			FriendData _data = _info.data_list[ii];
+			FriendData _data = (FriendData)_info.data_list[ii];
 			if(_data.userId <= 0) continue;
 			
 			_breeze_list.Add(_data.userId);
@@ -304,7 +304,7 @@ public class FriendMessage : MonoBehaviour {
 		EL_Singleton<FriendManager>.GetInstance().RequestListMessage(1, (int result) => {
 			//通信エラー
 			if(result < 0) {
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.TYPE.SINGLE, result, null, 0);
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_TYPE.OK, result, null, 0);
 				return;
 			}
 			
@@ -325,7 +325,7 @@ public class FriendMessage : MonoBehaviour {
 			ChangeState(STATE.MAIN);
 			//通信エラー
 			if(result < 0) {
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.TYPE.SINGLE, result, null, 0);
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_TYPE.OK, result, null, 0);
 				return;
 			}
 			
@@ -344,7 +344,7 @@ public class FriendMessage : MonoBehaviour {
 
 			//通信エラー
 			if(result < 0) {
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.TYPE.SINGLE, result, null, 0);
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_TYPE.OK, result, null, 0);
 				return;
 			}
 			
@@ -362,7 +362,7 @@ public class FriendMessage : MonoBehaviour {
 				state = STATE.MAIN;
 				//通信エラー
 				if(result < 0) {
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.TYPE.SINGLE, result, null, 0);
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_TYPE.OK, result, null, 0);
 					return;
 				}
 				

@@ -48,7 +48,7 @@ public class FriendMessageList : MonoBehaviour {
 			m_CharaIcon.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
 		}
 		
-		CardIconBase.SetupInfo setup_info = new CardIconBase.SetupInfo();
+		SetupInfo setup_info = new SetupInfo();
 		setup_info.elem = message_data.leaderCardAttr;
 		setup_info.subElem = message_data.leaderCardSubAttr;
 		setup_info.rarity = message_data.leaderCardRarity;

@@ -166,8 +166,7 @@ public class ShopMain : EL_Singleton<ShopMain> {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, 
 				new System.Action<int>((int ret) => {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene (GameManager.SceneState.FATAL);
-				}),
-				ErrorDialogHandling.ShowConfirmButtonOnly_Action);
+				}));
 			
 		}
 	}
@@ -210,8 +209,7 @@ public class ShopMain : EL_Singleton<ShopMain> {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, 
 				new System.Action<int>((int ret) => {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene (GameManager.SceneState.FATAL);
-				}),
-				ErrorDialogHandling.ShowConfirmButtonOnly_Action);
+				}));
 		}	
 	}
 	
@@ -253,8 +251,7 @@ public class ShopMain : EL_Singleton<ShopMain> {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, 
 				new System.Action<int>((int ret) => {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene (GameManager.SceneState.FATAL);
-				}),
-				ErrorDialogHandling.ShowConfirmButtonOnly_Action);
+				}));
 		}	
 	}
 	

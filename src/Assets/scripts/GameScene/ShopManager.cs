@@ -122,7 +122,7 @@ public class ShopManager : EL_Singleton<ShopManager> , IPurchase
 			return;
 		}
 		//IOS以外の場合（IOSのもは既に外部にデータを送信しているので、ここではAndroidのみでOK
-		if (Native.GetPurchaseType () == NativePlugin.PURCHASE_TYPE.ANDROID_INAPP) {
+		if (Native.GetPurchaseType () == Native.PurchaseType.ANDROID_INAPP) {
 			System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex ("[1-9][0-9]*$");
 			System.Text.RegularExpressions.Match m = reg.Match (item.productId);
 			int amount = 0;
@@ -139,7 +139,7 @@ public class ShopManager : EL_Singleton<ShopManager> , IPurchase
 			int event_code = 9600;
 			int userId = AbstractNetworkAction.userId;
 			double tax = System.Convert.ToDouble (price) / amount;
-			if (Native.GetPurchaseType () == NativePlugin.PURCHASE_TYPE.ANDROID_INAPP) {
+			if (Native.GetPurchaseType () == Native.PurchaseType.ANDROID_INAPP) {
 				FoxPlugin.addParameter ("_currency","JPY");
 				FoxPlugin.addParameter ("_price", price.ToString() );
 				FoxPlugin.sendLtv (event_code, userId.ToString ());
@@ -197,8 +197,7 @@ public class ShopManager : EL_Singleton<ShopManager> , IPurchase
 					} else {
 						NetworkRequestManager.GetInstance().requestListPurchaseItem(new NetworkRequestManager.ListPurchaseItemDelegate(responcePurchaseItemList));
 					}
-				}),
-				ErrorDialogHandling.ShowConfirmCancelButton_Action);
+				}));
 		}
 		else
 		{
@@ -242,8 +241,7 @@ public class ShopManager : EL_Singleton<ShopManager> , IPurchase
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, 
 				new System.Action<int>((int _result) => {
 					this.Close();
-				}),
-				ErrorDialogHandling.ShowConfirmButtonOnly_Action);
+				}));
 		}
 		else
 		{
@@ -337,8 +335,7 @@ public class ShopManager : EL_Singleton<ShopManager> , IPurchase
 					} else {
 						this.SetParentSafeDialog();
 					}
-				}),
-				ErrorDialogHandling.ShowConfirmCancelButton_Action);
+				}));
 		}
 	}
 	private void CheckPurchase()
@@ -359,8 +356,7 @@ public class ShopManager : EL_Singleton<ShopManager> , IPurchase
 					} else {
 						CheckPurchase();
 					}
-				}),
-				ErrorDialogHandling.ShowConfirmCancelButton_Action);
+				}));
 		}
 		else
 		{

@@ -164,7 +164,7 @@ public class FriendSearch : MonoBehaviour
 	//--------------------------------------------------------------
 	private void OnBackButton( EX2D_Button button )
 	{
-		if( ProfileManager.isEnable() || EL_Singleton<FriendManager>.I.GetState() != FriendManager.STATE.MAIN ) return;
+		if( ProfileManager.isEnable() || EL_Singleton<FriendManager>.I.GetState() != FriendManager.STATE.NONE ) return;
 		SetState( STATE.EXIT );
 		EL_Singleton<FriendManager>.GetInstance().ChangeScene(FriendManager.SCENE.MENU, false);
 	}

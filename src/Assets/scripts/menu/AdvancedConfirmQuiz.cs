@@ -160,7 +160,7 @@ public class AdvancedConfirmQuiz : MonoBehaviour {
 	private void GetNewGamePlusConfirmResult(int result, GetNewGamePlusConfirmData newGamePlusConfirmData) {
 		m_isLoadingNewGamePlusConfirm = false;
 		if (result < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(REQUEST.GET_NEW_GAME_PLUS_CONFIRM, result,
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_TYPE.RETRY, result,
 				(int _result) => {
 					if (_result == DialogManager.NETWORK_ERROR_RETRY) {
 						NetworkRequestManager.GetInstance().getNewGamePlusConfirm(GetNewGamePlusConfirmResult);

@@ -113,7 +113,7 @@ public class AdvancedInputGoogle : MonoBehaviour {
 		
 		if (m_GoogleAccountSelect.SelectedIndex < 0) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogInfo.TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_MAIL"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_MAIL"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 			(result) => {
@@ -122,7 +122,7 @@ public class AdvancedInputGoogle : MonoBehaviour {
 		} else {
 			m_GoogleAccount = m_GoogleAccounts[m_GoogleAccountSelect.SelectedIndex];
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogInfo.TYPE.OK_CANCEL, null, string.Format(GameString.GetString("ADVANCED_GOOGLE_RG_CONFIRM"), m_GoogleAccount.name));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK_CANCEL, null, string.Format(GameString.GetString("ADVANCED_GOOGLE_RG_CONFIRM"), m_GoogleAccount.name));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 			(result) => {
@@ -146,7 +146,7 @@ public class AdvancedInputGoogle : MonoBehaviour {
 			EL_Singleton<PlayersStatus>.GetInstance().SetAdvancedUserInfo(aud);
 
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogInfo.TYPE.OK, null, GameString.GetString("ADVANCED_GOOGLE_RG_SUCCESS"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_GOOGLE_RG_SUCCESS"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 			(_result) => {
@@ -154,7 +154,7 @@ public class AdvancedInputGoogle : MonoBehaviour {
 			});
 		} else {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogInfo.TYPE.OK, null, GameString.GetString("ADVANCED_GOOGLE_RG_FAILED"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_GOOGLE_RG_FAILED"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 			(_result) => {

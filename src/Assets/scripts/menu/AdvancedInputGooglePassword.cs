@@ -166,7 +166,7 @@ public class AdvancedInputGooglePassword : MonoBehaviour {
 		
 		if (m_TextPassword.Text.Length < 6) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogInfo.TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 			(result) => {
@@ -175,7 +175,7 @@ public class AdvancedInputGooglePassword : MonoBehaviour {
 		}
 		else if (string.CompareOrdinal(m_Password, m_Password2) != 0) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogInfo.TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 			(result) => {
@@ -193,7 +193,7 @@ public class AdvancedInputGooglePassword : MonoBehaviour {
 	private void OnSetPasswordGoogleAccountComplete(int result) {
 		if (result < 0) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogInfo.TYPE.OK, null, GameString.GetString("ADVANCED_PASSWORD_GOOGLE_FAILED"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_PASSWORD_GOOGLE_FAILED"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 			(_result) => {
@@ -206,7 +206,7 @@ public class AdvancedInputGooglePassword : MonoBehaviour {
 			EL_Singleton<PlayersStatus>.GetInstance().SetAdvancedUserInfo(aud);
 
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogInfo.TYPE.OK, null, GameString.GetString("ADVANCED_PASSWORD_GOOGLE_SUCCESS"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_PASSWORD_GOOGLE_SUCCESS"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 			(_result) => {

@@ -63,22 +63,22 @@ public class SafetyPassChange : MonoBehaviour
 			return;
 		}
 		StartCoroutine("OnButtonPressTimer");
-		if (text_field_password.Length <= (GameDefine.USER_PASSWORD_LENGTH - 1) ){
+		if (text_field_password.Length <= (Consts.USER_PASSWORD_LENGTH - 1) ){
 			state = STATE.DIALOG;
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)PopDialog.PopDialogItem.OK, null, GameString.GetString("SAFETY_ERROR_PASSWORD_0001"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("SAFETY_ERROR_PASSWORD_0001"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onConfirmCompleteDelegate_Password1Length);
-		}else if(text_field_New_password.Length <= (GameDefine.USER_PASSWORD_LENGTH - 1) ){
+		}else if(text_field_New_password.Length <= (Consts.USER_PASSWORD_LENGTH - 1) ){
 			state = STATE.DIALOG;
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)PopDialog.PopDialogItem.OK, null, GameString.GetString("SAFETY_ERROR_PASSWORD_0003"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("SAFETY_ERROR_PASSWORD_0003"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onConfirmCompleteDelegate_NewPasswordLength);
-		}else if(text_field_password2.Length <= (GameDefine.USER_PASSWORD_LENGTH - 1) ){
+		}else if(text_field_password2.Length <= (Consts.USER_PASSWORD_LENGTH - 1) ){
 			state = STATE.DIALOG;
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)PopDialog.PopDialogItem.OK, null, GameString.GetString("SAFETY_ERROR_PASSWORD_0002"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("SAFETY_ERROR_PASSWORD_0002"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onConfirmCompleteDelegate_Password2Length);
 		}else{
@@ -111,7 +111,7 @@ public class SafetyPassChange : MonoBehaviour
         obj_keyboard.transform.localPosition = Vector3.zero;
 		Keyboard.OpenInfo info = new Keyboard.OpenInfo();
 		info.default_text = text_field_password;
-		info.text_length_max = GameDefine.USER_PASSWORD_LENGTH;
+		info.text_length_max = Consts.USER_PASSWORD_LENGTH;
 		info.type = TouchScreenKeyboardType.ASCIICapable;
 		info.secure = true;
         obj_keyboard.GetComponent<Keyboard>().Open(info, (Keyboard.RESULT result, string _text) =>
@@ -137,7 +137,7 @@ public class SafetyPassChange : MonoBehaviour
         obj_keyboard.transform.localPosition = Vector3.zero;
 		Keyboard.OpenInfo info = new Keyboard.OpenInfo();
 		info.default_text = text_field_password2;
-		info.text_length_max = GameDefine.USER_PASSWORD_LENGTH;
+		info.text_length_max = Consts.USER_PASSWORD_LENGTH;
 		info.type = TouchScreenKeyboardType.ASCIICapable;
 		info.secure = true;
         obj_keyboard.GetComponent<Keyboard>().Open(info, (Keyboard.RESULT result, string _text) =>
@@ -163,7 +163,7 @@ public class SafetyPassChange : MonoBehaviour
         obj_keyboard.transform.localPosition = Vector3.zero;
 		Keyboard.OpenInfo info = new Keyboard.OpenInfo();
 		info.default_text = text_field_New_password;
-		info.text_length_max = GameDefine.USER_PASSWORD_LENGTH;
+		info.text_length_max = Consts.USER_PASSWORD_LENGTH;
 		info.type = TouchScreenKeyboardType.ASCIICapable;
 		info.secure = true;
         obj_keyboard.GetComponent<Keyboard>().Open(info, (Keyboard.RESULT result, string _text) =>

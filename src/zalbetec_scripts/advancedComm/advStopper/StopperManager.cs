@@ -40,7 +40,7 @@ public class StopperManager : EL_Singleton<StopperManager> {
 	}
 	//OFF->ON
 	void setStopperState(){
-		NetworkRequestManager.GetInstance().requestSetStopperFlag(GameDefine.StopperState_ON, SetOptionSettingsComplete);
+		NetworkRequestManager.GetInstance().requestSetStopperFlag(Consts.StopperState_ON, SetOptionSettingsComplete);
 		StopperState = (int)StopperStatus.DIALOG_CONFIRM;
 	}
 	//-----------------------------------------------------------------
@@ -50,7 +50,7 @@ public class StopperManager : EL_Singleton<StopperManager> {
 		string text = GameString.GetString("SAFETY_DIALOG_INFOMATION");
 		
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)PopDialog.PopDialogItem.OK, title, text);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)DialogManager.DIALOG_TYPE.OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onConfirmCompleteDelegate_OK);		
 	}
@@ -62,27 +62,27 @@ public class StopperManager : EL_Singleton<StopperManager> {
 	
 	void SetOptionSettingsComplete(int status)
 	{
-		if(status == (int)NetworkGlobal.EapiResultCode.OK)
+		if(status == AbstractNetworkAction.RESULT_OK)
 		{
 			string title = GameString.GetString("STOPPER_TITLE");
 			string text = GameString.GetString("STOPPER_ON");
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)PopDialog.PopDialogItem.OK, title, text);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)DialogManager.DIALOG_TYPE.OK, title, text);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( result =>{
 				onOpenInfomationDialog();
 			});
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
-            EL_Singleton<PlayersStatus>.GetInstance().SetConfigStatus_STOPPER(GameDefine.StopperState_ON);
+            EL_Singleton<PlayersStatus>.GetInstance().SetConfigStatus_STOPPER(Consts.StopperState_ON);
 			EL_Singleton<GameManager>.GetInstance().configInstance.ButtonItemChange();
 		}
 		else
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( (int)PopDialog.PopDialogItem.YES_NO, status, result => {
-				if (result == (int)PopDialog.PopDialogItem.YES)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( (int)DialogManager.DIALOG_TYPE.YES_NO, status, result => {
+				if (result == DialogManager.RESULT_YES)
 					setStopperState();
 				else
 					SetOptionSettingCompleteDelegate_OK(result);
-			}, (int)DialogManager.SEType.OPEN );
+			});
 
 			StopperState = (int)StopperStatus.NONE;
 			Close();

@@ -226,7 +226,7 @@ public class FriendList : MonoBehaviour
 	private void InvokeProfile(FriendData friend_data, Texture2D leader_chara_texture)
 	{
 		if (ProfileManager.isEnable() == true) return;
-		if (EL_Singleton<FriendManager>.GetInstance().GetState() != FriendManager.STATE.COMPLETE) return;
+		if (EL_Singleton<FriendManager>.GetInstance().GetState() != FriendManager.STATE.NONE) return;
 
 		EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Decide);
 		
@@ -245,7 +245,7 @@ public class FriendList : MonoBehaviour
 	void OnPressedCheerEnable(EX2D_Button button)
 	{
 		if (ProfileManager.isEnable() == true) return;
-		if (EL_Singleton<FriendManager>.GetInstance().GetState() != FriendManager.STATE.COMPLETE) return;
+		if (EL_Singleton<FriendManager>.GetInstance().GetState() != FriendManager.STATE.NONE) return;
 
 		EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Decide);
 
@@ -279,7 +279,7 @@ public class FriendList : MonoBehaviour
 	void OnPressedFollowEnable(EX2D_Button button)
 	{
 		if (ProfileManager.isEnable() == true) return;
-		if (EL_Singleton<FriendManager>.GetInstance().GetState() != FriendManager.STATE.COMPLETE) return;
+		if (EL_Singleton<FriendManager>.GetInstance().GetState() != FriendManager.STATE.NONE) return;
 
 		EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Decide);
 

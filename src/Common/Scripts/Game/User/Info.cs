@@ -8,6 +8,14 @@ namespace Game.User
 	/// </summary>
 	public class Info
 	{
+		/// <summary>
+		/// CheckAgeForCommunity の結果 (1:使える 2:年齢制限でコミュニティ機能を使えない -1:エラー)
+		/// </summary>
+		public enum AgeCommunityStatus
+		{
+			OVER_18 = 2,
+		}
+
 		private const string DIALOG_PREFAB = "Prefabs/System/Dialog";
 		private const string AGE_PREFAB = "Prefabs/Tutorial/Age";
 

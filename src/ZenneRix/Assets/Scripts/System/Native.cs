@@ -8,7 +8,16 @@ using System;
 public class Native
 {
 	/// <summary>
-	/// 課金の種類 (0:アプリ内課金, 1:Web課金). エディタではアプリ内課金.
+	/// 課金の種類 (GetPurchaseType の値).
+	/// </summary>
+	public class PurchaseType
+	{
+		public const int ANDROID_INAPP = 0;	// Android のアプリ内課金
+		public const int npi = 1;			// iOS のアプリ内課金
+	}
+
+	/// <summary>
+	/// 課金の種類 (PurchaseType). エディタでは Android のアプリ内課金.
 	/// </summary>
 	public static int GetPurchaseType()
 	{
@@ -40,6 +49,14 @@ public class Native
 		{
 			onComplete(false, 0);
 		}
+	}
+
+	/// <summary>
+	/// インストール元の情報. エディタではインストール元が無い.
+	/// </summary>
+	public static UserFromAttributeData GetInstallReferrer()
+	{
+		return null;
 	}
 
 	public static void SendIdfaOrAdidWithUid(string uid, bool isNewUser)

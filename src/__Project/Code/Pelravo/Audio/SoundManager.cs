@@ -2336,6 +2336,29 @@ public class SoundManager : EL_Singleton<SoundManager>
     }
 
     /// <summary>
+    /// 最後に再生したBGM
+    /// </summary>
+    public BGM getCurrentBGM()
+    {
+        return (BGM)mLastPlayBgmIndex;
+    }
+
+    /// <summary>
+    /// BGMのON/OFF設定(ConfigStatus_BGM 0:ON 1:OFF)を反映する. ONの時は指定のBGMを再生する
+    /// </summary>
+    public void BGM_Config_Controll(BGM index)
+    {
+        if (EL_Singleton<PlayersStatus>.GetInstance().GetConfigStatus_BGM() == 1)
+        {
+            StopBGM();
+        }
+        else if ((int)index != INVALID_BGMINDEX)
+        {
+            PlayBgm(index);
+        }
+    }
+
+    /// <summary>
     /// 現在のBGMの長さを取得(s)
     /// </summary>
     /// <returns></returns>

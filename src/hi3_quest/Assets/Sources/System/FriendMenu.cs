@@ -278,7 +278,7 @@ public class FriendMenu : MonoBehaviour {
 		
 		//通信エラー
 		if(result < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.TYPE.RETRY, result, (_result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_TYPE.RETRY, result, (_result) => {
 																if(_result == 0) {
 																	EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 																}

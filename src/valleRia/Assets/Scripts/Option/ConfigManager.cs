@@ -470,7 +470,7 @@ public class ConfigManager : ConfigBase
         } 
     }
 
-    public void OnButtonPressed_Close( EX2D_Button button ){
+    public override void OnButtonPressed_Close( EX2D_Button button ){
 
         if (IsRequest == true) { return; }
 

@@ -85,7 +85,7 @@ public class SafetyManager : EL_Singleton<SafetyManager> {
 	
 	void ChangeParentPassword(string pass_text, string pass_text_2, string _new_password)
 	{
-		if(pass_text != string.Empty && pass_text.Length == GameDefine.USER_PASSWORD_LENGTH && _new_password.Length == GameDefine.USER_PASSWORD_LENGTH)
+		if(pass_text != string.Empty && pass_text.Length == Consts.USER_PASSWORD_LENGTH && _new_password.Length == Consts.USER_PASSWORD_LENGTH)
 		{
 			NetworkRequestManager.GetInstance().requestSetParentPassword(pass_text, pass_text_2, _new_password, 
 			1, SetParentPassword_CompleteDelegate);
@@ -100,7 +100,7 @@ public class SafetyManager : EL_Singleton<SafetyManager> {
 	}
 	void SetParentPassword(string pass_text, string pass_text_2)
 	{
-		if(pass_text != string.Empty && pass_text == pass_text_2 && pass_text.Length == GameDefine.USER_PASSWORD_LENGTH)
+		if(pass_text != string.Empty && pass_text == pass_text_2 && pass_text.Length == Consts.USER_PASSWORD_LENGTH)
 		{
 			NetworkRequestManager.GetInstance().requestSetParentPassword(pass_text, pass_text_2, null, 1,
 				SetParentPassword_CompleteDelegate);
@@ -111,7 +111,7 @@ public class SafetyManager : EL_Singleton<SafetyManager> {
 			string text = GameString.GetString("SAFETY_ERROR_PASSWORD");
 			
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)PopDialog.PopDialogItem.OK, title, text);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)DialogManager.DIALOG_TYPE.OK, title, text);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( result => {
 				onConfirmCompleteDelegate_PassLengthError(result);
 			});
@@ -125,13 +125,13 @@ public class SafetyManager : EL_Singleton<SafetyManager> {
 	
 	void SetParentPassword_CompleteDelegate(int status, UserStatusData userStatusData)
 	{
-		if(status == (int)NetworkGlobal.EapiResultCode.OK)
+		if(status == AbstractNetworkAction.RESULT_OK)
 		{
 			string title = GameString.GetString("SAFETY_TITLE");
 			string text = GameString.GetString("SAFETY_ON");
 			
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)PopDialog.PopDialogItem.OK, title, text);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)DialogManager.DIALOG_TYPE.OK, title, text);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( result => {
 				onConfirmCompleteDelegate_OK(result);
 			});
@@ -147,15 +147,15 @@ public class SafetyManager : EL_Singleton<SafetyManager> {
 			{
 				string title = GameString.GetString("SAFETY_TITLE");
 				string text = GameString.GetString("SAFETY_ERROR_PASSWORD_COMPARE");
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)PopDialog.PopDialogItem.OK, title, text);
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)DialogManager.DIALOG_TYPE.OK, title, text);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( result => {
 					Open();
 				});
 			}
 			else
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( (int)PopDialog.PopDialogItem.YES_NO, status, result => {
-					if (result == (int)PopDialog.PopDialogItem.YES)
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( (int)DialogManager.DIALOG_TYPE.YES_NO, status, result => {
+					if (result == DialogManager.RESULT_YES)
 					{
 						if (m_inputType == InputType.INPUT_THREE)
 							ChangeParentPassword(m_pass, m_confirmPass, m_newPass);
@@ -168,7 +168,7 @@ public class SafetyManager : EL_Singleton<SafetyManager> {
 						Destroy(gameObject);
 					}
 		
-				}, (int)DialogManager.SEType.OPEN );
+				});
 			}
 			
 			return;

@@ -307,7 +307,7 @@ public class ConfigLoadSkipAdd : ConfigBase
 		{
 			string text = string.Empty;
 			text = ((!isEnable) ? "btn_desable" : ((!isOn) ? "btn_enable_blue" : "btn_enable_red"));
-			Utils.ReplaceSpriteByName(buttonSprite, text, bRecreateCollider: false, bSetDefaultSprite: true);
+			Utils.ReplaceSpriteByName(buttonSprite, text, true);
 			((Component)buttonSprite).GetComponent<EX2D_Button>().ButtonEnable = !isEnable;
 		}
 	}
@@ -556,7 +556,7 @@ public class ConfigLoadSkipAdd : ConfigBase
 					gameObject4.transform.parent = base.transform;
 					gameObject4.transform.localPosition = new Vector3(0f, 0f, -30f);
 					gameObject4.transform.localScale = Vector3.one;
-					gameObject4.GetComponent<AdvancedConfirmGoogle>().Open(GameString.GetString(isGoogleAccountPasswordSet ? "ADVANCED_PASSWORD_CHANGE" : "ADVANCED_PASSWORD_GOOGLE"), instance.GetAdvancedUserAccount(dummyMail: true), instance.IsViewNewGamePlus(), delegate(AdvancedConfirmGoogle.RESULT result)
+					gameObject4.GetComponent<AdvancedConfirmGoogle>().Open(GameString.GetString(isGoogleAccountPasswordSet ? "ADVANCED_PASSWORD_CHANGE" : "ADVANCED_PASSWORD_GOOGLE"), instance.GetAdvancedUserAccount(), instance.IsViewNewGamePlus(), delegate(AdvancedConfirmGoogle.RESULT result)
 					{
 						if (result == AdvancedConfirmGoogle.RESULT.PASSWORD)
 						{
