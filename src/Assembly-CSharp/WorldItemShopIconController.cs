@@ -67,7 +67,7 @@ public class WorldItemShopIconController : WorldChangeSceneIconController
 			m_onPressedDelegate();
 		}
 
-		EL_Singleton<EX2Framework.EX2D_SwipeController>.GetInstance().SetEnable(false, gameObject);
+		EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(false, gameObject);
 		EL_Singleton<FaderManager>.GetInstance().FadeOut_MaskingMenu(null);
 
 		GameObject obj = Instantiate( Resources.Load("Prefabs/Event/Common/EventItemShop") ) as GameObject;
@@ -86,7 +86,7 @@ public class WorldItemShopIconController : WorldChangeSceneIconController
 			ButtonCtrl.EnableTouch();
 			this.SetNewIconActive(false);
 
-			EL_Singleton<EX2Framework.EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
+			EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
 			EL_Singleton<FaderManager>.GetInstance().FadeIn_MaskingMenu(null);
 
 		} );

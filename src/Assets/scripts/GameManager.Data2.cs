@@ -137,6 +137,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public RaidAnimEventData GetRaidAnimEvData()					{ return m_raidAnimEvData; }
 	public int GetBeginnerMissionIconAssetVer()						{ return m_beginnerMissionIconAssetVer; }
 	public void SetBeginnerMissionClearCount(int count)				{ m_beginnerMissionClearCount = count; }
+	public int GetBeginnerMissionClearCount()						{ return m_beginnerMissionClearCount; }
 	public Texture2D[] GetDefBanner()								{ return m_defBanner; }
 	public EventResultData GetEVEEventResultData()					{ return m_eveEventResultData; }
 	public bool GetEventDungeonDisplayNew()							{ return m_eventDungeonDisplayNew; }
