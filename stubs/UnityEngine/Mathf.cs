@@ -1,4 +1,4 @@
-// Stands in for the Unity engine (Mathf, Random, Color, Color32, Rect, Bounds, Ray): real maths, a plain stand-in, not the engine.
+// Stands in for the Unity engine (Mathf, Random, Color, Color32, Rect, Bounds, Ray, Plane): real maths, a plain stand-in, not the engine.
 using System;
 
 namespace UnityEngine
@@ -182,5 +182,24 @@ namespace UnityEngine
 		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
 		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
 		public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
+	}
+}
+
+namespace UnityEngine
+{
+	public struct Plane
+	{
+		Vector3 m_Normal;
+		float m_Distance;
+		public Plane(Vector3 inNormal, Vector3 inPoint) { m_Normal = inNormal.normalized; m_Distance = -Vector3.Dot(m_Normal, inPoint); }
+		// where the ray meets the plane, in front of its origin
+		public bool Raycast(Ray ray, out float enter)
+		{
+			float a = Vector3.Dot(ray.direction, m_Normal);
+			float num = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
+			if (Mathf.Approximately(a, 0f)) { enter = 0f; return false; }
+			enter = num / a;
+			return enter > 0f;
+		}
 	}
 }
