@@ -365,13 +365,13 @@ public abstract class AbstractNetworkAction
 
     public static string HOST
     {
-        get { return HostURL[0] ; }
+        get { return string.IsNullOrEmpty(m_HostURL) ? HostURL[0] : m_HostURL; }
         set { m_HostURL = value; }
     }
 
 	public static string IMGHOST
     {
-        get { return ImageHostURL[0]; }
+        get { return string.IsNullOrEmpty(m_ImageHostURL) ? ImageHostURL[0] : m_ImageHostURL; }
 		set { m_ImageHostURL = value; }
 	}
 
