@@ -32,6 +32,12 @@ public static class Player
 
 		Host.AddScene("Main", BuildMain);
 
+		// a device that has registered before keeps its guest token
+		if (!PlayerPrefs.HasKey(AbstractNetworkAction.GUESTUSERTOKEN))
+		{
+			PlayerPrefs.SetString(AbstractNetworkAction.GUESTUSERTOKEN, "player");
+		}
+
 		GameObject splash = new GameObject("SplashScreen");
 		splash.AddComponent<MeshRenderer>();
 		splash.AddComponent<SplashScreen>();
@@ -53,11 +59,23 @@ public static class Player
 		manager.UICamera = uiCamera.AddComponent<Camera>();
 		manager.FieldCamera = fieldCamera.AddComponent<Camera>();
 
+		gui.AddComponent<EX2D_GUIController>();
 		new GameObject("FaderManager").AddComponent<FaderManager>();
 		new GameObject("DialogManager").AddComponent<DialogManager>();
 		new GameObject("SoundManager").AddComponent<SoundManager>();
 		new GameObject("PlayersStatus").AddComponent<PlayersStatus>();
-		gui.AddComponent<EX2D_GUIController>();
+		new GameObject("BattleDataManager").AddComponent<BattleDataManager>();
+		new GameObject("WorkManager").AddComponent<WorkManager>();
+		new GameObject("NotificationManager").AddComponent<NotificationManager>();
+		new GameObject("AtlasBundleManager").AddComponent<AtlasBundleManager>();
+		new GameObject("AchievementManager").AddComponent<AchievementManager>();
+		GameObject resource = new GameObject("ResourceManager");
+		resource.AddComponent<ResourceManager>();
+		resource.AddComponent<AssetHttp>();
+		resource.AddComponent<PathManager>();
+		new GameObject("AsyncManager").AddComponent<AsyncManager>();
+		new GameObject("TimeScaleController").AddComponent<TimeScaleController>();
+		new GameObject("PostEffectController").AddComponent<PostEffectController>();
 	}
 
 	/// <summary>
