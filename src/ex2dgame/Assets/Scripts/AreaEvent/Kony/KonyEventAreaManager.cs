@@ -158,7 +158,7 @@ public class KonyEventAreaManager : AreaManager
 
 	public override void SetStageData (AreaData areaData, StageData[] stageData, string catsTalk, System.Action onEnd)
 	{
-		if (areaData.konyEventData != null && !string.IsNullOrEmpty (areaData.konyEventData.openingAssetName) && !GameManager.isPlayedKonyOpening) {
+		if (areaData.konyEventData != null && !string.IsNullOrEmpty (areaData.konyEventData.openingAssetName) && !EL_Singleton<GameManager>.GetInstance().isPlayedKonyOpening) {
 			// オープニング演出再生
 			DownloadingOpeningEffectAct (()=>{
 				base.SetStageData(areaData, stageData, catsTalk, onEnd);
@@ -687,7 +687,7 @@ public class KonyEventAreaManager : AreaManager
 			if (tmpAreaData != null && tmpAreaData.konyEventData != null) {
 				tmpAreaData.konyEventData.openingAssetName = string.Empty;
 			}
-			GameManager.isPlayedKonyOpening = true;
+			EL_Singleton<GameManager>.GetInstance().isPlayedKonyOpening = true;
 
 			onEnd ();
 		}
