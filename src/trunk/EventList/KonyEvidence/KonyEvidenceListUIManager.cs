@@ -169,7 +169,7 @@ public class KonyEvidenceListUIManager : EL_Singleton<KonyEvidenceListUIManager>
 		else
 		{
 			go = Instantiate(Resources.Load("Prefabs/System/Dialog")) as GameObject;
-			dm.SetDialogInfo(InfoMessageType.Normal, null, text);
+			dm.SetDialogInfo(DialogManager.TYPE_OK, null, text);
 		}
 
 		dm.SetAutoDestroy(true);
