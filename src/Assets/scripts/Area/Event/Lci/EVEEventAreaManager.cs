@@ -186,7 +186,7 @@ public class EVEEventAreaManager : AssetBundleAreaManager
             buttonObj.GetComponent<EX2D_Button>().CallBackClass = this.gameObject;
             var eveButton = buttonObj.GetComponent<EVEEventButton>();
             Texture2D iconTexture = null;
-            if (GetTextureFromCache(m_eveEventAreaData.editBtnImg, out iconTexture))
+            if (GetTextureFromCache(m_eveEventAreaData.editBtnImg, ref iconTexture))
             {
                 eveButton.SetIconTexture(iconTexture);
 

@@ -58,7 +58,7 @@ public class UHGEventAreaManager : AssetBundleAreaManager
 			{
 				// ネットワークエラーダイアログ
 				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NetworkErrorType.RETRY_OR_QUIT, result, (int ret) => {
-					if( ret == OuterDialog.BUTTON_YES ) {
+					if( ret == DialogManager.RESULT_YES ) {
 						RequestFacilityButtonImage();
 					}
 					else {

@@ -293,7 +293,7 @@ public class DieEventRankingScene : EL_Singleton<DieEventRankingScene>
 		m_tagIndex = button.ButtonID;
 		EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Decide, -1);
 
-		EX2D_SwipeController.SetEnable(false,gameObject);
+		EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(false,gameObject);
 
 		loadCurrentTypeRankingData(m_pageNo);
 	}
@@ -310,7 +310,7 @@ public class DieEventRankingScene : EL_Singleton<DieEventRankingScene>
 		{
 			m_pageNo --;
 			m_lr = false;
-			EX2D_SwipeController.SetEnable(false,gameObject);
+			EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(false,gameObject);
 			loadCurrentTypeRankingData(m_pageNo);
 		}
 
@@ -329,7 +329,7 @@ public class DieEventRankingScene : EL_Singleton<DieEventRankingScene>
 		{
 			m_pageNo ++;
 			m_lr = true;
-			EX2D_SwipeController.SetEnable(false,gameObject);
+			EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(false,gameObject);
 			loadCurrentTypeRankingData(m_pageNo);
 		}
 	}
