@@ -102,12 +102,12 @@ public class MissionListItem : AbstractRewardListItem
                 {
                     if (missionType == Consts.MISSION_TYPE.WEEKLY)
                     {
-                        m_CharaIcon.gameObject.SetLayerChildren("Dialog");
+                        Utils.SetLayerChildren(m_CharaIcon.gameObject, "Dialog");
                         m_CharaIcon.transform.localScale = Vector3.one;
                     }
                     else
                     {
-                        m_CharaIcon.gameObject.SetLayerChildren("CustomUI");
+                        Utils.SetLayerChildren(m_CharaIcon.gameObject, "CustomUI");
                     }
                 }
             }

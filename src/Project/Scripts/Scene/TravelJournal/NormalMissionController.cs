@@ -12,7 +12,7 @@ public class NormalMissionController : TravelJournalMissionBase {
     override public void Initialize() {
         base.Initialize();
 
-		MissionManager mmgr = ElCamino.Framework.EL_Singleton<MissionManager>.GetInstance();
+		MissionManager mmgr = EL_Singleton<MissionManager>.GetInstance();
 		Texture2D[] iconTexList = mmgr.GetTopRewardTexList();
 		SetOnGetRewardTogether(OnGetRewardTogether);
 
@@ -40,7 +40,7 @@ public class NormalMissionController : TravelJournalMissionBase {
 	private void SetMissinCompList() {
 		m_missionCompList.Clear();
 
-		MissionManager mmgr = ElCamino.Framework.EL_Singleton<MissionManager>.GetInstance();
+		MissionManager mmgr = EL_Singleton<MissionManager>.GetInstance();
 		List<TravelJournalMissionData> data	 = mmgr.GetTravelJournalMissionCompList();
 		if (data == null) {
 			return;
@@ -54,7 +54,7 @@ public class NormalMissionController : TravelJournalMissionBase {
 	private void SetMissinIncompList() {
 		m_missionIncompList.Clear();
 
-		MissionManager mmgr = ElCamino.Framework.EL_Singleton<MissionManager>.GetInstance();
+		MissionManager mmgr = EL_Singleton<MissionManager>.GetInstance();
 		List<TravelJournalMissionData> data = mmgr.GetTravelJournalMissionIncompList();
 		if (data == null) {
 			return;
@@ -70,7 +70,7 @@ public class NormalMissionController : TravelJournalMissionBase {
 	/// </summary>
 	public void OnPressedGetTogetherButton()
 	{
-		TravelJournalData data = ElCamino.Framework.EL_Singleton<MissionManager>.GetInstance().GetTravelJournalData();
+		TravelJournalData data = EL_Singleton<MissionManager>.GetInstance().GetTravelJournalData();
 		int limitCount = data.getRewardMultiMax;
 		int i = 0;
 		int skipNum = 0;
@@ -109,8 +109,8 @@ public class NormalMissionController : TravelJournalMissionBase {
 				text = GameString.GetString( "REWARD_NOT_FOUND" );
 			}
 			Instantiate( Resources.Load("Prefabs/System/Dialog") );
-			ElCamino.Framework.EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, null, text ); 	// ok/false
-			ElCamino.Framework.EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, null, text ); 	// ok/false
+			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 		}else{
 			if ( m_onGetRewardTogether != null )
 			{

@@ -54,7 +54,7 @@ public class NormalMissionWindow : AbstractRewardWindow {
 	{
 		m_normalMissionCtrl = this.gameObject.transform.parent.gameObject.GetComponent<NormalMissionController>();
 		// レジェンドトグル動作切り替え処理
-		MissionManager mmgr = ElCamino.Framework.EL_Singleton<MissionManager>.GetInstance();
+		MissionManager mmgr = EL_Singleton<MissionManager>.GetInstance();
 		SetTapLegendButtonAct( mmgr.GetOnTapLegendButtonAct() );
 		SetMissionCheckMarkIconPos( false );
 
@@ -70,7 +70,7 @@ public class NormalMissionWindow : AbstractRewardWindow {
 		}
 
 		// 館データ読み込むとか
-		TravelJournalData data = ElCamino.Framework.EL_Singleton<MissionManager>.GetInstance().GetTravelJournalData();
+		TravelJournalData data = EL_Singleton<MissionManager>.GetInstance().GetTravelJournalData();
 		if (data != null && m_receiveTogetherButton != null) {
 			if (data.getRewardMulti > 0 && data.getRewardMultiMax > 0) {
 				m_receiveTogetherButton.SetActive(true);
@@ -213,7 +213,7 @@ public class NormalMissionWindow : AbstractRewardWindow {
 	/// </summary>
 	public override void bootCardStatusView()
 	{
-		MissionManager mmgr = ElCamino.Framework.EL_Singleton<MissionManager>.GetInstance();
+		MissionManager mmgr = EL_Singleton<MissionManager>.GetInstance();
 		mmgr.ChangeObjSetActiveForCardStatusView( false );
 		base.bootCardStatusView();
 	}
@@ -225,7 +225,7 @@ public class NormalMissionWindow : AbstractRewardWindow {
 	/// <param name="result">The result.</param>
 	public override void OnCardStatusViewCloseComplete(int result)
 	{
-		MissionManager mmgr = ElCamino.Framework.EL_Singleton<MissionManager>.GetInstance();
+		MissionManager mmgr = EL_Singleton<MissionManager>.GetInstance();
 		mmgr.ChangeObjSetActiveForCardStatusView( true );
 		base.OnCardStatusViewCloseComplete( result );
 	}
