@@ -705,7 +705,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		}
 		if(pathList.Count <= 0)
 		{
-			CurrentState = State.CHANGE_SCENE;
+			CheckDownloadGachaResource();
 			return;
 		}
 		NetworkRequestManager.GetInstance().requestImagesByPath(pathList, (int result, Texture2D[] textureArray) => {
@@ -723,7 +723,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 			}
 			Utils.DestroyTexture(ref gachaBannerDataTexture);
 			gachaBannerDataTexture = textureArray;
-			CurrentState = State.CHANGE_SCENE;
+			CheckDownloadGachaResource();
 		}, 0, false);
 	}
 
