@@ -749,7 +749,7 @@ public class EditCardInventory : MonoBehaviour
         m_sortButtonLabelSprite.gameObject.SetActive(true);
         m_materialSortButtonLabelSprite.gameObject.SetActive(false);
         string spriteName = string.Empty;
-        if (sortType == EditCardManager.SortType.GET)// 入手順
+        if (sortType == EditCardManager.SortType.NONE)// 入手順
         {
             spriteName = "sort_get_title";
             m_sortButtonLabelSprite.scale = Vector2.one;
