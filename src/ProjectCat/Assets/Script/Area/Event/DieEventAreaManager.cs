@@ -384,7 +384,7 @@ public class DieEventAreaManager : AreaManager
 
     private void _DownloadIconEffects(StageData[] stages, Action onEnd)
     {
-        if (stages == null || EL_Singleton<GameManager>.GetInstance().GetCurrentDifficultyMode() != EL_Item.DIFFICULTY.EASY)
+        if (stages == null || EL_Singleton<GameManager>.GetInstance().GetCurrentDifficultyMode() != DifficultyMode.Easy)
         {
            if (onEnd != null)    onEnd();
            return;
