@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Resources;
-using Network;
 
 /**
  * @brief イベントポータルに必要なリソース管理
@@ -162,7 +160,7 @@ public class EventPortalResourceManager : MonoBehaviour
             {
                 RequestCharaImage();
             },
-            DialogManager.ERROR_TYPE.RETRY_CANCEL);
+            0);
         }
         else
         {
@@ -215,7 +213,7 @@ public class EventPortalResourceManager : MonoBehaviour
             {
                 RequestBannerImage();
             },
-            DialogManager.ERROR_TYPE.RETRY_CANCEL);
+            0);
         }
         else
         {
