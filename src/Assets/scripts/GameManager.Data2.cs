@@ -137,6 +137,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public RaidAnimEventData GetRaidAnimEvData()					{ return m_raidAnimEvData; }
 	public int GetBeginnerMissionIconAssetVer()						{ return m_beginnerMissionIconAssetVer; }
 	public void SetBeginnerMissionClearCount(int count)				{ m_beginnerMissionClearCount = count; }
+	public int GetBeginnerMissionClearCount()						{ return m_beginnerMissionClearCount; }
 	public Texture2D[] GetDefBanner()								{ return m_defBanner; }
 	public EventResultData GetEVEEventResultData()					{ return m_eveEventResultData; }
 	public bool GetEventDungeonDisplayNew()							{ return m_eventDungeonDisplayNew; }
@@ -157,6 +158,8 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public string GetRaidSaveLog()									{ return m_raidSaveLog; }
 	public int GetRematchQuestID()									{ return m_rematchQuestID; }
 	public bool IsRaidAgainFlag()									{ return m_raidAgainFlag; }
+	public RaidRoomData GetRematchRoomData()						{ return m_raidRematchRoomData; }
+	public bool IsRematchHost()										{ return m_isRematchHost; }
 	public void ActivateRematchHostFlag()							{ m_isRematchHost = true; }
 	public void SetRaidMvpFlag(int isMvp)							{ m_isRaidMvp = isMvp != 0; }
 	public List<SingleQteData> GetSingleQteData()					{ return m_wholeSingleQteList; }
@@ -702,7 +705,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		}
 		if(pathList.Count <= 0)
 		{
-			CurrentState = State.CHANGE_SCENE;
+			CheckDownloadGachaResource();
 			return;
 		}
 		NetworkRequestManager.GetInstance().requestImagesByPath(pathList, (int result, Texture2D[] textureArray) => {
@@ -720,7 +723,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 			}
 			Utils.DestroyTexture(ref gachaBannerDataTexture);
 			gachaBannerDataTexture = textureArray;
-			CurrentState = State.CHANGE_SCENE;
+			CheckDownloadGachaResource();
 		}, 0, false);
 	}
 

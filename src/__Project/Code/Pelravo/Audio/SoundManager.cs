@@ -353,6 +353,13 @@ public class SoundManager : EL_Singleton<SoundManager>
         ASDamageEnhanceMAX,             //ASのダメージアップ最大時演出用SE(ダメージがMAXになる)
 
         Max,
+
+        // 別の名前
+        CLICK_SYSTEM = Decide,
+        CANCEL_SYSTEM = Cancel,
+        SYS_523 = Decide,
+        SYS_550 = Cancel,
+        SE_END = Max,
     }
     #endregion Enums
 
@@ -808,6 +815,11 @@ public class SoundManager : EL_Singleton<SoundManager>
     #endregion Initialize
 
     #region Make list
+
+    public static SoundManager Instance
+    {
+        get { return GetInstance(); }
+    }
 
     public static string MakeBgmString(BGM index)
     {
@@ -2321,6 +2333,29 @@ public class SoundManager : EL_Singleton<SoundManager>
     public int GetLastPlayBgmIndex()
     {
         return mLastPlayBgmIndex;
+    }
+
+    /// <summary>
+    /// 最後に再生したBGM
+    /// </summary>
+    public BGM getCurrentBGM()
+    {
+        return (BGM)mLastPlayBgmIndex;
+    }
+
+    /// <summary>
+    /// BGMのON/OFF設定(ConfigStatus_BGM 0:ON 1:OFF)を反映する. ONの時は指定のBGMを再生する
+    /// </summary>
+    public void BGM_Config_Controll(BGM index)
+    {
+        if (EL_Singleton<PlayersStatus>.GetInstance().GetConfigStatus_BGM() == 1)
+        {
+            StopBGM();
+        }
+        else if ((int)index != INVALID_BGMINDEX)
+        {
+            PlayBgm(index);
+        }
     }
 
     /// <summary>
