@@ -856,7 +856,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 				// 属性ブーストエフェクト
 				var CapturedEffet = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Battle/Effect/eff_txt_panel_boost"));
 				CapturedEffet.transform.parent = genrePanelObj.transform;
-				CapturedEffet.transform.InitTransform();
+				Utils.InitTransform(CapturedEffet.transform);
 				CapturedEffet.transform.localPosition = new Vector3(0, 0, -20f);
 				var genreBtn = genrePanelObj.GetComponent<EX2D_Button>();
 				if (genreBtn != null) {
@@ -939,7 +939,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 								var AnsweWindow = transform.FindChild("AnswerWindow");
 								if (AnsweWindow != null) {
 									effectResource.transform.parent = AnsweWindow.transform;
-									effectResource.transform.InitTransform();
+									Utils.InitTransform(effectResource.transform);
 									effectResource.transform.localPosition = new Vector3(0, 0, -100);
 									currentQuest.isAlreadyPlayedTurnStartEffect = true;
 									gameMan.SetCurrentQuestData(currentQuest);

@@ -327,9 +327,9 @@ public partial class QuizManager
 			if (quizManager.IsCorrectQuestion)
 			{
 				var spTypes = info.spPanelTypes;
-				if (spTypes.Contains((int)spPanel.TYPE.TYPE_CONNECT))
+				if (spTypes.Contains((int)SPPANELTYPE.NumChainUp))
 				{
-					info.spPanelRatioValueDic.TryGetValue((int)spPanel.TYPE.TYPE_CONNECT, out chainNum);
+					info.spPanelRatioValueDic.TryGetValue((int)SPPANELTYPE.NumChainUp, out chainNum);
 				}
 			}
 		}
@@ -350,7 +350,7 @@ public partial class QuizManager
 			Coop2PAttackData attack = new Coop2PAttackData();
 			attack.attr = damage.attr;
 			attack.damage = damage.damage;
-			attack.type = (int)Coop2PAttackData.AttackTypeEnum.Normal;
+			attack.type = (int)Coop2PAttackData.Type.Normal;
 			attack.card_id = damage.card_id;
 			attack.index = damage.index;
 			attack.enemy_id = damage.enemyId;
@@ -930,7 +930,7 @@ public partial class QuizManager
 		int addCoin = 1;
 		Consts.TUTORIAL_ID tutorialId = EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId();
 
-		if(Consts.TUTORIAL_ID.STAIRS_1 <= tutorialId && tutorialId < Consts.TUTORIAL_ID.ITEM_1)
+		if(Consts.TUTORIAL_ID.BATTLE_1 <= tutorialId && tutorialId < Consts.TUTORIAL_ID.CARD_OPEN)
 		{
 			SetState(State.Tutorial);
 			GenTalkObject(addCoin);
@@ -952,9 +952,9 @@ public partial class QuizManager
 		EL_Singleton<GameOverManager>.GetInstance()
 			.Init(new GameOverManager.OnCloseCompleteDelegate((GameOverManager.RESULT _result) =>
 			{
-				if (_result == GameOverManager.RESULT.BACK)
+				if (_result == GameOverManager.RESULT.GAME_OVER)
 				{
-					this.OnCompleteGameOverBattleSend();
+					this.OnCompleteGameOverBattleSend(0, null, null, null, null, null, null, null, null, null, null, null, null, null, -1);
 					SetState(State.GameOverWait);
 				}
 				else if (_result == GameOverManager.RESULT.CONTINUE)

@@ -168,7 +168,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			//怒りモードに移行、演出処理
 			EL_Singleton<EnemyManager>.I.SetupAngryMode();
 
-			EL_Singleton<EnemyManager>.I.RequestAngryProcess();
+			EL_Singleton<EnemyManager>.I.RequestAngryProcess(false);
 
 			while( EL_Singleton<EnemyManager>.I.IsFinishAngryProcess() == false )
 			{
@@ -755,7 +755,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			if (isDefender || isSingle3dBattle)
 			{
 				//防衛線 怒りモード暴走モード
-				m_raidUI.SetAngryMode(index);
+				m_raidUI.SetAngryMode(index, true);
 			}
 
 			EL_Singleton<EnemyManager>.GetInstance().enemys[index].RaidEnemyCtrl.AddAngryEffect();

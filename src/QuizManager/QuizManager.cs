@@ -534,7 +534,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			}
 			else
 			{
-				sndMan.PlayBgm((SoundManager.BGM)(questData == null ? (int)SoundManager.BGM.BATTLE_MIDBOSS : questData.bossBgmId));
+				sndMan.PlayBgm((SoundManager.BGM)(questData == null ? (int)SoundManager.BGM.BossM : questData.bossBgmId));
 			}
 		}
 		else
@@ -545,7 +545,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			}
 			else
 			{
-				sndMan.PlayBgm((SoundManager.BGM)(questData == null ? (int)SoundManager.BGM.BATTLE : questData.btlBgmId));
+				sndMan.PlayBgm((SoundManager.BGM)(questData == null ? (int)SoundManager.BGM.Battle : questData.btlBgmId));
 			}
 		}
 		EL_Singleton<SoundManager>.I.ResetCurrentBGMVolume();

@@ -602,7 +602,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		}
 	}
 
-	public void UpdatePvnLog(bool is_correct, float time, bool isIncrementTurn = true)
+	public void UpdatePvnLog(bool is_correct, float time = 0f, bool isIncrementTurn = true)
 	{
 		if (!EL_Singleton<PlayersStatus>.I.IsPvnMusouMode())
 		{
@@ -670,7 +670,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 				EL_Singleton<GameOverManager>.GetInstance().Init(delegate(GameOverManager.RESULT _result)
 				{
 					m_isResumeBGM = true;
-					if (_result == GameOverManager.RESULT.BACK_TO_TITLE)
+					if (_result == GameOverManager.RESULT.GAME_OVER)
 					{
 						if (EL_Singleton<GameManager>.GetInstance().IsDefender())
 						{

@@ -899,7 +899,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 	/// <summary>
 	///	解答制限時間を停止する演出
 	/// </summary>
-	public void PlayEableCountStopAnimation( System.Action onComplete, Camera userViewCamera = null, bool isSpskill = false )
+	public void PlayEableCountStopAnimation( System.Action onComplete = null, Camera userViewCamera = null, bool isSpskill = false )
 	{
 		// すでに停止中なら何もしなくていい
 		if ( m_isFreezingAnswerTime )
@@ -930,7 +930,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 	/// <summary>
 	///	解答制限時間を動かす演出
 	/// </summary>
-	public void PlayDisableCountStopAnimation( System.Action onComplete, bool isSpSkill = false, bool nonBreak = false )
+	public void PlayDisableCountStopAnimation( System.Action onComplete = null, bool isSpSkill = false, bool nonBreak = false )
 	{
 		// すでに停止中でないなら何もしなくていい
 		if ( !m_isFreezingAnswerTime )

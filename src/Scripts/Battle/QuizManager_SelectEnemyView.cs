@@ -105,7 +105,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		// 背景の色を変化させる
 		if (EL_Singleton<BGColorTweener>.IsValid() && param != null)
 		{
-			EL_Singleton<BGColorTweener>.GetInstance().TweenMulBGColorFromDefault(param.backGroundColor, 0.5f);
+			EL_Singleton<BGColorTweener>.GetInstance().TweenMulBGColorFromDefault(param.backGroundColor, 0.5f, 0f);
 		}
 
 		return camera;
@@ -214,7 +214,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		// 背景の色を元に戻す
 		if (EL_Singleton<BGColorTweener>.IsValid())
 		{
-			EL_Singleton<BGColorTweener>.GetInstance().TweenMulBGColorToDefault(param.backGroundColor, PLAY_CAMERA_FOR_QUIZSTATE_MOVE_DURATION);
+			EL_Singleton<BGColorTweener>.GetInstance().TweenMulBGColorToDefault(param.backGroundColor, PLAY_CAMERA_FOR_QUIZSTATE_MOVE_DURATION, 0f);
 		}
 
 		return camera;

@@ -372,8 +372,8 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		var quizData = quizMgr.currentQuiz;
 		if (quizData != null && quizMgr.IsCorrectQuestion ) {
 			var stypes = quizData.spPanelTypes;
-			if (stypes.Contains((int) SkillData.TargetType.NotSpPanelTime)) {
-				quizData.spPanelRatioValueDic.TryGetValue((int) SkillData.TargetType.NotSpPanelTime, out spPanelstunValue);
+			if (stypes.Contains((int) SPPANELTYPE.NumChainUp)) {
+				quizData.spPanelRatioValueDic.TryGetValue((int) SPPANELTYPE.NumChainUp, out spPanelstunValue);
 			}
 		}
 
@@ -640,7 +640,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			if(supportData != null){
 				SkillData tmpSkillData = supportData.skillData;
 				if(tmpSkillData != null){
-					if(	tmpSkillData.type == (int)SkillData.Type.Resurrection_Heal ){
+					if(	tmpSkillData.type == (int)SkillData.Type.Resurrection ){
 						if(tmpSkillData.param2 > 0){
 							spSkillName = GameString.GetString("RAID_SS_NAME_SUPPORT_ResurrectionAndRecover");	
 						}
@@ -743,9 +743,9 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			break;
 		case RaidSkillData.SkillType.EnemyStatus:
 			RaidSkillEnemyStatusData esSkillData = skill.data as RaidSkillEnemyStatusData;
-			if(esSkillData.skillData.type == (int)SkillData.Type.Distracted ||
-				esSkillData.skillData.type == (int)SkillData.Type.EnemyDebuff ||
-				esSkillData.skillData.type == (int)SkillData.Type.EnemyDebuff_NoMotion) {
+			if(esSkillData.skillData.type == (int)SkillData.Type.Slowly ||
+				esSkillData.skillData.type == (int)SkillData.Type.WeakenAttack ||
+				esSkillData.skillData.type == (int)SkillData.Type.DelayAttack) {
 				RaidIncrementSupportPoint(skill.memberID);
 			}
 			yield return RaidSSEnemyStatus(skill.data as RaidSkillEnemyStatusData);

@@ -53,7 +53,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
             SetState(State.AnswerSkill);
 
-            bool isGamble = this.GetCurrentQuizType() == CARD_TYPE.GAMBLE;
+            bool isGamble = this.GetCurrentQuizType() == (int)QuizData.Ecategory.Gacha;
             DeckManager.DeckHideType hideType = isGamble ? DeckManager.DeckHideType.Gamble : DeckManager.DeckHideType.Correct;
             deck.HideMove(hideType, 0, 0.5f, iTween.EaseType.easeInOutQuart);
             deck.AddCollect(1);
@@ -91,7 +91,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
             //敵のターン
             SetState(State.AnswerSkill);
 
-            bool isGamble = this.GetCurrentQuizType() == CARD_TYPE.GAMBLE;
+            bool isGamble = this.GetCurrentQuizType() == (int)QuizData.Ecategory.Gacha;
             DeckManager.DeckHideType hideType;
             if (isGamble)
             {
@@ -494,7 +494,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
             effectTime = 0;
             SetState(State.Coop2PPlayerAtkWait);
 
-            if (QuestManager.GetInstance().state == (int)RAID_STATE.BOSS_BATTLE)
+            if (QuestManager.GetInstance().state == (int)QuestManager.State.BOSS_BATTLE)
             {
                 if (enemyManager.GetEventEnemyHp() == 1)
                 {

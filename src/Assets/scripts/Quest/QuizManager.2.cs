@@ -344,7 +344,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 								    && changeActs[item.Key].actData != null
 								    && changeActs[item.Key].actData.loopAnimation >= 0)
 								{
-									enemy.PlayRaidAnimation(changeActs[item.Key].actData.loopAnimation, false);
+									enemy.PlayRaidAnimation(changeActs[item.Key].actData.loopAnimation, false, null);
 								}
 							}
 						}
@@ -827,8 +827,8 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
 		this.SingleRaidCommonAnswered(
 			quizData: quizData
-			, isCorrect: isCorrect
-			, onCompleted: delegate() {
+			, is_collect: isCorrect
+			, onComplete: delegate() {
 				SetState(QuizManager.State.SingleRaidNextQuiz);
 			});
 
@@ -916,8 +916,8 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
 		this.SingleRaidCommonAnswered(
 			quizData: quizData
-			, isCorrect: is_collect
-			, onCompleted: delegate() { 
+			, is_collect: is_collect
+			, onComplete: delegate() { 
 				base.StartCoroutine(this._OnCompleteSpecialPanelEffect(quizData));
 			});
 

@@ -129,6 +129,8 @@ public partial class QuizManager : EL_Singleton< QuizManager > {
     public float prevAnswerWindowPosY = 0.0f;
     public bool isCoverActive = false;
     public bool isWaitDialogActive = false;
+    public float enemyDeadCameraWaitTime = 0.0f;
+    public QuizManager.State stateTrgger;
   }
     
   private class AnimEnemyStateData {
@@ -523,7 +525,7 @@ public partial class QuizManager : EL_Singleton< QuizManager > {
     SetupQuestion( currentQuiz, GetCurrentQuizType() );
     m_question.EnterAnswers();
 
-    m_raidCameraController.Play( BTLCAMERA_MOTIONID.QuizAnswer, true, CameraAnimationCtrl.BlendType.EasingStart, PANEL_SELECT_ACT_INTERVAL );
+    m_raidCameraController.Play( BTLCAMERA_MOTIONID.QuizAnswer, true, CameraAnimationCtrl.BlendType.EasingStart, PANEL_SELECT_ACT_INTERVAL, null );
     GameObject uiPanel = GetTargetUIPanel();
     iTween.Stop( uiPanel );
     uiPanel.transform.localPosition = Vector3.zero;

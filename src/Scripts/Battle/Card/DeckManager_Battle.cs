@@ -669,4 +669,39 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 		m_effectState = EffectState.None;
 	}
 	#endregion
+
+	#region 敵を倒したときの行動覚醒スキル
+	public bool IsNeedExecuteActionAwakeSkillOnKillEnemy()
+	{
+		foreach (Card card in GetCardList())
+		{
+			if (card != null && card.IsNeedExecuteActionAwakeSkillOnKillOnEnemy())
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	//!< カードの行動覚醒スキルを順に発動し、全部終わったら onComplete.
+	public void ExecuteActionAwakeSkillOnKillEnemy(Action onComplete)
+	{
+		StartCoroutine(ExecuteActionAwakeSkillOnKillEnemyRoutine(onComplete));
+	}
+
+	private IEnumerator ExecuteActionAwakeSkillOnKillEnemyRoutine(Action onComplete)
+	{
+		foreach (Card card in GetCardList())
+		{
+			if (card != null && card.IsNeedExecuteActionAwakeSkillOnKillOnEnemy())
+			{
+				yield return card.ExecuteActionAwakeSkillOnKillEnemy();
+			}
+		}
+		if (onComplete != null)
+		{
+			onComplete();
+		}
+	}
+	#endregion
 }

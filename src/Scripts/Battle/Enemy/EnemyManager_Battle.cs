@@ -939,6 +939,51 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 	{
 		m_ssDamageCoop2PAction = action;
 	}
+
+	//!< 反射ダメージ(協力プレイ).
+	private List<Coop2PAttackData> m_reflectionDamagedList_Coop2P = new List<Coop2PAttackData>();
+	private Action<List<Coop2PAttackData>> m_reflectionDamageAction_Coop2P;
+
+	public List<Coop2PAttackData> ReflectionDamagedList_Coop2P
+	{
+		get { return m_reflectionDamagedList_Coop2P; }
+	}
+
+	public bool HasReflectionDamage_Coop2P()
+	{
+		return m_reflectionDamagedList_Coop2P.Count > 0;
+	}
+
+	public void ReflectionDamagedAction_Coop2P(List<Coop2PAttackData> damages)
+	{
+		if (m_reflectionDamageAction_Coop2P != null && damages.Count > 0)
+		{
+			m_reflectionDamageAction_Coop2P(new List<Coop2PAttackData>(damages));
+		}
+	}
+
+	public void SetReflectionDamageAction_Coop2P(Action<List<Coop2PAttackData>> action)
+	{
+		m_reflectionDamageAction_Coop2P = action;
+	}
+
+	//!< 協力プレイで、相手の倒した同期を待っている敵がいるか.
+	public bool IsCoop2PEnemyDieWaitAnyOne()
+	{
+		for (int i = 0; i < m_enemyNum; i++)
+		{
+			if (enemys[i].IsCoop2PDieWait())
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public bool ExistCoop2PEnemyDying()
+	{
+		return IsCoop2PEnemyDieWaitAnyOne();
+	}
 	#endregion
 
 	#region 演出

@@ -952,7 +952,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
             m_raidUI.SetActiveEnemyUI(false);
 
             // カメラ演出
-            m_raidCameraController.Play(BTLCAMERA_MOTIONID.W_ANGER_A, true, CameraAnimationCtrl.BlendType.Sequencial, 0f,
+            m_raidCameraController.Play(BTLCAMERA_MOTIONID.AngryIn, true, CameraAnimationCtrl.BlendType.Easing, 0f,
                 (bool isImmediate) => {}, null);
         }
 

@@ -249,7 +249,9 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		SingleRaidNextQuizWaitWait,
 		MassiveRaidHelperAttack = 400000,
 		MultipleQuizContinueQuestion = 500000,
-		Max
+		Max,
+		// 別の版の名前
+		NextTurnEffect = TurnStart
 	}
 
 	public enum TimeState

@@ -19,6 +19,16 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 		public const int MAIN_STORY_17002 = STATE_EVENT_BOSS_BATTLE;
 	}
 
+	public static class STATE
+	{
+		public const int RACE = STATE_EVENT_BOSS_BATTLE;
+	}
+
+	public static class EXEC_STATE
+	{
+		public const int CALL_COMMAND = STATE_BOSS;
+	}
+
 	private const float STAGE_CLEAR_WAIT_TIME = 3f;
 
 	public List<int> deathEnemyIdList = new List<int>();

@@ -417,7 +417,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 			//撃破出来ていない時に表示
 			QuestManager questMgr = EL_Singleton<QuestManager>.GetInstance();
 			if(questMgr != null) {
-				questMgr.NotifyObserver(new EventData(EventData.Pattern.GenreEntry));
+				questMgr.NotifyObserver(new EventData(EventData.Pattern.GenreEntry, null));
 			}
 		}
 		

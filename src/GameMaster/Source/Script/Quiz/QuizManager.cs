@@ -359,7 +359,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
         var wk = gameMan.GetCutInEffectData();
 
         if( wk != null && wk.IsEventType( CutInEffectData.EventType.Area11_OverDrive ) ) {
-            ChangeQuizAttr( 7 );
+            ChangeQuizAttr( 7, 0, 0 );
         }
 
         for( int i = 0; i < m_genrePanelObj.Length; i++ ) {

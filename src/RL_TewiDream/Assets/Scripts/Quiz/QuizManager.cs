@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using RaidConsts.Define;
-using RaidConsts.Consts;
 
 public partial class QuizManager : EL_Singleton< QuizManager >
 {
@@ -2695,7 +2693,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                                 continue;
                             }
 
-                            if (skillList[argIndex].skillData.type == (int)SkillConsts.Type.Resurrect)
+                            if (skillList[argIndex].skillData.type == (int)EnemySkillData.Type.Resurrection)
                             {
                                 SetState(State.RaidEnemyResurrect);
                                 return;
@@ -2918,7 +2916,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                         // ダミーボスの無限湧き出し対策
                         // 出現数と上限出現数が同じ場合は出現数をクリアして無限湧きを防ぐ
                         QuizOverrideOption overrideOption = gameMan.GetQuizOverrideOption();
-                        if ((overrideOption != null) && (overrideOption.immortal == (int)BossBattleData.OverrideImmortalType.SECURITY_MODE))
+                        if ((overrideOption != null) && (overrideOption.immortal == 2))
                         {
                             int m_appear_num = 0;
                             for (int q_i = 0, q_l = quizInfoList.Length; q_i < q_l; q_i++)
@@ -3187,7 +3185,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                                 continue;
                             }
 
-                            if(skillList[skillIndex].skillData.type == (int)SkillConsts.Type.Resurrect)
+                            if(skillList[skillIndex].skillData.type == (int)EnemySkillData.Type.Resurrection)
                             {
                                 allEnemys[i].SetupRaidTurnEndResurrection(skillList[skillIndex]);
                                 skillList.Remove(skillList[skillIndex]);
@@ -3738,7 +3736,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                     var dict = EL_Singleton<BattleSkillManager>.GetInstance().SkillHolderList;
                     if (dict != null && dict.ContainsKey(path))
                     {
-                        GameObject obj = dict[path].Resource;
+                        GameObject obj = (GameObject)dict[path].Resource;
                         Reborn = (GameObject)UnityEngine.Object.Instantiate(obj);
                         if (Reborn.GetComponent<RebornEffectController>() == null)
                         {

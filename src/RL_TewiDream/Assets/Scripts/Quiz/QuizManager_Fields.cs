@@ -325,7 +325,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 	private GameObject raidAnswerGlowLeft;
 	private GameObject raidAnswerGlowRight;
 	private GameObject[] m_raidAnswerGlowEffectObjs;
-	private MonoBehaviour m_loadingObj;
+	private NowLoadingText m_loadingObj;
 	private PanelController m_panelController;
 	private QuizController m_quizController;
 	private MultipleQuizUI m_MultipleQuizUI;
@@ -357,6 +357,8 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 	private List<RaidBattleQueue.CommandDataLogin> m_reconnectList = new List<RaidBattleQueue.CommandDataLogin>();
 	private List<long> m_reconnectDefer = new List<long>();
 	private RaidEnemyDead m_RaidEnemyDeadCache = new RaidEnemyDead();
+	private Queue<OnRaidSSAnswerCallbackClass> m_callbackQueue = new Queue<OnRaidSSAnswerCallbackClass>();
+	private Coop2PDamageSimulator m_simulator = new Coop2PDamageSimulator();
 	private List<int> m_raidFastPt;
 	private long m_curFastMemberID;
 	private int m_raidGenreNo = -1;

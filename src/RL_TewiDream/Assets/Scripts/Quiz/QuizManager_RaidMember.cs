@@ -127,4 +127,14 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 	{
 		m_webSocket = EL_Singleton<RaidManager>.GetInstance().GetWebSocket();
 	}
+
+	//!< メンバーの回答が正解か(レイド).
+	private bool IsMemberAnswerCorrect(RaidAnswerData _ansData)
+	{
+		if (_ansData == null)
+		{
+			return false;
+		}
+		return IsMemberAnswerCorrect(new Coop2PAnswerData(_ansData.answerNo, _ansData.answerQuizNo, _ansData.answerTime));
+	}
 }

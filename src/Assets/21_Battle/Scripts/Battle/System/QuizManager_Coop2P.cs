@@ -80,7 +80,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			}
 
 			// 反撃処理
-			if (EL_Singleton<EnemyPassiveManager>.GetInstance().IsUsePassive(EnemyPassiveManager.ActionTiming.TurnEnd) == true)
+			if (EL_Singleton<EnemyPassiveManager>.GetInstance().IsUsePassive(EnemyPassiveManager.ActionTiming.TurnEnd, false) == true)
 			{
 				Coop2PBattlePartyAttackAll(); // 味方の死亡判定を待つ
 				if (!m_coop2PAtkEffectCtrl.IsAttackFinished()) { return; }
@@ -750,7 +750,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		// 1人戦なら待たずにそのまま
 		if (EL_Singleton<Coop2PManager>.I.IsSinglePlay)
 		{
-			EL_Singleton<EnemyPassiveManager>.I.UpdateSkill();
+			EL_Singleton<EnemyPassiveManager>.I.UpdateSkill(false);
 			SetState(State.Defense);
 		}
 
@@ -938,7 +938,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 				cmd.memberID = member.memberID;
 
 				cmd.damage = new List<Coop2PAttackData>();
-				cmd.type = (int)Coop2PBattleQueue.CommandType.MemberNormal;
+				cmd.type = (int)Coop2PBattleQueue.CommandType.PartyAttack;
 				cmd.skillType = -1;
 				cmd.damage.AddRange(atkData.damageList);
 
@@ -1012,7 +1012,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		if (m_isCoop2PPanelChangeEnd)
 		{
 			m_isCoop2PPanelChangeEnd = false;
-			m_coop2PSkillManager.DequeuePanelChangeData();
+			m_coop2PSkillManager.DequeuePanelChangeData(0);
 			SetState(State.GenreSelect);
 		}
 	}

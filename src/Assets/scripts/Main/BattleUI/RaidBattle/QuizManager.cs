@@ -600,7 +600,7 @@ public partial class QuizManager
 			m_raidCameraController.SetAnimationPrefab((GameObject)Resources.Load("Prefabs/Camera/RaidCameraAnim"));
 		}
 		m_raidCameraController.SetEnable(true);
-		m_raidCameraController.Play(BTLCAMERA_MOTIONID.Default);
+		m_raidCameraController.Play(BTLCAMERA_MOTIONID.Default, false, CameraAnimationCtrl.BlendType.Immediate, 0f, null);
 	}
 
 	private CameraController.CAMERA_PLAY_PARAM MakeCameraAnimationParam()
@@ -640,7 +640,7 @@ public partial class QuizManager
 				m_raidCameraController.SetEnable(true);
 			}
 
-			m_raidCameraController.Play(motionID, blendType: CameraAnimationCtrl.BlendType.Immediate, onComplete: onComplete);
+			m_raidCameraController.Play(motionID, false, CameraAnimationCtrl.BlendType.Immediate, 0f, onComplete);
 		}
 	}
 
@@ -656,7 +656,7 @@ public partial class QuizManager
 			{
 				m_raidCameraController.SetEnable(true);
 			}
-			m_raidCameraController.Play(targetName, blendType: CameraAnimationCtrl.BlendType.Immediate, onComplete:onComplete);
+			m_raidCameraController.Play(targetName, false, CameraAnimationCtrl.BlendType.Immediate, 0f, onComplete);
 		}
 	}
 

@@ -699,7 +699,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		{
 			DialogManager.GetInstance().InvokeNetworkErrorDialog( DialogManager.NetworkErrorType.RETRY_TITLE, result, ( int _ret ) =>
 			{
-			    if ( _ret == ( int )DialogManager.NetworkErrorCallBackType.OK )
+			    if ( _ret == DialogManager.RESULT_YES )
 			    {
 			    	NetworkRequestManager.GetInstance().RequestRaidCloseRoom( OnRaidRetireFinishComplete );
 			    }

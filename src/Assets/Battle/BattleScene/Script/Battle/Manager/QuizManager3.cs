@@ -175,7 +175,7 @@ public partial class QuizManager
             null != m_coop2PAtkEffectCtrl && m_coop2PAtkEffectCtrl.IsAttackFinished()) //全体攻撃完了
             )
         {//完了
-            m_coop2PWebSocket.SendReflectionFinished();
+            m_coop2PWebSocket.SendReflectionFinished(true);
             ///全員分のリフレクション受信してるからたえずチェックする必要ない
             Coop2PManager.I.ClearReceivedMemberReflectionDamage();
             SetState(State.Coop2PWaitMemberReflectionFinish);
@@ -192,7 +192,7 @@ public partial class QuizManager
             true == Coop2PManager.I.IsSinglePlay)
         {
             Coop2PManager.I.ClearMemberSync();
-            if (true == SetupAngryState_Coop2P())
+            if (true == SetupAngryState_Coop2P(true))
             {
                 return;
             }
@@ -290,7 +290,7 @@ public partial class QuizManager
             return;
         }
 
-        if (true == SetupAngryState_Coop2P())
+        if (true == SetupAngryState_Coop2P(true))
         {
             return;
         }
@@ -367,7 +367,7 @@ public partial class QuizManager
     public void Coop2PGenreEntryProcessingRecovery()
     {
         m_coop2PQue.MergePartyAttackQue();
-        m_coop2PUI.MovePartyList();
+        m_coop2PUI.MovePartyList(true);
         effectTime = PlayersStatus.I.Coop2PGenreSelectLimitTime();
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Coop2PDefines;
 using UnityEngine;
 
 public partial class QuizManager : EL_Singleton<QuizManager>
