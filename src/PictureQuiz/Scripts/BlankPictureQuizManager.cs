@@ -204,7 +204,7 @@ public class BlankPictureQuizManager : TresureQuizBase
   /// </summary>
   public override void Init()
   {
-    if(Utils.getAndroidScreenType() == Utils.AndroidScreenType.WIDE)
+    if(Utils.getAndroidScreenType() == Utils.AndroidScreenType.AndroidScreenType_4_3)
     {
       AdjustWideTabletResolution();
     }
@@ -774,7 +774,7 @@ public class BlankPictureQuizManager : TresureQuizBase
       QuizData quistData = GetNowQuizData();
       if (quistData != null)
       {
-        QuizLogData quizLogData = new QuizLogData(AbstractNetworkAction.userId, quistData.id, quistData.type, quistData.genreId, (int)QuizLog.resultEnum.Correct);
+        QuizLogData quizLogData = new QuizLogData(AbstractNetworkAction.userId, quistData.id, quistData.type, quistData.genreId, 1);
         PlayersStatus.GetInstance().quizLog.Add(quizLogData);
       }
 
@@ -791,7 +791,7 @@ public class BlankPictureQuizManager : TresureQuizBase
       QuizData quistData = GetNowQuizData();
       if (quistData != null)
       {
-        QuizLogData quizLogData = new QuizLogData(AbstractNetworkAction.userId, quistData.id, quistData.type, quistData.genreId, (int)QuizLog.resultEnum.InCorrect);
+        QuizLogData quizLogData = new QuizLogData(AbstractNetworkAction.userId, quistData.id, quistData.type, quistData.genreId, 0);
         PlayersStatus.GetInstance().quizLog.Add(quizLogData);
 
         var result = new TreasureResultData(QuestManager.GetInstance().currentStep-1, 0);
@@ -1177,7 +1177,7 @@ public class BlankPictureQuizManager : TresureQuizBase
             {
                 //失敗時.
                 DialogManager.GetInstance().InvokeNetworkErrorDialog(
-                  (int)NetworkDialog.eType.RETRY_BLOCKING,
+                  DialogManager.TYPE_YESNO,
                   result,
                   delegate(int ret)
                   {
