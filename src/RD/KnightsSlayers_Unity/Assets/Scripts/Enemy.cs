@@ -1,13 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using RP.Battle.RateUp;
-using RP.Battle;
-using RaceData;
-using RaidData;
-using QuestData;
-using PlayerData;
-using Kastle;
 using UnityEngine;
 
 public partial class Enemy : Character
@@ -125,7 +118,7 @@ public partial class Enemy : Character
 			float endWaitTime = ABPUtils.ES_PREDATION_END_WAIT_TIME;
 
 			// 捕食対象が画面内に移動
-			GameObject effectGo = EL_Singleton<RP.Battle.BattleSkillManager>.I.SearchESResourceAndInstantiate("EF_Predation_uut2xe4u");
+			GameObject effectGo = EL_Singleton<BattleSkillManager>.I.SearchESResourceAndInstantiate("EF_Predation_uut2xe4u");
 
 			if (effectGo != null)
 			{
@@ -247,7 +240,7 @@ public partial class Enemy : Character
 
 			yield return m_enemy.StartCoroutine(m_enemy.SkillInvokeEffect(m_skillArgs));
 
-			GameObject effectGo = EL_Singleton<RP.Battle.BattleSkillManager>.I.SearchESResourceAndInstantiate("EF_PredationFullBurst_n1j811e4");
+			GameObject effectGo = EL_Singleton<BattleSkillManager>.I.SearchESResourceAndInstantiate("EF_PredationFullBurst_n1j811e4");
 			if (effectGo != null)
 			{
 				this.m_enemy.AttachEnemySkillAnimationEventListenr(effectGo);

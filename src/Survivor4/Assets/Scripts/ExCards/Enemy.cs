@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Runtime;
 using Boomlagoon.JSON;
 
 public partial class Enemy : Character {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using SoundManagerLayer;
 using UnityEngine;
 
 public partial class Enemy : Character

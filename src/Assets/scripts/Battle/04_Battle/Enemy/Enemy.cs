@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SynchronizeCore;
-using EBNetwork.Battle;
 using ex2D;
 
 public partial class Enemy : Character

@@ -2,10 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SkillEffect;
-using EGLM;
-using H_MAS_MNJR;
-using RaidBattle;
 
 // 敵キャラクタの基準クラス.
 public partial class Enemy : Character
