@@ -149,16 +149,43 @@ namespace UnityEngine
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-		// the size is read from a PNG's header
+		// nothing is decoded: the size is read from a PNG's or a JPEG's header; bytes that are neither give Unity's 8x8 error image
 		public bool LoadImage(byte[] data)
 		{
-			if (data == null || data.Length < 24) return false;
-			if (data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
+			int w, h;
+			bool image = ImageSize(data, out w, out h);
+			width = image ? w : 8;
+			height = image ? h : 8;
+			return image;
+		}
+		// PNG: the IHDR chunk; JPEG: the first SOF segment
+		static bool ImageSize(byte[] data, out int w, out int h)
+		{
+			w = h = 0;
+			if (data == null) return false;
+			if (data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
 			{
-				width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
-				height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+				w = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+				h = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+				return true;
 			}
-			return true;
+			if (data.Length < 4 || data[0] != 0xFF || data[1] != 0xD8) return false;
+			for (int i = 2; i + 3 < data.Length; )
+			{
+				if (data[i] != 0xFF) return false;
+				int m = data[i + 1];
+				if (m == 0xFF) { i++; continue; }
+				if (m == 0x01 || (m >= 0xD0 && m <= 0xD7)) { i += 2; continue; }
+				if (m >= 0xC0 && m <= 0xCF && m != 0xC4 && m != 0xC8 && m != 0xCC)
+				{
+					if (i + 8 >= data.Length) return false;
+					h = (data[i + 5] << 8) | data[i + 6];
+					w = (data[i + 7] << 8) | data[i + 8];
+					return true;
+				}
+				i += 2 + ((data[i + 2] << 8) | data[i + 3]);
+			}
+			return false;
 		}
 		public byte[] EncodeToPNG() { return new byte[0]; }
 	}

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine (WWW, WWWForm): real HTTP through HttpClient, a plain stand-in, not the engine.
-// texture and textureNonReadable give a blank 8x8 Texture2D; assetBundle a blank AssetBundle.
+// texture and textureNonReadable give a blank Texture2D of the downloaded image's size (8x8 when the bytes are no image); assetBundle a blank AssetBundle.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,7 +20,6 @@ namespace UnityEngine
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
 		Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-		Texture2D m_Texture;
 		volatile bool m_Done;
 
 		public WWW(string url) : this(url, null, null) { }
@@ -107,7 +106,8 @@ namespace UnityEngine
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
 		public string text { get { return m_Done ? Encoding.UTF8.GetString(m_Bytes) : ""; } }
 		public Dictionary<string, string> responseHeaders { get { return m_Done ? m_ResponseHeaders : new Dictionary<string, string>(); } }
-		public Texture2D texture { get { if (m_Texture == null) m_Texture = new Texture2D(8, 8); return m_Texture; } }
+		// each read makes a new texture, as Unity's does
+		public Texture2D texture { get { Texture2D t = new Texture2D(8, 8); t.LoadImage(bytes); return t; } }
 		public Texture2D textureNonReadable { get { return texture; } }
 		public AssetBundle assetBundle { get { return new AssetBundle(); } }
 		public AudioClip audioClip { get { return AudioClip.Blank(url); } }
