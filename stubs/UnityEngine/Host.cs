@@ -28,7 +28,12 @@ namespace UnityEngine.StandIn
 
 		public static string PersistentDataPath
 		{
-			get { if (s_PersistentDataPath == null) PersistentDataPath = Path.Combine(Path.GetTempPath(), "unity-standin", "persistent"); return s_PersistentDataPath; }
+			get
+			{
+				// the first read sets the default path without the setter: a change unloads PlayerPrefs, which may be loading now
+				if (s_PersistentDataPath == null) { s_PersistentDataPath = Path.Combine(Path.GetTempPath(), "unity-standin", "persistent"); Directory.CreateDirectory(s_PersistentDataPath); }
+				return s_PersistentDataPath;
+			}
 			set { s_PersistentDataPath = value; Directory.CreateDirectory(value); PlayerPrefs.Unload(); }
 		}
 		public static string TemporaryCachePath
