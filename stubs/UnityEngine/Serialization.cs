@@ -204,11 +204,37 @@ namespace UnityEngine
 			return g;
 		}
 
-		// a blank prefab answers GetComponent<T>() by adding a blank T
+		// a blank prefab answers GetComponent<T>() by adding a blank T, if a saved prefab can hold a T
 		internal static Component AddBlank(GameObject g, Type type)
 		{
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+			if (!Held(type)) return null;
 			return g.AddComponent(type);
+		}
+
+		static bool OfGame(Type type) { return type.Assembly.GetName().Name == "Assembly-CSharp"; }
+
+		// what a saved prefab holds: the game's own components, the engine's, and those of a plug-in that the game's
+		// classes keep in their fields (ex2D's sprites, SysFontText), as parts of their objects. A plug-in's component that
+		// the plug-in adds only at runtime (iTween, one for each tween) is in no prefab, and no field of the game's holds it.
+		static HashSet<Type> s_PluginHeld;
+		static bool Held(Type type)
+		{
+			if (type.Assembly == typeof(Object).Assembly || OfGame(type)) return true;
+			if (s_PluginHeld == null)
+			{
+				s_PluginHeld = new HashSet<Type>();
+				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+					if (a.GetName().Name == "Assembly-CSharp")
+						foreach (Type t in a.GetTypes())
+							if (!t.Name.Contains("<"))
+								foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+								{
+									Type ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : Serialized.IsList(f.FieldType) ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+									for (; ft != null && typeof(Component).IsAssignableFrom(ft) && ft.Assembly != typeof(Object).Assembly; ft = ft.BaseType) s_PluginHeld.Add(ft);
+								}
+			}
+			return s_PluginHeld.Contains(type);
 		}
 
 		// a component made on a placeholder: its serialized fields as a saved prefab holds them
