@@ -95,6 +95,7 @@ namespace UnityEngine
 			}
 			foreach (GameObject go in all)
 				foreach (Component c in go.m_Components) if (c is MonoBehaviour mb) PlayerLoop.Adopt(mb);
+			if (root.m_IsPlaceholder) Placeholders.Instantiated(root);
 			bool wanted = root.m_ActiveSelf;
 			root.m_ActiveSelf = false;
 			PlayerLoop.ChangeActivation(root, () => root.m_ActiveSelf = wanted);
@@ -209,7 +210,35 @@ namespace UnityEngine
 		{
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
 			if (!Held(type)) return null;
+			if (OfGame(type)) s_Unanswered.Remove(g);
 			return g.AddComponent(type);
+		}
+
+		// the stand-in's way of giving a blank prefab its scene manager. In Unity the scene's prefab holds its manager, whose
+		// Awake registers it; the game instantiates the prefab and, in the same frame, asks EL_Singleton<T>.GetInstance().
+		// Here, when FindObjectOfType finds no live T of the game's scripts, the blank prefab instance made most recently in
+		// this frame that has answered no lookup yet answers it by adding a blank T. Having answered (this, or a GetComponent
+		// that added one of the game's scripts), it answers no other type.
+		static readonly List<GameObject> s_Unanswered = new List<GameObject>();
+		static int s_UnansweredFrame = -1;
+
+		internal static void Instantiated(GameObject g)
+		{
+			foreach (Component c in g.m_Components) if (OfGame(c.GetType())) return;
+			if (s_UnansweredFrame != Time.frameCount) { s_Unanswered.Clear(); s_UnansweredFrame = Time.frameCount; }
+			s_Unanswered.Add(g);
+		}
+
+		internal static Object SceneManager(Type type)
+		{
+			if (s_UnansweredFrame != Time.frameCount || !typeof(MonoBehaviour).IsAssignableFrom(type) || type.IsAbstract || !OfGame(type)) return null;
+			while (s_Unanswered.Count > 0)
+			{
+				GameObject g = s_Unanswered[s_Unanswered.Count - 1];
+				s_Unanswered.RemoveAt(s_Unanswered.Count - 1);
+				if (Object.IsAlive(g)) return g.AddComponent(type);
+			}
+			return null;
 		}
 
 		static bool OfGame(Type type) { return type.Assembly.GetName().Name == "Assembly-CSharp"; }
