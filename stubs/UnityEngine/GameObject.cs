@@ -72,6 +72,17 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType) { return PlayerLoop.AddComponent(this, componentType); }
+		// by class name (Unity 4's form): the script or engine component of that name among the loaded assemblies
+		public Component AddComponent(string className)
+		{
+			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type t = a.GetType(className) ?? a.GetType("UnityEngine." + className);
+				if (t != null && typeof(Component).IsAssignableFrom(t)) return AddComponent(t);
+			}
+			Debug.LogError("AddComponent asking for invalid class name '" + className + "'");
+			return null;
+		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type)

@@ -321,6 +321,9 @@ namespace UnityEngine
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 	}
 
+	// a camera's lens flares (added by name, AddComponent("FlareLayer")): nothing is drawn
+	public sealed class FlareLayer : Behaviour { }
+
 
 	// a text label on the old GUI layer: nothing is drawn
 	public sealed class GUIText : Behaviour
