@@ -54,10 +54,18 @@ public static class Player
 		GameObject fieldCamera = new GameObject("FieldCamera");
 		fieldCamera.transform.parent = gameManager.transform;
 
+		GameObject battleCamera = new GameObject("BattleCamera");
+		battleCamera.tag = "MainCamera";
+		battleCamera.transform.parent = gameManager.transform;
+		GameObject subBattleCamera = new GameObject("SubBattleCamera");
+		subBattleCamera.transform.parent = battleCamera.transform;
+		subBattleCamera.AddComponent<Camera>();
+
 		GameManager manager = gameManager.AddComponent<GameManager>();
 		manager.GuiManager = gui;
 		manager.UICamera = uiCamera.AddComponent<Camera>();
 		manager.FieldCamera = fieldCamera.AddComponent<Camera>();
+		manager.BattleCamera = battleCamera.AddComponent<Camera>();
 
 		gui.AddComponent<EX2D_GUIController>();
 		new GameObject("FaderManager").AddComponent<FaderManager>();

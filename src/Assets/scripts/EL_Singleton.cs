@@ -13,9 +13,11 @@ public abstract class EL_Singleton<T> : MonoBehaviour where T : EL_Singleton<T>
 	{
 		if(m_Instance == null)
 		{
-			m_Instance = (T)FindObjectOfType(typeof(T));
-			if(m_Instance != null)
+			T found = (T)FindObjectOfType(typeof(T));
+			// 見つけた時にAwakeで登録済みならそのまま使う
+			if(m_Instance == null && found != null)
 			{
+				m_Instance = found;
 				m_Instance.Initialize();
 			}
 		}
