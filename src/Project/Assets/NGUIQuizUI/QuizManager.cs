@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 
-using Elements;
 using Quiz;
-using server;
 
 public partial class QuizManager : EL_Singleton< QuizManager > {
 
@@ -131,6 +129,8 @@ public partial class QuizManager : EL_Singleton< QuizManager > {
     public float prevAnswerWindowPosY = 0.0f;
     public bool isCoverActive = false;
     public bool isWaitDialogActive = false;
+    public float enemyDeadCameraWaitTime = 0.0f;
+    public QuizManager.State stateTrgger;
   }
     
   private class AnimEnemyStateData {
@@ -365,7 +365,7 @@ public partial class QuizManager : EL_Singleton< QuizManager > {
     List<int> spd_alllist = GetCurrentPanelTypes( true );
     for( int ii = 0 ; ii < spd_alllist.Count ; ++ii ) {
       SPPANELTYPE sppanelType = ( SPPANELTYPE )spd_alllist[ ii ];
-      if( GetSpecialPanelActTiming( sppanelType ) != SpecialPanelActTiming.Immediate ) {
+      if( GetSpecialPanelActTiming( sppanelType ) != SpPanelActTiming.AfterCorrect ) {
         continue;
       }
       Vector3 localPos = ( ( SingleRaidBattleUI )m_raidUI ).GetIconPositionByType( sppanelType );
@@ -525,7 +525,7 @@ public partial class QuizManager : EL_Singleton< QuizManager > {
     SetupQuestion( currentQuiz, GetCurrentQuizType() );
     m_question.EnterAnswers();
 
-    m_raidCameraController.Play( BTLCAMERA_MOTIONID.QuizAnswer, true, CameraAnimationCtrl.BlendType.EasingStart, PANEL_SELECT_ACT_INTERVAL );
+    m_raidCameraController.Play( BTLCAMERA_MOTIONID.QuizAnswer, true, CameraAnimationCtrl.BlendType.EasingStart, PANEL_SELECT_ACT_INTERVAL, null );
     GameObject uiPanel = GetTargetUIPanel();
     iTween.Stop( uiPanel );
     uiPanel.transform.localPosition = Vector3.zero;
