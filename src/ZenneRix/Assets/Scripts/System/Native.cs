@@ -30,6 +30,11 @@ public class Native
 	public static void RequestPurchase(string productName, string productId, string url)
 	{
 		Debug.Log("Native.RequestPurchase: not available (" + productId + ")");
+		// 課金できないので、購入はキャンセルされたと答える
+		if (EL_Singleton<ItemShop>.IsValid())
+		{
+			EL_Singleton<ItemShop>.GetInstance().buyItemError(":cancel");
+		}
 	}
 
 	/// <summary>
