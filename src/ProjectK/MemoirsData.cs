@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class MemoirsData : AbstractData
+public partial class MemoirsData : AbstractData
 {
 	public int id;
 	public string title;

@@ -1,12 +1,9 @@
 using System;
-public class MemoirsData
+public partial class MemoirsData
 {
 	// ----- メンバー変数 -----
-	public Int32 id = 0;
 	public string name = string.Empty;
-	public string eventQuestButtonAll = string.Empty;
 	public string bgImg = string.Empty;
-	public int talkType = 0;
 	public Int32 requiredRating = 0;
 	public Int32 requiredArea = 0;
 	public DateTime openAt = new DateTime();
@@ -16,7 +13,6 @@ public class MemoirsData
 	public Int32 nextAreaId = 0;
     public int isTutorial = 0;
     public int order = 0;
-    public int isShowTitleText = 0;
     public bool isReadTalkScript = false;
     public Int32 areaId = 0;
     public string symbol = string.Empty;

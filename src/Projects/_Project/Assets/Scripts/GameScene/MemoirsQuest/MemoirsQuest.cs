@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
-using Network;
 
 public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 {
@@ -1303,7 +1302,7 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 		} else if (current_quest_data.requiredRating > status.GuildRank) {
 			// エラー : ランクが足りない
 			Utils.OpenGuildRankErrorDialog(OnQuestConfirmComplete);
-		} else if( ec != Game.Error.Code.None ) {
+		} else if( ec != Game.Error.Code.NONE ) {
 			// 不正チェック
 			DialogManager.GetInstance().InvokeCommonErrorDialog(1, (int)ec, (ret)=> {
 				GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
