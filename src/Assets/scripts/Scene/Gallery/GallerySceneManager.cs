@@ -360,7 +360,7 @@ public class GallerySceneManager : EL_Singleton<GallerySceneManager>
     private void ErrorExit(int result = -1)
     {
         EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(
-            (int)DialogManager.GetCommonErrorDialogInfoParam.StandardNg, result,
+            (int)DialogManager.DIALOG_TYPE.OK, result,
             (status) => 
             {
                 EL_Singleton<GameManager>.I.ChangeScene(GameManager.SceneState.FATAL);
