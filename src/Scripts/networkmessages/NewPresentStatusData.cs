@@ -1,5 +1,3 @@
-using EL;
-using Network;
 
 public class NewPresentStatusData
 {

@@ -62,12 +62,12 @@ public class TravelJournalMissionData : MissionData {
 
 	/** 達成済みか */
 	public bool IsMissionAchieved() {
-		return status == (int)Common.TravelJournalStatus.ACHIEVED;
+		return status == (int)MissionData.Status.Complete;
 	}
 
 	/** 報酬受取済みか */
 	public bool IsGotReward() {
-		return status == (int)Common.TravelJournalStatus.GOT_REWARD;
+		return status == (int)MissionData.Status.GetReward;
 	}
 
 	/** New文字ありか */

@@ -1,5 +1,4 @@
 using System.Collections;
-using MaterialListResponse;
 
 /**
  * スタンプ報酬データ.

@@ -1,4 +1,3 @@
-using SpinachDefine;
 
 /**
  * スタンプ報酬データクラス.
