@@ -1354,9 +1354,19 @@ public partial class GameManager : EL_Singleton<GameManager>
 		m_towerDungeonData = data;
 	}
 
+	public WizQuizData GetWizQuizData()
+	{
+		return m_wizQuizData;
+	}
+
 	public void SetWizQuizData(WizQuizData data)
 	{
 		m_wizQuizData = data;
+	}
+
+	public WizQuizResult GetWizQuizResult()
+	{
+		return m_wizQuizResult;
 	}
 
 	public void SetWizQuizResult(WizQuizResult data)
