@@ -152,7 +152,7 @@ public class DeckListManager : MonoBehaviour
         }
 
         Consts.TUTORIAL_ID tutorialId = PlayersStatus.GetInstance().GetTutorialId();
-        if (tutorialId <= Consts.TUTORIAL_ID.DECK_VIEW)
+        if (tutorialId <= Consts.TUTORIAL_ID.CARD_DECK)
         {
             return;
         }

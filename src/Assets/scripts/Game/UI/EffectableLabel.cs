@@ -6,6 +6,9 @@ public class EffectableLabel : MonoBehaviour
 	{
 		NONE = 0,
 		ALERT,
+		// 他の版の画面が同じ表示に付けた名前
+		NORMAL = NONE,
+		OVER = ALERT, RED = ALERT, NEGATIVE = ALERT, FLASH2 = ALERT, SHORTAGE = ALERT, ST_32R = ALERT,
 	}
 
 	public GameObject m_labelObj = null;
