@@ -223,7 +223,7 @@ public class EditDeckContainer : EditDeckContainerBase
         }
     }
 
-    public override void RefreshContainer(CardRefreshContext context)
+    public override void RefreshContainer(CardRefreshContext context = null)
     {
         if (context == null)
         {

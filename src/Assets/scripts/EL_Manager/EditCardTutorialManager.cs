@@ -47,7 +47,7 @@ public class EditCardTutorialManager : EL_Singleton<EditCardTutorialManager>
 			talkStoryManager.Open(scriptName, base.gameObject, delegate
 			{
 				onFinish();
-			}, true, (GameObject)null, false, 0);
+			}, true, (string)null, false, 0);
 		}, false);
 	}
 	public void TryTalkIntro(System.Action onSuccess)

@@ -1261,6 +1261,26 @@ public partial class NetworkRequestManager {
         requestEditDeckExAwakeEquipStatus = 2;
     }
 
+    // requestData が null なら取得、あれば更新
+    public void RequestEditDeckExAwakeSupporterEquip(EditDeckExAwakeSupporterEquipContainer.RequestData requestData, EditDeckExAwakeSupporterEquipDelegate _editDeckExAwakeSupporterEquipDelegate) {
+        requestEditDeckExAwakeSupporterEquipStatus = 0;
+        editDeckExAwakeSupporterEquipDelegate = _editDeckExAwakeSupporterEquipDelegate;
+        EditDeckExAwakeSupporterEquipAction action = new EditDeckExAwakeSupporterEquipAction();
+        action.preparePostData(requestData != null ? action.Parse2PostDataList(requestData) : null);
+        action.request2Server(requestData != null);
+        Task task = new Task<WWW>(action.WaitForNetworkConnection).OnComplete(t => {
+            if (t.Error != null) {
+                requestEditDeckExAwakeSupporterEquipStatus = ExceptionHandler(t.Error);
+                if (editDeckExAwakeSupporterEquipDelegate != null) {
+                    editDeckExAwakeSupporterEquipDelegate(requestEditDeckExAwakeSupporterEquipStatus, 0, null, null);
+                    editDeckExAwakeSupporterEquipDelegate = null;
+                }
+            }
+        });
+        requestEditDeckExAwakeSupporterEquipStatus = 1;
+        gameObject.StartCoroutine(task);
+    }
+
     public void RecieveEditDeckExAwakeSupporterEquip(int result, int resultu, EditDeckExAwakeSupporterEquipContainer.RecieveData[] recieveDatas, EditDeckExAwakeSupporterEquipContainer.TutorialInfo tutorialInfo) {
         if (editDeckExAwakeSupporterEquipDelegate != null) {
             editDeckExAwakeSupporterEquipDelegate(result, resultu, recieveDatas, tutorialInfo);

@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using XUI;
+
 
 /*
  * デッキ編集処理まとめクラス.
@@ -808,7 +808,7 @@ public class EditDeckWindow : EditCardWindowBase
 	private void OnCompleteRecieveFavoriteClearDeckData(int result, FavoriteClearDeckData data) {
 		if (result < 0) {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.NetworErrorDialogType.RETRY, result, (int _result) => {
-				if (_result == (int)CommonDialog.NW_DIALOG_RESULT.CANCEL) {
+				if (_result == (int)DialogManager.NetworkErrorResult.QUIT) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				} else {
 					//リトライ

@@ -182,7 +182,7 @@ public class EditDeckExAwakeSupporterEquipCell : EditDeckCellBase
     if (this.IsEmpty)
       return;
     this.DestroyGhost();
-    this.m_window.ShowDirectExAwakeDescriptionDialog(this.CurrentInfo, (CardRefreshContext) null, true);
+    this.m_window.ShowDirectExAwakeDescriptionDialog(this.CurrentInfo, (System.Action) null, true);
   }
 
   protected override void OnDragRelese(Vector3 pos)

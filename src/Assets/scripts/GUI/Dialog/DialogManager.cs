@@ -656,7 +656,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 		dialog.CloseImmediately(_result);
 	}
 
-	public void SetAutoDestroy(bool _isAutoDestroy)
+	public void SetAutoDestroy(bool _isAutoDestroy = true)
 	{
 		
 	}

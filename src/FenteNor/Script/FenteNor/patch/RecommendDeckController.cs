@@ -38,7 +38,7 @@ public class RecommendDeckController
 		m_deck.Initialize(costMax);
 
 		// 全属性か属性指定かでデッキを作成
-		if (targetAttr == (int)Consts.ATTR.ALL)
+		if (targetAttr == Consts.ALL_ATTR)
 			BuildDeckForAllAttr();
 		else
 			BuildDeckForOneAttr(targetAttr);
@@ -99,7 +99,7 @@ public class RecommendDeckController
 	private void BuildDeckForAllAttr()
 	{
 		// 全属性のカードからできる限り良いデッキを作成
-		m_targetCards.UpdateCards((int)Consts.ATTR.ALL, Consts.RARITY.A, m_comparer);
+		m_targetCards.UpdateCards(Consts.ALL_ATTR, Consts.RARITY.A, m_comparer);
 		BuildDeckForAllAttr(true, true);
 
 		// 難しい場合リトライ
@@ -115,7 +115,7 @@ public class RecommendDeckController
 		if (m_deck.Count >= DECK_CARD_NUM)
 			return;
 
-		m_targetCards.UpdateCards((int)Consts.ATTR.ALL, Consts.RARITY.NONE, m_comparer);
+		m_targetCards.UpdateCards(Consts.ALL_ATTR, Consts.RARITY.NONE, m_comparer);
 		m_deck.Clear();
 		BuildDeckForAllAttr(true, true);
 
@@ -217,7 +217,7 @@ public class RecommendDeckController
 	private bool TryAddToDeckForAllAttr(bool isNeedRecover)
 	{
 		// 最後の1枚は属性を指定して加えるかを判定
-		int targetAttr = (int)Consts.ATTR.ALL;
+		int targetAttr = Consts.ALL_ATTR;
 		if (m_deck.Count == (DECK_CARD_NUM - 1))
 		{
 			for (int attr = 0; attr < ATTR_NUM; ++attr)
@@ -316,10 +316,10 @@ public class RecommendDeckController
 
 		private readonly int[] m_recoverTypes = new int[]
 		{
-			(int)Consts.ANSWER_SKILL_TYPE.HP,
-			(int)Consts.ANSWER_SKILL_TYPE.HPANDEPERIT,
-			(int)Consts.ANSWER_SKILL_TYPE.HPRECOVERY,
-			(int)Consts.ANSWER_SKILL_TYPE.DEADTOA,
+			(int)SkillData.Type.Recover,
+			(int)SkillData.Type.Regeneration,
+			(int)SkillData.Type.FullRecover,
+			(int)SkillData.Type.Reraise,
 		};
 
 		/// <summary>
@@ -398,7 +398,7 @@ public class RecommendDeckController
 				if (Utils.ContainsAttr(targetAttr, card.type) == false)
 					continue;
 				// 対象外の種族と特定のカードは排除
-				if (card.race != (int)Consts.RACE.PICT || card.cardID == 3714)
+				if (card.race != (int)Consts.CARD_RACE.NONE || card.cardID == 3714)
 					continue;
 
 				m_targetCards.Add(card);

@@ -249,7 +249,7 @@ public class EditDeckExAwakeEquipTabs : MonoBehaviour
 			tabNameCaption = GameString.GetString("EX_AWAKE_SUPPORTER_TAB_NAME");
 		}
 		string message = String.Format(GameString.GetString("EX_AWAKE_SUPPORTER_AUTO_MATELIALBOX_ON_DIALOG"), tabNameCaption);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)DIALOG_TYPE.YESNO, title, message, true );
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)DialogManager.DIALOG_TYPE.YESNO, title, message, true );
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( OnCompleteCloseDialog );
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 
@@ -262,7 +262,7 @@ public class EditDeckExAwakeEquipTabs : MonoBehaviour
 	/// <param name="result">選択した処理種別</param>
 	private void OnCompleteCloseDialog( int result )
 	{
-		if( (int)DIALOG_RESULT.YES == result )
+		if( (int)Consts.DIALOG_RESULT.YES == result )
 		{
 			//役職スキル素材自動振り分けをONに更新
 			m_materialBoxStatus = (int)PlayersStatus.MaterialBoxSetting.AutoAwakeOn;
@@ -381,7 +381,7 @@ public class EditDeckExAwakeEquipTabs : MonoBehaviour
 			PlayersStatus playerStatus = EL_Singleton<PlayersStatus>.GetInstance();
 			//復帰時に問題になるので、一度取得して格納する
 			playerStatus.GetMaterialFilterSettings ();
-			playerStatus.MaterialBoxFilterCategoryID = (int)CostHardness.EXAWAKE;
+			playerStatus.MaterialBoxFilterCategoryID = (int)MaterialBoxDefine.Category.Exawake;
 			playerStatus.SetMaterialFilterSettings ();
 			m_editDeckWindow.ChangeCardBox (EditCardInventory.CardBoxType.CardBoxTypeMATERIAL);
 			m_isButtonBusy = false; 
@@ -430,9 +430,9 @@ public class EditDeckExAwakeEquipTabs : MonoBehaviour
 		playerStatus.GetMaterialFilterSettings();
 		if ( playerStatus.isEnableExAwakeEvol ) {
 			//復帰時に問題になるので、一度取得して格納する
-			playerStatus.MaterialBoxFilterCategoryID = (int)CostHardness.EXAWAKE_EVOL;
+			playerStatus.MaterialBoxFilterCategoryID = (int)MaterialBoxDefine.Category.ExAwakeSupporter;
 		} else {
-			playerStatus.MaterialBoxFilterCategoryID = (int)CostHardness.EXAWAKE;
+			playerStatus.MaterialBoxFilterCategoryID = (int)MaterialBoxDefine.Category.Exawake;
 		}
 		playerStatus.SetMaterialFilterSettings();
 		m_editDeckWindow.ChangeCardBox (EditCardInventory.CardBoxType.CardBoxTypeMATERIAL);

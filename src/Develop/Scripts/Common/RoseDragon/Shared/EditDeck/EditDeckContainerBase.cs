@@ -114,7 +114,7 @@ public class EditDeckContainerBase : MonoBehaviour
 			return;
 		}
 
-		var baseInfo = EL_Singleton<EditCardManager>.GetInstance().SearchCardInfoByID( StoreMatchType.PLAYER, info.cardID );
+		var baseInfo = EL_Singleton<EditCardManager>.GetInstance().SearchCardInfoByID( 0L, info.cardID );
 		if(baseInfo == null)
 		{
 			baseInfo = info;

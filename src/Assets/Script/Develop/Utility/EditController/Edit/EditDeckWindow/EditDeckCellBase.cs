@@ -75,7 +75,7 @@ public class EditDeckCellBase : CardCellBase
 			return null;
 		}
 
-		EditCardInfo[] boxInfos = EL_Singleton<EditCardManager>.GetInstance().SearchCardInfoByID(0L, info.cardID);
+		EditCardInfo boxInfos = EL_Singleton<EditCardManager>.GetInstance().SearchCardInfoByID(0L, info.cardID);
 		if(boxInfos != null) {
 			if(info.smallTex == null) {
 				EL_Singleton<EditCardManager>.GetInstance().RequestImageSmall(new EditCardInfo[]{info}, () => {
