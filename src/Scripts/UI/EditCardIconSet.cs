@@ -54,14 +54,14 @@ public class EditCardIconSet : CardIconSetBase
 
         CardIconAppend.OptionParam optionParam = new CardIconAppend.OptionParam();
         optionParam.isRarityIconEnabled = true;
-        optionParam.isAwakeStampEnabled = info.race == (int)CharacterMaster.RaceType.AWAKE;
+        optionParam.isAwakeStampEnabled = info.race == (int)Consts.CARD_RACE.AWAKE;
 
-        optionParam.isEvolStampEnabled = info.race == (int)CharacterMaster.RaceType.EVOL;
+        optionParam.isEvolStampEnabled = info.race == (int)Consts.CARD_RACE.EVOL;
 
-        optionParam.isExpStampEnabled = info.race == (int)CharacterMaster.RaceType.EXP;
+        optionParam.isExpStampEnabled = info.race == (int)Consts.CARD_RACE.EXP;
 
-        optionParam.isExAwakeStampEnabled = info.race == (int)CharacterMaster.RaceType.EXAWAKE;
-        optionParam.isManaStampEnabled = info.race == (int)CharacterMaster.RaceType.MANACHIP;
+        optionParam.isExAwakeStampEnabled = info.race == (int)Consts.CARD_RACE.EXAWAKE;
+        optionParam.isManaStampEnabled = info.race == (int)Consts.CARD_RACE.BREAKMANAPLUSLIMIT;
 
         optionParam.isFavoriteStampEnabled = (info.favorite > 0) ? true : false;
         optionParam.isEnableEvol = info.IsEvolable();
@@ -150,11 +150,11 @@ public class EditCardIconSet : CardIconSetBase
 
         CardIconAppend.OptionParam optionParam = new CardIconAppend.OptionParam();
         optionParam.isRarityIconEnabled = true;
-        optionParam.isAwakeStampEnabled = info.race == (int)CharacterMaster.RaceType.AWAKE;
-        optionParam.isEvolStampEnabled = info.race == (int)CharacterMaster.RaceType.EVOL;
-        optionParam.isExpStampEnabled = info.race == (int)CharacterMaster.RaceType.EXP;
-        optionParam.isExAwakeStampEnabled = info.race == (int)CharacterMaster.RaceType.EXAWAKE;
-        optionParam.isManaStampEnabled = info.race == (int)CharacterMaster.RaceType.MANACHIP;
+        optionParam.isAwakeStampEnabled = info.race == (int)Consts.CARD_RACE.AWAKE;
+        optionParam.isEvolStampEnabled = info.race == (int)Consts.CARD_RACE.EVOL;
+        optionParam.isExpStampEnabled = info.race == (int)Consts.CARD_RACE.EXP;
+        optionParam.isExAwakeStampEnabled = info.race == (int)Consts.CARD_RACE.EXAWAKE;
+        optionParam.isManaStampEnabled = info.race == (int)Consts.CARD_RACE.BREAKMANAPLUSLIMIT;
         optionParam.isFavoriteStampEnabled = (info.favorite > 0) ? true : false;
         optionParam.isEnableEvol = info.IsEvolable();
         optionParam.isNewIconStampEnabled = false;

@@ -34,11 +34,11 @@ public class EditCardIconSetLarge : CardIconSetBase
 
         CardIconAppendLarge.OptionParam optionParam = new CardIconAppendLarge.OptionParam();
         optionParam.isRarityIconEnabled = true;
-        optionParam.isAwakeStampEnabled = info.race == (int)CharacterMaster.RaceType.AWAKE;
-        optionParam.isEvolStampEnabled = info.race == (int)CharacterMaster.RaceType.EVOL;
-        optionParam.isExpStampEnabled = info.race == (int)CharacterMaster.RaceType.EXP;
-        optionParam.isExAwakeStampEnabled = info.race == (int)CharacterMaster.RaceType.EXAWAKE;
-        optionParam.isManaStampEnabled = info.race == (int)CharacterMaster.RaceType.MANACHIP;
+        optionParam.isAwakeStampEnabled = info.race == (int)Consts.CARD_RACE.AWAKE;
+        optionParam.isEvolStampEnabled = info.race == (int)Consts.CARD_RACE.EVOL;
+        optionParam.isExpStampEnabled = info.race == (int)Consts.CARD_RACE.EXP;
+        optionParam.isExAwakeStampEnabled = info.race == (int)Consts.CARD_RACE.EXAWAKE;
+        optionParam.isManaStampEnabled = info.race == (int)Consts.CARD_RACE.BREAKMANAPLUSLIMIT;
 
         optionParam.isManaPlusEnabled = true;
         optionParam.manaPlus = info.plusStatus;
@@ -134,11 +134,11 @@ public class EditCardIconSetLarge : CardIconSetBase
 
         CardIconAppendLarge.OptionParam optionParam = new CardIconAppendLarge.OptionParam();
         optionParam.isRarityIconEnabled = true;
-        optionParam.isAwakeStampEnabled = info.race == (int)CharacterMaster.RaceType.AWAKE;
-        optionParam.isEvolStampEnabled = info.race == (int)CharacterMaster.RaceType.EVOL;
-        optionParam.isExpStampEnabled = info.race == (int)CharacterMaster.RaceType.EXP;
-        optionParam.isExAwakeStampEnabled = info.race == (int)CharacterMaster.RaceType.EXAWAKE;
-        optionParam.isManaStampEnabled = info.race == (int)CharacterMaster.RaceType.MANACHIP;
+        optionParam.isAwakeStampEnabled = info.race == (int)Consts.CARD_RACE.AWAKE;
+        optionParam.isEvolStampEnabled = info.race == (int)Consts.CARD_RACE.EVOL;
+        optionParam.isExpStampEnabled = info.race == (int)Consts.CARD_RACE.EXP;
+        optionParam.isExAwakeStampEnabled = info.race == (int)Consts.CARD_RACE.EXAWAKE;
+        optionParam.isManaStampEnabled = info.race == (int)Consts.CARD_RACE.BREAKMANAPLUSLIMIT;
 
         optionParam.isManaPlusEnabled = false;
         optionParam.isParamLabelEnabled = false;

@@ -27,11 +27,11 @@ public class EditCardIconSetSmallWithParam : EditCardIconSetLarge
 
         CardIconAppend.OptionParam optionParam = new CardIconAppend.OptionParam();
         optionParam.isRarityIconEnabled = true;
-        optionParam.isAwakeStampEnabled = info.race == (int)CharacterMaster.RaceType.AWAKE;
-        optionParam.isEvolStampEnabled = info.race == (int)CharacterMaster.RaceType.EVOL;
-        optionParam.isExpStampEnabled = info.race == (int)CharacterMaster.RaceType.EXP;
-        optionParam.isExAwakeStampEnabled = info.race == (int)CharacterMaster.RaceType.EXAWAKE;
-        optionParam.isManaStampEnabled = info.race == (int)CharacterMaster.RaceType.MANACHIP;
+        optionParam.isAwakeStampEnabled = info.race == (int)Consts.CARD_RACE.AWAKE;
+        optionParam.isEvolStampEnabled = info.race == (int)Consts.CARD_RACE.EVOL;
+        optionParam.isExpStampEnabled = info.race == (int)Consts.CARD_RACE.EXP;
+        optionParam.isExAwakeStampEnabled = info.race == (int)Consts.CARD_RACE.EXAWAKE;
+        optionParam.isManaStampEnabled = info.race == (int)Consts.CARD_RACE.BREAKMANAPLUSLIMIT;
 
         optionParam.isExAwakeSupporter = info.HasExAwakeSupporter();
 

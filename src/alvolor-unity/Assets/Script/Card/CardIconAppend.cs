@@ -299,7 +299,7 @@ public class CardIconAppend : MonoBehaviour {
 		} else {
     		// ここで差し替え処理
     		string newName = Utils.GetRareIconName( rarity );
-    		Utils.ReplaceSpriteByName( this.m_Rarity, newName, changeSize:false, recommend:true );
+    		Utils.ReplaceSpriteByName( this.m_Rarity, newName, false, true );
         }
 	}
 
