@@ -156,7 +156,7 @@ public class GuildEventPictBookCardList : GoldDungeonPictBookCardList
 		}
 		m_EvolHintDialogOpened = true;
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog/DialogBasic"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DialogType.NoButton, GameString.GetString("CARD_EVOL_HINT_TITLE"), evolveHint, true);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_EVOL_HINT_TITLE"), evolveHint, true);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 		{

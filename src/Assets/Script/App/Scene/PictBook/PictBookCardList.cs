@@ -575,7 +575,7 @@ public class PictBookCardList : IPictBookScene
         string titleString = string.Format(GameString.GetString("COLLECT_REWARD_TITLE"), m_rewardList[m_rewardNo].cardCount);
         string messageString = string.Format(GameString.GetString("COLLECT_REWARD_MESSAGE"), m_rewardList[m_rewardNo].mainText);
         UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.type.OK_ONLY, titleString, messageString);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, titleString, messageString);
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
         {
