@@ -278,7 +278,7 @@ public class CardExchangeAct : MonoBehaviour
 		EL_Singleton<SoundManager>.GetInstance().PlayBgm(SoundManager.BGM.Gacha);
 		
 		// Android用画面のサイズオーバー対策
-		if( Utils.getAndroidScreenType() == Utils.ANDROID_SCREEN_TYPE.BIG ) {
+		if( Utils.getAndroidScreenType() == Utils.AndroidScreenType.WIDE ) {
 			ResizeTobira();
 		}
 	}

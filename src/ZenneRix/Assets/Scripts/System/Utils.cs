@@ -26,6 +26,7 @@ public class Utils
         AndroidScreenType_16_10     = 2,        ///< 16:10 1280 x  800
         AndroidScreenTypeOther      = 3,        ///< その他
         AS_16_10                    = AndroidScreenType_16_10,
+        WIDE                        = AndroidScreenType_4_3,     ///< 横に広いタブレット
     };
 
     public enum IosScreenType
