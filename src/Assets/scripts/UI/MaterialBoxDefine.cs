@@ -55,6 +55,12 @@ public static class MaterialBoxDefine
 		Max,
 	}
 
+	public enum SortAttrButtonIndex {	// 属性フィルターのボタン (Consts.ATTR_INDEX の並び)
+		Fire			= Consts.ATTR_INDEX_F,
+		Water			= Consts.ATTR_INDEX_W,
+		Tree			= Consts.ATTR_INDEX_T,
+	}
+
 	public enum Sort {
 		New				= 0,
 		Rarity			= 1,

@@ -75,7 +75,7 @@ public class MaterialBoxManaElementCountDialog : MonoBehaviour
 		int count = (int)m_SlideBar.GetValue();
 		if( count > m_CountMax ){
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton < DialogManager >.GetInstance().SetDialogInfo( MessageDialog.DIALOG_TYPE.ONE_BUTTON ,null
+			EL_Singleton < DialogManager >.GetInstance().SetDialogInfo( DialogManager.TYPE_OK ,null
 			,GameString.GetString ("PRESENT_PAGE_OVER") 	);
 
 			// 自動で消える

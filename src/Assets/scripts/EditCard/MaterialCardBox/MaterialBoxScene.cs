@@ -152,34 +152,34 @@ public class MaterialBoxScene : EL_Singleton<MaterialBoxScene> {
 	//-----------------------------------------------
 	public void ErrorRequestMaterialBoxPutIn( int state )
 	{
-		EL_Singleton< DialogManager >.GetInstance().InvokeNetworkErrorDialog( (int)DialogManager.NETWORK_ERR_TYPE.RETRY , state , action :
+		EL_Singleton< DialogManager >.GetInstance().InvokeNetworkErrorDialog( (int)DialogManager.NETWORK_ERR_TYPE.RETRY , state , onCompleteHandle :
          (int _result) =>
         {
 			//「閉じる」選択した場合はメンテ画面へ
-			if( _result == (int)MessageDialog.COMMON_BUTTON_ID.CLOSE ){
+			if( _result == DialogManager.RESULT_NO ){
             	EL_Singleton< GameManager >.GetInstance().ChangeScene( GameManager.SceneState.FATAL );
             //「再チャレンジ」選択した場合はもう一度同じ処理を実行
 			} else {
 				RequestMaterialBoxPutIn( m_materialBoxInfoBuff , m_onCompleteMaterialBox );
 			}
         } ,
-        errorCode : (int)DialogManager.NETWORK_ERROR_CODE.NONE );
+        subErrorCode : 0 );
 	}
 
 	private void FinishedRequestUserStatusData( int result ){
 		if( result < 0 ){
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( (int)DialogManager.NETWORK_ERR_TYPE.RETRY , result , action :
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( (int)DialogManager.NETWORK_ERR_TYPE.RETRY , result , onCompleteHandle :
          (int _result) =>
          		{
 					//「閉じる」選択した場合はメンテ画面へ
-					if( _result == (int)MessageDialog.COMMON_BUTTON_ID.CLOSE ){
+					if( _result == DialogManager.RESULT_NO ){
                     	EL_Singleton<GameManager>.GetInstance().ChangeScene( GameManager.SceneState.FATAL );
                     //「再チャレンジ」選択した場合はもう一度同じ処理を実行
 					} else {
 						EL_Singleton< PlayersStatus > .GetInstance().NetworkRequest_UserStatusData( FinishedRequestUserStatusData);
 					}
          		} ,
-         errorCode : (int)DialogManager.NETWORK_ERROR_CODE.NONE );
+         subErrorCode : 0 );
 			return;
 		}
 		

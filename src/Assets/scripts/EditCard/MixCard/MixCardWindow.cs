@@ -338,7 +338,7 @@ public class MixCardWindow : EditCardWindowBase
 
 					dialog.Initialize (info ,maxNum ,
 						   (MaterialBoxManaElementCountDialog.Result _result ,int _num) => {
-						if (_result == MaterialBoxManaElementCountDialog.Result .YES) {
+						if (_result == MaterialBoxManaElementCountDialog.Result.Ok) {
 							//足したマナから素材カードのプラス値を引いて0以下だったらnumCallは0
 							if (_num > 0) {
 								info.selectCount = _num;
@@ -518,7 +518,7 @@ public class MixCardWindow : EditCardWindowBase
 		}
 
 		// リセットカードではない
-		if (info.resetType != Consts.RESET_CARD_TYPE.NONE)
+		if (info.resetType != (int)Consts.RESET_TYPE.NONE)
 		{
 			return false;
 		}
@@ -920,7 +920,7 @@ public class MixCardWindow : EditCardWindowBase
 				break;
 				//スキルの残りターン数不一致
 			case ExAwakeMixError.UnMatchChargeTurnType:
-					if (error != AwakeSkillUtils.CTurnShortError.NONE)
+					if (error != AwakeSkillUtils.CTurnShortError.None)
 					{
 						ShowChargeShortenExAwakeMismatchErrorDialog(error);
 					}					
@@ -1094,7 +1094,7 @@ public class MixCardWindow : EditCardWindowBase
 		if (GetEventCardPercentage (LeaderCell.CurrentInfo, info) > 0) {
 			return true;
 		}
-		if (info.resetType == Consts.RESET_CARD_TYPE.AWAKE)
+		if (info.resetType == (int)Consts.RESET_TYPE.AWAKE)
 		{
 			return true;
 		}
@@ -1200,7 +1200,7 @@ public class MixCardWindow : EditCardWindowBase
             {
                 continue;
             }
-            if (item.CurrentInfo.resetType == Consts.RESET_CARD_TYPE.AWAKE)
+            if (item.CurrentInfo.resetType == (int)Consts.RESET_TYPE.AWAKE)
 			{
 				return true;
 			}
@@ -1220,7 +1220,7 @@ public class MixCardWindow : EditCardWindowBase
             {
                 continue;
             }
-            if(item.CurrentInfo.resetType == Consts.RESET_CARD_TYPE.LV)
+            if(item.CurrentInfo.resetType == (int)Consts.RESET_TYPE.LV)
             {
                 return true;
             }
@@ -1240,7 +1240,7 @@ public class MixCardWindow : EditCardWindowBase
             {
                 continue;
             }
-            if(item.CurrentInfo.resetType != Consts.RESET_CARD_TYPE.NONE)
+            if(item.CurrentInfo.resetType != (int)Consts.RESET_TYPE.NONE)
             {
                 return true;
             }
@@ -1260,7 +1260,7 @@ public class MixCardWindow : EditCardWindowBase
 			return true;
 		}
         // 対象カードは、リセットカードか
-		bool isResetCard = !(info.resetType == Consts.RESET_CARD_TYPE.NONE);
+		bool isResetCard = !(info.resetType == (int)Consts.RESET_TYPE.NONE);
 
         int materialCount = GetSelectdCardsInfo().Length - 1;
         // 素材に別のリセットカードが使用されていないか
@@ -1274,14 +1274,14 @@ public class MixCardWindow : EditCardWindowBase
                 return false;
             }
             //リセットする対象を持っていないカード（基本的にNONEのみ）
-            if (info.resetType == Consts.RESET_CARD_TYPE.LV)
+            if (info.resetType == (int)Consts.RESET_TYPE.LV)
             {
                 if (LeaderCell.CurrentInfo.totalExp == 0)
                 {
                     ShowResetCardCannotUseByLv(Consts.CARD_RACE.EXP);
                     return false;
                 }
-            } else if (info.resetType == Consts.RESET_CARD_TYPE.AWAKE)
+            } else if (info.resetType == (int)Consts.RESET_TYPE.AWAKE)
             {
                 if (LeaderCell.CurrentInfo.awakeSkillLevel == 0)
                 {
@@ -1588,7 +1588,7 @@ public class MixCardWindow : EditCardWindowBase
         if(infos != null)
         {
             isPrecious = infos.Skip(1).Any(i => i.IsPrecious);
-            isAllExAwakeCard = infos.Skip(1).All(i => i.race == (int)Consts.CARD_RACE.EX_AWAKE);
+            isAllExAwakeCard = infos.Skip(1).All(i => i.race == (int)Consts.CARD_RACE.EXAWAKE);
         }
 
 		// 素材状態
@@ -2552,7 +2552,7 @@ public class MixCardWindow : EditCardWindowBase
 			{
 				// エラー
 				var sm = EL_Singleton<DialogManager>.GetInstance();
-				sm.InvokeNetworkErrorDialog(DialogManager.ERROR_TYPE.TITLE, result, (r) => {
+				sm.InvokeNetworkErrorDialog(DialogManager.ERROR_TYPE.RETRY_CANCEL, result, (r) => {
 					if (r == 1)
 					{
 						// リトライ

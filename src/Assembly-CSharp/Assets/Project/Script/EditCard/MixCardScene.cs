@@ -299,12 +299,12 @@ public class MixCardScene : EL_Singleton<MixCardScene>
         if (result == -9)
         {
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_STYLE.DIALOG_STYLE_NORMAL, null, GameString.GetString("RECOMMEND_UPDATE_VERSION"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("RECOMMEND_UPDATE_VERSION"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result) =>
             {
                 //google pay版ダウンロード誘導ダイアログバグ対応
-                if (_result == (int)DailogResult.OK)
+                if (_result == DialogManager.RESULT_OK)
                 {
                     Native.launchMyselfMarket();
                 }
@@ -318,10 +318,10 @@ public class MixCardScene : EL_Singleton<MixCardScene>
         }
         else
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_STYLE.DIALOG_STYLE_NORMAL, result,
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result,
                 (int r) =>
                 {
-                    if (r == (int)DailogResult.CANCEL)
+                    if (r == DialogManager.RESULT_CANCEL)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
@@ -395,10 +395,10 @@ public class MixCardScene : EL_Singleton<MixCardScene>
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_STYLE.DIALOG_STYLE_NORMAL, result,
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result,
                 (int _result) =>
                 {
-                    if (_result == (int)DailogResult.CANCEL)
+                    if (_result == DialogManager.RESULT_CANCEL)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
@@ -438,7 +438,7 @@ public class MixCardScene : EL_Singleton<MixCardScene>
 
             bool isHighSize = IsBaseCard(info) && info.rarity >= 9;
             entrys[i] = new EditCardManager.ImageRequestEntry(info,
-                isHighSize ? EditCardTextureManager.Size.MIDDLE_DETAIL : EditCardTextureManager.Size.MIDDLE_LARGE);
+                isHighSize ? EditCardTextureManager.Size.MIDDLE_TRANS_FRAME : EditCardTextureManager.Size.MIDDLE_FRAME);
         }
 
         EL_Singleton<EditCardManager>.GetInstance().RequestImageMiddleDetail(entrys, OnCompleteRequestMixImage);
@@ -774,10 +774,10 @@ public class MixCardScene : EL_Singleton<MixCardScene>
         if (result < 0)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                                               DialogManager.DIALOG_STYLE.DIALOG_STYLE_NORMAL, result,
+                                               DialogManager.TYPE_YESNO, result,
                                                (int _result) =>
                                                {
-                                                   if (_result == (int)DailogResult.CANCEL)
+                                                   if (_result == DialogManager.RESULT_CANCEL)
                                                    {
                                                        EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                                                    }
@@ -814,7 +814,7 @@ public class MixCardScene : EL_Singleton<MixCardScene>
                 }
 
                 entries[i] = new EditCardManager.ImageRequestEntry(info,
-                    isHighSize ? EditCardTextureManager.Size.MIDDLE_DETAIL : EditCardTextureManager.Size.MIDDLE_LARGE);
+                    isHighSize ? EditCardTextureManager.Size.MIDDLE_TRANS_FRAME : EditCardTextureManager.Size.MIDDLE_FRAME);
             }
 
 
@@ -834,10 +834,10 @@ public class MixCardScene : EL_Singleton<MixCardScene>
         if (result < 1)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                                                DialogManager.DIALOG_STYLE.DIALOG_STYLE_NORMAL, result,
+                                                DialogManager.TYPE_YESNO, result,
                                                 (int _result) =>
                                                 {
-                                                    if (_result == (int)DailogResult.CANCEL)
+                                                    if (_result == DialogManager.RESULT_CANCEL)
                                                     {
                                                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                                                     }

@@ -248,7 +248,7 @@ public class EvolCardScene : EL_Singleton<EvolCardScene>
 				result,
 				(_result)=>
                 {
-                    if (_result == DialogManager.NetworkRetryResult.TITLE)
+                    if (_result == (int)DialogManager.NetworkErrorResult.QUIT)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
@@ -407,7 +407,7 @@ public class EvolCardScene : EL_Singleton<EvolCardScene>
 				DialogManager.NetworkErrorType.INVOLVE_NETWORK_ERROR,
 				result,
 				(_result) =>{
-                    if(_result == DialogManager.NetworkRetryResult.TITLE)
+                    if(_result == (int)DialogManager.NetworkErrorResult.QUIT)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
@@ -456,7 +456,7 @@ public class EvolCardScene : EL_Singleton<EvolCardScene>
 			}
 			entryArr[i] = new EditCardManager.ImageRequestEntry(
 				info,
-				(isAwakeTarget) ? EditCardTextureManager.Size.Big : EditCardTextureManager.Size.Middle);
+				(isAwakeTarget) ? EditCardTextureManager.Size.MIDDLE_TRANS_FRAME : EditCardTextureManager.Size.MIDDLE_FRAME);
 		}
         EL_Singleton<EditCardManager>.GetInstance().RequestImageMiddleDetail(entryArr, DownloadRequireImages);
 	}
@@ -476,7 +476,7 @@ public class EvolCardScene : EL_Singleton<EvolCardScene>
 				result,
 				(_result)=>
                 {
-                    if (_result == DialogManager.NetworkRetryResult.TITLE)
+                    if (_result == (int)DialogManager.NetworkErrorResult.QUIT)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
