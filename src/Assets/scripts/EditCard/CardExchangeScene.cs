@@ -208,7 +208,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
         if (result < 0 || userCardDataList == null || userCardDataList.Count <= 0)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                NetworkApiErrorDialog.PATTERN.PATTERN2,
+                DialogManager.TYPE_YESNO,
                 result,
                 (_result) =>
                 {
@@ -250,7 +250,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
         if (result < 0)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                NetworkApiErrorDialog.PATTERN.PATTERN2,
+                DialogManager.TYPE_YESNO,
                 result,
                 (_result) =>
                 {
@@ -344,7 +344,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
         if (result < 0)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                NetworkApiErrorDialog.PATTERN.PATTERN2,
+                DialogManager.TYPE_YESNO,
                 result,
                 (_result) =>
                 {
@@ -461,7 +461,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
     private void OnErrorDownloadAssetBundle(int result, List<UserCardData> userCardDataList)
     {
         EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-            NetworkApiErrorDialog.PATTERN.PATTERN2,
+            DialogManager.TYPE_YESNO,
             result,
             (_result) =>
             {
@@ -507,7 +507,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
         if (result < 0 || resultList == null || resultList.Count <= 0)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                NetworkApiErrorDialog.PATTERN.PATTERN2,
+                DialogManager.TYPE_YESNO,
                 result,
                 (_result) =>
                 {
@@ -559,7 +559,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
         {
             //ネットワークに失敗したのでダイアログを出す
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-            NetworkApiErrorDialog.PATTERN.PATTERN2,
+            DialogManager.TYPE_YESNO,
             result,
             (_result) =>
                 {
@@ -785,7 +785,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
         CardData data = GetCardDetailCardData();
 
         //middleImgは, ExtraCard の場合は Extra に飛ばす。
-        if (data.rarity >= (int)Consts.RARITY.TENSYOKU)
+        if (data.rarity >= (int)Consts.RARITY.SS)
         {
             targetPathList.Add(Cards.GetExtraImagePath(data.middleImg));
         }
@@ -811,7 +811,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
         if (result < 0 || texList == null || texList.Length < 2)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                NetworkApiErrorDialog.PATTERN.PATTERN2,
+                DialogManager.TYPE_YESNO,
                 result,
                 (_result) =>
                 {

@@ -89,7 +89,7 @@ public class SellCardAlertDialog : DialogBase
 		base.SetDialogInfo(dialogInfo);
 
 		switch (dialogInfo.Pattern) {
-		case DialogInfo.DialogPattern.SELL_CARD:
+		case DialogInfo.DialogPattern.BASIC:	// DialogManager.SetDialogInfo(int, ...) の渡す種類
 			SetDialogInfo(
 				dialogInfo.Header,
 				dialogInfo.Text,

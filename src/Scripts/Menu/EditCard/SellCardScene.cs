@@ -116,8 +116,8 @@ public class SellCardScene : EL_Singleton<SellCardScene> {
 	{
 		if (result < 0) {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				DialogNetworkError.PATTERN.OK_RETRY, result, (_result)=>{
-					if(_result == (int)DialogNetwork.Select.OK){
+				DialogManager.TYPE_YESNO, result, (_result)=>{
+					if(_result == DialogManager.RESULT_NO){
 						EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 					}else{
 						EL_Singleton<PlayersStatus>.GetInstance().NetworkRequest_UserStatusData(OnCompleteSell);
@@ -131,8 +131,8 @@ public class SellCardScene : EL_Singleton<SellCardScene> {
 	private void OnErrorSell(int state)
 	{
 		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-			DialogNetworkError.PATTERN.OK_RETRY, state, (_result)=>{
-				if(_result == (int)DialogNetwork.Select.OK){
+			DialogManager.TYPE_YESNO, state, (_result)=>{
+				if(_result == DialogManager.RESULT_NO){
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				}else{
 					RequestSell(m_sellInfoBuff, m_onCompleteSell);

@@ -130,7 +130,7 @@ public class CardExchangeResult : MonoBehaviour {
 		// 表示
 		UnityEngine.Object obj = Instantiate(Resources.Load ("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
-		dialog.SetDialogInfo((int)Utility.DIALOG_TYPE.CONFIRM, nameAnswer, textAnswer, true);
+		dialog.SetDialogInfo(DialogManager.TYPE_OK, nameAnswer, textAnswer, true);
 	}
 	
 	/// <summary>
@@ -167,6 +167,6 @@ public class CardExchangeResult : MonoBehaviour {
 		// 表示
 		UnityEngine.Object obj = Instantiate(Resources.Load ("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
-		dialog.SetDialogInfo((int)Utility.DIALOG_TYPE.CONFIRM, nameSpecial, description, true);
+		dialog.SetDialogInfo(DialogManager.TYPE_OK, nameSpecial, description, true);
 	}
 }

@@ -134,11 +134,11 @@ public class DecompoCardScene : EL_Singleton<DecompoCardScene>
     private void OnErrorDecompo(int state)
     {
         // ネットワークエラーに関するダイアログを表示
-        DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogCommonUI.TYPE.FATAL,
+        DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO,
                                                         state,
                                                         (_result) =>
                                                         {
-                                                            if (_result == DialogConstants.RESULT.GO_TITLE) // タイトルへ
+                                                            if (_result == DialogManager.RESULT_NO) // タイトルへ
                                                             {
                                                                 GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                                                             }
@@ -147,7 +147,7 @@ public class DecompoCardScene : EL_Singleton<DecompoCardScene>
                                                                 RequestDecompo(m_decompoInfoBuffer, m_onCompleteDecompo);
                                                             }
                                                         },
-                                                        DialogConstants.RESULT.RETRY
+                                                        0
                         );
     }
 
@@ -199,11 +199,11 @@ public class DecompoCardScene : EL_Singleton<DecompoCardScene>
     {
         if (result < 0)
         {
-            DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogCommonUI.TYPE.FATAL,
+            DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO,
                                                              result,
                                                              (_result) =>
                                                              {
-                                                                 if (_result == DialogConstants.RESULT.GO_TITLE) // タイトルへ
+                                                                 if (_result == DialogManager.RESULT_NO) // タイトルへ
                                                                  {
                                                                      GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                                                                  }
@@ -212,7 +212,7 @@ public class DecompoCardScene : EL_Singleton<DecompoCardScene>
                                                                      PlayersStatus.GetInstance().NetworkRequest_UserStatusData(OnCompleteDecompo);
                                                                  }
                                                              },
-                                                             DialogConstants.RESULT.RETRY
+                                                             0
                  );
         }
         else
@@ -236,11 +236,11 @@ public class DecompoCardScene : EL_Singleton<DecompoCardScene>
     private void OnErrorDecomposeDestination(int state)
     {
         // ネットワークエラーに関するダイアログを表示
-        DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogCommonUI.TYPE.FATAL,
+        DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO,
                                                         state,
                                                         (_result) =>
                                                         {
-                                                            if (_result == DialogConstants.RESULT.GO_TITLE) // タイトルへ
+                                                            if (_result == DialogManager.RESULT_NO) // タイトルへ
                                                             {
                                                                 GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                                                             }
@@ -249,7 +249,7 @@ public class DecompoCardScene : EL_Singleton<DecompoCardScene>
                                                                 RequestDecomposeDestination(m_baseInfoBuff, m_onCompleteDecompoDst);
                                                             }
                                                         },
-                                                        DialogConstants.RESULT.RETRY
+                                                        0
                         );
     }
 
@@ -324,11 +324,11 @@ public class DecompoCardScene : EL_Singleton<DecompoCardScene>
     {
         if (result < 1)
         {
-            DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogCommonUI.TYPE.FATAL,
+            DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO,
                                                             result,
                                                             (_result) =>
                                                             {
-                                                                if (_result == DialogConstants.RESULT.GO_TITLE) // タイトルへ
+                                                                if (_result == DialogManager.RESULT_NO) // タイトルへ
                                                                 {
                                                                     GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                                                                 }
@@ -337,7 +337,7 @@ public class DecompoCardScene : EL_Singleton<DecompoCardScene>
                                                                     RequestDecomposeDestination(m_baseInfoBuff, m_onCompleteDecompoDst);
                                                                 }
                                                             },
-                                                            DialogConstants.RESULT.RETRY
+                                                            0
                             );
             return;
         }

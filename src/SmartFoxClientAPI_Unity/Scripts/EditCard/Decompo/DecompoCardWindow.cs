@@ -213,7 +213,7 @@ public class DecompoCardWindow : EditCardWindowBase
 
         ConfirmDialog(( result ) =>
         {
-            if ( result == DialogConstants.RESULT.OK ) 
+            if ( result == DialogManager.RESULT_OK ) 
             {
                 BlockTouch(true);
 
@@ -300,7 +300,7 @@ public class DecompoCardWindow : EditCardWindowBase
         GameObject.Instantiate(Resources.Load("Prefabs/System/Dialog"));
         DialogManager instance = DialogManager.GetInstance();
 
-        instance.SetDialogInfo(DialogCommonUI.TYPE.YES_NO, titleText, bodyText);
+        instance.SetDialogInfo(DialogManager.TYPE_YESNO, titleText, bodyText);
             instance.SetAutoDestroy(true);
         instance.SetOnCloseCompleteDelegate(onCloseComplete);
     }

@@ -107,10 +107,10 @@ public class DecompoCompleteDialog : MonoBehaviour
 
 	private void OnFinishedReqestDecomposedCardImg(int result, Texture2D[] textures)
 	{
-		if (result < (int)NetworkRequestManager.ResultValue.Success)
+		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)AbstractNetworkAction.ErrorDialogType.RETRY_OR_FATAL, result, delegate (int _result) {
-				if (_result == (int)GameCoreMessageDialog.ResultType.RESULT_FATAL_ERROR)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate (int _result) {
+				if (_result == DialogManager.RESULT_NO)
 				{
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				}
@@ -217,7 +217,7 @@ public class DecompoCompleteDialog : MonoBehaviour
 		m_isOpenCardStatusView = true;
 
 		List<string> pathList = new List<string>();
-		if (m_targetChara.rarity >= (int)Consts.RARITY.R9)
+		if (m_targetChara.rarity >= (int)Consts.RARITY.SS)
 		{
 			pathList.Add(Cards.GetExtraImagePath(m_targetChara.middleImg));
 		}
