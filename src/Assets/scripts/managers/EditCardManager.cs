@@ -1407,7 +1407,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		{
 			ExchangeCardAndWarehouseCard();
 		}
-		if (EL_Singleton<WarehouseScene>.GetInstance().GetState() == WarehouseScene.Warehouse.INVENTORY)
+		if (EL_Singleton<WarehouseScene>.GetInstance().GetState() == WarehouseScene.Warehouse.DECK)
 		{
 			RequestCardInfo(onComplete, m_isRefreshCardList);
 		}

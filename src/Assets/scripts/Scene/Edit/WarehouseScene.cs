@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using _SceneManager = GameManager;
-using TownData;
 
 public class WarehouseScene : EL_Singleton<WarehouseScene>
 {

@@ -93,7 +93,7 @@ public class EditCardCommonUI : MonoBehaviour
             case SubmitType.DECOMPO:      submitLabel = "3_bt_text_decomp"; break;
             case SubmitType.WAREHOUSE:
                 isShowSubmitTextLabel = true;
-                if (WarehouseType == WarehouseScene.Warehouse.SWTW) {
+                if (WarehouseType == WarehouseScene.Warehouse.DECK) {
                     submitTextLabel = string.Format( GameString.GetString( "CARD_WAREHOUSE_TO_WAREHOUSE" ), manager.SelectedWarehouseNo );
                 } else {
                     submitTextLabel = string.Format( GameString.GetString( "CARD_WAREHOUSE_TO_DECK" ), manager.SelectedWarehouseNo );

@@ -1,0 +1,101 @@
+using System;
+using UnityEngine;
+
+// カード所持数上限UP (魔法石を使う)
+public class LimitupScene : EL_Singleton<LimitupScene>
+{
+    System.Action               m_onExit;
+
+    int m_reqCrystalNum;
+
+    protected override void Initialize()
+    {
+    }
+
+    public void Enter( System.Action onExit)
+    {
+	    m_onExit = onExit;
+
+	    OpenUpdateCardLimit();
+    }
+
+	//カード所持数上限UP
+	private void OpenUpdateCardLimit() {
+		m_reqCrystalNum = 1;
+		string title = GameString.GetString( "CARD_LIMIT_UP_DIALOG_TITLE" );
+		string body = string.Format(GameString.GetString("CARD_LIMIT_UP_DIALOG_BODY"), EL_Singleton<PlayersStatus>.GetInstance().Crystal);
+
+		ShowDialog( title , body , 2 , OnSelected );
+	}
+
+	/**
+	* @brief	ダイアログが選択された際のコールバックメソッド
+	*/
+	private void OnSelected(int result)
+	{
+		if( result == 1 ) {
+			NetworkRequestManager.GetInstance().requestUsingCrystal( UsingCrystalAction.ACTION_BOXEXTEND , OnUsingCrystalComplete, 0);
+			EL_Singleton<EX2D_GUIController>.I.enable = false;
+		} else {
+			OnCancel();
+		}
+	}
+
+	/**
+	* @brief	カード所持数拡張SEND後に呼ばれる通信コールバック
+	*/
+	private void OnUsingCrystalComplete( int result , UserStatusData userStatusData )
+	{
+	    EL_Singleton<EX2D_GUIController>.I.enable = true;
+		if( result > 0 ) {
+			if (userStatusData != null)   // ステータス更新（もし更新データが入っていたら）
+			{
+				EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(userStatusData , true);
+			}
+			string title = GameString.GetString( "CARD_LIMIT_UP_DIALOG_TITLE" );
+			string body = GameString.GetString( "CARD_LIMIT_UP_SUCCESS" );
+			ShowDialog( title , body , 1 , OnFinishLimitup );
+		} else if ( result == -1 ) {
+			//クリスタル足りなかったらショップ開く
+			string title = GameString.GetString( "CARD_LIMIT_UP_DIALOG_TITLE" );
+			string body = string.Format(GameString.GetString("CARD_LIMIT_UP_EX_CRYSTAL_ERROR"), m_reqCrystalNum);
+
+			ShowDialog( title , body , 2 , OnConfirmBuyCrystal );
+		} else if (result == -2) {
+			//所持数上限に達していたらエラー表示
+			string title = GameString.GetString("CARD_LIMIT_UP_DIALOG_TITLE");
+			string body = GameString.GetString("CARD_LIMIT_UP_CARDLIMIT_ERROR");
+			ShowDialog(title, body, 1, OnFinishLimitup);
+		} else {
+			EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
+		}
+	}
+
+	/**
+	* @brief	クリスタル保持数UP失敗時のコールバック
+	*/
+	private void OnConfirmBuyCrystal( int result )
+	{
+		if( result == 1 ) {
+			Utils.OpenShop( new Vector3(0,0,- 450) , null, null);
+		} 
+		OnCancel();
+	}
+
+	private void ShowDialog( string title , string body , int type , Action<int> onCloseComplete ) {
+		Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( type , title , body );
+		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
+		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( onCloseComplete );
+	}
+
+	private void OnFinishLimitup( int result )
+	{
+		m_onExit();
+	}
+
+	private void OnCancel()
+	{
+		m_onExit();
+	}
+}
