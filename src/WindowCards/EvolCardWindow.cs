@@ -463,7 +463,7 @@ public class EvolCardWindow : EditCardWindowBase
 				continue;
 			}
 			EditCardInfo editCardInfo2;
-			if (instance.NowCardBoxType == CardBoxType.CARD_LIST)
+			if (instance.NowCardBoxType == EditCardInventory.CardBoxType.CardBoxTypeDECK)
 			{
 				editCardInfo2 = instance.SearchCardInfoByID(editCardInfo.id, editCardInfo.cardID);
 			}

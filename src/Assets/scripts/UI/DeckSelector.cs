@@ -68,7 +68,6 @@ public class DeckSelector : MonoBehaviour {
 	}
 
 	#region InitDeck
-	private Team_BattleData_Solo test_BattleData;
 	private bool m_isDeckCostOver = false;
 	private GameObject m_battleVoiceSettingObj = null;
 	private BattleVoiceSetting m_battleVoiceSetting = null;
@@ -535,7 +534,7 @@ public class DeckSelector : MonoBehaviour {
 		m_isOpenCardStatusView = true;
 		// 表示用画像のリクエスト、カードステータス表示へ渡す
 		System.Collections.Generic.List<string> pathList = new System.Collections.Generic.List<string>();
-		if (deckData.rarity >= (int)Consts.RARITY.EXTRA) {
+		if (deckData.rarity >= (int)Consts.RARITY.SS) {
 			pathList.Add(Cards.GetExtraImagePath(deckData.middleImg));
 		} else {
 			pathList.Add(Cards.GetImagePath(deckData.middleImg));

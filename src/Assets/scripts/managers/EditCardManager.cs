@@ -3930,7 +3930,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
         );
     }
 
-    public void RequestStatusViewImageAndShowByClearDeck(EditCardInfo info, System.Action onClose, CardViewType _type) {
+    public void RequestStatusViewImageAndShowByClearDeck(EditCardInfo info, System.Action onClose, CardViewType _type = CardViewType.ONLY_VIEW) {
         if (m_isLoadingCardViewImage || cardStatusWindow != null || State == STATE.SELECT_SCENE)
 		{
 			return;

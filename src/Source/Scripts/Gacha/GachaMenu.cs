@@ -174,7 +174,7 @@ public class GachaMenu : MonoBehaviour
 			if (bottomMenuManager.CheckButtonEnableGacha() == false)
 			{
 				UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(TapButtonManager.DIALOG_ID.YES, null, GameString.GetString("GACHA_OMIT"));
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("GACHA_OMIT"));
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
 				{

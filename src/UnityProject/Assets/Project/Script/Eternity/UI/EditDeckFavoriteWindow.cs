@@ -148,7 +148,7 @@ public class EditDeckFavoriteWindow : MonoBehaviour
 		if (result < 0 || data == null)
 		{
 			DialogManager dialogManager = EL_Singleton<DialogManager>.GetInstance();
-			dialogManager.InvokeNetworkErrorDialog(NetworkErrorDialog.ErrorType.CANCEL_OK, result, (int _result) =>
+			dialogManager.InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) =>
 			{
 				if (_result == (int)DialogManager.DialogButtonIndex.CANCEL)
 				{
