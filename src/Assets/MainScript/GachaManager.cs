@@ -783,7 +783,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 				if (instance.GetIsFromGachaResult())
 				{
 					GachaMenuNew.GACHATAB preExeGachaTab = instance.GetPreExeGachaTab();
-					if (preExeGachaTab != GachaMenuNew.GACHATAB.INVALID)
+					if (preExeGachaTab != GachaMenuNew.GACHATAB.NONE)
 					{
 						currentGachaTab = preExeGachaTab;
 					}
@@ -1120,7 +1120,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 
 	private bool IsValidGachaTab(GachaMenuNew.GACHATAB tab)
 	{
-		return tab > GachaMenuNew.GACHATAB.INVALID && tab <= GachaMenuNew.GACHATAB.EVENT;
+		return tab > GachaMenuNew.GACHATAB.NONE && tab <= GachaMenuNew.GACHATAB.EVENT;
 	}
 
 	public void PurchaseProsess(GachaData data, GachaManager.OnPlayCompleteDelegate handler)

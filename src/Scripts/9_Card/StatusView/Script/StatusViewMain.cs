@@ -1059,7 +1059,7 @@ public class cardStatusView : MonoBehaviour
                 if (m_voiceCtrl == null)
                 {
                     // コントローラ作成
-                    cvMgr.AddCard(info.m_userDeckData, CardVoiceConsts.Type.UI);
+                    cvMgr.AddCard(info.m_userDeckData, CardVoiceConsts.Type.UI, false, false);
                     m_voiceCtrl = cvMgr.GetController(info.m_userDeckData);
                 }
 
