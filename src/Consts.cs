@@ -421,7 +421,8 @@ public class Consts : MonoBehaviour
 		AWAKE,
 		EXP,
 		EXAWAKE,
-		BREAKMANAPLUSLIMIT
+		BREAKMANAPLUSLIMIT,
+		FRIEND = -1		// 別の版のフレンドから貰ったカード (この版のカードには付かない)
 	}
 
 	public enum PRESENT_TYPE

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using UnityEngine;
-using TcpClient;
 
 public class MixAfterEvolDialog : MonoBehaviour {
 
@@ -177,7 +176,7 @@ public class MixAfterEvolDialog : MonoBehaviour {
                 {
                     RequestMaterialCardInfoAndBaseMiddleImage(m_baseInfoBuff);
                 }
-            },UI_SCENE_TYPE.UNKNOWN);
+            },0);
             return;
         }
 
@@ -303,7 +302,7 @@ public class MixAfterEvolDialog : MonoBehaviour {
         if(!m_enableButton) return;
 
         ConfirmDialog((r) => {
-            if(r==(int)DialogResult.OK) {
+            if(r==DialogManager.RESULT_OK) {
                 RequestEvol(m_baseCell.CurrentInfo);
             }
         });

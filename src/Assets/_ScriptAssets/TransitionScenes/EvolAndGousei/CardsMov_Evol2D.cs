@@ -141,9 +141,9 @@ public class CardsMov_Evol : EL_Singleton<CardsMov_Evol>
 
         UnityEngine.Object.Instantiate (Resources.Load ("Prefabs/EditCard/Decompo/ExAwakeDialog"));
         EL_Singleton< DialogManager >.GetInstance().SetDialogInfo(
-            _nDialogTypeID : 1 ,
-            _strTitle      : GameString.GetString("EX_AWAKE_SUPPORTER_EFFECT") ,
-            _strText       : message
+            _type : 1 ,
+            _header : GameString.GetString("EX_AWAKE_SUPPORTER_EFFECT") ,
+            _text : message
         );
         
         //onClose(int btnID)

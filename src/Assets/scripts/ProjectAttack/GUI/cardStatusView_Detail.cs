@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using System.Text;
 using UnityEngine;
-using ValraLix;
 
 /// <summary>
 /// Class containing detail information of chara assigned to exSpriteBorder.
@@ -262,7 +261,7 @@ public class cardStatusView_Detail : MonoBehaviour
         if (result < 0)
         {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				DialogManager.ErrorInfo.API_INVALID_ARGS,
+				DialogManager.TYPE_YESNO,
 				result,
 				(int _result) => {
 					if (_result == 0) {
@@ -294,7 +293,7 @@ public class cardStatusView_Detail : MonoBehaviour
 		if( result < 1 || textures.Length <= 0 )
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				DialogManager.ErrorInfo.API_INVALID_ARGS,
+				DialogManager.TYPE_YESNO,
 				result,
 				(int _result) => {
 					if (_result == 0) {
@@ -445,7 +444,7 @@ public class cardStatusView_Detail : MonoBehaviour
         if( result < 0 )
         {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				DialogManager.ErrorInfo.API_INVALID_ARGS,
+				DialogManager.TYPE_YESNO,
 				result,
 				(int _result) => {
 					if (_result == 0) {

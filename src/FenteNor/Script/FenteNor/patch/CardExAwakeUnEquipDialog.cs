@@ -5,8 +5,6 @@ using System.Text;
 using UnityEngine;
 using System.Xml.Xsl;
 using System.Xml.Serialization;
-using ArrowConsts;
-using Master;
 
 public class CardExAwakeUnEquipDialog : MonoBehaviour {
 

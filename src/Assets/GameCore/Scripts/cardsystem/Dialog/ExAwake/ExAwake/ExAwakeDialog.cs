@@ -25,13 +25,13 @@ public class ExAwakeDialog : DialogBase
 	{
 		switch(dialogInfo.Type)
 		{
-		case DialogInfo.EX_AWAKE_INFO://確認のみ
+		case DialogManager.TYPE_OK://確認のみ
 			m_buttonYes.SetActive(false);
 			m_buttonNo.SetActive(false);
 			m_titleText.Text = GameString.GetString("CARD_EX_AWAKE_ITEM_DIALOG_TITLE");
 			m_confirmText.gameObject.SetActive(false);
 			break;
-		case DialogInfo.EX_AWAKE_DETACH://野生解放剥がし
+		case DialogManager.TYPE_YESNO://野生解放剥がし
 			m_buttonOK.SetActive(false);
 			m_titleText.Text = GameString.GetString("CARD_EX_AWAKE_DETACH_DIALOG_TITLE");
 			m_confirmText.Text = string.Format("{0}\n{1}", GameString.GetString("CARD_EX_AWAKE_DETACH_DIALOG"), GameString.GetString("CARD_EX_AWAKE_DETACH_DIALOG_NOTICE"));
@@ -74,26 +74,26 @@ public class ExAwakeDialog : DialogBase
 	}
 	
 	private void OnNoButtonPressed(){
-		if(state == (int)DIALOG_STATE.OPEN || state == (int)DIALOG_STATE.OPENING)
+		if(state == STATE_WAIT || state == STATE_OPEN)
 		{
-			CloseWindow((int)GameCoreMessageDialog.ResultType.RESULT_CANCEL);
+			CloseWindow(DialogManager.RESULT_NO);
 		}
 	}
 	
 	private void OnOKButtonPressed(){
-		CloseWindow((int)GameCoreMessageDialog.ResultType.RESULT_CANCEL);
+		CloseWindow(DialogManager.RESULT_NO);
 	}
 	
 	//ウィンドウを閉じる.
 	private void CloseWindow(int _result)
 	{
-		if(_result == (int)GameCoreMessageDialog.ResultType.RESULT_OK)
+		if(_result == DialogManager.RESULT_YES)
 		{
 			iTween.ScaleTo(window, iTween.Hash("scale", Vector3.zero, "islocal", true, "time", CLOSE_TIME, "oncomplete", "OnCloseWindowComplete", "oncompletetarget", gameObject, "oncompleteparams", _result));
 		}
 		else
 		{
-			ChangeState((int)DIALOG_STATE.CLOSING);
+			ChangeState(STATE_CLOSE);
 			this.result = _result;
 			if( m_fadeObject != null)
 			{
@@ -148,8 +148,8 @@ public class ExAwakeDialog : DialogBase
 
 	private void OnErrorDetachExAwake(int state)
 	{
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)AbstractNetworkAction.ErrorDialogType.RETRY_OR_FATAL, state, delegate (int _result) {
-			if (_result == (int)GameCoreMessageDialog.ResultType.RESULT_FATAL_ERROR)
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, state, delegate (int _result) {
+			if (_result == DialogManager.RESULT_NO)
 			{
 				EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 			}
@@ -170,7 +170,7 @@ public class ExAwakeDialog : DialogBase
 		mana.ReplaceCardInfoByDetachExAwake(baseUserCard);
 		mana.ReOpenExAwakeInfoDialogByDetach(baseUserCard);
 		m_responseUserCardId = baseUserCard.id;
-		if(addPlace == (int)EditCardConst.TYPE.C)
+		if(addPlace == 1/* カード一覧へ */)
 		{
 			if(mana.IsMaterialBox())
 			{
@@ -207,10 +207,10 @@ public class ExAwakeDialog : DialogBase
 	/// </summary>
 	private void OnCompleteExAwake(int result)
 	{
-		if (result < (int)ManagerStatus.Success) {
+		if (result < 0) {
 			
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)AbstractNetworkAction.ErrorDialogType.RETRY_OR_FATAL, result, delegate(int _result) {
-				if (_result == (int)GameCoreMessageDialog.ResultType.RESULT_FATAL_ERROR)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) {
+				if (_result == DialogManager.RESULT_NO)
 				{
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				}
@@ -226,7 +226,7 @@ public class ExAwakeDialog : DialogBase
 				mana.PlaySound(EditCardManager.SE.CARD_SELL);
 			}
 			
-			OnCloseWindowComplete((int)GameCoreMessageDialog.ResultType.RESULT_OK);
+			OnCloseWindowComplete(DialogManager.RESULT_YES);
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			var dialogInfo = EL_Singleton<DialogManager>.GetInstance();
 			dialogInfo.SetDialogInfo(1, GameString.GetString("CARD_EX_AWAKE_DETACH_DIALOG_TITLE"), GameString.GetString("CARD_EX_AWAKE_DETACH_COMPLETE_BODY"));
