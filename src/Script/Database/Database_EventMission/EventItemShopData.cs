@@ -1,6 +1,5 @@
 using UnityEngine;
-using DownloadUtility;
-using Consts;
+using static Consts;
 
 // イベントミッションポイント交換所
 public class EventItemShopData : AbstractData
