@@ -272,7 +272,11 @@ public class Consts : MonoBehaviour
 		TOWER_END = TOURNAMENT_CLEAR,
 		AFTER_GAMECLEAR_TUTORIAL = COMPLETE,
 		FIRSTHELPERSELECT = HELPER_SELECT,
+<<<<<<< HEAD
 		ALL_RELEASE_AREA = COMPLETE,
+=======
+		TUTORIAL_32 = EVENT_WIZ_CAT
+>>>>>>> cards
 	}
 
 	// 属性(ATTR_INDEX の並び)
@@ -421,7 +425,8 @@ public class Consts : MonoBehaviour
 		AWAKE,
 		EXP,
 		EXAWAKE,
-		BREAKMANAPLUSLIMIT
+		BREAKMANAPLUSLIMIT,
+		FRIEND = -1		// 別の版のフレンドから貰ったカード (この版のカードには付かない)
 	}
 
 	public enum PRESENT_TYPE

@@ -1407,7 +1407,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		{
 			ExchangeCardAndWarehouseCard();
 		}
-		if (EL_Singleton<WarehouseScene>.GetInstance().GetState() == WarehouseScene.Warehouse.INVENTORY)
+		if (EL_Singleton<WarehouseScene>.GetInstance().GetState() == WarehouseScene.Warehouse.DECK)
 		{
 			RequestCardInfo(onComplete, m_isRefreshCardList);
 		}
@@ -3930,7 +3930,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
         );
     }
 
-    public void RequestStatusViewImageAndShowByClearDeck(EditCardInfo info, System.Action onClose, CardViewType _type) {
+    public void RequestStatusViewImageAndShowByClearDeck(EditCardInfo info, System.Action onClose, CardViewType _type = CardViewType.ONLY_VIEW) {
         if (m_isLoadingCardViewImage || cardStatusWindow != null || State == STATE.SELECT_SCENE)
 		{
 			return;
