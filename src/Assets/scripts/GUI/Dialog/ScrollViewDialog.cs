@@ -1,4 +1,3 @@
-<<<<<<< HEAD
 using System;
 using UnityEngine;
 
@@ -20,24 +19,6 @@ public class ScrollViewDialog : MonoBehaviour
 	}
 
 	private const float TWEEN_TIME = 0.2f;
-=======
-using UnityEngine;
-
-/// <summary>
-/// タイトル・説明文・スクロールする中身を持つダイアログ
-/// </summary>
-public class ScrollViewDialog : MonoBehaviour
-{
-	public enum BUTTON_TYPE
-	{
-		CLOSE,		// 戻るボタンのみ
-		OK,
-		YES_NO,
-	}
-
-	protected const float OPEN_TIME = 0.3f;
-	protected const float CLOSE_TIME = 0.2f;
->>>>>>> cards
 
 	[SerializeField] protected GameObject window;
 	[SerializeField] protected GameObject titleRoot;
@@ -51,7 +32,6 @@ public class ScrollViewDialog : MonoBehaviour
 	[SerializeField] protected EX2D_Button yesButton;
 	[SerializeField] protected EX2D_Button noButton;
 
-<<<<<<< HEAD
 	protected bool m_isTweening = false;
 	// 閉じ終わった時のデリゲート(派生クラスの後始末)
 	protected Action m_onCompleteDelegate = null;
@@ -106,26 +86,6 @@ public class ScrollViewDialog : MonoBehaviour
 		m_onClose = onClose;
 		m_onCloseComplete = onCloseComplete;
 		m_isAutoDestroy = isAutoDestroy;
-=======
-	protected bool m_isTweening;
-	protected System.Action m_onCompleteDelegate;		// 破棄時に呼ばれる
-	private System.Action m_onClose;					// 閉じ終わった時に呼ばれる
-	private System.Action<int> m_onButton;				// ボタンの結果 (DialogManager.RESULT_*)
-	private bool m_isDestroyOnClose = true;
-	private BUTTON_TYPE m_buttonType = BUTTON_TYPE.CLOSE;
-
-	/// <summary>
-	/// 初期化（contents はスクロールする中身）
-	/// </summary>
-	public void Initialize(string titleText, string descriptionText, GameObject contents, System.Action onClose = null, System.Action onComplete = null, bool isDestroyOnClose = true)
-	{
-		m_onClose = onClose;
-		if (onComplete != null)
-		{
-			m_onCompleteDelegate = onComplete;
-		}
-		m_isDestroyOnClose = isDestroyOnClose;
->>>>>>> cards
 
 		title.Text = titleText;
 		titleRoot.SetActive(!string.IsNullOrEmpty(titleText));
@@ -134,7 +94,6 @@ public class ScrollViewDialog : MonoBehaviour
 
 		if (contents != null && contents != swipeRoot)
 		{
-<<<<<<< HEAD
 			contents.transform.parent = swipeRoot.transform;
 			contents.transform.localPosition = Vector3.zero;
 		}
@@ -159,72 +118,26 @@ public class ScrollViewDialog : MonoBehaviour
 	/// <summary>
 	/// 開くアニメーションが終わった時.
 	/// </summary>
-=======
-			contents.transform.parent = scrollList.swipeRoot;
-			contents.transform.localPosition = Vector3.zero;
-		}
-		scrollList.Initialize();
-		SetupButton(m_buttonType);
-		window.SetActive(false);
-	}
-
-	public void SetupButton(BUTTON_TYPE type)
-	{
-		m_buttonType = type;
-		okButton.gameObject.SetActive(type == BUTTON_TYPE.OK);
-		yesButton.gameObject.SetActive(type == BUTTON_TYPE.YES_NO);
-		noButton.gameObject.SetActive(type == BUTTON_TYPE.YES_NO);
-	}
-
-	public void SetButtonCallback(System.Action<int> onButton)
-	{
-		m_onButton = onButton;
-	}
-
-	public void SetWindowLocalScale(Vector3 scale)
-	{
-		window.transform.localScale = scale;
-	}
-
-	public virtual void Open()
-	{
-		window.SetActive(true);
-		m_isTweening = true;
-		SetTouchEnable(false);
-		window.transform.localScale = Vector3.zero;
-		iTween.ScaleTo(window, iTween.Hash("scale", Vector3.one, "time", OPEN_TIME, "easetype", iTween.EaseType.easeOutBack,
-			"oncomplete", "OnCompleteOpenTween", "oncompletetarget", gameObject));
-	}
-
->>>>>>> cards
 	protected virtual void OnCompleteOpenTween()
 	{
 		m_isTweening = false;
 		SetTouchEnable(true);
 	}
 
-<<<<<<< HEAD
 	/// <summary>
 	/// 閉じます.
 	/// </summary>
-=======
->>>>>>> cards
 	public virtual void Close()
 	{
 		m_isTweening = true;
 		SetTouchEnable(false);
-<<<<<<< HEAD
 		iTween.ScaleTo(window, iTween.Hash("scale", Vector3.zero, "time", TWEEN_TIME, "easetype", iTween.EaseType.easeInBack,
-=======
-		iTween.ScaleTo(window, iTween.Hash("scale", Vector3.zero, "time", CLOSE_TIME, "easetype", iTween.EaseType.easeInBack,
->>>>>>> cards
 			"oncomplete", "OnCompleteCloseTween", "oncompletetarget", gameObject));
 	}
 
 	private void OnCompleteCloseTween()
 	{
 		m_isTweening = false;
-<<<<<<< HEAD
 		if (m_onClose != null)
 		{
 			m_onClose();
@@ -235,36 +148,11 @@ public class ScrollViewDialog : MonoBehaviour
 			m_onCloseComplete();
 			m_onCloseComplete = null;
 		}
-=======
-		window.SetActive(false);
-		if (m_onClose != null)
-		{
-			m_onClose();
-		}
-		if (m_isDestroyOnClose)
-		{
-			Destroy(gameObject);
-		}
-	}
-
-	protected virtual void SetTouchEnable(bool isEnable)
-	{
-		backButton.ButtonEnable = isEnable;
-		okButton.ButtonEnable = isEnable;
-		yesButton.ButtonEnable = isEnable;
-		noButton.ButtonEnable = isEnable;
-		scrollList.enabelTouchCollision = isEnable;
-	}
-
-	private void OnDestroy()
-	{
->>>>>>> cards
 		if (m_onCompleteDelegate != null)
 		{
 			m_onCompleteDelegate();
 			m_onCompleteDelegate = null;
 		}
-<<<<<<< HEAD
 		if (m_isAutoDestroy)
 		{
 			Destroy(gameObject);
@@ -331,11 +219,6 @@ public class ScrollViewDialog : MonoBehaviour
 	}
 
 	private void OnPressedButton(int result)
-=======
-	}
-
-	private void OnPressButton(int result)
->>>>>>> cards
 	{
 		if (m_isTweening)
 		{
@@ -344,34 +227,8 @@ public class ScrollViewDialog : MonoBehaviour
 		if (m_onButton != null)
 		{
 			m_onButton(result);
-<<<<<<< HEAD
 			m_onButton = null;
 		}
 		Close();
 	}
-=======
-		}
-		Close();
-	}
-
-	private void OnPressBackButton(EX2D_Button button)
-	{
-		OnPressButton(DialogManager.RESULT_NO);
-	}
-
-	private void OnPressOkButton(EX2D_Button button)
-	{
-		OnPressButton(DialogManager.RESULT_YES);
-	}
-
-	private void OnPressYesButton(EX2D_Button button)
-	{
-		OnPressButton(DialogManager.RESULT_YES);
-	}
-
-	private void OnPressNoButton(EX2D_Button button)
-	{
-		OnPressButton(DialogManager.RESULT_NO);
-	}
->>>>>>> cards
 }
