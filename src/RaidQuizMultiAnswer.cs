@@ -114,7 +114,8 @@ public class RaidQuizMultiAnswer : CustomBehaviour
         None = 0,
         Correct,
         Incorrect,
-        NotAnswer
+        NotAnswer,
+        ERROR = -1
     }
 
     private RESULT m_quizResult = RESULT.None;

@@ -184,6 +184,7 @@ public class RaidQuizQTEBase : CustomBehaviour
 		Correct,     // 正解
         Incorrect,   // 不正解
         NotAnswer,   // 未回答
+        ERROR = -1,  // 出題できない
     }
 
     // ---OnDestroy----

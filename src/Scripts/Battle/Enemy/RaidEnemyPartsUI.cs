@@ -43,11 +43,11 @@ public class RaidEnemyPartsUI : CustomBehaviour
 		attrLSprite.gameObject.SetActive(false);
         switch (attr)
         {
-            case (int)CollectDefine.E_CLT_ELEMENT.FIRE: attrFSprite.gameObject.SetActive(true); break;
-            case (int)CollectDefine.E_CLT_ELEMENT.THUNDER: attrTSprite.gameObject.SetActive(true); break;
-            case (int)CollectDefine.E_CLT_ELEMENT.WATER: attrWSprite.gameObject.SetActive(true); break;
-            case (int)CollectDefine.E_CLT_ELEMENT.DARK: attrDSprite.gameObject.SetActive(true); break;
-            case (int)CollectDefine.E_CLT_ELEMENT.LIGHT: attrLSprite.gameObject.SetActive(true); break;
+            case (int)Consts.ELEMENT.FIRE: attrFSprite.gameObject.SetActive(true); break;
+            case (int)Consts.ELEMENT.THUNDER: attrTSprite.gameObject.SetActive(true); break;
+            case (int)Consts.ELEMENT.WATER: attrWSprite.gameObject.SetActive(true); break;
+            case (int)Consts.ELEMENT.DARK: attrDSprite.gameObject.SetActive(true); break;
+            case (int)Consts.ELEMENT.LIGHT: attrLSprite.gameObject.SetActive(true); break;
             default: attrFSprite.gameObject.SetActive(true); break;
         }
     }

@@ -4085,7 +4085,7 @@ public class RaidEnemy : RaidBaseCharacter
                     break;
                 }
                 if (playerCameraMotionID == BTLCAMERA_MOTIONID.None ||
-                    playerCameraMotionID >= BTLCAMERA_MOTIONID.MAX)
+                    playerCameraMotionID >= BTLCAMERA_MOTIONID.Max)
                 {
                     break;
                 }
@@ -4828,7 +4828,7 @@ public class RaidEnemy : RaidBaseCharacter
                 {
                     break;
                 }
-                yield return new WaitForSeconds(supportPlayerRecoverDelay / RaidManager.BATTLE_TARGET_FPS);
+                yield return new WaitForSeconds(supportPlayerRecoverDelay / RaidBattleConstants.BATTLE_TARGET_FPS);
                 if (EL_Singleton<DeckManager>.IsValid())
                 {
                     int supportRecoverType = 31;
@@ -4847,7 +4847,7 @@ public class RaidEnemy : RaidBaseCharacter
                 {
                     break;
                 }
-                yield return new WaitForSeconds(supportMemberResurrectionDelay / RaidManager.BATTLE_TARGET_FPS);
+                yield return new WaitForSeconds(supportMemberResurrectionDelay / RaidBattleConstants.BATTLE_TARGET_FPS);
                 if (EL_Singleton<DeckManager>.IsValid())
                 {
                     int supportMemResurrectionTiming = 31;
@@ -4875,7 +4875,7 @@ public class RaidEnemy : RaidBaseCharacter
                 {
                     break;
                 }
-                yield return new WaitForSeconds(supportMemRevDelay / RaidManager.BATTLE_TARGET_FPS);
+                yield return new WaitForSeconds(supportMemRevDelay / RaidBattleConstants.BATTLE_TARGET_FPS);
                 if (EL_Singleton<DeckManager>.IsValid())
                 {
                     int supportMemRevDirectType = 31;
@@ -4902,7 +4902,7 @@ public class RaidEnemy : RaidBaseCharacter
                 {
                     break;
                 }
-                yield return new WaitForSeconds(supportRevMultiDelay / RaidManager.BATTLE_TARGET_FPS);
+                yield return new WaitForSeconds(supportRevMultiDelay / RaidBattleConstants.BATTLE_TARGET_FPS);
                 BattleUI btui = EL_Singleton<GameManager>.I.GetBattleUI();
                 if (btui != null)
                 {

@@ -226,9 +226,9 @@ public class RaidEnemyEventInfo : MonoBehaviour
             string effectPrefabStr = null;
             switch (_attr)
             {
-                case (int)CollectDefine.E_CLT_ELEMENT.FIRE:  effectPrefabStr = element.effectPathFire; break;
-                case (int)CollectDefine.E_CLT_ELEMENT.WATER: effectPrefabStr = element.effectPathWater; break;
-                case (int)CollectDefine.E_CLT_ELEMENT.THUNDER: effectPrefabStr = element.effectPathThunder; break;
+                case (int)Consts.ELEMENT.FIRE:  effectPrefabStr = element.effectPathFire; break;
+                case (int)Consts.ELEMENT.WATER: effectPrefabStr = element.effectPathWater; break;
+                case (int)Consts.ELEMENT.THUNDER: effectPrefabStr = element.effectPathThunder; break;
             }
 
             if (string.IsNullOrEmpty(effectPrefabStr))
@@ -327,9 +327,9 @@ public class RaidEnemyEventInfo : MonoBehaviour
         string effectPrefabStr = string.Empty;
         switch (m_enemy.GetAttr())
         {
-            case (int)CollectDefine.E_CLT_ELEMENT.FIRE:    effectPrefabStr = element.effectPathFire; break;
-            case (int)CollectDefine.E_CLT_ELEMENT.WATER:   effectPrefabStr = element.effectPathWater; break;
-            case (int)CollectDefine.E_CLT_ELEMENT.THUNDER: effectPrefabStr = element.effectPathThunder; break;
+            case (int)Consts.ELEMENT.FIRE:    effectPrefabStr = element.effectPathFire; break;
+            case (int)Consts.ELEMENT.WATER:   effectPrefabStr = element.effectPathWater; break;
+            case (int)Consts.ELEMENT.THUNDER: effectPrefabStr = element.effectPathThunder; break;
         }
 
         //エフェクト生成

@@ -171,7 +171,8 @@ public class RaidQuizChangeChara : CustomBehaviour
 		None,
 		Correct,
 		Incorrect,
-		NotAnswer
+		NotAnswer,
+		ERROR = -1
 	}
 
 	[SerializeField]
