@@ -33,7 +33,7 @@ public class RaidTargetChara : CustomBehaviour {
     /// <param name="isBlank">枠が隠れているかどうか</param>
     /// <param name="targetIndex">枠の場所の番号</param>
     /// <param name="onClickTargetChara">クリック時のイベント処理</param>
-	public void Initialize(string targetCh, string correctCh, bool isBlank, int targetIndex, System.Action<RaidTargetChara> onClickTargetChara, bool isOwn)
+	public void Initialize(string targetCh, string correctCh, bool isBlank, int targetIndex, System.Action<RaidTargetChara> onClickTargetChara, bool isOwn = false)
     {
         m_isBlank = isBlank;
         m_isBlankAtFirst = isBlank;

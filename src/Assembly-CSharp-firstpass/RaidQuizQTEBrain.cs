@@ -68,7 +68,7 @@ public class RaidQuizQTEBrain : RaidQuizQTEBase
     if ((UnityEngine.Object) this.m_raidSound != (UnityEngine.Object) null)
     {
       UnityEngine.Object.Destroy((UnityEngine.Object) ((Component) this.m_raidSound).gameObject);
-      this.m_raidSound = (RaidSoundManager) null;
+      this.m_raidSound = (RaidSound) null;
     }
     RaidWebSocket webSocket = RaidManager.I.GetWebSocket();
     if (!((UnityEngine.Object) webSocket != (UnityEngine.Object) null))
@@ -142,7 +142,7 @@ public class RaidQuizQTEBrain : RaidQuizQTEBase
         this.m_seHandleSlow = this.m_raidSound.PlaySE(SoundManager.SE.RaidQuizSlow, false, 0.0f);
         this.m_raidSound.ChangeBgmVolume(0.2f, 3f);
         if (this.m_isChangeBgmPitch)
-          this.m_raidSound.ChangeBgmPitch(this.BGM_CHANGE_PITCH_VALUE, 1.2f);
+          this.m_raidSound.ChangeBgmPitch(BGM_CHANGE_PITCH_VALUE, 1.2f);
         this.SetupDeltaRate(this.m_slowRate);
         this.AttachCustomBlur();
         this.UpdateEnemyMotion();

@@ -97,6 +97,12 @@ public class CustomBehaviour : MonoBehaviour
 		m_gameState--;
 	}
 
+	/// <summary>状態を変える</summary>
+	public void SetState(int state)
+	{
+		m_gameState = state;
+	}
+
 	public void Sleep()
 	{
 		enabled = false;

@@ -524,7 +524,7 @@ public class RaidQuizQTEBase : CustomBehaviour
 
         // 効果音再生
         SoundManager soundManager = EL_Singleton<SoundManager>.GetInstance();
-        int seHandleOk1 = soundManager.PlaySE(SoundManager.SE.OK_1, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
+        soundManager.PlaySE(SoundManager.SE.OK_1, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
     }
 
     // UIエフェクトを表示する処理 (不正解)
@@ -540,7 +540,7 @@ public class RaidQuizQTEBase : CustomBehaviour
 
         // 効果音再生
         SoundManager soundManager = EL_Singleton<SoundManager>.GetInstance();
-        int seHandleNg = soundManager.PlaySE(SoundManager.SE.NG, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
+        soundManager.PlaySE(SoundManager.SE.NG, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
     }
 
     // 指定したアニメーションの全クリップの再生速度を指定した値にします
@@ -843,7 +843,7 @@ public class RaidQuizQTEBase : CustomBehaviour
     // 高解像度端末の時に背景スプライトの横幅を調整する
     protected void AdjustWideTabletResolution(exSprite leftBG, exSprite rightBG)
     {
-        if (Utils.getAndroidScreenType() == AppAndroidUtility.ScreenType.HIGHRESO_DEVICE)
+        if (Utils.getAndroidScreenType() == Utils.AndroidScreenType.AndroidScreenType_4_3)
         {
             leftBG.scale = new Vector2(1.2f, 1.0f);
             leftBG.offset = new Vector2(-194.0f, 0.0f);

@@ -1053,7 +1053,7 @@ public class RaidQuizQTEMemory : RaidQuizQTEBase {
         bool isCorrect = Mathf.CeilToInt(tmpTotalMemberParam) >= m_correctThreshold;
         if(setQuizResult == true)
         {
-            SetQuizResult(isCorrect == false ? RESULT.InCorrect : RESULT.Correct);
+            SetQuizResult(isCorrect == false ? RESULT.Incorrect : RESULT.Correct);
         }
         else
         {
