@@ -37,7 +37,7 @@ public class RaidBattleTurnListItem : ScrollListItem
             m_CharaIcon.transform.localScale = Vector3.one;
         }
 
-        CardIconBase.SetupInfo cardIconData = new CardIconBase.SetupInfo();
+        SetupInfo cardIconData = new SetupInfo();
         cardIconData.rarity = data.cardRarity;
         cardIconData.elem = data.cardAttr;
         cardIconData.subElem = data.cardSubAttr;             
