@@ -387,7 +387,8 @@ public class Consts : MonoBehaviour
 		S_PLUS,
 		SS,
 		SS_PLUS,
-		L
+		L,
+		IDOL		// アイドル(SPスキルは強化後のものがそろって有効)
 	}
 
 	public enum BREED_TYPE
@@ -482,6 +483,14 @@ public class Consts : MonoBehaviour
 	{
 		NONE,
 		REGIST_DEATH
+	}
+
+	// クエストの種類(QuestRetryData.questType)
+	public enum QUEST_TYPE
+	{
+		MAN = 1,		// 通常クエスト
+		DUNGEON = 2,	// イベントダンジョン
+		QUICK = 3		// クイッククエスト(もう一度なし)
 	}
 
 	public enum EVENT_QUEST_TYPE

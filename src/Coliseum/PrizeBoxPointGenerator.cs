@@ -182,8 +182,7 @@ public class PrizeBoxPointGenerator : MonoBehaviour
 				result,
 				delegate(int _result)
 				{
-				},
-				DialogManager.ControlMask.Off
+				}
 			);
 			return;
 		}

@@ -336,8 +336,7 @@ public class PrizeBoxResult : MonoBehaviour
 					{	// 再試行
 						this.LoadStatusTexture();
 					}
-				},
-				DialogManager.ControlMask.Off
+				}
 			);
 		}
 		else

@@ -8,6 +8,9 @@
 //   M4u                      M4u (MVVM for Unity)    (PlayersStatus.cs)
 //   RSG                      RSG Promise library     (QuestEventMediator.cs)
 //   MadLevelManager          Mad Level Manager       (Card.cs of PelraLio)
+//   ExtensionMethods         extension-method library (PointRewardEventResult.cs)
+//   ExTables                 table library            (PointRewardEventResult.cs)
+//   PandoraTables.Tables     generated master tables  (MarelessReverieFacilityData.cs, MarelessReverieFacilityModel.cs)
 namespace ExitGames.Client.Photon { public static class PhotonMarker { } }
 namespace SimpleJSON { public static class SimpleJSONMarker { } }
 namespace SimpleJson { public static class SimpleJsonMarker { } }
@@ -16,3 +19,6 @@ namespace Boomlagoon.JSON { public static class BoomlagoonJSONMarker { } }
 namespace M4u { public static class M4uMarker { } }
 namespace RSG { public static class RSGMarker { } }
 namespace MadLevelManager { public static class MadLevelManagerMarker { } }
+namespace ExtensionMethods { public static class ExtensionMethodsMarker { } }
+namespace ExTables { public static class ExTablesMarker { } }
+namespace PandoraTables.Tables { public static class PandoraTablesMarker { } }

@@ -72,7 +72,7 @@ public class EVEEventResultGetItemData : AbstractData
         type = getJsonIntField(jsonObj, TYPE, 0);
         itemCount = getJsonIntField(jsonObj, COUNT, 0);
 
-        if (type == (int)Consts.GetRewardFromExchangeUtil.REWARD_TYPE.CHARA_CARD)
+        if (type == (int)Consts.PRESENT_TYPE.CARD)
         {
             if (jsonObj.HasField("card"))
             {
@@ -91,12 +91,12 @@ public class EVEEventResultGetItemData : AbstractData
     {
         if (i % 2 == 0)
         {
-            type = (int)Consts.GetRewardFromExchangeUtil.REWARD_TYPE.MONEY;
+            type = (int)Consts.PRESENT_TYPE.MONEY;
             itemCount = 1000 + i * 1000;
         }
         else
         {
-            type = (int)Consts.GetRewardFromExchangeUtil.REWARD_TYPE.CHARA_CARD;
+            type = (int)Consts.PRESENT_TYPE.CARD;
             itemCount = 1;
             cardData = new CardData();
             cardData.SetCardData(EL_Singleton<GameManager>.GetInstance().GetUserDeck(0)[0]);

@@ -1905,7 +1905,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
     private void BackToQuestSelect()
     {
         GameObject dialogPrefab = Instantiate(Resources.Load("Prefabs/System/Dialog")) as GameObject;
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogTriggerData.Type.OK, null, GameString.GetString("COOP2P_ROOM_NETWORK_DISCONECTED"));
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("COOP2P_ROOM_NETWORK_DISCONECTED"));
 
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((_result) =>
@@ -1935,7 +1935,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
 
         GameObject dialogPrefab = Instantiate(Resources.Load("Prefabs/System/Dialog")) as GameObject;
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogTriggerData.Type.OK, null, GameString.GetString("COOP2P_QUEST_NETWORK_DICCONECTED"));
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("COOP2P_QUEST_NETWORK_DICCONECTED"));
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using SkillData = SkillSetSkillData.SkillData;
 
 public class FacilityAreaAwakeDialog : CardAwakeDialog 
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using SkillData = SkillSetSkillData.SkillData;
 
 public class AreaAwakeFacilityManager : MonoBehaviour
 {

@@ -53,6 +53,7 @@ public class FaderManager : EL_Singleton<FaderManager>
 	private ParticleSystem m_KonyLoadingEffect = null;
 	private GameObject m_KonyBG = null;
 	private GameObject m_EventLoading = null;
+	private Consts.EVENT_AREA_TYPE m_SupportEventAreaType = Consts.EVENT_AREA_TYPE.NONE;
 
 	public NowLoading NowLoading
 	{
@@ -310,6 +311,14 @@ public class FaderManager : EL_Singleton<FaderManager>
 		}
 	}
 
+	/// <summary>
+	/// イベント用ローディングを出しているイベントエリアの種類.
+	/// </summary>
+	public void SetSupportEventAreaType(Consts.EVENT_AREA_TYPE type)
+	{
+		m_SupportEventAreaType = type;
+	}
+
 	public void ClearEventLoadingExtensionObj()
 	{
 		if(m_EventLoading != null)
@@ -317,5 +326,6 @@ public class FaderManager : EL_Singleton<FaderManager>
 			Destroy(m_EventLoading);
 		}
 		m_EventLoading = null;
+		m_SupportEventAreaType = Consts.EVENT_AREA_TYPE.NONE;
 	}
 }

@@ -90,7 +90,7 @@ public class GachaEvent_10Card : MonoBehaviour {
 			Utils.DeactivateChildren(m_lightA[i], (user_card.cardData.rarity >= (int)Consts.RARITY.A));
 
 			//Bライト表示設定
-			Utils.DeactivateChildren(m_lightB[i], (user_card.cardData.rarity >= (int)Consts.RARITY.AA));
+			Utils.DeactivateChildren(m_lightB[i], (user_card.cardData.rarity >= (int)Consts.RARITY.A_PLUS));
 
 			{
 				//	LL表示

@@ -71,7 +71,7 @@ public class WorldArea : IWorldArea
         bool isNewObjActive = false;
         var playerStatus = EL_Singleton<PlayersStatus>.GetInstance();
 
-        var allReleaseTutorial = (playerStatus.GetTutorialId() >= (int)MasterTDInfo.TUTORIAL_DATA.TUTORIAL_ID.ALL_RELEASE_AREA);
+        var allReleaseTutorial = (playerStatus.GetTutorialId() >= Consts.TUTORIAL_ID.COMPLETE);
         var allReleaseFlag     = (UserStatusData.RELEASE_ALLAREA_STATUS.ON == playerStatus.releaseAllAreaStatus);
         var isExceptionAreaOpen = (allReleaseTutorial && allReleaseFlag);
 
@@ -145,7 +145,7 @@ public class WorldArea : IWorldArea
                 {
                     var playerStatus = EL_Singleton<PlayersStatus>.GetInstance();
 
-                    var allReleaseTutorial = (playerStatus.GetTutorialId() >= (int)MasterTDInfo.TUTORIAL_DATA.TUTORIAL_ID.ALL_RELEASE_AREA);
+                    var allReleaseTutorial = (playerStatus.GetTutorialId() >= Consts.TUTORIAL_ID.COMPLETE);
                     var allReleaseFlag = (UserStatusData.RELEASE_ALLAREA_STATUS.ON == playerStatus.releaseAllAreaStatus);
                     var isExceptionAreaOpen = (allReleaseTutorial && allReleaseFlag);
                     button_icon.ButtonEnable = (_isEnable == true && onPressDelegate != null && isExceptionAreaOpen);

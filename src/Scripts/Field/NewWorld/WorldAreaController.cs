@@ -105,7 +105,7 @@ public class WorldAreaController : IWorldArea
         bool isNewObjActive  = false;
         var playerStatus = EL_Singleton<PlayersStatus>.GetInstance();
 
-        var allReleaseTutorial = (playerStatus.GetTutorialId() >= (int)MasterTDInfo.TUTORIAL_DATA.TUTORIAL_ID.ALL_RELEASE_AREA);
+        var allReleaseTutorial = (playerStatus.GetTutorialId() >= Consts.TUTORIAL_ID.COMPLETE);
         var allReleaseFlag     = (UserStatusData.RELEASE_ALLAREA_STATUS.ON == playerStatus.releaseAllAreaStatus);
         var isExceptionAreaOpen = (allReleaseTutorial && allReleaseFlag);
 
@@ -158,7 +158,7 @@ public class WorldAreaController : IWorldArea
                 {
                     var playerStatus = EL_Singleton<PlayersStatus>.GetInstance();
 
-                    var allReleaseTutorial = (playerStatus.GetTutorialId() >= (int)MasterTDInfo.TUTORIAL_DATA.TUTORIAL_ID.ALL_RELEASE_AREA);
+                    var allReleaseTutorial = (playerStatus.GetTutorialId() >= Consts.TUTORIAL_ID.COMPLETE);
                     var allReleaseFlag     = (UserStatusData.RELEASE_ALLAREA_STATUS.ON == playerStatus.releaseAllAreaStatus);
                     var isExceptionAreaOpen= (allReleaseTutorial && allReleaseFlag);
                     m_buttonIconOn.ButtonEnable = (isEnable == true && onPressDelegate != null && isExceptionAreaOpen);

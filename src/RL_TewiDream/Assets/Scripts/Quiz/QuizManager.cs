@@ -2918,7 +2918,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                         // ダミーボスの無限湧き出し対策
                         // 出現数と上限出現数が同じ場合は出現数をクリアして無限湧きを防ぐ
                         QuizOverrideOption overrideOption = gameMan.GetQuizOverrideOption();
-                        if ((overrideOption != null) && (overrideOption.immortal == (int)BossBattleData.OverrideImmortalType.SECURITY_MODE))
+                        if ((overrideOption != null) && (overrideOption.immortal == 2))
                         {
                             int m_appear_num = 0;
                             for (int q_i = 0, q_l = quizInfoList.Length; q_i < q_l; q_i++)

@@ -82,7 +82,7 @@ public class RaidSceneRanking : MonoBehaviour {
 	private void loadRankingImgComplete( int result, Texture2D[] textureArray )
 	{
 		if (result < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorData.TYPE.RESOURCE_REQUEST, result, 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, 
 			                                                                   (int _result )=>{
 				if( _result == 0 ) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);

@@ -622,7 +622,7 @@ public class EVEEventAreaManager : AssetBundleAreaManager
                        if (faderManager.GetEventLoading() == null)
                        {
                            GameObject eventLoadingObj = UnityEngine.Object.Instantiate(m_LoadingEffectDict[tmpEffectKey].Resource) as GameObject;
-                           faderManager.SetSupportEventAreaType(EventAreaType.EVE);
+                           faderManager.SetSupportEventAreaType(Consts.EVENT_AREA_TYPE.EVE);
                            faderManager.SetEventLoadingExtensionObj(eventLoadingObj);
                        }
                    }

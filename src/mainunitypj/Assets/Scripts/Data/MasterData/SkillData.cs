@@ -281,6 +281,14 @@ public class SkillData : AbstractData
         /// <summary>スキルの種類の最大値。</summary>
         Max,
         Invalid = 129,
+        /// <summary>クリスタル付与(param～param3 が超覚醒のHP・攻撃・防御の強化枠)</summary>
+        CrystalUp,
+        /// <summary>超覚醒付与: HP上限継続</summary>
+        HPUpperContinuous,
+        /// <summary>超覚醒付与: HP上限継続2</summary>
+        HPUpperContinuous2,
+        /// <summary>超覚醒付与: 第二覚醒スキル</summary>
+        SecondAwakeSkill,
         /// <summary>行動をコピー (CopyAction の別名)</summary>
         COPY_MAGIC = CopyAction
     }

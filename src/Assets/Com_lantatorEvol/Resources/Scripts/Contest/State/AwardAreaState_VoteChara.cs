@@ -54,7 +54,7 @@ public class AwardAreaState_VoteChara : AwardAreaState
           {
             RequestPriseAction();
           }
-        } , GameDefine.User.ID.ALL );
+        } );
       return;
     }
 

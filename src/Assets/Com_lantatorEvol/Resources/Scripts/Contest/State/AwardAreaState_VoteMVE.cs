@@ -43,7 +43,7 @@ public class AwardAreaState_VoteMVE : AwardAreaState
           {
             RequestPriseAction();
           }
-        } , GameDefine.User.ID.ALL );
+        } );
 
       return;
     }

@@ -50,7 +50,7 @@ public class AwardAreaState_VoteVoice : AwardAreaState
             // 再接続
             RequestPriseAction();
           }
-        } , GameDefine.User.ID.ALL );
+        } );
       return;
     }
 

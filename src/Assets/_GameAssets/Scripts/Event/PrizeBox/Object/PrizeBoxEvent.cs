@@ -46,7 +46,7 @@ public class PrizeBoxEvent : MonoBehaviour
 
 	private void ResizeDoor()
 	{
-		if (Utils.getAndroidScreenType() == AndroidScreenType.KitKat)
+		if (Utils.getAndroidScreenType() == Utils.AndroidScreenType.KitKat)
 		{
 			this.door_locator.localScale *= 1.2f;
 		}

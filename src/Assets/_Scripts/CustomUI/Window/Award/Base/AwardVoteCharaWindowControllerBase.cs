@@ -867,7 +867,7 @@ public class AwardVoteCharaWindowControllerBase : AbstractAwardWindowController
 				Texture2D tmp = EL_Singleton<AwardResourceDataManager>.I.GetTexture(Cards.GetImagePath(data.CharaThumbnailPath));
 				var setup_info = new SetupInfo
 				{
-					rarity = (int)ELConst.RARITIES.ORIGINAL
+					rarity = Consts.RARITY_C
 					, elem = data.MainAttrIndex
 					, subElem = -1
 				};
@@ -882,7 +882,7 @@ public class AwardVoteCharaWindowControllerBase : AbstractAwardWindowController
 
 				var setup_info = new SetupInfo
 				{
-					rarity = (int)ELConst.RARITIES.ORIGINAL
+					rarity = Consts.RARITY_C
 					, elem = -1
 					, subElem = -1
 				};
@@ -992,7 +992,7 @@ public class AwardVoteCharaWindowControllerBase : AbstractAwardWindowController
 
 			SetupInfo setupInfo = new SetupInfo
 			{
-				rarity = (int)ELConst.RARITIES.ORIGINAL
+				rarity = Consts.RARITY_C
 				, elem = CurrentViewCharaList[i].MainAttrIndex
 				, subElem = -1
 			};

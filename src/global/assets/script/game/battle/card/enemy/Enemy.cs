@@ -410,6 +410,7 @@ public partial class Enemy : Character
     }
     public enum BuffType
     {
+        Unknown = -1,
         Guard,
         AttackCounter,
         SkillCounter,

@@ -95,7 +95,7 @@ public class CollectPieceOfWishEventResult : PointResultBase
         m_clearBonusPoint.Commit();
 
 
-        if (m_actScoreQuestData.resultEventType == EventData.EVENT_TYPE.COLLECT_VARIOUS_PIECE)
+        if (m_actScoreQuestData.resultEventType == (int)QuestData.AdditionalEventType.CollectVariousPiece)
         {
 
 
