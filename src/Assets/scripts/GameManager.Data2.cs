@@ -77,6 +77,8 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	// 共闘
 	private RaidAreaData m_raidAreaData;
+	// 地域コロシアム(ワールドのレイドエリアの開放演出)
+	private DataRequestAction.RaidAreaData m_worldRaidAreaData;
 	private GameObject m_RaidAreaAsset;
 	private GameObject m_RaidAreaAssetGD;
 	private RaidAnimEventData m_raidAnimEvData;
@@ -133,7 +135,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	//--------------------------------------------------------------
 	#region accessor
 
-	public RaidAreaData GetRaidAreaData()							{ return m_raidAreaData; }
+	public DataRequestAction.RaidAreaData GetRaidAreaData()			{ return m_worldRaidAreaData; }
 	public RaidAnimEventData GetRaidAnimEvData()					{ return m_raidAnimEvData; }
 	public int GetBeginnerMissionIconAssetVer()						{ return m_beginnerMissionIconAssetVer; }
 	public void SetBeginnerMissionClearCount(int count)				{ m_beginnerMissionClearCount = count; }

@@ -303,6 +303,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		pvnEvPresent = data.pvnEventPresent;
 		m_pvnEndingTalkData = data.pvnEventEndingTalk;
 		m_goldDungeonAreaData = data.goldDungeonAreaData;
+		m_worldRaidAreaData = data.raidAreaData;
 		m_eventPortalAreaData = data.eventPortalAreaData;
 
 		m_worldDownloadInfo.worldMap = data.worldImage;

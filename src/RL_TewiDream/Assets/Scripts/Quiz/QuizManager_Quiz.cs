@@ -174,7 +174,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 	}
 
 	//!< 複数回答クイズ(スペシャルスキル)の問題.
-	public void SetMultiAnswerQuizDataList(ArrayList list)
+	public void SetMultiAnswerQuizDataList(List<MultiAnswerQuizData> list)
 	{
 		m_multiAnswerQuizStack = list != null ? new ArrayList(list) : new ArrayList();
 	}

@@ -12,6 +12,8 @@ public class UserExAwakeInfo : AbstractData
 	{
 		public int id;
 		public SkillData awakeSkill;
+		//!< 援護キャラ(全てのスキルが同じものを参照する)
+		public ExAwakeSupporterData exAwakeSupporter;
 	}
 
 	public List<UserExAwakeSkill> userExAwakeSkillList = new List<UserExAwakeSkill>();
@@ -23,12 +25,19 @@ public class UserExAwakeInfo : AbstractData
 		{
 			return;
 		}
+		ExAwakeSupporterData exAwakeSupporter = null;
+		if (jsonObject.HasField("exAwakeSupporter"))
+		{
+			exAwakeSupporter = new ExAwakeSupporterData();
+			exAwakeSupporter.json2Data(jsonObject.GetField("exAwakeSupporter"));
+		}
 		foreach (JSONObject skillJson in jsonObject.GetField("skills").list)
 		{
 			UserExAwakeSkill skill = new UserExAwakeSkill();
 			skill.id = getJsonIntField(skillJson, "id", 0);
 			skill.awakeSkill = new SkillData();
 			skill.awakeSkill.json2Skill(skillJson);
+			skill.exAwakeSupporter = exAwakeSupporter;
 			userExAwakeSkillList.Add(skill);
 		}
 	}

@@ -287,7 +287,7 @@ public class WorldManager : EL_Singleton<WorldManager> {
 		for( int i = 0; i < m_areaDataList.Count; i++ ) {
 			AreaData data = (AreaData)m_areaDataList[i];
 			//初ゴールドエリアは除外する
-			if( data.state == (int)Consts.PROGRESS.CLOSED && data.id != Consts.getAreaID(Consts.AREA_INDEX.Torricca) ) {
+			if( data.state == (int)Consts.PROGRESS.NEW && data.id != Consts.getAreaID(Consts.AREA_INDEX.Torricca) ) {
 				// NEW WORLD AREAイベント用のデータを作る
 				WorldEvent.EventData area_data = new WorldEvent.EventData();
 				area_data.state = (Consts.PROGRESS)data.state;
@@ -296,7 +296,7 @@ public class WorldManager : EL_Singleton<WorldManager> {
 				m_event_area_data_list.Add( area_data );
 			}
 
-			if(data.state >= (int)Consts.PROGRESS.GET) {
+			if(data.state >= (int)Consts.PROGRESS.NEW) {
 				EL_Singleton<AchievementManager>.GetInstance().UnlockAreaAchievement(data.id);
 			}
 
@@ -836,7 +836,7 @@ public class WorldManager : EL_Singleton<WorldManager> {
 			Consts.PROGRESS currState = (Consts.PROGRESS)( areaData == null ? 0 : areaData.state );
 			Consts.PROGRESS nextState = (Consts.PROGRESS)( nextAreaData == null ? 0 : nextAreaData.state );
 
-			if( currState < Consts.PROGRESS.GET || nextState > Consts.PROGRESS.WAITING ) {
+			if( currState < Consts.PROGRESS.NEW || nextState > Consts.PROGRESS.LOCKED ) {
 				continue;
 			}
 

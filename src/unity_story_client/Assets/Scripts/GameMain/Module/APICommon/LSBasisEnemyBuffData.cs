@@ -99,7 +99,6 @@ public class LSBasisEnemyBuffDataManager
             return;
         }
 
-        List<Enemy> setupEnemyList = new List<Enemy>();
         foreach(var data in lsDataList)
         {
             if(data.enemyIndex < 0 || enemys.Length <= data.enemyIndex || enemys[data.enemyIndex] == null)
@@ -107,20 +106,10 @@ public class LSBasisEnemyBuffDataManager
                 continue;
             }
 
-            var enemy = enemys[data.enemyIndex];
-            enemy.SetupBuff((Enemy.BuffType)data.type, data.value, data.valueType, data.attr, data.turn,
+            // バフによる効果は EnemyManager.ApplyBuffParam で反映させる
+            enemys[data.enemyIndex].SetupBuff((Enemy.BuffType)data.type, data.value, data.valueType, data.attr, data.turn,
                 data.skillId, data.value2, data.value3, data.value4, data.value5, data.value6,
                 data.initTurn, data.isAllBarrier);
-            if(!setupEnemyList.Contains(enemy))
-            {
-                setupEnemyList.Add(enemy);
-            }
-        }
-
-        // バフによる効果を反映させる
-        foreach(var enemy in setupEnemyList)
-        {
-            enemy.ApplyBuffParam(true);
         }
     }
 }
