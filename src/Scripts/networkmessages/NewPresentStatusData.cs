@@ -1,5 +1,4 @@
 using EL;
-using Network;
 
 public class NewPresentStatusData
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 public static class CardVoiceConsts {
 
     public enum Type {
-        Quest,
+        ROUTINE,
         UI,
     }
 

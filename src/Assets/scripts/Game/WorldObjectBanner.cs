@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;//Action<>
-using GameBasic;
-using AppCustom;
 using SimpleJson;
 
 public class WorldObjectBannerController : MonoBehaviour {

@@ -663,7 +663,7 @@ public class TalkStoryManager : EL_Singleton<TalkStoryManager>
         dl_image_index_scale_dic = new Dictionary<int, Vector3>();
 
         obj_launcher.SetActive(true);
-        if (PlayersStatus.TutorialId.Completed == PlayersStatus.GetInstance().GetTutorialId())
+        if (Consts.TUTORIAL_ID.COMPLETE == PlayersStatus.GetInstance().GetTutorialId())
         {
             obj_launcher.SetActive(false);
             PlayersStatus.GetInstance().SetAutoPlayTalk(0);

@@ -185,7 +185,7 @@ public class AwakeSkillUtils
 	/// <returns></returns>
 	public static int GetPartyAttackUpValue(SkillData skill, int targetAttr)
 	{
-		if (skill.type != (int)SkillData.AwakeType.SSSkillRaiseChargeYourTribe && skill.type != (int)SkillData.AwakeType.AtkRaiseYourTribe)
+		if (skill.type != (int)SkillData.AwakeType.QuizDifficultyAndPartyAtkDown && skill.type != (int)SkillData.AwakeType.PartyAttackUp)
 		{
 			return 0;
 		}
@@ -231,7 +231,7 @@ public class AwakeSkillUtils
 	/// <returns></returns>
 	public static int GetPartyHealthUpValue(SkillData skill, int targetAttr)
 	{
-		if (skill.type != (int)SkillData.AwakeType.HPRaiseYourTribe)
+		if (skill.type != (int)SkillData.AwakeType.PartyHealthUp)
 		{
 			return 0;
 		}
@@ -277,7 +277,7 @@ public class AwakeSkillUtils
 	/// <returns></returns>
 	public static int GetBreedAttackUpValue(SkillData skill, int targetBreed)
 	{
-		if (skill.type != (int)SkillData.AwakeType.XvsYtribeAtkRaise && skill.type != (int)SkillData.AwakeType.XvsYtribeAtkHPRaise)
+		if (skill.type != (int)SkillData.AwakeType.BreedAttackUp && skill.type != (int)SkillData.AwakeType.BreedHpAtkUp)
 		{
 			return 0;
 		}
@@ -287,7 +287,7 @@ public class AwakeSkillUtils
 			return 0;
 		}
 
-		if (skill.type == (int)SkillData.AwakeType.XvsYtribeAtkRaise)
+		if (skill.type == (int)SkillData.AwakeType.BreedAttackUp)
 		{
 			return skill.param;
 		}
@@ -328,7 +328,7 @@ public class AwakeSkillUtils
 	/// <returns></returns>
 	public static int GetBreedHealthUpValue(SkillData skill, int targetBreed)
 	{
-		if (skill.type != (int)SkillData.AwakeType.XvsYtribeHPRaise && skill.type != (int)SkillData.AwakeType.XvsYtribeAtkHPRaise)
+		if (skill.type != (int)SkillData.AwakeType.BreedHealthUp && skill.type != (int)SkillData.AwakeType.BreedHpAtkUp)
 		{
 			return 0;
 		}

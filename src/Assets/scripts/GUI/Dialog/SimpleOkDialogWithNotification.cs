@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-using Network;
-using Interface;
 
 /// <summary>
 /// おしらせOKダイアログ(おしらせOKDialogFormat.prefabに設定)

@@ -1427,8 +1427,8 @@ public class Dialog : DialogBase {
 			return false;
 		}
 		var type = card.param.spSkillData.type;
-		return type == (int)SkillData.Type.Predation ||
-				type == (int)SkillData.Type.ReactRecover ||
+		return type == (int)SkillData.Type.DamageAccumulationAttack ||
+				type == (int)SkillData.Type.RecoverAccumulationAttack ||
 				type == (int)SkillData.Type.PredationAttack;
 	}
 
@@ -1451,7 +1451,7 @@ public class Dialog : DialogBase {
 				var skillData = card.param.spSkillData;
 				var bit = skillData.MakeAttributeBit();
 				float rate = 0f;
-				if(card.param.spSkillData.type == (int)SkillData.Type.Predation) {
+				if(card.param.spSkillData.type == (int)SkillData.Type.DamageAccumulationAttack) {
 					//生贄喰い
 					var value = card.GetDamageAccumulatedValue();
 					var max = card.GetMaxDamageAccumulatedValue();
@@ -1461,7 +1461,7 @@ public class Dialog : DialogBase {
 					}
 					m_skillGauge.SetGauge(parentText, rate, enable, bit, isMultiColumn);
 				}
-				else if(card.param.spSkillData.type == (int)SkillData.Type.ReactRecover) {
+				else if(card.param.spSkillData.type == (int)SkillData.Type.RecoverAccumulationAttack) {
 					//回復感知(ダメージ喰い)
 					var value = card.GetRecoverAccumulatedValue();
 					var max = card.GetMaxRecoverAccumulatedValue();

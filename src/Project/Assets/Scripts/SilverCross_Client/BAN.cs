@@ -64,7 +64,7 @@ public class BAN : MonoBehaviour {
 		string nativeVersionName = NetworkNative.getNativeVersionName();
 
 		string addressTo = text_mailto.Text;
-		string addressSubject = string.Format( GameString.GetString( "SYS_BAN_MAIL_SUBJECT" ), NetworkTCP.AbstractNetworkAction.userId );
+		string addressSubject = string.Format( GameString.GetString( "SYS_BAN_MAIL_SUBJECT" ), AbstractNetworkAction.userId );
 		string addressBody = string.Empty;
 		string addressNote = string.Empty;
 

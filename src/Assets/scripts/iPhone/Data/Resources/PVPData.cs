@@ -1,4 +1,3 @@
-using SMVC.UIObject;
 using UnityEngine;
 
 public class PvnUserResultData : AbstractData
