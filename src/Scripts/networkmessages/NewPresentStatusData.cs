@@ -1,3 +1,4 @@
+using EL;
 
 public class NewPresentStatusData
 {
