@@ -1,5 +1,4 @@
 using UnityEngine;
-using DownloadUtility;
 
 // イベント図鑑カード獲得直後の結果ダイアログに遷移したときに遷移先画面に渡す情報.
 public class EventPictBookResultData : AbstractData

@@ -417,7 +417,7 @@ public class cardStatusView_Detail : MonoBehaviour
         if (result < 1 || textures.Length <= 0)
         {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				DialogManager.ErrorInfo.API_ERROR,
+				DialogManager.TYPE_YESNO,
 				result,
 				(int _result) => {
 					closeWindow();
