@@ -95,6 +95,7 @@ namespace UnityEngine
 			}
 			foreach (GameObject go in all)
 				foreach (Component c in go.m_Components) if (c is MonoBehaviour mb) PlayerLoop.Adopt(mb);
+			if (root.m_IsPlaceholder) Placeholders.Instantiated(root);
 			bool wanted = root.m_ActiveSelf;
 			root.m_ActiveSelf = false;
 			PlayerLoop.ChangeActivation(root, () => root.m_ActiveSelf = wanted);
@@ -204,11 +205,65 @@ namespace UnityEngine
 			return g;
 		}
 
-		// a blank prefab answers GetComponent<T>() by adding a blank T
+		// a blank prefab answers GetComponent<T>() by adding a blank T, if a saved prefab can hold a T
 		internal static Component AddBlank(GameObject g, Type type)
 		{
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+			if (!Held(type)) return null;
+			if (OfGame(type)) s_Unanswered.Remove(g);
 			return g.AddComponent(type);
+		}
+
+		// the stand-in's way of giving a blank prefab its scene manager. In Unity the scene's prefab holds its manager, whose
+		// Awake registers it; the game instantiates the prefab and, in the same frame, asks EL_Singleton<T>.GetInstance().
+		// Here, when FindObjectOfType finds no live T of the game's scripts, the blank prefab instance made most recently in
+		// this frame that has answered no lookup yet answers it by adding a blank T. Having answered (this, or a GetComponent
+		// that added one of the game's scripts), it answers no other type.
+		static readonly List<GameObject> s_Unanswered = new List<GameObject>();
+		static int s_UnansweredFrame = -1;
+
+		internal static void Instantiated(GameObject g)
+		{
+			foreach (Component c in g.m_Components) if (OfGame(c.GetType())) return;
+			if (s_UnansweredFrame != Time.frameCount) { s_Unanswered.Clear(); s_UnansweredFrame = Time.frameCount; }
+			s_Unanswered.Add(g);
+		}
+
+		internal static Object SceneManager(Type type)
+		{
+			if (s_UnansweredFrame != Time.frameCount || !typeof(MonoBehaviour).IsAssignableFrom(type) || type.IsAbstract || !OfGame(type)) return null;
+			while (s_Unanswered.Count > 0)
+			{
+				GameObject g = s_Unanswered[s_Unanswered.Count - 1];
+				s_Unanswered.RemoveAt(s_Unanswered.Count - 1);
+				if (Object.IsAlive(g)) return g.AddComponent(type);
+			}
+			return null;
+		}
+
+		static bool OfGame(Type type) { return type.Assembly.GetName().Name == "Assembly-CSharp"; }
+
+		// what a saved prefab holds: the game's own components, the engine's, and those of a plug-in that the game's
+		// classes keep in their fields (ex2D's sprites, SysFontText), as parts of their objects. A plug-in's component that
+		// the plug-in adds only at runtime (iTween, one for each tween) is in no prefab, and no field of the game's holds it.
+		static HashSet<Type> s_PluginHeld;
+		static bool Held(Type type)
+		{
+			if (type.Assembly == typeof(Object).Assembly || OfGame(type)) return true;
+			if (s_PluginHeld == null)
+			{
+				s_PluginHeld = new HashSet<Type>();
+				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+					if (a.GetName().Name == "Assembly-CSharp")
+						foreach (Type t in a.GetTypes())
+							if (!t.Name.Contains("<"))
+								foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+								{
+									Type ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : Serialized.IsList(f.FieldType) ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+									for (; ft != null && typeof(Component).IsAssignableFrom(ft) && ft.Assembly != typeof(Object).Assembly; ft = ft.BaseType) s_PluginHeld.Add(ft);
+								}
+			}
+			return s_PluginHeld.Contains(type);
 		}
 
 		// a component made on a placeholder: its serialized fields as a saved prefab holds them
