@@ -683,7 +683,7 @@ System.Action<Card, object> onHit = delegate(Card hitCard, object foo)
 {
 bool flag = enemySkillData.CheckContainAttrByIndex(hitCard.GetAttr());
 float num2 = (!flag) ? 0f : ((float)enemySkillData.param1 / 100f);
-float num = UnityEngine.Random.Range(Enemy.EnemySKillBase.PANNIC_ATTACK_DAMAGE_RANDOM_RATE_MIN, Enemy.EnemySKillBase.PANNIC_ATTACK_DAMAGE_RANDOM_RATE_MAX);
+float num = UnityEngine.Random.Range(Enemy.PANNIC_ATTACK_DAMAGE_RANDOM_RATE_MIN, Enemy.PANNIC_ATTACK_DAMAGE_RANDOM_RATE_MAX);
 int damage = Utils.CalculatePlayerDamage(this.m_enemy.param.attack, 1, num2, 0, this.m_enemy.param.attr, hitCard.GetAttr(), num, false);
 hitCard.AddDamage(this.m_enemy.param.attr, damage, false, true, this.m_enemy, false, false, true, false, true, false);
 effectCount--;
@@ -719,7 +719,7 @@ yield return this.m_enemy.StartCoroutine(this.m_enemy.SkillInvokeEffect(this.m_s
 this.m_battleSkillManager = EL_Singleton<BattleSkillManager>.GetInstance();
 this.MakeESBundleResourceList();
 this.PlayEnemyEffect();
-yield return new UnityEngine.WaitForSeconds(Enemy.EnemySKillBase.PANNIC_ATTACK_DAMAGE_RANDOM_RATE_MIN);
+yield return new UnityEngine.WaitForSeconds(Enemy.PANNIC_ATTACK_DAMAGE_RANDOM_RATE_MIN);
 this.PlayCardEffect(targetList);
 yield return new UnityEngine.WaitForSeconds(1.3f);
 this.ApplySkip(targetList);

@@ -315,25 +315,25 @@ public partial class Enemy : Character
 		string effectPath = "Prefabs/Battle/Effect/";
 		switch (param.attr)
 		{
-		case Consts.ELEMENT_FIRE:
+		case Consts.ATTR_INDEX_F:
 			effectPath += "EnemyAttackFire";
 
 			if (!EL_Singleton<SoundManager>.GetInstance ().IsPlayingSE (SoundManager.SE.Em_Atk_F))
 				EL_Singleton<SoundManager>.GetInstance ().PlaySE (SoundManager.SE.Em_Atk_F, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
 			break;
-		case Consts.ELEMENT_WATER:
+		case Consts.ATTR_INDEX_W:
 			effectPath += "EnemyAttackWater";
 
 			if (!EL_Singleton<SoundManager>.GetInstance ().IsPlayingSE (SoundManager.SE.Em_Atk_W))
 				EL_Singleton<SoundManager>.GetInstance ().PlaySE (SoundManager.SE.Em_Atk_W, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
 			break;
-		case Consts.ELEMENT_THUNDER:
+		case Consts.ATTR_INDEX_T:
 			effectPath += "EnemyAttackThunder";
 
 			if (!EL_Singleton<SoundManager>.GetInstance ().IsPlayingSE (SoundManager.SE.Em_Atk_T))
 				EL_Singleton<SoundManager>.GetInstance ().PlaySE (SoundManager.SE.Em_Atk_T, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
 			break;
-		case Consts.ELEMENT_DARK:
+		case Consts.ATTR_INDEX_D:
 			effectPath += "EnemyAttackDark";
 
 			// 闇エネミー用のSEが存在しない為、シーフ用のSEを流す
@@ -341,7 +341,7 @@ public partial class Enemy : Character
 				EL_Singleton<SoundManager>.GetInstance ().PlaySE (SoundManager.SE.SpecialSkill_PercentAttack, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
 
 			break;
-		case Consts.ELEMENT_LIGHT:
+		case Consts.ATTR_INDEX_L:
 			effectPath += "EnemyAttackLight";
 
 			// 光エネミー用のSEが存在しない為、エルフ用のSEを流す
@@ -349,7 +349,7 @@ public partial class Enemy : Character
 				EL_Singleton<SoundManager>.GetInstance ().PlaySE (SoundManager.SE.Atk_L_Small, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
 
 			break;
-		case Consts.ELEMENT_NON_ATTRIBUTE:
+		case Consts.ATTR_NONE:
 			effectPath += "EnemyAttackNonAttribute";
 			
 			if (!EL_Singleton<SoundManager>.GetInstance ().IsPlayingSE (SoundManager.SE.Em_Atk_F))
@@ -996,7 +996,7 @@ public partial class Enemy : Character
 	protected void ShowAbsoluteDefenseMode (bool isResume)
     {
 	    Shader shader;
-	    if (param.attr == Consts.ELEMENT_NON_ATTRIBUTE) {
+	    if (param.attr == Consts.ATTR_NONE) {
 		    // 無属性だったら無条件で特殊演出用のShaderにする
 		    shader = Shader.Find ("Custom/CardCharaNonAttributeAbsoluteDefense");
 	    } else {

@@ -743,11 +743,11 @@ public partial class Enemy : Character {
       action.attackValue = skill.param1;
       if (skill.targetNum >= 5)
       {
-        action.attackType = Card.AttackType.ALL;
+        action.attackType = EnemyData.TARGET_ALL;
       }
       else
       {
-        action.attackType = Card.AttackType.STANDARD;
+        action.attackType = EnemyData.TARGET_SINGLE;
       }
       action.isSkillAttack = true;
       m_enemy._actionList.Insert(0, action);

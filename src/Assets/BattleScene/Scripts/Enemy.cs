@@ -657,7 +657,7 @@ public partial class Enemy : Character
 		int targetNum = data.targetNum;
 		args.characters = EnemyManager.GetInstance().GetDeathEnemy().ToArray();
 
-		Enemy[] targets = CharactersToEnemys(args.characters);
+		Enemy[] targets = CharactersToEnemys(args.characters, false);
 		Enemy[] resurrectionEnemies = GetTargets(targets, targetNum);
 
 		List<Enemy> resurrectedTargets = new List<Enemy>(); // 蘇生する対象
@@ -694,7 +694,7 @@ public partial class Enemy : Character
 
 			int recoverHp = 1;
 
-			if (data.paramType == (int)EnemySkillData.ParamType.RATIO) // 回復値
+			if (data.paramType == (int)EnemySkillData.ParamType.Percent) // 回復値
 			{
 				float recoverHpf = resurrectionTarget.param.hp * (data.param1 / 100.0f);
 				recoverHp = (int)recoverHpf;
@@ -910,7 +910,7 @@ public partial class Enemy : Character
 		public Card card;
 		public int damageVal;
 		public int damageAttr = -1;
-		public int skillType = (int)ClientConstValues.CHARACTER_SKILLTYPE.TYPE_3;
+		public int skillType = -1;
 		public Card.AttackType attackType;
 		public bool isSkill;
 		public bool isIgnoreGuard;

@@ -183,7 +183,7 @@ public partial class Enemy : Character
         }
 
         var se = (SoundManager.SE)int.Parse(texts[1]);
-        if ((int)se >= 0 && se < SoundManager.SE.MAX) {
+        if ((int)se >= 0 && se < SoundManager.SE.Max) {
             EL_Singleton<SoundManager>.I.PlaySE(se, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
         }
     }
@@ -917,7 +917,7 @@ public partial class Enemy : Character
         var tbuffs = GetBuffs(BuffType.TimeBom);
 
         // タイムボム上限はいっぱいじゃないか？
-        if(tbuffs.Count >= (int)TimeBomType.TYPE_MAX) {
+        if(tbuffs.Count >= 5) {
             return false;
         }
 

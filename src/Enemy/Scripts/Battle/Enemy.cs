@@ -23,7 +23,7 @@ public partial class Enemy : Character {
 				var num = skill.targetNum;
 
 				// 敵の全滅
-				var deathNum = EnemyManager.GetInstance ().GetDeathNum ();
+				var deathNum = EnemyManager.GetInstance ().GetDeathNum (false);
 				if (deathNum <= 0) {
 					m_enemy.SkillFinish ();
 					yield break;
@@ -32,7 +32,7 @@ public partial class Enemy : Character {
 				// 撃破済みエネミーの情報をセットする
 				var charas = EnemyManager.GetInstance ().GetDeathEnemy ();
 				m_skillArgs.characters = charas.ToArray ();
-				var ens = m_enemy.CharactersToEnemys (m_skillArgs.characters); // 死亡中
+				var ens = m_enemy.CharactersToEnemys (m_skillArgs.characters, false); // 死亡中
 				// 死亡中のターゲットを抽出する
 				var targets = m_enemy.GetTargets (ens, num);
 				
@@ -496,7 +496,7 @@ public partial class Enemy : Character {
 						{
 							onComplete();
 							Object.Destroy(messageWindow);
-						}, delay: 0.1f, destroyTime: durationTime, aliveDuration: 0.5f);
+						}, openTime: 0.1f, waitTime: durationTime, closeTime: 0.5f);
 					}
 					else
 					{
@@ -596,7 +596,7 @@ public partial class Enemy : Character {
 
 		private List<Card> GetTargetCardList(EnemySkillData skill) {
 			// キャラクターサイズはカードなので無問題
-			var cardList = new List<Card>(m_enemy.CharactersToCards(m_skillArgs.characters)); // 生存中
+			var cardList = new List<Card>(m_enemy.CharactersToCards(m_skillArgs.characters, true)); // 生存中
 			if(cardList.Count <= 0){
 				return cardList;
 			}
@@ -778,7 +778,7 @@ public partial class Enemy : Character {
 			yield return m_enemy.StartCoroutine(m_enemy.SkillInvokeEffect(m_skillArgs));
 			
 			// ターゲット
-			var targets = new List<Card>(m_enemy.CharactersToCards(m_skillArgs.characters)); // 生存中
+			var targets = new List<Card>(m_enemy.CharactersToCards(m_skillArgs.characters, true)); // 生存中
 			if(targets.Count <= 0){
 				m_enemy.SkillFinish();
 				yield break;

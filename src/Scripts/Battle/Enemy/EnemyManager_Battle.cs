@@ -1142,6 +1142,100 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 	}
 	#endregion
 
+	//!< 敵の状態の変化をマップの演出へ伝える.
+	private EnemyStateObserver m_stateObserver = new EnemyStateObserver();
+	public EnemyStateObserver StateObserver
+	{
+		get { return m_stateObserver; }
+	}
+
+	#region 全体バリア(蓄積ダメージ吸収)
+	private const string BARRIER_BUNDLE_NAME = "EF_EN_DamageStore_egn01tfv1c";
+
+	//!< 全体バリアを張る: 生きている敵みんなにバリアのエフェクトを出す.
+	public void SetAllAccumulateDamageBlockEffect()
+	{
+		BattleSkillManager bsManager = EL_Singleton<BattleSkillManager>.GetInstance();
+		DeleteAllBarrierLoopEffect();
+		SetESBundleResourceListForLoopEffect(BARRIER_BUNDLE_NAME, true);
+		for (int i = 0; i < m_enemyNum; i++)
+		{
+			Enemy enemy = enemys[i];
+			if (enemy.IsDead())
+			{
+				continue;
+			}
+			GameObject inEffect = bsManager.SearchAndInstantiate("EF_EN_DamageStore_3D_Enemy_In");
+			SetBarrierEffectTransform(enemy, inEffect);
+			Utils.AttachNotifyObject(inEffect, bsManager.gameObject, false);
+
+			GameObject loopEffect = bsManager.SearchAndInstantiate("EF_EN_DamageStore_3D_Enemy_Loop");
+			SetBarrierEffectTransform(enemy, loopEffect);
+			Utils.AttachNotifyObject(loopEffect, bsManager.gameObject, false);
+			enemy.SetEffectAccumulateDamageBlock(loopEffect);
+		}
+	}
+
+	//!< 全体バリアのループエフェクトを消す.
+	public void DeleteAllBarrierLoopEffect()
+	{
+		for (int i = 0; i < m_enemyNum; i++)
+		{
+			GameObject loopEffect = enemys[i].GetEffectAccumulateDamageBlock();
+			if (loopEffect != null)
+			{
+				Destroy(loopEffect);
+				enemys[i].SetEffectAccumulateDamageBlock(null);
+			}
+		}
+	}
+
+	public void SetBarrierEffectTransform(Enemy enemy, GameObject effect)
+	{
+		enemy.SetEffectTransformForAccumulateDamageBlock(effect);
+	}
+
+	//!< 全体バリアが解けた.
+	public void SetReleaseEffectForAllBarrier()
+	{
+		BattleSkillManager bsManager = EL_Singleton<BattleSkillManager>.GetInstance();
+		SetESBundleResourceListForLoopEffect(BARRIER_BUNDLE_NAME, false);
+		for (int i = 0; i < m_enemyNum; i++)
+		{
+			Enemy enemy = enemys[i];
+			if (enemy.GetEffectAccumulateDamageBlock() != null)
+			{
+				GameObject outEffect = bsManager.SearchAndInstantiate("EF_EN_DamageStore_3D_Enemy_Out");
+				SetBarrierEffectTransform(enemy, outEffect);
+				Utils.AttachNotifyObject(outEffect, bsManager.gameObject, false);
+			}
+			enemy.DestroyBuff(Enemy.BuffType.AccumulateDamageBlock);
+		}
+		DeleteAllBarrierLoopEffect();
+		AllBarrierValue = 0;
+		estimateAllBarrierValue = 0;
+	}
+
+	//!< 全体バリアが攻撃を受けた(壊れたら解く).
+	public void CreateAllAccumulateDamageBlockEffect(Enemy enemy, bool isBreakedDamageBlock, bool isHideHpGauge)
+	{
+		if (isBreakedDamageBlock)
+		{
+			SetReleaseEffectForAllBarrier();
+			return;
+		}
+		BattleSkillManager bsManager = EL_Singleton<BattleSkillManager>.GetInstance();
+		SetESBundleResourceListForLoopEffect(BARRIER_BUNDLE_NAME, false);
+		GameObject damageEffect = bsManager.SearchAndInstantiate("EF_EN_DamageStore_3D_Enemy_Damage");
+		SetBarrierEffectTransform(enemy, damageEffect);
+		Utils.AttachNotifyObject(damageEffect, bsManager.gameObject, false);
+		if (!isHideHpGauge)
+		{
+			EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Atk_F_Sp_Small);
+		}
+	}
+	#endregion
+
 	#region 予測値
 	//!< アンサースキルでステータスが変わったので、バリアの予測値を今の値に合わせる.
 	public void AdjustEstimateBarrierValue()
@@ -1240,6 +1334,18 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 	public bool IsRaidEnemyStun()
 	{
 		return Array.Exists(GetRaidEnemys(), enemy => enemy.IsRaidEnemyStun());
+	}
+
+	//!< レイドの敵が AI スキルで反撃しているか.
+	public bool IsRaidAISkillCounterAttack()
+	{
+		return Array.Exists(GetRaidEnemys(), enemy => enemy.IsAiCountering());
+	}
+
+	//!< スタンしているレイドの敵が AI スキルで反撃しているか.
+	public bool IsRaidAISkillCounterAttackWithStun()
+	{
+		return Array.Exists(GetRaidEnemys(), enemy => enemy.IsAiCountering() && enemy.IsRaidEnemyStun());
 	}
 
 	public bool IsStunWaitAnyone()

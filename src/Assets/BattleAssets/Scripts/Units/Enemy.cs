@@ -51,8 +51,7 @@ public partial class Enemy : Character
 		}
 
 		//バフアイコンを削除
-		Utils.SafeDestroy(buff.icon);
-		buff.icon = null;
+		Utils.SafeDestroy(ref buff.icon);
 
 		if (IsDead())
 		{
@@ -67,44 +66,14 @@ public partial class Enemy : Character
 		}
 
 		//タイムボムによるダメージを受ける
-		bool isSkillAttack = true;
-		bool isBarrierEffectEnabled = false;
-		//ダメージを受けていない状態で開始
-		IsDamaged = false;
-		IsBarrierDestroyed = false;
-		yield return StartCoroutine(Damage(buff.timeBomDamage
-		, isSkillAttack
-		, isBarrierEffectEnabled
-		, null
-		, false, false
-		));
+		AddDamage(null, buff.value + buff.value2, buff.attr, Card.AttackType.All, true, (int)SkillData.Type.TimeBom, false, buff.value3, buff.value4, false, true);
 
-		//ダメージ数値のアニメーション表示(割合無効で表示する)
+		//ダメージ数値のアニメーション表示
 		yield return new WaitForSeconds(0.5f);
-		SetDamageValue(frontDamage, true);
-		StartCoroutine(DelayDecreaseFrontHpGauge());
 
 		if (IsDead())
 		{
-			//死亡時のカード吸収エフェクト
-			if (0 < GetStealBuffCount())
-			{
-				yield return StartCoroutine(DeadStealEffect());
-			}
-			//敵キャラのアニメーション
-			if (!battleParam.isNoDeadAnim)
-			{
-				yield return StartCoroutine(DeadAnim());
-			}
-
-			//燃えるEFを破棄
-			DeleteFireEffect();
-			//1秒待ち
-			yield return new WaitForSeconds(1.0f);
-			//敵キャラを破棄
-			DestroySelf(true);
-			//敵キャラの破棄を設定して保存
-			SetUserStatus_Death();
+			//敵キャラの破棄を記録
 			EL_Singleton<QuestManager>.GetInstance().deathEnemyIdList.Add(param.id);
 		}
 

@@ -189,6 +189,14 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	}
 
 	/// <summary>
+	/// 敵の怒りのエフェクトをマップに出す予約をする
+	/// </summary>
+	public void ReserveMapAngryEffect(int enemyId, bool isResume, bool isBoss)
+	{
+		m_MAEReserveDataList.Add(new MapAngryEffectReserveData(enemyId, isResume, isBoss));
+	}
+
+	/// <summary>
 	/// 予約しておいた敵の怒りのエフェクトをマップに出す
 	/// </summary>
 	public void EmitReservedMapAngryEffect()

@@ -427,7 +427,7 @@ public partial class Enemy : Character
 					enemy.SetHP(enemy.GetMaxHP());
 
 					// show before new position.
-					enemy.SetupPosition(posTbl[i], isForce: true);
+					enemy.SetupPosition(posTbl[i]);
 
 					Transform trans = enemy.transform;
 					trans.localPosition = posTbl[i] + new Vector3(0, -2, 0); // HPゲージが位置調整時に見えないようにしておき、＋

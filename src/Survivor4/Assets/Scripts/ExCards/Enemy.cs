@@ -336,7 +336,7 @@ public partial class Enemy : Character {
 	}
 	public Damage AddDamageWithContractDamage(Card card, int damageVal, int damageAttr, Card.AttackType attackType, bool isSkill, int skillType = -1, bool isCritical = false, int buffDamageUpRate = 0, int buffDamageUpParam = 0, bool isIgnoreGuard = false, bool isBuffDamage = false) {
 		Damage damage = null;
-		if (skillType == (int) SkillData.Type.SSNonAttrAttack) {
+		if (skillType == (int) SkillData.Type.NonAttrAttack) {
 			damage = AddSSNonAttrAttackDamage(card, damageVal, damageAttr, attackType);
 		} else{
 			damage = AddDamage(card, damageVal, damageAttr, attackType, isSkill, skillType, isCritical, buffDamageUpRate, buffDamageUpParam, isIgnoreGuard, isBuffDamage);
@@ -545,7 +545,7 @@ public partial class Enemy : Character {
 
 					// 攻撃受けた時に属性増加を減らす処理
 					if (attrIGuard != null && barrierDamage != 0) {
-						UpdateAttrIncreaseAttackCount(damage.val, damage.attr, attrIGuard);
+						UpdateAttrIncreaseAttackCount(damage.val, damage.attr, attrIGuard, false);
 					}
 				}
 

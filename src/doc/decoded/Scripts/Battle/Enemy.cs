@@ -379,7 +379,7 @@ public partial class Enemy : Character
                     if(soundMgr.IsPlayingSE(SoundManager.SE.SpecialSkill_PercentAttack) == false) {
                         soundMgr.PlaySE(SoundManager.SE.SpecialSkill_PercentAttack, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
                     }
-                    base.HPRatioAttackDamageEffect(card, (int)_damage, delegate(Card targetCard, int __damage) {
+                    this.HPRatioAttackDamageEffect(card, (int)_damage, delegate(Card targetCard, int __damage) {
                         card.AddDamage(-1, __damage, true, true, m_enemy, true, false, true, false, true, false);
                         --effectCount;
                     });

@@ -579,7 +579,7 @@ public partial class Enemy : Character{
             RaidEnemyCtrl.ApplyExternalAnimationNameList( syncEnemyData.exAnimNameList );
         }
 
-        RaidEnemyCtrl.PlayAnimation( Character.RaidBaseCharacter.AnimationType.Idle );
+        RaidEnemyCtrl.PlayAnimation( RaidBaseCharacter.AnimationType.Idle );
         if( RaidEnemyCtrl.IsNpcSupporterNonAttackTarget() )
         {
             UpdateDidRaidDeadProductForNpc( syncEnemyData.isDead );
@@ -599,18 +599,18 @@ public partial class Enemy : Character{
     }
     private IEnumerator AppearRaidBoss()
     {
-        RaidEnemyCtrl.PlayAnimation( Character.RaidBaseCharacter.AnimationType.Appear );
+        RaidEnemyCtrl.PlayAnimation( RaidBaseCharacter.AnimationType.Appear );
 
         while( true )
         {
-            if( !RaidEnemyCtrl.IsPlaying( Character.RaidBaseCharacter.AnimationType.Appear ) )
+            if( !RaidEnemyCtrl.IsPlaying( RaidBaseCharacter.AnimationType.Appear ) )
             {
                 break;
             }
             yield return new WaitForEndOfFrame();
         }
 
-        RaidEnemyCtrl.CrossFade( Character.RaidBaseCharacter.AnimationType.Idle, DEFAULT_CAMSHAKE_RANGE );
+        RaidEnemyCtrl.CrossFade( RaidBaseCharacter.AnimationType.Idle, DEFAULT_CAMSHAKE_RANGE );
 
         OnBossApperFinished();
     }
@@ -618,10 +618,10 @@ public partial class Enemy : Character{
     // レイド再生
     public void PlayRaidAnimation( int _type, bool isIdle, System.Action _act )
     {
-        StartCoroutine( OnPlayRaidAnimation( (Character.RaidBaseCharacter.AnimationType)_type, isIdle, _act ) );
+        StartCoroutine( OnPlayRaidAnimation( (RaidBaseCharacter.AnimationType)_type, isIdle, _act ) );
     }
 
-    private IEnumerator OnPlayRaidAnimation( Character.RaidBaseCharacter.AnimationType _type, bool isIdle, System.Action _act )
+    private IEnumerator OnPlayRaidAnimation( RaidBaseCharacter.AnimationType _type, bool isIdle, System.Action _act )
     {
         RaidEnemyCtrl.PlayAnimation( _type );
 

@@ -263,7 +263,7 @@ public partial class Enemy : Character {
 			(Card _target, object _counterParam) => {
 				CounterAttackParams _counter = (CounterAttackParams)_counterParam;
 				switch (_counter.type) {
-					case CounterType.AttackSingle:
+					case CounterType.Attack:
 					case CounterType.AttackMulti:
 					case CounterType.Skill:
 						int damage = CalcDamageValueByPowerUpSkill(_counter.damage);

@@ -502,11 +502,18 @@ public partial class Enemy : Character
         LoseAttackDead,
         Angry,
         Coop2PDeadWait,
-        Max
+        Max,
+        // 別の版の名前
+        None = Entry,
+        Death = Dead,
+        RaidDeathDisappear = RaidFinish
     }
     public enum Status
     {
         None,
-        Slowly
+        Slowly,
+        // 別の版の名前
+        Slow = Slowly,
+        Weaken = Slowly
     }
 }
