@@ -1901,7 +1901,7 @@ public class PanelController : MonoBehaviour
 		{
 			Utils.ReplaceSpriteByName(sprite, "genre_bg1");
 			m_genrePanelSampleQuizType.gameObject.SetActive(true);
-			Utils.ReplaceSpriteByName(m_genrePanelSampleQuizType, m_Manager.QUIZ_TYPE_FILENAME[(int)_type]);
+			Utils.ReplaceSpriteByName(m_genrePanelSampleQuizType, QuizManager.QUIZ_TYPE_FILENAME[(int)_type]);
 		}
 	}
 
@@ -1952,7 +1952,7 @@ public class PanelController : MonoBehaviour
 		if (spRoot != null)
 		{
 			spRoot.ClearNumberObject();
-			spRoot.SetParamText(type, value);
+			spRoot.SetParamText(type, value, false);
 			spRoot.AdjustObjectPosBySingleRaid(type);
 		}
         
@@ -1986,7 +1986,7 @@ public class PanelController : MonoBehaviour
 			sp_panel.SetSPPanelIcon(icon);
 			
 			// アイコン初回設定
-			sp_panel.SetParamText(type, 0);
+			sp_panel.SetParamText(type, 0, false);
 			
 			// 役割配置
 			sp_panel.AdjustObjectPosBySingleRaid(type);

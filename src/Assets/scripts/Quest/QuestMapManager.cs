@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Quest;
-using ResourceStream;
 using UnityEngine;
 
 public class QuestMapManager : CustomBehaviour
@@ -462,7 +460,7 @@ public class QuestMapManager : CustomBehaviour
 		}
 		m_renderSetting = render_setting;
 
-		QuestData.FIELD_MODEL fieldModel = questData.d_modelType;
+		QuestData.FIELD_MODEL fieldModel = (QuestData.FIELD_MODEL)questData.d_modelType;
 		switch (fieldModel)
 		{
 			case QuestData.FIELD_MODEL.PHAM_DAY:

@@ -4,8 +4,6 @@ namespace Quiz
     using System.Collections.Generic; // List<>
 
     using UnityEngine;                                  // UnityEngine
-    using EL;                                           // GameString
-    using Player;
 
     /// <summary>
     /// マルバツクイズ用
@@ -284,10 +282,10 @@ namespace Quiz
                 {
                     // ログを残しておく
                     QuizLogData an = new QuizLogData(AbstractNetworkAction.userId, data.id, data.type, data.genreId, 1);
-                    EL.EL_Singleton<PlayersStatus>.GetInstance().quizLog.Add(an);
+                    EL_Singleton<PlayersStatus>.GetInstance().quizLog.Add(an);
 
                     // 結果を記録しておく
-                    TreasureResultData tmpData = new TreasureResultData(EL.EL_Singleton<QuestManager>.GetInstance().currentStep - 1, 1/*正解*/);
+                    TreasureResultData tmpData = new TreasureResultData(EL_Singleton<QuestManager>.GetInstance().currentStep - 1, 1/*正解*/);
                     EL_Singleton<QuestManager>.GetInstance().treasureArrayList.Add(tmpData);
                 }
 

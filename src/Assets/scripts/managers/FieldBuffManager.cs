@@ -1062,7 +1062,7 @@ public class FieldBuffManager : EL_Singleton<FieldBuffManager>
 			Enemy.Damage damage = target.FieldDamage( buff.attr, damageValue, buffValue, random, 0, 0, SkillData.Type.BurstAttack );
 			if( EL_Singleton<GameManager>.GetInstance().IsDefender() ) {
 				var dmgInfo = new RaidDamageInfo();
-				dmgInfo.type = (int)RaidDamageInfo.Type.Barst_Attack;
+				dmgInfo.type = (int)RaidDamageInfo.Type.SpecialSkill;
 				dmgInfo.attr = damage.attr;
 				dmgInfo.damage = damage.val;
 				dmgInfo.partsID = target.PartsID;
@@ -1102,7 +1102,7 @@ public class FieldBuffManager : EL_Singleton<FieldBuffManager>
 			// 有効な覚醒スキルを取得して計算する
 			SkillData [] skillDataList = Utils.GetValidAwakeSkills(card.param);
 			foreach( SkillData skillData in skillDataList ){
-				if(skillData.type == (int)SkillData.Type.AwakeChainProtection ){
+				if(skillData.type == (int)SkillData.AwakeType.ChainProtection ){
 					validAwakeChainProtectionCount += skillData.param;
 				}
 			}

@@ -131,6 +131,29 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 		ShowMove(DeckHideType.GenreSelect, delay);
 	}
 
+	//!< ユーザーカードIDからデッキのカードを探す.
+	public Card SearchByUserCardID(long userCardID)
+	{
+		for (int i = 0; i < m_cards.Count; i++)
+		{
+			if (m_cards[i] != null && m_cards[i].param != null && m_cards[i].param.id == userCardID)
+			{
+				return m_cards[i];
+			}
+		}
+		return null;
+	}
+
+	//!< カードの登場を終わらせる(演出を飛ばした).
+	public void ApearComplete()
+	{
+		for (int i = 0; i < m_cards.Count; i++)
+		{
+			iTween.Stop(m_cards[i].gameObject);
+			m_cards[i].SetDefaultPos(0f, iTween.EaseType.linear);
+		}
+	}
+
 	//!< 攻撃対象をランダムに選ぶ(指定のカードは除く).
 	public Card[] RandomPickupTargetList(int num, Card ignoreCard)
 	{

@@ -261,9 +261,11 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		Good,
 		Normal,
 		Max,
-		// 別の版の名前
-		Slow = Normal,
-		RYOUGAN = Normal,
+		// 別の版の名前 (速い解答は Excellent、遅い解答は Good)
+		Quick = Excellent,
+		AutoCorrect = Excellent,
+		Slow = Good,
+		RYOUGAN = Good,
 		NORMAL = Normal,
 		OVER = Great
 	}

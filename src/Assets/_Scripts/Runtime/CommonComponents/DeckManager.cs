@@ -182,7 +182,7 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 		{
 			return;
 		}
-		Utils.SafeDestroy(ref this.m_effectFader, false);
+		Utils.SafeDestroy(ref this.m_effectFader);
 		this.m_isCompleteFadeOut = true;
 	}
 
@@ -335,7 +335,7 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 			AnimationBundleController animationBundleController = swordEffect.AddComponent<AnimationBundleController>();
 			animationBundleController.Play(delegate
 			{
-				Utils.SafeDestroy(ref swordEffect, false);
+				Utils.SafeDestroy(ref swordEffect);
 			});
 		}
 	}

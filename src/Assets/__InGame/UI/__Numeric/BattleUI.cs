@@ -386,7 +386,7 @@ public class BattleUI : CustomBehaviour
         {
             endValue = 0;
         }
-        QuestManager.I.SetComboNum(endValue);
+        QuestManager.I.SetComboNum(endValue, true);
 
         this.RequestFunction((int)Function.EffectUseChain);
         DisableUpdateComboCounter();
@@ -705,7 +705,7 @@ public class BattleUI : CustomBehaviour
 
         int nowChain = QuestManager.I.comboNum;
         int numEnd = Mathf.Max(nowChain + numAdd, 0);
-        QuestManager.I.SetComboNum(numEnd);
+        QuestManager.I.SetComboNum(numEnd, true);
 
         RequestFunction((int)Function.EffectAddChain);
         DisableUpdateComboCounter();
@@ -780,7 +780,7 @@ public class BattleUI : CustomBehaviour
 
         int nowChain = QuestManager.I.comboNum;
         int numEnd = Mathf.Max(nowChain + totalAddChain, 0);
-        QuestManager.I.SetComboNum(numEnd);
+        QuestManager.I.SetComboNum(numEnd, true);
 
         RequestFunction((int)Function.EffectAddChain);
         DisableUpdateComboCounter();
@@ -842,7 +842,7 @@ public class BattleUI : CustomBehaviour
     {
         int nowChain = QuestManager.I.comboNum;
         int numEnd = Mathf.Max(nowChain + numAdd, 0);
-        QuestManager.I.SetComboNum(numEnd);
+        QuestManager.I.SetComboNum(numEnd, true);
 
         RequestFunction( (int)Function.EffectAddChain );
         DisableUpdateComboCounter();
@@ -1001,7 +1001,7 @@ public class BattleUI : CustomBehaviour
     {
         int nowChain = QuestManager.I.comboNum;
         int numEnd = Mathf.Max(nowChain - numReduce, 0);
-        QuestManager.I.SetComboNum(numEnd);
+        QuestManager.I.SetComboNum(numEnd, true);
 
         RequestFunction((int)Function.EffectReduceChain);
 

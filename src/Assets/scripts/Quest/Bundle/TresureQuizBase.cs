@@ -60,7 +60,7 @@ public abstract class TresureQuizBase : MonoBehaviour
 				switch (EL_Singleton<GameManager>.GetInstance().GetQuestMode()) {
 		case GameManager.QUEST_MODE.PVN:
 		case GameManager.QUEST_MODE.DISTINGUISHED_PVN:
-			NetworkRequestManager.GetInstance().requestPvnLogSendResult(false, EL_Singleton<PlayersStatus>.GetInstance().quizLog, string.Empty, string.Empty, new System.Collections.ArrayList(0), DelegatePvnRetire);
+			NetworkRequestManager.GetInstance().requestPvnLogSendResult(false, EL_Singleton<PlayersStatus>.GetInstance().quizLog, string.Empty, string.Empty, new System.Collections.ArrayList(0), DelegatePvnRetire, null);
 						break;
 		case GameManager.QUEST_MODE.EVENT:
 		case GameManager.QUEST_MODE.SINGLE_RAID:
@@ -108,7 +108,7 @@ public abstract class TresureQuizBase : MonoBehaviour
 		}
 		private void OpenNetworkErrorDialog( int result ){
 				DialogManager dialogManager = EL_Singleton<DialogManager>.GetInstance();
-				dialogManager.InvokeNetworkErrorDialog(DialogManager.CallerClassName.BattleDialog, result, DelegateCloseNetworkErrorDialog);
+				dialogManager.InvokeNetworkErrorDialog(DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, DelegateCloseNetworkErrorDialog);
 		}
 		private void DelegateCloseNetworkErrorDialog(int _result){
 				if(_result == DialogManager.RESULT_YES){
@@ -119,7 +119,7 @@ public abstract class TresureQuizBase : MonoBehaviour
 								switch (EL_Singleton<GameManager>.GetInstance().GetQuestMode()) {
 						case GameManager.QUEST_MODE.PVN:
 						case GameManager.QUEST_MODE.DISTINGUISHED_PVN:
-							NetworkRequestManager.GetInstance().requestPvnLogSendResult(false, EL_Singleton<PlayersStatus>.GetInstance().quizLog, string.Empty, string.Empty, new System.Collections.ArrayList(0), DelegatePvnRetire);
+							NetworkRequestManager.GetInstance().requestPvnLogSendResult(false, EL_Singleton<PlayersStatus>.GetInstance().quizLog, string.Empty, string.Empty, new System.Collections.ArrayList(0), DelegatePvnRetire, null);
 												break;
 						case GameManager.QUEST_MODE.EVENT:
 						case GameManager.QUEST_MODE.SINGLE_RAID:

@@ -463,7 +463,7 @@ namespace Quiz{
                if ( lmButton.IsForceFixed )
             {
                    LineMatchButton.COLOR_ID showId = ( GetCurrentState() == STATE.FINISH_ANSWER || GetCurrentState() == STATE.TIMEUP ) ?
-                                                       LineMatchButton.COLOR_ID.CORRECT : LineMatchButton.COLOR_ID.RED;
+                                                       LineMatchButton.COLOR_ID.CORRECT : LineMatchButton.COLOR_ID.INCORRECT;
                    lmButton.UpdateEffects( showId, def_Size, angle_z, true );
                    pareButton.UpdateEffects( showId, def_Size, angle_z, true );
 

@@ -358,14 +358,14 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 	}
 
 	//!< 問題文をすぐに出す.
-	private void SetQuestionText(string text)
+	public void SetQuestionText(string text)
 	{
 		iTween.StopByName(gameObject, m_questionTextItweenName);
 		GetTargetQuizSysFont().Text = text;
 	}
 
 	//!< 問題文を1文字ずつ出す.
-	private void RequestDisplayQuestionText(string text)
+	public void RequestDisplayQuestionText(string text)
 	{
 		iTween.StopByName(gameObject, m_questionTextItweenName);
 		if (string.IsNullOrEmpty(text))

@@ -187,7 +187,7 @@ namespace Quiz {
             }
 
 			//タブレットの時は窓枠を広くする
-			if(Utils.getAndroidScreenType () == Common.TABLET_SCREEN_TYPE.WIDE){
+			if(Utils.getAndroidScreenType () == Utils.AndroidScreenType.AndroidScreenType_4_3){
 				
 				m_windowL.GetComponent<exSprite>().scale = new Vector2(1.2f,1.0f);
 				m_windowL.GetComponent<exSprite>().offset = new Vector2(-194.0f,0.0f);

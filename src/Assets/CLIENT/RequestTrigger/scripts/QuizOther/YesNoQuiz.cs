@@ -121,7 +121,7 @@ public class YesNoQuizManager : TresureQuizBase
     public override void Init()
     {
         // Android4:3運用端末 (大型サブディスプレイについては3:2端末と同じ)
-        if (Utils.getAndroidScreenType() == Utils.AndroidScreenType.HUGE_TABLET)
+        if (Utils.getAndroidScreenType() == Utils.AndroidScreenType.AndroidScreenType_4_3)
         {
             AdjustWideTabletResolution();
         }
@@ -262,7 +262,7 @@ public class YesNoQuizManager : TresureQuizBase
                 }
             }
             break;
-        case (int)STATE.RETIRED_WAITPOPUP: // リタイアポップアップ待機
+        case STATE_MENU: // リタイアポップアップ待機
             {
                 if(state_bk == 2)
                 {
@@ -273,7 +273,7 @@ public class YesNoQuizManager : TresureQuizBase
                 IQuestMenu questMenu = m_QuestMenu.GetComponent(typeof(IQuestMenu)) as IQuestMenu;
                 if (questMenu != null && questMenu.CheckRetired())
                 {
-                    state = (int)STATE.RETIRING;
+                    state = STATE_RETIRE;
                     // 宝箱インスタンスの削除（続けて新しい宝箱を生成するため）
                     EL_Singleton<QuestManager>.GetInstance().DestroyTreasureBox();
                     // 再度クイズを呼ぶため、遷移させる

@@ -47,7 +47,7 @@ namespace Quiz
 		// 4:3で表示されているか判定
 		private bool IsWideTabletAspect()
 		{
-			if ( Utils.getAndroidScreenType() == Utils.ANDROID_SCREEN_TYPE.WIDE_TABLET ){
+			if ( Utils.getAndroidScreenType() == Utils.AndroidScreenType.AndroidScreenType_4_3 ){
 				return true;
 			}
 			return false;
