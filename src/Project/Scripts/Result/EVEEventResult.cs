@@ -1,0 +1,27 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// EVEイベントのリザルト. タップで閉じて次へ進む.
+/// </summary>
+public class EVEEventResult : MonoBehaviour
+{
+	private Action m_onCompleted;
+
+	public void SetupInfo(Action onCompleted)
+	{
+		m_onCompleted = onCompleted;
+	}
+
+	void Update()
+	{
+		if (m_onCompleted == null || !Input.GetMouseButtonDown(0))
+		{
+			return;
+		}
+		Action onCompleted = m_onCompleted;
+		m_onCompleted = null;
+		Destroy(gameObject);
+		onCompleted();
+	}
+}

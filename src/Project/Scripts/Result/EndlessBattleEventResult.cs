@@ -1,0 +1,6 @@
+/// <summary>
+/// エンドレスバトルイベントのリザルト. 獲得ポイントとランク、報酬の表示は PointResultBase のとおり.
+/// </summary>
+public class EndlessBattleEventResult : PointResultBase
+{
+}

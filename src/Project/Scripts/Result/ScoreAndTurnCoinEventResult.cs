@@ -1,0 +1,6 @@
+/// <summary>
+/// スコア＆ターンコインイベントのリザルト. 獲得ポイントとランク、報酬の表示は PointResultBase のとおり.
+/// </summary>
+public class ScoreAndTurnCoinEventResult : PointResultBase
+{
+}
