@@ -122,7 +122,7 @@ public class TreasureBoxManager : MonoBehaviour
 #endregion
 #region 利用可能マップタイプ
 	protected QuestManager.MoveType m_moveType = QuestManager.MoveType.NORMAL;
-	protected QuestManager.MapType m_mapType = QuestManager.MapType.FLAT;
+	protected QuestManager.MapType m_mapType = QuestManager.MapType.NORMAL;
 	protected QuestManager.MapType MapType{ get { return m_mapType; } }
 #endregion
 
@@ -467,7 +467,7 @@ public class TreasureBoxManager : MonoBehaviour
 		
 		// EXTRAを含めて宝箱のタイプは4以上は外部データからの取得を試みる
 		bool hasCreatedTreasureBox = false;
-		if ((int)TreasureBoxData.BOXTYPE.EXTRA <= dropTBoxType)
+		if ((int)QuestStep.BoxType.Plus <= dropTBoxType)
 		{
 			var list = GameManager.I.TreasureBoxDataList;
 			if( list != null )
@@ -478,7 +478,7 @@ public class TreasureBoxManager : MonoBehaviour
 			// ないならNORMALよせる
 			if( m_treasureBoxData == null )
 			{
-				dropTBoxType = (int)TreasureBoxData.BOXTYPE.NORMAL;
+				dropTBoxType = (int)QuestStep.BoxType.Normal;
 			}else
 			{
 				UnityEngine.Object loadObject = null;
@@ -709,7 +709,7 @@ public class TreasureBoxManager : MonoBehaviour
 
 		Utils.DeactivateChildren(questMan.info, false);
 		questMan.HideNavigator();
-		questMan.NotifyObserver(new EventData(EventData.Pattern.StartTreasureBox));
+		questMan.NotifyObserver(new EventData(EventData.Pattern.StartTreasureBox, null));
 			
 		float angleDest = 40;
 		
@@ -764,20 +764,20 @@ public class TreasureBoxManager : MonoBehaviour
 		treasureQuizObject = questMan.GetTreasureQuizObject();
 		switch(m_TreasureQuizType)
 		{
-		case (int)TreasureBox.QUIZ_TYPE.YES_NO:
+		case (int)Quiz.Type.MaruBatu:
 			treasureQuizObject = Instantiate( Resources.Load("Prefabs/Quest/YesNoQuiz") ) as GameObject;
 			break;
-		case (int)TreasureBox.QUIZ_TYPE.BLANK_PICTURE:
+		case (int)Quiz.Type.BlankPicture:
 			treasureQuizObject = Instantiate( Resources.Load("Prefabs/Quest/Quiz_BlankPicture/BlankPictureQuiz") ) as GameObject;
 			break;
 		default:
 			switch(m_TreasureQuizType)
 			{
-			case (int)TreasureBox.QUIZ_TYPE.CHANGECHARA:
+			case (int)Quiz.Type.ChangeChara:
 				treasureQuizObject = questMan.changeCharQuizObject;
 				treasureQuizObject.SetActive(true);
 				break;
-			case (int)TreasureBox.QUIZ_TYPE.CHOICE:
+			case (int)Quiz.Type.Slide:
 				treasureQuizObject = Instantiate( Resources.Load("Prefabs/Quest/SlideQuiz") ) as GameObject;
 				break;
 			default:
@@ -880,14 +880,14 @@ public class TreasureBoxManager : MonoBehaviour
 		}
 		
 		// 宝箱のクイズを解いた
-		if (treasureQuiz.state == (int)TresureQuizBase.State.RESULT)
+		if (treasureQuiz.state == TresureQuizBase.STATE_FINISH)
 		{
 			if (treasureQuiz.isCollect)
 			{
 				SetNextState(TreasureState.TREASURE_SUCCESS);
 				
 				//TreasureBookQuiz専用処理
-				if(m_TreasureQuizType == (int)TreasureBox.QUIZ_TYPE.CHANGECHARA){
+				if(m_TreasureQuizType == (int)Quiz.Type.ChangeChara){
 					treasureQuizObject.SetActive(false);
 				}else{
 					Destroy(treasureQuizObject);
@@ -943,14 +943,14 @@ public class TreasureBoxManager : MonoBehaviour
 		int val = questMan.currentQuestStep.val;
 
 		// アイテムの追加。 宝箱 元気取った時はここで個数を足す
-		if(type == (int)QuestData.STEPTYPE.NORMAL_ITEM
-			|| type == (int)QuestData.STEPTYPE.TREASURE_ITEM
-			|| type == (int)QuestData.STEPTYPE.EVENT_ITEM )
+		if(type == (int)QuestStep.ENCOUNT_EVENT_TYPE.TREASURE_CARD
+			|| type == (int)QuestStep.ENCOUNT_EVENT_TYPE.TREASURE_CRYSTAL
+			|| type == (int)QuestStep.ENCOUNT_EVENT_TYPE.EVENT_TREASURE )
 		{	//DropItem
 			DropManager.GetInstance().SetDropItem(type, val);
 		}
-		else if(type == (int)QuestData.STEPTYPE.ALL_RECOVER_LOW_HP
-			|| type == (int)QuestData.STEPTYPE.ALL_SP_ADD){	//エネルギー回復
+		else if(type == (int)QuestStep.ENCOUNT_EVENT_TYPE.TREASURE_HEAL
+			|| type == (int)QuestStep.ENCOUNT_EVENT_TYPE.TREASURE_SKILL_BOOST){	//エネルギー回復
 			// 殲滅戦のアイテムを効果を適用させる処理を追加
 			SetStatusUp(type, val);
 		}
@@ -963,7 +963,7 @@ public class TreasureBoxManager : MonoBehaviour
 		{
 			nextWaitTime = 2.25f;
 		}
-		else if(type == (int)QuestData.STEPTYPE.COOP_ITEM_EFFECT)
+		else if(type == (int)QuestStep.ENCOUNT_EVENT_TYPE.TREASURE_COLLECT_EVENT)
 		{
 			float startDelay = 0.0f;
 			string rootObjName = string.Empty;
@@ -1010,7 +1010,7 @@ public class TreasureBoxManager : MonoBehaviour
 			soundMan.PlayVoice("voice_"+rad, SoundManager.VOICE_GROUP.UI, SoundManager.VOICE_PRIORITY.PLAYER );
 		}
 		
-		if( type != (int)QuestData.STEPTYPE.COOP_ITEM_EFFECT )
+		if( type != (int)QuestStep.ENCOUNT_EVENT_TYPE.TREASURE_COLLECT_EVENT )
 		{
 			treasureItem = Instantiate(Resources.Load("Models/Quest/TreasureItemWithEventItem")) as GameObject;
 			treasureItem.transform.parent = treasureBox.transform;
@@ -1044,10 +1044,10 @@ public class TreasureBoxManager : MonoBehaviour
 		Utils.DeactivateChildren(questMan.info, true);
 		questMan.ShowNavigator();
 		
-		questMan.NotifyObserver(new EventData(EventData.Pattern.FinishTreasureBox));
+		questMan.NotifyObserver(new EventData(EventData.Pattern.FinishTreasureBox, null));
 
 		//TreasureBookQuiz専用処理
-		if(m_TreasureQuizType == (int)TreasureBox.QUIZ_TYPE.CHANGECHARA){
+		if(m_TreasureQuizType == (int)Quiz.Type.ChangeChara){
 			treasureQuizObject.SetActive(false);
 		}else{
 			Destroy(treasureQuizObject);
@@ -1150,7 +1150,7 @@ public class TreasureBoxManager : MonoBehaviour
 		Utils.DeactivateChildren(questMan.info, true);
 		questMan.ShowNavigator();
 		
-		questMan.NotifyObserver(new EventData(EventData.Pattern.FinishTreasureBox));
+		questMan.NotifyObserver(new EventData(EventData.Pattern.FinishTreasureBox, null));
 
 		m_isRotatingTreasureCamera = true;
 		// 宝箱開けた時のレディバグを可視化する
@@ -1217,7 +1217,7 @@ public class TreasureBoxManager : MonoBehaviour
 	protected bool IsBookTreasure()
 	{
 		int dropTBoxType = questMan.GetDropTreasureBoxType();
-		return (dropTBoxType == (int)TreasureBoxData.BOXTYPE.BOOK);
+		return (dropTBoxType == (int)QuestStep.BoxType.Book);
 	}
 	
 	/// <summary>
@@ -1243,7 +1243,7 @@ public class TreasureBoxManager : MonoBehaviour
 		
 		battleCam.transform.rotation = qBase * q;
 		
-		if(gameMan.GetCurrentQuestData().d_modelType == (int)MasterDataTable.QUEST_MODEL_TYPE.QUEST_MODEL_TYPE_SKYMODEL){
+		if(gameMan.GetCurrentQuestData().d_modelType == (int)QuestData.FIELD_MODEL.SKY){
 			if(temporarySkyModelTreasureFarClip == 0f){
 				temporarySkyModelTreasureFarClip = gameMan.BattleCamera.farClipPlane;
 				gameMan.BattleCamera.farClipPlane = SKY_MODEL_TREASURE_FAR_CLIP;
@@ -1258,7 +1258,7 @@ public class TreasureBoxManager : MonoBehaviour
 	{
 		m_isRotatingTreasureCamera = false;
 		
-		if(gameMan.GetCurrentQuestData().d_modelType == (int)MasterDataTable.QUEST_MODEL_TYPE.QUEST_MODEL_TYPE_SKYMODEL){
+		if(gameMan.GetCurrentQuestData().d_modelType == (int)QuestData.FIELD_MODEL.SKY){
 			if(temporarySkyModelTreasureFarClip != 0f){
 				gameMan.BattleCamera.farClipPlane = temporarySkyModelTreasureFarClip;
 				temporarySkyModelTreasureFarClip = 0f;
@@ -1298,7 +1298,7 @@ public class TreasureBoxManager : MonoBehaviour
 	{
 		ArrayList dataList = GameManager.GetInstance().GetUserDeckDataList();
 
-		if (stepType == (int)QuestData.STEPTYPE.ALL_SP_ADD)	//SP加算
+		if (stepType == (int)QuestStep.ENCOUNT_EVENT_TYPE.TREASURE_SKILL_BOOST)	//SP加算
 		{
 			foreach(UserDeckData userDeckData in dataList)
 			{
@@ -1331,7 +1331,7 @@ public class TreasureBoxManager : MonoBehaviour
 				}
 			}
 		}
-		else if(stepType == (int)QuestData.STEPTYPE.ALL_RECOVER_LOW_HP)	//HP回復
+		else if(stepType == (int)QuestStep.ENCOUNT_EVENT_TYPE.TREASURE_HEAL)	//HP回復
 		{	//全体回復ではコスト補正はなしで回復
 			int addHp = 0;	//動的リカバリ計算用の累計値
 			
@@ -1455,7 +1455,7 @@ public class TreasureBoxManager : MonoBehaviour
 			|| rootObj == null
 		)
 		{
-			questMan.NotifyObserver(new EventData(EventData.Pattern.UpdateControllerUI));
+			questMan.NotifyObserver(new EventData(EventData.Pattern.UpdateControllerUI, null));
 			yield break;
 		}
 		
@@ -1516,7 +1516,7 @@ public class TreasureBoxManager : MonoBehaviour
 		{
 			impactObj.SetActive( true );
 		}
-		questMan.NotifyObserver( new EventData( EventData.Pattern.UpdateControllerUI ) );
+		questMan.NotifyObserver( new EventData( EventData.Pattern.UpdateControllerUI, null ) );
 	}
 
 	/// <summary>
