@@ -106,20 +106,6 @@ public class WorldMenu : MonoBehaviour {
 		}
 	}
 
-	/// <summary>
-	/// メニューがエリアを中心に表示する時の、UIカメラから見たそのエリアの位置 (エリア解放演出の終わりにカメラを合わせる).
-	/// </summary>
-	public static Vector3 GetWorldEventPosition( int areaIndex ) {
-		Vector3 pos = EL_Singleton<GameManager>.GetInstance().UICamera.transform.localPosition;
-		System.Collections.ArrayList areaList = EL_Singleton<GameManager>.GetInstance().GetAreaDataList();
-		if( areaList != null && 0 <= areaIndex && areaIndex < areaList.Count ) {
-			AreaData areaData = (AreaData)areaList[ areaIndex ];
-			pos.x += areaData.x;
-			pos.y += areaData.y;
-		}
-		return pos;
-	}
-
 	public STATE GetCurrentState() {
 		return m_state;
 	}
