@@ -39,13 +39,22 @@ public class WizQuizManager : EL_Singleton<WizQuizManager>
 	public WizQuizData QuizData { get { return m_quizData; } }
 	public Dictionary<string, Texture2D> Textures { get { return m_textures; } }
 
+	protected override void Initialize()
+	{
+		// 時間切れで終わる
+		m_timeGauge.OnTimeup += () => {
+			if (m_isAnswerEnable)
+			{
+				EndQuiz();
+			}
+		};
+	}
+
 	/// <summary>
 	/// クイズを取得して始めます.
 	/// </summary>
 	public void Setup()
 	{
-		m_timeGauge.OnTimeup += () => { EndQuiz(); };
-
 		WizQuizDataAction act = new WizQuizDataAction();
 		act.OnComplete += OnQuizDataComplete;
 		act.Connect();
