@@ -18,7 +18,13 @@ public class EditCardInventoryPage : MonoBehaviour
 	{
 		m_pageNum = pageNum;
 		if (m_cells.Count == 0) {
-			for (int i = 0; i < CELL_MAX; i++) {
+			m_cells.AddRange(GetComponentsInChildren<InventoryCardCell>(true));
+			for (int i = 0; i < m_cells.Count; i++) {
+				m_cells[i].Index = i;
+				m_cells[i].Entry(this);
+			}
+			// プレハブにセルが無ければ並べて作る
+			for (int i = m_cells.Count; i < CELL_MAX; i++) {
 				GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/EditCard/Common/InventoryCardCell"));
 				obj.transform.parent = transform;
 				obj.transform.localPosition = CELL_ORIGIN + new Vector3(CELL_PADDING.x * (i % COLUMN_MAX), CELL_PADDING.y * (i / COLUMN_MAX), 0f);
