@@ -205,7 +205,7 @@ public class RaidArea : MonoBehaviour, RaidAreaUIInterface {
 		}
 
 		// ミッションアイコンの作成
-		if(	(int)(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId()) >= (int)TutorialManager.ID.OPEN_MISSION
+		if(	(int)(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId()) >= (int)Consts.TUTORIAL_ID.COMPLETE
 		&&  EL_Singleton<PlayersStatus>.GetInstance().IsEnableMission() 
 		&&  areaData.hasMissionData ) {
 			GameObject o = (GameObject)Instantiate(Resources.Load("Prefabs/Mission/MissionIcon"));

@@ -1950,7 +1950,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
             if (res == 1)
             {
 				ConnectNodeServer(true);
-                m_currentNetworkResult = (int)NetworkRequestManager.Result.SUCCESS;
+                m_currentNetworkResult = AbstractNetworkAction.RESULT_OK;
             }
             else
             {
@@ -2024,7 +2024,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
             if (res == 1)
             {
 				ConnectNodeServer(true);
-                m_currentNetworkResult = (int)NetworkRequestManager.Result.SUCCESS;
+                m_currentNetworkResult = AbstractNetworkAction.RESULT_OK;
             }
             else
             {
@@ -2202,7 +2202,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
         {
             if (OnFailedJoinRoom != null)
             {
-                OnFailedJoinRoom.Invoke((int)NetworkRequestManager.Result.XSCALE_ERR);
+                OnFailedJoinRoom.Invoke((int)Coop2PErrorCode.DENY_NETWORK_CONNECTED);
             }
             yield break;
         }

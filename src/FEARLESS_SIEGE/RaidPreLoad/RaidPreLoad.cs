@@ -58,7 +58,7 @@ public class RaidPreLoad : MonoBehaviour {
         {
             if (m_onComplete != null)
             {
-                m_onComplete(((int)NetworkRequestManager.Result.OK));
+                m_onComplete(AbstractNetworkAction.RESULT_OK);
                 m_onComplete = null;
             }
             if (m_loadingObj != null)
@@ -73,8 +73,8 @@ public class RaidPreLoad : MonoBehaviour {
     {
         if (result < 0)
         {
-            DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogNetworkError.TYPE.INTERNAL_ERROR, result, (int _ret) => {
-                if (_ret == (int)Dialog.BUTTON_SET.RETRY)
+            DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE.RETRYABLE, result, (int _ret) => {
+                if (_ret == DialogManager.RETRY)
                 {
                     this.LoadListData();
                 }

@@ -1,10 +1,8 @@
-using RaidAreaData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using ExParameter;
 public class RaidRoomFilter : MonoBehaviour, RaidAreaUIInterface
 {
     [SerializeField]
@@ -27,7 +25,7 @@ public class RaidRoomFilter : MonoBehaviour, RaidAreaUIInterface
     private GameObject m_CheckObj = null;
 
     private List<RaidRoomFilterBossItem> m_RaidRoomFilterBossItemList = new List<RaidRoomFilterBossItem>();
-    private List<BossGroup> m_BossGroup = new List<RaidAreaData.BossGroup>();
+    private List<RaidAreaData.BossGroup> m_BossGroup = new List<RaidAreaData.BossGroup>();
     private int m_CurrentTagBit = 0;
     private int m_CurrentLevelIdx = 0;
     private int m_CurrentBossId = 0;
@@ -102,7 +100,7 @@ public class RaidRoomFilter : MonoBehaviour, RaidAreaUIInterface
     {
         m_IsANDSerch = !m_IsANDSerch;
         SetCheckSprite();
-        EL_Singleton<SoundManager>.GetInstance().PlaySE(m_IsANDSerch == true ? SoundManager.SE.SE_0000_POSITIVE : SoundManager.SE.SE_0001_NEGATIVE);
+        EL_Singleton<SoundManager>.GetInstance().PlaySE(m_IsANDSerch == true ? SoundManager.SE.Decide : SoundManager.SE.Cancel);
     }
     private void SetCheckSprite()
     {
@@ -121,7 +119,7 @@ public class RaidRoomFilter : MonoBehaviour, RaidAreaUIInterface
         }
         else
         {
-            BossGroup group = EL_Singleton<RaidAreaDataHolder>.I.GetBossGroupByID(m_CurrentBossId);
+            RaidAreaData.BossGroup group = EL_Singleton<RaidAreaDataHolder>.I.GetBossGroupByID(m_CurrentBossId);
             if (group == null)
             {
                 m_RaidRoomFilterDifficultSwitchButton.SetupEmpty();

@@ -55,9 +55,9 @@ public class RaidAreaCheckRegister : AreaState
         }
         if (_status < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(CommonDialogBase.TYPE.YES_NO, _status, result =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE.YES_NO, _status, result =>
             {
-                if (result == (int)CommonDialogBase.RESULT.CANCEL)
+                if (result == (int)DialogManager.RESULT_CANCEL)
                 {
                     FatalError();
                 }

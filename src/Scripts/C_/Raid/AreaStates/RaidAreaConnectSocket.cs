@@ -62,7 +62,7 @@ public class RaidAreaConnectSocket : AreaState
         }
         else
         {
-            RaidAreaUIController.I.OpenDialog((int)CommonDialogBase.TYPE.OK, GameString.GetString("NETWORK_ERROR_TIMEOUT_OK"), null,
+            RaidAreaUIController.I.OpenDialog((int)DialogManager.TYPE.OK, GameString.GetString("NETWORK_ERROR_TIMEOUT_OK"), null,
                                                  (_result) =>
                                                  {
                                                      this.CancelRoom();

@@ -94,14 +94,14 @@ public class RaidAreaJoinRoom : AreaState
 
     private void OnReceiveRaidJoinRoom(int result, RaidRoomData data)
     {
-        if(result == (int)NetworkRequestManager.ResultType.SUCCEEDED)
+        if(result == AbstractNetworkAction.RESULT_OK)
         {
             RaidAreaDataHolder.I.RoomData = data;
             this.GoNextState();
         }
         else if(result == ERROR_FINISHED_EVENT)
         {
-            RaidAreaUIController.I.OpenDialog((int)CommonDialogBase.TYPE.OK, GameString.GetString("RAID_ERROR_EVENT_FINISHED"), null,
+            RaidAreaUIController.I.OpenDialog((int)DialogManager.TYPE.OK, GameString.GetString("RAID_ERROR_EVENT_FINISHED"), null,
                                     (_result) =>
                                     {
                                         m_Manager.GameManagerChangeScene(GameManager.SceneState.WORLD);
@@ -110,7 +110,7 @@ public class RaidAreaJoinRoom : AreaState
         }
         else if(result == ERROR_NOT_EXIST_ROOM)
         {
-            RaidAreaUIController.I.OpenDialog((int)CommonDialogBase.TYPE.OK, GameString.GetString("RAID_ERROR_TEAM_NOT_EXIST"), null,
+            RaidAreaUIController.I.OpenDialog((int)DialogManager.TYPE.OK, GameString.GetString("RAID_ERROR_TEAM_NOT_EXIST"), null,
                                         (_result) =>
                                         {
                                             this.CancelJoin();
@@ -118,7 +118,7 @@ public class RaidAreaJoinRoom : AreaState
         }
         else if (result == ERROR_FULL_TEAM_MEMBER)
         {
-            RaidAreaUIController.I.OpenDialog((int)CommonDialogBase.TYPE.OK, GameString.GetString("RAID_ERROR_FULL_TEAM_MEMBER"), null,
+            RaidAreaUIController.I.OpenDialog((int)DialogManager.TYPE.OK, GameString.GetString("RAID_ERROR_FULL_TEAM_MEMBER"), null,
                                         (_result) =>
                                         {
                                             this.CancelJoin();
@@ -127,7 +127,7 @@ public class RaidAreaJoinRoom : AreaState
         }
         else if(result == ERROR_ALLREADY_STARTED)
         {
-            RaidAreaUIController.I.OpenDialog((int)CommonDialogBase.TYPE.OK, GameString.GetString("RAID_ERROR_ALLREADY_STARTED"), null,
+            RaidAreaUIController.I.OpenDialog((int)DialogManager.TYPE.OK, GameString.GetString("RAID_ERROR_ALLREADY_STARTED"), null,
                                         (_result) =>
                                         {
                                             this.CancelJoin();
@@ -135,7 +135,7 @@ public class RaidAreaJoinRoom : AreaState
         }
         else if(result == ERROR_ROOM_PUBLIC)
         {
-            RaidAreaUIController.I.OpenDialog((int)CommonDialogBase.TYPE.OK, GameString.GetString("RAID_ERROR_ROOM_PUBLIC"), null,
+            RaidAreaUIController.I.OpenDialog((int)DialogManager.TYPE.OK, GameString.GetString("RAID_ERROR_ROOM_PUBLIC"), null,
                                         (_result) =>
                                         {
                                             this.CancelJoin();
@@ -147,7 +147,7 @@ public class RaidAreaJoinRoom : AreaState
         }
         else if(result == ERROR_EVENT_LIMIT_TIME)
         {
-            RaidAreaUIController.I.OpenDialog((int)CommonDialogBase.TYPE.OK, GameString.GetString("RAID_ERROR_QUEST_CLOSED"), null,
+            RaidAreaUIController.I.OpenDialog((int)DialogManager.TYPE.OK, GameString.GetString("RAID_ERROR_QUEST_CLOSED"), null,
                                        (_result) =>
                                        {
                                            this.CancelJoin();
@@ -156,9 +156,9 @@ public class RaidAreaJoinRoom : AreaState
         else
         {
             // リトライ
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(CommonDialogBase.TYPE.YES_NO, result, (ret) =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE.YES_NO, result, (ret) =>
             {
-                if (ret == (int)CommonDialogBase.RESULT.OK)
+                if (ret == (int)DialogManager.RESULT_OK)
                 {
                     this.RequestJoinRoom();
                 }

@@ -126,7 +126,7 @@ public class RaidAreaRoomSelector : MonoBehaviour
 		if(! IsValidPassCode(passCode) )
 		{
 			EL_Singleton<RaidAreaUIController>.I.OpenDialog(
-				DialogManager.BalloonSizeType.Small,
+				DialogManager.TYPE.OK,
 				GameString.GetString("EV_RAID_INPUT_FAILED"),
 				null, (int ret) => {
 					dialog.LockBackButton( false );
@@ -162,7 +162,7 @@ public class RaidAreaRoomSelector : MonoBehaviour
 		if( list.Count <= 0 )
 		{
 			EL_Singleton<RaidAreaUIController>.I.OpenDialog(
-				DialogManager.BalloonSizeType.Small,
+				DialogManager.TYPE.OK,
 				GameString.GetString("EV_RAID_INPUT_NOT_FOUND"),
 				null, (int _ret) => {
 					dialog.LockBackButton( false );
@@ -180,7 +180,7 @@ public class RaidAreaRoomSelector : MonoBehaviour
 		bool isLowPowerDevice = RaidQualitySetting.IsLowQuality(RaidQualitySetting.Default, false);
 		if (isLowPowerDevice)
 		{ // 警告表示
-			EL_Singleton<RaidAreaUIController>.I.OpenDialog(DialogManager.BalloonSizeType.Medium,
+			EL_Singleton<RaidAreaUIController>.I.OpenDialog(DialogManager.TYPE.OK,
 															GameString.GetString("RAID_AREA_LOW_MEMORY_MESSAGE"),
 															null, (int result) => {
 																if (result == DialogManager.RESULT_OK)
