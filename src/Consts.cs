@@ -271,7 +271,9 @@ public class Consts : MonoBehaviour
 		BATTLE_TATE = TOURNAMENT_OPEN,
 		TOWER_END = TOURNAMENT_CLEAR,
 		AFTER_GAMECLEAR_TUTORIAL = COMPLETE,
-		FIRSTHELPERSELECT = HELPER_SELECT
+		FIRSTHELPERSELECT = HELPER_SELECT,
+		ALL_RELEASE_AREA = COMPLETE,
+		TUTORIAL_32 = EVENT_WIZ_CAT
 	}
 
 	// 属性(ATTR_INDEX の並び)
@@ -387,7 +389,8 @@ public class Consts : MonoBehaviour
 		S_PLUS,
 		SS,
 		SS_PLUS,
-		L
+		L,
+		IDOL		// アイドル(SPスキルは強化後のものがそろって有効)
 	}
 
 	public enum BREED_TYPE
@@ -420,7 +423,8 @@ public class Consts : MonoBehaviour
 		AWAKE,
 		EXP,
 		EXAWAKE,
-		BREAKMANAPLUSLIMIT
+		BREAKMANAPLUSLIMIT,
+		FRIEND = -1		// 別の版のフレンドから貰ったカード (この版のカードには付かない)
 	}
 
 	public enum PRESENT_TYPE
@@ -482,6 +486,14 @@ public class Consts : MonoBehaviour
 	{
 		NONE,
 		REGIST_DEATH
+	}
+
+	// クエストの種類(QuestRetryData.questType)
+	public enum QUEST_TYPE
+	{
+		MAN = 1,		// 通常クエスト
+		DUNGEON = 2,	// イベントダンジョン
+		QUICK = 3		// クイッククエスト(もう一度なし)
 	}
 
 	public enum EVENT_QUEST_TYPE

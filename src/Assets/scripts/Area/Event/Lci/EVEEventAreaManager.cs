@@ -186,7 +186,7 @@ public class EVEEventAreaManager : AssetBundleAreaManager
             buttonObj.GetComponent<EX2D_Button>().CallBackClass = this.gameObject;
             var eveButton = buttonObj.GetComponent<EVEEventButton>();
             Texture2D iconTexture = null;
-            if (GetTextureFromCache(m_eveEventAreaData.editBtnImg, out iconTexture))
+            if (GetTextureFromCache(m_eveEventAreaData.editBtnImg, ref iconTexture))
             {
                 eveButton.SetIconTexture(iconTexture);
 
@@ -622,7 +622,7 @@ public class EVEEventAreaManager : AssetBundleAreaManager
                        if (faderManager.GetEventLoading() == null)
                        {
                            GameObject eventLoadingObj = UnityEngine.Object.Instantiate(m_LoadingEffectDict[tmpEffectKey].Resource) as GameObject;
-                           faderManager.SetSupportEventAreaType(EventAreaType.EVE);
+                           faderManager.SetSupportEventAreaType(Consts.EVENT_AREA_TYPE.EVE);
                            faderManager.SetEventLoadingExtensionObj(eventLoadingObj);
                        }
                    }
