@@ -398,7 +398,7 @@ public class SingleRaidBattleUI : RaidBattleUIBase
 		
     }
 
-    public void ShowAllCorrect()
+    public override void ShowAllCorrect()
     {
         StartCoroutine(_OnAllCorrect());
 

@@ -15,6 +15,10 @@ public class RaidBattleUI : RaidBattleUIBase {
 	private RaidGenreSelectTimerCtrl m_genreSelectTimer;
 	[SerializeField]
 	private RaidStunTextAnim m_attackChanceText;
+	[SerializeField]
+	private GameObject m_partyRoot;
+	[SerializeField]
+	private exSpriteFont m_waitMemberText;
 
 	private RaidEmoCtrl m_raidEmo;
 	private Action<int, int> m_stampAction;
@@ -85,11 +89,70 @@ public class RaidBattleUI : RaidBattleUIBase {
 	/// <summary>
 	/// 感情表現の強制クローズ.
 	/// </summary>
-	public void ForceCloseEmo()
+	public override void ForceCloseEmo()
 	{
 		if ( m_raidEmo != null )
 		{
 			m_raidEmo.ForceClose();
+		}
+	}
+
+	/// <summary>
+	/// 感情表現コントローラ取得.
+	/// </summary>
+	public override RaidEmoCtrl GetRaidComCtrl()
+	{
+		return m_raidEmo;
+	}
+
+	/// <summary>
+	/// 感情表現の強制オープン/クローズ.
+	/// </summary>
+	public override void ForceOpenOldShout( bool isOpen )
+	{
+		if ( m_raidEmo == null )
+		{
+			return;
+		}
+		if ( isOpen )
+		{
+			m_raidEmo.ForceOpen();
+		}
+		else
+		{
+			m_raidEmo.ForceClose();
+		}
+	}
+
+	/// <summary>
+	/// 感情表現の表示.
+	/// </summary>
+	public override void SetActiveEmo( bool isActive )
+	{
+		if ( m_raidEmo != null && m_raidEmo.gameObject.activeSelf != isActive )
+		{
+			m_raidEmo.gameObject.SetActive( isActive );
+		}
+	}
+
+	/// <summary>
+	/// パーティリストの出し入れ
+	/// </summary>
+	public override void MovePartyList( bool isAppear )
+	{
+		iTween.Complete( m_partyRoot );
+		Vector3 pos = isAppear ? new Vector3( 23.0f, 84.0f, 0.0f ) : new Vector3( 600.0f, 84.0f, 0.0f );
+		iTween.MoveTo( m_partyRoot, iTween.Hash( "position", pos, "islocal", true, "time", 0.5f ) );
+	}
+
+	/// <summary>
+	/// 他のメンバー待ちの表示
+	/// </summary>
+	public override void ShowWaitMember( bool isShow )
+	{
+		if ( m_waitMemberText.gameObject.activeSelf != isShow )
+		{
+			m_waitMemberText.gameObject.SetActive( isShow );
 		}
 	}
 
@@ -131,7 +194,7 @@ public class RaidBattleUI : RaidBattleUIBase {
 	/// <summary>
 	/// ジャンル選択用タイマーのアクティブ設定 ※同じアクティブ設定の時は処理しません.
 	/// </summary>
-	public void SetActiveGenreSelectTimer( bool isActive )
+	public override void SetActiveGenreSelectTimer( bool isActive )
 	{
 		if ( m_genreSelectTimer.gameObject.activeSelf != isActive )
 		{

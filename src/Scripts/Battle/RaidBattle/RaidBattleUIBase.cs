@@ -299,6 +299,59 @@ public class RaidBattleUIBase : MonoBehaviour {
 		m_raidEnemyUiList[index].gameObject.SetActive(false);
 	}
 
+	#region - Multi Play (討伐マルチのUIが実装する)
+
+	/// <summary>感情表現コントローラ</summary>
+	public virtual RaidEmoCtrl GetRaidComCtrl() { return null; }
+	/// <summary>感情表現の強制クローズ</summary>
+	public virtual void ForceCloseEmo() {}
+	/// <summary>感情表現(旧ふき出し)の強制オープン/クローズ</summary>
+	public virtual void ForceOpenOldShout(bool isOpen) {}
+	/// <summary>感情表現の表示</summary>
+	public virtual void SetActiveEmo(bool isActive) {}
+	/// <summary>ジャンル選択用タイマーの表示</summary>
+	public virtual void SetActiveGenreSelectTimer(bool isActive) {}
+	/// <summary>パーティリストの出し入れ</summary>
+	public virtual void MovePartyList(bool isAppear) {}
+	/// <summary>他のメンバー待ちの表示</summary>
+	public virtual void ShowWaitMember(bool isShow) {}
+
+	/// <summary>演出：早押し1位</summary>
+	public virtual void ShowFastCorrect()
+	{
+		StartCoroutine(PlayTextEffect("Prefabs/Battle/RaidBattle/eff_txt_fast_answer"));
+	}
+
+	/// <summary>演出：全員正解</summary>
+	public virtual void ShowAllCorrect()
+	{
+		StartCoroutine(PlayTextEffect("Prefabs/Battle/RaidBattle/eff_txt_all_correct"));
+	}
+
+	/// <summary>演出：一人だけ正解</summary>
+	public virtual void ShowSingleCorrect()
+	{
+		StartCoroutine(PlayTextEffect("Prefabs/Battle/RaidBattle/eff_txt_single_correct"));
+	}
+
+	private IEnumerator PlayTextEffect(string path)
+	{
+		GameObject effectObj = (GameObject)Instantiate(Resources.Load(path));
+		effectObj.transform.parent = transform;
+		effectObj.transform.localPosition = Vector3.zero;
+		effectObj.transform.localScale = Vector3.one;
+
+		// アニメーションがはけるまで
+		Animation anim = effectObj.GetComponentInChildren<Animation>();
+		while (anim != null && anim.isPlaying)
+		{
+			yield return new WaitForEndOfFrame();
+		}
+		Destroy(effectObj);
+	}
+
+	#endregion
+
 	#region - Additional Reward Drop Things
 	
 	[SerializeField]
