@@ -77,7 +77,7 @@ public class RaidRankingItem : ScrollListItem
 		Texture2D frameTex = null;
 		m_CharaIcon.SetupCardIconParam(cardInfo, frameTex);
 
-		if( data.cardFlashIconType == CardData.ArtworkType.PRESENT )
+		if( data.cardFlashIconType == (int)CardData.FlashIconType.Present )
 		{
 			m_CharaIcon.SetPresentIcon();
 		}
