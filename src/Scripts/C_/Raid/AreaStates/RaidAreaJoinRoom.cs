@@ -94,7 +94,7 @@ public class RaidAreaJoinRoom : AreaState
 
     private void OnReceiveRaidJoinRoom(int result, RaidRoomData data)
     {
-        if(result == (int)NetworkRequestManager.ResultType.SUCCEEDED)
+        if(result == AbstractNetworkAction.RESULT_OK)
         {
             RaidAreaDataHolder.I.RoomData = data;
             this.GoNextState();
