@@ -1,4 +1,3 @@
-using EL;
 
 public class NewPresentStatusData
 {

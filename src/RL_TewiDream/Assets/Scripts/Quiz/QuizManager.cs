@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using RaidConsts.Define;
-using RaidConsts.Consts;
 
 public partial class QuizManager : EL_Singleton< QuizManager >
 {
@@ -687,7 +685,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                             switch (mode)
                             {
                                 case GameManager.PVN_EX_MODE.HIGH_QUIZ:
-                                    EL_Singleton<EventPvnBattleManager>.GetInstance().SetState(EventPvnBattleManager.STATE.QUIZ);
+                                    EL_Singleton<EventPvnBattleManager>.GetInstance().SetState(EventPvnBattleManager.STATE_QUIZ);
                                     break;
                                 default:
                                     if (EL_Singleton<PvnBattleManager>.IsValid())
@@ -1055,7 +1053,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                             case GameManager.PVN_EX_MODE.HIGH_QUIZ:
                                 if (EL_Singleton<EventPvnBattleManager>.GetInstance() != null)
                                 {
-                                    EL_Singleton<EventPvnBattleManager>.GetInstance().SetState(EventPvnBattleManager.STATE.ANSWER);
+                                    EL_Singleton<EventPvnBattleManager>.GetInstance().SetState(EventPvnBattleManager.STATE_IDLE);
                                 }
                                 break;
                             default:
@@ -2695,7 +2693,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                                 continue;
                             }
 
-                            if (skillList[argIndex].skillData.type == (int)SkillConsts.Type.Resurrect)
+                            if (skillList[argIndex].skillData.type == (int)EnemySkillData.Type.Resurrection)
                             {
                                 SetState(State.RaidEnemyResurrect);
                                 return;
@@ -3187,7 +3185,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                                 continue;
                             }
 
-                            if(skillList[skillIndex].skillData.type == (int)SkillConsts.Type.Resurrect)
+                            if(skillList[skillIndex].skillData.type == (int)EnemySkillData.Type.Resurrection)
                             {
                                 allEnemys[i].SetupRaidTurnEndResurrection(skillList[skillIndex]);
                                 skillList.Remove(skillList[skillIndex]);
@@ -3738,7 +3736,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                     var dict = EL_Singleton<BattleSkillManager>.GetInstance().SkillHolderList;
                     if (dict != null && dict.ContainsKey(path))
                     {
-                        GameObject obj = dict[path].Resource;
+                        GameObject obj = (GameObject)dict[path].Resource;
                         Reborn = (GameObject)UnityEngine.Object.Instantiate(obj);
                         if (Reborn.GetComponent<RebornEffectController>() == null)
                         {

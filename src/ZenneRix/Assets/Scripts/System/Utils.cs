@@ -29,7 +29,8 @@ public class Utils
         AS_16_10                    = AndroidScreenType_16_10,
         SMALLEST                    = AndroidScreenType_4_3,    ///< 一番縦の短い画面(4:3)
         AndroidScreenType_fit_u43   = AndroidScreenType_4_3,    ///< 4:3 に合わせる画面
-        KitKat                      = AndroidScreenType_16_9,   ///< 縦長の画面(16:9)
+        KitKat                      = AndroidScreenType_4_3,    ///< 横に広い画面(4:3)
+        WIDE                        = AndroidScreenType_4_3,     ///< 横に広いタブレット
     };
 
     public enum IosScreenType

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using Quiz;
-using Miscellaneous;
-using EL;
 
 public partial class QuizManager : EL_Singleton<QuizManager>
 {
@@ -574,7 +572,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
 	public RaidSkillData.SkillType GetSkillParamTypeToRaid(SkillData skillData)
 	{
-		return skillData.paramType == 1 ? RaidSkillData.SkillType.RecoverPercent : RaidSkillData.SkillType.HealAttack;
+		return skillData.paramType == 1 ? RaidSkillData.SkillType.RecoverPercent : RaidSkillData.SkillType.RecoverValue;
 	}
 
 	public void EnableUpdateComboCounterUI()
@@ -858,8 +856,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 						(skillData
 						.param1,
 						skillData.param2,
-						isRawPanelTypes:true,
-						isOnlyRealPanelTypes: false,
+						isEnemySkill: true,
 						isUnSupporter: isUnSupporter);
 		if(m_spPanelResultList == null)
 		{

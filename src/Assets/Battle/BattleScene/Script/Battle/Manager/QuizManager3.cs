@@ -32,7 +32,7 @@ public partial class QuizManager
 
         if (false == m_isAllReadyShowSelector)
         {
-            if (null != m_question && Question.CorrectState.NONE != m_question.GetCorrectState())
+            if (null != m_question && Quiz.CorrectState.NotAnswered != m_question.GetCorrectState())
             {//解答を行ったのでセレクター表示
                 m_isAllReadyShowSelector = true;
                 int selectNo = GetAnswerInfo();
@@ -58,7 +58,7 @@ public partial class QuizManager
                                 Coop2PManager.I.IsResume,
                                 true);
 
-                SendSyncBattleData();
+                SendSyncBattleData(false);
                 Coop2PManager.I.SetStateWithSendMember(Coop2PManager.State.SyncBattleData);
             }
             else
@@ -67,7 +67,7 @@ public partial class QuizManager
             }
         }
 
-        SetupSyncQuizData();
+        SetupSyncQuizData(true);
         SetupSyncBattleData();
         FinishDataSync_Coop2P();
 
@@ -175,7 +175,7 @@ public partial class QuizManager
             null != m_coop2PAtkEffectCtrl && m_coop2PAtkEffectCtrl.IsAttackFinished()) //全体攻撃完了
             )
         {//完了
-            m_coop2PWebSocket.SendReflectionFinished();
+            m_coop2PWebSocket.SendReflectionFinished(true);
             ///全員分のリフレクション受信してるからたえずチェックする必要ない
             Coop2PManager.I.ClearReceivedMemberReflectionDamage();
             SetState(State.Coop2PWaitMemberReflectionFinish);
@@ -192,7 +192,7 @@ public partial class QuizManager
             true == Coop2PManager.I.IsSinglePlay)
         {
             Coop2PManager.I.ClearMemberSync();
-            if (true == SetupAngryState_Coop2P())
+            if (true == SetupAngryState_Coop2P(true))
             {
                 return;
             }
@@ -290,7 +290,7 @@ public partial class QuizManager
             return;
         }
 
-        if (true == SetupAngryState_Coop2P())
+        if (true == SetupAngryState_Coop2P(true))
         {
             return;
         }
@@ -367,7 +367,7 @@ public partial class QuizManager
     public void Coop2PGenreEntryProcessingRecovery()
     {
         m_coop2PQue.MergePartyAttackQue();
-        m_coop2PUI.MovePartyList();
+        m_coop2PUI.MovePartyList(true);
         effectTime = PlayersStatus.I.Coop2PGenreSelectLimitTime();
     }
 
@@ -494,7 +494,7 @@ public partial class QuizManager
         {
             return;
         }
-        dialogManager.CloseAllDialogImmediately();
+        dialogManager.CloseAllDialogImmediately(DialogManager.RESULT_NO);
     }
 
     private void SetMovePanelUIOutBottom(bool isOutside)
@@ -586,7 +586,7 @@ public partial class QuizManager
             return;
         }
 
-        if (EnemyPassiveManager.I.IsUsePassive(EnemyPassiveManager.ActionTiming.Defence))
+        if (EnemyPassiveManager.I.IsUsePassive(EnemyPassiveManager.ActionTiming.Defence, false))
         {
             StartCoroutine(PassiveRoutine(EnemyPassiveManager.ActionTiming.Defence));
             state_backup = State.Defense;
