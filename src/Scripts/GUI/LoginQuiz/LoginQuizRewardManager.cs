@@ -1,37 +1,34 @@
-using System;
-using System.Collections.Generic;
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
-/// ログインクイズの報酬一覧 (Prefabs/LoginQuiz/LoginQuizRewardManager, トップメニューから開く).
-/// 報酬一覧(loginquiz/rewardlist)を取得し、受け取り済み・未受け取りに分けて報酬ウィンドウに表示します.
+/// ログインクイズの正解数報酬の一覧 (Prefabs/LoginQuiz/LoginQuizRewardManager). トップメニューから開きます.
+/// 報酬の一覧を取得して、もらった報酬ともらっていない報酬に分けて LoginQuizRewaradWindow に出します.
 /// </summary>
 public class LoginQuizRewardManager : EL_Singleton<LoginQuizRewardManager>
 {
-	// 上から何件の報酬画像を先に読むか
-	private const int TOP_REWARD_TEXTURE_NUM = 20;
-
+	/// <summary>報酬の一覧を出すウィンドウ.</summary>
 	[SerializeField] private LoginQuizRewaradWindow m_window = null;
 
-	private Action m_onDestroy = null;
-	private int m_correctTotal = 0;
+	/// <summary>閉じた(破棄された)時の処理.</summary>
+	private System.Action m_onDestroy = null;
+
+	private int m_correctCount = 0;
 	private List<AbstractRewardWindow.RewardData> m_rewardCompList = new List<AbstractRewardWindow.RewardData>();
 	private List<AbstractRewardWindow.RewardData> m_rewardIncompList = new List<AbstractRewardWindow.RewardData>();
-	private Texture2D[] m_topRewardTexList = null;
 
 	/// <summary>
-	/// 報酬一覧を開きます. 閉じたら onDestroy を呼びます.
+	/// 報酬の一覧を取得して開く.
 	/// </summary>
-	public void Show(Action onDestroy)
+	public void Show(System.Action onDestroy)
 	{
 		m_onDestroy = onDestroy;
-		NetworkRequestManager.GetInstance().requestLoginQuizReward(OnLoginQuizRewardComplete);
+		NetworkRequestManager.GetInstance().requestLoginQuizReward(OnLoadRewardComplete);
 	}
 
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
-		Utils.DestroyTexture(ref m_topRewardTexList);
 		if (m_onDestroy != null)
 		{
 			m_onDestroy();
@@ -39,24 +36,18 @@ public class LoginQuizRewardManager : EL_Singleton<LoginQuizRewardManager>
 		}
 	}
 
-	private void OnLoginQuizRewardComplete(int result, int correctTotal, List<LoginQuizRewardData> rewardList)
+	/// <summary>
+	/// 報酬の一覧の取得完了.
+	/// </summary>
+	private void OnLoadRewardComplete(int result, int correctCount, List<LoginQuizRewardData> rewardList)
 	{
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
-				if (_result == 0)
-				{
-					Destroy(gameObject);
-				}
-				else
-				{
-					NetworkRequestManager.GetInstance().requestLoginQuizReward(OnLoginQuizRewardComplete);
-				}
-			});
+			NetworkError(result, () => { Show(m_onDestroy); });
 			return;
 		}
 
-		m_correctTotal = correctTotal;
+		m_correctCount = correctCount;
 		m_rewardCompList.Clear();
 		m_rewardIncompList.Clear();
 		foreach (LoginQuizRewardData reward in rewardList)
@@ -77,14 +68,17 @@ public class LoginQuizRewardManager : EL_Singleton<LoginQuizRewardManager>
 				m_rewardIncompList.Add(data);
 			}
 		}
-		LoadTopRewardTexture();
+
+		LoadRewardTexture();
 	}
 
-	// 未受け取りの報酬カード画像(上から20枚)
-	private void LoadTopRewardTexture()
+	/// <summary>
+	/// まだもらっていない報酬のカード画像(最初のページ分)の取得.
+	/// </summary>
+	private void LoadRewardTexture()
 	{
 		List<string> pathList = new List<string>();
-		for (int i = 0; i < TOP_REWARD_TEXTURE_NUM && i < m_rewardIncompList.Count; ++i)
+		for (int i = 0; i < LoginQuizRewaradWindow.LIST_NUM && i < m_rewardIncompList.Count; ++i)
 		{
 			if (m_rewardIncompList[i].m_cardData != null)
 			{
@@ -92,22 +86,46 @@ public class LoginQuizRewardManager : EL_Singleton<LoginQuizRewardManager>
 			}
 		}
 
-		if (pathList.Count <= 0)
+		if (pathList.Count > 0)
 		{
-			OpenWindow();
-			return;
+			NetworkRequestManager.GetInstance().requestImagesByPath(pathList.ToArray(), OnLoadRewardTextureComplete, 0, false);
 		}
-		NetworkRequestManager.GetInstance().requestImagesByPath(pathList, (int result, Texture2D[] texList) => {
-			m_topRewardTexList = texList;
-			OpenWindow();
-		}, 0, false);
+		else
+		{
+			OnLoadRewardTextureComplete(0, null);
+		}
 	}
 
-	private void OpenWindow()
+	private void OnLoadRewardTextureComplete(int result, Texture2D[] texList)
 	{
-		m_window.initialize(m_correctTotal, m_topRewardTexList, m_rewardCompList, m_rewardIncompList, true);
-		m_window.SetOnClose(() => {
+		if (result < 0)
+		{
+			NetworkError(result, LoadRewardTexture);
+			return;
+		}
+
+		m_window.initialize(m_correctCount, texList, m_rewardCompList, m_rewardIncompList, true);
+		m_window.SetOnClose(() =>
+		{
 			Destroy(gameObject);
+		});
+	}
+
+	/// <summary>
+	/// 通信エラー. リトライ(YES)/致命的エラー(NO)
+	/// </summary>
+	private void NetworkError(int result, System.Action retry)
+	{
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (btnResult) =>
+		{
+			if (btnResult == DialogManager.RESULT_NO)
+			{
+				EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
+			}
+			else
+			{
+				retry();
+			}
 		});
 	}
 }
