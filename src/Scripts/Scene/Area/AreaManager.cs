@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DifficultyMode = Consts.DifficultyMode;
 
 /// <summary>
 /// エリアシーンを管理するクラス
@@ -312,7 +311,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.DEFAULT, result, _result =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, _result =>
             {
                 EL_Singleton<GameManager>.GetInstance().ChangeScene(EL_Singleton<GameManager>.GetInstance().GetCurrentScene());
             });
@@ -340,7 +339,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
             {
                 if (_result == 0)
                 {
@@ -463,7 +462,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             {
                 if (pathMaxIndex != textureArray.Length)
                 {
-                    EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.DEFAULT, result, delegate (int _result)
+                    EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate (int _result)
                     {
                         this.ShowStoryPrologue(scriptText, imgList, onCloseComplete, endBgmId, _bgmStrings, _seStrings, needBackImg);
                     });
@@ -791,7 +790,7 @@ public class AreaManager : EL_Singleton<AreaManager>
 
             if (!availableModes.Contains(EL_Singleton<GameManager>.GetInstance().GetCurrentDifficultyMode()))
             {
-                EL_Singleton<GameManager>.GetInstance().SetCurrentDifficultyMode(Consts.DifficultyMode.Normal);
+                EL_Singleton<GameManager>.GetInstance().SetCurrentDifficultyMode(DifficultyMode.Normal);
             }
 
             if (availableModes.Count > 1)
@@ -1052,7 +1051,7 @@ public class AreaManager : EL_Singleton<AreaManager>
         }
         if (!availableModes.Contains(EL_Singleton<GameManager>.GetInstance().GetCurrentDifficultyMode()))
         {
-            EL_Singleton<GameManager>.GetInstance().SetCurrentDifficultyMode(Consts.DifficultyMode.Normal);
+            EL_Singleton<GameManager>.GetInstance().SetCurrentDifficultyMode(DifficultyMode.Normal);
         }
 
         if (availableModes.Count > 1)
@@ -1198,7 +1197,7 @@ public class AreaManager : EL_Singleton<AreaManager>
         return cat;
     }
 
-    protected virtual void SwitchDifficultyMode(Consts.DifficultyMode newMode)
+    protected virtual void SwitchDifficultyMode(DifficultyMode newMode)
     {
         if (m_AreaData == null) return;
 
@@ -3275,7 +3274,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             }
             else
             {
-                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
+                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
                 {
                     if (_result == 0)
                     {
@@ -3436,7 +3435,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
             {
                 if (_result == 0)
                 {
@@ -3516,7 +3515,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             }
             else
             {
-                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
+                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
                 {
                     if (_result == 0)
                     {
@@ -3606,7 +3605,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0 || evPictBookData == null)
         {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) => 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) => 
             {
 				if (_result == 0) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
@@ -3661,7 +3660,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) => 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) => 
             {
 				if (_result == 0) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
@@ -4012,7 +4011,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
             {
                 if (_result == 0)
                 {
@@ -4100,7 +4099,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             {
                 if (pathMaxIndex != textureArray.Length)
                 {
-                    EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.DEFAULT, result, delegate (int _result)
+                    EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate (int _result)
                     {
                         this.ShowPrologue(_talkText, talkImg, _needFadeOut, _callback, isSkip, _bgmStrings, _seStrings, uiType, needBackImg);
                     });
@@ -4431,7 +4430,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
 			{
 				if (_result == 0)
 				{
@@ -4554,7 +4553,7 @@ public class AreaManager : EL_Singleton<AreaManager>
         {
             if (pathMaxIndex != textureArray.Length)
             {
-                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.DEFAULT, result, delegate (int _result)
+                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate (int _result)
                 {
                     TutorialAreaImg(OnComp);
                 });

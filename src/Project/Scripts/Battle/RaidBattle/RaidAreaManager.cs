@@ -397,7 +397,7 @@ public class RaidAreaManager : MonoBehaviour {
         if (introBgmId > 0 && introSecLength > 0)
         {
             //専用演出無しの場合はイントロ付きのBGMを再生する
-            EL_Singleton<SoundManager>.I.PlayBGMwithIntro((SoundManager.BGM)introBgmId, (SoundManager.BGM)bgmId, introSecLength, assetBundleVersionID: bundleVersionID);
+            EL_Singleton<SoundManager>.I.PlayBGMwithIntro((SoundManager.BGM)introBgmId, (SoundManager.BGM)bgmId, introSecLength, bundleVersionID: bundleVersionID);
             GameManager gameManager = GameManager.GetInstance();
             SoundManager.BgmParam param = new SoundManager.BgmParam();
             param.bgmId = bgmId;
