@@ -201,8 +201,8 @@ public class RaidRankingScene : MonoBehaviour
         swipeInfo.target = m_rankTrans;
         swipeInfo.pos_min = new Vector2(0, m_baseSwipeTrans);
         swipeInfo.pos_max = new Vector2(0, Mathf.Max(m_baseSwipeTrans,m_baseSwipeTrans + RANK_BOTTOM_OFFSET_Y * (m_rankObj.Count - 4)));
-        EX2D_SwipeController.SetSwipeInfo(swipeInfo);
-        EX2D_SwipeController.SetEnable(false, gameObject);
+        EL_Singleton<EX2D_SwipeController>.GetInstance().SetSwipeInfo(swipeInfo);
+        EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(false, gameObject);
         
         bool rightFlag = pageNo == m_pageMax ? false : true;
         bool leftFlag  = pageNo == 1 ? false : true;
@@ -352,7 +352,7 @@ public class RaidRankingScene : MonoBehaviour
             {
                 if (_result == 0)
                 {
-                    EX2D_SwipeController.SetEnable(true, gameObject);
+                    EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
                 }
                 else
                 {
@@ -497,7 +497,7 @@ public class RaidRankingScene : MonoBehaviour
     // 詳細を閉じたときの処理
     private void OnCloseComplete()
     {
-        EX2D_SwipeController.SetEnable(true, gameObject);
+        EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
     }
 
     private void OnPressedArrowL()
@@ -509,7 +509,7 @@ public class RaidRankingScene : MonoBehaviour
             m_pageNo--;
             m_lr = false;
             m_state = State.SUSPEND;
-            EX2D_SwipeController.SetEnable(false, gameObject);
+            EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(false, gameObject);
             loadRankingData(m_pageNo);
         }
     }
@@ -523,7 +523,7 @@ public class RaidRankingScene : MonoBehaviour
             m_pageNo++;
             m_lr = true;
             m_state = State.SUSPEND;
-            EX2D_SwipeController.SetEnable(false, gameObject);
+            EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(false, gameObject);
             loadRankingData(m_pageNo);
         }
     }
@@ -566,7 +566,7 @@ public class RaidRankingScene : MonoBehaviour
     private void appearListComplete()
     {
         m_state = State.RUN;
-        EX2D_SwipeController.SetEnable(true, gameObject);
+        EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
     }
     // ランキング一覧,消え終わったので再出現させとく
     private void disappearListComplete()

@@ -74,7 +74,7 @@ public class RaidSubmissionDialog : EL_Singleton<RaidSubmissionDialog>
             iTween.ScaleTo(window, aimationData);
         }
 
-        EX2D_SwipeController.SetEnable(false,gameObject);
+        EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(false,gameObject);
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ public class RaidSubmissionDialog : EL_Singleton<RaidSubmissionDialog>
     public void OnCompleteCloseWindow()
     {
         Destroy(gameObject);
-        EX2D_SwipeController.SetEnable(true, gameObject);
+        EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
         if(m_raidPortal != null)
         {
             m_raidPortal.AdjustScrollCameraDepthForDisplaying(true);

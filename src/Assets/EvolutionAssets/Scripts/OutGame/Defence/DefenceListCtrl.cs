@@ -54,7 +54,7 @@ public class DefenceListCtrl : MonoBehaviour
 
 		setSwipeHeight(num <= swipeStartCount ? 0 : swipeOffset + (num - swipeStartCount) * offset);
 
-		EX2D_SwipeController.SetEnable(true, gameObject);
+		EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
 	}
 
 
@@ -97,7 +97,7 @@ public class DefenceListCtrl : MonoBehaviour
 		info.target = m_swipeCtrl;
 		info.pos_min = new Vector2(0, m_swipeBasePos.y);
 		info.pos_max = new Vector2(0, Mathf.Max(m_swipeBasePos.y, m_swipeBasePos.y + height));
-		EX2D_SwipeController.SetSwipeInfo(info);
+		EL_Singleton<EX2D_SwipeController>.GetInstance().SetSwipeInfo(info);
 	}
 
 
@@ -111,7 +111,7 @@ public class DefenceListCtrl : MonoBehaviour
 
 		m_state = State.MOVE;
 
-		EX2D_SwipeController.SetEnable(false, gameObject);
+		EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(false, gameObject);
 
 		// 停止させて移動開始
 		m_moveTarget = endX;
@@ -170,7 +170,7 @@ public class DefenceListCtrl : MonoBehaviour
 	{
 		m_state = State.IDLE;
 
-		EX2D_SwipeController.SetEnable(true, gameObject);
+		EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
 
 		if (m_action != null)
 		{

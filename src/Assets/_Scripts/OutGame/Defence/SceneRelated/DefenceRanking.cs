@@ -1011,7 +1011,7 @@ public class DefenceRanking : IDefenceScene
 		m_isBlock = true;
 
 		// スワイプを無効
-		EX2D_SwipeController.SetEnable(false, gameObject);
+		EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(false, gameObject);
 
 		// 対象IDと対象画像
 		m_targetUserID = id;
@@ -1050,7 +1050,7 @@ public class DefenceRanking : IDefenceScene
 				if (_result == 0) {
 					m_isBlock = false;
 					// スワイプを有効
-					EX2D_SwipeController.SetEnable(true, gameObject);
+					EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
 				} else {
 					// リトライ
 					loadFriendData();
@@ -1133,7 +1133,7 @@ public class DefenceRanking : IDefenceScene
 		// 入力禁止解除
 		m_isBlock = false;
 		// スワイプを有効
-		EX2D_SwipeController.SetEnable(true, gameObject);
+		EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);
 	}
 	#endregion
 
