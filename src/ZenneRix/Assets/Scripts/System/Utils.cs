@@ -27,10 +27,10 @@ public class Utils
         AndroidScreenTypeOther      = 3,        ///< その他
         AndroidScreenType_3_2       = 4,        ///< 3:2  960 x  640
         AS_16_10                    = AndroidScreenType_16_10,
-        WIDE                        = AndroidScreenType_4_3,     ///< 横に広いタブレット
         SMALLEST                    = AndroidScreenType_4_3,    ///< 一番縦の短い画面(4:3)
         AndroidScreenType_fit_u43   = AndroidScreenType_4_3,    ///< 4:3 に合わせる画面
-        KitKat                      = AndroidScreenType_16_9,   ///< 縦長の画面(16:9)
+        KitKat                      = AndroidScreenType_4_3,    ///< 横に広い画面(4:3)
+        WIDE                        = AndroidScreenType_4_3,     ///< 横に広いタブレット
     };
 
     public enum IosScreenType
