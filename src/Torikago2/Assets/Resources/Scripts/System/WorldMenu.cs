@@ -303,6 +303,19 @@ public class WorldMenu : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// エリアの演出(WorldEvent)の後、ワールドマップがそのエリアを映す位置(カメラのローカル座標).
+	/// メニューはマップを縦にスワイプして、エリアが見える位置から始めます.
+	/// </summary>
+	public static Vector3 GetWorldEventPosition( int areaIndex ) {
+		Vector3 pos = EL_Singleton<GameManager>.GetInstance().UICamera.transform.localPosition;
+		System.Collections.ArrayList areaList = EL_Singleton<GameManager>.GetInstance().GetAreaDataList();
+		if( areaList != null && 0 <= areaIndex && areaIndex < areaList.Count ) {
+			pos.y += ((AreaData)areaList[ areaIndex ]).y;
+		}
+		return pos;
+	}
+
 	private void RefreshButtonEnable() {
 		foreach( IWorldArea area in m_worldAreaList ) {
 			area.SetButtonEnable( m_isMenuEnable );
