@@ -45,6 +45,7 @@ public class RaidWebSocket : QuizWebSocketBase {
 	public Action<CommonData, RaidQuizMaltiAnswerAnswer> OnQuizMaltiAnswerAnswer;
 	public Action<CommonData, RaidRematchRoomData> OnRematchRoomData;
 	public Action<CommonData, RaidRematchReplyData> OnRematchReplyData;
+	public Action<PACKET_TYPE_DETAIL, CommonData> OnRecvPacket;		// バトル中のその他のパケット
 
 	// ---------------------------------------
 	// public メソッド
@@ -127,6 +128,7 @@ public class RaidWebSocket : QuizWebSocketBase {
 		OnRequestReconnectAck = null;
 		OnRaidQuizYesNoData = null;
 		OnQuizMaltiAnswerAnswer = null;
+		OnRecvPacket = null;
 	}
 
 	public override void Connect(string url) {
@@ -665,8 +667,18 @@ public class RaidWebSocket : QuizWebSocketBase {
 			case PACKET_TYPE_DETAIL.REMATCH_REPLY:					// リマッチ
 				ReceiveData(OnRematchReplyData, commonData, jsonObj);
 				break;
+			case PACKET_TYPE_DETAIL.MEMBER_ATTACK_FINISH:			// 攻撃終了の同期
+				ReceiveData<RaidMemberAttackFinishData>((common, data) => m_owner.SetAttackFinishSyncData(common.fromID, data), commonData, jsonObj);
+				break;
+			case PACKET_TYPE_DETAIL.MEMBER_START_QTE:				// 開始QTEの同期
+				ReceiveData<RaidMemberStartQteData>((common, data) => m_owner.SetStartQteSyncData(common.fromID, data), commonData, jsonObj);
+				break;
+			case PACKET_TYPE_DETAIL.MEMBER_ANSWER_QUIZ_CHANGECHARA:	// 文字入れ替えクイズの回答
+				ReceiveData<RaidQuizChangeCharaData>((common, data) => m_owner.SetQuizChangeCharaAnswerData(common.fromID, data), commonData, jsonObj);
+				break;
 			default:
-				// 処理をしない
+				// バトル中のパケットはクイズに渡す
+				if(OnRecvPacket != null) OnRecvPacket(type, commonData);
 				break;
 		}
 	}

@@ -126,6 +126,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 	private void InitRaidSocket()
 	{
 		m_webSocket = EL_Singleton<RaidManager>.GetInstance().GetWebSocket();
+		m_webSocket.OnRecvPacket = RaidRecvPacket;
 	}
 
 	//!< メンバーの回答が正解か(レイド).
