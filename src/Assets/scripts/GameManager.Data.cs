@@ -1284,14 +1284,29 @@ public partial class GameManager : EL_Singleton<GameManager>
 		m_gachaUserStatusList = data;
 	}
 
+	public GoldDungeonAcceptReward GetGoldDungeonAcceptReward()
+	{
+		return m_goldDungeonAcceptReward;
+	}
+
 	public void SetGoldDungeonAcceptReward(GoldDungeonAcceptReward data)
 	{
 		m_goldDungeonAcceptReward = data;
 	}
 
+	public GoldDungeonBuyProduct GetGoldDungeonBuyProduct()
+	{
+		return m_goldDungeonBuyProduct;
+	}
+
 	public void SetGoldDungeonBuyProduct(GoldDungeonBuyProduct data)
 	{
 		m_goldDungeonBuyProduct = data;
+	}
+
+	public GoldDungeonGroupInfo GetGoldDungeonGroupInfo()
+	{
+		return m_GoldDungeonGroupInfo;
 	}
 
 	public void SetGoldDungeonGroupInfo(GoldDungeonGroupInfo data)
