@@ -68,6 +68,8 @@ public static class Player
 		manager.BattleCamera = battleCamera.AddComponent<Camera>();
 
 		gui.AddComponent<EX2D_GUIController>();
+		gui.AddComponent<EX2D_SwipeController>();
+		new GameObject("ItemShop").AddComponent<ItemShop>();
 		new GameObject("FaderManager").AddComponent<FaderManager>();
 		new GameObject("DialogManager").AddComponent<DialogManager>();
 		new GameObject("SoundManager").AddComponent<SoundManager>();

@@ -262,6 +262,18 @@ public partial class GameManager : EL_Singleton<GameManager>
 			NetworkRequestManager.GetInstance().RequestRaidAreaData( OnRequestRaidAreaData, HasRematchRoomData, getIsFromeDeckScene() );
 			break;
 
+		case SceneState.GALLERY:
+			{
+				GalleryDataAction action = new GalleryDataAction();
+				action.onComplete = OnChangeSceneRequestComplete;
+				action.Connect();
+			}
+			break;
+
+		case SceneState.EVENT_EXPANSION_SCENE:
+			NetworkRequestManager.GetInstance().RequestEventExpansionSeceneData( GetDungeonDataList()[ getNowStageIndex() ].id, OnChangeSceneRequestComplete );
+			break;
+
 		default:
 			CurrentState = State.CHANGE_SCENE;
 			break;
@@ -320,6 +332,18 @@ public partial class GameManager : EL_Singleton<GameManager>
 		m_worldViewPointX = data.worldViewPointX;
 		currentWorldId = nextWorldId;
 
+		CurrentState = State.CHANGE_SCENE;
+	}
+
+	// 遷移先シーンのデータ取得が終了した時に呼び出されるデリゲート.
+	private void OnChangeSceneRequestComplete( int result )
+	{
+		if( result < 0 ) {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.POPUP_KIND.ONLY_CLOSE, result, (_result) => {
+				ChangeScene( SceneState.FATAL );
+			});
+			return;
+		}
 		CurrentState = State.CHANGE_SCENE;
 	}
 
@@ -392,6 +416,9 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.PRIZE_BOX:			InvokePrizeBox();			break;
 		case SceneState.EVENT_PORTAL:		InvokeEventPortal();		break;
 		case SceneState.TOWER_DUNGEON:		InvokeTowerDungeon();		break;
+		case SceneState.GALLERY:			GallerySceneManager.CreateInstance();			break;
+		case SceneState.EVENT_IDOL_CATS2:	IdolCats2SceneManager.CreateInstance();			break;
+		case SceneState.EVENT_EXPANSION_SCENE:	EventExpansionSceneManager.CreateInstance();	break;
 		case SceneState.SOFTWARE_RESET:		InvokeSoftWareReset();		break;
 		case SceneState.FATAL:				InvokeFatal();				break;
 		}
