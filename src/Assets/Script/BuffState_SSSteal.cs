@@ -86,7 +86,7 @@ public class BuffState_SSSteal : BuffStateBase
 				if( EL_Singleton< DeckManager >.I.GetEscapeCard() != m_ownerCard ) {
 					// 生きていたら演出だけ
 					m_ownerCard.CreateSSStealDropEffect( recoverIdx );
-					if( EL_Singleton< DeckManager >.I.SSStealState == DeckManager.ES_SSStealState.None ){
+					if( EL_Singleton< DeckManager >.I.SSStealState == DeckManager.ES_SSStealState.Idle ){
 						EL_Singleton<DeckManager>.I.SSStealState				= DeckManager.ES_SSStealState.Ready;
 					}
 				}

@@ -156,7 +156,7 @@ public class SSRightBrainQuizController : MonoBehaviour
     ///
     public void Init( float limitTime, float penaltyTime, GameObject correctEffectRoot = null  )
     {
-        if ((AndroidScreenType)Utils.getAndroidScreenType() == AndroidScreenType.wideTablet)
+        if (Utils.getAndroidScreenType() == Utils.AndroidScreenType.WIDE)
         {
             AdjustWideTabletResolution();
         }

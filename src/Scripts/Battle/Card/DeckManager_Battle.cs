@@ -693,6 +693,24 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 	}
 	#endregion
 
+	//!< 行動覚醒スキルを初期化する(初回バトル開始時).
+	public void InitializeAwakeSkillList()
+	{
+		foreach (Card card in GetCardListAll())
+		{
+			if (card != null && card.param != null)
+			{
+				card.InitializeActionAwakeSkill();
+			}
+		}
+	}
+
+	//!< アプリが中断から戻った時、途中の移動演出を終わらせておく.
+	public void ApplicationPauseFalseAction()
+	{
+		ApearComplete();
+	}
+
 	#region 敵を倒したときの行動覚醒スキル
 	public bool IsNeedExecuteActionAwakeSkillOnKillEnemy()
 	{

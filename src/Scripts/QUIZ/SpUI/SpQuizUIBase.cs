@@ -159,7 +159,7 @@ public abstract class SpQuizUIBase : MonoBehaviour
 
     protected void AdjustWideTabletResolution(exSprite leftBG, exSprite rightBG)
     {
-        if( Utils.getAndroidScreenType() == Utils.ANDROID_SCREEN_TYPE.WIDTH )
+        if( Utils.getAndroidScreenType() == Utils.AndroidScreenType.WIDE )
         {
             leftBG.scale    = new Vector2( 1.2f, 1.0f );
             leftBG.offset   = new Vector2( -194f, 0.0f );

@@ -29,6 +29,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 		public const int CALL_COMMAND = STATE_BOSS;
 	}
 
+	public static QuestManager Instance { get { return GetInstance(); } }
+
 	private const float STAGE_CLEAR_WAIT_TIME = 3f;
 
 	public List<int> deathEnemyIdList = new List<int>();

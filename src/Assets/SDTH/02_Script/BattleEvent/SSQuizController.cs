@@ -186,7 +186,7 @@ public class SSQuizController : MonoBehaviour {
 	/// </summary>
 	public void Init(float limitTime, float penaltyTime, int evaluateNum)
 	{
-		if (Utils.getAndroidScreenType() == AndroidScreenType.TABLET)
+		if (Utils.getAndroidScreenType() == Utils.AndroidScreenType.WIDE)
 		{
 			AdjustWideTabletResolution();
 		}

@@ -549,6 +549,7 @@ public bool IsCheckTowerDungeonResult()
     {
         Win,    // 勝利
         Lose,   // 敗北
+        WIN_LOSE_CHECK = Win,   // 別の版の名前(PvN の順位勝利)
     }
     /// <summary> メイン状態: リタイアしたか </summary>
     public enum LoseType      {None, Retire, GameOver}

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using RSG;
-using DeckData;
-using jp.ne.donuts.EL.Quest;
 using UnityEngine;
 
 public class QuestEventMediator : MonoBehaviour 
