@@ -262,6 +262,17 @@ public partial class GameManager : EL_Singleton<GameManager>
 			NetworkRequestManager.GetInstance().RequestRaidAreaData( OnRequestRaidAreaData, HasRematchRoomData, getIsFromeDeckScene() );
 			break;
 
+		case SceneState.RESULT:
+			{
+				// 戦闘ログを送り、報酬を受け取ってから結果画面へ
+				PlayersStatus playersStatus = EL_Singleton<PlayersStatus>.GetInstance();
+				QuestManager questManager = EL_Singleton<QuestManager>.GetInstance();
+				onResultConnectionCompleteDelegate = ( int _result ) => { CurrentState = State.CHANGE_SCENE; };
+				NetworkRequestManager.GetInstance().requestBattleLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
+					playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, currentHelperUserId, questManager.treasureArrayList, DelegateQuestResult );
+			}
+			break;
+
 		default:
 			CurrentState = State.CHANGE_SCENE;
 			break;

@@ -269,7 +269,7 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	private IQuestMenu m_QuestMenu;
 
-	public ArrayList treasureArrayList;
+	public ArrayList treasureArrayList = new ArrayList();
 
 	public QuestManager.QuestResult m_questResult;
 

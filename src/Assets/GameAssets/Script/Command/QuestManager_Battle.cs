@@ -325,18 +325,13 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	public void RequestWinResult()
 	{
 		SetResultType(QuestResult.Win);
-		EL_Singleton<GameManager>.GetInstance().RequestQuestResult(OnQuestResultConnectionComplete);
+		EL_Singleton<GameManager>.GetInstance().RequestQuestResult();
 	}
 
 	public void RequestLoseResult(QuestManager.LoseType loseType)
 	{
 		SetResultType(QuestResult.Lose, loseType);
-		EL_Singleton<GameManager>.GetInstance().RequestQuestResult(OnQuestResultConnectionComplete);
-	}
-
-	private void OnQuestResultConnectionComplete(int result)
-	{
-		EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.RESULT);
+		EL_Singleton<GameManager>.GetInstance().RequestQuestResult();
 	}
 
 	// クエスト放棄
