@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using TcpClient;
 using System.IO;
 using System.Text;
 

@@ -88,7 +88,7 @@ public class EnemyDialog : DialogBase {
             }
         }
 
-        if (_analyzeState.analyzeAngryType != DialogInfo.AnalyzeAngryType.INVALID)
+        if (_analyzeState.analyzeAngryType != DialogInfo.AnalyzeAngryType.NONE)
         {
             if (isSkillAnalyze)
             {

@@ -384,7 +384,7 @@ public partial class GameOverManager : EL_Singleton<GameOverManager>
     {
         EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(userStatusData);
 
-        if (result < DefineUtility.ERRORCODE_SUCCESS)
+        if (result < AbstractNetworkAction.RESULT_OK)
         {                                                                                                                                                                       
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE.OK, result, (int _result) => { RequestContinue(); });
 
@@ -445,7 +445,7 @@ public partial class GameOverManager : EL_Singleton<GameOverManager>
 
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         }
-        else if (result < DefineUtility.ERRORCODE_SUCCESS)
+        else if (result < AbstractNetworkAction.RESULT_OK)
         {
             m_isTimeUpEnable = true;
             // その他のエラー.
@@ -526,7 +526,7 @@ public partial class GameOverManager : EL_Singleton<GameOverManager>
 
             if (shopObject != null && EL_Singleton<GameManager>.GetInstance().IsCoop2P())
             {
-                Utils.SetLayerChildren(shopObject, DefineUtility.LAYER_2D_NAME_DIALOG);
+                Utils.SetLayerChildren(shopObject, "Dialog");
             }
         }
         else
@@ -680,7 +680,7 @@ public partial class GameOverManager : EL_Singleton<GameOverManager>
 
         if ( qdata != null )
         {
-            canAgain = qdata.canAgain && qdata.CanAgainLimitType( ExceptionUtility.CHECK_ALL ) && EL_Singleton<PlayersStatus>.GetInstance().retryStatus == (int)PlayersStatus.RETRY_STATUS.YES;
+            canAgain = qdata.canAgain && qdata.CanAgainLimitType( (int)QuestRetryData.AGAIN_TYPE.GAMEOVER ) && EL_Singleton<PlayersStatus>.GetInstance().retryStatus == (int)PlayersStatus.RETRY_STATUS.YES;
         }
 
         if ( gm.IsCoop2P() || gm.IsDefender() )

@@ -391,7 +391,7 @@ public class RetryDialog : MonoBehaviour
 		}
 		else if(requestResult < 0)
 		{
-			SetInfo(BUTTON_TYPE.YESNO, GameString.GetString("NETWORK_ERROR_H"), DialogManager.GetInstance().GetNetworkErrorMessage(DialogManager.STATUS_TYPE.QUEST, requestResult));
+			SetInfo(BUTTON_TYPE.YESNO, GameString.GetString("NETWORK_ERROR_H"), DialogManager.GetInstance().GetNetworkErrorMessage(DialogManager.TYPE_QUEST, requestResult));
 			SetOnCompleteDelegate(
 				(RESULT_TYPE type) => {
 				if( type == RESULT_TYPE.YES)
@@ -429,7 +429,7 @@ public class RetryDialog : MonoBehaviour
 		}
 		else if(requestResult < 0)
 		{
-			SetInfo(BUTTON_TYPE.YESNO, GameString.GetString("NETWORK_ERROR_H"), DialogManager.GetInstance().GetNetworkErrorMessage(DialogManager.STATUS_TYPE.QUEST, requestResult));
+			SetInfo(BUTTON_TYPE.YESNO, GameString.GetString("NETWORK_ERROR_H"), DialogManager.GetInstance().GetNetworkErrorMessage(DialogManager.TYPE_QUEST, requestResult));
 			SetOnCompleteDelegate(
 				(RESULT_TYPE type) => {
 				if( type == RESULT_TYPE.YES)
@@ -980,14 +980,14 @@ public class RetryDialog : MonoBehaviour
     
 	private void OnUsingCrystalComplete( int result, UserStatusData userStatusData )
 	{
-		if( result == (int)ErrorCode.USING_CRYSTAL_NONE )
+		if( result == StageManager.ERROR_SHORTAGE_CRYSTAL )
 		{
 			SetInfo(BUTTON_TYPE.OK, GameString.GetString("QUESTRETRY"), GameString.GetString("QUESTRETRY_CANNOT_MP_HEAL"));
 			SetOnCompleteDelegate(null);
 		}
 		else if(result < 0)
 		{
-			SetInfo(BUTTON_TYPE.YESNO, GameString.GetString("NETWORK_ERROR_H"), DialogManager.GetInstance().GetNetworkErrorMessage(DialogManager.STATUS_TYPE.QUEST, result));
+			SetInfo(BUTTON_TYPE.YESNO, GameString.GetString("NETWORK_ERROR_H"), DialogManager.GetInstance().GetNetworkErrorMessage(DialogManager.TYPE_QUEST, result));
 			SetOnCompleteDelegate( OnStaminaDialogComplete );
 		}
 		else
@@ -1049,7 +1049,7 @@ public class RetryDialog : MonoBehaviour
 			
 			return false;
 		}
-		else if( resultu == (int)ErrorCode.MASSIVERAID_BATTLE_DATA_NULL )
+		else if( resultu == StageManager.ERROR_MASSIVERAID_BATTLE_DATA_NULL )
 		{
 			SoundManager.GetInstance().PlaySE(SoundManager.SE.Cancel);
 			
@@ -1076,7 +1076,7 @@ public class RetryDialog : MonoBehaviour
 			}
 			else
 			{
-				SetInfo(BUTTON_TYPE.YESNO, GameString.GetString("NETWORK_ERROR_H"), DialogManager.GetInstance().GetNetworkErrorMessage(DialogManager.STATUS_TYPE.QUEST, resultu));
+				SetInfo(BUTTON_TYPE.YESNO, GameString.GetString("NETWORK_ERROR_H"), DialogManager.GetInstance().GetNetworkErrorMessage(DialogManager.TYPE_QUEST, resultu));
 				SetOnCompleteDelegateGoRetry();
 			}
 			

@@ -1334,7 +1334,7 @@ public class BattleUI : CustomBehaviour
         _continuityCollectNum.transform.localScale = new Vector3(scale, scale, 1.0f);
     }
 
-    public void SetChainScale(float scale, float range)
+    public void SetChainScale(float scale, float range = 2.2f)
     {
         m_chainScaleRange = range;
         m_chainTmpScale = m_chainBaseScale * scale;

@@ -32,7 +32,7 @@ public class RewardCard : MonoBehaviour {
 			m_CharaIcon.transform.localScale = CARD_ICON_SCALE;
 		}
 		
-		CardIconBase.SetupInfo setupInfo = new CardIconBase.SetupInfo(data);
+		SetupInfo setupInfo = new SetupInfo(data);
 		m_CharaIcon.SetupCardIconParam(setupInfo, data.smallTexture, null);
 		m_CharaIcon.ForceDeactivateFrameEffect();
 		

@@ -39,9 +39,9 @@ public class ResultQuestStatusDialog : DialogBase
 
 	private void OnOKPressed (EX2D_Button button)
 	{
-		if (state == STATE.OPENED || state == STATE.INIT)
+		if (state == STATE_WAIT || state == STATE_INIT)
 		{
-			Close();
+			Close(DialogManager.RESULT_YES);
 		}
 	}
 }

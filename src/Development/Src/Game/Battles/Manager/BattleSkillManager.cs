@@ -92,6 +92,8 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
 
   private Dictionary<string, GameObject> m_bundleObjectList = new Dictionary<string, GameObject>();
 
+  private List<GameObject> m_effectGameObjectList = new List<GameObject>();   //再生したスキル演出のエフェクト
+
   #region 状態取得
 
   //[Condition] Is Download BattleSkill
@@ -1029,7 +1031,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       }
     }
     // 全弱体化
-    else if (enemySkillData.type == (int)EnemySkillData.Type.AttrWeakenAttribute)
+    else if (enemySkillData.type == (int)EnemySkillData.Type.WeakenAttribute)
     {
       int attrBit = enemySkillData.MakeAttributeFlag();
 
@@ -1110,7 +1112,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
     for (int i = 0, iCnt = m_deckCardList.Count; i < iCnt; ++i)
     {
       SkillData spSkill = m_deckCardList[i].spSkillData;
-      if (spSkill != null && spSkill.type == (int)SkillData.Type.SpMusic)
+      if (spSkill != null && spSkill.type == (int)SkillData.Type.SpSupport)
       {
         latestAssetVer = Mathf.Max(latestAssetVer, spSkill.astVerId);
       }
@@ -1118,7 +1120,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       if (m_deckCardList[i].HasAdvancedSpSkill)
       {
         SkillData advSpSkill = m_deckCardList[i].m_advancedSpSkillData;
-        if (advSpSkill != null && advSpSkill.type == (int)SkillData.Type.SpMusic)
+        if (advSpSkill != null && advSpSkill.type == (int)SkillData.Type.SpSupport)
         {
           latestAssetVer = Mathf.Max(latestAssetVer, advSpSkill.astVerId);
         }
@@ -1406,6 +1408,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       // 再生に失敗
       return;
     }
+    m_effectGameObjectList.Add(gobj);
 
     gobj.SetActive(true);
     Utils.AttachNotifyObject(gobj, this.gameObject, false);
@@ -1420,6 +1423,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       // 再生に失敗
       return;
     }
+    m_effectGameObjectList.Add(gobj);
 
     gobj.transform.parent = enemy.transform;
     gobj.transform.localPosition = Vector3.zero;
@@ -1435,6 +1439,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       // 再生に失敗
       return;
     }
+    m_effectGameObjectList.Add(gobj);
 
     SetupEnemySkillOnEnemy(gobj, enemy);
   }
@@ -1457,6 +1462,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       // 再生に失敗
       return;
     }
+    m_effectGameObjectList.Add(gobj);
 
     gobj.transform.parent = card.transform;
     gobj.transform.localPosition = new Vector3(0, 0, -0.1f);
@@ -1499,6 +1505,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       // 再生に失敗
       return;
     }
+    m_effectGameObjectList.Add(gobj);
 
     gobj.transform.parent = deck.transform;
     gobj.transform.localPosition = new Vector3(0, 0, -1);
@@ -1514,6 +1521,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       // 再生に失敗
       return;
     }
+    m_effectGameObjectList.Add(gobj);
 
     SetupEffectOnDeck(gobj, deck);
   }
@@ -1536,6 +1544,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       // 再生に失敗
       return;
     }
+    m_effectGameObjectList.Add(gobj);
 
     gobj.transform.parent = camera.transform;
     gobj.transform.localPosition = Vector3.zero;
@@ -1552,6 +1561,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       // 再生に失敗
       return;
     }
+    m_effectGameObjectList.Add(gobj);
 
     SetupEffectOnCamera(gobj, camera);
   }
@@ -1697,6 +1707,21 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
       resultGo.transform.localScale = Vector3.one;
       Utils.AttachNotifyObject(resultGo, this.gameObject, false);
     }
+  }
+
+  /// <summary>
+  /// 再生したスキル演出のエフェクトをまとめて消す
+  /// </summary>
+  public void DeleteEffectGameObjectList()
+  {
+    foreach (GameObject effect in m_effectGameObjectList)
+    {
+      if (effect != null)
+      {
+        Destroy(effect);
+      }
+    }
+    m_effectGameObjectList.Clear();
   }
 
   #region インスタンス生成
@@ -2039,7 +2064,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
     }
 
     SoundManager.SE se = (SoundManager.SE)int.Parse(cmdGroup[1]);
-    if (se < SoundManager.SE.NONE || SoundManager.SE.D_SPECIAL_99 <= se)
+    if (se < SoundManager.SE.Decide || SoundManager.SE.Max <= se)
     {
       return;
     }

@@ -5,6 +5,15 @@ namespace Quiz
 {
     public class JudgeGroup : Base
     {
+        // お供え物(選択肢)の置き場所の値. 中央(左右どちらにも置かれていない)の値から先は未回答
+        public class GhostPositionState
+        {
+            public enum StateENum
+            {
+                END_VAL = (int)JudgeGroupData.JudgeGroupPosValue.CENTER,
+            }
+        }
+
         private JudgeGroupData m_judgeGroupData;
         public JudgeGroupPrefabs m_judgeGroupPrefabs;
 
