@@ -408,7 +408,7 @@ public class QuestListManager : MonoBehaviour
 
             m_pictBook.transform.localScale = new Vector3(1f, 0f, 1f);
             
-            m_pictBook.Initialize(pictBook, m_onPressedEventPictBookAction, () => { this.SetEnableScroll(); this.SetAllButton(true); this.m_questListBGChangeAllowed = true; m_guildEventQuestOwner.RewardTap(isEnableTab: true); });
+            m_pictBook.Initialize(pictBook, m_onPressedEventPictBookAction, () => { this.SetEnableScroll(); this.SetAllButton(true); this.m_questListBGChangeAllowed = true; m_guildEventQuestOwner.RewardTap(true); });
             m_pictBook.SetParent(this.m_WindowObj);
             posY -= LIST_HEIGHT;
         }
@@ -961,7 +961,7 @@ public class QuestListManager : MonoBehaviour
 					m_swipeListCtrl.speed = 0f;
 					m_swipeListCtrl.state = QuestListCtrl.State.IDLE;
 					SetAllButton(false);
-					m_guildEventQuestOwner.RewardTap(isEnableTab: false);
+					m_guildEventQuestOwner.RewardTap(false);
 					clearDeckButton.OnPressedButton(null);
 					SoundManager.GetInstance().PlaySE(SoundManager.SE.Decide);
 				}
@@ -1345,7 +1345,7 @@ public class QuestListManager : MonoBehaviour
 	private void OnPressQuestClearDeckButton(QuestData questData)
 	{
 		SetAllButton(false);
-		m_guildEventQuestOwner.RewardTap(isEnableTab:false);
+		m_guildEventQuestOwner.RewardTap(false);
 		m_QuestListMenu.RequestClearDeckByQuest(questData);
 	}
 
@@ -1365,7 +1365,7 @@ public class QuestListManager : MonoBehaviour
 		}
 		
 		this.SetAllButton(isActive);
-		m_guildEventQuestOwner.RewardTap(isEnableTab: isActive);
+		m_guildEventQuestOwner.RewardTap(isActive);
 	}
 #endregion
 

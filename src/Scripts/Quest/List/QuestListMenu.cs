@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Quest;
-using Consts;
+using static Consts;
 using System;
-using Network;
 
 public class QuestListMenu : MonoBehaviour
 {

@@ -534,7 +534,7 @@ public class GuildEventQuestList : MonoBehaviour {
 			return;
 		}
 		if(result < 0) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.InstantiateType.Single, result, (int _result) => {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE.OK, result, (int _result) => {
 				RequestRewardCardIcon();
 			});
 		} else {

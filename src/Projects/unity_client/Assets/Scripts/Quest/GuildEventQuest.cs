@@ -695,7 +695,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("EVENT_DUNGEON_ERROR_VERSION"));
-			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(isAutoDestroy: true);
+			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 			{
 				if (_result == 1)
@@ -712,7 +712,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			if (selected != null && !noQualityCheck && selected.qtMemChk)
 			{
-				bool isLowerQuality = RaidQualitySetting.IsLowQuality(RaidQualitySetting.Default, isApplyDirectly: false);
+				bool isLowerQuality = RaidQualitySetting.IsLowQuality(RaidQualitySetting.Default, false);
 				if (isLowerQuality)
 				{
 					Utils.ShowLowQualityDialog(delegate
@@ -729,7 +729,7 @@ public class GuildEventQuest : MonoBehaviour
 	private void CompleteCloseWindow(DungeonData selected, int result)
 	{
 		EL_Singleton<GameManager>.GetInstance().setNowStageIndex(result);
-		EL_Singleton<GameManager>.GetInstance().setIsEvent(tmpEventFlag: true);
+		EL_Singleton<GameManager>.GetInstance().setIsEvent(true);
 		ChangeState(STATE.CLOSE);
 		m_questList.CloseList();
 		m_isPrologue = false;
@@ -836,7 +836,7 @@ public class GuildEventQuest : MonoBehaviour
 				}
 				if (current_quest_data.qtMemChk)
 				{
-					bool isLowerQuality = RaidQualitySetting.IsLowQuality(RaidQualitySetting.Default, isApplyDirectly: false);
+					bool isLowerQuality = RaidQualitySetting.IsLowQuality(RaidQualitySetting.Default, false);
 					if (isLowerQuality)
 					{
 						Utils.ShowLowQualityDialog(delegate
@@ -963,7 +963,7 @@ public class GuildEventQuest : MonoBehaviour
 				instance.SetCurrentMassiveRaidRoomData(current_mr_room_data);
 				if (current_quest_data.qtMemChk)
 				{
-					bool isLowerQuality = RaidQualitySetting.IsLowQuality(RaidQualitySetting.Default, isApplyDirectly: false);
+					bool isLowerQuality = RaidQualitySetting.IsLowQuality(RaidQualitySetting.Default, false);
 					if (isLowerQuality)
 					{
 						Utils.ShowLowQualityDialog(delegate
@@ -1125,7 +1125,7 @@ public class GuildEventQuest : MonoBehaviour
 			}, IsEnableToViewCharaStatus);
 			m_questList.ShowSelectedQuest(GetQuestListIndex());
 		});
-		EL_Singleton<GameManager>.GetInstance().setIsFromeDeckScene(flg: false);
+		EL_Singleton<GameManager>.GetInstance().setIsFromeDeckScene(false);
 	}
 
 	private void OnOpenDeckComplete()
@@ -1324,7 +1324,7 @@ public class GuildEventQuest : MonoBehaviour
 		bool flag = currentState != STATE.BEFORE_CONFIRM && currentState != STATE.CONFIRM;
 		if (!Deck.isMoving && flag)
 		{
-			Deck.SetForceNotToOpenStatusView(flg: true);
+			Deck.SetForceNotToOpenStatusView(true);
 			helperDetailTouchCollision.gameObject.SetActive(false);
 			OnBeforeQuestConfirm();
 		}
@@ -1375,7 +1375,7 @@ public class GuildEventQuest : MonoBehaviour
 			{
 				SetActiveCatAndDetailText(false);
 			}
-			m_questList.SetQuestListMenuActive(isActive: false);
+			m_questList.SetQuestListMenuActive(false);
 			enabledWorldBanner = false;
 			if (currentState == STATE.SELECT)
 			{
@@ -1511,7 +1511,7 @@ public class GuildEventQuest : MonoBehaviour
 	{
 		ButtonBack.ButtonEnable = false;
 		RewardTap(active: false);
-		m_questList.SetQuestListMenuActive(isActive: false);
+		m_questList.SetQuestListMenuActive(false);
 		Deck.CloseAnimation(delegate
 		{
 			Deck.gameObject.SetActive(false);
@@ -1609,7 +1609,7 @@ public class GuildEventQuest : MonoBehaviour
 				eEPID = current_mr_room_data.epid;
 			}
 			int questConditionClearState = EL_Singleton<PlayersStatus>.GetInstance().GetQuestConditionClearState();
-			NetworkRequestManager.GetInstance().requestEventDungeonStep(current_quest_data, Deck.currentDeckNo, EL_Singleton<GameManager>.GetInstance().GetHelperVersion(), selectedHelperUserId, token, OnEventDungeonStepComplete, isRetry: false, 0, 0, supportType, eEPID, questConditionClearState);
+			NetworkRequestManager.GetInstance().requestEventDungeonStep(current_quest_data, Deck.currentDeckNo, EL_Singleton<GameManager>.GetInstance().GetHelperVersion(), selectedHelperUserId, token, OnEventDungeonStepComplete, false, 0, 0, supportType, eEPID, questConditionClearState);
 		}
 	}
 
@@ -1714,7 +1714,7 @@ public class GuildEventQuest : MonoBehaviour
 			{
 				EL_Singleton<EX2D_SwipeController>.GetInstance().ResetEnable();
 				GenTalkStoryObject();
-				EL_Singleton<TalkStoryManager>.GetInstance().Open(string.Empty, base.gameObject, onCloseComplete, is2Chan: false, scriptText, isQuest: false, _scriptId);
+				EL_Singleton<TalkStoryManager>.GetInstance().Open(string.Empty, base.gameObject, onCloseComplete, false, scriptText, isQuest: false, _scriptId);
 				if (endBgmId != -1)
 				{
 					EL_Singleton<TalkStoryManager>.GetInstance().EndReBgmId = endBgmId;
@@ -1760,7 +1760,7 @@ public class GuildEventQuest : MonoBehaviour
 			EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Cancel);
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("STAGE_ERROR_DECK_COST"));
-			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(isAutoDestroy: true);
+			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 			{
 				if (result == 1)
@@ -1783,7 +1783,7 @@ public class GuildEventQuest : MonoBehaviour
 			EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Cancel);
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("STAGE_ERROR_INVALID_DECK"));
-			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(isAutoDestroy: true);
+			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 			{
 				OnQuestConfirmComplete();
@@ -1840,7 +1840,7 @@ public class GuildEventQuest : MonoBehaviour
 					{
 						eEPID = current_mr_room_data.epid;
 					}
-					NetworkRequestManager.GetInstance().requestEventDungeonStep(current_quest_data, Deck.currentDeckNo, EL_Singleton<GameManager>.GetInstance().GetHelperVersion(), selectedHelperUserId, token, OnEventDungeonStepComplete, isRetry: true, 0, 0, supportType, eEPID, questConditionClearState);
+					NetworkRequestManager.GetInstance().requestEventDungeonStep(current_quest_data, Deck.currentDeckNo, EL_Singleton<GameManager>.GetInstance().GetHelperVersion(), selectedHelperUserId, token, OnEventDungeonStepComplete, true, 0, 0, supportType, eEPID, questConditionClearState);
 				}
 			});
 		}
@@ -1874,7 +1874,7 @@ public class GuildEventQuest : MonoBehaviour
 			questRetryData.SetupForEventDungeon(EL_Singleton<AreaManager>.GetInstance().currentDungeonId, current_quest_index, currentStageData.name, text, resultData, questConditionClearState);
 			instance.SetCurrentQuestRetryData(questRetryData);
 			PlayersStatus instance2 = EL_Singleton<PlayersStatus>.GetInstance();
-			instance.SetGotoInGame(isGotoInGame: true);
+			instance.SetGotoInGame(true);
 			instance2.ClearBuffData();
 			instance2.SaveMultiDeckData();
 			instance2.SaveAllPlayerStatus(false);
@@ -1898,7 +1898,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("STAGE_NO_CRYSTAL"));
-			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(isAutoDestroy: true);
+			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnShopDialogComplete);
 		}
 		else if (result < 0)
@@ -1920,7 +1920,7 @@ public class GuildEventQuest : MonoBehaviour
 			EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(userStatusData, true);
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("STAGE_HEAL_MP"));
-			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(isAutoDestroy: true);
+			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 			{
 				if (EL_Singleton<GameManager>.GetInstance().IsCoop2P())
@@ -1937,7 +1937,7 @@ public class GuildEventQuest : MonoBehaviour
 						eEPID = current_mr_room_data.epid;
 					}
 					int questConditionClearState = EL_Singleton<PlayersStatus>.GetInstance().GetQuestConditionClearState();
-					NetworkRequestManager.GetInstance().requestEventDungeonStep(current_quest_data, Deck.currentDeckNo, EL_Singleton<GameManager>.GetInstance().GetHelperVersion(), selectedHelperUserId, token, OnEventDungeonStepComplete, isRetry: false, 0, 0, supportType, eEPID, questConditionClearState);
+					NetworkRequestManager.GetInstance().requestEventDungeonStep(current_quest_data, Deck.currentDeckNo, EL_Singleton<GameManager>.GetInstance().GetHelperVersion(), selectedHelperUserId, token, OnEventDungeonStepComplete, false, 0, 0, supportType, eEPID, questConditionClearState);
 				}
 			});
 			EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Recovery);
@@ -1970,7 +1970,7 @@ public class GuildEventQuest : MonoBehaviour
 		}
 		ChangeState(STATE.PREPARATION);
 		Deck.lockDeck = false;
-		Deck.SetForceNotToOpenStatusView(flg: false);
+		Deck.SetForceNotToOpenStatusView(false);
 		helperDetailTouchCollision.gameObject.SetActive(true);
 	}
 
@@ -2009,7 +2009,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			for (int i = 0; i < obj_list.Count; i++)
 			{
-				obj_list[i].SetButtonEnable(But: false);
+				obj_list[i].SetButtonEnable(false);
 			}
 			ButtonYes.ButtonEnable = false;
 			ButtonNo.ButtonEnable = false;
@@ -2023,7 +2023,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			for (int j = 0; j < obj_list.Count; j++)
 			{
-				obj_list[j].SetButtonEnable(But: true);
+				obj_list[j].SetButtonEnable(true);
 			}
 			ButtonYes.ButtonEnable = false;
 			ButtonNo.ButtonEnable = false;
@@ -2035,7 +2035,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			for (int k = 0; k < obj_list.Count; k++)
 			{
-				obj_list[k].SetButtonEnable(But: false);
+				obj_list[k].SetButtonEnable(false);
 			}
 			ButtonYes.ButtonEnable = true;
 			ButtonNo.ButtonEnable = true;
@@ -2047,7 +2047,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			for (int l = 0; l < obj_list.Count; l++)
 			{
-				obj_list[l].SetButtonEnable(But: false);
+				obj_list[l].SetButtonEnable(false);
 			}
 			ButtonYes.ButtonEnable = false;
 			ButtonNo.ButtonEnable = false;
@@ -2113,14 +2113,14 @@ public class GuildEventQuest : MonoBehaviour
 			SetButtonEnableMassiveRaidEventBanner(isEnabled: false);
 			SetButtonEnableExtentionBanner(isEnabled: false);
 			Deck.lockDeck = true;
-			Deck.SetForceNotToOpenStatusView(flg: true);
+			Deck.SetForceNotToOpenStatusView(true);
 			eventBannerTapFlag = true;
 			RewardHelperTap(active: false);
 			touchCokkishion(active: true);
 			iTween.ScaleTo(m_BannerRoot, iTween.Hash("x", 1.07, "y", 1.07, "time", 0.1f, "easetype", iTween.EaseType.easeInOutQuad, "oncomplete", "OnBannerRootScaleStartComplete", "oncompletetarget", base.gameObject));
 			if (EL_Singleton<GameManager>.GetInstance().IsCoop2P())
 			{
-				EL_Singleton<Coop2PManager>.GetInstance().SetActiveEmo(active: false);
+				EL_Singleton<Coop2PManager>.GetInstance().SetActiveEmo(false);
 			}
 		}
 	}
@@ -2245,11 +2245,11 @@ public class GuildEventQuest : MonoBehaviour
 		eventBannerTapFlag = false;
 		RewardHelperTap(active: true);
 		Deck.lockDeck = false;
-		Deck.SetForceNotToOpenStatusView(flg: false);
+		Deck.SetForceNotToOpenStatusView(false);
 		touchCokkishion(active: false);
 		if (EL_Singleton<GameManager>.GetInstance().IsCoop2P() && currentState == STATE.COOP2P_ROOM)
 		{
-			EL_Singleton<Coop2PManager>.GetInstance().SetActiveEmo(active: true);
+			EL_Singleton<Coop2PManager>.GetInstance().SetActiveEmo(true);
 		}
 		SetTouchEnableScoreEventBanner(isEnabled: true);
 		SetButtonEnableMassiveRaidEventBanner(isEnabled: true);
@@ -2333,13 +2333,13 @@ public class GuildEventQuest : MonoBehaviour
 	{
 		m_isShowingDeckJumpList = true;
 		obj_questListRoot.SetActive(false);
-		helperList.EnableDisplay(isEnable: false);
+		helperList.EnableDisplay(false);
 	}
 
 	public void hideDeckListDelegate()
 	{
 		obj_questListRoot.SetActive(true);
-		helperList.EnableDisplay(isEnable: true);
+		helperList.EnableDisplay(true);
 		m_isShowingDeckJumpList = false;
 	}
 
@@ -2366,7 +2366,7 @@ public class GuildEventQuest : MonoBehaviour
 			if (m_coop2PRoom != null)
 			{
 				UnityEngine.Object.Destroy(m_coop2PRoom.gameObject);
-				EL_Singleton<Coop2PManager>.GetInstance().GetCoop2PUI().SetActiveEmo(active: false);
+				EL_Singleton<Coop2PManager>.GetInstance().GetCoop2PUI().SetActiveEmo(false);
 			}
 		}
 	}
@@ -2549,7 +2549,7 @@ public class GuildEventQuest : MonoBehaviour
 			EL_Singleton<Coop2PManager>.GetInstance().StopAllCoroutines();
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"));
-			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(isAutoDestroy: true);
+			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
 			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
 			{
 				ButtonBack.gameObject.SetActive(true);
@@ -2639,7 +2639,7 @@ public class GuildEventQuest : MonoBehaviour
 			{
 				UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 				((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, GameString.GetString("COOP2P_ROOM_NETWORK_DISCONECTED"));
-				((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(isAutoDestroy: true);
+				((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
 				((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
 				{
 					ButtonBack.gameObject.SetActive(true);
@@ -2654,7 +2654,7 @@ public class GuildEventQuest : MonoBehaviour
 		EL_Singleton<Coop2PManager>.GetInstance().StopAllCoroutines();
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, errorText);
-		((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(isAutoDestroy: true);
+		((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
 		((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
 		{
 			ButtonBack.gameObject.SetActive(true);
@@ -2729,7 +2729,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			if (m_coop2PRoom != null)
 			{
-				m_coop2PRoom.SetEnableButtonChancel(flg: false);
+				m_coop2PRoom.SetEnableButtonChancel(false);
 			}
 			StartQuestFromCoop2PSyncData(c2pMng.EventID, c2pMng.QuestID);
 		}
@@ -2792,7 +2792,7 @@ public class GuildEventQuest : MonoBehaviour
 		}
 		CreateRoomUI();
 		m_coop2PRoom.Show();
-		EL_Singleton<Coop2PManager>.GetInstance().GetCoop2PUI().SetActiveEmo(active: true);
+		EL_Singleton<Coop2PManager>.GetInstance().GetCoop2PUI().SetActiveEmo(true);
 		ChangeState(STATE.COOP2P_ROOM);
 	}
 
@@ -3350,7 +3350,7 @@ public class GuildEventQuest : MonoBehaviour
 				SetActiveCatAndDetailText(false);
 			}
 		}
-		m_questList.SetQuestListMenuActive(isActive: false);
+		m_questList.SetQuestListMenuActive(false);
 		enabledWorldBanner = false;
 	}
 
