@@ -441,7 +441,7 @@ public class GuildEventQuest : MonoBehaviour
 			}
 			list_num = GetQuestListCount();
 		}
-		m_questCol.Initialize(m_questList.gameObject);
+		m_questCol.Initialize(m_questList.gameObject, "OnTouch", "OnSwipe");
 		obj_title_quest.SetActive(type == TYPE.DUNGEON);
 		obj_title_level.SetActive(type == TYPE.LEVEL);
 		SetTopBannerImg(flag, IsCoop2PMode);
@@ -673,7 +673,7 @@ public class GuildEventQuest : MonoBehaviour
 	private void Close(int result)
 	{
 		ChangeState(STATE.CLOSE);
-		m_questList.CloseList();
+		m_questList.CloseList(0.3f);
 		iTween.ScaleTo(base.gameObject, iTween.Hash("y", 0, "time", 0.3f, "easetype", iTween.EaseType.easeInOutQuad, "oncomplete", "OnCloseComplete", "oncompletetarget", base.gameObject, "oncompleteparams", result));
 	}
 
@@ -731,7 +731,7 @@ public class GuildEventQuest : MonoBehaviour
 		EL_Singleton<GameManager>.GetInstance().setNowStageIndex(result);
 		EL_Singleton<GameManager>.GetInstance().setIsEvent(true);
 		ChangeState(STATE.CLOSE);
-		m_questList.CloseList();
+		m_questList.CloseList(0.3f);
 		m_isPrologue = false;
 		if (result >= 0 && type == TYPE.DUNGEON)
 		{
@@ -1075,7 +1075,7 @@ public class GuildEventQuest : MonoBehaviour
 		}, IsEnableToViewCharaStatus);
 		m_questCol.gameObject.SetActive(false);
 		helperTouchCollision.gameObject.SetActive(true);
-		helperTouchCollision.Initialize(helperList.gameObject);
+		helperTouchCollision.Initialize(helperList.gameObject, "OnTouch", "OnSwipe");
 		if (helperDetailTouchCollision != null)
 		{
 			helperDetailTouchCollision.gameObject.SetActive(false);
@@ -1576,7 +1576,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			Utils.OpenGuildRankErrorDialog(OnQuestConfirmComplete);
 		}
-		else if (code != Game.Error.Code.None)
+		else if (code != Game.Error.Code.NONE)
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(1, (int)code, delegate
 			{
@@ -1639,7 +1639,7 @@ public class GuildEventQuest : MonoBehaviour
 		if (talkScriptData != null && talkScriptData.talkText != null && talkScriptData.talkText.Length > 0)
 		{
 			ChangeState(STATE.CLOSE);
-			m_questList.CloseList();
+			m_questList.CloseList(0.3f);
 			iTween.ScaleTo(obj_quest_list_window, iTween.Hash("y", 0f, "time", 0.3f, "easetype", iTween.EaseType.easeInOutQuad, "oncomplete", "OnStartPrologTalk", "oncompletetarget", base.gameObject, "oncompleteparams", talkScriptData));
 		}
 	}
@@ -1714,7 +1714,7 @@ public class GuildEventQuest : MonoBehaviour
 			{
 				EL_Singleton<EX2D_SwipeController>.GetInstance().ResetEnable();
 				GenTalkStoryObject();
-				EL_Singleton<TalkStoryManager>.GetInstance().Open(string.Empty, base.gameObject, onCloseComplete, false, scriptText, isQuest: false, _scriptId);
+				EL_Singleton<TalkStoryManager>.GetInstance().Open(string.Empty, base.gameObject, onCloseComplete, false, scriptText, false, _scriptId);
 				if (endBgmId != -1)
 				{
 					EL_Singleton<TalkStoryManager>.GetInstance().EndReBgmId = endBgmId;
@@ -2170,7 +2170,7 @@ public class GuildEventQuest : MonoBehaviour
 			});
 			return;
 		}
-		m_questList.CloseList();
+		m_questList.CloseList(0.3f);
 		int p = result;
 		iTween.ScaleTo(obj_window, iTween.Hash("y", 0, "time", 0.3f, "easetype", iTween.EaseType.easeInOutQuad, "oncomplete", "OnCompQuestRewardOpen", "oncompletetarget", base.gameObject, "oncompleteparams", p));
 		isRewardMove = true;
@@ -2414,7 +2414,7 @@ public class GuildEventQuest : MonoBehaviour
 					GameObject original6 = (GameObject)Resources.Load("Prefabs/System/Dialog");
 					UnityEngine.Object.Instantiate(original6);
 					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_BATTLE_STARTED"));
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(isAutoDestroy: true);
+					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
 					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
 					{
 						ButtonBack.gameObject.SetActive(true);
@@ -2431,7 +2431,7 @@ public class GuildEventQuest : MonoBehaviour
 					GameObject original5 = (GameObject)Resources.Load("Prefabs/System/Dialog");
 					UnityEngine.Object.Instantiate(original5);
 					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"));
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(isAutoDestroy: true);
+					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
 					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
 					{
 						ButtonBack.gameObject.SetActive(true);
@@ -2445,7 +2445,7 @@ public class GuildEventQuest : MonoBehaviour
 					GameObject original3 = (GameObject)Resources.Load("Prefabs/System/Dialog");
 					UnityEngine.Object.Instantiate(original3);
 					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_VERSION_MISMATCH"));
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(isAutoDestroy: true);
+					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
 					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
 					{
 						ButtonBack.gameObject.SetActive(true);
