@@ -32,4 +32,9 @@ public static class Debug
 	public static void LogError(object message, Object context)
 	{
 	}
+
+	[Conditional("DEBUG_LOG_CUSTOMIZE")]
+	public static void LogAssertion(object message)
+	{
+	}
 }

@@ -28,7 +28,7 @@ public class CharaVoiceVoteWindowController : AwardVoteCharaWindowControllerBase
         if (m_window == null)
         {
             // ダウンロードしたアセットから生成する
-            AssetBundle window_prefab = assetManager.GetDownloadAsset(assetManager.GetVoiceUIAssetData().FileName);
+            UnityEngine.Object window_prefab = assetManager.GetDownloadAsset(assetManager.GetVoiceUIAssetData().FileName);
             GameObject obj = (GameObject)Instantiate(window_prefab);
             if (obj == null) { return false; }
 

@@ -22,7 +22,7 @@ public class CharacterVoteWindowController : AwardVoteCharaWindowControllerBase
             if(assetData == null) { return false; }
 
             // ダウンロードしたアセットから生成する
-            AssetBundle window_prefab = assetManager.GetDownloadAsset(MyAssetFileData.FileName);
+            UnityEngine.Object window_prefab = assetManager.GetDownloadAsset(MyAssetFileData.FileName);
             GameObject obj = (GameObject)Instantiate(window_prefab);
             if(obj == null) { return false; }
 

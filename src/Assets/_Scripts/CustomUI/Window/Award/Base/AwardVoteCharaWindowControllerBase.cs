@@ -411,7 +411,7 @@ public class AwardVoteCharaWindowControllerBase : AbstractAwardWindowController
 				DialogManager manager = EL_Singleton<DialogManager>.GetInstance();
 				Instantiate(Resources.Load("Prefabs/System/Dialog"));
 				string description = GameString.GetString("CARD_SOTR_ATTR_DIALOG_WARNING_DESCRIPTION");
-				manager.SetDialogInfo(DialogType.DIALOG_OK, null, description);
+				manager.SetDialogInfo(DialogManager.DialogType.OK, null, description);
 				manager.SetAutoDestroy(true);
 				manager.SetOnCloseCompleteDelegate((int result) => {
 					SetAllButtonEnable();
