@@ -1197,6 +1197,28 @@ public partial class NetworkRequestManager {
         requestOpenPrizeBoxStatus = 2;
     }
 
+    public void RequestResetPrizeBox(ResetPrizeBoxDelegate _resetPrizeBoxDelegate, int boxId, string token) {
+        requestResetPrizeBoxStatus = 0;
+        resetPrizeBoxDelegate = _resetPrizeBoxDelegate;
+        ResetPrizeBoxAction action = new ResetPrizeBoxAction();
+        ArrayList postDataList = new ArrayList();
+        postDataList.Add(new PostData("id", boxId));
+        postDataList.Add(new PostData("tok", token));
+        action.preparePostData(postDataList, null);
+        action.Request2Server();
+        Task task = new Task<WWW>(action.WaitForNetworkConnection).OnComplete(t => {
+            if (t.Error != null) {
+                requestResetPrizeBoxStatus = ExceptionHandler(t.Error);
+                if (resetPrizeBoxDelegate != null) {
+                    resetPrizeBoxDelegate(requestResetPrizeBoxStatus, null);
+                    resetPrizeBoxDelegate = null;
+                }
+            }
+        });
+        requestResetPrizeBoxStatus = 1;
+        gameObject.StartCoroutine(task);
+    }
+
     public void ReceiveResetPrizeBox(int result, PrizeBoxData data) {
         if (resetPrizeBoxDelegate != null) {
             resetPrizeBoxDelegate(result, data);

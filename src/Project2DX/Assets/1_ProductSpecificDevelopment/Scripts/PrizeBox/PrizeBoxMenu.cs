@@ -45,6 +45,10 @@ public class PrizeBoxMenu : MonoBehaviour
 	[SerializeField]
 	private SysFontText multiCostText;
 
+	/// <summary>空になった箱のリセットボタン</summary>
+	[SerializeField]
+	private EX2D_Button resetButton;
+
 	private PrizeBoxData prizeBoxData;
 
 	private int multiNum;
@@ -69,6 +73,7 @@ public class PrizeBoxMenu : MonoBehaviour
 		this.singleButton.ButtonEnable = !isEmptyBox && data.cost <= data.point;
 		this.multiButton.gameObject.SetActive(this.multiNum > 1);
 		this.multiButton.ButtonEnable = !isEmptyBox && this.multiNum > 1;
+		this.resetButton.gameObject.SetActive(isEmptyBox);
 		this.PlayBgm();
 		this.isLock = true;
 		this.LoadTextures();
@@ -195,6 +200,31 @@ public class PrizeBoxMenu : MonoBehaviour
 			PrizeBoxManager.GetInstance().ChangeScene(PrizeBoxManager.SCENE.EVENT, false);
 		}
 		this.isLock = false;
+	}
+
+	private void OnResetButton()
+	{
+		if (this.isLock || !PrizeBoxManager.GetInstance().canPressButton)
+		{
+			return;
+		}
+		this.isLock = true;
+		NetworkRequestManager.GetInstance().RequestResetPrizeBox(new NetworkRequestManager.ResetPrizeBoxDelegate(this.OnResetPrizeBoxComplete), this.prizeBoxData.boxId, this.prizeBoxData.token);
+	}
+
+	private void OnResetPrizeBoxComplete(int result, PrizeBoxData data)
+	{
+		if (result < 0)
+		{
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate(int _result)
+			{
+				this.isLock = false;
+			}, 0);
+			return;
+		}
+		// 新しい箱でメニューを作り直す
+		PrizeBoxManager.GetInstance().prizeBoxData = data;
+		PrizeBoxManager.GetInstance().ChangeScene(PrizeBoxManager.SCENE.MENU, false);
 	}
 
 	private void OnBackButton()
