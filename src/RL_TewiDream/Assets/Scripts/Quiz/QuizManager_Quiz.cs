@@ -65,7 +65,19 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		m_selectPanelIndexList = new int[QUIZ_PANEL_NUM];
 		m_spPanelResultList = new SpPanelResult[QUIZ_PANEL_NUM];
 		InitSingleColorStack();
-		SetState(State.Encount);
+		if (gameMan.IsDefender() || gameMan.IsSingle3dBattle() || gameMan.IsCoop2P())
+		{
+			// メンバーと揃ってから始める
+			SetState(State.Encount);
+		}
+		else if (gameMan.GetMassiveRaidData() != null)
+		{
+			InitializeMassiveRaid();
+		}
+		else
+		{
+			InitializeDefaultEncount();
+		}
 	}
 
 	//!< 単色パネルの山を作り直す.
