@@ -50,7 +50,7 @@ public abstract class BuffDetailFactoryBase {
 		if ( icon == null ) { return; }
 		var iconSprite = icon.GetComponent< exSprite >();
 		if ( iconSprite != null ) {
-			Utils.ReplaceSpriteByName( iconSprite, imagePath, isSliced:false ,isCentering:true );
+			Utils.ReplaceSpriteByName( iconSprite, imagePath );
 		}
 	}
 

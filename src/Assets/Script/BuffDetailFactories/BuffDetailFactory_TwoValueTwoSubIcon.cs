@@ -137,8 +137,7 @@ public class BuffDetailFactory_TwoValueTwoSubIcon : BuffDetailFactoryBase {
 		if ( baseIcon == null ) { return; }
 		var subIconInstance = m_data.owner.CreateBuffIcon( baseIcon, m_data.count, false );
 		Utils.ReplaceSpriteByName( subIconInstance.GetComponent< exSprite >(),
-		                          BuffIconCreateData.BUFF_ICON_CREATE_DATA_LIST[ ( int )m_data.buff.type ].detailSubIcons[ index ],
-		                          isSliced: false, isCentering: true );
+		                          BuffIconCreateData.BUFF_ICON_CREATE_DATA_LIST[ ( int )m_data.buff.type ].detailSubIcons[ index ] );
 
 		subIconInstance.transform.parent = textInstance.transform;
 		subIconInstance.transform.localPosition = BuffIconCreateData.BUFF_ICON_CREATE_DATA_LIST[ ( int )m_data.buff.type ].detailSubIconsPos[ posIndex ];

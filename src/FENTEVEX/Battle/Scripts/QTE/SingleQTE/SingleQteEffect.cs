@@ -1,12 +1,9 @@
 using System.Collections;
 
-using GUIEnums;
 
 using UnityEngine;
 using System.Collections.Generic;
 
-using DigitalNativeMessage;
-using AEV;
 
 /// <summary>
 /// シングルQTEのエフェクト制御クラス

@@ -34,7 +34,6 @@ public class JudgeGroupChoiceObject : MonoBehaviour
     /// <summary>
     /// プレイヤーの選択番号
     /// </summary>
-    [HideInInspector]
     public int choiceNumber { get { return m_ChoiceNumber; } }
 
     /// <summary>
