@@ -328,7 +328,7 @@ private void Func_Blink()
 			}
 
 			// 状態チェック(回答時のみ点滅を行う)
-			if (mgr.NowTimeState != QuizManager.TimeState.Answer)
+			if (mgr.NowTimeState != QuizManager.TimeState.Excellent)
 			{
 				ForwardState();
 				break;

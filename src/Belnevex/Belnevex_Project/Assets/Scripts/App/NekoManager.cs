@@ -238,7 +238,7 @@ public class NekoManager : EL_Singleton<NekoManager>
 	{
 		//１条件：チュートリアルID
         PlayersStatus status = EL_Singleton<PlayersStatus>.GetInstance();
-        if (status != null && status.GetTutorialId() >= (uint)Consts.TUTORIAL_ID.EVENT_WIZ_CAT)
+        if (status != null && status.GetTutorialId() >= Consts.TUTORIAL_ID.EVENT_WIZ_CAT)
         {
             return true;
         }
@@ -258,7 +258,7 @@ public class NekoManager : EL_Singleton<NekoManager>
         {
 	        int rand_num = 99;
 	        
-	        if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= (uint)Consts.TUTORIAL_ID.EX_2_OPEN )
+	        if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= Consts.TUTORIAL_ID.EX_2_OPEN )
 	        {
 		        rand_num = UnityEngine.Random.Range(0, 7);
 	        } else {
@@ -285,7 +285,7 @@ public class NekoManager : EL_Singleton<NekoManager>
 			DumpStr = tutText;
 			MessageStep = 0;
 
-        } else if(_id >= 10 && EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= (uint)Consts.TUTORIAL_ID.EX_3_OPEN )
+        } else if(_id >= 10 && EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= Consts.TUTORIAL_ID.EX_3_OPEN )
         {//チャプター３ステージ０４
 	        if(_progress < 30 )
 	        {
