@@ -16,6 +16,17 @@ public class EventRuleBannerData : AbstractData
     /// </summary>
     private static readonly string FORMAT_IMG_PATH = "event/questListTop/{0}.png"; 
 
+    /// <summary>
+    /// デザインの種類 (designType の値)
+    /// </summary>
+    public static class DESIGN_TYPE
+    {
+        // 通常 (アクションボタンなし)
+        public const int DESIGN_NORMAL = 0;
+        // アクションボタンで extUrl のWebビューを開く
+        public const int DESIGN_BIWA = 1;
+    }
+
     public string bannerImgPath = string.Empty;
     public string ruleUrl = string.Empty;
     public string ruleTitle = string.Empty;

@@ -250,7 +250,7 @@ public class ScoreEventBanner : EventTopBannerBase
 			if ( m_scoreEventRankIcon != null )
 			{
 				string[] imagesStr = new string[]{ m_actScoreEventTop.classIconImgPath };
-				NetworkRequestManager.GetInstance().requestImagesByPath( imagesStr, OnImageWithAssetBundleDownloadFinished, NetworkRequestManager.IMAGE_TYPE.JPG, false );
+				NetworkRequestManager.GetInstance().requestImagesByPath( imagesStr, OnImageWithAssetBundleDownloadFinished, 0, false );
 			}
 			else
 			{
@@ -412,7 +412,7 @@ public class ScoreEventBanner : EventTopBannerBase
 		{
 			imagesStr.Add( m_actScoreEventTop.classIconImgPath );
 		}
-		NetworkRequestManager.GetInstance().requestImagesByPath( imagesStr.ToArray(), OnImageDownloadFinished, NetworkRequestManager.IMAGE_TYPE.JPG, false );
+		NetworkRequestManager.GetInstance().requestImagesByPath( imagesStr.ToArray(), OnImageDownloadFinished, 0, false );
 	}
 
 	/// <summary>
@@ -446,7 +446,7 @@ public class ScoreEventBanner : EventTopBannerBase
 				targetImagePath.Add(m_actScoreEventTop.galleryButtonImageName);
 			}
 		}
-		NetworkRequestManager.GetInstance().requestImagesByPath(targetImagePath, OnImageDownloadFinished, NetworkRequestManager.IMAGE_TYPE.JPG, false);
+		NetworkRequestManager.GetInstance().requestImagesByPath(targetImagePath, OnImageDownloadFinished, 0, false);
 	}
 
 	/// <summary>
@@ -897,7 +897,7 @@ public class ScoreEventBanner : EventTopBannerBase
 			m_rewardItem.gameObject.renderer.enabled = false;
 			List<string> pathList = new List<string>();
 			pathList.Add( Utils.GetCardIconPath( data.cardData.smallImg ) );
-			NetworkRequestManager.GetInstance().requestImagesByPath(pathList, delegate(int result, Texture2D[] textureArray) { if ( result < 0 ) { m_rewardCard.gameObject.SetActive(false); return; } else { if ( textureArray != null && textureArray.Length == pathList.Count ) { CardData cardData = m_actScoreEventTop.rewardData.cardData; cardData.smallTexture = textureArray[0]; m_rewardCard.SetCardData(cardData); m_rewardCard.SetFix(); } return; } }, NetworkRequestManager.IMAGE_TYPE.JPG, false);
+			NetworkRequestManager.GetInstance().requestImagesByPath(pathList, delegate(int result, Texture2D[] textureArray) { if ( result < 0 ) { m_rewardCard.gameObject.SetActive(false); return; } else { if ( textureArray != null && textureArray.Length == pathList.Count ) { CardData cardData = m_actScoreEventTop.rewardData.cardData; cardData.smallTexture = textureArray[0]; m_rewardCard.SetCardData(cardData); m_rewardCard.SetFix(); } return; } }, 0, false);
 		}
 		else
 		{
