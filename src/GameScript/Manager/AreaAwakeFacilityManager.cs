@@ -41,7 +41,7 @@ public class AreaAwakeFacilityManager : MonoBehaviour
 		{
 			// ネットワークエラーダイアログ
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NetworkErrorType.RETRY_OR_QUIT, result, (int ret) => {
-				if( ret == OuterDialog.BUTTON_YES ) {
+				if( ret == DialogManager.RESULT_YES ) {
 					AreaData areaData = EL_Singleton<GameManager>.GetInstance().GetCurrentAreaData();
 					if( areaData != null ) {
 						RequestFacilityInfo( areaData.id, m_onCompleteDownloadResources );
@@ -164,7 +164,7 @@ public class AreaAwakeFacilityManager : MonoBehaviour
 		{
 			// ネットワークエラーダイアログ
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NetworkErrorType.RETRY_OR_QUIT, result, (int ret) => {
-				if( ret == OuterDialog.BUTTON_YES ) {
+				if( ret == DialogManager.RESULT_YES ) {
 					RequestFacilityVoice();
 				}
 				else {
@@ -240,7 +240,7 @@ public class AreaAwakeFacilityManager : MonoBehaviour
 		if( result < 0 ) {
 			// ネットワークエラーダイアログ
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NetworkErrorType.RETRY_OR_QUIT, result, (int ret) => {
-				if( ret == OuterDialog.BUTTON_YES ) {
+				if( ret == DialogManager.RESULT_YES ) {
 					RequestFacilityLogoImage();
 				}
 				else {
@@ -354,7 +354,7 @@ public class AreaAwakeFacilityManager : MonoBehaviour
 				{
 					// ネットワークエラーダイアログ
 					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NetworkErrorType.RETRY_OR_QUIT, result, (int ret) => {
-						if( ret == OuterDialog.BUTTON_YES ) {
+						if( ret == DialogManager.RESULT_YES ) {
 							RequestFacilityImproveResultVoice( voiceAssetName, onComplete );
 						}
 						else {

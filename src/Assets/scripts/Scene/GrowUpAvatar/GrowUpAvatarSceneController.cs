@@ -169,7 +169,7 @@ public class GrowUpAvatarSceneController : MonoBehaviour
         {
             //ボタンを押せるように戻す
             m_viewer.SetEnableAllButtons(true);
-        },true, (int)SimpleOkDialog.SimpleDialogButtonType.Ok);
+        },true, (int)DialogManager.DIALOG_TYPE.OK);
 
         //ボタンを押せなくする
         m_viewer.SetEnableAllButtons(false);
@@ -191,7 +191,7 @@ public class GrowUpAvatarSceneController : MonoBehaviour
         GrowUpAvatarSceneViewer.ShowAwakeInfoDialog(growthData.growUpNodeData, growthData.confirmDialogMessage, MasterData.confirmDialogTitle ,
         result =>
         {
-            if (result == (int)SimpleOkDialog.SimpleDialogButtonType.Yes)
+            if (result == DialogManager.RESULT_YES)
             {
                 //成長
                 InvokeGrowUp(avatarId, growthData);
@@ -201,7 +201,7 @@ public class GrowUpAvatarSceneController : MonoBehaviour
                 //ボタンを押せるように戻す
                 m_viewer.SetEnableAllButtons(true);
             }
-        }, true, (int)SimpleOkDialog.SimpleDialogButtonType.Ok_Cancel);
+        }, true, (int)DialogManager.DIALOG_TYPE.OK_CANCEL);
 
         //ボタンを押せなくする
         m_viewer.SetEnableAllButtons(false);
@@ -345,7 +345,7 @@ public class GrowUpAvatarSceneController : MonoBehaviour
                 //成長の完了
                 PlayComplete();
             }
-        }, true, (int)SimpleOkDialog.SimpleDialogButtonType.Ok);
+        }, true, (int)DialogManager.DIALOG_TYPE.OK);
     }
 
     /// <summary>

@@ -40,6 +40,11 @@ public class AwakeGrowUpSceneCharacterData : AbstractData
 		public static readonly string KEY_ICON_TYPE = "iconType";										// アイコンタイプ
 		public static readonly string KEY_EXTRA_RELEASE_ASSET = "extGrwthEffAstName";					// 取得演出アセット名
 		public static readonly string KEY_EXTRA_RELEASE_ASSET_VERSION = "extGrwthEffAstVer";			// 取得演出アセットバージョン
+
+		// 習得状態 (status の値)
+		public const int LOCKED_STATUS = -1;															// 解放できない
+		public const int UNLOCKED_STATUS = 0;															// 解放可能
+		public const int ON_STATUS = 1;																// 習得済み (使用中)
 		
 		/// <summary>
 		/// 成長ノードID
