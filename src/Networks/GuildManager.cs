@@ -452,7 +452,7 @@ public class GuildManager : EL_Singleton<GuildManager>
 
 	private void LoadRankingList(PvnEventRankingAction.RankingTarget target)
 	{
-		NetworkRequestManager.I.requestPvnEventRanking((PvnEventRankingAction.RankingTarget)target,
+		NetworkRequestManager.GetInstance().requestPvnEventRanking((PvnEventRankingAction.RankingTarget)target,
 														m_rankStart, 
 														1,
 														m_rankNum,
@@ -500,7 +500,7 @@ public class GuildManager : EL_Singleton<GuildManager>
 
 	private void loadRankingListByRule(PvnEventRankingAction.RankingTarget rankingTarget, Consts.PVN_EV_RULE rule)
 	{
-		NetworkRequestManager.I.requestPvnEventRanking(rankingTarget, m_rankStart, 1, m_rankNum, (int)rule, -1, loadRankingDataByRuleComplete);
+		NetworkRequestManager.GetInstance().requestPvnEventRanking(rankingTarget, m_rankStart, 1, m_rankNum, (int)rule, -1, loadRankingDataByRuleComplete);
 	}
 
 	private void loadRankingDataByRuleComplete(int result, bool isEnable, PvnEventRankInfoData info, PvnEventRankData myRankData, List<PvnEventRankData> rankListData)
@@ -542,7 +542,7 @@ public class GuildManager : EL_Singleton<GuildManager>
 
 	private void loadRankingListByTeam(PvnEventRankingAction.RankingTarget rankingTarget, int teamId)
 	{
-		NetworkRequestManager.I.requestPvnEventRanking(rankingTarget, m_rankStart, 1, m_rankNum, -1, teamId, loadRankingDataByTeamComplete);
+		NetworkRequestManager.GetInstance().requestPvnEventRanking(rankingTarget, m_rankStart, 1, m_rankNum, -1, teamId, loadRankingDataByTeamComplete);
 	}
 
 	private void loadRankingDataByTeamComplete(int result, bool isEnable, PvnEventRankInfoData info, PvnEventRankData myRankData, List<PvnEventRankData> rankListData)
@@ -608,7 +608,7 @@ public class GuildManager : EL_Singleton<GuildManager>
 			urlList[2 + i] = Utils.GetCardIconPath(m_rankList[i].leaderCardImg);
 		}
 
-		NetworkRequestManager.I.requestImagesByPath(urlList, loadRankingImgComplete);
+		NetworkRequestManager.GetInstance().requestImagesByPath(urlList, loadRankingImgComplete);
 	}
 	
 	private void loadRankingImgComplete(int result, Texture2D[] textureArray)

@@ -808,14 +808,14 @@ public class PvnOlyRankingMenu : MonoBehaviour
 
 	protected void loadFriendData()
 	{
-		EL_Singleton<NetworkRequestManager>.GetInstance().requestFriendDetail(m_targetUserId, loadFriendDataComplete);
+		NetworkRequestManager.GetInstance().requestFriendDetail(m_targetUserId, loadFriendDataComplete);
 	}
 
 	protected void loadFriendDataComplete(int result, UserData userData, UserStatusData userStatusData, ArrayList userQuizRecordDataList, UserBattleRecordData userBattleRecordData, int friendFollowingNum, bool isFollowing, bool isFollower, ArrayList pvnRecordDataList, bool messagePossibility, bool greetingFlag, int bestGenreId, UserDeckData leaderCardDetail)
 	{
 		if (result < 0)
 		{
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogNetwork.ACTION_TYPE.RELOAD_NG_CANCEL, result, delegate(int _result)
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE.RETRYABLE, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{

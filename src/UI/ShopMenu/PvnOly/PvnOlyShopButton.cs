@@ -85,6 +85,17 @@ public partial class PvnOlyShopButton : MonoBehaviour {
 		InvokeAnimation(buttonColorAnimParam, pointBGWidthAnimParam, textsColorAnimParam);
 	}
 
+	private void GetAnimationParam(bool isOpen, out AnimationParam<Color> buttonColorAnimParam, out AnimationParam<float> pointBGWidthAnimParam, out AnimationParam<Color> textsColorAnimParam) {
+		buttonColorAnimParam = new AnimationParam<Color>(BUTTON_COLOR_INVISIBLE, BUTTON_COLOR_VISIBLE);
+		pointBGWidthAnimParam = new AnimationParam<float>(POINT_BACKGROUND_WIDTH_MIN, m_pointBackGroundWidthBackup);
+		textsColorAnimParam = new AnimationParam<Color>(TEXT_COLOR_INVISIBLE, TEXT_COLOR_VISIBLE);
+		if(!isOpen) {
+			buttonColorAnimParam = AnimationParam<Color>.Inverse(buttonColorAnimParam);
+			pointBGWidthAnimParam = AnimationParam<float>.Inverse(pointBGWidthAnimParam);
+			textsColorAnimParam = AnimationParam<Color>.Inverse(textsColorAnimParam);
+		}
+	}
+
 	private void InvokeAnimation(AnimationParam<Color> buttonColorAnimParam, AnimationParam<float> pointBGWidthAnimParam, AnimationParam<Color> textsColorAnimParam) {
 		SetButtonColor(buttonColorAnimParam.fromValue);
 		SetPointBackGroundWidth(pointBGWidthAnimParam.fromValue);

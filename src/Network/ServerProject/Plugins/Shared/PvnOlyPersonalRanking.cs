@@ -24,7 +24,7 @@ public class PvnOlyPersonalRanking : GuildEvRanking
   {
     PvnOlyEvData data = GameManager.GetInstance().GetPvnOlyEvData();
 
-    if (m_rankType == RankingType.DAILY)
+    if (m_rankType == RankType.DAILY)
     {
       GuildManager.GetInstance().loadRankingDataByTeam(GuildManager.RankingType.DAILY, m_pageNo, data.teamInfo.id, loadRankingDataComplete);
     }

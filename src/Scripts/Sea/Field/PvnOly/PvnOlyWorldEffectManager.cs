@@ -609,7 +609,7 @@ public class PvnOlyWorldEffectManager : MonoBehaviour
         // ダイアログ作成
         bool isClicked = false;
         Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        DialogManager.GetInstance().SetDialogInfo((int)DialogType.OK, title, message);
+        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.DialogType.OK, title, message);
         DialogManager.GetInstance().SetAutoDestroy(true);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) =>
         {

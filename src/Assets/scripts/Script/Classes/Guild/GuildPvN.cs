@@ -455,7 +455,7 @@ public class GuildPvN : MonoBehaviour
         selector.lockDeck = true;
  
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogIndex.QUESTION_OK_CANCEL, null,
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null,
             GameString.GetString("STAGE_START_CONF3"));
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate (int result)
@@ -502,10 +502,10 @@ public class GuildPvN : MonoBehaviour
             {
                 Utils.OpenGuildRankErrorDialog(OnQuestConfirmComplete);
             }
-            else if (error_code != Game.Error.Code.OK)
+            else if (error_code != Game.Error.Code.NONE)
             {
                 EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(
-                    DialogIndex.CONFIRM_ERROR, (int)error_code,
+                    DialogManager.TYPE_OK, (int)error_code,
                     delegate(int ret) { EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL); });
             }
             else
@@ -525,10 +525,10 @@ public class GuildPvN : MonoBehaviour
                 }
             }
         }
-        else if (error_code != Game.Error.Code.OK)
+        else if (error_code != Game.Error.Code.NONE)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(
-                DialogIndex.CONFIRM_ERROR, (int)error_code,
+                DialogManager.TYPE_OK, (int)error_code,
                 delegate(int ret) { EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL); });
         }
         else
@@ -591,7 +591,7 @@ public class GuildPvN : MonoBehaviour
         if (result < 0)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                DialogIndex.NETWORK_ERROR, result,
+                DialogManager.TYPE_YESNO, result,
                 (int _result) =>
                 {
                     if (_result == 0)
@@ -638,7 +638,7 @@ public class GuildPvN : MonoBehaviour
             EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Cancel);
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
             EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-                DialogIndex.QUESTION_OK_CANCEL, null, GameString.GetString("STAGE_ERROR_DECK_COST"));
+                DialogManager.TYPE_YESNO, null, GameString.GetString("STAGE_ERROR_DECK_COST"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate (int result)
             {
@@ -657,7 +657,7 @@ public class GuildPvN : MonoBehaviour
         else if (resultu < 0 || resultData == null)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                DialogIndex.NETWORK_ERROR, resultu,
+                DialogManager.TYPE_YESNO, resultu,
                 (int _result) =>
                 {
                     if (_result == 0/* DialogIndex.NetworkError.Error_Back */)
@@ -811,7 +811,7 @@ public class GuildPvN : MonoBehaviour
         {
             // クリスタルがたりない
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogIndex.QUESTION_OK_CANCEL, null,
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null,
                 GameString.GetString("STAGE_NO_CRYSTAL"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnShopDialogComplete);
@@ -819,7 +819,7 @@ public class GuildPvN : MonoBehaviour
         else if (result < 0)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                DialogIndex.NETWORK_ERROR, result,
+                DialogManager.TYPE_YESNO, result,
                 (int _result) =>
                     {
                         if (_result == 0 /* DialogIndex.NetworkError.Error_Back */)
@@ -839,7 +839,7 @@ public class GuildPvN : MonoBehaviour
         {
             EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(userStatusData, true);
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogIndex.MESSAGE_OK, null,
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null,
                 GameString.GetString("STAGE_HEAL_MP"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(

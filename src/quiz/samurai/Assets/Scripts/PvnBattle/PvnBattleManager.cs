@@ -27,6 +27,13 @@ public class PvnBattleManager : EL_Singleton<PvnBattleManager>
 		TIME_ATTACK,
 		MUSOU,
 	};
+
+	// 相手の回答の正誤(ログの値)
+	public enum CollectFlag
+	{
+		NG = 0,
+		OK = 1,
+	};
 	
 	public  const   float   SUPER_SKILL_FINISH = 0;
 
