@@ -1,4 +1,3 @@
-using DataStatic.Battle.Script.Common;
 
 /// <summary>
 /// スクリプトファイルから得た命令を格納するクラス
