@@ -4,7 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using Consts;
+using static Consts;
 
 /// <summary>
 /// StageManager.
@@ -333,7 +333,7 @@ public class StageManager : EL_Singleton<StageManager>
 
         Deck.gameObject.SetActive(false);
 
-        if (PlayersStatus.I.TutorialId < TUTORIAL_ID.FIRST_LOGIN) {
+        if (PlayersStatus.I.TutorialId < TUTORIAL_ID.CARD_OPEN) {
             Deck.lockDeck = true;
         }
         Deck.setShowDeckListDelegate(showDeckList);
@@ -765,7 +765,7 @@ public class StageManager : EL_Singleton<StageManager>
             collider.size = new Vector3(panelWidth, size.y, size.z);
         }
 
-        if (PlayersStatus.I.TutorialId <= TUTORIAL_ID.CHOICE) {
+        if (PlayersStatus.I.TutorialId <= TUTORIAL_ID.HELPER_SELECT) {
             OpenHelperSelectTutorial(delegate {
                 if (selectHelperFinger != null) {
                     Destroy(selectHelperFinger);

@@ -70,12 +70,12 @@ public class QuestMenu : MonoBehaviour, IQuestMenu
 				dlg.SetStageTitle((quest_data == null) ? string.Empty : quest_data.stageTitle);
 				dlg.SetQuestTitle((quest_data == null) ? string.Empty : quest_data.title);
 				dlg.SetHeaderDisplayed(true);
-				DialogManager.GetInstance().SetDialogInfo(DialogManager.DialogAttribute.RetireMenu, string.Empty, string.Empty );
+				DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_QUEST, string.Empty, string.Empty );
 			}
 			else
 			{
 				dlg.SetHeaderDisplayed(false);
-				DialogManager.GetInstance().SetDialogInfo(DialogManager.DialogAttribute.RetireMenuNew, string.Empty, string.Empty );
+				DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_QUEST, string.Empty, string.Empty );
 			}
 
 			DialogManager.GetInstance().SetAutoDestroy(true);
@@ -103,11 +103,11 @@ public class QuestMenu : MonoBehaviour, IQuestMenu
 				dialog.transform.parent  = GameManager.GetInstance().GuiManager.transform;
 				if (QuestManager.GetInstance().IsEventType(QuestData.AdditionalEventType.TowerDungeon))
 				{
-					DialogManager.GetInstance().SetDialogInfo(DialogManager.DialogAttribute.YesNo, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("EVENT_TOWERDUNGEON_RETIRE_STR"));
+					DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("EVENT_TOWERDUNGEON_RETIRE_STR"));
 				}
 				else
 				{
-					DialogManager.GetInstance().SetDialogInfo(DialogManager.DialogAttribute.YesNo, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("RETIRE_MENU_STR2"));
+					DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("RETIRE_MENU_STR2"));
 				}
 				
 				DialogManager.GetInstance().SetAutoDestroy(true);

@@ -55,7 +55,7 @@ public class DefencePortal : IDefenceScene
         {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (_result) => 
 			{
-					if (_result == (int)DalveVio.NET.Error.RETRY)
+					if (_result == DialogManager.RESULT_YES)
 					{
 						RequestLoadData();
 					}

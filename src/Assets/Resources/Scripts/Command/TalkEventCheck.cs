@@ -39,12 +39,12 @@ public class TalkEventCheck : MonoBehaviour
 			GameObject talk = (GameObject)Instantiate(Resources.Load("Prefabs/Talk/Talk"));
 			talk.transform.parent = transform;
 			talk.transform.localPosition = new Vector3(0,0,-410);
-			talk.GetComponent<TalkManager>().DebugAutoTextSkip = true;
-			talk.GetComponent<TalkManager>().DebugEventCommandSkip = true;
+			talk.GetComponent<TalkStoryManager>().DebugAutoTextSkip = true;
+			talk.GetComponent<TalkStoryManager>().DebugEventCommandSkip = true;
 
 			bool isDone = false;
 			EL_Singleton<SoundManager>.GetInstance().PlayBgm(SoundManager.BGM.Main);
-			EL_Singleton<TalkManager>.GetInstance().Open(m_FileName, gameObject, ()=>{isDone=true;}, true);
+			EL_Singleton<TalkStoryManager>.GetInstance().Open(m_FileName, gameObject, ()=>{isDone=true;}, true);
 			while(isDone == false) 
 			{
 				yield return new WaitForEndOfFrame();

@@ -338,7 +338,7 @@ public class QuestRewardExplain : MonoBehaviour
 		Vector3 endPos = param.hitCollPos + new Vector3(param.hitColl.x, param.hitColl.y, 0.0f) + new Vector3(param.hitColl.width / 2, param.hitColl.height / 2, 0);
 
 		#region Androidタブレット対策
-		if (Utils.getAndroidScreenType() == Utils.E_ANDROID_SCREEN_TYPE.GENERAL_TABLET)
+		if (Utils.getAndroidScreenType() == Utils.AndroidScreenType.WIDE)
 		{
 			beginPos += Vector3.left * 50;
 			endPos += Vector3.right * 50;

@@ -39,6 +39,17 @@ public class QuestDialog : DialogBase
 	private float m_SubMissionHeight;
 
 	/// <summary>
+	/// 現在の状況の並び (m_CurrentStateTitleList, m_CurrentStateValueList の添字)
+	/// </summary>
+	public static class CurrentState
+	{
+		public const int Num = 0;
+		public const int Combo = 1;
+		public const int Speed = 2;
+		public const int Perfect = 3;
+	}
+
+	/// <summary>
 	/// Sets the progress.
 	/// </summary>
 	/// <param name="progress">Progress.</param>
@@ -239,7 +250,7 @@ public class QuestDialog : DialogBase
 	private void OnRetireButtonPressed(EX2D_Button button)
 	{
 		// 開いている時以外は押せない
-		if (state == (int)STATE.OPENED || state == (int)STATE.OPENING)
+		if (state == STATE_WAIT || state == STATE_OPEN)
 		{
 			Close(1);
 		}
@@ -252,7 +263,7 @@ public class QuestDialog : DialogBase
 	private void OnBackButtonPressed(EX2D_Button button)
 	{
 		// 開いている時以外は押せない
-		if (state == (int)STATE.OPENED || state == (int)STATE.OPENING)
+		if (state == STATE_WAIT || state == STATE_OPEN)
 		{
 			Close(0);
 		}
@@ -265,7 +276,7 @@ public class QuestDialog : DialogBase
 	private void OnRetryButtonPressed(EX2D_Button button)
 	{
 		// 開いている時以外は押せない
-		if (state == (int)STATE.OPENED || state == (int)STATE.OPENING)
+		if (state == STATE_WAIT || state == STATE_OPEN)
 		{
 			GameObject questRetryDialog = (GameObject)Instantiate(Resources.Load("Prefabs/System/RetryDialog"));
 

@@ -351,6 +351,8 @@ public class SoundManager : EL_Singleton<SoundManager>
         Evasion,                        //回避
         ASDamageEnhanceNormal,          //ASのダメージアップ発動演出用SE(ダメージアップ発動)
         ASDamageEnhanceMAX,             //ASのダメージアップ最大時演出用SE(ダメージがMAXになる)
+        GuildRankResult,                //ギルド対戦結果：順位
+        GuildRewardResult,              //ギルド対戦結果：報酬
 
         Max,
 

@@ -251,8 +251,8 @@ public class DefenceMain : IDefenceScene {
 
 		// アタッチしているゲームオブジェクトをビューポートからスクリーン座標に変換
 		float screenX, screenY;
-		screenX = screen.x - EL_Singleton<GameManager>.GetInstance ().UICamera.GetScreenWidth() / 2;
-		screenY = screen.y - EL_Singleton<GameManager>.GetInstance ().UICamera.GetScreenHeight() / 2;
+		screenX = screen.x - EL_Singleton<GameManager>.GetInstance ().UICamera.pixelRect.width / 2;
+		screenY = screen.y - EL_Singleton<GameManager>.GetInstance ().UICamera.pixelRect.height / 2;
 		screen = new UnityEngine.Vector3(screenX, screenY, screen.z);
 
 		window = (GameObject)Instantiate(Resources.Load("Prefabs/Event/Defence/DefenceEnemyWindow"));
