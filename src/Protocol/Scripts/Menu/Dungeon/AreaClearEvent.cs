@@ -130,7 +130,7 @@ public class AreaClearEvent : MonoBehaviour
 		if(0 < pathList.Count)
 		{
 			bool isComplete = false;
-			EL_Singleton<NetworkRequestManager>.GetInstance().requestImagesByPath(pathList, delegate(int ret, Texture2D[] textures) 
+			NetworkRequestManager.GetInstance().requestImagesByPath(pathList, delegate(int ret, Texture2D[] textures) 
 			{
 				if(0 <= bgIndex && bgIndex < textures.Length)
 				{
@@ -294,7 +294,7 @@ public class AreaClearEvent : MonoBehaviour
 		card_obj = (GameObject)Instantiate(Resources.Load("Prefabs/Area/AreaClearCard"));
 		card_obj.GetComponent<AreaClearCard>().isAutoOpen = false;
 		card_obj.GetComponent<AreaClearCard>().Open(area_data, m_Mode, OnCardOpenComplete);
-		EL_Singleton<SoundManager>.GetInstance().PlayJingle(SoundManager.JINGLE.AreaClear, isPostEvent: false);
+		EL_Singleton<SoundManager>.GetInstance().PlayJingle(SoundManager.JINGLE.AreaClear);
 
 		iTween.MoveTo(obj_chara,iTween.Hash("x",500.0f,"islocal",true,"time",anim_time));
 		iTween.ScaleTo(obj_frame, iTween.Hash("x",0,"y",0,"islocal",true,"time",anim_time));

@@ -38,19 +38,19 @@ public class AreaEffectAllComp : MonoBehaviour
 		case 1: //emmisive
 			m_seTimer1 -= Time.deltaTime;
 			if( m_seTimer1 <= 0 && m_seTimer1 != float.MaxValue ) {
-				EL_Singleton<SoundManager>.GetInstance().PlayJingle(SoundManager.JINGLE.StageClear, isPostEvent: false);
+				EL_Singleton<SoundManager>.GetInstance().PlayJingle(SoundManager.JINGLE.StageClear);
 				m_seTimer1 = float.MaxValue;	//1回のみ
 			}
 			m_seTimer2 -= Time.deltaTime;
 			if( m_seTimer2 <= 0 && m_seTimer2 != float.MaxValue ) {
-				EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Gacha, channel: 2);// ガチャのSE流用
+				EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Gacha);// ガチャのSE流用
 				m_seTimer2 = float.MaxValue;	//1回のみ
 			}
 			
 			m_seTimer3 -= Time.deltaTime;
 			if( m_seTimer3 <= 0 && m_seTimer3 != float.MaxValue ) {
 				// 演出に合わせて鳴らす
-				EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Evolution, channel: 4);
+				EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Evolution);
 				m_seTimer3 = float.MaxValue;	//1回のみ
 			}
 

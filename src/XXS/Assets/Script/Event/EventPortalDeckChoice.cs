@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Certification;
 
 /// <summary>
 /// イベントダンジョンのデッキ編成画面
@@ -559,7 +558,7 @@ public class EventPortalDeckChoice : MonoBehaviour
 			Utils.OpenRankErrorDialog( OnQuestConfirmComplete );
 		}
 		// チートツールが入っているので表示させない
-		else if( injusticeError != Game.Error.Code.SUCCESS)
+		else if( injusticeError != Game.Error.Code.NONE)
 		{
 			// チートだった時の処理
 			EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(
@@ -815,7 +814,7 @@ public class EventPortalDeckChoice : MonoBehaviour
 		if( result == 1 )
 		{
 			// クリスタルを消費して体力を回復する
-			NetworkRequestManager.GetInstance().requestUsingCrystal( ServerDefine.UsingCrystalId.ID_RECOVERY_ACTION_POWER, OnUsingCrystalComplete );
+			NetworkRequestManager.GetInstance().requestUsingCrystal( UsingCrystalAction.ACTION_HEAL, OnUsingCrystalComplete );
 		}
 		else
 		{
@@ -862,7 +861,7 @@ public class EventPortalDeckChoice : MonoBehaviour
 				{
 					OnQuestConfirmComplete();
 				}else{
-					NetworkRequestManager.GetInstance().requestUsingCrystal( ServerDefine.UsingCrystalId.ID_RECOVERY_ACTION_POWER, OnUsingCrystalComplete );
+					NetworkRequestManager.GetInstance().requestUsingCrystal( UsingCrystalAction.ACTION_HEAL, OnUsingCrystalComplete );
 				}
 			}, 0 );
 		}

@@ -189,8 +189,8 @@ public class DialogBasic : DialogBase
     /// <param name="button">Button.</param>
     private void OnOKButtonPressed(EX2D_Button button)
     {
-        if (state == DialogState.OPEN_COMPLETE ||
-            state == DialogState.OPENING)
+        if (state == STATE_WAIT ||
+            state == STATE_OPEN)
         {
             Close(1);
         }
@@ -202,8 +202,8 @@ public class DialogBasic : DialogBase
     /// <param name="button">Button.</param>
     private void OnYesButtonPressed(EX2D_Button button)
     {
-        if (state == DialogState.OPEN_COMPLETE ||
-            state == DialogState.OPENING)
+        if (state == STATE_WAIT ||
+            state == STATE_OPEN)
         {
             Close(1);
         }
@@ -215,8 +215,8 @@ public class DialogBasic : DialogBase
     /// <param name="button">Button.</param>
     private void OnNoButtonPressed(EX2D_Button button)
     {
-        if (state == DialogState.OPEN_COMPLETE ||
-            state == DialogState.OPENING)
+        if (state == STATE_WAIT ||
+            state == STATE_OPEN)
         {
             Close(0);
         }
@@ -224,19 +224,19 @@ public class DialogBasic : DialogBase
 
     private void OnCloseButtonPressed(EX2D_Button button)
     {
-        if (state == DialogState.OPEN_COMPLETE ||
-            state == DialogState.OPENING)
+        if (state == STATE_WAIT ||
+            state == STATE_OPEN)
         {
             Close(0);
         }
     }
     #endregion
 
-    protected override void ChangeState(DialogState _state)
+    protected override void ChangeState(int _state)
     {
         base.ChangeState(_state);
 
-        if (state == DialogState.OPEN_COMPLETE)
+        if (state == STATE_WAIT)
         {
             buttonYes.GetComponent<EX2D_Button>().ButtonEnable = true;
             buttonNo.GetComponent<EX2D_Button>().ButtonEnable = true;

@@ -311,7 +311,7 @@ public class WorldEffectController : MonoBehaviour {
     EventItemShopData reward_data = new EventItemShopData();
 
     reward_data.product = item;
-    if( item.type == (int)ShopProductDefine.TYPE.TYPE_CARD ) {
+    if( item.type == (int)Consts.PRESENT_TYPE.CARD ) {
       Texture2D texture = null;
       m_texture2DDictionary.TryGetValue(Utils.GetCardIconPath( item.cardData.smallImg ), out texture);
       reward_data.iconTexture = texture;
@@ -366,7 +366,7 @@ public class WorldEffectController : MonoBehaviour {
       Exit();
     } else {
       ShowOKDialog( m_data.dialogText, m_data.dialogReward, ( result ) => {
-        if( result == (int)DialogBase.SELECT_BUTTON.OK_YES_BUTTON ) {
+        if( result == DialogManager.RESULT_YES ) {
           ShowNotification( m_data.notificationTitle, m_data.url, OnNotificationCloseComplete );
         } else {
           Exit();
@@ -397,7 +397,7 @@ public class WorldEffectController : MonoBehaviour {
       }
     } else {
       if( closeDelegate != null ) {
-        closeDelegate( (int)DialogBase.SELECT_BUTTON.OK_YES_BUTTON );
+        closeDelegate( DialogManager.RESULT_YES );
       }
     }
   }
