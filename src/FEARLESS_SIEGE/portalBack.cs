@@ -235,7 +235,7 @@ public class RaidPortalBack : CustomBehaviour
             return;
         }
         SoundManager.SE se = (SoundManager.SE)int.Parse(strList[PRM_SE_NUM]);
-        if ((int)se > -1 && (int)se < (int)SoundManager.SE.SE_MAX)
+        if ((int)se > -1 && (int)se < (int)SoundManager.SE.Max)
         {
             SoundManager.GetInstance().PlaySE(se);
         }

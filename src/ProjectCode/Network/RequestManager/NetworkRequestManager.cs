@@ -387,7 +387,7 @@ public partial class NetworkRequestManager
 		
 		actionData.Add(new PostData("dif",_difficulty));
 
-		if(_searchingType == (int)RaidRoomList.SEARCHING_TYPE.NEARING) {
+		if(_searchingType == (int)RaidAreaRoomList.SEARCHING_TYPE.NEARING) {
 			actionData.Add(new PostData("isPass", "1"));
 		}
 		
@@ -586,7 +586,7 @@ public partial class NetworkRequestManager
 		// 送信する情報を生成
 		ArrayList		actionData = new ArrayList();
 
-		if(_searchingType == (int)RaidRoomList.SEARCHING_TYPE.NEARING) {
+		if(_searchingType == (int)RaidAreaRoomList.SEARCHING_TYPE.NEARING) {
 			actionData.Add(new PostData(m_raidRoomListAction.POST_DATA_IS_PASS, "1"));
 			actionData.Add(new PostData(m_raidRoomListAction.POST_DATA_PASS_CODE, pass));
 		}

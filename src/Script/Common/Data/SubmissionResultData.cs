@@ -2,11 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using MaterialListResponse;
-using TeppanExchangeMasterResponse;
-using MailListResponse;
-using TowerQuestlistResponse;
-using SaveDataMigrateResponse.Data;
 //サブミッションリザルトデータクラス
 public class SubmissionResultData : AbstractData
 {

@@ -174,6 +174,7 @@ public class DialogManager : EL_Singleton<DialogManager>
 		public const int YES_NO1 = TYPE_YESNO;
 		public const int RETRYABLE = TYPE_YESNO;
 		public const int RETIRE_RETRY = (int)DIALOG_TYPE.RETRY_ON_RETIRE;
+		public const int SYMBOL_SINGLE = TYPE_OK;
 	}
 
 	/// <summary>ダイアログの種類</summary>

@@ -596,7 +596,7 @@ public class StageQuest : MonoBehaviour
 		if (result < 0)
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				NetworkRequestManager.RESULT_TYPE.RETRY, result, (_result) => {
+				DialogManager.DIALOG_TYPE.RETRY, result, (_result) => {
 					RequestRewardCardIcon();
 				});
 			return;

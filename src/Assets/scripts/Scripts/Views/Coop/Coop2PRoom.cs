@@ -106,7 +106,7 @@ public class Coop2PRoom : MonoBehaviour
     void SetupQuestDataUI()
     {
         text_name.Text = m_questData.title;
-        m_NewState.SetActive(m_questData.state == (int)QuestData.State.NEW);
+        m_NewState.SetActive(m_questData.state == (int)Consts.PROGRESS.NEW);
         for (int i = 0; i < 3; i++)
         {
             var subMissionClearIcon = subMissionClearIconList[i];
