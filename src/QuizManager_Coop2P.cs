@@ -630,10 +630,10 @@ public partial class QuizManager
 		List<RaidMemberCursor> cursors = this.m_raidAnswerCursorList[answerNo];
 		cursors.Sort((x, y) =>
 		{
-			if (x.time < y.time) return -1;
-			if (x.time > y.time) return 1;
-			if (x.memberNum < y.memberNum) return 1;
-			if (x.memberNum > y.memberNum) return -1;
+			if (x.GetAnswerTime() < y.GetAnswerTime()) return -1;
+			if (x.GetAnswerTime() > y.GetAnswerTime()) return 1;
+			if (x.GetNum() < y.GetNum()) return 1;
+			if (x.GetNum() > y.GetNum()) return -1;
 			return 0;
 		});
 		

@@ -1321,7 +1321,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
                     }
 
                     InitializeShoutNewController(myStampDataList);
-                }, (int)Cards.CbtType.TYPE_NONE, false);
+                }, 0, false);
             }
             else
             {
@@ -1585,7 +1585,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
             if (textureArray == null || textureArray.Length != requestCardTexturePaths.Count)
             {
                 DialogManager dialogMng = EL_Singleton<DialogManager>.GetInstance();
-                dialogMng.InvokeNetworkErrorDialog(NetworkConnectingDialog.Type.DEFAULT, result, (_result) =>
+                dialogMng.InvokeNetworkErrorDialog(DialogManager.ERROR_TYPE.RETRY, result, (_result) =>
                  {
                      LoadMemberDeckSmallTexturesOfLeaderCards(usrInfo);
                  });
@@ -1612,7 +1612,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
                 OnLoadMemberIconRoom.Invoke();
             }
             return;
-        }, (int)Cards.CbtType.TYPE_NONE, false);
+        }, 0, false);
     }
 
     private IEnumerator ShoutRoutine(int shoutType, long id)

@@ -81,7 +81,7 @@ public class SimpleSpecialSkill : MonoBehaviour
 		{
 			// スキルで作った状態異常では無敵ゲージは消えないので
 			// CriticalBonusの仕様に合わせて全部消すコードにしておく
-			EL_Singleton<DialogManager>.GetInstance().CloseAllDialogImmediately((int)DialogManager.MenuId.CRITICAL_BONUS);
+			EL_Singleton<DialogManager>.GetInstance().CloseAllDialogImmediately(DialogManager.RESULT_ESCAPE);
 		}
 
 		// 状態異常が始まってから画面リセットされると状態異常が解除された事になって気になるので

@@ -3,6 +3,15 @@ using UnityEngine;
 public class RaidMemberCursor : MonoBehaviour {
 	private const float DROP_DISTANCE = -50;
 
+	//!< カーソルの枠(出題形式 Quiz.Type の値).
+	public enum FrameType
+	{
+		NONE				= -1,
+		AROUND_SLOT_POWER	= (int)Quiz.Type.JudgeGroup,
+		BE_CAREFUL			= (int)Quiz.Type.SpotPicture,
+		SPOT_PICTURE		= BE_CAREFUL,
+	}
+
 	private readonly string[] SPRITE_NAMES =
 	{
 		"gd_icon_1", "gd_icon_2", "gd_icon_3", "gd_icon_4", "gd_icon_5"
@@ -32,7 +41,7 @@ public class RaidMemberCursor : MonoBehaviour {
 	public float GetAnswerTime() { return m_answerTime; }
 	public bool IsCorrect { get { return m_isCorrectAnswer; } }
 
-	public void SetInfo( int num , float time , int quizType = (int)QuizGenre.TYPE.NONE )
+	public void SetInfo( int num , float time , int quizType = (int)FrameType.NONE )
 	{
 		m_thisTrans = transform;
 		m_num = num;
@@ -46,10 +55,10 @@ public class RaidMemberCursor : MonoBehaviour {
 
 		switch( quizType )
 		{
-			case (int)QuizGenre.TYPE.AROUND_SLOT_POWER:
+			case (int)FrameType.AROUND_SLOT_POWER:
 				Utils.ReplaceSpriteByName( m_sprite , SPRITE_NAMES_MINI[num] );
 				break;
-			case (int)QuizGenre.TYPE.BE_CAREFUL:
+			case (int)FrameType.BE_CAREFUL:
 				Utils.ReplaceSpriteByName( m_sprite , SPRITE_NAMES_SPOT_PICT[num] );
 				break;
 			default:

@@ -191,23 +191,23 @@ public class RaidMemberStatus : ScrollListItem
 	private string GetDeckElemIconName( int elem )
 	{
 		string iconName = string.Empty; 
-		if( elem == (int)Consts.BATTLE_ELEMENT.FIRE )
+		if( elem == (int)Consts.ELEMENT.FIRE )
 		{
 			iconName = "ico_element_f";
 		}
-		else if( elem == (int)Consts.BATTLE_ELEMENT.WATER )
+		else if( elem == (int)Consts.ELEMENT.WATER )
 		{
 			iconName = "ico_element_w";
 		}
-		else if( elem == (int)Consts.BATTLE_ELEMENT.EARTH )
+		else if( elem == (int)Consts.ELEMENT.THUNDER )
 		{
 			iconName = "ico_element_t";
 		}
-		else if( elem == (int)Consts.BATTLE_ELEMENT.LIFE )
+		else if( elem == (int)Consts.ELEMENT.DARK )
 		{
 			iconName = "ico_element_d"; //生命力の属性は闇と同じ
 		}
-		else if( elem == ( int )Consts.BATTLE_ELEMENT.LIGHT )
+		else if( elem == ( int )Consts.ELEMENT.LIGHT )
 		{
 			iconName = "ico_element_l";
 		}

@@ -212,7 +212,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 				if(supportData != null)
 				{
 					var tmpSkillData = supportData.skillData;
-					if(tmpSkillData != null && tmpSkillData.type == (int)SkillData.Type.ResurrectionAndRecover && tmpSkillData.param2 > 0)
+					if(tmpSkillData != null && tmpSkillData.type == (int)SkillData.Type.Resurrection && tmpSkillData.param2 > 0)
 					{
 						spSkillName = GameString.GetString("RAID_SS_NAME_SUPPORT_ResurrectionAndRecover");
 					}
@@ -350,7 +350,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 		if(skillData.recoverAttrFlag == 1) recoverAttr = 31;
 		deckMan.RecoverParty(valueType, skillData.recoverParam, recoverAttr, true);
 		deckMan.SetupSpecialRecoverStatusDependAttr(recoverAttr, skillData.statusBitFlag);
-		deckMan.Resurrection(skillData.recoverAttr, valueType, skillData.resurrectParam);
+		deckMan.Resurrection(skillData.recoverAttr, valueType, skillData.resurrectParam, null);
 		
 	}
 
@@ -398,7 +398,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 					break;
 
 				case SkillData.Type.BreakAttack:
-					target.OnAttackDispel(SpecialSkill_Dispel.GetSSAddAwakeDispelBitFlag(skillData.param, (Item[])null));
+					target.OnAttackDispel(SpecialSkill_Dispel.GetSSAddAwakeDispelBitFlag(skillData.param, null));
 					break;
 
 				case SkillData.Type.WeakenAttack:
@@ -528,7 +528,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 				int reflectionBuffTurn = skillData.param2;
 				int reflectionType = skillData.param3;
 
-				if (skillData.target == (int)SkillData.Target.PartyMemberAll)
+				if (skillData.target == (int)SkillData.Target.Party)
 				{//全員
 					if (reflectionType == 0) DeckManager.GetInstance().SetupSpecialBothReflectionParty(targetAttr, reflectionParam, reflectionParamType, reflectionBuffTurn);
 					else if (reflectionType == 1) DeckManager.GetInstance().SetupSpecialAttackReflectionParty(targetAttr, reflectionParam, reflectionParamType, reflectionBuffTurn);
@@ -570,7 +570,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 			}
 			else
 			{
-				deckMan.SetupSpecialAttackBoost(skillData.MakeAttributeBit(), skillData.param, skillData.paramType, skillData.MakeAttributeBit(), skillData.param3);
+				deckMan.SetupSpecialAttackBoost(skillData.MakeAttributeBit(), skillData.param, skillData.paramType, skillData.MakeAttributeBit(), skillData.param3, false);
 			}
 			break;
 		case SkillData.Type.Kerplunk:
@@ -584,7 +584,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 				{//死んでいたら
 					card.param.ResetHpMax();
 					int value = skillData.param;
-					if (skillData.paramType == (int)SkillEffectBase.ParamType.Ratio)
+					if (skillData.paramType == (int)SkillData.ParamType.PARAM_TYPE_RATIO)
 					{
 						value = (int)(card.param.health * (skillData.param / 100f));
 					}
@@ -608,7 +608,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 				else
 				{
 					//デッキから回復させる。
-					DeckManager.GetInstance().Recover(card, skillData.paramType, skillData.param);
+					DeckManager.GetInstance().Recover(card, skillData.paramType, skillData.param, 31, true);
 				}
 			}
 			DeckManager.GetInstance().OnCompleteResurrectionAll();
@@ -621,7 +621,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 				int valueType = skillData.paramType;
 				
 				int guardValue = 0;
-				if (valueType == (int)SkillEffectBase.ParamType.Ratio) guardValue = Mathf.Clamp(skillData.param, 0, 100);
+				if (valueType == (int)SkillData.ParamType.PARAM_TYPE_RATIO) guardValue = Mathf.Clamp(skillData.param, 0, 100);
 				else guardValue = Mathf.Max(skillData.param, 0);
 				int guardAttr = skillData.param2;
 				int buffTurn = Mathf.Max(skillData.param3, 1);
@@ -635,7 +635,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 				bool isResurrected = resurrectDeckMan.ResurrectionWithRecoverHp(tmpAttr,
 																		skillData.paramType,
 																		skillData.param,
-																		skillData.param2) > 0;
+																		skillData.param2, null) > 0;
 				if (isResurrected
 					&& GameManager.GetInstance().IsDefender())
 				{
@@ -650,7 +650,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 				int valueType = skillData.paramType;
 
 				int resurrectValue = 0;
-				if (valueType == (int)SkillEffectBase.ParamType.Ratio) resurrectValue = Mathf.Clamp(skillData.param, 0, 100);
+				if (valueType == (int)SkillData.ParamType.PARAM_TYPE_RATIO) resurrectValue = Mathf.Clamp(skillData.param, 0, 100);
 				else resurrectValue = Mathf.Max(skillData.param, 0);
 
 				int buffTurn = Mathf.Max(skillData.param2, 1);
@@ -674,7 +674,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 					DeckManager.GetInstance().SetupSpecialPowerUpParty(targetAttr, paramType, healthParam, attackParam, upMax, -1, isEndless, true);
 
 					//与ダメ修正
-					DeckManager.GetInstance().SetupSpecialAttackBoost(targetAttr, damageParam, (int)SkillEffectBase.ParamType.Ratio, targetAttr, damageUpTurn, true);
+					DeckManager.GetInstance().SetupSpecialAttackBoost(targetAttr, damageParam, (int)SkillData.ParamType.PARAM_TYPE_RATIO, targetAttr, damageUpTurn, true);
 				}
 				break;
 
@@ -951,11 +951,11 @@ public class Coop2PSkillManager : MonoBehaviour {
 	{
 		if (rSkillType == RaidSkillData.SkillType.RecoverPercent)
 		{
-			return (int)SkillEffectBase.ParamType.Ratio;
+			return (int)SkillData.ParamType.PARAM_TYPE_RATIO;
 		}
 		else
 		{
-			return (int)SkillEffectBase.ParamType.Value;
+			return (int)SkillData.ParamType.AbsoluteValue;
 		}
 	}	
 

@@ -114,11 +114,11 @@ public class RaidEnemyUI : MonoBehaviour
 
 		switch (attr)
 		{
-			case ((int)AttributeType.Fine): newAttrGO = attrFSprite.gameObject; break;
-			case ((int)AttributeType.Tough): newAttrGO = attrTSprite.gameObject; break;
-			case ((int)AttributeType.Wise): newAttrGO = attrWSprite.gameObject; break;
-			case ((int)AttributeType.Dark): newAttrGO = attrDSprite.gameObject; break;
-			case ((int)AttributeType.Light): newAttrGO = attrLSprite.gameObject; break;
+			case ((int)Consts.ELEMENT.FIRE): newAttrGO = attrFSprite.gameObject; break;
+			case ((int)Consts.ELEMENT.THUNDER): newAttrGO = attrTSprite.gameObject; break;
+			case ((int)Consts.ELEMENT.WATER): newAttrGO = attrWSprite.gameObject; break;
+			case ((int)Consts.ELEMENT.DARK): newAttrGO = attrDSprite.gameObject; break;
+			case ((int)Consts.ELEMENT.LIGHT): newAttrGO = attrLSprite.gameObject; break;
 		}
 		iTween.ColorTo(newAttrGO, iTween.Hash("a", 1, "time", 0.5f));
 

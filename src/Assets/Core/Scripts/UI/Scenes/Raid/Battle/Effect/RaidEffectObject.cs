@@ -52,7 +52,7 @@ public class RaidEffectObject : CustomBehaviour
 			SelfDestract();
 			return ;
 		}
-		this.RequestFunction((uint)Function.Delete);
+		this.RequestFunction((int)Function.Delete);
 	}
 
 	public void RequestDeleteByTimer(float timer, GameObject parentObject)
@@ -63,7 +63,7 @@ public class RaidEffectObject : CustomBehaviour
 		}
 		m_deleteTimer = timer;
 		m_parentObject = parentObject;
-		this.RequestFunction((uint)Function.DeleteByTimer);
+		this.RequestFunction((int)Function.DeleteByTimer);
 	}
 
 	void Update()
