@@ -70,12 +70,12 @@ public class EnemyAction_Skill : EnemyAction
 
 			if (skillData == null) {
 				if (0 <= skillNo && skillNo < _parent.param.skill.Count) {
-					if (_parent.param.skill [skillNo].type == EnemySkillData.SkillType.RESURRECTION) {
+					if (_parent.param.skill [skillNo].type == (int)EnemySkillData.Type.Resurrection) {
 						skillCancal = true;
 					}
 				}
 			} else {
-				if (skillData.type == EnemySkillData.SkillType.RESURRECTION) {
+				if (skillData.type == (int)EnemySkillData.Type.Resurrection) {
 					skillCancal = true;
 				}
 			}

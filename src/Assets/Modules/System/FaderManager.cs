@@ -328,4 +328,12 @@ public class FaderManager : EL_Singleton<FaderManager>
 		m_EventLoading = null;
 		m_SupportEventAreaType = Consts.EVENT_AREA_TYPE.NONE;
 	}
+
+	/// <summary>
+	/// 通信中の猫を出す.
+	/// </summary>
+	public void OpenConnectNeco()
+	{
+		SetNowLoadingParam(1.0f, false);
+	}
 }

@@ -165,8 +165,8 @@ public class ConfirmSelectEnemyDialog : DialogBase
     #region Callback Functions
     private void OnOKButtonPressed(EX2D_Button button)
     {
-        if (state == DialogState.OPEN_COMPLETE ||
-            state == DialogState.OPENING)
+        if (state == STATE_WAIT ||
+            state == STATE_OPEN)
         {
             Close(1);
         }
@@ -174,8 +174,8 @@ public class ConfirmSelectEnemyDialog : DialogBase
 
     private void OnYesButtonPressed(EX2D_Button button)
     {
-        if (state == DialogState.OPEN_COMPLETE ||
-            state == DialogState.OPENING)
+        if (state == STATE_WAIT ||
+            state == STATE_OPEN)
         {
             Close(1);
         }
@@ -183,8 +183,8 @@ public class ConfirmSelectEnemyDialog : DialogBase
 
     private void OnNoButtonPressed(EX2D_Button button)
     {
-        if (state == DialogState.OPEN_COMPLETE ||
-            state == DialogState.OPENING)
+        if (state == STATE_WAIT ||
+            state == STATE_OPEN)
         {
             Close(0);
         }

@@ -42,14 +42,14 @@ public class AwakeEscapeDialog : DialogBase {
     }
 
     private void OnOKButtonPressed(EX2D_Button button) {
-		if (state == STATE.ANIMATION_COMPLETE || state == STATE.INPUT) {
-			Close( RESULT.POSITIVE );
+		if (state == STATE_WAIT) {
+			Close( DialogManager.RESULT_YES );
 		}
 	}
 
 	private void OnCloseButtonPressed(EX2D_Button button) {
-		if (state == STATE.ANIMATION_COMPLETE || state == STATE.INPUT) {
-			Close( RESULT.NEGATIVE );
+		if (state == STATE_WAIT) {
+			Close( DialogManager.RESULT_NO );
 		}
 	}
 
@@ -61,7 +61,7 @@ public class AwakeEscapeDialog : DialogBase {
 
         switch (state)
         {
-            case STATE.ANIMATION_COMPLETE:
+            case STATE_WAIT:
                 m_buttonOK.GetComponent<EX2D_Button>().ButtonEnable = true;
                 break;
             default:

@@ -17,7 +17,7 @@ public class SingleQTECounterAttack : SingleQTECounterAttackBase
                     isPlaying = false;
                 });
 
-                if (skillData.condition == (int)SkillData.Condition.AfterChainSlash) {
+                if (skillData.condition == (int)SkillData.Condition.AddChain) {
                     parent.AddChain(skillData.conditionParam);
                 }
             }
@@ -61,7 +61,7 @@ public class SingleQTECounterAttack : SingleQTECounterAttackBase
 
                 m_workList.Add(work);
 
-                if (skillData.condition == (int)SkillData.Condition.AfterChainSlash) {
+                if (skillData.condition == (int)SkillData.Condition.AddChain) {
                     exists_chain_slash = true;
                 }
             }
@@ -348,7 +348,7 @@ public class SingleQTECounterAttack : SingleQTECounterAttackBase
                 continue;
             }
 
-            if (enemy.param.featureType >= (int)EnemyTable.EnemyFeature.BOSS) {
+            if (enemy.param.featureType >= 1) {
                 continue;
             }
 

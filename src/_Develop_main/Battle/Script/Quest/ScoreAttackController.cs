@@ -425,10 +425,10 @@ public class ScoreAttackController : QuestEventControllerBase, IScoreAttackContr
 		if(!(data.obj is QuizData)) return;
 
 		QuizData quizData = (QuizData)data.obj;
-		if(quizData.spPanelTypes.Contains((int)SpecialType.SCORE_ATTACK))
+		if(quizData.spPanelTypes.Contains((int)SPPANELTYPE.ScoreDown))
 		{
 			int ratioValue = 0;
-			quizData.spPanelRatioValueDic.TryGetValue((int)SpecialType.SCORE_ATTACK, out ratioValue);
+			quizData.spPanelRatioValueDic.TryGetValue((int)SPPANELTYPE.ScoreDown, out ratioValue);
 			int panelValue = -ratioValue;
 			CreateScoreAct(panelValue, SCORE_TYPE.PANEL, Vector3.zero);
 		}
@@ -483,7 +483,7 @@ public class ScoreAttackController : QuestEventControllerBase, IScoreAttackContr
 		if(data.obj is EnemySkillData)
 		{
 			EnemySkillData skillData = (EnemySkillData)data.obj;
-			if(skillData.type == (int)EnemyConditionalSkillType.ATTACK_UP_SCORE_ATTACK)
+			if(skillData.type == (int)EnemySkillData.Type.TimeAttackSnatchScore)
 			{
 				CreateScoreAct(-skillData.param1, SCORE_TYPE.ENEMY_SKILL, Vector3.zero);
 			}

@@ -360,6 +360,8 @@ public class SoundManager : EL_Singleton<SoundManager>
         SYS_523 = Decide,
         SYS_550 = Cancel,
         SE_END = Max,
+        Magic1 = Set,
+        TimeWarning1 = TIMEUP,
     }
     #endregion Enums
 

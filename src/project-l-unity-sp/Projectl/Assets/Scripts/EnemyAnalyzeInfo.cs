@@ -299,37 +299,37 @@ public class EnemyAnalyzeInfo : MonoBehaviour
 
 		var condition = string.Empty;
 		switch (type) {
-		case (int)AdvBossToAngryType.LESS_HP:
+		case (int)EnemyAIData.ToAngryType.LessHP:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_LESSHP"), value);
 			break;
-		case (int)AdvBossToAngryType.MORETOTALTURN:
+		case (int)EnemyAIData.ToAngryType.MoreTotalTurn:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_MORETOTALTURN"), value);
 			break;
-		case (int)AdvBossToAngryType.LESSTOTALTURN:
+		case (int)EnemyAIData.ToAngryType.LessTotalTurn:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_LESSTOTALTURN"), value);
 			break;
-		case (int)AdvBossToAngryType.MOREBATTLETURN:
+		case (int)EnemyAIData.ToAngryType.MoreBattleTurn:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_MOREBATTLETURN"), value);
 			break;
-		case (int)AdvBossToAngryType.LESSBATTLETURN:
+		case (int)EnemyAIData.ToAngryType.LessBattleTurn:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_LESSBATTLETURN"), value);
 			break;
-		case (int)AdvBossToAngryType.HASCARD:
+		case (int)EnemyAIData.ToAngryType.HasCard:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_HASCARD"));
 			break;
-		case (int)AdvBossToAngryType.DONTHAVECARD:
+		case (int)EnemyAIData.ToAngryType.DontHaveCard:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_DONTHAVECARD"));
 			break;
-		case (int)AdvBossToAngryType.HASATTRCARD:
+		case (int)EnemyAIData.ToAngryType.HasAttrCard:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_HASATTRCARD"), Utils.AttributeToText(value));
 			break;
-		case (int)AdvBossToAngryType.DONTHAVEATTRCARD:
+		case (int)EnemyAIData.ToAngryType.DontHaveAttrCard:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_DONTHAVEATTRCARD"), Utils.AttributeToText(value));
 			break;
-		case (int)AdvBossToAngryType.MOREDEADENEMY:
+		case (int)EnemyAIData.ToAngryType.MoreDeadNumEnemy:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_MOREDEADENEMY"), value);
 			break;
-		case (int)AdvBossToAngryType.MORECHAIN:
+		case (int)EnemyAIData.ToAngryType.MoreChain:
 			condition = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY_CONDITION_MORECHAIN"), value);
 			break;
 		default:

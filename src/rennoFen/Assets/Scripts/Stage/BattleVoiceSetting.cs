@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CreateDataTableForClient;
 
 
 public class BattleVoiceSetting : MonoBehaviour {

@@ -37,7 +37,7 @@ public class SelectEnemiesViewAnalyze3InfoWindow : MonoBehaviour
 	Enemy								m_targetEnemy				= null;
 	bool								m_isAnimate					= false;
 	Vector3								m_offset					= Vector3.zero;
-	DeckManager.DeckAnalyzeState		m_deckAnalyzeState			= null;
+	DeckManager.DeckAnalyzeState		m_deckAnalyzeState			= new DeckManager.DeckAnalyzeState();
 
 
 

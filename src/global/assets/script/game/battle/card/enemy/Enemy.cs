@@ -516,4 +516,13 @@ public partial class Enemy : Character
         Slow = Slowly,
         Weaken = Slowly
     }
+    // 属性のビット (EnemySkillData.MakeAttributeFlag の並び)
+    public enum EnemyAttribute
+    {
+        Fire = 1 << 0,
+        Water = 1 << 1,
+        Thunder = 1 << 2,
+        Dark = 1 << 3,
+        Light = 1 << 4
+    }
 }
