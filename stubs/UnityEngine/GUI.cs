@@ -18,6 +18,7 @@ namespace UnityEngine
 		public static void DragWindow() { }
 		public static void SetNextControlName(string name) { }
 		public static void FocusControl(string name) { }
+		public delegate void WindowFunction(int id);
 	}
 
 	public static class GUILayout
@@ -33,6 +34,8 @@ namespace UnityEngine
 		public static void EndHorizontal() { }
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
 		public static void EndScrollView() { }
+		// the window's contents are laid out at once; it stays where it was put
+		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) { func(id); return screenRect; }
 	}
 
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }

@@ -1,3 +1,5 @@
+using DIALOG_TYPE = DialogManager.DIALOG_TYPE;
+
 public class EvolFestivalDetailWindowController : EvolFestivalWindowControllerBase
 {
 	private const float MARGIN_GRID = 80f;
@@ -465,7 +467,7 @@ public class EvolFestivalDetailWindowController : EvolFestivalWindowControllerBa
 			empty = string.Format(GameString.GetString("EVOLFES_MESSAGE_CONFIRM_VOTE_PARAM"), evolFestivalCurrentData.title, m_currentPoint);
 		}
 		UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DIALOG_TYPE.TWO_OK_BUTTON, null, empty);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DIALOG_TYPE.OK_CANCEL, null, empty);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 		{
@@ -495,7 +497,7 @@ public class EvolFestivalDetailWindowController : EvolFestivalWindowControllerBa
 	{
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DIALOG_TYPE.TWO_OK_BUTTON, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DIALOG_TYPE.OK_CANCEL, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -505,7 +507,7 @@ public class EvolFestivalDetailWindowController : EvolFestivalWindowControllerBa
 				{
 					TryVoteData();
 				}
-			}, Consts.NETWORK_ERROR_TYPE.NO_RETRY);
+			});
 			return;
 		}
 		EL_Singleton<SoundManager>.I.PlaySE(SoundManager.SE.ItemGet2);

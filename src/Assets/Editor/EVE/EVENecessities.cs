@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using PacketStruct;
 
 public class EVENecessities : MonoBehaviour {
     private const float ICON_SPACE = 106f;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PacketStruct;
 
 public class HoldLIConfirm : MonoBehaviour{
 

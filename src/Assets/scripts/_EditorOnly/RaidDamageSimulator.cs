@@ -120,7 +120,7 @@ public class RaidDamageSimulator
 					for (int j = 0; j < cards.Count; j++) {
 						var targetCard = cards[j];
 						CardStatus targetStatus = statuses[j];
-						if (card.state != Card.STATE.DEAD && (increaseDamageAttr & (1 << targetCard.GetAttr())) != 0) {
+						if (card.state != Card.State.DEAD && (increaseDamageAttr & (1 << targetCard.GetAttr())) != 0) {
 							targetStatus.atkUpPercentageAS += increaseDamagePercentageUp;
 							targetStatus.atkUpValueAS += increaseDamageValue;
 							// サブ属性でボーナス判定
@@ -553,7 +553,7 @@ public class RaidDamageSimulator
 				Card.DamageUpParam damageUpParam = new Card.DamageUpParam();
 				card.CalcDamageUpParam(ref damageUpParam.damageUpRate, ref damageUpParam.damageUpValue);
 				int dispelBitFlag = 0;
-				if (skillData.type == (int)SkillData.Type.DispelStatusUpAndDamage) {
+				if (skillData.type == (int)SkillData.Type.BreakAttack) {
 					dispelBitFlag = SpecialSkill_Dispel.GetDispelBitFlagAddConditionAndAwakeParam(skillData, card);
 				}
 				info.damage = Utils.CalculateEnemyDamageAppliedBuff(target, info.damage, info.attr, damageUpParam, false, dispelBitFlag);
@@ -617,9 +617,9 @@ public class RaidDamageSimulator
 
 					if (skillData.fire == 0 && skillData.water == 0 && skillData.thunder == 0) {
 						if (skillData.dark != 0) {
-							_attr = (int)EL_Const.ATTR.DARK;
+							_attr = (int)Consts.ATTRIBUTE.DARK;
 						} else if (skillData.light != 0) {
-							_attr = (int)EL_Const.ATTR.LIGHT;
+							_attr = (int)Consts.ATTRIBUTE.LIGHT;
 						}
 					}
 

@@ -261,7 +261,7 @@ public class InputServerURL : MonoBehaviour
             //　ダイアログを表示する
             ChangeState(STATE.DIALOG);
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(Dialog.Type.YESNO, null, "app server string is null or empty");
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.YESNO, null, "app server string is null or empty");
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
             {
@@ -274,7 +274,7 @@ public class InputServerURL : MonoBehaviour
             //　ダイアログを表示する
             ChangeState(STATE.DIALOG);
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(Dialog.Type.YESNO, null, "graphic server string is null or empty");
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.YESNO, null, "graphic server string is null or empty");
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
             {
