@@ -31,10 +31,14 @@ public class SupporterSPActionBase : SupporterActionBase {
 
 		if (BundleCtrl != null) {
 			bool isWait = true;
-			BundleCtrl.Play(
-				()=> { isWait = false; },	// 再生終了コールバック
-				true
-			);
+			if (IsZeroPosition) {
+				BundleCtrl.PlayZeroPosition(()=> { isWait = false; }, IsEnabledSkipButton);
+			} else {
+				BundleCtrl.Play(
+					()=> { isWait = false; },	// 再生終了コールバック
+					IsEnabledSkipButton
+				);
+			}
 			while (isWait) { yield return 0; }
 		}
 
@@ -65,4 +69,12 @@ public class SupporterSPActionBase : SupporterActionBase {
 
 	//!< 演出終了後の後始末.
 	protected virtual void EndAction() {}
+
+
+	//!< 演出のスキップボタンを出すか.
+	protected virtual bool IsEnabledSkipButton { get { return true; } }
+
+
+	//!< 演出を原点に置いて再生するか.
+	protected virtual bool IsZeroPosition { get { return false; } }
 }

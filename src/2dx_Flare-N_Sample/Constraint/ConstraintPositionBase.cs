@@ -85,7 +85,7 @@ public abstract class ConstraintPositionBase : MonoBehaviour
 	/// <param name="prev">過去</param>
 	private void UpdateCurrent( Vector3 current, Vector3 prev )
 	{
-		if( m_axis == GraphicsConsts.Axis.None )
+		if( m_axis == GraphicsConsts.AXIS_NONE )
 		{
 			return ;
 		}

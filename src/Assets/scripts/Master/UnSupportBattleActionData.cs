@@ -78,8 +78,8 @@ public class UnSupportBattleActionData : AbstractData {
 	 * Json2Object クエスト画面イベント用
 	 */
 	private void ParseEventData(JSONObject jsonObj) {
-		if (jsonObj.HasField(SpecialPanelData.ENEMY_SP_PANEL_INFOS)) {
-			System.Collections.ArrayList list = jsonObj.GetField(SpecialPanelData.ENEMY_SP_PANEL_INFOS).list;
+		if (jsonObj.HasField(QuestStepAction.ENEMY_SPPANEL_INFOS)) {
+			System.Collections.ArrayList list = jsonObj.GetField(QuestStepAction.ENEMY_SPPANEL_INFOS).list;
 			if (null != list && list.Count > 0) {
 				int count = list.Count;
 				enemySpPanelDataList = new SpecialPanelData[count];

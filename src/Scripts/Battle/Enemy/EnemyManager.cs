@@ -575,4 +575,15 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 			enemys[i].UpdateStunStateAfterSyncEnemy();
 		}
 	}
+
+	public void ForceChangeToSubAttrCard()
+	{
+		for (int i = 0; i < m_enemyNum; i++)
+		{
+			if (enemys[i].IsAngryMode())
+			{
+				enemys[i].SetSubAttrCardImage();
+			}
+		}
+	}
 }

@@ -16,6 +16,8 @@ public class ButtonStartingBase : MonoBehaviour {
     protected readonly static string BUNDLE_GAUGE_NAME = "Gauge";
     protected readonly static string BUNDLE_TURN_NUM_NAME = "TurnNum";
     protected readonly static string BUNDLE_ICON_NAME = "Icon";
+    protected const string RESOURCE_BATTLE_RESOURCE_PREFIX = "spt_";
+    protected const string RESOURCE_UIP_RESOURCE_PREFIX = "uip_";
 
     /// <summary>
     /// ターン表示テキスト.

@@ -562,9 +562,9 @@ public class ClearDeckDialog : MonoBehaviour
     {
         if (result < 0)
         {
-            DialogManager.GetInstance().InvokeNetworkErrorDialog((int)DialogInfo.DIALOG_TYPE.RETRY_OR_CANCEL, result, (int _result) =>
+            DialogManager.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.ERROR_TYPE.RETRY_CANCEL, result, (int _result) =>
             {
-                if (_result == (int)DialogInfo.ResultCode.OK)
+                if (_result == DialogManager.RESULT_CANCEL)
                 {
                     Close();
                     return;
@@ -687,9 +687,9 @@ public class ClearDeckDialog : MonoBehaviour
     {
         if (result < 0)
         {
-            DialogManager.GetInstance().InvokeNetworkErrorDialog((int)DialogInfo.DIALOG_TYPE.RETRY_OR_CANCEL, result, (int _result) =>
+            DialogManager.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.ERROR_TYPE.RETRY_CANCEL, result, (int _result) =>
             {
-                if (_result == (int)DialogInfo.ResultCode.OK)
+                if (_result == DialogManager.RESULT_CANCEL)
                 {
                     Close();
                 }

@@ -404,7 +404,7 @@ public class ClearDeckItem : MonoBehaviour
                 case ClearDeckDialog.FAVORITE_RESULT_TYPE.FAIL_OF_FULL:
                     Instantiate(Resources.Load("Prefabs/System/Dialog"));
                     DialogManager.GetInstance().SetDialogInfo(
-                        (int)DialogInfo.DIALOG_TYPE.OK,
+                        (int)DialogManager.DIALOG_TYPE.OK,
                         null,
                         String.Format(GameString.GetString("CLEAR_DECK_FAVORITE_LIMIT"), 5)
                         );
