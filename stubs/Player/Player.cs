@@ -67,8 +67,9 @@ public static class Player
 		manager.FieldCamera = fieldCamera.AddComponent<Camera>();
 		manager.BattleCamera = battleCamera.AddComponent<Camera>();
 
-		gui.AddComponent<EX2D_GUIController>();
+		gui.AddComponent<EX2D_GUIController>().GUICamera = manager.UICamera;
 		gui.AddComponent<EX2D_SwipeController>();
+		new GameObject("PhoneTypeAdjustManager").AddComponent<PhoneTypeAdjustManager>();
 		new GameObject("ItemShop").AddComponent<ItemShop>();
 		new GameObject("FaderManager").AddComponent<FaderManager>();
 		new GameObject("DialogManager").AddComponent<DialogManager>();
@@ -76,7 +77,6 @@ public static class Player
 		new GameObject("PlayersStatus").AddComponent<PlayersStatus>();
 		new GameObject("BattleDataManager").AddComponent<BattleDataManager>();
 		new GameObject("WorkManager").AddComponent<WorkManager>();
-		new GameObject("NotificationManager").AddComponent<NotificationManager>();
 		new GameObject("AtlasBundleManager").AddComponent<AtlasBundleManager>();
 		new GameObject("AchievementManager").AddComponent<AchievementManager>();
 		GameObject resource = new GameObject("ResourceManager");
@@ -89,13 +89,13 @@ public static class Player
 	}
 
 	/// <summary>
-	/// The world map is shown: the scene is WORLD and its bottom menu stands.
+	/// The world map is shown: the scene is WORLD and its manager has put up the top and bottom menus (state MAIN).
 	/// </summary>
 	public static bool IsWorldShown()
 	{
-		return EL_Singleton<GameManager>.IsValid()
-			&& EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.WORLD
-			&& EL_Singleton<BottomMenuManager>.IsValid();
+		if (!EL_Singleton<GameManager>.IsValid() || EL_Singleton<GameManager>.I.GetCurrentScene() != GameManager.SceneState.WORLD) return false;
+		WorldManager world = UnityEngine.Object.FindObjectOfType<WorldManager>();
+		return world != null && world.State == WorldManager.STATE.MAIN;
 	}
 
 	/// <summary>
@@ -107,6 +107,18 @@ public static class Player
 		{
 			TitleManager title = EL_Singleton<TitleManager>.I;
 			title.SendMessage("OnButtonPressed", title.GetComponentInChildren<EX2D_Button>(), SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	/// <summary>
+	/// Closes the notices that the title shows after the login bonus, as the player does.
+	/// </summary>
+	public static void CloseNotice()
+	{
+		if (EL_Singleton<NotificationManager>.IsValid())
+		{
+			NotificationManager notice = EL_Singleton<NotificationManager>.I;
+			notice.SendMessage("OnPressedClose", notice.GetComponentInChildren<EX2D_Button>(), SendMessageOptions.DontRequireReceiver);
 		}
 	}
 
@@ -145,7 +157,11 @@ public static class Player
 				shown = EL_Singleton<GameManager>.I.GetCurrentScene();
 				Console.WriteLine("[scene] " + shown);
 			}
-			TapTitle();
+			if (EL_Singleton<GameManager>.IsValid() && EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.TITLE_MAIN)
+			{
+				TapTitle();
+				CloseNotice();
+			}
 			return IsWorldShown();
 		}, seconds);
 

@@ -208,7 +208,8 @@ namespace UnityEngine
 		// a blank prefab answers GetComponent<T>() by adding a blank T, if a saved prefab can hold a T
 		internal static Component AddBlank(GameObject g, Type type)
 		{
-			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+			if (type.IsAbstract && OfGame(type)) type = Concrete(g, type);
+			if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
 			if (!Held(type)) return null;
 			if (OfGame(type)) s_Unanswered.Remove(g);
 			return g.AddComponent(type);
@@ -239,6 +240,18 @@ namespace UnityEngine
 				if (Object.IsAlive(g)) return g.AddComponent(type);
 			}
 			return null;
+		}
+
+		// a saved prefab that holds one of the game's abstract classes holds a concrete one: the one named like the prefab,
+		// else the only one there is
+		static Type Concrete(GameObject g, Type type)
+		{
+			string name = g.name.Replace("(Clone)", "").Trim();
+			List<Type> found = new List<Type>();
+			foreach (Type t in type.Assembly.GetTypes())
+				if (!t.IsAbstract && !t.IsGenericTypeDefinition && type.IsAssignableFrom(t)) found.Add(t);
+			foreach (Type t in found) if (t.Name == name) return t;
+			return found.Count == 1 ? found[0] : null;
 		}
 
 		static bool OfGame(Type type) { return type.Assembly.GetName().Name == "Assembly-CSharp"; }
