@@ -122,6 +122,20 @@ public static class Player
 		}
 	}
 
+	/// <summary>
+	/// One frame of the player's part on the way to the world map: at the title, tap it and close the notice.
+	/// True when the world map is shown.
+	/// </summary>
+	public static bool PlayToWorld()
+	{
+		if (EL_Singleton<GameManager>.IsValid() && EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.TITLE_MAIN)
+		{
+			TapTitle();
+			CloseNotice();
+		}
+		return IsWorldShown();
+	}
+
 	public static int Main(string[] args)
 	{
 		string host = null, data = null;
@@ -157,12 +171,7 @@ public static class Player
 				shown = EL_Singleton<GameManager>.I.GetCurrentScene();
 				Console.WriteLine("[scene] " + shown);
 			}
-			if (EL_Singleton<GameManager>.IsValid() && EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.TITLE_MAIN)
-			{
-				TapTitle();
-				CloseNotice();
-			}
-			return IsWorldShown();
+			return PlayToWorld();
 		}, seconds);
 
 		Console.WriteLine(reached ? "[player] the world map is shown" : "[player] stopped after " + seconds + " s");

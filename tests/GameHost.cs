@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine.StandIn;
+
+// The program as the host joins it, for one test: the game-server stand-in on a free port (its default data, with
+// the test's own answers over it) and the game booted by stubs/Player, stepped in real time.
+public sealed class GameHost : IDisposable
+{
+	public readonly GameServer.GameServer Server;
+
+	public GameHost(Action<GameServer.GameServer> answers = null)
+	{
+		Server = new GameServer.GameServer();
+		Server.Log = TextWriter.Null;
+		if (answers != null) answers(Server);
+		Server.Start();
+		Host.LogToConsole = false;
+		FreshProcess();
+		Player.Boot(Server.BaseUrl, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+	}
+
+	// Steps the player loop at 30 frames a second of real time (the replies of the server arrive in real time)
+	// until done() holds or the seconds pass.
+	public bool RunUntil(Func<bool> done, float seconds)
+	{
+		const float frame = 1f / 30f;
+		for (float elapsed = 0f; elapsed < seconds; elapsed += frame)
+		{
+			if (done()) return true;
+			Host.Step(frame);
+			Thread.Sleep(TimeSpan.FromSeconds(frame));
+		}
+		return done();
+	}
+
+	// Each test is a new start of the program: the request manager that the game keeps for the process's life goes
+	// with the objects of the last test.
+	public static void FreshProcess()
+	{
+		Host.Reset();
+		typeof(NetworkRequestManager).GetField("manager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+		Server.Stop();
+	}
+}
