@@ -79,8 +79,9 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			IEnumerator routine = Messages.CallForEnumerator(this, methodName, value);
-			if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			bool found;
+			IEnumerator routine = Messages.CallForEnumerator(this, methodName, value, out found);
+			if (routine == null) { if (found) return null; Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return Coroutines.Start(this, routine, methodName);
 		}
 		[Obsolete] public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }

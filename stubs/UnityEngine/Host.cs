@@ -76,6 +76,9 @@ namespace UnityEngine.StandIn
 			return true;
 		}
 
+		// the player closes the app: every script gets OnApplicationQuit, as Unity sends it
+		public static void Quit() { PlayerLoop.Quit(); }
+
 		public static void Reset()
 		{
 			PlayerLoop.Reset();

@@ -75,10 +75,12 @@ namespace UnityEngine
 
 		internal static void CallStart(MonoBehaviour mb) { Call(mb, "Start"); }
 
-		internal static IEnumerator CallForEnumerator(MonoBehaviour mb, string name, object arg)
+		// StartCoroutine by name: a method that is no coroutine is called at once, as Unity does
+		internal static IEnumerator CallForEnumerator(MonoBehaviour mb, string name, object arg, out bool found)
 		{
 			MethodInfo m = Pick(mb.GetType(), name, arg, arg != null);
-			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) return null;
+			found = m != null;
+			if (m == null) return null;
 			return Invoke(mb, m, arg) as IEnumerator;
 		}
 

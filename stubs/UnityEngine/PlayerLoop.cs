@@ -190,6 +190,8 @@ namespace UnityEngine
 			Application.FinishLoadIfAsked();
 		}
 
+		internal static void Quit() { Broadcast("OnApplicationQuit"); }
+
 		static void DestroyDue()
 		{
 			foreach (KeyValuePair<Object, float> p in s_PendingDestroy.ToArray())
