@@ -233,6 +233,15 @@ public partial class GameManager : EL_Singleton<GameManager>
 			NetworkRequestManager.GetInstance().requestGachaListData( DelegateGachaDataList );
 			break;
 
+		case SceneState.PRESENT_MAIN:
+			if( EL_Singleton<PlayersStatus>.GetInstance().IsNewPresentBox ) {
+				EL_Singleton<PlayersStatus>.GetInstance().LoadPresentFilterSettings();
+				requestNewPresentList( 1, () => { CurrentState = State.CHANGE_SCENE; } );
+			} else {
+				requestPresentList( 1, () => { CurrentState = State.CHANGE_SCENE; } );
+			}
+			break;
+
 		case SceneState.GUILD_MAIN:
 			NetworkRequestManager.GetInstance().requestGuildInfo( EL_Singleton<PlayersStatus>.GetInstance().currentAreaId, DelegateGuildInfo );
 			break;
