@@ -347,7 +347,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
         DefaultCameraRot = CardBackObjectCamera.transform.localRotation;
         
 		//	カード中サイズ、フレーム、透過フレーム用のシングルトン.
-		if (EditCardManager.I == null)
+		if (EditCardTextureManager.I == null)
 		{
 			var newGameObject = new GameObject("EditCardTextureManager");
 			newGameObject.AddComponent<EditCardTextureManager>();
