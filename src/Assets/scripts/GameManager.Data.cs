@@ -280,7 +280,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private Texture2D[] gachaCardDataTexture;
 	private Texture2D[] gachaCardIconTexture;
 	private int[] gm_deck_set;
-	public int immediateOpenEventDungeonId;
+	public int immediateOpenEventDungeonId = -1;
 	private bool isGotoInGame;
 	private bool isGotoOutGame;
 	private bool isJumpFromJournalGacha;
@@ -482,7 +482,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private SpQuizData m_spQuizData;
 	private SpecialPanelData m_specialPanelData;
 	private TipsData m_specialTipsData;
-	private int m_submissionClearIndex;
+	private int m_submissionClearIndex = -1;
 	private bool m_submissionPostFlag;
 	private SubmissionReceiveData m_submissionRecvData;
 	private TalkInBattleData m_talkInBattleData;
@@ -544,11 +544,11 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public string questStatusExcelentNum;
 	public string quizStatusLogMismatchLog;
 	public int raidSkillCommonAssetVerId;
-	public int reOpenEventDungeonIndex;
+	public int reOpenEventDungeonIndex = -1;
 	private List<SerialData> serialDataList;
 	public string spesialSkillTurnFocusMismatchLog;
 	public string spesialSkillTurnMismatchLog;
-	private int stageClearIndex;
+	private int stageClearIndex = -1;
 	private bool stageClearIsSkip;
 	private DifficultyMode stageClearMode;
 	private string stageClearTalkImg;
