@@ -1,0 +1,140 @@
+// Tests of the event screens not run before (wave 2): each screen changed to from the world map as the world's event
+// list or the event's banner changes to it (GameManager.ChangeScene), its data asked of the server stand-in and kept
+// where the screen reads it.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EventTests2
+{
+	// The bottom menu prefab's buttons (one blank child a BottomMenuManager.ID, as the prefab holds them), which the
+	// screens' InvokeBottomMenu indexes.
+	static void GiveBottomMenu()
+	{
+		const string prefab = "Prefabs/BottomMenu/BottomMenu";
+		GameObject menu = (GameObject)Resources.Load(prefab);
+		menu.AddComponent<BottomMenuManager>().Button = new[] { "Quest", "Tournament", "Card", "Gacha", "Raid", "Shop" }.Select(name =>
+		{
+			GameObject button = (GameObject)Resources.Load(prefab + "/" + name);
+			button.transform.parent = menu.transform;
+			button.AddComponent<EX2D_Button>();
+			button.AddComponent<exSprite>();
+			return button;
+		}).ToArray();
+	}
+
+	// The world's area list with an event area and an event dungeon (the world's event list), over the default data.
+	static string WorldWithEvents()
+	{
+		return File.ReadAllText(Path.Combine(GameServer.GameServer.DefaultDataFolder, "dataresponse@rt=5.json"))
+			.Replace("\"eventQuestArea\": []", "\"eventQuestArea\": [{\"id\": 11, \"worldId\": 1, \"name\": \"Event Area\", \"prevArea\": 0, \"state\": 2, \"x\": 200, \"y\": 200, \"bgmId\": 1}]")
+			.Replace("\"dungeon\": []", "\"dungeon\": [{\"id\": 5, \"title\": \"Tower\", \"text\": \"\", \"state\": 1, \"eventAreaId\": 11}]");
+	}
+
+	// Boots the program to the world map.
+	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
+	{
+		GameHost game = new GameHost(server =>
+		{
+			server.SetAnswer("/dataresponse?rt=5", WorldWithEvents());
+			if (answers != null) answers(server);
+		});
+		GiveBottomMenu();
+		Assert.True(game.RunUntil(Player.PlayToWorld, 60f), "the world map was not shown");
+		return game;
+	}
+
+	static bool Shown(GameManager.SceneState scene)
+	{
+		return EL_Singleton<GameManager>.I.GetCurrentScene() == scene && EL_Singleton<GameManager>.I.CurrentState == GameManager.State.IDLE;
+	}
+
+	// The guild: asked for with the player's area, it keeps the guild master and the guild battle event that the server
+	// gives, loads the event's banner and opens the guild's menu.
+	[Fact]
+	public void GuildShowsTheServersGuildAndItsEvent()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			GameManager manager = EL_Singleton<GameManager>.I;
+			manager.ChangeScene(GameManager.SceneState.GUILD_MAIN);
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.GUILD_MAIN) && EL_Singleton<GuildManager>.IsValid(), 20f));
+
+			Assert.Equal("a=" + EL_Singleton<PlayersStatus>.I.currentAreaId, game.Server.Requests.Last(r => r.Path == "/guild/info").Query);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/pvn/banner/pvn_ev.png");
+			Assert.Equal("Guild Master", manager.GetGuildMasterData().guildMasterName);
+			Assert.Equal(120, manager.GetPvnEvData().pt);
+		}
+	}
+
+	// The raid portal: the server's raid area and its home icon are kept for the raid area screen.
+	[Fact]
+	public void RaidPortalKeepsTheServersRaidArea()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			GameManager manager = EL_Singleton<GameManager>.I;
+			manager.ChangeScene(GameManager.SceneState.RAID_BATTLE);
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.RAID_BATTLE), 20f));
+
+			Assert.Contains("\"isAgain\":\"0\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2/portal").Data);
+			Assert.Equal("raid_home", manager.RaidAreaData.homeIconName);
+			Assert.Equal(16, manager.RaidAreaIconTex[0].width);
+		}
+	}
+
+	// The tower dungeon, from the world's event list: it lists the event's quests and finds the floor the player is on.
+	[Fact]
+	public void TowerDungeonFindsThePlayersFloor()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			GameManager manager = EL_Singleton<GameManager>.I;
+			manager.SetCurrentTowerDungeonData(manager.GetDungeonDataList()[0]);
+			manager.ChangeScene(GameManager.SceneState.TOWER_DUNGEON);
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.TOWER_DUNGEON) && EL_Singleton<TowerDungeonManager>.IsValid()
+				&& EL_Singleton<TowerDungeonManager>.I.GetScene() == TowerDungeonManager.SCENE.INVOKE, 20f), "the quest list was not made");
+
+			Assert.StartsWith("evid=5", game.Server.Requests.Last(r => r.Path == "/dungeon/list").Query);
+			TowerDungeonManager tower = EL_Singleton<TowerDungeonManager>.I;
+			Assert.Equal(5, tower.GetEventId());
+			Assert.Equal(1, tower.GetActScoreEventTopData().towerdungeonData.towerLevel);
+			Assert.Equal(2001, tower.GetCurrentQuestData(manager.GetQuestDataList(), tower.GetActScoreEventTopData().towerdungeonData).id);
+		}
+	}
+
+	// The gallery, from the event's banner: the scene's manager takes the server's pictures.
+	[Fact]
+	public void GalleryTakesTheServersPictures()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			GameManager manager = EL_Singleton<GameManager>.I;
+			manager.ChangeScene(GameManager.SceneState.GALLERY);
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.GALLERY) && EL_Singleton<GallerySceneManager>.IsValid(), 20f));
+
+			Assert.Contains(game.Server.Requests, r => r.Path == "/gallery");
+			Assert.Null(manager.GetGalleryData());
+			Assert.NotNull(EL_Singleton<GallerySceneManager>.I);
+		}
+	}
+
+	// An event area, from the world's event list: its stages are asked for with the event area's id.
+	[Fact]
+	public void EventAreaListsItsStages()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			GameManager manager = EL_Singleton<GameManager>.I;
+			manager.SetNextAreaData((AreaData)manager.GetEventQuestAreaList()[0]);
+			manager.ChangeScene(GameManager.SceneState.EVENT_QUEST_AREA);
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.EVENT_QUEST_AREA), 20f));
+
+			Assert.Contains("\"a\":\"11\"", game.Server.Requests.Last(r => r.Path == "/dataresponse").Data);
+			Assert.Equal(11, EL_Singleton<PlayersStatus>.I.currentAreaId);
+			Assert.Equal(new[] { 101 }, manager.GetStageDataList().Select(s => s.id));
+		}
+	}
+}
