@@ -105,19 +105,23 @@ public class EventTests2
 		}
 	}
 
-	// The gallery, from the event's banner: the scene's manager takes the server's pictures.
+	// The gallery, from the event's banner: the scene's manager (the script its prefab holds) takes the server's
+	// pictures and loads the frame, the piece and each picture's key visual.
 	[Fact]
-	public void GalleryTakesTheServersPictures()
+	public void GalleryLoadsTheServersPictures()
 	{
 		using (GameHost game = StartAtWorld())
 		{
+			((GameObject)Resources.Load("Prefabs/Gallery/GallerySceneManager")).AddComponent<GallerySceneManager>();
 			GameManager manager = EL_Singleton<GameManager>.I;
 			manager.ChangeScene(GameManager.SceneState.GALLERY);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.GALLERY) && EL_Singleton<GallerySceneManager>.IsValid(), 20f));
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.GALLERY)
+				&& game.Server.Requests.Any(r => r.Path == "/img/gallery/keyvisual/kv_1.png"), 20f), "the pictures were not loaded");
 
-			Assert.Contains(game.Server.Requests, r => r.Path == "/gallery");
+			Assert.Equal(new[] { "/gallery", "/img/gallery/keyvisual/kv_1.png", "/img/gallery/ui/frame.png", "/img/gallery/ui/piece.png" },
+				game.Server.Requests.Select(r => r.Path).SkipWhile(p => p != "/gallery").OrderBy(p => p, StringComparer.Ordinal));
 			Assert.Null(manager.GetGalleryData());
-			Assert.NotNull(EL_Singleton<GallerySceneManager>.I);
+			Assert.Null(EL_Singleton<DialogManager>.I.GetDialog());
 		}
 	}
 
