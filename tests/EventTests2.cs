@@ -125,6 +125,39 @@ public class EventTests2
 		}
 	}
 
+	// The vote, from the event area's special stage: the contest is asked of the server before the screen changes; the
+	// vote's manager (the script its prefab holds) opens the portal, which loads each ranking's entries.
+	[Fact]
+	public void VoteOpensThePortalWithTheServersContest()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			((GameObject)Resources.Load("Prefabs/Event/Vote/VoteMain")).AddComponent<VoteManager>();
+			GameManager manager = EL_Singleton<GameManager>.I;
+			manager.ChangeScene(GameManager.SceneState.EVENT_VOTE);
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.EVENT_VOTE)
+				&& game.Server.Requests.Any(r => r.Path == "/img/contest/detail/kuro_name.png"), 20f), "the entries were not loaded");
+
+			Assert.Contains("\"i\":\"1001\"", game.Server.Requests.Single(r => r.Path == "/contest/get-info").Data);
+			Assert.Equal(new[] { "Cutest", "Bravest" }, manager.VoteEvData.voteInfoList.Select(v => v.title));
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<VotePortal>());
+		}
+	}
+
+	// A contest that the server refuses does not change the scene: the dialog tells of the error.
+	[Fact]
+	public void RefusedContestStaysWithTheErrorDialog()
+	{
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/contest/get-info", "{\"result\":-20000}")))
+		{
+			GameManager manager = EL_Singleton<GameManager>.I;
+			manager.ChangeScene(GameManager.SceneState.EVENT_VOTE);
+			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 20f));
+			Assert.Equal(GameManager.SceneState.WORLD, manager.GetCurrentScene());
+			Assert.Null(manager.VoteEvData);
+		}
+	}
+
 	// An event area, from the world's event list: its stages are asked for with the event area's id.
 	[Fact]
 	public void EventAreaListsItsStages()

@@ -290,6 +290,10 @@ public partial class GameManager : EL_Singleton<GameManager>
 			}
 			break;
 
+		case SceneState.EVENT_VOTE:
+			NetworkRequestManager.GetInstance().RequestVoteInfo( AbstractNetworkAction.userId, DelegateVoteInfo );
+			break;
+
 		case SceneState.EVENT_EXPANSION_SCENE:
 			NetworkRequestManager.GetInstance().RequestEventExpansionSeceneData( GetDungeonDataList()[ getNowStageIndex() ].id, OnChangeSceneRequestComplete );
 			break;
@@ -364,6 +368,19 @@ public partial class GameManager : EL_Singleton<GameManager>
 			});
 			return;
 		}
+		CurrentState = State.CHANGE_SCENE;
+	}
+
+	// 投票情報のリクエストが終了した時に呼び出されるデリゲート.
+	private void DelegateVoteInfo( int result, VoteEvData data )
+	{
+		if( result < 0 ) {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.POPUP_KIND.ONLY_CLOSE, result, (_result) => {
+				ChangeScene( SceneState.FATAL );
+			});
+			return;
+		}
+		UpdateVoteEvData( data );
 		CurrentState = State.CHANGE_SCENE;
 	}
 
