@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -35,12 +36,16 @@ public sealed class GameHost : IDisposable
 		return done();
 	}
 
-	// Each test is a new start of the program: the request manager that the game keeps for the process's life goes
-	// with the objects of the last test.
+	// Each test is a new start of the program: the request manager and the local data in memory that the game keeps
+	// for the process's life go with the objects of the last test.
 	public static void FreshProcess()
 	{
 		Host.Reset();
 		typeof(NetworkRequestManager).GetField("manager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		foreach (FieldInfo field in typeof(GameManager).Assembly.GetType("Game.SaveData").GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+		{
+			((IDictionary)field.GetValue(null)).Clear();
+		}
 	}
 
 	public void Dispose()

@@ -11,15 +11,10 @@ using Xunit;
 
 public class PluginTests
 {
-	// A new start of the program on the persistent data of the last one: the process's static state goes with it,
-	// the local data kept in memory by Game.SaveData too.
+	// A new start of the program on the persistent data of the last one.
 	static void Restart(GameHost game, string dataFolder)
 	{
 		GameHost.FreshProcess();
-		foreach (FieldInfo field in typeof(GameManager).Assembly.GetType("Game.SaveData").GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-		{
-			((IDictionary)field.GetValue(null)).Clear();
-		}
 		Player.Boot(game.Server.BaseUrl, dataFolder);
 	}
 
