@@ -1,10 +1,8 @@
 // Tests of jobs that rest on the plug-ins' real replacements (issue 4): a tween that moves a transform (iTween) and
 // a save and read of local data (Game.SaveData through CryptoPrefs and PlayerPrefs) over a fresh start.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
