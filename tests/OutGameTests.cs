@@ -95,4 +95,18 @@ public class OutGameTests
 			Assert.Contains(game.Server.Requests, r => r.Path == "/present/accept" && r.Data.Contains("\"presentid\":\"11\""));
 		}
 	}
+
+	// The deck screen (as the deck buttons change to it): the card editor asks the server for the player's cards and holds
+	// each one, the deck's cards among them.
+	[Fact]
+	public void DeckScreenHoldsTheServersCards()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			EL_Singleton<GameManager>.I.ChangeScene(GameManager.SceneState.CARD_DECK);
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.CARD_DECK) && EL_Singleton<EditCardManager>.IsValid() && EL_Singleton<EditCardManager>.I.GetCardInfoList().Count > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/usercardlist");
+			Assert.Equal(new[] { 1, 2 }, EL_Singleton<EditCardManager>.I.GetCardInfoList().Select(c => c.cardID).OrderBy(id => id));
+		}
+	}
 }
