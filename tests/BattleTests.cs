@@ -7,13 +7,6 @@ using Xunit;
 
 public class BattleTests
 {
-	// The bottom menu's buttons, as the prefab holds them (the world map's menu comes up only after the bottom menu).
-	static void BottomMenuPrefab()
-	{
-		BottomMenuManager bottom = Resources.Load<GameObject>("Prefabs/BottomMenu/BottomMenu").GetComponent<BottomMenuManager>();
-		bottom.Button = Enumerable.Range(0, 6).Select(i => Resources.Load<GameObject>("Prefabs/BottomMenu/Button" + i)).ToArray();
-	}
-
 	static bool AreaShown()
 	{
 		return EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.AREA && EL_Singleton<AreaManager>.IsValid()
@@ -26,7 +19,6 @@ public class BattleTests
 	{
 		using (GameHost game = new GameHost())
 		{
-			BottomMenuPrefab();
 			Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
 			Assert.True(game.RunUntil(() =>
 			{

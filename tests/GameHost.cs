@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
+using UnityEngine;
 using UnityEngine.StandIn;
 
 // The program as the host joins it, for one test: the game-server stand-in on a free port (its default data, with
@@ -20,6 +22,23 @@ public sealed class GameHost : IDisposable
 		Host.LogToConsole = false;
 		FreshProcess();
 		Player.Boot(Server.BaseUrl, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		GiveBottomMenu();
+	}
+
+	// The bottom menu's prefab as it holds its manager and its six buttons (an EX2D_Button and a sprite each, named as
+	// OnMenuPressed reads them): the project has no prefabs, and the world map's menu comes up only after this one.
+	static void GiveBottomMenu()
+	{
+		const string prefab = "Prefabs/BottomMenu/BottomMenu";
+		GameObject menu = (GameObject)Resources.Load(prefab);
+		menu.AddComponent<BottomMenuManager>().Button = new[] { "Quest", "Tournament", "Card", "Gacha", "Raid", "Shop" }.Select(name =>
+		{
+			GameObject button = (GameObject)Resources.Load(prefab + "/" + name);
+			button.transform.parent = menu.transform;
+			button.AddComponent<EX2D_Button>();
+			button.AddComponent<exSprite>();
+			return button;
+		}).ToArray();
 	}
 
 	// Steps the player loop at 30 frames a second of real time (the replies of the server arrive in real time)

@@ -22,25 +22,9 @@ public class OutGameTests
 		return child;
 	}
 
-	// The bottom menu: its manager and its six buttons (an EX2D_Button and a sprite each, named as OnMenuPressed reads them).
-	static BottomMenuManager GiveBottomMenu()
-	{
-		const string prefab = "Prefabs/BottomMenu/BottomMenu";
-		BottomMenuManager menu = Holds<BottomMenuManager>(prefab);
-		menu.Button = new[] { "Quest", "Tournament", "Card", "Gacha", "Raid", "Shop" }.Select(name =>
-		{
-			GameObject button = Child(prefab, name);
-			button.AddComponent<EX2D_Button>();
-			button.AddComponent<exSprite>();
-			return button;
-		}).ToArray();
-		return menu;
-	}
-
 	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
 	{
 		GameHost game = new GameHost(answers);
-		GiveBottomMenu();
 		Holds<PresentMenu>("Prefabs/Present/PresentMenu");
 		Holds<GachaMenu>("Prefabs/Gacha/GachaMenu");
 		Holds<EditCardManager>("Prefabs/EditCard/Common/EditCardManager");
