@@ -22,25 +22,9 @@ public class OutGameTests
 		return child;
 	}
 
-	// The bottom menu: its manager and its six buttons (an EX2D_Button and a sprite each, named as OnMenuPressed reads them).
-	static BottomMenuManager GiveBottomMenu()
-	{
-		const string prefab = "Prefabs/BottomMenu/BottomMenu";
-		BottomMenuManager menu = Holds<BottomMenuManager>(prefab);
-		menu.Button = new[] { "Quest", "Tournament", "Card", "Gacha", "Raid", "Shop" }.Select(name =>
-		{
-			GameObject button = Child(prefab, name);
-			button.AddComponent<EX2D_Button>();
-			button.AddComponent<exSprite>();
-			return button;
-		}).ToArray();
-		return menu;
-	}
-
 	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
 	{
 		GameHost game = new GameHost(answers);
-		GiveBottomMenu();
 		Holds<PresentMenu>("Prefabs/Present/PresentMenu");
 		Holds<GachaMenu>("Prefabs/Gacha/GachaMenu");
 		Holds<EditCardManager>("Prefabs/EditCard/Common/EditCardManager");
@@ -93,6 +77,20 @@ public class OutGameTests
 			first.SendMessage("OnPressed", first.GetComponent<EX2D_Button>());
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<PresentList>().Length == 1, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/present/accept" && r.Data.Contains("\"presentid\":\"11\""));
+		}
+	}
+
+	// The deck screen (as the deck buttons change to it): the card editor asks the server for the player's cards and holds
+	// each one, the deck's cards among them.
+	[Fact]
+	public void DeckScreenHoldsTheServersCards()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			EL_Singleton<GameManager>.I.ChangeScene(GameManager.SceneState.CARD_DECK);
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.CARD_DECK) && EL_Singleton<EditCardManager>.IsValid() && EL_Singleton<EditCardManager>.I.GetCardInfoList().Count > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/usercardlist");
+			Assert.Equal(new[] { 1, 2 }, EL_Singleton<EditCardManager>.I.GetCardInfoList().Select(c => c.cardID).OrderBy(id => id));
 		}
 	}
 }

@@ -1,25 +1,18 @@
 // Tests of jobs that rest on the plug-ins' real replacements (issue 4): a tween that moves a transform (iTween) and
 // a save and read of local data (Game.SaveData through CryptoPrefs and PlayerPrefs) over a fresh start.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 public class PluginTests
 {
-	// A new start of the program on the persistent data of the last one: the process's static state goes with it,
-	// the local data kept in memory by Game.SaveData too.
+	// A new start of the program on the persistent data of the last one.
 	static void Restart(GameHost game, string dataFolder)
 	{
 		GameHost.FreshProcess();
-		foreach (FieldInfo field in typeof(GameManager).Assembly.GetType("Game.SaveData").GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-		{
-			((IDictionary)field.GetValue(null)).Clear();
-		}
 		Player.Boot(game.Server.BaseUrl, dataFolder);
 	}
 
