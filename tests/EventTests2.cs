@@ -125,6 +125,25 @@ public class EventTests2
 		}
 	}
 
+	// The event portal past the bottom menu: with the script its prefab holds, the portal loads its map and each
+	// event's character and banner, and comes to its main state.
+	[Fact]
+	public void EventPortalLoadsItsEventsAndOpens()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			((GameObject)Resources.Load("Prefabs/Event/Portal/EventPortalManager")).AddComponent<EventPortalManager>();
+			GameManager manager = EL_Singleton<GameManager>.I;
+			manager.ChangeScene(GameManager.SceneState.EVENT_PORTAL);
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.EVENT_PORTAL) && EL_Singleton<EventPortalManager>.IsValid()
+				&& EL_Singleton<EventPortalManager>.I.GetScene() == EventPortalManager.SCENE.MAIN, 20f), "the portal did not open");
+
+			Assert.Equal(new[] { "/img/event/portal/event_chara_1.png", "/img/event/portal/event_chara_2.png", "/img/event/portal/event_portal_1.png", "/img/event/portal/event_portal_2.png" },
+				game.Server.Requests.Where(r => r.Path.StartsWith("/img/event/portal/")).Select(r => r.Path).OrderBy(p => p, StringComparer.Ordinal));
+			Assert.Null(EL_Singleton<DialogManager>.I.GetDialog());
+		}
+	}
+
 	// The vote, from the event area's special stage: the contest is asked of the server before the screen changes; the
 	// vote's manager (the script its prefab holds) opens the portal, which loads each ranking's entries.
 	[Fact]
