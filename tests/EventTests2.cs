@@ -177,6 +177,23 @@ public class EventTests2
 		}
 	}
 
+	// The event's expansion scene, from its banner: asked for with the event's id, the server's laboratory is kept and
+	// the scene's manager (the script its prefab holds) builds the laboratory's scene for it.
+	[Fact]
+	public void ExpansionSceneBuildsTheServersLaboratory()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			((GameObject)Resources.Load("Prefabs/Event/Common/EventExpansionSceneManager")).AddComponent<EventExpansionSceneManager>();
+			GameManager manager = EL_Singleton<GameManager>.I;
+			manager.ChangeScene(GameManager.SceneState.EVENT_EXPANSION_SCENE);
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.EVENT_EXPANSION_SCENE) && UnityEngine.Object.FindObjectOfType<Reloaded2ExpansionScene>() != null, 20f));
+
+			Assert.Contains("\"evId\":\"5\"", game.Server.Requests.Single(r => r.Path == "/dungeon/get-event-extension").Data);
+			Assert.Equal(40, manager.GetEventExpansionSceneData().reloaded2LaboratoryData.currentPoint);
+		}
+	}
+
 	// An event area, from the world's event list: its stages are asked for with the event area's id.
 	[Fact]
 	public void EventAreaListsItsStages()

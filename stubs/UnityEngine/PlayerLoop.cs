@@ -113,9 +113,12 @@ namespace UnityEngine
 			else obj.m_Destroyed = true;
 		}
 
+		// the objects whose destruction is under way: a Destroy of one of them from its own OnDestroy does nothing, as in Unity
+		static readonly HashSet<GameObject> s_Destroying = new HashSet<GameObject>();
+
 		static void DestroyGameObject(GameObject g)
 		{
-			if (g.m_Destroyed) return;
+			if (g.m_Destroyed || !s_Destroying.Add(g)) return;
 			bool active = g.activeInHierarchy;
 			foreach (Transform child in g.transform.m_Children.ToArray()) DestroyGameObject(child.m_GameObject);
 			foreach (Component c in g.m_Components.ToArray()) if (!(c is Transform)) DestroyComponent(c, active);
@@ -123,6 +126,7 @@ namespace UnityEngine
 			g.transform.m_Destroyed = true;
 			if (g.transform.m_Parent != null) g.transform.m_Parent.m_Children.Remove(g.transform);
 			s_GameObjects.Remove(g);
+			s_Destroying.Remove(g);
 		}
 
 		static void DestroyComponent(Component c, bool active)
