@@ -17,11 +17,6 @@ public partial class Card : Character
 	{
 		switch (state)
 		{
-			// 攻撃の選択を解除した
-			case State.Idle:
-				SetState(State.None);
-				break;
-
 			// ジャンルの線がカードへ届いたら攻撃待ち
 			case State.GenreLine:
 				timeSpawn -= Time.deltaTime;
@@ -81,7 +76,7 @@ public partial class Card : Character
 						m_CharaIcon.ActivateCharaImg(true);
 					}
 					SetDefaultPos(RETURN_TIME, iTween.EaseType.easeInOutBack);
-					SetState(State.None);
+					SetState(State.Idle);
 				}
 				break;
 
@@ -103,6 +98,7 @@ public partial class Card : Character
 		{
 			return;
 		}
+		data.BackupCurrentHp();
 		CardVoiceManager voiceManager = EL_Singleton<CardVoiceManager>.GetInstance();
 		if (voiceManager != null)
 		{
@@ -162,7 +158,7 @@ public partial class Card : Character
 		SetDefaultPos(RETURN_TIME, iTween.EaseType.easeInOutBack);
 		if (state != State.SpecialSkill && state != State.DEAD)
 		{
-			SetState(State.None);
+			SetState(State.Idle);
 		}
 	}
 

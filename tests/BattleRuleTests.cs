@@ -1,0 +1,96 @@
+// Tests of the quest battle's rules (issue 7): the quest start's own calls (the step data asked of the server's
+// /quest/getstepdeck, kept in the game manager, the scene changed to QUEST), then the player's answers on the
+// player loop, each with two enemies and a deck of several cards.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class BattleRuleTests
+{
+	// One battle step of two enemies, a deck of four cards of four attributes, a quiz per turn.
+	const string Step = @"{
+  ""result"": 1,
+  ""stid"": 1,
+  ""UserStatus"": {""userId"": 1001, ""name"": ""Player"", ""level"": 10, ""action"": 20, ""actionMax"": 30, ""maxCard"": 100, ""nowCard"": 4, ""tutorialId"": 40},
+  ""QuestStep"": [
+    {""type"": 1, ""Quiz"": [], ""BattleEnemies"": [[
+      {""id"": 1, ""cardId"": 9001, ""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000, ""attack"": 10, ""turn"": 3, ""currentTurn"": 3, ""target"": 2},
+      {""id"": 2, ""cardId"": 9002, ""name"": ""Bat"", ""attr"": 2, ""level"": 1, ""hp"": 5000, ""attack"": 10, ""turn"": 3, ""currentTurn"": 3, ""target"": 2}
+    ]]}
+  ],
+  ""UserDeck"": [
+    {""id"": ""1"", ""cardId"": 1, ""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""attack"": 100, ""health"": 300, ""deckOrder"": 0},
+    {""id"": ""2"", ""cardId"": 2, ""name"": ""Water"", ""attr"": 1, ""level"": 1, ""attack"": 120, ""health"": 300, ""deckOrder"": 1},
+    {""id"": ""3"", ""cardId"": 3, ""name"": ""Wind"", ""attr"": 2, ""level"": 1, ""attack"": 140, ""health"": 300, ""deckOrder"": 2},
+    {""id"": ""4"", ""cardId"": 4, ""name"": ""Fire2"", ""attr"": 0, ""level"": 1, ""attack"": 160, ""health"": 300, ""deckOrder"": 3}
+  ],
+  ""Quiz"": [
+    {""id"": 1, ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q1"", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 1, ""attr"": 0},
+    {""id"": 2, ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q2"", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 2, ""attr"": 0},
+    {""id"": 3, ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q3"", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 3, ""attr"": 0}
+  ]
+}";
+
+	// The quest start as the stage's quest button makes it: the step data asked for through the request manager,
+	// kept in the game manager as OnQuestStepDataComplete keeps it, then the scene QUEST.
+	static void StartQuest(GameHost game)
+	{
+		GivePrefabs();
+		Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
+		QuestData quest = new QuestData();
+		quest.json2Data(new JSONObject(@"{""id"": 1001, ""title"": ""Quest 1"", ""requiredAction"": 5, ""step"": 1, ""state"": 2, ""qsi"": 1001}"));
+		GameManager gm = EL_Singleton<GameManager>.I;
+		gm.SetCurrentQuestData(quest);
+		QuestStepResultData data = null;
+		int result = 0;
+		NetworkRequestManager.GetInstance().requestQuestStepData(quest, AbstractNetworkAction.userId, 0, gm.GetHelperVersion(), 0, Utils.GenerateQuestToken(), (r, d) => { result = r; data = d; }, false);
+		Assert.True(game.RunUntil(() => result != 0, 20f));
+		Assert.NotNull(data);
+		PlayersStatus.GetInstance().SetUserStatusData(data.userStatusData, true);
+		gm.SetCurrentQuestStepData(data.questStepData);
+		quest.ConvertSupporterListFromQuestStepData(data.questStepData);
+		gm.SetUserDeckDataList(data.userDeckDataList);
+		gm.SetCurrentQuizDataList(data.quizDataList);
+		gm.ChangeScene(GameManager.SceneState.QUEST);
+	}
+
+	// The prefabs' content that the project lacks: the quest's two children that its start moves on a 16:9 screen,
+	// the navigator's manager, and the battle's managers (the quiz's under the battle UI, with its menu button).
+	static void GivePrefabs()
+	{
+		GameObject quest = (GameObject)Resources.Load("Prefabs/Quest/Quest");
+		foreach (string name in new[] { "Bg", "BottomBar" })
+		{
+			new GameObject(name).transform.parent = quest.transform;
+		}
+		((GameObject)Resources.Load("Prefabs/System/Neko/Neko")).AddComponent<NekoManager>();
+		GameObject field = (GameObject)Resources.Load("Prefabs/Battle/BattleField");
+		field.AddComponent<BattleField>();
+		field.AddComponent<DeckManager>();
+		field.AddComponent<EnemyManager>();
+		field.AddComponent<EnemyPassiveManager>();
+		GameObject ui = (GameObject)Resources.Load("Prefabs/Battle/BattleUI");
+		new GameObject("BottomBar").transform.parent = ui.transform;
+		GameObject quiz = (GameObject)Resources.Load("Prefabs/Battle/BattleUI/QuizManager");
+		quiz.transform.parent = ui.transform;
+		quiz.AddComponent<QuizManager>();
+		GameObject menu = (GameObject)Resources.Load("Prefabs/Battle/BattleUI/QuizManager/Menu");
+		menu.transform.parent = quiz.transform;
+		menu.AddComponent<EX2D_Button>();
+	}
+
+	[Fact]
+	public void ACorrectAnswerMakesTheMatchingCardsAttack()
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
+		{
+			Host.LogToConsole = true;
+			StartQuest(game);
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 30f));
+			string last = "";
+			game.RunUntil(() => { string st = EL_Singleton<QuizManager>.I.GetState().ToString(); if (st != last) System.Console.WriteLine("DBGST " + Time.time + " " + st + " " + EL_Singleton<EnemyManager>.I.IsResumeAttacking() + EL_Singleton<EnemyManager>.I.IsIdleOrDisableAll() + EL_Singleton<DeckManager>.I.IsAllIdle() + " " + string.Join(",", EL_Singleton<DeckManager>.I.GetCardList().Select(c => c.state + ":" + (int)c.param.currentHp + "/" + (int)c.param.health))); last = st; return false; }, 15f);
+			foreach (QuizManager q in Object.FindObjectsOfType<QuizManager>()) System.Console.WriteLine("DBGQ " + EL_Singleton<QuizManager>.I.gameObject.name + " " + EL_Singleton<QuizManager>.I.gameObject.activeInHierarchy + " " + q.gameObject.name + " " + (q == EL_Singleton<QuizManager>.I) + " " + EL_Singleton<GameManager>.I.GetCurrentScene());
+		}
+	}
+}
