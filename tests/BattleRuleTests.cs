@@ -8,8 +8,12 @@ using Xunit;
 
 public class BattleRuleTests
 {
+	// Twelve quizzes of four answers, the first answer the correct one.
+	static readonly string Quizzes = string.Join(",", Enumerable.Range(1, 12).Select(i =>
+		@"{""id"": " + i + @", ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q" + i + @""", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 0}"));
+
 	// One battle step of two enemies, a deck of four cards of four attributes, a quiz per turn.
-	const string Step = @"{
+	static readonly string Step = @"{
   ""result"": 1,
   ""stid"": 1,
   ""UserStatus"": {""userId"": 1001, ""name"": ""Player"", ""level"": 10, ""action"": 20, ""actionMax"": 30, ""maxCard"": 100, ""nowCard"": 4, ""tutorialId"": 40},
@@ -25,11 +29,7 @@ public class BattleRuleTests
     {""id"": ""3"", ""cardId"": 3, ""name"": ""Wind"", ""attr"": 2, ""level"": 1, ""attack"": 140, ""health"": 300, ""deckOrder"": 2},
     {""id"": ""4"", ""cardId"": 4, ""name"": ""Fire2"", ""attr"": 0, ""level"": 1, ""attack"": 160, ""health"": 300, ""deckOrder"": 3}
   ],
-  ""Quiz"": [
-    {""id"": 1, ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q1"", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 1, ""attr"": 0},
-    {""id"": 2, ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q2"", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 2, ""attr"": 0},
-    {""id"": 3, ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q3"", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 3, ""attr"": 0}
-  ]
+  ""Quiz"": [" + Quizzes + @"]
 }";
 
 	// The quest start as the stage's quest button makes it: the step data asked for through the request manager,
@@ -55,29 +55,36 @@ public class BattleRuleTests
 		gm.ChangeScene(GameManager.SceneState.QUEST);
 	}
 
-	// The prefabs' content that the project lacks: the quest's two children that its start moves on a 16:9 screen,
-	// the navigator's manager, and the battle's managers (the quiz's under the battle UI, with its menu button).
+	// The prefabs' content that the project lacks (each child a blank prefab of its own, named as the code finds it):
+	// the quest's two children that its start moves on a 16:9 screen, the navigator's manager, the battle's managers
+	// (the quiz's under the battle UI, with its menu button), the four answers of a quiz, and the sample genre panel.
 	static void GivePrefabs()
 	{
-		GameObject quest = (GameObject)Resources.Load("Prefabs/Quest/Quest");
-		foreach (string name in new[] { "Bg", "BottomBar" })
-		{
-			new GameObject(name).transform.parent = quest.transform;
-		}
-		((GameObject)Resources.Load("Prefabs/System/Neko/Neko")).AddComponent<NekoManager>();
-		GameObject field = (GameObject)Resources.Load("Prefabs/Battle/BattleField");
+		Give("Prefabs/Quest/Quest", "Bg", "BottomBar");
+		Give("Prefabs/System/Neko/Neko").AddComponent<NekoManager>();
+		GameObject field = Give("Prefabs/Battle/BattleField");
 		field.AddComponent<BattleField>();
 		field.AddComponent<DeckManager>();
 		field.AddComponent<EnemyManager>();
 		field.AddComponent<EnemyPassiveManager>();
-		GameObject ui = (GameObject)Resources.Load("Prefabs/Battle/BattleUI");
-		new GameObject("BottomBar").transform.parent = ui.transform;
-		GameObject quiz = (GameObject)Resources.Load("Prefabs/Battle/BattleUI/QuizManager");
-		quiz.transform.parent = ui.transform;
-		quiz.AddComponent<QuizManager>();
-		GameObject menu = (GameObject)Resources.Load("Prefabs/Battle/BattleUI/QuizManager/Menu");
-		menu.transform.parent = quiz.transform;
-		menu.AddComponent<EX2D_Button>();
+		Give("Prefabs/Battle/BattleUI", "BottomBar", "QuizManager");
+		Give("Prefabs/Battle/BattleUI/QuizManager", "Menu").AddComponent<QuizManager>();
+		Give("Prefabs/Battle/Quiz/Answers4", "Answer1", "Answer2", "Answer3", "Answer4");
+		for (int i = 1; i <= 4; i++)
+		{
+			Give("Prefabs/Battle/Quiz/Answers4/Answer" + i, "Text");
+		}
+		Give("Prefabs/Battle/SingleRaid/GenrePanelSample", "GenreSphere", "GenreCircle", "GenreSphere_Add", "GenreCircle_Add", "QuizType", GenrePanel.GENRE_TEXT_ROOT);
+	}
+
+	static GameObject Give(string prefab, params string[] children)
+	{
+		GameObject g = (GameObject)Resources.Load(prefab);
+		foreach (string name in children)
+		{
+			((GameObject)Resources.Load(prefab + "/" + name)).transform.parent = g.transform;
+		}
+		return g;
 	}
 
 	[Fact]

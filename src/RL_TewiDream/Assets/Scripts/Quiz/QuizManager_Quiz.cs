@@ -44,6 +44,10 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 	public void Init()
 	{
 		gameMan = EL_Singleton<GameManager>.GetInstance();
+		m_quizController = gameObject.AddComponent<QuizController>();
+		m_quizController.Initialize(this);
+		m_panelController = gameObject.AddComponent<PanelController>();
+		m_panelController.Initialize(this);
 		QuizNum = -1;
 		m_isResume = false;
 		isAnswered = false;
