@@ -67,14 +67,36 @@ public class BattleRuleTests
 		field.AddComponent<DeckManager>();
 		field.AddComponent<EnemyManager>();
 		field.AddComponent<EnemyPassiveManager>();
+		field.AddComponent<BattleBundleManager>();
 		Give("Prefabs/Battle/BattleUI", "BottomBar", "QuizManager");
-		Give("Prefabs/Battle/BattleUI/QuizManager", "Menu").AddComponent<QuizManager>();
+		QuizManager quiz = Give("Prefabs/Battle/BattleUI/QuizManager", "Menu", "GenreSelect").AddComponent<QuizManager>();
+		GameObject[] panels = Enumerable.Range(1, 4).Select(i =>
+		{
+			string panel = "Prefabs/Battle/BattleUI/QuizManager/GenreSelect/Genre" + i;
+			Give(panel + "/GenreSphere", "Supporter");
+			return Give(panel, "GenreSphere", "GenreCircle", "GenreSphere_Add", "GenreCircle_Add", "QuizType", GenrePanel.SUPPORTER_PANEL_PATH, GenrePanel.GENRE_TEXT_ROOT, GenrePanel.BUNDLE_PANEL_PATH);
+		}).ToArray();
+		foreach (GameObject panel in panels)
+		{
+			panel.transform.parent = quiz.transform.FindChild("GenreSelect");
+			panel.AddComponent<EX2D_Button>();
+		}
+		Set(quiz, "m_genreSelect", quiz.transform.FindChild("GenreSelect").gameObject);
+		Set(quiz, "m_genrePanelObj", panels);
+		Set(quiz, "m_genrePanel", panels.Select(p => p.AddComponent<GenrePanel>()).ToArray());
+		Set(quiz, "m_genreSphereAdd", panels.Select(p => p.transform.FindChild("GenreSphere_Add").gameObject).ToArray());
+		Set(quiz, "m_genreCircleAdd", panels.Select(p => p.transform.FindChild("GenreCircle_Add").gameObject).ToArray());
 		Give("Prefabs/Battle/Quiz/Answers4", "Answer1", "Answer2", "Answer3", "Answer4");
 		for (int i = 1; i <= 4; i++)
 		{
 			Give("Prefabs/Battle/Quiz/Answers4/Answer" + i, "Text");
 		}
 		Give("Prefabs/Battle/SingleRaid/GenrePanelSample", "GenreSphere", "GenreCircle", "GenreSphere_Add", "GenreCircle_Add", "QuizType", GenrePanel.GENRE_TEXT_ROOT);
+	}
+
+	static void Set(QuizManager quiz, string field, object value)
+	{
+		typeof(QuizManager).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(quiz, value);
 	}
 
 	static GameObject Give(string prefab, params string[] children)

@@ -292,9 +292,9 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 	private GameObject flasher;
 	private GameObject winEffect;
 	private GameObject goodGenreFlashObject;
-	private GameObject m_genreSelect;
-	private GameObject[] m_genrePanelObj;
-	private GenrePanel[] m_genrePanel;
+	[SerializeField] private GameObject m_genreSelect;
+	[SerializeField] private GameObject[] m_genrePanelObj;
+	[SerializeField] private GenrePanel[] m_genrePanel;
 	private GenrePanel m_genrePanelSample;
 	private GameObject m_genrePanelSampleTextRoot;
 	private exSprite m_genrePanelSampleSphere;
@@ -304,8 +304,8 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 	private exSprite m_genrePanelSampleQuizType;
 	private GameObject[] m_bundlePanel;
 	private GameObject[] m_AccurancyRateObj;
-	private GameObject[] m_genreSphereAdd;
-	private GameObject[] m_genreCircleAdd;
+	[SerializeField] private GameObject[] m_genreSphereAdd;
+	[SerializeField] private GameObject[] m_genreCircleAdd;
 	private exSprite[] m_GenreSphereSprite;
 	private exSprite[] m_GenreCircleSprite;
 	private exSprite[] m_GenreSphereSpriteAdditional;
