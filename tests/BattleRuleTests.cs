@@ -118,6 +118,10 @@ public class BattleRuleTests
 			StartQuest(game);
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 30f));
 			string last = "";
+			Assert.True(game.RunUntil(() => EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect, 20f));
+			game.RunUntil(() => false, 1f);
+			GameObject genre = EL_Singleton<QuizManager>.I.transform.FindChild("GenreSelect/Genre1").gameObject;
+			EL_Singleton<QuizManager>.I.SendMessage("OnGenrePressed", genre.GetComponent<EX2D_Button>());
 			game.RunUntil(() => { string st = EL_Singleton<QuizManager>.I.GetState().ToString(); if (st != last) System.Console.WriteLine("DBGST " + Time.time + " " + st + " " + EL_Singleton<EnemyManager>.I.IsResumeAttacking() + EL_Singleton<EnemyManager>.I.IsIdleOrDisableAll() + EL_Singleton<DeckManager>.I.IsAllIdle() + " " + string.Join(",", EL_Singleton<DeckManager>.I.GetCardList().Select(c => c.state + ":" + (int)c.param.currentHp + "/" + (int)c.param.health))); last = st; return false; }, 15f);
 			foreach (QuizManager q in Object.FindObjectsOfType<QuizManager>()) System.Console.WriteLine("DBGQ " + EL_Singleton<QuizManager>.I.gameObject.name + " " + EL_Singleton<QuizManager>.I.gameObject.activeInHierarchy + " " + q.gameObject.name + " " + (q == EL_Singleton<QuizManager>.I) + " " + EL_Singleton<GameManager>.I.GetCurrentScene());
 		}

@@ -123,7 +123,7 @@ public partial class Card : Character
 		guardDataList.Clear();
 		resumeGuardDataList.Clear();
 		_specialSkill = null;
-		SetState(State.None);
+		SetState(State.Idle);
 	}
 
 	//!< レイドで攻撃をやり直すときの初期化.

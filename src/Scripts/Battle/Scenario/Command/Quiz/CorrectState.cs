@@ -21,6 +21,6 @@ namespace Quiz
         NOT_EXECUTE  = Unsettled,
         Not_Selected = Unsettled,
 
-        Error     = -1
+        Error        = Unsettled
     };
 }
