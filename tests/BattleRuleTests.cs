@@ -8,8 +8,12 @@ using Xunit;
 
 public class BattleRuleTests
 {
+	// Twelve quizzes of four answers, the first answer the correct one.
+	static readonly string Quizzes = string.Join(",", Enumerable.Range(1, 12).Select(i =>
+		@"{""id"": " + i + @", ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q" + i + @""", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 0}"));
+
 	// One battle step of two enemies, a deck of four cards of four attributes, a quiz per turn.
-	const string Step = @"{
+	static readonly string Step = @"{
   ""result"": 1,
   ""stid"": 1,
   ""UserStatus"": {""userId"": 1001, ""name"": ""Player"", ""level"": 10, ""action"": 20, ""actionMax"": 30, ""maxCard"": 100, ""nowCard"": 4, ""tutorialId"": 40},
@@ -25,11 +29,7 @@ public class BattleRuleTests
     {""id"": ""3"", ""cardId"": 3, ""name"": ""Wind"", ""attr"": 2, ""level"": 1, ""attack"": 140, ""health"": 300, ""deckOrder"": 2},
     {""id"": ""4"", ""cardId"": 4, ""name"": ""Fire2"", ""attr"": 0, ""level"": 1, ""attack"": 160, ""health"": 300, ""deckOrder"": 3}
   ],
-  ""Quiz"": [
-    {""id"": 1, ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q1"", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 1, ""attr"": 0},
-    {""id"": 2, ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q2"", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 2, ""attr"": 0},
-    {""id"": 3, ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q3"", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 3, ""attr"": 0}
-  ]
+  ""Quiz"": [" + Quizzes + @"]
 }";
 
 	// The quest start as the stage's quest button makes it: the step data asked for through the request manager,
@@ -55,29 +55,58 @@ public class BattleRuleTests
 		gm.ChangeScene(GameManager.SceneState.QUEST);
 	}
 
-	// The prefabs' content that the project lacks: the quest's two children that its start moves on a 16:9 screen,
-	// the navigator's manager, and the battle's managers (the quiz's under the battle UI, with its menu button).
+	// The prefabs' content that the project lacks (each child a blank prefab of its own, named as the code finds it):
+	// the quest's two children that its start moves on a 16:9 screen, the navigator's manager, the battle's managers
+	// (the quiz's under the battle UI, with its menu button), the four answers of a quiz, and the sample genre panel.
 	static void GivePrefabs()
 	{
-		GameObject quest = (GameObject)Resources.Load("Prefabs/Quest/Quest");
-		foreach (string name in new[] { "Bg", "BottomBar" })
-		{
-			new GameObject(name).transform.parent = quest.transform;
-		}
-		((GameObject)Resources.Load("Prefabs/System/Neko/Neko")).AddComponent<NekoManager>();
-		GameObject field = (GameObject)Resources.Load("Prefabs/Battle/BattleField");
+		Give("Prefabs/Quest/Quest", "Bg", "BottomBar");
+		Give("Prefabs/System/Neko/Neko").AddComponent<NekoManager>();
+		GameObject field = Give("Prefabs/Battle/BattleField");
 		field.AddComponent<BattleField>();
 		field.AddComponent<DeckManager>();
 		field.AddComponent<EnemyManager>();
 		field.AddComponent<EnemyPassiveManager>();
-		GameObject ui = (GameObject)Resources.Load("Prefabs/Battle/BattleUI");
-		new GameObject("BottomBar").transform.parent = ui.transform;
-		GameObject quiz = (GameObject)Resources.Load("Prefabs/Battle/BattleUI/QuizManager");
-		quiz.transform.parent = ui.transform;
-		quiz.AddComponent<QuizManager>();
-		GameObject menu = (GameObject)Resources.Load("Prefabs/Battle/BattleUI/QuizManager/Menu");
-		menu.transform.parent = quiz.transform;
-		menu.AddComponent<EX2D_Button>();
+		field.AddComponent<BattleBundleManager>();
+		Give("Prefabs/Battle/BattleUI", "BottomBar", "QuizManager");
+		QuizManager quiz = Give("Prefabs/Battle/BattleUI/QuizManager", "Menu", "GenreSelect").AddComponent<QuizManager>();
+		GameObject[] panels = Enumerable.Range(1, 4).Select(i =>
+		{
+			string panel = "Prefabs/Battle/BattleUI/QuizManager/GenreSelect/Genre" + i;
+			Give(panel + "/GenreSphere", "Supporter");
+			return Give(panel, "GenreSphere", "GenreCircle", "GenreSphere_Add", "GenreCircle_Add", "QuizType", GenrePanel.SUPPORTER_PANEL_PATH, GenrePanel.GENRE_TEXT_ROOT, GenrePanel.BUNDLE_PANEL_PATH);
+		}).ToArray();
+		foreach (GameObject panel in panels)
+		{
+			panel.transform.parent = quiz.transform.FindChild("GenreSelect");
+			panel.AddComponent<EX2D_Button>();
+		}
+		Set(quiz, "m_genreSelect", quiz.transform.FindChild("GenreSelect").gameObject);
+		Set(quiz, "m_genrePanelObj", panels);
+		Set(quiz, "m_genrePanel", panels.Select(p => p.AddComponent<GenrePanel>()).ToArray());
+		Set(quiz, "m_genreSphereAdd", panels.Select(p => p.transform.FindChild("GenreSphere_Add").gameObject).ToArray());
+		Set(quiz, "m_genreCircleAdd", panels.Select(p => p.transform.FindChild("GenreCircle_Add").gameObject).ToArray());
+		Give("Prefabs/Battle/Quiz/Answers4", "Answer1", "Answer2", "Answer3", "Answer4");
+		for (int i = 1; i <= 4; i++)
+		{
+			Give("Prefabs/Battle/Quiz/Answers4/Answer" + i, "Text");
+		}
+		Give("Prefabs/Battle/SingleRaid/GenrePanelSample", "GenreSphere", "GenreCircle", "GenreSphere_Add", "GenreCircle_Add", "QuizType", GenrePanel.GENRE_TEXT_ROOT);
+	}
+
+	static void Set(QuizManager quiz, string field, object value)
+	{
+		typeof(QuizManager).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(quiz, value);
+	}
+
+	static GameObject Give(string prefab, params string[] children)
+	{
+		GameObject g = (GameObject)Resources.Load(prefab);
+		foreach (string name in children)
+		{
+			((GameObject)Resources.Load(prefab + "/" + name)).transform.parent = g.transform;
+		}
+		return g;
 	}
 
 	[Fact]
@@ -89,6 +118,10 @@ public class BattleRuleTests
 			StartQuest(game);
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 30f));
 			string last = "";
+			Assert.True(game.RunUntil(() => EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect, 20f));
+			game.RunUntil(() => false, 1f);
+			GameObject genre = EL_Singleton<QuizManager>.I.transform.FindChild("GenreSelect/Genre1").gameObject;
+			EL_Singleton<QuizManager>.I.SendMessage("OnGenrePressed", genre.GetComponent<EX2D_Button>());
 			game.RunUntil(() => { string st = EL_Singleton<QuizManager>.I.GetState().ToString(); if (st != last) System.Console.WriteLine("DBGST " + Time.time + " " + st + " " + EL_Singleton<EnemyManager>.I.IsResumeAttacking() + EL_Singleton<EnemyManager>.I.IsIdleOrDisableAll() + EL_Singleton<DeckManager>.I.IsAllIdle() + " " + string.Join(",", EL_Singleton<DeckManager>.I.GetCardList().Select(c => c.state + ":" + (int)c.param.currentHp + "/" + (int)c.param.health))); last = st; return false; }, 15f);
 			foreach (QuizManager q in Object.FindObjectsOfType<QuizManager>()) System.Console.WriteLine("DBGQ " + EL_Singleton<QuizManager>.I.gameObject.name + " " + EL_Singleton<QuizManager>.I.gameObject.activeInHierarchy + " " + q.gameObject.name + " " + (q == EL_Singleton<QuizManager>.I) + " " + EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
