@@ -1,6 +1,8 @@
 // The way from the world map into a quest's battle, as the player takes it (issue 7), for the quest tests and the
-// battle's: the prefabs' content that the stage window's code reads (the project has no prefabs), and the player's
-// presses on that way.
+// battle's: the prefabs' content that the stage window's and the battle's code read (the project has no prefabs), and
+// the player's presses on that way: the world map's area, the area's stage, the stage's quest, a helper, and "yes"
+// under the deck; the program then asks the server for the quest's steps (/quest/getstepdeck) and opens the quest and
+// its battle.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -43,6 +45,19 @@ public static class QuestWay
 
 	public static void GivePrefabs()
 	{
+		// the battle's managers, as its prefabs hold them
+		GameObject field = (GameObject)Resources.Load("Prefabs/Battle/BattleField");
+		field.AddComponent<DeckManager>();
+		field.AddComponent<EnemyManager>();
+		field.AddComponent<BattleField>();
+		GameObject ui = (GameObject)Resources.Load("Prefabs/Battle/BattleUI");
+		ui.AddComponent<BattleUI>();
+		ui.AddComponent<QuizManager>();
+
+		const string questScene = "Prefabs/Quest/Quest";
+		Part((GameObject)Resources.Load(questScene), questScene + "/Bg");
+		Part((GameObject)Resources.Load(questScene), questScene + "/BottomBar");
+
 		const string stage = "Prefabs/Stage/Stage";
 		GameObject deck = Part(Part((GameObject)Resources.Load(stage), stage + "/StageManager"), stage + "/Deck");
 		Part(deck, stage + "/Deck/DeckCollision");
@@ -59,5 +74,41 @@ public static class QuestWay
 		Set(icon, "m_infiniteEvoIcon", Blinking<_ImageTrans07>(append, "InfiniteEvoIcon"));
 		GameObject quest = (GameObject)Resources.Load("Prefabs/Stage/StageQuest");
 		quest.AddComponent<StageQuest>().subMissionClearIconList = Children<exSprite>(quest, "SubMissionClearIcon", 3);
+	}
+
+	static bool Shown(GameManager.SceneState scene)
+	{
+		return EL_Singleton<GameManager>.I.GetCurrentScene() == scene && EL_Singleton<GameManager>.I.CurrentState == GameManager.State.IDLE;
+	}
+
+	static bool StageIn(StageManager.STATE state)
+	{
+		// (the stand-in's EL_Singleton lookup would make a blank manager while the window is not up yet)
+		StageManager stage = Object.FindObjectsOfType<StageManager>().FirstOrDefault();
+		return stage != null && stage.GetState() == state;
+	}
+
+	/// <summary>
+	/// From the start to the quest's battle (GivePrefabs first): true when the battle is shown.
+	/// </summary>
+	public static bool PlayToBattle(GameHost game)
+	{
+		return game.RunUntil(Player.PlayToWorld, 60f)
+			&& game.RunUntil(() =>
+			{
+				WorldArea area = Object.FindObjectsOfType<WorldArea>().FirstOrDefault();
+				if (Shown(GameManager.SceneState.WORLD) && area != null) area.SendMessage("OnPressedButton", area.button_icon);
+				return Shown(GameManager.SceneState.AREA) && EL_Singleton<AreaManager>.I.State == AreaManager.STATE.MAIN;
+			}, 20f)
+			&& Press(game, () => Object.FindObjectsOfType<AreaStage>().First().SendMessage("OnStagePressed", (EX2D_Button)null), () => StageIn(StageManager.STATE.MAIN))
+			&& Press(game, () => Object.FindObjectsOfType<StageQuest>().First().OnQuestPressed(null), () => Object.FindObjectsOfType<HelperListItem>().Length > 0)
+			&& Press(game, () => Object.FindObjectsOfType<HelperListItem>().First().OnPressed(), () => StageIn(StageManager.STATE.DIALOG))
+			&& Press(game, () => EL_Singleton<StageManager>.I.OnPressedYes(null), () => Shown(GameManager.SceneState.BATTLE));
+	}
+
+	static bool Press(GameHost game, System.Action press, System.Func<bool> done)
+	{
+		press();
+		return game.RunUntil(done, 20f);
 	}
 }
