@@ -51,6 +51,10 @@ public static class Player
 		gui.transform.parent = gameManager.transform;
 		GameObject uiCamera = new GameObject("UICamera");
 		uiCamera.transform.parent = gameManager.transform;
+		GameObject dialogCamera = new GameObject("UICameraDialog");
+		dialogCamera.transform.parent = gameManager.transform;
+		dialogCamera.AddComponent<Camera>();
+		dialogCamera.AddComponent<ResizeCamera>();
 		GameObject fieldCamera = new GameObject("FieldCamera");
 		fieldCamera.transform.parent = gameManager.transform;
 
