@@ -150,7 +150,7 @@ public class BattleRuleTests
 	}
 
 	// A wrong answer is judged at once, as incorrect, with time left.
-	[Fact(Skip = "stops in QuizManager.OnAnswerReaction: DeckManager.InitAnswerSkill -> Card.InitAnswerSkill reads the card's attack-ball line (Card.ball.line), a LineRenderer that is gone (MissingReferenceException), so the answer is never judged")]
+	[Fact(Skip = "stops in QuizManager.OnAnswerReaction: Card.InitAnswerSkill reads Card.ball.line, destroyed when the genre line reached the card (Card.SetGenreLine passes true as Ball.Setup's isAutoDestroy, and Ball.OnComplete destroys the card's own ball), so the answer is never judged")]
 	public void AWrongAnswerIsJudgedIncorrect()
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
@@ -164,7 +164,7 @@ public class BattleRuleTests
 	}
 
 	// The correct answer: the cards of the panel's attribute attack, the others don't, and the enemies' HP falls.
-	[Fact(Skip = "stops where AWrongAnswerIsJudgedIncorrect stops (Card.InitAnswerSkill, the card's attack-ball line)")]
+	[Fact(Skip = "stops where AWrongAnswerIsJudgedIncorrect stops (Card.InitAnswerSkill: the card's ball destroyed by its genre line)")]
 	public void ACorrectAnswerMakesTheMatchingCardsAttack()
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))

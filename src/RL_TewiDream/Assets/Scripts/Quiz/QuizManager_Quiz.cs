@@ -40,14 +40,19 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 	private float m_bootDeltaTime;
 
 	#region 初期化
-	//!< バトル開始時の初期化(GameManager.InvokeBattle から).
-	public void Init()
+	//!< マネージャーの登録時(Awake)に、クイズとパネルの制御を作る.
+	protected override void Initialize()
 	{
-		gameMan = EL_Singleton<GameManager>.GetInstance();
 		m_quizController = gameObject.AddComponent<QuizController>();
 		m_quizController.Initialize(this);
 		m_panelController = gameObject.AddComponent<PanelController>();
 		m_panelController.Initialize(this);
+	}
+
+	//!< バトル開始時の初期化(GameManager.InvokeBattle から).
+	public void Init()
+	{
+		gameMan = EL_Singleton<GameManager>.GetInstance();
 		QuizNum = -1;
 		m_isResume = false;
 		isAnswered = false;
