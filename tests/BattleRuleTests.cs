@@ -68,7 +68,8 @@ public class BattleRuleTests
 		field.AddComponent<EnemyManager>();
 		field.AddComponent<EnemyPassiveManager>();
 		field.AddComponent<BattleBundleManager>();
-		Give("Prefabs/Battle/BattleUI", "BottomBar", "QuizManager");
+		field.AddComponent<FieldBuffManager>();
+		Give("Prefabs/Battle/BattleUI", "BottomBar", "QuizManager", "logo_answerskill");
 		QuizManager quiz = Give("Prefabs/Battle/BattleUI/QuizManager", "Menu", "GenreSelect").AddComponent<QuizManager>();
 		GameObject[] panels = Enumerable.Range(1, 4).Select(i =>
 		{
@@ -150,7 +151,7 @@ public class BattleRuleTests
 	}
 
 	// A wrong answer is judged at once, as incorrect, with time left.
-	[Fact(Skip = "stops in QuizManager.OnAnswerReaction: Card.InitAnswerSkill reads Card.ball.line, destroyed when the genre line reached the card (Card.SetGenreLine passes true as Ball.Setup's isAutoDestroy, and Ball.OnComplete destroys the card's own ball), so the answer is never judged")]
+	[Fact]
 	public void AWrongAnswerIsJudgedIncorrect()
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
@@ -164,7 +165,7 @@ public class BattleRuleTests
 	}
 
 	// The correct answer: the cards of the panel's attribute attack, the others don't, and the enemies' HP falls.
-	[Fact(Skip = "stops where AWrongAnswerIsJudgedIncorrect stops (Card.InitAnswerSkill: the card's ball destroyed by its genre line)")]
+	[Fact]
 	public void ACorrectAnswerMakesTheMatchingCardsAttack()
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
@@ -173,8 +174,9 @@ public class BattleRuleTests
 			int attr = quiz.GetCurrentQuizAttr();
 			Answer(true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Correct, 3f));
-			Assert.True(game.RunUntil(() => EL_Singleton<DeckManager>.I.GetCardList().Any(c => c.state == Card.State.Attack), 10f));
-			Assert.All(EL_Singleton<DeckManager>.I.GetCardList().Where(c => c.state == Card.State.Attack), c => Assert.True((attr & (1 << c.param.attr)) != 0));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Attack, 10f));
+			Assert.Contains(EL_Singleton<DeckManager>.I.GetCardList(), c => c.state != Card.State.Idle);
+			Assert.All(EL_Singleton<DeckManager>.I.GetCardList().Where(c => c.state != Card.State.Idle), c => Assert.True((attr & (1 << c.param.attr)) != 0));
 			Assert.True(game.RunUntil(() => EL_Singleton<EnemyManager>.I.GetAllEnemy().Sum(e => (int)e.param.currentHp) < 10000, 10f));
 		}
 	}

@@ -34,17 +34,16 @@ public class Ball : MonoBehaviour
 	private Vector3[] posOld;
 	private string m_callbackName = string.Empty;
 	private GameObject m_target;
-	private bool m_isAutoDestroy;
 
 	private string m_awayCallbackName = string.Empty;
 	private Action m_awayCallback;
 
-	public void Setup(int vertex_num, Vector3[] path, float time, string callbackName = "", object param = null, GameObject target = null, bool isAutoDestroy = false, int attr = -1)
+	//!< isPersistent: true の球(カードのジャンルライン、レイドのパネル変更球)は到着後も使い回すので、球は自分では破棄しない(持ち主が破棄する).
+	public void Setup(int vertex_num, Vector3[] path, float time, string callbackName = "", object param = null, GameObject target = null, bool isPersistent = false, int attr = -1)
 	{
 		m_callbackName = callbackName;
 		completeParam = param;
 		m_target = target;
-		m_isAutoDestroy = isAutoDestroy;
 		m_awayCallbackName = string.Empty;
 		m_awayCallback = null;
 
@@ -90,17 +89,17 @@ public class Ball : MonoBehaviour
 	}
 
 	//!< 到着時に、完了メッセージより先に awayCallbackName で callback を到着先(param)へ渡す.
-	public void SetupWithCallBack(int vertex_num, Vector3[] path, float time, string callbackName, GameObject param, string awayCallbackName, Action callback, GameObject target, bool isAutoDestroy, int attr)
+	public void SetupWithCallBack(int vertex_num, Vector3[] path, float time, string callbackName, GameObject param, string awayCallbackName, Action callback, GameObject target, bool isPersistent, int attr)
 	{
-		Setup(vertex_num, path, time, callbackName, param, target, isAutoDestroy, attr);
+		Setup(vertex_num, path, time, callbackName, param, target, isPersistent, attr);
 		m_awayCallbackName = awayCallbackName;
 		m_awayCallback = callback;
 	}
 
 	//!< 攻撃球: 到着時に自身を完了パラメータとして送る.
-	public void SetupAttack(int vertex_num, Vector3[] path, float time, string callbackName, Ball param, GameObject target, bool isAutoDestroy, int attr)
+	public void SetupAttack(int vertex_num, Vector3[] path, float time, string callbackName, Ball param, GameObject target, bool isPersistent, int attr)
 	{
-		Setup(vertex_num, path, time, callbackName, param, target, isAutoDestroy, attr);
+		Setup(vertex_num, path, time, callbackName, param, target, isPersistent, attr);
 		damageAttr = attr;
 	}
 
@@ -140,11 +139,6 @@ public class Ball : MonoBehaviour
 		if (m_target != null && !string.IsNullOrEmpty(m_callbackName))
 		{
 			m_target.SendMessage(m_callbackName, completeParam, SendMessageOptions.DontRequireReceiver);
-		}
-
-		if (m_isAutoDestroy)
-		{
-			Destroy(gameObject);
 		}
 	}
 

@@ -53,6 +53,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 	public void Init()
 	{
 		gameMan = EL_Singleton<GameManager>.GetInstance();
+		m_fieldBuffMgr = EL_Singleton<FieldBuffManager>.GetInstance();
 		QuizNum = -1;
 		m_isResume = false;
 		isAnswered = false;

@@ -968,6 +968,7 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 	/// </summary>
 	/// <param name="panelAttr">属性.</param>
 	public void SetGenreLine(int panelAttr, Vector3 initPos){
+		m_activeAttr = panelAttr;
 		foreach(var card in m_cards){
 			card.PrepareAttackFlag(panelAttr);
 
