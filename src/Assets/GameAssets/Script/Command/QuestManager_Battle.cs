@@ -100,27 +100,22 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	/// </summary>
 	public int GetBattleRound()
 	{
-		QuestStepData stepData = EL_Singleton<GameManager>.GetInstance().GetCurrentQuestStepData();
-		if (stepData == null || stepData.questStepList == null || currentQuestStep == null) {
+		if (currentQuestStep == null) {
 			return 0;
 		}
-		int round = 0;
-		for (int i = 0; i < stepData.questStepList.Count; i++) {
-			QuestStep step = (QuestStep)stepData.questStepList[i];
-			if (step.type == (int)QuestStep.ENCOUNT_EVENT_TYPE.BATTLE || i == stepData.questStepList.Count - 1) {
-				round++;
-			}
-			if (step == currentQuestStep) {
-				break;
-			}
-		}
-		return round;
+		return CountBattleRound(currentQuestStep);
 	}
 
 	/// <summary>
 	/// このクエストのバトル数 (ボス戦を含む)
 	/// </summary>
 	public int GetTotalBattleRound()
+	{
+		return CountBattleRound(null);
+	}
+
+	// 最初のステップから lastStep まで(null なら最後まで)のバトル数 (最後のステップはボス戦)
+	private int CountBattleRound(QuestStep lastStep)
 	{
 		QuestStepData stepData = EL_Singleton<GameManager>.GetInstance().GetCurrentQuestStepData();
 		if (stepData == null || stepData.questStepList == null) {
@@ -131,6 +126,9 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 			QuestStep step = (QuestStep)stepData.questStepList[i];
 			if (step.type == (int)QuestStep.ENCOUNT_EVENT_TYPE.BATTLE || i == stepData.questStepList.Count - 1) {
 				round++;
+			}
+			if (step == lastStep) {
+				break;
 			}
 		}
 		return round;
