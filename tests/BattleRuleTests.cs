@@ -13,7 +13,7 @@ public class BattleRuleTests
 		@"{""id"": " + i + @", ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q" + i + @""", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 0}"));
 
 	// One battle step of two enemies, a deck of four cards of four attributes, a quiz per turn.
-	static readonly string Step = @"{
+	internal static readonly string Step = @"{
   ""result"": 1,
   ""stid"": 1,
   ""UserStatus"": {""userId"": 1001, ""name"": ""Player"", ""level"": 10, ""action"": 20, ""actionMax"": 30, ""maxCard"": 100, ""nowCard"": 4, ""tutorialId"": 40},
@@ -34,7 +34,7 @@ public class BattleRuleTests
 
 	// The quest start as the stage's quest button makes it: the step data asked for through the request manager,
 	// kept in the game manager as OnQuestStepDataComplete keeps it, then the scene QUEST.
-	static void StartQuest(GameHost game)
+	internal static void StartQuest(GameHost game)
 	{
 		GivePrefabs();
 		Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
@@ -58,7 +58,7 @@ public class BattleRuleTests
 	// The prefabs' content that the project lacks (each child a blank prefab of its own, named as the code finds it):
 	// the quest's two children that its start moves on a 16:9 screen, the navigator's manager, the battle's managers
 	// (the quiz's under the battle UI, with its menu button), the four answers of a quiz, and the sample genre panel.
-	static void GivePrefabs()
+	internal static void GivePrefabs()
 	{
 		Give("Prefabs/Quest/Quest", "Bg", "BottomBar");
 		Give("Prefabs/System/Neko/Neko").AddComponent<NekoManager>();
@@ -95,12 +95,12 @@ public class BattleRuleTests
 		Give("Prefabs/Battle/SingleRaid/GenrePanelSample", "GenreSphere", "GenreCircle", "GenreSphere_Add", "GenreCircle_Add", "QuizType", GenrePanel.GENRE_TEXT_ROOT);
 	}
 
-	static void Set(QuizManager quiz, string field, object value)
+	internal static void Set(QuizManager quiz, string field, object value)
 	{
 		typeof(QuizManager).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(quiz, value);
 	}
 
-	static GameObject Give(string prefab, params string[] children)
+	internal static GameObject Give(string prefab, params string[] children)
 	{
 		GameObject g = (GameObject)Resources.Load(prefab);
 		foreach (string name in children)
@@ -112,7 +112,7 @@ public class BattleRuleTests
 
 	// The battle on from the quest start: the player picks the first genre panel at the genre select, and its quiz
 	// is put (the state Quiz).
-	static QuizManager PickAPanel(GameHost game)
+	internal static QuizManager PickAPanel(GameHost game)
 	{
 		StartQuest(game);
 		Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 30f));
@@ -125,7 +125,7 @@ public class BattleRuleTests
 	}
 
 	// The answer button the player presses: the correct one or another.
-	static void Answer(bool correct)
+	internal static void Answer(bool correct)
 	{
 		Quiz.Answers4 answers = Object.FindObjectOfType<Quiz.Answers4>();
 		int no = correct ? answers.correctNumber : (answers.correctNumber + 1) % 4;
