@@ -177,6 +177,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	{
 		base.Awake();
 		DontDestroyOnLoad(gameObject);
+		EffectManager.CreateInstance();
 	}
 
 	void Start()
