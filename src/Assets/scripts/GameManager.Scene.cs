@@ -436,7 +436,10 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.WORLD:				InvokeWorld();				break;
 		case SceneState.AREA:				InvokeArea();				break;
 		case SceneState.EVENT_QUEST_AREA:	InvokeEventQuestArea();		break;
-		case SceneState.QUEST:				InvokeQuest( false );		break;
+		case SceneState.QUEST:
+			// バトルからはクエストへ戻るだけ(クエストは続く)
+			if( prevScene != SceneState.BATTLE ) InvokeQuest( false );
+			break;
 		case SceneState.BATTLE:				InvokeBattle( false );		break;
 		case SceneState.RESULT:				InvokeResult();				break;
 		case SceneState.CARD_MAIN:			InvokeCardMain();			break;
@@ -477,7 +480,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.QUEST:				DestroyQuest();				break;
 		case SceneState.BATTLE:
 			DestroyBattle();
-			DestroyQuest();
+			if( nextScene != SceneState.QUEST ) DestroyQuest();
 			break;
 		case SceneState.RESULT:				DestroyResult();			break;
 		case SceneState.CARD_MAIN:
