@@ -1,0 +1,68 @@
+// A won quest and what follows it (issue 7): the battle's end when both enemies die, the return to the quest, the
+// stage clear, the battle log sent to the server (/battlelog) and the result screen with the server's reply.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class QuestResultTests
+{
+	// BattleRuleTests' step with enemies of 10 HP: a card's attack kills one.
+	static readonly string Weak = BattleRuleTests.Step.Replace(@"""hp"": 5000", @"""hp"": 10");
+
+	// The card's prefab content that its attack finds (the big character image and its "mychara").
+	static void GiveCard()
+	{
+		GameObject ui = BattleRuleTests.Give("Prefabs/Battle/CardUI", "CardCharaBig");
+		BattleRuleTests.Give("Prefabs/Battle/CardUI/CardCharaBig", "mychara");
+		ui.AddComponent<Card>().CardCharaBig = ui.transform.FindChild("CardCharaBig").gameObject;
+	}
+
+	static bool AllDead()
+	{
+		return EL_Singleton<EnemyManager>.I.GetAllEnemy().All(e => e.IsDead());
+	}
+
+	// The correct answer, turn after turn (the first genre panel each time), until both enemies are dead; the
+	// number of answers given.
+	static int AnswerUntilBothDie(GameHost game, QuizManager quiz)
+	{
+		BattleRuleTests.Answer(true);
+		int answers = 1;
+		while (!game.RunUntil(() => AllDead() || quiz.GetState() == QuizManager.State.GenreSelect, 20f) || !AllDead())
+		{
+			Assert.True(answers < 8);
+			game.RunUntil(() => false, 1f);
+			quiz.SendMessage("OnGenrePressed", quiz.transform.FindChild("GenreSelect/Genre1").GetComponent<EX2D_Button>());
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f));
+			BattleRuleTests.Answer(true);
+			answers++;
+		}
+		return answers;
+	}
+
+	// The quest of one step won: the battle goes back to the quest, the stage is cleared, the battle log goes to the
+	// server (finished, one quiz result a correct answer), and the result screen counts the reply's money up.
+	[Fact]
+	public void AWonQuestSendsTheResultAndShowsTheReply()
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Weak)))
+		{
+			GiveCard();
+			QuizManager quiz = BattleRuleTests.PickAPanel(game);
+			int answers = AnswerUntilBothDie(game, quiz);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Win, 20f));
+			GameManager gm = EL_Singleton<GameManager>.I;
+			Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.RESULT, 30f));
+			GameServer.GameServer.Request sent = game.Server.Requests.Single(r => r.Path == "/battlelog");
+			JSONObject log = new JSONObject(sent.Data);
+			Assert.True(log.GetField("questfinished").b);
+			Assert.Equal(answers, log.GetField("QuizResult").list.Count);
+			Assert.All(log.GetField("QuizResult").list.Cast<JSONObject>(), q => Assert.Equal(1, (int)q.GetField("r").n));
+			ResultManager result = EL_Singleton<ResultManager>.I;
+			Assert.True(game.RunUntil(() => result.state == ResultManager.STATE_IDLE, 20f));
+			exSpriteFont money = (exSpriteFont)typeof(ResultManager).GetField("money", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
+			Assert.Equal("300", money.text);
+			Assert.Equal(5300, EL_Singleton<PlayersStatus>.I.Money);
+		}
+	}
+}
