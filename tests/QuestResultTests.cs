@@ -65,4 +65,32 @@ public class QuestResultTests
 			Assert.Equal(5300, EL_Singleton<PlayersStatus>.I.Money);
 		}
 	}
+
+	// A quest of two battle steps: when the first step's enemies are dead the quest goes on to the second step's
+	// enemies, not to the result.
+	[Fact]
+	public void AfterTheFirstStepTheNextStepsEnemiesCome()
+	{
+		string second = @"{""type"": 1, ""Quiz"": [], ""BattleEnemies"": [[
+      {""id"": 3, ""cardId"": 9003, ""name"": ""Golem"", ""attr"": 0, ""level"": 1, ""hp"": 10, ""attack"": 10, ""turn"": 3, ""currentTurn"": 3, ""target"": 2},
+      {""id"": 4, ""cardId"": 9004, ""name"": ""Wolf"", ""attr"": 1, ""level"": 1, ""hp"": 10, ""attack"": 10, ""turn"": 3, ""currentTurn"": 3, ""target"": 2}
+    ]]}
+  ],";
+		string twoSteps = Weak.Replace("]]}\n  ],", "]]},\n    " + second);
+		Assert.NotEqual(Weak, twoSteps);
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", twoSteps)))
+		{
+			GiveCard();
+			QuizManager quiz = BattleRuleTests.PickAPanel(game);
+			AnswerUntilBothDie(game, quiz);
+			GameManager gm = EL_Singleton<GameManager>.I;
+			Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.QUEST, 20f));
+			Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.BATTLE, 30f));
+			quiz = EL_Singleton<QuizManager>.I;
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 20f));
+			Assert.Equal(new[] { "Golem", "Wolf" }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.name));
+			Assert.False(AllDead());
+			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/battlelog");
+		}
+	}
 }
