@@ -1,37 +1,91 @@
-// Tests of a card's special skill in the quest battle (issue 7): charged by correct answers, fired by the player
-// from the card, and its effect on the enemies as the code computes it.
+// Tests of a card's special skill in the quest battle (issue 7): charged by correct answers, fired by the player from
+// the card (its button opens the skill dialog: OpenSSDialog), and its damage to the enemies as the code computes it.
 using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 public class SpecialSkillTests
 {
-	// The battle step of BattleRuleTests, the first card holding an attack skill on all enemies (fixed value 700,
-	// fire), charged after one correct answer.
+	// The battle step of BattleRuleTests (enemies of water and thunder, 5000 HP each), the fire card holding an attack
+	// skill on all enemies: a fixed 700 (ratioType 2) of fire, charged after one correct answer (timing 1).
 	static readonly string Step = BattleRuleTests.Step.Replace(
 		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
 		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 501, ""name"": ""Blast"", ""type"": 1, ""target"": 3, ""attrFire"": 1, ""timing"": 1, ""ratioType"": 2, ""ratioValue"": 700, ""info"": ""Blast""},");
 
-	[Fact]
-	public void Probe()
+	// The battle at the genre select with the skill's card, and the prefabs' content that its way needs: the big
+	// character's "mychara" (the cards' attack shrinks it) and the dialog's script.
+	static Card Begin(GameHost game, out QuizManager quiz)
 	{
-		Assert.Contains("Blast", Step);
+		quiz = BattleRuleTests.PickAPanel(game);
+		foreach (Card c in EL_Singleton<DeckManager>.I.GetCardList())
+		{
+			new GameObject("mychara").transform.parent = c.CardCharaBig.transform;
+		}
+		((GameObject)Resources.Load("Prefabs/System/Dialog")).AddComponent<Dialog>();
+		return EL_Singleton<DeckManager>.I.GetCardList()[0];
+	}
+
+	// The player presses a button of the dialog once it has opened.
+	static void Press(GameHost game, string button)
+	{
+		DialogBase dialog = EL_Singleton<DialogManager>.I.GetDialog();
+		System.Reflection.FieldInfo state = typeof(DialogBase).GetField("state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		Assert.True(game.RunUntil(() => (int)state.GetValue(dialog) == DialogBase.STATE_WAIT, 5f));
+		dialog.SendMessage(button, (EX2D_Button)null);
+	}
+
+	static int[] EnemyHp()
+	{
+		return EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+	}
+
+	// A correct answer charges the skill; back at the genre select the player taps the card and says yes: the skill
+	// strikes each enemy for 700 by the attribute table (fire on water 0.5, on thunder 1.5) plus 1% for the one-answer
+	// combo: 353 and 1060. The charge is used up.
+	[Fact]
+	public void ACardsSpecialSkillFiresWhenCharged()
+	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
 		{
-			Host.LogToConsole = true;
-			QuizManager quiz = BattleRuleTests.PickAPanel(game);
-			Card card = EL_Singleton<DeckManager>.I.GetCardList()[0];
-			foreach (Card c in EL_Singleton<DeckManager>.I.GetCardList())
-			{
-				new GameObject("mychara").transform.parent = c.CardCharaBig.transform;
-			}
-			System.Console.WriteLine("PROBE ss=" + card.GetSpSkillData()?.type + " turn=" + (int)card.param.currentSPTurn + " charged=" + card.param.isSkillCharged);
+			QuizManager quiz;
+			Card card = Begin(game, out quiz);
+			Assert.Equal(SkillData.Type.Attack, card.GetSpecialSkillType());
+			Assert.False(card.IsSSkillActive());
 			BattleRuleTests.Answer(true);
-			bool ok = game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f);
-			System.Console.WriteLine("PROBE genre=" + ok + " state=" + quiz.GetState() + " turn=" + (int)card.param.currentSPTurn + " charged=" + card.param.isSkillCharged + " active=" + card.IsSSkillActive());
-			System.Console.WriteLine("PROBE cards=" + string.Join(",", EL_Singleton<DeckManager>.I.GetCardList().Select(c => c.state)));
-			System.Console.WriteLine("PROBE hp=" + string.Join(",", EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp)));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.True(card.IsSSkillActive());
+			int[] before = EnemyHp();
+
+			card.OpenSSDialog(true);
+			Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
+			Press(game, "OnYesButtonPressed");
+			Assert.True(game.RunUntil(() => card.state == Card.State.SpecialSkill, 5f));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 20f));
+
+			int[] after = EnemyHp();
+			Assert.Equal(new[] { 353, 1060 }, before.Zip(after, (b, a) => b - a));
+			Assert.Equal(0, (int)card.param.currentSPTurn);
+			Assert.False(card.IsSSkillActive());
+		}
+	}
+
+	// Before it is charged the card's skill only tells what it is: the info dialog (OK only); the player closes it
+	// and the battle is back at the genre select with no skill fired.
+	[Fact]
+	public void AnUnchargedSkillDoesNotFire()
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
+		{
+			QuizManager quiz;
+			Card card = Begin(game, out quiz);
+			card.OpenSSDialog(true);
+			Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
+			Press(game, "OnOKButtonPressed");
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 5f));
+			game.RunUntil(() => false, 1f);
+			Assert.NotEqual(Card.State.SpecialSkill, card.state);
+			Assert.Equal(0, (int)card.param.specialSkillUsageCount);
+			Assert.Equal(new[] { 5000, 5000 }, EnemyHp());
 		}
 	}
 }
