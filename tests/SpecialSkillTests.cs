@@ -69,8 +69,8 @@ public class SpecialSkillTests
 		}
 	}
 
-	// Before it is charged the card's skill only tells what it is: the info dialog (OK only); the player closes it
-	// and the battle is back at the genre select with no skill fired.
+	// Before it is charged the card's skill only tells what it is: the info dialog (OK only) over the first quiz; the
+	// player closes it and the battle is back at the quiz with no skill fired.
 	[Fact]
 	public void AnUnchargedSkillDoesNotFire()
 	{
@@ -81,7 +81,7 @@ public class SpecialSkillTests
 			card.OpenSSDialog(true);
 			Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
 			Press(game, "OnOKButtonPressed");
-			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 5f));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 5f));
 			game.RunUntil(() => false, 1f);
 			Assert.NotEqual(Card.State.SpecialSkill, card.state);
 			Assert.Equal(0, (int)card.param.specialSkillUsageCount);
