@@ -6,7 +6,7 @@ public partial class Card : Character
 	public enum State
 	{
 		None,
-		Idle,
+		Idle = None,	// 待機(デッキで休んでいる状態は None とも読まれる: DeckManager.IsAttackFinished)
 		Active,
 		Line,
 		Lines,

@@ -330,6 +330,10 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 		qMan.SetComboNum(qMan.comboNum + 1, true);
 		qMan.negativeComboNum = 0;
 
+		// 攻撃力アップの反映と解答スキルの準備(攻撃の連鎖数はここで決まる)
+		EL_Singleton<DeckManager>.GetInstance().ApplyAttackUpBuff();
+		EL_Singleton<DeckManager>.GetInstance().SetupAnswerSkill(this.timeState);
+
 		this.UpdateQuizLog(quizData, true, true);
 		this.UpdatePvnLog(true, GetQuizAnswerTime(), true);
 	}
