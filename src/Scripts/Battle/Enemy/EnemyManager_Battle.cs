@@ -50,7 +50,7 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 		for (int i = 0; i < m_enemyNum; i++)
 		{
 			Enemy enemy = enemys[i];
-			if (!enemy.IsDead() && enemy.GetAttackTurn() <= 0)
+			if (!enemy.IsDead() && enemy.GetAttackTurn() <= 1)
 			{
 				return true;
 			}
