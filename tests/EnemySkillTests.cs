@@ -1,0 +1,64 @@
+// Tests of an enemy's action in the quest battle (issue 7): the enemies' attack turns counting down per quiz turn,
+// and the enemy whose turn comes acting on the cards, by its skill (as its AI picks it) or by a plain attack.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EnemySkillTests
+{
+	const string Slime = @"{""id"": 1, ""cardId"": 9001, ""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000, ""attack"": 10, ""turn"": 3, ""currentTurn"": 3, ""target"": 2},";
+
+	// BattleRuleTests.Step with its first enemy replaced: its turn comes after the first answer (currentTurn 1).
+	static string Step(string enemy)
+	{
+		Assert.Contains(Slime, BattleRuleTests.Step);
+		return BattleRuleTests.Step.Replace(Slime, enemy + ",");
+	}
+
+	// A wrong answer, then the quiz on until it leaves the state given.
+	static QuizManager AnswerWrongAndRunPast(GameHost game, QuizManager.State state)
+	{
+		QuizManager quiz = BattleRuleTests.PickAPanel(game);
+		BattleRuleTests.Answer(false);
+		Assert.True(game.RunUntil(() => quiz.GetState() == state, 15f));
+		Assert.True(game.RunUntil(() => quiz.GetState() != state, 15f));
+		return quiz;
+	}
+
+	// The first enemy's AI picks its skill 0, a poison (20 a turn) on four cards: after the answer the enemy acts,
+	// every card is poisoned, and at the turn's end each loses 20 HP. The enemy's turn starts again at its turn (3);
+	// the other enemy's counts down from 3 to 2 and it doesn't act.
+	[Fact]
+	public void AnEnemySkillPoisonsTheCards()
+	{
+		string step = Step(@"{""id"": 1, ""cardId"": 9001, ""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000, ""attack"": 10, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
+        ""enemySkills"": [{""id"": 501, ""name"": ""Venom"", ""type"": 10, ""target"": 0, ""targetNum"": 4, ""paramType"": 2, ""param1"": 20}],
+        ""enemyAI"": {""Gambits"": [{""Target"": 0, ""Condition"": 0, ""Action"": 3, ""SkillNo"": 0}]}}");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = AnswerWrongAndRunPast(game, QuizManager.State.Defense);
+			Card[] cards = EL_Singleton<DeckManager>.I.GetCardList().ToArray();
+			Assert.All(cards, c => Assert.Equal(20, c.GetBuff(Card.BuffType.Poison).value));
+			Assert.All(cards, c => Assert.Equal(300, c.GetHP()));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
+			Assert.All(cards, c => Assert.Equal(280, c.GetHP()));
+			Assert.Equal(new[] { 3, 2 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.currentTurn));
+		}
+	}
+
+	// Without a skill the enemy attacks one card, and the quiz waits for it while it defends: when it leaves
+	// Defense, one card has lost (attack 200 / 1 target / 2) x 0.9..1.1 (dark on fire, water, wind: x1), the others none.
+	[Fact]
+	public void WithoutASkillTheEnemyAttacksOneCardWhileTheQuizDefends()
+	{
+		string step = Step(@"{""id"": 1, ""cardId"": 9001, ""name"": ""Shade"", ""attr"": 3, ""level"": 1, ""hp"": 5000, ""attack"": 200, ""turn"": 3, ""currentTurn"": 1, ""target"": 2}");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			AnswerWrongAndRunPast(game, QuizManager.State.Defense);
+			int[] hp = EL_Singleton<DeckManager>.I.GetCardList().Select(c => c.GetHP()).ToArray();
+			Assert.Equal(3, hp.Count(h => h == 300));
+			int lost = 300 - hp.Single(h => h != 300);
+			Assert.InRange(lost, 90, 110);
+		}
+	}
+}
