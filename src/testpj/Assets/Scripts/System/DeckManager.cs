@@ -1043,7 +1043,7 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 	{
 		foreach (var card in m_cards)
 		{
-			if (card.state != Card.State.Idle)
+			if (card.state != Card.State.None)
 			{
 				return false;
 			}
