@@ -41,7 +41,7 @@ public class QuestResultTests
 	}
 
 	// The quest of one step won: the battle goes back to the quest, the stage is cleared, the battle log goes to the
-	// server (finished, one quiz result a correct answer), and the result screen counts the reply's money up.
+	// server (finished, one quiz result a correct answer, the correct answers counted), and the result screen counts the reply's money up.
 	[Fact]
 	public void AWonQuestSendsTheResultAndShowsTheReply()
 	{
@@ -57,6 +57,7 @@ public class QuestResultTests
 			JSONObject log = new JSONObject(sent.Data);
 			Assert.True(log.GetField("questfinished").b);
 			Assert.Equal(answers, log.GetField("QuizResult").list.Count);
+			Assert.Equal(answers, (int)log.GetField("QAnsNm").n);
 			Assert.All(log.GetField("QuizResult").list.Cast<JSONObject>(), q => Assert.Equal(1, (int)q.GetField("r").n));
 			ResultManager result = EL_Singleton<ResultManager>.I;
 			Assert.True(game.RunUntil(() => result.state == ResultManager.STATE_IDLE, 20f));

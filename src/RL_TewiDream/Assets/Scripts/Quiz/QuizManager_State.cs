@@ -329,6 +329,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 		QuestManager qMan = EL_Singleton<QuestManager>.GetInstance();
 		qMan.SetComboNum(qMan.comboNum + 1, true);
 		qMan.negativeComboNum = 0;
+		qMan.totalCorrectNum += 1;
 
 		// 攻撃力アップの反映と解答スキルの準備(攻撃の連鎖数はここで決まる)
 		EL_Singleton<DeckManager>.GetInstance().ApplyAttackUpBuff();
