@@ -1,0 +1,99 @@
+// A lost quest (issue 7): strong enemies and wrong answers until every card is dead, the game over with its continue
+// dialog, the player giving up, and the return to the area's stage list that the quest was started from.
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class QuestLostTests
+{
+	// BattleRuleTests' step with four enemies of dark (x1 on every card) of 5000 attack, each acting after every
+	// answer (turn 1): after one wrong answer each kills one of the four cards of 300 HP.
+	static readonly string Strong = Regex.Replace(BattleRuleTests.Step, @"(?s)\[\[.*\]\]", "[[" + string.Join(",", Enumerable.Range(1, 4).Select(i =>
+		@"{""id"": " + i + @", ""cardId"": " + (9000 + i) + @", ""name"": ""Ogre" + i + @""", ""attr"": 3, ""level"": 1, ""hp"": 5000, ""attack"": 5000, ""turn"": 1, ""currentTurn"": 1, ""target"": 2}")) + "]]");
+
+	static bool Shown(GameManager.SceneState scene)
+	{
+		return EL_Singleton<GameManager>.I.GetCurrentScene() == scene && EL_Singleton<GameManager>.I.CurrentState == GameManager.State.IDLE;
+	}
+
+	// BattleRuleTests.StartQuest from the area that the world map's area button opens (the stage list the quest's
+	// stage is in), and the first genre panel picked.
+	static QuizManager PickAPanelInTheArea(GameHost game)
+	{
+		BattleRuleTests.GivePrefabs();
+		((GameObject)Resources.Load("Prefabs/System/Dialog")).AddComponent<Dialog>();
+		Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
+		Assert.True(game.RunUntil(() =>
+		{
+			WorldArea area = Object.FindObjectsOfType<WorldArea>().FirstOrDefault();
+			if (Shown(GameManager.SceneState.WORLD) && area != null) area.SendMessage("OnPressedButton", area.button_icon);
+			return Shown(GameManager.SceneState.AREA) && EL_Singleton<AreaManager>.I.State == AreaManager.STATE.MAIN;
+		}, 20f));
+		QuestData quest = new QuestData();
+		quest.json2Data(new JSONObject(@"{""id"": 1001, ""title"": ""Quest 1"", ""requiredAction"": 5, ""step"": 1, ""state"": 2, ""qsi"": 1001}"));
+		GameManager gm = EL_Singleton<GameManager>.I;
+		gm.SetCurrentQuestData(quest);
+		QuestStepResultData data = null;
+		NetworkRequestManager.GetInstance().requestQuestStepData(quest, AbstractNetworkAction.userId, 0, gm.GetHelperVersion(), 0, Utils.GenerateQuestToken(), (r, d) => { data = d; }, false);
+		Assert.True(game.RunUntil(() => data != null, 20f));
+		PlayersStatus.GetInstance().SetUserStatusData(data.userStatusData, true);
+		gm.SetCurrentQuestStepData(data.questStepData);
+		quest.ConvertSupporterListFromQuestStepData(data.questStepData);
+		gm.SetUserDeckDataList(data.userDeckDataList);
+		gm.SetCurrentQuizDataList(data.quizDataList);
+		gm.ChangeScene(GameManager.SceneState.QUEST);
+		Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.BATTLE, 30f));
+		QuizManager quiz = EL_Singleton<QuizManager>.I;
+		PickTheFirstPanel(game, quiz);
+		return quiz;
+	}
+
+	static void PickTheFirstPanel(GameHost game, QuizManager quiz)
+	{
+		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 20f));
+		game.RunUntil(() => false, 1f);
+		quiz.SendMessage("OnGenrePressed", quiz.transform.FindChild("GenreSelect/Genre1").GetComponent<EX2D_Button>());
+		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f));
+	}
+
+	// The player presses a button of the dialog that opens with the text given.
+	static void Press(GameHost game, string text, string button)
+	{
+		System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		System.Reflection.FieldInfo state = typeof(DialogBase).GetField("state", flags);
+		DialogBase dialog = null;
+		Assert.True(game.RunUntil(() => (dialog = EL_Singleton<DialogManager>.I.GetDialog()) != null && (int)state.GetValue(dialog) == DialogBase.STATE_WAIT, 10f));
+		Assert.Equal(text, ((SysFontText)typeof(Dialog).GetField("Text", flags).GetValue(dialog)).Text);
+		dialog.SendMessage(button, (EX2D_Button)null);
+		Assert.True(game.RunUntil(() => (int)state.GetValue(dialog) != DialogBase.STATE_WAIT, 5f));
+	}
+
+	// A wrong answer: the enemies kill the four cards, and with every card dead the quiz is over. The game
+	// over asks whether to continue; the player says no, yes to giving up, and reads the tip: the quest ends with
+	// nothing sent of the battle (no battle log, no continue), and the area's stage list comes back.
+	[Fact]
+	public void ALostQuestGoesBackToTheArea()
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Strong)))
+		{
+			QuizManager quiz = PickAPanelInTheArea(game);
+			DeckManager deck = EL_Singleton<DeckManager>.I;
+			Assert.False(deck.IsGameOver());
+			BattleRuleTests.Answer(false);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
+			Assert.True(deck.IsGameOver());
+			int sent = game.Server.Requests.Count;
+
+			Press(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "OnNoButtonPressed");
+			Press(game, GameString.GetString("CONTINUE_CHECK"), "OnYesButtonPressed");
+			Press(game, GameString.GetString("GAMEOVER_TIPS_00"), "OnOKButtonPressed");
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.AREA), 30f));
+			Assert.Equal(1, EL_Singleton<GameManager>.I.GetCurrentAreaData().id);
+			GameServer.GameServer.Request stages = Assert.Single(game.Server.Requests.Skip(sent));
+			JSONObject asked = new JSONObject(stages.Data);
+			Assert.Equal("/dataresponse", stages.Path);
+			Assert.Equal(new[] { "1", "1" }, new[] { asked.GetField("Stage").str, asked.GetField("a").str });
+		}
+	}
+}
