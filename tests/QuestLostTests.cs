@@ -58,7 +58,7 @@ public class QuestLostTests
 	}
 
 	// The player presses a button of the dialog that opens with the text given.
-	static void Press(GameHost game, string text, string button)
+	static DialogBase Press(GameHost game, string text, string button)
 	{
 		System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 		System.Reflection.FieldInfo state = typeof(DialogBase).GetField("state", flags);
@@ -67,6 +67,7 @@ public class QuestLostTests
 		Assert.Equal(text, ((SysFontText)typeof(Dialog).GetField("Text", flags).GetValue(dialog)).Text);
 		dialog.SendMessage(button, (EX2D_Button)null);
 		Assert.True(game.RunUntil(() => (int)state.GetValue(dialog) != DialogBase.STATE_WAIT, 5f));
+		return dialog;
 	}
 
 	// A wrong answer: the enemies kill the four cards, and with every card dead the quiz is over. The game
@@ -94,6 +95,25 @@ public class QuestLostTests
 			JSONObject asked = new JSONObject(stages.Data);
 			Assert.Equal("/dataresponse", stages.Path);
 			Assert.Equal(new[] { "1", "1" }, new[] { asked.GetField("Stage").str, asked.GetField("a").str });
+		}
+	}
+
+	// Yes to continue: the continue is the server's to grant (/item/continue); refused, the cards stay dead, the
+	// quiz stays over and the error dialog opens.
+	[Fact]
+	public void ARefusedContinueRevivesNoCard()
+	{
+		using (GameHost game = new GameHost(s => { s.SetAnswer("/quest/getstepdeck", Strong); s.SetAnswer("/item/continue", @"{""result"": -100}"); }))
+		{
+			QuizManager quiz = PickAPanelInTheArea(game);
+			BattleRuleTests.Answer(false);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
+			DialogBase asked = Press(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "OnYesButtonPressed");
+			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != asked, 10f));
+			Assert.Single(game.Server.Requests, r => r.Path == "/item/continue");
+			game.RunUntil(() => false, 2f);
+			Assert.True(EL_Singleton<DeckManager>.I.IsGameOver());
+			Assert.Equal(QuizManager.State.GameOver, quiz.GetState());
 		}
 	}
 }
