@@ -38,6 +38,12 @@ public class BattleRuleTests
 	{
 		GivePrefabs();
 		Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
+		StartQuestHere(game);
+	}
+
+	// The quest start from the screen that is shown.
+	internal static void StartQuestHere(GameHost game)
+	{
 		QuestData quest = new QuestData();
 		quest.json2Data(new JSONObject(@"{""id"": 1001, ""title"": ""Quest 1"", ""requiredAction"": 5, ""step"": 1, ""state"": 2, ""qsi"": 1001}"));
 		GameManager gm = EL_Singleton<GameManager>.I;
@@ -115,6 +121,12 @@ public class BattleRuleTests
 	internal static QuizManager PickAPanel(GameHost game)
 	{
 		StartQuest(game);
+		return PickTheFirstPanel(game);
+	}
+
+	// The first genre panel picked in the battle that the quest start opens.
+	internal static QuizManager PickTheFirstPanel(GameHost game)
+	{
 		Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 30f));
 		QuizManager quiz = EL_Singleton<QuizManager>.I;
 		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 20f));

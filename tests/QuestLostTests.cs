@@ -30,31 +30,8 @@ public class QuestLostTests
 			if (Shown(GameManager.SceneState.WORLD) && area != null) area.SendMessage("OnPressedButton", area.button_icon);
 			return Shown(GameManager.SceneState.AREA) && EL_Singleton<AreaManager>.I.State == AreaManager.STATE.MAIN;
 		}, 20f));
-		QuestData quest = new QuestData();
-		quest.json2Data(new JSONObject(@"{""id"": 1001, ""title"": ""Quest 1"", ""requiredAction"": 5, ""step"": 1, ""state"": 2, ""qsi"": 1001}"));
-		GameManager gm = EL_Singleton<GameManager>.I;
-		gm.SetCurrentQuestData(quest);
-		QuestStepResultData data = null;
-		NetworkRequestManager.GetInstance().requestQuestStepData(quest, AbstractNetworkAction.userId, 0, gm.GetHelperVersion(), 0, Utils.GenerateQuestToken(), (r, d) => { data = d; }, false);
-		Assert.True(game.RunUntil(() => data != null, 20f));
-		PlayersStatus.GetInstance().SetUserStatusData(data.userStatusData, true);
-		gm.SetCurrentQuestStepData(data.questStepData);
-		quest.ConvertSupporterListFromQuestStepData(data.questStepData);
-		gm.SetUserDeckDataList(data.userDeckDataList);
-		gm.SetCurrentQuizDataList(data.quizDataList);
-		gm.ChangeScene(GameManager.SceneState.QUEST);
-		Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.BATTLE, 30f));
-		QuizManager quiz = EL_Singleton<QuizManager>.I;
-		PickTheFirstPanel(game, quiz);
-		return quiz;
-	}
-
-	static void PickTheFirstPanel(GameHost game, QuizManager quiz)
-	{
-		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 20f));
-		game.RunUntil(() => false, 1f);
-		quiz.SendMessage("OnGenrePressed", quiz.transform.FindChild("GenreSelect/Genre1").GetComponent<EX2D_Button>());
-		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f));
+		BattleRuleTests.StartQuestHere(game);
+		return BattleRuleTests.PickTheFirstPanel(game);
 	}
 
 	// The player presses a button of the dialog that opens with the text given.
