@@ -30,17 +30,12 @@ public class BattleDamageTests
 	static readonly string[] ThreeColours = { Enemy(1, "Salamander", 0, 5000), Enemy(2, "Slime", 1, 5000), Enemy(3, "Bat", 2, 5000) };
 
 	// The panel picked and answered correctly; the card of the panel's colour (its seed for this attack drawn when
-	// the quiz was put, Card.InitAttack), back once the attack is over (the card's big picture given the child that
-	// SetupAttack shrinks, as the prefab holds it).
+	// the quiz was put, Card.InitAttack), back once the attack is over.
 	static Card AnswerAndAttack(GameHost game, out int seed)
 	{
 		QuizManager quiz = BattleRuleTests.PickAPanel(game);
 		Card card = EL_Singleton<DeckManager>.I.GetCardList().Single(c => (quiz.GetCurrentQuizAttr() & (1 << c.param.attr)) != 0);
 		seed = card.attackSeed;
-		foreach (Card c in EL_Singleton<DeckManager>.I.GetCardList())
-		{
-			new GameObject("mychara").transform.parent = c.CardCharaBig.transform;
-		}
 		BattleRuleTests.Answer(true);
 		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Attack, 10f));
 		Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Attack, 10f));

@@ -63,7 +63,8 @@ public class BattleRuleTests
 
 	// The prefabs' content that the project lacks (each child a blank prefab of its own, named as the code finds it):
 	// the quest's two children that its start moves on a 16:9 screen, the navigator's manager, the battle's managers
-	// (the quiz's under the battle UI, with its menu button), the four answers of a quiz, and the sample genre panel.
+	// (the quiz's under the battle UI, with its menu button), the four answers of a quiz, the sample genre panel, the
+	// card's big character with its "mychara" (the card's attack shrinks it) and the dialog's script.
 	internal static void GivePrefabs()
 	{
 		Give("Prefabs/Quest/Quest", "Bg", "BottomBar");
@@ -99,6 +100,10 @@ public class BattleRuleTests
 			Give("Prefabs/Battle/Quiz/Answers4/Answer" + i, "Text");
 		}
 		Give("Prefabs/Battle/SingleRaid/GenrePanelSample", "GenreSphere", "GenreCircle", "GenreSphere_Add", "GenreCircle_Add", "QuizType", GenrePanel.GENRE_TEXT_ROOT);
+		GameObject card = Give("Prefabs/Battle/CardUI", "CardCharaBig");
+		Give("Prefabs/Battle/CardUI/CardCharaBig", "mychara");
+		card.AddComponent<Card>().CardCharaBig = card.transform.FindChild("CardCharaBig").gameObject;
+		Give("Prefabs/System/Dialog").AddComponent<Dialog>();
 	}
 
 	internal static void Set(QuizManager quiz, string field, object value)
@@ -134,6 +139,22 @@ public class BattleRuleTests
 		quiz.SendMessage("OnGenrePressed", quiz.transform.FindChild("GenreSelect/Genre1").GetComponent<EX2D_Button>());
 		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f));
 		return quiz;
+	}
+
+	// The player presses a button of the dialog that opens with the text given (any text: null).
+	internal static DialogBase Press(GameHost game, string text, string button)
+	{
+		System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		System.Reflection.FieldInfo state = typeof(DialogBase).GetField("state", flags);
+		DialogBase dialog = null;
+		Assert.True(game.RunUntil(() => (dialog = EL_Singleton<DialogManager>.I.GetDialog()) != null && (int)state.GetValue(dialog) == DialogBase.STATE_WAIT, 10f));
+		if (text != null)
+		{
+			Assert.Equal(text, ((SysFontText)typeof(Dialog).GetField("Text", flags).GetValue(dialog)).Text);
+		}
+		dialog.SendMessage(button, (EX2D_Button)null);
+		Assert.True(game.RunUntil(() => (int)state.GetValue(dialog) != DialogBase.STATE_WAIT, 5f));
+		return dialog;
 	}
 
 	// The answer button the player presses: the correct one or another.

@@ -22,7 +22,6 @@ public class QuestLostTests
 	static QuizManager PickAPanelInTheArea(GameHost game)
 	{
 		BattleRuleTests.GivePrefabs();
-		((GameObject)Resources.Load("Prefabs/System/Dialog")).AddComponent<Dialog>();
 		Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
 		Assert.True(game.RunUntil(() =>
 		{
@@ -32,19 +31,6 @@ public class QuestLostTests
 		}, 20f));
 		BattleRuleTests.StartQuestHere(game);
 		return BattleRuleTests.PickTheFirstPanel(game);
-	}
-
-	// The player presses a button of the dialog that opens with the text given.
-	static DialogBase Press(GameHost game, string text, string button)
-	{
-		System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-		System.Reflection.FieldInfo state = typeof(DialogBase).GetField("state", flags);
-		DialogBase dialog = null;
-		Assert.True(game.RunUntil(() => (dialog = EL_Singleton<DialogManager>.I.GetDialog()) != null && (int)state.GetValue(dialog) == DialogBase.STATE_WAIT, 10f));
-		Assert.Equal(text, ((SysFontText)typeof(Dialog).GetField("Text", flags).GetValue(dialog)).Text);
-		dialog.SendMessage(button, (EX2D_Button)null);
-		Assert.True(game.RunUntil(() => (int)state.GetValue(dialog) != DialogBase.STATE_WAIT, 5f));
-		return dialog;
 	}
 
 	// A wrong answer: the enemies kill the four cards, and with every card dead the quiz is over. The game
@@ -63,9 +49,9 @@ public class QuestLostTests
 			Assert.True(deck.IsGameOver());
 			int sent = game.Server.Requests.Count;
 
-			Press(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "OnNoButtonPressed");
-			Press(game, GameString.GetString("CONTINUE_CHECK"), "OnYesButtonPressed");
-			Press(game, GameString.GetString("GAMEOVER_TIPS_00"), "OnOKButtonPressed");
+			BattleRuleTests.Press(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "OnNoButtonPressed");
+			BattleRuleTests.Press(game, GameString.GetString("CONTINUE_CHECK"), "OnYesButtonPressed");
+			BattleRuleTests.Press(game, GameString.GetString("GAMEOVER_TIPS_00"), "OnOKButtonPressed");
 			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.AREA), 30f));
 			Assert.Equal(1, EL_Singleton<GameManager>.I.GetCurrentAreaData().id);
 			GameServer.GameServer.Request stages = Assert.Single(game.Server.Requests.Skip(sent));
@@ -85,7 +71,7 @@ public class QuestLostTests
 			QuizManager quiz = PickAPanelInTheArea(game);
 			BattleRuleTests.Answer(false);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
-			DialogBase asked = Press(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "OnYesButtonPressed");
+			DialogBase asked = BattleRuleTests.Press(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "OnYesButtonPressed");
 			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != asked, 10f));
 			Assert.Single(game.Server.Requests, r => r.Path == "/item/continue");
 			game.RunUntil(() => false, 2f);

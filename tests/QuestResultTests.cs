@@ -9,14 +9,6 @@ public class QuestResultTests
 	// BattleRuleTests' step with enemies of 10 HP: a card's attack kills one.
 	static readonly string Weak = BattleRuleTests.Step.Replace(@"""hp"": 5000", @"""hp"": 10");
 
-	// The card's prefab content that its attack finds (the big character image and its "mychara").
-	static void GiveCard()
-	{
-		GameObject ui = BattleRuleTests.Give("Prefabs/Battle/CardUI", "CardCharaBig");
-		BattleRuleTests.Give("Prefabs/Battle/CardUI/CardCharaBig", "mychara");
-		ui.AddComponent<Card>().CardCharaBig = ui.transform.FindChild("CardCharaBig").gameObject;
-	}
-
 	static bool AllDead()
 	{
 		return EL_Singleton<EnemyManager>.I.GetAllEnemy().All(e => e.IsDead());
@@ -31,9 +23,7 @@ public class QuestResultTests
 		while (!game.RunUntil(() => AllDead() || quiz.GetState() == QuizManager.State.GenreSelect, 20f) || !AllDead())
 		{
 			Assert.True(answers < 8);
-			game.RunUntil(() => false, 1f);
-			quiz.SendMessage("OnGenrePressed", quiz.transform.FindChild("GenreSelect/Genre1").GetComponent<EX2D_Button>());
-			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f));
+			BattleRuleTests.PickTheFirstPanel(game);
 			BattleRuleTests.Answer(true);
 			answers++;
 		}
@@ -47,7 +37,6 @@ public class QuestResultTests
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Weak)))
 		{
-			GiveCard();
 			QuizManager quiz = BattleRuleTests.PickAPanel(game);
 			int answers = AnswerUntilBothDie(game, quiz);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Win, 20f));
@@ -81,7 +70,6 @@ public class QuestResultTests
 		Assert.NotEqual(Weak, twoSteps);
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", twoSteps)))
 		{
-			GiveCard();
 			QuizManager quiz = BattleRuleTests.PickAPanel(game);
 			AnswerUntilBothDie(game, quiz);
 			GameManager gm = EL_Singleton<GameManager>.I;

@@ -12,26 +12,11 @@ public class SpecialSkillTests
 		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
 		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 501, ""name"": ""Blast"", ""type"": 1, ""target"": 3, ""attrFire"": 1, ""timing"": 1, ""ratioType"": 2, ""ratioValue"": 700, ""info"": ""Blast""},");
 
-	// The battle at the genre select with the skill's card, and the prefabs' content that its way needs: the big
-	// character's "mychara" (the cards' attack shrinks it) and the dialog's script.
+	// The battle at the genre select with the skill's card.
 	static Card Begin(GameHost game, out QuizManager quiz)
 	{
 		quiz = BattleRuleTests.PickAPanel(game);
-		foreach (Card c in EL_Singleton<DeckManager>.I.GetCardList())
-		{
-			new GameObject("mychara").transform.parent = c.CardCharaBig.transform;
-		}
-		((GameObject)Resources.Load("Prefabs/System/Dialog")).AddComponent<Dialog>();
 		return EL_Singleton<DeckManager>.I.GetCardList()[0];
-	}
-
-	// The player presses a button of the dialog once it has opened.
-	static void Press(GameHost game, string button)
-	{
-		DialogBase dialog = EL_Singleton<DialogManager>.I.GetDialog();
-		System.Reflection.FieldInfo state = typeof(DialogBase).GetField("state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		Assert.True(game.RunUntil(() => (int)state.GetValue(dialog) == DialogBase.STATE_WAIT, 5f));
-		dialog.SendMessage(button, (EX2D_Button)null);
 	}
 
 	static int[] EnemyHp()
@@ -58,7 +43,7 @@ public class SpecialSkillTests
 
 			card.OpenSSDialog(true);
 			Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
-			Press(game, "OnYesButtonPressed");
+			BattleRuleTests.Press(game, null, "OnYesButtonPressed");
 			Assert.True(game.RunUntil(() => card.state == Card.State.SpecialSkill, 5f));
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 20f));
 
@@ -80,7 +65,7 @@ public class SpecialSkillTests
 			Card card = Begin(game, out quiz);
 			card.OpenSSDialog(true);
 			Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
-			Press(game, "OnOKButtonPressed");
+			BattleRuleTests.Press(game, null, "OnOKButtonPressed");
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 5f));
 			game.RunUntil(() => false, 1f);
 			Assert.NotEqual(Card.State.SpecialSkill, card.state);
