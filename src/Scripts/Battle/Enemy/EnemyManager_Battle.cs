@@ -44,7 +44,7 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 	}
 
 	#region 敵の攻撃
-	//!< 攻撃する敵がいるか(攻撃ターンが来た生きている敵).
+	//!< このターンに攻撃する敵がいるか(カウントダウン(SetupTurn)で攻撃ターンが来る生きている敵).
 	public bool IsAttacker()
 	{
 		for (int i = 0; i < m_enemyNum; i++)
