@@ -37,7 +37,7 @@ public class BattleRuleTests
 	internal static void StartQuest(GameHost game)
 	{
 		GivePrefabs();
-		Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 		StartQuestHere(game);
 	}
 

@@ -19,7 +19,7 @@ public class BattleTests
 	{
 		using (GameHost game = new GameHost())
 		{
-			Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 			Assert.True(game.RunUntil(() =>
 			{
 				WorldArea area = Object.FindObjectsOfType<WorldArea>().FirstOrDefault();

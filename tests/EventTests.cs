@@ -11,7 +11,7 @@ public class EventTests
 	static GameHost StartAtWorld(System.Action<GameServer.GameServer> answers = null)
 	{
 		GameHost game = new GameHost(answers);
-		Assert.True(game.RunUntil(Player.PlayToWorld, 60f), "the world map was not shown");
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
 		return game;
 	}
 

@@ -42,7 +42,7 @@ public class EventTests2
 			if (answers != null) answers(server);
 		});
 		GiveBottomMenu();
-		Assert.True(game.RunUntil(Player.PlayToWorld, 60f), "the world map was not shown");
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
 		return game;
 	}
 

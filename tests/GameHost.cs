@@ -22,37 +22,28 @@ public sealed class GameHost : IDisposable
 		Host.LogToConsole = false;
 		FreshProcess();
 		Player.Boot(Server.BaseUrl, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		GiveBottomMenu();
 	}
 
-	// The bottom menu's prefab as it holds its manager and its six buttons (an EX2D_Button and a sprite each, named as
-	// OnMenuPressed reads them): the project has no prefabs, and the world map's menu comes up only after this one.
-	static void GiveBottomMenu()
-	{
-		const string prefab = "Prefabs/BottomMenu/BottomMenu";
-		GameObject menu = (GameObject)Resources.Load(prefab);
-		menu.AddComponent<BottomMenuManager>().Button = new[] { "Quest", "Tournament", "Card", "Gacha", "Raid", "Shop" }.Select(name =>
-		{
-			GameObject button = (GameObject)Resources.Load(prefab + "/" + name);
-			button.transform.parent = menu.transform;
-			button.AddComponent<EX2D_Button>();
-			button.AddComponent<exSprite>();
-			return button;
-		}).ToArray();
-	}
-
-	// Steps the player loop at 30 frames a second of real time (the replies of the server arrive in real time)
-	// until done() holds or the seconds pass.
+	// Steps the player loop at 30 frames a second of game time, as the Player runs it (each frame waits for the
+	// server's replies in flight), until done() holds or the seconds pass.
 	public bool RunUntil(Func<bool> done, float seconds)
 	{
-		const float frame = 1f / 30f;
-		for (float elapsed = 0f; elapsed < seconds; elapsed += frame)
-		{
-			if (done()) return true;
-			Host.Step(frame);
-			Thread.Sleep(TimeSpan.FromSeconds(frame));
-		}
-		return done();
+		return Host.RunUntil(done, seconds);
+	}
+
+	// The player taps the button of that name (or path ending) once it is on screen, through the Player's taps:
+	// true when it was pressed within the seconds.
+	public bool Tap(string name, float seconds = 20f)
+	{
+		Player.Tap(name);
+		return RunUntil(() => Player.StepsLeft == 0, seconds);
+	}
+
+	// The player types the text into the next keyboard or text field that the game opens.
+	public bool Type(string text, float seconds = 20f)
+	{
+		Player.Type(text);
+		return RunUntil(() => Player.StepsLeft == 0, seconds);
 	}
 
 	// Each test is a new start of the program: the request manager and the local data in memory that the game keeps

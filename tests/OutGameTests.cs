@@ -31,7 +31,7 @@ public class OutGameTests
 		Holds<EditCardTutorialManager>("Prefabs/EditCard/Common/EditCardManager");
 		Child("Prefabs/Card/CardBack", "gacha_haikei");
 		Child("Prefabs/Card/CardBack", "Main Camera").AddComponent<Camera>();
-		Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 		return game;
 	}
 

@@ -38,7 +38,6 @@ public class PluginTests
 			List<float> xs = new List<float>();
 			Assert.True(game.RunUntil(() =>
 			{
-				Player.TapTitle();
 				GameObject board = GameObject.Find("Ita(Clone)");
 				if (board != null) xs.Add(board.transform.position.x);
 				return xs.Count > 0 && board == null;
@@ -65,7 +64,7 @@ public class PluginTests
 		using (GameHost game = new GameHost())
 		{
 			string dataFolder = Path.GetDirectoryName(Host.PersistentDataPath);
-			Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 			ConfigLoadSkipAdd options = OpenOptions(game);
 			Assert.True(options.LoadSkipON.GetComponent<EX2D_Button>().ButtonEnable);
 			options.SendMessage("OnButton_LOADSKIPON", options.LoadSkipON.GetComponent<EX2D_Button>());
@@ -73,7 +72,7 @@ public class PluginTests
 			Host.Quit();
 
 			Restart(game, dataFolder);
-			Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 			options = OpenOptions(game);
 			Assert.False(options.LoadSkipON.GetComponent<EX2D_Button>().ButtonEnable);
 			Assert.True(options.LoadSkipOFF.GetComponent<EX2D_Button>().ButtonEnable);

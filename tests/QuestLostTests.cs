@@ -22,7 +22,7 @@ public class QuestLostTests
 	static QuizManager PickAPanelInTheArea(GameHost game)
 	{
 		BattleRuleTests.GivePrefabs();
-		Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 		Assert.True(game.RunUntil(() =>
 		{
 			WorldArea area = Object.FindObjectsOfType<WorldArea>().FirstOrDefault();

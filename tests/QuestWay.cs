@@ -93,7 +93,7 @@ public static class QuestWay
 	/// </summary>
 	public static bool PlayToBattle(GameHost game)
 	{
-		return game.RunUntil(Player.PlayToWorld, 60f)
+		return game.RunUntil(Player.IsWorldShown, 60f)
 			&& game.RunUntil(() =>
 			{
 				WorldArea area = Object.FindObjectsOfType<WorldArea>().FirstOrDefault();

@@ -11,7 +11,7 @@ public class StartTests
 	{
 		using (GameHost game = new GameHost())
 		{
-			Assert.True(game.RunUntil(Player.PlayToWorld, 60f));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/register/checkregister");
 		}
 	}

@@ -1,11 +1,15 @@
 // Stands in for the host: what Unity's player does for this game around its scripts. It makes the first scene's
-// object (SplashScreen), tells the engine stand-in what the scene "Main" holds, points the game's HOST and IMGHOST
-// at the game-server stand-in (a setting: --host URL, else the stand-in is started here on 127.0.0.1 with its
-// default data), runs the player loop until the world map is shown or --seconds pass, and prints each scene change
-// and each API path that the game calls.
+// object (SplashScreen), tells the engine stand-in what the scene "Main" holds and what the prefabs hold (Prefabs/),
+// points the game's HOST and IMGHOST at the game-server stand-in (a setting: --host URL, else the stand-in is started
+// here on 127.0.0.1 with its default data), runs the player loop and takes the player's taps: on the way it taps the
+// title and closes the notice after the login bonus, then presses each --tap button in turn once it is on screen (and
+// types each --type text into the next keyboard that the game opens). It stops when the world map is shown (without
+// taps) or when its taps are done and the screen has settled, or after --seconds, and prints each scene change, each
+// API path that the game calls and each tap.
 //
-// Usage: Player [--host URL] [--data FOLDER] [--port N] [--seconds N] [--quiet]
+// Usage: Player [--host URL] [--data FOLDER] [--port N] [--seconds N] [--quiet] [--tap NAME] [--type TEXT] ...
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -31,6 +35,11 @@ public static class Player
 		AbstractNetworkAction.IMGHOST = host;
 
 		Host.AddScene("Main", BuildMain);
+		PrefabContent.Add();
+		s_Steps.Clear();
+		s_Typing = false;
+		Host.BeforeUpdate -= PressSteps;
+		Host.BeforeUpdate += PressSteps;
 
 		// a device that has registered before keeps its guest token
 		if (!PlayerPrefs.HasKey(AbstractNetworkAction.GUESTUSERTOKEN))
@@ -102,43 +111,98 @@ public static class Player
 		return world != null && world.State == WorldManager.STATE.MAIN;
 	}
 
+	// the player's steps still to do: a button's name to tap, or a text to type (typed: true)
+	static readonly Queue<KeyValuePair<bool, string>> s_Steps = new Queue<KeyValuePair<bool, string>>();
+
 	/// <summary>
-	/// Taps the title screen, as the player does to log in.
+	/// The player taps the button of that name (or whose path ends so, e.g. "Dialog/Yes") once it is on screen.
 	/// </summary>
-	public static void TapTitle()
+	public static void Tap(string name) { s_Steps.Enqueue(new KeyValuePair<bool, string>(false, name)); }
+
+	/// <summary>
+	/// The player types the text into the next keyboard or text field that the game opens.
+	/// </summary>
+	public static void Type(string text) { s_Steps.Enqueue(new KeyValuePair<bool, string>(true, text)); }
+
+	/// <summary>
+	/// The steps not done yet (0: every tap pressed, every text typed).
+	/// </summary>
+	public static int StepsLeft { get { return s_Steps.Count; } }
+
+	/// <summary>
+	/// The next step not done yet, as --tap NAME or --type TEXT, or null.
+	/// </summary>
+	public static string NextStep
 	{
-		if (EL_Singleton<TitleManager>.IsValid())
-		{
-			TitleManager title = EL_Singleton<TitleManager>.I;
-			title.SendMessage("OnButtonPressed", title.GetComponentInChildren<EX2D_Button>(), SendMessageOptions.DontRequireReceiver);
-		}
+		get { return s_Steps.Count == 0 ? null : (s_Steps.Peek().Key ? "--type " : "--tap ") + s_Steps.Peek().Value; }
 	}
 
 	/// <summary>
-	/// Closes the notices that the title shows after the login bonus, as the player does.
+	/// The live, active, enabled button of that name (or path ending) that is on screen, the one made last, or null.
 	/// </summary>
-	public static void CloseNotice()
+	public static EX2D_Button FindButton(string name)
 	{
-		if (EL_Singleton<NotificationManager>.IsValid())
+		EX2D_Button found = null;
+		foreach (EX2D_Button button in UnityEngine.Object.FindObjectsOfType<EX2D_Button>())
 		{
-			NotificationManager notice = EL_Singleton<NotificationManager>.I;
-			notice.SendMessage("OnPressedClose", notice.GetComponentInChildren<EX2D_Button>(), SendMessageOptions.DontRequireReceiver);
+			if (!button.enabled || !button.ButtonEnable) continue;
+			string path = PathOf(button.transform);
+			if (button.name == name || path == name || path.EndsWith("/" + name)) found = button;
 		}
+		return found;
 	}
 
-	/// <summary>
-	/// One frame of the player's part on the way to the world map: at the title, tap it and close the notice.
-	/// True when the world map is shown.
-	/// </summary>
-	public static bool PlayToWorld()
+	static string PathOf(Transform t)
 	{
+		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+	}
+
+	// A press as EX2D_GUIController's Update makes it after its raycast hit the button: pressed, released, its callback.
+	static void Press(EX2D_Button button)
+	{
+		Vector3 at = button.transform.position;
+		button.OnPressed(at);
+		button.OnReleased(at);
+		button.InvokeCallBack();
+		Console.WriteLine("[tap] " + PathOf(button.transform));
+	}
+
+	// In each frame, before the scripts' Update: the next step, if its button is on screen or a keyboard took its text;
+	// else, at the title, the player's part on the way to the world map (tap the title, close the notice).
+	static void PressSteps()
+	{
+		if (EL_Singleton<EX2D_GUIController>.IsValid() && (!EX2D_GUIController.I.ControllerEnabled || !EX2D_GUIController.I.enable)) return;
+		if (s_Steps.Count > 0)
+		{
+			KeyValuePair<bool, string> step = s_Steps.Peek();
+			if (step.Key)
+			{
+				if (Host.TypedLeft == 0 && !s_Typing) { Host.Type(step.Value); s_Typing = true; }
+				else if (Host.TypedLeft == 0) { s_Steps.Dequeue(); s_Typing = false; Console.WriteLine("[type] " + step.Value); }
+				return;
+			}
+			EX2D_Button button = FindButton(step.Value);
+			if (button != null)
+			{
+				s_Steps.Dequeue();
+				Press(button);
+				return;
+			}
+		}
 		if (EL_Singleton<GameManager>.IsValid() && EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.TITLE_MAIN)
 		{
-			TapTitle();
-			CloseNotice();
+			EX2D_Button start = FindButton(TitleStart);
+			EX2D_Button close = FindButton(NoticeClose);
+			if (start != null && start != s_TitleTapped) Press(s_TitleTapped = start);
+			else if (close != null) Press(close);
 		}
-		return IsWorldShown();
 	}
+	static bool s_Typing;
+	static EX2D_Button s_TitleTapped;
+
+	// the title's start button and the notice's close button (Prefabs/Start.cs)
+	public const string TitleStart = "TitleMain(Clone)/Start";
+	public const string NoticeClose = "Notification(Clone)/Close";
 
 	public static int Main(string[] args)
 	{
@@ -146,6 +210,7 @@ public static class Player
 		int port = 8080;
 		float seconds = 120f;
 		bool quiet = false;
+		List<KeyValuePair<bool, string>> steps = new List<KeyValuePair<bool, string>>();
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--host") host = args[++i];
@@ -153,6 +218,8 @@ public static class Player
 			else if (args[i] == "--port") port = int.Parse(args[++i]);
 			else if (args[i] == "--seconds") seconds = float.Parse(args[++i]);
 			else if (args[i] == "--quiet") quiet = true;
+			else if (args[i] == "--tap") steps.Add(new KeyValuePair<bool, string>(false, args[++i]));
+			else if (args[i] == "--type") steps.Add(new KeyValuePair<bool, string>(true, args[++i]));
 		}
 
 		GameServer.GameServer server = null;
@@ -162,23 +229,31 @@ public static class Player
 			host = server.BaseUrl;
 		}
 
+		// the screen has settled when no scene has changed, no API path was called and nothing was tapped for a while
+		float lastChange = 0f;
 		Host.LogToConsole = !quiet;
-		Host.SceneLoaded += name => Console.WriteLine("[scene] " + name);
-		Host.Requested += url => Console.WriteLine("[api] " + new Uri(url).AbsolutePath);
+		Host.SceneLoaded += name => { Console.WriteLine("[scene] " + name); lastChange = Time.time; };
+		Host.Requested += url => { Console.WriteLine("[api] " + new Uri(url).AbsolutePath); lastChange = Time.time; };
 		Boot(host, Path.Combine(Path.GetTempPath(), "player"));
+		foreach (KeyValuePair<bool, string> step in steps) s_Steps.Enqueue(step);
 
 		GameManager.SceneState shown = GameManager.SceneState.NONE;
+		int left = StepsLeft;
 		bool reached = Host.RunUntil(() =>
 		{
 			if (EL_Singleton<GameManager>.IsValid() && EL_Singleton<GameManager>.I.GetCurrentScene() != shown)
 			{
 				shown = EL_Singleton<GameManager>.I.GetCurrentScene();
 				Console.WriteLine("[scene] " + shown);
+				lastChange = Time.time;
 			}
-			return PlayToWorld();
+			if (StepsLeft != left) { left = StepsLeft; lastChange = Time.time; }
+			if (steps.Count == 0) return IsWorldShown();
+			return StepsLeft == 0 && Time.time - lastChange >= 3f;
 		}, seconds);
 
-		Console.WriteLine(reached ? "[player] the world map is shown" : "[player] stopped after " + seconds + " s");
+		if (reached) Console.WriteLine(steps.Count == 0 ? "[player] the world map is shown" : "[player] taps done, scene " + shown);
+		else Console.WriteLine("[player] stopped after " + seconds + " s" + (NextStep != null ? ", waiting for " + NextStep : ""));
 		if (server != null) server.Stop();
 		return reached ? 0 : 1;
 	}

@@ -3,6 +3,14 @@
 // UnityEngine.StandIn.Host, the API that stubs/Player and the tests call:
 //   void AddScene(string name, Action populate)   what Application.LoadLevel(name) builds (populate makes the scene's objects)
 //   void LoadScene(string name)                   loads a scene of the table at once (the first scene)
+//   void AddPrefab(string path, Action<GameObject> populate)
+//                                                 what the prefab at Resources path holds: populate gives the blank prefab,
+//                                                 when it is loaded, the game's scripts, children and fields that it holds
+//   GameObject AddChild(GameObject parent, string name)
+//                                                 a blank child of a prefab (or of a scene object), as the prefab holds it
+//   event Action BeforeUpdate                     in each frame before Update: where the host presses the player's taps
+//   void Type(string text)                        the text that the next TouchScreenKeyboard opened is typed with
+//   int TypedLeft                                 the texts typed that no keyboard has taken yet
 //   void Step(float deltaTime)                    one frame of the player loop; Time advances by deltaTime
 //   bool RunUntil(Func<bool> done, float maxSeconds, float deltaTime = 1/30f)
 //                                                 steps until done() is true (true) or maxSeconds of game time pass (false)
@@ -56,6 +64,20 @@ namespace UnityEngine.StandIn
 		public static readonly HashSet<int> MouseButtons = new HashSet<int>();
 
 		public static void AddScene(string name, Action populate) { Application.AddScene(name, populate); }
+		public static void AddPrefab(string path, Action<GameObject> populate) { Resources.AddPrefab(path, populate); }
+		public static GameObject AddChild(GameObject parent, string name) { return Placeholders.Child(name, parent); }
+
+		public static event Action BeforeUpdate;
+		internal static void OnBeforeUpdate()
+		{
+			Action h = BeforeUpdate;
+			if (h != null) h();
+		}
+
+		static readonly Queue<string> s_Typed = new Queue<string>();
+		public static void Type(string text) { s_Typed.Enqueue(text); }
+		public static int TypedLeft { get { return s_Typed.Count; } }
+		internal static string TakeTyped(string opened) { return s_Typed.Count > 0 ? s_Typed.Dequeue() : opened; }
 		public static void LoadScene(string name) { Application.LoadNow(name); }
 
 		public static void Step(float deltaTime)
@@ -87,6 +109,7 @@ namespace UnityEngine.StandIn
 			Resources.Clear();
 			PlayerPrefs.Unload();
 			Touches.Clear();
+			s_Typed.Clear();
 			MouseButtons.Clear();
 			MousePosition = Vector3.zero;
 			QuitRequested = false;

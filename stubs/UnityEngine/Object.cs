@@ -80,7 +80,7 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type)
 		{
 			Object[] all = FindObjectsOfType(type);
-			return all.Length > 0 ? all[0] : Placeholders.SceneManager(type);
+			return all.Length > 0 ? all[0] : null;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object[] FindObjectsOfType(Type type)

@@ -167,14 +167,14 @@ namespace UnityEngine
 	}
 
 	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
-	// no keyboard on the device: the text stays as opened, and the keyboard is done at once
+	// the player types on it what the host was given (Host.Type), else the text stays as opened; done at once
 	public sealed class TouchScreenKeyboard
 	{
 		public string text { get; set; }
 		public bool active { get; set; }
 		public bool wasCanceled { get { return false; } }
 		public bool done { get { return true; } }
-		public static TouchScreenKeyboard Open(string text) { return new TouchScreenKeyboard { text = text }; }
+		public static TouchScreenKeyboard Open(string text) { return new TouchScreenKeyboard { text = Host.TakeTyped(text) }; }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType) { return Open(text); }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection) { return Open(text); }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline) { return Open(text); }

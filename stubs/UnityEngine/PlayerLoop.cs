@@ -3,6 +3,7 @@
 // WaitForEndOfFrame coroutines, delayed Destroy, then a scene change that was asked for.
 using System;
 using System.Collections.Generic;
+using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -182,6 +183,7 @@ namespace UnityEngine
 			{
 				RunStarts();
 				Broadcast("FixedUpdate");
+				Host.OnBeforeUpdate();
 				Broadcast("Update");
 				Invokes.Run();
 				Coroutines.Run(false);

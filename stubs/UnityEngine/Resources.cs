@@ -40,8 +40,11 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+		// what the host says a prefab holds (Host.AddPrefab): it fills the blank prefab when it is loaded
+		static readonly Dictionary<string, Action<GameObject>> s_Prefabs = new Dictionary<string, Action<GameObject>>();
 
-		internal static void Clear() { s_Loaded.Clear(); }
+		internal static void Clear() { s_Loaded.Clear(); s_Prefabs.Clear(); }
+		internal static void AddPrefab(string path, Action<GameObject> populate) { s_Prefabs[path] = populate; }
 
 		public static Object Load(string path) { return Load(path, GuessType(path)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -117,16 +120,20 @@ namespace UnityEngine
 			return o;
 		}
 
+		static GameObject Prefab(string path, string name)
+		{
+			GameObject g = Placeholders.BlankPrefab(name);
+			Action<GameObject> populate;
+			if (s_Prefabs.TryGetValue(path, out populate)) populate(g);
+			return g;
+		}
+
 		static Object Blank(string path, Type type)
 		{
 			string name = path.Substring(path.Replace('\\', '/').LastIndexOf('/') + 1);
-			if (type == typeof(GameObject)) return Placeholders.BlankPrefab(name);
+			if (type == typeof(GameObject)) return Prefab(path, name);
 			if (type == typeof(TextAsset)) return new TextAsset { name = name };
-			if (typeof(Component).IsAssignableFrom(type))
-			{
-				GameObject g = Placeholders.BlankPrefab(name);
-				return g.GetComponent(type);
-			}
+			if (typeof(Component).IsAssignableFrom(type)) return Prefab(path, name).GetComponent(type);
 			return Placeholders.BlankAsset(type, name);
 		}
 	}

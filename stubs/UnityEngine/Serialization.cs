@@ -95,7 +95,6 @@ namespace UnityEngine
 			}
 			foreach (GameObject go in all)
 				foreach (Component c in go.m_Components) if (c is MonoBehaviour mb) PlayerLoop.Adopt(mb);
-			if (root.m_IsPlaceholder) Placeholders.Instantiated(root);
 			bool wanted = root.m_ActiveSelf;
 			root.m_ActiveSelf = false;
 			PlayerLoop.ChangeActivation(root, () => root.m_ActiveSelf = wanted);
@@ -205,53 +204,13 @@ namespace UnityEngine
 			return g;
 		}
 
-		// a blank prefab answers GetComponent<T>() by adding a blank T, if a saved prefab can hold a T
+		// a blank prefab answers GetComponent<T>() by adding a blank T of the engine or a plug-in, as a saved prefab holds its
+		// parts; it holds none of the game's scripts but those that the host's prefab content gives it (Host.AddPrefab)
 		internal static Component AddBlank(GameObject g, Type type)
 		{
-			if (type.IsAbstract && OfGame(type)) type = Concrete(g, type);
 			if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
-			if (!Held(type)) return null;
-			if (OfGame(type)) s_Unanswered.Remove(g);
+			if (OfGame(type) || !Held(type)) return null;
 			return g.AddComponent(type);
-		}
-
-		// the stand-in's way of giving a blank prefab its scene manager. In Unity the scene's prefab holds its manager, whose
-		// Awake registers it; the game instantiates the prefab and, in the same frame, asks EL_Singleton<T>.GetInstance().
-		// Here, when FindObjectOfType finds no live T of the game's scripts, the blank prefab instance made most recently in
-		// this frame that has answered no lookup yet answers it by adding a blank T. Having answered (this, or a GetComponent
-		// that added one of the game's scripts), it answers no other type.
-		static readonly List<GameObject> s_Unanswered = new List<GameObject>();
-		static int s_UnansweredFrame = -1;
-
-		internal static void Instantiated(GameObject g)
-		{
-			foreach (Component c in g.m_Components) if (OfGame(c.GetType())) return;
-			if (s_UnansweredFrame != Time.frameCount) { s_Unanswered.Clear(); s_UnansweredFrame = Time.frameCount; }
-			s_Unanswered.Add(g);
-		}
-
-		internal static Object SceneManager(Type type)
-		{
-			if (s_UnansweredFrame != Time.frameCount || !typeof(MonoBehaviour).IsAssignableFrom(type) || type.IsAbstract || !OfGame(type)) return null;
-			while (s_Unanswered.Count > 0)
-			{
-				GameObject g = s_Unanswered[s_Unanswered.Count - 1];
-				s_Unanswered.RemoveAt(s_Unanswered.Count - 1);
-				if (Object.IsAlive(g)) return g.AddComponent(type);
-			}
-			return null;
-		}
-
-		// a saved prefab that holds one of the game's abstract classes holds a concrete one: the one named like the prefab,
-		// else the only one there is
-		static Type Concrete(GameObject g, Type type)
-		{
-			string name = g.name.Replace("(Clone)", "").Trim();
-			List<Type> found = new List<Type>();
-			foreach (Type t in type.Assembly.GetTypes())
-				if (!t.IsAbstract && !t.IsGenericTypeDefinition && type.IsAssignableFrom(t)) found.Add(t);
-			foreach (Type t in found) if (t.Name == name) return t;
-			return found.Count == 1 ? found[0] : null;
 		}
 
 		static bool OfGame(Type type) { return type.Assembly.GetName().Name == "Assembly-CSharp"; }
@@ -337,6 +296,7 @@ namespace UnityEngine
 			if (owner == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) return null;
 			// a reference of no particular type is most often a prefab
 			if (type == typeof(Object)) return Placeholders.BlankPrefab(name);
+			if (OfGame(type) && typeof(Component).IsAssignableFrom(type)) return null;
 			if (type == typeof(GameObject) || type == typeof(Transform))
 			{
 				GameObject child = Child(name, owner);
@@ -351,7 +311,7 @@ namespace UnityEngine
 			return BlankAsset(type, name);
 		}
 
-		static GameObject Child(string name, GameObject owner)
+		internal static GameObject Child(string name, GameObject owner)
 		{
 			GameObject child = new GameObject(name, owner.m_IsAsset);
 			child.m_IsPlaceholder = true;

@@ -196,10 +196,17 @@ public partial class GameManager : EL_Singleton<GameManager>
 				CurrentState = State.IDLE;
 				DestroyScene( currentScene );
 				currentScene = nextScene;
-				InvokeScene( nextScene );
+				StartCoroutine( InvokeSceneNextFrame( nextScene ) );
 			}
 			break;
 		}
+	}
+
+	// 破棄したシーンはフレームの終わりに消えるので、次のシーン(同じシーンでも)は次のフレームで呼び出します.
+	private IEnumerator InvokeSceneNextFrame( SceneState scene )
+	{
+		yield return null;
+		InvokeScene( scene );
 	}
 
 	/// <summary>

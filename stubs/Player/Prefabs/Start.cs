@@ -1,0 +1,57 @@
+// Stands in for the host: what the prefabs of the start hold that the code reads (see Content.cs): the sound objects,
+// the download progress, the dialog, the title, the login bonus, the notice, the world map with its top and bottom
+// menus.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static partial class PrefabContent
+{
+	static void AddStart()
+	{
+		Host.AddPrefab("Prefabs/Sound/SoundObject", prefab => prefab.AddComponent<SoundObject>());
+		Host.AddPrefab("Prefabs/Sound/SE", prefab => prefab.AddComponent<OneShotSE>());
+		Host.AddPrefab("Prefabs/System/DownloadProgress", prefab => prefab.AddComponent<DownloadProgresss>());
+
+		Host.AddPrefab("Prefabs/System/Dialog", prefab =>
+		{
+			Dialog dialog = prefab.AddComponent<Dialog>();
+			Button(dialog, "buttonYes", "Yes", "OnYesButtonPressed");
+			Button(dialog, "buttonNo", "No", "OnNoButtonPressed");
+			Button(dialog, "buttonOK", "OK", "OnOKButtonPressed");
+			GameObject noHeader = Get<GameObject>(dialog, "window_no_header");
+			Button(dialog, "buttonYes_no_header", "Yes", "OnYesButtonPressed", 0, noHeader);
+			Button(dialog, "buttonNo_no_header", "No", "OnNoButtonPressed", 0, noHeader);
+			Button(dialog, "buttonOK_no_header", "OK", "OnOKButtonPressed", 0, noHeader);
+			GameObject multicol = Get<GameObject>(dialog, "m_Window_multicol");
+			Button(dialog, "m_ButtonYes_multicol", "Yes", "OnYesButtonPressed", 0, multicol);
+			Button(dialog, "m_ButtonNo_multicol", "No", "OnNoButtonPressed", 0, multicol);
+			Button(dialog, "m_ButtonOK_multicol", "OK", "OnOKButtonPressed", 0, multicol);
+			Button(dialog, "m_closeButton", "Close", "OnCloseButtonPressed");
+			Button(dialog, "m_closeButton_multicol", "Close", "OnCloseButtonPressed", 0, multicol);
+			Button(dialog, "m_closeButton_no_header", "Close", "OnCloseButtonPressed", 0, noHeader);
+			Button(dialog, "m_escapeButton", "Escape", "OnEscapeButtonPressed");
+		});
+
+		Host.AddPrefab("Prefabs/Title/TitleMain", prefab =>
+		{
+			TitleManager title = prefab.AddComponent<TitleManager>();
+			Button(title, "m_ButtonNext", "Start", "OnButtonPressed");
+			Button(title, "m_ButtonKishuhen", "PhoneChange", "OnPhoneChangeButton");
+			Button(title, "m_ButtonQuit", "Quit", "OnPressedQuit");
+		});
+		Host.AddPrefab("Prefabs/LoginBonus/LoginBonusCtrl", prefab => Button(prefab.AddComponent<LoginBonusCtrl>(), "m_screenButton", "Screen", "OnButtonPress"));
+		Host.AddPrefab("Prefabs/System/Notification", prefab => Button(prefab.AddComponent<NotificationManager>(), "obj_button", "Close", "OnPressedClose"));
+
+		Host.AddPrefab("Prefabs/World/World", prefab => prefab.AddComponent<WorldManager>());
+		Host.AddPrefab("Prefabs/World/WorldMenu", prefab => Button(prefab.AddComponent<WorldMenu>(), "m_loginQuizButton", "LoginQuiz", "OnPressedLoginQuiz"));
+		Host.AddPrefab("Prefabs/World/WorldArea", prefab => Button(prefab.AddComponent<WorldArea>(), "button_icon", "Area", "OnPressedButton"));
+		Host.AddPrefab("Prefabs/World/WorldUIIconMoveController", prefab => prefab.AddComponent<WorldUIIconMoveController>());
+		Host.AddPrefab("Prefabs/TopMenu/TopMenu", prefab => prefab.AddComponent<TopMenuManager>().Menu.AddComponent<EX2D_Button>());
+		Host.AddPrefab("Prefabs/BottomMenu/BottomMenu", prefab =>
+		{
+			BottomMenuManager menu = prefab.AddComponent<BottomMenuManager>();
+			menu.Button = new[] { "Quest", "Tournament", "Card", "Gacha", "Raid", "Shop" }.Select(name => Button(prefab, name, prefab, "OnMenuPressed").gameObject).ToArray();
+		});
+	}
+}
