@@ -46,6 +46,10 @@ namespace GameServer
 		// The client version used for a request that sends no `ver` field (until one has been seen).
 		public string ClientVersion = "1.0.0";
 		public TextWriter Log = Console.Out;
+		// Where the answers send the client for its raid and co-op rooms, as the real server names its node server: the
+		// WebSocket relay stand-in on this machine. The data writes "{relay.host}" and "{relay.port}" for it.
+		public string RelayHost = "127.0.0.1";
+		public int RelayPort = 8081;
 
 		private readonly List<Request> requests = new List<Request>();
 		private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
@@ -196,6 +200,7 @@ namespace GameServer
 				return;
 			}
 
+			json = json.Replace("{relay.host}", RelayHost).Replace("{relay.port}", RelayPort.ToString());
 			JsonNode node = JsonNode.Parse(json);
 			if (node is JsonObject obj && !obj.ContainsKey("Version"))
 			{
