@@ -1,13 +1,14 @@
 // Stands in for the host: what Unity's player does for this game around its scripts. It makes the first scene's
 // object (SplashScreen), tells the engine stand-in what the scene "Main" holds and what the prefabs hold (Prefabs/),
 // points the game's HOST and IMGHOST at the game-server stand-in (a setting: --host URL, else the stand-in is started
-// here on 127.0.0.1 with its default data), runs the player loop and takes the player's taps: on the way it taps the
+// here on 127.0.0.1 with its default data, and with it the WebSocket relay stand-in that its answers name for raid and
+// co-op rooms, on --relay-port), runs the player loop and takes the player's taps: on the way it taps the
 // title and closes the notice after the login bonus, then presses each --tap button in turn once it is on screen (and
 // types each --type text into the next keyboard that the game opens). It stops when the world map is shown (without
 // taps) or when its taps are done and the screen has settled, or after --seconds, and prints each scene change, each
 // API path that the game calls and each tap.
 //
-// Usage: Player [--host URL] [--data FOLDER] [--port N] [--seconds N] [--quiet] [--tap NAME] [--type TEXT] ...
+// Usage: Player [--host URL] [--data FOLDER] [--port N] [--relay-port N] [--seconds N] [--quiet] [--tap NAME] [--type TEXT] ...
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -207,7 +208,7 @@ public static class Player
 	public static int Main(string[] args)
 	{
 		string host = null, data = null;
-		int port = 8080;
+		int port = 8080, relayPort = 8081;
 		float seconds = 120f;
 		bool quiet = false;
 		List<KeyValuePair<bool, string>> steps = new List<KeyValuePair<bool, string>>();
@@ -216,6 +217,7 @@ public static class Player
 			if (args[i] == "--host") host = args[++i];
 			else if (args[i] == "--data") data = args[++i];
 			else if (args[i] == "--port") port = int.Parse(args[++i]);
+			else if (args[i] == "--relay-port") relayPort = int.Parse(args[++i]);
 			else if (args[i] == "--seconds") seconds = float.Parse(args[++i]);
 			else if (args[i] == "--quiet") quiet = true;
 			else if (args[i] == "--tap") steps.Add(new KeyValuePair<bool, string>(false, args[++i]));
@@ -223,9 +225,11 @@ public static class Player
 		}
 
 		GameServer.GameServer server = null;
+		RaidRelay.Relay relay = null;
 		if (host == null)
 		{
-			server = new GameServer.GameServer(data, port).Start();
+			relay = new RaidRelay.Relay(relayPort).Start();
+			server = new GameServer.GameServer(data, port) { RelayPort = relay.Port }.Start();
 			host = server.BaseUrl;
 		}
 
@@ -255,6 +259,7 @@ public static class Player
 		if (reached) Console.WriteLine(steps.Count == 0 ? "[player] the world map is shown" : "[player] taps done, scene " + shown);
 		else Console.WriteLine("[player] stopped after " + seconds + " s" + (NextStep != null ? ", waiting for " + NextStep : ""));
 		if (server != null) server.Stop();
+		if (relay != null) relay.Stop();
 		return reached ? 0 : 1;
 	}
 }
