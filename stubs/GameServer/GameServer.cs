@@ -5,6 +5,7 @@
 // are the files (or a test's overrides), with their result codes as they hold them.
 //
 // Data folder layout (for a request to /a/b?x=1):
+//   version.txt    the server's version, put into each answer that names none (the client checks it)
 //   a/b@x=1.json   the answer to that path and query
 //   a/b.json       the answer to that path
 //   a/b            a file named as the path itself is sent unchanged (images, the plain splash answer)
@@ -45,6 +46,8 @@ namespace GameServer
 
 		// The client version used for a request that sends no `ver` field (until one has been seen).
 		public string ClientVersion = "1.0.0";
+		// The server's version (the data folder's version.txt), put into each answer that names none.
+		public string ServerVersion;
 		public TextWriter Log = Console.Out;
 
 		private readonly List<Request> requests = new List<Request>();
@@ -61,6 +64,8 @@ namespace GameServer
 			DataFolder = dataFolder ?? DefaultDataFolder;
 			Port = port;
 			keys.Add(Protocol.DEFAULT_KEY);
+			string versionFile = Path.Combine(DataFolder, "version.txt");
+			if (File.Exists(versionFile)) ServerVersion = File.ReadAllText(versionFile).Trim();
 			// Keys that the answers hand out (nHash) are the keys the client encrypts with afterwards.
 			if (Directory.Exists(DataFolder))
 			{
@@ -197,9 +202,9 @@ namespace GameServer
 			}
 
 			JsonNode node = JsonNode.Parse(json);
-			if (node is JsonObject obj && !obj.ContainsKey("Version"))
+			if (node is JsonObject obj && !obj.ContainsKey("Version") && ServerVersion != null)
 			{
-				obj["Version"] = version;
+				obj["Version"] = ServerVersion;
 			}
 			string text = node.ToJsonString(new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
 			byte[] encoded = Protocol.EncodeAnswer(Protocol.VersionNumber(version), key, text);

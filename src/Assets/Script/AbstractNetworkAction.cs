@@ -377,7 +377,7 @@ public abstract class AbstractNetworkAction
 
     public static string MOVHOST
     {
-        get { return ImageHostURL[0] + "/mov/"; }
+        get { return IMGHOST + "/mov/"; }
     }
 
     public static string DOMAIN
