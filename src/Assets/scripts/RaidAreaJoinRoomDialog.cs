@@ -46,7 +46,7 @@ public class RaidAreaJoinRoomDialog : MonoBehaviour, RaidAreaUIInterface {
 		m_Deck.gameObject.SetActive(false);
 		EL_Singleton<GameManager>.GetInstance().LoadAllUserDeckSmallTextures(() => {
 			m_Deck.gameObject.SetActive(true);
-			m_Deck.InitDeck(null, m_questData, null);
+			m_Deck.InitDeck(() => { }, m_questData, null);
 		});
 	}
 

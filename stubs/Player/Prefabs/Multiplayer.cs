@@ -1,9 +1,101 @@
-// Stands in for the host: what the prefabs of raids, 2-player co-op, PvN and the tournament (part 7) hold that the code reads (see Content.cs).
+// Stands in for the host: what the prefabs of raids, 2-player co-op, PvN and the tournament (part 7) hold that the
+// code reads (see Content.cs): the raid area (its asset bundle, the portal, the boss's level list, the deck selector,
+// the room), the raid manager and its socket.
 using UnityEngine;
+using UnityEngine.StandIn;
 
 public static partial class PrefabContent
 {
 	static void AddMultiplayer()
 	{
+		// the raid area's asset bundle (RaidAreaData.areaAssetName "raid_area"): the background, the icons' roots and the
+		// icon that RaidArea copies for each boss and for joining a room
+		Host.AddPrefab("abg_raid_area", prefab =>
+		{
+			GameObject anim = Child(prefab, "ANIM_ROOT");
+			Child(anim, "BG").AddComponent<MeshRenderer>();
+			Child(Child(anim, "ICON_ROOT"), "Icon");
+			Child(anim, "AreaCloud");
+		});
+		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaPortal", prefab => prefab.AddComponent<RaidAreaPortal>());
+
+		// a boss's levels: the list and a button for each level
+		Host.AddPrefab("Prefabs/Area/Raid/RaidQuestLevelList", prefab =>
+		{
+			RaidAreaLevelList list = prefab.AddComponent<RaidAreaLevelList>();
+			RaidScrollList scroll = Holds<RaidScrollList>(list, "m_RaidScrollList");
+			Holds<TouchCollision>(scroll, "m_touchCollision");
+			Holds<ScrollBarCtrl>(scroll, "m_scrollBar");
+			Button(list, "m_RaidLevelSwitchButton", "SubMission", "OnPressSwitchButton");
+			Button(list, "m_BackBotton", "Back", "OnClickBack");
+		});
+		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaLevelButtonNew", prefab => Button(prefab.AddComponent<RaidAreaLevelButtonNew>(), "m_Button", "Level", "OnClick"));
+
+		// the deck to go with: the selector and its dialog (the deck, yes and no)
+		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaDeckSelector", prefab => prefab.AddComponent<RaidAreaDeckSelector>());
+		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaJoinRoomDialog", prefab =>
+		{
+			RaidAreaJoinRoomDialog dialog = prefab.AddComponent<RaidAreaJoinRoomDialog>();
+			DeckSelector deck = Holds<DeckSelector>(dialog, "m_Deck");
+			Child(deck.gameObject, "DeckCollision");
+			Holds<DeckHolder>(deck, "mainHolder");
+			Holds<DeckHolder>(deck, "subHolder");
+			Holds<RaidAreaSpeedModeButton>(dialog, "m_speedModeButton");
+			Button(dialog, "m_yesButton", "Yes", "OnPressedYes");
+			Button(dialog, "m_noButton", "No", "OnPressedNo");
+		});
+
+		// the room: its members, back, the battle's start and making the room public; the raid manager and its socket
+		Host.AddPrefab("Prefabs/Area/Raid/RaidRoom", prefab =>
+		{
+			RaidRoom room = prefab.AddComponent<RaidRoom>();
+			Get<GameObject>(room, "m_OriginMemberListItem").AddComponent<RaidMemberListItem>();
+			Button(room, "m_BackButton", "Back", "OnBackButton");
+			// shown by the room when its members are in
+			Button(room, "m_BattleStartButton", "BattleStart", "OnStartButton").gameObject.SetActive(false);
+			Button(room, "m_PublicButton", "Public", "OnPressedEnableAsPublicRoom").gameObject.SetActive(false);
+			Get<SysFontText>(room, "m_WaitLabel").transform.parent = Child(prefab, "WaitFrame").transform;
+			Holds<RaidShoutCtrl>(room, "m_ShoutCtrl");
+			Holds<GuildEventRankCtrl>(room, "m_FriendRoomKeyCtrl");
+			Set(room, "m_CellBackgroundList", Sprites(prefab, "Cell", 5));
+			Set(room, "m_PlayerNumberIcons", Sprites(prefab, "PlayerNumber", 5));
+			Set(room, "m_WaitTextLavel", Fonts(prefab, "Wait", 5));
+			Set(room, "m_DeckSelectTextLavel", Fonts(prefab, "DeckSelect", 5));
+		});
+		Host.AddPrefab("Prefabs/System/LoadingText", prefab => prefab.AddComponent<NowLoadingText>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidEmoCtrl_New", prefab =>
+		{
+			RaidEmoCtrl emo = prefab.AddComponent<RaidEmoCtrl>();
+			Button(emo, "m_btn", "Shout", "OnButtonPressed");
+			Button(emo, "m_switchBtn", "ShoutSwitch", "OnSwitchButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidManager", prefab => prefab.AddComponent<RaidManager>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidWebSocket", prefab => prefab.AddComponent<RaidWebSocket>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/ReconnectManager", prefab => prefab.AddComponent<RaidReconnectManager>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidPreLoad", prefab => prefab.AddComponent<RaidPreLoad>());
+	}
+
+	// Sprites of a list that the code indexes (one for each member of a room), as children named with their index.
+	static exSprite[] Sprites(GameObject parent, string name, int count)
+	{
+		exSprite[] sprites = new exSprite[count];
+		for (int i = 0; i < count; i++) sprites[i] = Child(parent, name + i).AddComponent<exSprite>();
+		return sprites;
+	}
+
+	// Texts of a list that the code indexes, as children named with their index.
+	static exSpriteFont[] Fonts(GameObject parent, string name, int count)
+	{
+		exSpriteFont[] fonts = new exSpriteFont[count];
+		for (int i = 0; i < count; i++) fonts[i] = Child(parent, name + i).AddComponent<exSpriteFont>();
+		return fonts;
+	}
+
+	// A game script that a script's field holds, on a child named as the field.
+	static T Holds<T>(Component script, string field) where T : Component
+	{
+		T part = Child(script.gameObject, field).AddComponent<T>();
+		Set(script, field, part);
+		return part;
 	}
 }
