@@ -9,6 +9,9 @@
 //   a/b@x=1.json   the answer to that path and query
 //   a/b.json       the answer to that path
 //   a/b            a file named as the path itself is sent unchanged (images, the plain splash answer)
+//   accounts/T/a/b.json, accounts/T/a/b@x=1.json
+//                  the answer to the device whose guest token (form field `t`) is T, where it is not the others'
+//                  (a second player on the same server: its own user)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -196,7 +199,9 @@ namespace GameServer
 				Send(response, request, raw, null);
 				return;
 			}
-			string json = FindJson(full, request.Path, request.Query);
+			string account;
+			request.Form.TryGetValue("t", out account);
+			string json = FindJson(full, request.Path, request.Query, account);
 			if (json == null)
 			{
 				request.Status = 404;
@@ -240,13 +245,19 @@ namespace GameServer
 			return file != null && File.Exists(file) ? File.ReadAllBytes(file) : null;
 		}
 
-		private string FindJson(string full, string path, string query)
+		private string FindJson(string full, string path, string query, string account)
 		{
 			lock (gate)
 			{
 				string json;
 				if (answers.TryGetValue(full, out json) || answers.TryGetValue(path, out json)) return json;
 			}
+			string own = account != null ? FindFile("accounts/" + account + path, query) : null;
+			return own ?? FindFile(path, query);
+		}
+
+		private string FindFile(string path, string query)
+		{
 			string file = DataFile(path);
 			if (file == null) return null;
 			if (query.Length > 0 && File.Exists(file + "@" + query + ".json")) return File.ReadAllText(file + "@" + query + ".json");
