@@ -8,10 +8,12 @@
 // taps) or when its taps are done and the screen has settled, or after --seconds, and prints each scene change, each
 // API path that the game calls and each tap.
 //
-// Usage: Player [--host URL] [--data FOLDER] [--port N] [--relay-port N] [--seconds N] [--quiet] [--tap NAME] [--type TEXT] ...
+// Usage: Player [--host URL] [--data FOLDER] [--port N] [--relay-port N] [--account NAME] [--seconds N] [--quiet] [--tap NAME] [--type TEXT] ...
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -26,7 +28,7 @@ public static class Player
 	/// <summary>
 	/// Boots the game as Unity's player does: the scene table, the settings and the first scene's object.
 	/// </summary>
-	public static void Boot(string host, string persistentDataPath)
+	public static void Boot(string host, string persistentDataPath, string account = null)
 	{
 		Host.Reset();
 		Host.PersistentDataPath = Path.Combine(persistentDataPath, "persistent");
@@ -41,9 +43,13 @@ public static class Player
 		s_Typing = false;
 		Host.BeforeUpdate -= PressSteps;
 		Host.BeforeUpdate += PressSteps;
+		s_Clock = null;
+		Host.BeforeUpdate -= KeepPace;
+		Host.BeforeUpdate += KeepPace;
 
-		// a device that has registered before keeps its guest token
-		if (!PlayerPrefs.HasKey(AbstractNetworkAction.GUESTUSERTOKEN))
+		// a device that has registered before keeps its guest token; --account is another device's (a second player)
+		if (account != null) PlayerPrefs.SetString(AbstractNetworkAction.GUESTUSERTOKEN, account);
+		else if (!PlayerPrefs.HasKey(AbstractNetworkAction.GUESTUSERTOKEN))
 		{
 			PlayerPrefs.SetString(AbstractNetworkAction.GUESTUSERTOKEN, "player");
 		}
@@ -210,13 +216,25 @@ public static class Player
 	static float s_SeenAt;
 	const float ReadSeconds = 1f;
 
+	// The relay's packets come in real time: while one of the game's sockets (a raid or co-op room's) is live, a frame
+	// goes no faster than the clock, so that the other members' packets arrive within the seconds that the game waits.
+	static void KeepPace()
+	{
+		if (UnityEngine.Object.FindObjectOfType<QuizWebSocketBase>() == null) { s_Clock = null; return; }
+		if (s_Clock == null) { s_Clock = Stopwatch.StartNew(); s_ClockStart = Time.realtimeSinceStartup; }
+		double ahead = Time.realtimeSinceStartup - s_ClockStart - s_Clock.Elapsed.TotalSeconds;
+		if (ahead > 0) Thread.Sleep((int)(ahead * 1000));
+	}
+	static Stopwatch s_Clock;
+	static float s_ClockStart;
+
 	// the title's start button and the notice's close button (Prefabs/Start.cs)
 	public const string TitleStart = "TitleMain(Clone)/Start";
 	public const string NoticeClose = "Notification(Clone)/Close";
 
 	public static int Main(string[] args)
 	{
-		string host = null, data = null;
+		string host = null, data = null, account = null;
 		int port = 8080, relayPort = 8081;
 		float seconds = 120f;
 		bool quiet = false;
@@ -227,6 +245,7 @@ public static class Player
 			else if (args[i] == "--data") data = args[++i];
 			else if (args[i] == "--port") port = int.Parse(args[++i]);
 			else if (args[i] == "--relay-port") relayPort = int.Parse(args[++i]);
+			else if (args[i] == "--account") account = args[++i];
 			else if (args[i] == "--seconds") seconds = float.Parse(args[++i]);
 			else if (args[i] == "--quiet") quiet = true;
 			else if (args[i] == "--tap") steps.Add(new KeyValuePair<bool, string>(false, args[++i]));
@@ -248,7 +267,7 @@ public static class Player
 		Host.SceneLoaded += name => { Console.WriteLine("[scene] " + name); lastChange = Time.time; };
 		Host.Requested += url => { Console.WriteLine("[api] " + new Uri(url).AbsolutePath); lastChange = Time.time; };
 		// the device's storage: one for each port, so that players on one machine keep their own
-		Boot(host, Path.Combine(Path.GetTempPath(), "player", port.ToString()));
+		Boot(host, Path.Combine(Path.GetTempPath(), "player", port.ToString()), account);
 		foreach (KeyValuePair<bool, string> step in steps) s_Steps.Enqueue(step);
 
 		GameManager.SceneState shown = GameManager.SceneState.NONE;
