@@ -2,9 +2,7 @@
 // map through the Player's taps against the server stand-in's default data and the WebSocket relay stand-in. The
 // room's other member is a second set of the game's own socket classes on the same relay.
 using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -25,21 +23,6 @@ public class MultiplayerTests
 	static RaidRelay.Relay StartRelay()
 	{
 		return new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
-	}
-
-	// The relay's packets arrive in real time: the frames go no faster than real time while they are awaited, until
-	// done() holds or the seconds pass.
-	static bool RunInRealTime(GameHost game, Func<bool> done, float seconds)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		float start = Time.time;
-		return game.RunUntil(() =>
-		{
-			if (done()) return true;
-			double ahead = Time.time - start - watch.Elapsed.TotalSeconds;
-			if (ahead > 0) Thread.Sleep((int)(ahead * 1000) + 1);
-			return false;
-		}, seconds);
 	}
 
 	// The other member of the raid room 7 (room DB 3) that the default data's new room names: the game's own socket.
@@ -70,16 +53,80 @@ public class MultiplayerTests
 				Assert.True(game.Tap("Icon(Clone)#1"), "the boss's icon was not on screen");
 				Assert.True(game.Tap("Level"));
 				Assert.True(game.Tap("Yes"));
-				Assert.True(RunInRealTime(game, () => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
-				Assert.Contains("\"dif\":\"1\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/createroom").Data);
+				Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
+				Assert.Contains("\"qdi\":\"9001\",\"dif\":\"1\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/createroom").Data);
 
 				RaidWebSocket member = RaidMember(relay, 2002, 200);
 				member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
-				Assert.True(RunInRealTime(game, () => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f), "the member's login did not arrive");
+				Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f), "the member's login did not arrive");
 				Assert.True(game.Tap("BattleStart", 40f), "the leader's start was not offered");
 				Assert.True(game.Tap("Yes"));
-				Assert.True(RunInRealTime(game, () => EL_Singleton<RaidManager>.I.isAllReadyToBattle(), 10f), "the member's ready did not arrive");
+				Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.isAllReadyToBattle(), 10f), "the member's ready did not arrive");
 				Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/start");
+			}
+		}
+		finally
+		{
+			relay.Stop();
+		}
+	}
+
+	// A raid room joined from the list of open rooms: the game enters the leader's room at the server, registers at the
+	// relay with the member id that the answer gives, and its ready reaches the leader when the leader closes the room.
+	[Fact]
+	public void RaidRoomJoinedFromTheListAnswersTheLeadersReady()
+	{
+		RaidRelay.Relay relay = StartRelay();
+		try
+		{
+			// the room as the server sees it: the leader (member 1001, another user) and this game (member 2002)
+			string room = "{\"result\":1,\"rmbs\":0,\"rml\":["
+				+ "{\"mi\":1001,\"ert\":100,\"ers\":1,\"data\":{\"status\":{\"userId\":2002,\"level\":12,\"name\":\"Partner\"},\"card\":{\"id\":9,\"smallImg\":\"card_9_0\"}}},"
+				+ "{\"mi\":2002,\"ert\":200,\"ers\":1,\"data\":{\"status\":{\"userId\":1001,\"level\":10,\"name\":\"Player\"},\"card\":{\"id\":1,\"smallImg\":\"card_9_0\"}}}]}";
+			using (GameHost game = StartAtWorld(relay, server => server.SetAnswer("/coopraidv2battle/roominfo", room)))
+			{
+				RaidWebSocket leader = RaidMember(relay, 1001, 100);
+				long ready = 0;
+				leader.OnMemberReady = common => ready = common.fromID;
+				Assert.True(game.Tap("Raid"));
+				Assert.True(game.Tap("Icon(Clone)"), "the room icon was not on screen");
+				Assert.True(game.Tap("Public"));
+				Assert.True(game.Tap("Room"), "the open room was not listed");
+				Assert.True(game.Tap("Yes"));
+				Assert.True(game.RunUntil(() => leader.IsIncludeMemberList(2002) && game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roominfo"), 10f), "the game did not come into the leader's room");
+				Assert.Contains("\"ri\":\"7\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/enterroom").Data);
+
+				RaidRoomInfoData info = new RaidRoomInfoData();
+				leader.SendRoomReady(info);
+				Assert.True(game.RunUntil(() => ready == 2002, 10f), "the game's ready did not reach the leader");
+			}
+		}
+		finally
+		{
+			relay.Stop();
+		}
+	}
+
+	// A room that is full when the game asks to enter it: the server refuses, the game says so and goes back to the
+	// raid area without meeting the room at the relay.
+	[Fact]
+	public void FullRaidRoomIsRefused()
+	{
+		RaidRelay.Relay relay = StartRelay();
+		try
+		{
+			using (GameHost game = StartAtWorld(relay, server => server.SetAnswer("/coopraidv2battle/enterroom", "{\"result\":-1,\"resultu\":-14040104}")))
+			{
+				Assert.True(game.Tap("Raid"));
+				Assert.True(game.Tap("Icon(Clone)"));
+				Assert.True(game.Tap("Public"));
+				Assert.True(game.Tap("Room"));
+				Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 10f), "the refusal was not shown");
+				Assert.True(game.Tap("OK"));
+				RaidAreaManager area = UnityEngine.Object.FindObjectOfType<RaidAreaManager>();
+				Assert.True(game.RunUntil(() => area.GetCurrentStateType() == typeof(RaidAreaStart), 10f), "the game did not go back to the raid area");
+				Assert.Null(EL_Singleton<RaidAreaDataHolder>.I.RoomData);
+				Assert.Empty(relay.Members("3/7"));
 			}
 		}
 		finally

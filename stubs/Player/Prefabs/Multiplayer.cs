@@ -31,6 +31,35 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaLevelButtonNew", prefab => Button(prefab.AddComponent<RaidAreaLevelButtonNew>(), "m_Button", "Level", "OnClick"));
 
+		// joining a room: with friends (a pass code) or with everybody (the list of open rooms)
+		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaRoomSelector", prefab => prefab.AddComponent<RaidAreaRoomSelector>());
+		Host.AddPrefab("Prefabs/Area/Raid/SelectFriendOrPublic", prefab =>
+		{
+			RaidAreaPlaySelector selector = prefab.AddComponent<RaidAreaPlaySelector>();
+			Button(selector, "m_FriendButton", "Friend", "OnClickFriendButton");
+			Button(selector, "m_PublicButton", "Public", "OnClickPublicButton");
+			Button(selector, "m_CloseButton", "Close", "OnClickCloseButton");
+		});
+		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaRoomList", prefab =>
+		{
+			RaidAreaRoomList list = prefab.AddComponent<RaidAreaRoomList>();
+			RoomListManager manager = Holds<RoomListManager>(list, "roomListManager");
+			RoomList rooms = Child(manager.gameObject, "roomList").AddComponent<RoomList>();
+			manager.roomList = rooms;
+			Holds<ScrollBarCtrl>(rooms, "m_scrollBarRoot");
+			Set(rooms, "listItemPrefab", Resources.Load<RaidRoomListItem>("Prefabs/Area/Raid/RaidRoomListItem"));
+			Button(list, "m_backButton", "Back", "OnBackButton");
+			Button(list, "m_updateButton", "Update", "OnUpdateButton");
+			Button(list, "m_filterButton", "Filter", "OnClickFilterButton");
+			Button(list, "m_RaidLevelSwitchButton", "SubMission", "OnPressSwitchButton");
+		});
+		Host.AddPrefab("Prefabs/Area/Raid/RaidRoomListItem", prefab =>
+		{
+			RaidRoomListItem item = prefab.AddComponent<RaidRoomListItem>();
+			Button(prefab, "Room", prefab, "OnPressed");
+			Button(Get<GameObject>(item, "m_leaderCard"), "Card", prefab, "OnPressedCard");
+		});
+
 		// the deck to go with: the selector and its dialog (the deck, yes and no)
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaDeckSelector", prefab => prefab.AddComponent<RaidAreaDeckSelector>());
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaJoinRoomDialog", prefab =>

@@ -18,7 +18,7 @@ public class RaidAreaWaitLeaderReady : AreaState
     {
         if (EL_Singleton<RaidManager>.I.IsInitSelectList())
         {
-            return typeof(RaidAreaCheckRegister);
+            return typeof(RaidAreaSetBattleData);
         }
 
         return this.GetType();

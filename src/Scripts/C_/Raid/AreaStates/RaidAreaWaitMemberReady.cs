@@ -43,7 +43,7 @@ public class RaidAreaWaitMemberReady : AreaState
     {
         if (EL_Singleton<RaidManager>.I.isAllReadyToBattle())
         {
-            return typeof(RaidAreaCheckRegister);
+            return typeof(RaidAreaSetBattleData);
         }
 
         return this.GetType();
