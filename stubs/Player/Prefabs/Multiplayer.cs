@@ -1,6 +1,6 @@
 // Stands in for the host: what the prefabs of raids, 2-player co-op, PvN and the tournament (part 7) hold that the
 // code reads (see Content.cs): the raid area (its asset bundle, the portal, the boss's level list, the deck selector,
-// the room), the raid manager and its socket.
+// the room, the open rooms to join), the raid manager, its socket and the battle's watchers.
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -102,6 +102,10 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidWebSocket", prefab => prefab.AddComponent<RaidWebSocket>());
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/ReconnectManager", prefab => prefab.AddComponent<RaidReconnectManager>());
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidPreLoad", prefab => prefab.AddComponent<RaidPreLoad>());
+
+		// the battle's watchers of the members and of the connection
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidMemberWatcher", prefab => prefab.AddComponent<RaidMemberWatcher>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidStatusWatcher", prefab => prefab.AddComponent<RaidStatusWatcher>());
 	}
 
 	// Sprites of a list that the code indexes (one for each member of a room), as children named with their index.
