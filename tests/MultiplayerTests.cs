@@ -63,6 +63,11 @@ public class MultiplayerTests
 				Assert.True(game.Tap("Yes"));
 				Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.isAllReadyToBattle(), 10f), "the member's ready did not arrive");
 				Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/start");
+
+				// the battle: the room's step data for the chosen deck, then the quest
+				Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
+				Assert.Contains("\"deck\":\"1\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/getstepdeck").Data);
+				Assert.Equal(new[] { 1, 2 }, EL_Singleton<RaidManager>.I.MemberDataList.Select(m => m.playerNo));
 			}
 		}
 		finally
@@ -99,6 +104,12 @@ public class MultiplayerTests
 				RaidRoomInfoData info = new RaidRoomInfoData();
 				leader.SendRoomReady(info);
 				Assert.True(game.RunUntil(() => ready == 2002, 10f), "the game's ready did not reach the leader");
+
+				// the leader's order of the genre choice: the member goes on to the battle
+				leader.SendInit(new System.Collections.Generic.List<RaidInitData.Selector> {
+					new RaidInitData.Selector { memberID = 1001, turnNo = 0 }, new RaidInitData.Selector { memberID = 2002, turnNo = 1 } });
+				Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
+				Assert.Equal(1, EL_Singleton<RaidManager>.I.MemberDataList.Single(m => m.memberID == 2002).turnNo);
 			}
 		}
 		finally
