@@ -8,21 +8,27 @@ using Xunit;
 
 public class MultiplayerTests
 {
-	// Boots the program to the world map with the relay that the server's answers name.
-	static GameHost StartAtWorld(RaidRelay.Relay relay, Action<GameServer.GameServer> answers = null)
+	// Boots the program to the world map with the relay stand-in that the server's answers name, plays the test's part,
+	// and stops the relay.
+	static void Play(Action<GameHost, RaidRelay.Relay> play, Action<GameServer.GameServer> answers = null)
 	{
-		GameHost game = new GameHost(server =>
+		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
+		try
 		{
-			server.RelayPort = relay.Port;
-			if (answers != null) answers(server);
-		});
-		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
-		return game;
-	}
-
-	static RaidRelay.Relay StartRelay()
-	{
-		return new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
+			using (GameHost game = new GameHost(server =>
+			{
+				server.RelayPort = relay.Port;
+				if (answers != null) answers(server);
+			}))
+			{
+				Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+				play(game, relay);
+			}
+		}
+		finally
+		{
+			relay.Stop();
+		}
 	}
 
 	// The other member of the raid room 7 (room DB 3) that the default data's new room names: the game's own socket.
@@ -39,83 +45,67 @@ public class MultiplayerTests
 	}
 
 	// A raid room made from the portal: the boss, its level and the deck chosen, the room is made at the server and the
-	// game registers at the relay that the answer names; a second member comes in, and the leader starts the battle
-	// once the member's ready packet has arrived through the relay.
+	// game registers at the relay that the answer names; a second member comes in, the leader starts the battle once
+	// the member's ready packet has arrived through the relay, and the battle asks for the room's step data.
 	[Fact]
 	public void RaidRoomConnectsToTheRelayAndAMembersPacketArrives()
 	{
-		RaidRelay.Relay relay = StartRelay();
-		try
+		Play((game, relay) =>
 		{
-			using (GameHost game = StartAtWorld(relay))
-			{
-				Assert.True(game.Tap("Raid"));
-				Assert.True(game.Tap("Icon(Clone)#1"), "the boss's icon was not on screen");
-				Assert.True(game.Tap("Level"));
-				Assert.True(game.Tap("Yes"));
-				Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
-				Assert.Contains("\"qdi\":\"9001\",\"dif\":\"1\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/createroom").Data);
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"), "the boss's icon was not on screen");
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
+			Assert.Contains("\"qdi\":\"9001\",\"dif\":\"1\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/createroom").Data);
 
-				RaidWebSocket member = RaidMember(relay, 2002, 200);
-				member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
-				Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f), "the member's login did not arrive");
-				Assert.True(game.Tap("BattleStart", 40f), "the leader's start was not offered");
-				Assert.True(game.Tap("Yes"));
-				Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.isAllReadyToBattle(), 10f), "the member's ready did not arrive");
-				Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/start");
+			RaidWebSocket member = RaidMember(relay, 2002, 200);
+			member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f), "the member's login did not arrive");
+			Assert.True(game.Tap("BattleStart", 40f), "the leader's start was not offered");
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.isAllReadyToBattle(), 10f), "the member's ready did not arrive");
+			Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/start");
 
-				// the battle: the room's step data for the chosen deck, then the quest
-				Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
-				Assert.Contains("\"deck\":\"1\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/getstepdeck").Data);
-				Assert.Equal(new[] { 1, 2 }, EL_Singleton<RaidManager>.I.MemberDataList.Select(m => m.playerNo));
-			}
-		}
-		finally
-		{
-			relay.Stop();
-		}
+			// the battle: the room's step data for the chosen deck, then the quest
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
+			Assert.Contains("\"deck\":\"1\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/getstepdeck").Data);
+			Assert.Equal(new[] { 1, 2 }, EL_Singleton<RaidManager>.I.MemberDataList.Select(m => m.playerNo));
+		});
 	}
 
 	// A raid room joined from the list of open rooms: the game enters the leader's room at the server, registers at the
-	// relay with the member id that the answer gives, and its ready reaches the leader when the leader closes the room.
+	// relay with the member id that the answer gives, its ready reaches the leader when the leader closes the room, and
+	// it goes on to the battle in the leader's order.
 	[Fact]
 	public void RaidRoomJoinedFromTheListAnswersTheLeadersReady()
 	{
-		RaidRelay.Relay relay = StartRelay();
-		try
+		// the room as the server sees it: the leader (member 1001, another user) and this game (member 2002)
+		string room = "{\"result\":1,\"rmbs\":0,\"rml\":["
+			+ "{\"mi\":1001,\"ert\":100,\"ers\":1,\"data\":{\"status\":{\"userId\":2002,\"level\":12,\"name\":\"Partner\"},\"card\":{\"id\":9,\"smallImg\":\"card_9_0\"}}},"
+			+ "{\"mi\":2002,\"ert\":200,\"ers\":1,\"data\":{\"status\":{\"userId\":1001,\"level\":10,\"name\":\"Player\"},\"card\":{\"id\":1,\"smallImg\":\"card_9_0\"}}}]}";
+		Play((game, relay) =>
 		{
-			// the room as the server sees it: the leader (member 1001, another user) and this game (member 2002)
-			string room = "{\"result\":1,\"rmbs\":0,\"rml\":["
-				+ "{\"mi\":1001,\"ert\":100,\"ers\":1,\"data\":{\"status\":{\"userId\":2002,\"level\":12,\"name\":\"Partner\"},\"card\":{\"id\":9,\"smallImg\":\"card_9_0\"}}},"
-				+ "{\"mi\":2002,\"ert\":200,\"ers\":1,\"data\":{\"status\":{\"userId\":1001,\"level\":10,\"name\":\"Player\"},\"card\":{\"id\":1,\"smallImg\":\"card_9_0\"}}}]}";
-			using (GameHost game = StartAtWorld(relay, server => server.SetAnswer("/coopraidv2battle/roominfo", room)))
-			{
-				RaidWebSocket leader = RaidMember(relay, 1001, 100);
-				long ready = 0;
-				leader.OnMemberReady = common => ready = common.fromID;
-				Assert.True(game.Tap("Raid"));
-				Assert.True(game.Tap("Icon(Clone)"), "the room icon was not on screen");
-				Assert.True(game.Tap("Public"));
-				Assert.True(game.Tap("Room"), "the open room was not listed");
-				Assert.True(game.Tap("Yes"));
-				Assert.True(game.RunUntil(() => leader.IsIncludeMemberList(2002) && game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roominfo"), 10f), "the game did not come into the leader's room");
-				Assert.Contains("\"ri\":\"7\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/enterroom").Data);
+			RaidWebSocket leader = RaidMember(relay, 1001, 100);
+			long ready = 0;
+			leader.OnMemberReady = common => ready = common.fromID;
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)"), "the room icon was not on screen");
+			Assert.True(game.Tap("Public"));
+			Assert.True(game.Tap("Room"), "the open room was not listed");
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => leader.IsIncludeMemberList(2002) && game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roominfo"), 10f), "the game did not come into the leader's room");
+			Assert.Contains("\"ri\":\"7\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/enterroom").Data);
 
-				RaidRoomInfoData info = new RaidRoomInfoData();
-				leader.SendRoomReady(info);
-				Assert.True(game.RunUntil(() => ready == 2002, 10f), "the game's ready did not reach the leader");
+			leader.SendRoomReady(new RaidRoomInfoData());
+			Assert.True(game.RunUntil(() => ready == 2002, 10f), "the game's ready did not reach the leader");
 
-				// the leader's order of the genre choice: the member goes on to the battle
-				leader.SendInit(new System.Collections.Generic.List<RaidInitData.Selector> {
-					new RaidInitData.Selector { memberID = 1001, turnNo = 0 }, new RaidInitData.Selector { memberID = 2002, turnNo = 1 } });
-				Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
-				Assert.Equal(1, EL_Singleton<RaidManager>.I.MemberDataList.Single(m => m.memberID == 2002).turnNo);
-			}
-		}
-		finally
-		{
-			relay.Stop();
-		}
+			// the leader's order of the genre choice: the member goes on to the battle
+			leader.SendInit(new System.Collections.Generic.List<RaidInitData.Selector> {
+				new RaidInitData.Selector { memberID = 1001, turnNo = 0 }, new RaidInitData.Selector { memberID = 2002, turnNo = 1 } });
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
+			Assert.Equal(1, EL_Singleton<RaidManager>.I.MemberDataList.Single(m => m.memberID == 2002).turnNo);
+		}, server => server.SetAnswer("/coopraidv2battle/roominfo", room));
 	}
 
 	// A room that is full when the game asks to enter it: the server refuses, the game says so and goes back to the
@@ -123,26 +113,18 @@ public class MultiplayerTests
 	[Fact]
 	public void FullRaidRoomIsRefused()
 	{
-		RaidRelay.Relay relay = StartRelay();
-		try
+		Play((game, relay) =>
 		{
-			using (GameHost game = StartAtWorld(relay, server => server.SetAnswer("/coopraidv2battle/enterroom", "{\"result\":-1,\"resultu\":-14040104}")))
-			{
-				Assert.True(game.Tap("Raid"));
-				Assert.True(game.Tap("Icon(Clone)"));
-				Assert.True(game.Tap("Public"));
-				Assert.True(game.Tap("Room"));
-				Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 10f), "the refusal was not shown");
-				Assert.True(game.Tap("OK"));
-				RaidAreaManager area = UnityEngine.Object.FindObjectOfType<RaidAreaManager>();
-				Assert.True(game.RunUntil(() => area.GetCurrentStateType() == typeof(RaidAreaStart), 10f), "the game did not go back to the raid area");
-				Assert.Null(EL_Singleton<RaidAreaDataHolder>.I.RoomData);
-				Assert.Empty(relay.Members("3/7"));
-			}
-		}
-		finally
-		{
-			relay.Stop();
-		}
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)"));
+			Assert.True(game.Tap("Public"));
+			Assert.True(game.Tap("Room"));
+			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 10f), "the refusal was not shown");
+			Assert.True(game.Tap("OK"));
+			RaidAreaManager area = UnityEngine.Object.FindObjectOfType<RaidAreaManager>();
+			Assert.True(game.RunUntil(() => area.GetCurrentStateType() == typeof(RaidAreaStart), 10f), "the game did not go back to the raid area");
+			Assert.Null(EL_Singleton<RaidAreaDataHolder>.I.RoomData);
+			Assert.Empty(relay.Members("3/7"));
+		}, server => server.SetAnswer("/coopraidv2battle/enterroom", "{\"result\":-1,\"resultu\":-14040104}"));
 	}
 }
