@@ -8,7 +8,7 @@ public class SpecialSkillTests
 {
 	// The battle step of BattleRuleTests (enemies of water and thunder, 5000 HP each), the fire card holding an attack
 	// skill on all enemies: a fixed 700 (ratioType 2) of fire, charged after one correct answer (timing 1).
-	static readonly string Step = BattleRuleTests.Step.Replace(
+	internal static readonly string Step = BattleRuleTests.Step.Replace(
 		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
 		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 501, ""name"": ""Blast"", ""type"": 1, ""target"": 3, ""attrFire"": 1, ""timing"": 1, ""ratioType"": 2, ""ratioValue"": 700, ""info"": ""Blast""},");
 
@@ -19,7 +19,7 @@ public class SpecialSkillTests
 		return EL_Singleton<DeckManager>.I.GetCardList()[0];
 	}
 
-	static int[] EnemyHp()
+	internal static int[] EnemyHp()
 	{
 		return EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
 	}

@@ -33,9 +33,6 @@ public partial class DeckManager : EL_Singleton<DeckManager>
     //!< カードの解答スキル準備(InitAnswerSkill で使い回す).
     Action<Card> cof = null;
 
-    //!< 直前に使われたスペシャルスキル.
-    SkillData m_lastExecSpSkillData = null;
-
     //!< スペシャルスキルの発動後追加効果の値.
     int m_ssPostActionPartyHp = 0;
     int m_ssPostActionOwnHp = 0;
@@ -359,12 +356,12 @@ public partial class DeckManager : EL_Singleton<DeckManager>
     //!< スペシャルスキルを指定の ID のものに差し替える.
     public void SwitchSpSkillData(Card card, int skillId, long userCardId)
     {
-        SkillData skillData = SearchSkillData(card, skillId, userCardId);
+        SkillData skillData = SearchSkillData(null, skillId, userCardId);
         if (skillData == null)
         {
             return;
         }
-        card.param.spSkillData = skillData;
+        card.param.PrepareTemporarySpSkillData(skillData);
     }
 
     //!< デッキのカードのスキルから探す(card が null なら全員).
@@ -399,12 +396,9 @@ public partial class DeckManager : EL_Singleton<DeckManager>
         {
             return card.GetSpSkillData();
         }
-        return m_lastExecSpSkillData;
-    }
-
-    public void SetLastExecSpSkillData(SkillData skillData)
-    {
-        m_lastExecSpSkillData = skillData;
+        // the skill that the card's UseSpecialSkill keeps in PlayersStatus
+        PlayersStatus playersStatus = EL_Singleton<PlayersStatus>.GetInstance();
+        return SearchSkillData(null, playersStatus.GetLastExecSpSkillID(), playersStatus.GetLastExecSpSkillUserCardID());
     }
 
     //!< 発動後追加効果の値をリセット.

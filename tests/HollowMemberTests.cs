@@ -1,0 +1,48 @@
+// Tests of members that gave a fixed answer where their callers expect a computed one (issue 13): the copy-action
+// skill's copy of the special skill fired before it, and the quest result's retry after a network error.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class HollowMemberTests
+{
+	// SpecialSkillTests' step (the fire card's Blast: 700 of fire on all enemies), the water card holding a copy-action
+	// skill, charged with the fire card after one correct answer.
+	static readonly string CopyStep = SpecialSkillTests.Step.Replace(
+		@"""name"": ""Water"", ""attr"": 1, ""level"": 1,",
+		@"""name"": ""Water"", ""attr"": 1, ""level"": 1, ""SpecialSkill"": {""id"": 502, ""name"": ""Copy"", ""type"": " + (int)SkillData.Type.CopyAction + @", ""timing"": 1, ""info"": ""Copy""},");
+
+	// The player taps the charged card and says yes; the skill runs and the battle is back at the genre select.
+	static void Fire(GameHost game, QuizManager quiz, Card card)
+	{
+		card.OpenSSDialog(true);
+		Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
+		BattleRuleTests.Press(game, null, "OnYesButtonPressed");
+		Assert.True(game.RunUntil(() => card.state == Card.State.SpecialSkill, 5f));
+		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 20f));
+	}
+
+	// The fire card's Blast fired, the skill that the copy-action's checks read as the last one fired (DeckManager's
+	// SearchLastExecSpSkillData) is Blast, and the water card's copy-action fires Blast in its turn: 700 of fire on
+	// each enemy, 353 and 1060 as in SpecialSkillTests.
+	[Fact]
+	public void ACopyActionSkillCopiesTheSkillFiredBeforeIt()
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", CopyStep)))
+		{
+			QuizManager quiz = BattleRuleTests.PickAPanel(game);
+			Card fire = EL_Singleton<DeckManager>.I.GetCardList()[0];
+			Card copier = EL_Singleton<DeckManager>.I.GetCardList()[1];
+			BattleRuleTests.Answer(true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.True(copier.IsSSkillActive());
+			Assert.True(copier.IsCopyActionSkill());
+			Fire(game, quiz, fire);
+			Assert.Same(fire.param.spSkillData, EL_Singleton<DeckManager>.I.SearchLastExecSpSkillData(null));
+			int[] before = SpecialSkillTests.EnemyHp();
+			Fire(game, quiz, copier);
+			int[] after = SpecialSkillTests.EnemyHp();
+			Assert.Equal(new[] { 353, 1060 }, before.Zip(after, (b, a) => b - a));
+		}
+	}
+}
