@@ -45,4 +45,29 @@ public class HollowMemberTests
 			Assert.Equal(new[] { 353, 1060 }, before.Zip(after, (b, a) => b - a));
 		}
 	}
+
+	// The battle log of a won quest fails once (the answer is not the protocol's: the client cannot decrypt it): the
+	// quest result's network error dialog, retry only, comes up; its retry sends the battle log again, which the
+	// server now answers, and the result screen shows the reply's money.
+	[Fact]
+	public void AFailedBattleLogRetriedFromTheDialogReachesTheResult()
+	{
+		using (GameHost game = new GameHost(s =>
+		{
+			s.SetAnswer("/quest/getstepdeck", QuestResultTests.Weak);
+			s.SetRawAnswer("/battlelog", System.Text.Encoding.UTF8.GetBytes("not the protocol"));
+		}))
+		{
+			QuizManager quiz = BattleRuleTests.PickAPanel(game);
+			QuestResultTests.AnswerUntilBothDie(game, quiz);
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/battlelog"), 30f));
+			game.Server.SetAnswer("/battlelog", System.IO.File.ReadAllText(System.IO.Path.Combine(game.Server.DataFolder, "battlelog.json")));
+			string error = EL_Singleton<DialogManager>.I.GetNetworkErrorMessage((int)DialogManager.NETWORK_ERROR_TYPE.QUEST_RESULT, NetworkRequestManager.NETWORKREQUESTSTATUS_DECRYPTIONERROR);
+			BattleRuleTests.Press(game, error, "OnOKButtonPressed");
+			GameManager gm = EL_Singleton<GameManager>.I;
+			Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.RESULT, 30f));
+			Assert.Equal(2, game.Server.Requests.Count(r => r.Path == "/battlelog"));
+			Assert.Equal(5300, EL_Singleton<PlayersStatus>.I.Money);
+		}
+	}
 }

@@ -7,7 +7,7 @@ using Xunit;
 public class QuestResultTests
 {
 	// BattleRuleTests' step with enemies of 10 HP: a card's attack kills one.
-	static readonly string Weak = BattleRuleTests.Step.Replace(@"""hp"": 5000", @"""hp"": 10");
+	internal static readonly string Weak = BattleRuleTests.Step.Replace(@"""hp"": 5000", @"""hp"": 10");
 
 	static bool AllDead()
 	{
@@ -16,7 +16,7 @@ public class QuestResultTests
 
 	// The correct answer, turn after turn (the first genre panel each time), until both enemies are dead; the
 	// number of answers given.
-	static int AnswerUntilBothDie(GameHost game, QuizManager quiz)
+	internal static int AnswerUntilBothDie(GameHost game, QuizManager quiz)
 	{
 		BattleRuleTests.Answer(true);
 		int answers = 1;

@@ -527,7 +527,8 @@ public partial class GameManager : EL_Singleton<GameManager>
 		if( evDungeonPointData != null && evDungeonPointData.pointImageName != null )
 		{
 			string[] pathList = new string[1] { "gacha/button/" + evDungeonPointData.pointImageName + ".png" };
-			NetworkRequestManager.GetInstance().requestImagesByPath( pathList, new NetworkRequestManager.RecievedAllTextures( DelegateCompleteLoadEventDungeonImageIconTexture ) );
+			m_resultRequest = () => NetworkRequestManager.GetInstance().requestImagesByPath( pathList, new NetworkRequestManager.RecievedAllTextures( DelegateCompleteLoadEventDungeonImageIconTexture ) );
+			m_resultRequest();
 		}
 		else
 		{
@@ -550,6 +551,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	
 	private void RequestGoNextPreparingQuestResult( int result )
 	{
+		m_resultRequest = () => RequestGoNextPreparingQuestResult( result );
 		if ( questReward != null && 0 < questReward.cardDataList.Count )
 		{
 			string[] pathList = new string[questReward.cardDataList.Count];
@@ -736,6 +738,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	private void requestLoadAdImages( int result )
 	{
+		m_resultRequest = () => requestLoadAdImages( result );
 		if ( m_rewardAdData == null )
 		{
 			onResultConnectionCompleteDelegate( result );
@@ -760,6 +763,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	//共闘のディフェンス報酬バナー
 	private void RequestLoadDefBanner( int result )
 	{
+		m_resultRequest = () => RequestLoadDefBanner( result );
 		if ( m_defRewardData == null )
 		{
 			requestLoadAdImages( result );
@@ -784,6 +788,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	private void RequestLoadAddResultDialogImage( int result )
 	{
+		m_resultRequest = () => RequestLoadAddResultDialogImage( result );
 		if ( m_addResultDialogData == null ) {
 			requestLoadAdImages( result );
 			return;

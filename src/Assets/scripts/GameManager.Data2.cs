@@ -54,6 +54,8 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public int questStatusSEQAnswer;
 	public float questStatusAvgAnswerTime;
 	private System.Action<int> onResultConnectionCompleteDelegate;
+	// the request of the result's connection under way, that its network error dialog's retry sends again
+	private System.Action m_resultRequest;
 
 	// ガチャ
 	private ArrayList gachaDataList = new ArrayList();
@@ -246,10 +248,10 @@ public partial class GameManager : EL_Singleton<GameManager>
 		}, true, stageClearTalkText, stageClearIsSkip);
 	}
 
-	// 結果の通信エラーのダイアログを閉じた
+	// 結果の通信エラーのダイアログを閉じた: リトライ
 	private void DelegateCloseNetworkErrorDialog(int result)
 	{
-		ChangeScene(SceneState.FATAL);
+		m_resultRequest();
 	}
 
 	public void ResetQuestButtonScene()

@@ -278,8 +278,9 @@ public partial class GameManager : EL_Singleton<GameManager>
 				PlayersStatus playersStatus = EL_Singleton<PlayersStatus>.GetInstance();
 				QuestManager questManager = EL_Singleton<QuestManager>.GetInstance();
 				onResultConnectionCompleteDelegate = ( int _result ) => { CurrentState = State.CHANGE_SCENE; };
-				NetworkRequestManager.GetInstance().requestBattleLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
+				m_resultRequest = () => NetworkRequestManager.GetInstance().requestBattleLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
 					playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, currentHelperUserId, questManager.treasureArrayList, DelegateQuestResult );
+				m_resultRequest();
 			}
 			break;
 
