@@ -283,14 +283,15 @@ public partial class Card : Character
 		return IsValidSkillToDeck();
 	}
 
+	//!< 復活させられるカードを持つ他のメンバーがいるか(レイド/協力).
 	public bool IsValidReraiseRaidMember()
 	{
-		return false;
+		return IsValidSkillToRaidMember();
 	}
 
 	public bool IsValidReraiseCoop2PMember()
 	{
-		return false;
+		return IsValidSkillToCoop2PMember();
 	}
 
 	//!< 蘇生できるカード(死んだカード)がいるか.
@@ -307,14 +308,25 @@ public partial class Card : Character
 		return false;
 	}
 
+	//!< 蘇生できるカード(死んだカード)を持つ他のメンバーがいるか(レイド).
 	public bool IsValidResurrectionRaidMember()
 	{
+		int attrBit = GetSpSkillAttrBit();
+		foreach (RaidManager.RaidMemberCtrlData member in EL_Singleton<RaidManager>.GetInstance().MemberDataList)
+		{
+			if (!member.isMe && !member.isLogout && (member.isDeadAttr & attrBit) != 0)
+			{
+				return true;
+			}
+		}
 		return false;
 	}
 
+	//!< 協力の相手に蘇生できるカード(死んだカード)があるか.
 	public bool IsValidResurrectionCoop2PMember()
 	{
-		return false;
+		Coop2PMemberData friend = EL_Singleton<Coop2PManager>.GetInstance().GetFriendMemberData();
+		return friend != null && (friend.isDeadAttr & GetSpSkillAttrBit()) != 0;
 	}
 
 	//!< スキルを受けられる(生きている)カードがいるか.
@@ -331,14 +343,25 @@ public partial class Card : Character
 		return false;
 	}
 
+	//!< スキルを受けられる(生きている)他のメンバーのデッキに対象属性のカードがあるか(レイド).
 	public bool IsValidSkillToRaidMember()
 	{
+		int attrBit = GetSpSkillAttrBit();
+		foreach (RaidManager.RaidMemberCtrlData member in EL_Singleton<RaidManager>.GetInstance().MemberDataList)
+		{
+			if (!member.isMe && member.possibleAnswer && member.ContainsDeckAttr(attrBit))
+			{
+				return true;
+			}
+		}
 		return false;
 	}
 
+	//!< 協力の相手が生きていて、デッキに対象属性のカードがあるか.
 	public bool IsValidSkillToCoop2PMember()
 	{
-		return false;
+		Coop2PMemberData friend = EL_Singleton<Coop2PManager>.GetInstance().GetFriendMemberData();
+		return friend != null && !friend.syncData.isDied && friend.ContainsDeckAttr(GetSpSkillAttrBit());
 	}
 
 	//!< 自分と左右のカードにスキルを受けられるカードがいるか.

@@ -73,7 +73,7 @@ public class RaidRoomInfoData : AbstractData
 			bool ret = false;
 			foreach(int attr in deckAttr)
 			{
-				if( (attr & targetAttr) != 0)
+				if( attr >= 0 && ((1 << attr) & targetAttr) != 0)
 				{//１つでも持っていれば、存在する
 					ret = true;
 					break;
