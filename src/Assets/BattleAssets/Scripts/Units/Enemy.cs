@@ -73,6 +73,11 @@ public partial class Enemy : Character
 
 		if (IsDead())
 		{
+			//死亡の演出を待つ (the death effect and the card's removal are the Dead state's, in Update)
+			while (GetState() == State.Dead)
+			{
+				yield return null;
+			}
 			//敵キャラの破棄を記録
 			EL_Singleton<QuestManager>.GetInstance().deathEnemyIdList.Add(param.id);
 		}
