@@ -37,18 +37,6 @@ public class ExAwakeSupporterResourceManager : EL_Singleton< ExAwakeSupporterRes
 	}
 
 	/// <summary>
-	/// 援護キャラのデータを追加する.
-	/// </summary>
-	public void AddExAwakeSupporter( ExAwakeSupporterData data )
-	{
-		if ( data == null || m_dataList.Contains( data ) )
-		{
-			return;
-		}
-		m_dataList.Add( data );
-	}
-
-	/// <summary>
 	/// 援護キャラの使うアセット名.
 	/// </summary>
 	public static List< string > GetAssetNames( ExAwakeSupporterData data )

@@ -130,20 +130,6 @@ public class ExAwakeSupporterSkillActionProcessor : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 残りのアクションを演出なしで即座に実行する(中断・スキップ時).
-	/// </summary>
-	public void ProcessAllImmediately()
-	{
-		StopAllCoroutines();
-		m_isProcessingMultiDamage = false;
-		var param = new ExAwakeSupporterSkillActionSetupParam(true, false);
-		while (m_actionQueue.Count > 0) {
-			m_actionQueue.Dequeue().Invoke(param);
-		}
-		ProcessPostSkillActionQueue();
-	}
-
-	/// <summary>
 	/// 演出の後始末を実行する.
 	/// </summary>
 	public void ProcessPostSkillActionQueue()

@@ -101,11 +101,6 @@ public partial class GameManager : EL_Singleton<GameManager>
 		m_questExMode = mode;
 	}
 
-	public QUEST_EX_MODE GetQuestExMode()
-	{
-		return m_questExMode;
-	}
-
 	public void SetPvnExMode(PVN_EX_MODE mode)
 	{
 		m_pvnExMode = mode;

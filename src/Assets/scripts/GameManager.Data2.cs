@@ -582,7 +582,6 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public GachaEventData GetEventGachaData()		{ return m_eventGachaData; }
 	public Texture2D GetEventGachaRibbonTexture()	{ return m_eventGachaRibbonTexture; }
 	public bool IsGachaFree()						{ return m_gachaFree; }
-	public string GetGachaInfo()					{ return gachaInfo; }
 
 	public GachaData SearchGachaDataByID(int gachaId)
 	{
