@@ -1,7 +1,7 @@
-// Tests of jobs that rest on the plug-ins' real replacements (issue 4): a tween that moves a transform (iTween) and
-// a save and read of local data (Game.SaveData through CryptoPrefs and PlayerPrefs) over a fresh start.
+// Tests of jobs that rest on the plug-ins' real replacements (issue 4): the login bonus, whose board's tween (iTween)
+// leads on to the day's stamp, and a save and read of local data (Game.SaveData through CryptoPrefs and PlayerPrefs)
+// over a fresh start.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -19,40 +19,31 @@ public class PluginTests
 	// The options of the top menu's list, opened as the player does: the menu button, then the list's option button.
 	static ConfigLoadSkipAdd OpenOptions(GameHost game)
 	{
-		GameObject menu = EL_Singleton<TopMenuManager>.I.Menu;
-		TopMenu topMenu = menu.GetComponent<TopMenu>();
-		topMenu.SendMessage("OnMenuList", menu.GetComponent<EX2D_Button>());
-		Assert.True(game.RunUntil(() => !topMenu.IsScalingList, 5f));
-		TopMenuList list = UnityEngine.Object.FindObjectOfType<TopMenuList>();
-		list.SendMessage("OnOptionButton", list.GetComponent<EX2D_Button>());
+		Assert.True(game.Tap("Menu"));
+		Assert.True(game.Tap("Option"));
 		return (ConfigLoadSkipAdd)EL_Singleton<GameManager>.I.configInstance;
 	}
 
-	// The login bonus at the title (a stamp day in the server's answer): its board slides in from the right to its
-	// place in half a second (iTween.MoveTo), and then the day's bonus is put up.
+	// The login bonus at the title (the second day of seven in the server's answer): once its board has slid in
+	// (iTween.MoveTo), the days' stamps are put up, yesterday's and today's, with the items from today on, and today's
+	// bonus is the second day's; the player's tap closes it and the start goes on to the world map.
 	[Fact]
-	public void LoginBonusBoardSlidesIn()
+	public void LoginBonusStampsTheDay()
 	{
-		using (GameHost game = new GameHost(server => server.SetAnswer("/stamp/stamp", "{\"result\":1,\"stampOder\":2,\"stampDay\":7,\"stampGoAround\":0}")))
+		const string stamp = "{\"result\":1,\"stampOder\":2,\"stampDay\":7,\"stampGoAround\":0,\"StampAllData\":[[[{\"money\":1000}],[{\"crystal\":1}]," +
+			"[{\"friendPoint\":50}],[{\"money\":2000}],[{\"crystal\":2}],[{\"money\":3000}],[{\"crystal\":5}]]]}";
+		using (GameHost game = new GameHost(server => server.SetAnswer("/stamp/stamp", stamp)))
 		{
-			List<float> xs = new List<float>();
-			Assert.True(game.RunUntil(() =>
-			{
-				GameObject board = GameObject.Find("Ita(Clone)");
-				if (board != null) xs.Add(board.transform.position.x);
-				return xs.Count > 0 && board == null;
-			}, 30f));
+			Assert.True(game.Tap("Screen"));
+			Assert.Equal(1, EL_Singleton<LoginBonusManager>.I.TodayStampItemData.crystal);
+			Assert.NotNull(GameObject.Find("stamp1"));
+			Assert.NotNull(GameObject.Find("stamp2"));
+			Assert.Null(GameObject.Find("stamp3"));
+			Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<LoginItem>().Length);
 
-			// from 5 to the right of its place, 15 frames of 1/30 s, nearer each frame, to its place
-			float place = xs[0] - 5f;
-			Assert.InRange(xs.Count, 15, 17);
-			for (int i = 1; i < xs.Count; i++)
-			{
-				Assert.True(xs[i] < xs[i - 1] || xs[i] == place);
-				Assert.InRange(xs[i], place, place + 5f);
-			}
-			Assert.Equal(place, xs[xs.Count - 1], 1);
-			Assert.NotNull(GameObject.Find("LoginManager(Clone)"));
+			Assert.True(game.Tap("OK"));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+			Assert.Null(GameObject.Find("LoginManager(Clone)"));
 		}
 	}
 
@@ -67,8 +58,8 @@ public class PluginTests
 			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 			ConfigLoadSkipAdd options = OpenOptions(game);
 			Assert.True(options.LoadSkipON.GetComponent<EX2D_Button>().ButtonEnable);
-			options.SendMessage("OnButton_LOADSKIPON", options.LoadSkipON.GetComponent<EX2D_Button>());
-			options.SendMessage("OnButtonPressed_Close", options.GetComponent<EX2D_Button>());
+			Assert.True(game.Tap("LoadSkipON"));
+			Assert.True(game.Tap("Back"));
 			Host.Quit();
 
 			Restart(game, dataFolder);

@@ -1,9 +1,84 @@
-// Stands in for the host: what the prefabs of the out-game screens (part 8) hold that the code reads (see Content.cs).
+// Stands in for the host: what the prefabs of the out-game screens (part 8) hold that the code reads (see Content.cs):
+// the login bonus's board, the top menu's list, the present box.
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 public static partial class PrefabContent
 {
 	static void AddOutGame()
 	{
+		Host.AddPrefab("Prefabs/LoginBonus/LoginBonusUI", prefab => prefab.AddComponent<LoginBonusUI>());
+		Host.AddPrefab("Prefabs/LoginBonus/LoginManager", prefab =>
+		{
+			// the board's animation, and a place for each day's item and stamp
+			LoginBonusManager manager = prefab.AddComponent<LoginBonusManager>();
+			LoginAnimationController animation = prefab.AddComponent<LoginAnimationController>();
+			Get<List<LoginAnimationController>>(manager, "m_loginAnimationCtrl").Add(animation);
+			GameObject[] stamps = new GameObject[9];
+			for (int i = 0; i < 9; i++)
+			{
+				Get<List<GameObject>>(manager, "item_point").Add(Child(prefab, "item_point" + (i + 1)));
+				stamps[i] = Child(prefab, "stamp" + (i + 1));
+			}
+			Set(animation, "m_stamps", stamps);
+		});
+		Host.AddPrefab("Prefabs/LoginBonus/LoginItem_1", prefab => prefab.AddComponent<LoginItem>());
+		Host.AddPrefab("Prefabs/LoginBonus/LoginItem_2", prefab => prefab.AddComponent<LoginItem>());
+		Host.AddPrefab("Prefabs/LoginBonus/LoginItem_3", prefab => prefab.AddComponent<LoginItem>());
+
+		Host.AddPrefab("Prefabs/TopMenu/TopMenu_MenuList", prefab =>
+		{
+			TopMenuList list = prefab.AddComponent<TopMenuList>();
+			Button(list, "button_back", "Back", "OnCloseButton");
+			Button(list, "button_infomation", "Notice", "OnInfomationButton");
+			Button(list, "button_status", "Profile", "OnStatusButton");
+			Button(list, "button_present", "Present", "OnPresentButton");
+			Button(list, "button_shop", "Shop", "OnShopButton");
+			Button(list, "button_option", "Option", "OnOptionButton");
+			Button(list, "button_help", "Help", "OnHelpButton");
+			Button(list, "button_serial", "SerialCode", "OnSerialButton");
+			Button(list, "button_loginQuizReward", "LoginQuizReward", "OnLoginQuizRewardButton");
+			Button(list, "button_friend", "Friend", "OnFriendButton");
+		});
+
+		Host.AddPrefab("Prefabs/TopMenu/ConfigLoadskipAdd_v2", prefab =>
+		{
+			ConfigLoadSkipAdd config = prefab.AddComponent<ConfigLoadSkipAdd>();
+			ConfigScrollList scroll = Child(prefab, "ScrollList").AddComponent<ConfigScrollList>();
+			Set(scroll, "m_touchCollision", scroll.gameObject.AddComponent<TouchCollision>());
+			Get<Camera>(scroll, "m_scrollCamera").gameObject.AddComponent<UIViewport>();
+			Set(config, "m_scrollList", scroll);
+			// each option's on and off buttons, named as their sprites
+			string[] options =
+			{
+				"ZokuseiON", "OnButton_ZOKUSEION", "ZokuseiOFF", "OnButton_ZOKUSEIOFF",
+				"StopperON", "OnButton_STOPPERON", "StopperOFF", "OnButton_STOPPEROFF",
+				"AnshinON", "OnButton_ANSHINON", "AnshinOFF", "OnButton_ANSHINOFF",
+				"LoadSkipON", "OnButton_LOADSKIPON", "LoadSkipOFF", "OnButton_LOADSKIPOFF",
+				"AllocationON", "OnButton_AllocationON", "AllocationOFF", "OnButton_AllocationOFF",
+				"FollowBlockON", "OnButton_FollowBlockON", "FollowBlockOFF", "OnButton_FollowBlockOFF",
+				"m_questButton_World", "OnButton_QUEST_BUTTON_TRANSITION_World", "m_questButton_Area", "OnButton_QUEST_BUTTON_TRANSITION_Area",
+				"m_releaseAllAreaON", "OnButton_ENABLE_RELEASE_ALL_AREA", "m_releaseAllAreaOFF", "OnButton_DISABLE_RELEASE_ALL_AREA",
+				"m_sameEvolMaterialAllocationON", "OnButton_ENABLE_SameEvolMaterialAllocation", "m_sameEvolMaterialAllocationOFF", "OnButton_DISABLE_SameEvolMaterialAllocation",
+				"m_easyQuizOnButton", "OnButton_EASY_MODE_Easy", "m_easyQuizOffButton", "OnButton_EASY_MODE_Normal",
+			};
+			for (int i = 0; i < options.Length; i += 2) SpriteButton(config, options[i], options[i].Replace("m_", ""), options[i + 1]);
+			SpriteButton(config, "BackButton", "Back", "OnButtonPressed_Close");
+			Button(config, "AccountButton", "Account", "OnButtonAccount");
+			Button(config, "CacheButton", "CacheClear", "OnButtonPressed_CacheClear");
+		});
+
+		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
+		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
+		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
+	}
+
+	// A button on the object of a sprite that a script's field holds, named as the player sees it.
+	static EX2D_Button SpriteButton(Component script, string field, string name, string method)
+	{
+		GameObject sprite = Get<Component>(script, field).gameObject;
+		sprite.name = name;
+		return Button(sprite.transform.parent.gameObject, name, script.gameObject, method);
 	}
 }

@@ -24,6 +24,7 @@ public static partial class PrefabContent
 			Button(dialog, "buttonNo_no_header", "No", "OnNoButtonPressed", 0, noHeader);
 			Button(dialog, "buttonOK_no_header", "OK", "OnOKButtonPressed", 0, noHeader);
 			GameObject multicol = Get<GameObject>(dialog, "m_Window_multicol");
+			multicol.SetActive(false);
 			Button(dialog, "m_ButtonYes_multicol", "Yes", "OnYesButtonPressed", 0, multicol);
 			Button(dialog, "m_ButtonNo_multicol", "No", "OnNoButtonPressed", 0, multicol);
 			Button(dialog, "m_ButtonOK_multicol", "OK", "OnOKButtonPressed", 0, multicol);
@@ -47,7 +48,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/World/WorldMenu", prefab => Button(prefab.AddComponent<WorldMenu>(), "m_loginQuizButton", "LoginQuiz", "OnPressedLoginQuiz"));
 		Host.AddPrefab("Prefabs/World/WorldArea", prefab => Button(prefab.AddComponent<WorldArea>(), "button_icon", "Area", "OnPressedButton"));
 		Host.AddPrefab("Prefabs/World/WorldUIIconMoveController", prefab => prefab.AddComponent<WorldUIIconMoveController>());
-		Host.AddPrefab("Prefabs/TopMenu/TopMenu", prefab => prefab.AddComponent<TopMenuManager>().Menu.AddComponent<EX2D_Button>());
+		Host.AddPrefab("Prefabs/TopMenu/TopMenu", prefab => Button(prefab, "Menu", prefab.AddComponent<TopMenuManager>().Menu.AddComponent<TopMenu>().gameObject, "OnMenuList"));
 		Host.AddPrefab("Prefabs/BottomMenu/BottomMenu", prefab =>
 		{
 			BottomMenuManager menu = prefab.AddComponent<BottomMenuManager>();
