@@ -38,6 +38,7 @@ public static class Player
 		PrefabContent.Add();
 		s_Steps.Clear();
 		s_Typing = false;
+		s_TypedUntil = 0f;
 		Host.BeforeUpdate -= PressSteps;
 		Host.BeforeUpdate += PressSteps;
 
@@ -178,13 +179,15 @@ public static class Player
 			if (step.Key)
 			{
 				if (Host.TypedLeft == 0 && !s_Typing) { Host.Type(step.Value); s_Typing = true; }
-				else if (Host.TypedLeft == 0) { s_Steps.Dequeue(); s_Typing = false; Console.WriteLine("[type] " + step.Value); }
+				else if (Host.TypedLeft == 0) { s_Steps.Dequeue(); s_Typing = false; s_TypedUntil = Time.time + TypingSeconds * step.Value.Length; Console.WriteLine("[type] " + step.Value); }
 				return;
 			}
 			EX2D_Button button = FindButton(step.Value);
-			if (button != null)
+			if (button != null && Time.time >= s_TypedUntil)
 			{
 				s_Steps.Dequeue();
+				// the text typed next goes to the keyboard that this press opens
+				if (s_Steps.Count > 0 && s_Steps.Peek().Key && !s_Typing) { Host.Type(s_Steps.Peek().Value); s_Typing = true; }
 				Press(button);
 				return;
 			}
@@ -198,6 +201,9 @@ public static class Player
 		}
 	}
 	static bool s_Typing;
+	// the player types a character in half a second: the next tap comes when the text is typed
+	const float TypingSeconds = 0.5f;
+	static float s_TypedUntil;
 	static EX2D_Button s_TitleTapped;
 
 	// the title's start button and the notice's close button (Prefabs/Start.cs)
