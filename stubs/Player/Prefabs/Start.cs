@@ -28,10 +28,10 @@ public static partial class PrefabContent
 			Button(dialog, "m_ButtonYes_multicol", "Yes", "OnYesButtonPressed", 0, multicol);
 			Button(dialog, "m_ButtonNo_multicol", "No", "OnNoButtonPressed", 0, multicol);
 			Button(dialog, "m_ButtonOK_multicol", "OK", "OnOKButtonPressed", 0, multicol);
-			Button(dialog, "m_closeButton", "Close", "OnCloseButtonPressed");
-			Button(dialog, "m_closeButton_multicol", "Close", "OnCloseButtonPressed", 0, multicol);
-			Button(dialog, "m_closeButton_no_header", "Close", "OnCloseButtonPressed", 0, noHeader);
-			Button(dialog, "m_escapeButton", "Escape", "OnEscapeButtonPressed");
+			Button(dialog, "m_closeButton", "Close", "OnCloseButtonPressed").gameObject.SetActive(false);
+			Button(dialog, "m_closeButton_multicol", "Close", "OnCloseButtonPressed", 0, multicol).gameObject.SetActive(false);
+			Button(dialog, "m_closeButton_no_header", "Close", "OnCloseButtonPressed", 0, noHeader).gameObject.SetActive(false);
+			Button(dialog, "m_escapeButton", "Escape", "OnEscapeButtonPressed").gameObject.SetActive(false);
 		});
 
 		Host.AddPrefab("Prefabs/Title/TitleMain", prefab =>
