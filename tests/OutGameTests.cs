@@ -2,8 +2,10 @@
 // server stand-in's default data (with a test's own answers over it), its result read on its screen and in the
 // server's log.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 public class OutGameTests
@@ -42,6 +44,99 @@ public class OutGameTests
 			Assert.True(game.Tap("Yes"));
 			Assert.True(game.Tap("OK"));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/present/accept" && r.Data.Contains("\"presentid\":\"11\""));
+		}
+	}
+
+	// The player's taps and typing in turn, as the Player's --tap and --type ("=text": the text typed into the keyboard
+	// that the tap before opened).
+	static void Play(GameHost game, params string[] steps)
+	{
+		foreach (string step in steps)
+		{
+			if (step.StartsWith("=")) Player.Type(step.Substring(1));
+			else Player.Tap(step);
+		}
+		Assert.True(game.RunUntil(() => Player.StepsLeft == 0, 20f * steps.Length), Player.NextStep);
+	}
+
+	static bool Sent(GameHost game, string path, string data)
+	{
+		return game.Server.Requests.Any(r => r.Path == path && r.Data.Contains(data));
+	}
+
+	// The top bar shows the player's status as the server gave it; its menu list opens, and the options' cache clear,
+	// once confirmed, resets the game (SOFTWARE_RESET) back to the title.
+	[Fact]
+	public void TopBarShowsTheStatusAndTheMenuResetsToTheTitle()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			TopMenuManager top = EL_Singleton<TopMenuManager>.I;
+			Assert.Equal(new[] { "Player", "5,000", "5", "10" }, new[] { top.Name.Text, top.Money.text, top.Crystal.text, top.Level.text });
+
+			Play(game, "Menu", "Option", "CacheClear", "Yes", "OK");
+			bool reset = false;
+			Assert.True(game.RunUntil(() =>
+			{
+				GameManager.SceneState scene = EL_Singleton<GameManager>.I.GetCurrentScene();
+				reset |= scene == GameManager.SceneState.SOFTWARE_RESET;
+				return reset && scene == GameManager.SceneState.TITLE_MAIN;
+			}, 20f));
+			Assert.False(EL_Singleton<TopMenuManager>.IsValid());
+		}
+	}
+
+	// The parental PIN from the options: set (the PIN and its confirmation), checked to turn it off, then changed (the
+	// PIN, the new one and its confirmation), each sent to the server; the options show it on as the server says.
+	[Fact]
+	public void ParentalPinIsSetCheckedAndChanged()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "AnshinON", "OK", "Password", "=1234", "Password2", "=1234", "OK", "OK");
+			Assert.True(Sent(game, "/parentalpassword/setpassword", "\"password\":\"1234\",\"confirmPassword\":\"1234\",\"newPassword\":\"\""));
+			Assert.True(EL_Singleton<PlayersStatus>.I.UserParentStatus);
+			Assert.False(EL_Singleton<GameManager>.I.configInstance.GetComponent<ConfigLoadSkipAdd>().AnshinON.GetComponent<EX2D_Button>().ButtonEnable);
+
+			Play(game, "AnshinOFF", "Password", "=1234", "OK", "OK");
+			Assert.True(Sent(game, "/parentalpassword/checkpassword", "\"password\":\"1234\""));
+			Assert.True(Sent(game, "/parentalpassword/setparentalpassflag", "\"parentPassFlag\":\"0\""));
+			Assert.False(EL_Singleton<PlayersStatus>.I.UserParentStatus);
+
+			Play(game, "AnshinON", "OK", "Password", "=1234", "NewPassword", "=5678", "Password2", "=5678", "OK", "OK");
+			Assert.True(Sent(game, "/parentalpassword/setpassword", "\"password\":\"1234\",\"confirmPassword\":\"5678\",\"newPassword\":\"5678\""));
+		}
+	}
+
+	// A PIN whose confirmation does not match is refused before anything is sent.
+	[Fact]
+	public void ParentalPinWhoseConfirmationDiffersIsRefused()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "AnshinON", "OK", "Password", "=1234", "Password2", "=4321", "OK");
+			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("SAFETY_ERROR_PASSWORD"));
+			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/parentalpassword/setpassword");
+			Assert.False(EL_Singleton<PlayersStatus>.I.UserParentStatus);
+		}
+	}
+
+	// Notices and help open the server's pages in the web view from the top menu's list; the world map's banner (the
+	// world's answer) asks first, and then opens its page.
+	[Fact]
+	public void NoticesHelpAndTheBannerOpenTheServersPages()
+	{
+		List<string> pages = new List<string>();
+		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) pages.Add(new Uri(text.Split(' ')[2]).AbsolutePath); };
+		using (GameHost game = StartAtWorld())
+		{
+			Host.Logged += logged;
+			try
+			{
+				Play(game, "Menu", "Notice", "Close", "Help", "Close", "Back", "BUTTON", "Yes", "Close");
+			}
+			finally { Host.Logged -= logged; }
+			Assert.Equal(new[] { "/news/show/", "/help/list", "/news/campaign" }, pages);
 		}
 	}
 }

@@ -27,6 +27,9 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/LoginBonus/LoginItem_2", prefab => prefab.AddComponent<LoginItem>());
 		Host.AddPrefab("Prefabs/LoginBonus/LoginItem_3", prefab => prefab.AddComponent<LoginItem>());
 
+		// the world map's banner (an asset named by the world's answer, "wAreaBnr"): its button, found by its path
+		Host.AddPrefab("uip_wbnr_campaign", prefab => Child(Child(prefab, "ROOT"), "BUTTON").AddComponent<EX2D_Button>());
+
 		Host.AddPrefab("Prefabs/TopMenu/TopMenu_MenuList", prefab =>
 		{
 			TopMenuList list = prefab.AddComponent<TopMenuList>();
@@ -67,6 +70,37 @@ public static partial class PrefabContent
 			SpriteButton(config, "BackButton", "Back", "OnButtonPressed_Close");
 			Button(config, "AccountButton", "Account", "OnButtonAccount");
 			Button(config, "CacheButton", "CacheClear", "OnButtonPressed_CacheClear");
+		});
+
+		// the game's keyboard, which opens the device's keyboard (TouchScreenKeyboard: the Player's --type)
+		Host.AddPrefab("Prefabs/System/Keyboard", prefab => prefab.AddComponent<Keyboard>());
+
+		// the parental PIN: set it (twice), check it (to turn it off), change it (the PIN, the new one, the new one again)
+		Host.AddPrefab("Prefabs/Advanced/SafetyManager", prefab => prefab.AddComponent<SafetyManager>());
+		Host.AddPrefab("Prefabs/Advanced/SafetyWindow", prefab =>
+		{
+			Safety safety = prefab.AddComponent<Safety>();
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(prefab, "Password2", prefab, "OnPressedPassword2");
+			Button(safety, "SubmitButton", "OK", "OnPressedOK");
+			Button(safety, "BackButton", "Back", "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Advanced/SafetyCheckManager", prefab => prefab.AddComponent<SafetyCheckManager>());
+		Host.AddPrefab("Prefabs/Advanced/SafetyCheckWindow", prefab =>
+		{
+			SafetyCheck check = prefab.AddComponent<SafetyCheck>();
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(check, "SubmitButton", "OK", "OnPressedOK");
+			Button(check, "BackButton", "Back", "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Advanced/SafetyPassChangeWindow", prefab =>
+		{
+			SafetyPassChange change = prefab.AddComponent<SafetyPassChange>();
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(prefab, "NewPassword", prefab, "OnPressedPassword3");
+			Button(prefab, "Password2", prefab, "OnPressedPassword2");
+			Button(change, "SubmitButton", "OK", "OnPressedOK");
+			Button(change, "BackButton", "Back", "OnBackButton");
 		});
 
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
