@@ -41,6 +41,9 @@ public static class Player
 		s_TypedUntil = 0f;
 		Host.BeforeUpdate -= PressSteps;
 		Host.BeforeUpdate += PressSteps;
+		s_RequestedFrame = -2;
+		Host.Requested -= Requested;
+		Host.Requested += Requested;
 
 		// a device that has registered before keeps its guest token
 		if (!PlayerPrefs.HasKey(AbstractNetworkAction.GUESTUSERTOKEN))
@@ -183,7 +186,7 @@ public static class Player
 				return;
 			}
 			EX2D_Button button = FindButton(step.Value);
-			if (button != null && Time.time >= s_TypedUntil)
+			if (button != null && Time.time >= s_TypedUntil && Time.frameCount >= s_RequestedFrame + 2)
 			{
 				s_Steps.Dequeue();
 				// the text typed next goes to the keyboard that this press opens
@@ -201,6 +204,9 @@ public static class Player
 		}
 	}
 	static bool s_Typing;
+	// the player waits for the game's answer: no tap before the frame after the one that took the server's reply
+	static int s_RequestedFrame;
+	static void Requested(string url) { s_RequestedFrame = Time.frameCount; }
 	// the player types a character in half a second: the next tap comes when the text is typed
 	const float TypingSeconds = 0.5f;
 	static float s_TypedUntil;
