@@ -250,6 +250,14 @@ public partial class GameManager : EL_Singleton<GameManager>
 			}
 			break;
 
+		case SceneState.FRIEND_MAIN:
+			// フォロー・フォロワー数(フレンドメニューが表示します)
+			NetworkRequestManager.GetInstance().requestFollowerFollowingNum( ( int result, FriendTotalNumData data ) => {
+				SetFriendTotalNumData( data );
+				OnChangeSceneRequestComplete( result );
+			} );
+			break;
+
 		case SceneState.GUILD_MAIN:
 			NetworkRequestManager.GetInstance().requestGuildInfo( EL_Singleton<PlayersStatus>.GetInstance().currentAreaId, DelegateGuildInfo );
 			break;
