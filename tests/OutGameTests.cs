@@ -139,4 +139,62 @@ public class OutGameTests
 			Assert.Equal(new[] { "/news/show/", "/help/list", "/news/campaign" }, pages);
 		}
 	}
+
+	// The player's profile from the menu list shows the server's details; the friend screens list those followed (one
+	// cheered), find a player by level and follow him, and send a friend a message typed on her messages.
+	[Fact]
+	public void ProfileFriendsFollowAndMessages()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Profile");
+			Assert.True(game.RunUntil(() => EL_Singleton<ProfileManager>.IsValid(), 10f));
+			Assert.Equal(new[] { "Player", "Lv.10", "9 / 12" }, new[] { "m_nameText", "m_levelText", "m_battleRecordText" }.Select(f => Text(EL_Singleton<ProfileManager>.I, f)));
+
+			Play(game, "Close", "Friend", "Following", "Cheer");
+			Assert.Equal("Alice", UnityEngine.Object.FindObjectOfType<FriendList>().GetComponentsInChildren<SysFontText>().First().Text);
+			Assert.True(Sent(game, "/usergreeting/setgreeting", "\"friendIdList\":\"2001\""));
+
+			Play(game, "Back", "Search", "SearchByLevel", "Follow", "OK");
+			Assert.True(Sent(game, "/friend/setfollow", "\"friendId\":\"2002\""));
+			Assert.Equal(2, EL_Singleton<GameManager>.I.GetFriendTotalNumData().followNum);
+
+			Play(game, "Back", "Messages", "FriendProfile", "Message", "=Thanks for the cheer", "Send", "Yes", "OK");
+			Assert.True(Sent(game, "/Userboard/setusermessage", "\"friendId\":\"2001\",\"message\":\"Thanks+for+the+cheer\""));
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FriendMessageView>());
+		}
+	}
+
+	static string Text(Component script, string field)
+	{
+		return ((SysFontText)script.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(script)).Text;
+	}
+
+	// A serial code typed on the serial code screen (from the menu list) is sent with its campaign; the server's
+	// thanks are put up and the player's status read again.
+	[Fact]
+	public void SerialCodeIsTypedAndSent()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "SerialCode", "Code", "=ABCD1234EFGH", "Send", "OK");
+			Assert.True(Sent(game, "/serial/input", "\"id\":\"1\",\"code\":\"ABCD1234EFGH\""));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Last().Path == "/dataresponse", 10f));
+		}
+	}
+
+	// A code sent empty is the server's to refuse (no code: -5): the screen says so and reads nothing more.
+	[Fact]
+	public void SerialCodeSentEmptyIsRefused()
+	{
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/serial/input", "{\"result\":-5}")))
+		{
+			Play(game, "Menu", "SerialCode", "Send");
+			Assert.True(Sent(game, "/serial/input", "\"code\":\"\""));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Dialog>() != null, 10f));
+			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("SERIAL_CODE_ERROR_UNDER"));
+			Play(game, "OK");
+			Assert.Equal("/serial/input", game.Server.Requests.Last().Path);
+		}
+	}
 }

@@ -103,6 +103,103 @@ public static partial class PrefabContent
 			Button(change, "BackButton", "Back", "OnBackButton");
 		});
 
+		// the serial codes: a line a campaign, its code typed and sent
+		Host.AddPrefab("Prefabs/SerialCode/SerialCodeMenu", prefab => prefab.AddComponent<SerialCodeMenu>());
+		Host.AddPrefab("Prefabs/SerialCode/SerialCodeList", prefab =>
+		{
+			SerialCodeList line = prefab.AddComponent<SerialCodeList>();
+			Button(line, "button_code", "Code", "OnPressedCode");
+			Button(line, "button_send", "Send", "OnPressedSend");
+		});
+
+		// the count of what is new (presents, messages) on a button
+		Host.AddPrefab("Prefabs/System/Badge", prefab => prefab.AddComponent<Badge>());
+
+		// a card's icon (a friend's leader, a present's card)
+		Host.AddPrefab("Prefabs/Card/Common/CardIcon", prefab => prefab.AddComponent<CardIconBase>());
+
+		// a profile, the player's own (from the menu list) or a friend's (from the friend screens)
+		foreach (string path in new[] { "Prefabs/System/ProfileSelf", "Prefabs/System/Profile" })
+		{
+			Host.AddPrefab(path, prefab =>
+			{
+				ProfileManager profile = prefab.AddComponent<ProfileManager>();
+				Button(prefab, "Close", prefab, "OnPressedClose");
+				Button(profile, "m_buttonCheer", "Cheer", "OnPressedCheer");
+				Button(profile, "m_buttonFollowOn", "Follow", "OnPressedFollowOn");
+				Button(profile, "m_buttonFollowOff", "Unfollow", "OnPressedFollowOff");
+				Button(profile, "m_buttonFollowerOff", "RemoveFollower", "OnPressedFollowerOff");
+				Button(profile, "m_buttonMessage", "Message", "OnPressedMessage");
+				Button(profile, "m_buttonCardDetail", "CardDetail", "OnPressedCardDetail");
+			});
+		}
+
+		// the friend screens: the menu, the lists of those followed and following, the search, the messages
+		Host.AddPrefab("Prefabs/Friend/FriendMain", prefab => prefab.AddComponent<FriendManager>());
+		Host.AddPrefab("Prefabs/Friend/FriendMenu", prefab =>
+		{
+			FriendMenu menu = prefab.AddComponent<FriendMenu>();
+			Button(menu, "obj_button_following", "Following", "OnPressedFollowing");
+			Button(menu, "obj_button_follower", "Followers", "OnPressedFollower");
+			Button(menu, "obj_button_search", "Search", "OnPressedSearch");
+			Button(menu, "obj_button_message", "Messages", "OnPressedMessage");
+			Button(menu, "obj_button_invite", "Invite", "OnPressedInvite");
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendFollowing", prefab =>
+		{
+			FriendFollowing following = prefab.AddComponent<FriendFollowing>();
+			Button(following, "obj_back_button", "Back", "OnBackButton");
+			Button(following, "obj_collective_cheer", "CheerAll", "OnPressedCollectiveCheer");
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendFollower", prefab => Button(prefab.AddComponent<FriendFollower>(), "obj_back_button", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Friend/FriendList", prefab =>
+		{
+			FriendList line = prefab.AddComponent<FriendList>();
+			SpriteButton(line, "obj_BG", "FriendProfile", "OnPressedBG");
+			Button(line, "button_cheer_enable", "Cheer", "OnPressedCheerEnable");
+			Button(line, "button_cheer_disable", "Cheered", "");
+			Button(line, "button_follow_enable", "Follow", "OnPressedFollowEnable");
+			Button(line, "button_follow_disable", "Followed", "");
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendSearch", prefab =>
+		{
+			FriendSearch search = prefab.AddComponent<FriendSearch>();
+			Button(search, "obj_back_button", "Back", "OnBackButton");
+			Button(search, "obj_search_level_button", "SearchByLevel", "OnPressedSearchByLevel");
+			Button(search, "obj_search_name_button", "SearchByName", "OnPressedSearchByName");
+			Button(search, "obj_search_name_text_field", "Name", "OnPressedTextField", 0, Get<GameObject>(search, "obj_text_field"));
+			Button(search, "obj_search_name_exec_button", "Find", "OnPressedSearchByNameExec", 0, Get<GameObject>(search, "obj_text_field"));
+			Button(search, "obj_search_name_close_button", "Close", "OnPressedSearchByNameClose", 0, Get<GameObject>(search, "obj_text_field"));
+			Button(search, "obj_search_invite_code_button", "SearchByInviteCode", "OnPressedSearchByInviteCode");
+			Button(search, "obj_search_invite_code_text_field", "InviteCode", "OnPressedTextField", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
+			Button(search, "obj_search_invite_code_exec_button", "Find", "OnPressedSearchByInviteCodeExec", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
+			Button(search, "obj_search_invite_code_close_button", "Close", "OnPressedSearchByInviteCodeClose", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
+			Button(search, "obj_arrow_l_button", "Prev", "OnPressedArrowL");
+			Button(search, "obj_arrow_r_button", "Next", "OnPressedArrowR");
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendSearchResult", prefab => prefab.AddComponent<FriendSearchResult>());
+		Host.AddPrefab("Prefabs/Friend/FriendMessage", prefab =>
+		{
+			FriendMessage message = prefab.AddComponent<FriendMessage>();
+			Button(message, "button_back", "Back", "OnBackButton");
+			Button(message, "button_collective_message", "MessageAll", "OnPressedCollectiveMessage");
+			GameObject field = Get<GameObject>(message, "obj_text_field");
+			Button(message, "button_text_field", "Message", "OnPressedTextField", 0, field);
+			Button(message, "button_text_field_send", "Send", "OnPressedCollectiveMessageSend", 0, field);
+			Button(message, "button_text_field_close", "Close", "OnPressedCollectiveMessageClose", 0, field);
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendMessageView", prefab =>
+		{
+			FriendMessageView view = prefab.AddComponent<FriendMessageView>();
+			Button(view, "button_back", "Back", "OnBackButton");
+			Button(view, "button_text_field", "Message", "OnPressedTextField");
+			Button(view, "button_text_field_send", "Send", "OnPressedSendMessage");
+			Button(view, "button_arrow_l", "Prev", "OnPressedArrowL");
+			Button(view, "button_arrow_r", "Next", "OnPressedArrowR");
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendMessageList", prefab => prefab.AddComponent<FriendMessageList>());
+		Host.AddPrefab("Prefabs/Friend/FriendMyMessageList", prefab => prefab.AddComponent<FriendMessageList>());
+
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
 		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
 		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
