@@ -38,12 +38,12 @@ public class OutGameTests
 			game.Server.SetAnswer("/present/list", "{\"result\":1,\"total\":1,\"pagemax\":1,\"Present\":[{\"id\":11,\"type\":1,\"typeValue\":\"1000\"}]}");
 			Assert.True(game.Tap("Receive"));
 			Assert.True(game.RunUntil(() => Presents().Length == 1, 20f));
-			Assert.Contains(game.Server.Requests, r => r.Path == "/present/accept" && r.Data.Contains("\"presentid\":\"12\""));
+			Assert.True(Sent(game, "/present/accept", "\"presentid\":\"12\""));
 
 			Assert.True(game.Tap("ReceiveAll"));
 			Assert.True(game.Tap("Yes"));
 			Assert.True(game.Tap("OK"));
-			Assert.Contains(game.Server.Requests, r => r.Path == "/present/accept" && r.Data.Contains("\"presentid\":\"11\""));
+			Assert.True(Sent(game, "/present/accept", "\"presentid\":\"11\""));
 		}
 	}
 
@@ -59,9 +59,10 @@ public class OutGameTests
 		Assert.True(game.RunUntil(() => Player.StepsLeft == 0, 20f * steps.Length), Player.NextStep);
 	}
 
+	// The server has been asked for the path with that data (within a few seconds of game time).
 	static bool Sent(GameHost game, string path, string data)
 	{
-		return game.Server.Requests.Any(r => r.Path == path && r.Data.Contains(data));
+		return game.RunUntil(() => game.Server.Requests.Any(r => r.Path == path && r.Data.Contains(data)), 5f);
 	}
 
 	// The top bar shows the player's status as the server gave it; its menu list opens, and the options' cache clear,
@@ -194,7 +195,7 @@ public class OutGameTests
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Dialog>() != null, 10f));
 			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("SERIAL_CODE_ERROR_UNDER"));
 			Play(game, "OK");
-			Assert.Equal("/serial/input", game.Server.Requests.Last().Path);
+			Assert.False(game.RunUntil(() => game.Server.Requests.Last().Path != "/serial/input", 3f));
 		}
 	}
 }
