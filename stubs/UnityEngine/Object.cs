@@ -93,7 +93,11 @@ namespace UnityEngine
 				foreach (Component c in g.m_Components)
 					if (type.IsInstanceOfType(c) && !c.m_Destroyed) found.Add(c);
 			}
-			return found.ToArray();
+			// as Unity, an array of the type asked for (the game casts it: "FindObjectsOfType(typeof(MonoBehaviour)) as MonoBehaviour[]")
+			if (!typeof(Object).IsAssignableFrom(type)) return found.ToArray();
+			Object[] r = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(r);
+			return r;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
