@@ -34,6 +34,8 @@ public class Native
 		if (EL_Singleton<ItemShop>.IsValid())
 		{
 			EL_Singleton<ItemShop>.GetInstance().buyItemError(":cancel");
+			// the purchase ends with nothing bought (an empty item ID, as the restore answers)
+			EL_Singleton<ItemShop>.GetInstance().buyItem(string.Empty);
 		}
 	}
 
@@ -43,6 +45,11 @@ public class Native
 	public static void RestorePurchasedItem(bool isManual)
 	{
 		Debug.Log("Native.RestorePurchasedItem: nothing to restore");
+		// nothing was restored (an empty item ID)
+		if (EL_Singleton<ItemShop>.IsValid())
+		{
+			EL_Singleton<ItemShop>.GetInstance().buyItem(string.Empty);
+		}
 	}
 
 	/// <summary>
