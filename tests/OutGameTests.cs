@@ -198,4 +198,29 @@ public class OutGameTests
 			Assert.False(game.RunUntil(() => game.Server.Requests.Last().Path != "/serial/input", 3f));
 		}
 	}
+
+	// The shop (the bottom menu's): crystals spent on the card box and on stamina, each as the server's user status says
+	// after it; a crystal bought is refused by the billing (unpaid): nothing is credited and the shop's list is back.
+	[Fact]
+	public void ShopSpendsCrystalsAndBuyingIsUnpaid()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			PlayersStatus player = EL_Singleton<PlayersStatus>.I;
+			Play(game, "Shop", "CardUp", "Yes", "OK");
+			Assert.True(Sent(game, "/item/use", "\"actionId\":\"2\""));
+			Assert.Equal(new[] { 105, 4 }, new[] { player.UserMaxCard, player.Crystal });
+
+			Play(game, "Recover", "Yes", "OK");
+			Assert.True(Sent(game, "/item/use", "\"actionId\":\"3\""));
+			Assert.Equal(30, player.Stamina);
+
+			int asked = game.Server.Requests.Count;
+			Play(game, "BuyCrystal", "image_button2");
+			Assert.True(Sent(game, "/item/checkpurchaselimit", "\"productId\":\"crystal6\""));
+			Assert.True(game.RunUntil(() => EL_Singleton<ShopManager>.I.GetComponentsInChildren<EX2D_Button>().All(b => b.ButtonEnable), 10f));
+			Assert.Equal(4, player.Crystal);
+			Assert.DoesNotContain(game.Server.Requests.Skip(asked), r => r.Path == "/dataresponse");
+		}
+	}
 }

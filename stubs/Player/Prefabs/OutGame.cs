@@ -200,6 +200,39 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Friend/FriendMessageList", prefab => prefab.AddComponent<FriendMessageList>());
 		Host.AddPrefab("Prefabs/Friend/FriendMyMessageList", prefab => prefab.AddComponent<FriendMessageList>());
 
+		// the shop: crystals spent on the card box and on stamina, and the crystals' shop (three items, whose buttons the
+		// code numbers by their names)
+		foreach (string path in new[] { "Prefabs/Shop/ShopMain", "Prefabs/Shop/ShopMainLv100" })
+		{
+			Host.AddPrefab(path, prefab =>
+			{
+				prefab.AddComponent<ShopMain>();
+				Button(prefab, "BuyCrystal", prefab, "OnBuy");
+				Button(prefab, "CardUp", prefab, "OnCardUp");
+				Button(prefab, "WarehouseUp", prefab, "OnWarehouseUp");
+				Button(prefab, "Recover", prefab, "OnRecover");
+			});
+		}
+		Host.AddPrefab("Prefabs/Shop/ShopContainer", prefab =>
+		{
+			ShopManager shop = prefab.AddComponent<ShopManager>();
+			Button(shop, "m_ButtonClose", "Close", "OnButtonPressed_Close");
+			EX2D_Button[] items = new EX2D_Button[3];
+			SysFontText[][] labels = { new SysFontText[3], new SysFontText[3], new SysFontText[3], new SysFontText[3] };
+			for (int i = 0; i < 3; i++)
+			{
+				items[i] = Button(prefab, "image_button" + (i + 1), prefab, "OnButtonPressed_Item");
+				for (int j = 0; j < 4; j++) labels[j][i] = Child(items[i].gameObject, "label" + j).AddComponent<SysFontText>();
+				Get<List<exSprite>>(shop, "purchaseItemIconList").Add(Child(items[i].gameObject, "icon").AddComponent<exSprite>());
+				Get<List<GameObject>>(shop, "downloadedItemIconList").Add(Child(items[i].gameObject, "downloadedIcon"));
+			}
+			Set(shop, "shopButtons", items);
+			Set(shop, "shopPriceLabels", labels[0]);
+			Set(shop, "shopPriceShadowLabels", labels[1]);
+			Set(shop, "shopItemNameLabels", labels[2]);
+			Set(shop, "shopItemNameShadowLabels", labels[3]);
+		});
+
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
 		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
 		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
