@@ -74,12 +74,12 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 		AutoAwakeOn,
 	}
 
-	/// <summary>引き継ぎアカウントの種類</summary>
+	/// <summary>引き継ぎアカウントの種類 (the account's type as the server and the options read it: 3 quiz, 4 Google)</summary>
 	public enum EnumAdvancedUserType
 	{
 		NONE = 0,
-		GOOGLE_PLAY_GAMES,
-		QUIZ,
+		GOOGLE_PLAY_GAMES = 4,
+		QUIZ = 3,
 	}
 
 	/// <summary>エモートウィンドウの種類</summary>
