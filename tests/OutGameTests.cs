@@ -223,4 +223,41 @@ public class OutGameTests
 			Assert.DoesNotContain(game.Server.Requests.Skip(asked), r => r.Path == "/dataresponse");
 		}
 	}
+
+	// The account from the options: its password changed (the one now, the new one twice) is sent to the server.
+	// On a new device (the server knows it not), the title's phone change takes the account over with its mail and
+	// password, and the start then logs in as that player.
+	[Fact]
+	public void AccountPasswordIsChangedAndTheAccountTakenOverOnANewDevice()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "Account", "Password", "Password", "=secret1", "NewPassword", "=secret22", "NewPassword2", "=secret22", "Send", "OK");
+			Assert.True(Sent(game, "/advanced/changepassword", "\"currentPassword\":\"secret1\",\"newPassword\":\"secret22\",\"newPasswordConfirm\":\"secret22\""));
+		}
+		using (GameHost game = new GameHost(server => server.SetAnswer("/register/checkregister", "{\"result\":-2}")))
+		{
+			Play(game, "PhoneChange", "Quiz", "Mail", "=player@example.com", "Password", "=secret22");
+			game.Server.SetAnswer("/register/checkregister", System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "register", "checkregister.json")));
+			Play(game, "Send", "OK");
+			Assert.True(Sent(game, "/register/authquiz", "\"email\":\"player@example.com\",\"password\":\"secret22\""));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+			Assert.Equal("player@example.com", EL_Singleton<PlayersStatus>.I.GetAdvancedUserAccount(false));
+		}
+	}
+
+	// A wrong password is refused (the server's -1): the input stays, and the start stays at the title.
+	[Fact]
+	public void AccountTakenOverWithAWrongPasswordIsRefused()
+	{
+		using (GameHost game = new GameHost(server => { server.SetAnswer("/register/checkregister", "{\"result\":-2}"); server.SetAnswer("/register/authquiz", "{\"result\":-1}"); }))
+		{
+			Play(game, "PhoneChange", "Quiz", "Mail", "=player@example.com", "Password", "=wrong12", "Send");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Dialog>() != null, 10f));
+			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("ADVANCED_LOGIN_ERROR"));
+			Play(game, "OK");
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<PhoneChangeInputQuiz>());
+			Assert.Equal(GameManager.SceneState.TITLE_MAIN, EL_Singleton<GameManager>.I.GetCurrentScene());
+		}
+	}
 }

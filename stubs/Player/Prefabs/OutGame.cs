@@ -233,6 +233,47 @@ public static partial class PrefabContent
 			Set(shop, "shopItemNameShadowLabels", labels[3]);
 		});
 
+		// the account: from the options, its password changed; at the title of a new device, taken over with its mail
+		// and password (the phone change's menu and input are prefabs that its manager's fields hold)
+		Host.AddPrefab("Prefabs/Advanced/AdvancedConfirmQuiz", prefab =>
+		{
+			AdvancedConfirmQuiz account = prefab.AddComponent<AdvancedConfirmQuiz>();
+			Button(prefab, "Password", prefab, "OnPressedPasswordChange");
+			Button(prefab, "Secret", prefab, "OnPressedSecretChange");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+			Button(account, "m_newGamePlusBtn", "NewGamePlus", "OnPressedNewGamePlus");
+		});
+		Host.AddPrefab("Prefabs/Advanced/AdvancedPasswordChangeQuiz", prefab =>
+		{
+			prefab.AddComponent<AdvancedPasswordChangeQuiz>();
+			Button(prefab, "Password", prefab, "OnPressedPasswordNow");
+			Button(prefab, "NewPassword", prefab, "OnPressedPasswordNew");
+			Button(prefab, "NewPassword2", prefab, "OnPressedPasswordNew2");
+			Button(prefab, "Send", prefab, "OnPressedSend");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+		Host.AddPrefab("Prefabs/Advanced/PhoneChangeManager", prefab =>
+		{
+			PhoneChangeManager change = prefab.AddComponent<PhoneChangeManager>();
+			Set(change, "m_PrefabMenu", Resources.Load("Prefabs/Advanced/PhoneChangeMenu"));
+			Set(change, "m_PrefabInput", Resources.Load("Prefabs/Advanced/PhoneChangeInputQuiz"));
+		});
+		Host.AddPrefab("Prefabs/Advanced/PhoneChangeMenu", prefab =>
+		{
+			prefab.AddComponent<PhoneChangeMenu>();
+			Button(prefab, "Quiz", prefab, "OnPressedQuiz");
+			Button(prefab, "Google", prefab, "OnPressedGoogle");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+		Host.AddPrefab("Prefabs/Advanced/PhoneChangeInputQuiz", prefab =>
+		{
+			prefab.AddComponent<PhoneChangeInputQuiz>();
+			Button(prefab, "Mail", prefab, "OnPressedMail");
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(prefab, "Send", prefab, "OnPressedSend");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
 		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
 		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
