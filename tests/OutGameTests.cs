@@ -260,4 +260,47 @@ public class OutGameTests
 			Assert.Equal(GameManager.SceneState.TITLE_MAIN, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
 	}
+
+	// A banned player (the server's user status 3) sees the notice at the title and does not reach the world map;
+	// closing it asks the server again.
+	[Fact]
+	public void BannedPlayerSeesTheNoticeAtTheTitle()
+	{
+		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "dataresponse@rt=8.json")).Replace("\"userId\": 1001,", "\"userId\": 1001, \"status\": 3,");
+		using (GameHost game = new GameHost(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		{
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<BAN>() != null, 30f));
+			Assert.False(game.RunUntil(Player.IsWorldShown, 5f));
+			Play(game, "Close");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/register/checkregister") == 2, 10f));
+		}
+	}
+
+	// A player whose age the server knows not (checkuserage: 1) is asked it before the messages: the year and month typed
+	// are sent.
+	[Fact]
+	public void AgeIsAskedWhenTheServerKnowsItNot()
+	{
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/user/checkuserage", "{\"result\":1}")))
+		{
+			Play(game, "Menu", "Friend", "Messages", "OK", "Year", "=1990", "Month", "=5", "OK", "OK");
+			Assert.True(Sent(game, "/user/setuserage", "\"y\":\"1990\",\"m\":\"5\""));
+		}
+	}
+
+	// New Game+ from the account: confirmed, it spends its crystals and goes back to the title, where the server's
+	// answer (a New Game+ register) starts the prologue.
+	[Fact]
+	public void NewGamePlusGoesBackToTheTitleAndThePrologue()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "Account", "NewGamePlus", "StartNewGamePlus", "Yes");
+			Assert.True(Sent(game, "/item/use", "\"actionId\":\"6\""));
+			game.Server.SetAnswer("/register/checkregister", "{\"result\":1,\"userId\":1001,\"resultu\":5}");
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.PROLOGUE, 30f));
+			Assert.True(EL_Singleton<PlayersStatus>.I.IsNewGamePlusStart);
+			Assert.True(game.RunUntil(() => EL_Singleton<PrologueManager>.IsValid(), 10f));
+		}
+	}
 }

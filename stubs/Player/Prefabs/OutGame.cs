@@ -274,6 +274,32 @@ public static partial class PrefabContent
 			Button(prefab, "Back", prefab, "OnPressedBack");
 		});
 
+		// a banned player's notice at the title; the age asked (year and month typed); New Game+'s confirmation
+		Host.AddPrefab("Prefabs/System/BAN", prefab =>
+		{
+			prefab.AddComponent<BAN>();
+			Button(prefab, "Close", prefab, "OnPressedClose");
+			Button(prefab, "Mail", prefab, "OnPressedMail");
+		});
+		Host.AddPrefab("Prefabs/Tutorial/Age", prefab =>
+		{
+			Age age = prefab.AddComponent<Age>();
+			Button(age, "button_year", "Year", "OnPressedYear");
+			Button(age, "button_month", "Month", "OnPressedMonth");
+			Button(age, "button_ok", "OK", "OnPressedOK");
+			Button(age, "button_back", "Back", "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Advanced/ConfirmNewGamePlus", prefab =>
+		{
+			ConfirmNewGamePlus confirm = prefab.AddComponent<ConfirmNewGamePlus>();
+			Button(confirm, "m_buttonYes", "StartNewGamePlus", "OnPressedYes");
+			Button(confirm, "m_buttonNo", "Back", "OnPressedBack");
+		});
+
+		// the prologue of a new player: its story (tapped on), then its talk
+		Host.AddPrefab("Prefabs/Tutorial/PrologueMain", prefab => prefab.AddComponent<PrologueManager>());
+		Host.AddPrefab("Prefabs/Tutorial/Story", prefab => Button(prefab.AddComponent<Story>().gameObject, "Next", prefab, "OnPressedOK"));
+
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
 		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
 		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
