@@ -260,6 +260,8 @@ public class WorldMenu : MonoBehaviour {
 		missionIcon.UpdateAppealState();
 		missionIcon.SetAreaFlag( false );
 		missionIcon.SetOnPressed( OnPressedMissionIcon );
+		// its button takes taps only while the menu does
+		m_iconButtonList.Add( iconObject.GetComponentInChildren<EX2D_Button>() );
 	}
 
 	private void SetupBeginnerMissionIcon() {
