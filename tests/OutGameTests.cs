@@ -303,4 +303,20 @@ public class OutGameTests
 			Assert.True(game.RunUntil(() => EL_Singleton<PrologueManager>.IsValid(), 10f));
 		}
 	}
+
+	// The missions, from the world map's icon: the server's missions are listed, the one achieved is taken (its id
+	// sent), and the list is asked for again after the thanks.
+	[Fact]
+	public void MissionRewardIsTaken()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Mission");
+			Assert.True(Sent(game, "/mission/get-list", "\"resetNew\":\"1\""));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<MissionListItem>().Any(m => m.GetComponentsInChildren<SysFontText>().Any(t => t.Text == "Clear a quest")), 10f));
+			Play(game, "Receive", "OK");
+			Assert.True(Sent(game, "/mission/get-reward", "\"missionId\":\"101\""));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/mission/get-list") == 2, 10f));
+		}
+	}
 }

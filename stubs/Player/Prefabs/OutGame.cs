@@ -300,6 +300,24 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Tutorial/PrologueMain", prefab => prefab.AddComponent<PrologueManager>());
 		Host.AddPrefab("Prefabs/Tutorial/Story", prefab => Button(prefab.AddComponent<Story>().gameObject, "Next", prefab, "OnPressedOK"));
 
+		// the missions: the world map's icon, the window of missions (not done, done) and a line each
+		Host.AddPrefab("Prefabs/Mission/MissionIcon", prefab => Button(prefab.AddComponent<MissionIcon>().gameObject, "Mission", prefab, "OnMissionPressed"));
+		Host.AddPrefab("Prefabs/Mission/MissionManager", prefab => prefab.AddComponent<MissionManager>());
+		Host.AddPrefab("Prefabs/Mission/MissionWindow", prefab =>
+		{
+			MissionWindow window = prefab.AddComponent<MissionWindow>();
+			Button(prefab, "Close", prefab, "OnButtonClose");
+			Button(window, "m_incompButton", "Incomplete", "OnChangeIncompList");
+			Button(window, "m_compButton", "Complete", "OnChangeCompList");
+		});
+		Host.AddPrefab("Prefabs/Mission/MissionListItem", prefab =>
+		{
+			MissionListItem line = prefab.AddComponent<MissionListItem>();
+			Set(line, "m_stateIcon", Child(prefab, "m_stateIcon").AddComponent<MissionStateIcon>());
+			Button(line, "m_getButton", "Receive", "OnPressedGetButton");
+			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
+		});
+
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
 		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
 		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
