@@ -39,6 +39,7 @@ public static class Player
 		s_Steps.Clear();
 		s_Typing = false;
 		s_TypedUntil = 0f;
+		s_TappedAt = -TapSeconds;
 		Host.BeforeUpdate -= PressSteps;
 		Host.BeforeUpdate += PressSteps;
 		s_RequestedFrame = -2;
@@ -186,9 +187,10 @@ public static class Player
 				return;
 			}
 			EX2D_Button button = FindButton(step.Value);
-			if (button != null && Time.time >= s_TypedUntil && Time.frameCount >= s_RequestedFrame + 2)
+			if (button != null && Time.time >= s_TypedUntil && Time.time >= s_TappedAt + TapSeconds && Time.frameCount >= s_RequestedFrame + 2)
 			{
 				s_Steps.Dequeue();
+				s_TappedAt = Time.time;
 				// the text typed next goes to the keyboard that this press opens
 				if (s_Steps.Count > 0 && s_Steps.Peek().Key && !s_Typing) { Host.Type(s_Steps.Peek().Value); s_Typing = true; }
 				Press(button);
@@ -210,6 +212,9 @@ public static class Player
 	// the player types a character in half a second: the next tap comes when the text is typed
 	const float TypingSeconds = 0.5f;
 	static float s_TypedUntil;
+	// the player's taps come a second apart at least (a dialog slides away in less, as the login quiz's explanation)
+	const float TapSeconds = 1f;
+	static float s_TappedAt;
 	static EX2D_Button s_TitleTapped;
 
 	// the title's start button and the notice's close button (Prefabs/Start.cs)
