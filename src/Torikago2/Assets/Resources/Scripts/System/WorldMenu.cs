@@ -133,6 +133,7 @@ public class WorldMenu : MonoBehaviour {
 		SetupItemShopIcon();
 		SetupMissionIcon();
 		SetupBeginnerMissionIcon();
+		VerifyLoginQuiz();
 		RefreshLoginQuizButton();
 		SetupSwipe();
 		RefreshButtonEnable();
@@ -330,6 +331,16 @@ public class WorldMenu : MonoBehaviour {
 		if( EL_Singleton<EX2D_SwipeController>.IsValid() ) {
 			EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable( m_isMenuEnable, gameObject );
 		}
+	}
+
+	// whether the server holds a login quiz today (the quiz manager verifies it without opening it): its button shows then
+	private void VerifyLoginQuiz() {
+		if( m_loginQuizButton == null || !EL_Singleton<PlayersStatus>.GetInstance().IsActiveLoginQuiz ) {
+			return;
+		}
+		GameObject quizObj = (GameObject)Instantiate( Resources.Load( LOGIN_QUIZ_PREFAB ) );
+		quizObj.transform.parent = transform;
+		quizObj.GetComponent<LoginQuizManager>().Setup( null, RefreshLoginQuizButton, true );
 	}
 
 	private void RefreshLoginQuizButton() {
