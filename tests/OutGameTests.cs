@@ -319,4 +319,24 @@ public class OutGameTests
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/mission/get-list") == 2, 10f));
 		}
 	}
+
+	// The daily login quiz: the world map asks the server whether one is held today and shows its button; the quiz,
+	// once its explanation is closed, sends the answer picked (the correct one here) and shows the result.
+	[Fact]
+	public void LoginQuizIsAnswered()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "LoginQuiz", "ButtonOK");
+			Assert.Equal("Which planet is known as the red planet?", Text(UnityEngine.Object.FindObjectOfType<LoginQuizController>(), "m_quizText"));
+			Play(game, UnityEngine.Object.FindObjectsOfType<LoginQuizAnswer>().Single(a => a.IsCorrect).name);
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/loginquiz/result" && r.Query == "correct=True&quizid=7&select=0"), 5f));
+
+			// the result's dialog slides in after the answers' marks: the player closes it once it is there
+			LoginQuizDialog dialog = UnityEngine.Object.FindObjectOfType<LoginQuizDialog>();
+			Assert.True(game.RunUntil(() => dialog.DialogType == LoginQuizDialog.Type.CORRECT && dialog.GetComponent<iTween>() == null, 10f));
+			Play(game, "ButtonOK");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoginQuizManager>() == null, 10f));
+		}
+	}
 }

@@ -318,6 +318,25 @@ public static partial class PrefabContent
 			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
 		});
 
+		// the daily login quiz: its manager, its quiz (four answers) and its dialog (the explanation, the result)
+		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizManager", prefab => prefab.AddComponent<LoginQuizManager>());
+		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizUI", prefab =>
+		{
+			LoginQuizController quiz = prefab.AddComponent<LoginQuizController>();
+			LoginQuizAnswer[] answers = new LoginQuizAnswer[4];
+			for (int i = 0; i < 4; i++)
+			{
+				answers[i] = Child(prefab, "Answer" + (i + 1)).AddComponent<LoginQuizAnswer>();
+				Button(prefab, "Answer" + (i + 1), answers[i].gameObject, "OnSelected");
+			}
+			Set(quiz, "m_answers", answers);
+			LoginQuizDialog dialog = Child(prefab, "Dialog").AddComponent<LoginQuizDialog>();
+			Button(Child(dialog.gameObject, "collider"), "ButtonOK", dialog.gameObject, "OnClose");
+			Set(dialog, "originalItem", Resources.Load("Prefabs/LoginQuiz/LoginQuizDialogItem"));
+			Set(quiz, "m_dialog", dialog);
+		});
+		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizDialogItem", prefab => prefab.AddComponent<LoginQuizDialogItem>());
+
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
 		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
 		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
