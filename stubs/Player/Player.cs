@@ -2,8 +2,9 @@
 // object (SplashScreen), tells the engine stand-in what the scene "Main" holds and what the prefabs hold (Prefabs/),
 // points the game's HOST and IMGHOST at the game-server stand-in (a setting: --host URL, else the stand-in is started
 // here on 127.0.0.1 with its default data), runs the player loop and takes the player's taps: on the way it taps the
-// title and closes the notice after the login bonus, then presses each --tap button in turn once it is on screen (and
-// types each --type text into the next keyboard that the game opens). It stops when the world map is shown (without
+// title and closes the notice after the login bonus, then presses each --tap button in turn once it is on screen, at a
+// player's pace (a second apart, after the game's answer, after the text typed), and types each --type text into the
+// next keyboard that the game opens (the one that the tap before opened). It stops when the world map is shown (without
 // taps) or when its taps are done and the screen has settled, or after --seconds, and prints each scene change, each
 // API path that the game calls and each tap.
 //
