@@ -2,9 +2,10 @@
 // object (SplashScreen), tells the engine stand-in what the scene "Main" holds and what the prefabs hold (Prefabs/),
 // points the game's HOST and IMGHOST at the game-server stand-in (a setting: --host URL, else the stand-in is started
 // here on 127.0.0.1 with its default data, and with it the WebSocket relay stand-in that its answers name for raid and
-// co-op rooms, on --relay-port), runs the player loop and takes the player's taps: on the way it taps the
-// title and closes the notice after the login bonus, then presses each --tap button in turn once it is on screen (and
-// types each --type text into the next keyboard that the game opens). It stops when the world map is shown (without
+// co-op rooms, on --relay-port), runs the player loop and takes the player's taps: on the way it taps the title and
+// closes the notice after the login bonus, then presses each --tap button in turn once it is on screen, at a player's
+// pace (once read, a second apart, after the game's answer, after the text typed), and types each --type text into the
+// next keyboard that the game opens (the one that the tap before opened). It stops when the world map is shown (without
 // taps) or when its taps are done and the screen has settled, or after --seconds, and prints each scene change, each
 // API path that the game calls and each tap.
 //
@@ -41,11 +42,16 @@ public static class Player
 		PrefabContent.Add();
 		s_Steps.Clear();
 		s_Typing = false;
+		s_TypedUntil = 0f;
+		s_TappedAt = -TapSeconds;
 		Host.BeforeUpdate -= PressSteps;
 		Host.BeforeUpdate += PressSteps;
 		s_Clock = null;
 		Host.BeforeUpdate -= KeepPace;
 		Host.BeforeUpdate += KeepPace;
+		s_RequestedFrame = -2;
+		Host.Requested -= Requested;
+		Host.Requested += Requested;
 
 		// a device that has registered before keeps its guest token; --account is another device's (a second player)
 		if (account != null) PlayerPrefs.SetString(AbstractNetworkAction.GUESTUSERTOKEN, account);
@@ -188,20 +194,25 @@ public static class Player
 			if (step.Key)
 			{
 				if (Host.TypedLeft == 0 && !s_Typing) { Host.Type(step.Value); s_Typing = true; }
-				else if (Host.TypedLeft == 0) { s_Steps.Dequeue(); s_Typing = false; Console.WriteLine("[type] " + step.Value); }
+				else if (Host.TypedLeft == 0) { s_Steps.Dequeue(); s_Typing = false; s_TypedUntil = Time.time + TypingSeconds * step.Value.Length; Console.WriteLine("[type] " + step.Value); }
 				return;
 			}
 			// a player reads the screen before tapping (the screen's buttons slide in, and its code takes no press before):
 			// the button is pressed once it has been on screen for ReadSeconds
 			EX2D_Button button = FindButton(step.Value);
 			if (button != s_Seen) { s_Seen = button; s_SeenAt = Time.time; }
-			if (button != null && Time.time - s_SeenAt >= ReadSeconds)
+			if (button != null && Time.time - s_SeenAt >= ReadSeconds && Time.time >= s_TypedUntil && Time.time >= s_TappedAt + TapSeconds && Time.frameCount >= s_RequestedFrame + 2)
 			{
 				s_Seen = null;
 				s_Steps.Dequeue();
+				s_TappedAt = Time.time;
+				// the text typed next goes to the keyboard that this press opens
+				if (s_Steps.Count > 0 && s_Steps.Peek().Key && !s_Typing) { Host.Type(s_Steps.Peek().Value); s_Typing = true; }
 				Press(button);
 				return;
 			}
+			// the player's own tap is on screen: the start's taps wait
+			if (button != null) return;
 		}
 		if (EL_Singleton<GameManager>.IsValid() && EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.TITLE_MAIN)
 		{
@@ -227,6 +238,15 @@ public static class Player
 	}
 	static Stopwatch s_Clock;
 	static float s_ClockStart;
+	// the player waits for the game's answer: no tap before the frame after the one that took the server's reply
+	static int s_RequestedFrame;
+	static void Requested(string url) { s_RequestedFrame = Time.frameCount; }
+	// the player types a character in half a second: the next tap comes when the text is typed
+	const float TypingSeconds = 0.5f;
+	static float s_TypedUntil;
+	// the player's taps come a second apart at least (a dialog slides away in less, as the login quiz's explanation)
+	const float TapSeconds = 1f;
+	static float s_TappedAt;
 
 	// the title's start button and the notice's close button (Prefabs/Start.cs)
 	public const string TitleStart = "TitleMain(Clone)/Start";

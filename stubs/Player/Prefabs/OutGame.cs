@@ -1,9 +1,352 @@
-// Stands in for the host: what the prefabs of the out-game screens (part 8) hold that the code reads (see Content.cs).
+// Stands in for the host: what the prefabs of the out-game screens (part 8) hold that the code reads (see Content.cs):
+// the login bonus's board, the top menu's list, the present box.
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 public static partial class PrefabContent
 {
 	static void AddOutGame()
 	{
+		Host.AddPrefab("Prefabs/LoginBonus/LoginBonusUI", prefab => prefab.AddComponent<LoginBonusUI>());
+		Host.AddPrefab("Prefabs/LoginBonus/LoginManager", prefab =>
+		{
+			// the board's animation, and a place for each day's item and stamp
+			LoginBonusManager manager = prefab.AddComponent<LoginBonusManager>();
+			LoginAnimationController animation = prefab.AddComponent<LoginAnimationController>();
+			Get<List<LoginAnimationController>>(manager, "m_loginAnimationCtrl").Add(animation);
+			GameObject[] stamps = new GameObject[9];
+			for (int i = 0; i < 9; i++)
+			{
+				Get<List<GameObject>>(manager, "item_point").Add(Child(prefab, "item_point" + (i + 1)));
+				stamps[i] = Child(prefab, "stamp" + (i + 1));
+			}
+			Set(animation, "m_stamps", stamps);
+		});
+		Host.AddPrefab("Prefabs/LoginBonus/LoginItem_1", prefab => prefab.AddComponent<LoginItem>());
+		Host.AddPrefab("Prefabs/LoginBonus/LoginItem_2", prefab => prefab.AddComponent<LoginItem>());
+		Host.AddPrefab("Prefabs/LoginBonus/LoginItem_3", prefab => prefab.AddComponent<LoginItem>());
+
+		// the world map's banner (an asset named by the world's answer, "wAreaBnr"): its button, found by its path
+		Host.AddPrefab("uip_wbnr_campaign", prefab => Child(Child(prefab, "ROOT"), "BUTTON").AddComponent<EX2D_Button>());
+
+		Host.AddPrefab("Prefabs/TopMenu/TopMenu_MenuList", prefab =>
+		{
+			TopMenuList list = prefab.AddComponent<TopMenuList>();
+			Button(list, "button_back", "Back", "OnCloseButton");
+			Button(list, "button_infomation", "Notice", "OnInfomationButton");
+			Button(list, "button_status", "Profile", "OnStatusButton");
+			Button(list, "button_present", "Present", "OnPresentButton");
+			Button(list, "button_shop", "Shop", "OnShopButton");
+			Button(list, "button_option", "Option", "OnOptionButton");
+			Button(list, "button_help", "Help", "OnHelpButton");
+			Button(list, "button_serial", "SerialCode", "OnSerialButton");
+			Button(list, "button_loginQuizReward", "LoginQuizReward", "OnLoginQuizRewardButton");
+			Button(list, "button_friend", "Friend", "OnFriendButton");
+		});
+
+		Host.AddPrefab("Prefabs/TopMenu/ConfigLoadskipAdd_v2", prefab =>
+		{
+			ConfigLoadSkipAdd config = prefab.AddComponent<ConfigLoadSkipAdd>();
+			ConfigScrollList scroll = Child(prefab, "ScrollList").AddComponent<ConfigScrollList>();
+			Set(scroll, "m_touchCollision", scroll.gameObject.AddComponent<TouchCollision>());
+			Get<Camera>(scroll, "m_scrollCamera").gameObject.AddComponent<UIViewport>();
+			Set(config, "m_scrollList", scroll);
+			// each option's on and off buttons, named as their sprites
+			string[] options =
+			{
+				"ZokuseiON", "OnButton_ZOKUSEION", "ZokuseiOFF", "OnButton_ZOKUSEIOFF",
+				"StopperON", "OnButton_STOPPERON", "StopperOFF", "OnButton_STOPPEROFF",
+				"AnshinON", "OnButton_ANSHINON", "AnshinOFF", "OnButton_ANSHINOFF",
+				"LoadSkipON", "OnButton_LOADSKIPON", "LoadSkipOFF", "OnButton_LOADSKIPOFF",
+				"AllocationON", "OnButton_AllocationON", "AllocationOFF", "OnButton_AllocationOFF",
+				"FollowBlockON", "OnButton_FollowBlockON", "FollowBlockOFF", "OnButton_FollowBlockOFF",
+				"m_questButton_World", "OnButton_QUEST_BUTTON_TRANSITION_World", "m_questButton_Area", "OnButton_QUEST_BUTTON_TRANSITION_Area",
+				"m_releaseAllAreaON", "OnButton_ENABLE_RELEASE_ALL_AREA", "m_releaseAllAreaOFF", "OnButton_DISABLE_RELEASE_ALL_AREA",
+				"m_sameEvolMaterialAllocationON", "OnButton_ENABLE_SameEvolMaterialAllocation", "m_sameEvolMaterialAllocationOFF", "OnButton_DISABLE_SameEvolMaterialAllocation",
+				"m_easyQuizOnButton", "OnButton_EASY_MODE_Easy", "m_easyQuizOffButton", "OnButton_EASY_MODE_Normal",
+			};
+			for (int i = 0; i < options.Length; i += 2) SpriteButton(config, options[i], options[i].Replace("m_", ""), options[i + 1]);
+			SpriteButton(config, "BackButton", "Back", "OnButtonPressed_Close");
+			Button(config, "AccountButton", "Account", "OnButtonAccount");
+			Button(config, "CacheButton", "CacheClear", "OnButtonPressed_CacheClear");
+		});
+
+		// the game's keyboard, which opens the device's keyboard (TouchScreenKeyboard: the Player's --type)
+		Host.AddPrefab("Prefabs/System/Keyboard", prefab => prefab.AddComponent<Keyboard>());
+
+		// the parental PIN: set it (twice), check it (to turn it off), change it (the PIN, the new one, the new one again)
+		Host.AddPrefab("Prefabs/Advanced/SafetyManager", prefab => prefab.AddComponent<SafetyManager>());
+		Host.AddPrefab("Prefabs/Advanced/SafetyWindow", prefab =>
+		{
+			Safety safety = prefab.AddComponent<Safety>();
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(prefab, "Password2", prefab, "OnPressedPassword2");
+			Button(safety, "SubmitButton", "OK", "OnPressedOK");
+			Button(safety, "BackButton", "Back", "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Advanced/SafetyCheckManager", prefab => prefab.AddComponent<SafetyCheckManager>());
+		Host.AddPrefab("Prefabs/Advanced/SafetyCheckWindow", prefab =>
+		{
+			SafetyCheck check = prefab.AddComponent<SafetyCheck>();
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(check, "SubmitButton", "OK", "OnPressedOK");
+			Button(check, "BackButton", "Back", "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Advanced/SafetyPassChangeWindow", prefab =>
+		{
+			SafetyPassChange change = prefab.AddComponent<SafetyPassChange>();
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(prefab, "NewPassword", prefab, "OnPressedPassword3");
+			Button(prefab, "Password2", prefab, "OnPressedPassword2");
+			Button(change, "SubmitButton", "OK", "OnPressedOK");
+			Button(change, "BackButton", "Back", "OnBackButton");
+		});
+
+		// the serial codes: a line a campaign, its code typed and sent
+		Host.AddPrefab("Prefabs/SerialCode/SerialCodeMenu", prefab => prefab.AddComponent<SerialCodeMenu>());
+		Host.AddPrefab("Prefabs/SerialCode/SerialCodeList", prefab =>
+		{
+			SerialCodeList line = prefab.AddComponent<SerialCodeList>();
+			Button(line, "button_code", "Code", "OnPressedCode");
+			Button(line, "button_send", "Send", "OnPressedSend");
+		});
+
+		// the count of what is new (presents, messages) on a button
+		Host.AddPrefab("Prefabs/System/Badge", prefab => prefab.AddComponent<Badge>());
+
+		// a card's icon (a friend's leader, a present's card)
+		Host.AddPrefab("Prefabs/Card/Common/CardIcon", prefab => prefab.AddComponent<CardIconBase>());
+
+		// a profile, the player's own (from the menu list) or a friend's (from the friend screens)
+		foreach (string path in new[] { "Prefabs/System/ProfileSelf", "Prefabs/System/Profile" })
+		{
+			Host.AddPrefab(path, prefab =>
+			{
+				ProfileManager profile = prefab.AddComponent<ProfileManager>();
+				Button(prefab, "Close", prefab, "OnPressedClose");
+				Button(profile, "m_buttonCheer", "Cheer", "OnPressedCheer");
+				Button(profile, "m_buttonFollowOn", "Follow", "OnPressedFollowOn");
+				Button(profile, "m_buttonFollowOff", "Unfollow", "OnPressedFollowOff");
+				Button(profile, "m_buttonFollowerOff", "RemoveFollower", "OnPressedFollowerOff");
+				Button(profile, "m_buttonMessage", "Message", "OnPressedMessage");
+				Button(profile, "m_buttonCardDetail", "CardDetail", "OnPressedCardDetail");
+			});
+		}
+
+		// the friend screens: the menu, the lists of those followed and following, the search, the messages
+		Host.AddPrefab("Prefabs/Friend/FriendMain", prefab => prefab.AddComponent<FriendManager>());
+		Host.AddPrefab("Prefabs/Friend/FriendMenu", prefab =>
+		{
+			FriendMenu menu = prefab.AddComponent<FriendMenu>();
+			Button(menu, "obj_button_following", "Following", "OnPressedFollowing");
+			Button(menu, "obj_button_follower", "Followers", "OnPressedFollower");
+			Button(menu, "obj_button_search", "Search", "OnPressedSearch");
+			Button(menu, "obj_button_message", "Messages", "OnPressedMessage");
+			Button(menu, "obj_button_invite", "Invite", "OnPressedInvite");
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendFollowing", prefab =>
+		{
+			FriendFollowing following = prefab.AddComponent<FriendFollowing>();
+			Button(following, "obj_back_button", "Back", "OnBackButton");
+			Button(following, "obj_collective_cheer", "CheerAll", "OnPressedCollectiveCheer");
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendFollower", prefab => Button(prefab.AddComponent<FriendFollower>(), "obj_back_button", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Friend/FriendList", prefab =>
+		{
+			FriendList line = prefab.AddComponent<FriendList>();
+			SpriteButton(line, "obj_BG", "FriendProfile", "OnPressedBG");
+			Button(line, "button_cheer_enable", "Cheer", "OnPressedCheerEnable");
+			Button(line, "button_cheer_disable", "Cheered", "");
+			Button(line, "button_follow_enable", "Follow", "OnPressedFollowEnable");
+			Button(line, "button_follow_disable", "Followed", "");
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendSearch", prefab =>
+		{
+			FriendSearch search = prefab.AddComponent<FriendSearch>();
+			Button(search, "obj_back_button", "Back", "OnBackButton");
+			Button(search, "obj_search_level_button", "SearchByLevel", "OnPressedSearchByLevel");
+			Button(search, "obj_search_name_button", "SearchByName", "OnPressedSearchByName");
+			Button(search, "obj_search_name_text_field", "Name", "OnPressedTextField", 0, Get<GameObject>(search, "obj_text_field"));
+			Button(search, "obj_search_name_exec_button", "Find", "OnPressedSearchByNameExec", 0, Get<GameObject>(search, "obj_text_field"));
+			Button(search, "obj_search_name_close_button", "Close", "OnPressedSearchByNameClose", 0, Get<GameObject>(search, "obj_text_field"));
+			Button(search, "obj_search_invite_code_button", "SearchByInviteCode", "OnPressedSearchByInviteCode");
+			Button(search, "obj_search_invite_code_text_field", "InviteCode", "OnPressedTextField", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
+			Button(search, "obj_search_invite_code_exec_button", "Find", "OnPressedSearchByInviteCodeExec", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
+			Button(search, "obj_search_invite_code_close_button", "Close", "OnPressedSearchByInviteCodeClose", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
+			Button(search, "obj_arrow_l_button", "Prev", "OnPressedArrowL");
+			Button(search, "obj_arrow_r_button", "Next", "OnPressedArrowR");
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendSearchResult", prefab => prefab.AddComponent<FriendSearchResult>());
+		Host.AddPrefab("Prefabs/Friend/FriendMessage", prefab =>
+		{
+			FriendMessage message = prefab.AddComponent<FriendMessage>();
+			Button(message, "button_back", "Back", "OnBackButton");
+			Button(message, "button_collective_message", "MessageAll", "OnPressedCollectiveMessage");
+			GameObject field = Get<GameObject>(message, "obj_text_field");
+			Button(message, "button_text_field", "Message", "OnPressedTextField", 0, field);
+			Button(message, "button_text_field_send", "Send", "OnPressedCollectiveMessageSend", 0, field);
+			Button(message, "button_text_field_close", "Close", "OnPressedCollectiveMessageClose", 0, field);
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendMessageView", prefab =>
+		{
+			FriendMessageView view = prefab.AddComponent<FriendMessageView>();
+			Button(view, "button_back", "Back", "OnBackButton");
+			Button(view, "button_text_field", "Message", "OnPressedTextField");
+			Button(view, "button_text_field_send", "Send", "OnPressedSendMessage");
+			Button(view, "button_arrow_l", "Prev", "OnPressedArrowL");
+			Button(view, "button_arrow_r", "Next", "OnPressedArrowR");
+		});
+		Host.AddPrefab("Prefabs/Friend/FriendMessageList", prefab => prefab.AddComponent<FriendMessageList>());
+		Host.AddPrefab("Prefabs/Friend/FriendMyMessageList", prefab => prefab.AddComponent<FriendMessageList>());
+
+		// the shop: crystals spent on the card box and on stamina, and the crystals' shop (three items, whose buttons the
+		// code numbers by their names)
+		foreach (string path in new[] { "Prefabs/Shop/ShopMain", "Prefabs/Shop/ShopMainLv100" })
+		{
+			Host.AddPrefab(path, prefab =>
+			{
+				prefab.AddComponent<ShopMain>();
+				Button(prefab, "BuyCrystal", prefab, "OnBuy");
+				Button(prefab, "CardUp", prefab, "OnCardUp");
+				Button(prefab, "WarehouseUp", prefab, "OnWarehouseUp");
+				Button(prefab, "Recover", prefab, "OnRecover");
+			});
+		}
+		Host.AddPrefab("Prefabs/Shop/ShopContainer", prefab =>
+		{
+			ShopManager shop = prefab.AddComponent<ShopManager>();
+			Button(shop, "m_ButtonClose", "Close", "OnButtonPressed_Close");
+			EX2D_Button[] items = new EX2D_Button[3];
+			SysFontText[][] labels = { new SysFontText[3], new SysFontText[3], new SysFontText[3], new SysFontText[3] };
+			for (int i = 0; i < 3; i++)
+			{
+				items[i] = Button(prefab, "image_button" + (i + 1), prefab, "OnButtonPressed_Item");
+				for (int j = 0; j < 4; j++) labels[j][i] = Child(items[i].gameObject, "label" + j).AddComponent<SysFontText>();
+				Get<List<exSprite>>(shop, "purchaseItemIconList").Add(Child(items[i].gameObject, "icon").AddComponent<exSprite>());
+				Get<List<GameObject>>(shop, "downloadedItemIconList").Add(Child(items[i].gameObject, "downloadedIcon"));
+			}
+			Set(shop, "shopButtons", items);
+			Set(shop, "shopPriceLabels", labels[0]);
+			Set(shop, "shopPriceShadowLabels", labels[1]);
+			Set(shop, "shopItemNameLabels", labels[2]);
+			Set(shop, "shopItemNameShadowLabels", labels[3]);
+		});
+
+		// the account: from the options, its password changed; at the title of a new device, taken over with its mail
+		// and password (the phone change's menu and input are prefabs that its manager's fields hold)
+		Host.AddPrefab("Prefabs/Advanced/AdvancedConfirmQuiz", prefab =>
+		{
+			AdvancedConfirmQuiz account = prefab.AddComponent<AdvancedConfirmQuiz>();
+			Button(prefab, "Password", prefab, "OnPressedPasswordChange");
+			Button(prefab, "Secret", prefab, "OnPressedSecretChange");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+			Button(account, "m_newGamePlusBtn", "NewGamePlus", "OnPressedNewGamePlus");
+		});
+		Host.AddPrefab("Prefabs/Advanced/AdvancedPasswordChangeQuiz", prefab =>
+		{
+			prefab.AddComponent<AdvancedPasswordChangeQuiz>();
+			Button(prefab, "Password", prefab, "OnPressedPasswordNow");
+			Button(prefab, "NewPassword", prefab, "OnPressedPasswordNew");
+			Button(prefab, "NewPassword2", prefab, "OnPressedPasswordNew2");
+			Button(prefab, "Send", prefab, "OnPressedSend");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+		Host.AddPrefab("Prefabs/Advanced/PhoneChangeManager", prefab =>
+		{
+			PhoneChangeManager change = prefab.AddComponent<PhoneChangeManager>();
+			Set(change, "m_PrefabMenu", Resources.Load("Prefabs/Advanced/PhoneChangeMenu"));
+			Set(change, "m_PrefabInput", Resources.Load("Prefabs/Advanced/PhoneChangeInputQuiz"));
+		});
+		Host.AddPrefab("Prefabs/Advanced/PhoneChangeMenu", prefab =>
+		{
+			prefab.AddComponent<PhoneChangeMenu>();
+			Button(prefab, "Quiz", prefab, "OnPressedQuiz");
+			Button(prefab, "Google", prefab, "OnPressedGoogle");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+		Host.AddPrefab("Prefabs/Advanced/PhoneChangeInputQuiz", prefab =>
+		{
+			prefab.AddComponent<PhoneChangeInputQuiz>();
+			Button(prefab, "Mail", prefab, "OnPressedMail");
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(prefab, "Send", prefab, "OnPressedSend");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+
+		// a banned player's notice at the title; the age asked (year and month typed); New Game+'s confirmation
+		Host.AddPrefab("Prefabs/System/BAN", prefab =>
+		{
+			prefab.AddComponent<BAN>();
+			Button(prefab, "Close", prefab, "OnPressedClose");
+			Button(prefab, "Mail", prefab, "OnPressedMail");
+		});
+		Host.AddPrefab("Prefabs/Tutorial/Age", prefab =>
+		{
+			Age age = prefab.AddComponent<Age>();
+			Button(age, "button_year", "Year", "OnPressedYear");
+			Button(age, "button_month", "Month", "OnPressedMonth");
+			Button(age, "button_ok", "OK", "OnPressedOK");
+			Button(age, "button_back", "Back", "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Advanced/ConfirmNewGamePlus", prefab =>
+		{
+			ConfirmNewGamePlus confirm = prefab.AddComponent<ConfirmNewGamePlus>();
+			Button(confirm, "m_buttonYes", "StartNewGamePlus", "OnPressedYes");
+			Button(confirm, "m_buttonNo", "Back", "OnPressedBack");
+		});
+
+		// the prologue of a new player: its story (tapped on), then its talk
+		Host.AddPrefab("Prefabs/Tutorial/PrologueMain", prefab => prefab.AddComponent<PrologueManager>());
+		Host.AddPrefab("Prefabs/Tutorial/Story", prefab => Button(prefab.AddComponent<Story>().gameObject, "Next", prefab, "OnPressedOK"));
+
+		// the missions: the world map's icon, the window of missions (not done, done) and a line each
+		Host.AddPrefab("Prefabs/Mission/MissionIcon", prefab => Button(prefab.AddComponent<MissionIcon>().gameObject, "Mission", prefab, "OnMissionPressed"));
+		Host.AddPrefab("Prefabs/Mission/MissionManager", prefab => prefab.AddComponent<MissionManager>());
+		Host.AddPrefab("Prefabs/Mission/MissionWindow", prefab =>
+		{
+			MissionWindow window = prefab.AddComponent<MissionWindow>();
+			Button(prefab, "Close", prefab, "OnButtonClose");
+			Button(window, "m_incompButton", "Incomplete", "OnChangeIncompList");
+			Button(window, "m_compButton", "Complete", "OnChangeCompList");
+		});
+		Host.AddPrefab("Prefabs/Mission/MissionListItem", prefab =>
+		{
+			MissionListItem line = prefab.AddComponent<MissionListItem>();
+			Set(line, "m_stateIcon", Child(prefab, "m_stateIcon").AddComponent<MissionStateIcon>());
+			Button(line, "m_getButton", "Receive", "OnPressedGetButton");
+			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
+		});
+
+		// the daily login quiz: its manager, its quiz (four answers) and its dialog (the explanation, the result)
+		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizManager", prefab => prefab.AddComponent<LoginQuizManager>());
+		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizUI", prefab =>
+		{
+			LoginQuizController quiz = prefab.AddComponent<LoginQuizController>();
+			LoginQuizAnswer[] answers = new LoginQuizAnswer[4];
+			for (int i = 0; i < 4; i++)
+			{
+				answers[i] = Child(prefab, "Answer" + (i + 1)).AddComponent<LoginQuizAnswer>();
+				Button(prefab, "Answer" + (i + 1), answers[i].gameObject, "OnSelected");
+			}
+			Set(quiz, "m_answers", answers);
+			LoginQuizDialog dialog = Child(prefab, "Dialog").AddComponent<LoginQuizDialog>();
+			Button(Child(dialog.gameObject, "collider"), "ButtonOK", dialog.gameObject, "OnClose");
+			Set(dialog, "originalItem", Resources.Load("Prefabs/LoginQuiz/LoginQuizDialogItem"));
+			Set(quiz, "m_dialog", dialog);
+		});
+		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizDialogItem", prefab => prefab.AddComponent<LoginQuizDialogItem>());
+
+		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
+		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
+		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
+	}
+
+	// A button on the object of a sprite that a script's field holds, named as the player sees it.
+	static EX2D_Button SpriteButton(Component script, string field, string name, string method)
+	{
+		GameObject sprite = Get<Component>(script, field).gameObject;
+		sprite.name = name;
+		return Button(sprite.transform.parent.gameObject, name, script.gameObject, method);
 	}
 }
