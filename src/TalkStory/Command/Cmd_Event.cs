@@ -18,8 +18,10 @@ public class Cmd_Event : Command {
 	public override void Play() {
 		string method = method_name.Trim();
 		if (!owner.DebugEventCommandSkip && owner.Owner != null && method.Length > 0) {
-			owner.Owner.SendMessage(method, SendMessageOptions.DontRequireReceiver);
+			// the handler takes the talk and goes on with it (Next) when its part is done
+			owner.Owner.SendMessage(method, owner, SendMessageOptions.DontRequireReceiver);
+		} else {
+			owner.Next();
 		}
-		owner.Next();
 	}
 }
