@@ -304,6 +304,23 @@ public class OutGameTests
 		}
 	}
 
+	// A new device (the server knows it not) plays the prologue: its story, its talk, the name typed, the terms agreed
+	// and the first card chosen (the second of the server's three) are registered; the device keeps the token that the
+	// server gives, and the talk's end shows the world map.
+	[Fact]
+	public void NewDeviceRegistersThroughThePrologue()
+	{
+		using (GameHost game = new GameHost(server => server.SetAnswer("/register/checkregister", "{\"result\":-2}")))
+		{
+			Play(game, "Next", "Next", "Talk", "Name", "=Alice", "OK", "OK", "Talk", "Card#2", "Decide", "Yes");
+			Assert.True(Sent(game, "/register/create", "\"name\":\"Alice\",\"agreement\":\"True\""));
+			Assert.Contains("\"chosenCardId\":\"2\"", game.Server.Requests.Last().Data);
+			Play(game, "Talk");
+			Assert.True(game.RunUntil(Player.IsWorldShown, 30f));
+			Assert.Equal("standin-guest-token-1001", PlayerPrefs.GetString(AbstractNetworkAction.GUESTUSERTOKEN));
+		}
+	}
+
 	// The missions, from the world map's icon: the server's missions are listed, the one achieved is taken (its id
 	// sent), and the list is asked for again after the thanks.
 	[Fact]

@@ -299,6 +299,49 @@ public static partial class PrefabContent
 		// the prologue of a new player: its story (tapped on), then its talk
 		Host.AddPrefab("Prefabs/Tutorial/PrologueMain", prefab => prefab.AddComponent<PrologueManager>());
 		Host.AddPrefab("Prefabs/Tutorial/Story", prefab => Button(prefab.AddComponent<Story>().gameObject, "Next", prefab, "OnPressedOK"));
+		// the name typed (the invite code's field under its own parent, which the screen hides), the terms agreed, the
+		// first card chosen from the server's cards (its status view is the cards part's cardstatusview)
+		Host.AddPrefab("Prefabs/Tutorial/NickName", prefab =>
+		{
+			NickName nickName = prefab.AddComponent<NickName>();
+			Button(nickName, "button_name", "Name", "OnPressedName");
+			Button(nickName, "button_invite", "Invite", "OnPressedInvite", 0, Child(prefab, "InviteField"));
+			Button(nickName, "button_banner", "Banner", "OnPressedBanner");
+			Button(nickName, "button_ok", "OK", "OnPressedOK");
+		});
+		Host.AddPrefab("Prefabs/Tutorial/Agreement", prefab =>
+		{
+			prefab.AddComponent<Agreement>();
+			Button(prefab, "Agree", prefab, "OnPressedAgreement");
+			Button(prefab, "Terms", prefab, "OnPressedAgreementText");
+			Button(prefab, "OK", prefab, "OnPressedOK");
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Tutorial/ChooseFirstCard", prefab => prefab.AddComponent<ChooseFirstCard>());
+		Host.AddPrefab("Prefabs/Tutorial/ChooseFirstCardList", prefab => Button(prefab.AddComponent<ChooseFirstCardList>().gameObject, "Card", prefab, "OnPressedBG"));
+
+		// a talk story: its manager, the three places of its characters, the window that each line copies, the launcher's
+		// skip and auto buttons, and the screen that the player taps to go on; the whole slides in and out (its manager
+		// plays the next line when it is in)
+		Host.AddPrefab("Prefabs/TalkStory/TalkStory", prefab =>
+		{
+			TalkStoryManager talk = prefab.AddComponent<TalkStoryManager>();
+			foreach (string id in new[] { "in", "out" })
+			{
+				SimpleITween slide = Get<GameObject>(talk, "obj_adjust_all").AddComponent<SimpleITween>();
+				slide.id = id;
+				slide.isAutoPlay = false;
+				slide.time = 0.25f;
+				slide.onComplete = "OnActionComplete";
+				slide.callbackTarget = prefab;
+			}
+			foreach (string field in new[] { "targetLeft", "targetCenter", "targetRight" }) Set(talk, field, Child(prefab, field).AddComponent<TalkTarget>());
+			Set(talk, "m_optionWindow", Child(prefab, "m_optionWindow").AddComponent<TalkOptionWindow>());
+			Button(Get<GameObject>(talk, "obj_window").AddComponent<SpeakWindow>(), "m_backLogButton", "Voice", "OnPressedBackLogVoice");
+			Button(talk, "m_skipButton", "Skip", "OnSkipPressed", 0, Get<GameObject>(talk, "obj_launcher_menu"));
+			Button(talk, "m_autoButton", "Auto", "OnAutoTalkPressed", 0, Get<GameObject>(talk, "obj_launcher_menu"));
+			Button(prefab, "Talk", prefab, "OnPressed");
+		});
 
 		// the missions: the world map's icon, the window of missions (not done, done) and a line each
 		Host.AddPrefab("Prefabs/Mission/MissionIcon", prefab => Button(prefab.AddComponent<MissionIcon>().gameObject, "Mission", prefab, "OnMissionPressed"));
