@@ -62,6 +62,9 @@ namespace GameServer
 		private readonly Dictionary<string, byte[]> rawAnswers = new Dictionary<string, byte[]>();
 		private readonly List<string> keys = new List<string>();
 		private string currentKey = Protocol.DEFAULT_KEY;
+		// each device's key (by its guest token), as the real server keeps each user's: the one that its requests were
+		// last encrypted with, or the one last handed to it; an answer to a request that sends no data is encrypted so
+		private readonly Dictionary<string, string> deviceKeys = new Dictionary<string, string>();
 		private readonly object gate = new object();
 		private HttpListener listener;
 		private Task loop;
@@ -174,18 +177,20 @@ namespace GameServer
 		{
 			string version;
 			string key;
+			string account;
+			request.Form.TryGetValue("t", out account);
 			lock (gate)
 			{
 				if (request.Form.TryGetValue("ver", out version)) ClientVersion = version;
 				version = ClientVersion;
-				key = currentKey;
+				if (account == null || !deviceKeys.TryGetValue(account, out key)) key = currentKey;
 				string data;
 				if (request.Form.TryGetValue("data", out data))
 				{
 					foreach (string k in new[] { currentKey }.Concat(keys))
 					{
 						request.Data = Protocol.DecryptRequest(k, data);
-						if (request.Data != null) { key = k; break; }
+						if (request.Data != null) { key = k; if (account != null) deviceKeys[account] = k; break; }
 					}
 				}
 				requests.Add(request);
@@ -199,8 +204,6 @@ namespace GameServer
 				Send(response, request, raw, null);
 				return;
 			}
-			string account;
-			request.Form.TryGetValue("t", out account);
 			string json = FindJson(full, request.Path, request.Query, account);
 			if (json == null)
 			{
@@ -219,7 +222,7 @@ namespace GameServer
 			string text = node.ToJsonString(new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
 			byte[] encoded = Protocol.EncodeAnswer(Protocol.VersionNumber(version), key, text);
 			Send(response, request, encoded, Protocol.ChecksumHeaders(encoded));
-			lock (gate) { AddKeyOf(text, true); }
+			lock (gate) { if (AddKeyOf(text, true) && account != null) deviceKeys[account] = currentKey; }
 		}
 
 		private void Send(HttpListenerResponse response, Request request, byte[] body, Dictionary<string, string> headers)
@@ -272,14 +275,15 @@ namespace GameServer
 		}
 
 		// A key that an answer hands out as nHash; with `use`, the client encrypts with it from now on.
-		private void AddKeyOf(string json, bool use = false)
+		private bool AddKeyOf(string json, bool use = false)
 		{
 			JsonObject obj;
-			try { obj = JsonNode.Parse(json) as JsonObject; } catch (JsonException) { return; }
-			if (obj == null || !obj.ContainsKey("nHash") || !(obj["nHash"] is JsonValue)) return;
+			try { obj = JsonNode.Parse(json) as JsonObject; } catch (JsonException) { return false; }
+			if (obj == null || !obj.ContainsKey("nHash") || !(obj["nHash"] is JsonValue)) return false;
 			string key = obj["nHash"].GetValue<string>();
 			if (!keys.Contains(key)) keys.Add(key);
 			if (use) currentKey = key;
+			return true;
 		}
 
 		private void WriteLog(string line)
