@@ -337,6 +337,24 @@ public class OutGameTests
 		}
 	}
 
+	// The beginner missions, from the world map's icon (an asset that the area list names): the server's missions are
+	// listed, the achieved one's reward is taken (its id sent), and after the thanks the list is asked for again and
+	// shows the reward taken.
+	[Fact]
+	public void BeginnerMissionRewardIsTaken()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "BeginnerMission");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BeginnerMissionListItem>().Any(m => m.GetComponentsInChildren<SysFontText>().Any(t => t.Text == "Clear the first quest")), 10f));
+			string taken = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "mission", "get-beginners.json")).Replace("\"isGotReward\": 0, \"rwdType\": 2", "\"isGotReward\": 1, \"rwdType\": 2");
+			game.Server.SetAnswer("/mission/get-beginners", taken);
+			Play(game, "Receive", "Yes");
+			Assert.True(Sent(game, "/mission/get-reward", "\"missionId\":\"201\""));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/mission/get-beginners") == 2 && Player.FindButton("Receive") == null, 10f));
+		}
+	}
+
 	// The daily login quiz: the world map asks the server whether one is held today and shows its button; the quiz,
 	// once its explanation is closed, sends the answer picked (the correct one here) and shows the result.
 	[Fact]

@@ -361,6 +361,23 @@ public static partial class PrefabContent
 			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
 		});
 
+		// the beginner missions: the world map's icon (an asset that the area list names, "bgnMsnIcnAst"), the window of
+		// missions, and a line each, whose Receive shows once the mission is achieved
+		Host.AddPrefab("uip_bgn_mission", prefab => Button(prefab.AddComponent<BeginnerMissionIcon>().gameObject, "BeginnerMission", prefab, "OnPressed"));
+		Host.AddPrefab("Prefabs/Mission/BeginnerMission", prefab =>
+		{
+			BeginnerMissionController mission = prefab.AddComponent<BeginnerMissionController>();
+			prefab.AddComponent<BeginnerMissionManager>();
+			Get<GameObject>(mission, "m_windowObj").AddComponent<BeginnerMissionWindow>();
+			Button(prefab, "Close", prefab, "OnPressedCloseButton");
+		});
+		Host.AddPrefab("Prefabs/Mission/BeginnerMissionListItem", prefab =>
+		{
+			BeginnerMissionListItem line = prefab.AddComponent<BeginnerMissionListItem>();
+			Button(line, "m_getButton", "Receive", "OnPressedGetButton").gameObject.SetActive(false);
+			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
+		});
+
 		// the daily login quiz: its manager, its quiz (four answers) and its dialog (the explanation, the result)
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizManager", prefab => prefab.AddComponent<LoginQuizManager>());
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizUI", prefab =>
