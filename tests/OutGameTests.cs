@@ -355,6 +355,25 @@ public class OutGameTests
 		}
 	}
 
+	// The travel journal, the missions of a player whose user status turns it on (the account "journal"): the journal's
+	// missions are listed, the achieved one's reward is taken (its id sent), and after the thanks the journal is asked
+	// for again and shows the reward taken.
+	[Fact]
+	public void TravelJournalRewardIsTaken()
+	{
+		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "accounts", "journal", "dataresponse@rt=8.json"));
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		{
+			Play(game, "Mission");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<JournalMissionListItem>().Any(m => m.GetComponentsInChildren<SysFontText>().Any(t => t.Text == "Visit three areas")), 10f));
+			string taken = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "mission", "get-journal.json")).Replace("\"status\": 2,", "\"status\": 3,");
+			game.Server.SetAnswer("/mission/get-journal", taken);
+			Play(game, "Receive", "OK");
+			Assert.True(Sent(game, "/mission/get-reward", "\"missionId\":\"301\""));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/mission/get-journal") == 2 && Player.FindButton("Receive") == null, 10f));
+		}
+	}
+
 	// The daily login quiz: the world map asks the server whether one is held today and shows its button; the quiz,
 	// once its explanation is closed, sends the answer picked (the correct one here) and shows the result.
 	[Fact]

@@ -48,10 +48,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/TopMenu/ConfigLoadskipAdd_v2", prefab =>
 		{
 			ConfigLoadSkipAdd config = prefab.AddComponent<ConfigLoadSkipAdd>();
-			ConfigScrollList scroll = Child(prefab, "ScrollList").AddComponent<ConfigScrollList>();
-			Set(scroll, "m_touchCollision", scroll.gameObject.AddComponent<TouchCollision>());
-			Get<Camera>(scroll, "m_scrollCamera").gameObject.AddComponent<UIViewport>();
-			Set(config, "m_scrollList", scroll);
+			Set(config, "m_scrollList", ScrollList<ConfigScrollList>(Child(prefab, "ScrollList")));
 			// each option's on and off buttons, named as their sprites
 			string[] options =
 			{
@@ -378,6 +375,19 @@ public static partial class PrefabContent
 			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
 		});
 
+		// the travel journal (the missions where the user status turns it on): the book (an asset that the journal's answer
+		// names, its page 0 rendered), the journal's window, the page of its missions (a scroll list) and a line each
+		Host.AddPrefab("uip_tj_book", prefab => Child(prefab, "Paeg00"));
+		Host.AddPrefab("Prefabs/Mission/TravelJournalWindow", prefab => prefab.AddComponent<TravelJournalWindow>());
+		Host.AddPrefab("Prefabs/Mission/NormalMissionWindow", prefab => ScrollList<VerticalScrollList>(Get<GameObject>(prefab.AddComponent<NormalMissionWindow>(), "m_scrollList")));
+		Host.AddPrefab("Prefabs/Mission/JournalMissionListItem", prefab =>
+		{
+			JournalMissionListItem line = prefab.AddComponent<JournalMissionListItem>();
+			Set(line, "m_stateIcon", Child(prefab, "m_stateIcon").AddComponent<MissionStateIcon>());
+			Button(line, "m_getButton", "Receive", "OnPressedJournalGetButton").gameObject.SetActive(false);
+			Button(line, "m_detailButton", "Detail", "OnPressedJournalDetailButton");
+		});
+
 		// the daily login quiz: its manager, its quiz (four answers) and its dialog (the explanation, the result)
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizManager", prefab => prefab.AddComponent<LoginQuizManager>());
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizUI", prefab =>
@@ -400,6 +410,15 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
 		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
 		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
+	}
+
+	// A scroll list: its touch area and its camera's viewport.
+	static T ScrollList<T>(GameObject g) where T : VerticalScrollList
+	{
+		T scroll = g.AddComponent<T>();
+		Set(scroll, "m_touchCollision", g.AddComponent<TouchCollision>());
+		Get<Camera>(scroll, "m_scrollCamera").gameObject.AddComponent<UIViewport>();
+		return scroll;
 	}
 
 	// A button on the object of a sprite that a script's field holds, named as the player sees it.
