@@ -246,6 +246,20 @@ public class OutGameTests
 		}
 	}
 
+	// The account's secret question from the options: the question picked from the drop-down (the second) and the
+	// answer typed are sent; the account then says them.
+	[Fact]
+	public void AccountSecretQuestionIsChanged()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "Account", "Secret", "Question", "SelectItem_2", "Answer", "=Tokyo", "Send", "OK");
+			Assert.True(Sent(game, "/advanced/changesecretquestion", "\"secretQuestionType\":\"2\",\"secretQuestionAnswer\":\"Tokyo\""));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AdvancedSecretChange>() == null, 5f));
+			Assert.Equal("player@example.com\n" + GameString.GetString("ADVANCED_SECRET_Q2") + " Tokyo", EL_Singleton<PlayersStatus>.I.GetAdvancedUserAccount());
+		}
+	}
+
 	// A wrong password is refused (the server's -1): the input stays, and the start stays at the title.
 	[Fact]
 	public void AccountTakenOverWithAWrongPasswordIsRefused()

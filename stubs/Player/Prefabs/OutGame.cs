@@ -249,6 +249,19 @@ public static partial class PrefabContent
 			Button(prefab, "Send", prefab, "OnPressedSend");
 			Button(prefab, "Back", prefab, "OnPressedBack");
 		});
+		// the secret question changed: the question picked from a drop-down (EX2D_Select: its box opens the list, a copy of
+		// its item for each question, which the code names SelectItem_N), the answer typed
+		Host.AddPrefab("Prefabs/Advanced/AdvancedSecretChange", prefab =>
+		{
+			AdvancedSecretChange change = prefab.AddComponent<AdvancedSecretChange>();
+			EX2D_Select select = Child(prefab, "Question").AddComponent<EX2D_Select>();
+			Set(change, "m_SecretQuestion", select);
+			Button(prefab, "Question", select.gameObject, "SelectStart");
+			Button(select.gameObject, "ListItem", select.gameObject, "SelectItem");
+			Button(prefab, "Answer", prefab, "OnPressedSecretAnswer");
+			Button(prefab, "Send", prefab, "OnPressedSend");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
 		Host.AddPrefab("Prefabs/Advanced/PhoneChangeManager", prefab =>
 		{
 			PhoneChangeManager change = prefab.AddComponent<PhoneChangeManager>();
