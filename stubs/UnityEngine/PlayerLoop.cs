@@ -198,13 +198,15 @@ namespace UnityEngine
 
 		internal static void Quit() { Broadcast("OnApplicationQuit"); }
 
+		// what is due goes before the frame ends, with what an OnDestroy destroys on the way (a manager's own children)
 		static void DestroyDue()
 		{
-			foreach (KeyValuePair<Object, float> p in s_PendingDestroy.ToArray())
+			int i;
+			while ((i = s_PendingDestroy.FindIndex(d => d.Value <= Time.time)) >= 0)
 			{
-				if (p.Value > Time.time) continue;
-				s_PendingDestroy.Remove(p);
-				DestroyNow(p.Key);
+				Object o = s_PendingDestroy[i].Key;
+				s_PendingDestroy.RemoveAt(i);
+				DestroyNow(o);
 			}
 		}
 
