@@ -1,9 +1,157 @@
-// Stands in for the host: what the prefabs of the quest battle (part 6): the area map, the stage, the quest and its battle, the result hold that the code reads (see Content.cs).
+// Stands in for the host: what the prefabs of the quest battle (part 6) hold that the code reads (see Content.cs): the
+// area map and its stages, the stage window (its quest list, helper list and deck), the quest, the battle and the result.
+using System.Linq;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 public static partial class PrefabContent
 {
 	static void AddBattle()
 	{
+		Host.AddPrefab("Prefabs/Area/Area", prefab => Button(prefab.AddComponent<AreaManager>(), "BackButton", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Area/AreaStage", prefab =>
+		{
+			AreaStage stage = prefab.AddComponent<AreaStage>();
+			Set(stage, "animationEffectCompleteNotify", null);
+			Button(prefab, "Stage", prefab, "OnStagePressed");
+		});
+		Host.AddPrefab("Prefabs/Area/AreaGuild", prefab => Button(prefab.AddComponent<AreaGuild>(), "m_NewState", "Guild", "OnGuildPressed"));
+		Host.AddPrefab("Prefabs/System/Neko/Neko", prefab => prefab.AddComponent<NekoManager>());
+
+		// the stage window: its quest list, the helpers, the deck and its yes and no
+		Host.AddPrefab("Prefabs/Stage/Stage", prefab =>
+		{
+			StageManager stage = Child(prefab, "StageManager").AddComponent<StageManager>();
+			Button(stage, "BackButton", "Back", "OnBackButton");
+			Button(stage, "ButtonYes", "Yes", "OnPressedYes");
+			Button(stage, "ButtonNo", "No", "OnPressedNo");
+			DeckSelector deck = Part<DeckSelector>(stage, "Deck");
+			Child(deck.gameObject, "DeckCollision");
+			Part<DeckHolder>(deck, "mainHolder");
+			Part<DeckHolder>(deck, "subHolder");
+			Part<ScrollBarCtrl>(Part<HelperListManager>(stage, "helperList"), "m_scrollBarRoot");
+			Part<TouchCollision>(stage, "touchCollision");
+			Part<TouchCollision>(stage, "m_HelperDetailCollision");
+			Part<TouchCollision>(stage, "m_QuestListCollision");
+			QuestScroll quests = Part<QuestScroll>(stage, "questScroll");
+			Part<ScrollBarCtrl>(quests, "m_scrollBarRoot");
+			DeckListManager decks = Part<DeckListManager>(stage, "m_deckListManager");
+			Child(decks.m_deckList, "BackButton").AddComponent<EX2D_Button>();
+			Part<ScrollBarCtrl>(decks, "m_scrollBarRoot");
+		});
+		Host.AddPrefab("Prefabs/Stage/StageQuest", prefab =>
+		{
+			StageQuest quest = prefab.AddComponent<StageQuest>();
+			Button(quest, "buttonBG", "QuestItem", "OnQuestPressed");
+			quest.subMissionClearIconList = Enumerable.Range(1, 3).Select(i => Child(prefab, "SubMissionClearIcon" + i).AddComponent<exSprite>()).ToArray();
+		});
+		Host.AddPrefab("Prefabs/Quest/QuestListMenu", prefab =>
+		{
+			QuestListMenu menu = prefab.AddComponent<QuestListMenu>();
+			Button(Part<SwitchModeButton>(menu, "m_SwitchModeButton"), "m_Button", "Mode", "OnButtonPressed");
+			Button(menu, "m_SubMissionInfoButton", "SubMission", "OnToggleSubMissionButton");
+			Set(menu, "m_centerIcons", Enumerable.Range(0, 3).Select(i => Child(prefab, "CenterIcon" + i)).ToArray());
+		});
+		Host.AddPrefab("Prefabs/Stage/HelperListItem", prefab => Button(prefab, "Helper", prefab.AddComponent<HelperListItem>().gameObject, "OnPressed"));
+		Host.AddPrefab("Prefabs/Card/Common/CardIcon", prefab => prefab.AddComponent<CardIconBase>());
+		Host.AddPrefab("Prefabs/Card/Common/CardIconAppend", prefab =>
+		{
+			CardIconAppend icon = prefab.AddComponent<CardIconAppend>();
+			Get<exSprite>(icon, "m_Rarity").gameObject.AddComponent<_ImageTrans05>();
+			Get<GameObject>(icon, "m_NewIcon").AddComponent<_ImageTrans03>();
+			Get<GameObject>(icon, "m_infiniteEvoLabel").AddComponent<_ImageTrans07>();
+			Get<GameObject>(icon, "m_infiniteEvoIcon").AddComponent<_ImageTrans07>();
+			Part<Badge>(icon, "m_badge");
+		});
+
+		// the quest: its manager, the two children that its start moves on a 16:9 screen
+		Host.AddPrefab("Prefabs/Quest/Quest", prefab =>
+		{
+			prefab.AddComponent<QuestManager>();
+			Child(prefab, "Bg");
+			Child(prefab, "BottomBar");
+		});
+
+		// the battle: its managers on the field, the quiz under the battle UI with its four genre panels, a quiz's four
+		// answers, a card
+		Host.AddPrefab("Prefabs/Battle/BattleField", prefab =>
+		{
+			prefab.AddComponent<BattleField>();
+			prefab.AddComponent<DeckManager>();
+			prefab.AddComponent<EnemyManager>();
+			prefab.AddComponent<EnemyPassiveManager>();
+			prefab.AddComponent<BattleBundleManager>();
+			prefab.AddComponent<FieldBuffManager>();
+		});
+		Host.AddPrefab("Prefabs/Battle/BattleUI", prefab =>
+		{
+			prefab.AddComponent<BattleUI>();
+			Child(prefab, "BottomBar");
+			Child(prefab, "logo_answerskill");
+			QuizManager quiz = Child(prefab, "QuizManager").AddComponent<QuizManager>();
+			Child(quiz.gameObject, "Menu");
+			GameObject select = Child(quiz.gameObject, "GenreSelect");
+			GameObject[] panels = Enumerable.Range(1, 4).Select(i => GenrePanel(Button(select, "Genre" + i, quiz.gameObject, "OnGenrePressed").gameObject)).ToArray();
+			Set(quiz, "m_genreSelect", select);
+			// the panels come out when a turn's genres are dealt
+			foreach (GameObject panel in panels) panel.SetActive(false);
+			Set(quiz, "m_genrePanelObj", panels);
+			Set(quiz, "m_genrePanel", panels.Select(p => p.AddComponent<GenrePanel>()).ToArray());
+			Set(quiz, "m_genreSphereAdd", panels.Select(p => p.transform.Find("GenreSphere_Add").gameObject).ToArray());
+			Set(quiz, "m_genreCircleAdd", panels.Select(p => p.transform.Find("GenreCircle_Add").gameObject).ToArray());
+			Child(quiz.AnswerWindow, "Magic");
+			Part<Number>(quiz, "num");
+			Part<QuizTimeGauge>(quiz, "quizTimeGauge");
+			Part<QuizGenrePanelFlash>(quiz, "genrePanelFlash");
+		});
+		Host.AddPrefab("Prefabs/Battle/SingleRaid/GenrePanelSample", prefab => GenrePanel(prefab).AddComponent<GenrePanel>());
+		Host.AddPrefab("Prefabs/Battle/SingleRaid/SingleRaidTotalQuizNum", prefab => prefab.AddComponent<SingleRaidTotalQuizNumText>());
+		Host.AddPrefab("Prefabs/Battle/Effect/DamageFont", prefab => prefab.AddComponent<DamageFont>());
+		Host.AddPrefab("Prefabs/Battle/Effect/DamageFontMiss", prefab => prefab.AddComponent<DamageFontMiss>());
+		Host.AddPrefab("Prefabs/Battle/Enemy", prefab => prefab.AddComponent<Enemy>());
+		Host.AddPrefab("Prefabs/Battle/Quiz/Answers4", prefab =>
+		{
+			Quiz.Answers4 answers = prefab.AddComponent<Quiz.Answers4>();
+			for (int i = 1; i <= 4; i++)
+			{
+				Child(Button(prefab, "Answer" + i, prefab, "OnAnswerPressed").gameObject, "Text");
+			}
+		});
+		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
+		{
+			Card card = prefab.AddComponent<Card>();
+			Child(card.CardCharaBig = Child(prefab, "CardCharaBig"), "mychara");
+			Button(card, "CardBody", "Card", "OnCardPressed");
+			Part<Ball>(card, "ball");
+			Part<CardIconBase>(card, "m_CharaIcon");
+		});
+
+		// the result: the screen (a tap skips the counting), OK back to the area, retry
+		Host.AddPrefab("Prefabs/Result/ResultMain", prefab =>
+		{
+			ResultManager result = prefab.AddComponent<ResultManager>();
+			Button(result, "button_bg", "Screen", "OnBGPressed");
+			Button(result, "button_ok", "OK", "OnOKPressed", 0, Get<GameObject>(result, "button_root"));
+			Button(result, "button_retry", "Retry", "OnPressQuestChallengeAgain", 0, Get<GameObject>(result, "button_root"));
+		});
+	}
+
+	// A genre panel's parts that the quiz finds by name.
+	static GameObject GenrePanel(GameObject panel)
+	{
+		Child(Child(panel, "GenreSphere"), "Supporter");
+		foreach (string name in new[] { "GenreCircle", "GenreSphere_Add", "GenreCircle_Add", "QuizType", global::GenrePanel.SUPPORTER_PANEL_PATH, global::GenrePanel.GENRE_TEXT_ROOT, global::GenrePanel.BUNDLE_PANEL_PATH })
+		{
+			Child(panel, name);
+		}
+		return panel;
+	}
+
+	// A game script that a script's field holds, on a child named as the field.
+	static T Part<T>(Component script, string field) where T : Component
+	{
+		T part = Child(script.gameObject, field).AddComponent<T>();
+		Set(script, field, part);
+		return part;
 	}
 }
