@@ -205,6 +205,12 @@ public partial class Card : Character
 		return state == State.SpecialSkill;
 	}
 
+	//!< The card's button (CardBody) pressed: the skill's dialog opens. The quiz turns the button off where it takes no press.
+	private void OnCardPressed(EX2D_Button button)
+	{
+		OpenSSDialog(true);
+	}
+
 	//!< スキル確認ダイアログを開く.
 	public void OpenSSDialog(bool playSE)
 	{

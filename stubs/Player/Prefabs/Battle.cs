@@ -108,6 +108,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/SingleRaid/SingleRaidTotalQuizNum", prefab => prefab.AddComponent<SingleRaidTotalQuizNumText>());
 		Host.AddPrefab("Prefabs/Battle/Effect/DamageFont", prefab => prefab.AddComponent<DamageFont>());
 		Host.AddPrefab("Prefabs/Battle/Effect/DamageFontMiss", prefab => prefab.AddComponent<DamageFontMiss>());
+		Host.AddPrefab("Prefabs/Battle/Effect/GameOver", prefab => prefab.AddComponent<GameOverManager>());
 		Host.AddPrefab("Prefabs/Battle/Enemy", prefab => prefab.AddComponent<Enemy>());
 		Host.AddPrefab("Prefabs/Battle/Quiz/Answers4", prefab =>
 		{
@@ -121,7 +122,7 @@ public static partial class PrefabContent
 		{
 			Card card = prefab.AddComponent<Card>();
 			Child(card.CardCharaBig = Child(prefab, "CardCharaBig"), "mychara");
-			Button(card, "CardBody", "Card", "OnCardPressed");
+			Button(card, "CardBody", "CardBody", "OnCardPressed");
 			Part<Ball>(card, "ball");
 			Part<CardIconBase>(card, "m_CharaIcon");
 		});
