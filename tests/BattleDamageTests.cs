@@ -23,7 +23,7 @@ public class BattleDamageTests
     {""id"": ""2"", ""cardId"": 2, ""name"": ""Water"", ""attr"": 1, ""level"": 1, ""attack"": 1200, ""health"": 300, ""deckOrder"": 1},
     {""id"": ""3"", ""cardId"": 3, ""name"": ""Thunder"", ""attr"": 2, ""level"": 1, ""attack"": 1400, ""health"": 300, ""deckOrder"": 2},
     {""id"": ""4"", ""cardId"": 4, ""name"": ""Dark"", ""attr"": 3, ""level"": 1, ""attack"": 1600, ""health"": 300, ""deckOrder"": 3}
-  ], " + BattleRuleTests.Step.Substring(BattleRuleTests.Step.IndexOf(@"""Quiz"": [{"));
+  ], " + BattleRuleTests.Step.Substring(BattleRuleTests.Step.IndexOf(@"""HelpUserCard"""));
 	}
 
 	// Three enemies, one of each panel colour: every card has one enemy it is strong against.
@@ -33,10 +33,10 @@ public class BattleDamageTests
 	// the quiz was put, Card.InitAttack), back once the attack is over.
 	static Card AnswerAndAttack(GameHost game, out int seed)
 	{
-		QuizManager quiz = BattleRuleTests.PickAPanel(game);
+		QuizManager quiz = QuestWay.PlayToQuiz(game);
 		Card card = EL_Singleton<DeckManager>.I.GetCardList().Single(c => (quiz.GetCurrentQuizAttr() & (1 << c.param.attr)) != 0);
 		seed = card.attackSeed;
-		BattleRuleTests.Answer(true);
+		QuestWay.Answer(game, true);
 		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Attack, 10f));
 		Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Attack, 10f));
 		return card;

@@ -18,8 +18,8 @@ public class EnemySkillTests
 	// A wrong answer, then the quiz on until it leaves the state given.
 	static QuizManager AnswerWrongAndRunPast(GameHost game, QuizManager.State state)
 	{
-		QuizManager quiz = BattleRuleTests.PickAPanel(game);
-		BattleRuleTests.Answer(false);
+		QuizManager quiz = QuestWay.PlayToQuiz(game);
+		QuestWay.Answer(game, false);
 		Assert.True(game.RunUntil(() => quiz.GetState() == state, 15f));
 		Assert.True(game.RunUntil(() => quiz.GetState() != state, 15f));
 		return quiz;

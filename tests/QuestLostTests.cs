@@ -1,5 +1,6 @@
 // A lost quest (issue 7): strong enemies and wrong answers until every card is dead, the game over with its continue
-// dialog, the player giving up, and the return to the area's stage list that the quest was started from.
+// dialog, the player giving up, and the return to the area's stage list that the quest was started from (the world
+// map's area that the Area tap takes, the last of the server's three).
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -17,22 +18,6 @@ public class QuestLostTests
 		return EL_Singleton<GameManager>.I.GetCurrentScene() == scene && EL_Singleton<GameManager>.I.CurrentState == GameManager.State.IDLE;
 	}
 
-	// BattleRuleTests.StartQuest from the area that the world map's area button opens (the stage list the quest's
-	// stage is in), and the first genre panel picked.
-	static QuizManager PickAPanelInTheArea(GameHost game)
-	{
-		BattleRuleTests.GivePrefabs();
-		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
-		Assert.True(game.RunUntil(() =>
-		{
-			WorldArea area = Object.FindObjectsOfType<WorldArea>().FirstOrDefault();
-			if (Shown(GameManager.SceneState.WORLD) && area != null) area.SendMessage("OnPressedButton", area.button_icon);
-			return Shown(GameManager.SceneState.AREA) && EL_Singleton<AreaManager>.I.State == AreaManager.STATE.MAIN;
-		}, 20f));
-		BattleRuleTests.StartQuestHere(game);
-		return BattleRuleTests.PickTheFirstPanel(game);
-	}
-
 	// A wrong answer: the enemies kill the four cards, and with every card dead the quiz is over. The game
 	// over asks whether to continue; the player says no, yes to giving up, and reads the tip: the quest ends with
 	// nothing sent of the battle (no battle log, no continue), and the area's stage list comes back.
@@ -41,23 +26,23 @@ public class QuestLostTests
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Strong)))
 		{
-			QuizManager quiz = PickAPanelInTheArea(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			DeckManager deck = EL_Singleton<DeckManager>.I;
 			Assert.False(deck.IsGameOver());
-			BattleRuleTests.Answer(false);
+			QuestWay.Answer(game, false);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
 			Assert.True(deck.IsGameOver());
 			int sent = game.Server.Requests.Count;
 
-			BattleRuleTests.Press(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "OnNoButtonPressed");
-			BattleRuleTests.Press(game, GameString.GetString("CONTINUE_CHECK"), "OnYesButtonPressed");
-			BattleRuleTests.Press(game, GameString.GetString("GAMEOVER_TIPS_00"), "OnOKButtonPressed");
+			QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "No");
+			QuestWay.PressDialog(game, GameString.GetString("CONTINUE_CHECK"), "Yes");
+			QuestWay.PressDialog(game, GameString.GetString("GAMEOVER_TIPS_00"), "OK");
 			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.AREA), 30f));
-			Assert.Equal(1, EL_Singleton<GameManager>.I.GetCurrentAreaData().id);
+			Assert.Equal(3, EL_Singleton<GameManager>.I.GetCurrentAreaData().id);
 			GameServer.GameServer.Request stages = Assert.Single(game.Server.Requests.Skip(sent));
 			JSONObject asked = new JSONObject(stages.Data);
 			Assert.Equal("/dataresponse", stages.Path);
-			Assert.Equal(new[] { "1", "1" }, new[] { asked.GetField("Stage").str, asked.GetField("a").str });
+			Assert.Equal(new[] { "1", "3" }, new[] { asked.GetField("Stage").str, asked.GetField("a").str });
 		}
 	}
 
@@ -68,10 +53,10 @@ public class QuestLostTests
 	{
 		using (GameHost game = new GameHost(s => { s.SetAnswer("/quest/getstepdeck", Strong); s.SetAnswer("/item/continue", @"{""result"": -100}"); }))
 		{
-			QuizManager quiz = PickAPanelInTheArea(game);
-			BattleRuleTests.Answer(false);
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, false);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
-			DialogBase asked = BattleRuleTests.Press(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "OnYesButtonPressed");
+			DialogBase asked = QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "Yes");
 			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != asked, 10f));
 			Assert.Single(game.Server.Requests, r => r.Path == "/item/continue");
 			game.RunUntil(() => false, 2f);

@@ -18,13 +18,13 @@ public class QuestResultTests
 	// number of answers given.
 	static int AnswerUntilBothDie(GameHost game, QuizManager quiz)
 	{
-		BattleRuleTests.Answer(true);
+		QuestWay.Answer(game, true);
 		int answers = 1;
 		while (!game.RunUntil(() => AllDead() || quiz.GetState() == QuizManager.State.GenreSelect, 20f) || !AllDead())
 		{
 			Assert.True(answers < 8);
-			BattleRuleTests.PickTheFirstPanel(game);
-			BattleRuleTests.Answer(true);
+			QuestWay.PickAPanel(game, quiz);
+			QuestWay.Answer(game, true);
 			answers++;
 		}
 		return answers;
@@ -37,7 +37,7 @@ public class QuestResultTests
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Weak)))
 		{
-			QuizManager quiz = BattleRuleTests.PickAPanel(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			int answers = AnswerUntilBothDie(game, quiz);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Win, 20f));
 			GameManager gm = EL_Singleton<GameManager>.I;
@@ -48,8 +48,8 @@ public class QuestResultTests
 			Assert.Equal(answers, log.GetField("QuizResult").list.Count);
 			Assert.Equal(answers, (int)log.GetField("QAnsNm").n);
 			Assert.All(log.GetField("QuizResult").list.Cast<JSONObject>(), q => Assert.Equal(1, (int)q.GetField("r").n));
+			Assert.True(game.RunUntil(() => EL_Singleton<ResultManager>.IsValid() && EL_Singleton<ResultManager>.I.state == ResultManager.STATE_IDLE, 20f));
 			ResultManager result = EL_Singleton<ResultManager>.I;
-			Assert.True(game.RunUntil(() => result.state == ResultManager.STATE_IDLE, 20f));
 			exSpriteFont money = (exSpriteFont)typeof(ResultManager).GetField("money", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
 			Assert.Equal("300", money.text);
 			Assert.Equal(5300, EL_Singleton<PlayersStatus>.I.Money);
@@ -70,7 +70,7 @@ public class QuestResultTests
 		Assert.NotEqual(Weak, twoSteps);
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", twoSteps)))
 		{
-			QuizManager quiz = BattleRuleTests.PickAPanel(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			AnswerUntilBothDie(game, quiz);
 			GameManager gm = EL_Singleton<GameManager>.I;
 			Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.QUEST, 20f));

@@ -1,5 +1,5 @@
 // Tests of a card's special skill in the quest battle (issue 7): charged by correct answers, fired by the player from
-// the card (its button opens the skill dialog: OpenSSDialog), and its damage to the enemies as the code computes it.
+// the card (its button opens the skill dialog), and its damage to the enemies as the code computes it.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,10 +12,10 @@ public class SpecialSkillTests
 		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
 		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 501, ""name"": ""Blast"", ""type"": 1, ""target"": 3, ""attrFire"": 1, ""timing"": 1, ""ratioType"": 2, ""ratioValue"": 700, ""info"": ""Blast""},");
 
-	// The battle at the genre select with the skill's card.
+	// The battle at its first quiz with the skill's card.
 	static Card Begin(GameHost game, out QuizManager quiz)
 	{
-		quiz = BattleRuleTests.PickAPanel(game);
+		quiz = QuestWay.PlayToQuiz(game);
 		return EL_Singleton<DeckManager>.I.GetCardList()[0];
 	}
 
@@ -36,14 +36,14 @@ public class SpecialSkillTests
 			Card card = Begin(game, out quiz);
 			Assert.Equal(SkillData.Type.Attack, card.GetSpecialSkillType());
 			Assert.False(card.IsSSkillActive());
-			BattleRuleTests.Answer(true);
+			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
 			Assert.True(card.IsSSkillActive());
 			int[] before = EnemyHp();
 
-			card.OpenSSDialog(true);
+			Assert.True(game.Tap("Card1/CardBody"));
 			Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
-			BattleRuleTests.Press(game, null, "OnYesButtonPressed");
+			QuestWay.PressDialog(game, null, "Yes");
 			Assert.True(game.RunUntil(() => card.state == Card.State.SpecialSkill, 5f));
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 20f));
 
@@ -63,9 +63,9 @@ public class SpecialSkillTests
 		{
 			QuizManager quiz;
 			Card card = Begin(game, out quiz);
-			card.OpenSSDialog(true);
+			Assert.True(game.Tap("Card1/CardBody"));
 			Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
-			BattleRuleTests.Press(game, null, "OnOKButtonPressed");
+			QuestWay.PressDialog(game, null, "OK");
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 5f));
 			game.RunUntil(() => false, 1f);
 			Assert.NotEqual(Card.State.SpecialSkill, card.state);
