@@ -2,6 +2,7 @@
 // dialog, the player giving up, and the return to the area's stage list that the quest was started from (the world
 // map's area that the Area tap takes, the last of the server's three).
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -18,9 +19,19 @@ public class QuestLostTests
 		return EL_Singleton<GameManager>.I.GetCurrentScene() == scene && EL_Singleton<GameManager>.I.CurrentState == GameManager.State.IDLE;
 	}
 
-	// A wrong answer: the enemies kill the four cards, and with every card dead the quiz is over. The game
-	// over asks whether to continue; the player says no, yes to giving up, and reads the tip: the quest ends with
-	// nothing sent of the battle (no battle log, no continue), and the area's stage list comes back.
+	// The dialog's header and text read from the string table (GameString answers a key that it lacks with the key).
+	static void Readable(DialogBase dialog)
+	{
+		foreach (string field in new[] { "Header", "Text" })
+		{
+			Assert.DoesNotMatch("^[A-Z0-9_]+$", ((SysFontText)typeof(Dialog).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Text);
+		}
+	}
+
+	// A wrong answer: the enemies kill the four cards, and with every card dead the quiz is over. The game over asks
+	// whether to continue; the player says no, yes to giving up, and reads the tip, each dialog in words (issue 14
+	// item 7): the quest ends with nothing sent of the battle (no battle log, no continue), and the area's stage list
+	// comes back.
 	[Fact]
 	public void ALostQuestGoesBackToTheArea()
 	{
@@ -34,9 +45,9 @@ public class QuestLostTests
 			Assert.True(deck.IsGameOver());
 			int sent = game.Server.Requests.Count;
 
-			QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "No");
-			QuestWay.PressDialog(game, GameString.GetString("CONTINUE_CHECK"), "Yes");
-			QuestWay.PressDialog(game, GameString.GetString("GAMEOVER_TIPS_00"), "OK");
+			Readable(QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "No"));
+			Readable(QuestWay.PressDialog(game, GameString.GetString("CONTINUE_CHECK"), "Yes"));
+			Readable(QuestWay.PressDialog(game, GameString.GetString("GAMEOVER_TIPS_00"), "OK"));
 			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.AREA), 30f));
 			Assert.Equal(3, EL_Singleton<GameManager>.I.GetCurrentAreaData().id);
 			GameServer.GameServer.Request stages = Assert.Single(game.Server.Requests.Skip(sent));
