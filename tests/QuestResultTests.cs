@@ -82,4 +82,26 @@ public class QuestResultTests
 			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/battlelog");
 		}
 	}
+
+	// Retry on the result (issue 14 item 6): the server's quest allows it (stubs/GameServer/data: again, retryStatus),
+	// the retry dialog asks the quest list again, the player says yes, the quest's steps are asked again as a retry and
+	// the quest starts anew (RETRY_QUEST) with the step's enemies alive.
+	[Fact]
+	public void ARetryStartsTheQuestAgain()
+	{
+		using (GameHost game = new GameHost())
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			AnswerUntilBothDie(game, quiz);
+			Assert.True(game.RunUntil(() => EL_Singleton<ResultManager>.IsValid() && EL_Singleton<ResultManager>.I.state == ResultManager.STATE_IDLE, 60f));
+			Assert.True(game.Tap("Retry"));
+			Assert.True(game.Tap("RetryDialog(Clone)/m_window/Yes"));
+			QuestWay.GenreSelect(game);
+			GameServer.GameServer.Request[] steps = game.Server.Requests.Where(r => r.Path == "/quest/getstepdeck").ToArray();
+			Assert.Equal(2, steps.Length);
+			Assert.DoesNotContain("\"again\"", steps[0].Data);
+			Assert.Contains("\"again\":\"1\"", steps[1].Data);
+			Assert.Equal(new[] { 20, 20 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+		}
+	}
 }

@@ -223,6 +223,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 		case SceneState.AREA:
 		case SceneState.EVENT_QUEST_AREA:
+		case SceneState.QUEST_MAP:
 			if( nextAreaData != null ) {
 				currentAreaData = nextAreaData;
 			}
@@ -441,7 +442,8 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.TITLE_MAIN:			InvokeTitleMain();			break;
 		case SceneState.PROLOGUE:			InvokePrologue();			break;
 		case SceneState.WORLD:				InvokeWorld();				break;
-		case SceneState.AREA:				InvokeArea();				break;
+		case SceneState.AREA:
+		case SceneState.QUEST_MAP:			InvokeArea();				break;
 		case SceneState.EVENT_QUEST_AREA:	InvokeEventQuestArea();		break;
 		case SceneState.QUEST:
 			// バトルからはクエストへ戻るだけ(クエストは続く)
@@ -449,6 +451,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 			break;
 		case SceneState.BATTLE:				InvokeBattle( false );		break;
 		case SceneState.RESULT:				InvokeResult();				break;
+		case SceneState.RETRY_QUEST:		InvokeQuest( false );		break;
 		case SceneState.CARD_MAIN:			InvokeCardMain();			break;
 		case SceneState.CARD_DECK:			InvokeCardDeck();			break;
 		case SceneState.SHOP_MAIN:			InvokeShopMain();			break;

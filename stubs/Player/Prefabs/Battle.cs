@@ -127,13 +127,21 @@ public static partial class PrefabContent
 			Part<CardIconBase>(card, "m_CharaIcon");
 		});
 
-		// the result: the screen (a tap skips the counting), OK back to the area, retry
+		// the result: the screen (a tap skips the counting), OK back to the area, retry and its dialog
 		Host.AddPrefab("Prefabs/Result/ResultMain", prefab =>
 		{
 			ResultManager result = prefab.AddComponent<ResultManager>();
 			Button(result, "button_bg", "Screen", "OnBGPressed");
 			Button(result, "button_ok", "OK", "OnOKPressed", 0, Get<GameObject>(result, "button_root"));
 			Button(result, "button_retry", "Retry", "OnPressQuestChallengeAgain", 0, Get<GameObject>(result, "button_root"));
+		});
+		Host.AddPrefab("Prefabs/System/RetryDialog", prefab =>
+		{
+			RetryDialog retry = prefab.AddComponent<RetryDialog>();
+			GameObject window = Get<GameObject>(retry, "m_window");
+			Button(retry, "m_buttonOk", "OK", "OnPressedButtonOk", 0, window);
+			Button(retry, "m_buttonNo", "No", "OnPressedButtonNo", 0, window);
+			Button(retry, "m_buttonYes", "Yes", "OnPressedButtonYes", 0, window);
 		});
 	}
 
