@@ -1,0 +1,58 @@
+// Buffs in the quest battle (issue 14 item 1): given by a card's special skill, acting on the damage of the next
+// attack, ticking down at the turn's end and ending.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class BuffTests
+{
+	// BattleRuleTests' step (enemies of water and thunder, 5000 HP) with its second fire card dark (one card a panel
+	// colour), the fire card holding an attack boost for the party's fire, water and thunder cards: +500 (ratioType 2,
+	// a value) for one turn (ratioValue3), charged after one correct answer.
+	static readonly string Boost = BattleRuleTests.Step.Replace(@"""name"": ""Fire2"", ""attr"": 0", @"""name"": ""Fire2"", ""attr"": 3").Replace(
+		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
+		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 502, ""name"": ""Boost"", ""type"": 16, ""target"": 1, ""attrFire"": 1, ""attrWater"": 1, ""attrThunder"": 1, ""timing"": 1, ""ratioType"": 2, ""ratioValue"": 500, ""ratioValue3"": 1, ""info"": ""Boost""},");
+
+	static int[] EnemyHp()
+	{
+		return EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+	}
+
+	// The boost fired from the card: each fire, water and thunder card holds it (500, one turn), the dark one not. The next correct answer's card strikes for
+	// Utils.CalculateDamage with the boost's value added after the random factor (valueSS):
+	//   d = (int)(attack / 2 * AISHOU[card, enemy]);  d += (int)(d * 2 * 0.01) (the second correct answer's combo);
+	//   d = (int)(d * Random.Range(0.9f, 1.1f)) (seeded with the card's attackSeed) + 500.
+	// At that turn's end the boost is gone from every card.
+	[Fact]
+	public void AnAttackBoostAddsToTheNextAttackForItsTurnThenEnds()
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Boost)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.True(game.Tap("Card1/CardBody"));
+			QuestWay.PressDialog(game, null, "Yes");
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Card[] cards = EL_Singleton<DeckManager>.I.GetCardList().ToArray();
+			Assert.All(cards.Take(3), c => Assert.Equal(new[] { 500, 1 }, new[] { c.GetBuff(Card.BuffType.AttackBoost).value, c.GetBuff(Card.BuffType.AttackBoost).turn }));
+			Assert.Null(cards[3].GetBuff(Card.BuffType.AttackBoost));
+
+			QuestWay.PickAPanel(game, quiz);
+			Card card = cards.Single(c => (quiz.GetCurrentQuizAttr() & (1 << c.param.attr)) != 0);
+			int seed = card.attackSeed;
+			int[] before = EnemyHp();
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Enemy[] enemies = EL_Singleton<EnemyManager>.I.GetAllEnemy().ToArray();
+			int struck = Enumerable.Range(0, enemies.Length).Single(i => enemies[i].param.currentHp != before[i]);
+			Random.seed = seed;
+			float r = Random.Range(0.9f, 1.1f);
+			int d = (int)((int)card.param.attack / 2 * Consts.AISHOU[card.param.attr, enemies[struck].param.attr]);
+			d += (int)(d * (2 * 0.01f));
+			d = (int)(d * r) + 500;
+			Assert.Equal(d, before[struck] - (int)enemies[struck].param.currentHp);
+			Assert.All(cards, c => Assert.Null(c.GetBuff(Card.BuffType.AttackBoost)));
+		}
+	}
+}
