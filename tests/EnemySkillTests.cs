@@ -1,6 +1,7 @@
 // Tests of an enemy's action in the quest battle (issue 7): the enemies' attack turns counting down per quiz turn,
 // and the enemy whose turn comes acting on the cards, by its skill (as its AI picks it) or by a plain attack.
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -59,6 +60,30 @@ public class EnemySkillTests
 			Assert.Equal(3, hp.Count(h => h == 300));
 			int lost = 300 - hp.Single(h => h != 300);
 			Assert.InRange(lost, 90, 110);
+		}
+	}
+
+	// A counter (issue 14 item 2): the only enemy's AI picks its counter skill after the first (wrong) answer, a
+	// fixed 50 (paramType 2) for three turns; on the next correct answer the card that strikes it takes 50 back and
+	// the others none, and the counter has a turn less.
+	[Fact]
+	public void ACounteringEnemyStrikesBackTheCardThatHitsIt()
+	{
+		string step = Regex.Replace(BattleRuleTests.Step, @"(?s)\[\[.*\]\]", @"[[{""id"": 1, ""cardId"": 9001, ""name"": ""Golem"", ""attr"": 3, ""level"": 1, ""hp"": 5000, ""attack"": 10, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
+        ""enemySkills"": [{""id"": 507, ""name"": ""Counter"", ""type"": 7, ""target"": 0, ""paramType"": 2, ""param1"": 50, ""param2"": 3}],
+        ""enemyAI"": {""Gambits"": [{""Target"": 0, ""Condition"": 0, ""Action"": 3, ""SkillNo"": 0}]}}]]");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = AnswerWrongAndRunPast(game, QuizManager.State.Defense);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
+			Enemy golem = EL_Singleton<EnemyManager>.I.GetAllEnemy().Single();
+			Assert.Equal(new[] { 50, 2 }, new[] { golem.GetBuff(Enemy.BuffType.AttackCounter).value, golem.GetBuff(Enemy.BuffType.AttackCounter).turn });
+			QuestWay.PickAPanel(game, quiz);
+			Card[] attackers = EL_Singleton<DeckManager>.I.GetCardList().Where(c => (quiz.GetCurrentQuizAttr() & (1 << c.param.attr)) != 0).ToArray();
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
+			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(attackers.Contains(c) ? 250 : 300, c.GetHP()));
+			Assert.Equal(1, golem.GetBuff(Enemy.BuffType.AttackCounter).turn);
 		}
 	}
 }

@@ -109,6 +109,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/Effect/DamageFont", prefab => prefab.AddComponent<DamageFont>());
 		Host.AddPrefab("Prefabs/Battle/Effect/DamageFontMiss", prefab => prefab.AddComponent<DamageFontMiss>());
 		Host.AddPrefab("Prefabs/Battle/Effect/GameOver", prefab => prefab.AddComponent<GameOverManager>());
+		Host.AddPrefab("Prefabs/Battle/Effect/enemy/EnemySkillName", prefab => prefab.AddComponent<EnemySkillEffect>());
 		Host.AddPrefab("Prefabs/Battle/Enemy", prefab => prefab.AddComponent<Enemy>());
 		Host.AddPrefab("Prefabs/Battle/Quiz/Answers4", prefab =>
 		{
