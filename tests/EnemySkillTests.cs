@@ -86,4 +86,24 @@ public class EnemySkillTests
 			Assert.Equal(1, golem.GetBuff(Enemy.BuffType.AttackCounter).turn);
 		}
 	}
+
+	// The angry mode (issue 14 item 2): its condition (ToAngryType 3, total answers at most 100) holds from the start,
+	// so after the first (wrong) answer the enemy acts by its angry AI, the poison on four cards (20 each at the turn's
+	// end), not by its normal AI's attack of 200.
+	[Fact]
+	public void AnAngryEnemyActsByItsAngryAi()
+	{
+		string step = Regex.Replace(BattleRuleTests.Step, @"(?s)\[\[.*\]\]", @"[[{""id"": 1, ""cardId"": 9001, ""name"": ""Golem"", ""attr"": 3, ""level"": 1, ""hp"": 5000, ""attack"": 200, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
+        ""enemySkills"": [{""id"": 501, ""name"": ""Venom"", ""type"": 10, ""target"": 0, ""targetNum"": 4, ""paramType"": 2, ""param1"": 20}],
+        ""enemyAI"": {""Gambits"": [{""Target"": 0, ""Condition"": 0, ""Action"": 2}]},
+        ""angAi"": {""Gambits"": [{""Target"": 0, ""Condition"": 0, ""Action"": 3, ""SkillNo"": 0}]},
+        ""angCnd"": {""ToAngryType"": 3, ""ToAngryValue"": 100}}]]");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = AnswerWrongAndRunPast(game, QuizManager.State.Defense);
+			Assert.True(EL_Singleton<EnemyManager>.I.GetAllEnemy().Single().ai.data.isAngryMode);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
+			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(new[] { 20, 280 }, new[] { c.GetBuff(Card.BuffType.Poison).value, c.GetHP() }));
+		}
+	}
 }
