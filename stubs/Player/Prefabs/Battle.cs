@@ -36,7 +36,7 @@ public static partial class PrefabContent
 			QuestScroll quests = Part<QuestScroll>(stage, "questScroll");
 			Part<ScrollBarCtrl>(quests, "m_scrollBarRoot");
 			DeckListManager decks = Part<DeckListManager>(stage, "m_deckListManager");
-			Child(decks.m_deckList, "BackButton").AddComponent<EX2D_Button>();
+			Button(decks.m_deckList, "BackButton", decks.gameObject, "onClickBackBtn");
 			Part<ScrollBarCtrl>(decks, "m_scrollBarRoot");
 		});
 		Host.AddPrefab("Prefabs/Stage/StageQuest", prefab =>
