@@ -18,13 +18,13 @@ public class QuestResultTests
 	// number of answers given.
 	internal static int AnswerUntilBothDie(GameHost game, QuizManager quiz)
 	{
-		BattleRuleTests.Answer(true);
+		QuestWay.Answer(game, true);
 		int answers = 1;
 		while (!game.RunUntil(() => AllDead() || quiz.GetState() == QuizManager.State.GenreSelect, 20f) || !AllDead())
 		{
 			Assert.True(answers < 8);
-			BattleRuleTests.PickTheFirstPanel(game);
-			BattleRuleTests.Answer(true);
+			QuestWay.PickAPanel(game, quiz);
+			QuestWay.Answer(game, true);
 			answers++;
 		}
 		return answers;
@@ -37,7 +37,7 @@ public class QuestResultTests
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Weak)))
 		{
-			QuizManager quiz = BattleRuleTests.PickAPanel(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			int answers = AnswerUntilBothDie(game, quiz);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Win, 20f));
 			GameManager gm = EL_Singleton<GameManager>.I;
@@ -48,8 +48,8 @@ public class QuestResultTests
 			Assert.Equal(answers, log.GetField("QuizResult").list.Count);
 			Assert.Equal(answers, (int)log.GetField("QAnsNm").n);
 			Assert.All(log.GetField("QuizResult").list.Cast<JSONObject>(), q => Assert.Equal(1, (int)q.GetField("r").n));
+			Assert.True(game.RunUntil(() => EL_Singleton<ResultManager>.IsValid() && EL_Singleton<ResultManager>.I.state == ResultManager.STATE_IDLE, 20f));
 			ResultManager result = EL_Singleton<ResultManager>.I;
-			Assert.True(game.RunUntil(() => result.state == ResultManager.STATE_IDLE, 20f));
 			exSpriteFont money = (exSpriteFont)typeof(ResultManager).GetField("money", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
 			Assert.Equal("300", money.text);
 			Assert.Equal(5300, EL_Singleton<PlayersStatus>.I.Money);
@@ -70,7 +70,7 @@ public class QuestResultTests
 		Assert.NotEqual(Weak, twoSteps);
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", twoSteps)))
 		{
-			QuizManager quiz = BattleRuleTests.PickAPanel(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			AnswerUntilBothDie(game, quiz);
 			GameManager gm = EL_Singleton<GameManager>.I;
 			Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.QUEST, 20f));
@@ -80,6 +80,28 @@ public class QuestResultTests
 			Assert.Equal(new[] { "Golem", "Wolf" }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.name));
 			Assert.False(AllDead());
 			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/battlelog");
+		}
+	}
+
+	// Retry on the result (issue 14 item 6): the server's quest allows it (stubs/GameServer/data: again, retryStatus),
+	// the retry dialog asks the quest list again, the player says yes, the quest's steps are asked again as a retry and
+	// the quest starts anew (RETRY_QUEST) with the step's enemies alive.
+	[Fact]
+	public void ARetryStartsTheQuestAgain()
+	{
+		using (GameHost game = new GameHost())
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			AnswerUntilBothDie(game, quiz);
+			Assert.True(game.RunUntil(() => EL_Singleton<ResultManager>.IsValid() && EL_Singleton<ResultManager>.I.state == ResultManager.STATE_IDLE, 60f));
+			Assert.True(game.Tap("Retry"));
+			Assert.True(game.Tap("RetryDialog(Clone)/m_window/Yes"));
+			QuestWay.GenreSelect(game);
+			GameServer.GameServer.Request[] steps = game.Server.Requests.Where(r => r.Path == "/quest/getstepdeck").ToArray();
+			Assert.Equal(2, steps.Length);
+			Assert.DoesNotContain("\"again\"", steps[0].Data);
+			Assert.Contains("\"again\":\"1\"", steps[1].Data);
+			Assert.Equal(new[] { 20, 20 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
 		}
 	}
 }
