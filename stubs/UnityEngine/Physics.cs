@@ -1,5 +1,7 @@
 // Stands in for the Unity engine (colliders, Physics, RaycastHit, LayerMask, Input, Touch): a plain stand-in, not the engine.
-// There is no physics world: a raycast hits nothing. Input reports the touches and mouse the host feeds (Host.Touches).
+// There is no physics world: a raycast hits nothing, but for a ray from a point (the touch that ex2D's card cells cast
+// where they are let go), which meets the nearest enabled collider box of an active object. Input reports the touches
+// and mouse the host feeds (Host.Touches).
 using System;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -65,7 +67,7 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Hit(new Ray(origin, direction), out hitInfo); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray) { return false; }
@@ -80,6 +82,47 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) { return new RaycastHit[0]; }
+
+		// the nearest collider box that the ray meets (at once when it starts inside), of the layers Unity casts by default
+		static bool Hit(Ray ray, out RaycastHit hitInfo)
+		{
+			hitInfo = new RaycastHit();
+			bool found = false;
+			foreach (GameObject g in PlayerLoop.AllGameObjects())
+			{
+				if (!g.activeInHierarchy || g.layer == 2) continue;
+				foreach (Component c in g.m_Components)
+				{
+					Collider collider = c as Collider;
+					float d;
+					if (collider == null || c.m_Destroyed || !collider.enabled || !Meets(ray, collider.bounds, out d) || (found && d >= hitInfo.distance)) continue;
+					hitInfo = new RaycastHit { collider = collider, distance = d, point = ray.GetPoint(d) };
+					found = true;
+				}
+			}
+			return found;
+		}
+
+		static bool Meets(Ray ray, Bounds box, out float distance)
+		{
+			float near = 0f, far = float.MaxValue;
+			distance = 0f;
+			for (int i = 0; i < 3; i++)
+			{
+				float o = ray.origin[i], d = ray.direction[i], min = box.min[i], max = box.max[i];
+				if (Mathf.Abs(d) < 1e-6f)
+				{
+					if (o < min || o > max) return false;
+					continue;
+				}
+				float t1 = (min - o) / d, t2 = (max - o) / d;
+				near = Mathf.Max(near, Mathf.Min(t1, t2));
+				far = Mathf.Min(far, Mathf.Max(t1, t2));
+				if (near > far) return false;
+			}
+			distance = near;
+			return true;
+		}
 	}
 
 	// layers: the built-in ones, then the game's as they are first named
