@@ -39,6 +39,13 @@ public sealed class GameHost : IDisposable
 		return RunUntil(() => Player.StepsLeft == 0, seconds);
 	}
 
+	// The player drags the button of that name onto the other (held, then let go over it), through the Player's drags.
+	public bool Drag(string name, string onto, float seconds = 20f)
+	{
+		Player.Drag(name, onto);
+		return RunUntil(() => Player.StepsLeft == 0, seconds);
+	}
+
 	// The player types the text into the next keyboard or text field that the game opens.
 	public bool Type(string text, float seconds = 20f)
 	{

@@ -3,11 +3,11 @@
 // points the game's HOST and IMGHOST at the game-server stand-in (a setting: --host URL, else the stand-in is started
 // here on 127.0.0.1 with its default data), runs the player loop and takes the player's taps: on the way it taps the
 // title and closes the notice after the login bonus, then presses each --tap button in turn once it is on screen (and
-// types each --type text into the next keyboard that the game opens). It stops when the world map is shown (without
-// taps) or when its taps are done and the screen has settled, or after --seconds, and prints each scene change, each
-// API path that the game calls and each tap.
+// types each --type text into the next keyboard that the game opens, and drags each --drag button onto the other). It
+// stops when the world map is shown (without taps) or when its taps are done and the screen has settled, or after
+// --seconds, and prints each scene change, each API path that the game calls and each tap.
 //
-// Usage: Player [--host URL] [--data FOLDER] [--port N] [--seconds N] [--quiet] [--tap NAME] [--type TEXT] ...
+// Usage: Player [--host URL] [--data FOLDER] [--port N] [--seconds N] [--quiet] [--tap NAME] [--type TEXT] [--drag NAME ONTO] ...
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +38,7 @@ public static class Player
 		PrefabContent.Add();
 		s_Steps.Clear();
 		s_Typing = false;
+		s_Held = null;
 		Host.BeforeUpdate -= PressSteps;
 		Host.BeforeUpdate += PressSteps;
 
@@ -125,6 +126,14 @@ public static class Player
 	public static void Type(string text) { s_Steps.Enqueue(new KeyValuePair<bool, string>(true, text)); }
 
 	/// <summary>
+	/// The player drags the button of that name onto the other: pressed and held, then let go over it.
+	/// </summary>
+	public static void Drag(string name, string onto) { s_Steps.Enqueue(new KeyValuePair<bool, string>(false, name + DragOnto + onto)); }
+
+	// between the two names of a drag step
+	const string DragOnto = " onto ";
+
+	/// <summary>
 	/// The steps not done yet (0: every tap pressed, every text typed).
 	/// </summary>
 	public static int StepsLeft { get { return s_Steps.Count; } }
@@ -134,22 +143,26 @@ public static class Player
 	/// </summary>
 	public static string NextStep
 	{
-		get { return s_Steps.Count == 0 ? null : (s_Steps.Peek().Key ? "--type " : "--tap ") + s_Steps.Peek().Value; }
+		get { return s_Steps.Count == 0 ? null : (s_Steps.Peek().Key ? "--type " : s_Steps.Peek().Value.Contains(DragOnto) ? "--drag " : "--tap ") + s_Steps.Peek().Value; }
 	}
 
 	/// <summary>
-	/// The live, active, enabled button of that name (or path ending) that is on screen, the one made last, or null.
+	/// The live, active, enabled button of that name (or path ending) that is on screen, the one made last, or null;
+	/// NAME#N: the Nth of them in the order they were made (of two lists made from one prefab, the first).
 	/// </summary>
 	public static EX2D_Button FindButton(string name)
 	{
+		int nth = name.LastIndexOf('#') > 0 ? int.Parse(name.Substring(name.LastIndexOf('#') + 1)) : 0;
+		if (nth > 0) name = name.Substring(0, name.LastIndexOf('#'));
 		EX2D_Button found = null;
 		foreach (EX2D_Button button in UnityEngine.Object.FindObjectsOfType<EX2D_Button>())
 		{
 			if (!button.enabled || !button.ButtonEnable) continue;
 			string path = PathOf(button.transform);
 			if (button.name == name || path == name || path.EndsWith("/" + name)) found = button;
+			if (found != null && --nth == 0) return found;
 		}
-		return found;
+		return nth > 0 ? null : found;
 	}
 
 	static string PathOf(Transform t)
@@ -172,6 +185,8 @@ public static class Player
 	static void PressSteps()
 	{
 		if (EL_Singleton<EX2D_GUIController>.IsValid() && (!EX2D_GUIController.I.ControllerEnabled || !EX2D_GUIController.I.enable)) return;
+		// the master fader's board takes the touch while it fades (a scene change, a screen that waits for the server)
+		if (EL_Singleton<FaderManager>.IsValid() && FaderManager.I.isFading(FaderManager.TYPE.MASTER)) return;
 		if (s_Steps.Count > 0)
 		{
 			KeyValuePair<bool, string> step = s_Steps.Peek();
@@ -179,6 +194,12 @@ public static class Player
 			{
 				if (Host.TypedLeft == 0 && !s_Typing) { Host.Type(step.Value); s_Typing = true; }
 				else if (Host.TypedLeft == 0) { s_Steps.Dequeue(); s_Typing = false; Console.WriteLine("[type] " + step.Value); }
+				return;
+			}
+			int onto = step.Value.IndexOf(DragOnto);
+			if (onto >= 0)
+			{
+				DragStep(step.Value.Substring(0, onto), step.Value.Substring(onto + DragOnto.Length));
 				return;
 			}
 			EX2D_Button button = FindButton(step.Value);
@@ -198,6 +219,30 @@ public static class Player
 		}
 	}
 	static bool s_Typing;
+
+	// A drag as EX2D_GUIController makes it: the button pressed and held (longer than a card cell waits before it takes
+	// a press as a drag), then let go over the other, whose own callback is not called.
+	static void DragStep(string name, string onto)
+	{
+		if (s_Held == null)
+		{
+			EX2D_Button button = FindButton(name);
+			if (button == null) return;
+			button.OnPressed(button.transform.position);
+			s_Held = button;
+			s_HeldSince = Time.unscaledTime;
+			return;
+		}
+		EX2D_Button target = FindButton(onto);
+		if (target == null || Time.unscaledTime - s_HeldSince < HoldSeconds) return;
+		s_Steps.Dequeue();
+		s_Held.OnReleased(target.transform.position);
+		Console.WriteLine("[drag] " + PathOf(s_Held.transform) + " -> " + PathOf(target.transform));
+		s_Held = null;
+	}
+	static EX2D_Button s_Held;
+	static float s_HeldSince;
+	const float HoldSeconds = 0.5f;
 	static EX2D_Button s_TitleTapped;
 
 	// the title's start button and the notice's close button (Prefabs/Start.cs)
@@ -220,6 +265,7 @@ public static class Player
 			else if (args[i] == "--quiet") quiet = true;
 			else if (args[i] == "--tap") steps.Add(new KeyValuePair<bool, string>(false, args[++i]));
 			else if (args[i] == "--type") steps.Add(new KeyValuePair<bool, string>(true, args[++i]));
+			else if (args[i] == "--drag") { steps.Add(new KeyValuePair<bool, string>(false, args[i + 1] + DragOnto + args[i + 2])); i += 2; }
 		}
 
 		GameServer.GameServer server = null;
