@@ -1,6 +1,7 @@
 // Tests of the card and gacha screens: each reached from the start through the Player's taps (the bottom menu's Card
 // or Gacha tab), its data asked of the server stand-in, and its job done through the program's own code.
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -83,6 +84,98 @@ public class CardTests
 			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && DialogText() == GameString.GetString("GACHA_ERROR_CRYSTAL"), 20f));
 			Assert.Equal(5, EL_Singleton<PlayersStatus>.I.Crystal);
 			Assert.Empty(Shown<GachaEvent>());
+		}
+	}
+
+	// The deck screen, from the card screen's deck button, once its window holds the deck and the card list.
+	static void OpenDeck(GameHost game)
+	{
+		Assert.True(game.Tap("Card"));
+		Assert.True(game.Tap("deck"));
+		Assert.True(game.RunUntil(() => Shown<EditCardCommonUI>().Length > 0 && !EL_Singleton<FaderManager>.I.isFading(FaderManager.TYPE.MASTER), 20f));
+	}
+
+	// The deck on screen (the window's current container).
+	static EditDeckContainer CurrentDeck()
+	{
+		return (EditDeckContainer)Field<EditDeckContainerBase>(Shown<EditDeckWindow>()[0], "m_currentDeckContainer");
+	}
+
+	// The ids of the first cards of the card list, in the order listed.
+	static long[] ListedCards(int count)
+	{
+		return Enumerable.Range(0, count).Select(i => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(i).id).ToArray();
+	}
+
+	static string Deck(int no)
+	{
+		return string.Join(",", EL_Singleton<GameManager>.I.GetUserDeck(no).Select(c => c.id));
+	}
+
+	// The card list, as the deck screen shows it: newest first, then sorted by attack, strongest first.
+	[Fact]
+	public void CardListSortsByAttack()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.Equal(new long[] { 5, 4, 2, 1 }, ListedCards(4));
+			Assert.True(game.Tap("Sort"));
+			Assert.True(game.Tap("SortAttack"));
+			Assert.True(game.Tap("Close"));
+			Assert.Equal(new long[] { 2, 1, 5, 4 }, ListedCards(4));
+		}
+	}
+
+	// A card dropped from the list on the deck's third cell joins the deck; the deck is sent, and the game keeps the
+	// decks that the server answers.
+	[Fact]
+	public void DeckTakesADroppedCardAndSavesIt()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.True(game.Drag("Card1", "Member3#1"));
+			Assert.True(game.RunUntil(() => CurrentDeck().m_cells[2].CurrentInfo != null, 20f));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => Deck(0) == "1,2,5", 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/deck/deckupdate" && r.Data == "{\"udc\":\"1,2,5\",\"deck\":\"1\"}");
+		}
+	}
+
+	// A deck over the player's cost limit (8 + 10 + 2 = 20 over 19) is not sent: the code says so instead.
+	[Fact]
+	public void DeckOverTheCostLimitIsNotSaved()
+	{
+		string status = File.ReadAllText(Path.Combine(GameServer.GameServer.DefaultDataFolder, "dataresponse@rt=8.json")).Replace("\"costMax\": 30", "\"costMax\": 19");
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		{
+			OpenDeck(game);
+			Assert.True(game.Drag("Card1", "Member3#1"));
+			Assert.True(game.RunUntil(() => CurrentDeck().m_cells[2].CurrentInfo != null, 20f));
+			Assert.Equal(20, CurrentDeck().TotalCost());
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0, 20f));
+			Assert.Equal(GameString.GetString("CARD_DECK_DIALOG_WARNING_COSTOVER"), DialogText());
+			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/deck/deckupdate");
+		}
+	}
+
+	// The recommended deck fills the empty second deck from the player's cards (all attributes), and it is sent.
+	[Fact]
+	public void RecommendedDeckFillsAnEmptyDeck()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("NextDeck"));
+			Assert.True(game.RunUntil(() => CurrentDeck().No == 1 && !Shown<EditDeckWindow>()[0].IsDeckSliding, 20f));
+			Assert.True(game.Tap("Recommend"));
+			Assert.True(game.Tap("AllAttributes"));
+			Assert.True(game.RunUntil(() => CurrentDeck().m_cells[3].CurrentInfo != null, 20f));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/deck/deckupdate"), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/deck/deckupdate" && r.Data == "{\"udc\":\"1,2,4,5\",\"deck\":\"2\"}");
 		}
 	}
 }

@@ -8,6 +8,148 @@ public static partial class PrefabContent
 	{
 		AddGacha();
 		AddCardHub();
+		AddCardEdit();
+		AddDeck();
+		AddStatusView();
+	}
+
+	// A card's status view: the card, its skills, its mana and the buttons that close it.
+	static void AddStatusView()
+	{
+		Host.AddPrefab("Prefabs/Card/cardstatusview", prefab =>
+		{
+			cardStatusView view = prefab.AddComponent<cardStatusView>();
+		});
+	}
+
+	// What every card screen holds: the back and submit buttons, the inventory of the player's cards (pages of cells,
+	// each cell pressed as ex2D's pull button passes its press and release on), the card icons.
+	static void AddCardEdit()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardCommonUI", prefab =>
+		{
+			EditCardCommonUI ui = prefab.AddComponent<EditCardCommonUI>();
+			Button(ui, "m_submitBtn", "Submit", "OnPressSubmit");
+			Button(ui, "m_submitBtnCardExchange", "SubmitExchange", "OnPressSubmit");
+			Button(ui, "m_btnBack", "Back", "OnPressBack");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardInventory", prefab =>
+		{
+			EditCardInventory inventory = prefab.AddComponent<EditCardInventory>();
+			Button(inventory, "m_sortButton", "Sort", "OnSortButton");
+			Button(inventory, "m_btnArrowLeft", "PageLeft", "OnButtonLeftPage");
+			Button(inventory, "m_btnArrowRight", "PageRight", "OnButtonRightPage");
+			Button(inventory, "m_btnToFirstPage", "FirstPage", "OnFirstButton");
+			Button(inventory, "m_btnToLastPage", "LastPage", "OnLastButton");
+			Button(inventory, "m_btnMaterialBox", "MaterialBoxCards", "OnPresseMaterialBox");
+			Button(inventory, "m_btnDeck", "DeckCards", "OnPresseDeck");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardInventoryPage", prefab =>
+		{
+			prefab.AddComponent<EditCardInventoryPage>();
+			for (int i = 0; i < EditCardInventoryPage.CELL_MAX; i++)
+			{
+				CardCell<InventoryCardCell>(prefab, "Card" + (i + 1)).transform.localPosition = new Vector3(-208f + 104f * (i % 5), 116f - 116f * (i / 5), 0f);
+			}
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardSortDialog", prefab =>
+		{
+			EditCardSortDialog dialog = prefab.AddComponent<EditCardSortDialog>();
+			Button(dialog, "m_sortNew", "SortNew", "onSortNew");
+			Button(dialog, "m_sortAtk", "SortAttack", "onSortAttack");
+			Button(dialog, "m_sortElem", "SortElement", "onSortElement");
+			Button(dialog, "m_sortCost", "SortCost", "onSortCost");
+			Button(dialog, "m_sortHp", "SortHp", "onSortHp");
+			Button(dialog, "m_sortLv", "SortLevel", "onSortLevel");
+			Button(dialog, "m_sortFav", "SortFavorite", "onSortFavorite");
+			Button(dialog, "m_sortRace", "SortRace", "onSortRace");
+			Button(dialog, "m_sortRarity", "SortRarity", "onSortRarity");
+			Button(dialog, "m_sortAscendig", "Ascending", "onSortAscending");
+			Button(dialog, "m_sortDescending", "Descending", "onSortDescending");
+			Button(dialog, "m_dialogClose", "Close", "onButtonClose");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardIconSet", prefab => prefab.AddComponent<EditCardIconSet>());
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardIconSetLarge", prefab => prefab.AddComponent<EditCardIconSetLarge>());
+		Host.AddPrefab("Prefabs/Card/Common/CardIcon", prefab => prefab.AddComponent<CardIconBase>());
+		Host.AddPrefab("Prefabs/Card/Common/CardIconLarge", prefab => prefab.AddComponent<CardIconLarge>());
+		Host.AddPrefab("Prefabs/Card/Common/CardIconAppend", prefab => IconAppend(prefab.AddComponent<CardIconAppend>()));
+		Host.AddPrefab("Prefabs/Card/Common/CardIconAppendLarge", prefab => IconAppend(prefab.AddComponent<CardIconAppendLarge>()));
+	}
+
+	// What a card icon's marks hold: the blinks of the rarity, the new mark and the endless evolution, the badge.
+	static void IconAppend(CardIconAppend append)
+	{
+		Get<exSprite>(append, "m_Rarity").gameObject.AddComponent<_ImageTrans05>();
+		Get<GameObject>(append, "m_NewIcon").AddComponent<_ImageTrans03>();
+		Get<GameObject>(append, "m_infiniteEvoLabel").AddComponent<_ImageTrans07>();
+		Get<GameObject>(append, "m_infiniteEvoIcon").AddComponent<_ImageTrans07>();
+		Set(append, "m_badge", Child(append.gameObject, "m_badge").AddComponent<Badge>());
+	}
+
+	// A label that a script's field holds: its script on a child named as the field, the text it shows in the child that
+	// the label's m_labelObj holds.
+	static void Label<T, TText>(Component script, string field) where T : Component where TText : Component
+	{
+		T label = Child(script.gameObject, field).AddComponent<T>();
+		Get<GameObject>(label, "m_labelObj").AddComponent<TText>();
+		Set(script, field, label);
+	}
+
+	// A cell of cards: ex2D's pull button sends its press and release to the cell (CardCellBase), which takes a release
+	// on itself as a tap and a release elsewhere after holding as a drop.
+	static T CardCell<T>(GameObject parent, string name) where T : CardCellBase
+	{
+		GameObject cell = Child(parent, name);
+		T script = cell.AddComponent<T>();
+		EX2D_Swipe button = cell.AddComponent<EX2D_Swipe>();
+		button.Pressed = "OnPressButton";
+		button.Released = "OnReleaseButton";
+		cell.AddComponent<BoxCollider>();
+		return script;
+	}
+
+	// The deck screen: the window with its two deck containers (five cells each), the arrows to the next deck, the tabs
+	// of the ex-awake equipment.
+	static void AddDeck()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Deck/EditDeckWindow", prefab =>
+		{
+			EditDeckWindow window = prefab.AddComponent<EditDeckWindow>();
+			Button(window, "m_btnToRightDeck", "NextDeck", "OnButtonRight");
+			Button(window, "m_btnToLeftDeck", "PrevDeck", "OnButtonLeft");
+			Button(window, "m_clearDeckButton", "ClearDeck", "OnPressFavoriteDeck");
+			EditDeckExAwakeEquipTabs tabs = Child(prefab, "m_editDeckExAwakeEquipTabs").AddComponent<EditDeckExAwakeEquipTabs>();
+			Set(window, "m_editDeckExAwakeEquipTabs", tabs);
+			Button(tabs, "m_btnDeckMemberSelect", "DeckMembers", "OnPresseModeChangeButton");
+			Button(tabs, "m_btnExAwakeEquip", "ExAwakeEquip", "OnPresseModeChangeButton");
+			Button(tabs, "m_btnExAwakeSupporterEquip", "ExAwakeSupporter", "OnPresseModeChangeButton");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardRecommendDeckDialog", prefab =>
+		{
+			prefab.AddComponent<EditCardRecommendDeckDialog>();
+			Button(prefab, "AllAttributes", prefab, "OnPressAttrButton", Consts.ALL_ATTR);
+			Button(prefab, "Fire", prefab, "OnPressAttrButton", Consts.ATTR_F);
+			Button(prefab, "Water", prefab, "OnPressAttrButton", Consts.ATTR_W);
+			Button(prefab, "Thunder", prefab, "OnPressAttrButton", Consts.ATTR_T);
+			Button(prefab, "Close", prefab, "OnPressCloseButton");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Deck/EditDeckContainer", prefab =>
+		{
+			EditDeckContainer container = prefab.AddComponent<EditDeckContainer>();
+			container.m_cells = new System.Collections.Generic.List<EditDeckCellBase>();
+			float[] x = { -178f, -70f, 15f, 99f, 183f };
+			for (int i = 0; i < x.Length; i++)
+			{
+				EditDeckCell cell = CardCell<EditDeckCell>(prefab, "Member" + (i + 1));
+				cell.transform.localPosition = new Vector3(x[i], 0f, 0f);
+				container.m_cells.Add(cell);
+			}
+			Button(container, "m_showEditDeckButton", "DeckName", "OnPressedDeckName");
+			Label<SysFontLabel, SysFontText>(container, "m_deckNoLabel");
+			Label<EffectableLabel, exSpriteFont>(container, "m_costLabel");
+			Label<EffectableLabel, exSpriteFont>(container, "m_addCostLabel");
+			Button(container, "m_recommendButton", "Recommend", "OnPressedRecommend");
+		});
 	}
 
 	// The card screen: its manager and the window of its categories, one button a category (the manager opens the
