@@ -178,4 +178,30 @@ public class CardTests
 			Assert.Contains(game.Server.Requests, r => r.Path == "/deck/deckupdate" && r.Data == "{\"udc\":\"1,2,4,5\",\"deck\":\"2\"}");
 		}
 	}
+
+	// The text of a label that a screen's script holds in a field (EffectableLabel).
+	static string LabelText(object script, string field)
+	{
+		return Field<EffectableLabel>(script, field).m_labelObj.GetComponentInChildren<exSpriteFont>().text;
+	}
+
+	// Two cards dropped on the sell cells: the screen sums their prices (60 + 50), the sale sends their ids, and they
+	// leave the card list.
+	[Fact]
+	public void SellSumsThePricesAndSellsTheCards()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("sell"));
+			Assert.True(game.Drag("Card1", "Sell1"));
+			Assert.True(game.Drag("Card2", "Sell2"));
+			SellCardWindow window = Shown<SellCardWindow>()[0];
+			Assert.Equal(GameString.GetString("CARD_SELL_TOTAL") + "110", LabelText(window, "m_sellTotalMoneyLabel"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => LabelText(window, "m_sellTotalMoneyLabel") == GameString.GetString("CARD_SELL_TOTAL") + "0", 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/sell" && r.Data == "{\"usercardid\":\"5,4\"}");
+			Assert.Equal(new long[] { 2, 1 }, ListedCards(2));
+		}
+	}
 }

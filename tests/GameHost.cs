@@ -59,6 +59,7 @@ public sealed class GameHost : IDisposable
 	{
 		Host.Reset();
 		typeof(NetworkRequestManager).GetField("manager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(EditCardManager).GetField("userCardDataListCache", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		foreach (FieldInfo field in typeof(GameManager).Assembly.GetType("Game.SaveData").GetFields(BindingFlags.NonPublic | BindingFlags.Static))
 		{
 			((IDictionary)field.GetValue(null)).Clear();

@@ -11,6 +11,20 @@ public static partial class PrefabContent
 		AddCardEdit();
 		AddDeck();
 		AddStatusView();
+		AddSell();
+	}
+
+	// The sell screen: the cells that take the cards to sell, the money the player has and the money the sale brings.
+	static void AddSell()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Sell/SellCardWindow", prefab =>
+		{
+			SellCardWindow window = prefab.AddComponent<SellCardWindow>();
+			Set(window, "m_cells", CardCells<SellCardCell>(prefab, "Sell", 10));
+			Label<EffectableLabel, exSpriteFont>(window, "m_moneyLabel");
+			Label<EffectableLabel, exSpriteFont>(window, "m_sellTotalMoneyLabel");
+			Label<EffectableLabel, exSpriteFont>(window, "m_sellTotalCardLabel");
+		});
 	}
 
 	// A card's status view: the card, its skills, its mana and the buttons that close it.
@@ -106,6 +120,19 @@ public static partial class PrefabContent
 		button.Released = "OnReleaseButton";
 		cell.AddComponent<BoxCollider>();
 		return script;
+	}
+
+	// A row of cells that a window holds in a list, named NAME1, NAME2, ... from left to right.
+	static System.Collections.Generic.List<T> CardCells<T>(GameObject parent, string name, int count) where T : CardCellBase
+	{
+		System.Collections.Generic.List<T> cells = new System.Collections.Generic.List<T>();
+		for (int i = 0; i < count; i++)
+		{
+			T cell = CardCell<T>(parent, name + (i + 1));
+			cell.transform.localPosition = new Vector3(-225f + 50f * i, 200f, 0f);
+			cells.Add(cell);
+		}
+		return cells;
 	}
 
 	// The deck screen: the window with its two deck containers (five cells each), the arrows to the next deck, the tabs
