@@ -938,7 +938,8 @@ public class MixCardWindow : EditCardWindowBase
 			default:
 				break;
 			}
-			return (mixingError != ExAwakeMixError.None);
+			// the errors that ExAwakeMixError marks ok (a material that is no ex-awake among them) let the card be mixed
+			return (mixingError != ExAwakeMixError.None && mixingError != ExAwakeMixError.TargetIsEmpty && mixingError != ExAwakeMixError.MaterialIsNotExAwake && mixingError != ExAwakeMixError.SlotIsFull);
 		}
 	}
 
