@@ -204,4 +204,26 @@ public class CardTests
 			Assert.Equal(new long[] { 2, 1 }, ListedCards(2));
 		}
 	}
+
+	// A base card and two materials dropped on the mix screen: it costs (30 + cost 8) * (level 1 * 2) * ratio 1.5 = 114
+	// a material, 228 for two; the mix sends the base and the materials, which leave the list, and the base becomes the
+	// server's mixed card.
+	[Fact]
+	public void MixComputesItsCostAndMixesTheMaterialsIntoTheBase()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("mix"));
+			Assert.True(game.Drag("Card4", "Base"));
+			Assert.True(game.Drag("Card1", "Material2"));
+			Assert.True(game.Drag("Card2", "Material3"));
+			MixCardWindow window = Shown<MixCardWindow>()[0];
+			Assert.Equal(GameString.GetString("CARD_VALUE_TOTAL") + "228", LabelText(window, "m_labelMoneyRequire"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => ListedCards(2).SequenceEqual(new long[] { 2, 1 }) && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(1).attack == 130, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/compo" && r.Data == "{\"baseusercardid\":\"1\",\"usercardid\":\"5,4\"}");
+			Assert.Null(EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(2));
+		}
+	}
 }

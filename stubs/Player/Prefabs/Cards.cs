@@ -12,6 +12,23 @@ public static partial class PrefabContent
 		AddDeck();
 		AddStatusView();
 		AddSell();
+		AddMix();
+	}
+
+	// The mix screen: the base card's cell, the materials' cells, the money it costs and the experience it gives.
+	static void AddMix()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Mix/MixCardWindow", prefab =>
+		{
+			MixCardWindow window = prefab.AddComponent<MixCardWindow>();
+			System.Collections.Generic.List<MixCardCell> cells = CardCells<MixCardCell>(prefab, "Material", 5);
+			cells[0].name = "Base";
+			Set(window, "m_cells", cells);
+			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoney");
+			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoneyRequire");
+			Label<EffectableLabel, exSpriteFont>(window, "m_labelAwakePercentage");
+			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
+		});
 	}
 
 	// The sell screen: the cells that take the cards to sell, the money the player has and the money the sale brings.
