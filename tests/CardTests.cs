@@ -226,4 +226,24 @@ public class CardTests
 			Assert.Null(EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(2));
 		}
 	}
+
+	// A card tapped in the card list opens its status view; its mana (+3) is reset through the view's dialog and the
+	// server, and the card's mana is the server's (0).
+	[Fact]
+	public void StatusViewShowsTheCardAndResetsItsMana()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("Card4"));
+			Assert.True(game.RunUntil(() => Shown<cardStatusView>().Length > 0, 20f));
+			Assert.Equal("Fire Mage", Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
+			Assert.Equal(3, EL_Singleton<EditCardManager>.I.SearchCardInfoByID(1, 1).plusStatus);
+			Assert.True(game.Tap("Mana"));
+			Assert.True(game.Tap("ResetMana"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.SearchCardInfoByID(1, 1).plusStatus == 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/mana-reset" && r.Data == "{\"baseusercardid\":\"1\"}");
+		}
+	}
 }

@@ -11,6 +11,7 @@ public static partial class PrefabContent
 		AddCardEdit();
 		AddDeck();
 		AddStatusView();
+		AddStatusViewParts();
 		AddSell();
 		AddMix();
 	}
@@ -50,7 +51,55 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Card/cardstatusview", prefab =>
 		{
 			cardStatusView view = prefab.AddComponent<cardStatusView>();
+			Button(view, "m_ButtonAnswerSkill", "AnswerSkill", "OnViewAnswerSkill").gameObject.AddComponent<BoxCollider>();
+			Button(view, "m_ButtonSpecialSkill", "SpecialSkill", "OnViewSpecialSkill").gameObject.AddComponent<BoxCollider>();
+			Button(view, "m_zoomButton_L", "ZoomLegend", "OnStartZoomMode");
+			Button(view, "m_zoomButton_SS", "ZoomSpecialSkill", "OnStartZoomMode");
+			Set(view, "m_DefaultButtonUIMan", StatusButtons<ButtonUIManager>(view, "m_DefaultButtonUIMan"));
+			Set(view, "m_AdvancedSpSkillButtonUIMan", StatusButtons<ButtonUIManager>(view, "m_AdvancedSpSkillButtonUIMan"));
+			MaskObject mask = Child(prefab, "m_Mask").AddComponent<MaskObject>();
+			Set(view, "m_Mask", mask);
+			Set(view, "m_Mask_ButtonUIMan", StatusButtons<MaskButtonUIManager>(view, "m_Mask_ButtonUIMan", mask.gameObject));
+			Set(view, "m_zoomModeBackButton", Child(prefab, "m_zoomModeBackButton").AddComponent<CardStatusViewZoomModeBackButton>());
+			Set(view, "m_cardStatusViewDetail", Child(prefab, "m_cardStatusViewDetail").AddComponent<cardStatusView_Detail>());
+			Button(view, "m_plusStatus", "Mana", "ChangePlusView");
+			Button(view, "m_viewCardHit", "CardImage", "OnButtonFullView");
+			GameObject root = Get<GameObject>(view, "m_Root");
+			root.name = "Root";
+			Child(root, "3DCardFlash");
+			Child(root, "3DCardFlashSS");
 		});
+	}
+
+	// The parts that the status view makes: its status (breed, awakenings, evolutions), its basic parameters, its level.
+	static void AddStatusViewParts()
+	{
+		foreach (string path in new[] { "BreedExAwakeUI", "BreedAwakeExAwakeUI" })
+		{
+			Host.AddPrefab("Prefabs/Card/CardStatusUI/" + path, prefab => prefab.AddComponent<StatusNewUI>());
+		}
+		Host.AddPrefab("Prefabs/Card/Common/CardManaResetDialog", prefab =>
+		{
+			CardManaResetDialog dialog = prefab.AddComponent<CardManaResetDialog>();
+			Button(dialog, "m_okButton", "ResetMana", "OnPressedYES");
+			Button(dialog, "m_noButton", "KeepMana", "OnPressedNO");
+		});
+		Host.AddPrefab("Prefabs/Card/_Hoshi/3Dcard", prefab => prefab.AddComponent<cardStatusView_Card>());
+		Host.AddPrefab("Prefabs/Card/CardStatusViewPrefabs/BasicParameterUI", prefab => prefab.AddComponent<BasicParameterUIController>());
+		Host.AddPrefab("Prefabs/Card/CardStatusViewPrefabs/LevelFieldUI", prefab => prefab.AddComponent<LevelFieldUIController>());
+	}
+
+	// The buttons of a status view's row (ButtonUIManager): each sends its press to the view.
+	static T StatusButtons<T>(cardStatusView view, string name, GameObject parent = null) where T : ButtonUIManager
+	{
+		T row = Child(parent != null ? parent : view.gameObject, name).AddComponent<T>();
+		Button(row.gameObject, "m_Button_close", view.gameObject, "OnButtonClosed").name = "Close";
+		Button(row.gameObject, "m_Button_decide", view.gameObject, "OnButtonDecide").name = "Decide";
+		Button(row.gameObject, "m_Button_cancel", view.gameObject, "OnButtonCancel").name = "Cancel";
+		Button(row.gameObject, "m_Button_select", view.gameObject, "OnButtonSelect").name = "Select";
+		Button(row.gameObject, "m_Button_SwitchSS", view.gameObject, "OnSwitchSSExplanation").name = "SwitchSkill";
+		Set(row, "m_buttonFavorite", Button(row.gameObject, "Favorite", view.gameObject, "OnFavorite"));
+		return row;
 	}
 
 	// What every card screen holds: the back and submit buttons, the inventory of the player's cards (pages of cells,
