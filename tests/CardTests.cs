@@ -246,4 +246,21 @@ public class CardTests
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card/mana-reset" && r.Data == "{\"baseusercardid\":\"1\"}");
 		}
 	}
+
+	// The picture book, from the card screen: it asks the server for the book and shows how many cards it holds and
+	// how many the player has collected, one icon a card (the first, Fire Mage; the third, not yet collected).
+	[Fact]
+	public void PictureBookListsTheServersBook()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("pictbook"));
+			Func<int[]> firstPage = () => Shown<PictBookCardIcon>().Where(i => i.transform.parent.name == "m_iconCtrlLeft").Take(3).Select(i => i.GetCardID()).ToArray();
+			Assert.True(game.RunUntil(() => firstPage().SequenceEqual(new[] { 1, 2, -1 }), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/cardcollect/usercardcollectlist");
+			Assert.Equal("3", Field<exSpriteFont>(Shown<PictBookCardList>()[0], "m_maxCardText").text);
+			Assert.Equal("2", Field<exSpriteFont>(Shown<PictBookCardList>()[0], "m_getCardText").text);
+		}
+	}
 }

@@ -14,6 +14,33 @@ public static partial class PrefabContent
 		AddStatusViewParts();
 		AddSell();
 		AddMix();
+		AddPictBook();
+	}
+
+	// The picture book: its manager (with the list it opens and the back button), the list of the book's cards, page by
+	// page, each card an icon.
+	static void AddPictBook()
+	{
+		Host.AddPrefab("Prefabs/PictBook/PictBookMain", prefab =>
+		{
+			PictBookManager manager = prefab.AddComponent<PictBookManager>();
+			Set(manager, "m_cardListPrefab", Resources.Load("Prefabs/PictBook/PictBookCardList"));
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/PictBook/PictBookCardList", prefab =>
+		{
+			PictBookCardList list = prefab.AddComponent<PictBookCardList>();
+			Button(list, "m_arrowRight", "NextPage", "OnNextButton");
+			Button(list, "m_arrowLeft", "PrevPage", "OnPrevButton");
+			Button(list, "m_moveTop", "FirstPage", "OnTopButton");
+			Button(list, "m_moveLast", "LastPage", "OnLastButton");
+		});
+		Host.AddPrefab("Prefabs/PictBook/PictBookCardIcon", prefab =>
+		{
+			PictBookCardIcon icon = prefab.AddComponent<PictBookCardIcon>();
+			Set(icon, "m_cardIcon", Child(prefab, "m_cardIcon").AddComponent<CardIconBase>());
+			Set(icon, "m_button", prefab.AddComponent<EX2D_Button>());
+		});
 	}
 
 	// The mix screen: the base card's cell, the materials' cells, the money it costs and the experience it gives.
