@@ -263,4 +263,21 @@ public class CardTests
 			Assert.Equal("2", Field<exSpriteFont>(Shown<PictBookCardList>()[0], "m_getCardText").text);
 		}
 	}
+
+	// The card capacity, raised from the card screen for a crystal: yes to its dialog, the crystal is used through the
+	// server, whose user status (105 cards, 4 crystals) the player has then.
+	[Fact]
+	public void CardCapacityRaisedForACrystal()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("limitup"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.UserMaxCard == 105, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/item/use" && r.Data.StartsWith("{\"actionId\":\"2\""));
+			Assert.Equal(4, EL_Singleton<PlayersStatus>.I.Crystal);
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+		}
+	}
 }
