@@ -280,4 +280,23 @@ public class CardTests
 			Assert.True(game.Tap("Dialog(Clone)/OK"));
 		}
 	}
+
+	// Water Knight (level 50 of 50) dropped on the evolve screen's base: the material its evolution asks for (Fire
+	// Slime) is found in the list, yes to the evolution sends both, and the list holds the server's evolved card.
+	[Fact]
+	public void EvolveTakesTheBaseAndItsMaterial()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("evol"));
+			Assert.True(game.Drag("Card3", "EvolBase"));
+			Assert.True(game.RunUntil(() => Shown<EvolCardWindow>()[0].BaseCell.CurrentInfo != null, 20f));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).cardID == 7, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/evolution" && r.Data == "{\"baseusercardid\":\"2\",\"usercardid\":\"4\"}");
+			Assert.Equal(new long[] { 2, 5, 1 }, ListedCards(3));
+		}
+	}
 }

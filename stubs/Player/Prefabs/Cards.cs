@@ -15,6 +15,23 @@ public static partial class PrefabContent
 		AddSell();
 		AddMix();
 		AddPictBook();
+		AddEvol();
+	}
+
+	// The evolve screen: the base card's cell, the cells of the materials that its evolution asks for, the money.
+	static void AddEvol()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Evol/EvolCardWindow", prefab =>
+		{
+			EvolCardWindow window = prefab.AddComponent<EvolCardWindow>();
+			EvolCardCell baseCell = CardCell<EvolCardCell>(prefab, "EvolBase");
+			baseCell.transform.localPosition = new Vector3(0f, 300f, 0f);
+			Set(window, "m_baseCell", baseCell);
+			Set(window, "m_materialCells", CardCells<EvolMaterialCell>(prefab, "EvolMaterial", 5).ToArray());
+			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoney");
+			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoneyRequire");
+			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
+		});
 	}
 
 	// The picture book: its manager (with the list it opens and the back button), the list of the book's cards, page by
