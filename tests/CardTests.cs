@@ -87,11 +87,17 @@ public class CardTests
 		}
 	}
 
+	// A category of the card screen (the bottom menu's Card tab, then the category's button).
+	static void OpenCardScreen(GameHost game, string category)
+	{
+		Assert.True(game.Tap("Card"));
+		Assert.True(game.Tap(category));
+	}
+
 	// The deck screen, from the card screen's deck button, once its window holds the deck and the card list.
 	static void OpenDeck(GameHost game)
 	{
-		Assert.True(game.Tap("Card"));
-		Assert.True(game.Tap("deck"));
+		OpenCardScreen(game, "deck");
 		Assert.True(game.RunUntil(() => Shown<EditCardCommonUI>().Length > 0 && !EL_Singleton<FaderManager>.I.isFading(FaderManager.TYPE.MASTER), 20f));
 	}
 
@@ -192,8 +198,7 @@ public class CardTests
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			Assert.True(game.Tap("Card"));
-			Assert.True(game.Tap("sell"));
+			OpenCardScreen(game, "sell");
 			Assert.True(game.Drag("Card1", "Sell1"));
 			Assert.True(game.Drag("Card2", "Sell2"));
 			SellCardWindow window = Shown<SellCardWindow>()[0];
@@ -213,8 +218,7 @@ public class CardTests
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			Assert.True(game.Tap("Card"));
-			Assert.True(game.Tap("mix"));
+			OpenCardScreen(game, "mix");
 			Assert.True(game.Drag("Card4", "Base"));
 			Assert.True(game.Drag("Card1", "Material2"));
 			Assert.True(game.Drag("Card2", "Material3"));
@@ -254,8 +258,7 @@ public class CardTests
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			Assert.True(game.Tap("Card"));
-			Assert.True(game.Tap("pictbook"));
+			OpenCardScreen(game, "pictbook");
 			Func<int[]> firstPage = () => Shown<PictBookCardIcon>().Where(i => i.transform.parent.name == "m_iconCtrlLeft").Take(3).Select(i => i.GetCardID()).ToArray();
 			Assert.True(game.RunUntil(() => firstPage().SequenceEqual(new[] { 1, 2, -1 }), 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/cardcollect/usercardcollectlist");
@@ -271,8 +274,7 @@ public class CardTests
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			Assert.True(game.Tap("Card"));
-			Assert.True(game.Tap("limitup"));
+			OpenCardScreen(game, "limitup");
 			Assert.True(game.Tap("Dialog(Clone)/Yes"));
 			Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.UserMaxCard == 105, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/item/use" && r.Data.StartsWith("{\"actionId\":\"2\""));
@@ -288,8 +290,7 @@ public class CardTests
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			Assert.True(game.Tap("Card"));
-			Assert.True(game.Tap("evol"));
+			OpenCardScreen(game, "evol");
 			Assert.True(game.Drag("Card3", "EvolBase"));
 			Assert.True(game.RunUntil(() => Shown<EvolCardWindow>()[0].BaseCell.CurrentInfo != null, 20f));
 			Assert.True(game.Tap("Submit"));
