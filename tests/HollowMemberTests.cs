@@ -12,12 +12,13 @@ public class HollowMemberTests
 		@"""name"": ""Water"", ""attr"": 1, ""level"": 1,",
 		@"""name"": ""Water"", ""attr"": 1, ""level"": 1, ""SpecialSkill"": {""id"": 502, ""name"": ""Copy"", ""type"": " + (int)SkillData.Type.CopyAction + @", ""timing"": 1, ""info"": ""Copy""},");
 
-	// The player taps the charged card and says yes; the skill runs and the battle is back at the genre select.
-	static void Fire(GameHost game, QuizManager quiz, Card card)
+	// The player taps the charged card (the deck's card of that number) and says yes; the skill runs and the battle is
+	// back at the genre select.
+	static void Fire(GameHost game, QuizManager quiz, Card card, int number)
 	{
-		card.OpenSSDialog(true);
+		Assert.True(game.Tap("Card" + number + "/CardBody"));
 		Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
-		BattleRuleTests.Press(game, null, "OnYesButtonPressed");
+		QuestWay.PressDialog(game, null, "Yes");
 		Assert.True(game.RunUntil(() => card.state == Card.State.SpecialSkill, 5f));
 		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 20f));
 	}
@@ -30,17 +31,17 @@ public class HollowMemberTests
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", CopyStep)))
 		{
-			QuizManager quiz = BattleRuleTests.PickAPanel(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			Card fire = EL_Singleton<DeckManager>.I.GetCardList()[0];
 			Card copier = EL_Singleton<DeckManager>.I.GetCardList()[1];
-			BattleRuleTests.Answer(true);
+			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
 			Assert.True(copier.IsSSkillActive());
 			Assert.True(copier.IsCopyActionSkill());
-			Fire(game, quiz, fire);
+			Fire(game, quiz, fire, 1);
 			Assert.Same(fire.param.spSkillData, EL_Singleton<DeckManager>.I.SearchLastExecSpSkillData(null));
 			int[] before = SpecialSkillTests.EnemyHp();
-			Fire(game, quiz, copier);
+			Fire(game, quiz, copier, 2);
 			int[] after = SpecialSkillTests.EnemyHp();
 			Assert.Equal(new[] { 353, 1060 }, before.Zip(after, (b, a) => b - a));
 		}
@@ -58,12 +59,12 @@ public class HollowMemberTests
 			s.SetRawAnswer("/battlelog", System.Text.Encoding.UTF8.GetBytes("not the protocol"));
 		}))
 		{
-			QuizManager quiz = BattleRuleTests.PickAPanel(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			QuestResultTests.AnswerUntilBothDie(game, quiz);
 			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/battlelog"), 30f));
 			game.Server.SetAnswer("/battlelog", System.IO.File.ReadAllText(System.IO.Path.Combine(game.Server.DataFolder, "battlelog.json")));
 			string error = EL_Singleton<DialogManager>.I.GetNetworkErrorMessage((int)DialogManager.NETWORK_ERROR_TYPE.QUEST_RESULT, NetworkRequestManager.NETWORKREQUESTSTATUS_DECRYPTIONERROR);
-			BattleRuleTests.Press(game, error, "OnOKButtonPressed");
+			QuestWay.PressDialog(game, error, "OK");
 			GameManager gm = EL_Singleton<GameManager>.I;
 			Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.RESULT, 30f));
 			Assert.Equal(2, game.Server.Requests.Count(r => r.Path == "/battlelog"));

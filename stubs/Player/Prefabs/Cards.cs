@@ -1,9 +1,360 @@
 // Stands in for the host: what the prefabs of the card and gacha screens (part 9) hold that the code reads (see Content.cs).
 using UnityEngine;
+using UnityEngine.StandIn;
 
 public static partial class PrefabContent
 {
 	static void AddCards()
 	{
+		AddGacha();
+		AddCardHub();
+		AddCardEdit();
+		AddDeck();
+		AddStatusView();
+		AddStatusViewParts();
+		AddSell();
+		AddMix();
+		AddPictBook();
+		AddEvol();
+	}
+
+	// The evolve screen: the base card's cell, the cells of the materials that its evolution asks for, the money.
+	static void AddEvol()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Evol/EvolCardWindow", prefab =>
+		{
+			EvolCardWindow window = prefab.AddComponent<EvolCardWindow>();
+			EvolCardCell baseCell = CardCell<EvolCardCell>(prefab, "EvolBase");
+			baseCell.transform.localPosition = new Vector3(0f, 300f, 0f);
+			Set(window, "m_baseCell", baseCell);
+			Set(window, "m_materialCells", CardCells<EvolMaterialCell>(prefab, "EvolMaterial", 5).ToArray());
+			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoney");
+			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoneyRequire");
+			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
+		});
+	}
+
+	// The picture book: its manager (with the list it opens and the back button), the list of the book's cards, page by
+	// page, each card an icon.
+	static void AddPictBook()
+	{
+		Host.AddPrefab("Prefabs/PictBook/PictBookMain", prefab =>
+		{
+			PictBookManager manager = prefab.AddComponent<PictBookManager>();
+			Set(manager, "m_cardListPrefab", Resources.Load("Prefabs/PictBook/PictBookCardList"));
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/PictBook/PictBookCardList", prefab =>
+		{
+			PictBookCardList list = prefab.AddComponent<PictBookCardList>();
+			Button(list, "m_arrowRight", "NextPage", "OnNextButton");
+			Button(list, "m_arrowLeft", "PrevPage", "OnPrevButton");
+			Button(list, "m_moveTop", "FirstPage", "OnTopButton");
+			Button(list, "m_moveLast", "LastPage", "OnLastButton");
+		});
+		Host.AddPrefab("Prefabs/PictBook/PictBookCardIcon", prefab =>
+		{
+			PictBookCardIcon icon = prefab.AddComponent<PictBookCardIcon>();
+			Set(icon, "m_cardIcon", Child(prefab, "m_cardIcon").AddComponent<CardIconBase>());
+			Set(icon, "m_button", prefab.AddComponent<EX2D_Button>());
+		});
+	}
+
+	// The mix screen: the base card's cell, the materials' cells, the money it costs and the experience it gives.
+	static void AddMix()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Mix/MixCardWindow", prefab =>
+		{
+			MixCardWindow window = prefab.AddComponent<MixCardWindow>();
+			System.Collections.Generic.List<MixCardCell> cells = CardCells<MixCardCell>(prefab, "Material", 5);
+			cells[0].name = "Base";
+			Set(window, "m_cells", cells);
+			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoney");
+			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoneyRequire");
+			Label<EffectableLabel, exSpriteFont>(window, "m_labelAwakePercentage");
+			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
+		});
+	}
+
+	// The sell screen: the cells that take the cards to sell, the money the player has and the money the sale brings.
+	static void AddSell()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Sell/SellCardWindow", prefab =>
+		{
+			SellCardWindow window = prefab.AddComponent<SellCardWindow>();
+			Set(window, "m_cells", CardCells<SellCardCell>(prefab, "Sell", 10));
+			Label<EffectableLabel, exSpriteFont>(window, "m_moneyLabel");
+			Label<EffectableLabel, exSpriteFont>(window, "m_sellTotalMoneyLabel");
+			Label<EffectableLabel, exSpriteFont>(window, "m_sellTotalCardLabel");
+		});
+	}
+
+	// A card's status view: the card, its skills, its mana and the buttons that close it.
+	static void AddStatusView()
+	{
+		Host.AddPrefab("Prefabs/Card/cardstatusview", prefab =>
+		{
+			cardStatusView view = prefab.AddComponent<cardStatusView>();
+			Button(view, "m_ButtonAnswerSkill", "AnswerSkill", "OnViewAnswerSkill").gameObject.AddComponent<BoxCollider>();
+			Button(view, "m_ButtonSpecialSkill", "SpecialSkill", "OnViewSpecialSkill").gameObject.AddComponent<BoxCollider>();
+			Button(view, "m_zoomButton_L", "ZoomLegend", "OnStartZoomMode");
+			Button(view, "m_zoomButton_SS", "ZoomSpecialSkill", "OnStartZoomMode");
+			Set(view, "m_DefaultButtonUIMan", StatusButtons<ButtonUIManager>(view, "m_DefaultButtonUIMan"));
+			Set(view, "m_AdvancedSpSkillButtonUIMan", StatusButtons<ButtonUIManager>(view, "m_AdvancedSpSkillButtonUIMan"));
+			MaskObject mask = Child(prefab, "m_Mask").AddComponent<MaskObject>();
+			Set(view, "m_Mask", mask);
+			Set(view, "m_Mask_ButtonUIMan", StatusButtons<MaskButtonUIManager>(view, "m_Mask_ButtonUIMan", mask.gameObject));
+			Set(view, "m_zoomModeBackButton", Child(prefab, "m_zoomModeBackButton").AddComponent<CardStatusViewZoomModeBackButton>());
+			Set(view, "m_cardStatusViewDetail", Child(prefab, "m_cardStatusViewDetail").AddComponent<cardStatusView_Detail>());
+			Button(view, "m_plusStatus", "Mana", "ChangePlusView");
+			Button(view, "m_viewCardHit", "CardImage", "OnButtonFullView");
+			GameObject root = Get<GameObject>(view, "m_Root");
+			root.name = "Root";
+			Child(root, "3DCardFlash");
+			Child(root, "3DCardFlashSS");
+		});
+	}
+
+	// The parts that the status view makes: its status (breed, awakenings, evolutions), its basic parameters, its level.
+	static void AddStatusViewParts()
+	{
+		foreach (string path in new[] { "BreedExAwakeUI", "BreedAwakeExAwakeUI" })
+		{
+			Host.AddPrefab("Prefabs/Card/CardStatusUI/" + path, prefab => prefab.AddComponent<StatusNewUI>());
+		}
+		Host.AddPrefab("Prefabs/Card/Common/CardManaResetDialog", prefab =>
+		{
+			CardManaResetDialog dialog = prefab.AddComponent<CardManaResetDialog>();
+			Button(dialog, "m_okButton", "ResetMana", "OnPressedYES");
+			Button(dialog, "m_noButton", "KeepMana", "OnPressedNO");
+		});
+		Host.AddPrefab("Prefabs/Card/_Hoshi/3Dcard", prefab => prefab.AddComponent<cardStatusView_Card>());
+		Host.AddPrefab("Prefabs/Card/CardStatusViewPrefabs/BasicParameterUI", prefab => prefab.AddComponent<BasicParameterUIController>());
+		Host.AddPrefab("Prefabs/Card/CardStatusViewPrefabs/LevelFieldUI", prefab => prefab.AddComponent<LevelFieldUIController>());
+	}
+
+	// The buttons of a status view's row (ButtonUIManager): each sends its press to the view.
+	static T StatusButtons<T>(cardStatusView view, string name, GameObject parent = null) where T : ButtonUIManager
+	{
+		T row = Child(parent != null ? parent : view.gameObject, name).AddComponent<T>();
+		Button(row.gameObject, "m_Button_close", view.gameObject, "OnButtonClosed").name = "Close";
+		Button(row.gameObject, "m_Button_decide", view.gameObject, "OnButtonDecide").name = "Decide";
+		Button(row.gameObject, "m_Button_cancel", view.gameObject, "OnButtonCancel").name = "Cancel";
+		Button(row.gameObject, "m_Button_select", view.gameObject, "OnButtonSelect").name = "Select";
+		Button(row.gameObject, "m_Button_SwitchSS", view.gameObject, "OnSwitchSSExplanation").name = "SwitchSkill";
+		Set(row, "m_buttonFavorite", Button(row.gameObject, "Favorite", view.gameObject, "OnFavorite"));
+		return row;
+	}
+
+	// What every card screen holds: the back and submit buttons, the inventory of the player's cards (pages of cells,
+	// each cell pressed as ex2D's pull button passes its press and release on), the card icons.
+	static void AddCardEdit()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardCommonUI", prefab =>
+		{
+			EditCardCommonUI ui = prefab.AddComponent<EditCardCommonUI>();
+			Button(ui, "m_submitBtn", "Submit", "OnPressSubmit");
+			Button(ui, "m_submitBtnCardExchange", "SubmitExchange", "OnPressSubmit");
+			Button(ui, "m_btnBack", "Back", "OnPressBack");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardInventory", prefab =>
+		{
+			EditCardInventory inventory = prefab.AddComponent<EditCardInventory>();
+			Button(inventory, "m_sortButton", "Sort", "OnSortButton");
+			Button(inventory, "m_btnArrowLeft", "PageLeft", "OnButtonLeftPage");
+			Button(inventory, "m_btnArrowRight", "PageRight", "OnButtonRightPage");
+			Button(inventory, "m_btnToFirstPage", "FirstPage", "OnFirstButton");
+			Button(inventory, "m_btnToLastPage", "LastPage", "OnLastButton");
+			Button(inventory, "m_btnMaterialBox", "MaterialBoxCards", "OnPresseMaterialBox");
+			Button(inventory, "m_btnDeck", "DeckCards", "OnPresseDeck");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardInventoryPage", prefab =>
+		{
+			prefab.AddComponent<EditCardInventoryPage>();
+			for (int i = 0; i < EditCardInventoryPage.CELL_MAX; i++)
+			{
+				CardCell<InventoryCardCell>(prefab, "Card" + (i + 1)).transform.localPosition = new Vector3(-208f + 104f * (i % 5), 116f - 116f * (i / 5), 0f);
+			}
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardSortDialog", prefab =>
+		{
+			EditCardSortDialog dialog = prefab.AddComponent<EditCardSortDialog>();
+			Button(dialog, "m_sortNew", "SortNew", "onSortNew");
+			Button(dialog, "m_sortAtk", "SortAttack", "onSortAttack");
+			Button(dialog, "m_sortElem", "SortElement", "onSortElement");
+			Button(dialog, "m_sortCost", "SortCost", "onSortCost");
+			Button(dialog, "m_sortHp", "SortHp", "onSortHp");
+			Button(dialog, "m_sortLv", "SortLevel", "onSortLevel");
+			Button(dialog, "m_sortFav", "SortFavorite", "onSortFavorite");
+			Button(dialog, "m_sortRace", "SortRace", "onSortRace");
+			Button(dialog, "m_sortRarity", "SortRarity", "onSortRarity");
+			Button(dialog, "m_sortAscendig", "Ascending", "onSortAscending");
+			Button(dialog, "m_sortDescending", "Descending", "onSortDescending");
+			Button(dialog, "m_dialogClose", "Close", "onButtonClose");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardIconSet", prefab => prefab.AddComponent<EditCardIconSet>());
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardIconSetLarge", prefab => prefab.AddComponent<EditCardIconSetLarge>());
+		Host.AddPrefab("Prefabs/Card/Common/CardIcon", prefab => prefab.AddComponent<CardIconBase>());
+		Host.AddPrefab("Prefabs/Card/Common/CardIconLarge", prefab => prefab.AddComponent<CardIconLarge>());
+		Host.AddPrefab("Prefabs/Card/Common/CardIconAppend", prefab => IconAppend(prefab.AddComponent<CardIconAppend>()));
+		Host.AddPrefab("Prefabs/Card/Common/CardIconAppendLarge", prefab => IconAppend(prefab.AddComponent<CardIconAppendLarge>()));
+	}
+
+	// What a card icon's marks hold: the blinks of the rarity, the new mark and the endless evolution, the badge.
+	static void IconAppend(CardIconAppend append)
+	{
+		Get<exSprite>(append, "m_Rarity").gameObject.AddComponent<_ImageTrans05>();
+		Get<GameObject>(append, "m_NewIcon").AddComponent<_ImageTrans03>();
+		Get<GameObject>(append, "m_infiniteEvoLabel").AddComponent<_ImageTrans07>();
+		Get<GameObject>(append, "m_infiniteEvoIcon").AddComponent<_ImageTrans07>();
+		Set(append, "m_badge", Child(append.gameObject, "m_badge").AddComponent<Badge>());
+	}
+
+	// A label that a script's field holds: its script on a child named as the field, the text it shows in the child that
+	// the label's m_labelObj holds.
+	static void Label<T, TText>(Component script, string field) where T : Component where TText : Component
+	{
+		T label = Child(script.gameObject, field).AddComponent<T>();
+		Get<GameObject>(label, "m_labelObj").AddComponent<TText>();
+		Set(script, field, label);
+	}
+
+	// A cell of cards: ex2D's pull button sends its press and release to the cell (CardCellBase), which takes a release
+	// on itself as a tap and a release elsewhere after holding as a drop.
+	static T CardCell<T>(GameObject parent, string name) where T : CardCellBase
+	{
+		GameObject cell = Child(parent, name);
+		T script = cell.AddComponent<T>();
+		EX2D_Swipe button = cell.AddComponent<EX2D_Swipe>();
+		button.Pressed = "OnPressButton";
+		button.Released = "OnReleaseButton";
+		cell.AddComponent<BoxCollider>();
+		return script;
+	}
+
+	// A row of cells that a window holds in a list, named NAME1, NAME2, ... from left to right.
+	static System.Collections.Generic.List<T> CardCells<T>(GameObject parent, string name, int count) where T : CardCellBase
+	{
+		System.Collections.Generic.List<T> cells = new System.Collections.Generic.List<T>();
+		for (int i = 0; i < count; i++)
+		{
+			T cell = CardCell<T>(parent, name + (i + 1));
+			cell.transform.localPosition = new Vector3(-225f + 50f * i, 200f, 0f);
+			cells.Add(cell);
+		}
+		return cells;
+	}
+
+	// The deck screen: the window with its two deck containers (five cells each), the arrows to the next deck, the tabs
+	// of the ex-awake equipment.
+	static void AddDeck()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Deck/EditDeckWindow", prefab =>
+		{
+			EditDeckWindow window = prefab.AddComponent<EditDeckWindow>();
+			Button(window, "m_btnToRightDeck", "NextDeck", "OnButtonRight");
+			Button(window, "m_btnToLeftDeck", "PrevDeck", "OnButtonLeft");
+			Button(window, "m_clearDeckButton", "ClearDeck", "OnPressFavoriteDeck");
+			EditDeckExAwakeEquipTabs tabs = Child(prefab, "m_editDeckExAwakeEquipTabs").AddComponent<EditDeckExAwakeEquipTabs>();
+			Set(window, "m_editDeckExAwakeEquipTabs", tabs);
+			Button(tabs, "m_btnDeckMemberSelect", "DeckMembers", "OnPresseModeChangeButton");
+			Button(tabs, "m_btnExAwakeEquip", "ExAwakeEquip", "OnPresseModeChangeButton");
+			Button(tabs, "m_btnExAwakeSupporterEquip", "ExAwakeSupporter", "OnPresseModeChangeButton");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardRecommendDeckDialog", prefab =>
+		{
+			prefab.AddComponent<EditCardRecommendDeckDialog>();
+			Button(prefab, "AllAttributes", prefab, "OnPressAttrButton", Consts.ALL_ATTR);
+			Button(prefab, "Fire", prefab, "OnPressAttrButton", Consts.ATTR_F);
+			Button(prefab, "Water", prefab, "OnPressAttrButton", Consts.ATTR_W);
+			Button(prefab, "Thunder", prefab, "OnPressAttrButton", Consts.ATTR_T);
+			Button(prefab, "Close", prefab, "OnPressCloseButton");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Deck/EditDeckContainer", prefab =>
+		{
+			EditDeckContainer container = prefab.AddComponent<EditDeckContainer>();
+			container.m_cells = new System.Collections.Generic.List<EditDeckCellBase>();
+			float[] x = { -178f, -70f, 15f, 99f, 183f };
+			for (int i = 0; i < x.Length; i++)
+			{
+				EditDeckCell cell = CardCell<EditDeckCell>(prefab, "Member" + (i + 1));
+				cell.transform.localPosition = new Vector3(x[i], 0f, 0f);
+				container.m_cells.Add(cell);
+			}
+			Button(container, "m_showEditDeckButton", "DeckName", "OnPressedDeckName");
+			Label<SysFontLabel, SysFontText>(container, "m_deckNoLabel");
+			Label<EffectableLabel, exSpriteFont>(container, "m_costLabel");
+			Label<EffectableLabel, exSpriteFont>(container, "m_addCostLabel");
+			Button(container, "m_recommendButton", "Recommend", "OnPressedRecommend");
+		});
+	}
+
+	// The card screen: its manager and the window of its categories, one button a category (the manager opens the
+	// category whose name the button's holds).
+	static void AddCardHub()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardManager", prefab =>
+		{
+			prefab.AddComponent<EditCardManager>();
+			prefab.AddComponent<EditCardTutorialManager>();
+		});
+		foreach (string path in new[] { "EditCardCategoryWindow", "EditCardCategoryWindowLv100", "EditCardCategoryWindowWithCardExchange", "EditCardCategoryWindowLv100WithCardExchange" })
+		{
+			Host.AddPrefab("Prefabs/EditCard/Common/" + path, prefab =>
+			{
+				EditCardCategoryWindow window = prefab.AddComponent<EditCardCategoryWindow>();
+				Button(window, "m_btnDeck", "deck", "OnPress");
+				Button(window, "m_btnMix", "mix", "OnPress");
+				Button(window, "m_btnEvol", "evol", "OnPress");
+				Button(window, "m_btnSell", "sell", "OnPress");
+				Button(window, "m_btnPictbook", "pictbook", "OnPress");
+				Button(window, "m_btnLimitup", "limitup", "OnPress");
+				Button(window, "m_btnWarehouse", "warehouse", "OnPress");
+				Button(window, "m_btnWarehouseLimitup", "limithouseup", "OnPress");
+				Button(window, "m_btnDecompo", "decompo", "OnPress");
+				Button(window, "m_materialBox", "materialbox", "OnPress");
+				if (path.EndsWith("WithCardExchange")) Button(window, "m_btnExchange", "exchange", "OnPress");
+			});
+		}
+	}
+
+	// The gacha screen: its manager, the list of the server's gachas (one item a gacha, each with its draw button).
+	static void AddGacha()
+	{
+		Host.AddPrefab("Prefabs/Gacha/GachaMain", prefab => prefab.AddComponent<GachaManager>());
+		Host.AddPrefab("Prefabs/Gacha/GachaMenu", prefab => prefab.AddComponent<GachaMenu>());
+		Host.AddPrefab("Prefabs/Card/CardBack", prefab =>
+		{
+			Child(prefab, "gacha_haikei");
+			Child(prefab, "Main Camera").AddComponent<Camera>();
+		});
+		Host.AddPrefab("Prefabs/Gacha/GachaList_mateCard", prefab => prefab.AddComponent<GachaList_mate>());
+		Host.AddPrefab("Prefabs/Gacha/GachaList_mate", prefab => Button(prefab.AddComponent<GachaList>().gameObject, "DrawFriend", prefab, "OnPressed"));
+		Host.AddPrefab("Prefabs/Gacha/GachaList_crystal_OLD", prefab =>
+		{
+			prefab.AddComponent<GachaList>();
+			Button(prefab.AddComponent<GachaList_crystal>(), "obj_button", "DrawCrystal", "OnPressed");
+		});
+		Host.AddPrefab("Prefabs/Gacha/GachaList_agreement", prefab => prefab.AddComponent<GachaList_agreement>());
+
+		// a draw: the door opening (tapped through once it may be skipped), then the card drawn
+		foreach (string path in new[] { "Prefabs/Gacha/GachaEventCrystal", "Prefabs/Gacha/GachaEvent" })
+		{
+			Host.AddPrefab(path, prefab => Button(prefab.AddComponent<GachaEvent>().gameObject, "Screen", prefab, "OnPressedButton"));
+		}
+		Host.AddPrefab("Prefabs/Gacha/GachaEventUI", prefab =>
+		{
+			GachaEventUI ui = prefab.AddComponent<GachaEventUI>();
+			Get<GameObject>(ui, "m_window").SetActive(false);
+			Set(ui, "m_rankUI", Child(prefab, "m_rankUI").AddComponent<GachaEventRankUI>());
+		});
+		Host.AddPrefab("Prefabs/Gacha/GachaResult", prefab =>
+		{
+			GachaResult result = prefab.AddComponent<GachaResult>();
+			Button(result, "m_ButtonAnswerSkill", "AnswerSkill", "OnPressedAnswerSkill");
+			Button(result, "m_ButtonSpecialSkill", "SpecialSkill", "OnPressedSpecialSkill");
+			Button(result, "obj_onemore_crystal", "OneMore", "OnPressedOnemore");
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
 	}
 }

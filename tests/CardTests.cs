@@ -1,0 +1,303 @@
+// Tests of the card and gacha screens: each reached from the start through the Player's taps (the bottom menu's Card
+// or Gacha tab), its data asked of the server stand-in, and its job done through the program's own code.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class CardTests
+{
+	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
+	{
+		GameHost game = new GameHost(answers);
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+		return game;
+	}
+
+	static T[] Shown<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>();
+	}
+
+	// A private field of a screen's script, as it holds it now.
+	static T Field<T>(object script, string name)
+	{
+		return (T)script.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(script);
+	}
+
+	// The text of the dialog on screen (with or without its header).
+	static string DialogText()
+	{
+		Dialog dialog = Shown<Dialog>().Last();
+		SysFontText text = Field<GameObject>(dialog, "window_no_header").activeSelf ? Field<SysFontText>(dialog, "Text_no_header") : Field<SysFontText>(dialog, "Text");
+		return text.Text;
+	}
+
+	// The gacha screen, from the bottom menu: it asks the server for its gachas and lists each one.
+	[Fact]
+	public void GachaScreenListsTheServersGachas()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Gacha"));
+			Assert.True(game.RunUntil(() => Shown<GachaList>().Length > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/list");
+			Assert.Equal(new[] { 1, 2 }, EL_Singleton<GameManager>.I.GetGachaDataList().Cast<GachaData>().Select(g => g.id));
+			Assert.Equal(2, Shown<GachaList>().Length);
+		}
+	}
+
+	// A crystal draw, from the gacha list: yes to its cost, the server draws, the crystals are what it says is left, the
+	// door opens on the drawn card's name, and a tap once it may be skipped shows the card.
+	[Fact]
+	public void CrystalDrawTakesItsCostAndShowsTheCard()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Gacha"));
+			Assert.True(game.Tap("DrawCrystal"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => Shown<GachaEventUI>().Length > 0 && Field<GameObject>(Shown<GachaEventUI>()[0], "m_window").activeSelf, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"2\"") && r.Data.Contains("\"crystal\":\"5\""));
+			Assert.Equal(0, EL_Singleton<PlayersStatus>.I.Crystal);
+			Assert.Equal("Crystal Knight", Field<SysFontText>(Shown<GachaEventUI>()[0], "m_cardName").Text);
+
+			Assert.True(game.RunUntil(() => Field<GachaEvent.STATE>(Shown<GachaEvent>()[0], "state") == GachaEvent.STATE.SKIP_OK, 20f));
+			Assert.True(game.Tap("Screen"));
+			Assert.True(game.RunUntil(() => Shown<GachaResult>().Length > 0, 20f));
+			Assert.Equal("Crystal Knight", Field<SysFontText>(Shown<GachaResult>()[0], "text_name").Text);
+		}
+	}
+
+	// A crystal draw that the server refuses for want of crystals (result -1): the code offers the shop instead, and
+	// no draw is shown.
+	[Fact]
+	public void CrystalDrawWithoutCrystalsIsRefused()
+	{
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/gacha/exe", "{\"result\":-1}")))
+		{
+			Assert.True(game.Tap("Gacha"));
+			Assert.True(game.Tap("DrawCrystal"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && DialogText() == GameString.GetString("GACHA_ERROR_CRYSTAL"), 20f));
+			Assert.Equal(5, EL_Singleton<PlayersStatus>.I.Crystal);
+			Assert.Empty(Shown<GachaEvent>());
+		}
+	}
+
+	// A category of the card screen (the bottom menu's Card tab, then the category's button).
+	static void OpenCardScreen(GameHost game, string category)
+	{
+		Assert.True(game.Tap("Card"));
+		Assert.True(game.Tap(category));
+	}
+
+	// The deck screen, from the card screen's deck button, once its window holds the deck and the card list.
+	static void OpenDeck(GameHost game)
+	{
+		OpenCardScreen(game, "deck");
+		Assert.True(game.RunUntil(() => Shown<EditCardCommonUI>().Length > 0 && !EL_Singleton<FaderManager>.I.isFading(FaderManager.TYPE.MASTER), 20f));
+	}
+
+	// The deck on screen (the window's current container).
+	static EditDeckContainer CurrentDeck()
+	{
+		return (EditDeckContainer)Field<EditDeckContainerBase>(Shown<EditDeckWindow>()[0], "m_currentDeckContainer");
+	}
+
+	// The ids of the first cards of the card list, in the order listed.
+	static long[] ListedCards(int count)
+	{
+		return Enumerable.Range(0, count).Select(i => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(i).id).ToArray();
+	}
+
+	static string Deck(int no)
+	{
+		return string.Join(",", EL_Singleton<GameManager>.I.GetUserDeck(no).Select(c => c.id));
+	}
+
+	// The card list, as the deck screen shows it: newest first, then sorted by attack, strongest first.
+	[Fact]
+	public void CardListSortsByAttack()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.Equal(new long[] { 5, 4, 2, 1 }, ListedCards(4));
+			Assert.True(game.Tap("Sort"));
+			Assert.True(game.Tap("SortAttack"));
+			Assert.True(game.Tap("Close"));
+			Assert.Equal(new long[] { 2, 1, 5, 4 }, ListedCards(4));
+		}
+	}
+
+	// A card dropped from the list on the deck's third cell joins the deck; the deck is sent, and the game keeps the
+	// decks that the server answers.
+	[Fact]
+	public void DeckTakesADroppedCardAndSavesIt()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.True(game.Drag("Card1", "Member3#1"));
+			Assert.True(game.RunUntil(() => CurrentDeck().m_cells[2].CurrentInfo != null, 20f));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => Deck(0) == "1,2,5", 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/deck/deckupdate" && r.Data == "{\"udc\":\"1,2,5\",\"deck\":\"1\"}");
+		}
+	}
+
+	// A deck over the player's cost limit (8 + 10 + 2 = 20 over 19) is not sent: the code says so instead.
+	[Fact]
+	public void DeckOverTheCostLimitIsNotSaved()
+	{
+		string status = File.ReadAllText(Path.Combine(GameServer.GameServer.DefaultDataFolder, "dataresponse@rt=8.json")).Replace("\"costMax\": 30", "\"costMax\": 19");
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		{
+			OpenDeck(game);
+			Assert.True(game.Drag("Card1", "Member3#1"));
+			Assert.True(game.RunUntil(() => CurrentDeck().m_cells[2].CurrentInfo != null, 20f));
+			Assert.Equal(20, CurrentDeck().TotalCost());
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0, 20f));
+			Assert.Equal(GameString.GetString("CARD_DECK_DIALOG_WARNING_COSTOVER"), DialogText());
+			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/deck/deckupdate");
+		}
+	}
+
+	// The recommended deck fills the empty second deck from the player's cards (all attributes), and it is sent.
+	[Fact]
+	public void RecommendedDeckFillsAnEmptyDeck()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("NextDeck"));
+			Assert.True(game.RunUntil(() => CurrentDeck().No == 1 && !Shown<EditDeckWindow>()[0].IsDeckSliding, 20f));
+			Assert.True(game.Tap("Recommend"));
+			Assert.True(game.Tap("AllAttributes"));
+			Assert.True(game.RunUntil(() => CurrentDeck().m_cells[3].CurrentInfo != null, 20f));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/deck/deckupdate"), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/deck/deckupdate" && r.Data == "{\"udc\":\"1,2,4,5\",\"deck\":\"2\"}");
+		}
+	}
+
+	// The text of a label that a screen's script holds in a field (EffectableLabel).
+	static string LabelText(object script, string field)
+	{
+		return Field<EffectableLabel>(script, field).m_labelObj.GetComponentInChildren<exSpriteFont>().text;
+	}
+
+	// Two cards dropped on the sell cells: the screen sums their prices (60 + 50), the sale sends their ids, and they
+	// leave the card list.
+	[Fact]
+	public void SellSumsThePricesAndSellsTheCards()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "sell");
+			Assert.True(game.Drag("Card1", "Sell1"));
+			Assert.True(game.Drag("Card2", "Sell2"));
+			SellCardWindow window = Shown<SellCardWindow>()[0];
+			Assert.Equal(GameString.GetString("CARD_SELL_TOTAL") + "110", LabelText(window, "m_sellTotalMoneyLabel"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => LabelText(window, "m_sellTotalMoneyLabel") == GameString.GetString("CARD_SELL_TOTAL") + "0", 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/sell" && r.Data == "{\"usercardid\":\"5,4\"}");
+			Assert.Equal(new long[] { 2, 1 }, ListedCards(2));
+		}
+	}
+
+	// A base card and two materials dropped on the mix screen: it costs (30 + cost 8) * (level 1 * 2) * ratio 1.5 = 114
+	// a material, 228 for two; the mix sends the base and the materials, which leave the list, and the base becomes the
+	// server's mixed card.
+	[Fact]
+	public void MixComputesItsCostAndMixesTheMaterialsIntoTheBase()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "mix");
+			Assert.True(game.Drag("Card4", "Base"));
+			Assert.True(game.Drag("Card1", "Material2"));
+			Assert.True(game.Drag("Card2", "Material3"));
+			MixCardWindow window = Shown<MixCardWindow>()[0];
+			Assert.Equal(GameString.GetString("CARD_VALUE_TOTAL") + "228", LabelText(window, "m_labelMoneyRequire"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => ListedCards(2).SequenceEqual(new long[] { 2, 1 }) && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(1).attack == 130, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/compo" && r.Data == "{\"baseusercardid\":\"1\",\"usercardid\":\"5,4\"}");
+			Assert.Null(EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(2));
+		}
+	}
+
+	// A card tapped in the card list opens its status view; its mana (+3) is reset through the view's dialog and the
+	// server, and the card's mana is the server's (0).
+	[Fact]
+	public void StatusViewShowsTheCardAndResetsItsMana()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("Card4"));
+			Assert.True(game.RunUntil(() => Shown<cardStatusView>().Length > 0, 20f));
+			Assert.Equal("Fire Mage", Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
+			Assert.Equal(3, EL_Singleton<EditCardManager>.I.SearchCardInfoByID(1, 1).plusStatus);
+			Assert.True(game.Tap("Mana"));
+			Assert.True(game.Tap("ResetMana"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.SearchCardInfoByID(1, 1).plusStatus == 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/mana-reset" && r.Data == "{\"baseusercardid\":\"1\"}");
+		}
+	}
+
+	// The picture book, from the card screen: it asks the server for the book and shows how many cards it holds and
+	// how many the player has collected, one icon a card (the first, Fire Mage; the third, not yet collected).
+	[Fact]
+	public void PictureBookListsTheServersBook()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "pictbook");
+			Func<int[]> firstPage = () => Shown<PictBookCardIcon>().Where(i => i.transform.parent.name == "m_iconCtrlLeft").Take(3).Select(i => i.GetCardID()).ToArray();
+			Assert.True(game.RunUntil(() => firstPage().SequenceEqual(new[] { 1, 2, -1 }), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/cardcollect/usercardcollectlist");
+			Assert.Equal("3", Field<exSpriteFont>(Shown<PictBookCardList>()[0], "m_maxCardText").text);
+			Assert.Equal("2", Field<exSpriteFont>(Shown<PictBookCardList>()[0], "m_getCardText").text);
+		}
+	}
+
+	// The card capacity, raised from the card screen for a crystal: yes to its dialog, the crystal is used through the
+	// server, whose user status (105 cards, 4 crystals) the player has then.
+	[Fact]
+	public void CardCapacityRaisedForACrystal()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "limitup");
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.UserMaxCard == 105, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/item/use" && r.Data.StartsWith("{\"actionId\":\"2\""));
+			Assert.Equal(4, EL_Singleton<PlayersStatus>.I.Crystal);
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+		}
+	}
+
+	// Water Knight (level 50 of 50) dropped on the evolve screen's base: the material its evolution asks for (Fire
+	// Slime) is found in the list, yes to the evolution sends both, and the list holds the server's evolved card.
+	[Fact]
+	public void EvolveTakesTheBaseAndItsMaterial()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "evol");
+			Assert.True(game.Drag("Card3", "EvolBase"));
+			Assert.True(game.RunUntil(() => Shown<EvolCardWindow>()[0].BaseCell.CurrentInfo != null, 20f));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).cardID == 7, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/evolution" && r.Data == "{\"baseusercardid\":\"2\",\"usercardid\":\"4\"}");
+			Assert.Equal(new long[] { 2, 5, 1 }, ListedCards(3));
+		}
+	}
+}
