@@ -13,6 +13,8 @@ namespace UnityEngine
 		internal bool m_DontDestroyOnLoad;
 		// a blank placeholder (a missing prefab, or a part of one): GetComponent<T>() adds a blank T
 		internal bool m_IsPlaceholder;
+		// the blank child made for a field of a part's type: it holds that part, and engine parts only
+		internal bool m_IsPartHolder;
 		// an asset (a loaded prefab): not in the scene, its scripts get no messages
 		internal bool m_IsAsset;
 		string m_Tag = "Untagged";

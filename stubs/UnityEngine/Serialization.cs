@@ -107,6 +107,7 @@ namespace UnityEngine
 			if (src.transform is RectTransform) Transform.Replace(dst, new RectTransform());
 			dst.m_ActiveSelf = src.m_ActiveSelf;
 			dst.m_IsPlaceholder = src.m_IsPlaceholder;
+			dst.m_IsPartHolder = src.m_IsPartHolder;
 			dst.tag = src.tag;
 			dst.layer = src.layer;
 			map[src] = dst;
@@ -210,6 +211,8 @@ namespace UnityEngine
 		{
 			if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
 			if (OfGame(type) || !Held(type)) return null;
+			// a sprite's camera child is given no sprite (and that sprite no camera child, without end)
+			if (g.m_IsPartHolder && type.Assembly != typeof(Object).Assembly) return null;
 			return g.AddComponent(type);
 		}
 
@@ -306,7 +309,9 @@ namespace UnityEngine
 			{
 				if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
 				foreach (Component c in s_Filling) if (type.IsInstanceOfType(c)) return c;
-				return Child(name, owner).AddComponent(type);
+				GameObject holder = Child(name, owner);
+				holder.m_IsPartHolder = true;
+				return holder.AddComponent(type);
 			}
 			return BlankAsset(type, name);
 		}
