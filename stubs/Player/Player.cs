@@ -181,9 +181,13 @@ public static class Player
 				else if (Host.TypedLeft == 0) { s_Steps.Dequeue(); s_Typing = false; Console.WriteLine("[type] " + step.Value); }
 				return;
 			}
+			// a player reads the screen before tapping (the screen's buttons slide in, and its code takes no press before):
+			// the button is pressed once it has been on screen for ReadSeconds
 			EX2D_Button button = FindButton(step.Value);
-			if (button != null)
+			if (button != s_Seen) { s_Seen = button; s_SeenAt = Time.time; }
+			if (button != null && Time.time - s_SeenAt >= ReadSeconds)
 			{
+				s_Seen = null;
 				s_Steps.Dequeue();
 				Press(button);
 				return;
@@ -198,7 +202,9 @@ public static class Player
 		}
 	}
 	static bool s_Typing;
-	static EX2D_Button s_TitleTapped;
+	static EX2D_Button s_TitleTapped, s_Seen;
+	static float s_SeenAt;
+	const float ReadSeconds = 1f;
 
 	// the title's start button and the notice's close button (Prefabs/Start.cs)
 	public const string TitleStart = "TitleMain(Clone)/Start";
