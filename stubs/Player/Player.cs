@@ -77,6 +77,9 @@ public static class Player
 		GameManager manager = gameManager.AddComponent<GameManager>();
 		manager.GuiManager = gui;
 		manager.UICamera = uiCamera.AddComponent<Camera>();
+		// the 2D UI's camera: orthographic, sized to the screen as the dialog camera (what a map shows in its view)
+		manager.UICamera.orthographic = true;
+		uiCamera.AddComponent<ResizeCamera>();
 		manager.FieldCamera = fieldCamera.AddComponent<Camera>();
 		manager.BattleCamera = battleCamera.AddComponent<Camera>();
 
