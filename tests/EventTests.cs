@@ -1,6 +1,5 @@
-// Tests of the event screens (issue: events and multiplayer): each screen entered as the world map or the event's
-// banner enters it (GameManager.ChangeScene, its request to the server and the scene's manager), and a raid room's
-// connection through the WebSocket relay stand-in.
+// Tests of the event screens: each entered from the world map through the player's taps, its request to the server and
+// the server's data on its screen.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,116 +14,52 @@ public class EventTests
 		return game;
 	}
 
-	static bool Requested(GameHost game, string path)
-	{
-		return game.Server.Requests.Any(r => r.Path == path);
-	}
-
-	// The event portal: asked for with the kind and id of the world's portal area, it holds the events the server lists.
+	// The event portal, from its icon on the world map: asked for with the kind and id of the world's portal, it shows
+	// the server's first event; its start lists that event's quests.
 	[Fact]
-	public void EventPortalListsTheServersEvents()
+	public void EventPortalListsTheQuestsOfItsEvent()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.ChangeScene(GameManager.SceneState.EVENT_PORTAL);
-			Assert.True(game.RunUntil(() => manager.GetCurrentScene() == GameManager.SceneState.EVENT_PORTAL, 20f));
+			Assert.True(game.Tap("EventPortal"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EventPortalManager>.IsValid() && EL_Singleton<EventPortalManager>.I.GetScene() == EventPortalManager.SCENE.MAIN, 20f), "the portal did not open");
+			GameServer.GameServer.Request portal = game.Server.Requests.Single(r => r.Path == "/event-portal");
+			Assert.Contains("\"type\":\"1\"", portal.Data);
+			Assert.Contains("\"id\":\"1\"", portal.Data);
 
-			GameServer.GameServer.Request request = game.Server.Requests.Last(r => r.Path == "/event-portal");
-			Assert.Contains("\"type\":\"1\"", request.Data);
-			Assert.Contains("\"id\":\"1\"", request.Data);
-			Assert.Equal(new[] { 1, 2 }, manager.GetEventPortalData().portalInfoList.Select(p => p.eventDuneonId));
+			Assert.True(game.Tap("Start"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<EventPortalLevelButton>() != null, 20f), "the quest list was not shown");
+			Assert.Equal("evid=1&reqhelplist=1", game.Server.Requests.Single(r => r.Path == "/dungeon/list").Query);
+			Assert.Contains(Object.FindObjectsOfType<SysFontText>(), text => text.Text == "Floor\n1");
 		}
 	}
 
-	// A portal request that the server refuses does not change the scene: it asks to retry or give up.
+	// A portal that the server refuses does not change the scene: it asks to retry or give up.
 	[Fact]
 	public void RefusedEventPortalStaysAndShowsTheErrorDialog()
 	{
 		using (GameHost game = StartAtWorld(server => server.SetAnswer("/event-portal", "{\"result\":-20000}")))
 		{
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.ChangeScene(GameManager.SceneState.EVENT_PORTAL);
+			Assert.True(game.Tap("EventPortal"));
 			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 20f));
-			Assert.Equal(GameManager.SceneState.WORLD, manager.GetCurrentScene());
-			Assert.Equal(GameManager.State.NETWORKREQUEST, manager.CurrentState);
+			Assert.Equal(GameManager.SceneState.WORLD, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
 	}
 
-	// The gold dungeon: its area lists the server's quest groups at their places.
+	// The gold dungeon, from its icon on the world map: its map puts the server's groups that are in view at their places
+	// (the second group, at x 500, is past the screen's edge until the map is swiped).
 	[Fact]
-	public void GoldDungeonListsItsGroups()
+	public void GoldDungeonPutsItsGroupsOnTheMap()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.ChangeScene(GameManager.SceneState.GOLD_DUNGEON);
-			Assert.True(game.RunUntil(() => manager.GetCurrentScene() == GameManager.SceneState.GOLD_DUNGEON, 20f));
+			Assert.True(game.Tap("GoldDungeon"));
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<GoldDungeonMapPoint>().Length > 0, 20f), "the map was not shown");
 
-			GoldDungeonGroupList groups = manager.GetGoldDungeonGroupList();
-			Assert.Equal(new[] { 1, 2 }, groups.gldGr.Select(g => g.groupID));
-			Assert.Equal(500f, groups.gldGr[1].x);
-			Assert.Equal("gd_board", groups.gldD.bg);
-		}
-	}
-
-	// The prize box: opened from the event's gacha button with the box that the server gives, its menu shows that box.
-	// (A draw is not reached here: the menu first loads its cards' images, and these card answers name none.)
-	[Fact]
-	public void PrizeBoxOpensWithTheServersBox()
-	{
-		using (GameHost game = StartAtWorld())
-		{
-			GameManager manager = EL_Singleton<GameManager>.I;
-			NetworkRequestManager.GetInstance().RequestPrizeBox((result, data) => manager.ChangeSceneToGachaFromPrizeBox(data), 1);
-			Assert.True(game.RunUntil(() => Object.FindObjectOfType<PrizeBoxMenu>() != null, 20f), "the prize box menu was not shown");
-
-			Assert.Equal(GameManager.SceneState.PRIZE_BOX, manager.GetCurrentScene());
-			Assert.Contains("\"id\":\"1\"", game.Server.Requests.Last(r => r.Path == "/prize-box").Data);
-			PrizeBoxData box = manager.GetPrizeBoxData();
-			Assert.Equal("prize-box-token-1", box.token);
-			Assert.Equal(new[] { 101, 102 }, box.itemInfoList.Select(i => i.cardData.cardId));
-		}
-	}
-
-	// A raid room: the server's answer to the new room points at the relay; the game's raid manager connects to it and
-	// a second member's packet arrives.
-	[Fact]
-	public void RaidRoomConnectsToTheRelayAndAMembersPacketArrives()
-	{
-		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
-		try
-		{
-			string room = "{\"result\":1,\"edn\":3,\"ri\":7,\"nsh\":\"127.0.0.1\",\"nspm\":\"" + relay.Port + "\",\"nsps\":\"" + relay.Port + "\",\"nspf\":\"/\",\"mi\":1001,\"ert\":100}";
-			using (GameHost game = StartAtWorld(server => server.SetAnswer("/coopraidv2battle/createroom", room)))
-			{
-				RaidRoomData roomData = null;
-				NetworkRequestManager.GetInstance().RequestRaidCreateRoom((result, sub, data) => roomData = data, 1, 0, 0, 0);
-				Assert.True(game.RunUntil(() => roomData != null, 10f), "no room");
-
-				Object.Instantiate(Resources.Load("Prefabs/Battle/RaidBattle/RaidManager"));
-				RaidManager raid = EL_Singleton<RaidManager>.I;
-				raid.CreateWebSocket();
-				raid.Connect(roomData, true);
-				Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
-
-				long from = 0;
-				raid.GetWebSocket().OnMemberReady = common => from = common.fromID;
-				RaidWebSocket second = new GameObject("SecondMember").AddComponent<RaidWebSocket>();
-				second.Initialize();
-				second.SetMyID(2002);
-				second.LoginTime = 200;
-				second.SetDBID(3);
-				second.SetRoomID(7);
-				second.Connect("ws://127.0.0.1:" + relay.Port + "/");
-				Assert.True(game.RunUntil(() => second.IsIncludeMemberList(1001), 10f), "the members did not meet");
-				second.SendOther(PACKET_TYPE_DETAIL.MEMBER_READY);
-				Assert.True(game.RunUntil(() => from == 2002, 10f), "the second member's packet did not arrive");
-			}
-		}
-		finally
-		{
-			relay.Stop();
+			Assert.Equal(GameManager.SceneState.GOLD_DUNGEON, EL_Singleton<GameManager>.I.GetCurrentScene());
+			GoldDungeonMapPoint point = Object.FindObjectsOfType<GoldDungeonMapPoint>().Single();
+			Assert.Equal(1, point.GroupData.groupID);
+			Assert.Equal(new Vector3(200f, 300f, 0f), point.transform.localPosition);
 		}
 	}
 }

@@ -1,9 +1,149 @@
-// Stands in for the host: what the prefabs of the event screens (part 10) hold that the code reads (see Content.cs).
+// Stands in for the host: what the prefabs of the event screens (part 10) hold that the code reads (see Content.cs):
+// the world map's event icons (event areas, the event portal, the gold dungeon).
 using UnityEngine;
+using UnityEngine.StandIn;
 
 public static partial class PrefabContent
 {
 	static void AddEvents()
 	{
+		Host.AddPrefab("Prefabs/World/WorldEventQuestArea", prefab => WorldEventIcon(prefab, "EventArea"));
+		Host.AddPrefab("Prefabs/World/WorldEventPortal", prefab => WorldEventIcon(prefab, "EventPortal"));
+		Host.AddPrefab("Prefabs/World/WorldGoldDungeonArea", prefab =>
+		{
+			WorldGoldDungeonArea area = prefab.AddComponent<WorldGoldDungeonArea>();
+			Button(area, "m_buttonIcon", "GoldDungeon", "OnPressedButton");
+			Get<GameObject>(area, "m_areaIcon").AddComponent<MeshRenderer>();
+		});
+
+		AddGoldDungeon();
+		AddGuild();
+
+		// the event portal: its events one at a time (the arrows), each event's start to its quest list
+		Host.AddPrefab("Prefabs/Event/Portal/EventPortalManager", prefab =>
+		{
+			EventPortalManager portal = prefab.AddComponent<EventPortalManager>();
+			Get<GameObject>(portal, "m_resourceManagerObject").AddComponent<EventPortalResourceManager>();
+		});
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalUI", prefab =>
+		{
+			EventPortalUI ui = prefab.AddComponent<EventPortalUI>();
+			Renderer(ui, "m_bannerRendere");
+			Renderer(ui, "m_charaRendere");
+			// the start of the event shown, among the parts that show once the portal has its events
+			GameObject moveUI = Get<GameObject>(ui, "m_moveUIRoot");
+			moveUI.SetActive(false);
+			Button(moveUI, "Start", prefab, "OnPressStartButton");
+			Button(ui, "m_ruleButton", "Rules", "OnPressedEventRules");
+			Button(ui, "m_backButton", "Back", "OnPressBackButton");
+			Button(ui, "m_arrowLeft", "Left", "OnTapLeftArrow");
+			Button(ui, "m_arrowRight", "Right", "OnTapRightArrow");
+		});
+		// the portal's asset (cmAst): the parts that the portal's UI takes by name
+		Host.AddPrefab("epc_HighQuizPortal", prefab =>
+		{
+			GameObject buttonRoot = Child(prefab, "ButtonRoot");
+			GameObject frameRoot = Child(prefab, "FrameRoot");
+			Child(buttonRoot, "BG01");
+			for (int i = 1; i <= 3; i++)
+			{
+				Child(buttonRoot, "Text0" + i);
+				Child(frameRoot, "Frame0" + i);
+			}
+			Child(prefab, "PortalCharaBG");
+			Child(prefab, "PortalMoveBG");
+			Child(prefab, "PortalMoveEffect");
+		});
+		// the portal's map (mapAstNm): its camera
+		Host.AddPrefab("epm_portal_map", prefab => Child(prefab, "CAMERA"));
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalQuestList", prefab => AddPart<TouchCollision>(prefab.AddComponent<EventPortalQuestList>(), "m_touchCollision"));
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalLevelButton", prefab =>
+		{
+			EventPortalLevelButton level = prefab.AddComponent<EventPortalLevelButton>();
+			Set(level, "subMissionClearIconList", new[] { AddPart<exSprite>(prefab, "ClearIcon1"), AddPart<exSprite>(prefab, "ClearIcon2"), AddPart<exSprite>(prefab, "ClearIcon3") });
+			Button(prefab, "Level", prefab, "OnClick");
+		});
+		Host.AddPrefab("Prefabs/Quest/QuestListMenu", prefab =>
+		{
+			QuestListMenu menu = prefab.AddComponent<QuestListMenu>();
+			Set(menu, "m_centerIcons", new[] { Child(prefab, "Normal"), Child(prefab, "SubMission"), Child(prefab, "Reward") });
+			Button(menu, "m_SubMissionInfoButton", "SubMission", "OnToggleSubMissionButton");
+			SwitchModeButton mode = AddPart<SwitchModeButton>(menu, "m_SwitchModeButton");
+			Button(mode, "m_Button", "Mode", "OnButtonPressed");
+			Button(mode, "m_MenuEasy", "Easy", "OnEasySelected");
+			Button(mode, "m_MenuNormal", "Normal", "OnNormalSelected");
+			Button(mode, "m_MenuHard", "Hard", "OnHardSelected");
+			Button(mode, "m_MenuExtra", "Extra", "OnExtraSelected");
+		});
+	}
+
+	// a renderer that a script's field holds, on a child named as the field
+	static Renderer Renderer(Component script, string field)
+	{
+		return AddPart<MeshRenderer>(script, field);
+	}
+
+	// a part (a script or an engine part) that a script's field holds, on a child named as the field
+	static T AddPart<T>(Component script, string field) where T : Component
+	{
+		T part = AddPart<T>(script.gameObject, field);
+		Set(script, field, part);
+		return part;
+	}
+
+	// a part on a new child of that name
+	static T AddPart<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	static void AddGoldDungeon()
+	{
+		// the gold dungeon: its map of groups, each group's dialog of products
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonManager", prefab => prefab.AddComponent<GoldDungeonManager>());
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonMap", prefab =>
+		{
+			GoldDungeonMap map = prefab.AddComponent<GoldDungeonMap>();
+			Button(map, "m_returnButton", "BackButton", "OnPressed");
+		});
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonMapPoint", prefab => Button(prefab.AddComponent<GoldDungeonMapPoint>().gameObject, "Group", prefab, "OnPressed"));
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDialog", prefab =>
+		{
+			GoldDungeonQuestDialog dialog = prefab.AddComponent<GoldDungeonQuestDialog>();
+			Button(dialog, "m_backButton", "BackButton", "OnPressed");
+		});
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonProductBanner", prefab =>
+		{
+			prefab.AddComponent<EX2D_Button>();
+			prefab.AddComponent<MeshRenderer>();
+		});
+	}
+
+	static void AddGuild()
+	{
+		// the guild: its menu, with the guild master and the guild battle event's score and rank
+		Host.AddPrefab("Prefabs/Guild/GuildMain", prefab => prefab.AddComponent<GuildManager>());
+		Host.AddPrefab("Prefabs/Guild/GuildMenu", prefab =>
+		{
+			GuildMenu menu = prefab.AddComponent<GuildMenu>();
+			Get<GameObject>(menu, "obj_chara").AddComponent<MeshRenderer>();
+			Get<GameObject>(menu, "m_banner").AddComponent<MeshRenderer>();
+			Get<GameObject>(menu, "m_evChara").AddComponent<MeshRenderer>();
+			Get<GameObject>(menu, "m_eventRankObj").AddComponent<GuildEventRankCtrl>();
+			Get<GameObject>(menu, "m_rankDisable").AddComponent<exSprite>();
+			Button(menu, "button_tournament", "Tournament", "OnPressedTournament", 0, Get<GameObject>(menu, "obj_button"));
+			Button(menu, "m_history", "History", "OnPvnEventHistory");
+			Button(menu, "m_buttonRanking", "Ranking", "OnPressedEventRanking");
+			Button(menu, "m_buttonRules", "Rules", "OnPressedEventRules");
+		});
+		Host.AddPrefab("Prefabs/Guild/GuildEventNumber", prefab => prefab.AddComponent<exSpriteAnimation>());
+	}
+
+	// an event icon of the world map: its button and the icon that shows the server's image
+	static void WorldEventIcon(GameObject prefab, string button)
+	{
+		WorldEventQuestArea area = prefab.AddComponent<WorldEventQuestArea>();
+		Button(area, "m_buttonIcon", button, "OnPressedButton");
+		Get<GameObject>(area, "m_areaIcon").AddComponent<MeshRenderer>();
 	}
 }

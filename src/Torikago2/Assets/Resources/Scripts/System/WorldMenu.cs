@@ -19,6 +19,9 @@ public class WorldMenu : MonoBehaviour {
 	}
 
 	private const string WORLD_AREA_PREFAB = "Prefabs/World/WorldArea";
+	private const string EVENT_QUEST_AREA_PREFAB = "Prefabs/World/WorldEventQuestArea";
+	private const string EVENT_PORTAL_PREFAB = "Prefabs/World/WorldEventPortal";
+	private const string GOLD_DUNGEON_AREA_PREFAB = "Prefabs/World/WorldGoldDungeonArea";
 	private const string ITEM_SHOP_ICON_PREFAB = "Prefabs/World/WorldItemShopIcon";
 	private const string WEBVIEW_ICON_PREFAB = "Prefabs/World/WorldWebViewIcon";
 	private const string MISSION_ICON_PREFAB = "Prefabs/Mission/MissionIcon";
@@ -59,6 +62,7 @@ public class WorldMenu : MonoBehaviour {
 	private ResourceHolder m_beginnerMissionIconHolder = null;
 
 	private List<IWorldArea> m_worldAreaList = new List<IWorldArea>();
+	private List<WorldEventQuestArea> m_eventQuestAreaList = new List<WorldEventQuestArea>();
 	private List<EX2D_Button> m_iconButtonList = new List<EX2D_Button>();
 
 	#region WorldManager からの設定
@@ -128,6 +132,8 @@ public class WorldMenu : MonoBehaviour {
 
 		SetupWorldMap();
 		SetupArea();
+		SetupEventQuestArea();
+		SetupGoldDungeonArea();
 		SetupBanner();
 		SetupWebViewIcon();
 		SetupItemShopIcon();
@@ -184,6 +190,44 @@ public class WorldMenu : MonoBehaviour {
 			worldArea.SetLayer( (int)GameManager.Layer.World );
 			m_worldAreaList.Add( worldArea );
 		}
+	}
+
+	// the event areas and the event portal (the area list's eventQuestArea and evPtl)
+	private void SetupEventQuestArea() {
+		GameManager gm = EL_Singleton<GameManager>.GetInstance();
+		System.Collections.ArrayList eventAreaList = gm.GetEventQuestAreaList();
+		for( int i = 0; eventAreaList != null && i < eventAreaList.Count; i++ ) {
+			WorldEventQuestArea eventArea = InstantiateOnMap( EVENT_QUEST_AREA_PREFAB ).GetComponent<WorldEventQuestArea>();
+			eventArea.SetInfo( i, (AreaData)eventAreaList[ i ], OnPressedEventQuestArea );
+			m_eventQuestAreaList.Add( eventArea );
+		}
+
+		DataRequestAction.EventPortalAreaData portalData = gm.GetEventPortalAreaData();
+		if( portalData != null ) {
+			WorldEventQuestArea portal = InstantiateOnMap( EVENT_PORTAL_PREFAB ).GetComponent<WorldEventQuestArea>();
+			portal.SetInfo( portalData, OnPressedEventPortal );
+			m_eventQuestAreaList.Add( portal );
+		}
+	}
+
+	// the gold dungeon (gldD); its first opening is shown by WorldEvent's performance instead
+	private void SetupGoldDungeonArea() {
+		DataRequestAction.GoldDungeonAreaData data = EL_Singleton<GameManager>.GetInstance().GetGoldDungeonAreaData();
+		if( data == null || data.opAnm ) {
+			return;
+		}
+		GameObject areaObject = InstantiateOnMap( GOLD_DUNGEON_AREA_PREFAB );
+		WorldGoldDungeonArea goldDungeonArea = areaObject.GetComponent<WorldGoldDungeonArea>();
+		goldDungeonArea.Initialize( data );
+		goldDungeonArea.SetLayer( (int)GameManager.Layer.World );
+		goldDungeonArea.OnPress += OnPressedGoldDungeon;
+		m_iconButtonList.Add( areaObject.GetComponentInChildren<EX2D_Button>() );
+	}
+
+	private GameObject InstantiateOnMap( string prefab ) {
+		GameObject obj = (GameObject)Instantiate( Resources.Load( prefab ) );
+		obj.transform.parent = m_bg.transform;
+		return obj;
 	}
 
 	private void SetupBanner() {
@@ -320,6 +364,9 @@ public class WorldMenu : MonoBehaviour {
 		foreach( IWorldArea area in m_worldAreaList ) {
 			area.SetButtonEnable( m_isMenuEnable );
 		}
+		foreach( WorldEventQuestArea area in m_eventQuestAreaList ) {
+			area.SetButtonEnable( m_isMenuEnable );
+		}
 		foreach( EX2D_Button button in m_iconButtonList ) {
 			button.ButtonEnable = m_isMenuEnable;
 		}
@@ -383,6 +430,34 @@ public class WorldMenu : MonoBehaviour {
 		}
 		ChangeState( STATE.EXIT );
 		EL_Singleton<WorldManager>.GetInstance().InvokeArea( areaData );
+	}
+
+	// event area
+	private void OnPressedEventQuestArea( AreaData areaData ) {
+		if( !IsTouchEnable() ) {
+			return;
+		}
+		ChangeState( STATE.EXIT );
+		EL_Singleton<GameManager>.GetInstance().SetNextAreaData( areaData );
+		EL_Singleton<GameManager>.GetInstance().ChangeScene( GameManager.SceneState.EVENT_QUEST_AREA );
+	}
+
+	// event portal
+	private void OnPressedEventPortal() {
+		if( !IsTouchEnable() ) {
+			return;
+		}
+		ChangeState( STATE.EXIT );
+		EL_Singleton<GameManager>.GetInstance().ChangeScene( GameManager.SceneState.EVENT_PORTAL );
+	}
+
+	// gold dungeon
+	private void OnPressedGoldDungeon() {
+		if( !IsTouchEnable() ) {
+			return;
+		}
+		ChangeState( STATE.EXIT );
+		EL_Singleton<GameManager>.GetInstance().ChangeScene( GameManager.SceneState.GOLD_DUNGEON );
 	}
 
 	// WebViewアイコン
