@@ -142,15 +142,18 @@ public static class Player
 
 	/// <summary>
 	/// The live, active, enabled button of that name (or path ending) that is on screen, the one made last, or null.
+	/// NAME#N is the Nth of them in the order made, where one prefab is copied into several buttons of one name.
 	/// </summary>
 	public static EX2D_Button FindButton(string name)
 	{
+		int nth = 0, hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
 		EX2D_Button found = null;
 		foreach (EX2D_Button button in UnityEngine.Object.FindObjectsOfType<EX2D_Button>())
 		{
 			if (!button.enabled || !button.ButtonEnable) continue;
 			string path = PathOf(button.transform);
-			if (button.name == name || path == name || path.EndsWith("/" + name)) found = button;
+			if ((button.name == name || path == name || path.EndsWith("/" + name)) && (found = button) != null && --nth == 0) break;
 		}
 		return found;
 	}
