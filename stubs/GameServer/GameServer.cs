@@ -6,6 +6,8 @@
 //
 // Data folder layout (for a request to /a/b?x=1):
 //   a/b@x=1.json   the answer to that path and query
+//   a/b@x=1&y=2.json   the answer to that path and query when the request's data holds y=2 (the data's fields count as
+//                  the query's, after it: a/b@y=2.json when there is no query)
 //   a/b.json       the answer to that path
 //   a/b            a file named as the path itself is sent unchanged (images, the plain splash answer)
 using System;
@@ -187,7 +189,7 @@ namespace GameServer
 				Send(response, request, raw, null);
 				return;
 			}
-			string json = FindJson(full, request.Path, request.Query);
+			string json = FindJson(full, request.Path, request.Query, request.Data);
 			if (json == null)
 			{
 				request.Status = 404;
@@ -230,7 +232,7 @@ namespace GameServer
 			return file != null && File.Exists(file) ? File.ReadAllBytes(file) : null;
 		}
 
-		private string FindJson(string full, string path, string query)
+		private string FindJson(string full, string path, string query, string data)
 		{
 			lock (gate)
 			{
@@ -239,6 +241,13 @@ namespace GameServer
 			}
 			string file = DataFile(path);
 			if (file == null) return null;
+			JsonObject fields = null;
+			try { fields = data != null ? JsonNode.Parse(data) as JsonObject : null; } catch (JsonException) { }
+			foreach (var field in fields ?? new JsonObject())
+			{
+				string keyed = file + "@" + (query.Length > 0 ? query + "&" : "") + field.Key + "=" + field.Value + ".json";
+				if (field.Value is JsonValue && File.Exists(keyed)) return File.ReadAllText(keyed);
+			}
 			if (query.Length > 0 && File.Exists(file + "@" + query + ".json")) return File.ReadAllText(file + "@" + query + ".json");
 			return File.Exists(file + ".json") ? File.ReadAllText(file + ".json") : null;
 		}
