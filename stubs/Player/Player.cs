@@ -189,7 +189,8 @@ public static class Player
 			}
 			// a player reads the screen before tapping (the screen's buttons slide in, and its code takes no press before):
 			// the button is pressed once it has been on screen for ReadSeconds
-			EX2D_Button button = FindButton(step.Value);
+			// (nothing is on screen while the master fader covers it)
+			EX2D_Button button = EL_Singleton<FaderManager>.IsValid() && EL_Singleton<FaderManager>.I.isFade(FaderManager.TYPE.MASTER) ? null : FindButton(step.Value);
 			if (button != s_Seen) { s_Seen = button; s_SeenAt = Time.time; }
 			if (button != null && Time.time - s_SeenAt >= ReadSeconds)
 			{
