@@ -59,4 +59,52 @@ public class EventTests2
 			Assert.Equal(new[] { 101 }, EL_Singleton<GameManager>.I.GetStageDataList().Select(s => s.id));
 		}
 	}
+
+	// An event dungeon, from the area's event entrance: the window lists the server's event dungeons, a dungeon lists its
+	// quests, and a quest picked with a helper is asked for by its id and starts.
+	[Fact]
+	public void EventDungeonListsItsQuestsAndStartsOne()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GuildEventQuestList>().Length == 2, 20f), "the event dungeons were not listed");
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<SysFontText>(), text => text.Text == "Event Dungeon");
+
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/dungeon/list"), 20f));
+			Assert.StartsWith("evid=1", game.Server.Requests.Single(r => r.Path == "/dungeon/list").Query);
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("Helper"));
+			Assert.True(game.Tap("GuildEventQuest(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the quest did not start");
+			Assert.Contains("\"qdi\":\"2001\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
+		}
+	}
+
+	// The tower dungeon, from the event dungeons' list: it shows the floor the player is on; a floor picked from the
+	// tower's floors becomes the one shown, and its challenge asks for that floor's quest.
+	[Fact]
+	public void TowerDungeonShowsThePlayersFloorAndMovesToAnother()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Item#2"));
+			Assert.True(game.RunUntil(() => EL_Singleton<TowerDungeonManager>.IsValid() && EL_Singleton<TowerDungeonManager>.I.GetScene() == TowerDungeonManager.SCENE.MAIN, 20f), "the tower was not shown");
+			Assert.StartsWith("evid=5", game.Server.Requests.Single(r => r.Path == "/dungeon/list").Query);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<exSpriteFont>(), text => text.text == "Floor 1");
+
+			Assert.True(game.Tap("Floors"));
+			Assert.True(game.Tap("Floor#2"));
+			Assert.Contains("\"evId\":\"5\"", game.Server.Requests.Single(r => r.Path == "/dungeon/get-event-extension").Data);
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "Floor 2"), 20f), "the floor picked was not shown");
+			Assert.True(game.Tap("TowerDungeonUI(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/dungeon/getstepdeck"), 20f));
+			Assert.Contains("\"qdi\":\"2002\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
+		}
+	}
 }

@@ -307,7 +307,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private bool m_IsOpenAreaAfterClear;
 	private bool m_IsPlayWithFriend;
 	private bool m_IsRaidEvent;
-	private Dictionary<string, bool> m_IsquestBannerTap;
+	private Dictionary<string, bool> m_IsquestBannerTap = new Dictionary<string, bool>();
 	private int m_MaxPlusStatusBase;
 	private Texture2D[] m_NewGachaCrystalCardTexture;
 	private Texture2D[] m_NewGachaCrystalCharaTexture;

@@ -18,6 +18,8 @@ public static partial class PrefabContent
 
 		AddGoldDungeon();
 		AddGuild();
+		AddEventDungeons();
+		AddTowerDungeon();
 
 		// the event portal: its events one at a time (the arrows), each event's start to its quest list
 		Host.AddPrefab("Prefabs/Event/Portal/EventPortalManager", prefab =>
@@ -62,18 +64,6 @@ public static partial class PrefabContent
 			EventPortalLevelButton level = prefab.AddComponent<EventPortalLevelButton>();
 			Set(level, "subMissionClearIconList", new[] { AddPart<exSprite>(prefab, "ClearIcon1"), AddPart<exSprite>(prefab, "ClearIcon2"), AddPart<exSprite>(prefab, "ClearIcon3") });
 			Button(prefab, "Level", prefab, "OnClick");
-		});
-		Host.AddPrefab("Prefabs/Quest/QuestListMenu", prefab =>
-		{
-			QuestListMenu menu = prefab.AddComponent<QuestListMenu>();
-			Set(menu, "m_centerIcons", new[] { Child(prefab, "Normal"), Child(prefab, "SubMission"), Child(prefab, "Reward") });
-			Button(menu, "m_SubMissionInfoButton", "SubMission", "OnToggleSubMissionButton");
-			SwitchModeButton mode = AddPart<SwitchModeButton>(menu, "m_SwitchModeButton");
-			Button(mode, "m_Button", "Mode", "OnButtonPressed");
-			Button(mode, "m_MenuEasy", "Easy", "OnEasySelected");
-			Button(mode, "m_MenuNormal", "Normal", "OnNormalSelected");
-			Button(mode, "m_MenuHard", "Hard", "OnHardSelected");
-			Button(mode, "m_MenuExtra", "Extra", "OnExtraSelected");
 		});
 	}
 
@@ -137,6 +127,68 @@ public static partial class PrefabContent
 			Button(menu, "m_buttonRules", "Rules", "OnPressedEventRules");
 		});
 		Host.AddPrefab("Prefabs/Guild/GuildEventNumber", prefab => prefab.AddComponent<exSpriteAnimation>());
+	}
+
+	static void AddEventDungeons()
+	{
+		// the area's event entrance (its button the entrance itself; m_NewState the badge that says it has news) and the
+		// event dungeons' window that it opens: its dungeon list, then a dungeon's quests
+		Host.AddPrefab("Prefabs/Area/AreaGuild", prefab => Button(prefab.AddComponent<AreaGuild>().gameObject, "Guild", prefab, "OnGuildPressed"));
+		Host.AddPrefab("Prefabs/Guild/GuildEventQuest", prefab =>
+		{
+			GuildEventQuest quest = prefab.AddComponent<GuildEventQuest>();
+			Button(quest, "ButtonYes", "Yes", "OnPressedYes");
+			Button(quest, "ButtonNo", "No", "OnPressedNo");
+			Button(quest, "ButtonBack", "Back", "OnBackButton");
+			DeckSelector deck = AddPart<DeckSelector>(quest, "Deck");
+			Child(deck.gameObject, "DeckCollision");
+			AddPart<DeckHolder>(deck, "mainHolder");
+			AddPart<DeckHolder>(deck, "subHolder");
+			AddPart<ScrollBarCtrl>(AddPart<HelperListManager>(quest, "helperList"), "m_scrollBarRoot");
+			AddPart<TouchCollision>(quest, "helperTouchCollision");
+			AddPart<TouchCollision>(quest, "helperDetailTouchCollision");
+			DeckListManager decks = AddPart<DeckListManager>(quest, "m_deckListManager");
+			Child(decks.m_deckList, "BackButton").AddComponent<EX2D_Button>();
+			AddPart<ScrollBarCtrl>(decks, "m_scrollBarRoot");
+		});
+		Host.AddPrefab("Prefabs/Quest/QuestListCollision", prefab => prefab.AddComponent<TouchCollision>());
+		Host.AddPrefab("Prefabs/Quest/QuestList", prefab => AddPart<ScrollBarCtrl>(prefab.AddComponent<QuestListManager>(), "m_scrollBarRoot"));
+		Host.AddPrefab("Prefabs/Guild/GuildEventQuestList", prefab =>
+		{
+			GuildEventQuestList item = prefab.AddComponent<GuildEventQuestList>();
+			Button(item, "obj_button_bg", "Item", "OnPressedBG");
+			Get<GameObject>(item, "m_Banner").AddComponent<MeshRenderer>();
+			Set(item, "subMissionClearIconList", new[] { AddPart<exSprite>(prefab, "ClearIcon1"), AddPart<exSprite>(prefab, "ClearIcon2"), AddPart<exSprite>(prefab, "ClearIcon3") });
+		});
+	}
+
+	static void AddTowerDungeon()
+	{
+		// the tower dungeon: the player's floor, its deck and challenge, the floors' list
+		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonManager", prefab => AddPart<TowerDungeonResourceManager>(prefab.AddComponent<TowerDungeonManager>(), "m_resourceManagerObject"));
+		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonUI", prefab =>
+		{
+			TowerDungeonUIController ui = prefab.AddComponent<TowerDungeonUIController>();
+			ui.obj_window = Child(prefab, "obj_window");
+			Button(ui, "m_backButton", "Back", "OnBackButton");
+			DeckSelector deck = AddPart<DeckSelector>(ui, "m_deckSelector");
+			Child(deck.gameObject, "DeckCollision");
+			AddPart<DeckHolder>(deck, "mainHolder");
+			AddPart<DeckHolder>(deck, "subHolder");
+			DeckListManager decks = AddPart<DeckListManager>(ui, "m_deckListManager");
+			Child(decks.m_deckList, "BackButton").AddComponent<EX2D_Button>();
+			AddPart<ScrollBarCtrl>(decks, "m_scrollBarRoot");
+			Button(prefab, "Yes", prefab, "OnPressedYes");
+			Button(prefab, "Floors", prefab, "OnTowerDungeonList");
+			Button(prefab, "Rules", prefab, "OnRulePage");
+		});
+		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonQuestList", prefab =>
+		{
+			TowerDungeonQuestList list = prefab.AddComponent<TowerDungeonQuestList>();
+			AddPart<TouchCollision>(list, "m_touchCollision");
+			Button(prefab, "Close", prefab, "OnBuckButton");
+		});
+		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonFloor", prefab => Button(prefab.AddComponent<TowerDungeonFloorLevelButton>().gameObject, "Floor", prefab, "OnPressBG"));
 	}
 
 	// an event icon of the world map: its button and the icon that shows the server's image
