@@ -45,7 +45,8 @@ public class EventTests2
 		}
 	}
 
-	// An event area, from its icon on the world map: its stages are asked for with the event area's id.
+	// An event area, from its icon on the world map: its stages are asked for with the event area's id, and its special
+	// stages (the contest's, the picture book's) stand on its map.
 	[Fact]
 	public void EventAreaListsItsStages()
 	{
@@ -56,7 +57,8 @@ public class EventTests2
 
 			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
 			Assert.Contains("\"a\":\"11\"", game.Server.Requests.Last(r => r.Path == "/dataresponse").Data);
-			Assert.Equal(new[] { 101 }, EL_Singleton<GameManager>.I.GetStageDataList().Select(s => s.id));
+			Assert.Equal(new[] { 101, 102, 103 }, EL_Singleton<GameManager>.I.GetStageDataList().Select(s => s.id));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AreaSpecial>() != null && UnityEngine.Object.FindObjectOfType<AreaPictBook>() != null, 20f), "the special stages were not shown");
 		}
 	}
 
@@ -105,6 +107,41 @@ public class EventTests2
 			Assert.True(game.Tap("TowerDungeonUI(Clone)/Yes"));
 			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/dungeon/getstepdeck"), 20f));
 			Assert.Contains("\"qdi\":\"2002\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
+		}
+	}
+
+	// The vote, from the event area's special stage: the contest is asked of the server before the screen changes; its
+	// portal shows each ranking's places with the server's counts, and its entry list shows the ranking's entries.
+	[Fact]
+	public void VoteShowsTheServersContestAndItsEntries()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea"));
+			Assert.True(game.Tap("Special"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "Tama"), 20f), "the rankings were not shown");
+
+			Assert.Contains("\"i\":\"1001\"", game.Server.Requests.Single(r => r.Path == "/contest/get-info").Data);
+			Assert.Equal(new[] { "Cutest", "Bravest" }, EL_Singleton<GameManager>.I.VoteEvData.voteInfoList.Select(v => v.title));
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<exSpriteFont>(), text => text.text == "10");
+
+			Assert.True(game.Tap("GoVote"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<VoteEntryItem>() != null, 20f), "the entries were not shown");
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<exSpriteFont>(), text => text.text == "Tama");
+		}
+	}
+
+	// A contest that the server refuses does not change the scene: the dialog tells of the error.
+	[Fact]
+	public void RefusedContestStaysWithTheErrorDialog()
+	{
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/contest/get-info", "{\"result\":-20000}")))
+		{
+			Assert.True(game.Tap("EventArea"));
+			Assert.True(game.Tap("Special"));
+			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 20f));
+			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
+			Assert.Null(EL_Singleton<GameManager>.I.VoteEvData);
 		}
 	}
 }

@@ -20,6 +20,7 @@ public static partial class PrefabContent
 		AddGuild();
 		AddEventDungeons();
 		AddTowerDungeon();
+		AddVote();
 
 		// the event portal: its events one at a time (the arrows), each event's start to its quest list
 		Host.AddPrefab("Prefabs/Event/Portal/EventPortalManager", prefab =>
@@ -189,6 +190,77 @@ public static partial class PrefabContent
 			Button(prefab, "Close", prefab, "OnBuckButton");
 		});
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonFloor", prefab => Button(prefab.AddComponent<TowerDungeonFloorLevelButton>().gameObject, "Floor", prefab, "OnPressBG"));
+	}
+
+	static void AddVote()
+	{
+		// the event area's special stage and picture book stage
+		Host.AddPrefab("Prefabs/Area/AreaSpecial", prefab =>
+		{
+			AreaSpecial special = prefab.AddComponent<AreaSpecial>();
+			special.m_Icon.gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "Special", prefab, "OnSpecialPressed");
+		});
+		Host.AddPrefab("Prefabs/Area/AreaPictBook", prefab =>
+		{
+			AreaPictBook book = prefab.AddComponent<AreaPictBook>();
+			book.m_Icon.gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "PictBook", prefab, "OnPictBookPressed");
+		});
+		// the vote: its portal with the contest's two rankings, each ranking's entries
+		Host.AddPrefab("Prefabs/Event/Vote/VoteMain", prefab => prefab.AddComponent<VoteManager>());
+		Host.AddPrefab("Prefabs/Event/Vote/VotePortal", prefab =>
+		{
+			VotePortal portal = prefab.AddComponent<VotePortal>();
+			foreach (string field in new[] { "m_bannerImg", "m_mcImg", "m_rankingTitle_L", "m_rankingTitle_R" })
+			{
+				Get<exSprite>(portal, field).gameObject.AddComponent<MeshRenderer>();
+			}
+			Set(portal, "m_rankListL", RankingItems(prefab, "RankL"));
+			Set(portal, "m_rankListR", RankingItems(prefab, "RankR"));
+			AddPart<VoteEntryInfoSelector>(portal, "m_entryInfoSelector");
+			Button(portal, "m_goVoteButton", "GoVote", "OnGotoVoteButton");
+			Button(prefab, "Back", prefab, "OnBackButton");
+			Button(prefab, "Rules", prefab, "OnPressedRule");
+		});
+		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryList", prefab =>
+		{
+			VoteEntryList list = prefab.AddComponent<VoteEntryList>();
+			Renderer(list, "m_msTabRenderer");
+			Renderer(list, "m_mrTabRenderer");
+			Button(list, "m_buttonBack", "Back", "OnBackButton");
+			Button(list, "m_ruleButton", "Rules", "OnPressedRule");
+			Button(prefab, "FirstRanking", prefab, "OnPressedMsTab");
+			Button(prefab, "SecondRanking", prefab, "OnPressedMrTab");
+		});
+		Host.AddPrefab("Prefabs/Event/Vote/VoteCollisionList", prefab => prefab.AddComponent<TouchCollision>());
+		Host.AddPrefab("Prefabs/Event/Vote/VoteInfoListManager", prefab => AddPart<ScrollBarCtrl>(prefab.AddComponent<VoteInfoListManager>(), "m_scrollBarRoot"));
+		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryItem", prefab =>
+		{
+			VoteEntryItem item = prefab.AddComponent<VoteEntryItem>();
+			Get<GameObject>(item, "m_CharaObj").AddComponent<MeshRenderer>();
+			Button(item, "m_VoteButton", "ButtonVote", "OnPressedVoteButton");
+		});
+		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryInfo", prefab =>
+		{
+			VoteEntryInfo info = prefab.AddComponent<VoteEntryInfo>();
+			Renderer(info, "m_charaRenderer");
+			Renderer(info, "m_iconMain");
+			Renderer(info, "m_iconBg");
+			Renderer(info, "m_iconMsg");
+		});
+	}
+
+	// a ranking's three places on the vote's portal
+	static VoteRankingItem[] RankingItems(GameObject prefab, string name)
+	{
+		VoteRankingItem[] items = new VoteRankingItem[3];
+		for (int i = 0; i < items.Length; i++)
+		{
+			items[i] = AddPart<VoteRankingItem>(prefab, name + (i + 1));
+			Get<GameObject>(items[i], "m_charIcon").AddComponent<MeshRenderer>();
+		}
+		return items;
 	}
 
 	// an event icon of the world map: its button and the icon that shows the server's image
