@@ -71,7 +71,7 @@ public class EventTests2
 		{
 			Assert.True(game.Tap("EventArea"));
 			Assert.True(game.Tap("Guild"));
-			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GuildEventQuestList>().Length == 2, 20f), "the event dungeons were not listed");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GuildEventQuestList>().Length == 3, 20f), "the event dungeons were not listed");
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<SysFontText>(), text => text.Text == "Event Dungeon");
 
 			Assert.True(game.Tap("Item#1"));
@@ -94,7 +94,7 @@ public class EventTests2
 		{
 			Assert.True(game.Tap("EventArea"));
 			Assert.True(game.Tap("Guild"));
-			Assert.True(game.Tap("Item#2"));
+			Assert.True(game.Tap("Item#3"));
 			Assert.True(game.RunUntil(() => EL_Singleton<TowerDungeonManager>.IsValid() && EL_Singleton<TowerDungeonManager>.I.GetScene() == TowerDungeonManager.SCENE.MAIN, 20f), "the tower was not shown");
 			Assert.StartsWith("evid=5", game.Server.Requests.Single(r => r.Path == "/dungeon/list").Query);
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<exSpriteFont>(), text => text.text == "Floor 1");
@@ -142,6 +142,80 @@ public class EventTests2
 			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 20f));
 			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
 			Assert.Null(EL_Singleton<GameManager>.I.VoteEvData);
+		}
+	}
+
+	// Opens the event window's dungeon of that place in the list (its banner shows the dungeon's score event).
+	static void OpenEventDungeon(GameHost game, int place)
+	{
+		Assert.True(game.Tap("EventArea"));
+		Assert.True(game.Tap("Guild"));
+		Assert.True(game.Tap("Item#" + place));
+		Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoreEventBanner>() != null, 20f), "the score event's banner was not shown");
+	}
+
+	// A score event's banner, on the event dungeon's window: the points to the next class, as the server counts them
+	// (20 for the next class, 7 now).
+	[Fact]
+	public void ScoreEventBannerShowsThePointsToTheNextClass()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenEventDungeon(game, 1);
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "13"), 20f), "the points to the next class were not shown");
+		}
+	}
+
+	// The idol cats event, from its dungeon's banner: the scene asks for the event's extension with the dungeon's id,
+	// keeps the server's production and shows its fans, the fans to the next level and each idol's.
+	[Fact]
+	public void IdolCats2ShowsTheServersProduction()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenEventDungeon(game, 2);
+			Assert.True(game.Tap("IdolCats2"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "1,200"), 20f), "the production was not shown");
+
+			Assert.Contains("\"evId\":\"2\"", game.Server.Requests.Single(r => r.Path == "/dungeon/get-event-extension").Data);
+			Assert.Equal(1200, EL_Singleton<GameManager>.I.GetIdolCats2Data().nowFan);
+			SysFontText[] texts = UnityEngine.Object.FindObjectsOfType<SysFontText>();
+			Assert.Contains(texts, text => text.Text == "800");
+			Assert.Contains(texts, text => text.Text == "600");
+		}
+	}
+
+	// The event's expansion scene, from its dungeon's banner: asked for with the dungeon's id, the server's laboratory is
+	// built and shows its points.
+	[Fact]
+	public void ExpansionSceneBuildsTheServersLaboratory()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenEventDungeon(game, 1);
+			Assert.True(game.Tap("Expansion"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<GrowUpAvatarSceneController>() != null, 20f), "the laboratory was not built");
+
+			Assert.Contains("\"evId\":\"1\"", game.Server.Requests.Single(r => r.Path == "/dungeon/get-event-extension").Data);
+			Assert.Equal(40, EL_Singleton<GameManager>.I.GetEventExpansionSceneData().reloaded2LaboratoryData.currentPoint);
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "40"), 20f), "the points were not shown");
+		}
+	}
+
+	// The gallery, from the score event's banner: the scene takes the server's pictures and loads the frame, the piece
+	// and each picture's key visual.
+	[Fact]
+	public void GalleryLoadsTheServersPictures()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenEventDungeon(game, 1);
+			Assert.True(game.Tap("Gallery"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/img/gallery/keyvisual/kv_1.png"), 20f), "the pictures were not loaded");
+
+			Assert.Equal(new[] { "/gallery", "/img/gallery/keyvisual/kv_1.png", "/img/gallery/ui/frame.png", "/img/gallery/ui/piece.png" },
+				game.Server.Requests.Select(r => r.Path).SkipWhile(p => p != "/gallery").OrderBy(p => p, StringComparer.Ordinal));
+			Assert.Equal(GameManager.SceneState.GALLERY, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
 	}
 }

@@ -302,8 +302,13 @@ public partial class GameManager : EL_Singleton<GameManager>
 			NetworkRequestManager.GetInstance().RequestVoteInfo( AbstractNetworkAction.userId, DelegateVoteInfo );
 			break;
 
+		// the event dungeon whose banner changes to the scene is the one chosen in the event window
 		case SceneState.EVENT_EXPANSION_SCENE:
-			NetworkRequestManager.GetInstance().RequestEventExpansionSeceneData( GetDungeonDataList()[ getNowStageIndex() ].id, OnChangeSceneRequestComplete );
+			NetworkRequestManager.GetInstance().RequestEventExpansionSeceneData( GetEventQuestTopBannerEventDungeonIdChoice(), OnChangeSceneRequestComplete );
+			break;
+
+		case SceneState.EVENT_IDOL_CATS2:
+			NetworkRequestManager.GetInstance().RequestIdolCats2Data( GetEventQuestTopBannerEventDungeonIdChoice(), OnChangeSceneRequestComplete );
 			break;
 
 		default:

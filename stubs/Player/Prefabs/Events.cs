@@ -21,6 +21,7 @@ public static partial class PrefabContent
 		AddEventDungeons();
 		AddTowerDungeon();
 		AddVote();
+		AddEventScenes();
 
 		// the event portal: its events one at a time (the arrows), each event's start to its quest list
 		Host.AddPrefab("Prefabs/Event/Portal/EventPortalManager", prefab =>
@@ -154,6 +155,19 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/Quest/QuestListCollision", prefab => prefab.AddComponent<TouchCollision>());
 		Host.AddPrefab("Prefabs/Quest/QuestList", prefab => AddPart<ScrollBarCtrl>(prefab.AddComponent<QuestListManager>(), "m_scrollBarRoot"));
+		// a score event's banner on the event window: its points, the next class's, and its event's scenes
+		Host.AddPrefab("Prefabs/Guild/ScoreEventBanner", prefab =>
+		{
+			ScoreEventBanner banner = prefab.AddComponent<ScoreEventBanner>();
+			Renderer(banner, "m_scoreEventBanner");
+			Renderer(banner, "m_scoreEventRankIcon");
+			Renderer(banner, "m_itemShopIcon");
+			Button(banner, "m_itemShopButton", "Shop", "OnItemShopButton");
+			Button(banner, "m_galleryButton", "Gallery", "OnGalleryButton").gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "Rules", prefab, "OnEventBannerButton");
+			Button(prefab, "IdolCats2", prefab, "OnIdolCats2Button");
+			Button(prefab, "Expansion", prefab, "OnPressedEventExpansionSceneButton");
+		});
 		Host.AddPrefab("Prefabs/Guild/GuildEventQuestList", prefab =>
 		{
 			GuildEventQuestList item = prefab.AddComponent<GuildEventQuestList>();
@@ -190,6 +204,59 @@ public static partial class PrefabContent
 			Button(prefab, "Close", prefab, "OnBuckButton");
 		});
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonFloor", prefab => Button(prefab.AddComponent<TowerDungeonFloorLevelButton>().gameObject, "Floor", prefab, "OnPressBG"));
+	}
+
+	static void AddEventScenes()
+	{
+		// the idol cats event's scene: its stage asset (background, the production's fans) built by IdolCats2Base
+		Host.AddPrefab("Prefabs/Event/IdolCats2/IdolCats2SceneManager", prefab => Button(prefab.AddComponent<IdolCats2SceneManager>(), "m_returnButton", "Back", "OnClickReturn"));
+		Host.AddPrefab("uip_idolcats_stage", prefab =>
+		{
+			Child(prefab, "background").AddComponent<exSprite>();
+			Child(prefab, "IdolRoot");
+			Button(prefab, "SkipCollision", null, "OnClickSkipCollision");
+			GameObject ui = Child(prefab, "UIRoot");
+			Button(ui, "genre_btn", null, "OnClickGenreButton");
+			GameObject production = Child(ui, "ui_production");
+			foreach (string text in new[] { "pt", "nextPt", "Text" })
+			{
+				Child(production, text).AddComponent<SysFontText>();
+			}
+			Child(production, "gauge").AddComponent<exSpriteBorder>();
+		});
+		// the event's expansion scene (the laboratory of the Reloaded2 event: its asset, uip_ + mainAstName)
+		Host.AddPrefab("Prefabs/Event/Common/EventExpansionSceneManager", prefab => Button(prefab.AddComponent<EventExpansionSceneManager>(), "m_returnButton", "Back", "OnClickReturn"));
+		Host.AddPrefab("uip_lab", prefab =>
+		{
+			Child(prefab, "COMMENT_TEXT").AddComponent<exSprite>();
+			Child(prefab, "SKILL_INFO_BUTTON").AddComponent<EX2D_Button>();
+			Child(prefab, "RULE_BUTTON").AddComponent<EX2D_Button>();
+			GameObject board = Child(prefab, "AVATAR_BOARD");
+			Child(board, "CHARACTOR_BIG_ICON").AddComponent<exSprite>();
+			Child(board, "GROW_UP_BUTTON_1");
+			Child(board, "CIRCUIT_1");
+			GameObject footer = Child(prefab, "FOOTER");
+			Child(footer, "POINT_TEXT").AddComponent<exSpriteFont>();
+			foreach (string avatar in new[] { "REGULU", "TAISHI", "FALSA", "TERRA", "ALL" })
+			{
+				Child(footer, avatar);
+				GameObject change = Child(footer, "AVATAR_CHANGE_" + avatar);
+				change.AddComponent<EX2D_Button>();
+				Child(change, "ACTIVE");
+				Child(change, "DISABLE");
+				Child(change, "SELECTED");
+			}
+		});
+		// the event's gallery (its pictures, from the score event's banner)
+		Host.AddPrefab("Prefabs/Gallery/GallerySceneManager", prefab => prefab.AddComponent<GallerySceneManager>());
+		// a card's awake ball, which the laboratory's grow-up buttons show (the cards' status view shows it too)
+		Host.AddPrefab("Prefabs/Card/CardAwakeBall", prefab => prefab.AddComponent<CardAwakeBall>());
+		// an idol of the production: its icon, and its fans on its base
+		Host.AddPrefab("uip_idolcats_idol", prefab =>
+		{
+			Button(prefab, "Icon", null, "OnPushIdol").gameObject.AddComponent<MeshRenderer>();
+			Child(Child(Child(prefab, "Base"), "fanRoot"), "fan").AddComponent<SysFontText>();
+		});
 	}
 
 	static void AddVote()

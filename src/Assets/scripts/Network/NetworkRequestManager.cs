@@ -1364,7 +1364,27 @@ public partial class NetworkRequestManager {
         gameObject.StartCoroutine(task);
     }
 
+    public void RequestIdolCats2Data(int eventId, IdolCats2EventDelegate _idolCats2EventDelegate) {
+        idolCats2EventDelegate = _idolCats2EventDelegate;
+        EventDungeonExtensionAction action = new EventDungeonExtensionAction();
+        action.extensionType = EventDungeonExtensionAction.ExtensionType.IDOL_CATS2;
+        ArrayList postDataList = new ArrayList();
+        postDataList.Add(new PostData(EventDungeonExtensionAction.API_PARAM_EVENT_ID, eventId));
+        action.preparePostData(postDataList, null);
+        action.Request2Server();
+        Task task = new Task<WWW>(action.WaitForNetworkConnection).OnComplete(t => {
+            if (t.Error != null && idolCats2EventDelegate != null) {
+                idolCats2EventDelegate(ExceptionHandler(t.Error));
+                idolCats2EventDelegate = null;
+            }
+        });
+        gameObject.StartCoroutine(task);
+    }
+
     public void ReceiveIdolCats2Data(int result, IdolCats2Data data) {
+        if (data != null) {
+            EL_Singleton<GameManager>.GetInstance().SetIdolCats2Data(data);
+        }
         if (idolCats2EventDelegate != null) {
             idolCats2EventDelegate(result);
             idolCats2EventDelegate = null;
@@ -1372,6 +1392,9 @@ public partial class NetworkRequestManager {
     }
 
     public void ReceiveCollectionEventItemRack(int result, CollectionData data) {
+        if (data != null) {
+            EL_Singleton<GameManager>.GetInstance().SetCollectionData(data);
+        }
         if (collectionEventItemRackDelegate != null) {
             collectionEventItemRackDelegate(result);
             collectionEventItemRackDelegate = null;
