@@ -191,7 +191,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 		case State.CHANGE_SCENE:
 			// フェードアウトが終わってから切り替えます
-			if( EL_Singleton<FaderManager>.GetInstance().isFade( FaderManager.TYPE.MASTER ) )
+			if( EL_Singleton<FaderManager>.GetInstance().isFade( FaderManager.TYPE.MASTER ) && !EL_Singleton<FaderManager>.GetInstance().isFading( FaderManager.TYPE.MASTER ) )
 			{
 				CurrentState = State.IDLE;
 				DestroyScene( currentScene );
