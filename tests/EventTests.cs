@@ -62,4 +62,50 @@ public class EventTests
 			Assert.Equal(new Vector3(200f, 300f, 0f), point.transform.localPosition);
 		}
 	}
+
+	// Opens the prize box from the Esterella event area's gacha button.
+	static void OpenPrizeBox(GameHost game)
+	{
+		Assert.True(game.Tap("EventArea#2"));
+		Assert.True(game.Tap("PrizeBox"));
+		Assert.True(game.RunUntil(() => Object.FindObjectOfType<PrizeBoxMenuListItem>() != null, 20f), "the prize box was not shown");
+	}
+
+	// The prize box, from the Esterella event area: asked for with the area's box, its menu shows the server's points and
+	// a draw's cost; a draw confirmed is sent with the box's token, and the box comes back with the points it left.
+	[Fact]
+	public void PrizeBoxDrawsFromTheServersBox()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenPrizeBox(game);
+			Assert.Contains("\"id\":\"1\"", game.Server.Requests.Single(r => r.Path == "/prize-box").Data);
+			Assert.Equal(2, Object.FindObjectsOfType<PrizeBoxMenuListItem>().Length);
+			Assert.Contains(Object.FindObjectsOfType<SysFontText>(), text => text.Text == "100pt");
+			Assert.Contains(Object.FindObjectsOfType<SysFontText>(), text => text.Text == "10pt");
+
+			Assert.True(game.Tap("Draw"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<PrizeBoxEvent>() != null, 20f), "the draw was not shown");
+			string open = game.Server.Requests.Single(r => r.Path == "/prize-box/open").Data;
+			Assert.Contains("\"tok\":\"prize-box-token-1\"", open);
+			Assert.Equal(90, EL_Singleton<PrizeBoxManager>.I.prizeBoxData.point);
+		}
+	}
+
+	// A draw that the server refuses because the event has ended (-3) says so and goes back to the world map.
+	[Fact]
+	public void PrizeBoxDrawOfAnEndedEventGoesBackToTheWorld()
+	{
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/prize-box/open", "{\"result\":-3}")))
+		{
+			OpenPrizeBox(game);
+			Assert.True(game.Tap("Draw"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == GameString.GetString("GACHA_ERROR_EVENT_DATE")), 20f), "the ended event was not told");
+			Assert.True(game.Tap("OK"));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 20f), "the world map was not shown again");
+			Assert.Null(Object.FindObjectOfType<PrizeBoxEvent>());
+		}
+	}
 }

@@ -52,7 +52,7 @@ public class EventTests2
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			Assert.True(game.Tap("EventArea"));
+			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.currentAreaId == 11, 20f), "the event area was not entered");
 
 			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
@@ -69,7 +69,7 @@ public class EventTests2
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			Assert.True(game.Tap("EventArea"));
+			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Guild"));
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GuildEventQuestList>().Length == 3, 20f), "the event dungeons were not listed");
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<SysFontText>(), text => text.Text == "Event Dungeon");
@@ -92,7 +92,7 @@ public class EventTests2
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			Assert.True(game.Tap("EventArea"));
+			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Guild"));
 			Assert.True(game.Tap("Item#3"));
 			Assert.True(game.RunUntil(() => EL_Singleton<TowerDungeonManager>.IsValid() && EL_Singleton<TowerDungeonManager>.I.GetScene() == TowerDungeonManager.SCENE.MAIN, 20f), "the tower was not shown");
@@ -117,7 +117,7 @@ public class EventTests2
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			Assert.True(game.Tap("EventArea"));
+			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Special"));
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "Tama"), 20f), "the rankings were not shown");
 
@@ -137,7 +137,7 @@ public class EventTests2
 	{
 		using (GameHost game = StartAtWorld(server => server.SetAnswer("/contest/get-info", "{\"result\":-20000}")))
 		{
-			Assert.True(game.Tap("EventArea"));
+			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Special"));
 			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 20f));
 			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
@@ -148,7 +148,7 @@ public class EventTests2
 	// Opens the event window's dungeon of that place in the list (its banner shows the dungeon's score event).
 	static void OpenEventDungeon(GameHost game, int place)
 	{
-		Assert.True(game.Tap("EventArea"));
+		Assert.True(game.Tap("EventArea#1"));
 		Assert.True(game.Tap("Guild"));
 		Assert.True(game.Tap("Item#" + place));
 		Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoreEventBanner>() != null, 20f), "the score event's banner was not shown");

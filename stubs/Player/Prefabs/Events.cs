@@ -22,6 +22,7 @@ public static partial class PrefabContent
 		AddTowerDungeon();
 		AddVote();
 		AddEventScenes();
+		AddPrizeBox();
 
 		// the event portal: its events one at a time (the arrows), each event's start to its quest list
 		Host.AddPrefab("Prefabs/Event/Portal/EventPortalManager", prefab =>
@@ -204,6 +205,55 @@ public static partial class PrefabContent
 			Button(prefab, "Close", prefab, "OnBuckButton");
 		});
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonFloor", prefab => Button(prefab.AddComponent<TowerDungeonFloorLevelButton>().gameObject, "Floor", prefab, "OnPressBG"));
+	}
+
+	static void AddPrizeBox()
+	{
+		// the Esterella event area: its area map, and its gacha of the prize box
+		Host.AddPrefab("Prefabs/Area/Event/Esterella/EsterellaEventArea", prefab =>
+		{
+			EsterellaEventAreaManager area = prefab.AddComponent<EsterellaEventAreaManager>();
+			Button(area, "BackButton", "Back", "OnBackButton");
+			Button(area, "m_gachaButtonObj", "PrizeBox", "OnPressedGachaButton");
+			Set(area, "m_gachaButtonRenderer", Get<GameObject>(area, "m_gachaButtonObj").AddComponent<MeshRenderer>());
+			AddPart<PrizeBoxPointGenerator>(area, "m_pointGenerator");
+		});
+		// the area's point generator (ptPlaceAst): its button
+		Host.AddPrefab("uip_prize_generator", prefab =>
+		{
+			Button(Child(prefab, "ROOT"), "BUTTON", null, "OnPressedGenerateButton");
+			Child(prefab, "ROOT_EFFECT");
+			Child(prefab, "ROOT_FINISH");
+			Child(prefab, "ROOT_TRAIL");
+		});
+		Host.AddPrefab("Prefabs/System/Badge", prefab => prefab.AddComponent<Badge>());
+		// the prize box: its menu with the box's cards, the points and a draw's cost
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMain", prefab => prefab.AddComponent<PrizeBoxManager>());
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMenu", prefab =>
+		{
+			PrizeBoxMenu menu = prefab.AddComponent<PrizeBoxMenu>();
+			Renderer(menu, "titleRenderer");
+			Button(menu, "singleButton", "Draw", "OnSinglePrizeBoxButton");
+			Button(menu, "multiButton", "DrawMany", "OnMultiPrizeBoxButton");
+			Button(menu, "resetButton", "Reset", "OnResetButton");
+			Button(prefab, "Back", prefab, "OnBackButton");
+			Button(prefab, "Rules", prefab, "OnRuleButton");
+		});
+		// a draw's scene: the card drawn behind the box's door (its window and rarity are the gacha's, GachaEventUI)
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxEvent", prefab =>
+		{
+			PrizeBoxEvent draw = prefab.AddComponent<PrizeBoxEvent>();
+			Get<GameObject>(draw, "obj_chara_card").AddComponent<MeshRenderer>();
+			Get<GameObject>(draw, "obj_chara_shadow").AddComponent<MeshRenderer>();
+			Button(prefab, "Skip", prefab, "OnPressedButton");
+		});
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMenuListItem", prefab => Button(prefab.AddComponent<PrizeBoxMenuListItem>(), "detailButton", "Detail", "OnPressedDetailButton"));
+		Host.AddPrefab("Prefabs/System/Dialog/ImageDialog", prefab =>
+		{
+			ImageDialog dialog = prefab.AddComponent<ImageDialog>();
+			Renderer(dialog, "m_image");
+			Button(dialog, "m_okButton", "OK", "OnOKButtonPressed");
+		});
 	}
 
 	static void AddEventScenes()
