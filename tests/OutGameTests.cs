@@ -1,6 +1,8 @@
-// Tests of the out-game and card screens (wave 2): each screen changed to from the world map as its menu does, its
-// data asked of the server stand-in, and its job done through the program's own code.
+// Tests of the out-game screens (part 8): each job run from the program's start through the Player's taps against the
+// server stand-in's default data (with a test's own answers over it), its result read on its screen and in the
+// server's log.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -8,89 +10,333 @@ using Xunit;
 
 public class OutGameTests
 {
-	// What a screen's prefab holds, given by the test (the project has no prefabs; the engine stand-in's blank prefab
-	// holds nothing until the code asks): the script that the prefab starts, the children that the code finds in it.
-	static T Holds<T>(string prefab) where T : Component
-	{
-		return ((GameObject)Resources.Load(prefab)).AddComponent<T>();
-	}
-
-	static GameObject Child(string prefab, string name)
-	{
-		GameObject child = (GameObject)Resources.Load(prefab + "/" + name);
-		child.transform.parent = ((GameObject)Resources.Load(prefab)).transform;
-		return child;
-	}
-
 	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
 	{
 		GameHost game = new GameHost(answers);
-		Holds<PresentMenu>("Prefabs/Present/PresentMenu");
-		Holds<GachaMenu>("Prefabs/Gacha/GachaMenu");
-		Holds<EditCardManager>("Prefabs/EditCard/Common/EditCardManager");
-		Holds<EditCardTutorialManager>("Prefabs/EditCard/Common/EditCardManager");
-		Child("Prefabs/Card/CardBack", "gacha_haikei");
-		Child("Prefabs/Card/CardBack", "Main Camera").AddComponent<Camera>();
 		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 		return game;
 	}
 
-	// Presses a button of the bottom menu as the player does.
-	static void PressBottomMenu(string name)
+	static PresentList[] Presents()
 	{
-		BottomMenuManager menu = EL_Singleton<BottomMenuManager>.I;
-		menu.SendMessage("OnMenuPressed", menu.Button.First(b => b.name == name).GetComponent<EX2D_Button>());
+		return UnityEngine.Object.FindObjectsOfType<PresentList>();
 	}
 
-	static bool Shown(GameManager.SceneState scene)
-	{
-		return EL_Singleton<GameManager>.I.GetCurrentScene() == scene && EL_Singleton<GameManager>.I.CurrentState == GameManager.State.IDLE;
-	}
-
-	// The gacha screen, from the bottom menu: it asks the server for its gachas and lists each one.
+	// The present box, from the top menu's list: it lists the server's presents; receiving one sends its id and the box
+	// then lists what the server has left; receiving all, once confirmed, sends every id left.
 	[Fact]
-	public void GachaScreenListsTheServersGachas()
+	public void PresentBoxListsThePresentsAndReceivesThem()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			PressBottomMenu("Gacha");
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.GACHA_MAIN) && UnityEngine.Object.FindObjectsOfType<GachaList>().Length > 0, 20f));
-			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/list");
-			Assert.Equal(new[] { 1, 2 }, EL_Singleton<GameManager>.I.GetGachaDataList().Cast<GachaData>().Select(g => g.id));
-			Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<GachaList>().Length);
+			Assert.True(game.Tap("Menu"));
+			Assert.True(game.Tap("Present"));
+			Assert.True(game.RunUntil(() => Presents().Length == 2, 20f));
+			Assert.Equal(GameManager.SceneState.PRESENT_MAIN, EL_Singleton<GameManager>.I.GetCurrentScene());
+			Assert.Equal(new long[] { 11, 12 }, Presents().Select(p => p.GetPresentData().id).OrderBy(id => id));
+
+			game.Server.SetAnswer("/present/list", "{\"result\":1,\"total\":1,\"pagemax\":1,\"Present\":[{\"id\":11,\"type\":1,\"typeValue\":\"1000\"}]}");
+			Assert.True(game.Tap("Receive"));
+			Assert.True(game.RunUntil(() => Presents().Length == 1, 20f));
+			Assert.True(Sent(game, "/present/accept", "\"presentid\":\"12\""));
+
+			Assert.True(game.Tap("ReceiveAll"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.Tap("OK"));
+			Assert.True(Sent(game, "/present/accept", "\"presentid\":\"11\""));
 		}
 	}
 
-	// The present box, from the top menu: it lists the server's presents; receiving one sends its id, and the box then
-	// lists what the server has left.
+	// The player's taps and typing in turn, as the Player's --tap and --type ("=text": the text typed into the keyboard
+	// that the tap before opened).
+	static void Play(GameHost game, params string[] steps)
+	{
+		foreach (string step in steps)
+		{
+			if (step.StartsWith("=")) Player.Type(step.Substring(1));
+			else Player.Tap(step);
+		}
+		Assert.True(game.RunUntil(() => Player.StepsLeft == 0, 20f * steps.Length), Player.NextStep);
+	}
+
+	// The server has been asked for the path with that data (within a few seconds of game time).
+	static bool Sent(GameHost game, string path, string data)
+	{
+		return game.RunUntil(() => game.Server.Requests.Any(r => r.Path == path && r.Data.Contains(data)), 5f);
+	}
+
+	// The top bar shows the player's status as the server gave it; its menu list opens, and the options' cache clear,
+	// once confirmed, resets the game (SOFTWARE_RESET) back to the title.
 	[Fact]
-	public void PresentBoxListsThePresentsAndReceivesOne()
+	public void TopBarShowsTheStatusAndTheMenuResetsToTheTitle()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			EL_Singleton<GameManager>.I.ChangeScene(GameManager.SceneState.PRESENT_MAIN);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.PRESENT_MAIN) && UnityEngine.Object.FindObjectsOfType<PresentList>().Length == 2, 20f));
-			Assert.Equal(new long[] { 11, 12 }, UnityEngine.Object.FindObjectsOfType<PresentList>().Select(p => p.GetPresentData().id).OrderBy(id => id));
+			TopMenuManager top = EL_Singleton<TopMenuManager>.I;
+			Assert.Equal(new[] { "Player", "5,000", "5", "10" }, new[] { top.Name.Text, top.Money.text, top.Crystal.text, top.Level.text });
 
-			game.Server.SetAnswer("/present/list", "{\"result\":1,\"total\":1,\"pagemax\":1,\"Present\":[{\"id\":12,\"type\":2,\"typeValue\":\"5\"}]}");
-			PresentList first = UnityEngine.Object.FindObjectsOfType<PresentList>().First(p => p.GetPresentData().id == 11);
-			first.SendMessage("OnPressed", first.GetComponent<EX2D_Button>());
-			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<PresentList>().Length == 1, 20f));
-			Assert.Contains(game.Server.Requests, r => r.Path == "/present/accept" && r.Data.Contains("\"presentid\":\"11\""));
+			Play(game, "Menu", "Option", "CacheClear", "Yes", "OK");
+			bool reset = false;
+			Assert.True(game.RunUntil(() =>
+			{
+				GameManager.SceneState scene = EL_Singleton<GameManager>.I.GetCurrentScene();
+				reset |= scene == GameManager.SceneState.SOFTWARE_RESET;
+				return reset && scene == GameManager.SceneState.TITLE_MAIN;
+			}, 20f));
+			Assert.False(EL_Singleton<TopMenuManager>.IsValid());
 		}
 	}
 
-	// The deck screen (as the deck buttons change to it): the card editor asks the server for the player's cards and holds
-	// each one, the deck's cards among them.
+	// The parental PIN from the options: set (the PIN and its confirmation), checked to turn it off, then changed (the
+	// PIN, the new one and its confirmation), each sent to the server; the options show it on as the server says.
 	[Fact]
-	public void DeckScreenHoldsTheServersCards()
+	public void ParentalPinIsSetCheckedAndChanged()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			EL_Singleton<GameManager>.I.ChangeScene(GameManager.SceneState.CARD_DECK);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.CARD_DECK) && EL_Singleton<EditCardManager>.IsValid() && EL_Singleton<EditCardManager>.I.GetCardInfoList().Count > 0, 20f));
-			Assert.Contains(game.Server.Requests, r => r.Path == "/card/usercardlist");
-			Assert.Equal(new[] { 1, 2 }, EL_Singleton<EditCardManager>.I.GetCardInfoList().Select(c => c.cardID).OrderBy(id => id));
+			Play(game, "Menu", "Option", "AnshinON", "OK", "Password", "=1234", "Password2", "=1234", "OK", "OK");
+			Assert.True(Sent(game, "/parentalpassword/setpassword", "\"password\":\"1234\",\"confirmPassword\":\"1234\",\"newPassword\":\"\""));
+			Assert.True(EL_Singleton<PlayersStatus>.I.UserParentStatus);
+			Assert.False(EL_Singleton<GameManager>.I.configInstance.GetComponent<ConfigLoadSkipAdd>().AnshinON.GetComponent<EX2D_Button>().ButtonEnable);
+
+			Play(game, "AnshinOFF", "Password", "=1234", "OK", "OK");
+			Assert.True(Sent(game, "/parentalpassword/checkpassword", "\"password\":\"1234\""));
+			Assert.True(Sent(game, "/parentalpassword/setparentalpassflag", "\"parentPassFlag\":\"0\""));
+			Assert.False(EL_Singleton<PlayersStatus>.I.UserParentStatus);
+
+			Play(game, "AnshinON", "OK", "Password", "=1234", "NewPassword", "=5678", "Password2", "=5678", "OK", "OK");
+			Assert.True(Sent(game, "/parentalpassword/setpassword", "\"password\":\"1234\",\"confirmPassword\":\"5678\",\"newPassword\":\"5678\""));
+		}
+	}
+
+	// A PIN whose confirmation does not match is refused before anything is sent.
+	[Fact]
+	public void ParentalPinWhoseConfirmationDiffersIsRefused()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "AnshinON", "OK", "Password", "=1234", "Password2", "=4321", "OK");
+			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("SAFETY_ERROR_PASSWORD"));
+			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/parentalpassword/setpassword");
+			Assert.False(EL_Singleton<PlayersStatus>.I.UserParentStatus);
+		}
+	}
+
+	// Notices and help open the server's pages in the web view from the top menu's list; the world map's banner (the
+	// world's answer) asks first, and then opens its page.
+	[Fact]
+	public void NoticesHelpAndTheBannerOpenTheServersPages()
+	{
+		List<string> pages = new List<string>();
+		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) pages.Add(new Uri(text.Split(' ')[2]).AbsolutePath); };
+		using (GameHost game = StartAtWorld())
+		{
+			Host.Logged += logged;
+			try
+			{
+				Play(game, "Menu", "Notice", "Close", "Help", "Close", "Back", "BUTTON", "Yes", "Close");
+			}
+			finally { Host.Logged -= logged; }
+			Assert.Equal(new[] { "/news/show/", "/help/list", "/news/campaign" }, pages);
+		}
+	}
+
+	// The player's profile from the menu list shows the server's details; the friend screens list those followed (one
+	// cheered), find a player by level and follow him, and send a friend a message typed on her messages.
+	[Fact]
+	public void ProfileFriendsFollowAndMessages()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Profile");
+			Assert.True(game.RunUntil(() => EL_Singleton<ProfileManager>.IsValid(), 10f));
+			Assert.Equal(new[] { "Player", "Lv.10", "9 / 12" }, new[] { "m_nameText", "m_levelText", "m_battleRecordText" }.Select(f => Text(EL_Singleton<ProfileManager>.I, f)));
+
+			Play(game, "Close", "Friend", "Following", "Cheer");
+			Assert.Equal("Alice", UnityEngine.Object.FindObjectOfType<FriendList>().GetComponentsInChildren<SysFontText>().First().Text);
+			Assert.True(Sent(game, "/usergreeting/setgreeting", "\"friendIdList\":\"2001\""));
+
+			Play(game, "Back", "Search", "SearchByLevel", "Follow", "OK");
+			Assert.True(Sent(game, "/friend/setfollow", "\"friendId\":\"2002\""));
+			Assert.Equal(2, EL_Singleton<GameManager>.I.GetFriendTotalNumData().followNum);
+
+			Play(game, "Back", "Messages", "FriendProfile", "Message", "=Thanks for the cheer", "Send", "Yes", "OK");
+			Assert.True(Sent(game, "/Userboard/setusermessage", "\"friendId\":\"2001\",\"message\":\"Thanks+for+the+cheer\""));
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FriendMessageView>());
+		}
+	}
+
+	static string Text(Component script, string field)
+	{
+		return ((SysFontText)script.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(script)).Text;
+	}
+
+	// A serial code typed on the serial code screen (from the menu list) is sent with its campaign; the server's
+	// thanks are put up and the player's status read again.
+	[Fact]
+	public void SerialCodeIsTypedAndSent()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "SerialCode", "Code", "=ABCD1234EFGH", "Send", "OK");
+			Assert.True(Sent(game, "/serial/input", "\"id\":\"1\",\"code\":\"ABCD1234EFGH\""));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Last().Path == "/dataresponse", 10f));
+		}
+	}
+
+	// A code sent empty is the server's to refuse (no code: -5): the screen says so and reads nothing more.
+	[Fact]
+	public void SerialCodeSentEmptyIsRefused()
+	{
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/serial/input", "{\"result\":-5}")))
+		{
+			Play(game, "Menu", "SerialCode", "Send");
+			Assert.True(Sent(game, "/serial/input", "\"code\":\"\""));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Dialog>() != null, 10f));
+			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("SERIAL_CODE_ERROR_UNDER"));
+			Play(game, "OK");
+			Assert.False(game.RunUntil(() => game.Server.Requests.Last().Path != "/serial/input", 3f));
+		}
+	}
+
+	// The shop (the bottom menu's): crystals spent on the card box and on stamina, each as the server's user status says
+	// after it; a crystal bought is refused by the billing (unpaid): nothing is credited and the shop's list is back.
+	[Fact]
+	public void ShopSpendsCrystalsAndBuyingIsUnpaid()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			PlayersStatus player = EL_Singleton<PlayersStatus>.I;
+			Play(game, "Shop", "CardUp", "Yes", "OK");
+			Assert.True(Sent(game, "/item/use", "\"actionId\":\"2\""));
+			Assert.Equal(new[] { 105, 4 }, new[] { player.UserMaxCard, player.Crystal });
+
+			Play(game, "Recover", "Yes", "OK");
+			Assert.True(Sent(game, "/item/use", "\"actionId\":\"3\""));
+			Assert.Equal(30, player.Stamina);
+
+			int asked = game.Server.Requests.Count;
+			Play(game, "BuyCrystal", "image_button2");
+			Assert.True(Sent(game, "/item/checkpurchaselimit", "\"productId\":\"crystal6\""));
+			Assert.True(game.RunUntil(() => EL_Singleton<ShopManager>.I.GetComponentsInChildren<EX2D_Button>().All(b => b.ButtonEnable), 10f));
+			Assert.Equal(4, player.Crystal);
+			Assert.DoesNotContain(game.Server.Requests.Skip(asked), r => r.Path == "/dataresponse");
+		}
+	}
+
+	// The account from the options: its password changed (the one now, the new one twice) is sent to the server.
+	// On a new device (the server knows it not), the title's phone change takes the account over with its mail and
+	// password, and the start then logs in as that player.
+	[Fact]
+	public void AccountPasswordIsChangedAndTheAccountTakenOverOnANewDevice()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "Account", "Password", "Password", "=secret1", "NewPassword", "=secret22", "NewPassword2", "=secret22", "Send", "OK");
+			Assert.True(Sent(game, "/advanced/changepassword", "\"currentPassword\":\"secret1\",\"newPassword\":\"secret22\",\"newPasswordConfirm\":\"secret22\""));
+		}
+		using (GameHost game = new GameHost(server => server.SetAnswer("/register/checkregister", "{\"result\":-2}")))
+		{
+			Play(game, "PhoneChange", "Quiz", "Mail", "=player@example.com", "Password", "=secret22");
+			game.Server.SetAnswer("/register/checkregister", System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "register", "checkregister.json")));
+			Play(game, "Send", "OK");
+			Assert.True(Sent(game, "/register/authquiz", "\"email\":\"player@example.com\",\"password\":\"secret22\""));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+			Assert.Equal("player@example.com", EL_Singleton<PlayersStatus>.I.GetAdvancedUserAccount(false));
+		}
+	}
+
+	// A wrong password is refused (the server's -1): the input stays, and the start stays at the title.
+	[Fact]
+	public void AccountTakenOverWithAWrongPasswordIsRefused()
+	{
+		using (GameHost game = new GameHost(server => { server.SetAnswer("/register/checkregister", "{\"result\":-2}"); server.SetAnswer("/register/authquiz", "{\"result\":-1}"); }))
+		{
+			Play(game, "PhoneChange", "Quiz", "Mail", "=player@example.com", "Password", "=wrong12", "Send");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Dialog>() != null, 10f));
+			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("ADVANCED_LOGIN_ERROR"));
+			Play(game, "OK");
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<PhoneChangeInputQuiz>());
+			Assert.Equal(GameManager.SceneState.TITLE_MAIN, EL_Singleton<GameManager>.I.GetCurrentScene());
+		}
+	}
+
+	// A banned player (the server's user status 3) sees the notice at the title and does not reach the world map;
+	// closing it asks the server again.
+	[Fact]
+	public void BannedPlayerSeesTheNoticeAtTheTitle()
+	{
+		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "dataresponse@rt=8.json")).Replace("\"userId\": 1001,", "\"userId\": 1001, \"status\": 3,");
+		using (GameHost game = new GameHost(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		{
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<BAN>() != null, 30f));
+			Assert.False(game.RunUntil(Player.IsWorldShown, 5f));
+			Play(game, "Close");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/register/checkregister") == 2, 10f));
+		}
+	}
+
+	// A player whose age the server knows not (checkuserage: 1) is asked it before the messages: the year and month typed
+	// are sent.
+	[Fact]
+	public void AgeIsAskedWhenTheServerKnowsItNot()
+	{
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/user/checkuserage", "{\"result\":1}")))
+		{
+			Play(game, "Menu", "Friend", "Messages", "OK", "Year", "=1990", "Month", "=5", "OK", "OK");
+			Assert.True(Sent(game, "/user/setuserage", "\"y\":\"1990\",\"m\":\"5\""));
+		}
+	}
+
+	// New Game+ from the account: confirmed, it spends its crystals and goes back to the title, where the server's
+	// answer (a New Game+ register) starts the prologue.
+	[Fact]
+	public void NewGamePlusGoesBackToTheTitleAndThePrologue()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "Account", "NewGamePlus", "StartNewGamePlus", "Yes");
+			Assert.True(Sent(game, "/item/use", "\"actionId\":\"6\""));
+			game.Server.SetAnswer("/register/checkregister", "{\"result\":1,\"userId\":1001,\"resultu\":5}");
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.PROLOGUE, 30f));
+			Assert.True(EL_Singleton<PlayersStatus>.I.IsNewGamePlusStart);
+			Assert.True(game.RunUntil(() => EL_Singleton<PrologueManager>.IsValid(), 10f));
+		}
+	}
+
+	// The missions, from the world map's icon: the server's missions are listed, the one achieved is taken (its id
+	// sent), and the list is asked for again after the thanks.
+	[Fact]
+	public void MissionRewardIsTaken()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Mission");
+			Assert.True(Sent(game, "/mission/get-list", "\"resetNew\":\"1\""));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<MissionListItem>().Any(m => m.GetComponentsInChildren<SysFontText>().Any(t => t.Text == "Clear a quest")), 10f));
+			Play(game, "Receive", "OK");
+			Assert.True(Sent(game, "/mission/get-reward", "\"missionId\":\"101\""));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/mission/get-list") == 2, 10f));
+		}
+	}
+
+	// The daily login quiz: the world map asks the server whether one is held today and shows its button; the quiz,
+	// once its explanation is closed, sends the answer picked (the correct one here) and shows the result.
+	[Fact]
+	public void LoginQuizIsAnswered()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "LoginQuiz", "ButtonOK");
+			Assert.Equal("Which planet is known as the red planet?", Text(UnityEngine.Object.FindObjectOfType<LoginQuizController>(), "m_quizText"));
+			Play(game, UnityEngine.Object.FindObjectsOfType<LoginQuizAnswer>().Single(a => a.IsCorrect).name);
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/loginquiz/result" && r.Query == "correct=True&quizid=7&select=0"), 5f));
+
+			// the result's dialog slides in after the answers' marks: the player closes it once it is there
+			LoginQuizDialog dialog = UnityEngine.Object.FindObjectOfType<LoginQuizDialog>();
+			Assert.True(game.RunUntil(() => dialog.DialogType == LoginQuizDialog.Type.CORRECT && dialog.GetComponent<iTween>() == null, 10f));
+			Play(game, "ButtonOK");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoginQuizManager>() == null, 10f));
 		}
 	}
 }

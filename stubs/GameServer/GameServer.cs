@@ -5,11 +5,15 @@
 // are the files (or a test's overrides), with their result codes as they hold them.
 //
 // Data folder layout (for a request to /a/b?x=1):
+//   version.txt    the server's version, put into each answer that names none (the client checks it)
 //   a/b@x=1.json   the answer to that path and query
 //   a/b@x=1&y=2.json   the answer to that path and query when the request's data holds y=2 (the data's fields count as
 //                  the query's, after it: a/b@y=2.json when there is no query)
 //   a/b.json       the answer to that path
 //   a/b            a file named as the path itself is sent unchanged (images, the plain splash answer)
+//   accounts/T/a/b.json, accounts/T/a/b@x=1.json
+//                  the answer to the device whose guest token (form field `t`) is T, where it is not the others'
+//                  (a second player on the same server: its own user)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,7 +51,13 @@ namespace GameServer
 
 		// The client version used for a request that sends no `ver` field (until one has been seen).
 		public string ClientVersion = "1.0.0";
+		// The server's version (the data folder's version.txt), put into each answer that names none.
+		public string ServerVersion;
 		public TextWriter Log = Console.Out;
+		// Where the answers send the client for its raid and co-op rooms, as the real server names its node server: the
+		// WebSocket relay stand-in on this machine. The data writes "{relay.host}" and "{relay.port}" for it.
+		public string RelayHost = "127.0.0.1";
+		public int RelayPort = 8081;
 
 		private readonly List<Request> requests = new List<Request>();
 		private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
@@ -63,6 +73,8 @@ namespace GameServer
 			DataFolder = dataFolder ?? DefaultDataFolder;
 			Port = port;
 			keys.Add(Protocol.DEFAULT_KEY);
+			string versionFile = Path.Combine(DataFolder, "version.txt");
+			if (File.Exists(versionFile)) ServerVersion = File.ReadAllText(versionFile).Trim();
 			// Keys that the answers hand out (nHash) are the keys the client encrypts with afterwards.
 			if (Directory.Exists(DataFolder))
 			{
@@ -189,7 +201,9 @@ namespace GameServer
 				Send(response, request, raw, null);
 				return;
 			}
-			string json = FindJson(full, request.Path, request.Query, request.Data);
+			string account;
+			request.Form.TryGetValue("t", out account);
+			string json = FindJson(full, request.Path, request.Query, account, request.Data);
 			if (json == null)
 			{
 				request.Status = 404;
@@ -198,10 +212,11 @@ namespace GameServer
 				return;
 			}
 
+			json = json.Replace("{relay.host}", RelayHost).Replace("{relay.port}", RelayPort.ToString());
 			JsonNode node = JsonNode.Parse(json);
-			if (node is JsonObject obj && !obj.ContainsKey("Version"))
+			if (node is JsonObject obj && !obj.ContainsKey("Version") && ServerVersion != null)
 			{
-				obj["Version"] = version;
+				obj["Version"] = ServerVersion;
 			}
 			string text = node.ToJsonString(new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
 			byte[] encoded = Protocol.EncodeAnswer(Protocol.VersionNumber(version), key, text);
@@ -232,13 +247,19 @@ namespace GameServer
 			return file != null && File.Exists(file) ? File.ReadAllBytes(file) : null;
 		}
 
-		private string FindJson(string full, string path, string query, string data)
+		private string FindJson(string full, string path, string query, string account, string data)
 		{
 			lock (gate)
 			{
 				string json;
 				if (answers.TryGetValue(full, out json) || answers.TryGetValue(path, out json)) return json;
 			}
+			string own = account != null ? FindFile("accounts/" + account + path, query, data) : null;
+			return own ?? FindFile(path, query, data);
+		}
+
+		private string FindFile(string path, string query, string data)
+		{
 			string file = DataFile(path);
 			if (file == null) return null;
 			JsonObject fields = null;

@@ -1,16 +1,20 @@
 // Stands in for the host: what Unity's player does for this game around its scripts. It makes the first scene's
 // object (SplashScreen), tells the engine stand-in what the scene "Main" holds and what the prefabs hold (Prefabs/),
 // points the game's HOST and IMGHOST at the game-server stand-in (a setting: --host URL, else the stand-in is started
-// here on 127.0.0.1 with its default data), runs the player loop and takes the player's taps: on the way it taps the
-// title and closes the notice after the login bonus, then presses each --tap button in turn once it is on screen (and
-// types each --type text into the next keyboard that the game opens). It stops when the world map is shown (without
+// here on 127.0.0.1 with its default data, and with it the WebSocket relay stand-in that its answers name for raid and
+// co-op rooms, on --relay-port), runs the player loop and takes the player's taps: on the way it taps the title and
+// closes the notice after the login bonus, then presses each --tap button in turn once it is on screen, at a player's
+// pace (once read, a second apart, after the game's answer, after the text typed), and types each --type text into the
+// next keyboard that the game opens (the one that the tap before opened). It stops when the world map is shown (without
 // taps) or when its taps are done and the screen has settled, or after --seconds, and prints each scene change, each
 // API path that the game calls and each tap.
 //
-// Usage: Player [--host URL] [--data FOLDER] [--port N] [--seconds N] [--quiet] [--tap NAME] [--type TEXT] ...
+// Usage: Player [--host URL] [--data FOLDER] [--port N] [--relay-port N] [--account NAME] [--seconds N] [--quiet] [--tap NAME] [--type TEXT] ...
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -25,7 +29,7 @@ public static class Player
 	/// <summary>
 	/// Boots the game as Unity's player does: the scene table, the settings and the first scene's object.
 	/// </summary>
-	public static void Boot(string host, string persistentDataPath)
+	public static void Boot(string host, string persistentDataPath, string account = null)
 	{
 		Host.Reset();
 		Host.PersistentDataPath = Path.Combine(persistentDataPath, "persistent");
@@ -38,11 +42,20 @@ public static class Player
 		PrefabContent.Add();
 		s_Steps.Clear();
 		s_Typing = false;
+		s_TypedUntil = 0f;
+		s_TappedAt = -TapSeconds;
 		Host.BeforeUpdate -= PressSteps;
 		Host.BeforeUpdate += PressSteps;
+		s_Clock = null;
+		Host.BeforeUpdate -= KeepPace;
+		Host.BeforeUpdate += KeepPace;
+		s_RequestedFrame = -2;
+		Host.Requested -= Requested;
+		Host.Requested += Requested;
 
-		// a device that has registered before keeps its guest token
-		if (!PlayerPrefs.HasKey(AbstractNetworkAction.GUESTUSERTOKEN))
+		// a device that has registered before keeps its guest token; --account is another device's (a second player)
+		if (account != null) PlayerPrefs.SetString(AbstractNetworkAction.GUESTUSERTOKEN, account);
+		else if (!PlayerPrefs.HasKey(AbstractNetworkAction.GUESTUSERTOKEN))
 		{
 			PlayerPrefs.SetString(AbstractNetworkAction.GUESTUSERTOKEN, "player");
 		}
@@ -184,7 +197,7 @@ public static class Player
 			if (step.Key)
 			{
 				if (Host.TypedLeft == 0 && !s_Typing) { Host.Type(step.Value); s_Typing = true; }
-				else if (Host.TypedLeft == 0) { s_Steps.Dequeue(); s_Typing = false; Console.WriteLine("[type] " + step.Value); }
+				else if (Host.TypedLeft == 0) { s_Steps.Dequeue(); s_Typing = false; s_TypedUntil = Time.time + TypingSeconds * step.Value.Length; Console.WriteLine("[type] " + step.Value); }
 				return;
 			}
 			// a player reads the screen before tapping (the screen's buttons slide in, and its code takes no press before):
@@ -192,13 +205,18 @@ public static class Player
 			// (nothing is on screen while the master fader covers it)
 			EX2D_Button button = EL_Singleton<FaderManager>.IsValid() && EL_Singleton<FaderManager>.I.isFade(FaderManager.TYPE.MASTER) ? null : FindButton(step.Value);
 			if (button != s_Seen) { s_Seen = button; s_SeenAt = Time.time; }
-			if (button != null && Time.time - s_SeenAt >= ReadSeconds)
+			if (button != null && Time.time - s_SeenAt >= ReadSeconds && Time.time >= s_TypedUntil && Time.time >= s_TappedAt + TapSeconds && Time.frameCount >= s_RequestedFrame + 2)
 			{
 				s_Seen = null;
 				s_Steps.Dequeue();
+				s_TappedAt = Time.time;
+				// the text typed next goes to the keyboard that this press opens
+				if (s_Steps.Count > 0 && s_Steps.Peek().Key && !s_Typing) { Host.Type(s_Steps.Peek().Value); s_Typing = true; }
 				Press(button);
 				return;
 			}
+			// the player's own tap is on screen: the start's taps wait
+			if (button != null) return;
 		}
 		if (EL_Singleton<GameManager>.IsValid() && EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.TITLE_MAIN)
 		{
@@ -213,14 +231,35 @@ public static class Player
 	static float s_SeenAt;
 	const float ReadSeconds = 1f;
 
+	// The relay's packets come in real time: while one of the game's sockets (a raid or co-op room's) is live, a frame
+	// goes no faster than the clock, so that the other members' packets arrive within the seconds that the game waits.
+	static void KeepPace()
+	{
+		if (UnityEngine.Object.FindObjectOfType<QuizWebSocketBase>() == null) { s_Clock = null; return; }
+		if (s_Clock == null) { s_Clock = Stopwatch.StartNew(); s_ClockStart = Time.realtimeSinceStartup; }
+		double ahead = Time.realtimeSinceStartup - s_ClockStart - s_Clock.Elapsed.TotalSeconds;
+		if (ahead > 0) Thread.Sleep((int)(ahead * 1000));
+	}
+	static Stopwatch s_Clock;
+	static float s_ClockStart;
+	// the player waits for the game's answer: no tap before the frame after the one that took the server's reply
+	static int s_RequestedFrame;
+	static void Requested(string url) { s_RequestedFrame = Time.frameCount; }
+	// the player types a character in half a second: the next tap comes when the text is typed
+	const float TypingSeconds = 0.5f;
+	static float s_TypedUntil;
+	// the player's taps come a second apart at least (a dialog slides away in less, as the login quiz's explanation)
+	const float TapSeconds = 1f;
+	static float s_TappedAt;
+
 	// the title's start button and the notice's close button (Prefabs/Start.cs)
 	public const string TitleStart = "TitleMain(Clone)/Start";
 	public const string NoticeClose = "Notification(Clone)/Close";
 
 	public static int Main(string[] args)
 	{
-		string host = null, data = null;
-		int port = 8080;
+		string host = null, data = null, account = null;
+		int port = 8080, relayPort = 8081;
 		float seconds = 120f;
 		bool quiet = false;
 		List<KeyValuePair<bool, string>> steps = new List<KeyValuePair<bool, string>>();
@@ -229,6 +268,8 @@ public static class Player
 			if (args[i] == "--host") host = args[++i];
 			else if (args[i] == "--data") data = args[++i];
 			else if (args[i] == "--port") port = int.Parse(args[++i]);
+			else if (args[i] == "--relay-port") relayPort = int.Parse(args[++i]);
+			else if (args[i] == "--account") account = args[++i];
 			else if (args[i] == "--seconds") seconds = float.Parse(args[++i]);
 			else if (args[i] == "--quiet") quiet = true;
 			else if (args[i] == "--tap") steps.Add(new KeyValuePair<bool, string>(false, args[++i]));
@@ -236,9 +277,11 @@ public static class Player
 		}
 
 		GameServer.GameServer server = null;
+		RaidRelay.Relay relay = null;
 		if (host == null)
 		{
-			server = new GameServer.GameServer(data, port).Start();
+			relay = new RaidRelay.Relay(relayPort).Start();
+			server = new GameServer.GameServer(data, port) { RelayPort = relay.Port }.Start();
 			host = server.BaseUrl;
 		}
 
@@ -247,7 +290,8 @@ public static class Player
 		Host.LogToConsole = !quiet;
 		Host.SceneLoaded += name => { Console.WriteLine("[scene] " + name); lastChange = Time.time; };
 		Host.Requested += url => { Console.WriteLine("[api] " + new Uri(url).AbsolutePath); lastChange = Time.time; };
-		Boot(host, Path.Combine(Path.GetTempPath(), "player"));
+		// the device's storage: one for each port, so that players on one machine keep their own
+		Boot(host, Path.Combine(Path.GetTempPath(), "player", port.ToString()), account);
 		foreach (KeyValuePair<bool, string> step in steps) s_Steps.Enqueue(step);
 
 		GameManager.SceneState shown = GameManager.SceneState.NONE;
@@ -268,6 +312,7 @@ public static class Player
 		if (reached) Console.WriteLine(steps.Count == 0 ? "[player] the world map is shown" : "[player] taps done, scene " + shown);
 		else Console.WriteLine("[player] stopped after " + seconds + " s" + (NextStep != null ? ", waiting for " + NextStep : ""));
 		if (server != null) server.Stop();
+		if (relay != null) relay.Stop();
 		return reached ? 0 : 1;
 	}
 }

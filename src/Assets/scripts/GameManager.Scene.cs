@@ -223,6 +223,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 		case SceneState.AREA:
 		case SceneState.EVENT_QUEST_AREA:
+		case SceneState.QUEST_MAP:
 			if( nextAreaData != null ) {
 				currentAreaData = nextAreaData;
 			}
@@ -248,6 +249,14 @@ public partial class GameManager : EL_Singleton<GameManager>
 			} else {
 				requestPresentList( 1, () => { CurrentState = State.CHANGE_SCENE; } );
 			}
+			break;
+
+		case SceneState.FRIEND_MAIN:
+			// フォロー・フォロワー数(フレンドメニューが表示します)
+			NetworkRequestManager.GetInstance().requestFollowerFollowingNum( ( int result, FriendTotalNumData data ) => {
+				SetFriendTotalNumData( data );
+				OnChangeSceneRequestComplete( result );
+			} );
 			break;
 
 		case SceneState.GUILD_MAIN:
@@ -285,8 +294,9 @@ public partial class GameManager : EL_Singleton<GameManager>
 				PlayersStatus playersStatus = EL_Singleton<PlayersStatus>.GetInstance();
 				QuestManager questManager = EL_Singleton<QuestManager>.GetInstance();
 				onResultConnectionCompleteDelegate = ( int _result ) => { CurrentState = State.CHANGE_SCENE; };
-				NetworkRequestManager.GetInstance().requestBattleLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
+				m_resultRequest = () => NetworkRequestManager.GetInstance().requestBattleLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
 					playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, currentHelperUserId, questManager.treasureArrayList, DelegateQuestResult );
+				m_resultRequest();
 			}
 			break;
 
@@ -446,7 +456,8 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.TITLE_MAIN:			InvokeTitleMain();			break;
 		case SceneState.PROLOGUE:			InvokePrologue();			break;
 		case SceneState.WORLD:				InvokeWorld();				break;
-		case SceneState.AREA:				InvokeArea();				break;
+		case SceneState.AREA:
+		case SceneState.QUEST_MAP:			InvokeArea();				break;
 		case SceneState.EVENT_QUEST_AREA:	InvokeEventQuestArea();		break;
 		case SceneState.QUEST:
 			// バトルからはクエストへ戻るだけ(クエストは続く)
@@ -454,6 +465,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 			break;
 		case SceneState.BATTLE:				InvokeBattle( false );		break;
 		case SceneState.RESULT:				InvokeResult();				break;
+		case SceneState.RETRY_QUEST:		InvokeQuest( false );		break;
 		case SceneState.CARD_MAIN:			InvokeCardMain();			break;
 		case SceneState.CARD_DECK:			InvokeCardDeck();			break;
 		case SceneState.SHOP_MAIN:			InvokeShopMain();			break;

@@ -36,7 +36,7 @@ public static partial class PrefabContent
 			QuestScroll quests = Part<QuestScroll>(stage, "questScroll");
 			Part<ScrollBarCtrl>(quests, "m_scrollBarRoot");
 			DeckListManager decks = Part<DeckListManager>(stage, "m_deckListManager");
-			Child(decks.m_deckList, "BackButton").AddComponent<EX2D_Button>();
+			Button(decks.m_deckList, "BackButton", decks.gameObject, "onClickBackBtn");
 			Part<ScrollBarCtrl>(decks, "m_scrollBarRoot");
 		});
 		Host.AddPrefab("Prefabs/Stage/StageQuest", prefab =>
@@ -108,6 +108,8 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/SingleRaid/SingleRaidTotalQuizNum", prefab => prefab.AddComponent<SingleRaidTotalQuizNumText>());
 		Host.AddPrefab("Prefabs/Battle/Effect/DamageFont", prefab => prefab.AddComponent<DamageFont>());
 		Host.AddPrefab("Prefabs/Battle/Effect/DamageFontMiss", prefab => prefab.AddComponent<DamageFontMiss>());
+		Host.AddPrefab("Prefabs/Battle/Effect/GameOver", prefab => prefab.AddComponent<GameOverManager>());
+		Host.AddPrefab("Prefabs/Battle/Effect/enemy/EnemySkillName", prefab => prefab.AddComponent<EnemySkillEffect>());
 		Host.AddPrefab("Prefabs/Battle/Enemy", prefab => prefab.AddComponent<Enemy>());
 		Host.AddPrefab("Prefabs/Battle/Quiz/Answers4", prefab =>
 		{
@@ -121,18 +123,26 @@ public static partial class PrefabContent
 		{
 			Card card = prefab.AddComponent<Card>();
 			Child(card.CardCharaBig = Child(prefab, "CardCharaBig"), "mychara");
-			Button(card, "CardBody", "Card", "OnCardPressed");
+			Button(card, "CardBody", "CardBody", "OnCardPressed");
 			Part<Ball>(card, "ball");
 			Part<CardIconBase>(card, "m_CharaIcon");
 		});
 
-		// the result: the screen (a tap skips the counting), OK back to the area, retry
+		// the result: the screen (a tap skips the counting), OK back to the area, retry and its dialog
 		Host.AddPrefab("Prefabs/Result/ResultMain", prefab =>
 		{
 			ResultManager result = prefab.AddComponent<ResultManager>();
 			Button(result, "button_bg", "Screen", "OnBGPressed");
 			Button(result, "button_ok", "OK", "OnOKPressed", 0, Get<GameObject>(result, "button_root"));
 			Button(result, "button_retry", "Retry", "OnPressQuestChallengeAgain", 0, Get<GameObject>(result, "button_root"));
+		});
+		Host.AddPrefab("Prefabs/System/RetryDialog", prefab =>
+		{
+			RetryDialog retry = prefab.AddComponent<RetryDialog>();
+			GameObject window = Get<GameObject>(retry, "m_window");
+			Button(retry, "m_buttonOk", "OK", "OnPressedButtonOk", 0, window);
+			Button(retry, "m_buttonNo", "No", "OnPressedButtonNo", 0, window);
+			Button(retry, "m_buttonYes", "Yes", "OnPressedButtonYes", 0, window);
 		});
 	}
 

@@ -139,6 +139,7 @@ public class WorldMenu : MonoBehaviour {
 		SetupItemShopIcon();
 		SetupMissionIcon();
 		SetupBeginnerMissionIcon();
+		VerifyLoginQuiz();
 		RefreshLoginQuizButton();
 		SetupSwipe();
 		RefreshButtonEnable();
@@ -304,6 +305,8 @@ public class WorldMenu : MonoBehaviour {
 		missionIcon.UpdateAppealState();
 		missionIcon.SetAreaFlag( false );
 		missionIcon.SetOnPressed( OnPressedMissionIcon );
+		// its button takes taps only while the menu does
+		m_iconButtonList.Add( iconObject.GetComponentInChildren<EX2D_Button>() );
 	}
 
 	private void SetupBeginnerMissionIcon() {
@@ -375,6 +378,16 @@ public class WorldMenu : MonoBehaviour {
 		if( EL_Singleton<EX2D_SwipeController>.IsValid() ) {
 			EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable( m_isMenuEnable, gameObject );
 		}
+	}
+
+	// whether the server holds a login quiz today (the quiz manager verifies it without opening it): its button shows then
+	private void VerifyLoginQuiz() {
+		if( m_loginQuizButton == null || !EL_Singleton<PlayersStatus>.GetInstance().IsActiveLoginQuiz ) {
+			return;
+		}
+		GameObject quizObj = (GameObject)Instantiate( Resources.Load( LOGIN_QUIZ_PREFAB ) );
+		quizObj.transform.parent = transform;
+		quizObj.GetComponent<LoginQuizManager>().Setup( null, RefreshLoginQuizButton, true );
 	}
 
 	private void RefreshLoginQuizButton() {

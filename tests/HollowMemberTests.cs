@@ -1,0 +1,74 @@
+// Tests of members that gave a fixed answer where their callers expect a computed one (issue 13): the copy-action
+// skill's copy of the special skill fired before it, and the quest result's retry after a network error.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class HollowMemberTests
+{
+	// SpecialSkillTests' step (the fire card's Blast: 700 of fire on all enemies), the water card holding a copy-action
+	// skill, charged with the fire card after one correct answer.
+	static readonly string CopyStep = SpecialSkillTests.Step.Replace(
+		@"""name"": ""Water"", ""attr"": 1, ""level"": 1,",
+		@"""name"": ""Water"", ""attr"": 1, ""level"": 1, ""SpecialSkill"": {""id"": 502, ""name"": ""Copy"", ""type"": " + (int)SkillData.Type.CopyAction + @", ""timing"": 1, ""info"": ""Copy""},");
+
+	// The player taps the charged card (the deck's card of that number) and says yes; the skill runs and the battle is
+	// back at the genre select.
+	static void Fire(GameHost game, QuizManager quiz, Card card, int number)
+	{
+		Assert.True(game.Tap("Card" + number + "/CardBody"));
+		Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
+		QuestWay.PressDialog(game, null, "Yes");
+		Assert.True(game.RunUntil(() => card.state == Card.State.SpecialSkill, 5f));
+		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 20f));
+	}
+
+	// The fire card's Blast fired, the skill that the copy-action's checks read as the last one fired (DeckManager's
+	// SearchLastExecSpSkillData) is Blast, and the water card's copy-action fires Blast in its turn: 700 of fire on
+	// each enemy, 353 and 1060 as in SpecialSkillTests.
+	[Fact]
+	public void ACopyActionSkillCopiesTheSkillFiredBeforeIt()
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", CopyStep)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			Card fire = EL_Singleton<DeckManager>.I.GetCardList()[0];
+			Card copier = EL_Singleton<DeckManager>.I.GetCardList()[1];
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.True(copier.IsSSkillActive());
+			Assert.True(copier.IsCopyActionSkill());
+			Fire(game, quiz, fire, 1);
+			Assert.Same(fire.param.spSkillData, EL_Singleton<DeckManager>.I.SearchLastExecSpSkillData(null));
+			int[] before = SpecialSkillTests.EnemyHp();
+			Fire(game, quiz, copier, 2);
+			int[] after = SpecialSkillTests.EnemyHp();
+			Assert.Equal(new[] { 353, 1060 }, before.Zip(after, (b, a) => b - a));
+		}
+	}
+
+	// The battle log of a won quest fails once (the answer is not the protocol's: the client cannot decrypt it): the
+	// quest result's network error dialog, retry only, comes up; its retry sends the battle log again, which the
+	// server now answers, and the result screen shows the reply's money.
+	[Fact]
+	public void AFailedBattleLogRetriedFromTheDialogReachesTheResult()
+	{
+		using (GameHost game = new GameHost(s =>
+		{
+			s.SetAnswer("/quest/getstepdeck", QuestResultTests.Weak);
+			s.SetRawAnswer("/battlelog", System.Text.Encoding.UTF8.GetBytes("not the protocol"));
+		}))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestResultTests.AnswerUntilBothDie(game, quiz);
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/battlelog"), 30f));
+			game.Server.SetAnswer("/battlelog", System.IO.File.ReadAllText(System.IO.Path.Combine(game.Server.DataFolder, "battlelog.json")));
+			string error = EL_Singleton<DialogManager>.I.GetNetworkErrorMessage((int)DialogManager.NETWORK_ERROR_TYPE.QUEST_RESULT, NetworkRequestManager.NETWORKREQUESTSTATUS_DECRYPTIONERROR);
+			QuestWay.PressDialog(game, error, "OK");
+			GameManager gm = EL_Singleton<GameManager>.I;
+			Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.RESULT, 30f));
+			Assert.Equal(2, game.Server.Requests.Count(r => r.Path == "/battlelog"));
+			Assert.Equal(5300, EL_Singleton<PlayersStatus>.I.Money);
+		}
+	}
+}
