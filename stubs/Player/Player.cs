@@ -202,8 +202,7 @@ public static class Player
 			}
 			// a player reads the screen before tapping (the screen's buttons slide in, and its code takes no press before):
 			// the button is pressed once it has been on screen for ReadSeconds
-			// (nothing is on screen while the master fader covers it)
-			EX2D_Button button = EL_Singleton<FaderManager>.IsValid() && EL_Singleton<FaderManager>.I.isFade(FaderManager.TYPE.MASTER) ? null : FindButton(step.Value);
+			EX2D_Button button = FindButton(step.Value);
 			if (button != s_Seen) { s_Seen = button; s_SeenAt = Time.time; }
 			if (button != null && Time.time - s_SeenAt >= ReadSeconds && Time.time >= s_TypedUntil && Time.time >= s_TappedAt + TapSeconds && Time.frameCount >= s_RequestedFrame + 2)
 			{
