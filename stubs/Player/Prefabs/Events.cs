@@ -1,5 +1,8 @@
 // Stands in for the host: what the prefabs of the event screens (part 10) hold that the code reads (see Content.cs):
-// the world map's event icons (event areas, the event portal, the gold dungeon).
+// the world map's event icons (event areas, the event portal, the gold dungeon), the event portal, the gold dungeon's
+// map, the guild's menu, the area's event entrance and the event dungeons' window, the tower dungeon, the event area's
+// special stages and the vote, the score event's banner and its scenes (idol cats, the expansion scene, the gallery),
+// the Esterella event area and the prize box; with the named parts of the assets (epc_, epm_, uip_) that they take.
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -16,6 +19,7 @@ public static partial class PrefabContent
 			Get<GameObject>(area, "m_areaIcon").AddComponent<MeshRenderer>();
 		});
 
+		AddEventPortal();
 		AddGoldDungeon();
 		AddGuild();
 		AddEventDungeons();
@@ -23,7 +27,22 @@ public static partial class PrefabContent
 		AddVote();
 		AddEventScenes();
 		AddPrizeBox();
+	}
 
+	// a renderer that a script's field holds, on a child named as the field
+	static Renderer Renderer(Component script, string field)
+	{
+		return Part<MeshRenderer>(script, field);
+	}
+
+	// a part on a new child of that name
+	static T Part<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	static void AddEventPortal()
+	{
 		// the event portal: its events one at a time (the arrows), each event's start to its quest list
 		Host.AddPrefab("Prefabs/Event/Portal/EventPortalManager", prefab =>
 		{
@@ -61,33 +80,13 @@ public static partial class PrefabContent
 		});
 		// the portal's map (mapAstNm): its camera
 		Host.AddPrefab("epm_portal_map", prefab => Child(prefab, "CAMERA"));
-		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalQuestList", prefab => AddPart<TouchCollision>(prefab.AddComponent<EventPortalQuestList>(), "m_touchCollision"));
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalQuestList", prefab => Part<TouchCollision>(prefab.AddComponent<EventPortalQuestList>(), "m_touchCollision"));
 		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalLevelButton", prefab =>
 		{
 			EventPortalLevelButton level = prefab.AddComponent<EventPortalLevelButton>();
-			Set(level, "subMissionClearIconList", new[] { AddPart<exSprite>(prefab, "ClearIcon1"), AddPart<exSprite>(prefab, "ClearIcon2"), AddPart<exSprite>(prefab, "ClearIcon3") });
+			Set(level, "subMissionClearIconList", new[] { Part<exSprite>(prefab, "ClearIcon1"), Part<exSprite>(prefab, "ClearIcon2"), Part<exSprite>(prefab, "ClearIcon3") });
 			Button(prefab, "Level", prefab, "OnClick");
 		});
-	}
-
-	// a renderer that a script's field holds, on a child named as the field
-	static Renderer Renderer(Component script, string field)
-	{
-		return AddPart<MeshRenderer>(script, field);
-	}
-
-	// a part (a script or an engine part) that a script's field holds, on a child named as the field
-	static T AddPart<T>(Component script, string field) where T : Component
-	{
-		T part = AddPart<T>(script.gameObject, field);
-		Set(script, field, part);
-		return part;
-	}
-
-	// a part on a new child of that name
-	static T AddPart<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
 	}
 
 	static void AddGoldDungeon()
@@ -143,19 +142,19 @@ public static partial class PrefabContent
 			Button(quest, "ButtonYes", "Yes", "OnPressedYes");
 			Button(quest, "ButtonNo", "No", "OnPressedNo");
 			Button(quest, "ButtonBack", "Back", "OnBackButton");
-			DeckSelector deck = AddPart<DeckSelector>(quest, "Deck");
+			DeckSelector deck = Part<DeckSelector>(quest, "Deck");
 			Child(deck.gameObject, "DeckCollision");
-			AddPart<DeckHolder>(deck, "mainHolder");
-			AddPart<DeckHolder>(deck, "subHolder");
-			AddPart<ScrollBarCtrl>(AddPart<HelperListManager>(quest, "helperList"), "m_scrollBarRoot");
-			AddPart<TouchCollision>(quest, "helperTouchCollision");
-			AddPart<TouchCollision>(quest, "helperDetailTouchCollision");
-			DeckListManager decks = AddPart<DeckListManager>(quest, "m_deckListManager");
+			Part<DeckHolder>(deck, "mainHolder");
+			Part<DeckHolder>(deck, "subHolder");
+			Part<ScrollBarCtrl>(Part<HelperListManager>(quest, "helperList"), "m_scrollBarRoot");
+			Part<TouchCollision>(quest, "helperTouchCollision");
+			Part<TouchCollision>(quest, "helperDetailTouchCollision");
+			DeckListManager decks = Part<DeckListManager>(quest, "m_deckListManager");
 			Child(decks.m_deckList, "BackButton").AddComponent<EX2D_Button>();
-			AddPart<ScrollBarCtrl>(decks, "m_scrollBarRoot");
+			Part<ScrollBarCtrl>(decks, "m_scrollBarRoot");
 		});
 		Host.AddPrefab("Prefabs/Quest/QuestListCollision", prefab => prefab.AddComponent<TouchCollision>());
-		Host.AddPrefab("Prefabs/Quest/QuestList", prefab => AddPart<ScrollBarCtrl>(prefab.AddComponent<QuestListManager>(), "m_scrollBarRoot"));
+		Host.AddPrefab("Prefabs/Quest/QuestList", prefab => Part<ScrollBarCtrl>(prefab.AddComponent<QuestListManager>(), "m_scrollBarRoot"));
 		// a score event's banner on the event window: its points, the next class's, and its event's scenes
 		Host.AddPrefab("Prefabs/Guild/ScoreEventBanner", prefab =>
 		{
@@ -174,26 +173,26 @@ public static partial class PrefabContent
 			GuildEventQuestList item = prefab.AddComponent<GuildEventQuestList>();
 			Button(item, "obj_button_bg", "Item", "OnPressedBG");
 			Get<GameObject>(item, "m_Banner").AddComponent<MeshRenderer>();
-			Set(item, "subMissionClearIconList", new[] { AddPart<exSprite>(prefab, "ClearIcon1"), AddPart<exSprite>(prefab, "ClearIcon2"), AddPart<exSprite>(prefab, "ClearIcon3") });
+			Set(item, "subMissionClearIconList", new[] { Part<exSprite>(prefab, "ClearIcon1"), Part<exSprite>(prefab, "ClearIcon2"), Part<exSprite>(prefab, "ClearIcon3") });
 		});
 	}
 
 	static void AddTowerDungeon()
 	{
 		// the tower dungeon: the player's floor, its deck and challenge, the floors' list
-		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonManager", prefab => AddPart<TowerDungeonResourceManager>(prefab.AddComponent<TowerDungeonManager>(), "m_resourceManagerObject"));
+		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonManager", prefab => Part<TowerDungeonResourceManager>(prefab.AddComponent<TowerDungeonManager>(), "m_resourceManagerObject"));
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonUI", prefab =>
 		{
 			TowerDungeonUIController ui = prefab.AddComponent<TowerDungeonUIController>();
 			ui.obj_window = Child(prefab, "obj_window");
 			Button(ui, "m_backButton", "Back", "OnBackButton");
-			DeckSelector deck = AddPart<DeckSelector>(ui, "m_deckSelector");
+			DeckSelector deck = Part<DeckSelector>(ui, "m_deckSelector");
 			Child(deck.gameObject, "DeckCollision");
-			AddPart<DeckHolder>(deck, "mainHolder");
-			AddPart<DeckHolder>(deck, "subHolder");
-			DeckListManager decks = AddPart<DeckListManager>(ui, "m_deckListManager");
+			Part<DeckHolder>(deck, "mainHolder");
+			Part<DeckHolder>(deck, "subHolder");
+			DeckListManager decks = Part<DeckListManager>(ui, "m_deckListManager");
 			Child(decks.m_deckList, "BackButton").AddComponent<EX2D_Button>();
-			AddPart<ScrollBarCtrl>(decks, "m_scrollBarRoot");
+			Part<ScrollBarCtrl>(decks, "m_scrollBarRoot");
 			Button(prefab, "Yes", prefab, "OnPressedYes");
 			Button(prefab, "Floors", prefab, "OnTowerDungeonList");
 			Button(prefab, "Rules", prefab, "OnRulePage");
@@ -201,7 +200,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonQuestList", prefab =>
 		{
 			TowerDungeonQuestList list = prefab.AddComponent<TowerDungeonQuestList>();
-			AddPart<TouchCollision>(list, "m_touchCollision");
+			Part<TouchCollision>(list, "m_touchCollision");
 			Button(prefab, "Close", prefab, "OnBuckButton");
 		});
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonFloor", prefab => Button(prefab.AddComponent<TowerDungeonFloorLevelButton>().gameObject, "Floor", prefab, "OnPressBG"));
@@ -216,7 +215,7 @@ public static partial class PrefabContent
 			Button(area, "BackButton", "Back", "OnBackButton");
 			Button(area, "m_gachaButtonObj", "PrizeBox", "OnPressedGachaButton");
 			Set(area, "m_gachaButtonRenderer", Get<GameObject>(area, "m_gachaButtonObj").AddComponent<MeshRenderer>());
-			AddPart<PrizeBoxPointGenerator>(area, "m_pointGenerator");
+			Part<PrizeBoxPointGenerator>(area, "m_pointGenerator");
 		});
 		// the area's point generator (ptPlaceAst): its button
 		Host.AddPrefab("uip_prize_generator", prefab =>
@@ -226,7 +225,6 @@ public static partial class PrefabContent
 			Child(prefab, "ROOT_FINISH");
 			Child(prefab, "ROOT_TRAIL");
 		});
-		Host.AddPrefab("Prefabs/System/Badge", prefab => prefab.AddComponent<Badge>());
 		// the prize box: its menu with the box's cards, the points and a draw's cost
 		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMain", prefab => prefab.AddComponent<PrizeBoxManager>());
 		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMenu", prefab =>
@@ -335,7 +333,7 @@ public static partial class PrefabContent
 			}
 			Set(portal, "m_rankListL", RankingItems(prefab, "RankL"));
 			Set(portal, "m_rankListR", RankingItems(prefab, "RankR"));
-			AddPart<VoteEntryInfoSelector>(portal, "m_entryInfoSelector");
+			Part<VoteEntryInfoSelector>(portal, "m_entryInfoSelector");
 			Button(portal, "m_goVoteButton", "GoVote", "OnGotoVoteButton");
 			Button(prefab, "Back", prefab, "OnBackButton");
 			Button(prefab, "Rules", prefab, "OnPressedRule");
@@ -351,7 +349,7 @@ public static partial class PrefabContent
 			Button(prefab, "SecondRanking", prefab, "OnPressedMrTab");
 		});
 		Host.AddPrefab("Prefabs/Event/Vote/VoteCollisionList", prefab => prefab.AddComponent<TouchCollision>());
-		Host.AddPrefab("Prefabs/Event/Vote/VoteInfoListManager", prefab => AddPart<ScrollBarCtrl>(prefab.AddComponent<VoteInfoListManager>(), "m_scrollBarRoot"));
+		Host.AddPrefab("Prefabs/Event/Vote/VoteInfoListManager", prefab => Part<ScrollBarCtrl>(prefab.AddComponent<VoteInfoListManager>(), "m_scrollBarRoot"));
 		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryItem", prefab =>
 		{
 			VoteEntryItem item = prefab.AddComponent<VoteEntryItem>();
@@ -374,7 +372,7 @@ public static partial class PrefabContent
 		VoteRankingItem[] items = new VoteRankingItem[3];
 		for (int i = 0; i < items.Length; i++)
 		{
-			items[i] = AddPart<VoteRankingItem>(prefab, name + (i + 1));
+			items[i] = Part<VoteRankingItem>(prefab, name + (i + 1));
 			Get<GameObject>(items[i], "m_charIcon").AddComponent<MeshRenderer>();
 		}
 		return items;
