@@ -29,6 +29,18 @@ public static partial class PrefabContent
 		AddPrizeBox();
 	}
 
+	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
+	static void DeckChoice(Component script, string deckField, string decksField)
+	{
+		DeckSelector deck = Part<DeckSelector>(script, deckField);
+		Child(deck.gameObject, "DeckCollision");
+		Part<DeckHolder>(deck, "mainHolder");
+		Part<DeckHolder>(deck, "subHolder");
+		DeckListManager decks = Part<DeckListManager>(script, decksField);
+		Button(decks.m_deckList, "BackButton", decks.gameObject, "onClickBackBtn");
+		Part<ScrollBarCtrl>(decks, "m_scrollBarRoot");
+	}
+
 	// a renderer that a script's field holds, on a child named as the field
 	static Renderer Renderer(Component script, string field)
 	{
@@ -142,16 +154,10 @@ public static partial class PrefabContent
 			Button(quest, "ButtonYes", "Yes", "OnPressedYes");
 			Button(quest, "ButtonNo", "No", "OnPressedNo");
 			Button(quest, "ButtonBack", "Back", "OnBackButton");
-			DeckSelector deck = Part<DeckSelector>(quest, "Deck");
-			Child(deck.gameObject, "DeckCollision");
-			Part<DeckHolder>(deck, "mainHolder");
-			Part<DeckHolder>(deck, "subHolder");
+			DeckChoice(quest, "Deck", "m_deckListManager");
 			Part<ScrollBarCtrl>(Part<HelperListManager>(quest, "helperList"), "m_scrollBarRoot");
 			Part<TouchCollision>(quest, "helperTouchCollision");
 			Part<TouchCollision>(quest, "helperDetailTouchCollision");
-			DeckListManager decks = Part<DeckListManager>(quest, "m_deckListManager");
-			Child(decks.m_deckList, "BackButton").AddComponent<EX2D_Button>();
-			Part<ScrollBarCtrl>(decks, "m_scrollBarRoot");
 		});
 		Host.AddPrefab("Prefabs/Quest/QuestListCollision", prefab => prefab.AddComponent<TouchCollision>());
 		Host.AddPrefab("Prefabs/Quest/QuestList", prefab => Part<ScrollBarCtrl>(prefab.AddComponent<QuestListManager>(), "m_scrollBarRoot"));
@@ -186,13 +192,7 @@ public static partial class PrefabContent
 			TowerDungeonUIController ui = prefab.AddComponent<TowerDungeonUIController>();
 			ui.obj_window = Child(prefab, "obj_window");
 			Button(ui, "m_backButton", "Back", "OnBackButton");
-			DeckSelector deck = Part<DeckSelector>(ui, "m_deckSelector");
-			Child(deck.gameObject, "DeckCollision");
-			Part<DeckHolder>(deck, "mainHolder");
-			Part<DeckHolder>(deck, "subHolder");
-			DeckListManager decks = Part<DeckListManager>(ui, "m_deckListManager");
-			Child(decks.m_deckList, "BackButton").AddComponent<EX2D_Button>();
-			Part<ScrollBarCtrl>(decks, "m_scrollBarRoot");
+			DeckChoice(ui, "m_deckSelector", "m_deckListManager");
 			Button(prefab, "Yes", prefab, "OnPressedYes");
 			Button(prefab, "Floors", prefab, "OnTowerDungeonList");
 			Button(prefab, "Rules", prefab, "OnRulePage");
