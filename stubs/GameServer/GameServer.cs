@@ -7,6 +7,8 @@
 // Data folder layout (for a request to /a/b?x=1):
 //   version.txt    the server's version, put into each answer that names none (the client checks it)
 //   a/b@x=1.json   the answer to that path and query
+//   a/b@x=1&y=2.json   the answer to that path and query when the request's data holds y=2 (the data's fields count as
+//                  the query's, after it: a/b@y=2.json when there is no query)
 //   a/b.json       the answer to that path
 //   a/b            a file named as the path itself is sent unchanged (images, the plain splash answer)
 //   accounts/T/a/b.json, accounts/T/a/b@x=1.json
@@ -204,7 +206,7 @@ namespace GameServer
 				Send(response, request, raw, null);
 				return;
 			}
-			string json = FindJson(full, request.Path, request.Query, account);
+			string json = FindJson(full, request.Path, request.Query, account, request.Data);
 			if (json == null)
 			{
 				request.Status = 404;
@@ -248,21 +250,28 @@ namespace GameServer
 			return file != null && File.Exists(file) ? File.ReadAllBytes(file) : null;
 		}
 
-		private string FindJson(string full, string path, string query, string account)
+		private string FindJson(string full, string path, string query, string account, string data)
 		{
 			lock (gate)
 			{
 				string json;
 				if (answers.TryGetValue(full, out json) || answers.TryGetValue(path, out json)) return json;
 			}
-			string own = account != null ? FindFile("accounts/" + account + path, query) : null;
-			return own ?? FindFile(path, query);
+			string own = account != null ? FindFile("accounts/" + account + path, query, data) : null;
+			return own ?? FindFile(path, query, data);
 		}
 
-		private string FindFile(string path, string query)
+		private string FindFile(string path, string query, string data)
 		{
 			string file = DataFile(path);
 			if (file == null) return null;
+			JsonObject fields = null;
+			try { fields = data != null ? JsonNode.Parse(data) as JsonObject : null; } catch (JsonException) { }
+			foreach (var field in fields ?? new JsonObject())
+			{
+				string keyed = file + "@" + (query.Length > 0 ? query + "&" : "") + field.Key + "=" + field.Value + ".json";
+				if (field.Value is JsonValue && File.Exists(keyed)) return File.ReadAllText(keyed);
+			}
 			if (query.Length > 0 && File.Exists(file + "@" + query + ".json")) return File.ReadAllText(file + "@" + query + ".json");
 			return File.Exists(file + ".json") ? File.ReadAllText(file + ".json") : null;
 		}
