@@ -335,6 +335,29 @@ public class OutGameTests
 		}
 	}
 
+	// The memoirs, from the area map's icon (the user status opens them): the server's talks are listed; the one tapped is
+	// asked for and played again as a talk story, the server's lines one a tap; its end brings the list back.
+	[Fact]
+	public void MemoirIsPlayedAgainAsATalkStory()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Area", "Memoirs", "Memoir");
+			Assert.True(Sent(game, "/talk/getscript", "\"type\":\"1\",\"id\":\"1\""));
+			Assert.True(game.RunUntil(() => Said() == "Long ago...", 10f));
+			Play(game, "Talk");
+			Assert.True(game.RunUntil(() => Said() == "We set out.", 10f));
+			Play(game, "Talk");
+			Assert.True(game.RunUntil(() => !EL_Singleton<TalkStoryManager>.IsValid() && Player.FindButton("Memoir") != null, 10f));
+		}
+	}
+
+	// The line that the talk story shows now.
+	static string Said()
+	{
+		return EL_Singleton<TalkStoryManager>.IsValid() && EL_Singleton<TalkStoryManager>.I.CurrentWindowComponent != null ? EL_Singleton<TalkStoryManager>.I.CurrentWindowComponent.GetText().Text : null;
+	}
+
 	// The missions, from the world map's icon: the server's missions are listed, the one achieved is taken (its id
 	// sent), and the list is asked for again after the thanks.
 	[Fact]

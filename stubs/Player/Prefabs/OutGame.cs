@@ -112,9 +112,6 @@ public static partial class PrefabContent
 		// the count of what is new (presents, messages) on a button
 		Host.AddPrefab("Prefabs/System/Badge", prefab => prefab.AddComponent<Badge>());
 
-		// a card's icon (a friend's leader, a present's card)
-		Host.AddPrefab("Prefabs/Card/Common/CardIcon", prefab => prefab.AddComponent<CardIconBase>());
-
 		// a profile, the player's own (from the menu list) or a friend's (from the friend screens)
 		foreach (string path in new[] { "Prefabs/System/ProfileSelf", "Prefabs/System/Profile" })
 		{
@@ -329,6 +326,21 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/Tutorial/ChooseFirstCard", prefab => prefab.AddComponent<ChooseFirstCard>());
 		Host.AddPrefab("Prefabs/Tutorial/ChooseFirstCardList", prefab => Button(prefab.AddComponent<ChooseFirstCardList>().gameObject, "Card", prefab, "OnPressedBG"));
+
+		// the memoirs, from the area map's icon: the list of the talks seen (a line each, in the quest list), each played
+		// again as a talk story
+		Host.AddPrefab("Prefabs/Area/AreaMemoirs", prefab => Button(prefab.AddComponent<AreaMemoirs>().gameObject, "Memoirs", prefab, "OnGuildPressed"));
+		Host.AddPrefab("Prefabs/Memoirs/MemoirsQuest", prefab =>
+		{
+			MemoirsQuest memoirs = prefab.AddComponent<MemoirsQuest>();
+			Button(memoirs, "ButtonYes", "Yes", "OnPressedYes");
+			Button(memoirs, "ButtonNo", "No", "OnPressedNo");
+			Button(memoirs, "ButtonBack", "Back", "OnBackButton");
+			Part<DeckSelector>(memoirs, "Deck");
+			Part<HelperListManager>(memoirs, "helperList");
+			Part<TouchCollision>(memoirs, "helperTouchCollision");
+		});
+		Host.AddPrefab("Prefabs/Memoirs/MemoreisScriptList", prefab => Button(prefab.AddComponent<MemoreisScriptList>(), "m_obj_button_bg", "Memoir", "OnPressedBG"));
 
 		// a talk story: its manager, the three places of its characters, the window that each line copies, the launcher's
 		// skip and auto buttons, and the screen that the player taps to go on; the whole slides in and out (its manager
