@@ -333,8 +333,8 @@ public static class Player
 		Host.LogToConsole = !quiet;
 		Host.SceneLoaded += name => { Console.WriteLine("[scene] " + name); lastChange = Time.time; };
 		Host.Requested += url => { Console.WriteLine("[api] " + new Uri(url).AbsolutePath); lastChange = Time.time; };
-		// the device's storage: one for each port, so that players on one machine keep their own
-		Boot(host, Path.Combine(Path.GetTempPath(), "player", port.ToString()), account);
+		// the device's storage: one for each port and account, so that players on one machine keep their own
+		Boot(host, Path.Combine(Path.GetTempPath(), "player", account == null ? port.ToString() : port + "-" + account), account);
 		foreach (KeyValuePair<bool, string> step in steps) s_Steps.Enqueue(step);
 
 		GameManager.SceneState shown = GameManager.SceneState.NONE;
