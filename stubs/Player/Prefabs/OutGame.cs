@@ -1,5 +1,8 @@
 // Stands in for the host: what the prefabs of the out-game screens (part 8) hold that the code reads (see Content.cs):
-// the login bonus's board, the top menu's list, the present box.
+// the login bonus's board, the top menu's list, the options, the parental PIN, the serial codes, the profile and the
+// friend screens, the shop, the account (its password, its secret question, the phone change), the banned player's
+// notice, the age, New Game+, the prologue (its story, the name, the terms, the first card), the talk story, the
+// memoirs, the missions (the beginner missions, the travel journal), the login quiz, the present box.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
