@@ -1,6 +1,7 @@
 // Buffs in the quest battle (issue 14 item 1): given by a card's special skill, acting on the damage of the next
-// attack, ticking down at the turn's end and ending.
+// attack, ticking down at the turn's end and ending; a field buff given by an enemy's skill, acting on the cards' HP.
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -53,6 +54,36 @@ public class BuffTests
 			d = (int)(d * r) + 500;
 			Assert.Equal(d, before[struck] - (int)enemies[struck].param.currentHp);
 			Assert.All(cards, c => Assert.Null(c.GetBuff(Card.BuffType.AttackBoost)));
+		}
+	}
+
+	// A field attack (enemy skill 32, fixed values: paramType 2) from the only enemy (dark, x1 on each card) after the
+	// first (wrong) answer: each card takes 40 / 2 = 20 at once, and the field holds a buff of 30 for two turns, which
+	// strikes each card for 30 / 2 = 15 at each turn's end and ticks down then; after the second turn it is gone.
+	[Fact]
+	public void AnEnemysFieldAttackStrikesEachCardAtEachTurnsEndForItsTurnsThenEnds()
+	{
+		string step = Regex.Replace(BattleRuleTests.Step, @"(?s)\[\[.*\]\]", @"[[{""id"": 1, ""cardId"": 9001, ""name"": ""Golem"", ""attr"": 3, ""level"": 1, ""hp"": 5000, ""attack"": 10, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
+        ""enemySkills"": [{""id"": 532, ""name"": ""Field"", ""type"": 32, ""target"": 0, ""targetNum"": 4, ""paramType"": 2, ""param1"": 40, ""param2"": 30, ""param3"": 2}],
+        ""enemyAI"": {""Gambits"": [{""Target"": 0, ""Condition"": 0, ""Action"": 3, ""SkillNo"": 0}]}}]]");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, false);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.ProcessBuffs, 30f));
+			Card[] cards = EL_Singleton<DeckManager>.I.GetCardList().ToArray();
+			Assert.All(cards, c => Assert.Equal(280, c.GetHP()));
+			FieldBuff buff = EL_Singleton<FieldBuffManager>.I.GetFieldBuff(FieldBuff.BuffType.FLDAttackOnDeck);
+			Assert.Equal(new[] { 30, 2 }, new[] { buff.value1, buff.turn });
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.All(cards, c => Assert.Equal(265, c.GetHP()));
+			Assert.Equal(1, buff.turn);
+
+			QuestWay.PickAPanel(game, quiz);
+			QuestWay.Answer(game, false);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.All(cards, c => Assert.Equal(250, c.GetHP()));
+			Assert.False(EL_Singleton<FieldBuffManager>.I.IsExistsFieldBuff(FieldBuff.BuffType.FLDAttackOnDeck));
 		}
 	}
 }

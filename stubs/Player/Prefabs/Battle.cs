@@ -82,6 +82,7 @@ public static partial class PrefabContent
 			prefab.AddComponent<EnemyPassiveManager>();
 			prefab.AddComponent<BattleBundleManager>();
 			prefab.AddComponent<FieldBuffManager>();
+			prefab.AddComponent<BattleSkillManager>();
 		});
 		Host.AddPrefab("Prefabs/Battle/BattleUI", prefab =>
 		{
