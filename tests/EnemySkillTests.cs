@@ -106,4 +106,27 @@ public class EnemySkillTests
 			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(new[] { 20, 280 }, new[] { c.GetBuff(Card.BuffType.Poison).value, c.GetHP() }));
 		}
 	}
+
+	// An AI that picks its skill by its gambits' conditions (issue 14 item 2): the first gambit (a card under 25% HP:
+	// skill 1, a poison of 90) finds no card and is passed over; the second (the water cards: skill 0, a poison of 20,
+	// on the cards that the AI picked) holds for the Water card alone; the plain attack after it is not reached. So
+	// after the first (wrong) answer only the Water card is poisoned, and loses 20 at the turn's end.
+	[Fact]
+	public void AnEnemysAiPicksTheSkillWhoseConditionHoldsOnTheCardsItPicks()
+	{
+		string step = Step(@"{""id"": 1, ""cardId"": 9001, ""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000, ""attack"": 200, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
+        ""enemySkills"": [{""id"": 501, ""name"": ""Venom"", ""type"": 10, ""target"": 0, ""targetNum"": 4, ""paramType"": 2, ""param1"": 20},
+          {""id"": 502, ""name"": ""Toxin"", ""type"": 10, ""target"": 0, ""targetNum"": 4, ""paramType"": 2, ""param1"": 90}],
+        ""enemyAI"": {""Gambits"": [{""Target"": 1, ""Condition"": 4, ""Action"": 5, ""SkillNo"": 1},
+          {""Target"": 1, ""Condition"": 8, ""Action"": 5, ""SkillNo"": 0},
+          {""Target"": 1, ""Condition"": 0, ""Action"": 2}]}}");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = AnswerWrongAndRunPast(game, QuizManager.State.Defense);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
+			Card[] cards = EL_Singleton<DeckManager>.I.GetCardList().ToArray();
+			Assert.Equal(new[] { 300, 280, 300, 300 }, cards.Select(c => c.GetHP()));
+			Assert.Equal(new[] { 0, 20, 0, 0 }, cards.Select(c => c.GetBuff(Card.BuffType.Poison) == null ? 0 : c.GetBuff(Card.BuffType.Poison).value));
+		}
+	}
 }
