@@ -92,6 +92,7 @@ public static class Player
 		manager.UICamera = uiCamera.AddComponent<Camera>();
 		manager.FieldCamera = fieldCamera.AddComponent<Camera>();
 		manager.BattleCamera = battleCamera.AddComponent<Camera>();
+		manager.UICameraDialog = dialogCamera.GetComponent<Camera>();
 
 		gui.AddComponent<EX2D_GUIController>().GUICamera = manager.UICamera;
 		gui.AddComponent<EX2D_SwipeController>();
