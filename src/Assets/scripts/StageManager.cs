@@ -1504,6 +1504,14 @@ public class StageManager : EL_Singleton<StageManager>
 
         current_quest_data.ConvertSupporterListFromQuestStepData(gm.GetCurrentQuestStepData());
 
+        // the supporters' battle actions load their bundles now; the battle takes them (GameManager.InvokeBattle)
+        SupporterResourceManager supporterResource = EL_Singleton<SupporterResourceManager>.GetInstance();
+        supporterResource.PrepareDownloadBundle();
+        if (current_quest_data.supporterList != null) {
+            current_quest_data.supporterList.ForEach(supporterResource.AddSupporter);
+        }
+        supporterResource.DownloadBundle(null);
+
         // ディフェンス・協力プレイ時はヘルパーを設定しない
         if (GameManager.I.IsDefender() || GameManager.I.IsCoop2P()) {
             gm.currentHelper = null;

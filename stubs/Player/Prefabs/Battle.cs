@@ -71,6 +71,7 @@ public static partial class PrefabContent
 			Child(prefab, "Bg");
 			Child(prefab, "BottomBar");
 		});
+		Host.AddPrefab("Prefabs/Quest/QuestEventObserver", prefab => prefab.AddComponent<QuestEventObserver>());
 
 		// the battle: its managers on the field, the quiz under the battle UI with its four genre panels, a quiz's four
 		// answers, a card
@@ -112,6 +113,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/Effect/GameOver", prefab => prefab.AddComponent<GameOverManager>());
 		Host.AddPrefab("Prefabs/Battle/Effect/enemy/EnemySkillName", prefab => prefab.AddComponent<EnemySkillEffect>());
 		Host.AddPrefab("Prefabs/Battle/Enemy", prefab => prefab.AddComponent<Enemy>());
+		Host.AddPrefab("Prefabs/Battle/Supporter", prefab => prefab.AddComponent<Supporter>());
 		Host.AddPrefab("Prefabs/Battle/Quiz/Answers4", prefab =>
 		{
 			Quiz.Answers4 answers = prefab.AddComponent<Quiz.Answers4>();

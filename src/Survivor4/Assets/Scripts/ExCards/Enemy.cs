@@ -191,6 +191,8 @@ public partial class Enemy : Character {
 		}
 
 		SetState(State.Dead);
+		// the quest's events and the cards' kill-triggered awake skills hear of the kill
+		EL_Singleton<QuestManager>.GetInstance().NotifyObserver(new EventData(EventData.Pattern.KillEnemy, this));
 
 		DestroyBuffs();
 		if (ai != null) {

@@ -1,0 +1,46 @@
+// A card's awake skill and the quest's supporter in the quest battle (issue 14 item 3): each fired when its condition
+// holds, with its effect on the battle.
+using System.Linq;
+using Xunit;
+
+public class AwakeSkillAndSupporterTests
+{
+	// The fire card's awake skill (awake level 1): after each kill (ratioValue 1), the party's HP goes down by a fixed 40
+	// (ratioType 2, target 1: the party). The first enemy has 10 HP: the first correct answer kills it, and each card
+	// is at 300 - 40 when the next turn's genres are dealt.
+	[Fact]
+	public void AKillTriggeredAwakeSkillFiresAfterTheKill()
+	{
+		string step = BattleRuleTests.Step.Replace(@"""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000,", @"""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 10,")
+			.Replace(@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,", @"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""awakeSkillLevel"": 1,
+      ""AwakeSkills"": [{""id"": 801, ""type"": " + (int)SkillData.AwakeType.KillEnemyHPReduce + @", ""target"": 1, ""ratioType"": 2, ""ratioValue"": 1, ""ratioValue2"": 40}],");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.True(EL_Singleton<EnemyManager>.I.GetAllEnemy()[0].IsDead());
+			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(260, c.GetHP()));
+		}
+	}
+
+	// A supporter of the quest's step (evInfo): it comes on a genre panel (ratio 100, any quiz type), and the correct
+	// answer on that panel calls it: its attack boost (fire and water, +500 for two turns) is on the fire, water and
+	// second fire cards, not on the wind card, and has a turn left when the next turn's genres are dealt.
+	[Fact]
+	public void ASupporterOnThePanelAnsweredBoostsTheCardsOfItsColours()
+	{
+		string step = BattleRuleTests.Step.Replace(@"""stid"": 1,", @"""stid"": 1, ""evInfo"": {""supporters"": [{""id"": 7, ""supType"": 1,
+      ""battleAction"": {""assetName"": ""supporter7"", ""condition"": {""ratio"": 100, ""quizType"": ""-1""},
+      ""skillData"": {""id"": 900, ""type"": " + (int)SkillData.Type.AttackBoost + @", ""attrFire"": 1, ""attrWater"": 1, ""ratioType"": 2, ""ratioValue"": 500, ""ratioValue3"": 2}}}]},");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			Assert.Equal(7, quiz.currentQuiz.supporterId);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(new[] { "500/1", "500/1", "-", "500/1" }, EL_Singleton<DeckManager>.I.GetCardList().Select(c =>
+				c.GetBuff(Card.BuffType.AttackBoost) == null ? "-" : c.GetBuff(Card.BuffType.AttackBoost).value + "/" + c.GetBuff(Card.BuffType.AttackBoost).turn));
+		}
+	}
+}
