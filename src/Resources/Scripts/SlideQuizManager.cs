@@ -129,7 +129,7 @@ public class SlideQuizManager : TresureQuizBase
 				if (winQuest.CheckRetired()) {
 					state = 9;
 					EL_Singleton<QuestManager>.GetInstance().DestroyTreasureBox();
-					EL_Singleton<GameManager>.GetInstance().ChangeScene(!EL_Singleton<GameManager>.GetInstance().IsTournament() ? GameManager.SceneState.Gotcharm : GameManager.SceneState.TournamentQuizFailed);
+					EL_Singleton<GameManager>.GetInstance().ChangeScene(!EL_Singleton<GameManager>.GetInstance().IsTournament() ? GameManager.SceneState.QUEST_MAP : GameManager.SceneState.TournamentQuizFailed);
 				} else if (winQuest.CheckCancelRetired()) {
 					state = state_bk;
 					Destroy(m_QuestMenu);

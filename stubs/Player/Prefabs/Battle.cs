@@ -72,6 +72,26 @@ public static partial class PrefabContent
 			Child(prefab, "BottomBar");
 		});
 		Host.AddPrefab("Prefabs/Quest/QuestEventObserver", prefab => prefab.AddComponent<QuestEventObserver>());
+		// the quest's drops (a treasure box's item counts into them)
+		Host.AddPrefab("Prefabs/Quest/DropItemMain", prefab => prefab.AddComponent<DropManager>());
+		Host.AddPrefab("Models/Quest/TreasureItemWithEventItem", prefab => prefab.AddComponent<TreasureItem>());
+		// a treasure box's yes/no quiz: its answers (the quiz reads their names) and its menu
+		Host.AddPrefab("Prefabs/Quest/YesNoQuiz", prefab =>
+		{
+			prefab.AddComponent<YesNoQuizManager>();
+			Button(prefab, "ButtonMaru", prefab, "OnPressedAnswer");
+			Button(prefab, "ButtonBatu", prefab, "OnPressedAnswer");
+			Button(prefab, "Menu", prefab, "OnMenuPressed");
+		});
+		// the quest's menu: its dialog's retire, back and retry
+		Host.AddPrefab("Prefabs/System/QuestMenu", prefab => prefab.AddComponent<QuestMenu>());
+		Host.AddPrefab("Prefabs/System/QuestDialog", prefab =>
+		{
+			QuestDialog dialog = prefab.AddComponent<QuestDialog>();
+			Button(dialog, "ButtonRetire", "Retire", "OnRetireButtonPressed");
+			Button(dialog, "ButtonBack", "Back", "OnBackButtonPressed");
+			Button(dialog, "ButtonRetry", "Retry", "OnRetryButtonPressed");
+		});
 
 		// the battle: its managers on the field, the quiz under the battle UI with its four genre panels, a quiz's four
 		// answers, a card
@@ -139,6 +159,7 @@ public static partial class PrefabContent
 			Button(result, "button_ok", "OK", "OnOKPressed", 0, Get<GameObject>(result, "button_root"));
 			Button(result, "button_retry", "Retry", "OnPressQuestChallengeAgain", 0, Get<GameObject>(result, "button_root"));
 		});
+		Host.AddPrefab("Prefabs/Result/RewardCard", prefab => prefab.AddComponent<RewardCard>());
 		Host.AddPrefab("Prefabs/System/RetryDialog", prefab =>
 		{
 			RetryDialog retry = prefab.AddComponent<RetryDialog>();

@@ -156,7 +156,7 @@ public class ChangeCharaQuizManager : TresureQuizBase {
 				EL_Singleton<QuestManager>.GetInstance().DestroyTreasureBox();
 
 				// ゲームシーンへ
-				EL_Singleton<GameManager>.GetInstance().ChangeScene( EL_Singleton<GameManager>.GetInstance().IsTournament() ? GameManager.SceneState.TournamentQuestMap : GameManager.SceneState.QuestMap);
+				EL_Singleton<GameManager>.GetInstance().ChangeScene( EL_Singleton<GameManager>.GetInstance().IsTournament() ? GameManager.SceneState.TournamentQuestMap : GameManager.SceneState.QUEST_MAP);
 			} else if(questMenu != null && questMenu.CheckCancelRetired()) {
 				state = state_bk;
 				Destroy(m_QuestMenu);

@@ -280,7 +280,7 @@ public class YesNoQuizManager : TresureQuizBase
                     if (EL_Singleton<GameManager>.GetInstance().IsTournament()){
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.BattleLoad);
 					} else {
-                        EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.TreasureQuest);
+                        EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.QUEST_MAP);
 					}
                 }
                 else if (questMenu != null && questMenu.CheckCancelRetired())

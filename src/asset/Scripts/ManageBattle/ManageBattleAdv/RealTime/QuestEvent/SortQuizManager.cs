@@ -197,7 +197,7 @@ public class SortQuizManager : TresureQuizBase
 				this.state = 9;
 				QuestManager instance = EL_Singleton<QuestManager>.GetInstance();
 				instance.DestroyTreasureBox();
-				EL_Singleton<GameManager>.GetInstance().ChangeScene((!EL_Singleton<GameManager>.GetInstance().IsTournament()) ? GameManager.SceneState.FIELD : GameManager.SceneState.TORNAMENT_CHOOSE_ENE_PANEL);
+				EL_Singleton<GameManager>.GetInstance().ChangeScene((!EL_Singleton<GameManager>.GetInstance().IsTournament()) ? GameManager.SceneState.QUEST_MAP : GameManager.SceneState.TORNAMENT_CHOOSE_ENE_PANEL);
 			}
 			else if (questMenu.CheckCancelRetired())
 			{
