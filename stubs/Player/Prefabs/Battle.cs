@@ -142,6 +142,15 @@ public static partial class PrefabContent
 				Child(Button(prefab, "Answer" + i, prefab, "OnAnswerPressed").gameObject, "Text");
 			}
 		});
+		foreach (string name in new[] { "MaruBatu", "NewMaruBatu" })
+		{
+			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
+			{
+				prefab.AddComponent<Quiz.YesNo>();
+				Button(prefab, "Answer1", prefab, "OnAnswerPressed");
+				Button(prefab, "Answer2", prefab, "OnAnswerPressed");
+			});
+		}
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
 			Card card = prefab.AddComponent<Card>();

@@ -175,6 +175,8 @@ namespace Quiz
         /// <param name="select_id">解答ID</param>
         public override bool AddSelectID(int select_id)
         {
+            // the answers Answer1 (maru) and Answer2 (batu) select 0 and 1 (Base.OnAnswerPressed): the buttons' ids
+            m_selectButtonId = select_id + 1;
             return true;
         }
         #endregion
@@ -249,7 +251,11 @@ namespace Quiz
         /// </summary>
         public override CorrectState GetCorrectState()
         {
-            return CorrectState.Unsettled;
+            if (m_selectButtonId == 0)
+            {
+                return CorrectState.Unsettled;
+            }
+            return IsCorrect() ? CorrectState.Correct : CorrectState.Incorrect;
         }
 
         private void CheckCorrect()

@@ -1,0 +1,35 @@
+// The quiz types in the quest battle (issue 14 item 4): the quiz data's type selects the question object
+// (QuizManager.CreateQuestionObject, Prefabs/Battle/Quiz/<type>), which takes the player's answer and judges it.
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class QuizTypeTests
+{
+	// BattleRuleTests.Step with its twelve quizzes of the type given, their answers as given.
+	static string Step(int type, string answers)
+	{
+		string quizzes = string.Join(",", Enumerable.Range(1, 12).Select(i =>
+			@"{""id"": " + i + @", ""type"": " + type + @", ""genre"": 1, ""timelimit"": 20, ""text"": ""Q" + i + @""", ""answer"": [" + answers + @"], ""correctNo"": 0}"));
+		return Regex.Replace(BattleRuleTests.Step, @"(?s)""Quiz"": \[\{.*\]\s*\}\s*$", @"""Quiz"": [" + quizzes + "]}");
+	}
+
+	// Each type's question, put on the first panel, and the player's taps on it: judged correct or incorrect at once.
+	[Theory]
+	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer1", QuizManager.State.Correct)]
+	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer2", QuizManager.State.Incorrect)]
+	[InlineData((int)Quiz.Type.NewMaruBatu, @"""2""", "Answer2", QuizManager.State.Correct)]
+	public void EachQuizTypeIsPutAndJudged(int type, string answers, string tap, QuizManager.State judged)
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step(type, answers))))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			foreach (string name in tap.Split(' '))
+			{
+				Assert.True(game.Tap(name), name);
+			}
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
+			Assert.Equal(judged, quiz.GetState());
+		}
+	}
+}
