@@ -2,6 +2,7 @@
 // (QuizManager.CreateQuestionObject, Prefabs/Battle/Quiz/<type>), which takes the player's answer and judges it.
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 public class QuizTypeTests
@@ -30,6 +31,25 @@ public class QuizTypeTests
 			}
 			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
 			Assert.Equal(judged, quiz.GetState());
+		}
+	}
+
+	// The fill-the-blank characters quiz (ChangeChara): the word ABCD loses two characters, which stand among eight to
+	// tap (the others WXYZ); the player taps the lost ones, blank by blank, and the quiz is judged correct.
+	[Fact]
+	public void AChangeCharaQuizFilledWithTheLostCharactersIsCorrect()
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step((int)Quiz.Type.ChangeChara, @"""ABCD"", ""WXYZ"""))))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			SelectionChara[] charas = Object.FindObjectsOfType<SelectionChara>();
+			foreach (TargetChara blank in Object.FindObjectsOfType<TargetChara>().Where(t => t.GetBlank()).OrderBy(t => t.GetMyPosition()).ToArray())
+			{
+				SelectionChara chara = charas.Single(c => c.GetCorrect() && c.GetOriginPosition() == blank.GetMyPosition());
+				Assert.True(game.Tap("SelectionChara(Clone)/Chara#" + (chara.GetId() + 1)));
+			}
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
+			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
 		}
 	}
 }

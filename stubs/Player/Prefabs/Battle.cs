@@ -151,6 +151,10 @@ public static partial class PrefabContent
 				Button(prefab, "Answer2", prefab, "OnAnswerPressed");
 			});
 		}
+		// the fill-the-blank characters quiz: its blanks' row and its eight characters to tap
+		Host.AddPrefab("Prefabs/Battle/Quiz/ChangeChara", prefab => Part<TargetArea>(prefab.AddComponent<Quiz.ChangeChara>(), "m_targetArea"));
+		Host.AddPrefab("Prefabs/Quest/ChangeCharaQuiz/TargetChara", prefab => prefab.AddComponent<TargetChara>());
+		Host.AddPrefab("Prefabs/Quest/ChangeCharaQuiz/SelectionChara", prefab => Button(prefab, "Chara", prefab.AddComponent<SelectionChara>().gameObject, "OnCharaTaped"));
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
 			Card card = prefab.AddComponent<Card>();

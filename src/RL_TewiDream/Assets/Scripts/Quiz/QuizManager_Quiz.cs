@@ -323,6 +323,8 @@ public partial class QuizManager : EL_Singleton<QuizManager>
             return obj.GetComponent<Quiz.YesNo>();
         case Quiz.Type.Slide:
             return obj.GetComponent<Quiz.Slide>();
+        case Quiz.Type.ChangeChara:
+            return obj.GetComponent<Quiz.ChangeChara>();
         case Quiz.Type.QSMultiAnswers:
             return obj.GetComponent<Quiz.QuizSkillMultiAnswers>();
         case Quiz.Type.QSYesNo:
