@@ -47,7 +47,7 @@ public class TreasureTests
 		}
 	}
 
-	// The treasure quiz's menu, its retire and the yes: the quest ends on the area's map (QUEST_MAP), its stages shown.
+	// The treasure quiz's menu, its retire and the yes to the retire's question: the quest ends on the area's map (QUEST_MAP), its stages shown.
 	[Fact]
 	public void ATreasureQuizsRetireGoesToTheAreasMap()
 	{
@@ -60,7 +60,7 @@ public class TreasureTests
 			}
 			Assert.True(game.Tap("YesNoQuiz(Clone)/Menu", 30f));
 			Assert.True(game.Tap("Retire"));
-			Assert.True(game.Tap("Yes"));
+			QuestWay.PressDialog(game, "クエストをリタイアしますか？", "Yes");
 			Assert.True(game.RunUntil(() => Object.FindObjectOfType<AreaManager>() != null && Object.FindObjectOfType<QuestManager>() == null, 20f));
 			Assert.Equal(GameManager.SceneState.AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
