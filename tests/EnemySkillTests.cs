@@ -129,4 +129,32 @@ public class EnemySkillTests
 			Assert.Equal(new[] { 0, 20, 0, 0 }, cards.Select(c => c.GetBuff(Card.BuffType.Poison) == null ? 0 : c.GetBuff(Card.BuffType.Poison).value));
 		}
 	}
+
+	// The panic (issue 14 item 2): the quest's panel supporter (ratio 100) panics the first enemy (a Hagan panic:
+	// PANIC_TYPE HAGAN4) when its panel is answered right. That enemy's turn comes at this answer, and instead of its
+	// attack of 300 on the cards it strikes each enemy, itself too, for (int)(300 / 2 x AISHOU x 0.9..1.1) + 2: water
+	// on water 137..167, water on thunder 69..84. The cards keep their HP, and its turn starts again.
+	[Fact]
+	public void APanickedEnemyStrikesTheEnemiesInsteadOfTheCards()
+	{
+		string step = BattleRuleTests.Step.Replace(@"""stid"": 1,", @"""stid"": 1, ""evInfo"": {""supporters"": [{""id"": 7, ""supType"": 1,
+      ""battleAction"": {""assetName"": ""supporter7"", ""condition"": {""ratio"": 100, ""quizType"": ""-1""}, ""skillData"": {""id"": 900, ""type"": " + (int)SkillData.Type.SupporterAddEnemyHaganPanic + @"}}}]},")
+			.Replace(Slime, @"{""id"": 1, ""cardId"": 9001, ""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000, ""attack"": 300, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
+        ""enemyAI"": {""Gambits"": [{""Target"": 1, ""Condition"": 0, ""Action"": 2}]}},");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Enemy[] enemies = EL_Singleton<EnemyManager>.I.GetAllEnemy().ToArray();
+			Assert.True(game.RunUntil(() => enemies[0].GetBuff(Enemy.BuffType.Panic) != null, 15f));
+			Assert.Equal((int)Enemy.PANIC_TYPE.HAGAN4, enemies[0].GetBuff(Enemy.BuffType.Panic).value);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.EnemyPanic, 15f));
+			int[] before = enemies.Select(e => (int)e.param.currentHp).ToArray();
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
+			Assert.InRange(before[0] - (int)enemies[0].param.currentHp, 137, 167);
+			Assert.InRange(before[1] - (int)enemies[1].param.currentHp, 69, 84);
+			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(300, c.GetHP()));
+			Assert.Equal(3, enemies[0].param.currentTurn);
+		}
+	}
 }
