@@ -43,4 +43,30 @@ public class AwakeSkillAndSupporterTests
 				c.GetBuff(Card.BuffType.AttackBoost) == null ? "-" : c.GetBuff(Card.BuffType.AttackBoost).value + "/" + c.GetBuff(Card.BuffType.AttackBoost).turn));
 		}
 	}
+
+	// The ex-awake supporter (the step's UserExtAwake): its condition (type 1: a correct answer on a panel of at least one
+	// colour) holds at the first correct answer, which fills its gauge (one success needed); at the next genre select
+	// one panel becomes its own, and the correct answer on that panel summons it: its fire attack of 1000 on every
+	// enemy strikes the water enemy for 500 and the thunder one for 1500, before the cards attack.
+	[Fact]
+	public void AnExAwakeSupporterWhoseConditionHoldsIsSummonedFromItsPanel()
+	{
+		string step = BattleRuleTests.Step.Replace(@"""stid"": 1,", @"""stid"": 1, ""UserExtAwake"": {""skills"": [{""id"": 1, ""type"": 1}], ""exAwakeSupporter"": {""id"": 5, ""name"": ""Ally"",
+      ""exSkill"": {""requireSuccessCount"": 1, ""conditions"": [{""type"": 1, ""values"": [1]}],
+      ""actionSkills"": [{""id"": 950, ""type"": 1, ""target"": 3, ""attrFire"": 1, ""ratioType"": 2, ""ratioValue"": 1000}]}}},");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && quiz.quizInfoList.Any(i => i.data.exAwakeSupporterId == 5), 30f));
+			int panel = System.Array.FindIndex(quiz.quizInfoList, i => i.data.exAwakeSupporterId == 5);
+			Enemy[] enemies = EL_Singleton<EnemyManager>.I.GetAllEnemy().ToArray();
+			int[] before = enemies.Select(e => (int)e.param.currentHp).ToArray();
+			Assert.True(game.Tap("Genre" + (panel + 1)));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f));
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => enemies[0].param.currentHp < before[0], 20f));
+			Assert.Equal(new[] { 500, 1500 }, enemies.Select((e, i) => before[i] - (int)e.param.currentHp));
+		}
+	}
 }

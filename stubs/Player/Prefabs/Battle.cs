@@ -134,6 +134,8 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/Effect/enemy/EnemySkillName", prefab => prefab.AddComponent<EnemySkillEffect>());
 		Host.AddPrefab("Prefabs/Battle/Enemy", prefab => prefab.AddComponent<Enemy>());
 		Host.AddPrefab("Prefabs/Battle/Supporter", prefab => prefab.AddComponent<Supporter>());
+		Host.AddPrefab("Prefabs/Battle/ExAwakeSupporter/ExAwakeSupporter", prefab => prefab.AddComponent<ExAwakeSupporter>());
+		Host.AddPrefab("Prefabs/Battle/ExAwakeSupporter/ExAwakeSupporterProgressToast", prefab => prefab.AddComponent<ExAwakeSupporterProgressToast>());
 		Host.AddPrefab("Prefabs/Battle/Quiz/Answers4", prefab =>
 		{
 			Quiz.Answers4 answers = prefab.AddComponent<Quiz.Answers4>();

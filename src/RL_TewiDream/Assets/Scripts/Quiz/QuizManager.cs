@@ -4327,7 +4327,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 
                     var sphere = m_genrePanelObj[tgtPnlIdx].transform.FindChild("GenreSphere").gameObject;
                     exAwakeSupporter.InvokeEffectPanelChangeTrail(0.8f, sphere, m_genrePanelObj[tgtPnlIdx], () => {
-                        SetState(QuizManager.State.ExAwakeSupporterPanelChangeActionWait);
+                        SetState(state_backup);
                     });
 
                     SetState(State.ExAwakeSupporterPanelChangeActionWait);

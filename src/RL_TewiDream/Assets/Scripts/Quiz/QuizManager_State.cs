@@ -258,6 +258,8 @@ public partial class QuizManager : EL_Singleton< QuizManager >
 
     private void OnAnswerReactionDefault(QuizData quizData, bool isCorrect, bool isSkipMove = false)
     {
+        // the quest's events read the answer's result from its quiz (as a single raid's answer sets it)
+        quizData.isCollect = isCorrect;
         QuestManager questMan = EL_Singleton<QuestManager>.GetInstance();
         if (questMan != null)
         {
