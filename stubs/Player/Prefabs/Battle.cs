@@ -71,6 +71,27 @@ public static partial class PrefabContent
 			Child(prefab, "Bg");
 			Child(prefab, "BottomBar");
 		});
+		Host.AddPrefab("Prefabs/Quest/QuestEventObserver", prefab => prefab.AddComponent<QuestEventObserver>());
+		// the quest's drops (a treasure box's item counts into them)
+		Host.AddPrefab("Prefabs/Quest/DropItemMain", prefab => prefab.AddComponent<DropManager>());
+		Host.AddPrefab("Models/Quest/TreasureItemWithEventItem", prefab => prefab.AddComponent<TreasureItem>());
+		// a treasure box's yes/no quiz: its answers (the quiz reads their names) and its menu
+		Host.AddPrefab("Prefabs/Quest/YesNoQuiz", prefab =>
+		{
+			prefab.AddComponent<YesNoQuizManager>();
+			Button(prefab, "ButtonMaru", prefab, "OnPressedAnswer");
+			Button(prefab, "ButtonBatu", prefab, "OnPressedAnswer");
+			Button(prefab, "Menu", prefab, "OnMenuPressed");
+		});
+		// the quest's menu: its dialog's retire, back and retry
+		Host.AddPrefab("Prefabs/System/QuestMenu", prefab => prefab.AddComponent<QuestMenu>());
+		Host.AddPrefab("Prefabs/System/QuestDialog", prefab =>
+		{
+			QuestDialog dialog = prefab.AddComponent<QuestDialog>();
+			Button(dialog, "ButtonRetire", "Retire", "OnRetireButtonPressed");
+			Button(dialog, "ButtonBack", "Back", "OnBackButtonPressed");
+			Button(dialog, "ButtonRetry", "Retry", "OnRetryButtonPressed");
+		});
 
 		// the battle: its managers on the field, the quiz under the battle UI with its four genre panels, a quiz's four
 		// answers, a card
@@ -82,6 +103,7 @@ public static partial class PrefabContent
 			prefab.AddComponent<EnemyPassiveManager>();
 			prefab.AddComponent<BattleBundleManager>();
 			prefab.AddComponent<FieldBuffManager>();
+			prefab.AddComponent<BattleSkillManager>();
 		});
 		Host.AddPrefab("Prefabs/Battle/BattleUI", prefab =>
 		{
@@ -111,6 +133,9 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/Effect/GameOver", prefab => prefab.AddComponent<GameOverManager>());
 		Host.AddPrefab("Prefabs/Battle/Effect/enemy/EnemySkillName", prefab => prefab.AddComponent<EnemySkillEffect>());
 		Host.AddPrefab("Prefabs/Battle/Enemy", prefab => prefab.AddComponent<Enemy>());
+		Host.AddPrefab("Prefabs/Battle/Supporter", prefab => prefab.AddComponent<Supporter>());
+		Host.AddPrefab("Prefabs/Battle/ExAwakeSupporter/ExAwakeSupporter", prefab => prefab.AddComponent<ExAwakeSupporter>());
+		Host.AddPrefab("Prefabs/Battle/ExAwakeSupporter/ExAwakeSupporterProgressToast", prefab => prefab.AddComponent<ExAwakeSupporterProgressToast>());
 		Host.AddPrefab("Prefabs/Battle/Quiz/Answers4", prefab =>
 		{
 			Quiz.Answers4 answers = prefab.AddComponent<Quiz.Answers4>();
@@ -119,6 +144,19 @@ public static partial class PrefabContent
 				Child(Button(prefab, "Answer" + i, prefab, "OnAnswerPressed").gameObject, "Text");
 			}
 		});
+		foreach (string name in new[] { "MaruBatu", "NewMaruBatu" })
+		{
+			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
+			{
+				prefab.AddComponent<Quiz.YesNo>();
+				Button(prefab, "Answer1", prefab, "OnAnswerPressed");
+				Button(prefab, "Answer2", prefab, "OnAnswerPressed");
+			});
+		}
+		// the fill-the-blank characters quiz: its blanks' row and its eight characters to tap
+		Host.AddPrefab("Prefabs/Battle/Quiz/ChangeChara", prefab => Part<TargetArea>(prefab.AddComponent<Quiz.ChangeChara>(), "m_targetArea"));
+		Host.AddPrefab("Prefabs/Quest/ChangeCharaQuiz/TargetChara", prefab => prefab.AddComponent<TargetChara>());
+		Host.AddPrefab("Prefabs/Quest/ChangeCharaQuiz/SelectionChara", prefab => Button(prefab, "Chara", prefab.AddComponent<SelectionChara>().gameObject, "OnCharaTaped"));
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
 			Card card = prefab.AddComponent<Card>();
@@ -136,6 +174,7 @@ public static partial class PrefabContent
 			Button(result, "button_ok", "OK", "OnOKPressed", 0, Get<GameObject>(result, "button_root"));
 			Button(result, "button_retry", "Retry", "OnPressQuestChallengeAgain", 0, Get<GameObject>(result, "button_root"));
 		});
+		Host.AddPrefab("Prefabs/Result/RewardCard", prefab => prefab.AddComponent<RewardCard>());
 		Host.AddPrefab("Prefabs/System/RetryDialog", prefab =>
 		{
 			RetryDialog retry = prefab.AddComponent<RetryDialog>();
