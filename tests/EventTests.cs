@@ -15,9 +15,9 @@ public class EventTests
 	}
 
 	// The event portal, from its icon on the world map: asked for with the kind and id of the world's portal, it shows
-	// the server's first event; its start lists that event's quests.
+	// the server's first event; its start lists that event's quests, and a level chosen with its deck starts its quest.
 	[Fact]
-	public void EventPortalListsTheQuestsOfItsEvent()
+	public void EventPortalStartsTheQuestOfALevel()
 	{
 		using (GameHost game = StartAtWorld())
 		{
@@ -31,6 +31,11 @@ public class EventTests
 			Assert.True(game.RunUntil(() => Object.FindObjectOfType<EventPortalLevelButton>() != null, 20f), "the quest list was not shown");
 			Assert.Equal("evid=1&reqhelplist=1", game.Server.Requests.Single(r => r.Path == "/dungeon/list").Query);
 			Assert.Contains(Object.FindObjectsOfType<SysFontText>(), text => text.Text == "Floor\n1");
+
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("EventPortalDeckChoice(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the quest did not start");
+			Assert.Contains("\"qdi\":\"2002\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
 		}
 	}
 

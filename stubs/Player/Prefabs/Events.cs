@@ -99,6 +99,17 @@ public static partial class PrefabContent
 			Set(level, "subMissionClearIconList", new[] { Part<exSprite>(prefab, "ClearIcon1"), Part<exSprite>(prefab, "ClearIcon2"), Part<exSprite>(prefab, "ClearIcon3") });
 			Button(prefab, "Level", prefab, "OnClick");
 		});
+		// a level's deck choice: the deck that its quest starts with
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalDeckChoice", prefab =>
+		{
+			EventPortalDeckChoice choice = prefab.AddComponent<EventPortalDeckChoice>();
+			Button(choice, "ButtonYes", "Yes", "OnPressedYes");
+			Button(choice, "ButtonNo", "No", "OnPressedNo");
+			Button(choice, "ButtonBack", "Back", "OnBackButton");
+			DeckChoice(choice, "m_deckSelector", "m_deckListManager");
+			Renderer(choice, "m_bannerRendere");
+			Part<TouchCollision>(choice, "m_helperTouchCollision");
+		});
 	}
 
 	static void AddGoldDungeon()
