@@ -52,9 +52,10 @@ public class EventTests
 	}
 
 	// The gold dungeon, from its icon on the world map: its map puts the server's groups that are in view at their places
-	// (the second group, at x 500, is past the screen's edge until the map is swiped).
+	// (the second group, at x 500, is past the screen's edge until the map is swiped); a group tapped is asked for by its
+	// id and its dialog lists the group's quests with their banners.
 	[Fact]
-	public void GoldDungeonPutsItsGroupsOnTheMap()
+	public void GoldDungeonGroupOpensItsQuests()
 	{
 		using (GameHost game = StartAtWorld())
 		{
@@ -65,6 +66,12 @@ public class EventTests
 			GoldDungeonMapPoint point = Object.FindObjectsOfType<GoldDungeonMapPoint>().Single();
 			Assert.Equal(1, point.GroupData.groupID);
 			Assert.Equal(new Vector3(200f, 300f, 0f), point.transform.localPosition);
+
+			Assert.True(game.Tap("Group"));
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<EX2D_Button>().Any(b => b.name == "ProductButton"), 20f), "the group's quests were not listed");
+			Assert.Contains("\"ggid\":\"1\"", game.Server.Requests.Single(r => r.Path == "/golddungeon/group-info").Data);
+			Assert.Equal("Gold Quest", EL_Singleton<GameManager>.I.GetGoldDungeonGroupInfo().gldPd.Single().eventDungeon.title);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/banner/small/gd_quest_1.png");
 		}
 	}
 
@@ -77,7 +84,8 @@ public class EventTests
 	}
 
 	// The prize box, from the Esterella event area: asked for with the area's box, its menu shows the server's points and
-	// a draw's cost; a draw confirmed is sent with the box's token, and the box comes back with the points it left.
+	// a draw's cost; a draw confirmed is sent with the box's token, the box comes back with the points it left, and the
+	// draw's scene skipped shows the card drawn.
 	[Fact]
 	public void PrizeBoxDrawsFromTheServersBox()
 	{
@@ -95,6 +103,10 @@ public class EventTests
 			string open = game.Server.Requests.Single(r => r.Path == "/prize-box/open").Data;
 			Assert.Contains("\"tok\":\"prize-box-token-1\"", open);
 			Assert.Equal(90, EL_Singleton<PrizeBoxManager>.I.prizeBoxData.point);
+
+			Assert.True(game.Tap("Skip"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<PrizeBoxResult>() != null, 20f), "the card drawn was not shown");
+			Assert.Contains(Object.FindObjectOfType<PrizeBoxResult>().GetComponentsInChildren<SysFontText>(), text => text.Text == "Prize card A");
 		}
 	}
 

@@ -8,14 +8,17 @@ public static partial class PrefabContent
 {
 	static void AddBattle()
 	{
-		Host.AddPrefab("Prefabs/Area/Area", prefab => Button(prefab.AddComponent<AreaManager>(), "BackButton", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Area/Area", prefab =>
+		{
+			Button(prefab.AddComponent<AreaManager>(), "BackButton", "Back", "OnBackButton");
+			Child(prefab, "BGCamera");
+		});
 		Host.AddPrefab("Prefabs/Area/AreaStage", prefab =>
 		{
 			AreaStage stage = prefab.AddComponent<AreaStage>();
 			Set(stage, "animationEffectCompleteNotify", null);
 			Button(prefab, "Stage", prefab, "OnStagePressed");
 		});
-		Host.AddPrefab("Prefabs/Area/AreaGuild", prefab => Button(prefab.AddComponent<AreaGuild>(), "m_NewState", "Guild", "OnGuildPressed"));
 		Host.AddPrefab("Prefabs/System/Neko/Neko", prefab => prefab.AddComponent<NekoManager>());
 
 		// the stage window: its quest list, the helpers, the deck and its yes and no

@@ -159,6 +159,8 @@ public static partial class PrefabContent
 		// the area's event entrance (its button the entrance itself; m_NewState the badge that says it has news) and the
 		// event dungeons' window that it opens: its dungeon list, then a dungeon's quests
 		Host.AddPrefab("Prefabs/Area/AreaGuild", prefab => Button(prefab.AddComponent<AreaGuild>().gameObject, "Guild", prefab, "OnGuildPressed"));
+		// the gold dungeon's entrance on its map
+		Host.AddPrefab("Prefabs/World/GuildOnWorld", prefab => Button(prefab.AddComponent<AreaGuild>().gameObject, "Guild", prefab, "OnGuildPressed"));
 		Host.AddPrefab("Prefabs/Guild/GuildEventQuest", prefab =>
 		{
 			GuildEventQuest quest = prefab.AddComponent<GuildEventQuest>();
@@ -256,6 +258,18 @@ public static partial class PrefabContent
 			Get<GameObject>(draw, "obj_chara_shadow").AddComponent<MeshRenderer>();
 			Button(prefab, "Skip", prefab, "OnPressedButton");
 		});
+		// a draw's result: the card drawn with its status, another draw and the way back to the menu
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxResult", prefab =>
+		{
+			PrizeBoxResult result = prefab.AddComponent<PrizeBoxResult>();
+			Get<GameObject>(result, "cardObject").AddComponent<MeshRenderer>();
+			Get<GameObject>(result, "legendCardObject").AddComponent<MeshRenderer>();
+			Button(result, "buttonSpecialSkill", "SpecialSkill", "OnPressedSpecialSkill");
+			Button(result, "buttonAnswerSkill", "AnswerSkill", "OnPressedAnswerSkill");
+			Button(result, "m_oneMoreObject", "DrawAgain", "OnSinglePrizeBoxButton");
+			Button(result, "m_multiMoreObject", "DrawManyAgain", "OnMultiPrizeBoxButton");
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
 		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMenuListItem", prefab => Button(prefab.AddComponent<PrizeBoxMenuListItem>(), "detailButton", "Detail", "OnPressedDetailButton"));
 		Host.AddPrefab("Prefabs/System/Dialog/ImageDialog", prefab =>
 		{
@@ -333,6 +347,13 @@ public static partial class PrefabContent
 			book.m_Icon.gameObject.AddComponent<MeshRenderer>();
 			Button(prefab, "PictBook", prefab, "OnPictBookPressed");
 		});
+		// the event's picture book (the picture book stage's): its cards, page by page, each card an icon (Cards.cs)
+		Host.AddPrefab("Prefabs/Guild/GuildEventPictBookWindow", prefab =>
+		{
+			GuildEventPictBookWindow book = prefab.AddComponent<GuildEventPictBookWindow>();
+			Button(book, "m_backButton", "PictBookBackButton", "OnPressed");
+		});
+		Host.AddPrefab("Prefabs/Guild/GuildEventPictBookCardList", prefab => prefab.AddComponent<GuildEventPictBookCardList>());
 		// the vote: its portal with the contest's two rankings, each ranking's entries
 		Host.AddPrefab("Prefabs/Event/Vote/VoteMain", prefab => prefab.AddComponent<VoteManager>());
 		Host.AddPrefab("Prefabs/Event/Vote/VotePortal", prefab =>

@@ -1,0 +1,54 @@
+// Tests of the event screens of the third wave: each entered from the program's start through the player's taps, its
+// request to the server and the server's data on its screen.
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class EventTests3
+{
+	// Boots the program to the world map.
+	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
+	{
+		GameHost game = new GameHost(answers);
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+		return game;
+	}
+
+	// The live objects of that script that are on screen.
+	static T[] Shown<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToArray();
+	}
+
+	// A field of a script, as the screen holds it.
+	static T Field<T>(object script, string name)
+	{
+		for (Type t = script.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+			if (f != null) return (T)f.GetValue(script);
+		}
+		throw new MissingFieldException(script.GetType().Name, name);
+	}
+
+	// The event's picture book, from the event area's picture book stage: asked for with the area's id, it shows the
+	// server's cards on its first page (the third not collected yet) and counts the collected ones.
+	[Fact]
+	public void EventPictBookShowsTheServersCards()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("PictBook"));
+			Func<int[]> firstPage = () => Shown<PictBookCardIcon>().Where(i => i.transform.parent.name == "m_iconCtrlLeft").Take(3).Select(i => i.GetCardID()).ToArray();
+			Assert.True(game.RunUntil(() => firstPage().SequenceEqual(new[] { 4, 5, 7 }), 20f), "the book's cards were not shown");
+
+			Assert.Contains("\"areaId\":\"11\"", game.Server.Requests.Single(r => r.Path == "/area-event/get-pict-book").Data);
+			GuildEventPictBookWindow book = Shown<GuildEventPictBookWindow>().Single();
+			Assert.Equal("2", Field<exSpriteFont>(book, "m_currentCountFont").text);
+			Assert.Equal("3", Field<exSpriteFont>(book, "m_allCountFont").text);
+		}
+	}
+}
