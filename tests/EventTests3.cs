@@ -51,4 +51,27 @@ public class EventTests3
 			Assert.Equal("3", Field<exSpriteFont>(book, "m_allCountFont").text);
 		}
 	}
+
+	// The vote, from an entry of the contest: the points given go no further than the player's (3: a fourth "more" is
+	// refused), the vote confirmed is sent with them, and the entry shows the server's count of the player's votes.
+	[Fact]
+	public void VoteGivesNoMoreThanThePlayersPoints()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Special"));
+			Assert.True(game.Tap("GoVote"));
+			Assert.True(game.Tap("ButtonVote"));
+			for (int i = 0; i < 4; i++) Assert.True(game.Tap("Plus"));
+			Assert.Equal("3", Field<exSpriteFont>(Shown<VoteDialog>().Single(), "m_EventPointCounter").text);
+
+			Assert.True(game.Tap("VoteDialog(Clone)/Vote"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.Tap("OK"));
+			Assert.Contains("\"charaId\":\"1\",\"rankingId\":\"1\",\"usePoint\":\"3\"", game.Server.Requests.Single(r => r.Path == "/contest/vote").Data);
+			VoteEntryItem entry = Shown<VoteEntryItem>().Single(e => e.IsVoted(1));
+			Assert.True(game.RunUntil(() => Field<exSpriteFont>(entry, "m_TotalVotedPoint").text == "5", 20f), "the server's count was not shown");
+		}
+	}
 }

@@ -388,6 +388,18 @@ public static partial class PrefabContent
 			Get<GameObject>(item, "m_CharaObj").AddComponent<MeshRenderer>();
 			Button(item, "m_VoteButton", "ButtonVote", "OnPressedVoteButton");
 		});
+		// an entry's vote: the points to give (more, fewer), the vote and the way back
+		Host.AddPrefab("Prefabs/Event/Vote/VoteDialog", prefab =>
+		{
+			VoteDialog dialog = prefab.AddComponent<VoteDialog>();
+			Get<GameObject>(dialog, "m_CharaObj").AddComponent<MeshRenderer>();
+			Get<GameObject>(dialog, "m_NameObj").AddComponent<MeshRenderer>();
+			Button(dialog, "m_VoteButton", "Vote", "OnPressedVoteButton");
+			Button(dialog, "m_CloseButton", "Close", "OnPressedCloseButton");
+			Button(dialog, "m_AcceptButton", "Accept", "OnPressedAcceptButton");
+			Button(prefab, "Plus", prefab, "OnPressedPlusButton");
+			Button(prefab, "Minus", prefab, "OnPressedMinusButton");
+		});
 		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryInfo", prefab =>
 		{
 			VoteEntryInfo info = prefab.AddComponent<VoteEntryInfo>();

@@ -104,7 +104,7 @@ public class VoteEntryItem : MonoBehaviour {
 	/// <summary>
 	/// 「ここにする」がタップされた
 	/// </summary>
-	private void OnPressedVoteButton(Vector3 pos)
+	private void OnPressedVoteButton(EX2D_Button button)
 	{
         if (m_isMove)
         {
