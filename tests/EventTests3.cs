@@ -74,4 +74,21 @@ public class EventTests3
 			Assert.True(game.RunUntil(() => Field<exSpriteFont>(entry, "m_TotalVotedPoint").text == "5", 20f), "the server's count was not shown");
 		}
 	}
+
+	// The guild battle event's ranking, from the guild's menu: asked for a day's first page, it lists the server's places
+	// by name and score, and the player's own score.
+	[Fact]
+	public void GuildRankingListsTheServersPlaces()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("Ranking"));
+			Assert.True(game.RunUntil(() => Shown<GuildEvRankingList>().Length == 3, 20f), "the ranking was not shown");
+
+			Assert.Equal("startOrder=1&pageNo=1&numPerPage=10&rankType=0", game.Server.Requests.Single(r => r.Path == "/pvneventranking/getranking").Query);
+			Assert.Equal(new[] { "Helper", "Rival" }, Shown<GuildEvRankingList>().Select(row => Field<SysFontText>(row, "m_name").Text).Where(name => name != "").OrderBy(name => name));
+			Assert.Equal("120", Field<exSpriteFont>(Field<GuildEvRankingList>(Shown<GuildEvRanking>().Single(), "m_playerRank"), "m_myScore").text);
+		}
+	}
 }

@@ -152,6 +152,19 @@ public static partial class PrefabContent
 			Button(menu, "m_buttonRules", "Rules", "OnPressedEventRules");
 		});
 		Host.AddPrefab("Prefabs/Guild/GuildEventNumber", prefab => prefab.AddComponent<exSpriteAnimation>());
+		// the guild battle event's ranking: the player's place, a page of places (its rows at the path that the code names)
+		Host.AddPrefab("Prefabs/Guild/GuildEventRanking", prefab =>
+		{
+			GuildEvRanking ranking = prefab.AddComponent<GuildEvRanking>();
+			RankingRow(Part<GuildEvRankingList>(ranking, "m_playerRank"));
+			Get<GameObject>(ranking, "m_banner").AddComponent<MeshRenderer>();
+			Button(ranking, "m_rightArrow", "Next", "OnPressedArrowR").gameObject.AddComponent<MeshRenderer>();
+			Button(ranking, "m_leftArrow", "Previous", "OnPressedArrowL").gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "Back", prefab, "OnPressedBack");
+			Button(prefab, "Daily", prefab, "OnPressedDailyRanking");
+			Button(prefab, "Total", prefab, "OnPressedTotalRanking");
+		});
+		Host.AddPrefab("prefabs/Guild/GuildEventRankingList", prefab => Button(RankingRow(prefab.AddComponent<GuildEvRankingList>()).gameObject, "Rank", prefab, "OnPressedBG"));
 	}
 
 	static void AddEventDungeons()
@@ -408,6 +421,14 @@ public static partial class PrefabContent
 			Renderer(info, "m_iconBg");
 			Renderer(info, "m_iconMsg");
 		});
+	}
+
+	// a row of the guild battle event's ranking: the player's place shown by numbers
+	static GuildEvRankingList RankingRow(GuildEvRankingList row)
+	{
+		Get<GameObject>(row, "m_myRankNone").AddComponent<SysFontText>();
+		Part<GuildEventRankCtrl>(row, "m_myRankCtrl");
+		return row;
 	}
 
 	// a ranking's three places on the vote's portal
