@@ -91,4 +91,24 @@ public class EventTests3
 			Assert.Equal("120", Field<exSpriteFont>(Field<GuildEvRankingList>(Shown<GuildEvRanking>().Single(), "m_playerRank"), "m_myScore").text);
 		}
 	}
+
+	// The Die event area, from its icon on the world map: the team that the server says the player is with shows its
+	// name, and its emblem is put on the area's team board.
+	[Fact]
+	public void DieEventAreaShowsThePlayersTeamAndEmblem()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#3"));
+			Assert.True(game.RunUntil(() => Shown<DieEventAreaUI>().Length == 1, 20f), "the team was not shown");
+
+			Assert.Contains("\"a\":\"13\"", game.Server.Requests.Last(r => r.Path == "/dataresponse").Data);
+			DieEventAreaUI team = Shown<DieEventAreaUI>().Single();
+			Assert.Equal("Red Lions", Field<SysFontText>(team, "m_teamNameText").Text);
+			Texture emblem = ((DieEventAreaManager)EL_Singleton<AreaManager>.I).GetEmblemTexByID(1);
+			Assert.NotNull(emblem);
+			Assert.Equal(emblem, Field<Renderer>(team, "m_emblemRenderer").material.mainTexture);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/dietrich/team/red_emblem.png");
+		}
+	}
 }

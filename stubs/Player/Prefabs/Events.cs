@@ -27,6 +27,7 @@ public static partial class PrefabContent
 		AddVote();
 		AddEventScenes();
 		AddPrizeBox();
+		AddAreaEvents();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -230,6 +231,20 @@ public static partial class PrefabContent
 			Button(prefab, "Close", prefab, "OnBuckButton");
 		});
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonFloor", prefab => Button(prefab.AddComponent<TowerDungeonFloorLevelButton>().gameObject, "Floor", prefab, "OnPressBG"));
+	}
+
+	static void AddAreaEvents()
+	{
+		// the Die event area: the team that the player is with (its name and emblem), its colours' frame, its leader
+		Host.AddPrefab("Prefabs/Area/Event/DieEventArea", prefab => Button(prefab.AddComponent<DieEventAreaManager>(), "BackButton", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Area/Event/DieEventAreaUI", prefab => Renderer(prefab.AddComponent<DieEventAreaUI>(), "m_emblemRenderer"));
+		Host.AddPrefab("Prefabs/Area/Event/DieEventAreaFrame", prefab =>
+		{
+			DieEventAreaFrame frame = prefab.AddComponent<DieEventAreaFrame>();
+			Renderer(frame, "m_leftRenderer");
+			Renderer(frame, "m_rightRenderer");
+		});
+		Host.AddPrefab("Prefabs/System/Neko/Navigator", prefab => prefab.AddComponent<NavigatorManager>());
 	}
 
 	static void AddPrizeBox()
