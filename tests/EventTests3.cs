@@ -111,4 +111,25 @@ public class EventTests3
 			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/dietrich/team/red_emblem.png");
 		}
 	}
+
+	// The Kony event area, from its icon on the world map: its notes list the server's testimonies and evidence; a
+	// testimony collected shows its detail, and evidence not found yet tells how to find it.
+	[Fact]
+	public void KonyEventNotesShowTheServersEvidence()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#4"));
+			Assert.True(game.Tap("KonyEvidenceUIButton(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<KonyEvidenceListTouchableObject>().Length == 2, 20f), "the notes were not listed");
+			Assert.Equal(new[] { "A paw print", "The cat's word" }, Shown<KonyEvidenceListTouchableObject>().Select(note => note.MyData.cardTitle).OrderBy(title => title));
+
+			Assert.True(game.Tap("Note#1"));
+			Assert.True(game.RunUntil(() => Shown<KonyEvidenceDetailDialog>().Length == 1, 20f), "the testimony was not shown");
+			Assert.Equal("I saw the dog at noon.", Field<SysFontText>(Shown<KonyEvidenceDetailDialog>().Single(), "m_detailText").Text);
+			Assert.True(game.Tap("KonyEvidenceDetailDialog(Clone)/OK"));
+			Assert.True(game.Tap("Note#2"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Clear Stage 2 to find it."), 20f), "the way to the evidence was not told");
+		}
+	}
 }

@@ -245,6 +245,25 @@ public static partial class PrefabContent
 			Renderer(frame, "m_rightRenderer");
 		});
 		Host.AddPrefab("Prefabs/System/Neko/Navigator", prefab => prefab.AddComponent<NavigatorManager>());
+
+		// the Kony event area: its evidence notes' button, the notes (the testimonies and the evidence, each a card),
+		// a collected one's detail
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEventArea", prefab => Button(prefab.AddComponent<KonyEventAreaManager>(), "BackButton", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceUIButton", prefab => prefab.AddComponent<EX2D_Button>().MethodToInvoke = "OnPressedEvidenceUIButton");
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceManager", prefab =>
+		{
+			KonyEvidenceManager notes = prefab.AddComponent<KonyEvidenceManager>();
+			Button(notes, "m_backButtonObj", "Back", "OnBackButtonPressed");
+			Button(prefab, "SketchMap", prefab, "OnUIButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListUIManager", prefab => prefab.AddComponent<KonyEvidenceListUIManager>());
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListTouchableObject", prefab => Button(prefab.AddComponent<KonyEvidenceListTouchableObject>(), "m_button", "Note", "OnButtonPressed"));
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceDetailDialog", prefab =>
+		{
+			KonyEvidenceDetailDialog dialog = prefab.AddComponent<KonyEvidenceDetailDialog>();
+			Get<GameObject>(dialog, "m_cardIcon").AddComponent<MeshRenderer>();
+			Button(dialog, "m_okButton", "OK", "OnOKButtonPressed");
+		});
 	}
 
 	static void AddPrizeBox()
