@@ -132,4 +132,26 @@ public class EventTests3
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Clear Stage 2 to find it."), 20f), "the way to the evidence was not told");
 		}
 	}
+
+	// The EVE event area, from its icon on the world map: its button asks for the event's list, which shows the leader
+	// cards that the area gives (their level) with the commander's word; the cards that the event asks for tell how to
+	// get them.
+	[Fact]
+	public void EveEventListsTheLeaderCardsAndTheCardsItAsksFor()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#5"));
+			Assert.True(game.Tap("EVEEventButton(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<LCLItem>().Length == 1, 20f), "the leader cards were not listed");
+
+			Assert.Contains(game.Server.Requests, r => r.Path == "/area-event/get-area-event-info");
+			Assert.Equal("3", Field<exSpriteFont>(Shown<LCLItem>().Single(), "m_LvLabel").text);
+			Assert.Equal("Choose the leader card's skill.", Field<SysFontText>(Shown<HoldLIConfirm>().Single(), "m_info").Text);
+
+			Assert.True(game.Tap("Cards"));
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Found in the event's quests."), 20f), "the way to the card was not told");
+		}
+	}
 }
