@@ -355,37 +355,6 @@ public static partial class PrefabContent
 			Renderer(dialog, "m_image");
 			Button(dialog, "m_okButton", "OK", "OnOKButtonPressed");
 		});
-
-		// the EVE event area: its button to the leader cards that the player holds, their list (each card's level and
-		// skill) and the cards that the event asks for
-		Host.AddPrefab("Prefabs/Area/Event/EVE/EVEEventArea", prefab => Button(prefab.AddComponent<EVEEventAreaManager>(), "BackButton", "Back", "OnBackButton"));
-		Host.AddPrefab("Prefabs/Area/Event/EVE/EVEEventButton", prefab =>
-		{
-			prefab.AddComponent<EX2D_Button>().MethodToInvoke = "OnPressedEVEEventButton";
-			Renderer(prefab.AddComponent<EVEEventButton>(), "m_Icon");
-		});
-		Host.AddPrefab("Prefabs/Event/EVE/HoldLIConfirm", prefab =>
-		{
-			HoldLIConfirm hold = prefab.AddComponent<HoldLIConfirm>();
-			Button(hold, "m_btnLCL", "LeaderCards", "OnPressedHoldLCLTag");
-			Button(hold, "m_btnItem", "Cards", "OnPressedHoldItemTag");
-			Renderer(hold, "m_btnLCLRenderer");
-			Renderer(hold, "m_bannerRenderer");
-			Renderer(hold, "m_modelBG");
-		});
-		Host.AddPrefab("Prefabs/Event/EVE/LCLItem", prefab =>
-		{
-			LCLItem item = prefab.AddComponent<LCLItem>();
-			Renderer(item, "m_LCLIconRenderer");
-			Renderer(item, "m_PlugRenderer");
-			Part<LCLItemSKill>(item, "m_LCLItemSKill");
-			Button(item, "m_EditButton", "Edit", "OnPressedEditButton");
-		});
-		Host.AddPrefab("Prefabs/Event/EVE/EVEItemWithHintDialog", prefab =>
-		{
-			Renderer(prefab.AddComponent<EVEItemWithHintDialog>(), "m_IconRenderer");
-			Button(prefab, "Card", prefab, "OnPressedItem");
-		});
 	}
 
 	static void AddEventScenes()
