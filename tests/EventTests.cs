@@ -53,7 +53,7 @@ public class EventTests
 
 	// The gold dungeon, from its icon on the world map: its map puts the server's groups that are in view at their places
 	// (the second group, at x 500, is past the screen's edge until the map is swiped); a group tapped is asked for by its
-	// id and its dialog lists the group's quests with their banners.
+	// id and its dialog lists the group's quests with their banners; a quest bought opens the event dungeons' list.
 	[Fact]
 	public void GoldDungeonGroupOpensItsQuests()
 	{
@@ -72,6 +72,12 @@ public class EventTests
 			Assert.Contains("\"ggid\":\"1\"", game.Server.Requests.Single(r => r.Path == "/golddungeon/group-info").Data);
 			Assert.Equal("Gold Quest", EL_Singleton<GameManager>.I.GetGoldDungeonGroupInfo().gldPd.Single().eventDungeon.title);
 			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/banner/small/gd_quest_1.png");
+
+			Assert.True(game.Tap("ProductButton"));
+			Assert.True(game.Tap("BuyButton"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<GuildEventQuestList>().Length == 3, 20f), "the event dungeons were not listed");
+			Assert.Contains("\"gpid\":\"1\"", game.Server.Requests.Single(r => r.Path == "/golddungeon/buy-product").Data);
 		}
 	}
 

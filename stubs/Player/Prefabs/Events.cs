@@ -128,6 +128,17 @@ public static partial class PrefabContent
 			GoldDungeonQuestDialog dialog = prefab.AddComponent<GoldDungeonQuestDialog>();
 			Button(dialog, "m_backButton", "BackButton", "OnPressed");
 		});
+		// a quest's detail in the group's dialog: its price, its rewards, its picture book
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab =>
+		{
+			GoldDungeonQuestDetailWindow detail = prefab.AddComponent<GoldDungeonQuestDetailWindow>();
+			Renderer(detail, "m_itemIcon");
+			Part<SwitchModeButton>(detail, "m_switchButton");
+			Button(detail, "m_pictBookButton", "PictBookButton", "OnPressed");
+			Button(detail, "m_smallPictBookButton", "SmallPictBookButton", "OnPressed");
+			Button(prefab, "BuyButton", prefab, "OnPressed");
+		});
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonRewardItem", prefab => prefab.AddComponent<GoldDungeonRewardItem>());
 		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonProductBanner", prefab =>
 		{
 			prefab.AddComponent<EX2D_Button>();
