@@ -22,6 +22,8 @@ public sealed class GameHost : IDisposable
 		Host.LogToConsole = false;
 		FreshProcess();
 		Player.Boot(Server.BaseUrl, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		// the image cache's folder, which the game takes once for the process's life: this start's
+		ImageCache.IMAGECACHE_PATH = Application.temporaryCachePath;
 	}
 
 	// Steps the player loop at 30 frames a second of game time, as the Player runs it (each frame waits for the
