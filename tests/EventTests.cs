@@ -15,9 +15,9 @@ public class EventTests
 	}
 
 	// The event portal, from its icon on the world map: asked for with the kind and id of the world's portal, it shows
-	// the server's first event; its start lists that event's quests.
+	// the server's first event; its start lists that event's quests, and a level chosen with its deck starts its quest.
 	[Fact]
-	public void EventPortalListsTheQuestsOfItsEvent()
+	public void EventPortalStartsTheQuestOfALevel()
 	{
 		using (GameHost game = StartAtWorld())
 		{
@@ -31,6 +31,11 @@ public class EventTests
 			Assert.True(game.RunUntil(() => Object.FindObjectOfType<EventPortalLevelButton>() != null, 20f), "the quest list was not shown");
 			Assert.Equal("evid=1&reqhelplist=1", game.Server.Requests.Single(r => r.Path == "/dungeon/list").Query);
 			Assert.Contains(Object.FindObjectsOfType<SysFontText>(), text => text.Text == "Floor\n1");
+
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("EventPortalDeckChoice(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the quest did not start");
+			Assert.Contains("\"qdi\":\"2002\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
 		}
 	}
 
@@ -47,9 +52,10 @@ public class EventTests
 	}
 
 	// The gold dungeon, from its icon on the world map: its map puts the server's groups that are in view at their places
-	// (the second group, at x 500, is past the screen's edge until the map is swiped).
+	// (the second group, at x 500, is past the screen's edge until the map is swiped); a group tapped is asked for by its
+	// id and its dialog lists the group's quests with their banners; a quest bought opens the event dungeons' list.
 	[Fact]
-	public void GoldDungeonPutsItsGroupsOnTheMap()
+	public void GoldDungeonGroupOpensItsQuests()
 	{
 		using (GameHost game = StartAtWorld())
 		{
@@ -60,6 +66,18 @@ public class EventTests
 			GoldDungeonMapPoint point = Object.FindObjectsOfType<GoldDungeonMapPoint>().Single();
 			Assert.Equal(1, point.GroupData.groupID);
 			Assert.Equal(new Vector3(200f, 300f, 0f), point.transform.localPosition);
+
+			Assert.True(game.Tap("Group"));
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<EX2D_Button>().Any(b => b.name == "ProductButton"), 20f), "the group's quests were not listed");
+			Assert.Contains("\"ggid\":\"1\"", game.Server.Requests.Single(r => r.Path == "/golddungeon/group-info").Data);
+			Assert.Equal("Gold Quest", EL_Singleton<GameManager>.I.GetGoldDungeonGroupInfo().gldPd.Single().eventDungeon.title);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/banner/small/gd_quest_1.png");
+
+			Assert.True(game.Tap("ProductButton"));
+			Assert.True(game.Tap("BuyButton"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<GuildEventQuestList>().Length == 3, 20f), "the event dungeons were not listed");
+			Assert.Contains("\"gpid\":\"1\"", game.Server.Requests.Single(r => r.Path == "/golddungeon/buy-product").Data);
 		}
 	}
 
@@ -72,7 +90,8 @@ public class EventTests
 	}
 
 	// The prize box, from the Esterella event area: asked for with the area's box, its menu shows the server's points and
-	// a draw's cost; a draw confirmed is sent with the box's token, and the box comes back with the points it left.
+	// a draw's cost; a draw confirmed is sent with the box's token, the box comes back with the points it left, and the
+	// draw's scene skipped shows the card drawn.
 	[Fact]
 	public void PrizeBoxDrawsFromTheServersBox()
 	{
@@ -90,6 +109,10 @@ public class EventTests
 			string open = game.Server.Requests.Single(r => r.Path == "/prize-box/open").Data;
 			Assert.Contains("\"tok\":\"prize-box-token-1\"", open);
 			Assert.Equal(90, EL_Singleton<PrizeBoxManager>.I.prizeBoxData.point);
+
+			Assert.True(game.Tap("Skip"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<PrizeBoxResult>() != null, 20f), "the card drawn was not shown");
+			Assert.Contains(Object.FindObjectOfType<PrizeBoxResult>().GetComponentsInChildren<SysFontText>(), text => text.Text == "Prize card A");
 		}
 	}
 

@@ -27,6 +27,7 @@ public static partial class PrefabContent
 		AddVote();
 		AddEventScenes();
 		AddPrizeBox();
+		AddAreaEvents();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -99,6 +100,17 @@ public static partial class PrefabContent
 			Set(level, "subMissionClearIconList", new[] { Part<exSprite>(prefab, "ClearIcon1"), Part<exSprite>(prefab, "ClearIcon2"), Part<exSprite>(prefab, "ClearIcon3") });
 			Button(prefab, "Level", prefab, "OnClick");
 		});
+		// a level's deck choice: the deck that its quest starts with
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalDeckChoice", prefab =>
+		{
+			EventPortalDeckChoice choice = prefab.AddComponent<EventPortalDeckChoice>();
+			Button(choice, "ButtonYes", "Yes", "OnPressedYes");
+			Button(choice, "ButtonNo", "No", "OnPressedNo");
+			Button(choice, "ButtonBack", "Back", "OnBackButton");
+			DeckChoice(choice, "m_deckSelector", "m_deckListManager");
+			Renderer(choice, "m_bannerRendere");
+			Part<TouchCollision>(choice, "m_helperTouchCollision");
+		});
 	}
 
 	static void AddGoldDungeon()
@@ -116,6 +128,17 @@ public static partial class PrefabContent
 			GoldDungeonQuestDialog dialog = prefab.AddComponent<GoldDungeonQuestDialog>();
 			Button(dialog, "m_backButton", "BackButton", "OnPressed");
 		});
+		// a quest's detail in the group's dialog: its price, its rewards, its picture book
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab =>
+		{
+			GoldDungeonQuestDetailWindow detail = prefab.AddComponent<GoldDungeonQuestDetailWindow>();
+			Renderer(detail, "m_itemIcon");
+			Part<SwitchModeButton>(detail, "m_switchButton");
+			Button(detail, "m_pictBookButton", "PictBookButton", "OnPressed");
+			Button(detail, "m_smallPictBookButton", "SmallPictBookButton", "OnPressed");
+			Button(prefab, "BuyButton", prefab, "OnPressed");
+		});
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonRewardItem", prefab => prefab.AddComponent<GoldDungeonRewardItem>());
 		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonProductBanner", prefab =>
 		{
 			prefab.AddComponent<EX2D_Button>();
@@ -141,6 +164,19 @@ public static partial class PrefabContent
 			Button(menu, "m_buttonRules", "Rules", "OnPressedEventRules");
 		});
 		Host.AddPrefab("Prefabs/Guild/GuildEventNumber", prefab => prefab.AddComponent<exSpriteAnimation>());
+		// the guild battle event's ranking: the player's place, a page of places (its rows at the path that the code names)
+		Host.AddPrefab("Prefabs/Guild/GuildEventRanking", prefab =>
+		{
+			GuildEvRanking ranking = prefab.AddComponent<GuildEvRanking>();
+			RankingRow(Part<GuildEvRankingList>(ranking, "m_playerRank"));
+			Get<GameObject>(ranking, "m_banner").AddComponent<MeshRenderer>();
+			Button(ranking, "m_rightArrow", "Next", "OnPressedArrowR").gameObject.AddComponent<MeshRenderer>();
+			Button(ranking, "m_leftArrow", "Previous", "OnPressedArrowL").gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "Back", prefab, "OnPressedBack");
+			Button(prefab, "Daily", prefab, "OnPressedDailyRanking");
+			Button(prefab, "Total", prefab, "OnPressedTotalRanking");
+		});
+		Host.AddPrefab("prefabs/Guild/GuildEventRankingList", prefab => Button(RankingRow(prefab.AddComponent<GuildEvRankingList>()).gameObject, "Rank", prefab, "OnPressedBG"));
 	}
 
 	static void AddEventDungeons()
@@ -148,6 +184,8 @@ public static partial class PrefabContent
 		// the area's event entrance (its button the entrance itself; m_NewState the badge that says it has news) and the
 		// event dungeons' window that it opens: its dungeon list, then a dungeon's quests
 		Host.AddPrefab("Prefabs/Area/AreaGuild", prefab => Button(prefab.AddComponent<AreaGuild>().gameObject, "Guild", prefab, "OnGuildPressed"));
+		// the gold dungeon's entrance on its map
+		Host.AddPrefab("Prefabs/World/GuildOnWorld", prefab => Button(prefab.AddComponent<AreaGuild>().gameObject, "Guild", prefab, "OnGuildPressed"));
 		Host.AddPrefab("Prefabs/Guild/GuildEventQuest", prefab =>
 		{
 			GuildEventQuest quest = prefab.AddComponent<GuildEventQuest>();
@@ -206,6 +244,70 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonFloor", prefab => Button(prefab.AddComponent<TowerDungeonFloorLevelButton>().gameObject, "Floor", prefab, "OnPressBG"));
 	}
 
+	static void AddAreaEvents()
+	{
+		// the Die event area: the team that the player is with (its name and emblem), its colours' frame, its leader
+		Host.AddPrefab("Prefabs/Area/Event/DieEventArea", prefab => Button(prefab.AddComponent<DieEventAreaManager>(), "BackButton", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Area/Event/DieEventAreaUI", prefab => Renderer(prefab.AddComponent<DieEventAreaUI>(), "m_emblemRenderer"));
+		Host.AddPrefab("Prefabs/Area/Event/DieEventAreaFrame", prefab =>
+		{
+			DieEventAreaFrame frame = prefab.AddComponent<DieEventAreaFrame>();
+			Renderer(frame, "m_leftRenderer");
+			Renderer(frame, "m_rightRenderer");
+		});
+		Host.AddPrefab("Prefabs/System/Neko/Navigator", prefab => prefab.AddComponent<NavigatorManager>());
+
+		// the Kony event area: its evidence notes' button, the notes (the testimonies and the evidence, each a card),
+		// a collected one's detail
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEventArea", prefab => Button(prefab.AddComponent<KonyEventAreaManager>(), "BackButton", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceUIButton", prefab => prefab.AddComponent<EX2D_Button>().MethodToInvoke = "OnPressedEvidenceUIButton");
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceManager", prefab =>
+		{
+			KonyEvidenceManager notes = prefab.AddComponent<KonyEvidenceManager>();
+			Button(notes, "m_backButtonObj", "Back", "OnBackButtonPressed");
+			Button(prefab, "SketchMap", prefab, "OnUIButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListUIManager", prefab => prefab.AddComponent<KonyEvidenceListUIManager>());
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListTouchableObject", prefab => Button(prefab.AddComponent<KonyEvidenceListTouchableObject>(), "m_button", "Note", "OnButtonPressed"));
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceDetailDialog", prefab =>
+		{
+			KonyEvidenceDetailDialog dialog = prefab.AddComponent<KonyEvidenceDetailDialog>();
+			Get<GameObject>(dialog, "m_cardIcon").AddComponent<MeshRenderer>();
+			Button(dialog, "m_okButton", "OK", "OnOKButtonPressed");
+		});
+
+		// the EVE event area: its button to the leader cards that the player holds, their list (each card's level and
+		// skill) and the cards that the event asks for
+		Host.AddPrefab("Prefabs/Area/Event/EVE/EVEEventArea", prefab => Button(prefab.AddComponent<EVEEventAreaManager>(), "BackButton", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Area/Event/EVE/EVEEventButton", prefab =>
+		{
+			prefab.AddComponent<EX2D_Button>().MethodToInvoke = "OnPressedEVEEventButton";
+			Renderer(prefab.AddComponent<EVEEventButton>(), "m_Icon");
+		});
+		Host.AddPrefab("Prefabs/Event/EVE/HoldLIConfirm", prefab =>
+		{
+			HoldLIConfirm hold = prefab.AddComponent<HoldLIConfirm>();
+			Button(hold, "m_btnLCL", "LeaderCards", "OnPressedHoldLCLTag");
+			Button(hold, "m_btnItem", "Cards", "OnPressedHoldItemTag");
+			Renderer(hold, "m_btnLCLRenderer");
+			Renderer(hold, "m_bannerRenderer");
+			Renderer(hold, "m_modelBG");
+		});
+		Host.AddPrefab("Prefabs/Event/EVE/LCLItem", prefab =>
+		{
+			LCLItem item = prefab.AddComponent<LCLItem>();
+			Renderer(item, "m_LCLIconRenderer");
+			Renderer(item, "m_PlugRenderer");
+			Part<LCLItemSKill>(item, "m_LCLItemSKill");
+			Button(item, "m_EditButton", "Edit", "OnPressedEditButton");
+		});
+		Host.AddPrefab("Prefabs/Event/EVE/EVEItemWithHintDialog", prefab =>
+		{
+			Renderer(prefab.AddComponent<EVEItemWithHintDialog>(), "m_IconRenderer");
+			Button(prefab, "Card", prefab, "OnPressedItem");
+		});
+	}
+
 	static void AddPrizeBox()
 	{
 		// the Esterella event area: its area map, and its gacha of the prize box
@@ -244,6 +346,18 @@ public static partial class PrefabContent
 			Get<GameObject>(draw, "obj_chara_card").AddComponent<MeshRenderer>();
 			Get<GameObject>(draw, "obj_chara_shadow").AddComponent<MeshRenderer>();
 			Button(prefab, "Skip", prefab, "OnPressedButton");
+		});
+		// a draw's result: the card drawn with its status, another draw and the way back to the menu
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxResult", prefab =>
+		{
+			PrizeBoxResult result = prefab.AddComponent<PrizeBoxResult>();
+			Get<GameObject>(result, "cardObject").AddComponent<MeshRenderer>();
+			Get<GameObject>(result, "legendCardObject").AddComponent<MeshRenderer>();
+			Button(result, "buttonSpecialSkill", "SpecialSkill", "OnPressedSpecialSkill");
+			Button(result, "buttonAnswerSkill", "AnswerSkill", "OnPressedAnswerSkill");
+			Button(result, "m_oneMoreObject", "DrawAgain", "OnSinglePrizeBoxButton");
+			Button(result, "m_multiMoreObject", "DrawManyAgain", "OnMultiPrizeBoxButton");
+			Button(prefab, "Back", prefab, "OnBackButton");
 		});
 		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMenuListItem", prefab => Button(prefab.AddComponent<PrizeBoxMenuListItem>(), "detailButton", "Detail", "OnPressedDetailButton"));
 		Host.AddPrefab("Prefabs/System/Dialog/ImageDialog", prefab =>
@@ -322,6 +436,13 @@ public static partial class PrefabContent
 			book.m_Icon.gameObject.AddComponent<MeshRenderer>();
 			Button(prefab, "PictBook", prefab, "OnPictBookPressed");
 		});
+		// the event's picture book (the picture book stage's): its cards, page by page, each card an icon (Cards.cs)
+		Host.AddPrefab("Prefabs/Guild/GuildEventPictBookWindow", prefab =>
+		{
+			GuildEventPictBookWindow book = prefab.AddComponent<GuildEventPictBookWindow>();
+			Button(book, "m_backButton", "PictBookBackButton", "OnPressed");
+		});
+		Host.AddPrefab("Prefabs/Guild/GuildEventPictBookCardList", prefab => prefab.AddComponent<GuildEventPictBookCardList>());
 		// the vote: its portal with the contest's two rankings, each ranking's entries
 		Host.AddPrefab("Prefabs/Event/Vote/VoteMain", prefab => prefab.AddComponent<VoteManager>());
 		Host.AddPrefab("Prefabs/Event/Vote/VotePortal", prefab =>
@@ -356,6 +477,18 @@ public static partial class PrefabContent
 			Get<GameObject>(item, "m_CharaObj").AddComponent<MeshRenderer>();
 			Button(item, "m_VoteButton", "ButtonVote", "OnPressedVoteButton");
 		});
+		// an entry's vote: the points to give (more, fewer), the vote and the way back
+		Host.AddPrefab("Prefabs/Event/Vote/VoteDialog", prefab =>
+		{
+			VoteDialog dialog = prefab.AddComponent<VoteDialog>();
+			Get<GameObject>(dialog, "m_CharaObj").AddComponent<MeshRenderer>();
+			Get<GameObject>(dialog, "m_NameObj").AddComponent<MeshRenderer>();
+			Button(dialog, "m_VoteButton", "Vote", "OnPressedVoteButton");
+			Button(dialog, "m_CloseButton", "Close", "OnPressedCloseButton");
+			Button(dialog, "m_AcceptButton", "Accept", "OnPressedAcceptButton");
+			Button(prefab, "Plus", prefab, "OnPressedPlusButton");
+			Button(prefab, "Minus", prefab, "OnPressedMinusButton");
+		});
 		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryInfo", prefab =>
 		{
 			VoteEntryInfo info = prefab.AddComponent<VoteEntryInfo>();
@@ -364,6 +497,14 @@ public static partial class PrefabContent
 			Renderer(info, "m_iconBg");
 			Renderer(info, "m_iconMsg");
 		});
+	}
+
+	// a row of the guild battle event's ranking: the player's place shown by numbers
+	static GuildEvRankingList RankingRow(GuildEvRankingList row)
+	{
+		Get<GameObject>(row, "m_myRankNone").AddComponent<SysFontText>();
+		Part<GuildEventRankCtrl>(row, "m_myRankCtrl");
+		return row;
 	}
 
 	// a ranking's three places on the vote's portal
