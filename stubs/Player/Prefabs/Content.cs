@@ -33,11 +33,7 @@ public static partial class PrefabContent
 	static EX2D_Button Button(GameObject parent, string name, GameObject callBack, string method, int id = 0)
 	{
 		Transform found = parent.transform.Find(name);
-		EX2D_Button button = (found != null ? found.gameObject : Child(parent, name)).AddComponent<EX2D_Button>();
-		button.CallBackClass = callBack;
-		button.MethodToInvoke = method;
-		button.ButtonID = id;
-		return button;
+		return CallBack((found != null ? found.gameObject : Child(parent, name)).AddComponent<EX2D_Button>(), callBack, method, id);
 	}
 
 	// The button that a script's field holds (a GameObject or an EX2D_Button), named as the player sees it, under the
@@ -49,11 +45,18 @@ public static partial class PrefabContent
 		if (g == null) g = Child(script.gameObject, name);
 		g.name = name;
 		if (parent != null) g.transform.parent = parent.transform;
-		EX2D_Button button = (EX2D_Button)g.AddComponent(f.FieldType == typeof(GameObject) ? typeof(EX2D_Button) : f.FieldType);
-		button.CallBackClass = script.gameObject;
+		EX2D_Button button = CallBack((EX2D_Button)g.AddComponent(f.FieldType == typeof(GameObject) ? typeof(EX2D_Button) : f.FieldType), script.gameObject, method, id);
+		if (f.FieldType != typeof(GameObject)) f.SetValue(script, button);
+		return button;
+	}
+
+	// A button's callback: the blank child that its CallBackClass field was filled with when it was made goes.
+	static EX2D_Button CallBack(EX2D_Button button, GameObject callBack, string method, int id)
+	{
+		if (button.CallBackClass != callBack) UnityEngine.Object.DestroyImmediate(button.CallBackClass);
+		button.CallBackClass = callBack;
 		button.MethodToInvoke = method;
 		button.ButtonID = id;
-		if (f.FieldType != typeof(GameObject)) f.SetValue(script, button);
 		return button;
 	}
 
