@@ -1,6 +1,7 @@
-// Stands in for the Unity engine (Animation, AnimationState, AnimationClip, AnimationCurve, Animator): a plain stand-in,
-// not the engine. Nothing moves: a played clip reports isPlaying for its length (on the scaled time), then stops.
-// A clip that the object does not hold (the project has no animation assets) is blank: length 0.
+// Stands in for the Unity engine (Animation, AnimationState, AnimationClip, AnimationEvent, AnimationCurve, Animator): a
+// plain stand-in, not the engine. Nothing moves: a played clip reports isPlaying for its length (on the scaled time),
+// then stops, and sends its events as its time passes them. A clip that the object does not hold (the project has no
+// animation assets) is blank: length 0.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,12 +14,22 @@ namespace UnityEngine
 
 	public sealed class AnimationClip : Object
 	{
+		List<AnimationEvent> m_Events = new List<AnimationEvent>();
 		public float length { get; set; }
 		public WrapMode wrapMode { get; set; }
+		public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events = new List<AnimationEvent>(value); } }
+		public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
 		{
 			if (curve != null && curve.length > 0) length = Math.Max(length, curve[curve.length - 1].time);
 		}
+	}
+
+	// an event of a clip: when the clip's time passes it, the Animation sends functionName to its object's scripts
+	public sealed class AnimationEvent
+	{
+		public string functionName { get; set; }
+		public float time { get; set; }
 	}
 
 	public sealed class AnimationState : IEnumerable
@@ -26,6 +37,9 @@ namespace UnityEngine
 		internal Animation m_Animation;
 		float m_StartTime, m_Speed = 1f, m_TimeAtStart;
 		bool m_Enabled;
+		// the clip's time up to which its events were sent, while they are due (from Play to the clip's end or a stop)
+		float m_EventsSent;
+		bool m_EventsDue;
 
 		internal AnimationState(Animation animation, AnimationClip clip, string name)
 		{
@@ -42,7 +56,7 @@ namespace UnityEngine
 		public bool enabled
 		{
 			get { Settle(); return m_Enabled; }
-			set { Settle(); if (value && !m_Enabled) { m_StartTime = Time.time; } m_Enabled = value; }
+			set { Settle(); if (value && !m_Enabled) { m_StartTime = Time.time; } m_Enabled = value; if (!value) m_EventsDue = false; }
 		}
 		public float speed
 		{
@@ -60,8 +74,20 @@ namespace UnityEngine
 			set { time = value * length; }
 		}
 
-		internal void Play() { m_TimeAtStart = m_Speed < 0f ? length : 0f; m_StartTime = Time.time; m_Enabled = true; }
-		internal void Stop() { m_Enabled = false; m_TimeAtStart = 0f; }
+		internal void Play() { m_TimeAtStart = m_Speed < 0f ? length : 0f; m_StartTime = Time.time; m_Enabled = true; m_EventsSent = -1f; m_EventsDue = true; }
+		internal void Stop() { m_Enabled = false; m_TimeAtStart = 0f; m_EventsDue = false; }
+		// the clip's events that its time has passed since the last frame (to its end, once it has ended); a looping clip
+		// sends them once
+		internal void SendEvents(GameObject target)
+		{
+			if (!m_EventsDue || clip == null) return;
+			bool playing = enabled;
+			float t = playing ? time : length;
+			foreach (AnimationEvent e in clip.events)
+				if (e.time > m_EventsSent && e.time <= t) Messages.Send(target, e.functionName, null);
+			m_EventsSent = t;
+			m_EventsDue = playing;
+		}
 		// a clip that does not loop stops at its end (and rewinds), as Unity's does
 		void Settle()
 		{
@@ -84,6 +110,27 @@ namespace UnityEngine
 		public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; if (value != null && GetClip(value.name) == null) AddClip(value, value.name); } }
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
+
+		// the Animations of the objects made from prefabs: each frame after Update, one that plays automatically starts
+		// its clip once its object is active (a blank clip, of no length, has nothing to play), and each clip that
+		// plays sends the events that its time passed
+		static readonly List<Animation> s_Live = new List<Animation>();
+		bool m_Started;
+		internal static void Track(Animation animation) { s_Live.Add(animation); }
+		internal static void RunEvents()
+		{
+			s_Live.RemoveAll(a => !IsAlive(a));
+			foreach (Animation a in s_Live.ToArray())
+			{
+				if (!IsAlive(a) || !a.enabled || !a.m_GameObject.activeInHierarchy) continue;
+				if (!a.m_Started)
+				{
+					a.m_Started = true;
+					if (a.playAutomatically && a.m_Clip != null && a.m_Clip.length > 0f) a.Play();
+				}
+				foreach (AnimationState s in a.States.ToArray()) s.SendEvents(a.m_GameObject);
+			}
+		}
 
 		List<AnimationState> States
 		{

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine: the player loop (a plain stand-in, not the engine).
-// One frame: Start (of scripts not started yet), Update, Invoke, coroutines, LateUpdate,
+// One frame: Start (of scripts not started yet), Update, Invoke, coroutines, the animations' events, LateUpdate,
 // WaitForEndOfFrame coroutines, delayed Destroy, then a scene change that was asked for.
 using System;
 using System.Collections.Generic;
@@ -187,6 +187,7 @@ namespace UnityEngine
 				Broadcast("Update");
 				Invokes.Run();
 				Coroutines.Run(false);
+				Animation.RunEvents();
 				RunStarts();
 				Broadcast("LateUpdate");
 				Coroutines.Run(true);

@@ -94,7 +94,11 @@ namespace UnityEngine
 				PlayerLoop.Register(go);
 			}
 			foreach (GameObject go in all)
-				foreach (Component c in go.m_Components) if (c is MonoBehaviour mb) PlayerLoop.Adopt(mb);
+				foreach (Component c in go.m_Components)
+				{
+					if (c is MonoBehaviour mb) PlayerLoop.Adopt(mb);
+					else if (c is Animation a) Animation.Track(a);
+				}
 			bool wanted = root.m_ActiveSelf;
 			root.m_ActiveSelf = false;
 			PlayerLoop.ChangeActivation(root, () => root.m_ActiveSelf = wanted);
