@@ -212,7 +212,8 @@ public class CardTests
 
 	// A base card and two materials dropped on the mix screen: it costs (30 + cost 8) * (level 1 * 2) * ratio 1.5 = 114
 	// a material, 228 for two; the mix sends the base and the materials, which leave the list, and the base becomes the
-	// server's mixed card.
+	// server's mixed card. Its movie: a tap skips to the result (the base's attack after the mix), a tap once the result
+	// has waited shown ends it, and the mix screen is back with the mixed card as its base and no materials.
 	[Fact]
 	public void MixComputesItsCostAndMixesTheMaterialsIntoTheBase()
 	{
@@ -228,6 +229,12 @@ public class CardTests
 			Assert.True(game.RunUntil(() => ListedCards(2).SequenceEqual(new long[] { 2, 1 }) && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(1).attack == 130, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card/compo" && r.Data == "{\"baseusercardid\":\"1\",\"usercardid\":\"5,4\"}");
 			Assert.Null(EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(2));
+
+			Assert.True(game.Tap("Gousei_mov(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<CardsMov3DUI_MIX>().Length > 0 && Shown<CardsMov3DUI_MIX>()[0].exText_afterATK.text == "130", 20f));
+			Assert.True(game.Tap("Gousei_mov(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<CardsMov_Gousei>().Length == 0 && window.LeaderCell.CurrentInfo != null && window.LeaderCell.CurrentInfo.attack == 130, 20f));
+			Assert.True(Field<System.Collections.Generic.List<MixCardCell>>(window, "m_cells").Skip(1).All(c => c.CurrentInfo == null));
 		}
 	}
 
@@ -284,7 +291,8 @@ public class CardTests
 	}
 
 	// Water Knight (level 50 of 50) dropped on the evolve screen's base: the material its evolution asks for (Fire
-	// Slime) is found in the list, yes to the evolution sends both, and the list holds the server's evolved card.
+	// Slime) is found in the list, yes to the evolution sends both, and the list holds the server's evolved card. Its
+	// movie: a tap skips to the evolved card's name, a tap once it has waited shown ends it, and the base is empty again.
 	[Fact]
 	public void EvolveTakesTheBaseAndItsMaterial()
 	{
@@ -298,6 +306,12 @@ public class CardTests
 			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).cardID == 7, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card/evolution" && r.Data == "{\"baseusercardid\":\"2\",\"usercardid\":\"4\"}");
 			Assert.Equal(new long[] { 2, 5, 1 }, ListedCards(3));
+
+			Assert.True(game.Tap("Evol_mov(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<CardEvolUI>().Length > 0 && Field<SysFontText>(Shown<CardEvolUI>()[0], "text_window").Text == "Water General" + GameString.GetString("CARD_EVOL"), 20f));
+			Assert.True(game.Tap("Evol_mov(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<CardsMov_Evol>().Length == 0 && Shown<EvolCardWindow>()[0].BaseCell.CurrentInfo == null, 20f));
 		}
 	}
+
 }

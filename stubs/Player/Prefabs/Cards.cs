@@ -16,6 +16,39 @@ public static partial class PrefabContent
 		AddMix();
 		AddPictBook();
 		AddEvol();
+		AddMovies();
+	}
+
+	// The mix's and the evolution's movies: each plays its clip (the project has none: a second of nothing) whose event
+	// at its end brings up the result (the mix's level and parameters, the evolved card's name); a tap on the movie
+	// skips it, a tap once the result has waited shown ends it.
+	static void AddMovies()
+	{
+		Host.AddPrefab("Prefabs/Card/_Hoshi/Gousei_mov", prefab =>
+		{
+			prefab.AddComponent<CardsMov_Gousei>();
+			Movie(prefab, prefab.AddComponent<CardsMovEventControll>(), "On3DGUI");
+		});
+		Host.AddPrefab("Prefabs/Card/_Hoshi/Gousei_3DUI", prefab => prefab.AddComponent<CardsMov3DUI_MIX>());
+		foreach (string path in new[] { "Prefabs/Card/_Hoshi/Evol_mov", "Prefabs/Card/_Hoshi/AwakeEvol_mov" })
+		{
+			Host.AddPrefab(path, prefab =>
+			{
+				prefab.AddComponent<CardsMov_Evol>();
+				Movie(prefab, Child(prefab, "Model").AddComponent<CardMixMovSounds>(), "UiOpen");
+			});
+		}
+		Host.AddPrefab("Prefabs/Card/_Hoshi/CardEvolUI", prefab => prefab.AddComponent<CardEvolUI>());
+	}
+
+	// A movie's clip, on the object of the script that takes its event, which plays by itself and sends the event at its
+	// end; the movie's screen, ex2D's pull button that sends its release to the movie (OnButtonReleased).
+	static void Movie(GameObject prefab, MonoBehaviour events, string endEvent)
+	{
+		AnimationClip clip = new AnimationClip { name = "Movie", length = 1f };
+		clip.AddEvent(new AnimationEvent { functionName = endEvent, time = clip.length });
+		events.gameObject.AddComponent<Animation>().clip = clip;
+		prefab.AddComponent<EX2D_Swipe>().Released = "OnButtonReleased";
 	}
 
 	// The evolve screen: the base card's cell, the cells of the materials that its evolution asks for, the money.
