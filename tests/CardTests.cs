@@ -314,4 +314,20 @@ public class CardTests
 		}
 	}
 
+	// A material's cell tapped on the evolve screen: the server's hint for that material is shown (its "@@" a new line),
+	// and OK closes it.
+	[Fact]
+	public void EvolveHintShowsTheServersHintForTheMaterial()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "evol");
+			Assert.True(game.Drag("Card3", "EvolBase"));
+			Assert.True(game.Tap("EvolMaterial1"));
+			Assert.True(game.RunUntil(() => Shown<CardEvolHintDialog>().Length > 0 && Field<SysFontText>(Shown<CardEvolHintDialog>()[0], "Text").Text == "Fire Slime is found in the first area's quests.\nIts evolution waits for it.", 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/get-evolve-hint" && r.Data == "{\"cardId\":\"4\"}");
+			Assert.True(game.Tap("CardEvolHintDialog(Clone)/OK"));
+			Assert.True(game.RunUntil(() => Shown<CardEvolHintDialog>().Length == 0, 20f));
+		}
+	}
 }

@@ -65,6 +65,7 @@ public static partial class PrefabContent
 			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoneyRequire");
 			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
 		});
+		Host.AddPrefab("Prefabs/EditCard/Evol/CardEvolHintDialog", prefab => Button(prefab.AddComponent<CardEvolHintDialog>(), "ButtonOK", "OK", "OnOKButtonPressed"));
 	}
 
 	// The picture book: its manager (with the list it opens and the back button), the list of the book's cards, page by
