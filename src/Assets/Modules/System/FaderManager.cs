@@ -142,10 +142,15 @@ public class FaderManager : EL_Singleton<FaderManager>
 	private void StartFade(TYPE type, float sec, Color color, bool isOut, OnFaderCompleteDelegate onComplete)
 	{
 		Fader fader = GetFader(type);
-		fader.from = new Color(color.r, color.g, color.b, fader.color.a);
-		fader.to = new Color(color.r, color.g, color.b, isOut ? color.a : 0.0f);
-		fader.sec = sec;
-		fader.time = 0.0f;
+		Color to = new Color(color.r, color.g, color.b, isOut ? color.a : 0.0f);
+		// the same fade asked for again while it runs goes on (a scene that asks for it at each frame until it ends)
+		if(!fader.isFading || fader.to != to)
+		{
+			fader.from = new Color(color.r, color.g, color.b, fader.color.a);
+			fader.to = to;
+			fader.sec = sec;
+			fader.time = 0.0f;
+		}
 		fader.isFading = true;
 		fader.isFade = isOut;
 		fader.onComplete = onComplete;
