@@ -274,6 +274,19 @@ public class CardTests
 		}
 	}
 
+	// A collected card's icon tapped in the picture book opens the card's page (its status view, Fire Mage).
+	[Fact]
+	public void PictureBookOpensACardsPage()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "pictbook");
+			Assert.True(game.Tap("m_iconCtrlLeft/PictBookCardIcon(Clone)#1"));
+			Assert.True(game.RunUntil(() => Shown<cardStatusView>().Length > 0, 20f));
+			Assert.Equal("Fire Mage", Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
+		}
+	}
+
 	// The card capacity, raised from the card screen for a crystal: yes to its dialog, the crystal is used through the
 	// server, whose user status (105 cards, 4 crystals) the player has then.
 	[Fact]

@@ -69,7 +69,7 @@ public static partial class PrefabContent
 	}
 
 	// The picture book: its manager (with the list it opens and the back button), the list of the book's cards, page by
-	// page, each card an icon.
+	// page, each card an icon that ex2D's pull button passes its press and release to (a tap opens the card's page).
 	static void AddPictBook()
 	{
 		Host.AddPrefab("Prefabs/PictBook/PictBookMain", prefab =>
@@ -90,7 +90,10 @@ public static partial class PrefabContent
 		{
 			PictBookCardIcon icon = prefab.AddComponent<PictBookCardIcon>();
 			Set(icon, "m_cardIcon", Child(prefab, "m_cardIcon").AddComponent<CardIconBase>());
-			Set(icon, "m_button", prefab.AddComponent<EX2D_Button>());
+			EX2D_Swipe button = prefab.AddComponent<EX2D_Swipe>();
+			button.Pressed = "OnPressButton";
+			button.Released = "OnReleaseButton";
+			Set(icon, "m_button", button);
 		});
 	}
 

@@ -93,7 +93,7 @@ public class PictBookCardIcon : MonoBehaviour
 		return m_touchPos;
 	}
 
-	private void OnPressed(Vector3 pos)
+	private void OnPressButton(Vector3 pos)
 	{
 		m_touchPos = pos;
 		if (m_onPressed != null)
@@ -102,7 +102,7 @@ public class PictBookCardIcon : MonoBehaviour
 		}
 	}
 
-	private void OnReleased(Vector3 pos)
+	private void OnReleaseButton(Vector3 pos)
 	{
 		m_touchPos = pos;
 		if (m_onReleased != null)
