@@ -143,6 +143,12 @@ public class FaderManager : EL_Singleton<FaderManager>
 	{
 		Fader fader = GetFader(type);
 		Color to = new Color(color.r, color.g, color.b, isOut ? color.a : 0.0f);
+		// another fade asked for while one runs ends that one first, its end kept (a card screen fades in at once from
+		// its cached cards under the fade-out that its category started, whose end gives the touch back)
+		if(fader.isFading && fader.to != to)
+		{
+			Finish(type, fader);
+		}
 		// the same fade asked for again while it runs goes on (a scene that asks for it at each frame until it ends)
 		if(!fader.isFading || fader.to != to)
 		{
