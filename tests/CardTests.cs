@@ -343,4 +343,28 @@ public class CardTests
 			Assert.True(game.RunUntil(() => Shown<CardEvolHintDialog>().Length == 0, 20f));
 		}
 	}
+
+	// The warehouse: the newest card (Thunder Slime) dropped on a cell and put in leaves the card list; switched to the
+	// warehouse's cards (the server's: a Fire Slime), one dropped and taken out leaves the warehouse.
+	[Fact]
+	public void WarehouseTakesACardInAndGivesOneBack()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("window_no_header/OK"));
+			Assert.True(game.Tap("warehouse"));
+			Assert.True(game.Drag("Card1", "Move1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => ListedCards(3).SequenceEqual(new long[] { 4, 2, 1 }), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/cardwarehouse/deposit" && r.Data.Contains("\"usercardid\":\"5\""));
+
+			Assert.True(game.Tap("Switch"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0) != null && ListedCards(1)[0] == 6, 20f));
+			Assert.True(game.Drag("Card1", "Move1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0) == null, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/cardwarehouse/draw" && r.Data.Contains("\"usercardid\":\"6\""));
+		}
+	}
 }

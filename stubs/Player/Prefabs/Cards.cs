@@ -17,6 +17,20 @@ public static partial class PrefabContent
 		AddPictBook();
 		AddEvol();
 		AddMovies();
+		AddWarehouse();
+	}
+
+	// The warehouse: the cells that take the cards to move, the count of the warehouse's cards, the button that switches
+	// between the cards in hand (to put in) and the warehouse's (to take out).
+	static void AddWarehouse()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Warehouse/WarehouseWindow", prefab =>
+		{
+			WarehouseWindow window = prefab.AddComponent<WarehouseWindow>();
+			Set(window, "m_cells", CardCells<WarehouseCardCell>(prefab, "Move", 10));
+			Label<EffectableLabel, exSpriteFont>(window, "m_warehouseCountLabel");
+			Button(prefab, "Switch", prefab, "OnPressChangeButton");
+		});
 	}
 
 	// The mix's and the evolution's movies: each plays its clip (the project has none: a second of nothing) whose event
