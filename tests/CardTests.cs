@@ -9,9 +9,9 @@ using Xunit;
 
 public class CardTests
 {
-	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
+	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null, string account = null)
 	{
-		GameHost game = new GameHost(answers);
+		GameHost game = new GameHost(answers, account);
 		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 		return game;
 	}
@@ -365,6 +365,25 @@ public class CardTests
 			Assert.True(game.Tap("Submit"));
 			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0) == null, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/cardwarehouse/draw" && r.Data.Contains("\"usercardid\":\"6\""));
+		}
+	}
+
+	// The collector's material box (its user status opens it): the newest card (Thunder Slime) dropped on a cell, yes to
+	// both warnings (the card starts afresh in the box; material cards go to the box first), is put in and leaves the
+	// card list.
+	[Fact]
+	public void MaterialBoxTakesACard()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "materialbox");
+			Assert.True(game.Drag("Card1", "PutIn1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.Tap("CardInitWarningDialog(Clone)/Yes"));
+			Assert.True(game.Tap("MaterialBoxAllocationWarningDialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => ListedCards(3).SequenceEqual(new long[] { 4, 2, 1 }), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/user/set-option" && r.Data == "{\"mtralBoxStatus\":\"2\"}");
+			Assert.Contains(game.Server.Requests, r => r.Path == "/material-box/deposit" && r.Data == "{\"userCardId\":\"5\"}");
 		}
 	}
 }

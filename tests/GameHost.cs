@@ -13,7 +13,8 @@ public sealed class GameHost : IDisposable
 {
 	public readonly GameServer.GameServer Server;
 
-	public GameHost(Action<GameServer.GameServer> answers = null)
+	// account: another device's (its answers under the data folder's accounts/ACCOUNT/), else the player's own
+	public GameHost(Action<GameServer.GameServer> answers = null, string account = null)
 	{
 		Server = new GameServer.GameServer();
 		Server.Log = TextWriter.Null;
@@ -21,7 +22,7 @@ public sealed class GameHost : IDisposable
 		Server.Start();
 		Host.LogToConsole = false;
 		FreshProcess();
-		Player.Boot(Server.BaseUrl, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		Player.Boot(Server.BaseUrl, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")), account);
 	}
 
 	// Steps the player loop at 30 frames a second of game time, as the Player runs it (each frame waits for the

@@ -18,6 +18,27 @@ public static partial class PrefabContent
 		AddEvol();
 		AddMovies();
 		AddWarehouse();
+		AddMaterialBox();
+	}
+
+	// The material box: the cells that take the cards to put in, and the warnings asked before (yes or no).
+	static void AddMaterialBox()
+	{
+		Host.AddPrefab("Prefabs/EditCard/MaterialBox/MaterialBoxWindow", prefab =>
+		{
+			MaterialBoxWindow window = prefab.AddComponent<MaterialBoxWindow>();
+			Set(window, "m_cells", CardCells<MaterialBoxCardCell>(prefab, "PutIn", 10));
+			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
+		});
+		foreach (string path in new[] { "CardInitWarningDialog", "MaterialBoxAllocationWarningDialog" })
+		{
+			Host.AddPrefab("Prefabs/EditCard/MaterialBox/" + path, prefab =>
+			{
+				CheckBoxDialog dialog = prefab.AddComponent<CheckBoxDialog>();
+				Button(dialog, "buttonYes", "Yes", "OnPressedYES");
+				Button(dialog, "buttonNo", "No", "OnPressedNO");
+			});
+		}
 	}
 
 	// The warehouse: the cells that take the cards to move, the count of the warehouse's cards, the button that switches
