@@ -98,6 +98,7 @@ public class CardExchangeDialog : DialogBase
 		
 		switch( state ) {
 			case STATE_OPEN:
+			case STATE_WAIT:
 				m_buttonYes.GetComponent<EX2D_Button>().ButtonEnable = true;
 				m_buttonNo.GetComponent<EX2D_Button>().ButtonEnable = true;
 				m_buttonOK.GetComponent<EX2D_Button>().ButtonEnable = true;
@@ -338,7 +339,7 @@ public class CardExchangeDialog : DialogBase
 	private void OnOKButtonPressed(EX2D_Button button)
 	{
 		// 操作が行える状態かどうか ( 素材ありの状態OK、素材なしの状態入力可能になる – これで矢印ボタンの改変も防げるはず )
-		if( state != CardExchangeDialog.STATE_OPEN && state != CardExchangeDialog.STATE_INIT ) {
+		if( state != CardExchangeDialog.STATE_OPEN && state != CardExchangeDialog.STATE_WAIT && state != CardExchangeDialog.STATE_INIT ) {
 			return;
 		}
 		if (m_isLock) {
@@ -354,7 +355,7 @@ public class CardExchangeDialog : DialogBase
 	private void OnYesButtonPressed(EX2D_Button button)
 	{
 		// 操作が行える状態かどうか ( 素材ありの状態OK、素材なしの状態入力可能になる – これで矢印ボタンの改変も防げるはず )
-		if( state != CardExchangeDialog.STATE_OPEN && state != CardExchangeDialog.STATE_INIT ) {
+		if( state != CardExchangeDialog.STATE_OPEN && state != CardExchangeDialog.STATE_WAIT && state != CardExchangeDialog.STATE_INIT ) {
 			return;
 		}
 		if (m_isLock) {
@@ -370,7 +371,7 @@ public class CardExchangeDialog : DialogBase
 	private void OnNoButtonPressed(EX2D_Button button)
 	{
 		// 操作が行える状態かどうか ( 素材ありの状態OK、素材なしの状態入力可能になる – これで矢印ボタンの改変も防げるはず )
-		if( state != CardExchangeDialog.STATE_OPEN && state != CardExchangeDialog.STATE_INIT ) {
+		if( state != CardExchangeDialog.STATE_OPEN && state != CardExchangeDialog.STATE_WAIT && state != CardExchangeDialog.STATE_INIT ) {
 			return;
 		}
 		if (m_isLock) {
