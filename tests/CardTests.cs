@@ -386,4 +386,27 @@ public class CardTests
 			Assert.Contains(game.Server.Requests, r => r.Path == "/material-box/deposit" && r.Data == "{\"userCardId\":\"5\"}");
 		}
 	}
+
+	// The collector's card exchange: three Fire Slimes of one kind dropped on its cells, the dialog of what they may
+	// bring, yes: the three are exchanged, the exchange's movie shows the card that came (tapped through once it may be
+	// skipped), its result names it (Thunder Slime), and back is the exchange screen, asked for again.
+	[Fact]
+	public void CardExchangeGivesThreeCardsOfAKindForTheServersCard()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "exchange");
+			Assert.True(game.Drag("Card1", "Give1"));
+			Assert.True(game.Drag("Card2", "Give2"));
+			Assert.True(game.Drag("Card3", "Give3"));
+			Assert.True(game.Tap("SubmitExchange"));
+			Assert.True(game.Tap("CardExchangeDialog(Clone)/Yes"));
+			Assert.True(game.Tap("eact_exchange(Clone)/Screen"));
+			Assert.True(game.RunUntil(() => Shown<CardExchangeResult>().Length > 0, 20f));
+			Assert.Equal("Thunder Slime", Field<SysFontText>(Shown<CardExchangeResult>()[0], "m_textName").Text);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card-exchange/draw" && r.Data.Contains("\"userCardIds\":\"11,12,13\""));
+			Assert.True(game.Tap("CardExchangeResult(Clone)/Back"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/card-exchange") == 2 && Shown<CardExchangeWindow>().Length > 0, 20f));
+		}
+	}
 }

@@ -19,6 +19,47 @@ public static partial class PrefabContent
 		AddMovies();
 		AddWarehouse();
 		AddMaterialBox();
+		AddExchange();
+	}
+
+	// The card exchange: the cells of the cards to give (three of one kind), the list of what they may bring; its dialog
+	// (the cards given, a page of the cards that may come, yes or no); the movie of the exchange (an asset: the card's
+	// parts, its screen); the card that came, and the way back.
+	static void AddExchange()
+	{
+		Host.AddPrefab("Prefabs/EditCard/CardExchange/CardExchangeWindow", prefab =>
+		{
+			CardExchangeWindow window = prefab.AddComponent<CardExchangeWindow>();
+			Set(window, "m_cells", CardCells<CardExchangeCell>(prefab, "Give", 3));
+			Button(window, "m_exchangeTargetButton", "Targets", "OnPressedTargetButton");
+		});
+		Host.AddPrefab("Prefabs/EditCard/CardExchange/CardExchangeDialog", prefab =>
+		{
+			CardExchangeDialog dialog = prefab.AddComponent<CardExchangeDialog>();
+			Button(dialog, "m_buttonYes", "Yes", "OnYesButtonPressed");
+			Button(dialog, "m_buttonNo", "No", "OnNoButtonPressed");
+			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed");
+			Set(dialog, "m_sourceCells", CardCells<CardExchangeDialogSourceCell>(prefab, "Given", 3).ToArray());
+		});
+		Host.AddPrefab("Prefabs/EditCard/CardExchange/CardExchangeDialogPage", prefab =>
+		{
+			CardExchangeDialogDestCell[] cells = new CardExchangeDialogDestCell[CardExchangeDialogPage.CELL_MAX];
+			for (int i = 0; i < cells.Length; i++) cells[i] = Child(prefab, "Target" + (i + 1)).AddComponent<CardExchangeDialogDestCell>();
+			Set(prefab.AddComponent<CardExchangeDialogPage>(), "m_cells", cells);
+		});
+		Host.AddPrefab("eact_exchange", prefab =>
+		{
+			Child(prefab, "polySurface6").AddComponent<MeshRenderer>();
+			Child(prefab, "chara1").AddComponent<MeshRenderer>();
+			Button(prefab, "Screen", prefab, "OnPressedButton");
+		});
+		Host.AddPrefab("Prefabs/EditCard/CardExchange/CardExchangeResult", prefab =>
+		{
+			CardExchangeResult result = prefab.AddComponent<CardExchangeResult>();
+			Button(result, "m_buttonAnswerSkill", "AnswerSkill", "OnPressedAnswerSkill");
+			Button(result, "m_buttonSpecialSkill", "SpecialSkill", "OnPressedSpecialSkill");
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
 	}
 
 	// The material box: the cells that take the cards to put in, and the warnings asked before (yes or no).
