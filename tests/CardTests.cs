@@ -409,4 +409,27 @@ public class CardTests
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/card-exchange") == 2 && Shown<CardExchangeWindow>().Length > 0, 20f));
 		}
 	}
+
+	// The collector's decompose: its Thunder Slime (which decomposes into a Fire Slime, for 100) dropped on the base shows
+	// what it becomes; yes to the decomposition, it leaves the list and the server's Fire Slime joins it, shown in the
+	// dialog of what it became.
+	[Fact]
+	public void DecomposeTurnsACardIntoTheServersCards()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "decompo");
+			Assert.True(game.Drag("Card1", "DecompoBase"));
+			DecompoCardWindow window = Shown<DecompoCardWindow>()[0];
+			Assert.True(game.RunUntil(() => !Field<System.Collections.Generic.List<DecompoEquipCardCell>>(window, "m_cells")[0].IsEmpty, 20f));
+			Assert.Equal(GameString.GetString("CARD_VALUE_TOTAL") + "100", LabelText(window, "m_decompoMoneyLabel"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => Shown<DecompoCompleteDialog>().Length > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/decompo" && r.Data == "{\"baseusercardid\":\"5\"}");
+			Assert.Null(EL_Singleton<EditCardManager>.I.SearchCardInfoByID(5, 5));
+			Assert.NotNull(EL_Singleton<EditCardManager>.I.SearchCardInfoByID(15, 4));
+			Assert.True(game.Tap("DecompoCompleteDialog(Clone)/OK"));
+		}
+	}
 }

@@ -20,6 +20,28 @@ public static partial class PrefabContent
 		AddWarehouse();
 		AddMaterialBox();
 		AddExchange();
+		AddDecompo();
+	}
+
+	// Decompose: the card to decompose and the cells of what it becomes, the money; the dialog of what it became (a
+	// place for each card's icon, OK).
+	static void AddDecompo()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Decompo/DecompoCardWindow", prefab =>
+		{
+			DecompoCardWindow window = prefab.AddComponent<DecompoCardWindow>();
+			Set(window, "m_baseCell", CardCell<DecompoCardCell>(prefab, "DecompoBase"));
+			Set(window, "m_cells", CardCells<DecompoEquipCardCell>(prefab, "Decomposed", 3));
+			Label<EffectableLabel, exSpriteFont>(window, "m_moneyLabel");
+			Label<EffectableLabel, exSpriteFont>(window, "m_decompoMoneyLabel");
+			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
+		});
+		Host.AddPrefab("Prefabs/EditCard/Decompo/DecompoCompleteDialog", prefab =>
+		{
+			DecompoCompleteDialog dialog = prefab.AddComponent<DecompoCompleteDialog>();
+			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed");
+			Set(dialog, "m_dummyItems", new[] { Child(prefab, "Item1"), Child(prefab, "Item2"), Child(prefab, "Item3") });
+		});
 	}
 
 	// The card exchange: the cells of the cards to give (three of one kind), the list of what they may bring; its dialog
