@@ -7,6 +7,8 @@
 // Data folder layout (for a request to /a/b?x=1):
 //   version.txt    the server's version, put into each answer that names none (the client checks it)
 //   a/b@x=1.json   the answer to that path and query
+//   a/b@x=1&y=2.json   the answer to that path and query when the request's data holds y=2 (the data's fields count as
+//                  the query's, after it: a/b@y=2.json when there is no query)
 //   a/b.json       the answer to that path
 //   a/b            a file named as the path itself is sent unchanged (images, the plain splash answer)
 //   accounts/T/a/b.json, accounts/T/a/b@x=1.json
@@ -62,6 +64,9 @@ namespace GameServer
 		private readonly Dictionary<string, byte[]> rawAnswers = new Dictionary<string, byte[]>();
 		private readonly List<string> keys = new List<string>();
 		private string currentKey = Protocol.DEFAULT_KEY;
+		// each device's key (by its guest token), as the real server keeps each user's: the one that its requests were
+		// last encrypted with, or the one last handed to it; an answer to a request that sends no data is encrypted so
+		private readonly Dictionary<string, string> deviceKeys = new Dictionary<string, string>();
 		private readonly object gate = new object();
 		private HttpListener listener;
 		private Task loop;
@@ -174,18 +179,20 @@ namespace GameServer
 		{
 			string version;
 			string key;
+			string account;
+			request.Form.TryGetValue("t", out account);
 			lock (gate)
 			{
 				if (request.Form.TryGetValue("ver", out version)) ClientVersion = version;
 				version = ClientVersion;
-				key = currentKey;
+				if (account == null || !deviceKeys.TryGetValue(account, out key)) key = currentKey;
 				string data;
 				if (request.Form.TryGetValue("data", out data))
 				{
 					foreach (string k in new[] { currentKey }.Concat(keys))
 					{
 						request.Data = Protocol.DecryptRequest(k, data);
-						if (request.Data != null) { key = k; break; }
+						if (request.Data != null) { key = k; if (account != null) deviceKeys[account] = k; break; }
 					}
 				}
 				requests.Add(request);
@@ -199,9 +206,7 @@ namespace GameServer
 				Send(response, request, raw, null);
 				return;
 			}
-			string account;
-			request.Form.TryGetValue("t", out account);
-			string json = FindJson(full, request.Path, request.Query, account);
+			string json = FindJson(full, request.Path, request.Query, account, request.Data);
 			if (json == null)
 			{
 				request.Status = 404;
@@ -219,7 +224,7 @@ namespace GameServer
 			string text = node.ToJsonString(new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
 			byte[] encoded = Protocol.EncodeAnswer(Protocol.VersionNumber(version), key, text);
 			Send(response, request, encoded, Protocol.ChecksumHeaders(encoded));
-			lock (gate) { AddKeyOf(text, true); }
+			lock (gate) { if (AddKeyOf(text, true) && account != null) deviceKeys[account] = currentKey; }
 		}
 
 		private void Send(HttpListenerResponse response, Request request, byte[] body, Dictionary<string, string> headers)
@@ -245,21 +250,28 @@ namespace GameServer
 			return file != null && File.Exists(file) ? File.ReadAllBytes(file) : null;
 		}
 
-		private string FindJson(string full, string path, string query, string account)
+		private string FindJson(string full, string path, string query, string account, string data)
 		{
 			lock (gate)
 			{
 				string json;
 				if (answers.TryGetValue(full, out json) || answers.TryGetValue(path, out json)) return json;
 			}
-			string own = account != null ? FindFile("accounts/" + account + path, query) : null;
-			return own ?? FindFile(path, query);
+			string own = account != null ? FindFile("accounts/" + account + path, query, data) : null;
+			return own ?? FindFile(path, query, data);
 		}
 
-		private string FindFile(string path, string query)
+		private string FindFile(string path, string query, string data)
 		{
 			string file = DataFile(path);
 			if (file == null) return null;
+			JsonObject fields = null;
+			try { fields = data != null ? JsonNode.Parse(data) as JsonObject : null; } catch (JsonException) { }
+			foreach (var field in fields ?? new JsonObject())
+			{
+				string keyed = file + "@" + (query.Length > 0 ? query + "&" : "") + field.Key + "=" + field.Value + ".json";
+				if (field.Value is JsonValue && File.Exists(keyed)) return File.ReadAllText(keyed);
+			}
 			if (query.Length > 0 && File.Exists(file + "@" + query + ".json")) return File.ReadAllText(file + "@" + query + ".json");
 			return File.Exists(file + ".json") ? File.ReadAllText(file + ".json") : null;
 		}
@@ -272,14 +284,15 @@ namespace GameServer
 		}
 
 		// A key that an answer hands out as nHash; with `use`, the client encrypts with it from now on.
-		private void AddKeyOf(string json, bool use = false)
+		private bool AddKeyOf(string json, bool use = false)
 		{
 			JsonObject obj;
-			try { obj = JsonNode.Parse(json) as JsonObject; } catch (JsonException) { return; }
-			if (obj == null || !obj.ContainsKey("nHash") || !(obj["nHash"] is JsonValue)) return;
+			try { obj = JsonNode.Parse(json) as JsonObject; } catch (JsonException) { return false; }
+			if (obj == null || !obj.ContainsKey("nHash") || !(obj["nHash"] is JsonValue)) return false;
 			string key = obj["nHash"].GetValue<string>();
 			if (!keys.Contains(key)) keys.Add(key);
 			if (use) currentKey = key;
+			return true;
 		}
 
 		private void WriteLog(string line)

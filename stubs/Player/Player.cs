@@ -92,6 +92,9 @@ public static class Player
 		GameManager manager = gameManager.AddComponent<GameManager>();
 		manager.GuiManager = gui;
 		manager.UICamera = uiCamera.AddComponent<Camera>();
+		// the 2D UI's camera: orthographic, sized to the screen as the dialog camera (what a map shows in its view)
+		manager.UICamera.orthographic = true;
+		uiCamera.AddComponent<ResizeCamera>();
 		manager.FieldCamera = fieldCamera.AddComponent<Camera>();
 		manager.BattleCamera = battleCamera.AddComponent<Camera>();
 
@@ -330,8 +333,8 @@ public static class Player
 		Host.LogToConsole = !quiet;
 		Host.SceneLoaded += name => { Console.WriteLine("[scene] " + name); lastChange = Time.time; };
 		Host.Requested += url => { Console.WriteLine("[api] " + new Uri(url).AbsolutePath); lastChange = Time.time; };
-		// the device's storage: one for each port, so that players on one machine keep their own
-		Boot(host, Path.Combine(Path.GetTempPath(), "player", port.ToString()), account);
+		// the device's storage: one for each port and account, so that players on one machine keep their own
+		Boot(host, Path.Combine(Path.GetTempPath(), "player", account == null ? port.ToString() : port + "-" + account), account);
 		foreach (KeyValuePair<bool, string> step in steps) s_Steps.Enqueue(step);
 
 		GameManager.SceneState shown = GameManager.SceneState.NONE;

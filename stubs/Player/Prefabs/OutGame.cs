@@ -1,5 +1,8 @@
 // Stands in for the host: what the prefabs of the out-game screens (part 8) hold that the code reads (see Content.cs):
-// the login bonus's board, the top menu's list, the present box.
+// the login bonus's board, the top menu's list, the options, the parental PIN, the serial codes, the profile and the
+// friend screens, the shop, the account (its password, its secret question, the phone change), the banned player's
+// notice, the age, New Game+, the prologue (its story, the name, the terms, the first card), the talk story, the
+// memoirs, the missions (the beginner missions, the travel journal), the login quiz, the present box.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -48,10 +51,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/TopMenu/ConfigLoadskipAdd_v2", prefab =>
 		{
 			ConfigLoadSkipAdd config = prefab.AddComponent<ConfigLoadSkipAdd>();
-			ConfigScrollList scroll = Child(prefab, "ScrollList").AddComponent<ConfigScrollList>();
-			Set(scroll, "m_touchCollision", scroll.gameObject.AddComponent<TouchCollision>());
-			Get<Camera>(scroll, "m_scrollCamera").gameObject.AddComponent<UIViewport>();
-			Set(config, "m_scrollList", scroll);
+			Set(config, "m_scrollList", ScrollList<ConfigScrollList>(Child(prefab, "ScrollList")));
 			// each option's on and off buttons, named as their sprites
 			string[] options =
 			{
@@ -114,9 +114,6 @@ public static partial class PrefabContent
 
 		// the count of what is new (presents, messages) on a button
 		Host.AddPrefab("Prefabs/System/Badge", prefab => prefab.AddComponent<Badge>());
-
-		// a card's icon (a friend's leader, a present's card)
-		Host.AddPrefab("Prefabs/Card/Common/CardIcon", prefab => prefab.AddComponent<CardIconBase>());
 
 		// a profile, the player's own (from the menu list) or a friend's (from the friend screens)
 		foreach (string path in new[] { "Prefabs/System/ProfileSelf", "Prefabs/System/Profile" })
@@ -252,6 +249,19 @@ public static partial class PrefabContent
 			Button(prefab, "Send", prefab, "OnPressedSend");
 			Button(prefab, "Back", prefab, "OnPressedBack");
 		});
+		// the secret question changed: the question picked from a drop-down (EX2D_Select: its box opens the list, a copy of
+		// its item for each question, which the code names SelectItem_N), the answer typed
+		Host.AddPrefab("Prefabs/Advanced/AdvancedSecretChange", prefab =>
+		{
+			AdvancedSecretChange change = prefab.AddComponent<AdvancedSecretChange>();
+			EX2D_Select select = Child(prefab, "Question").AddComponent<EX2D_Select>();
+			Set(change, "m_SecretQuestion", select);
+			Button(prefab, "Question", select.gameObject, "SelectStart");
+			Button(select.gameObject, "ListItem", select.gameObject, "SelectItem");
+			Button(prefab, "Answer", prefab, "OnPressedSecretAnswer");
+			Button(prefab, "Send", prefab, "OnPressedSend");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
 		Host.AddPrefab("Prefabs/Advanced/PhoneChangeManager", prefab =>
 		{
 			PhoneChangeManager change = prefab.AddComponent<PhoneChangeManager>();
@@ -299,6 +309,64 @@ public static partial class PrefabContent
 		// the prologue of a new player: its story (tapped on), then its talk
 		Host.AddPrefab("Prefabs/Tutorial/PrologueMain", prefab => prefab.AddComponent<PrologueManager>());
 		Host.AddPrefab("Prefabs/Tutorial/Story", prefab => Button(prefab.AddComponent<Story>().gameObject, "Next", prefab, "OnPressedOK"));
+		// the name typed (the invite code's field under its own parent, which the screen hides), the terms agreed, the
+		// first card chosen from the server's cards (its status view is the cards part's cardstatusview)
+		Host.AddPrefab("Prefabs/Tutorial/NickName", prefab =>
+		{
+			NickName nickName = prefab.AddComponent<NickName>();
+			Button(nickName, "button_name", "Name", "OnPressedName");
+			Button(nickName, "button_invite", "Invite", "OnPressedInvite", 0, Child(prefab, "InviteField"));
+			Button(nickName, "button_banner", "Banner", "OnPressedBanner");
+			Button(nickName, "button_ok", "OK", "OnPressedOK");
+		});
+		Host.AddPrefab("Prefabs/Tutorial/Agreement", prefab =>
+		{
+			prefab.AddComponent<Agreement>();
+			Button(prefab, "Agree", prefab, "OnPressedAgreement");
+			Button(prefab, "Terms", prefab, "OnPressedAgreementText");
+			Button(prefab, "OK", prefab, "OnPressedOK");
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Tutorial/ChooseFirstCard", prefab => prefab.AddComponent<ChooseFirstCard>());
+		Host.AddPrefab("Prefabs/Tutorial/ChooseFirstCardList", prefab => Button(prefab.AddComponent<ChooseFirstCardList>().gameObject, "Card", prefab, "OnPressedBG"));
+
+		// the memoirs, from the area map's icon: the list of the talks seen (a line each, in the quest list), each played
+		// again as a talk story
+		Host.AddPrefab("Prefabs/Area/AreaMemoirs", prefab => Button(prefab.AddComponent<AreaMemoirs>().gameObject, "Memoirs", prefab, "OnGuildPressed"));
+		Host.AddPrefab("Prefabs/Memoirs/MemoirsQuest", prefab =>
+		{
+			MemoirsQuest memoirs = prefab.AddComponent<MemoirsQuest>();
+			Button(memoirs, "ButtonYes", "Yes", "OnPressedYes");
+			Button(memoirs, "ButtonNo", "No", "OnPressedNo");
+			Button(memoirs, "ButtonBack", "Back", "OnBackButton");
+			Part<DeckSelector>(memoirs, "Deck");
+			Part<HelperListManager>(memoirs, "helperList");
+			Part<TouchCollision>(memoirs, "helperTouchCollision");
+		});
+		Host.AddPrefab("Prefabs/Memoirs/MemoreisScriptList", prefab => Button(prefab.AddComponent<MemoreisScriptList>(), "m_obj_button_bg", "Memoir", "OnPressedBG"));
+
+		// a talk story: its manager, the three places of its characters, the window that each line copies, the launcher's
+		// skip and auto buttons, and the screen that the player taps to go on; the whole slides in and out (its manager
+		// plays the next line when it is in)
+		Host.AddPrefab("Prefabs/TalkStory/TalkStory", prefab =>
+		{
+			TalkStoryManager talk = prefab.AddComponent<TalkStoryManager>();
+			foreach (string id in new[] { "in", "out" })
+			{
+				SimpleITween slide = Get<GameObject>(talk, "obj_adjust_all").AddComponent<SimpleITween>();
+				slide.id = id;
+				slide.isAutoPlay = false;
+				slide.time = 0.25f;
+				slide.onComplete = "OnActionComplete";
+				slide.callbackTarget = prefab;
+			}
+			foreach (string field in new[] { "targetLeft", "targetCenter", "targetRight" }) Set(talk, field, Child(prefab, field).AddComponent<TalkTarget>());
+			Set(talk, "m_optionWindow", Child(prefab, "m_optionWindow").AddComponent<TalkOptionWindow>());
+			Button(Get<GameObject>(talk, "obj_window").AddComponent<SpeakWindow>(), "m_backLogButton", "Voice", "OnPressedBackLogVoice");
+			Button(talk, "m_skipButton", "Skip", "OnSkipPressed", 0, Get<GameObject>(talk, "obj_launcher_menu"));
+			Button(talk, "m_autoButton", "Auto", "OnAutoTalkPressed", 0, Get<GameObject>(talk, "obj_launcher_menu"));
+			Button(prefab, "Talk", prefab, "OnPressed");
+		});
 
 		// the missions: the world map's icon, the window of missions (not done, done) and a line each
 		Host.AddPrefab("Prefabs/Mission/MissionIcon", prefab => Button(prefab.AddComponent<MissionIcon>().gameObject, "Mission", prefab, "OnMissionPressed"));
@@ -316,6 +384,36 @@ public static partial class PrefabContent
 			Set(line, "m_stateIcon", Child(prefab, "m_stateIcon").AddComponent<MissionStateIcon>());
 			Button(line, "m_getButton", "Receive", "OnPressedGetButton");
 			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
+		});
+
+		// the beginner missions: the world map's icon (an asset that the area list names, "bgnMsnIcnAst"), the window of
+		// missions, and a line each, whose Receive shows once the mission is achieved
+		Host.AddPrefab("uip_bgn_mission", prefab => Button(prefab.AddComponent<BeginnerMissionIcon>().gameObject, "BeginnerMission", prefab, "OnPressed"));
+		Host.AddPrefab("Prefabs/Mission/BeginnerMission", prefab =>
+		{
+			BeginnerMissionController mission = prefab.AddComponent<BeginnerMissionController>();
+			prefab.AddComponent<BeginnerMissionManager>();
+			Get<GameObject>(mission, "m_windowObj").AddComponent<BeginnerMissionWindow>();
+			Button(prefab, "Close", prefab, "OnPressedCloseButton");
+		});
+		Host.AddPrefab("Prefabs/Mission/BeginnerMissionListItem", prefab =>
+		{
+			BeginnerMissionListItem line = prefab.AddComponent<BeginnerMissionListItem>();
+			Button(line, "m_getButton", "Receive", "OnPressedGetButton").gameObject.SetActive(false);
+			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
+		});
+
+		// the travel journal (the missions where the user status turns it on): the book (an asset that the journal's answer
+		// names, its page 0 rendered), the journal's window, the page of its missions (a scroll list) and a line each
+		Host.AddPrefab("uip_tj_book", prefab => Child(prefab, "Paeg00"));
+		Host.AddPrefab("Prefabs/Mission/TravelJournalWindow", prefab => prefab.AddComponent<TravelJournalWindow>());
+		Host.AddPrefab("Prefabs/Mission/NormalMissionWindow", prefab => ScrollList<VerticalScrollList>(Get<GameObject>(prefab.AddComponent<NormalMissionWindow>(), "m_scrollList")));
+		Host.AddPrefab("Prefabs/Mission/JournalMissionListItem", prefab =>
+		{
+			JournalMissionListItem line = prefab.AddComponent<JournalMissionListItem>();
+			Set(line, "m_stateIcon", Child(prefab, "m_stateIcon").AddComponent<MissionStateIcon>());
+			Button(line, "m_getButton", "Receive", "OnPressedJournalGetButton").gameObject.SetActive(false);
+			Button(line, "m_detailButton", "Detail", "OnPressedJournalDetailButton");
 		});
 
 		// the daily login quiz: its manager, its quiz (four answers) and its dialog (the explanation, the result)
@@ -340,6 +438,15 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
 		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
 		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
+	}
+
+	// A scroll list: its touch area and its camera's viewport.
+	static T ScrollList<T>(GameObject g) where T : VerticalScrollList
+	{
+		T scroll = g.AddComponent<T>();
+		Set(scroll, "m_touchCollision", g.AddComponent<TouchCollision>());
+		Get<Camera>(scroll, "m_scrollCamera").gameObject.AddComponent<UIViewport>();
+		return scroll;
 	}
 
 	// A button on the object of a sprite that a script's field holds, named as the player sees it.
