@@ -9,9 +9,9 @@ using Xunit;
 
 public class CardTests
 {
-	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
+	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null, string account = null)
 	{
-		GameHost game = new GameHost(answers);
+		GameHost game = new GameHost(answers, account);
 		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 		return game;
 	}
@@ -212,7 +212,8 @@ public class CardTests
 
 	// A base card and two materials dropped on the mix screen: it costs (30 + cost 8) * (level 1 * 2) * ratio 1.5 = 114
 	// a material, 228 for two; the mix sends the base and the materials, which leave the list, and the base becomes the
-	// server's mixed card.
+	// server's mixed card. Its movie: a tap skips to the result (the base's attack after the mix), a tap once the result
+	// has waited shown ends it, and the mix screen is back with the mixed card as its base and no materials.
 	[Fact]
 	public void MixComputesItsCostAndMixesTheMaterialsIntoTheBase()
 	{
@@ -228,6 +229,12 @@ public class CardTests
 			Assert.True(game.RunUntil(() => ListedCards(2).SequenceEqual(new long[] { 2, 1 }) && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(1).attack == 130, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card/compo" && r.Data == "{\"baseusercardid\":\"1\",\"usercardid\":\"5,4\"}");
 			Assert.Null(EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(2));
+
+			Assert.True(game.Tap("Gousei_mov(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<CardsMov3DUI_MIX>().Length > 0 && Shown<CardsMov3DUI_MIX>()[0].exText_afterATK.text == "130", 20f));
+			Assert.True(game.Tap("Gousei_mov(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<CardsMov_Gousei>().Length == 0 && window.LeaderCell.CurrentInfo != null && window.LeaderCell.CurrentInfo.attack == 130, 20f));
+			Assert.True(Field<System.Collections.Generic.List<MixCardCell>>(window, "m_cells").Skip(1).All(c => c.CurrentInfo == null));
 		}
 	}
 
@@ -267,6 +274,19 @@ public class CardTests
 		}
 	}
 
+	// A collected card's icon tapped in the picture book opens the card's page (its status view, Fire Mage).
+	[Fact]
+	public void PictureBookOpensACardsPage()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "pictbook");
+			Assert.True(game.Tap("m_iconCtrlLeft/PictBookCardIcon(Clone)#1"));
+			Assert.True(game.RunUntil(() => Shown<cardStatusView>().Length > 0, 20f));
+			Assert.Equal("Fire Mage", Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
+		}
+	}
+
 	// The card capacity, raised from the card screen for a crystal: yes to its dialog, the crystal is used through the
 	// server, whose user status (105 cards, 4 crystals) the player has then.
 	[Fact]
@@ -284,7 +304,8 @@ public class CardTests
 	}
 
 	// Water Knight (level 50 of 50) dropped on the evolve screen's base: the material its evolution asks for (Fire
-	// Slime) is found in the list, yes to the evolution sends both, and the list holds the server's evolved card.
+	// Slime) is found in the list, yes to the evolution sends both, and the list holds the server's evolved card. Its
+	// movie: a tap skips to the evolved card's name, a tap once it has waited shown ends it, and the base is empty again.
 	[Fact]
 	public void EvolveTakesTheBaseAndItsMaterial()
 	{
@@ -298,6 +319,117 @@ public class CardTests
 			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).cardID == 7, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card/evolution" && r.Data == "{\"baseusercardid\":\"2\",\"usercardid\":\"4\"}");
 			Assert.Equal(new long[] { 2, 5, 1 }, ListedCards(3));
+
+			Assert.True(game.Tap("Evol_mov(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<CardEvolUI>().Length > 0 && Field<SysFontText>(Shown<CardEvolUI>()[0], "text_window").Text == "Water General" + GameString.GetString("CARD_EVOL"), 20f));
+			Assert.True(game.Tap("Evol_mov(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<CardsMov_Evol>().Length == 0 && Shown<EvolCardWindow>()[0].BaseCell.CurrentInfo == null, 20f));
+		}
+	}
+
+	// A material's cell tapped on the evolve screen: the server's hint for that material is shown (its "@@" a new line),
+	// and OK closes it.
+	[Fact]
+	public void EvolveHintShowsTheServersHintForTheMaterial()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "evol");
+			Assert.True(game.Drag("Card3", "EvolBase"));
+			Assert.True(game.Tap("EvolMaterial1"));
+			Assert.True(game.RunUntil(() => Shown<CardEvolHintDialog>().Length > 0 && Field<SysFontText>(Shown<CardEvolHintDialog>()[0], "Text").Text == "Fire Slime is found in the first area's quests.\nIts evolution waits for it.", 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/get-evolve-hint" && r.Data == "{\"cardId\":\"4\"}");
+			Assert.True(game.Tap("CardEvolHintDialog(Clone)/OK"));
+			Assert.True(game.RunUntil(() => Shown<CardEvolHintDialog>().Length == 0, 20f));
+		}
+	}
+
+	// The warehouse: the newest card (Thunder Slime) dropped on a cell and put in leaves the card list; switched to the
+	// warehouse's cards (the server's: a Fire Slime), one dropped and taken out leaves the warehouse.
+	[Fact]
+	public void WarehouseTakesACardInAndGivesOneBack()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("window_no_header/OK"));
+			Assert.True(game.Tap("warehouse"));
+			Assert.True(game.Drag("Card1", "Move1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => ListedCards(3).SequenceEqual(new long[] { 4, 2, 1 }), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/cardwarehouse/deposit" && r.Data.Contains("\"usercardid\":\"5\""));
+
+			Assert.True(game.Tap("Switch"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0) != null && ListedCards(1)[0] == 6, 20f));
+			Assert.True(game.Drag("Card1", "Move1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0) == null, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/cardwarehouse/draw" && r.Data.Contains("\"usercardid\":\"6\""));
+		}
+	}
+
+	// The collector's material box (its user status opens it): the newest card (Thunder Slime) dropped on a cell, yes to
+	// both warnings (the card starts afresh in the box; material cards go to the box first), is put in and leaves the
+	// card list.
+	[Fact]
+	public void MaterialBoxTakesACard()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "materialbox");
+			Assert.True(game.Drag("Card1", "PutIn1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.Tap("CardInitWarningDialog(Clone)/Yes"));
+			Assert.True(game.Tap("MaterialBoxAllocationWarningDialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => ListedCards(3).SequenceEqual(new long[] { 4, 2, 1 }), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/user/set-option" && r.Data == "{\"mtralBoxStatus\":\"2\"}");
+			Assert.Contains(game.Server.Requests, r => r.Path == "/material-box/deposit" && r.Data == "{\"userCardId\":\"5\"}");
+		}
+	}
+
+	// The collector's card exchange: three Fire Slimes of one kind dropped on its cells, the dialog of what they may
+	// bring, yes: the three are exchanged, the exchange's movie shows the card that came (tapped through once it may be
+	// skipped), its result names it (Thunder Slime), and back is the exchange screen, asked for again.
+	[Fact]
+	public void CardExchangeGivesThreeCardsOfAKindForTheServersCard()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "exchange");
+			Assert.True(game.Drag("Card1", "Give1"));
+			Assert.True(game.Drag("Card2", "Give2"));
+			Assert.True(game.Drag("Card3", "Give3"));
+			Assert.True(game.Tap("SubmitExchange"));
+			Assert.True(game.Tap("CardExchangeDialog(Clone)/Yes"));
+			Assert.True(game.Tap("eact_exchange(Clone)/Screen"));
+			Assert.True(game.RunUntil(() => Shown<CardExchangeResult>().Length > 0, 20f));
+			Assert.Equal("Thunder Slime", Field<SysFontText>(Shown<CardExchangeResult>()[0], "m_textName").Text);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card-exchange/draw" && r.Data.Contains("\"userCardIds\":\"11,12,13\""));
+			Assert.True(game.Tap("CardExchangeResult(Clone)/Back"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/card-exchange") == 2 && Shown<CardExchangeWindow>().Length > 0, 20f));
+		}
+	}
+
+	// The collector's decompose: its Thunder Slime (which decomposes into a Fire Slime, for 100) dropped on the base shows
+	// what it becomes; yes to the decomposition, it leaves the list and the server's Fire Slime joins it, shown in the
+	// dialog of what it became.
+	[Fact]
+	public void DecomposeTurnsACardIntoTheServersCards()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "decompo");
+			Assert.True(game.Drag("Card1", "DecompoBase"));
+			DecompoCardWindow window = Shown<DecompoCardWindow>()[0];
+			Assert.True(game.RunUntil(() => !Field<System.Collections.Generic.List<DecompoEquipCardCell>>(window, "m_cells")[0].IsEmpty, 20f));
+			Assert.Equal(GameString.GetString("CARD_VALUE_TOTAL") + "100", LabelText(window, "m_decompoMoneyLabel"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => Shown<DecompoCompleteDialog>().Length > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/decompo" && r.Data == "{\"baseusercardid\":\"5\"}");
+			Assert.Null(EL_Singleton<EditCardManager>.I.SearchCardInfoByID(5, 5));
+			Assert.NotNull(EL_Singleton<EditCardManager>.I.SearchCardInfoByID(15, 4));
+			Assert.True(game.Tap("DecompoCompleteDialog(Clone)/OK"));
 		}
 	}
 }

@@ -16,6 +16,137 @@ public static partial class PrefabContent
 		AddMix();
 		AddPictBook();
 		AddEvol();
+		AddMovies();
+		AddWarehouse();
+		AddMaterialBox();
+		AddExchange();
+		AddDecompo();
+	}
+
+	// Decompose: the card to decompose and the cells of what it becomes, the money; the dialog of what it became (a
+	// place for each card's icon, OK).
+	static void AddDecompo()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Decompo/DecompoCardWindow", prefab =>
+		{
+			DecompoCardWindow window = prefab.AddComponent<DecompoCardWindow>();
+			Set(window, "m_baseCell", CardCell<DecompoCardCell>(prefab, "DecompoBase"));
+			Set(window, "m_cells", CardCells<DecompoEquipCardCell>(prefab, "Decomposed", 3));
+			Label<EffectableLabel, exSpriteFont>(window, "m_moneyLabel");
+			Label<EffectableLabel, exSpriteFont>(window, "m_decompoMoneyLabel");
+			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
+		});
+		Host.AddPrefab("Prefabs/EditCard/Decompo/DecompoCompleteDialog", prefab =>
+		{
+			DecompoCompleteDialog dialog = prefab.AddComponent<DecompoCompleteDialog>();
+			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed");
+			Set(dialog, "m_dummyItems", new[] { Child(prefab, "Item1"), Child(prefab, "Item2"), Child(prefab, "Item3") });
+		});
+	}
+
+	// The card exchange: the cells of the cards to give (three of one kind), the list of what they may bring; its dialog
+	// (the cards given, a page of the cards that may come, yes or no); the movie of the exchange (an asset: the card's
+	// parts, its screen); the card that came, and the way back.
+	static void AddExchange()
+	{
+		Host.AddPrefab("Prefabs/EditCard/CardExchange/CardExchangeWindow", prefab =>
+		{
+			CardExchangeWindow window = prefab.AddComponent<CardExchangeWindow>();
+			Set(window, "m_cells", CardCells<CardExchangeCell>(prefab, "Give", 3));
+			Button(window, "m_exchangeTargetButton", "Targets", "OnPressedTargetButton");
+		});
+		Host.AddPrefab("Prefabs/EditCard/CardExchange/CardExchangeDialog", prefab =>
+		{
+			CardExchangeDialog dialog = prefab.AddComponent<CardExchangeDialog>();
+			Button(dialog, "m_buttonYes", "Yes", "OnYesButtonPressed");
+			Button(dialog, "m_buttonNo", "No", "OnNoButtonPressed");
+			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed");
+			Set(dialog, "m_sourceCells", CardCells<CardExchangeDialogSourceCell>(prefab, "Given", 3).ToArray());
+		});
+		Host.AddPrefab("Prefabs/EditCard/CardExchange/CardExchangeDialogPage", prefab =>
+		{
+			CardExchangeDialogDestCell[] cells = new CardExchangeDialogDestCell[CardExchangeDialogPage.CELL_MAX];
+			for (int i = 0; i < cells.Length; i++) cells[i] = Child(prefab, "Target" + (i + 1)).AddComponent<CardExchangeDialogDestCell>();
+			Set(prefab.AddComponent<CardExchangeDialogPage>(), "m_cells", cells);
+		});
+		Host.AddPrefab("eact_exchange", prefab =>
+		{
+			Child(prefab, "polySurface6").AddComponent<MeshRenderer>();
+			Child(prefab, "chara1").AddComponent<MeshRenderer>();
+			Button(prefab, "Screen", prefab, "OnPressedButton");
+		});
+		Host.AddPrefab("Prefabs/EditCard/CardExchange/CardExchangeResult", prefab =>
+		{
+			CardExchangeResult result = prefab.AddComponent<CardExchangeResult>();
+			Button(result, "m_buttonAnswerSkill", "AnswerSkill", "OnPressedAnswerSkill");
+			Button(result, "m_buttonSpecialSkill", "SpecialSkill", "OnPressedSpecialSkill");
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
+	}
+
+	// The material box: the cells that take the cards to put in, and the warnings asked before (yes or no).
+	static void AddMaterialBox()
+	{
+		Host.AddPrefab("Prefabs/EditCard/MaterialBox/MaterialBoxWindow", prefab =>
+		{
+			MaterialBoxWindow window = prefab.AddComponent<MaterialBoxWindow>();
+			Set(window, "m_cells", CardCells<MaterialBoxCardCell>(prefab, "PutIn", 10));
+			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
+		});
+		foreach (string path in new[] { "CardInitWarningDialog", "MaterialBoxAllocationWarningDialog" })
+		{
+			Host.AddPrefab("Prefabs/EditCard/MaterialBox/" + path, prefab =>
+			{
+				CheckBoxDialog dialog = prefab.AddComponent<CheckBoxDialog>();
+				Button(dialog, "buttonYes", "Yes", "OnPressedYES");
+				Button(dialog, "buttonNo", "No", "OnPressedNO");
+			});
+		}
+	}
+
+	// The warehouse: the cells that take the cards to move, the count of the warehouse's cards, the button that switches
+	// between the cards in hand (to put in) and the warehouse's (to take out).
+	static void AddWarehouse()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Warehouse/WarehouseWindow", prefab =>
+		{
+			WarehouseWindow window = prefab.AddComponent<WarehouseWindow>();
+			Set(window, "m_cells", CardCells<WarehouseCardCell>(prefab, "Move", 10));
+			Label<EffectableLabel, exSpriteFont>(window, "m_warehouseCountLabel");
+			Button(prefab, "Switch", prefab, "OnPressChangeButton");
+		});
+	}
+
+	// The mix's and the evolution's movies: each plays its clip (the project has none: a second of nothing) whose event
+	// at its end brings up the result (the mix's level and parameters, the evolved card's name); a tap on the movie
+	// skips it, a tap once the result has waited shown ends it.
+	static void AddMovies()
+	{
+		Host.AddPrefab("Prefabs/Card/_Hoshi/Gousei_mov", prefab =>
+		{
+			prefab.AddComponent<CardsMov_Gousei>();
+			Movie(prefab, prefab.AddComponent<CardsMovEventControll>(), "On3DGUI");
+		});
+		Host.AddPrefab("Prefabs/Card/_Hoshi/Gousei_3DUI", prefab => prefab.AddComponent<CardsMov3DUI_MIX>());
+		foreach (string path in new[] { "Prefabs/Card/_Hoshi/Evol_mov", "Prefabs/Card/_Hoshi/AwakeEvol_mov" })
+		{
+			Host.AddPrefab(path, prefab =>
+			{
+				prefab.AddComponent<CardsMov_Evol>();
+				Movie(prefab, Child(prefab, "Model").AddComponent<CardMixMovSounds>(), "UiOpen");
+			});
+		}
+		Host.AddPrefab("Prefabs/Card/_Hoshi/CardEvolUI", prefab => prefab.AddComponent<CardEvolUI>());
+	}
+
+	// A movie's clip, on the object of the script that takes its event, which plays by itself and sends the event at its
+	// end; the movie's screen, ex2D's pull button that sends its release to the movie (OnButtonReleased).
+	static void Movie(GameObject prefab, MonoBehaviour events, string endEvent)
+	{
+		AnimationClip clip = new AnimationClip { name = "Movie", length = 1f };
+		clip.AddEvent(new AnimationEvent { functionName = endEvent, time = clip.length });
+		events.gameObject.AddComponent<Animation>().clip = clip;
+		prefab.AddComponent<EX2D_Swipe>().Released = "OnButtonReleased";
 	}
 
 	// The evolve screen: the base card's cell, the cells of the materials that its evolution asks for, the money.
@@ -32,10 +163,11 @@ public static partial class PrefabContent
 			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoneyRequire");
 			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
 		});
+		Host.AddPrefab("Prefabs/EditCard/Evol/CardEvolHintDialog", prefab => Button(prefab.AddComponent<CardEvolHintDialog>(), "ButtonOK", "OK", "OnOKButtonPressed"));
 	}
 
 	// The picture book: its manager (with the list it opens and the back button), the list of the book's cards, page by
-	// page, each card an icon.
+	// page, each card an icon that ex2D's pull button passes its press and release to (a tap opens the card's page).
 	static void AddPictBook()
 	{
 		Host.AddPrefab("Prefabs/PictBook/PictBookMain", prefab =>
@@ -56,7 +188,10 @@ public static partial class PrefabContent
 		{
 			PictBookCardIcon icon = prefab.AddComponent<PictBookCardIcon>();
 			Set(icon, "m_cardIcon", Child(prefab, "m_cardIcon").AddComponent<CardIconBase>());
-			Set(icon, "m_button", prefab.AddComponent<EX2D_Button>());
+			EX2D_Swipe button = prefab.AddComponent<EX2D_Swipe>();
+			button.Pressed = "OnPressButton";
+			button.Released = "OnReleaseButton";
+			Set(icon, "m_button", button);
 		});
 	}
 
