@@ -380,6 +380,7 @@ public partial class GameManager : EL_Singleton<GameManager> {
 
     public void InvokeRaidBattle()
     {
+        SetQuestMode(QUEST_MODE.DEFENDER);
         RaidAreaManager.InitializeRaidBattle(m_raidBattleUserStatudData, this.RaidAreaData, m_RaidAreaAsset, m_RaidAreaAssetGD);
         InvokeBottomMenu(BottomMenuManager.ID.RAID, false);
     }
