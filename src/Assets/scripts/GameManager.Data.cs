@@ -222,7 +222,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public Texture2D[] RaidNPCTex;
 	public Texture2D RaidSpEventButtonTex;
 	public Texture2D RaidTickerTex;
-	public List<ResourceHolder> ResourceHolderAIScriptList;
+	public List<ResourceHolder> ResourceHolderAIScriptList = new List<ResourceHolder>();
 	public ResourceHolder ResourceHolderAvatarModel;
 	public ResourceHolder ResourceHolderBattleMap;
 	public ResourceHolder ResourceHolderCameraAnimation;

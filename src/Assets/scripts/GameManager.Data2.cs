@@ -984,7 +984,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 				holder.Dispose();
 			}
 		}
-		list = null;
+		list.Clear();
 	}
 
 	/// <summary>

@@ -106,6 +106,50 @@ public static partial class PrefabContent
 		// the battle's watchers of the members and of the connection
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidMemberWatcher", prefab => prefab.AddComponent<RaidMemberWatcher>());
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidStatusWatcher", prefab => prefab.AddComponent<RaidStatusWatcher>());
+
+		// the raid battle: the camera, the members' party and their turn list with its wait for the members' ready, the
+		// packets' queue, the raid UI (the boss's gauge, the shouts, the genre select's timer) and the battle's log
+		Host.AddPrefab("Prefabs/Camera/CameraController", prefab => Holds<CameraAnimationCtrl>(prefab.AddComponent<CameraController>(), "m_cameraAnimationCtrl"));
+		// the boss's camera motions (the quest's asset bundle camAnmAsstNm "raid_camera"): a clip named for each motion
+		// that the battle asks for
+		Host.AddPrefab("rcm_raid_camera", prefab =>
+		{
+			Animation motions = prefab.AddComponent<Animation>();
+			for (BTLCAMERA_MOTIONID id = BTLCAMERA_MOTIONID.BattleStart; id < BTLCAMERA_MOTIONID.Max; id++)
+			{
+				motions.AddClip(new AnimationClip { name = id.ToString() }, id.ToString());
+			}
+			prefab.AddComponent<CameraAnimationBase>();
+		});
+		// the boss: its base that the enemy's model goes into, and its model (the quest's asset bundle mdlAsstNm "raid_boss")
+		// with the locators that the battle finds by name
+		Host.AddPrefab("Models/Enemy/RaidBossBase", prefab => prefab.AddComponent<RaidEnemy>());
+		Host.AddPrefab("rem_raid_boss", prefab =>
+		{
+			foreach (string locator in new[] { RaidBaseCharacter.LOCATOR_STATUS, RaidBaseCharacter.LOCATOR_DAMAGE, RaidBaseCharacter.LOCATOR_SKILL, RaidBaseCharacter.LOCATOR_SYSTEM_EFFECT })
+			{
+				Child(prefab, locator);
+			}
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidParty", prefab => prefab.AddComponent<RaidBattleParty>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidBattleQue", prefab => prefab.AddComponent<RaidBattleQueue>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidBattleTurnList", prefab => prefab.AddComponent<RaidBattleTurnList>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidBattleTurnListItem", prefab => prefab.AddComponent<RaidBattleTurnListItem>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidBattleTurnListWaitReadyDialog", prefab => prefab.AddComponent<RaidBattleTurnListWaitReadyDialog>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidBattleWaitReadyItem", prefab =>
+		{
+			prefab.AddComponent<RaidBattleWaitReadyItem>();
+			prefab.AddComponent<Animation>();
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidUI", prefab =>
+		{
+			RaidBattleUI ui = prefab.AddComponent<RaidBattleUI>();
+			Holds<RaidShoutCtrl>(ui, "m_shoutCtrl");
+			Holds<RaidGenreSelectTimerCtrl>(ui, "m_genreSelectTimer");
+			Holds<RaidStunTextAnim>(ui, "m_attackChanceText");
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidEnemyUI2D", prefab => prefab.AddComponent<RaidEnemyUI>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidLogManager", prefab => prefab.AddComponent<RaidLogManager>());
 	}
 
 	// Sprites of a list that the code indexes (one for each member of a room), as children named with their index.

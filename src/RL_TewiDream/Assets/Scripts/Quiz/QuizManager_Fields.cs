@@ -137,7 +137,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
     private int singleColorStackIndex;
     private int m_currentQuizNum;
     private int m_viewTurnIndex;
-    private int m_genreSelectNo = -1;
+    private int m_genreSelectNo = 0;
     private int m_genrePanelCount;
     private int m_legendModeState;
     private int m_nextEnemyStateID;

@@ -78,6 +78,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
         if (gameMan.IsDefender() || gameMan.IsSingle3dBattle() || gameMan.IsCoop2P())
         {
             // メンバーと揃ってから始める
+            if (gameMan.IsDefender()) RaidInitialize();
             SetState(State.Encount);
         }
         else if (gameMan.GetMassiveRaidData() != null)
