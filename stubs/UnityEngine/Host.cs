@@ -6,6 +6,9 @@
 //   void AddPrefab(string path, Action<GameObject> populate)
 //                                                 what the prefab at Resources path holds: populate gives the blank prefab,
 //                                                 when it is loaded, the game's scripts, children and fields that it holds
+//   void AddToPrefab(string path, Action<GameObject> populate)
+//                                                 more that the prefab at that path holds, after what AddPrefab said (a part
+//                                                 of the game that reads a prefab of another part's)
 //   GameObject AddChild(GameObject parent, string name)
 //                                                 a blank child of a prefab (or of a scene object), as the prefab holds it
 //   event Action BeforeUpdate                     in each frame before Update: where the host presses the player's taps
@@ -65,6 +68,7 @@ namespace UnityEngine.StandIn
 
 		public static void AddScene(string name, Action populate) { Application.AddScene(name, populate); }
 		public static void AddPrefab(string path, Action<GameObject> populate) { Resources.AddPrefab(path, populate); }
+		public static void AddToPrefab(string path, Action<GameObject> populate) { Resources.AddToPrefab(path, populate); }
 		public static GameObject AddChild(GameObject parent, string name) { return Placeholders.Child(name, parent); }
 
 		public static event Action BeforeUpdate;

@@ -45,6 +45,12 @@ namespace UnityEngine
 
 		internal static void Clear() { s_Loaded.Clear(); s_Prefabs.Clear(); }
 		internal static void AddPrefab(string path, Action<GameObject> populate) { s_Prefabs[path] = populate; }
+		internal static void AddToPrefab(string path, Action<GameObject> populate)
+		{
+			Action<GameObject> before;
+			s_Prefabs.TryGetValue(path, out before);
+			s_Prefabs[path] = before + populate;
+		}
 
 		public static Object Load(string path) { return Load(path, GuessType(path)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
