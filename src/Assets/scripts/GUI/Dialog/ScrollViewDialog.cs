@@ -99,7 +99,6 @@ public class ScrollViewDialog : MonoBehaviour
 		}
 		SetupButton(m_buttonType);
 		scrollList.Initialize();
-		SetTouchEnable(false);
 	}
 
 	/// <summary>
