@@ -327,6 +327,31 @@ public class CardTests
 		}
 	}
 
+	// The collector's bulk evolve: Water Knight (which may evolve in bulk) on the evolve screen's base, its button asks the
+	// server for all that the evolution takes (Fire Slime, two Thunder Slimes, 1,500 of the collector's 5,000: enough,
+	// so the dialog offers it); yes sends the materials from the material box, and the list holds the server's evolved
+	// card; its movie tapped through, the base is empty again.
+	[Fact]
+	public void BulkEvolveTakesAllThatTheEvolutionNeeds()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "evol");
+			Assert.True(game.Drag("Card3", "EvolBase"));
+			Assert.True(game.Tap("BulkEvolve"));
+			Assert.True(game.RunUntil(() => Shown<BulkEvolveDialog>().Length > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/list-bulk-evolve-materials" && r.Data == "{\"baseusercardid\":\"2\"}");
+			Assert.Equal(GameString.GetString("CARD_BULK_EVOLVE_DLG"), Field<SysFontText>(Shown<BulkEvolveDialog>()[0], "description").Text);
+			Assert.True(game.Tap("BulkEvolveDialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).cardID == 7, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/bulk-evolve" && r.Data == "{\"baseusercardid\":\"2\",\"mtrialBoxData\":\"4|0|1,5|0|2\"}");
+
+			Assert.True(game.Tap("Evol_mov(Clone)"));
+			Assert.True(game.Tap("Evol_mov(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<CardsMov_Evol>().Length == 0 && Shown<EvolCardWindow>()[0].BaseCell.CurrentInfo == null, 20f));
+		}
+	}
+
 	// A material's cell tapped on the evolve screen: the server's hint for that material is shown (its "@@" a new line),
 	// and OK closes it.
 	[Fact]

@@ -163,6 +163,25 @@ public static partial class PrefabContent
 			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoneyRequire");
 			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
 		});
+		// the bulk evolve: its button (its callback the code's), its dialog of the materials that it takes (a scroll list)
+		Host.AddPrefab("Prefabs/EditCard/Evol/BulkEvolveButton", prefab => Button(prefab, "BulkEvolve", null, null));
+		Host.AddPrefab("Prefabs/EditCard/Evol/BulkEvolveDialog", prefab =>
+		{
+			BulkEvolveDialog dialog = prefab.AddComponent<BulkEvolveDialog>();
+			VerticalScrollList scroll = Child(prefab, "scrollList").AddComponent<VerticalScrollList>();
+			Set(scroll, "m_touchCollision", scroll.gameObject.AddComponent<TouchCollision>());
+			Get<Camera>(scroll, "m_scrollCamera").gameObject.AddComponent<UIViewport>();
+			Set(dialog, "scrollList", scroll);
+			Button(dialog, "yesButton", "Yes", "OnPressedYes");
+			Button(dialog, "noButton", "No", "OnPressedNo");
+			Button(dialog, "okButton", "OK", "OnPressedOK");
+			Button(dialog, "backButton", "Close", "OnPressedBack");
+			Button(dialog, "m_helpButton", "Help", "OnPressHelpButton");
+			EffectableSysfontLabel cost = Child(prefab, "m_buttomCostText").AddComponent<EffectableSysfontLabel>();
+			Child(cost.gameObject, "Text").AddComponent<SysFontText>();
+			Set(dialog, "m_buttomCostText", cost);
+		});
+		Host.AddPrefab("Prefabs/Card/Common/CardIcon_ScrollItem", prefab => prefab.AddComponent<CardIconBase>());
 		Host.AddPrefab("Prefabs/EditCard/Evol/CardEvolHintDialog", prefab => Button(prefab.AddComponent<CardEvolHintDialog>(), "ButtonOK", "OK", "OnOKButtonPressed"));
 	}
 
