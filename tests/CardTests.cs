@@ -118,6 +118,25 @@ public class CardTests
 		return string.Join(",", EL_Singleton<GameManager>.I.GetUserDeck(no).Select(c => c.id));
 	}
 
+	// The collector's clear decks (its user status opens them): the deck screen's button shows the server's favourite
+	// clear deck (Fire Mage and Fire Slime, of the quest "The Red Slime"); set into the deck on screen, the deck holds
+	// the collector's own Fire Mage and Fire Slime, to be saved.
+	[Fact]
+	public void ClearDeckSetsItsCardsIntoTheDeck()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("ClearDeck"));
+			Assert.True(game.RunUntil(() => Shown<EditDeckFavoriteWindow>().Length > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/clear-deck/get-favorite" && r.Data == "{\"i\":\"1003\"}");
+			Assert.Equal("The Red Slime", Field<SysFontText>(Shown<EditDeckFavoriteWindow>()[0], "m_questName").Text);
+			Assert.True(game.Tap("AutoSet"));
+			Assert.True(game.RunUntil(() => CurrentDeck().m_cells.Where(c => !c.IsEmpty).Select(c => c.CurrentInfo.id).SequenceEqual(new long[] { 1, 4 }), 20f));
+			Assert.True(CurrentDeck().IsEdit());
+		}
+	}
+
 	// The card list, as the deck screen shows it: newest first, then sorted by attack, strongest first.
 	[Fact]
 	public void CardListSortsByAttack()

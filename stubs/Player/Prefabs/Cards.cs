@@ -352,6 +352,8 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Card/Common/CardIconLarge", prefab => prefab.AddComponent<CardIconLarge>());
 		Host.AddPrefab("Prefabs/Card/Common/CardIconAppend", prefab => IconAppend(prefab.AddComponent<CardIconAppend>()));
 		Host.AddPrefab("Prefabs/Card/Common/CardIconAppendLarge", prefab => IconAppend(prefab.AddComponent<CardIconAppendLarge>()));
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardIconSetWithParamLabel", prefab => prefab.AddComponent<EditCardIconSetSmallWithParam>());
+		Host.AddPrefab("Prefabs/Card/Common/CardIconWithParamLabel", prefab => IconAppend(prefab.AddComponent<CardIconAppendWithParam>()));
 	}
 
 	// What a card icon's marks hold: the blinks of the rarity, the new mark and the endless evolution, the badge.
@@ -415,6 +417,20 @@ public static partial class PrefabContent
 			Button(tabs, "m_btnExAwakeEquip", "ExAwakeEquip", "OnPresseModeChangeButton");
 			Button(tabs, "m_btnExAwakeSupporterEquip", "ExAwakeSupporter", "OnPresseModeChangeButton");
 		});
+		// the clear decks: the favourite clear deck (its cards in a holder, its quest's names), the buttons that set it
+		// into the deck on screen, show all and close
+		Host.AddPrefab("Prefabs/EditCard/Deck/EditDeckFavoriteWindow", prefab =>
+		{
+			EditDeckFavoriteWindow window = prefab.AddComponent<EditDeckFavoriteWindow>();
+			Button(window, "m_autoSetButton", "AutoSet", "OnPressAutoSet");
+			Button(window, "m_showAllButton", "ShowAll", "OnPressShowAll");
+			Button(window, "m_closeButton", "Close", "OnPressClose");
+			DeckHolder holder = Child(prefab, "m_deckHolder").AddComponent<DeckHolder>();
+			DeckCardSprite[] cards = new DeckCardSprite[5];
+			for (int i = 0; i < cards.Length; i++) cards[i] = Child(holder.gameObject, "ClearDeckCard" + (i + 1)).AddComponent<DeckCardSprite>();
+			Set(holder, "cards", cards);
+			Set(window, "m_deckHolder", holder);
+		});
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardRecommendDeckDialog", prefab =>
 		{
 			prefab.AddComponent<EditCardRecommendDeckDialog>();
@@ -424,23 +440,30 @@ public static partial class PrefabContent
 			Button(prefab, "Thunder", prefab, "OnPressAttrButton", Consts.ATTR_T);
 			Button(prefab, "Close", prefab, "OnPressCloseButton");
 		});
-		Host.AddPrefab("Prefabs/EditCard/Deck/EditDeckContainer", prefab =>
+		// the deck container, and its small form shown above the clear decks (the same script)
+		foreach (string path in new[] { "Prefabs/EditCard/Deck/EditDeckContainer", "Prefabs/EditCard/Deck/EditDeckSmallContainer" })
 		{
-			EditDeckContainer container = prefab.AddComponent<EditDeckContainer>();
-			container.m_cells = new System.Collections.Generic.List<EditDeckCellBase>();
-			float[] x = { -178f, -70f, 15f, 99f, 183f };
-			for (int i = 0; i < x.Length; i++)
-			{
-				EditDeckCell cell = CardCell<EditDeckCell>(prefab, "Member" + (i + 1));
-				cell.transform.localPosition = new Vector3(x[i], 0f, 0f);
-				container.m_cells.Add(cell);
-			}
-			Button(container, "m_showEditDeckButton", "DeckName", "OnPressedDeckName");
-			Label<SysFontLabel, SysFontText>(container, "m_deckNoLabel");
-			Label<EffectableLabel, exSpriteFont>(container, "m_costLabel");
-			Label<EffectableLabel, exSpriteFont>(container, "m_addCostLabel");
-			Button(container, "m_recommendButton", "Recommend", "OnPressedRecommend");
-		});
+			Host.AddPrefab(path, prefab => DeckContainer(prefab));
+		}
+	}
+
+	// A deck container: five cells, the deck's name and cost, the recommended deck's button.
+	static void DeckContainer(GameObject prefab)
+	{
+		EditDeckContainer container = prefab.AddComponent<EditDeckContainer>();
+		container.m_cells = new System.Collections.Generic.List<EditDeckCellBase>();
+		float[] x = { -178f, -70f, 15f, 99f, 183f };
+		for (int i = 0; i < x.Length; i++)
+		{
+			EditDeckCell cell = CardCell<EditDeckCell>(prefab, "Member" + (i + 1));
+			cell.transform.localPosition = new Vector3(x[i], 0f, 0f);
+			container.m_cells.Add(cell);
+		}
+		Button(container, "m_showEditDeckButton", "DeckName", "OnPressedDeckName");
+		Label<SysFontLabel, SysFontText>(container, "m_deckNoLabel");
+		Label<EffectableLabel, exSpriteFont>(container, "m_costLabel");
+		Label<EffectableLabel, exSpriteFont>(container, "m_addCostLabel");
+		Button(container, "m_recommendButton", "Recommend", "OnPressedRecommend");
 	}
 
 	// The card screen: its manager and the window of its categories, one button a category (the manager opens the
