@@ -86,4 +86,48 @@ public class BuffTests
 			Assert.False(EL_Singleton<FieldBuffManager>.I.IsExistsFieldBuff(FieldBuff.BuffType.FLDAttackOnDeck));
 		}
 	}
+
+	// A field attack from a card (issue 14 item 1, FieldBuffManager): the fire card's special skill (FLDAttack, on every
+	// enemy, charged after one correct answer) strikes at once and leaves a field buff of its attack for two turns
+	// (ratioValue3). At each turn's end the field strikes each enemy for the card's attack with the combo's 1%,
+	// (int)((int)(101 x AISHOU) x 0.9..1.1): fire on water 45..55, fire on thunder 135..166; the buff has a turn less at
+	// the next turn's start, and after the second turn it is gone and the enemies lose no more.
+	[Fact]
+	public void ACardsFieldAttackStrikesEachEnemyAtEachTurnsEndForItsTurnsThenEnds()
+	{
+		string step = BattleRuleTests.Step.Replace(@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
+			@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 503, ""name"": ""Field"", ""type"": " + (int)SkillData.Type.FLDAttack + @", ""target"": 3, ""attrFire"": 1, ""timing"": 1, ""ratioType"": 2, ""ratioValue"": 700, ""ratioValue3"": 2, ""info"": ""Field""},");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.True(game.Tap("Card1/CardBody"));
+			QuestWay.PressDialog(game, null, "Yes");
+			Card card = EL_Singleton<DeckManager>.I.GetCardList()[0];
+			Assert.True(game.RunUntil(() => card.state == Card.State.SpecialSkill, 5f));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 20f));
+			FieldBuff buff = EL_Singleton<FieldBuffManager>.I.GetFieldBuff(FieldBuff.BuffType.FLDAttackOnEnemy);
+			Assert.Equal(new[] { 101, 2 }, new[] { buff.value1, buff.turn });
+			for (int turn = 2; turn >= 0; turn--)
+			{
+				int[] before = EnemyHp();
+				QuestWay.PickAPanel(game, quiz);
+				QuestWay.Answer(game, false);
+				Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+				int[] lost = before.Zip(EnemyHp(), (b, a) => b - a).ToArray();
+				if (turn > 0)
+				{
+					Assert.InRange(lost[0], 45, 55);
+					Assert.InRange(lost[1], 135, 166);
+				}
+				else
+				{
+					Assert.Equal(new[] { 0, 0 }, lost);
+				}
+				Assert.Equal(turn > 1, EL_Singleton<FieldBuffManager>.I.IsExistsFieldBuff(FieldBuff.BuffType.FLDAttackOnEnemy));
+			}
+			Assert.Equal(0, buff.turn);
+		}
+	}
 }
