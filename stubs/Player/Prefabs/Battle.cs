@@ -160,6 +160,15 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/Quiz/ChangeChara", prefab => Part<TargetArea>(prefab.AddComponent<Quiz.ChangeChara>(), "m_targetArea"));
 		Host.AddPrefab("Prefabs/Quest/ChangeCharaQuiz/TargetChara", prefab => prefab.AddComponent<TargetChara>());
 		Host.AddPrefab("Prefabs/Quest/ChangeCharaQuiz/SelectionChara", prefab => Button(prefab, "Chara", prefab.AddComponent<SelectionChara>().gameObject, "OnCharaTaped"));
+		// the line-matching quiz: its buttons, a tap on a left one and then on a right one joining them by a line
+		Host.AddPrefab("Prefabs/Battle/Quiz/LineMatching", prefab => prefab.AddComponent<Quiz.LineMatching>());
+		Host.AddPrefab("Prefabs/Quest/Quiz_LineMatch/LineMatchingButton", prefab =>
+		{
+			LineMatchButton button = prefab.AddComponent<LineMatchButton>();
+			GameObject text = Get<GameObject>(button, "m_TextButton");
+			text.name = "TextButton";
+			Set(button, "m_TextButton_EX2D_Button", CallBack(text.AddComponent<EX2D_Button>(), prefab, "OnButtonMethodInvoke", 0));
+		});
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
 			Card card = prefab.AddComponent<Card>();
