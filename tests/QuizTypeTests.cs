@@ -54,4 +54,23 @@ public class QuizTypeTests
 			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
 		}
 	}
+	// The quiz of several answers to pick (QSMultiAnswers): six answers, the first two correct, shuffled over the six
+	// buttons; the player picks the two that hold them, and the quiz is judged correct.
+	[Fact]
+	public void AMultiAnswersQuizWithItsCorrectAnswersPickedIsCorrect()
+	{
+		string step = Step((int)Quiz.Type.QSMultiAnswers, @"""a""").Replace(@"""answer"": [""a""]", @"""answer"": [""a""], ""maAnswer"": [""a"", ""b"", ""c"", ""d"", ""e"", ""f""], ""maCorrect"": [0, 1]");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QSMultiAnswersItem[] correct = Object.FindObjectsOfType<QSMultiAnswersItem>().Where(i => i.isCorrect).ToArray();
+			Assert.Equal(2, correct.Length);
+			foreach (QSMultiAnswersItem item in correct)
+			{
+				Assert.True(game.Tap("m_itemParent/" + item.name));
+			}
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
+			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
+		}
+	}
 }

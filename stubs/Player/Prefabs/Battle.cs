@@ -169,6 +169,13 @@ public static partial class PrefabContent
 			text.name = "TextButton";
 			Set(button, "m_TextButton_EX2D_Button", CallBack(text.AddComponent<EX2D_Button>(), prefab, "OnButtonMethodInvoke", 0));
 		});
+		// the quiz of several answers to pick: its answers (the quiz names them Answer1.., each a button to it) and its balls
+		Host.AddPrefab("Prefabs/Battle/Quiz/QSMultiAnswers", prefab => prefab.AddComponent<Quiz.QuizSkillMultiAnswers>());
+		Host.AddPrefab("Prefabs/Battle/Quiz_QSMultiAnswersItem", prefab =>
+		{
+			prefab.AddComponent<QSMultiAnswersItem>();
+			CallBack(prefab.AddComponent<EX2D_Button>(), null, "OnMAAnswerPressed", 0);
+		});
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
 			Card card = prefab.AddComponent<Card>();
