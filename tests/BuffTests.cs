@@ -19,6 +19,21 @@ public class BuffTests
 		return EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
 	}
 
+	// From the start to the first quiz, its correct answer charging the first card's skill, and the player firing it
+	// (the card, then yes): the battle's quiz once the skill is done and the next genres are dealt.
+	static QuizManager FireTheFirstCardsSkill(GameHost game)
+	{
+		QuizManager quiz = QuestWay.PlayToQuiz(game);
+		QuestWay.Answer(game, true);
+		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+		Assert.True(game.Tap("Card1/CardBody"));
+		QuestWay.PressDialog(game, null, "Yes");
+		Card card = EL_Singleton<DeckManager>.I.GetCardList()[0];
+		Assert.True(game.RunUntil(() => card.state == Card.State.SpecialSkill, 5f));
+		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 30f));
+		return quiz;
+	}
+
 	// The boost fired from the card: each fire, water and thunder card holds it (500, one turn), the dark one not. The next correct answer's card strikes for
 	// Utils.CalculateDamage with the boost's value added after the random factor (valueSS):
 	//   d = (int)(attack / 2 * AISHOU[card, enemy]);  d += (int)(d * 2 * 0.01) (the second correct answer's combo);
@@ -29,12 +44,7 @@ public class BuffTests
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Boost)))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
-			QuestWay.Answer(game, true);
-			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
-			Assert.True(game.Tap("Card1/CardBody"));
-			QuestWay.PressDialog(game, null, "Yes");
-			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			QuizManager quiz = FireTheFirstCardsSkill(game);
 			Card[] cards = EL_Singleton<DeckManager>.I.GetCardList().ToArray();
 			Assert.All(cards.Take(3), c => Assert.Equal(new[] { 500, 1 }, new[] { c.GetBuff(Card.BuffType.AttackBoost).value, c.GetBuff(Card.BuffType.AttackBoost).turn }));
 			Assert.Null(cards[3].GetBuff(Card.BuffType.AttackBoost));
@@ -99,14 +109,7 @@ public class BuffTests
 			@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 503, ""name"": ""Field"", ""type"": " + (int)SkillData.Type.FLDAttack + @", ""target"": 3, ""attrFire"": 1, ""timing"": 1, ""ratioType"": 2, ""ratioValue"": 700, ""ratioValue3"": 2, ""info"": ""Field""},");
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
-			QuestWay.Answer(game, true);
-			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
-			Assert.True(game.Tap("Card1/CardBody"));
-			QuestWay.PressDialog(game, null, "Yes");
-			Card card = EL_Singleton<DeckManager>.I.GetCardList()[0];
-			Assert.True(game.RunUntil(() => card.state == Card.State.SpecialSkill, 5f));
-			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 20f));
+			QuizManager quiz = FireTheFirstCardsSkill(game);
 			FieldBuff buff = EL_Singleton<FieldBuffManager>.I.GetFieldBuff(FieldBuff.BuffType.FLDAttackOnEnemy);
 			Assert.Equal(new[] { 101, 2 }, new[] { buff.value1, buff.turn });
 			for (int turn = 2; turn >= 0; turn--)
