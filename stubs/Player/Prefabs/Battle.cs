@@ -169,7 +169,7 @@ public static partial class PrefabContent
 			text.name = "TextButton";
 			Set(button, "m_TextButton_EX2D_Button", CallBack(text.AddComponent<EX2D_Button>(), prefab, "OnButtonMethodInvoke", 0));
 		});
-		// the quiz of several answers to pick: its answers (the quiz names them Answer1.., each a button to it) and its balls
+		// the quiz of several answers to pick: its answers, each a button (the quiz names them Answer1.. and sends them to itself)
 		Host.AddPrefab("Prefabs/Battle/Quiz/QSMultiAnswers", prefab => prefab.AddComponent<Quiz.QuizSkillMultiAnswers>());
 		Host.AddPrefab("Prefabs/Battle/Quiz_QSMultiAnswersItem", prefab =>
 		{
