@@ -266,7 +266,8 @@ namespace GameServer
 			string file = DataFile(path);
 			if (file == null) return null;
 			JsonObject fields = null;
-			try { fields = data != null ? JsonNode.Parse(data) as JsonObject : null; } catch (JsonException) { }
+			// a request that names a field twice (the point store's purchase sends nowPt twice) is keyed on none
+			try { fields = data != null ? JsonNode.Parse(data) as JsonObject : null; _ = fields?.Count; } catch (Exception e) when (e is JsonException || e is ArgumentException) { fields = null; }
 			foreach (var field in fields ?? new JsonObject())
 			{
 				string keyed = file + "@" + (query.Length > 0 ? query + "&" : "") + field.Key + "=" + field.Value + ".json";
