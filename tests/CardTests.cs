@@ -476,4 +476,26 @@ public class CardTests
 			Assert.True(game.Tap("DecompoCompleteDialog(Clone)/OK"));
 		}
 	}
+
+	// The collector's event point shop, from its icon on the world map: the server's items (a crystal for 100 of the 300
+	// medals held) listed; one exchanged (the count decided, yes to it), the server's message shown, and OK asks the
+	// shop for its list again.
+	[Fact]
+	public void PointShopExchangesPointsForAnItem()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			Assert.True(game.Tap("PointShop"));
+			Assert.True(game.RunUntil(() => Shown<EventItemShopContainer>().Length == 1, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/point-store" && r.Data == "{\"id\":\"1\"}");
+			Assert.Equal("300", Field<SysFontText>(Shown<EventItemShopController>()[0], "m_UserPoint").Text);
+			Assert.True(game.Tap("Exchange"));
+			Assert.True(game.Tap("Decide"));
+			Assert.True(game.Tap("EventShopConfirmDialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && DialogText() == "You got a crystal.", 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/point-store/purchase" && r.Data.StartsWith("{\"id\":\"1\",\"pid\":\"1\",\"num\":\"1\",\"nowPt\":\"300\""));
+			Assert.True(game.Tap("window_no_header/OK"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/point-store") == 2, 20f));
+		}
+	}
 }

@@ -21,6 +21,50 @@ public static partial class PrefabContent
 		AddMaterialBox();
 		AddExchange();
 		AddDecompo();
+		AddPointShop();
+	}
+
+	// The event point shop: its icon on the world map, the shop (its list of the server's items, the point it holds).
+	static void AddPointShop()
+	{
+		Host.AddPrefab("Prefabs/World/WorldItemShopIcon", prefab =>
+		{
+			WorldItemShopIconController icon = prefab.AddComponent<WorldItemShopIconController>();
+			Set(icon, "m_buttonCtrl", Child(prefab, "PointShop").AddComponent<SimpleColliderController>());
+		});
+		Host.AddPrefab("Prefabs/Event/Common/EventItemShop", prefab =>
+		{
+			EventItemShopController shop = prefab.AddComponent<EventItemShopController>();
+			prefab.AddComponent<EventItemShopManager>();
+			Button(shop, "m_ClosedButton", "Close", "OnPressedCloseButton");
+			Button(shop, "m_helpButton", "Help", "OnPressedHelpButton");
+			EventItemShopScrollView scroll = Child(prefab, "m_EventItemShopScrollview").AddComponent<EventItemShopScrollView>();
+			Set(scroll, "m_touchCollision", scroll.gameObject.AddComponent<TouchCollision>());
+			Set(scroll, "m_scrollBar", Child(scroll.gameObject, "m_scrollBar").AddComponent<ScrollBarCtrl>());
+			Set(shop, "m_EventItemShopScrollview", scroll);
+		});
+		// an item of the list: its icon, its name, price and stock, the button that exchanges the points for it
+		Host.AddPrefab("Prefabs/Event/Common/EventItemShopContainer", prefab =>
+		{
+			EventItemShopContainer item = prefab.AddComponent<EventItemShopContainer>();
+			Button(item, "m_PurchaseButton", "Exchange", "OnPressedPurchase");
+			Button(item, "m_IconRoot", "ItemIcon", "OnPressedIcon");
+		});
+		Host.AddPrefab("Prefabs/Event/Common/EventItemIcon", prefab => prefab.AddComponent<EventItemIcon>());
+		Host.AddPrefab("Prefabs/Event/Common/EventShopConfirmDialog", prefab =>
+		{
+			EventShopConfirmDialog dialog = prefab.AddComponent<EventShopConfirmDialog>();
+			Button(dialog, "m_YesButton", "Yes", "OnYesButtonPressed");
+			Button(dialog, "m_NoButton", "No", "OnNoButtonPressed");
+		});
+		// how many to exchange: the slide bar, decide or cancel
+		Host.AddPrefab("Prefabs/Event/Common/EventItemCountSelectDialog", prefab =>
+		{
+			EventItemCountSelectDialog dialog = prefab.AddComponent<EventItemCountSelectDialog>();
+			Set(dialog, "m_SlideBar", Child(prefab, "m_SlideBar").AddComponent<CustomSlideBar>());
+			Button(prefab, "Decide", prefab, "OnPressedDecide");
+			Button(prefab, "Cancel", prefab, "OnPressedCancel");
+		});
 	}
 
 	// Decompose: the card to decompose and the cells of what it becomes, the money; the dialog of what it became (a
