@@ -1,0 +1,21 @@
+// Stands in for the host: the PvN's prefabs (the guild's tournament), as Content.cs says.
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static partial class PrefabContent
+{
+	static void AddPvn()
+	{
+		// the PvN's entry from the guild menu: the player's rank and rewards, the deck to fight with, its start and back
+		Host.AddPrefab("Prefabs/Guild/GuildPvN", prefab =>
+		{
+			GuildPvN pvn = prefab.AddComponent<GuildPvN>();
+			DeckChoice(pvn, "selector", "m_deckListManager");
+			Button(pvn, "obj_button", "Battle", "OnPressedTournament");
+			Button(pvn, "obj_button_back", "Back", "OnBackButton");
+		});
+		// the players matched: the player first, then the others, each on a friend's line with its team; on to the battle
+		Host.AddPrefab("Prefabs/Guild/GuildPvNMember", prefab => Button(prefab.AddComponent<GuildPvNMember>(), "obj_button", "Next", "OnPressedNext"));
+		Host.AddPrefab("Prefabs/Friend/FriendListWithTeamName", prefab => SpriteButton(prefab.AddComponent<FriendList>(), "obj_BG", "Member", "OnPressedBG"));
+	}
+}

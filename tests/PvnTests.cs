@@ -1,0 +1,31 @@
+// Tests of the PvN (the guild's tournament): entered from the world map's bottom menu through the player's taps.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PvnTests
+{
+	// The guild menu's tournament matches the player with the server's players; the PvN's start asks for its battle with
+	// the deck chosen, lists the player and the players matched, and goes on to the quest as a PvN.
+	[Fact]
+	public void PvnMatchesPlayersAndStartsItsBattle()
+	{
+		using (GameHost game = new GameHost())
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("GuildMenu(Clone)/obj_button/Tournament"));
+			Assert.True(game.Tap("Battle"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<GuildPvNMember>() != null, 20f), "the players matched were not listed");
+
+			Assert.Contains("\"deck\":\"1\"", game.Server.Requests.Last(r => r.Path == "/quest/getpvnstepdeck").Data);
+			Assert.Equal(new[] { "Rival A", "Rival B" }, EL_Singleton<GameManager>.I.GetPvnMatchUserDataList().Cast<PvnMatchUserData>().Select(user => user.name));
+			Assert.Equal(3, Object.FindObjectsOfType<FriendList>().Length);
+			Assert.True(EL_Singleton<GameManager>.I.IsNormalPvn());
+
+			Assert.True(game.Tap("Next"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the PvN's quest was not entered");
+		}
+	}
+}
