@@ -149,9 +149,10 @@ public partial class GameManager : EL_Singleton<GameManager>
 		return m_pvnExMode == PVN_EX_MODE.HIGH_QUIZ;
 	}
 
+	/// <summary>a battle against other players: the guild's PvN (set as PVN or DISTINGUISHED_PVN by GuildPvN) or the tournament</summary>
 	public bool IsTournament()
 	{
-		return m_questMode == QUEST_MODE.TOURNAMENT;
+		return m_questMode == QUEST_MODE.PVN || m_questMode == QUEST_MODE.DISTINGUISHED_PVN || m_questMode == QUEST_MODE.TOURNAMENT;
 	}
 
 	public bool IsDefender()
