@@ -6,7 +6,7 @@ using Xunit;
 public class PvnTests
 {
 	// The guild menu's tournament matches the player with the server's players; the PvN's start asks for its battle with
-	// the deck chosen, lists the player and the players matched, and goes on to the quest as a PvN, whose battle manager
+	// the deck chosen, lists the player and the players matched, and goes on to the PvN's battle, whose battle manager
 	// holds the players matched with the answer times that the server gave.
 	[Fact]
 	public void PvnMatchesPlayersAndStartsItsBattle()
@@ -26,7 +26,8 @@ public class PvnTests
 			Assert.True(EL_Singleton<GameManager>.I.IsNormalPvn());
 
 			Assert.True(game.Tap("Next"));
-			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST && EL_Singleton<PvnBattleManager>.IsValid(), 20f), "the PvN's quest was not entered");
+			QuestWay.GenreSelect(game);
+			Assert.True(EL_Singleton<PvnBattleManager>.IsValid(), "the PvN's battle has no battle manager");
 			Assert.Equal(new[] { 3.5f, 5.0f }, Object.FindObjectsOfType<PvnPlayer>().Select(player => player.GetAnswerTime(0, 0)).OrderBy(time => time));
 		}
 	}

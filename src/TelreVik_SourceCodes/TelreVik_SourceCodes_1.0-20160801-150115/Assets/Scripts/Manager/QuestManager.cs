@@ -613,7 +613,7 @@ public partial class QuestManager : EL_Singleton<QuestManager> {
 				// BGMを再生
 				PlayBGM_PVN();
 				
-				state = 3;
+				SetBattle();
 			}//end if
 			break;
 		case 3:
