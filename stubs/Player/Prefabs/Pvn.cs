@@ -16,9 +16,9 @@ public static partial class PrefabContent
 		});
 		// the players matched: the player first, then the others, each on a friend's line with its team; on to the battle
 		Host.AddPrefab("Prefabs/Guild/GuildPvNMember", prefab => Button(prefab.AddComponent<GuildPvNMember>(), "obj_button", "Next", "OnPressedNext"));
+		Host.AddPrefab("Prefabs/Friend/FriendListWithTeamName", prefab => SpriteButton(prefab.AddComponent<FriendList>(), "obj_BG", "Member", "OnPressedBG"));
 		// the PvN's battle: the players matched beside the quiz, each with its leader card and rank
 		Host.AddPrefab("Prefabs/Battle/PvnBattleManager", prefab => prefab.AddComponent<PvnBattleManager>());
 		Host.AddPrefab("Prefabs/Battle/PvnPlayer", prefab => Part<GuildEventRankCtrl>(prefab.AddComponent<PvnPlayer>(), "rankCtrl"));
-		Host.AddPrefab("Prefabs/Friend/FriendListWithTeamName", prefab => SpriteButton(prefab.AddComponent<FriendList>(), "obj_BG", "Member", "OnPressedBG"));
 	}
 }
