@@ -127,4 +127,26 @@ public class MultiplayerTests
 			Assert.Empty(relay.Members("3/7"));
 		}, server => server.SetAnswer("/coopraidv2battle/enterroom", "{\"result\":-1,\"resultu\":-14040104}"));
 	}
+
+	// A 2-player co-op room made from the event dungeons' window: switched to co-op, the host makes a room for a co-op
+	// quest, the server makes it and the game registers at the relay that the answer names; the room shows its pass
+	// code for the partner to type.
+	[Fact]
+	public void CoopRoomIsMadeAndShowsItsPassCode()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Multi"));
+			Assert.True(game.Tap("Make"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.RunUntil(() => relay.Members("4/8").Contains(1001L), 10f), "the game did not register at the relay");
+			Assert.Contains("\"qdi\":\"2001\"", game.Server.Requests.Single(r => r.Path == "/twomancellbattle/createroom").Data);
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Coop2PRoom>() != null, 10f), "the room was not shown");
+			Assert.True(EL_Singleton<Coop2PManager>.I.IsHost());
+			Assert.Equal("12345", EL_Singleton<Coop2PManager>.I.GetPassCodeString());
+		});
+	}
 }

@@ -50,6 +50,10 @@ public class MemberDeckSelector : MonoBehaviour
 
 	private void LoadCardImgCompleted(int result, Texture2D[] tex)
 	{
+		if (result < 0 || tex == null)
+		{
+			return;
+		}
 		for (int i = 0; i < tex.Length && i < m_iconList.Count; i++)
 		{
 			if (m_iconList[i] != null)

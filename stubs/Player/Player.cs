@@ -107,6 +107,7 @@ public static class Player
 		new GameObject("DialogManager").AddComponent<DialogManager>();
 		new GameObject("SoundManager").AddComponent<SoundManager>();
 		new GameObject("PlayersStatus").AddComponent<PlayersStatus>();
+		new GameObject("Coop2PManager").AddComponent<Coop2PManager>();
 		new GameObject("BattleDataManager").AddComponent<BattleDataManager>();
 		new GameObject("WorkManager").AddComponent<WorkManager>();
 		new GameObject("AtlasBundleManager").AddComponent<AtlasBundleManager>();

@@ -21,6 +21,7 @@ public static partial class PrefabContent
 		AddCards();
 		AddMultiplayer();
 		AddEvents();
+		AddCoop();
 	}
 
 	// A child of a prefab (or of a prefab's child), named as the code finds it.

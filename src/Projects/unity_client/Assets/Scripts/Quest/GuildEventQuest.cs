@@ -1440,7 +1440,7 @@ public class GuildEventQuest : MonoBehaviour
 		Close(-2);
 	}
 
-	public void OnPressedSingle(Vector3 pos)
+	public void OnPressedSingle(EX2D_Button button)
 	{
 		if (!eventBannerTapFlag)
 		{
@@ -1448,7 +1448,7 @@ public class GuildEventQuest : MonoBehaviour
 		}
 	}
 
-	public void OnPressedMulti(Vector3 pos)
+	public void OnPressedMulti(EX2D_Button button)
 	{
 		if (!eventBannerTapFlag)
 		{

@@ -1,0 +1,96 @@
+// Stands in for the host: what the prefabs of 2-player co-op (part 7) hold that the code reads (see Content.cs): the
+// event dungeons' window's single and co-op switch, the dialog that makes or joins a room, the pass code's keypad.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static partial class PrefabContent
+{
+	static void AddCoop()
+	{
+		// the event dungeons' window (Events.cs): its switch between playing alone and with a partner, shown when co-op is on
+		Host.AddToPrefab("Prefabs/Guild/GuildEventQuest", prefab =>
+		{
+			GuildEventQuest quest = prefab.GetComponent<GuildEventQuest>();
+			GameObject multiRoot = Get<GameObject>(quest, "m_multiRoot");
+			Button(quest, "m_singleButton", "Single", "OnPressedSingle", parent: multiRoot);
+			Button(quest, "m_multiButton", "Multi", "OnPressedMulti", parent: multiRoot);
+		});
+
+		// co-op's first dialog: make a room, join one by its pass code, or play alone
+		Host.AddPrefab("Prefabs/Coop2P/SelectMakeJoinDialog", prefab =>
+		{
+			Coop2P_SelectMakeJoinDialog dialog = prefab.AddComponent<Coop2P_SelectMakeJoinDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			Button(window, "Make", prefab, "OnPressedMake");
+			Button(window, "Join", prefab, "OnPressedJoin");
+			Button(window, "Alone", prefab, "OnPressedSingle");
+			Button(window, "Close", prefab, "OnPressedClose");
+		});
+
+		// the keypad of a pass code: its digits shown, a key for each digit, clear, close and OK
+		Host.AddPrefab("Prefabs/System/Calculator", prefab =>
+		{
+			Calculator calculator = prefab.AddComponent<Calculator>();
+			List<exSpriteFont> numbers = new List<exSpriteFont>();
+			for (int i = 0; i < 5; i++) numbers.Add(Child(prefab, "Number" + i).AddComponent<exSpriteFont>());
+			Set(calculator, "m_numberList", numbers);
+			List<CalcButton> keys = new List<CalcButton>();
+			for (int i = 0; i < 10; i++) keys.Add(CalcKey(prefab, "Key" + i));
+			Set(calculator, "m_numBtnList", keys);
+			Set(calculator, "m_clearButton", CalcKey(prefab, "Clear"));
+			Button(calculator, "m_closeButton", "Close", "OnPressedClose");
+			Button(calculator, "m_okButton", "OK", "OnPressedOK");
+		});
+
+		// the room's socket and the co-op UI over the battle: the shouts, the genre select's timer, the members' turns
+		Host.AddPrefab("Prefabs/Coop2P/Coop2PWebSocket", prefab => prefab.AddComponent<Coop2PWebSocket>());
+		Host.AddPrefab("Prefabs/Coop2P/Coop2PUI", prefab =>
+		{
+			Coop2PUI ui = prefab.AddComponent<Coop2PUI>();
+			Holds<Coop2PShoutCtrl>(ui, "m_shoutCtrl");
+			Holds<RaidGenreSelectTimerCtrl>(ui, "m_genreSelectTimer");
+		});
+		Host.AddPrefab("Prefabs/Coop2P/Coop2PEmoCtrl", prefab =>
+		{
+			Coop2PEmoCtrl emo = prefab.AddComponent<Coop2PEmoCtrl>();
+			Button(emo, "m_btn", "Shout", "OnButtonPressed");
+			Button(emo, "m_switchBtn", "ShoutSwitch", "OnSwitchButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PTurnList", prefab => prefab.AddComponent<Coop2PTurnList>());
+
+		// the room: its pass code, its two members (the player's deck, the partner's deck and ready mark), the host's
+		// start, the guest's ready and cancel
+		Host.AddPrefab("Prefabs/Coop2P/Coop2PRoom", prefab =>
+		{
+			Coop2PRoom room = prefab.AddComponent<Coop2PRoom>();
+			Holds<GuildEventRankCtrl>(room, "m_roomNumber");
+			List<Coop2PRoomPayerItem> players = new List<Coop2PRoomPayerItem>();
+			for (int i = 0; i < 2; i++)
+			{
+				Coop2PRoomPayerItem player = Child(prefab, "Player" + i).AddComponent<Coop2PRoomPayerItem>();
+				DeckSelector deck = Holds<DeckSelector>(player, "m_Deck");
+				Child(deck.gameObject, "DeckCollision");
+				Holds<DeckHolder>(deck, "mainHolder");
+				Holds<DeckHolder>(deck, "subHolder");
+				MemberDeckSelector member = Holds<MemberDeckSelector>(player, "m_GuestDeck");
+				Set(member, "m_cardRoots", new[] { Child(member.gameObject, "Card0").transform });
+				Get<GameObject>(player, "m_readyIcon").AddComponent<exSprite>();
+				players.Add(player);
+			}
+			Set(room, "m_Players", players);
+			Button(room, "m_buttonStart", "Start", "OnPressedStart");
+			Button(room, "m_buttonReady", "Ready", "OnPressedReady");
+			Button(room, "m_buttonChancel", "Cancel", "OnPressedChancel");
+			Set(room, "subMissionClearIconList", Sprites(prefab, "ClearIcon", 3));
+		});
+	}
+
+	// a key of the keypad: its button sends OnPressed to its CalcButton
+	static CalcButton CalcKey(GameObject parent, string name)
+	{
+		GameObject key = Child(parent, name);
+		Button(parent, name, key, "OnPressed");
+		return key.AddComponent<CalcButton>();
+	}
+}
