@@ -149,4 +149,62 @@ public class MultiplayerTests
 			Assert.Equal("12345", EL_Singleton<Coop2PManager>.I.GetPassCodeString());
 		});
 	}
+
+	// The host of the co-op room 8 (room DB 4) that the default data's pass code 12345 names: the game's own socket.
+	static Coop2PWebSocket CoopHost(RaidRelay.Relay relay)
+	{
+		Coop2PWebSocket host = new GameObject("CoopHost").AddComponent<Coop2PWebSocket>();
+		host.SetMyID(1001);
+		host.LoginTime = 100;
+		host.SetDBID(4);
+		host.SetRoomID(8);
+		host.Connect("ws://127.0.0.1:" + relay.Port + "/");
+		return host;
+	}
+
+	// A co-op room joined by its pass code: the partner types the host's code on the keypad, the server lets it into
+	// the room, the game registers at the relay and, once the host has told it the room's quest, shows the room with
+	// that quest as the guest.
+	[Fact]
+	public void CoopRoomIsJoinedByItsPassCode()
+	{
+		Play((game, relay) =>
+		{
+			Coop2PWebSocket host = CoopHost(relay);
+			Assert.True(game.RunUntil(() => relay.Members("4/8").Contains(1001L), 10f), "the host did not register at the relay");
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Multi"));
+			Assert.True(game.Tap("Join"));
+			foreach (string key in new[] { "Key1", "Key2", "Key3", "Key4", "Key5", "OK" }) Assert.True(game.Tap(key));
+			Assert.True(game.RunUntil(() => relay.Members("4/8").Contains(2002L), 10f), "the game did not come into the host's room");
+			Assert.Contains("\"pass\":\"12345\"", game.Server.Requests.Single(r => r.Path == "/twomancellbattle/enterroom").Data);
+
+			host.AddMember(2002, 200);
+			host.SendRoomQuestInfo(2001, 1, -1, "Event Dungeon");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Coop2PRoom>() != null, 20f), "the room was not shown");
+			Assert.False(EL_Singleton<Coop2PManager>.I.IsHost());
+			Assert.Equal(2001, EL_Singleton<GameManager>.I.GetCurrentQuestData().id4StepGen);
+		});
+	}
+
+	// A pass code that names no room: the server refuses, the game says that the room is not found and goes back to
+	// playing alone without meeting anybody at the relay.
+	[Fact]
+	public void CoopPassCodeOfNoRoomIsRefused()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Multi"));
+			Assert.True(game.Tap("Join"));
+			foreach (string key in new[] { "Key9", "Key9", "OK" }) Assert.True(game.Tap(key));
+			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 10f), "the refusal was not shown");
+			Assert.Contains("\"pass\":\"00099\"", game.Server.Requests.Single(r => r.Path == "/twomancellbattle/enterroom").Data);
+			Assert.True(game.Tap("OK"));
+			Assert.True(game.RunUntil(() => !EL_Singleton<GameManager>.I.IsCoop2P(), 10f), "the game did not go back to playing alone");
+			Assert.Empty(relay.Members("4/8"));
+		});
+	}
 }

@@ -1021,6 +1021,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			ButtonBack.ButtonEnable = false;
 			current_quest_data = m_coop2PQuestDataList[current_quest_index];
+			EL_Singleton<GameManager>.GetInstance().SetCurrentQuestData(current_quest_data);
 			EL_Singleton<Coop2PManager>.GetInstance().QuestID = current_quest_data.id4StepGen;
 			EL_Singleton<Coop2PManager>.GetInstance().OnCreateRoom = delegate
 			{
