@@ -150,16 +150,26 @@ public class MultiplayerTests
 		});
 	}
 
-	// The host of the co-op room 8 (room DB 4) that the default data's pass code 12345 names: the game's own socket.
-	static Coop2PWebSocket CoopHost(RaidRelay.Relay relay)
+	// The other member of the co-op room 8 (room DB 4) that the default data's new room and pass code 12345 name: the
+	// game's own socket.
+	static Coop2PWebSocket CoopMember(RaidRelay.Relay relay, long id, long loginTime)
 	{
-		Coop2PWebSocket host = new GameObject("CoopHost").AddComponent<Coop2PWebSocket>();
-		host.SetMyID(1001);
-		host.LoginTime = 100;
-		host.SetDBID(4);
-		host.SetRoomID(8);
-		host.Connect("ws://127.0.0.1:" + relay.Port + "/");
-		return host;
+		Coop2PWebSocket member = new GameObject("Member" + id).AddComponent<Coop2PWebSocket>();
+		member.SetMyID(id);
+		member.LoginTime = loginTime;
+		member.SetDBID(4);
+		member.SetRoomID(8);
+		member.Connect("ws://127.0.0.1:" + relay.Port + "/");
+		return member;
+	}
+
+	// A packet of the co-op room's other member to the game (its own id and login time in it, not the game's, which a
+	// packet takes when it is made).
+	static void CoopSend(Coop2PWebSocket from, Coop2PModelBase packet, long to)
+	{
+		from.PacketInit(packet);
+		packet.ToID.Add(to);
+		from.Send(packet, packet.GetType());
 	}
 
 	// A co-op room joined by its pass code: the partner types the host's code on the keypad, the server lets it into
@@ -170,7 +180,7 @@ public class MultiplayerTests
 	{
 		Play((game, relay) =>
 		{
-			Coop2PWebSocket host = CoopHost(relay);
+			Coop2PWebSocket host = CoopMember(relay, 1001, 100);
 			Assert.True(game.RunUntil(() => relay.Members("4/8").Contains(1001L), 10f), "the host did not register at the relay");
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Guild"));
@@ -180,8 +190,7 @@ public class MultiplayerTests
 			Assert.True(game.RunUntil(() => relay.Members("4/8").Contains(2002L), 10f), "the game did not come into the host's room");
 			Assert.Contains("\"pass\":\"12345\"", game.Server.Requests.Single(r => r.Path == "/twomancellbattle/enterroom").Data);
 
-			host.AddMember(2002, 200);
-			host.SendRoomQuestInfo(2001, 1, -1, "Event Dungeon");
+			CoopSend(host, new Coop2PQuestInfoModel(2001, 1, -1, "Event Dungeon"), 2002);
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Coop2PRoom>() != null, 20f), "the room was not shown");
 			Assert.False(EL_Singleton<Coop2PManager>.I.IsHost());
 			Assert.Equal(2001, EL_Singleton<GameManager>.I.GetCurrentQuestData().id4StepGen);
@@ -205,6 +214,34 @@ public class MultiplayerTests
 			Assert.True(game.Tap("OK"));
 			Assert.True(game.RunUntil(() => !EL_Singleton<GameManager>.I.IsCoop2P(), 10f), "the game did not go back to playing alone");
 			Assert.Empty(relay.Members("4/8"));
+		});
+	}
+
+	// The co-op battle's start in sync: the partner comes into the host's room at the relay, the host tells it the
+	// room's quest, the partner's ready arrives through the relay, and the host's start asks the server for the quest's
+	// steps with the host's deck and goes on to the battle.
+	[Fact]
+	public void CoopBattleStartsOnceThePartnersReadyArrives()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Multi"));
+			Assert.True(game.Tap("Make"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Coop2PRoom>() != null, 20f), "the room was not shown");
+
+			Coop2PWebSocket partner = CoopMember(relay, 2002, 200);
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/twomancellbattle/roominfo") == 2 && !NetworkRequestManager.GetInstance().isConnecting(), 10f), "the partner's login did not arrive");
+			CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncPortalStart), 1001);
+			Assert.True(game.RunUntil(() => EL_Singleton<Coop2PManager>.I.GetMemberData(2002).syncData.state == Coop2PManager.State.SyncPortalStart, 10f), "the partner's ready did not arrive");
+
+			Assert.True(game.Tap("Start"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
+			Assert.Contains("\"qdi\":\"2001\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
+			Assert.Contains("\"twMnClRq\":\"1\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
 		});
 	}
 }
