@@ -128,6 +128,18 @@ public class MultiplayerTests
 		}, server => server.SetAnswer("/coopraidv2battle/enterroom", "{\"result\":-1,\"resultu\":-14040104}"));
 	}
 
+	// The event dungeons' window switched to co-op, a room made for the co-op dungeon's quest and shown.
+	static void MakeCoopRoom(GameHost game)
+	{
+		Assert.True(game.Tap("EventArea#1"));
+		Assert.True(game.Tap("Guild"));
+		Assert.True(game.Tap("Multi"));
+		Assert.True(game.Tap("Make"));
+		Assert.True(game.Tap("Item#1"));
+		Assert.True(game.Tap("Item#1"));
+		Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Coop2PRoom>() != null, 20f), "the room was not shown");
+	}
+
 	// A 2-player co-op room made from the event dungeons' window: switched to co-op, the host makes a room for a co-op
 	// quest, the server makes it and the game registers at the relay that the answer names; the room shows its pass
 	// code for the partner to type.
@@ -136,15 +148,9 @@ public class MultiplayerTests
 	{
 		Play((game, relay) =>
 		{
-			Assert.True(game.Tap("EventArea#1"));
-			Assert.True(game.Tap("Guild"));
-			Assert.True(game.Tap("Multi"));
-			Assert.True(game.Tap("Make"));
-			Assert.True(game.Tap("Item#1"));
-			Assert.True(game.Tap("Item#1"));
-			Assert.True(game.RunUntil(() => relay.Members("4/8").Contains(1001L), 10f), "the game did not register at the relay");
+			MakeCoopRoom(game);
+			Assert.True(relay.Members("4/8").Contains(1001L), "the game did not register at the relay");
 			Assert.Contains("\"qdi\":\"2001\"", game.Server.Requests.Single(r => r.Path == "/twomancellbattle/createroom").Data);
-			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Coop2PRoom>() != null, 10f), "the room was not shown");
 			Assert.True(EL_Singleton<Coop2PManager>.I.IsHost());
 			Assert.Equal("12345", EL_Singleton<Coop2PManager>.I.GetPassCodeString());
 		});
@@ -225,13 +231,7 @@ public class MultiplayerTests
 	{
 		Play((game, relay) =>
 		{
-			Assert.True(game.Tap("EventArea#1"));
-			Assert.True(game.Tap("Guild"));
-			Assert.True(game.Tap("Multi"));
-			Assert.True(game.Tap("Make"));
-			Assert.True(game.Tap("Item#1"));
-			Assert.True(game.Tap("Item#1"));
-			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Coop2PRoom>() != null, 20f), "the room was not shown");
+			MakeCoopRoom(game);
 
 			Coop2PWebSocket partner = CoopMember(relay, 2002, 200);
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/twomancellbattle/roominfo") == 2 && !NetworkRequestManager.GetInstance().isConnecting(), 10f), "the partner's login did not arrive");
