@@ -21,6 +21,7 @@ public static partial class PrefabContent
 		AddCards();
 		AddMultiplayer();
 		AddEvents();
+		AddCoop();
 		AddPvn();
 	}
 
