@@ -37,7 +37,7 @@ public static partial class PrefabContent
 			EventItemShopController shop = prefab.AddComponent<EventItemShopController>();
 			prefab.AddComponent<EventItemShopManager>();
 			Button(shop, "m_ClosedButton", "Close", "OnPressedCloseButton");
-			Button(shop, "m_helpButton", "Help", "OnPressedHelpButton");
+			Button(shop, "m_helpButton", "Help", "OnPressedHelp");
 			EventItemShopScrollView scroll = Child(prefab, "m_EventItemShopScrollview").AddComponent<EventItemShopScrollView>();
 			Set(scroll, "m_touchCollision", scroll.gameObject.AddComponent<TouchCollision>());
 			Set(scroll, "m_scrollBar", Child(scroll.gameObject, "m_scrollBar").AddComponent<ScrollBarCtrl>());
