@@ -112,6 +112,25 @@ public class EventTests3
 		}
 	}
 
+	// The Die event's headquarters, from the Die area's special stage: the server's points of the player (the total, the
+	// points to the next reward and that reward) and the team's banner.
+	[Fact]
+	public void DieEventHeadquartersShowThePlayersPoints()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#3"));
+			Assert.True(game.Tap("Special"));
+			Func<DieEventHQDialog> hq = () => Shown<DieEventHQDialog>().SingleOrDefault();
+			Assert.True(game.RunUntil(() => hq() != null && Field<exSpriteFont>(hq(), "m_totalPt").text == "1200", 20f), "the player's points were not shown");
+
+			Assert.Equal("300", Field<exSpriteFont>(hq(), "m_nextPt").text);
+			Assert.Equal("x5", Field<exSpriteFont>(hq(), "m_nextRewardText").text);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/dietrich/team/red_banner.png");
+			Assert.NotNull(Field<Renderer>(hq(), "m_bannerRenderer").material.mainTexture);
+		}
+	}
+
 	// The Kony event area, from its icon on the world map: its notes list the server's testimonies and evidence; a
 	// testimony collected shows its detail, and evidence not found yet tells how to find it.
 	[Fact]

@@ -256,6 +256,17 @@ public static partial class PrefabContent
 			Renderer(frame, "m_rightRenderer");
 		});
 		Host.AddPrefab("Prefabs/System/Neko/Navigator", prefab => prefab.AddComponent<NavigatorManager>());
+		// the Die event's headquarters (the area's special stage): the team's banner, the player's points and rank, the
+		// next reward
+		Host.AddPrefab("Prefabs/Event/Die/DieEventHQDialog", prefab =>
+		{
+			DieEventHQDialog hq = prefab.AddComponent<DieEventHQDialog>();
+			Renderer(hq, "m_bannerRenderer");
+			Part<GuildEventRankCtrl>(hq, "m_rankCtrl");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+			Button(prefab, "Move", prefab, "OnPressedMove");
+			Button(prefab, "Rule", prefab, "OnPressedRule");
+		});
 
 		// the Kony event area: its evidence notes' button, the notes (the testimonies and the evidence, each a card),
 		// a collected one's detail
