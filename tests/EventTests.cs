@@ -76,7 +76,7 @@ public class EventTests
 			Assert.True(game.Tap("ProductButton"));
 			Assert.True(game.Tap("BuyButton"));
 			Assert.True(game.Tap("Yes"));
-			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<GuildEventQuestList>().Length == 3, 20f), "the event dungeons were not listed");
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<GuildEventQuestList>().Length == 4, 20f), "the event dungeons were not listed");
 			Assert.Contains("\"gpid\":\"1\"", game.Server.Requests.Single(r => r.Path == "/golddungeon/buy-product").Data);
 		}
 	}

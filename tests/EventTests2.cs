@@ -71,7 +71,7 @@ public class EventTests2
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Guild"));
-			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GuildEventQuestList>().Length == 3, 20f), "the event dungeons were not listed");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GuildEventQuestList>().Length == 4, 20f), "the event dungeons were not listed");
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<SysFontText>(), text => text.Text == "Event Dungeon");
 
 			Assert.True(game.Tap("Item#1"));
@@ -163,6 +163,27 @@ public class EventTests2
 		{
 			OpenEventDungeon(game, 1);
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "13"), 20f), "the points to the next class were not shown");
+		}
+	}
+
+	// The collect event's banner, on its dungeon's window (the event's banner asset): the server's points, the pieces
+	// collected and the points to the next reward (2,000 - 1,500), the special pieces that the player holds (the first
+	// and the third) and that reward.
+	[Fact]
+	public void CollectEventBannerShowsThePiecesCollected()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenEventDungeon(game, 4);
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CollectVariousPieceEventBanner>() != null, 20f), "the collect event's banner was not shown");
+
+			Transform banner = UnityEngine.Object.FindObjectOfType<CollectVariousPieceEventBanner>().transform;
+			Func<string, string> text = name => banner.Find(name).GetComponent<exSpriteFont>().text;
+			Assert.Equal("1,500", text("TotalPoint"));
+			Assert.Equal("12", text("PieceCount"));
+			Assert.Equal("500", text("NextPoint"));
+			Assert.Equal("x3", text("RewardItemRoot/RewardText"));
+			Assert.Equal(new[] { true, false, true }, new[] { "BluePiece", "PinkPiece", "YellowPiece" }.Select(piece => banner.Find(piece).gameObject.activeSelf));
 		}
 	}
 

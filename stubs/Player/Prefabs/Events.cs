@@ -212,6 +212,16 @@ public static partial class PrefabContent
 			Button(prefab, "IdolCats2", prefab, "OnIdolCats2Button");
 			Button(prefab, "Expansion", prefab, "OnPressedEventExpansionSceneButton");
 		});
+		// the collect event's banner (the event's banner asset): the points, the pieces and the special ones collected,
+		// the next reward
+		Host.AddPrefab("uip_collect_piece", prefab =>
+		{
+			foreach (string font in new[] { "TotalPoint", "NextPoint", "PieceCount" }) Part<exSpriteFont>(prefab, font);
+			foreach (string piece in new[] { "LockTotalPtImage", "BluePiece", "PinkPiece", "YellowPiece" }) Child(prefab, piece);
+			GameObject reward = Child(prefab, "RewardItemRoot");
+			Part<exSprite>(reward, "RewardItem");
+			Part<exSpriteFont>(reward, "RewardText");
+		});
 		Host.AddPrefab("Prefabs/Guild/GuildEventQuestList", prefab =>
 		{
 			GuildEventQuestList item = prefab.AddComponent<GuildEventQuestList>();
