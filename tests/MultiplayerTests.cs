@@ -74,6 +74,32 @@ public class MultiplayerTests
 		});
 	}
 
+	// The raid room's shouts: the game's shout picked from its shout window reaches the other member through the relay,
+	// and the member's shout that the relay brings is shown in a balloon with its text.
+	[Fact]
+	public void RaidRoomShoutsGoThroughTheRelay()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
+			RaidWebSocket member = RaidMember(relay, 2002, 200);
+			RaidShoutData.Type heard = RaidShoutData.Type.NONE;
+			member.OnShout = (common, shout) => heard = shout.type;
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f), "the member's login did not arrive");
+
+			Assert.True(game.Tap("Shout"));
+			Assert.True(game.Tap("Button2"));
+			Assert.True(game.RunUntil(() => heard == RaidShoutData.Type.ROOM_SH_01, 10f), "the game's shout did not reach the member");
+
+			member.SendShout(RaidShoutData.Type.ROOM_SH_03);
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RaidShoutObj>().Any(balloon => balloon.GetComponentInChildren<exSpriteFont>().text == RaidShoutData.ShoutText[(int)RaidShoutData.Type.ROOM_SH_03]), 10f), "the member's shout was not shown");
+		});
+	}
+
 	// A raid room joined from the list of open rooms: the game enters the leader's room at the server, registers at the
 	// relay with the member id that the answer gives, its ready reaches the leader when the leader closes the room, and
 	// it goes on to the battle in the leader's order.

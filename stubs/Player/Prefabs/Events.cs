@@ -28,6 +28,7 @@ public static partial class PrefabContent
 		AddEventScenes();
 		AddPrizeBox();
 		AddAreaEvents();
+		AddShouts();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -538,6 +539,19 @@ public static partial class PrefabContent
 			Get<GameObject>(items[i], "m_charIcon").AddComponent<MeshRenderer>();
 		}
 		return items;
+	}
+
+	static void AddShouts()
+	{
+		// the raid room's shouts: the shout window's buttons (each a shout of the room, named as the window knows them)
+		// and a shout's balloon with its text
+		Host.AddToPrefab("Prefabs/Battle/RaidBattle/RaidEmoCtrl_New", prefab =>
+		{
+			RaidEmo[] emos = new RaidEmo[4];
+			for (int i = 0; i < emos.Length; i++) emos[i] = Button(prefab, "Button" + (i + 1), prefab, "OnEmo").gameObject.AddComponent<RaidEmo>();
+			Set(prefab.GetComponent<RaidEmoCtrl>(), "m_emoButtonList", emos);
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidShout", prefab => Get<GameObject>(prefab.AddComponent<RaidShoutObj>(), "m_animObj").AddComponent<Animation>());
 	}
 
 	// an event icon of the world map: its button and the icon that shows the server's image
