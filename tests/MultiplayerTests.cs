@@ -97,6 +97,11 @@ public class MultiplayerTests
 
 			member.SendShout(RaidShoutData.Type.ROOM_SH_03);
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RaidShoutObj>().Any(balloon => balloon.GetComponentInChildren<exSpriteFont>().text == RaidShoutData.ShoutText[(int)RaidShoutData.Type.ROOM_SH_03]), 10f), "the member's shout was not shown");
+
+			// both sockets closed here, so that nothing of this room reaches the next test's
+			member.Close();
+			EL_Singleton<RaidManager>.I.GetWebSocket().Close();
+			game.RunUntil(() => false, 2f);
 		});
 	}
 
