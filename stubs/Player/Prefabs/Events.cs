@@ -28,6 +28,7 @@ public static partial class PrefabContent
 		AddEventScenes();
 		AddPrizeBox();
 		AddAreaEvents();
+		AddShouts();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -212,6 +213,16 @@ public static partial class PrefabContent
 			Button(prefab, "IdolCats2", prefab, "OnIdolCats2Button");
 			Button(prefab, "Expansion", prefab, "OnPressedEventExpansionSceneButton");
 		});
+		// the collect event's banner (the event's banner asset): the points, the pieces and the special ones collected,
+		// the next reward
+		Host.AddPrefab("uip_collect_piece", prefab =>
+		{
+			foreach (string font in new[] { "TotalPoint", "NextPoint", "PieceCount" }) Part<exSpriteFont>(prefab, font);
+			foreach (string piece in new[] { "LockTotalPtImage", "BluePiece", "PinkPiece", "YellowPiece" }) Child(prefab, piece);
+			GameObject reward = Child(prefab, "RewardItemRoot");
+			Part<exSprite>(reward, "RewardItem");
+			Part<exSpriteFont>(reward, "RewardText");
+		});
 		Host.AddPrefab("Prefabs/Guild/GuildEventQuestList", prefab =>
 		{
 			GuildEventQuestList item = prefab.AddComponent<GuildEventQuestList>();
@@ -256,6 +267,17 @@ public static partial class PrefabContent
 			Renderer(frame, "m_rightRenderer");
 		});
 		Host.AddPrefab("Prefabs/System/Neko/Navigator", prefab => prefab.AddComponent<NavigatorManager>());
+		// the Die event's headquarters (the area's special stage): the team's banner, the player's points and rank, the
+		// next reward
+		Host.AddPrefab("Prefabs/Event/Die/DieEventHQDialog", prefab =>
+		{
+			DieEventHQDialog hq = prefab.AddComponent<DieEventHQDialog>();
+			Renderer(hq, "m_bannerRenderer");
+			Part<GuildEventRankCtrl>(hq, "m_rankCtrl");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+			Button(prefab, "Move", prefab, "OnPressedMove");
+			Button(prefab, "Rule", prefab, "OnPressedRule");
+		});
 
 		// the Kony event area: its evidence notes' button, the notes (the testimonies and the evidence, each a card),
 		// a collected one's detail
@@ -517,6 +539,19 @@ public static partial class PrefabContent
 			Get<GameObject>(items[i], "m_charIcon").AddComponent<MeshRenderer>();
 		}
 		return items;
+	}
+
+	static void AddShouts()
+	{
+		// the raid room's shouts: the shout window's buttons (each a shout of the room, named as the window knows them)
+		// and a shout's balloon with its text
+		Host.AddToPrefab("Prefabs/Battle/RaidBattle/RaidEmoCtrl_New", prefab =>
+		{
+			RaidEmo[] emos = new RaidEmo[4];
+			for (int i = 0; i < emos.Length; i++) emos[i] = Button(prefab, "Button" + (i + 1), prefab, "OnEmo").gameObject.AddComponent<RaidEmo>();
+			Set(prefab.GetComponent<RaidEmoCtrl>(), "m_emoButtonList", emos);
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidShout", prefab => Get<GameObject>(prefab.AddComponent<RaidShoutObj>(), "m_animObj").AddComponent<Animation>());
 	}
 
 	// an event icon of the world map: its button and the icon that shows the server's image
