@@ -5,7 +5,8 @@
 // co-op rooms, on --relay-port), runs the player loop and takes the player's taps: on the way it taps the title and
 // closes the notice after the login bonus, then presses each --tap button in turn once it is on screen, at a player's
 // pace (once read, a second apart, after the game's answer, after the text typed), and types each --type text into the
-// next keyboard that the game opens (the one that the tap before opened), and drags each --drag button onto the other.
+// next keyboard that the game opens (the one that the tap before opened), and drags each --drag button onto the other
+// (a button, or a shown object of that name).
 // It stops when the world map is shown (without taps) or when its taps are done and the screen has settled, or after
 // --seconds, and prints each scene change, each API path that the game calls and each tap.
 //
@@ -260,12 +261,25 @@ public static class Player
 			s_HeldSince = Time.unscaledTime;
 			return;
 		}
-		EX2D_Button target = FindButton(onto);
+		Transform target = FindOnto(onto);
 		if (target == null || Time.unscaledTime - s_HeldSince < HoldSeconds) return;
 		s_Steps.Dequeue();
-		s_Held.OnReleased(target.transform.position);
-		Console.WriteLine("[drag] " + PathOf(s_Held.transform) + " -> " + PathOf(target.transform));
+		s_Held.OnReleased(target.position);
+		Console.WriteLine("[drag] " + PathOf(s_Held.transform) + " -> " + PathOf(target));
 		s_Held = null;
+	}
+
+	// Where a drag is let go: over the button of that name, else over the shown object of that name (or path ending), a
+	// part of the screen that is no button (a quiz's choice let go over its left arrow).
+	static Transform FindOnto(string name)
+	{
+		EX2D_Button button = FindButton(name);
+		if (button != null) return button.transform;
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			if (t.name == name || PathOf(t).EndsWith("/" + name)) return t;
+		}
+		return null;
 	}
 	static EX2D_Button s_Held;
 	static float s_HeldSince;
