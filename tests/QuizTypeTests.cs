@@ -15,13 +15,16 @@ public class QuizTypeTests
 		return Regex.Replace(BattleRuleTests.Step, @"(?s)""Quiz"": \[\{.*\]\s*\}\s*$", @"""Quiz"": [" + quizzes + "]}");
 	}
 
-	// Each type's question, put on the first panel, and the player's taps on it: judged correct or incorrect at once.
+	// Each type's question, put on the first panel, and the player's taps on it (NAME>ONTO: a drag): judged correct or
+	// incorrect at once. The judge-group quiz's two choices both go left (their order is shuffled).
 	[Theory]
 	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer1", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer2", QuizManager.State.Incorrect)]
 	[InlineData((int)Quiz.Type.NewMaruBatu, @"""2""", "Answer2", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#2 TextButton#3 TextButton#4", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#4 TextButton#3 TextButton#2", QuizManager.State.Incorrect)]
+	[InlineData((int)Quiz.Type.JudgeGroup, @"""Fruit_Animal"", ""L_Apple"", ""L_Pear""", "Choice1>Choice1/ArrowL Choice2>Choice2/ArrowL", QuizManager.State.Correct)]
+	[InlineData((int)Quiz.Type.JudgeGroup, @"""Fruit_Animal"", ""L_Apple"", ""L_Pear""", "Choice1>Choice1/ArrowL Choice2>Choice2/ArrowR", QuizManager.State.Incorrect)]
 	public void EachQuizTypeIsPutAndJudged(int type, string answers, string tap, QuizManager.State judged)
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step(type, answers))))
@@ -29,7 +32,8 @@ public class QuizTypeTests
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			foreach (string name in tap.Split(' '))
 			{
-				Assert.True(game.Tap(name), name);
+				string[] drag = name.Split('>');
+				Assert.True(drag.Length == 2 ? game.Drag(drag[0], drag[1]) : game.Tap(name), name);
 			}
 			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
 			Assert.Equal(judged, quiz.GetState());

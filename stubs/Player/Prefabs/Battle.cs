@@ -176,6 +176,20 @@ public static partial class PrefabContent
 			prefab.AddComponent<QSMultiAnswersItem>();
 			CallBack(prefab.AddComponent<EX2D_Button>(), null, "OnMAAnswerPressed", 0);
 		});
+		// the judge-group quiz: its four choices, each pressed and let go beside it, left or right, where its arrows stand
+		// (the choice's EX2D_Swipe sends it the press and the letting go, with the touch's point)
+		Host.AddPrefab("Prefabs/Battle/Quiz/JudgeGroup", prefab =>
+		{
+			JudgeGroupPrefabs parts = prefab.AddComponent<Quiz.JudgeGroup>().m_judgeGroupPrefabs;
+			JudgeGroupChoiceObject[] choices = Enumerable.Range(0, 4).Select(i => JudgeGroupChoice(Child(prefab, "Choice" + (i + 1)), i)).ToArray();
+			Set(parts, "m_choiceGameObjects", choices.Select(c => c.gameObject).ToArray());
+			Set(parts, "m_judgeGroupChoiceObjects", choices);
+			Set(parts, "m_choiceSysFontText", choices.Select(c => Child(c.gameObject, "Text").AddComponent<SysFontText>()).ToArray());
+			Set(parts, "m_choiceSpriteBorder", choices.Select(c => c.gameObject.AddComponent<exSpriteBorder>()).ToArray());
+			Set(parts, "m_correctCoverObject", choices.Select(c => Child(c.gameObject, "CorrectCover")).ToArray());
+			GameObject title = Get<GameObject>(parts, "m_titleRoot");
+			Set(parts, "m_groupLabelSysFontText", new[] { "GroupL", "GroupR" }.Select(n => Child(title, n).AddComponent<SysFontText>()).ToArray());
+		});
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
 			Card card = prefab.AddComponent<Card>();
@@ -213,6 +227,22 @@ public static partial class PrefabContent
 			Child(panel, name);
 		}
 		return panel;
+	}
+
+	// A judge-group quiz's choice: its number, its arrows at the sides where it goes (JudgeGroupChoiceObject's left and
+	// right positions: let go past its edge, it goes there) and the press that it takes.
+	static JudgeGroupChoiceObject JudgeGroupChoice(GameObject choice, int number)
+	{
+		JudgeGroupChoiceObject chosen = choice.AddComponent<JudgeGroupChoiceObject>();
+		Set(chosen, "m_ChoiceNumber", number);
+		Get<GameObject>(chosen, "m_arrowL").name = "ArrowL";
+		Get<GameObject>(chosen, "m_arrowL").transform.localPosition = new Vector3(-95.5f, 0f, 0f);
+		Get<GameObject>(chosen, "m_arrowR").name = "ArrowR";
+		Get<GameObject>(chosen, "m_arrowR").transform.localPosition = new Vector3(95.5f, 0f, 0f);
+		EX2D_Swipe swipe = (EX2D_Swipe)CallBack(choice.AddComponent<EX2D_Swipe>(), null, null, 0);
+		swipe.Pressed = "OnChoicePressed";
+		swipe.Released = "OnChoiceReleased";
+		return chosen;
 	}
 
 	// A game script that a script's field holds, on a child named as the field.
