@@ -5,8 +5,8 @@
 // co-op rooms, on --relay-port), runs the player loop and takes the player's taps: on the way it taps the title and
 // closes the notice after the login bonus, then presses each --tap button in turn once it is on screen, at a player's
 // pace (once read, a second apart, after the game's answer, after the text typed), and types each --type text into the
-// next keyboard that the game opens (the one that the tap before opened), and drags each --drag button onto the other
-// (a button, or a shown object of that name).
+// next keyboard that the game opens (the one that the tap before opened), and drags each --drag button (or a shown part
+// of one) onto the other (a button, or a shown object of that name).
 // It stops when the world map is shown (without taps) or when its taps are done and the screen has settled, or after
 // --seconds, and prints each scene change, each API path that the game calls and each tap.
 //
@@ -254,9 +254,12 @@ public static class Player
 	{
 		if (s_Held == null)
 		{
+			// else a shown part of a button (a slide quiz's character on its strip): the button pressed at the part's point
 			EX2D_Button button = FindButton(name);
+			Transform at = button != null ? button.transform : FindOnto(name);
+			if (button == null && at != null) button = at.GetComponentInParent<EX2D_Button>();
 			if (button == null) return;
-			button.OnPressed(button.transform.position);
+			button.OnPressed(at.position);
 			s_Held = button;
 			s_HeldSince = Time.unscaledTime;
 			return;
@@ -269,15 +272,17 @@ public static class Player
 		s_Held = null;
 	}
 
-	// Where a drag is let go: over the button of that name, else over the shown object of that name (or path ending), a
-	// part of the screen that is no button (a quiz's choice let go over its left arrow).
+	// Where a drag is let go: over the button of that name, else over the shown object of that name (or path ending, NAME#N
+	// the Nth in the order made), a part of the screen that is no button (a quiz's choice let go over its left arrow).
 	static Transform FindOnto(string name)
 	{
 		EX2D_Button button = FindButton(name);
 		if (button != null) return button.transform;
+		int nth = 1, hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 		{
-			if (t.name == name || PathOf(t).EndsWith("/" + name)) return t;
+			if ((t.name == name || PathOf(t).EndsWith("/" + name)) && --nth == 0) return t;
 		}
 		return null;
 	}
