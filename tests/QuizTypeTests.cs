@@ -16,13 +16,15 @@ public class QuizTypeTests
 	}
 
 	// Each type's question, put on the first panel, and the player's taps on it (NAME>ONTO: a drag): judged correct or
-	// incorrect at once. The judge-group quiz's two choices both go left (their order is shuffled).
+	// incorrect at once. The slide quiz's strip (put wrong) has its first character made, the answer's, dragged onto the
+	// line. The judge-group quiz's two choices both go left (their order is shuffled).
 	[Theory]
 	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer1", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer2", QuizManager.State.Incorrect)]
 	[InlineData((int)Quiz.Type.NewMaruBatu, @"""2""", "Answer2", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#2 TextButton#3 TextButton#4", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#4 TextButton#3 TextButton#2", QuizManager.State.Incorrect)]
+	[InlineData((int)Quiz.Type.Slide, @"""AB""", "Slide(Clone)/SlideQuizSlider(Clone)/sliderParent/SlideQuizCharacter(Clone)#1>AnswerLine", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.JudgeGroup, @"""Fruit_Animal"", ""L_Apple"", ""L_Pear""", "Choice1>Choice1/ArrowL Choice2>Choice2/ArrowL", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.JudgeGroup, @"""Fruit_Animal"", ""L_Apple"", ""L_Pear""", "Choice1>Choice1/ArrowL Choice2>Choice2/ArrowR", QuizManager.State.Incorrect)]
 	public void EachQuizTypeIsPutAndJudged(int type, string answers, string tap, QuizManager.State judged)

@@ -176,6 +176,25 @@ public static partial class PrefabContent
 			prefab.AddComponent<QSMultiAnswersItem>();
 			CallBack(prefab.AddComponent<EX2D_Button>(), null, "OnMAAnswerPressed", 0);
 		});
+		// the slide quiz: a slider for each character of the answer, its strip of characters (the answer's first, then the
+		// others, shuffled) pressed and let go to put one at the answer line where the sliders stand; the strip's press
+		// and its letting go go to the slider (its EX2D_Swipe), with the touch's point
+		Host.AddPrefab("Prefabs/Battle/Quiz/Slide", prefab =>
+		{
+			Quiz.Slide slide = prefab.AddComponent<Quiz.Slide>();
+			Get<GameObject>(slide, "answerLine").name = "AnswerLine";
+			Set(slide, "sliderPrefab", Resources.Load<SlideQuizSlider>("Prefabs/Battle/Quiz/SlideQuizSlider"));
+		});
+		Host.AddPrefab("Prefabs/Battle/Quiz/SlideQuizSlider", prefab =>
+		{
+			SlideQuizSlider slider = prefab.AddComponent<SlideQuizSlider>();
+			Set(slider, "charaPrefab", Resources.Load<SlideQuizCharacter>("Prefabs/Battle/Quiz/SlideQuizCharacter"));
+			EX2D_Swipe strip = (EX2D_Swipe)CallBack(prefab.AddComponent<EX2D_Swipe>(), null, null, 0);
+			strip.Pressed = "OnSliderPressed";
+			strip.Released = "OnSliderReleased";
+			Set(slider, "button", strip);
+		});
+		Host.AddPrefab("Prefabs/Battle/Quiz/SlideQuizCharacter", prefab => prefab.AddComponent<SlideQuizCharacter>());
 		// the judge-group quiz: its four choices, each pressed and let go beside it, left or right, where its arrows stand
 		// (the choice's EX2D_Swipe sends it the press and the letting go, with the touch's point)
 		Host.AddPrefab("Prefabs/Battle/Quiz/JudgeGroup", prefab =>
