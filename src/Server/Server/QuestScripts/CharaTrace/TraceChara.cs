@@ -491,7 +491,7 @@ namespace Quiz {
 
             //タイムアップなどでクイズが終了助したら、無理やり終了させる
             if(quizMan != null){
-            if(quizMan.GetState() != QuizManager.State.Quiz){
+            if(quizMan.GetState() != QuizManager.State.Quiz && m_currentFingerState == FINGER_STATE.TRACING){
                 ResetNotFixedLine();
                 SetFingerState(FINGER_STATE.RELEASED);
                 }
