@@ -60,6 +60,20 @@ public class QuizTypeTests
 			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
 		}
 	}
+	// The trace-the-characters quiz (TraceChara): the word AB's characters stand side by side among nine, A marked; the
+	// player taps B, which traces the word from A to it, and the quiz is judged correct.
+	[Fact]
+	public void ATraceCharaQuizTracedToItsLastCharacterIsCorrect()
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step((int)Quiz.Type.TraceChara, @"""AB"", ""WXYZ"""))))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			TraceCharaButton last = Object.FindObjectsOfType<TraceCharaButton>().Single(b => b.IsCorrectChara && b.StringIndex == 1);
+			Assert.True(game.Tap("TraceCharaButton(Clone)#" + (last.Id + 1)));
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
+			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
+		}
+	}
 	// The quiz of several answers to pick (QSMultiAnswers): six answers, the first two correct, shuffled over the six
 	// buttons; the player picks the two that hold them, and the quiz is judged correct.
 	[Fact]

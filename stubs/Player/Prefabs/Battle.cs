@@ -195,6 +195,17 @@ public static partial class PrefabContent
 			Set(slider, "button", strip);
 		});
 		Host.AddPrefab("Prefabs/Battle/Quiz/SlideQuizCharacter", prefab => prefab.AddComponent<SlideQuizCharacter>());
+		// the trace-the-characters quiz: its nine characters, each a button that takes the press and the letting go (its
+		// EX2D_Swipe sends them to it), a tap tracing from the marked first character to the one tapped
+		Host.AddPrefab("Prefabs/Battle/Quiz/TraceChara", prefab => prefab.AddComponent<Quiz.TraceChara>());
+		Host.AddPrefab("Prefabs/Quest/Quiz_TraceChara/TraceCharaButton", prefab =>
+		{
+			TraceCharaButton chara = prefab.AddComponent<TraceCharaButton>();
+			EX2D_Swipe press = (EX2D_Swipe)CallBack(prefab.AddComponent<EX2D_Swipe>(), null, null, 0);
+			press.Pressed = "OnPress";
+			press.Released = "OnRelease";
+			Set(chara, "m_button", press);
+		});
 		// the judge-group quiz: its four choices, each pressed and let go beside it, left or right, where its arrows stand
 		// (the choice's EX2D_Swipe sends it the press and the letting go, with the touch's point)
 		Host.AddPrefab("Prefabs/Battle/Quiz/JudgeGroup", prefab =>
