@@ -15,13 +15,18 @@ public class QuizTypeTests
 		return Regex.Replace(BattleRuleTests.Step, @"(?s)""Quiz"": \[\{.*\]\s*\}\s*$", @"""Quiz"": [" + quizzes + "]}");
 	}
 
-	// Each type's question, put on the first panel, and the player's taps on it: judged correct or incorrect at once.
+	// Each type's question, put on the first panel, and the player's taps on it (NAME>ONTO: a drag): judged correct or
+	// incorrect at once. The slide quiz's strip (put wrong) has its first character made, the answer's, dragged onto the
+	// line. The judge-group quiz's two choices both go left (their order is shuffled).
 	[Theory]
 	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer1", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer2", QuizManager.State.Incorrect)]
 	[InlineData((int)Quiz.Type.NewMaruBatu, @"""2""", "Answer2", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#2 TextButton#3 TextButton#4", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#4 TextButton#3 TextButton#2", QuizManager.State.Incorrect)]
+	[InlineData((int)Quiz.Type.Slide, @"""AB""", "Slide(Clone)/SlideQuizSlider(Clone)/sliderParent/SlideQuizCharacter(Clone)#1>AnswerLine", QuizManager.State.Correct)]
+	[InlineData((int)Quiz.Type.JudgeGroup, @"""Fruit_Animal"", ""L_Apple"", ""L_Pear""", "Choice1>Choice1/ArrowL Choice2>Choice2/ArrowL", QuizManager.State.Correct)]
+	[InlineData((int)Quiz.Type.JudgeGroup, @"""Fruit_Animal"", ""L_Apple"", ""L_Pear""", "Choice1>Choice1/ArrowL Choice2>Choice2/ArrowR", QuizManager.State.Incorrect)]
 	public void EachQuizTypeIsPutAndJudged(int type, string answers, string tap, QuizManager.State judged)
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step(type, answers))))
@@ -29,7 +34,8 @@ public class QuizTypeTests
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			foreach (string name in tap.Split(' '))
 			{
-				Assert.True(game.Tap(name), name);
+				string[] drag = name.Split('>');
+				Assert.True(drag.Length == 2 ? game.Drag(drag[0], drag[1]) : game.Tap(name), name);
 			}
 			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
 			Assert.Equal(judged, quiz.GetState());
@@ -50,6 +56,20 @@ public class QuizTypeTests
 				SelectionChara chara = charas.Single(c => c.GetCorrect() && c.GetOriginPosition() == blank.GetMyPosition());
 				Assert.True(game.Tap("SelectionChara(Clone)/Chara#" + (chara.GetId() + 1)));
 			}
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
+			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
+		}
+	}
+	// The trace-the-characters quiz (TraceChara): the word AB's characters stand side by side among nine, A marked; the
+	// player taps B, which traces the word from A to it, and the quiz is judged correct.
+	[Fact]
+	public void ATraceCharaQuizTracedToItsLastCharacterIsCorrect()
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step((int)Quiz.Type.TraceChara, @"""AB"", ""WXYZ"""))))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			TraceCharaButton last = Object.FindObjectsOfType<TraceCharaButton>().Single(b => b.IsCorrectChara && b.StringIndex == 1);
+			Assert.True(game.Tap("TraceCharaButton(Clone)#" + (last.Id + 1)));
 			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
 			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
 		}
