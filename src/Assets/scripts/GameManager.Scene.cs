@@ -296,6 +296,13 @@ public partial class GameManager : EL_Singleton<GameManager>
 				onResultConnectionCompleteDelegate = ( int _result ) => { CurrentState = State.CHANGE_SCENE; };
 				m_resultRequest = () => NetworkRequestManager.GetInstance().requestBattleLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
 					playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, currentHelperUserId, questManager.treasureArrayList, DelegateQuestResult );
+				if( IsDefender() ) {
+					// 共闘は自分の与えたダメージと早押しのポイントを添えて送る
+					RaidLogSendAction.PostData raidLog = new RaidLogSendAction.PostData { questFinished = questManager.m_questResult == QuestManager.QuestResult.Win, quizLogDataList = playersStatus.quizLog,
+						quizResultListStr = playersStatus.pvnSendLogCollect, quizTimeListStr = playersStatus.pvnSendLogTime, helperUserId = currentHelperUserId, treasureResultDataList = questManager.treasureArrayList,
+						fastCorrectPoint = EL_Singleton<RaidManager>.GetInstance().GetMyFastCorrectPoint() };
+					m_resultRequest = () => NetworkRequestManager.GetInstance().requestRaidResult( raidLog, DelegateRaidResult );
+				}
 				m_resultRequest();
 			}
 			break;

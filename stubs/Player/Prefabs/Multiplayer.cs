@@ -150,6 +150,44 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidEnemyUI2D", prefab => prefab.AddComponent<RaidEnemyUI>());
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidLogManager", prefab => prefab.AddComponent<RaidLogManager>());
+
+		// the battle's quiz as the raid reads it: the answers' numbers that it dims and the members' cursors on the answers
+		Host.AddToPrefab("Prefabs/Battle/BattleUI", prefab =>
+		{
+			GameObject answers = prefab.transform.Find("QuizManager").GetComponent<QuizManager>().AnswerWindow;
+			for (int i = 1; i <= 4; i++)
+			{
+				Child(answers, "AnswerNumber" + i).AddComponent<exSprite>();
+			}
+		});
+		// a member's answer time on the turn list (gone when its animation ends), and a member's attack on the boss
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidTimeCount", prefab => Get<GameObject>(prefab.AddComponent<RaidTimeCount>(), "m_animCtrl").AddComponent<Animation>());
+		// the fastest correct answers' marks on the turn list, and the player's rank going up or down
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidFastCorrectRank", prefab => prefab.AddComponent<RaidFastCorrectRank>());
+		foreach (string rank in new[] { "Prefabs/Battle/RaidBattle/gd_RankUp", "Prefabs/Battle/RaidBattle/gd_RankDown" })
+		{
+			Host.AddPrefab(rank, prefab => Get<GameObject>(prefab.AddComponent<RaidRankChangeAnim>(), "m_animCtrl").AddComponent<Animation>());
+		}
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidAttackBall", prefab => prefab.AddComponent<RaidAttackBall>());
+		// the raid's result: the result screen (its buttons as the quest's) under the members' ranking, whose OK the
+		// result screen answers; a member's line of the ranking
+		Host.AddPrefab("Prefabs/Result/ResultMainDefender", prefab =>
+		{
+			ResultManager result = prefab.AddComponent<ResultManager>();
+			Button(result, "button_bg", "Screen", "OnBGPressed");
+			Button(result, "button_ok", "OK", "OnOKPressed", 0, Get<GameObject>(result, "button_root"));
+			Button(result, "button_retry", "Retry", "OnPressQuestChallengeAgain", 0, Get<GameObject>(result, "button_root"));
+			RaidResultRanking ranking = Child(prefab, "Ranking").AddComponent<RaidResultRanking>();
+			Set(result, "m_raidRanking", ranking);
+			Button(ranking, "m_buttonOK", "OK", "OnRankingOKPressed").CallBackClass = prefab;
+			Holds<RaidShoutCtrl>(ranking, "m_raidShoutCtrl");
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidRankingItem", prefab => prefab.AddComponent<RaidRankingItem>());
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidMemberCursor", prefab =>
+		{
+			prefab.AddComponent<exSprite>();
+			prefab.AddComponent<RaidMemberCursor>();
+		});
 	}
 
 	// Sprites of a list that the code indexes (one for each member of a room), as children named with their index.

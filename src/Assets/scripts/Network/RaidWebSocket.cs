@@ -45,7 +45,7 @@ public class RaidWebSocket : QuizWebSocketBase {
 	public Action<CommonData, RaidQuizMaltiAnswerAnswer> OnQuizMaltiAnswerAnswer;
 	public Action<CommonData, RaidRematchRoomData> OnRematchRoomData;
 	public Action<CommonData, RaidRematchReplyData> OnRematchReplyData;
-	public Action<PACKET_TYPE_DETAIL, CommonData> OnRecvPacket;		// バトル中のその他のパケット
+	public Action<PACKET_TYPE_DETAIL, CommonData, JSONObject> OnRecvPacket;		// バトル中のその他のパケット
 
 	// ---------------------------------------
 	// public メソッド
@@ -497,6 +497,26 @@ public class RaidWebSocket : QuizWebSocketBase {
 		return fields;
 	}
 
+	// 送られてきた敵の情報（MakeEnemyFieldsの逆）
+	public RaidEnemySyncData[] ReadEnemyFields(JSONObject fields) {
+		List<RaidEnemySyncData> enemies = new List<RaidEnemySyncData>();
+		JSONObject enemyArray = fields.GetField(KEY_ENEMY_LIST);
+		if(enemyArray != null && enemyArray.list != null) {
+			foreach(JSONObject item in enemyArray.list) {
+				RaidEnemySyncData enemy = new RaidEnemySyncData();
+				enemy.Deserialize(item);
+				enemies.Add(enemy);
+			}
+		}
+		return enemies.ToArray();
+	}
+
+	public void SendQuizState(QuizManager.State state) {
+		JSONObject fields = new JSONObject(JSONObject.Type.OBJECT);
+		fields.AddField("qst", (int)state);
+		SendBroadCastFields(PACKET_TYPE_DETAIL.QUIZ_STATE_CHANGE, fields);
+	}
+
 	public void SendSyncEnemyInfoComplete() {
 		SendBroadCastFields(PACKET_TYPE_DETAIL.SYNC_ENEMY_COMPLETE, null);
 	}
@@ -678,7 +698,7 @@ public class RaidWebSocket : QuizWebSocketBase {
 				break;
 			default:
 				// バトル中のパケットはクイズに渡す
-				if(OnRecvPacket != null) OnRecvPacket(type, commonData);
+				if(OnRecvPacket != null) OnRecvPacket(type, commonData, jsonObj);
 				break;
 		}
 	}

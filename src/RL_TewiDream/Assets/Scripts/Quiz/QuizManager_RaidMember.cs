@@ -125,8 +125,104 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
     private void InitRaidSocket()
     {
-        m_webSocket = EL_Singleton<RaidManager>.GetInstance().GetWebSocket();
-        m_webSocket.OnRecvPacket = RaidRecvPacket;
+        raidMan = EL_Singleton<RaidManager>.GetInstance();
+        m_webSocket = raidMan.GetWebSocket();
+        m_webSocket.OnRecvPacket = RaidRecvBattlePacket;
+    }
+
+    //!< バトル中のメンバーのパケット: 選んだジャンル、回答と与えたダメージ、ターンの終わり、準備の知らせ.
+    private void RaidRecvBattlePacket(PACKET_TYPE_DETAIL type, RaidWebSocket.CommonData common, JSONObject json)
+    {
+        RaidMemberSyncData sync;
+        m_raidSyncList.TryGetValue(common.fromID, out sync);
+        switch (type)
+        {
+            case PACKET_TYPE_DETAIL.GENRE_SELECT:
+                RaidGenreSelectData genre = new RaidGenreSelectData();
+                genre.Deserialize(json);
+                m_raidGenreNo = genre.genreNo;
+                break;
+            case PACKET_TYPE_DETAIL.MEMBER_ANSWER:
+                RaidMemberAnswerData answer = new RaidMemberAnswerData();
+                answer.Deserialize(json);
+                RaidMemberAttackData attack = new RaidMemberAttackData();
+                attack.Deserialize(json);
+                if (sync != null)
+                {
+                    sync.answerData = new RaidAnswerData(answer.answerNo, answer.quizNo, answer.answerTime, attack);
+                }
+                RaidAnswerBufferData buffer = new RaidAnswerBufferData();
+                buffer.memberID = common.fromID;
+                buffer.answerNo = answer.answerNo;
+                buffer.time = answer.answerTime;
+                raidAnswerBuffer.Add(buffer);
+                break;
+            case PACKET_TYPE_DETAIL.TURN_END:
+                RaidTurnEndData turnEnd = new RaidTurnEndData();
+                turnEnd.Deserialize(json);
+                if (sync != null)
+                {
+                    sync.isTurnEnd = true;
+                    sync.isDied = turnEnd.isDied;
+                }
+                break;
+            case PACKET_TYPE_DETAIL.SYNC_READY:
+                EL_Singleton<RaidManager>.GetInstance().SetReadyToBattleFlag(common.fromID);
+                break;
+            case PACKET_TYPE_DETAIL.QUIZ_STATE_CHANGE:
+                m_partyManager.SetMemberQuizState(common.fromID, Coop2PQuizStateModel.Deserialize(json).state);
+                break;
+            case PACKET_TYPE_DETAIL.SYNC_PROCESS_BUFF:
+                m_IsCompleteRaidProcessBuff = true;
+                break;
+            case PACKET_TYPE_DETAIL.SYNC_PROCESS_MEMBER_BUFF:
+                m_IsCompleteRaidMemberBuffs = true;
+                break;
+            case PACKET_TYPE_DETAIL.SYNC_GENELAL_WAIT:
+                m_IsCompleteSyncGenelalWait = true;
+                break;
+            case PACKET_TYPE_DETAIL.SYNC_ENEMY:
+                // リーダーの敵の情報: 待っている状態を進め、受け取ったことを返す
+                SyncRaidEnemyData(m_webSocket.ReadEnemyFields(json));
+                m_IsCompleteAfterAttackEnemyDataSync = state == State.RaidAfterAttackSyncEnemyData;
+                m_IsCompleteRaidResurrectionSync = state == State.RaidResurrectionWait;
+                m_IsCompleteRaidEnemyResurrectSync = state == State.RaidEnemyResurrectSync;
+                EL_Singleton<RaidManager>.GetInstance().SetCompleteSyncEnemyInfoFlag(m_webSocket.GetMyID());
+                m_webSocket.SendOther(PACKET_TYPE_DETAIL.SYNC_ENEMY_ACK);
+                break;
+            case PACKET_TYPE_DETAIL.SYNC_ENEMY_ACK:
+                EL_Singleton<RaidManager>.GetInstance().SetCompleteSyncEnemyInfoFlag(common.fromID);
+                break;
+            case PACKET_TYPE_DETAIL.SYNC_ENEMY_COMPLETE:
+                if (state == State.RaidSyncEnemyInfo)
+                {
+                    EL_Singleton<RaidManager>.GetInstance().InitSyncEnemyInfo();
+                    SetState(State.TurnEndInit);
+                }
+                break;
+            case PACKET_TYPE_DETAIL.BATTLE_FINISH:
+                if (sync != null)
+                {
+                    sync.isFinish = true;
+                }
+                break;
+            case PACKET_TYPE_DETAIL.ROOM_CLOSE:
+                m_isRaidRoomClose = true;
+                break;
+            case PACKET_TYPE_DETAIL.REFLECTION_ATTACK_FINISH:
+                raidMan.ValidateMemberSyncFlag(common.fromID);
+                break;
+            case PACKET_TYPE_DETAIL.RAID_ENEMY_DIE_SYNC:
+                m_RaidEnemyDeadCache.isEnemyDieSyncChangeReq = true;
+                break;
+            case PACKET_TYPE_DETAIL.SYNC_ENEMY_FOR_DIE_SYNC:
+                SyncRaidEnemyData(m_webSocket.ReadEnemyFields(json), false);
+                m_IsCompleteRaidEnemyDieSync = true;
+                break;
+            default:
+                RaidRecvPacket(type, common);
+                break;
+        }
     }
 
     //!< メンバーの回答が正解か(レイド).

@@ -13,6 +13,11 @@ public partial class QuizManager : EL_Singleton< QuizManager >
     {
         this.prevState = this.state;
         this.state = _state;
+        // レイドでは他のメンバーに知らせる(リーダーはメンバーの状態がそろうのを待つ)
+        if (m_webSocket != null && gameMan.IsDefender())
+        {
+            m_webSocket.SendQuizState(_state);
+        }
     }
 
     public State GetState()
