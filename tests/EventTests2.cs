@@ -1,165 +1,133 @@
-// Tests of the event screens not run before (wave 2): each screen changed to from the world map as the world's event
-// list or the event's banner changes to it (GameManager.ChangeScene), its data asked of the server stand-in and kept
-// where the screen reads it.
+// Tests of the event screens not run before (wave 2): each screen entered from the world map through the player's taps,
+// its data asked of the server stand-in and shown on its screen.
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class EventTests2
 {
-	// The bottom menu prefab's buttons (one blank child a BottomMenuManager.ID, as the prefab holds them), which the
-	// screens' InvokeBottomMenu indexes.
-	static void GiveBottomMenu()
-	{
-		const string prefab = "Prefabs/BottomMenu/BottomMenu";
-		GameObject menu = (GameObject)Resources.Load(prefab);
-		menu.AddComponent<BottomMenuManager>().Button = new[] { "Quest", "Tournament", "Card", "Gacha", "Raid", "Shop" }.Select(name =>
-		{
-			GameObject button = (GameObject)Resources.Load(prefab + "/" + name);
-			button.transform.parent = menu.transform;
-			button.AddComponent<EX2D_Button>();
-			button.AddComponent<exSprite>();
-			return button;
-		}).ToArray();
-	}
-
-	// The world's area list with an event area and an event dungeon (the world's event list), over the default data.
-	static string WorldWithEvents()
-	{
-		return File.ReadAllText(Path.Combine(GameServer.GameServer.DefaultDataFolder, "dataresponse@rt=5.json"))
-			.Replace("\"eventQuestArea\": []", "\"eventQuestArea\": [{\"id\": 11, \"worldId\": 1, \"name\": \"Event Area\", \"prevArea\": 0, \"state\": 2, \"x\": 200, \"y\": 200, \"bgmId\": 1}]")
-			.Replace("\"dungeon\": []", "\"dungeon\": [{\"id\": 5, \"title\": \"Tower\", \"text\": \"\", \"state\": 1, \"eventAreaId\": 11}]");
-	}
-
 	// Boots the program to the world map.
 	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
 	{
-		GameHost game = new GameHost(server =>
-		{
-			server.SetAnswer("/dataresponse?rt=5", WorldWithEvents());
-			if (answers != null) answers(server);
-		});
-		GiveBottomMenu();
+		GameHost game = new GameHost(answers);
 		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
 		return game;
 	}
 
-	static bool Shown(GameManager.SceneState scene)
-	{
-		return EL_Singleton<GameManager>.I.GetCurrentScene() == scene && EL_Singleton<GameManager>.I.CurrentState == GameManager.State.IDLE;
-	}
-
-	// The guild: asked for with the player's area, it keeps the guild master and the guild battle event that the server
-	// gives, loads the event's banner and opens the guild's menu.
+	// The guild, from the bottom menu's tournament: asked for with the player's area, its menu shows the guild master's
+	// message and the score of the guild battle event that the server gives.
 	[Fact]
 	public void GuildShowsTheServersGuildAndItsEvent()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.ChangeScene(GameManager.SceneState.GUILD_MAIN);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.GUILD_MAIN) && EL_Singleton<GuildManager>.IsValid(), 20f));
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Welcome"), 20f), "the guild master's message was not shown");
 
 			Assert.Equal("a=" + EL_Singleton<PlayersStatus>.I.currentAreaId, game.Server.Requests.Last(r => r.Path == "/guild/info").Query);
 			Assert.Contains(game.Server.Requests, r => r.Path == "/img/pvn/banner/pvn_ev.png");
-			Assert.Equal("Guild Master", manager.GetGuildMasterData().guildMasterName);
-			Assert.Equal(120, manager.GetPvnEvData().pt);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<exSpriteFont>(), text => text.text == "120");
 		}
 	}
 
-	// The raid portal: the server's raid area and its home icon are kept for the raid area screen.
+	// The raid portal, from the bottom menu: the server's raid area and its home icon are kept for the raid area screen.
 	[Fact]
 	public void RaidPortalKeepsTheServersRaidArea()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.ChangeScene(GameManager.SceneState.RAID_BATTLE);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.RAID_BATTLE), 20f));
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RAID_BATTLE, 20f));
 
 			Assert.Contains("\"isAgain\":\"0\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2/portal").Data);
-			Assert.Equal("raid_home", manager.RaidAreaData.homeIconName);
-			Assert.Equal(16, manager.RaidAreaIconTex[0].width);
+			Assert.Equal("raid_home", EL_Singleton<GameManager>.I.RaidAreaData.homeIconName);
 		}
 	}
 
-	// The tower dungeon, from the world's event list: it lists the event's quests and finds the floor the player is on.
+	// An event area, from its icon on the world map: its stages are asked for with the event area's id, and its special
+	// stages (the contest's, the picture book's) stand on its map.
 	[Fact]
-	public void TowerDungeonFindsThePlayersFloor()
+	public void EventAreaListsItsStages()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.SetCurrentTowerDungeonData(manager.GetDungeonDataList()[0]);
-			manager.ChangeScene(GameManager.SceneState.TOWER_DUNGEON);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.TOWER_DUNGEON) && EL_Singleton<TowerDungeonManager>.IsValid()
-				&& EL_Singleton<TowerDungeonManager>.I.GetScene() == TowerDungeonManager.SCENE.INVOKE, 20f), "the quest list was not made");
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.currentAreaId == 11, 20f), "the event area was not entered");
 
-			Assert.StartsWith("evid=5", game.Server.Requests.Last(r => r.Path == "/dungeon/list").Query);
-			TowerDungeonManager tower = EL_Singleton<TowerDungeonManager>.I;
-			Assert.Equal(5, tower.GetEventId());
-			Assert.Equal(1, tower.GetActScoreEventTopData().towerdungeonData.towerLevel);
-			Assert.Equal(2001, tower.GetCurrentQuestData(manager.GetQuestDataList(), tower.GetActScoreEventTopData().towerdungeonData).id);
+			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
+			Assert.Contains("\"a\":\"11\"", game.Server.Requests.Last(r => r.Path == "/dataresponse").Data);
+			Assert.Equal(new[] { 101, 102, 103 }, EL_Singleton<GameManager>.I.GetStageDataList().Select(s => s.id));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AreaSpecial>() != null && UnityEngine.Object.FindObjectOfType<AreaPictBook>() != null, 20f), "the special stages were not shown");
 		}
 	}
 
-	// The gallery, from the event's banner: the scene's manager (the script its prefab holds) takes the server's
-	// pictures and loads the frame, the piece and each picture's key visual.
+	// An event dungeon, from the area's event entrance: the window lists the server's event dungeons, a dungeon lists its
+	// quests, and a quest picked with a helper is asked for by its id and starts.
 	[Fact]
-	public void GalleryLoadsTheServersPictures()
+	public void EventDungeonListsItsQuestsAndStartsOne()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			((GameObject)Resources.Load("Prefabs/Gallery/GallerySceneManager")).AddComponent<GallerySceneManager>();
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.ChangeScene(GameManager.SceneState.GALLERY);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.GALLERY)
-				&& game.Server.Requests.Any(r => r.Path == "/img/gallery/keyvisual/kv_1.png"), 20f), "the pictures were not loaded");
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GuildEventQuestList>().Length == 3, 20f), "the event dungeons were not listed");
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<SysFontText>(), text => text.Text == "Event Dungeon");
 
-			Assert.Equal(new[] { "/gallery", "/img/gallery/keyvisual/kv_1.png", "/img/gallery/ui/frame.png", "/img/gallery/ui/piece.png" },
-				game.Server.Requests.Select(r => r.Path).SkipWhile(p => p != "/gallery").OrderBy(p => p, StringComparer.Ordinal));
-			Assert.Null(manager.GetGalleryData());
-			Assert.Null(EL_Singleton<DialogManager>.I.GetDialog());
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/dungeon/list"), 20f));
+			Assert.StartsWith("evid=1", game.Server.Requests.Single(r => r.Path == "/dungeon/list").Query);
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("Helper"));
+			Assert.True(game.Tap("GuildEventQuest(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the quest did not start");
+			Assert.Contains("\"qdi\":\"2001\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
 		}
 	}
 
-	// The event portal past the bottom menu: with the script its prefab holds, the portal loads its map and each
-	// event's character and banner, and comes to its main state.
+	// The tower dungeon, from the event dungeons' list: it shows the floor the player is on; a floor picked from the
+	// tower's floors becomes the one shown, and its challenge asks for that floor's quest.
 	[Fact]
-	public void EventPortalLoadsItsEventsAndOpens()
+	public void TowerDungeonShowsThePlayersFloorAndMovesToAnother()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			((GameObject)Resources.Load("Prefabs/Event/Portal/EventPortalManager")).AddComponent<EventPortalManager>();
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.ChangeScene(GameManager.SceneState.EVENT_PORTAL);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.EVENT_PORTAL) && EL_Singleton<EventPortalManager>.IsValid()
-				&& EL_Singleton<EventPortalManager>.I.GetScene() == EventPortalManager.SCENE.MAIN, 20f), "the portal did not open");
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Item#3"));
+			Assert.True(game.RunUntil(() => EL_Singleton<TowerDungeonManager>.IsValid() && EL_Singleton<TowerDungeonManager>.I.GetScene() == TowerDungeonManager.SCENE.MAIN, 20f), "the tower was not shown");
+			Assert.StartsWith("evid=5", game.Server.Requests.Single(r => r.Path == "/dungeon/list").Query);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<exSpriteFont>(), text => text.text == "Floor 1");
 
-			Assert.Equal(new[] { "/img/event/portal/event_chara_1.png", "/img/event/portal/event_chara_2.png", "/img/event/portal/event_portal_1.png", "/img/event/portal/event_portal_2.png" },
-				game.Server.Requests.Where(r => r.Path.StartsWith("/img/event/portal/")).Select(r => r.Path).OrderBy(p => p, StringComparer.Ordinal));
-			Assert.Null(EL_Singleton<DialogManager>.I.GetDialog());
+			Assert.True(game.Tap("Floors"));
+			Assert.True(game.Tap("Floor#2"));
+			Assert.Contains("\"evId\":\"5\"", game.Server.Requests.Single(r => r.Path == "/dungeon/get-event-extension").Data);
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "Floor 2"), 20f), "the floor picked was not shown");
+			Assert.True(game.Tap("TowerDungeonUI(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/dungeon/getstepdeck"), 20f));
+			Assert.Contains("\"qdi\":\"2002\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
 		}
 	}
 
-	// The vote, from the event area's special stage: the contest is asked of the server before the screen changes; the
-	// vote's manager (the script its prefab holds) opens the portal, which loads each ranking's entries.
+	// The vote, from the event area's special stage: the contest is asked of the server before the screen changes; its
+	// portal shows each ranking's places with the server's counts, and its entry list shows the ranking's entries.
 	[Fact]
-	public void VoteOpensThePortalWithTheServersContest()
+	public void VoteShowsTheServersContestAndItsEntries()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			((GameObject)Resources.Load("Prefabs/Event/Vote/VoteMain")).AddComponent<VoteManager>();
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.ChangeScene(GameManager.SceneState.EVENT_VOTE);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.EVENT_VOTE)
-				&& game.Server.Requests.Any(r => r.Path == "/img/contest/detail/kuro_name.png"), 20f), "the entries were not loaded");
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Special"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "Tama"), 20f), "the rankings were not shown");
 
 			Assert.Contains("\"i\":\"1001\"", game.Server.Requests.Single(r => r.Path == "/contest/get-info").Data);
-			Assert.Equal(new[] { "Cutest", "Bravest" }, manager.VoteEvData.voteInfoList.Select(v => v.title));
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<VotePortal>());
+			Assert.Equal(new[] { "Cutest", "Bravest" }, EL_Singleton<GameManager>.I.VoteEvData.voteInfoList.Select(v => v.title));
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<exSpriteFont>(), text => text.text == "10");
+
+			Assert.True(game.Tap("GoVote"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<VoteEntryItem>() != null, 20f), "the entries were not shown");
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<exSpriteFont>(), text => text.text == "Tama");
 		}
 	}
 
@@ -169,45 +137,85 @@ public class EventTests2
 	{
 		using (GameHost game = StartAtWorld(server => server.SetAnswer("/contest/get-info", "{\"result\":-20000}")))
 		{
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.ChangeScene(GameManager.SceneState.EVENT_VOTE);
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Special"));
 			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 20f));
-			Assert.Equal(GameManager.SceneState.WORLD, manager.GetCurrentScene());
-			Assert.Null(manager.VoteEvData);
+			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
+			Assert.Null(EL_Singleton<GameManager>.I.VoteEvData);
 		}
 	}
 
-	// The event's expansion scene, from its banner: asked for with the event's id, the server's laboratory is kept and
-	// the scene's manager (the script its prefab holds) builds the laboratory's scene for it.
+	// Opens the event window's dungeon of that place in the list (its banner shows the dungeon's score event).
+	static void OpenEventDungeon(GameHost game, int place)
+	{
+		Assert.True(game.Tap("EventArea#1"));
+		Assert.True(game.Tap("Guild"));
+		Assert.True(game.Tap("Item#" + place));
+		Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoreEventBanner>() != null, 20f), "the score event's banner was not shown");
+	}
+
+	// A score event's banner, on the event dungeon's window: the points to the next class, as the server counts them
+	// (20 for the next class, 7 now).
+	[Fact]
+	public void ScoreEventBannerShowsThePointsToTheNextClass()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenEventDungeon(game, 1);
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "13"), 20f), "the points to the next class were not shown");
+		}
+	}
+
+	// The idol cats event, from its dungeon's banner: the scene asks for the event's extension with the dungeon's id,
+	// keeps the server's production and shows its fans, the fans to the next level and each idol's.
+	[Fact]
+	public void IdolCats2ShowsTheServersProduction()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenEventDungeon(game, 2);
+			Assert.True(game.Tap("IdolCats2"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "1,200"), 20f), "the production was not shown");
+
+			Assert.Contains("\"evId\":\"2\"", game.Server.Requests.Single(r => r.Path == "/dungeon/get-event-extension").Data);
+			Assert.Equal(1200, EL_Singleton<GameManager>.I.GetIdolCats2Data().nowFan);
+			SysFontText[] texts = UnityEngine.Object.FindObjectsOfType<SysFontText>();
+			Assert.Contains(texts, text => text.Text == "800");
+			Assert.Contains(texts, text => text.Text == "600");
+		}
+	}
+
+	// The event's expansion scene, from its dungeon's banner: asked for with the dungeon's id, the server's laboratory is
+	// built and shows its points.
 	[Fact]
 	public void ExpansionSceneBuildsTheServersLaboratory()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			((GameObject)Resources.Load("Prefabs/Event/Common/EventExpansionSceneManager")).AddComponent<EventExpansionSceneManager>();
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.ChangeScene(GameManager.SceneState.EVENT_EXPANSION_SCENE);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.EVENT_EXPANSION_SCENE) && UnityEngine.Object.FindObjectOfType<Reloaded2ExpansionScene>() != null, 20f));
+			OpenEventDungeon(game, 1);
+			Assert.True(game.Tap("Expansion"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<GrowUpAvatarSceneController>() != null, 20f), "the laboratory was not built");
 
-			Assert.Contains("\"evId\":\"5\"", game.Server.Requests.Single(r => r.Path == "/dungeon/get-event-extension").Data);
-			Assert.Equal(40, manager.GetEventExpansionSceneData().reloaded2LaboratoryData.currentPoint);
+			Assert.Contains("\"evId\":\"1\"", game.Server.Requests.Single(r => r.Path == "/dungeon/get-event-extension").Data);
+			Assert.Equal(40, EL_Singleton<GameManager>.I.GetEventExpansionSceneData().reloaded2LaboratoryData.currentPoint);
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "40"), 20f), "the points were not shown");
 		}
 	}
 
-	// An event area, from the world's event list: its stages are asked for with the event area's id.
+	// The gallery, from the score event's banner: the scene takes the server's pictures and loads the frame, the piece
+	// and each picture's key visual.
 	[Fact]
-	public void EventAreaListsItsStages()
+	public void GalleryLoadsTheServersPictures()
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			GameManager manager = EL_Singleton<GameManager>.I;
-			manager.SetNextAreaData((AreaData)manager.GetEventQuestAreaList()[0]);
-			manager.ChangeScene(GameManager.SceneState.EVENT_QUEST_AREA);
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.EVENT_QUEST_AREA), 20f));
+			OpenEventDungeon(game, 1);
+			Assert.True(game.Tap("Gallery"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/img/gallery/keyvisual/kv_1.png"), 20f), "the pictures were not loaded");
 
-			Assert.Contains("\"a\":\"11\"", game.Server.Requests.Last(r => r.Path == "/dataresponse").Data);
-			Assert.Equal(11, EL_Singleton<PlayersStatus>.I.currentAreaId);
-			Assert.Equal(new[] { 101 }, manager.GetStageDataList().Select(s => s.id));
+			Assert.Equal(new[] { "/gallery", "/img/gallery/keyvisual/kv_1.png", "/img/gallery/ui/frame.png", "/img/gallery/ui/piece.png" },
+				game.Server.Requests.Select(r => r.Path).SkipWhile(p => p != "/gallery").OrderBy(p => p, StringComparer.Ordinal));
+			Assert.Equal(GameManager.SceneState.GALLERY, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
 	}
 }

@@ -13,7 +13,8 @@ public sealed class GameHost : IDisposable
 {
 	public readonly GameServer.GameServer Server;
 
-	public GameHost(Action<GameServer.GameServer> answers = null)
+	// account: another device's (its answers under the data folder's accounts/ACCOUNT/), else the player's own
+	public GameHost(Action<GameServer.GameServer> answers = null, string account = null)
 	{
 		Server = new GameServer.GameServer();
 		Server.Log = TextWriter.Null;
@@ -21,7 +22,9 @@ public sealed class GameHost : IDisposable
 		Server.Start();
 		Host.LogToConsole = false;
 		FreshProcess();
-		Player.Boot(Server.BaseUrl, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		Player.Boot(Server.BaseUrl, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")), account);
+		// the image cache's folder, which the game takes once for the process's life: this start's
+		ImageCache.IMAGECACHE_PATH = Application.temporaryCachePath;
 	}
 
 	// Steps the player loop at 30 frames a second of game time, as the Player runs it (each frame waits for the
@@ -39,6 +42,13 @@ public sealed class GameHost : IDisposable
 		return RunUntil(() => Player.StepsLeft == 0, seconds);
 	}
 
+	// The player drags the button of that name onto the other (held, then let go over it), through the Player's drags.
+	public bool Drag(string name, string onto, float seconds = 20f)
+	{
+		Player.Drag(name, onto);
+		return RunUntil(() => Player.StepsLeft == 0, seconds);
+	}
+
 	// The player types the text into the next keyboard or text field that the game opens.
 	public bool Type(string text, float seconds = 20f)
 	{
@@ -52,6 +62,7 @@ public sealed class GameHost : IDisposable
 	{
 		Host.Reset();
 		typeof(NetworkRequestManager).GetField("manager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(EditCardManager).GetField("userCardDataListCache", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		foreach (FieldInfo field in typeof(GameManager).Assembly.GetType("Game.SaveData").GetFields(BindingFlags.NonPublic | BindingFlags.Static))
 		{
 			((IDictionary)field.GetValue(null)).Clear();

@@ -246,6 +246,20 @@ public class OutGameTests
 		}
 	}
 
+	// The account's secret question from the options: the question picked from the drop-down (the second) and the
+	// answer typed are sent; the account then says them.
+	[Fact]
+	public void AccountSecretQuestionIsChanged()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "Account", "Secret", "Question", "SelectItem_2", "Answer", "=Tokyo", "Send", "OK");
+			Assert.True(Sent(game, "/advanced/changesecretquestion", "\"secretQuestionType\":\"2\",\"secretQuestionAnswer\":\"Tokyo\""));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AdvancedSecretChange>() == null, 5f));
+			Assert.Equal("player@example.com\n" + GameString.GetString("ADVANCED_SECRET_Q2") + " Tokyo", EL_Singleton<PlayersStatus>.I.GetAdvancedUserAccount());
+		}
+	}
+
 	// A wrong password is refused (the server's -1): the input stays, and the start stays at the title.
 	[Fact]
 	public void AccountTakenOverWithAWrongPasswordIsRefused()
@@ -304,6 +318,46 @@ public class OutGameTests
 		}
 	}
 
+	// A new device (the server knows it not) plays the prologue: its story, its talk, the name typed, the terms agreed
+	// and the first card chosen (the second of the server's three) are registered; the device keeps the token that the
+	// server gives, and the talk's end shows the world map.
+	[Fact]
+	public void NewDeviceRegistersThroughThePrologue()
+	{
+		using (GameHost game = new GameHost(server => server.SetAnswer("/register/checkregister", "{\"result\":-2}")))
+		{
+			Play(game, "Next", "Next", "Talk", "Name", "=Alice", "OK", "OK", "Talk", "Card#2", "Decide", "Yes");
+			Assert.True(Sent(game, "/register/create", "\"name\":\"Alice\",\"agreement\":\"True\""));
+			Assert.Contains("\"chosenCardId\":\"2\"", game.Server.Requests.Last().Data);
+			Play(game, "Talk");
+			Assert.True(game.RunUntil(Player.IsWorldShown, 30f));
+			Assert.Equal("standin-guest-token-1001", PlayerPrefs.GetString(AbstractNetworkAction.GUESTUSERTOKEN));
+		}
+	}
+
+	// The memoirs, from the area map's icon (the user status opens them): the server's talks are listed; the one tapped is
+	// asked for and played again as a talk story, the server's lines one a tap; its end brings the list back.
+	[Fact]
+	public void MemoirIsPlayedAgainAsATalkStory()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Area", "Memoirs", "Memoir");
+			Assert.True(Sent(game, "/talk/getscript", "\"type\":\"1\",\"id\":\"1\""));
+			Assert.True(game.RunUntil(() => Said() == "Long ago...", 10f));
+			Play(game, "Talk");
+			Assert.True(game.RunUntil(() => Said() == "We set out.", 10f));
+			Play(game, "Talk");
+			Assert.True(game.RunUntil(() => !EL_Singleton<TalkStoryManager>.IsValid() && Player.FindButton("Memoir") != null, 10f));
+		}
+	}
+
+	// The line that the talk story shows now.
+	static string Said()
+	{
+		return EL_Singleton<TalkStoryManager>.IsValid() && EL_Singleton<TalkStoryManager>.I.CurrentWindowComponent != null ? EL_Singleton<TalkStoryManager>.I.CurrentWindowComponent.GetText().Text : null;
+	}
+
 	// The missions, from the world map's icon: the server's missions are listed, the one achieved is taken (its id
 	// sent), and the list is asked for again after the thanks.
 	[Fact]
@@ -317,6 +371,43 @@ public class OutGameTests
 			Play(game, "Receive", "OK");
 			Assert.True(Sent(game, "/mission/get-reward", "\"missionId\":\"101\""));
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/mission/get-list") == 2, 10f));
+		}
+	}
+
+	// The beginner missions, from the world map's icon (an asset that the area list names): the server's missions are
+	// listed, the achieved one's reward is taken (its id sent), and after the thanks the list is asked for again and
+	// shows the reward taken.
+	[Fact]
+	public void BeginnerMissionRewardIsTaken()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "BeginnerMission");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BeginnerMissionListItem>().Any(m => m.GetComponentsInChildren<SysFontText>().Any(t => t.Text == "Clear the first quest")), 10f));
+			string taken = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "mission", "get-beginners.json")).Replace("\"isGotReward\": 0, \"rwdType\": 2", "\"isGotReward\": 1, \"rwdType\": 2");
+			game.Server.SetAnswer("/mission/get-beginners", taken);
+			Play(game, "Receive", "Yes");
+			Assert.True(Sent(game, "/mission/get-reward", "\"missionId\":\"201\""));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/mission/get-beginners") == 2 && Player.FindButton("Receive") == null, 10f));
+		}
+	}
+
+	// The travel journal, the missions of a player whose user status turns it on (the account "journal"): the journal's
+	// missions are listed, the achieved one's reward is taken (its id sent), and after the thanks the journal is asked
+	// for again and shows the reward taken.
+	[Fact]
+	public void TravelJournalRewardIsTaken()
+	{
+		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "accounts", "journal", "dataresponse@rt=8.json"));
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		{
+			Play(game, "Mission");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<JournalMissionListItem>().Any(m => m.GetComponentsInChildren<SysFontText>().Any(t => t.Text == "Visit three areas")), 10f));
+			string taken = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "mission", "get-journal.json")).Replace("\"status\": 2,", "\"status\": 3,");
+			game.Server.SetAnswer("/mission/get-journal", taken);
+			Play(game, "Receive", "OK");
+			Assert.True(Sent(game, "/mission/get-reward", "\"missionId\":\"301\""));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/mission/get-journal") == 2 && Player.FindButton("Receive") == null, 10f));
 		}
 	}
 

@@ -5,11 +5,12 @@
 // co-op rooms, on --relay-port), runs the player loop and takes the player's taps: on the way it taps the title and
 // closes the notice after the login bonus, then presses each --tap button in turn once it is on screen, at a player's
 // pace (once read, a second apart, after the game's answer, after the text typed), and types each --type text into the
-// next keyboard that the game opens (the one that the tap before opened). It stops when the world map is shown (without
-// taps) or when its taps are done and the screen has settled, or after --seconds, and prints each scene change, each
-// API path that the game calls and each tap.
+// next keyboard that the game opens (the one that the tap before opened), and drags each --drag button onto the other.
+// It stops when the world map is shown (without taps) or when its taps are done and the screen has settled, or after
+// --seconds, and prints each scene change, each API path that the game calls and each tap.
 //
-// Usage: Player [--host URL] [--data FOLDER] [--port N] [--relay-port N] [--account NAME] [--seconds N] [--quiet] [--tap NAME] [--type TEXT] ...
+// Usage: Player [--host URL] [--data FOLDER] [--port N] [--relay-port N] [--account NAME] [--seconds N] [--quiet]
+//               [--tap NAME] [--type TEXT] [--drag NAME ONTO] ...
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -44,6 +45,7 @@ public static class Player
 		s_Typing = false;
 		s_TypedUntil = 0f;
 		s_TappedAt = -TapSeconds;
+		s_Held = null;
 		Host.BeforeUpdate -= PressSteps;
 		Host.BeforeUpdate += PressSteps;
 		s_Clock = null;
@@ -90,8 +92,12 @@ public static class Player
 		GameManager manager = gameManager.AddComponent<GameManager>();
 		manager.GuiManager = gui;
 		manager.UICamera = uiCamera.AddComponent<Camera>();
+		// the 2D UI's camera: orthographic, sized to the screen as the dialog camera (what a map shows in its view)
+		manager.UICamera.orthographic = true;
+		uiCamera.AddComponent<ResizeCamera>();
 		manager.FieldCamera = fieldCamera.AddComponent<Camera>();
 		manager.BattleCamera = battleCamera.AddComponent<Camera>();
+		manager.UICameraDialog = dialogCamera.GetComponent<Camera>();
 
 		gui.AddComponent<EX2D_GUIController>().GUICamera = manager.UICamera;
 		gui.AddComponent<EX2D_SwipeController>();
@@ -138,6 +144,14 @@ public static class Player
 	public static void Type(string text) { s_Steps.Enqueue(new KeyValuePair<bool, string>(true, text)); }
 
 	/// <summary>
+	/// The player drags the button of that name onto the other: pressed and held, then let go over it.
+	/// </summary>
+	public static void Drag(string name, string onto) { s_Steps.Enqueue(new KeyValuePair<bool, string>(false, name + DragOnto + onto)); }
+
+	// between the two names of a drag step
+	const string DragOnto = " onto ";
+
+	/// <summary>
 	/// The steps not done yet (0: every tap pressed, every text typed).
 	/// </summary>
 	public static int StepsLeft { get { return s_Steps.Count; } }
@@ -147,7 +161,7 @@ public static class Player
 	/// </summary>
 	public static string NextStep
 	{
-		get { return s_Steps.Count == 0 ? null : (s_Steps.Peek().Key ? "--type " : "--tap ") + s_Steps.Peek().Value; }
+		get { return s_Steps.Count == 0 ? null : (s_Steps.Peek().Key ? "--type " : s_Steps.Peek().Value.Contains(DragOnto) ? "--drag " : "--tap ") + s_Steps.Peek().Value; }
 	}
 
 	/// <summary>
@@ -163,9 +177,10 @@ public static class Player
 		{
 			if (!button.enabled || !button.ButtonEnable) continue;
 			string path = PathOf(button.transform);
-			if ((button.name == name || path == name || path.EndsWith("/" + name)) && (found = button) != null && --nth == 0) break;
+			if (button.name == name || path == name || path.EndsWith("/" + name)) found = button;
+			if (found != null && --nth == 0) return found;
 		}
-		return found;
+		return nth > 0 ? null : found;
 	}
 
 	static string PathOf(Transform t)
@@ -188,6 +203,8 @@ public static class Player
 	static void PressSteps()
 	{
 		if (EL_Singleton<EX2D_GUIController>.IsValid() && (!EX2D_GUIController.I.ControllerEnabled || !EX2D_GUIController.I.enable)) return;
+		// the master fader's board takes the touch while it fades (a scene change, a screen that waits for the server)
+		if (EL_Singleton<FaderManager>.IsValid() && FaderManager.I.isFading(FaderManager.TYPE.MASTER)) return;
 		if (s_Steps.Count > 0)
 		{
 			KeyValuePair<bool, string> step = s_Steps.Peek();
@@ -195,6 +212,12 @@ public static class Player
 			{
 				if (Host.TypedLeft == 0 && !s_Typing) { Host.Type(step.Value); s_Typing = true; }
 				else if (Host.TypedLeft == 0) { s_Steps.Dequeue(); s_Typing = false; s_TypedUntil = Time.time + TypingSeconds * step.Value.Length; Console.WriteLine("[type] " + step.Value); }
+				return;
+			}
+			int onto = step.Value.IndexOf(DragOnto);
+			if (onto >= 0)
+			{
+				DragStep(step.Value.Substring(0, onto), step.Value.Substring(onto + DragOnto.Length));
 				return;
 			}
 			// a player reads the screen before tapping (the screen's buttons slide in, and its code takes no press before):
@@ -223,6 +246,30 @@ public static class Player
 		}
 	}
 	static bool s_Typing;
+
+	// A drag as EX2D_GUIController makes it: the button pressed and held (longer than a card cell waits before it takes
+	// a press as a drag), then let go over the other, whose own callback is not called.
+	static void DragStep(string name, string onto)
+	{
+		if (s_Held == null)
+		{
+			EX2D_Button button = FindButton(name);
+			if (button == null) return;
+			button.OnPressed(button.transform.position);
+			s_Held = button;
+			s_HeldSince = Time.unscaledTime;
+			return;
+		}
+		EX2D_Button target = FindButton(onto);
+		if (target == null || Time.unscaledTime - s_HeldSince < HoldSeconds) return;
+		s_Steps.Dequeue();
+		s_Held.OnReleased(target.transform.position);
+		Console.WriteLine("[drag] " + PathOf(s_Held.transform) + " -> " + PathOf(target.transform));
+		s_Held = null;
+	}
+	static EX2D_Button s_Held;
+	static float s_HeldSince;
+	const float HoldSeconds = 0.5f;
 	static EX2D_Button s_TitleTapped, s_Seen;
 	static float s_SeenAt;
 	const float ReadSeconds = 1f;
@@ -270,6 +317,7 @@ public static class Player
 			else if (args[i] == "--quiet") quiet = true;
 			else if (args[i] == "--tap") steps.Add(new KeyValuePair<bool, string>(false, args[++i]));
 			else if (args[i] == "--type") steps.Add(new KeyValuePair<bool, string>(true, args[++i]));
+			else if (args[i] == "--drag") { steps.Add(new KeyValuePair<bool, string>(false, args[i + 1] + DragOnto + args[i + 2])); i += 2; }
 		}
 
 		GameServer.GameServer server = null;
@@ -286,8 +334,8 @@ public static class Player
 		Host.LogToConsole = !quiet;
 		Host.SceneLoaded += name => { Console.WriteLine("[scene] " + name); lastChange = Time.time; };
 		Host.Requested += url => { Console.WriteLine("[api] " + new Uri(url).AbsolutePath); lastChange = Time.time; };
-		// the device's storage: one for each port, so that players on one machine keep their own
-		Boot(host, Path.Combine(Path.GetTempPath(), "player", port.ToString()), account);
+		// the device's storage: one for each port and account, so that players on one machine keep their own
+		Boot(host, Path.Combine(Path.GetTempPath(), "player", account == null ? port.ToString() : port + "-" + account), account);
 		foreach (KeyValuePair<bool, string> step in steps) s_Steps.Enqueue(step);
 
 		GameManager.SceneState shown = GameManager.SceneState.NONE;

@@ -94,7 +94,11 @@ namespace UnityEngine
 				PlayerLoop.Register(go);
 			}
 			foreach (GameObject go in all)
-				foreach (Component c in go.m_Components) if (c is MonoBehaviour mb) PlayerLoop.Adopt(mb);
+				foreach (Component c in go.m_Components)
+				{
+					if (c is MonoBehaviour mb) PlayerLoop.Adopt(mb);
+					else if (c is Animation a) Animation.Track(a);
+				}
 			bool wanted = root.m_ActiveSelf;
 			root.m_ActiveSelf = false;
 			PlayerLoop.ChangeActivation(root, () => root.m_ActiveSelf = wanted);
@@ -107,6 +111,7 @@ namespace UnityEngine
 			if (src.transform is RectTransform) Transform.Replace(dst, new RectTransform());
 			dst.m_ActiveSelf = src.m_ActiveSelf;
 			dst.m_IsPlaceholder = src.m_IsPlaceholder;
+			dst.m_IsPartHolder = src.m_IsPartHolder;
 			dst.tag = src.tag;
 			dst.layer = src.layer;
 			map[src] = dst;
@@ -210,6 +215,8 @@ namespace UnityEngine
 		{
 			if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
 			if (OfGame(type) || !Held(type)) return null;
+			// a sprite's camera child is given no sprite (and that sprite no camera child, without end)
+			if (g.m_IsPartHolder && type.Assembly != typeof(Object).Assembly) return null;
 			return g.AddComponent(type);
 		}
 
@@ -306,7 +313,9 @@ namespace UnityEngine
 			{
 				if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
 				foreach (Component c in s_Filling) if (type.IsInstanceOfType(c)) return c;
-				return Child(name, owner).AddComponent(type);
+				GameObject holder = Child(name, owner);
+				holder.m_IsPartHolder = true;
+				return holder.AddComponent(type);
 			}
 			return BlankAsset(type, name);
 		}

@@ -59,12 +59,8 @@ public partial class GameManager : EL_Singleton<GameManager>
 		GP_AWARDS,
 		GALLERY,
 		COLLECTION,
-		FIELD,
-		QuestMap,
 		TournamentQuestMap,
 		TournamentQuizFailed,
-		TreasureQuest,
-		Gotcharm,
 		BattleLoad,
 		SOFTWARE_RESET,
 		FATAL,
@@ -191,7 +187,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 		case State.CHANGE_SCENE:
 			// フェードアウトが終わってから切り替えます
-			if( EL_Singleton<FaderManager>.GetInstance().isFade( FaderManager.TYPE.MASTER ) )
+			if( EL_Singleton<FaderManager>.GetInstance().isFade( FaderManager.TYPE.MASTER ) && !EL_Singleton<FaderManager>.GetInstance().isFading( FaderManager.TYPE.MASTER ) )
 			{
 				CurrentState = State.IDLE;
 				DestroyScene( currentScene );
@@ -319,8 +315,13 @@ public partial class GameManager : EL_Singleton<GameManager>
 			NetworkRequestManager.GetInstance().RequestVoteInfo( AbstractNetworkAction.userId, DelegateVoteInfo );
 			break;
 
+		// the event dungeon whose banner changes to the scene is the one chosen in the event window
 		case SceneState.EVENT_EXPANSION_SCENE:
-			NetworkRequestManager.GetInstance().RequestEventExpansionSeceneData( GetDungeonDataList()[ getNowStageIndex() ].id, OnChangeSceneRequestComplete );
+			NetworkRequestManager.GetInstance().RequestEventExpansionSeceneData( GetEventQuestTopBannerEventDungeonIdChoice(), OnChangeSceneRequestComplete );
+			break;
+
+		case SceneState.EVENT_IDOL_CATS2:
+			NetworkRequestManager.GetInstance().RequestIdolCats2Data( GetEventQuestTopBannerEventDungeonIdChoice(), OnChangeSceneRequestComplete );
 			break;
 
 		default:

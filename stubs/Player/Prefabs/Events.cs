@@ -1,9 +1,529 @@
-// Stands in for the host: what the prefabs of the event screens (part 10) hold that the code reads (see Content.cs).
+// Stands in for the host: what the prefabs of the event screens (part 10) hold that the code reads (see Content.cs):
+// the world map's event icons (event areas, the event portal, the gold dungeon), the event portal, the gold dungeon's
+// map, the guild's menu, the area's event entrance and the event dungeons' window, the tower dungeon, the event area's
+// special stages and the vote, the score event's banner and its scenes (idol cats, the expansion scene, the gallery),
+// the Esterella event area and the prize box; with the named parts of the assets (epc_, epm_, uip_) that they take.
 using UnityEngine;
+using UnityEngine.StandIn;
 
 public static partial class PrefabContent
 {
 	static void AddEvents()
 	{
+		Host.AddPrefab("Prefabs/World/WorldEventQuestArea", prefab => WorldEventIcon(prefab, "EventArea"));
+		Host.AddPrefab("Prefabs/World/WorldEventPortal", prefab => WorldEventIcon(prefab, "EventPortal"));
+		Host.AddPrefab("Prefabs/World/WorldGoldDungeonArea", prefab =>
+		{
+			WorldGoldDungeonArea area = prefab.AddComponent<WorldGoldDungeonArea>();
+			Button(area, "m_buttonIcon", "GoldDungeon", "OnPressedButton");
+			Get<GameObject>(area, "m_areaIcon").AddComponent<MeshRenderer>();
+		});
+
+		AddEventPortal();
+		AddGoldDungeon();
+		AddGuild();
+		AddEventDungeons();
+		AddTowerDungeon();
+		AddVote();
+		AddEventScenes();
+		AddPrizeBox();
+		AddAreaEvents();
+	}
+
+	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
+	static void DeckChoice(Component script, string deckField, string decksField)
+	{
+		DeckSelector deck = Part<DeckSelector>(script, deckField);
+		Child(deck.gameObject, "DeckCollision");
+		Part<DeckHolder>(deck, "mainHolder");
+		Part<DeckHolder>(deck, "subHolder");
+		DeckListManager decks = Part<DeckListManager>(script, decksField);
+		Button(decks.m_deckList, "BackButton", decks.gameObject, "onClickBackBtn");
+		Part<ScrollBarCtrl>(decks, "m_scrollBarRoot");
+	}
+
+	// a renderer that a script's field holds, on a child named as the field
+	static Renderer Renderer(Component script, string field)
+	{
+		return Part<MeshRenderer>(script, field);
+	}
+
+	// a part on a new child of that name
+	static T Part<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	static void AddEventPortal()
+	{
+		// the event portal: its events one at a time (the arrows), each event's start to its quest list
+		Host.AddPrefab("Prefabs/Event/Portal/EventPortalManager", prefab =>
+		{
+			EventPortalManager portal = prefab.AddComponent<EventPortalManager>();
+			Get<GameObject>(portal, "m_resourceManagerObject").AddComponent<EventPortalResourceManager>();
+		});
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalUI", prefab =>
+		{
+			EventPortalUI ui = prefab.AddComponent<EventPortalUI>();
+			Renderer(ui, "m_bannerRendere");
+			Renderer(ui, "m_charaRendere");
+			// the start of the event shown, among the parts that show once the portal has its events
+			GameObject moveUI = Get<GameObject>(ui, "m_moveUIRoot");
+			moveUI.SetActive(false);
+			Button(moveUI, "Start", prefab, "OnPressStartButton");
+			Button(ui, "m_ruleButton", "Rules", "OnPressedEventRules");
+			Button(ui, "m_backButton", "Back", "OnPressBackButton");
+			Button(ui, "m_arrowLeft", "Left", "OnTapLeftArrow");
+			Button(ui, "m_arrowRight", "Right", "OnTapRightArrow");
+		});
+		// the portal's asset (cmAst): the parts that the portal's UI takes by name
+		Host.AddPrefab("epc_HighQuizPortal", prefab =>
+		{
+			GameObject buttonRoot = Child(prefab, "ButtonRoot");
+			GameObject frameRoot = Child(prefab, "FrameRoot");
+			Child(buttonRoot, "BG01");
+			for (int i = 1; i <= 3; i++)
+			{
+				Child(buttonRoot, "Text0" + i);
+				Child(frameRoot, "Frame0" + i);
+			}
+			Child(prefab, "PortalCharaBG");
+			Child(prefab, "PortalMoveBG");
+			Child(prefab, "PortalMoveEffect");
+		});
+		// the portal's map (mapAstNm): its camera
+		Host.AddPrefab("epm_portal_map", prefab => Child(prefab, "CAMERA"));
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalQuestList", prefab => Part<TouchCollision>(prefab.AddComponent<EventPortalQuestList>(), "m_touchCollision"));
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalLevelButton", prefab =>
+		{
+			EventPortalLevelButton level = prefab.AddComponent<EventPortalLevelButton>();
+			Set(level, "subMissionClearIconList", new[] { Part<exSprite>(prefab, "ClearIcon1"), Part<exSprite>(prefab, "ClearIcon2"), Part<exSprite>(prefab, "ClearIcon3") });
+			Button(prefab, "Level", prefab, "OnClick");
+		});
+		// a level's deck choice: the deck that its quest starts with
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalDeckChoice", prefab =>
+		{
+			EventPortalDeckChoice choice = prefab.AddComponent<EventPortalDeckChoice>();
+			Button(choice, "ButtonYes", "Yes", "OnPressedYes");
+			Button(choice, "ButtonNo", "No", "OnPressedNo");
+			Button(choice, "ButtonBack", "Back", "OnBackButton");
+			DeckChoice(choice, "m_deckSelector", "m_deckListManager");
+			Renderer(choice, "m_bannerRendere");
+			Part<TouchCollision>(choice, "m_helperTouchCollision");
+		});
+	}
+
+	static void AddGoldDungeon()
+	{
+		// the gold dungeon: its map of groups, each group's dialog of products
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonManager", prefab => prefab.AddComponent<GoldDungeonManager>());
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonMap", prefab =>
+		{
+			GoldDungeonMap map = prefab.AddComponent<GoldDungeonMap>();
+			Button(map, "m_returnButton", "BackButton", "OnPressed");
+		});
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonMapPoint", prefab => Button(prefab.AddComponent<GoldDungeonMapPoint>().gameObject, "Group", prefab, "OnPressed"));
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDialog", prefab =>
+		{
+			GoldDungeonQuestDialog dialog = prefab.AddComponent<GoldDungeonQuestDialog>();
+			Button(dialog, "m_backButton", "BackButton", "OnPressed");
+		});
+		// a quest's detail in the group's dialog: its price, its rewards, its picture book
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab =>
+		{
+			GoldDungeonQuestDetailWindow detail = prefab.AddComponent<GoldDungeonQuestDetailWindow>();
+			Renderer(detail, "m_itemIcon");
+			Part<SwitchModeButton>(detail, "m_switchButton");
+			Button(detail, "m_pictBookButton", "PictBookButton", "OnPressed");
+			Button(detail, "m_smallPictBookButton", "SmallPictBookButton", "OnPressed");
+			Button(prefab, "BuyButton", prefab, "OnPressed");
+		});
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonRewardItem", prefab => prefab.AddComponent<GoldDungeonRewardItem>());
+		Host.AddPrefab("Prefabs/GoldDungeon/GoldDungeonProductBanner", prefab =>
+		{
+			prefab.AddComponent<EX2D_Button>();
+			prefab.AddComponent<MeshRenderer>();
+		});
+	}
+
+	static void AddGuild()
+	{
+		// the guild: its menu, with the guild master and the guild battle event's score and rank
+		Host.AddPrefab("Prefabs/Guild/GuildMain", prefab => prefab.AddComponent<GuildManager>());
+		Host.AddPrefab("Prefabs/Guild/GuildMenu", prefab =>
+		{
+			GuildMenu menu = prefab.AddComponent<GuildMenu>();
+			Get<GameObject>(menu, "obj_chara").AddComponent<MeshRenderer>();
+			Get<GameObject>(menu, "m_banner").AddComponent<MeshRenderer>();
+			Get<GameObject>(menu, "m_evChara").AddComponent<MeshRenderer>();
+			Get<GameObject>(menu, "m_eventRankObj").AddComponent<GuildEventRankCtrl>();
+			Get<GameObject>(menu, "m_rankDisable").AddComponent<exSprite>();
+			Button(menu, "button_tournament", "Tournament", "OnPressedTournament", 0, Get<GameObject>(menu, "obj_button"));
+			Button(menu, "m_history", "History", "OnPvnEventHistory");
+			Button(menu, "m_buttonRanking", "Ranking", "OnPressedEventRanking");
+			Button(menu, "m_buttonRules", "Rules", "OnPressedEventRules");
+		});
+		Host.AddPrefab("Prefabs/Guild/GuildEventNumber", prefab => prefab.AddComponent<exSpriteAnimation>());
+		// the guild battle event's ranking: the player's place, a page of places (its rows at the path that the code names)
+		Host.AddPrefab("Prefabs/Guild/GuildEventRanking", prefab =>
+		{
+			GuildEvRanking ranking = prefab.AddComponent<GuildEvRanking>();
+			RankingRow(Part<GuildEvRankingList>(ranking, "m_playerRank"));
+			Get<GameObject>(ranking, "m_banner").AddComponent<MeshRenderer>();
+			Button(ranking, "m_rightArrow", "Next", "OnPressedArrowR").gameObject.AddComponent<MeshRenderer>();
+			Button(ranking, "m_leftArrow", "Previous", "OnPressedArrowL").gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "Back", prefab, "OnPressedBack");
+			Button(prefab, "Daily", prefab, "OnPressedDailyRanking");
+			Button(prefab, "Total", prefab, "OnPressedTotalRanking");
+		});
+		Host.AddPrefab("prefabs/Guild/GuildEventRankingList", prefab => Button(RankingRow(prefab.AddComponent<GuildEvRankingList>()).gameObject, "Rank", prefab, "OnPressedBG"));
+	}
+
+	static void AddEventDungeons()
+	{
+		// the area's event entrance (its button the entrance itself; m_NewState the badge that says it has news) and the
+		// event dungeons' window that it opens: its dungeon list, then a dungeon's quests
+		Host.AddPrefab("Prefabs/Area/AreaGuild", prefab => Button(prefab.AddComponent<AreaGuild>().gameObject, "Guild", prefab, "OnGuildPressed"));
+		// the gold dungeon's entrance on its map
+		Host.AddPrefab("Prefabs/World/GuildOnWorld", prefab => Button(prefab.AddComponent<AreaGuild>().gameObject, "Guild", prefab, "OnGuildPressed"));
+		Host.AddPrefab("Prefabs/Guild/GuildEventQuest", prefab =>
+		{
+			GuildEventQuest quest = prefab.AddComponent<GuildEventQuest>();
+			Button(quest, "ButtonYes", "Yes", "OnPressedYes");
+			Button(quest, "ButtonNo", "No", "OnPressedNo");
+			Button(quest, "ButtonBack", "Back", "OnBackButton");
+			DeckChoice(quest, "Deck", "m_deckListManager");
+			Part<ScrollBarCtrl>(Part<HelperListManager>(quest, "helperList"), "m_scrollBarRoot");
+			Part<TouchCollision>(quest, "helperTouchCollision");
+			Part<TouchCollision>(quest, "helperDetailTouchCollision");
+		});
+		Host.AddPrefab("Prefabs/Quest/QuestListCollision", prefab => prefab.AddComponent<TouchCollision>());
+		Host.AddPrefab("Prefabs/Quest/QuestList", prefab => Part<ScrollBarCtrl>(prefab.AddComponent<QuestListManager>(), "m_scrollBarRoot"));
+		// a score event's banner on the event window: its points, the next class's, and its event's scenes
+		Host.AddPrefab("Prefabs/Guild/ScoreEventBanner", prefab =>
+		{
+			ScoreEventBanner banner = prefab.AddComponent<ScoreEventBanner>();
+			Renderer(banner, "m_scoreEventBanner");
+			Renderer(banner, "m_scoreEventRankIcon");
+			Renderer(banner, "m_itemShopIcon");
+			Button(banner, "m_itemShopButton", "Shop", "OnItemShopButton");
+			Button(banner, "m_galleryButton", "Gallery", "OnGalleryButton").gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "Rules", prefab, "OnEventBannerButton");
+			Button(prefab, "IdolCats2", prefab, "OnIdolCats2Button");
+			Button(prefab, "Expansion", prefab, "OnPressedEventExpansionSceneButton");
+		});
+		Host.AddPrefab("Prefabs/Guild/GuildEventQuestList", prefab =>
+		{
+			GuildEventQuestList item = prefab.AddComponent<GuildEventQuestList>();
+			Button(item, "obj_button_bg", "Item", "OnPressedBG");
+			Get<GameObject>(item, "m_Banner").AddComponent<MeshRenderer>();
+			Set(item, "subMissionClearIconList", new[] { Part<exSprite>(prefab, "ClearIcon1"), Part<exSprite>(prefab, "ClearIcon2"), Part<exSprite>(prefab, "ClearIcon3") });
+		});
+	}
+
+	static void AddTowerDungeon()
+	{
+		// the tower dungeon: the player's floor, its deck and challenge, the floors' list
+		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonManager", prefab => Part<TowerDungeonResourceManager>(prefab.AddComponent<TowerDungeonManager>(), "m_resourceManagerObject"));
+		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonUI", prefab =>
+		{
+			TowerDungeonUIController ui = prefab.AddComponent<TowerDungeonUIController>();
+			ui.obj_window = Child(prefab, "obj_window");
+			Button(ui, "m_backButton", "Back", "OnBackButton");
+			DeckChoice(ui, "m_deckSelector", "m_deckListManager");
+			Button(prefab, "Yes", prefab, "OnPressedYes");
+			Button(prefab, "Floors", prefab, "OnTowerDungeonList");
+			Button(prefab, "Rules", prefab, "OnRulePage");
+		});
+		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonQuestList", prefab =>
+		{
+			TowerDungeonQuestList list = prefab.AddComponent<TowerDungeonQuestList>();
+			Part<TouchCollision>(list, "m_touchCollision");
+			Button(prefab, "Close", prefab, "OnBuckButton");
+		});
+		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonFloor", prefab => Button(prefab.AddComponent<TowerDungeonFloorLevelButton>().gameObject, "Floor", prefab, "OnPressBG"));
+	}
+
+	static void AddAreaEvents()
+	{
+		// the Die event area: the team that the player is with (its name and emblem), its colours' frame, its leader
+		Host.AddPrefab("Prefabs/Area/Event/DieEventArea", prefab => Button(prefab.AddComponent<DieEventAreaManager>(), "BackButton", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Area/Event/DieEventAreaUI", prefab => Renderer(prefab.AddComponent<DieEventAreaUI>(), "m_emblemRenderer"));
+		Host.AddPrefab("Prefabs/Area/Event/DieEventAreaFrame", prefab =>
+		{
+			DieEventAreaFrame frame = prefab.AddComponent<DieEventAreaFrame>();
+			Renderer(frame, "m_leftRenderer");
+			Renderer(frame, "m_rightRenderer");
+		});
+		Host.AddPrefab("Prefabs/System/Neko/Navigator", prefab => prefab.AddComponent<NavigatorManager>());
+
+		// the Kony event area: its evidence notes' button, the notes (the testimonies and the evidence, each a card),
+		// a collected one's detail
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEventArea", prefab => Button(prefab.AddComponent<KonyEventAreaManager>(), "BackButton", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceUIButton", prefab => prefab.AddComponent<EX2D_Button>().MethodToInvoke = "OnPressedEvidenceUIButton");
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceManager", prefab =>
+		{
+			KonyEvidenceManager notes = prefab.AddComponent<KonyEvidenceManager>();
+			Button(notes, "m_backButtonObj", "Back", "OnBackButtonPressed");
+			Button(prefab, "SketchMap", prefab, "OnUIButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListUIManager", prefab => prefab.AddComponent<KonyEvidenceListUIManager>());
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListTouchableObject", prefab => Button(prefab.AddComponent<KonyEvidenceListTouchableObject>(), "m_button", "Note", "OnButtonPressed"));
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceDetailDialog", prefab =>
+		{
+			KonyEvidenceDetailDialog dialog = prefab.AddComponent<KonyEvidenceDetailDialog>();
+			Get<GameObject>(dialog, "m_cardIcon").AddComponent<MeshRenderer>();
+			Button(dialog, "m_okButton", "OK", "OnOKButtonPressed");
+		});
+
+		// the EVE event area: its button to the leader cards that the player holds, their list (each card's level and
+		// skill) and the cards that the event asks for
+		Host.AddPrefab("Prefabs/Area/Event/EVE/EVEEventArea", prefab => Button(prefab.AddComponent<EVEEventAreaManager>(), "BackButton", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Area/Event/EVE/EVEEventButton", prefab =>
+		{
+			prefab.AddComponent<EX2D_Button>().MethodToInvoke = "OnPressedEVEEventButton";
+			Renderer(prefab.AddComponent<EVEEventButton>(), "m_Icon");
+		});
+		Host.AddPrefab("Prefabs/Event/EVE/HoldLIConfirm", prefab =>
+		{
+			HoldLIConfirm hold = prefab.AddComponent<HoldLIConfirm>();
+			Button(hold, "m_btnLCL", "LeaderCards", "OnPressedHoldLCLTag");
+			Button(hold, "m_btnItem", "Cards", "OnPressedHoldItemTag");
+			Renderer(hold, "m_btnLCLRenderer");
+			Renderer(hold, "m_bannerRenderer");
+			Renderer(hold, "m_modelBG");
+		});
+		Host.AddPrefab("Prefabs/Event/EVE/LCLItem", prefab =>
+		{
+			LCLItem item = prefab.AddComponent<LCLItem>();
+			Renderer(item, "m_LCLIconRenderer");
+			Renderer(item, "m_PlugRenderer");
+			Part<LCLItemSKill>(item, "m_LCLItemSKill");
+			Button(item, "m_EditButton", "Edit", "OnPressedEditButton");
+		});
+		Host.AddPrefab("Prefabs/Event/EVE/EVEItemWithHintDialog", prefab =>
+		{
+			Renderer(prefab.AddComponent<EVEItemWithHintDialog>(), "m_IconRenderer");
+			Button(prefab, "Card", prefab, "OnPressedItem");
+		});
+	}
+
+	static void AddPrizeBox()
+	{
+		// the Esterella event area: its area map, and its gacha of the prize box
+		Host.AddPrefab("Prefabs/Area/Event/Esterella/EsterellaEventArea", prefab =>
+		{
+			EsterellaEventAreaManager area = prefab.AddComponent<EsterellaEventAreaManager>();
+			Button(area, "BackButton", "Back", "OnBackButton");
+			Button(area, "m_gachaButtonObj", "PrizeBox", "OnPressedGachaButton");
+			Set(area, "m_gachaButtonRenderer", Get<GameObject>(area, "m_gachaButtonObj").AddComponent<MeshRenderer>());
+			Part<PrizeBoxPointGenerator>(area, "m_pointGenerator");
+		});
+		// the area's point generator (ptPlaceAst): its button
+		Host.AddPrefab("uip_prize_generator", prefab =>
+		{
+			Button(Child(prefab, "ROOT"), "BUTTON", null, "OnPressedGenerateButton");
+			Child(prefab, "ROOT_EFFECT");
+			Child(prefab, "ROOT_FINISH");
+			Child(prefab, "ROOT_TRAIL");
+		});
+		// the prize box: its menu with the box's cards, the points and a draw's cost
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMain", prefab => prefab.AddComponent<PrizeBoxManager>());
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMenu", prefab =>
+		{
+			PrizeBoxMenu menu = prefab.AddComponent<PrizeBoxMenu>();
+			Renderer(menu, "titleRenderer");
+			Button(menu, "singleButton", "Draw", "OnSinglePrizeBoxButton");
+			Button(menu, "multiButton", "DrawMany", "OnMultiPrizeBoxButton");
+			Button(menu, "resetButton", "Reset", "OnResetButton");
+			Button(prefab, "Back", prefab, "OnBackButton");
+			Button(prefab, "Rules", prefab, "OnRuleButton");
+		});
+		// a draw's scene: the card drawn behind the box's door (its window and rarity are the gacha's, GachaEventUI)
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxEvent", prefab =>
+		{
+			PrizeBoxEvent draw = prefab.AddComponent<PrizeBoxEvent>();
+			Get<GameObject>(draw, "obj_chara_card").AddComponent<MeshRenderer>();
+			Get<GameObject>(draw, "obj_chara_shadow").AddComponent<MeshRenderer>();
+			Button(prefab, "Skip", prefab, "OnPressedButton");
+		});
+		// a draw's result: the card drawn with its status, another draw and the way back to the menu
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxResult", prefab =>
+		{
+			PrizeBoxResult result = prefab.AddComponent<PrizeBoxResult>();
+			Get<GameObject>(result, "cardObject").AddComponent<MeshRenderer>();
+			Get<GameObject>(result, "legendCardObject").AddComponent<MeshRenderer>();
+			Button(result, "buttonSpecialSkill", "SpecialSkill", "OnPressedSpecialSkill");
+			Button(result, "buttonAnswerSkill", "AnswerSkill", "OnPressedAnswerSkill");
+			Button(result, "m_oneMoreObject", "DrawAgain", "OnSinglePrizeBoxButton");
+			Button(result, "m_multiMoreObject", "DrawManyAgain", "OnMultiPrizeBoxButton");
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMenuListItem", prefab => Button(prefab.AddComponent<PrizeBoxMenuListItem>(), "detailButton", "Detail", "OnPressedDetailButton"));
+		Host.AddPrefab("Prefabs/System/Dialog/ImageDialog", prefab =>
+		{
+			ImageDialog dialog = prefab.AddComponent<ImageDialog>();
+			Renderer(dialog, "m_image");
+			Button(dialog, "m_okButton", "OK", "OnOKButtonPressed");
+		});
+	}
+
+	static void AddEventScenes()
+	{
+		// the idol cats event's scene: its stage asset (background, the production's fans) built by IdolCats2Base
+		Host.AddPrefab("Prefabs/Event/IdolCats2/IdolCats2SceneManager", prefab => Button(prefab.AddComponent<IdolCats2SceneManager>(), "m_returnButton", "Back", "OnClickReturn"));
+		Host.AddPrefab("uip_idolcats_stage", prefab =>
+		{
+			Child(prefab, "background").AddComponent<exSprite>();
+			Child(prefab, "IdolRoot");
+			Button(prefab, "SkipCollision", null, "OnClickSkipCollision");
+			GameObject ui = Child(prefab, "UIRoot");
+			Button(ui, "genre_btn", null, "OnClickGenreButton");
+			GameObject production = Child(ui, "ui_production");
+			foreach (string text in new[] { "pt", "nextPt", "Text" })
+			{
+				Child(production, text).AddComponent<SysFontText>();
+			}
+			Child(production, "gauge").AddComponent<exSpriteBorder>();
+		});
+		// the event's expansion scene (the laboratory of the Reloaded2 event: its asset, uip_ + mainAstName)
+		Host.AddPrefab("Prefabs/Event/Common/EventExpansionSceneManager", prefab => Button(prefab.AddComponent<EventExpansionSceneManager>(), "m_returnButton", "Back", "OnClickReturn"));
+		Host.AddPrefab("uip_lab", prefab =>
+		{
+			Child(prefab, "COMMENT_TEXT").AddComponent<exSprite>();
+			Child(prefab, "SKILL_INFO_BUTTON").AddComponent<EX2D_Button>();
+			Child(prefab, "RULE_BUTTON").AddComponent<EX2D_Button>();
+			GameObject board = Child(prefab, "AVATAR_BOARD");
+			Child(board, "CHARACTOR_BIG_ICON").AddComponent<exSprite>();
+			Child(board, "GROW_UP_BUTTON_1");
+			Child(board, "CIRCUIT_1");
+			GameObject footer = Child(prefab, "FOOTER");
+			Child(footer, "POINT_TEXT").AddComponent<exSpriteFont>();
+			foreach (string avatar in new[] { "REGULU", "TAISHI", "FALSA", "TERRA", "ALL" })
+			{
+				Child(footer, avatar);
+				GameObject change = Child(footer, "AVATAR_CHANGE_" + avatar);
+				change.AddComponent<EX2D_Button>();
+				Child(change, "ACTIVE");
+				Child(change, "DISABLE");
+				Child(change, "SELECTED");
+			}
+		});
+		// the event's gallery (its pictures, from the score event's banner)
+		Host.AddPrefab("Prefabs/Gallery/GallerySceneManager", prefab => prefab.AddComponent<GallerySceneManager>());
+		// a card's awake ball, which the laboratory's grow-up buttons show (the cards' status view shows it too)
+		Host.AddPrefab("Prefabs/Card/CardAwakeBall", prefab => prefab.AddComponent<CardAwakeBall>());
+		// an idol of the production: its icon, and its fans on its base
+		Host.AddPrefab("uip_idolcats_idol", prefab =>
+		{
+			Button(prefab, "Icon", null, "OnPushIdol").gameObject.AddComponent<MeshRenderer>();
+			Child(Child(Child(prefab, "Base"), "fanRoot"), "fan").AddComponent<SysFontText>();
+		});
+	}
+
+	static void AddVote()
+	{
+		// the event area's special stage and picture book stage
+		Host.AddPrefab("Prefabs/Area/AreaSpecial", prefab =>
+		{
+			AreaSpecial special = prefab.AddComponent<AreaSpecial>();
+			special.m_Icon.gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "Special", prefab, "OnSpecialPressed");
+		});
+		Host.AddPrefab("Prefabs/Area/AreaPictBook", prefab =>
+		{
+			AreaPictBook book = prefab.AddComponent<AreaPictBook>();
+			book.m_Icon.gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "PictBook", prefab, "OnPictBookPressed");
+		});
+		// the event's picture book (the picture book stage's): its cards, page by page, each card an icon (Cards.cs)
+		Host.AddPrefab("Prefabs/Guild/GuildEventPictBookWindow", prefab =>
+		{
+			GuildEventPictBookWindow book = prefab.AddComponent<GuildEventPictBookWindow>();
+			Button(book, "m_backButton", "PictBookBackButton", "OnPressed");
+		});
+		Host.AddPrefab("Prefabs/Guild/GuildEventPictBookCardList", prefab => prefab.AddComponent<GuildEventPictBookCardList>());
+		// the vote: its portal with the contest's two rankings, each ranking's entries
+		Host.AddPrefab("Prefabs/Event/Vote/VoteMain", prefab => prefab.AddComponent<VoteManager>());
+		Host.AddPrefab("Prefabs/Event/Vote/VotePortal", prefab =>
+		{
+			VotePortal portal = prefab.AddComponent<VotePortal>();
+			foreach (string field in new[] { "m_bannerImg", "m_mcImg", "m_rankingTitle_L", "m_rankingTitle_R" })
+			{
+				Get<exSprite>(portal, field).gameObject.AddComponent<MeshRenderer>();
+			}
+			Set(portal, "m_rankListL", RankingItems(prefab, "RankL"));
+			Set(portal, "m_rankListR", RankingItems(prefab, "RankR"));
+			Part<VoteEntryInfoSelector>(portal, "m_entryInfoSelector");
+			Button(portal, "m_goVoteButton", "GoVote", "OnGotoVoteButton");
+			Button(prefab, "Back", prefab, "OnBackButton");
+			Button(prefab, "Rules", prefab, "OnPressedRule");
+		});
+		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryList", prefab =>
+		{
+			VoteEntryList list = prefab.AddComponent<VoteEntryList>();
+			Renderer(list, "m_msTabRenderer");
+			Renderer(list, "m_mrTabRenderer");
+			Button(list, "m_buttonBack", "Back", "OnBackButton");
+			Button(list, "m_ruleButton", "Rules", "OnPressedRule");
+			Button(prefab, "FirstRanking", prefab, "OnPressedMsTab");
+			Button(prefab, "SecondRanking", prefab, "OnPressedMrTab");
+		});
+		Host.AddPrefab("Prefabs/Event/Vote/VoteCollisionList", prefab => prefab.AddComponent<TouchCollision>());
+		Host.AddPrefab("Prefabs/Event/Vote/VoteInfoListManager", prefab => Part<ScrollBarCtrl>(prefab.AddComponent<VoteInfoListManager>(), "m_scrollBarRoot"));
+		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryItem", prefab =>
+		{
+			VoteEntryItem item = prefab.AddComponent<VoteEntryItem>();
+			Get<GameObject>(item, "m_CharaObj").AddComponent<MeshRenderer>();
+			Button(item, "m_VoteButton", "ButtonVote", "OnPressedVoteButton");
+		});
+		// an entry's vote: the points to give (more, fewer), the vote and the way back
+		Host.AddPrefab("Prefabs/Event/Vote/VoteDialog", prefab =>
+		{
+			VoteDialog dialog = prefab.AddComponent<VoteDialog>();
+			Get<GameObject>(dialog, "m_CharaObj").AddComponent<MeshRenderer>();
+			Get<GameObject>(dialog, "m_NameObj").AddComponent<MeshRenderer>();
+			Button(dialog, "m_VoteButton", "Vote", "OnPressedVoteButton");
+			Button(dialog, "m_CloseButton", "Close", "OnPressedCloseButton");
+			Button(dialog, "m_AcceptButton", "Accept", "OnPressedAcceptButton");
+			Button(prefab, "Plus", prefab, "OnPressedPlusButton");
+			Button(prefab, "Minus", prefab, "OnPressedMinusButton");
+		});
+		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryInfo", prefab =>
+		{
+			VoteEntryInfo info = prefab.AddComponent<VoteEntryInfo>();
+			Renderer(info, "m_charaRenderer");
+			Renderer(info, "m_iconMain");
+			Renderer(info, "m_iconBg");
+			Renderer(info, "m_iconMsg");
+		});
+	}
+
+	// a row of the guild battle event's ranking: the player's place shown by numbers
+	static GuildEvRankingList RankingRow(GuildEvRankingList row)
+	{
+		Get<GameObject>(row, "m_myRankNone").AddComponent<SysFontText>();
+		Part<GuildEventRankCtrl>(row, "m_myRankCtrl");
+		return row;
+	}
+
+	// a ranking's three places on the vote's portal
+	static VoteRankingItem[] RankingItems(GameObject prefab, string name)
+	{
+		VoteRankingItem[] items = new VoteRankingItem[3];
+		for (int i = 0; i < items.Length; i++)
+		{
+			items[i] = Part<VoteRankingItem>(prefab, name + (i + 1));
+			Get<GameObject>(items[i], "m_charIcon").AddComponent<MeshRenderer>();
+		}
+		return items;
+	}
+
+	// an event icon of the world map: its button and the icon that shows the server's image
+	static void WorldEventIcon(GameObject prefab, string button)
+	{
+		WorldEventQuestArea area = prefab.AddComponent<WorldEventQuestArea>();
+		Button(area, "m_buttonIcon", button, "OnPressedButton");
+		Get<GameObject>(area, "m_areaIcon").AddComponent<MeshRenderer>();
 	}
 }

@@ -1,0 +1,157 @@
+// Tests of the event screens of the third wave: each entered from the program's start through the player's taps, its
+// request to the server and the server's data on its screen.
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class EventTests3
+{
+	// Boots the program to the world map.
+	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
+	{
+		GameHost game = new GameHost(answers);
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+		return game;
+	}
+
+	// The live objects of that script that are on screen.
+	static T[] Shown<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToArray();
+	}
+
+	// A field of a script, as the screen holds it.
+	static T Field<T>(object script, string name)
+	{
+		for (Type t = script.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+			if (f != null) return (T)f.GetValue(script);
+		}
+		throw new MissingFieldException(script.GetType().Name, name);
+	}
+
+	// The event's picture book, from the event area's picture book stage: asked for with the area's id, it shows the
+	// server's cards on its first page (the third not collected yet) and counts the collected ones.
+	[Fact]
+	public void EventPictBookShowsTheServersCards()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("PictBook"));
+			Func<int[]> firstPage = () => Shown<PictBookCardIcon>().Where(i => i.transform.parent.name == "m_iconCtrlLeft").Take(3).Select(i => i.GetCardID()).ToArray();
+			Assert.True(game.RunUntil(() => firstPage().SequenceEqual(new[] { 4, 5, 7 }), 20f), "the book's cards were not shown");
+
+			Assert.Contains("\"areaId\":\"11\"", game.Server.Requests.Single(r => r.Path == "/area-event/get-pict-book").Data);
+			GuildEventPictBookWindow book = Shown<GuildEventPictBookWindow>().Single();
+			Assert.Equal("2", Field<exSpriteFont>(book, "m_currentCountFont").text);
+			Assert.Equal("3", Field<exSpriteFont>(book, "m_allCountFont").text);
+		}
+	}
+
+	// The vote, from an entry of the contest: the points given go no further than the player's (3: a fourth "more" is
+	// refused), the vote confirmed is sent with them, and the entry shows the server's count of the player's votes.
+	[Fact]
+	public void VoteGivesNoMoreThanThePlayersPoints()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Special"));
+			Assert.True(game.Tap("GoVote"));
+			Assert.True(game.Tap("ButtonVote"));
+			for (int i = 0; i < 4; i++) Assert.True(game.Tap("Plus"));
+			Assert.Equal("3", Field<exSpriteFont>(Shown<VoteDialog>().Single(), "m_EventPointCounter").text);
+
+			Assert.True(game.Tap("VoteDialog(Clone)/Vote"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.Tap("OK"));
+			Assert.Contains("\"charaId\":\"1\",\"rankingId\":\"1\",\"usePoint\":\"3\"", game.Server.Requests.Single(r => r.Path == "/contest/vote").Data);
+			VoteEntryItem entry = Shown<VoteEntryItem>().Single(e => e.IsVoted(1));
+			Assert.True(game.RunUntil(() => Field<exSpriteFont>(entry, "m_TotalVotedPoint").text == "5", 20f), "the server's count was not shown");
+		}
+	}
+
+	// The guild battle event's ranking, from the guild's menu: asked for a day's first page, it lists the server's places
+	// by name and score, and the player's own score.
+	[Fact]
+	public void GuildRankingListsTheServersPlaces()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("Ranking"));
+			Assert.True(game.RunUntil(() => Shown<GuildEvRankingList>().Length == 3, 20f), "the ranking was not shown");
+
+			Assert.Equal("startOrder=1&pageNo=1&numPerPage=10&rankType=0", game.Server.Requests.Single(r => r.Path == "/pvneventranking/getranking").Query);
+			Assert.Equal(new[] { "Helper", "Rival" }, Shown<GuildEvRankingList>().Select(row => Field<SysFontText>(row, "m_name").Text).Where(name => name != "").OrderBy(name => name));
+			Assert.Equal("120", Field<exSpriteFont>(Field<GuildEvRankingList>(Shown<GuildEvRanking>().Single(), "m_playerRank"), "m_myScore").text);
+		}
+	}
+
+	// The Die event area, from its icon on the world map: the team that the server says the player is with shows its
+	// name, and its emblem is put on the area's team board.
+	[Fact]
+	public void DieEventAreaShowsThePlayersTeamAndEmblem()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#3"));
+			Assert.True(game.RunUntil(() => Shown<DieEventAreaUI>().Length == 1, 20f), "the team was not shown");
+
+			Assert.Contains("\"a\":\"13\"", game.Server.Requests.Last(r => r.Path == "/dataresponse").Data);
+			DieEventAreaUI team = Shown<DieEventAreaUI>().Single();
+			Assert.Equal("Red Lions", Field<SysFontText>(team, "m_teamNameText").Text);
+			Texture emblem = ((DieEventAreaManager)EL_Singleton<AreaManager>.I).GetEmblemTexByID(1);
+			Assert.NotNull(emblem);
+			Assert.Equal(emblem, Field<Renderer>(team, "m_emblemRenderer").material.mainTexture);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/dietrich/team/red_emblem.png");
+		}
+	}
+
+	// The Kony event area, from its icon on the world map: its notes list the server's testimonies and evidence; a
+	// testimony collected shows its detail, and evidence not found yet tells how to find it.
+	[Fact]
+	public void KonyEventNotesShowTheServersEvidence()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#4"));
+			Assert.True(game.Tap("KonyEvidenceUIButton(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<KonyEvidenceListTouchableObject>().Length == 2, 20f), "the notes were not listed");
+			Assert.Equal(new[] { "A paw print", "The cat's word" }, Shown<KonyEvidenceListTouchableObject>().Select(note => note.MyData.cardTitle).OrderBy(title => title));
+
+			Assert.True(game.Tap("Note#1"));
+			Assert.True(game.RunUntil(() => Shown<KonyEvidenceDetailDialog>().Length == 1, 20f), "the testimony was not shown");
+			Assert.Equal("I saw the dog at noon.", Field<SysFontText>(Shown<KonyEvidenceDetailDialog>().Single(), "m_detailText").Text);
+			Assert.True(game.Tap("KonyEvidenceDetailDialog(Clone)/OK"));
+			Assert.True(game.Tap("Note#2"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Clear Stage 2 to find it."), 20f), "the way to the evidence was not told");
+		}
+	}
+
+	// The EVE event area, from its icon on the world map: its button asks for the event's list, which shows the leader
+	// cards that the area gives (their level) with the commander's word; the cards that the event asks for tell how to
+	// get them.
+	[Fact]
+	public void EveEventListsTheLeaderCardsAndTheCardsItAsksFor()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#5"));
+			Assert.True(game.Tap("EVEEventButton(Clone)"));
+			Assert.True(game.RunUntil(() => Shown<LCLItem>().Length == 1, 20f), "the leader cards were not listed");
+
+			Assert.Contains(game.Server.Requests, r => r.Path == "/area-event/get-area-event-info");
+			Assert.Equal("3", Field<exSpriteFont>(Shown<LCLItem>().Single(), "m_LvLabel").text);
+			Assert.Equal("Choose the leader card's skill.", Field<SysFontText>(Shown<HoldLIConfirm>().Single(), "m_info").Text);
+
+			Assert.True(game.Tap("Cards"));
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Found in the event's quests."), 20f), "the way to the card was not told");
+		}
+	}
+}
