@@ -74,6 +74,52 @@ public class MultiplayerTests
 		});
 	}
 
+	// The raid battle to its result: the leader (the game) and a member (the game's own socket, which answers the
+	// leader's packets as a member's game does) start the battle; the leader chooses the genre and answers, the
+	// member's answer brings its damage through the relay, which fells the boss (40 HP); the room is finished at the
+	// server, the battle won, and the result asks the server for the raid's log.
+	[Fact]
+	public void RaidBattleRunsToItsResultWithTheMembersDamage()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f));
+			RaidWebSocket member = RaidMember(relay, 2002, 200);
+			member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
+			member.OnRecvPacket = (type, common, json) =>
+			{
+				if (type == PACKET_TYPE_DETAIL.QUIZ_STATE_CHANGE) member.SendQuizState((QuizManager.State)json.GetInt("qst", 0));
+				if (type == PACKET_TYPE_DETAIL.SYNC_ENEMY) member.SendOther(PACKET_TYPE_DETAIL.SYNC_ENEMY_ACK);
+				if (type == PACKET_TYPE_DETAIL.REFLECTION_ATTACK_FINISH) member.SendReflectionFinished(true);
+				if (type == PACKET_TYPE_DETAIL.RAID_ENEMY_DIE_SYNC) member.SendEnemyDieSync();
+				if (type == PACKET_TYPE_DETAIL.BATTLE_FINISH) member.SendBattleFinish();
+			};
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f));
+			Assert.True(game.Tap("BattleStart", 40f));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 40f), "the battle did not start");
+			// the member's game tells the leader that it is ready until the first genre choice comes
+			float next = 0f;
+			Assert.True(game.RunUntil(() =>
+			{
+				if (Time.time > next) { member.SendSyncReady(); next = Time.time + 1f; }
+				return EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect;
+			}, 30f), "the leader's genre choice did not come");
+			Assert.True(game.Tap("Genre1", 10f));
+			Assert.True(game.RunUntil(() => EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.Quiz, 20f), "the quiz did not come");
+			Assert.True(game.Tap("Answer1", 10f));
+			member.SendMemberAnswer(0, EL_Singleton<QuizManager>.I.QuizNum, 2f, 0, new System.Collections.Generic.List<RaidDamageInfo> {
+				new RaidDamageInfo { type = 1, attr = 0, damage = 500, enemyID = 0 } });
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 60f), "the result was not reached");
+			Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/finish");
+			Assert.Contains("\"crpt\"", game.Server.Requests.Last(r => r.Path == "/battlelog/").Data);
+		});
+	}
+
 	// A raid room joined from the list of open rooms: the game enters the leader's room at the server, registers at the
 	// relay with the member id that the answer gives, its ready reaches the leader when the leader closes the room, and
 	// it goes on to the battle in the leader's order.

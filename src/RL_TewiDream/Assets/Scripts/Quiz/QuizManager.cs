@@ -2294,6 +2294,12 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                             SetState(State.TurnEndInit);
                         }
                     }
+                    if (m_IsCompleteRaidSyncEnemyInfo && GetLeaderID() != m_webSocket.GetMyID())
+                    {
+                        m_IsCompleteRaidSyncEnemyInfo = false;
+                        EL_Singleton<RaidManager>.GetInstance().InitSyncEnemyInfo();
+                        SetState(State.TurnEndInit);
+                    }
                     else if (GetLeaderID() == m_webSocket.GetMyID())
                     {
                         effectTime -= Time.unscaledDeltaTime;

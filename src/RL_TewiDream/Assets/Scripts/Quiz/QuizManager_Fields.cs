@@ -389,6 +389,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
     private bool m_IsCompleteRaidProcessBuff;
     private bool m_IsCompleteRaidResurrectionSync;
     private bool m_IsCompleteSyncGenelalWait;
+    private bool m_IsCompleteRaidSyncEnemyInfo;
     private Action<int> crx;
     private Action<int> cre;
     private List<StickInfo> m_singleRaidStickInfoList;

@@ -194,11 +194,8 @@ public partial class QuizManager : EL_Singleton<QuizManager>
                 EL_Singleton<RaidManager>.GetInstance().SetCompleteSyncEnemyInfoFlag(common.fromID);
                 break;
             case PACKET_TYPE_DETAIL.SYNC_ENEMY_COMPLETE:
-                if (state == State.RaidSyncEnemyInfo)
-                {
-                    EL_Singleton<RaidManager>.GetInstance().InitSyncEnemyInfo();
-                    SetState(State.TurnEndInit);
-                }
+                // the leader's word that all hold its enemy data (it may come before the member reaches RaidSyncEnemyInfo)
+                m_IsCompleteRaidSyncEnemyInfo = true;
                 break;
             case PACKET_TYPE_DETAIL.BATTLE_FINISH:
                 if (sync != null)
