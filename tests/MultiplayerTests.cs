@@ -77,9 +77,9 @@ public class MultiplayerTests
 	// The raid battle to its result: the leader (the game) and a member (the game's own socket, which answers the
 	// leader's packets as a member's game does) start the battle; the leader chooses the genre and answers, the
 	// member's answer brings its damage through the relay, which fells the boss (40 HP); the room is finished at the
-	// server, the battle won, and the result asks the server for the raid's log.
+	// server, the battle won, and the result asks the server for the raid's log and shows its ranking.
 	[Fact]
-	public void RaidBattleRunsToItsResultWithTheMembersDamage()
+	public void RaidBattleRunsToItsResultAndRankingWithTheMembersDamage()
 	{
 		Play((game, relay) =>
 		{
@@ -117,6 +117,15 @@ public class MultiplayerTests
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 60f), "the result was not reached");
 			Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/finish");
 			Assert.Contains("\"crpt\"", game.Server.Requests.Last(r => r.Path == "/battlelog/").Data);
+
+			// the ranking: each member's line with the points that the server's answer gives them, then the result's
+			// screen, and back to the raid area
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RaidRankingItem>().Length == 2, 20f), "the ranking did not show the members");
+			Assert.Equal(new[] { "500.00", "650.00" }, UnityEngine.Object.FindObjectsOfType<SysFontText>().Select(t => t.Text).Where(t => t.EndsWith(".00")).OrderBy(t => t));
+			Assert.True(game.Tap("Ranking/OK", 30f), "the ranking's OK was not offered");
+			Assert.True(game.Tap("Screen", 20f));
+			Assert.True(game.Tap("OK", 30f));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RAID_BATTLE, 30f), "the raid area did not come back");
 		});
 	}
 

@@ -183,6 +183,8 @@ public static partial class PrefabContent
 			Holds<RaidShoutCtrl>(ranking, "m_raidShoutCtrl");
 		});
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidRankingItem", prefab => prefab.AddComponent<RaidRankingItem>());
+		// the player's place among the first three, shown before the ranking
+		Host.AddPrefab("Prefabs/Battle/PvnResultRankIn", prefab => prefab.AddComponent<PvnResultRankIn>());
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidMemberCursor", prefab =>
 		{
 			prefab.AddComponent<exSprite>();
