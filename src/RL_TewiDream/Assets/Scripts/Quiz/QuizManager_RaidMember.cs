@@ -210,6 +210,11 @@ public partial class QuizManager : EL_Singleton<QuizManager>
                 raidMan.ValidateMemberSyncFlag(common.fromID);
                 break;
             case PACKET_TYPE_DETAIL.RAID_ENEMY_DIE_SYNC:
+                // the first word of the enemy's death is answered, so that its sender (which gets no packet of its own) goes into the sync too
+                if (!m_RaidEnemyDeadCache.isEnemyDieSyncChangeReq && state != State.RaidEnemyDieSync)
+                {
+                    m_webSocket.SendEnemyDieSync();
+                }
                 m_RaidEnemyDeadCache.isEnemyDieSyncChangeReq = true;
                 break;
             case PACKET_TYPE_DETAIL.SYNC_ENEMY_FOR_DIE_SYNC:
