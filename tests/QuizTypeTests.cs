@@ -20,6 +20,8 @@ public class QuizTypeTests
 	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer1", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer2", QuizManager.State.Incorrect)]
 	[InlineData((int)Quiz.Type.NewMaruBatu, @"""2""", "Answer2", QuizManager.State.Correct)]
+	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#2 TextButton#3 TextButton#4", QuizManager.State.Correct)]
+	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#4 TextButton#3 TextButton#2", QuizManager.State.Incorrect)]
 	public void EachQuizTypeIsPutAndJudged(int type, string answers, string tap, QuizManager.State judged)
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step(type, answers))))
@@ -47,6 +49,25 @@ public class QuizTypeTests
 			{
 				SelectionChara chara = charas.Single(c => c.GetCorrect() && c.GetOriginPosition() == blank.GetMyPosition());
 				Assert.True(game.Tap("SelectionChara(Clone)/Chara#" + (chara.GetId() + 1)));
+			}
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
+			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
+		}
+	}
+	// The quiz of several answers to pick (QSMultiAnswers): six answers, the first two correct, shuffled over the six
+	// buttons; the player picks the two that hold them, and the quiz is judged correct.
+	[Fact]
+	public void AMultiAnswersQuizWithItsCorrectAnswersPickedIsCorrect()
+	{
+		string step = Step((int)Quiz.Type.QSMultiAnswers, @"""a""").Replace(@"""answer"": [""a""]", @"""answer"": [""a""], ""maAnswer"": [""a"", ""b"", ""c"", ""d"", ""e"", ""f""], ""maCorrect"": [0, 1]");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QSMultiAnswersItem[] correct = Object.FindObjectsOfType<QSMultiAnswersItem>().Where(i => i.isCorrect).ToArray();
+			Assert.Equal(2, correct.Length);
+			foreach (QSMultiAnswersItem item in correct)
+			{
+				Assert.True(game.Tap("m_itemParent/" + item.name));
 			}
 			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
 			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
