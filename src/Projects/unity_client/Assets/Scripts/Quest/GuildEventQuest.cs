@@ -1021,6 +1021,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			ButtonBack.ButtonEnable = false;
 			current_quest_data = m_coop2PQuestDataList[current_quest_index];
+			EL_Singleton<GameManager>.GetInstance().SetCurrentQuestData(current_quest_data);
 			EL_Singleton<Coop2PManager>.GetInstance().QuestID = current_quest_data.id4StepGen;
 			EL_Singleton<Coop2PManager>.GetInstance().OnCreateRoom = delegate
 			{
@@ -1440,7 +1441,7 @@ public class GuildEventQuest : MonoBehaviour
 		Close(-2);
 	}
 
-	public void OnPressedSingle(Vector3 pos)
+	public void OnPressedSingle(EX2D_Button button)
 	{
 		if (!eventBannerTapFlag)
 		{
@@ -1448,7 +1449,7 @@ public class GuildEventQuest : MonoBehaviour
 		}
 	}
 
-	public void OnPressedMulti(Vector3 pos)
+	public void OnPressedMulti(EX2D_Button button)
 	{
 		if (!eventBannerTapFlag)
 		{
