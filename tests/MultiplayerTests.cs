@@ -74,6 +74,93 @@ public class MultiplayerTests
 		});
 	}
 
+	// The raid room's shouts: the game's shout picked from its shout window reaches the other member through the relay,
+	// and the member's shout that the relay brings is shown in a balloon with its text.
+	[Fact]
+	public void RaidRoomShoutsGoThroughTheRelay()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
+			RaidWebSocket member = RaidMember(relay, 2002, 200);
+			RaidShoutData.Type heard = RaidShoutData.Type.NONE;
+			member.OnShout = (common, shout) => heard = shout.type;
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f), "the member's login did not arrive");
+
+			Assert.True(game.Tap("Shout"));
+			Assert.True(game.Tap("Button2"));
+			Assert.True(game.RunUntil(() => heard == RaidShoutData.Type.ROOM_SH_01, 10f), "the game's shout did not reach the member");
+
+			member.SendShout(RaidShoutData.Type.ROOM_SH_03);
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RaidShoutObj>().Any(balloon => balloon.GetComponentInChildren<exSpriteFont>().text == RaidShoutData.ShoutText[(int)RaidShoutData.Type.ROOM_SH_03]), 10f), "the member's shout was not shown");
+
+			// both sockets closed here, so that nothing of this room reaches the next test's
+			member.Close();
+			EL_Singleton<RaidManager>.I.GetWebSocket().Close();
+			game.RunUntil(() => false, 2f);
+		});
+	}
+
+	// The raid battle to its result: the leader (the game) and a member (the game's own socket, which answers the
+	// leader's packets as a member's game does) start the battle; the leader chooses the genre and answers, the
+	// member's answer brings its damage through the relay, which fells the boss (40 HP); the room is finished at the
+	// server, the battle won, and the result asks the server for the raid's log and shows its ranking.
+	[Fact]
+	public void RaidBattleRunsToItsResultAndRankingWithTheMembersDamage()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f));
+			RaidWebSocket member = RaidMember(relay, 2002, 200);
+			member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
+			member.OnRecvPacket = (type, common, json) =>
+			{
+				if (type == PACKET_TYPE_DETAIL.QUIZ_STATE_CHANGE) member.SendQuizState((QuizManager.State)json.GetInt("qst", 0));
+				if (type == PACKET_TYPE_DETAIL.SYNC_ENEMY) member.SendOther(PACKET_TYPE_DETAIL.SYNC_ENEMY_ACK);
+				if (type == PACKET_TYPE_DETAIL.REFLECTION_ATTACK_FINISH) member.SendReflectionFinished(true);
+				if (type == PACKET_TYPE_DETAIL.RAID_ENEMY_DIE_SYNC) member.SendEnemyDieSync();
+				if (type == PACKET_TYPE_DETAIL.BATTLE_FINISH) member.SendBattleFinish();
+			};
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f));
+			Assert.True(game.Tap("BattleStart", 40f));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 40f), "the battle did not start");
+			// the member's game tells the leader that it is ready until the first genre choice comes
+			float next = 0f;
+			Assert.True(game.RunUntil(() =>
+			{
+				if (Time.time > next) { member.SendSyncReady(); next = Time.time + 1f; }
+				return EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect;
+			}, 30f), "the leader's genre choice did not come");
+			Assert.True(game.Tap("Genre1", 10f));
+			Assert.True(game.RunUntil(() => EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.Quiz, 20f), "the quiz did not come");
+			Assert.True(game.Tap("Answer1", 10f));
+			member.SendMemberAnswer(0, EL_Singleton<QuizManager>.I.QuizNum, 2f, 0, new System.Collections.Generic.List<RaidDamageInfo> {
+				new RaidDamageInfo { type = 1, attr = 0, damage = 500, enemyID = 0 } });
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 60f), "the result was not reached");
+			Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/finish");
+			Assert.Contains("\"crpt\"", game.Server.Requests.Last(r => r.Path == "/battlelog/").Data);
+
+			// the ranking: each member's line with the points that the server's answer gives them, then the result's
+			// screen, and back to the raid area
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RaidRankingItem>().Length == 2, 20f), "the ranking did not show the members");
+			Assert.Equal(new[] { "500.00", "650.00" }, UnityEngine.Object.FindObjectsOfType<SysFontText>().Select(t => t.Text).Where(t => t.EndsWith(".00")).OrderBy(t => t));
+			Assert.True(game.Tap("Ranking/OK", 30f), "the ranking's OK was not offered");
+			Assert.True(game.Tap("Screen", 20f));
+			Assert.True(game.Tap("OK", 30f));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RAID_BATTLE, 30f), "the raid area did not come back");
+			member.Close();
+		});
+	}
+
 	// A raid room joined from the list of open rooms: the game enters the leader's room at the server, registers at the
 	// relay with the member id that the answer gives, its ready reaches the leader when the leader closes the room, and
 	// it goes on to the battle in the leader's order.

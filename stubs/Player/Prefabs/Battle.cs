@@ -176,6 +176,50 @@ public static partial class PrefabContent
 			prefab.AddComponent<QSMultiAnswersItem>();
 			CallBack(prefab.AddComponent<EX2D_Button>(), null, "OnMAAnswerPressed", 0);
 		});
+		// the slide quiz: a slider for each character of the answer, its strip of characters (the answer's first, then the
+		// others, shuffled) pressed and let go to put one at the answer line where the sliders stand; the strip's press
+		// and its letting go go to the slider (its EX2D_Swipe), with the touch's point
+		Host.AddPrefab("Prefabs/Battle/Quiz/Slide", prefab =>
+		{
+			Quiz.Slide slide = prefab.AddComponent<Quiz.Slide>();
+			Get<GameObject>(slide, "answerLine").name = "AnswerLine";
+			Set(slide, "sliderPrefab", Resources.Load<SlideQuizSlider>("Prefabs/Battle/Quiz/SlideQuizSlider"));
+		});
+		Host.AddPrefab("Prefabs/Battle/Quiz/SlideQuizSlider", prefab =>
+		{
+			SlideQuizSlider slider = prefab.AddComponent<SlideQuizSlider>();
+			Set(slider, "charaPrefab", Resources.Load<SlideQuizCharacter>("Prefabs/Battle/Quiz/SlideQuizCharacter"));
+			EX2D_Swipe strip = (EX2D_Swipe)CallBack(prefab.AddComponent<EX2D_Swipe>(), null, null, 0);
+			strip.Pressed = "OnSliderPressed";
+			strip.Released = "OnSliderReleased";
+			Set(slider, "button", strip);
+		});
+		Host.AddPrefab("Prefabs/Battle/Quiz/SlideQuizCharacter", prefab => prefab.AddComponent<SlideQuizCharacter>());
+		// the trace-the-characters quiz: its nine characters, each a button that takes the press and the letting go (its
+		// EX2D_Swipe sends them to it), a tap tracing from the marked first character to the one tapped
+		Host.AddPrefab("Prefabs/Battle/Quiz/TraceChara", prefab => prefab.AddComponent<Quiz.TraceChara>());
+		Host.AddPrefab("Prefabs/Quest/Quiz_TraceChara/TraceCharaButton", prefab =>
+		{
+			TraceCharaButton chara = prefab.AddComponent<TraceCharaButton>();
+			EX2D_Swipe press = (EX2D_Swipe)CallBack(prefab.AddComponent<EX2D_Swipe>(), null, null, 0);
+			press.Pressed = "OnPress";
+			press.Released = "OnRelease";
+			Set(chara, "m_button", press);
+		});
+		// the judge-group quiz: its four choices, each pressed and let go beside it, left or right, where its arrows stand
+		// (the choice's EX2D_Swipe sends it the press and the letting go, with the touch's point)
+		Host.AddPrefab("Prefabs/Battle/Quiz/JudgeGroup", prefab =>
+		{
+			JudgeGroupPrefabs parts = prefab.AddComponent<Quiz.JudgeGroup>().m_judgeGroupPrefabs;
+			JudgeGroupChoiceObject[] choices = Enumerable.Range(0, 4).Select(i => JudgeGroupChoice(Child(prefab, "Choice" + (i + 1)), i)).ToArray();
+			Set(parts, "m_choiceGameObjects", choices.Select(c => c.gameObject).ToArray());
+			Set(parts, "m_judgeGroupChoiceObjects", choices);
+			Set(parts, "m_choiceSysFontText", choices.Select(c => Child(c.gameObject, "Text").AddComponent<SysFontText>()).ToArray());
+			Set(parts, "m_choiceSpriteBorder", choices.Select(c => c.gameObject.AddComponent<exSpriteBorder>()).ToArray());
+			Set(parts, "m_correctCoverObject", choices.Select(c => Child(c.gameObject, "CorrectCover")).ToArray());
+			GameObject title = Get<GameObject>(parts, "m_titleRoot");
+			Set(parts, "m_groupLabelSysFontText", new[] { "GroupL", "GroupR" }.Select(n => Child(title, n).AddComponent<SysFontText>()).ToArray());
+		});
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
 			Card card = prefab.AddComponent<Card>();
@@ -213,6 +257,22 @@ public static partial class PrefabContent
 			Child(panel, name);
 		}
 		return panel;
+	}
+
+	// A judge-group quiz's choice: its number, its arrows at the sides where it goes (JudgeGroupChoiceObject's left and
+	// right positions: let go past its edge, it goes there) and the press that it takes.
+	static JudgeGroupChoiceObject JudgeGroupChoice(GameObject choice, int number)
+	{
+		JudgeGroupChoiceObject chosen = choice.AddComponent<JudgeGroupChoiceObject>();
+		Set(chosen, "m_ChoiceNumber", number);
+		Get<GameObject>(chosen, "m_arrowL").name = "ArrowL";
+		Get<GameObject>(chosen, "m_arrowL").transform.localPosition = new Vector3(-95.5f, 0f, 0f);
+		Get<GameObject>(chosen, "m_arrowR").name = "ArrowR";
+		Get<GameObject>(chosen, "m_arrowR").transform.localPosition = new Vector3(95.5f, 0f, 0f);
+		EX2D_Swipe swipe = (EX2D_Swipe)CallBack(choice.AddComponent<EX2D_Swipe>(), null, null, 0);
+		swipe.Pressed = "OnChoicePressed";
+		swipe.Released = "OnChoiceReleased";
+		return chosen;
 	}
 
 	// A game script that a script's field holds, on a child named as the field.
