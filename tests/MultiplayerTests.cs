@@ -329,6 +329,12 @@ public class MultiplayerTests
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
 			Assert.Contains("\"qdi\":\"2001\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
 			Assert.Contains("\"twMnClRq\":\"1\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
+
+			// the partner has started the quest too: the quest goes on to its boss and waits there for the partner
+			CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncStartQuest), 1001);
+			Assert.True(game.RunUntil(() => EL_Singleton<QuestManager>.IsValid() && EL_Singleton<QuestManager>.I.state == QuestManager.STATE_COOP2P_WAIT, 20f), "the quest did not go on to the boss");
+			CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncStartBattle), 1001);
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE && EL_Singleton<QuizManager>.IsValid(), 20f), "the boss's battle did not start");
 		});
 	}
 }

@@ -21,6 +21,23 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 			case 0:
 			    state = 1;
                 break;
+
+			// co-op: the quest goes on once every member has started it (InitCoop2P)
+			case STATE_COOP2P_SYNC:
+			    if (EL_Singleton<Coop2PManager>.GetInstance().CheckWithSendNoticeCurrentSync(Coop2PManager.State.SyncStartQuest))
+			    {
+			        state = 0;
+			    }
+			    break;
+
+			// co-op: the boss's battle starts once every member has come to it (OnBossEncount)
+			case STATE_COOP2P_WAIT:
+			    if (EL_Singleton<Coop2PManager>.GetInstance().CheckWithSendNoticeCurrentSync(Coop2PManager.State.SyncStartBattle))
+			    {
+			        state = state_bk_coop2p;
+			        OnBossEncount();
+			    }
+			    break;
 		    #region ステージ開始時演出
             case 1:
 		
