@@ -335,6 +335,12 @@ public class MultiplayerTests
 			Assert.True(game.RunUntil(() => EL_Singleton<QuestManager>.IsValid() && EL_Singleton<QuestManager>.I.state == QuestManager.STATE_COOP2P_WAIT, 20f), "the quest did not go on to the boss");
 			CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncStartBattle), 1001);
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE && EL_Singleton<QuizManager>.IsValid(), 20f), "the boss's battle did not start");
+
+			// the partner has the battle's data (the host's enemies and quizzes): the battle goes on to its first quiz
+			QuizManager quiz = EL_Singleton<QuizManager>.I;
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Coop2PWaitMemberReady, 10f), "the host did not send the battle's data");
+			CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncBattleData), 1001);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f), "no quiz was put");
 		});
 	}
 }

@@ -332,6 +332,11 @@ public partial class GameManager : EL_Singleton<GameManager> {
             EL_Singleton<PlayersStatus>.I.LoadDeathAwakeDataList();
         }
 
+        // 2P co-op: the battle starts once the members have its data (its enemies' are set above)
+        if(IsCoop2P()) {
+            EL_Singleton<QuizManager>.GetInstance().Coop2PInitialize();
+        }
+
         // ドロップアイテムの生成
         if(GetQuestMode() == QUEST_MODE.PVN) {
             EL_Singleton<QuestManager>.GetInstance().InstantiateDropItemMain();

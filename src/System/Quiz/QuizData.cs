@@ -261,9 +261,10 @@ public class QuizData
 		JSONObject answerJson = json.GetField("answer");
 		if (answerJson != null && answerJson.list != null)
 		{
-			for (int i = 0; i < answer.Length && i < answerJson.list.Count; i++)
+			// the answers past the quiz's own are empty, as the co-op sync's packet sends all of them
+			for (int i = 0; i < answer.Length; i++)
 			{
-				answer[i] = ((JSONObject)answerJson.list[i]).str;
+				answer[i] = i < answerJson.list.Count ? ((JSONObject)answerJson.list[i]).str : string.Empty;
 			}
 		}
 		correctNo = json.GetInt("correctNo", 0);

@@ -58,6 +58,9 @@ public static partial class PrefabContent
 			Button(emo, "m_switchBtn", "ShoutSwitch", "OnSwitchButtonPressed");
 		});
 		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PTurnList", prefab => prefab.AddComponent<Coop2PTurnList>());
+		// the co-op battle's queue of the members' attacks and the effect of the partner's attacks (QuizManager.Coop2PInitialize)
+		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PBattleQue", prefab => prefab.AddComponent<Coop2PBattleQueue>());
+		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PMemberAtkEffectCtrl", prefab => prefab.AddComponent<Coop2PMemberAtkEffectCtrl>());
 
 		// the room: its pass code, its two members (the player's deck, the partner's deck and ready mark), the host's
 		// start, the guest's ready and cancel

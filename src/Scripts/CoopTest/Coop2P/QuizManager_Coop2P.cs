@@ -20,7 +20,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		return m_skillAnswerEffectedList;
 	}
 
-	private void Coop2PInitialize()
+	public void Coop2PInitialize()
 	{
 		EnemyManager enemyMng = EnemyManager.GetInstance();
 
