@@ -13,26 +13,9 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Sound/SE", prefab => prefab.AddComponent<OneShotSE>());
 		Host.AddPrefab("Prefabs/System/DownloadProgress", prefab => prefab.AddComponent<DownloadProgresss>());
 
-		Host.AddPrefab("Prefabs/System/Dialog", prefab =>
-		{
-			Dialog dialog = prefab.AddComponent<Dialog>();
-			Button(dialog, "buttonYes", "Yes", "OnYesButtonPressed");
-			Button(dialog, "buttonNo", "No", "OnNoButtonPressed");
-			Button(dialog, "buttonOK", "OK", "OnOKButtonPressed");
-			GameObject noHeader = Get<GameObject>(dialog, "window_no_header");
-			Button(dialog, "buttonYes_no_header", "Yes", "OnYesButtonPressed", 0, noHeader);
-			Button(dialog, "buttonNo_no_header", "No", "OnNoButtonPressed", 0, noHeader);
-			Button(dialog, "buttonOK_no_header", "OK", "OnOKButtonPressed", 0, noHeader);
-			GameObject multicol = Get<GameObject>(dialog, "m_Window_multicol");
-			multicol.SetActive(false);
-			Button(dialog, "m_ButtonYes_multicol", "Yes", "OnYesButtonPressed", 0, multicol);
-			Button(dialog, "m_ButtonNo_multicol", "No", "OnNoButtonPressed", 0, multicol);
-			Button(dialog, "m_ButtonOK_multicol", "OK", "OnOKButtonPressed", 0, multicol);
-			Button(dialog, "m_closeButton", "Close", "OnCloseButtonPressed").gameObject.SetActive(false);
-			Button(dialog, "m_closeButton_multicol", "Close", "OnCloseButtonPressed", 0, multicol).gameObject.SetActive(false);
-			Button(dialog, "m_closeButton_no_header", "Close", "OnCloseButtonPressed", 0, noHeader).gameObject.SetActive(false);
-			Button(dialog, "m_escapeButton", "Escape", "OnEscapeButtonPressed").gameObject.SetActive(false);
-		});
+		// The system dialog, and the same dialog under the name that some screens load before they set its info.
+		Host.AddPrefab("Prefabs/System/Dialog", AddDialog);
+		Host.AddPrefab("Prefabs/System/Dialog/DialogBasic", AddDialog);
 
 		Host.AddPrefab("Prefabs/Title/TitleMain", prefab =>
 		{
@@ -54,5 +37,26 @@ public static partial class PrefabContent
 			BottomMenuManager menu = prefab.AddComponent<BottomMenuManager>();
 			menu.Button = new[] { "Quest", "Tournament", "Card", "Gacha", "Raid", "Shop" }.Select(name => Button(prefab, name, prefab, "OnMenuPressed").gameObject).ToArray();
 		});
+	}
+
+	static void AddDialog(GameObject prefab)
+	{
+		Dialog dialog = prefab.AddComponent<Dialog>();
+		Button(dialog, "buttonYes", "Yes", "OnYesButtonPressed");
+		Button(dialog, "buttonNo", "No", "OnNoButtonPressed");
+		Button(dialog, "buttonOK", "OK", "OnOKButtonPressed");
+		GameObject noHeader = Get<GameObject>(dialog, "window_no_header");
+		Button(dialog, "buttonYes_no_header", "Yes", "OnYesButtonPressed", 0, noHeader);
+		Button(dialog, "buttonNo_no_header", "No", "OnNoButtonPressed", 0, noHeader);
+		Button(dialog, "buttonOK_no_header", "OK", "OnOKButtonPressed", 0, noHeader);
+		GameObject multicol = Get<GameObject>(dialog, "m_Window_multicol");
+		multicol.SetActive(false);
+		Button(dialog, "m_ButtonYes_multicol", "Yes", "OnYesButtonPressed", 0, multicol);
+		Button(dialog, "m_ButtonNo_multicol", "No", "OnNoButtonPressed", 0, multicol);
+		Button(dialog, "m_ButtonOK_multicol", "OK", "OnOKButtonPressed", 0, multicol);
+		Button(dialog, "m_closeButton", "Close", "OnCloseButtonPressed").gameObject.SetActive(false);
+		Button(dialog, "m_closeButton_multicol", "Close", "OnCloseButtonPressed", 0, multicol).gameObject.SetActive(false);
+		Button(dialog, "m_closeButton_no_header", "Close", "OnCloseButtonPressed", 0, noHeader).gameObject.SetActive(false);
+		Button(dialog, "m_escapeButton", "Escape", "OnEscapeButtonPressed").gameObject.SetActive(false);
 	}
 }
