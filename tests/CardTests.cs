@@ -137,6 +137,32 @@ public class CardTests
 		}
 	}
 
+	// The collector's ex-awake equipment: its tab asks to sort materials automatically (yes saves it), then shows the
+	// material box's ex-awakes; the Flame Crystal dropped on Fire Mage (one slot) is equipped on screen, and the submit
+	// saves it: the deck, the card, the material box's crystal and the skill after it; the server's card and money kept.
+	[Fact]
+	public void ExAwakeEquippedOnADeckCardIsSaved()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("ExAwakeEquip"));
+			Assert.True(game.Tap("DialogBasic(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.getMaterialBoxStatus() == (int)PlayersStatus.MaterialBoxSetting.AutoAwakeOn, 20f));
+			Assert.True(game.RunUntil(() => CurrentDeck() is EditDeckExAwakeEquipContainer && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0) != null && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).isExAwakeCard, 20f));
+			Assert.True(game.Drag("Card1", "Member1#1"));
+			EditDeckExAwakeEquipCell cell = (EditDeckExAwakeEquipCell)CurrentDeck().m_cells[0];
+			Assert.Equal(new[] { 501 }, cell.GetNowExAwakeSkills().Select(s => s.id).ToArray());
+			Assert.True(CurrentDeck().IsEdit());
+
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.Money == 4900, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/equip-multi" && r.Data == "{\"deck\":1,\"eqInfoList\":[{\"baseusercardid\":1,\"num\":0,\"mtrialBoxData\":\"11|1|2\",\"result\":\"501\"}]}");
+			Assert.Equal(new[] { 501 }, cell.CurrentInfo.exceedAwakeSkills.Select(s => s.id).ToArray());
+			Assert.False(CurrentDeck().IsEdit());
+		}
+	}
+
 	// The card list, as the deck screen shows it: newest first, then sorted by attack, strongest first.
 	[Fact]
 	public void CardListSortsByAttack()

@@ -397,10 +397,13 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Card/Common/CardIconAppend", prefab => IconAppend(prefab.AddComponent<CardIconAppend>()));
 		Host.AddPrefab("Prefabs/Card/Common/CardIconAppendLarge", prefab => IconAppend(prefab.AddComponent<CardIconAppendLarge>()));
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardIconSetWithParamLabel", prefab => prefab.AddComponent<EditCardIconSetSmallWithParam>());
+		// the ball that a card icon shows for each ex-awake equipped (the icon's field holds it), its sprite from an atlas
+		Host.AddPrefab("Prefabs/Card/CardExAwakeEquipBall", prefab => Get<exSprite>(prefab.AddComponent<CardExAwakeEquipBall>(), "m_baseSprite").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1));
 		Host.AddPrefab("Prefabs/Card/Common/CardIconWithParamLabel", prefab => IconAppend(prefab.AddComponent<CardIconAppendWithParam>()));
 	}
 
-	// What a card icon's marks hold: the blinks of the rarity, the new mark and the endless evolution, the badge.
+	// What a card icon's marks hold: the blinks of the rarity, the new mark and the endless evolution, the badge, the
+	// ex-awake's stamp (its atlas's two stamps, the ex-awake's shown), the ball of an ex-awake equipped.
 	static void IconAppend(CardIconAppend append)
 	{
 		Get<exSprite>(append, "m_Rarity").gameObject.AddComponent<_ImageTrans05>();
@@ -408,6 +411,10 @@ public static partial class PrefabContent
 		Get<GameObject>(append, "m_infiniteEvoLabel").AddComponent<_ImageTrans07>();
 		Get<GameObject>(append, "m_infiniteEvoIcon").AddComponent<_ImageTrans07>();
 		Set(append, "m_badge", Child(append.gameObject, "m_badge").AddComponent<Badge>());
+		exAtlas stamps = ScriptableObject.CreateInstance<exAtlas>();
+		stamps.elements = new[] { new exAtlas.Element { name = "ExAwakeIcon" }, new exAtlas.Element { name = "ExAwakeSupporterIcon" } };
+		Get<GameObject>(append, "m_ExAwakeStamp").AddComponent<exSprite>().SetSprite(stamps, 0);
+		Set(append, "m_exAwakeEquipBallPrefab", Resources.Load<CardExAwakeEquipBall>("Prefabs/Card/CardExAwakeEquipBall"));
 	}
 
 	// A label that a script's field holds: its script on a child named as the field, the text it shows in the child that
@@ -487,19 +494,29 @@ public static partial class PrefabContent
 		// the deck container, and its small form shown above the clear decks (the same script)
 		foreach (string path in new[] { "Prefabs/EditCard/Deck/EditDeckContainer", "Prefabs/EditCard/Deck/EditDeckSmallContainer" })
 		{
-			Host.AddPrefab(path, prefab => DeckContainer(prefab));
+			Host.AddPrefab(path, prefab => DeckContainer<EditDeckContainer, EditDeckCell>(prefab));
 		}
+		// the ex-awake equipment's tab: the deck container whose cells take the material box's ex-awakes, with the money
+		// that equipping them costs, and a card's icon with the row of its ex-awakes
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/EditDeckExAwakeEquipContainer", prefab =>
+		{
+			EditDeckExAwakeEquipContainer container = DeckContainer<EditDeckExAwakeEquipContainer, EditDeckExAwakeEquipCell>(prefab);
+			Label<EffectableLabel, exSpriteFont>(container, "m_labelRequireMoney");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/EditCardIconSetWithParamAndAwakeLabel", prefab => prefab.AddComponent<EditCardIconSetSmallWithParamAndAwake>());
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/CardIconWithParamAndAwakeLabel", prefab => IconAppend(prefab.AddComponent<CardIconAppendWithParamAndAwake>()));
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/EditDeckExAwakeEquipIconController", prefab => Set(prefab.AddComponent<EditDeckExAwakeEquipIconController>(), "m_awakeIconWidth", 30f));
 	}
 
 	// A deck container: five cells, the deck's name and cost, the recommended deck's button.
-	static void DeckContainer(GameObject prefab)
+	static TContainer DeckContainer<TContainer, TCell>(GameObject prefab) where TContainer : EditDeckContainer where TCell : EditDeckCellBase
 	{
-		EditDeckContainer container = prefab.AddComponent<EditDeckContainer>();
+		TContainer container = prefab.AddComponent<TContainer>();
 		container.m_cells = new System.Collections.Generic.List<EditDeckCellBase>();
 		float[] x = { -178f, -70f, 15f, 99f, 183f };
 		for (int i = 0; i < x.Length; i++)
 		{
-			EditDeckCell cell = CardCell<EditDeckCell>(prefab, "Member" + (i + 1));
+			TCell cell = CardCell<TCell>(prefab, "Member" + (i + 1));
 			cell.transform.localPosition = new Vector3(x[i], 0f, 0f);
 			container.m_cells.Add(cell);
 		}
@@ -508,6 +525,7 @@ public static partial class PrefabContent
 		Label<EffectableLabel, exSpriteFont>(container, "m_costLabel");
 		Label<EffectableLabel, exSpriteFont>(container, "m_addCostLabel");
 		Button(container, "m_recommendButton", "Recommend", "OnPressedRecommend");
+		return container;
 	}
 
 	// The card screen: its manager and the window of its categories, one button a category (the manager opens the
