@@ -145,22 +145,49 @@ public class CardTests
 	{
 		using (GameHost game = StartAtWorld(account: "collector"))
 		{
-			OpenDeck(game);
-			Assert.True(game.Tap("ExAwakeEquip"));
-			Assert.True(game.Tap("DialogBasic(Clone)/Yes"));
-			Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.getMaterialBoxStatus() == (int)PlayersStatus.MaterialBoxSetting.AutoAwakeOn, 20f));
-			Assert.True(game.RunUntil(() => CurrentDeck() is EditDeckExAwakeEquipContainer && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0) != null && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).isExAwakeCard, 20f));
-			Assert.True(game.Drag("Card1", "Member1#1"));
-			EditDeckExAwakeEquipCell cell = (EditDeckExAwakeEquipCell)CurrentDeck().m_cells[0];
-			Assert.Equal(new[] { 501 }, cell.GetNowExAwakeSkills().Select(s => s.id).ToArray());
-			Assert.True(CurrentDeck().IsEdit());
-
-			Assert.True(game.Tap("Submit"));
-			Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.Money == 4900, 20f));
-			Assert.Contains(game.Server.Requests, r => r.Path == "/card/equip-multi" && r.Data == "{\"deck\":1,\"eqInfoList\":[{\"baseusercardid\":1,\"num\":0,\"mtrialBoxData\":\"11|1|2\",\"result\":\"501\"}]}");
+			EditDeckExAwakeEquipCell cell = EquipFlameCrystal(game);
 			Assert.Equal(new[] { 501 }, cell.CurrentInfo.exceedAwakeSkills.Select(s => s.id).ToArray());
 			Assert.False(CurrentDeck().IsEdit());
 		}
+	}
+
+	// The ex-awake taken off again: Fire Mage's cell tapped shows its ex-awake, checked and taken off it leaves the cell,
+	// and the submit saves that: the card's one ex-awake before, skill 501 detached from its first slot.
+	[Fact]
+	public void ExAwakeTakenOffADeckCardIsSaved()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			EditDeckExAwakeEquipCell cell = EquipFlameCrystal(game);
+			Assert.True(game.Tap("Member1#1"));
+			Assert.True(game.Tap("ExAwake"));
+			Assert.True(game.Tap("UnEquip"));
+			Assert.Empty(cell.GetNowExAwakeSkills().Where(s => s != null));
+			Assert.True(CurrentDeck().IsEdit());
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/card/equip-multi") == 2, 20f));
+			Assert.Equal("{\"deck\":1,\"eqInfoList\":[{\"baseusercardid\":1,\"num\":1,\"detach\":[{\"awakeskillid\":501,\"index\":0}],\"result\":\"\"}]}", game.Server.Requests.Last(r => r.Path == "/card/equip-multi").Data);
+		}
+	}
+
+	// The deck's ex-awake tab opened (sorting materials automatically switched on), the Flame Crystal dropped on Fire
+	// Mage and saved: the request and the money that the server answers; Fire Mage's cell.
+	static EditDeckExAwakeEquipCell EquipFlameCrystal(GameHost game)
+	{
+		OpenDeck(game);
+		Assert.True(game.Tap("ExAwakeEquip"));
+		Assert.True(game.Tap("DialogBasic(Clone)/Yes"));
+		Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.getMaterialBoxStatus() == (int)PlayersStatus.MaterialBoxSetting.AutoAwakeOn, 20f));
+		Assert.True(game.RunUntil(() => CurrentDeck() is EditDeckExAwakeEquipContainer && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0) != null && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).isExAwakeCard, 20f));
+		Assert.True(game.Drag("Card1", "Member1#1"));
+		EditDeckExAwakeEquipCell cell = (EditDeckExAwakeEquipCell)CurrentDeck().m_cells[0];
+		Assert.Equal(new[] { 501 }, cell.GetNowExAwakeSkills().Select(s => s.id).ToArray());
+		Assert.True(CurrentDeck().IsEdit());
+
+		Assert.True(game.Tap("Submit"));
+		Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.Money == 4900 && !CurrentDeck().IsEdit(), 20f));
+		Assert.Contains(game.Server.Requests, r => r.Path == "/card/equip-multi" && r.Data == "{\"deck\":1,\"eqInfoList\":[{\"baseusercardid\":1,\"num\":0,\"mtrialBoxData\":\"11|1|2\",\"result\":\"501\"}]}");
+		return cell;
 	}
 
 	// The card list, as the deck screen shows it: newest first, then sorted by attack, strongest first.

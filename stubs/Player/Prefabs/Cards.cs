@@ -505,6 +505,15 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/EditCardIconSetWithParamAndAwakeLabel", prefab => prefab.AddComponent<EditCardIconSetSmallWithParamAndAwake>());
 		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/CardIconWithParamAndAwakeLabel", prefab => IconAppend(prefab.AddComponent<CardIconAppendWithParamAndAwake>()));
+		// a deck card's tapped cell: the window of its ex-awakes, each checked to take it off, and the button that does
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/ExAwakeUnEquipDialog", prefab =>
+		{
+			CardExAwakeUnEquipDialog dialog = prefab.AddComponent<CardExAwakeUnEquipDialog>();
+			Button(dialog, "m_closeButtonObj", "Close", "OnCloseButtonPressed");
+			Button(dialog, "m_unEquipButtonObj", "UnEquip", "OnUnEquipButtonPressed");
+			Set(dialog, "m_exAwakePrefab", Resources.Load<ExAwakeUnEquipItem>("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/ExAwakeUnEquipItem"));
+		});
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/ExAwakeUnEquipItem", prefab => Button(prefab.AddComponent<ExAwakeUnEquipItem>(), "m_ButtonExAwake", "ExAwake", "OnButtonReleased"));
 		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/EditDeckExAwakeEquipIconController", prefab => Set(prefab.AddComponent<EditDeckExAwakeEquipIconController>(), "m_awakeIconWidth", 30f));
 	}
 
