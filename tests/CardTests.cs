@@ -387,7 +387,7 @@ public class CardTests
 			Assert.True(game.Drag("Card3", "EvolBase"));
 			Assert.True(game.RunUntil(() => Shown<EvolCardWindow>()[0].BaseCell.CurrentInfo != null, 20f));
 			Assert.True(game.Tap("Submit"));
-			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.Tap("DialogBasic(Clone)/Yes"));
 			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).cardID == 7, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card/evolution" && r.Data == "{\"baseusercardid\":\"2\",\"usercardid\":\"4\"}");
 			Assert.Equal(new long[] { 2, 5, 1 }, ListedCards(3));
