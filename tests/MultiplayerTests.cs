@@ -161,6 +161,37 @@ public class MultiplayerTests
 		});
 	}
 
+	// A raid battle whose connection drops: the leader's first save of the battle state fails at the server, the game
+	// tells the player and, on OK, boots the raid battle again (REBOOT_RAID_BATTLE), which asks the server to take
+	// the room up again and goes on to connect the room's socket anew.
+	[Fact]
+	public void RaidBattleDroppedAsksTheServerToTakeItUpAgain()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f));
+			RaidWebSocket member = RaidMember(relay, 2002, 200);
+			member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f));
+			Assert.True(game.Tap("BattleStart", 40f));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE
+				&& EL_Singleton<DialogManager>.I.GetDialog() != null, 60f), "the dropped connection was not told");
+			game.Server.SetAnswer("/coopraidv2battle/savememberstate", "{\"result\":1}");
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+			RaidAreaManager area = null;
+			Assert.True(game.RunUntil(() => (area = UnityEngine.Object.FindObjectOfType<RaidAreaManager>()) != null
+				&& area.GetCurrentStateType() == typeof(RaidAreaReconnectSocket), 20f), "the room was not taken up again");
+			Assert.Equal(GameManager.SceneState.REBOOT_RAID_BATTLE, EL_Singleton<GameManager>.I.GetCurrentScene());
+			Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/reconnect");
+			member.Close();
+		}, server => server.SetAnswer("/coopraidv2battle/savememberstate", "{\"result\":-1}"));
+	}
+
 	// A raid room joined from the list of open rooms: the game enters the leader's room at the server, registers at the
 	// relay with the member id that the answer gives, its ready reaches the leader when the leader closes the room, and
 	// it goes on to the battle in the leader's order.
