@@ -44,6 +44,27 @@ public class MultiplayerTests
 		return member;
 	}
 
+	// A raid room made from the portal with a second member, who says it is ready when the room is.
+	static RaidWebSocket MakeRaidRoomWithMember(GameHost game, RaidRelay.Relay relay)
+	{
+		Assert.True(game.Tap("Raid"));
+		Assert.True(game.Tap("Icon(Clone)#1"));
+		Assert.True(game.Tap("Level"));
+		Assert.True(game.Tap("Yes"));
+		Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f));
+		RaidWebSocket member = RaidMember(relay, 2002, 200);
+		member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
+		return member;
+	}
+
+	// The leader's start of the battle once the member's login has arrived.
+	static void StartRaidBattle(GameHost game)
+	{
+		Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f));
+		Assert.True(game.Tap("BattleStart", 40f));
+		Assert.True(game.Tap("Yes"));
+	}
+
 	// A raid room made from the portal: the boss, its level and the deck chosen, the room is made at the server and the
 	// game registers at the relay that the answer names; a second member comes in, the leader starts the battle once
 	// the member's ready packet has arrived through the relay, and the battle asks for the room's step data.
@@ -114,13 +135,7 @@ public class MultiplayerTests
 	{
 		Play((game, relay) =>
 		{
-			Assert.True(game.Tap("Raid"));
-			Assert.True(game.Tap("Icon(Clone)#1"));
-			Assert.True(game.Tap("Level"));
-			Assert.True(game.Tap("Yes"));
-			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f));
-			RaidWebSocket member = RaidMember(relay, 2002, 200);
-			member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
+			RaidWebSocket member = MakeRaidRoomWithMember(game, relay);
 			member.OnRecvPacket = (type, common, json) =>
 			{
 				if (type == PACKET_TYPE_DETAIL.QUIZ_STATE_CHANGE) member.SendQuizState((QuizManager.State)json.GetInt("qst", 0));
@@ -129,9 +144,7 @@ public class MultiplayerTests
 				if (type == PACKET_TYPE_DETAIL.RAID_ENEMY_DIE_SYNC) member.SendEnemyDieSync();
 				if (type == PACKET_TYPE_DETAIL.BATTLE_FINISH) member.SendBattleFinish();
 			};
-			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f));
-			Assert.True(game.Tap("BattleStart", 40f));
-			Assert.True(game.Tap("Yes"));
+			StartRaidBattle(game);
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 40f), "the battle did not start");
 			// the member's game tells the leader that it is ready until the first genre choice comes
 			float next = 0f;
@@ -169,16 +182,8 @@ public class MultiplayerTests
 	{
 		Play((game, relay) =>
 		{
-			Assert.True(game.Tap("Raid"));
-			Assert.True(game.Tap("Icon(Clone)#1"));
-			Assert.True(game.Tap("Level"));
-			Assert.True(game.Tap("Yes"));
-			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f));
-			RaidWebSocket member = RaidMember(relay, 2002, 200);
-			member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
-			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f));
-			Assert.True(game.Tap("BattleStart", 40f));
-			Assert.True(game.Tap("Yes"));
+			RaidWebSocket member = MakeRaidRoomWithMember(game, relay);
+			StartRaidBattle(game);
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE
 				&& EL_Singleton<DialogManager>.I.GetDialog() != null, 60f), "the dropped connection was not told");
 			game.Server.SetAnswer("/coopraidv2battle/savememberstate", "{\"result\":1}");
