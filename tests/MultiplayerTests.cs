@@ -44,6 +44,27 @@ public class MultiplayerTests
 		return member;
 	}
 
+	// A raid room made from the portal with a second member, who says it is ready when the room is.
+	static RaidWebSocket MakeRaidRoomWithMember(GameHost game, RaidRelay.Relay relay)
+	{
+		Assert.True(game.Tap("Raid"));
+		Assert.True(game.Tap("Icon(Clone)#1"));
+		Assert.True(game.Tap("Level"));
+		Assert.True(game.Tap("Yes"));
+		Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f));
+		RaidWebSocket member = RaidMember(relay, 2002, 200);
+		member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
+		return member;
+	}
+
+	// The leader's start of the battle once the member's login has arrived.
+	static void StartRaidBattle(GameHost game)
+	{
+		Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f));
+		Assert.True(game.Tap("BattleStart", 40f));
+		Assert.True(game.Tap("Yes"));
+	}
+
 	// A raid room made from the portal: the boss, its level and the deck chosen, the room is made at the server and the
 	// game registers at the relay that the answer names; a second member comes in, the leader starts the battle once
 	// the member's ready packet has arrived through the relay, and the battle asks for the room's step data.
@@ -114,13 +135,7 @@ public class MultiplayerTests
 	{
 		Play((game, relay) =>
 		{
-			Assert.True(game.Tap("Raid"));
-			Assert.True(game.Tap("Icon(Clone)#1"));
-			Assert.True(game.Tap("Level"));
-			Assert.True(game.Tap("Yes"));
-			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f));
-			RaidWebSocket member = RaidMember(relay, 2002, 200);
-			member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
+			RaidWebSocket member = MakeRaidRoomWithMember(game, relay);
 			member.OnRecvPacket = (type, common, json) =>
 			{
 				if (type == PACKET_TYPE_DETAIL.QUIZ_STATE_CHANGE) member.SendQuizState((QuizManager.State)json.GetInt("qst", 0));
@@ -129,9 +144,7 @@ public class MultiplayerTests
 				if (type == PACKET_TYPE_DETAIL.RAID_ENEMY_DIE_SYNC) member.SendEnemyDieSync();
 				if (type == PACKET_TYPE_DETAIL.BATTLE_FINISH) member.SendBattleFinish();
 			};
-			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f));
-			Assert.True(game.Tap("BattleStart", 40f));
-			Assert.True(game.Tap("Yes"));
+			StartRaidBattle(game);
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 40f), "the battle did not start");
 			// the member's game tells the leader that it is ready until the first genre choice comes
 			float next = 0f;
@@ -159,6 +172,29 @@ public class MultiplayerTests
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RAID_BATTLE, 30f), "the raid area did not come back");
 			member.Close();
 		});
+	}
+
+	// A raid battle whose connection drops: the leader's first save of the battle state fails at the server, the game
+	// tells the player and, on OK, boots the raid battle again (REBOOT_RAID_BATTLE), which asks the server to take
+	// the room up again and goes on to connect the room's socket anew.
+	[Fact]
+	public void RaidBattleDroppedAsksTheServerToTakeItUpAgain()
+	{
+		Play((game, relay) =>
+		{
+			RaidWebSocket member = MakeRaidRoomWithMember(game, relay);
+			StartRaidBattle(game);
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE
+				&& EL_Singleton<DialogManager>.I.GetDialog() != null, 60f), "the dropped connection was not told");
+			game.Server.SetAnswer("/coopraidv2battle/savememberstate", "{\"result\":1}");
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+			RaidAreaManager area = null;
+			Assert.True(game.RunUntil(() => (area = UnityEngine.Object.FindObjectOfType<RaidAreaManager>()) != null
+				&& area.GetCurrentStateType() == typeof(RaidAreaReconnectSocket), 20f), "the room was not taken up again");
+			Assert.Equal(GameManager.SceneState.REBOOT_RAID_BATTLE, EL_Singleton<GameManager>.I.GetCurrentScene());
+			Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/reconnect");
+			member.Close();
+		}, server => server.SetAnswer("/coopraidv2battle/savememberstate", "{\"result\":-1}"));
 	}
 
 	// A raid room joined from the list of open rooms: the game enters the leader's room at the server, registers at the
