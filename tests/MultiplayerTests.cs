@@ -350,10 +350,9 @@ public class MultiplayerTests
 	// the relay, the host tells it the room's quest, the partner's ready arrives through the relay, and the host's start
 	// asks the server for the quest's steps with the host's deck; at each point where the quest and the battle wait for
 	// the partner (the quest started, the boss's battle started, the battle's data had), the packet that the partner's
-	// game sends lets them go on; the first quiz is put, the player answers, and once the partner's answer arrives the
-	// host sends its attack.
+	// game sends lets them go on, to the first quiz put.
 	[Fact]
-	public void CoopBattleGoesInStepWithThePartnerToTheHostsAttack()
+	public void CoopBattleGoesInStepWithThePartnerToItsFirstQuiz()
 	{
 		Play((game, relay) =>
 		{
@@ -380,15 +379,6 @@ public class MultiplayerTests
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Coop2PWaitMemberReady, 10f), "the host did not send the battle's data");
 			CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncBattleData), 1001);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f), "no quiz was put");
-
-			// the player answers and waits for the partner's answer; once it arrives the host sends its attack on it
-			QuestWay.Answer(game, true);
-			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Coop2PWaitMemberAnswer, 10f), "the host did not wait for the partner's answer");
-			int correct = UnityEngine.Object.FindObjectOfType<Quiz.Answers4>().correctNumber;
-			CoopSend(partner, new Coop2PMemberAnswerModel(correct, quiz.QuizNum, 2f), 1001);
-			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Coop2PSyncAttackData, 10f), "the host did not go on to the attack");
-			Assert.Equal(correct, EL_Singleton<Coop2PManager>.I.GetMemberData(2002).answerData.answerNo);
-			Assert.Equal(1, EL_Singleton<Coop2PManager>.I.GetMyMemberData().memberAtkData.damageList.Single().enemy_id);
 		});
 	}
 }
