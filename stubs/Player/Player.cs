@@ -172,17 +172,30 @@ public static class Player
 	/// </summary>
 	public static EX2D_Button FindButton(string name)
 	{
-		int nth = 0, hash = name.LastIndexOf('#');
-		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
+		int nth = Nth(ref name);
 		EX2D_Button found = null;
 		foreach (EX2D_Button button in UnityEngine.Object.FindObjectsOfType<EX2D_Button>())
 		{
-			if (!button.enabled || !button.ButtonEnable) continue;
-			string path = PathOf(button.transform);
-			if (button.name == name || path == name || path.EndsWith("/" + name)) found = button;
-			if (found != null && --nth == 0) return found;
+			if (!button.enabled || !button.ButtonEnable || !Named(button.transform, name)) continue;
+			found = button;
+			if (--nth == 0) return found;
 		}
 		return nth > 0 ? null : found;
+	}
+
+	// NAME#N: N (the Nth in the order made), NAME left; else 0
+	static int Nth(ref string name)
+	{
+		int nth = 0, hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
+		return nth;
+	}
+
+	// the object of that name, or whose path is or ends in it
+	static bool Named(Transform t, string name)
+	{
+		string path = PathOf(t);
+		return t.name == name || path == name || path.EndsWith("/" + name);
 	}
 
 	static string PathOf(Transform t)
@@ -279,11 +292,10 @@ public static class Player
 	{
 		EX2D_Button button = FindButton(name);
 		if (button != null) return button.transform;
-		int nth = 1, hash = name.LastIndexOf('#');
-		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
+		int nth = Math.Max(Nth(ref name), 1);
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 		{
-			if ((t.name == name || PathOf(t).EndsWith("/" + name)) && --nth == 0) return t;
+			if (Named(t, name) && --nth == 0) return t;
 		}
 		return null;
 	}
