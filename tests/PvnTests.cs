@@ -33,6 +33,41 @@ public class PvnTests
 		}
 	}
 
+	// The PvN's battle won: the result after it ranks the player, who answered in fewer turns, over the players matched
+	// (their turns of the battle counted from the server's answers); its "next" sends the PvN's log (/battlelog/pvn) to
+	// the quest's result screen, whose OK opens the PvN's final result, whose OK goes back to the guild.
+	[Fact]
+	public void PvnBattleEndsInItsResultAndBackInTheGuild()
+	{
+		using (GameHost game = new GameHost())
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			foreach (string tap in new[] { "Tournament", "GuildMenu(Clone)/obj_button/Tournament", "Battle", "Yes", "Next" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			QuizManager quiz = QuestWay.GenreSelect(game);
+			QuestWay.PickAPanel(game, quiz);
+			int answers = QuestResultTests.AnswerUntilBothDie(game, quiz);
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<GuildPvNList>() != null, 30f), "the PvN's result was not shown");
+			FieldInfo name = typeof(GuildPvNList).GetField("text_name", BindingFlags.NonPublic | BindingFlags.Instance);
+			FieldInfo turn = typeof(GuildPvNList).GetField("text_turn", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.Equal(new[] { "Player " + answers, "Rival A 3", "Rival B 3" }, Object.FindObjectsOfType<GuildPvNList>()
+				.Select(line => ((SysFontText)name.GetValue(line)).Text + " " + ((SysFontText)turn.GetValue(line)).Text));
+
+			// the player's first place comes in its own effect, which "next" waits for
+			PvnResult result = Object.FindObjectOfType<PvnResult>();
+			FieldInfo rankIn = typeof(PvnResult).GetField("m_isCompletedRankInEffect", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True(game.RunUntil(() => (bool)rankIn.GetValue(result), 10f), "the first place's effect did not end");
+			Assert.True(game.Tap("PvnResult(Clone)/Next"));
+			Assert.True(game.RunUntil(() => EL_Singleton<ResultManager>.IsValid() && EL_Singleton<ResultManager>.I.state == ResultManager.STATE_IDLE, 30f), "the quest's result was not shown");
+			Assert.True(new JSONObject(game.Server.Requests.Single(r => r.Path == "/battlelog/pvn").Data).GetField("questfinished").b);
+			Assert.True(game.Tap("button_root/OK"));
+			Assert.True(game.Tap("PvnResultFinal(Clone)/OK"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.GUILD_MAIN, 30f), "the guild was not shown again");
+		}
+	}
+
 	// A PvN that the server refuses for want of stamina asks whether to use a crystal; the player's "no" leaves the PvN's
 	// entry as it was, its start pressable again, and no battle begun.
 	[Fact]

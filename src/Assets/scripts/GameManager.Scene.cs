@@ -292,6 +292,11 @@ public partial class GameManager : EL_Singleton<GameManager>
 				onResultConnectionCompleteDelegate = ( int _result ) => { CurrentState = State.CHANGE_SCENE; };
 				m_resultRequest = () => NetworkRequestManager.GetInstance().requestBattleLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
 					playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, currentHelperUserId, questManager.treasureArrayList, DelegateQuestResult );
+				if( IsTournament() ) {
+					// PvN: the PvN's log, answered with the player's place and the players matched
+					m_resultRequest = () => NetworkRequestManager.GetInstance().requestPvnLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
+						playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, questManager.treasureArrayList, DelegatePvnQuestResult, null );
+				}
 				if( IsDefender() ) {
 					// 共闘は自分の与えたダメージと早押しのポイントを添えて送る
 					RaidLogSendAction.PostData raidLog = new RaidLogSendAction.PostData { questFinished = questManager.m_questResult == QuestManager.QuestResult.Win, quizLogDataList = playersStatus.quizLog,
@@ -504,12 +509,18 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.WORLD:				DestroyWorld();				break;
 		case SceneState.AREA:
 		case SceneState.EVENT_QUEST_AREA:	DestroyArea();				break;
-		case SceneState.QUEST:				DestroyQuest();				break;
+		case SceneState.QUEST:
+			// the PvN's result screen reads the quest's result when it closes: the PvN's quest goes with the result
+			if( nextScene != SceneState.RESULT || !IsTournament() ) DestroyQuest();
+			break;
 		case SceneState.BATTLE:
 			DestroyBattle();
-			if( nextScene != SceneState.QUEST ) DestroyQuest();
+			if( nextScene != SceneState.QUEST && ( nextScene != SceneState.RESULT || !IsTournament() ) ) DestroyQuest();
 			break;
-		case SceneState.RESULT:				DestroyResult();			break;
+		case SceneState.RESULT:
+			DestroyResult();
+			if( quest != null ) DestroyQuest();
+			break;
 		case SceneState.CARD_MAIN:
 		case SceneState.CARD_DECK:			DestroyCardMain();			break;
 		case SceneState.SHOP_MAIN:			DestroyShopMain();			break;

@@ -20,5 +20,11 @@ public static partial class PrefabContent
 		// the PvN's battle: the players matched beside the quiz, each with its leader card and rank
 		Host.AddPrefab("Prefabs/Battle/PvnBattleManager", prefab => prefab.AddComponent<PvnBattleManager>());
 		Host.AddPrefab("Prefabs/Battle/PvnPlayer", prefab => Part<GuildEventRankCtrl>(prefab.AddComponent<PvnPlayer>(), "rankCtrl"));
+		// the result after each battle: the players' lines in their order, on to the next battle or the quest's result
+		Host.AddPrefab("Prefabs/Battle/PvnResult", prefab => Button(prefab, "Next", prefab.AddComponent<PvnResult>().gameObject, "OnPressedNext"));
+		Host.AddPrefab("Prefabs/Guild/GuildPvNList", prefab => prefab.AddComponent<GuildPvNList>());
+		Host.AddPrefab("Prefabs/Guild/GuildPvNListWithTeamName", prefab => prefab.AddComponent<GuildPvNList>());
+		// the PvN's final result after the quest's result: the player's place, rank and reward, OK back to the guild
+		Host.AddPrefab("Prefabs/Battle/PvnResultFinal", prefab => Button(prefab, "OK", prefab.AddComponent<PvnResultFinal>().gameObject, "OnPressedOK"));
 	}
 }

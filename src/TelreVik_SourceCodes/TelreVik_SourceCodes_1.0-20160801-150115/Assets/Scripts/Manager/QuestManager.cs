@@ -616,6 +616,13 @@ public partial class QuestManager : EL_Singleton<QuestManager> {
 				SetBattle();
 			}//end if
 			break;
+		case 2:		// the battle is over: the rivals' answers of this battle counted, then the interim or final result
+			if (PvnBattleManager.IsValid()) {
+				PvnBattleManager.GetInstance().AddRivalsScore();
+			}//end if
+			currentStep++;
+			SetupPvnResult();
+			break;
 		case 3:
 			break;
 		case 10:	//バトル終了
