@@ -68,6 +68,30 @@ public class PvnTests
 		}
 	}
 
+	// The guild battle event's rank history from the guild menu: a line for each past event that the server lists, with
+	// its points and dates (one page of two), back to the guild menu.
+	[Fact]
+	public void PvnRankHistoryListsThePastEventsAndGoesBack()
+	{
+		using (GameHost game = new GameHost())
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("History"));
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<GuildEventRankHistoryObj>().Count(line => line.gameObject.activeSelf) == 2, 20f), "the history was not listed");
+
+			Assert.Contains(game.Server.Requests, r => r.Path == "/pvneventranking/gethistory");
+			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			GuildEventRankHistoryObj[] lines = Object.FindObjectsOfType<GuildEventRankHistoryObj>().Where(line => line.gameObject.activeSelf).ToArray();
+			Assert.Equal(new[] { "120 2026/11/01 - 2026/11/07", "45 2026/10/01 - 2026/10/07" }, lines.Select(line =>
+				((exSpriteFont)typeof(GuildEventRankHistoryObj).GetField("m_score", flags).GetValue(line)).text + " " + ((SysFontText)typeof(GuildEventRankHistoryObj).GetField("m_period", flags).GetValue(line)).Text));
+			Assert.Equal("1/1", ((SysFontText)typeof(GuildEventRankHistory).GetField("m_pageText", flags).GetValue(Object.FindObjectOfType<GuildEventRankHistory>())).Text);
+
+			Assert.True(game.Tap("GuildEventHistory(Clone)/Back"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<GuildMenu>() != null, 20f), "the guild menu was not shown again");
+		}
+	}
+
 	// A PvN that the server refuses for want of stamina asks whether to use a crystal; the player's "no" leaves the PvN's
 	// entry as it was, its start pressable again, and no battle begun.
 	[Fact]

@@ -24,6 +24,22 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/PvnResult", prefab => Button(prefab, "Next", prefab.AddComponent<PvnResult>().gameObject, "OnPressedNext"));
 		Host.AddPrefab("Prefabs/Guild/GuildPvNList", prefab => prefab.AddComponent<GuildPvNList>());
 		Host.AddPrefab("Prefabs/Guild/GuildPvNListWithTeamName", prefab => prefab.AddComponent<GuildPvNList>());
+		// the guild battle event's rank history: a line for each past event (its banner, place and points), back to the guild
+		Host.AddPrefab("Prefabs/Guild/GuildEventHistory", prefab =>
+		{
+			GuildEventRankHistory history = prefab.AddComponent<GuildEventRankHistory>();
+			Button(history, "m_backButton", "Back", "OnPressedBack");
+			Button(history, "m_arrowRButton", "Next", "OnPressedArrowR");
+			Button(history, "m_arrowLButton", "Previous", "OnPressedArrowL");
+		});
+		// the same history from the guild battle event's ranking (whose content the events' part says), back to the ranking
+		Host.AddToPrefab("Prefabs/Guild/GuildEventRanking", prefab => Button(prefab, "History", prefab, "OnPressedHistory"));
+		Host.AddPrefab("Prefabs/Guild/GuildEventHistoryObj", prefab =>
+		{
+			GuildEventRankHistoryObj line = prefab.AddComponent<GuildEventRankHistoryObj>();
+			Get<GameObject>(line, "m_banner").AddComponent<MeshRenderer>();
+			Part<GuildEventRankCtrl>(line, "m_rank");
+		});
 		// the PvN's final result after the quest's result: the player's place, rank and reward, OK back to the guild
 		Host.AddPrefab("Prefabs/Battle/PvnResultFinal", prefab => Button(prefab, "OK", prefab.AddComponent<PvnResultFinal>().gameObject, "OnPressedOK"));
 	}
