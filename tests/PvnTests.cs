@@ -92,6 +92,25 @@ public class PvnTests
 		}
 	}
 
+	// The event portal's level of the high quiz (PvN with the high-quiz mode): its quest starts the high quiz's battle
+	// manager with the rivals that the quest's answer gave (pvnAttack), each with its answer times.
+	[Fact]
+	public void HighQuizFromThePortalStartsWithItsRivals()
+	{
+		using (GameHost game = new GameHost())
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			foreach (string tap in new[] { "EventPortal", "Start", "Level", "EventPortalDeckChoice(Clone)/Yes" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			Assert.True(game.RunUntil(() => EL_Singleton<EventPvnBattleManager>.IsValid(), 20f), "the high quiz has no battle manager");
+
+			Assert.Equal(GameManager.PVN_EX_MODE.HIGH_QUIZ, EL_Singleton<GameManager>.I.GetPvnExMode());
+			Assert.Equal(new[] { 3.5f, 5.0f }, Object.FindObjectsOfType<PvnPlayer>().Select(player => player.GetAnswerTime(0, 0)).OrderBy(time => time));
+		}
+	}
+
 	// A PvN that the server refuses for want of stamina asks whether to use a crystal; the player's "no" leaves the PvN's
 	// entry as it was, its start pressable again, and no battle begun.
 	[Fact]

@@ -19,6 +19,10 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Friend/FriendListWithTeamName", prefab => SpriteButton(prefab.AddComponent<FriendList>(), "obj_BG", "Member", "OnPressedBG"));
 		// the PvN's battle: the players matched beside the quiz, each with its leader card and rank
 		Host.AddPrefab("Prefabs/Battle/PvnBattleManager", prefab => prefab.AddComponent<PvnBattleManager>());
+		// the event portal's high quiz: its players beside the quiz, on a faded background (the event's assets go under
+		// instanceChachRoot once downloaded)
+		Host.AddPrefab("Prefabs/Battle/HighQuiz/EventPvnBattleManager", prefab => Get<GameObject>(prefab.AddComponent<EventPvnBattleManager>(), "bg").AddComponent<exSprite>());
+		Host.AddToPrefab("Prefabs/Quest/Quest", prefab => prefab.AddComponent<BattleBundleManager>());
 		Host.AddPrefab("Prefabs/Battle/PvnPlayer", prefab => Part<GuildEventRankCtrl>(prefab.AddComponent<PvnPlayer>(), "rankCtrl"));
 		// the result after each battle: the players' lines in their order, on to the next battle or the quest's result
 		Host.AddPrefab("Prefabs/Battle/PvnResult", prefab => Button(prefab, "Next", prefab.AddComponent<PvnResult>().gameObject, "OnPressedNext"));
