@@ -42,6 +42,31 @@ public class QuizTypeTests
 		}
 	}
 
+	// The blank-picture quiz (BlankPicture) is a treasure box's (TreasureBoxManager): its picture downloaded from the
+	// server (img/picturequiz), four pieces of it on the choices, shuffled; the player taps the piece cut from the blank,
+	// and the box's quiz is judged correct: its step's result kept right for the battle log.
+	[Fact]
+	public void ATreasureBlankPictureQuizWithItsBlanksPieceTappedIsCorrect()
+	{
+		string step = BattleRuleTests.Step.Replace(@"""QuestStep"": [", @"""QuestStep"": [
+  {""type"": 2, ""value"": 9, ""boxt"": 1, ""Quiz"": [{""id"": 50, ""type"": " + (int)Quiz.Type.BlankPicture + @", ""genre"": 1, ""timelimit"": 20, ""text"": ""T1"", ""blankPictureImgName"": ""bp_1""}]},");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+			foreach (string tap in QuestWay.Taps)
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			BlankPictureQuizButton piece = null;
+			Assert.True(game.RunUntil(() => (piece = Object.FindObjectsOfType<BlankPictureQuizButton>().SingleOrDefault(b => b.IsCorrect)) != null, 30f));
+			Assert.True(game.Tap(piece.name, 10f));
+			Assert.True(game.RunUntil(() => EL_Singleton<QuestManager>.I.treasureArrayList.Count > 0, 10f));
+			TreasureResultData result = (TreasureResultData)EL_Singleton<QuestManager>.I.treasureArrayList[0];
+			Assert.Equal(1, result.result);
+			Assert.True(game.Server.Requests.Any(r => r.Path == "/img/picturequiz/bp_1.png"));
+		}
+	}
+
 	// The fill-the-blank characters quiz (ChangeChara): the word ABCD loses two characters, which stand among eight to
 	// tap (the others WXYZ); the player taps the lost ones, blank by blank, and the quiz is judged correct.
 	[Fact]

@@ -156,6 +156,18 @@ public static partial class PrefabContent
 				Button(prefab, "Answer2", prefab, "OnAnswerPressed");
 			});
 		}
+		// a treasure box's blank-picture quiz: its four choices, each a piece of the picture on a button (the choice sends
+		// the button's press to itself)
+		Host.AddPrefab("Prefabs/Quest/Quiz_BlankPicture/BlankPictureQuiz", prefab =>
+		{
+			BlankPictureQuizManager quiz = prefab.AddComponent<BlankPictureQuizManager>();
+			Set(quiz, "m_buttons", Enumerable.Range(1, 4).Select(i =>
+			{
+				BlankPictureQuizButton choice = Child(prefab, "Choice" + i).AddComponent<BlankPictureQuizButton>();
+				Set(choice, "m_button", choice.gameObject.AddComponent<EX2D_Button>());
+				return choice;
+			}).ToList());
+		});
 		// the fill-the-blank characters quiz: its blanks' row and its eight characters to tap
 		Host.AddPrefab("Prefabs/Battle/Quiz/ChangeChara", prefab => Part<TargetArea>(prefab.AddComponent<Quiz.ChangeChara>(), "m_targetArea"));
 		Host.AddPrefab("Prefabs/Quest/ChangeCharaQuiz/TargetChara", prefab => prefab.AddComponent<TargetChara>());
