@@ -139,21 +139,29 @@ namespace UnityEngine
 		public int anisoLevel { get; set; } = 1;
 	}
 
-	// a blank texture: it keeps its size; every pixel is clear
+	// a blank texture: it keeps its size; every pixel is clear, but a PNG's that LoadImage decoded (BigGustave)
 	public sealed class Texture2D : Texture
 	{
+		BigGustave.Png m_Png;
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; this.format = format; }
 		public TextureFormat format { get; private set; }
-		public Color GetPixel(int x, int y) { return Color.clear; }
+		// Unity's rows count from the bottom, a PNG's from the top; a point outside is clamped
+		public Color GetPixel(int x, int y)
+		{
+			if (m_Png == null) return Color.clear;
+			BigGustave.Pixel p = m_Png.GetPixel(Mathf.Clamp(x, 0, width - 1), height - 1 - Mathf.Clamp(y, 0, height - 1));
+			return new Color(p.R / 255f, p.G / 255f, p.B / 255f, p.A / 255f);
+		}
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-		// nothing is decoded: the size is read from a PNG's or a JPEG's header; bytes that are neither give Unity's 8x8 error image
+		// a PNG is decoded, a JPEG's size is read from its header; bytes that are neither give Unity's 8x8 error image
 		public bool LoadImage(byte[] data)
 		{
 			int w, h;
 			bool image = ImageSize(data, out w, out h);
+			m_Png = image && data[0] == 0x89 ? BigGustave.Png.Open(data) : null;
 			width = image ? w : 8;
 			height = image ? h : 8;
 			return image;
