@@ -67,6 +67,31 @@ public class QuizTypeTests
 		}
 	}
 
+	// The spot-picture quiz (SpotPicture, NewSpotPicture): its pictures downloaded from the server (img/spotquiz), the
+	// question naming one of four answers, whose colour marks its quarter of the answer picture (red, blue below; green,
+	// magenta above); the player touches the picture in the named quarter, or in the next one, and it is judged at once.
+	[Theory]
+	[InlineData((int)Quiz.Type.SpotPicture, true, QuizManager.State.Correct)]
+	[InlineData((int)Quiz.Type.NewSpotPicture, false, QuizManager.State.Incorrect)]
+	public void ASpotPictureQuizIsJudgedByTheColourUnderTheTouch(int type, bool named, QuizManager.State judged)
+	{
+		string[] answers = { "Red", "Blue", "Green", "Magenta" };
+		string step = Step(type, @"""Red"", ""Blue"", ""Green"", ""Magenta""").Replace(@"""text"": ""Q", @"""spotPictureQuizImgName"": ""sp_1_q"", ""spotPictureAnswerImgName"": ""sp_1_a"", ""text"": ""Tap ## Q");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			int spot = (System.Array.FindIndex(answers, a => quiz.currentQuiz.text.StartsWith("Tap " + a + " ")) + (named ? 0 : 1)) % 4;
+			Camera camera = EL_Singleton<GameManager>.I.UICamera;
+			Vector3 leftBottom = camera.WorldToScreenPoint(Object.FindObjectsOfType<Transform>().Single(t => t.name == "m_locatorLeftBottom").position);
+			Vector3 rightTop = camera.WorldToScreenPoint(Object.FindObjectsOfType<Transform>().Single(t => t.name == "m_locatorRightTop").position);
+			UnityEngine.StandIn.Host.MousePosition = new Vector3(Mathf.Lerp(leftBottom.x, rightTop.x, spot % 2 == 0 ? 0.25f : 0.75f), Mathf.Lerp(leftBottom.y, rightTop.y, spot < 2 ? 0.25f : 0.75f), 0f);
+			Assert.True(game.Tap("Picture"));
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
+			Assert.Equal(judged, quiz.GetState());
+			Assert.True(game.Server.Requests.Any(r => r.Path == "/img/spotquiz/sp_1_a.png"));
+		}
+	}
+
 	// The fill-the-blank characters quiz (ChangeChara): the word ABCD loses two characters, which stand among eight to
 	// tap (the others WXYZ); the player taps the lost ones, blank by blank, and the quiz is judged correct.
 	[Fact]

@@ -168,6 +168,18 @@ public static partial class PrefabContent
 				return choice;
 			}).ToList());
 		});
+		// the spot-picture quiz: its picture's button, the touch judged by the answer picture's colour under it, the
+		// picture's corners (the touch's point is read between them)
+		foreach (string name in new[] { "SpotPicture", "NewSpotPicture" })
+		{
+			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
+			{
+				Quiz.SpotPicture spot = prefab.AddComponent<Quiz.SpotPicture>();
+				Button(spot, "m_answerButton", "Picture", "OnPressedSpotPicture");
+				Get<Transform>(spot, "m_locatorLeftBottom").localPosition = new Vector3(-200f, -150f, 0f);
+				Get<Transform>(spot, "m_locatorRightTop").localPosition = new Vector3(200f, 150f, 0f);
+			});
+		}
 		// the fill-the-blank characters quiz: its blanks' row and its eight characters to tap
 		Host.AddPrefab("Prefabs/Battle/Quiz/ChangeChara", prefab => Part<TargetArea>(prefab.AddComponent<Quiz.ChangeChara>(), "m_targetArea"));
 		Host.AddPrefab("Prefabs/Quest/ChangeCharaQuiz/TargetChara", prefab => prefab.AddComponent<TargetChara>());
