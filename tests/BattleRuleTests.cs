@@ -64,4 +64,17 @@ public class BattleRuleTests
 			Assert.True(quiz.GetQuizRestTime() > 0f);
 		}
 	}
+
+	// Four quizzes in the step, the panels' number: the battle asks the server for more (/battlelog/additionalquiz)
+	// before its genre select, and goes on to a quiz with what it is given.
+	[Fact]
+	public void AStepOfFewQuizzesFetchesMoreBeforeItsGenreSelect()
+	{
+		string step = Step.Replace(Quizzes, Quizzes.Substring(0, Quizzes.IndexOf(@",{""id"": 5,")));
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuestWay.PlayToQuiz(game);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/battlelog/additionalquiz");
+		}
+	}
 }

@@ -397,7 +397,7 @@ public partial class NetworkRequestManager {
         requestAdditionalQuizStatus = STATUS_CONNECTING;
         additionalQuizDelegate = _additionalQuizDelegate;
 
-        AdditionalYesNoQuizAction action = new AdditionalYesNoQuizAction();
+        AdditionalQuizAction action = new AdditionalQuizAction();
         action.preparePostData(questId, quizLogDataList);
 
         action.request2Server();
