@@ -93,4 +93,22 @@ public class QuizTypeTests
 			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
 		}
 	}
+	// The quiz types that stand on the four-answer quiz (no script of their own in the question's switch): the type's
+	// question holds four answers, shuffled, and the player's tap on the correct one is judged correct.
+	[Theory]
+	[InlineData((int)Quiz.Type.Multi)]
+	[InlineData((int)Quiz.Type.Sort)]
+	[InlineData((int)Quiz.Type.QTE)]
+	[InlineData((int)Quiz.Type.QTEMultiAnswers)]
+	public void AFourAnswerTypeIsPutAndJudged(int type)
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step(type, @"""a"", ""b"", ""c"", ""d"""))))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			Assert.Equal((Quiz.Type)type + "(Clone)", Object.FindObjectOfType<Quiz.Answers4>().name);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
+			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
+		}
+	}
 }

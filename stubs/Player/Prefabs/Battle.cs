@@ -220,6 +220,19 @@ public static partial class PrefabContent
 			GameObject title = Get<GameObject>(parts, "m_titleRoot");
 			Set(parts, "m_groupLabelSysFontText", new[] { "GroupL", "GroupR" }.Select(n => Child(title, n).AddComponent<SysFontText>()).ToArray());
 		});
+		// the quiz types that the question's switch leaves to the four-answer quiz (QuizManager.CreateQuestionObject): the
+		// four-answer quiz under their names
+		foreach (string name in new[] { "Multi", "Sort", "QTE", "QTEMultiAnswers" })
+		{
+			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
+			{
+				prefab.AddComponent<Quiz.Answers4>();
+				for (int i = 1; i <= 4; i++)
+				{
+					Child(Button(prefab, "Answer" + i, prefab, "OnAnswerPressed").gameObject, "Text");
+				}
+			});
+		}
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
 			Card card = prefab.AddComponent<Card>();
