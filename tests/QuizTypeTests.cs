@@ -100,6 +100,7 @@ public class QuizTypeTests
 	[InlineData((int)Quiz.Type.Sort)]
 	[InlineData((int)Quiz.Type.QTE)]
 	[InlineData((int)Quiz.Type.QTEMultiAnswers)]
+	[InlineData((int)Quiz.Type.SingleQTE)]
 	public void AFourAnswerTypeIsPutAndJudged(int type)
 	{
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step(type, @"""a"", ""b"", ""c"", ""d"""))))

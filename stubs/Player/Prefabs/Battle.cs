@@ -222,7 +222,7 @@ public static partial class PrefabContent
 		});
 		// the quiz types that the question's switch leaves to the four-answer quiz (QuizManager.CreateQuestionObject): the
 		// four-answer quiz under their names
-		foreach (string name in new[] { "Multi", "Sort", "QTE", "QTEMultiAnswers" })
+		foreach (string name in new[] { "Multi", "Sort", "QTE", "QTEMultiAnswers", "SingleQTE" })
 		{
 			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
 			{
