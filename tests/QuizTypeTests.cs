@@ -112,4 +112,29 @@ public class QuizTypeTests
 			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
 		}
 	}
+	// The enemy's QTE (SingleQteInfo, flag Turn 1 on the first enemy): at the first turn's end its quiz (a minute to
+	// answer) is put in its own window, in its type's question, and judged at the player's tap: the correct answer's
+	// counter, 700 of fire, hits each enemy by its attribute (half on water, 1.5 times on wind); a wrong answer's attack,
+	// 120, hits each card.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AnEnemysQTEIsPutAndJudged(bool correct)
+	{
+		string qte = @"""SingleQteInfo"": [{""a"": 1, ""b"": ""1,1,0"", ""c"": 120, ""i"": 700, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 1, ""timelimit"": 60, ""text"": ""QTE"", ""answer"": [""a"", ""b"", ""c"", ""d""]}}], ""BattleEnemies""";
+		string step = Step((int)Quiz.Type.Answers4, @"""a"", ""b"", ""c"", ""d""").Replace(@"""BattleEnemies""", qte);
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.SpQuiz, 30f));
+			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			Quiz.Answers4 answers = Object.FindObjectOfType<SpQuizUI>().GetComponentInChildren<Quiz.Answers4>();
+			int no = correct ? answers.correctNumber : (answers.correctNumber + 1) % 4;
+			Assert.True(game.Tap("m_quizLocator/Answers4(Clone)/Answer" + (no + 1)));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(correct ? new[] { enemyHps[0] - 350, enemyHps[1] - 1050 } : enemyHps, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(correct ? 300 : 180, c.GetHP()));
+		}
+	}
 }

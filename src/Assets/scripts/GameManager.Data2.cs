@@ -166,7 +166,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	public bool IsRematchHost()										{ return m_isRematchHost; }
 	public void ActivateRematchHostFlag()							{ m_isRematchHost = true; }
 	public void SetRaidMvpFlag(int isMvp)							{ m_isRaidMvp = isMvp != 0; }
-	public List<SingleQteData> GetSingleQteData()					{ return m_wholeSingleQteList; }
+	public List<SingleQteData> GetSingleQteData()					{ return currentQuestStepData != null ? currentQuestStepData.singleQteList : null; }
 
 	/// <summary>
 	/// 再戦するクエストを今のクエストにする.
@@ -178,9 +178,9 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public void RemoveSingleQteData(SingleQteData data)
 	{
-		if(m_wholeSingleQteList != null)
+		if(GetSingleQteData() != null)
 		{
-			m_wholeSingleQteList.Remove(data);
+			GetSingleQteData().Remove(data);
 		}
 	}
 

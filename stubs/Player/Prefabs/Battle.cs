@@ -233,6 +233,14 @@ public static partial class PrefabContent
 				}
 			});
 		}
+		// the enemy's QTE (SingleQteData): its quiz's window, which puts the quiz's question (of its type) on its locator
+		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpQuizUI", prefab => prefab.AddComponent<SpQuizUI>());
+		// the battle's menu button, which the battle's UI turns off while the QTE stands
+		Host.AddToPrefab("Prefabs/Battle/BattleUI", prefab =>
+		{
+			GameObject quiz = prefab.transform.Find("QuizManager").gameObject;
+			Button(quiz, "Menu", quiz, "OnMenuPressed");
+		});
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
 			Card card = prefab.AddComponent<Card>();

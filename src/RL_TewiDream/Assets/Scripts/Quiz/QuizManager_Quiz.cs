@@ -47,6 +47,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
         m_quizController.Initialize(this);
         m_panelController = gameObject.AddComponent<PanelController>();
         m_panelController.Initialize(this);
+        SpQuizCtrlInitialize();
     }
 
     //!< バトル開始時の初期化(GameManager.InvokeBattle から).
@@ -421,10 +422,10 @@ public partial class QuizManager : EL_Singleton<QuizManager>
         return GameString.GetString("QUIZ_GENRE_" + genre);
     }
 
-    //!< クイズのボタンを押せる状態か.
+    //!< クイズのボタンを押せる状態か(SP クイズの出題中も: SpQuizController が判定する).
     public bool IsQuizButtonEnableState()
     {
-        return state == State.Quiz && !isAnswered && !isTimeOver;
+        return state == State.Quiz && !isAnswered && !isTimeOver || state == State.SpQuiz;
     }
 
     //!< 回答スキル(AS)の発動時間(残り時間がこれ以上なら Excellent).
