@@ -137,4 +137,23 @@ public class QuizTypeTests
 			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(correct ? 300 : 180, c.GetHP()));
 		}
 	}
+	// The SingleQTE panel (its QTE number 1, the step's SingleQteInfo of flag SelectPanel): picked and answered, it sets
+	// off its QTE at the turn's end, of the timing kind (its quiz's genre); with no QTE effect to time the tap against
+	// (an asset of the battle's downloads) the code counts it hit, and the counter, 700 of fire, hits each enemy by its
+	// attribute.
+	[Fact]
+	public void ASingleQTEPanelSetsOffItsQTE()
+	{
+		string qte = @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 202, ""timelimit"": 60, ""text"": ""QTE"", ""answer"": [""a""]}}], ""BattleEnemies""";
+		string step = Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}").Replace(@"""BattleEnemies""", qte);
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.InitSingleQTE, 30f));
+			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(new[] { enemyHps[0] - 350, enemyHps[1] - 1050 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+		}
+	}
 }

@@ -235,6 +235,8 @@ public static partial class PrefabContent
 		}
 		// the enemy's QTE (SingleQteData): its quiz's window, which puts the quiz's question (of its type) on its locator
 		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpQuizUI", prefab => prefab.AddComponent<SpQuizUI>());
+		// the SingleQTE panel's timing QTE (judged against the QTE effect, an asset of the battle's downloads)
+		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpTimingQuizUI", prefab => prefab.AddComponent<SpTimingQuizUI>());
 		// the battle's menu button, which the battle's UI turns off while the QTE stands
 		Host.AddToPrefab("Prefabs/Battle/BattleUI", prefab =>
 		{
