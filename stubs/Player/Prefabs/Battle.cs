@@ -244,6 +244,29 @@ public static partial class PrefabContent
 			GameObject title = Get<GameObject>(parts, "m_titleRoot");
 			Set(parts, "m_groupLabelSysFontText", new[] { "GroupL", "GroupR" }.Select(n => Child(title, n).AddComponent<SysFontText>()).ToArray());
 		});
+		// the quiz types that the question's switch leaves to the four-answer quiz (QuizManager.CreateQuestionObject): the
+		// four-answer quiz under their names
+		foreach (string name in new[] { "Multi", "Sort", "QTE", "QTEMultiAnswers", "SingleQTE" })
+		{
+			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
+			{
+				prefab.AddComponent<Quiz.Answers4>();
+				for (int i = 1; i <= 4; i++)
+				{
+					Child(Button(prefab, "Answer" + i, prefab, "OnAnswerPressed").gameObject, "Text");
+				}
+			});
+		}
+		// the enemy's QTE (SingleQteData): its quiz's window, which puts the quiz's question (of its type) on its locator
+		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpQuizUI", prefab => prefab.AddComponent<SpQuizUI>());
+		// the SingleQTE panel's timing QTE (judged against the QTE effect, an asset of the battle's downloads)
+		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpTimingQuizUI", prefab => prefab.AddComponent<SpTimingQuizUI>());
+		// the battle's menu button, which the battle's UI turns off while the QTE stands
+		Host.AddToPrefab("Prefabs/Battle/BattleUI", prefab =>
+		{
+			GameObject quiz = prefab.transform.Find("QuizManager").gameObject;
+			Button(quiz, "Menu", quiz, "OnMenuPressed");
+		});
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
 			Card card = prefab.AddComponent<Card>();
