@@ -42,6 +42,56 @@ public class QuizTypeTests
 		}
 	}
 
+	// The blank-picture quiz (BlankPicture) is a treasure box's (TreasureBoxManager): its picture downloaded from the
+	// server (img/picturequiz), four pieces of it on the choices, shuffled; the player taps the piece cut from the blank,
+	// and the box's quiz is judged correct: its step's result kept right for the battle log.
+	[Fact]
+	public void ATreasureBlankPictureQuizWithItsBlanksPieceTappedIsCorrect()
+	{
+		string step = BattleRuleTests.Step.Replace(@"""QuestStep"": [", @"""QuestStep"": [
+  {""type"": 2, ""value"": 9, ""boxt"": 1, ""Quiz"": [{""id"": 50, ""type"": " + (int)Quiz.Type.BlankPicture + @", ""genre"": 1, ""timelimit"": 20, ""text"": ""T1"", ""blankPictureImgName"": ""bp_1""}]},");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+			foreach (string tap in QuestWay.Taps)
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			BlankPictureQuizButton piece = null;
+			Assert.True(game.RunUntil(() => (piece = Object.FindObjectsOfType<BlankPictureQuizButton>().SingleOrDefault(b => b.IsCorrect)) != null, 30f));
+			Assert.True(game.Tap(piece.name, 10f));
+			Assert.True(game.RunUntil(() => EL_Singleton<QuestManager>.I.treasureArrayList.Count > 0, 10f));
+			TreasureResultData result = (TreasureResultData)EL_Singleton<QuestManager>.I.treasureArrayList[0];
+			Assert.Equal(1, result.result);
+			Assert.True(game.Server.Requests.Any(r => r.Path == "/img/picturequiz/bp_1.png"));
+		}
+	}
+
+	// The spot-picture quiz (SpotPicture, NewSpotPicture): its pictures downloaded from the server (img/spotquiz), the
+	// question naming one of four answers, whose colour marks its quarter of the answer picture (red, blue below; green,
+	// magenta above); the player touches the picture in the named quarter, or in the next one, and it is judged at once.
+	[Theory]
+	[InlineData((int)Quiz.Type.SpotPicture, true, QuizManager.State.Correct)]
+	[InlineData((int)Quiz.Type.NewSpotPicture, false, QuizManager.State.Incorrect)]
+	public void ASpotPictureQuizIsJudgedByTheColourUnderTheTouch(int type, bool named, QuizManager.State judged)
+	{
+		string[] answers = { "Red", "Blue", "Green", "Magenta" };
+		string step = Step(type, @"""Red"", ""Blue"", ""Green"", ""Magenta""").Replace(@"""text"": ""Q", @"""spotPictureQuizImgName"": ""sp_1_q"", ""spotPictureAnswerImgName"": ""sp_1_a"", ""text"": ""Tap ## Q");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			int spot = (System.Array.FindIndex(answers, a => quiz.currentQuiz.text.StartsWith("Tap " + a + " ")) + (named ? 0 : 1)) % 4;
+			Camera camera = EL_Singleton<GameManager>.I.UICamera;
+			Vector3 leftBottom = camera.WorldToScreenPoint(Object.FindObjectsOfType<Transform>().Single(t => t.name == "m_locatorLeftBottom").position);
+			Vector3 rightTop = camera.WorldToScreenPoint(Object.FindObjectsOfType<Transform>().Single(t => t.name == "m_locatorRightTop").position);
+			UnityEngine.StandIn.Host.MousePosition = new Vector3(Mathf.Lerp(leftBottom.x, rightTop.x, spot % 2 == 0 ? 0.25f : 0.75f), Mathf.Lerp(leftBottom.y, rightTop.y, spot < 2 ? 0.25f : 0.75f), 0f);
+			Assert.True(game.Tap("Picture"));
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
+			Assert.Equal(judged, quiz.GetState());
+			Assert.True(game.Server.Requests.Any(r => r.Path == "/img/spotquiz/sp_1_a.png"));
+		}
+	}
+
 	// The fill-the-blank characters quiz (ChangeChara): the word ABCD loses two characters, which stand among eight to
 	// tap (the others WXYZ); the player taps the lost ones, blank by blank, and the quiz is judged correct.
 	[Fact]
@@ -91,6 +141,69 @@ public class QuizTypeTests
 			}
 			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
 			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
+		}
+	}
+	// The quiz types that stand on the four-answer quiz (no script of their own in the question's switch): the type's
+	// question holds four answers, shuffled, and the player's tap on the correct one is judged correct.
+	[Theory]
+	[InlineData((int)Quiz.Type.Multi)]
+	[InlineData((int)Quiz.Type.Sort)]
+	[InlineData((int)Quiz.Type.QTE)]
+	[InlineData((int)Quiz.Type.QTEMultiAnswers)]
+	[InlineData((int)Quiz.Type.SingleQTE)]
+	public void AFourAnswerTypeIsPutAndJudged(int type)
+	{
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step(type, @"""a"", ""b"", ""c"", ""d"""))))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			Assert.Equal((Quiz.Type)type + "(Clone)", Object.FindObjectOfType<Quiz.Answers4>().name);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
+			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
+		}
+	}
+	// The enemy's QTE (SingleQteInfo, flag Turn 1 on the first enemy): at the first turn's end its quiz (a minute to
+	// answer) is put in its own window, in its type's question, and judged at the player's tap: the correct answer's
+	// counter, 700 of fire, hits each enemy by its attribute (half on water, 1.5 times on wind); a wrong answer's attack,
+	// 120, hits each card.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AnEnemysQTEIsPutAndJudged(bool correct)
+	{
+		string qte = @"""SingleQteInfo"": [{""a"": 1, ""b"": ""1,1,0"", ""c"": 120, ""i"": 700, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 1, ""timelimit"": 60, ""text"": ""QTE"", ""answer"": [""a"", ""b"", ""c"", ""d""]}}], ""BattleEnemies""";
+		string step = Step((int)Quiz.Type.Answers4, @"""a"", ""b"", ""c"", ""d""").Replace(@"""BattleEnemies""", qte);
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.SpQuiz, 30f));
+			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			Quiz.Answers4 answers = Object.FindObjectOfType<SpQuizUI>().GetComponentInChildren<Quiz.Answers4>();
+			int no = correct ? answers.correctNumber : (answers.correctNumber + 1) % 4;
+			Assert.True(game.Tap("m_quizLocator/Answers4(Clone)/Answer" + (no + 1)));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(correct ? new[] { enemyHps[0] - 350, enemyHps[1] - 1050 } : enemyHps, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(correct ? 300 : 180, c.GetHP()));
+		}
+	}
+	// The SingleQTE panel (its QTE number 1, the step's SingleQteInfo of flag SelectPanel): picked and answered, it sets
+	// off its QTE at the turn's end, of the timing kind (its quiz's genre); with no QTE effect to time the tap against
+	// (an asset of the battle's downloads) the code counts it hit, and the counter, 700 of fire, hits each enemy by its
+	// attribute.
+	[Fact]
+	public void ASingleQTEPanelSetsOffItsQTE()
+	{
+		string qte = @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 202, ""timelimit"": 60, ""text"": ""QTE"", ""answer"": [""a""]}}], ""BattleEnemies""";
+		string step = Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}").Replace(@"""BattleEnemies""", qte);
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.InitSingleQTE, 30f));
+			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(new[] { enemyHps[0] - 350, enemyHps[1] - 1050 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
 		}
 	}
 }
