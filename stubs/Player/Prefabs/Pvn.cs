@@ -22,6 +22,7 @@ public static partial class PrefabContent
 		// the event portal's high quiz: its players beside the quiz, on a faded background (the event's assets go under
 		// instanceChachRoot once downloaded)
 		Host.AddPrefab("Prefabs/Battle/HighQuiz/EventPvnBattleManager", prefab => Get<GameObject>(prefab.AddComponent<EventPvnBattleManager>(), "bg").AddComponent<exSprite>());
+		// the battle's asset bundles live with the quest: the high quiz's manager asks them for the event's assets at its start
 		Host.AddToPrefab("Prefabs/Quest/Quest", prefab => prefab.AddComponent<BattleBundleManager>());
 		Host.AddPrefab("Prefabs/Battle/PvnPlayer", prefab => Part<GuildEventRankCtrl>(prefab.AddComponent<PvnPlayer>(), "rankCtrl"));
 		// the result after each battle: the players' lines in their order, on to the next battle or the quest's result
