@@ -176,7 +176,8 @@ public class MultiplayerTests
 
 	// A raid battle whose connection drops: the leader's first save of the battle state fails at the server, the game
 	// tells the player and, on OK, boots the raid battle again (REBOOT_RAID_BATTLE), which asks the server to take
-	// the room up again and goes on to connect the room's socket anew.
+	// the room up again, opens the room's socket anew from the room's data saved when the battle started, loads the
+	// host's state and goes on with the battle.
 	[Fact]
 	public void RaidBattleDroppedAsksTheServerToTakeItUpAgain()
 	{
@@ -193,6 +194,16 @@ public class MultiplayerTests
 				&& area.GetCurrentStateType() == typeof(RaidAreaReconnectSocket), 20f), "the room was not taken up again");
 			Assert.Equal(GameManager.SceneState.REBOOT_RAID_BATTLE, EL_Singleton<GameManager>.I.GetCurrentScene());
 			Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/reconnect");
+
+			// the room's socket opened again at the relay that the saved room names, the host's state loaded from the
+			// server (the members' totals and the quiz count) and the battle resumed at the leader's genre choice
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE
+				&& EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect, 60f), "the battle was not taken up again");
+			Assert.Contains(game.Server.Requests, r => r.Path == "/coopraidv2battle/battlestate");
+			Assert.Equal(1, EL_Singleton<QuizManager>.I.QuizNum);
+			Assert.Equal(new[] { 10, 0 }, EL_Singleton<RaidManager>.I.MemberDataList.Select(m => m.totalDamage));
+			Assert.True(EL_Singleton<RaidManager>.I.GetWebSocket().IsConnect());
+			Assert.Contains(1001L, relay.Members("3/7"));
 			member.Close();
 		}, server => server.SetAnswer("/coopraidv2battle/savememberstate", "{\"result\":-1}"));
 	}

@@ -778,6 +778,9 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 		data.dbID = holder.RoomData.dbID;
 		data.passCode = holder.RoomData.passCode;
 		data.url = holder.RoomData.hostAddr;
+		data.port1 = holder.RoomData.port1;
+		data.port2 = holder.RoomData.port2;
+		data.endAddr = holder.RoomData.endAddr;
 		data.stepData = gameManager.m_RaidStepData;
 		data.skillCommonAssetVerId = gameManager.raidSkillCommonAssetVerId;
 		data.isValidAppVersion = true;

@@ -110,17 +110,20 @@ public static partial class PrefabContent
 		// the raid battle: the camera, the members' party and their turn list with its wait for the members' ready, the
 		// packets' queue, the raid UI (the boss's gauge, the shouts, the genre select's timer) and the battle's log
 		Host.AddPrefab("Prefabs/Camera/CameraController", prefab => Holds<CameraAnimationCtrl>(prefab.AddComponent<CameraController>(), "m_cameraAnimationCtrl"));
-		// the boss's camera motions (the quest's asset bundle camAnmAsstNm "raid_camera"): a clip named for each motion
-		// that the battle asks for
-		Host.AddPrefab("rcm_raid_camera", prefab =>
+		// the boss's camera motions (the quest's asset bundle camAnmAsstNm "raid_camera", and the default motions that a
+		// resumed battle takes when the bundle has been let go): a clip named for each motion that the battle asks for
+		foreach (string cameraMotions in new[] { "rcm_raid_camera", "Prefabs/Camera/RaidCameraAnim" })
 		{
-			Animation motions = prefab.AddComponent<Animation>();
-			for (BTLCAMERA_MOTIONID id = BTLCAMERA_MOTIONID.BattleStart; id < BTLCAMERA_MOTIONID.Max; id++)
+			Host.AddPrefab(cameraMotions, prefab =>
 			{
-				motions.AddClip(new AnimationClip { name = id.ToString() }, id.ToString());
-			}
-			prefab.AddComponent<CameraAnimationBase>();
-		});
+				Animation motions = prefab.AddComponent<Animation>();
+				for (BTLCAMERA_MOTIONID id = BTLCAMERA_MOTIONID.BattleStart; id < BTLCAMERA_MOTIONID.Max; id++)
+				{
+					motions.AddClip(new AnimationClip { name = id.ToString() }, id.ToString());
+				}
+				prefab.AddComponent<CameraAnimationBase>();
+			});
+		}
 		// the boss: its base that the enemy's model goes into, and its model (the quest's asset bundle mdlAsstNm "raid_boss")
 		// with the locators that the battle finds by name
 		Host.AddPrefab("Models/Enemy/RaidBossBase", prefab => prefab.AddComponent<RaidEnemy>());

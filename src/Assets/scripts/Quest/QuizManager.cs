@@ -375,6 +375,8 @@ public partial class QuizManager : EL_Singleton<QuizManager>
         if (m_isRaidReconnect)
         {
             m_raidBattleTurnList.CloseWaitReadyDialog();
+            // the resumed battle waits for its bosses and map and takes up their saved state (nothing started it)
+            StartCoroutine(RaidReconnectReady());
 
             List<RaidReconnectSyncData.RaidSyncEnemyData> enemyData = EL_Singleton<RaidManager>.GetInstance().ReconnectData.m_enemyDataList;
             for (int i = 0; i < count; ++i)

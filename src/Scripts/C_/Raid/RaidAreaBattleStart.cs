@@ -73,6 +73,9 @@ public class RaidAreaBattleStart : AreaState
         SoundManager soundMgr = EL_Singleton<SoundManager>.GetInstance();
         soundMgr.ForceReleaseBgmHolderList();
 
+        // the room's data for a reconnect is saved while the area (and its RaidAreaDataHolder) still stands
+        EL_Singleton<PlayersStatus>.GetInstance().SaveAllPlayerStatus(false);
+
         QuestData data = EL_Singleton<RaidAreaDataHolder>.I.GetSelectQuestData();
         if(data.HasFieldIntroBGM)
         {

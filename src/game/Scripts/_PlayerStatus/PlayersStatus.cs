@@ -1142,6 +1142,9 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 		public int dbID = 0;
 		public string passCode = string.Empty;
 		public string url;
+		public string port1;
+		public string port2;
+		public string endAddr;
 		public bool isSinglePlay;
 		public RaidStepData stepData = new RaidStepData();
 		public string loginHistory = string.Empty;

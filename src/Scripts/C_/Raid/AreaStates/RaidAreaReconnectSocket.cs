@@ -15,6 +15,8 @@ public class RaidAreaReconnectSocket : AreaState
         EL_Singleton<GameManager>.GetInstance().DestroyBottomMenu();
 
         m_Manager.CreateWebSocket(true);
+        // the battle's assets, let go when the dropped battle ended, are loaded again as the room's first connect loads them
+        m_Manager.PreLoadingAssetData(EL_Singleton<GameManager>.GetInstance().GetCurrentQuestData());
         m_Manager.WaitConnectWebSocket(WaitConnectCompleted);
     }
 

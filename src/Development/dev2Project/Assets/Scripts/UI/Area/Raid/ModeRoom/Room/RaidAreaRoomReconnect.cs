@@ -77,6 +77,9 @@ public class RaidAreaRoomReconnect : AreaState
 		
         EL_Singleton<RaidAreaDataHolder>.I.RoomData = new RaidRoomData ();
         EL_Singleton<RaidAreaDataHolder>.I.RoomData.hostAddr = EL_Singleton<RaidAreaDataHolder>.I.RaidSaveData.url;
+        EL_Singleton<RaidAreaDataHolder>.I.RoomData.port1 = EL_Singleton<RaidAreaDataHolder>.I.RaidSaveData.port1;
+        EL_Singleton<RaidAreaDataHolder>.I.RoomData.port2 = EL_Singleton<RaidAreaDataHolder>.I.RaidSaveData.port2;
+        EL_Singleton<RaidAreaDataHolder>.I.RoomData.endAddr = EL_Singleton<RaidAreaDataHolder>.I.RaidSaveData.endAddr;
         EL_Singleton<RaidAreaDataHolder>.I.RoomData.memberID = EL_Singleton<RaidAreaDataHolder>.I.RaidSaveData.memberID;
         EL_Singleton<RaidAreaDataHolder>.I.RoomData.loginTime = _data.loginTime;
 		EL_Singleton<RaidAreaDataHolder>.I.RoomData.roomID = EL_Singleton<RaidAreaDataHolder>.I.RaidSaveData.roomID;
