@@ -346,7 +346,7 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 			// 共通マネージャー使用型
 			m_ScrollTime += moveTime * m_ScrollSpeedRate;
 			this.m_mapManager.UpdateScrollObjects(m_ScrollTime);
-        } else { // フィールド回すよー
+        } else if (this.HasFieldModel) { // フィールド回すよー
 			if (m_moveType == MoveType.JOG || m_mapType == MapType.LONG || m_mapType == MapType.SKY) {
 				//Field
 				float moveSpeed = 20.0f;
