@@ -262,6 +262,26 @@ public class MultiplayerTests
 		}, server => server.SetAnswer("/coopraidv2battle/enterroom", "{\"result\":-1,\"resultu\":-14040104}"));
 	}
 
+	// The massive raid: the event's quest list shows its boss's room (the event's massive raid info), the boss tapped
+	// starts its quest in that room (epId) and the battle takes the boss's HP that the server's step data gives.
+	[Fact]
+	public void MassiveRaidBossIsFoughtFromTheHPThatTheServerGives()
+	{
+		using (GameHost game = new GameHost(account: "massive"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("Boss"), "the massive raid's boss was not listed");
+			Assert.True(game.Tap("GuildEventQuest(Clone)/Yes"));
+			Assert.Contains("\"epId\":\"1\"", game.Server.Requests.Last(r => r.Path == "/dungeon/getstepdeck").Data);
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE
+				&& EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect, 60f), "the battle did not start");
+			Assert.Equal(250, (int)EL_Singleton<EnemyManager>.I.GetMassiveRaidBoss().param.currentHp);
+		}
+	}
+
 	// The event dungeons' window switched to co-op, a room made for the co-op dungeon's quest and shown.
 	static void MakeCoopRoom(GameHost game)
 	{

@@ -188,6 +188,8 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidRankingItem", prefab => prefab.AddComponent<RaidRankingItem>());
 		// the player's place among the first three, shown before the ranking
 		Host.AddPrefab("Prefabs/Battle/PvnResultRankIn", prefab => prefab.AddComponent<PvnResultRankIn>());
+		// the massive raid's boss in the event quests' list (a room of the event's massive raid), which the player taps
+		Host.AddPrefab("Prefabs/Guild/GuildEventQuestMassiveRaidList", prefab => Button(prefab.AddComponent<GuildEventQuestMassiveRaidList>().gameObject, "Boss", prefab, "OnPressedBG"));
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidMemberCursor", prefab =>
 		{
 			prefab.AddComponent<exSprite>();
