@@ -156,6 +156,30 @@ public static partial class PrefabContent
 				Button(prefab, "Answer2", prefab, "OnAnswerPressed");
 			});
 		}
+		// a treasure box's blank-picture quiz: its four choices, each a piece of the picture on a button (the choice sends
+		// the button's press to itself)
+		Host.AddPrefab("Prefabs/Quest/Quiz_BlankPicture/BlankPictureQuiz", prefab =>
+		{
+			BlankPictureQuizManager quiz = prefab.AddComponent<BlankPictureQuizManager>();
+			Set(quiz, "m_buttons", Enumerable.Range(1, 4).Select(i =>
+			{
+				BlankPictureQuizButton choice = Child(prefab, "Choice" + i).AddComponent<BlankPictureQuizButton>();
+				Set(choice, "m_button", choice.gameObject.AddComponent<EX2D_Button>());
+				return choice;
+			}).ToList());
+		});
+		// the spot-picture quiz: its picture's button, the touch judged by the answer picture's colour under it, the
+		// picture's corners (the touch's point is read between them)
+		foreach (string name in new[] { "SpotPicture", "NewSpotPicture" })
+		{
+			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
+			{
+				Quiz.SpotPicture spot = prefab.AddComponent<Quiz.SpotPicture>();
+				Button(spot, "m_answerButton", "Picture", "OnPressedSpotPicture");
+				Get<Transform>(spot, "m_locatorLeftBottom").localPosition = new Vector3(-200f, -150f, 0f);
+				Get<Transform>(spot, "m_locatorRightTop").localPosition = new Vector3(200f, 150f, 0f);
+			});
+		}
 		// the fill-the-blank characters quiz: its blanks' row and its eight characters to tap
 		Host.AddPrefab("Prefabs/Battle/Quiz/ChangeChara", prefab => Part<TargetArea>(prefab.AddComponent<Quiz.ChangeChara>(), "m_targetArea"));
 		Host.AddPrefab("Prefabs/Quest/ChangeCharaQuiz/TargetChara", prefab => prefab.AddComponent<TargetChara>());
@@ -219,6 +243,29 @@ public static partial class PrefabContent
 			Set(parts, "m_correctCoverObject", choices.Select(c => Child(c.gameObject, "CorrectCover")).ToArray());
 			GameObject title = Get<GameObject>(parts, "m_titleRoot");
 			Set(parts, "m_groupLabelSysFontText", new[] { "GroupL", "GroupR" }.Select(n => Child(title, n).AddComponent<SysFontText>()).ToArray());
+		});
+		// the quiz types that the question's switch leaves to the four-answer quiz (QuizManager.CreateQuestionObject): the
+		// four-answer quiz under their names
+		foreach (string name in new[] { "Multi", "Sort", "QTE", "QTEMultiAnswers", "SingleQTE" })
+		{
+			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
+			{
+				prefab.AddComponent<Quiz.Answers4>();
+				for (int i = 1; i <= 4; i++)
+				{
+					Child(Button(prefab, "Answer" + i, prefab, "OnAnswerPressed").gameObject, "Text");
+				}
+			});
+		}
+		// the enemy's QTE (SingleQteData): its quiz's window, which puts the quiz's question (of its type) on its locator
+		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpQuizUI", prefab => prefab.AddComponent<SpQuizUI>());
+		// the SingleQTE panel's timing QTE (judged against the QTE effect, an asset of the battle's downloads)
+		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpTimingQuizUI", prefab => prefab.AddComponent<SpTimingQuizUI>());
+		// the battle's menu button, which the battle's UI turns off while the QTE stands
+		Host.AddToPrefab("Prefabs/Battle/BattleUI", prefab =>
+		{
+			GameObject quiz = prefab.transform.Find("QuizManager").gameObject;
+			Button(quiz, "Menu", quiz, "OnMenuPressed");
 		});
 		Host.AddPrefab("Prefabs/Battle/CardUI", prefab =>
 		{
