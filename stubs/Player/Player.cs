@@ -249,6 +249,16 @@ public static class Player
 				Press(button);
 				return;
 			}
+			// else a part that takes the touch on its own collider, no button (Unity sends it OnMouseUpAsButton)
+			Collider touched = button == null && Time.time >= s_TappedAt + TapSeconds ? FindTouched(step.Value) : null;
+			if (touched != null)
+			{
+				s_Steps.Dequeue();
+				s_TappedAt = Time.time;
+				touched.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+				Console.WriteLine("[tap] " + PathOf(touched.transform));
+				return;
+			}
 			// the player's own tap is on screen: the start's taps wait
 			if (button != null) return;
 		}
@@ -261,6 +271,16 @@ public static class Player
 		}
 	}
 	static bool s_Typing;
+
+	// The live, active, enabled collider of that name (or path ending) on an object that is no button, or null.
+	static Collider FindTouched(string name)
+	{
+		foreach (Collider touched in UnityEngine.Object.FindObjectsOfType<Collider>())
+		{
+			if (touched.enabled && touched.GetComponent<EX2D_Button>() == null && Named(touched.transform, name)) return touched;
+		}
+		return null;
+	}
 
 	// A drag as EX2D_GUIController makes it: the button pressed and held (longer than a card cell waits before it takes
 	// a press as a drag), then let go over the other, whose own callback is not called.
