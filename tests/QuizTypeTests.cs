@@ -206,4 +206,28 @@ public class QuizTypeTests
 			Assert.Equal(new[] { enemyHps[0] - 350, enemyHps[1] - 1050 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
 		}
 	}
+	// The SingleQTE panel's count-up QTE (its quiz's genre CountUp: PanelQTE's count-up quiz): its four numbered panels
+	// tapped from the least up within the first quarter of its minute (its time bar's stage 4 of 4), its counter, 700
+	// times the stage times the damage rate, 0.5, 1400 of fire, hits each enemy by its attribute (half on water, 1.5
+	// times on wind).
+	[Fact]
+	public void ASingleQTEPanelsCountUpIsJudgedByItsPanelsTappedInOrder()
+	{
+		string qte = @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""k"": 5000, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 201, ""subGenre"": 1, ""timelimit"": 60, ""text"": ""QTE"", ""min"": 1, ""max"": 100, ""span"": 10, ""panelCount"": 4, ""damageRate"": 0.5}}], ""BattleEnemies""";
+		string step = Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}").Replace(@"""BattleEnemies""", qte);
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			CountUpElementBase[] panels = null;
+			Assert.True(game.RunUntil(() => (panels = Object.FindObjectsOfType<CountUpElementBase>()).Length == 4, 30f));
+			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			foreach (CountUpElementBase panel in panels.OrderBy(p => p.GetValue()))
+			{
+				Assert.True(game.Tap(panel.name), panel.name);
+			}
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(new[] { enemyHps[0] - 700, enemyHps[1] - 2100 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+		}
+	}
 }

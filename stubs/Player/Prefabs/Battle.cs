@@ -261,6 +261,12 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpQuizUI", prefab => prefab.AddComponent<SpQuizUI>());
 		// the SingleQTE panel's timing QTE (judged against the QTE effect, an asset of the battle's downloads)
 		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpTimingQuizUI", prefab => prefab.AddComponent<SpTimingQuizUI>());
+		// the SingleQTE panel's count-up QTE: its window and its time bar of four stages (the separators between them), the
+		// count-up quiz put in its answer window, its numbered panels, each taking the touch on its collider
+		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpCountUpQuizUI", prefab => Part<SeparatorTimeBar>(prefab.AddComponent<SpCountUpQuizUI>(), "m_TimeBar"));
+		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/TimeSeparator", prefab => prefab.AddComponent<TimeSeparator>());
+		Host.AddPrefab("Prefabs/Battle/Quiz_CountUp/CountUpRoot", prefab => prefab.AddComponent<Quiz.CountUpQuiz>());
+		Host.AddPrefab("Prefabs/Battle/Quiz_CountUp/CountUpElement", prefab => Set(prefab.AddComponent<CountUpElementNumber>(), "m_Collider", prefab.AddComponent<BoxCollider>()));
 		// the battle's menu button, which the battle's UI turns off while the QTE stands
 		Host.AddToPrefab("Prefabs/Battle/BattleUI", prefab =>
 		{
