@@ -5,7 +5,8 @@
 // The callbacks are sent with SendMessage to their target (onXtarget, else the tweened GameObject) with onXparams
 // (a value tween's onupdate gets the value); a delegate given instead of a method name is called. Keys are read
 // without regard to case. absoluteapply / absolutecomplete: a tween that is stopped early still sets its end value /
-// still calls oncomplete. A new tween of a kind (move, scale, ...) stops the running one of that kind on the object.
+// still calls oncomplete, when its component goes (at the frame's end), not within the Stop call. A new tween of a kind
+// (move, scale, ...) stops the running one of that kind on the object.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,6 +44,7 @@ public class iTween : MonoBehaviour
 	bool ignoreTimeScale;
 	bool absoluteApply;
 	bool absoluteComplete;
+	bool completeOnDestroy;
 
 	bool isRunning;
 	bool isDisposed;
@@ -336,6 +338,7 @@ public class iTween : MonoBehaviour
 	void OnDestroy()
 	{
 		tweens.Remove(this);
+		if(completeOnDestroy) CallBack("oncomplete");
 	}
 
 	void TweenStart()
@@ -379,7 +382,7 @@ public class iTween : MonoBehaviour
 			Apply(reverse ? 0f : 1f);
 		}
 		Dispose();
-		if(absoluteComplete) CallBack("oncomplete");
+		completeOnDestroy = absoluteComplete;
 	}
 
 	void Dispose()
