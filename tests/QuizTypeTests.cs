@@ -230,4 +230,29 @@ public class QuizTypeTests
 			Assert.Equal(new[] { enemyHps[0] - 700, enemyHps[1] - 2100 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
 		}
 	}
+	// The SingleQTE panel's right-brain QTE (its quiz's genre RightBrain, PanelQTE's right-brain quiz): four numbers dealt
+	// again after each answer, the greatest right; tapped right, right, wrong (a combo's one off), right, its combo of 2
+	// when its time is up sets the counter, 700 times the combo, 1400 of fire, on each enemy by its attribute (half on
+	// water, 1.5 times on wind).
+	[Fact]
+	public void ASingleQTEPanelsRightBrainCountsItsCombo()
+	{
+		string qte = @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""k"": 5000, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 200, ""subGenre"": 1, ""timelimit"": 20, ""text"": ""QTE"", ""min"": 1, ""max"": 100, ""span"": 10}}], ""BattleEnemies""";
+		string step = Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}").Replace(@"""BattleEnemies""", qte);
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.InitSingleQTE, 30f));
+			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			Quiz.RightBrainAnswerButton[] answers = null;
+			foreach (bool right in new[] { true, true, false, true })
+			{
+				Assert.True(game.RunUntil(() => (answers = Object.FindObjectsOfType<Quiz.RightBrainAnswerButton>()).All(a => a.IsEnabledButton) && answers.Any(a => a.IsCollect), 10f));
+				Assert.True(game.Tap("Grid/" + answers.First(a => a.IsCollect == right).name));
+			}
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(new[] { enemyHps[0] - 700, enemyHps[1] - 2100 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+		}
+	}
 }

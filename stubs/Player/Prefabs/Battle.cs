@@ -267,6 +267,15 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/TimeSeparator", prefab => prefab.AddComponent<TimeSeparator>());
 		Host.AddPrefab("Prefabs/Battle/Quiz_CountUp/CountUpRoot", prefab => prefab.AddComponent<Quiz.CountUpQuiz>());
 		Host.AddPrefab("Prefabs/Battle/Quiz_CountUp/CountUpElement", prefab => Set(prefab.AddComponent<CountUpElementNumber>(), "m_Collider", prefab.AddComponent<BoxCollider>()));
+		// the SingleQTE panel's right-brain QTE: its window, the quiz's grid that holds its four answers (of the quiz's
+		// sub-genre: here numbers), each a button that sends its press to itself
+		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpRightBrainQuizUI", prefab => prefab.AddComponent<SpRightBrainQuizUI>());
+		Host.AddPrefab("Prefabs/Battle/Quiz_RightBrain", prefab => Child(prefab, "Grid").AddComponent<UIGrid>());
+		Host.AddPrefab("Prefabs/Battle/Quiz_RightBrain/Quiz_RightBrain_Number", prefab =>
+		{
+			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0);
+			prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
+		});
 		// the battle's menu button, which the battle's UI turns off while the QTE stands
 		Host.AddToPrefab("Prefabs/Battle/BattleUI", prefab =>
 		{
