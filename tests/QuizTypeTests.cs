@@ -187,6 +187,14 @@ public class QuizTypeTests
 			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(correct ? 300 : 180, c.GetHP()));
 		}
 	}
+	// BattleRuleTests.Step with its quizzes SingleQTE panels of QTE number 1 and the step's SingleQteInfo of flag
+	// SelectPanel: its counter 700 of fire, its wrong answer's attack 120, the fields given (its quiz, the counter's cap).
+	static string SingleQTEPanelStep(string qte)
+	{
+		return Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}")
+			.Replace(@"""BattleEnemies""", @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""m"": 0, " + qte + @"}], ""BattleEnemies""");
+	}
+
 	// The SingleQTE panel (its QTE number 1, the step's SingleQteInfo of flag SelectPanel): picked and answered, it sets
 	// off its QTE at the turn's end, of the timing kind (its quiz's genre); with no QTE effect to time the tap against
 	// (an asset of the battle's downloads) the code counts it hit, and the counter, 700 of fire, hits each enemy by its
@@ -194,8 +202,7 @@ public class QuizTypeTests
 	[Fact]
 	public void ASingleQTEPanelSetsOffItsQTE()
 	{
-		string qte = @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 202, ""timelimit"": 60, ""text"": ""QTE"", ""answer"": [""a""]}}], ""BattleEnemies""";
-		string step = Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}").Replace(@"""BattleEnemies""", qte);
+		string step = SingleQTEPanelStep(@"""g"": {""id"": 99, ""type"": 0, ""genre"": 202, ""timelimit"": 60, ""text"": ""QTE"", ""answer"": [""a""]}");
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
 		{
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
@@ -213,8 +220,7 @@ public class QuizTypeTests
 	[Fact]
 	public void ASingleQTEPanelsCountUpIsJudgedByItsPanelsTappedInOrder()
 	{
-		string qte = @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""k"": 5000, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 201, ""subGenre"": 1, ""timelimit"": 60, ""text"": ""QTE"", ""min"": 1, ""max"": 100, ""span"": 10, ""panelCount"": 4, ""damageRate"": 0.5}}], ""BattleEnemies""";
-		string step = Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}").Replace(@"""BattleEnemies""", qte);
+		string step = SingleQTEPanelStep(@"""k"": 5000, ""g"": {""id"": 99, ""type"": 0, ""genre"": 201, ""subGenre"": 1, ""timelimit"": 60, ""text"": ""QTE"", ""min"": 1, ""max"": 100, ""span"": 10, ""panelCount"": 4, ""damageRate"": 0.5}");
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
 		{
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
@@ -237,8 +243,7 @@ public class QuizTypeTests
 	[Fact]
 	public void ASingleQTEPanelsRightBrainCountsItsCombo()
 	{
-		string qte = @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""k"": 5000, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 200, ""subGenre"": 1, ""timelimit"": 20, ""text"": ""QTE"", ""min"": 1, ""max"": 100, ""span"": 10}}], ""BattleEnemies""";
-		string step = Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}").Replace(@"""BattleEnemies""", qte);
+		string step = SingleQTEPanelStep(@"""k"": 5000, ""g"": {""id"": 99, ""type"": 0, ""genre"": 200, ""subGenre"": 1, ""timelimit"": 20, ""text"": ""QTE"", ""min"": 1, ""max"": 100, ""span"": 10}");
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
 		{
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
