@@ -187,6 +187,14 @@ public class QuizTypeTests
 			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(correct ? 300 : 180, c.GetHP()));
 		}
 	}
+	// BattleRuleTests.Step with its quizzes SingleQTE panels of QTE number 1 and the step's SingleQteInfo of flag
+	// SelectPanel: its counter 700 of fire, its wrong answer's attack 120, the fields given (its quiz, the counter's cap).
+	static string SingleQTEPanelStep(string qte)
+	{
+		return Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}")
+			.Replace(@"""BattleEnemies""", @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""m"": 0, " + qte + @"}], ""BattleEnemies""");
+	}
+
 	// The SingleQTE panel (its QTE number 1, the step's SingleQteInfo of flag SelectPanel): picked and answered, it sets
 	// off its QTE at the turn's end, of the timing kind (its quiz's genre); with no QTE effect to time the tap against
 	// (an asset of the battle's downloads) the code counts it hit, and the counter, 700 of fire, hits each enemy by its
@@ -194,8 +202,7 @@ public class QuizTypeTests
 	[Fact]
 	public void ASingleQTEPanelSetsOffItsQTE()
 	{
-		string qte = @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 202, ""timelimit"": 60, ""text"": ""QTE"", ""answer"": [""a""]}}], ""BattleEnemies""";
-		string step = Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}").Replace(@"""BattleEnemies""", qte);
+		string step = SingleQTEPanelStep(@"""g"": {""id"": 99, ""type"": 0, ""genre"": 202, ""timelimit"": 60, ""text"": ""QTE"", ""answer"": [""a""]}");
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
 		{
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
@@ -204,6 +211,53 @@ public class QuizTypeTests
 			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
 			Assert.Equal(new[] { enemyHps[0] - 350, enemyHps[1] - 1050 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+		}
+	}
+	// The SingleQTE panel's count-up QTE (its quiz's genre CountUp: PanelQTE's count-up quiz): its four numbered panels
+	// tapped from the least up within the first quarter of its minute (its time bar's stage 4 of 4), its counter, 700
+	// times the stage times the damage rate, 0.5, 1400 of fire, hits each enemy by its attribute (half on water, 1.5
+	// times on wind).
+	[Fact]
+	public void ASingleQTEPanelsCountUpIsJudgedByItsPanelsTappedInOrder()
+	{
+		string step = SingleQTEPanelStep(@"""k"": 5000, ""g"": {""id"": 99, ""type"": 0, ""genre"": 201, ""subGenre"": 1, ""timelimit"": 60, ""text"": ""QTE"", ""min"": 1, ""max"": 100, ""span"": 10, ""panelCount"": 4, ""damageRate"": 0.5}");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			CountUpElementBase[] panels = null;
+			Assert.True(game.RunUntil(() => (panels = Object.FindObjectsOfType<CountUpElementBase>()).Length == 4, 30f));
+			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			foreach (CountUpElementBase panel in panels.OrderBy(p => p.GetValue()))
+			{
+				Assert.True(game.Tap(panel.name), panel.name);
+			}
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(new[] { enemyHps[0] - 700, enemyHps[1] - 2100 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+		}
+	}
+	// The SingleQTE panel's right-brain QTE (its quiz's genre RightBrain, PanelQTE's right-brain quiz): four numbers dealt
+	// again after each answer, the greatest right; tapped right, right, wrong (a combo's one off), right, its combo of 2
+	// when its time is up sets the counter, 700 times the combo, 1400 of fire, on each enemy by its attribute (half on
+	// water, 1.5 times on wind).
+	[Fact]
+	public void ASingleQTEPanelsRightBrainCountsItsCombo()
+	{
+		string step = SingleQTEPanelStep(@"""k"": 5000, ""g"": {""id"": 99, ""type"": 0, ""genre"": 200, ""subGenre"": 1, ""timelimit"": 20, ""text"": ""QTE"", ""min"": 1, ""max"": 100, ""span"": 10}");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.InitSingleQTE, 30f));
+			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			Quiz.RightBrainAnswerButton[] answers = null;
+			foreach (bool right in new[] { true, true, false, true })
+			{
+				Assert.True(game.RunUntil(() => (answers = Object.FindObjectsOfType<Quiz.RightBrainAnswerButton>()).All(a => a.IsEnabledButton) && answers.Any(a => a.IsCollect), 10f));
+				Assert.True(game.Tap("Grid/" + answers.First(a => a.IsCollect == right).name));
+			}
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(new[] { enemyHps[0] - 700, enemyHps[1] - 2100 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
 		}
 	}
 }
