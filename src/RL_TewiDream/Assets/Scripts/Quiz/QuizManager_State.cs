@@ -18,6 +18,11 @@ public partial class QuizManager : EL_Singleton< QuizManager >
         {
             m_webSocket.SendQuizState(_state);
         }
+        // so in co-op (the members wait for each other's state after the attacks)
+        if (EL_Singleton<GameManager>.GetInstance().IsCoop2P())
+        {
+            Coop2PManager.GetInstance().SendQuizState(_state);
+        }
     }
 
     public State GetState()

@@ -124,7 +124,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			if (!isSend)
 			{
 				//通信中の表示
-				MakeMemberWaitLoadingIcon();
+				MakeCoop2PMemberWaitLoadingIcon(NowLoadingText.WarningType.COOP2P_WAIT_MEMBER);
 				if (EL_Singleton<Coop2PManager>.GetInstance().IsHost())
 				{
 					// ランダムシード作成
@@ -966,7 +966,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			answerData.answerNo = -1;
 		}
 
-		PlayerIconMoveOnJudgeAllPlayerAnswer();
+		m_coop2PTurnList.SetActiveWaitMemberAnswer(false);
 
 		if (EL_Singleton<Coop2PManager>.I.IsHost())
 		{

@@ -155,7 +155,7 @@ public partial class QuizManager
         {
             m_nextEnemyStateID = -1;
         }
-        MakeMemberWaitLoadingIcon();
+        MakeCoop2PMemberWaitLoadingIcon(NowLoadingText.WarningType.COOP2P_WAIT_MEMBER);
     }
 
     private void UpdateState_Coop2P_Coop2PSyncEnemyInfo()
@@ -168,7 +168,7 @@ public partial class QuizManager
     {
         CheckCoop2PAsyncCommand();
         Coop2PBattlePartyAttack();
-        MakeMemberWaitLoadingIcon();
+        MakeCoop2PMemberWaitLoadingIcon(NowLoadingText.WarningType.COOP2P_WAIT_MEMBER);
         if ((m_coop2PWebSocket.IsSendReflectionComplete() && //自分の送信が完了してる
             Coop2PManager.I.IsReceivedMemberReflectionDamage() &&//メンバーからのカウンター受信完了
             false == m_coop2PQue.HasPartyAttackCommand() &&
