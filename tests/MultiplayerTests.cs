@@ -288,6 +288,9 @@ public class MultiplayerTests
 		member.LoginTime = loginTime;
 		member.SetDBID(4);
 		member.SetRoomID(8);
+		// it takes none of the game's packets in: they would go to the game's own co-op manager, as if from its partner
+		member.SetWhiteList(new System.Collections.Generic.List<long>());
+		member.SetWhiteListEnable(true);
 		member.Connect("ws://127.0.0.1:" + relay.Port + "/");
 		return member;
 	}
@@ -346,13 +349,49 @@ public class MultiplayerTests
 		});
 	}
 
-	// The co-op battle in step with the partner, as far as the host's attack: the partner comes into the host's room at
-	// the relay, the host tells it the room's quest, the partner's ready arrives through the relay, and the host's start
+	// The partner's game as the host's battle meets it through the relay: it goes through the same states as the host's
+	// (a member goes from the wait for the enemies' death straight to their death), and at each point where the host
+	// waits for it, it sends what its game sends there: the end of its counters, of its turn, of its battle.
+	static Func<bool> CoopPartnerFollows(Coop2PWebSocket partner, QuizManager quiz)
+	{
+		QuizManager.State last = QuizManager.State.Awake;
+		return () =>
+		{
+			QuizManager.State state = quiz.GetState();
+			if (state == last) return false;
+			last = state;
+			CoopSend(partner, new Coop2PQuizStateModel(state == QuizManager.State.Coop2PEnemyDieSyncWait ? QuizManager.State.Coop2PEnemyDieSync : state), 1001);
+			if (state == QuizManager.State.Coop2PWaitMemberReflection)
+			{
+				CoopSend(partner, new Coop2PReflectionSendModel(true), 1001);
+				CoopSend(partner, new Coop2PReflectionFinishModel(true), 1001);
+			}
+			if (state == QuizManager.State.TurnEnd) CoopSend(partner, new Coop2PTurnEndModel(false, 0, 0, EL_Singleton<EnemyManager>.I.enemys, EL_Singleton<Coop2PManager>.I.GenreSelector), 1001);
+			if (state == QuizManager.State.Coop2PFinishWait) CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncFinishBattle), 1001);
+			return false;
+		};
+	}
+
+	// A turn's answers: the host taps the right answer, the partner answers right too and sends its cards' damage on the
+	// enemies (index, enemy id, damage).
+	static void CoopAnswer(GameHost game, Coop2PWebSocket partner, params int[][] damages)
+	{
+		QuestWay.Answer(game, true);
+		QuizManager quiz = EL_Singleton<QuizManager>.I;
+		CoopSend(partner, new Coop2PMemberAnswerModel(UnityEngine.Object.FindObjectOfType<Quiz.Answers4>().correctNumber, quiz.QuizNum, 2f), 1001);
+		CoopSend(partner, new Coop2PMemberAttackModel(damages.Select(d => new Coop2PAttackData { type = 1, attr = 1, index = d[0], enemy_id = d[1], damage = d[2] }).ToList()), 1001);
+	}
+
+	// The co-op battle in step with the partner to its result: the partner comes into the host's room at the relay with
+	// its deck, the host tells it the room's quest, the partner's ready arrives through the relay, and the host's start
 	// asks the server for the quest's steps with the host's deck; at each point where the quest and the battle wait for
-	// the partner (the quest started, the boss's battle started, the battle's data had), the packet that the partner's
-	// game sends lets them go on, to the first quiz put.
+	// the partner, the packet that the partner's game sends lets them go on. Each turn both answer; the partner's damage
+	// comes through the relay and is shown by its attack's effect on the enemy (the host's cards hit the first enemy,
+	// the partner the second: 300 - 200), the turn ends for both and the partner chooses the next genre; the second
+	// turn's attacks fell both enemies, the battle is won for both, and the result asks the server for the battle's log
+	// and shows the co-op result with both members, then the result screen, back to the event area.
 	[Fact]
-	public void CoopBattleGoesInStepWithThePartnerToItsFirstQuiz()
+	public void CoopBattleGoesInStepWithThePartnerToItsResult()
 	{
 		Play((game, relay) =>
 		{
@@ -360,6 +399,8 @@ public class MultiplayerTests
 
 			Coop2PWebSocket partner = CoopMember(relay, 2002, 200);
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/twomancellbattle/roominfo") == 2 && !NetworkRequestManager.GetInstance().isConnecting(), 10f), "the partner's login did not arrive");
+			CoopSend(partner, new Coop2PUserInfoModel(Enumerable.Range(0, 5).Select(i => new Coop2PUserCardInfoData { cardName = "card_9_0", cardRare = 1, cardAttr = 1,
+				cardSkills = new[] { new Coop2PUserCardSkillInfoDta(), new Coop2PUserCardSkillInfoDta() } }).ToList(), 1), 1001);
 			CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncPortalStart), 1001);
 			Assert.True(game.RunUntil(() => EL_Singleton<Coop2PManager>.I.GetMemberData(2002).syncData.state == Coop2PManager.State.SyncPortalStart, 10f), "the partner's ready did not arrive");
 
@@ -379,6 +420,30 @@ public class MultiplayerTests
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Coop2PWaitMemberReady, 10f), "the host did not send the battle's data");
 			CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncBattleData), 1001);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f), "no quiz was put");
+
+			Func<bool> follows = CoopPartnerFollows(partner, quiz);
+			CoopAnswer(game, partner, new[] { 1, 2, 200 });
+			Assert.True(game.RunUntil(() => follows() || quiz.GetState() == QuizManager.State.GenreSelect, 40f), "the turn did not end for both");
+			Assert.Equal(100, (int)EL_Singleton<EnemyManager>.I.GetAllEnemy()[1].param.currentHp);
+			Assert.Equal(1, EL_Singleton<Coop2PManager>.I.GenreSelector);
+
+			// the partner's genre, the second quiz: the attacks fell both enemies
+			CoopSend(partner, new Coop2PGenreSelectModel(0), 1001);
+			Assert.True(game.RunUntil(() => follows() || quiz.GetState() == QuizManager.State.Quiz, 20f), "the partner's genre did not put a quiz");
+			CoopAnswer(game, partner, new[] { 0, 1, 300 }, new[] { 1, 2, 100 });
+			Assert.True(game.RunUntil(() => follows() || EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 60f), "the result was not reached");
+			Assert.Contains(game.Server.Requests, r => r.Path == "/battlelog");
+
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Coop2PResultItem>().Length == 2, 20f), "the co-op result did not show both members");
+			Assert.True(game.Tap("Finish"));
+			Assert.True(game.Tap("Screen", 20f));
+			Assert.True(game.Tap("OK", 30f));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.EVENT_QUEST_AREA, 30f), "the event area did not come back");
+
+			// both sockets closed here, so that nothing of this room reaches the next test's
+			partner.Close();
+			EL_Singleton<Coop2PManager>.I.GetWebSocket().Close();
+			game.RunUntil(() => false, 2f);
 		});
 	}
 }

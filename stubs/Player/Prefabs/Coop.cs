@@ -60,7 +60,22 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PTurnList", prefab => prefab.AddComponent<Coop2PTurnList>());
 		// the co-op battle's queue of the members' attacks and the effect of the partner's attacks (QuizManager.Coop2PInitialize)
 		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PBattleQue", prefab => prefab.AddComponent<Coop2PBattleQueue>());
-		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PMemberAtkEffectCtrl", prefab => prefab.AddComponent<Coop2PMemberAtkEffectCtrl>());
+		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PMemberAtkEffectCtrl", prefab => Part<Ball>(prefab.AddComponent<Coop2PMemberAtkEffectCtrl>(), "m_effectBase"));
+		// the co-op result's dialog over the result screen: each member's line, the team's accuracy, the finish that closes it
+		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PResultDialog", prefab =>
+		{
+			Coop2PResultDialog dialog = prefab.AddComponent<Coop2PResultDialog>();
+			Holds<SysFontText>(dialog, "m_teamAccuracyRate");
+			Button(prefab, "Finish", prefab, "OnPressedFinish");
+		});
+		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PResultItem", prefab =>
+		{
+			Coop2PResultItem item = prefab.AddComponent<Coop2PResultItem>();
+			Holds<exSprite>(item, "m_icon").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1);
+			Holds<exSprite>(item, "m_iconArrow");
+			foreach (string text in new[] { "m_name", "m_lv", "m_coment" }) Holds<SysFontText>(item, text);
+			Holds<exSpriteFont>(item, "m_accuracyRate");
+		});
 
 		// the room: its pass code, its two members (the player's deck, the partner's deck and ready mark), the host's
 		// start, the guest's ready and cancel
