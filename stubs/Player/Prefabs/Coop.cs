@@ -58,6 +58,13 @@ public static partial class PrefabContent
 			Button(emo, "m_switchBtn", "ShoutSwitch", "OnSwitchButtonPressed");
 		});
 		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PTurnList", prefab => prefab.AddComponent<Coop2PTurnList>());
+		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PTurnListItem", prefab => prefab.AddComponent<Coop2PTurnListItem>());
+		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PWaitReadyDialog", prefab => prefab.AddComponent<Coop2PWaitForReadyDialog>());
+		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PWaitReadyItem", prefab =>
+		{
+			prefab.AddComponent<Coop2PWaitReadyItem>();
+			prefab.AddComponent<Animation>();
+		});
 		// the co-op battle's queue of the members' attacks and the effect of the partner's attacks (QuizManager.Coop2PInitialize)
 		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PBattleQue", prefab => prefab.AddComponent<Coop2PBattleQueue>());
 		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PMemberAtkEffectCtrl", prefab => Part<Ball>(prefab.AddComponent<Coop2PMemberAtkEffectCtrl>(), "m_effectBase"));
