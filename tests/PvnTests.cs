@@ -33,6 +33,84 @@ public class PvnTests
 		}
 	}
 
+	// The PvN's battle won: the result after it ranks the player, who answered in fewer turns, over the players matched
+	// (their turns of the battle counted from the server's answers); its "next" sends the PvN's log (/battlelog/pvn) to
+	// the quest's result screen, whose OK opens the PvN's final result, whose OK goes back to the guild.
+	[Fact]
+	public void PvnBattleEndsInItsResultAndBackInTheGuild()
+	{
+		using (GameHost game = new GameHost())
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			foreach (string tap in new[] { "Tournament", "GuildMenu(Clone)/obj_button/Tournament", "Battle", "Yes", "Next" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			QuizManager quiz = QuestWay.GenreSelect(game);
+			QuestWay.PickAPanel(game, quiz);
+			int answers = QuestResultTests.AnswerUntilBothDie(game, quiz);
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<GuildPvNList>() != null, 30f), "the PvN's result was not shown");
+			FieldInfo name = typeof(GuildPvNList).GetField("text_name", BindingFlags.NonPublic | BindingFlags.Instance);
+			FieldInfo turn = typeof(GuildPvNList).GetField("text_turn", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.Equal(new[] { "Player " + answers, "Rival A 3", "Rival B 3" }, Object.FindObjectsOfType<GuildPvNList>()
+				.Select(line => ((SysFontText)name.GetValue(line)).Text + " " + ((SysFontText)turn.GetValue(line)).Text));
+
+			// the player's first place comes in its own effect, which "next" waits for
+			PvnResult result = Object.FindObjectOfType<PvnResult>();
+			FieldInfo rankIn = typeof(PvnResult).GetField("m_isCompletedRankInEffect", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True(game.RunUntil(() => (bool)rankIn.GetValue(result), 10f), "the first place's effect did not end");
+			Assert.True(game.Tap("PvnResult(Clone)/Next"));
+			Assert.True(game.RunUntil(() => EL_Singleton<ResultManager>.IsValid() && EL_Singleton<ResultManager>.I.state == ResultManager.STATE_IDLE, 30f), "the quest's result was not shown");
+			Assert.True(new JSONObject(game.Server.Requests.Single(r => r.Path == "/battlelog/pvn").Data).GetField("questfinished").b);
+			Assert.True(game.Tap("button_root/OK"));
+			Assert.True(game.Tap("PvnResultFinal(Clone)/OK"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.GUILD_MAIN, 30f), "the guild was not shown again");
+		}
+	}
+
+	// The guild battle event's rank history from the guild menu: a line for each past event that the server lists, with
+	// its points and dates (one page of two), back to the guild menu.
+	[Fact]
+	public void PvnRankHistoryListsThePastEventsAndGoesBack()
+	{
+		using (GameHost game = new GameHost())
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("History"));
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<GuildEventRankHistoryObj>().Count(line => line.gameObject.activeSelf) == 2, 20f), "the history was not listed");
+
+			Assert.Contains(game.Server.Requests, r => r.Path == "/pvneventranking/gethistory");
+			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			GuildEventRankHistoryObj[] lines = Object.FindObjectsOfType<GuildEventRankHistoryObj>().Where(line => line.gameObject.activeSelf).ToArray();
+			Assert.Equal(new[] { "120 2026/11/01 - 2026/11/07", "45 2026/10/01 - 2026/10/07" }, lines.Select(line =>
+				((exSpriteFont)typeof(GuildEventRankHistoryObj).GetField("m_score", flags).GetValue(line)).text + " " + ((SysFontText)typeof(GuildEventRankHistoryObj).GetField("m_period", flags).GetValue(line)).Text));
+			Assert.Equal("1/1", ((SysFontText)typeof(GuildEventRankHistory).GetField("m_pageText", flags).GetValue(Object.FindObjectOfType<GuildEventRankHistory>())).Text);
+
+			Assert.True(game.Tap("GuildEventHistory(Clone)/Back"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<GuildMenu>() != null, 20f), "the guild menu was not shown again");
+		}
+	}
+
+	// The event portal's level of the high quiz (PvN with the high-quiz mode): its quest starts the high quiz's battle
+	// manager with the rivals that the quest's answer gave (pvnAttack), each with its answer times.
+	[Fact]
+	public void HighQuizFromThePortalStartsWithItsRivals()
+	{
+		using (GameHost game = new GameHost())
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			foreach (string tap in new[] { "EventPortal", "Start", "Level", "EventPortalDeckChoice(Clone)/Yes" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			Assert.True(game.RunUntil(() => EL_Singleton<EventPvnBattleManager>.IsValid(), 20f), "the high quiz has no battle manager");
+
+			Assert.Equal(GameManager.PVN_EX_MODE.HIGH_QUIZ, EL_Singleton<GameManager>.I.GetPvnExMode());
+			Assert.Equal(new[] { 3.5f, 5.0f }, Object.FindObjectsOfType<PvnPlayer>().Select(player => player.GetAnswerTime(0, 0)).OrderBy(time => time));
+		}
+	}
+
 	// A PvN that the server refuses for want of stamina asks whether to use a crystal; the player's "no" leaves the PvN's
 	// entry as it was, its start pressable again, and no battle begun.
 	[Fact]
