@@ -178,12 +178,12 @@ public class QuizTypeTests
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.SpQuiz, 30f));
-			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			int[] enemyHps = SpecialSkillTests.EnemyHp();
 			Quiz.Answers4 answers = Object.FindObjectOfType<SpQuizUI>().GetComponentInChildren<Quiz.Answers4>();
 			int no = correct ? answers.correctNumber : (answers.correctNumber + 1) % 4;
 			Assert.True(game.Tap("m_quizLocator/Answers4(Clone)/Answer" + (no + 1)));
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
-			Assert.Equal(correct ? new[] { enemyHps[0] - 350, enemyHps[1] - 1050 } : enemyHps, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.Equal(correct ? new[] { enemyHps[0] - 350, enemyHps[1] - 1050 } : enemyHps, SpecialSkillTests.EnemyHp());
 			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(correct ? 300 : 180, c.GetHP()));
 		}
 	}
@@ -208,9 +208,9 @@ public class QuizTypeTests
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.InitSingleQTE, 30f));
-			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			int[] enemyHps = SpecialSkillTests.EnemyHp();
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
-			Assert.Equal(new[] { enemyHps[0] - 350, enemyHps[1] - 1050 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.Equal(new[] { enemyHps[0] - 350, enemyHps[1] - 1050 }, SpecialSkillTests.EnemyHp());
 		}
 	}
 	// The SingleQTE panel's count-up QTE (its quiz's genre CountUp: PanelQTE's count-up quiz): its four numbered panels
@@ -227,13 +227,13 @@ public class QuizTypeTests
 			QuestWay.Answer(game, true);
 			CountUpElementBase[] panels = null;
 			Assert.True(game.RunUntil(() => (panels = Object.FindObjectsOfType<CountUpElementBase>()).Length == 4, 30f));
-			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			int[] enemyHps = SpecialSkillTests.EnemyHp();
 			foreach (CountUpElementBase panel in panels.OrderBy(p => p.GetValue()))
 			{
 				Assert.True(game.Tap(panel.name), panel.name);
 			}
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
-			Assert.Equal(new[] { enemyHps[0] - 700, enemyHps[1] - 2100 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.Equal(new[] { enemyHps[0] - 700, enemyHps[1] - 2100 }, SpecialSkillTests.EnemyHp());
 		}
 	}
 	// The SingleQTE panel's right-brain QTE (its quiz's genre RightBrain, PanelQTE's right-brain quiz): four numbers dealt
@@ -249,7 +249,7 @@ public class QuizTypeTests
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.InitSingleQTE, 30f));
-			int[] enemyHps = EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+			int[] enemyHps = SpecialSkillTests.EnemyHp();
 			Quiz.RightBrainAnswerButton[] answers = null;
 			foreach (bool right in new[] { true, true, false, true })
 			{
@@ -257,7 +257,7 @@ public class QuizTypeTests
 				Assert.True(game.Tap("Grid/" + answers.First(a => a.IsCollect == right).name));
 			}
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
-			Assert.Equal(new[] { enemyHps[0] - 700, enemyHps[1] - 2100 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.Equal(new[] { enemyHps[0] - 700, enemyHps[1] - 2100 }, SpecialSkillTests.EnemyHp());
 		}
 	}
 }
