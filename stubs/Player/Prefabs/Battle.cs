@@ -139,14 +139,19 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/Supporter", prefab => prefab.AddComponent<Supporter>());
 		Host.AddPrefab("Prefabs/Battle/ExAwakeSupporter/ExAwakeSupporter", prefab => prefab.AddComponent<ExAwakeSupporter>());
 		Host.AddPrefab("Prefabs/Battle/ExAwakeSupporter/ExAwakeSupporterProgressToast", prefab => prefab.AddComponent<ExAwakeSupporterProgressToast>());
-		Host.AddPrefab("Prefabs/Battle/Quiz/Answers4", prefab =>
+		// the four-answer quiz, and the quiz types that the question's switch leaves to it (QuizManager.CreateQuestionObject)
+		// under their names
+		foreach (string name in new[] { "Answers4", "Multi", "Sort", "QTE", "QTEMultiAnswers", "SingleQTE" })
 		{
-			Quiz.Answers4 answers = prefab.AddComponent<Quiz.Answers4>();
-			for (int i = 1; i <= 4; i++)
+			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
 			{
-				Child(Button(prefab, "Answer" + i, prefab, "OnAnswerPressed").gameObject, "Text");
-			}
-		});
+				Quiz.Answers4 answers = prefab.AddComponent<Quiz.Answers4>();
+				for (int i = 1; i <= 4; i++)
+				{
+					Child(Button(prefab, "Answer" + i, prefab, "OnAnswerPressed").gameObject, "Text");
+				}
+			});
+		}
 		foreach (string name in new[] { "MaruBatu", "NewMaruBatu" })
 		{
 			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
@@ -244,19 +249,6 @@ public static partial class PrefabContent
 			GameObject title = Get<GameObject>(parts, "m_titleRoot");
 			Set(parts, "m_groupLabelSysFontText", new[] { "GroupL", "GroupR" }.Select(n => Child(title, n).AddComponent<SysFontText>()).ToArray());
 		});
-		// the quiz types that the question's switch leaves to the four-answer quiz (QuizManager.CreateQuestionObject): the
-		// four-answer quiz under their names
-		foreach (string name in new[] { "Multi", "Sort", "QTE", "QTEMultiAnswers", "SingleQTE" })
-		{
-			Host.AddPrefab("Prefabs/Battle/Quiz/" + name, prefab =>
-			{
-				prefab.AddComponent<Quiz.Answers4>();
-				for (int i = 1; i <= 4; i++)
-				{
-					Child(Button(prefab, "Answer" + i, prefab, "OnAnswerPressed").gameObject, "Text");
-				}
-			});
-		}
 		// the enemy's QTE (SingleQteData): its quiz's window, which puts the quiz's question (of its type) on its locator
 		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpQuizUI", prefab => prefab.AddComponent<SpQuizUI>());
 		// the SingleQTE panel's timing QTE (judged against the QTE effect, an asset of the battle's downloads)
