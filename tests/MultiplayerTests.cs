@@ -65,6 +65,19 @@ public class MultiplayerTests
 		Assert.True(game.Tap("Yes"));
 	}
 
+	// The member answers the leader's battle packets as a member's game does.
+	static void AnswerAsAMembersGame(RaidWebSocket member)
+	{
+		member.OnRecvPacket = (type, common, json) =>
+		{
+			if (type == PACKET_TYPE_DETAIL.QUIZ_STATE_CHANGE) member.SendQuizState((QuizManager.State)json.GetInt("qst", 0));
+			if (type == PACKET_TYPE_DETAIL.SYNC_ENEMY) member.SendOther(PACKET_TYPE_DETAIL.SYNC_ENEMY_ACK);
+			if (type == PACKET_TYPE_DETAIL.REFLECTION_ATTACK_FINISH) member.SendReflectionFinished(true);
+			if (type == PACKET_TYPE_DETAIL.RAID_ENEMY_DIE_SYNC) member.SendEnemyDieSync();
+			if (type == PACKET_TYPE_DETAIL.BATTLE_FINISH) member.SendBattleFinish();
+		};
+	}
+
 	// A raid room made from the portal: the boss, its level and the deck chosen, the room is made at the server and the
 	// game registers at the relay that the answer names; a second member comes in, the leader starts the battle once
 	// the member's ready packet has arrived through the relay, and the battle asks for the room's step data.
@@ -136,14 +149,7 @@ public class MultiplayerTests
 		Play((game, relay) =>
 		{
 			RaidWebSocket member = MakeRaidRoomWithMember(game, relay);
-			member.OnRecvPacket = (type, common, json) =>
-			{
-				if (type == PACKET_TYPE_DETAIL.QUIZ_STATE_CHANGE) member.SendQuizState((QuizManager.State)json.GetInt("qst", 0));
-				if (type == PACKET_TYPE_DETAIL.SYNC_ENEMY) member.SendOther(PACKET_TYPE_DETAIL.SYNC_ENEMY_ACK);
-				if (type == PACKET_TYPE_DETAIL.REFLECTION_ATTACK_FINISH) member.SendReflectionFinished(true);
-				if (type == PACKET_TYPE_DETAIL.RAID_ENEMY_DIE_SYNC) member.SendEnemyDieSync();
-				if (type == PACKET_TYPE_DETAIL.BATTLE_FINISH) member.SendBattleFinish();
-			};
+			AnswerAsAMembersGame(member);
 			StartRaidBattle(game);
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 40f), "the battle did not start");
 			// the member's game tells the leader that it is ready until the first genre choice comes
@@ -177,7 +183,9 @@ public class MultiplayerTests
 	// A raid battle whose connection drops: the leader's first save of the battle state fails at the server, the game
 	// tells the player and, on OK, boots the raid battle again (REBOOT_RAID_BATTLE), which asks the server to take
 	// the room up again, opens the room's socket anew from the room's data saved when the battle started, loads the
-	// host's state and goes on with the battle.
+	// host's state and goes on with the battle, the other member logged out until it asks to come back: the leader
+	// answers it, adds it at the turn's end and sends it the battle's state, and the battle goes on with it to the
+	// result and ranking.
 	[Fact]
 	public void RaidBattleDroppedAsksTheServerToTakeItUpAgain()
 	{
@@ -204,6 +212,37 @@ public class MultiplayerTests
 			Assert.Equal(new[] { 10, 0 }, EL_Singleton<RaidManager>.I.MemberDataList.Select(m => m.totalDamage));
 			Assert.True(EL_Singleton<RaidManager>.I.GetWebSocket().IsConnect());
 			Assert.Contains(1001L, relay.Members("3/7"));
+
+			// the member comes back to the room as a dropped member's game does and asks the leader for the battle
+			member.Close();
+			member = RaidMember(relay, 2002, 200);
+			bool acked = false;
+			RaidReconnectSyncData state = null;
+			member.OnRequestReconnectAck = common => acked = true;
+			member.OnReconnectSyncData = (common, data) => state = data;
+			Assert.True(game.RunUntil(() => member.IsIncludeMemberList(1001), 10f), "the leader did not tell the member that it is there");
+			member.SendRequestReconnect(200);
+			Assert.True(game.RunUntil(() => acked, 10f), "the leader did not answer the member's request");
+			Assert.True(game.Tap("Genre1", 10f));
+			Assert.True(game.Tap("Answer2", 20f));
+			Assert.True(game.RunUntil(() => state != null, 60f), "the leader did not send the battle's state at the turn's end");
+			Assert.Equal(200, state.m_targetLoginTime);
+			Assert.Equal(new[] { false, false }, state.m_memberList.Select(m => m.isLogout));
+
+			// the next turn with the member: the leader's genre, both answer and the member's damage fells the boss
+			AnswerAsAMembersGame(member);
+			Assert.True(game.Tap("Genre1", 30f), "the next turn did not come");
+			Assert.True(game.RunUntil(() => EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.Quiz, 20f), "the quiz did not come");
+			Assert.True(game.Tap("Answer1", 10f));
+			member.SendMemberAnswer(0, EL_Singleton<QuizManager>.I.QuizNum, 2f, 0, new System.Collections.Generic.List<RaidDamageInfo> {
+				new RaidDamageInfo { type = 1, attr = 0, damage = 500, enemyID = 0 } });
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 60f), "the result was not reached");
+			Assert.Equal(500, EL_Singleton<RaidManager>.I.MemberDataList.Single(m => m.memberID == 2002).totalDamage);
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RaidRankingItem>().Length == 2, 20f), "the ranking did not show the members");
+			Assert.True(game.Tap("Ranking/OK", 30f), "the ranking's OK was not offered");
+			Assert.True(game.Tap("Screen", 20f));
+			Assert.True(game.Tap("OK", 30f));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RAID_BATTLE, 30f), "the raid area did not come back");
 			member.Close();
 		}, server => server.SetAnswer("/coopraidv2battle/savememberstate", "{\"result\":-1}"));
 	}

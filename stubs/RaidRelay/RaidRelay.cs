@@ -15,6 +15,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
@@ -163,8 +164,9 @@ namespace RaidRelay
 
 		async Task Receive(Member member, string packet)
 		{
-			JsonObject json = JsonNode.Parse(packet) as JsonObject;
-			if (json == null) return;
+			// a packet may name a key twice (the reconnect data's member list "g" beside the room "g"): the last one holds
+			JsonElement json = JsonDocument.Parse(packet).RootElement;
+			if (json.ValueKind != JsonValueKind.Object) return;
 			DateTime now = DateTime.UtcNow;
 			double gap = (now - member.LastReceived).TotalSeconds;
 			member.LastReceived = now;
@@ -183,7 +185,7 @@ namespace RaidRelay
 			}
 			if (member.Room == null) return;
 
-			List<long> to = ((string)json["t"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(long.Parse).ToList();
+			List<long> to = (json.TryGetProperty("t", out JsonElement t) ? t.GetString() ?? "" : "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(long.Parse).ToList();
 			if (to.Count > 0)
 			{
 				foreach (Member target in RoomMembers(member.Room).Where(m => to.Contains(m.Id) && m != member))
@@ -217,7 +219,7 @@ namespace RaidRelay
 			}
 		}
 
-		async Task Register(Member member, JsonObject json)
+		async Task Register(Member member, JsonElement json)
 		{
 			member.Room = Long(json, "db") + "/" + Long(json, "g");
 			member.Id = Long(json, "f");
@@ -320,24 +322,22 @@ namespace RaidRelay
 			}
 		}
 
-		static int Int(JsonObject json, string key)
+		static int Int(JsonElement json, string key)
 		{
 			return (int)Long(json, key);
 		}
 
 		// a number, or a number written as a string (the client writes ids and times as strings)
-		static long Long(JsonObject json, string key)
+		static long Long(JsonElement json, string key)
 		{
-			JsonNode node = json[key];
-			if (node == null) return 0;
-			JsonValue value = node.AsValue();
-			string text;
-			if (value.TryGetValue(out text))
+			JsonElement value;
+			if (!json.TryGetProperty(key, out value)) return 0;
+			if (value.ValueKind == JsonValueKind.String)
 			{
 				long parsed;
-				return long.TryParse(text, out parsed) ? parsed : 0;
+				return long.TryParse(value.GetString(), out parsed) ? parsed : 0;
 			}
-			return (long)value.GetValue<double>();
+			return value.ValueKind == JsonValueKind.Number ? (long)value.GetDouble() : 0;
 		}
 
 		void WriteLog(string text)

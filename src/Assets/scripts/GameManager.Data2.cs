@@ -953,9 +953,10 @@ public partial class GameManager : EL_Singleton<GameManager>
 		ResourceManager.DisposeResourceHolder(ref ResourceHolderRepopAIScriptDict);
 		ResourceManager.DisposeResourceHolder(ref ResourceHolderExtraAssetDict);
 		DisposeResourceHolder(ref ResourceHolderSe);
-		DisposeResourceHolder(ref ResourceHolderAvatarModel);
 		if(!isKeepBattleMap)
 		{
+			// a member that comes into the battle (RaidBattleParty.AddUser) takes its avatar from this model
+			DisposeResourceHolder(ref ResourceHolderAvatarModel);
 			DisposeResourceHolder(ref ResourceHolderBattleMap);
 			DisposeResourceHolder(ref ResourceHolderCameraAnimation);
 			m_raidAnimEvData = null;

@@ -163,6 +163,7 @@ public class RaidManager : EL_Singleton<RaidManager>
         m_webSocket.OnInitData = OnRecvInitData;
         m_webSocket.OnUserStatusInfo = OnRecvUserStatusInfo;
         m_webSocket.OnSyncRoom = OnRecvSyncRoom;
+        m_webSocket.OnReconnectSyncData = OnRecvReconnectSyncData;
         m_webSocket.SetMyID(data.memberID);
         m_webSocket.LoginTime = data.loginTime;
         m_webSocket.SetDBID(data.dbID);
@@ -343,6 +344,12 @@ public class RaidManager : EL_Singleton<RaidManager>
 
         // スピードモードを反映
         GameManager.I.IsRaidSpeedMode = (syncData.battleSpeedMode > 0);
+    }
+
+    // the host's state of the battle, sent to this member when it asked to come back (RaidAreaLoadReconnectData waits for it)
+    private void OnRecvReconnectSyncData(RaidWebSocket.CommonData commonData, RaidReconnectSyncData syncData)
+    {
+        ReconnectData = syncData;
     }
 
     public void UpdateUserInfo()

@@ -39,6 +39,7 @@ public class RaidWebSocket : QuizWebSocketBase {
 	public Action<CommonData, RaidRoomPublicData> OnValidatePublicRoom;
 	public Action<CommonData, RaidMemberFromServerData> OnNodeMemberNum;
 	public Action<CommonData> OnRequestReconnectAck;
+	public Action<CommonData, RaidReconnectSyncData> OnReconnectSyncData;
 	public Action<CommonData, RaidShoutData> OnShout;
 	public Action<CommonData, NewShoutData> OnShoutNew;
 	public Action<CommonData, RaidQuizYesNoData> OnRaidQuizYesNoData;
@@ -307,6 +308,10 @@ public class RaidWebSocket : QuizWebSocketBase {
 		JSONObject fields = new JSONObject(JSONObject.Type.OBJECT);
 		fields.AddField(WebSocketBase.PKT_K_LOGIN_TIME, loginTime.ToString());
 		SendBroadCastFields(PACKET_TYPE_DETAIL.REQUEST_RECONNECT, fields);
+	}
+
+	public void SendRequestReconnectAck(long memberId) {
+		SendToMember(new RaidPacketModel(), PACKET_TYPE_DETAIL.REQUEST_RECONNECT_ACK, memberId, true);
 	}
 
 	public void SendReconnectSyncData(long memberId, RaidReconnectSyncData data) {
@@ -666,6 +671,9 @@ public class RaidWebSocket : QuizWebSocketBase {
 				break;
 			case PACKET_TYPE_DETAIL.REQUEST_RECONNECT_ACK:			// 再接続の要求への応答
 				if(OnRequestReconnectAck != null) OnRequestReconnectAck(commonData);
+				break;
+			case PACKET_TYPE_DETAIL.SYNC_DATA_RECONNECT:			// 再接続　データ同期
+				ReceiveData(OnReconnectSyncData, commonData, jsonObj);
 				break;
 			case PACKET_TYPE_DETAIL.GROUP_SHOUT:					// ルームメンバー向けシャウト
 				ReceiveData(OnShout, commonData, jsonObj);

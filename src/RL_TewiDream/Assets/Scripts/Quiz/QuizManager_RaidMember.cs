@@ -206,6 +206,18 @@ public partial class QuizManager : EL_Singleton<QuizManager>
             case PACKET_TYPE_DETAIL.ROOM_CLOSE:
                 m_isRaidRoomClose = true;
                 break;
+            case PACKET_TYPE_DETAIL.REQUEST_RECONNECT:
+                // a member come back to the room asks for the battle: its login waits in the queue until the turn's end
+                // (TurnEndInit adds it and takes its turn as ended, TurnEnd sends it the battle's state, and it takes
+                // up the battle at the next turn), and it is told that the leader heard it
+                RaidBattleQueue.CommandDataLogin login = new RaidBattleQueue.CommandDataLogin();
+                login.type = (int)RaidBattleQueue.CommandType.ClientReconnect;
+                login.memberID = common.fromID;
+                login.loginTime = json.GetLong(WebSocketBase.PKT_K_LOGIN_TIME, 0);
+                m_raidQue.EnqueAsync(login);
+                m_reconnectDefer.Add(common.fromID);
+                m_webSocket.SendRequestReconnectAck(common.fromID);
+                break;
             case PACKET_TYPE_DETAIL.REFLECTION_ATTACK_FINISH:
                 raidMan.ValidateMemberSyncFlag(common.fromID);
                 break;
