@@ -209,9 +209,10 @@ public partial class QuizManager : EL_Singleton<QuizManager>
             case PACKET_TYPE_DETAIL.REQUEST_RECONNECT:
                 // a member come back to the room asks for the battle: its login waits in the queue until the turn's end
                 // (TurnEndInit adds it and takes its turn as ended, TurnEnd sends it the battle's state, and it takes
-                // up the battle at the next turn), and it is told that the leader heard it
+                // up the battle at the next turn), and it is told that the leader heard it. A login, which the checks
+                // of the cooperative quizzes keep in the queue as well
                 RaidBattleQueue.CommandDataLogin login = new RaidBattleQueue.CommandDataLogin();
-                login.type = (int)RaidBattleQueue.CommandType.ClientReconnect;
+                login.type = (int)RaidBattleQueue.CommandType.Login;
                 login.memberID = common.fromID;
                 login.loginTime = json.GetLong(WebSocketBase.PKT_K_LOGIN_TIME, 0);
                 m_raidQue.EnqueAsync(login);
