@@ -263,7 +263,10 @@ public class MultiplayerTests
 	}
 
 	// The massive raid: the event's quest list shows its boss's room (the event's massive raid info), the boss tapped
-	// starts its quest in that room (epId) and the battle takes the boss's HP that the server's step data gives.
+	// starts its quest in that room (epId) and the battle takes the boss's HP that the server's step data gives; the
+	// boss felled, the battle log goes to the server, whose answer asks for help (reinforceReq): the player says yes,
+	// the game opens the room to the others for the step (/eachonebattle/open-room), and the result's OK goes back to
+	// the event's quest list, its boss's room at the HP that the server then gives (600 of 1000).
 	[Fact]
 	public void MassiveRaidBossIsFoughtFromTheHPThatTheServerGives()
 	{
@@ -275,10 +278,29 @@ public class MultiplayerTests
 			Assert.True(game.Tap("Item#1"));
 			Assert.True(game.Tap("Boss"), "the massive raid's boss was not listed");
 			Assert.True(game.Tap("GuildEventQuest(Clone)/Yes"));
+			QuizManager quiz = QuestWay.GenreSelect(game);
 			Assert.Contains("\"epId\":\"1\"", game.Server.Requests.Last(r => r.Path == "/dungeon/getstepdeck").Data);
-			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE
-				&& EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect, 60f), "the battle did not start");
-			Assert.Equal(250, (int)EL_Singleton<EnemyManager>.I.GetMassiveRaidBoss().param.currentHp);
+			Enemy boss = EL_Singleton<EnemyManager>.I.GetMassiveRaidBoss();
+			Assert.Equal(250, (int)boss.param.currentHp);
+			QuestWay.PickAPanel(game, quiz);
+			int answers = QuestResultTests.AnswerUntilBothDie(game, quiz);
+			Assert.Equal(0, (int)boss.param.currentHp);
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 60f), "the result was not reached");
+			JSONObject log = new JSONObject(game.Server.Requests.Single(r => r.Path == "/battlelog").Data);
+			Assert.True(log.GetField("questfinished").b);
+			Assert.Equal(answers, (int)log.GetField("QAnsNm").n);
+			Assert.Equal(1, (int)log.GetField("stid").n);
+			System.Reflection.FieldInfo text = typeof(Dialog).GetField("Text_no_header", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			Assert.Equal("救援を依頼しますか？", ((SysFontText)text.GetValue(QuestWay.PressDialog(game, null, "Yes"))).Text);
+			Assert.Equal("救援を依頼しました。", ((SysFontText)text.GetValue(QuestWay.PressDialog(game, null, "OK"))).Text);
+			Assert.Equal("{\"stId\":\"1\"}", game.Server.Requests.Single(r => r.Path == "/eachonebattle/open-room").Data);
+			Assert.True(game.RunUntil(() => EL_Singleton<ResultManager>.IsValid() && EL_Singleton<ResultManager>.I.state == ResultManager.STATE_IDLE, 30f), "the quest's result was not shown");
+			Assert.True(game.Tap("button_root/OK"));
+			GuildEventQuestMassiveRaidList room = null;
+			Assert.True(game.RunUntil(() => (room = UnityEngine.Object.FindObjectOfType<GuildEventQuestMassiveRaidList>()) != null, 30f), "the event's quest list did not come back");
+			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
+			exSprite gauge = (exSprite)typeof(GuildEventQuestMassiveRaidList).GetField("m_hpGauge", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(room);
+			Assert.Equal(0.6f, gauge.scale.x);
 		}
 	}
 

@@ -327,7 +327,6 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private ActScoreQuestData m_actScoreQuestData;
 	private AddResultDialogData m_addResultDialogData;
 	private AdditionalResultUesrStatusData m_addResultUserStatusData;
-	private AdditionalResultUesrStatusData m_additionalResultUesrStatusData;
 	private bool m_aleadyLoadQueryData;
 	private AreaAwakeFacilityEventData m_areaAwakeFacilityEventData;
 	private AwardDataContainer m_awardDataContainer;
@@ -772,7 +771,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public AdditionalResultUesrStatusData GetAdditionalResultUesrStatusData()
 	{
-		return m_additionalResultUesrStatusData;
+		return m_addResultUserStatusData;
 	}
 
 	public AwardDataContainer GetAwardDataContainer()
