@@ -136,7 +136,8 @@ public static class Player
 	static readonly Queue<KeyValuePair<bool, string>> s_Steps = new Queue<KeyValuePair<bool, string>>();
 
 	/// <summary>
-	/// The player taps the button of that name (or whose path ends so, e.g. "Dialog/Yes") once it is on screen.
+	/// The player taps the button of that name (or whose path ends so, e.g. "Dialog/Yes", or whose label reads the text
+	/// in quotes, e.g. "\"A\"") once it is on screen.
 	/// </summary>
 	public static void Tap(string name) { s_Steps.Enqueue(new KeyValuePair<bool, string>(false, name)); }
 
@@ -191,9 +192,15 @@ public static class Player
 		return nth;
 	}
 
-	// the object of that name, or whose path is or ends in it
+	// the object of that name, or whose path is or ends in it; "TEXT" (in quotes): the button whose label reads TEXT, as
+	// the player reads it (a quiz's answer)
 	static bool Named(Transform t, string name)
 	{
+		if (name.Length > 1 && name[0] == '"' && name[name.Length - 1] == '"')
+		{
+			SysFontText label = t.GetComponent<EX2D_Button>() != null ? t.GetComponentInChildren<SysFontText>() : null;
+			return label != null && label.Text == name.Substring(1, name.Length - 2);
+		}
 		string path = PathOf(t);
 		return t.name == name || path == name || path.EndsWith("/" + name);
 	}
