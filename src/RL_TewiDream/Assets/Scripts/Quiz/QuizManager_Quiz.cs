@@ -158,7 +158,8 @@ public partial class QuizManager : EL_Singleton<QuizManager>
         }
         InitQuizDataList(list, isResume, isInitQuizState, false);
         quizStack = new ArrayList(list);
-        if (!isResume)
+        // co-op: the host shuffles the stack that it sends (SendSyncQuizDataRoutine), and both members take it in that order
+        if (!isResume && !EL_Singleton<GameManager>.GetInstance().IsCoop2P())
         {
             ShuffleQuizStack();
         }
