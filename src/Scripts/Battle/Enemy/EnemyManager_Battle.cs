@@ -453,7 +453,6 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 		for (int i = 0; i < m_enemyNum; i++)
 		{
 			enemys[i].DeleteTargetEffect();
-			enemys[i].ResetEnemyData();
 		}
 		m_ssDamageEnemyList.Clear();
 	}
