@@ -15,14 +15,14 @@ public class QuestResultTests
 	}
 
 	// The correct answer, turn after turn (the first genre panel each time), until both enemies are dead; the
-	// number of answers given.
+	// number of answers given (the massive raid's boss of 250 HP has taken up to 8, a turn's damage being random).
 	internal static int AnswerUntilBothDie(GameHost game, QuizManager quiz)
 	{
 		QuestWay.Answer(game, true);
 		int answers = 1;
 		while (!game.RunUntil(() => AllDead() || quiz.GetState() == QuizManager.State.GenreSelect, 20f) || !AllDead())
 		{
-			Assert.True(answers < 8);
+			Assert.True(answers < 16);
 			QuestWay.PickAPanel(game, quiz);
 			QuestWay.Answer(game, true);
 			answers++;
