@@ -140,25 +140,15 @@ public class CardTests
 	// The collector's ex-awake equipment: its tab asks to sort materials automatically (yes saves it), then shows the
 	// material box's ex-awakes; the Flame Crystal dropped on Fire Mage (one slot) is equipped on screen, and the submit
 	// saves it: the deck, the card, the material box's crystal and the skill after it; the server's card and money kept.
+	// Then taken off again: Fire Mage's cell tapped shows its ex-awake, checked and taken off it leaves the cell, and the
+	// submit saves that: the card's one ex-awake before, skill 501 detached from its first slot.
 	[Fact]
-	public void ExAwakeEquippedOnADeckCardIsSaved()
+	public void ExAwakeEquippedOnADeckCardAndTakenOffIsSaved()
 	{
 		using (GameHost game = StartAtWorld(account: "collector"))
 		{
 			EditDeckExAwakeEquipCell cell = EquipFlameCrystal(game);
 			Assert.Equal(new[] { 501 }, cell.CurrentInfo.exceedAwakeSkills.Select(s => s.id).ToArray());
-			Assert.False(CurrentDeck().IsEdit());
-		}
-	}
-
-	// The ex-awake taken off again: Fire Mage's cell tapped shows its ex-awake, checked and taken off it leaves the cell,
-	// and the submit saves that: the card's one ex-awake before, skill 501 detached from its first slot.
-	[Fact]
-	public void ExAwakeTakenOffADeckCardIsSaved()
-	{
-		using (GameHost game = StartAtWorld(account: "collector"))
-		{
-			EditDeckExAwakeEquipCell cell = EquipFlameCrystal(game);
 			Assert.True(game.Tap("Member1#1"));
 			Assert.True(game.Tap("ExAwake"));
 			Assert.True(game.Tap("UnEquip"));
