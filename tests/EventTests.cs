@@ -39,14 +39,15 @@ public class EventTests
 		}
 	}
 
-	// A portal that the server refuses does not change the scene: it asks to retry or give up.
+	// A portal that the server refuses does not change the scene: it asks to retry or give up; retried, it asks again.
 	[Fact]
 	public void RefusedEventPortalStaysAndShowsTheErrorDialog()
 	{
 		using (GameHost game = StartAtWorld(server => server.SetAnswer("/event-portal", "{\"result\":-20000}")))
 		{
 			Assert.True(game.Tap("EventPortal"));
-			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 20f));
+			QuestWay.PressDialog(game, EL_Singleton<DialogManager>.I.GetNetworkErrorMessage((int)DialogManager.POPUP_KIND.CLOSE_AND_RETRY, -20000), "Yes");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/event-portal") == 2, 20f));
 			Assert.Equal(GameManager.SceneState.WORLD, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
 	}

@@ -292,8 +292,8 @@ public class MultiplayerTests
 			Assert.True(game.Tap("Icon(Clone)"));
 			Assert.True(game.Tap("Public"));
 			Assert.True(game.Tap("Room"));
-			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 10f), "the refusal was not shown");
-			Assert.True(game.Tap("OK"));
+			System.Reflection.FieldInfo text = typeof(Dialog).GetField("Text_no_header", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			Assert.Equal(GameString.GetString("RAID_ERROR_FULL_TEAM_MEMBER"), ((SysFontText)text.GetValue(QuestWay.PressDialog(game, null, "OK"))).Text);
 			RaidAreaManager area = UnityEngine.Object.FindObjectOfType<RaidAreaManager>();
 			Assert.True(game.RunUntil(() => area.GetCurrentStateType() == typeof(RaidAreaStart), 10f), "the game did not go back to the raid area");
 			Assert.Null(EL_Singleton<RaidAreaDataHolder>.I.RoomData);
@@ -433,9 +433,9 @@ public class MultiplayerTests
 			Assert.True(game.Tap("Multi"));
 			Assert.True(game.Tap("Join"));
 			foreach (string key in new[] { "Key9", "Key9", "OK" }) Assert.True(game.Tap(key));
-			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 10f), "the refusal was not shown");
+			System.Reflection.FieldInfo text = typeof(Dialog).GetField("Text_no_header", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			Assert.Equal(GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"), ((SysFontText)text.GetValue(QuestWay.PressDialog(game, null, "OK"))).Text);
 			Assert.Contains("\"pass\":\"00099\"", game.Server.Requests.Single(r => r.Path == "/twomancellbattle/enterroom").Data);
-			Assert.True(game.Tap("OK"));
 			Assert.True(game.RunUntil(() => !EL_Singleton<GameManager>.I.IsCoop2P(), 10f), "the game did not go back to playing alone");
 			Assert.Empty(relay.Members("4/8"));
 		});

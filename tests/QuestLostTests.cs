@@ -58,7 +58,7 @@ public class QuestLostTests
 	}
 
 	// Yes to continue: the continue is the server's to grant (/item/continue); refused, the cards stay dead, the
-	// quiz stays over and the error dialog opens.
+	// quiz stays over and the error dialog opens, whose OK asks again.
 	[Fact]
 	public void ARefusedContinueRevivesNoCard()
 	{
@@ -67,10 +67,9 @@ public class QuestLostTests
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			QuestWay.Answer(game, false);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
-			DialogBase asked = QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "Yes");
-			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != asked, 10f));
-			Assert.Single(game.Server.Requests, r => r.Path == "/item/continue");
-			game.RunUntil(() => false, 2f);
+			QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "Yes");
+			QuestWay.PressDialog(game, EL_Singleton<DialogManager>.I.GetNetworkErrorMessage(DialogManager.TYPE.OK, -100), "OK");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/item/continue") == 2, 10f));
 			Assert.True(EL_Singleton<DeckManager>.I.IsGameOver());
 			Assert.Equal(QuizManager.State.GameOver, quiz.GetState());
 		}
