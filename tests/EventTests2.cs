@@ -27,7 +27,8 @@ public class EventTests2
 
 			Assert.Equal("a=" + EL_Singleton<PlayersStatus>.I.currentAreaId, game.Server.Requests.Last(r => r.Path == "/guild/info").Query);
 			Assert.Contains(game.Server.Requests, r => r.Path == "/img/pvn/banner/pvn_ev.png");
-			Assert.Contains(UnityEngine.Object.FindObjectsOfType<exSpriteFont>(), text => text.text == "120");
+			GuildMenu menu = UnityEngine.Object.FindObjectOfType<GuildMenu>();
+			Assert.Equal("120", ((exSpriteFont)typeof(GuildMenu).GetField("m_dailyScore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(menu)).text);
 		}
 	}
 
@@ -123,7 +124,9 @@ public class EventTests2
 
 			Assert.Contains("\"i\":\"1001\"", game.Server.Requests.Single(r => r.Path == "/contest/get-info").Data);
 			Assert.Equal(new[] { "Cutest", "Bravest" }, EL_Singleton<GameManager>.I.VoteEvData.voteInfoList.Select(v => v.title));
-			Assert.Contains(UnityEngine.Object.FindObjectsOfType<exSpriteFont>(), text => text.text == "10");
+			Func<string, string> points = name => ((exSpriteFont)typeof(VoteRankingItem).GetField("m_pointSpriteFont", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.GetValue(UnityEngine.Object.FindObjectsOfType<VoteRankingItem>().Single(item => item.name == name))).text;
+			Assert.True(game.RunUntil(() => points("RankL1") == "10" && points("RankR1") == "8", 20f), "the counts were not shown");
 
 			Assert.True(game.Tap("GoVote"));
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<VoteEntryItem>() != null, 20f), "the entries were not shown");
@@ -131,7 +134,7 @@ public class EventTests2
 		}
 	}
 
-	// A contest that the server refuses does not change the scene: the dialog tells of the error.
+	// A contest that the server refuses does not change the scene: the dialog tells of the error (its close ends the game).
 	[Fact]
 	public void RefusedContestStaysWithTheErrorDialog()
 	{
@@ -139,7 +142,9 @@ public class EventTests2
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Special"));
+			string refusal = EL_Singleton<DialogManager>.I.GetNetworkErrorMessage((int)DialogManager.POPUP_KIND.ONLY_CLOSE, -20000);
 			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 20f));
+			Assert.Equal(refusal, ((SysFontText)typeof(Dialog).GetField("Text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(EL_Singleton<DialogManager>.I.GetDialog())).Text);
 			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
 			Assert.Null(EL_Singleton<GameManager>.I.VoteEvData);
 		}
@@ -162,7 +167,9 @@ public class EventTests2
 		using (GameHost game = StartAtWorld())
 		{
 			OpenEventDungeon(game, 1);
-			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<exSpriteFont>().Any(text => text.text == "13"), 20f), "the points to the next class were not shown");
+			ScoreEventBanner banner = UnityEngine.Object.FindObjectOfType<ScoreEventBanner>();
+			exSpriteFont next = (exSpriteFont)typeof(ScoreEventBanner).GetField("m_scoreEventNextScore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(banner);
+			Assert.True(game.RunUntil(() => next.text == "13", 20f), "the points to the next class were not shown");
 		}
 	}
 

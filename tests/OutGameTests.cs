@@ -178,9 +178,10 @@ public class OutGameTests
 	{
 		using (GameHost game = StartAtWorld())
 		{
-			Play(game, "Menu", "SerialCode", "Code", "=ABCD1234EFGH", "Send", "OK");
+			Play(game, "Menu", "SerialCode", "Code", "=ABCD1234EFGH", "Send");
 			Assert.True(Sent(game, "/serial/input", "\"id\":\"1\",\"code\":\"ABCD1234EFGH\""));
-			Assert.True(game.RunUntil(() => game.Server.Requests.Last().Path == "/dataresponse", 10f));
+			Assert.Equal(string.Format(GameString.GetString("SERIAL_CODE_SUCCESS"), 0), Text(QuestWay.PressDialog(game, null, "OK"), "Text_no_header"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.SkipWhile(r => r.Path != "/serial/input").Any(r => r.Path == "/dataresponse" && r.Data.Contains("\"UserStatus\"")), 10f));
 		}
 	}
 
