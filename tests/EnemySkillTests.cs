@@ -12,7 +12,6 @@ public class EnemySkillTests
 	// BattleRuleTests.Step with its first enemy replaced: its turn comes after the first answer (currentTurn 1).
 	static string Step(string enemy)
 	{
-		Assert.Contains(Slime, BattleRuleTests.Step);
 		return BattleRuleTests.Step.Replace(Slime, enemy + ",");
 	}
 

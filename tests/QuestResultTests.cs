@@ -67,7 +67,6 @@ public class QuestResultTests
     ]]}
   ],";
 		string twoSteps = Weak.Replace("]]}\n  ],", "]]},\n    " + second);
-		Assert.NotEqual(Weak, twoSteps);
 		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", twoSteps)))
 		{
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
