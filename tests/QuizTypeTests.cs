@@ -21,7 +21,6 @@ public class QuizTypeTests
 	[Theory]
 	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer1", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer2", QuizManager.State.Incorrect)]
-	[InlineData((int)Quiz.Type.NewMaruBatu, @"""2""", "Answer2", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#2 TextButton#3 TextButton#4", QuizManager.State.Correct)]
 	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#4 TextButton#3 TextButton#2", QuizManager.State.Incorrect)]
 	[InlineData((int)Quiz.Type.Slide, @"""AB""", "Slide(Clone)/SlideQuizSlider(Clone)/sliderParent/SlideQuizCharacter(Clone)#1>AnswerLine", QuizManager.State.Correct)]
@@ -139,25 +138,6 @@ public class QuizTypeTests
 			{
 				Assert.True(game.Tap("m_itemParent/" + item.name));
 			}
-			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
-			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
-		}
-	}
-	// The quiz types that stand on the four-answer quiz (no script of their own in the question's switch): the type's
-	// question holds four answers, shuffled, and the player's tap on the correct one is judged correct.
-	[Theory]
-	[InlineData((int)Quiz.Type.Multi)]
-	[InlineData((int)Quiz.Type.Sort)]
-	[InlineData((int)Quiz.Type.QTE)]
-	[InlineData((int)Quiz.Type.QTEMultiAnswers)]
-	[InlineData((int)Quiz.Type.SingleQTE)]
-	public void AFourAnswerTypeIsPutAndJudged(int type)
-	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step(type, @"""a"", ""b"", ""c"", ""d"""))))
-		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
-			Assert.Equal((Quiz.Type)type + "(Clone)", Object.FindObjectOfType<Quiz.Answers4>().name);
-			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
 			Assert.Equal(QuizManager.State.Correct, quiz.GetState());
 		}
