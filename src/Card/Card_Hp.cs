@@ -20,6 +20,15 @@ public partial class Card : Character
 		AddDamageCore(enemyAttr, enemyAttack, fixedDamage, showDamageFont, attackEnemy, isSkill, isAttack, isCameraShake, enemyParam, isGuardIgnore, isDamageAccumulation, isSkillReduce);
 	}
 
+	//!< ダメージを受ける(敵スキルが名前付き引数で呼ぶ形).
+	//!< hit: 通常攻撃か, plus: ダメージ表示, addGauge: ゲージを動かす, critical: カメラを揺らす, invokeBullet: スキルか,
+	//!< isFixedDamage: 固定ダメージ, addMaterialValue: ダメージ累積値を増やす, invokeOnVision: ガード無視.
+	public void AddDamage(int attr, int damage, bool hit, bool plus, Character attacker, bool addGauge, bool critical,
+		bool invokeBullet, bool isFixedDamage, bool addMaterialValue, bool invokeOnVision)
+	{
+		AddDamage(attr, damage, isFixedDamage, plus, attacker as Enemy, invokeBullet, hit, critical, invokeOnVision, addMaterialValue, !addGauge);
+	}
+
 	public void AddDamage(AddDamageParam damageParam)
 	{
 		if (damageParam == null)

@@ -366,6 +366,14 @@ public partial class Enemy : Character {
 				  srcBuff.initTurn, srcBuff.isAllBarrier);
 	}
 
+	// 敵スキルが名前付き引数で呼ぶ形 (defDown は value2: パワーアップなら攻撃力の上昇率).
+	// stack, useMaxSp, aver, dir, revival, seNo, lowRatio はこの版のバフに無い. seNo を最後に置くのは上の形と型の並びを分けるため.
+	public void SetupBuff(BuffType type, int param, int paramType, int attrBit, int numTurn,
+		int stack, int defDown, int useMaxSp, int aver, int dir, int revival, bool lowRatio, int seNo)
+	{
+		SetupBuff(type, param, paramType, attrBit, numTurn, 0, defDown);
+	}
+
     // MultiMiscで使っているので修正時には注意
     public void SetupBuff(
         BuffType type, int value, int valueType, int attr, int turn,

@@ -89,15 +89,15 @@ public partial class Enemy : Character {
                     target.AddDamage(
                         m_enemy.param.attr,
                         damage,
-                        false,
-                        true,
-                        m_enemy,
-                        true,
-                        false,
-                        true,
-                        false,
-                        true,
-                        false
+                        hit: false,
+                        plus: true,
+                        attacker: m_enemy,
+                        addGauge: true,
+                        critical: false,
+                        invokeBullet: true,
+                        isFixedDamage: false,
+                        addMaterialValue: true,
+                        invokeOnVision: false
                     );
                 }
                 yield return new WaitForSeconds(DEFAULT_CAMSHAKE_RANGE);
@@ -134,19 +134,19 @@ public partial class Enemy : Character {
             //-------------------------
             int attrBit = skill.MakeAttributeFlag();
             m_enemy.SetupBuff(
-                BuffType.Overheat,
-                skill.param3,
-                skill.paramType,
-                attrBit,
-                skill.param4,
-                0,
-                0,
-                0,
-                0,
-                0,
-                0,
-                -1,
-                false
+                type: BuffType.Overheat,
+                param: skill.param3,
+                paramType: skill.paramType,
+                attrBit: attrBit,
+                numTurn: skill.param4,
+                stack: 0,
+                defDown: 0,
+                useMaxSp: 0,
+                aver: 0,
+                dir: 0,
+                revival: 0,
+                seNo: -1,
+                lowRatio: false
             );
             yield return m_enemy.StartCoroutine(GenerateWeakenAttrEffect(attrBit));
 
@@ -231,15 +231,15 @@ public partial class Enemy : Character {
                         target.AddDamage(
                             m_enemy.param.attr,
                             damage,
-                            false,
-                            true,
-                            m_enemy,
-                            (i == 0),
-                            true,
-                            true,
-                            false,
-                            true,
-                            false
+                            hit: false,
+                            plus: true,
+                            attacker: m_enemy,
+                            addGauge: (i == 0),
+                            critical: true,
+                            invokeBullet: true,
+                            isFixedDamage: false,
+                            addMaterialValue: true,
+                            invokeOnVision: false
                         );
                     }
                     yield return new WaitForSeconds(0.1f);
@@ -252,19 +252,19 @@ public partial class Enemy : Character {
             //-------------------------
             int attrBit = skill.MakeAttributeFlag();
             m_enemy.SetupBuff(
-                BuffType.Overheat,
-                skill.param3,
-                skill.paramType,
-                attrBit,
-                skill.param4,
-                0,
-                0,
-                0,
-                0,
-                0,
-                0,
-                -1,
-                false
+                type: BuffType.Overheat,
+                param: skill.param3,
+                paramType: skill.paramType,
+                attrBit: attrBit,
+                numTurn: skill.param4,
+                stack: 0,
+                defDown: 0,
+                useMaxSp: 0,
+                aver: 0,
+                dir: 0,
+                revival: 0,
+                seNo: -1,
+                lowRatio: false
             );
             yield return m_enemy.StartCoroutine(GenerateWeakenAttrEffect(attrBit));
 
@@ -853,19 +853,19 @@ public partial class Enemy : Character {
             {
                 // バフ設定
                 enemy.SetupBuff(
-                    BuffType.PowerUp,
-                    hpUpValue,
-                    skill.paramType,
-                    65535,
-                    numBuffTurn,
-                    0,
-                    atkUpValue,
-                    0,
-                    0,
-                    0,
-                    0,
-                    -1,
-                    false
+                    type: BuffType.PowerUp,
+                    param: hpUpValue,
+                    paramType: skill.paramType,
+                    attrBit: 65535,
+                    numTurn: numBuffTurn,
+                    stack: 0,
+                    defDown: atkUpValue,
+                    useMaxSp: 0,
+                    aver: 0,
+                    dir: 0,
+                    revival: 0,
+                    seNo: -1,
+                    lowRatio: false
                 );
 
                 // HP上昇値更新
