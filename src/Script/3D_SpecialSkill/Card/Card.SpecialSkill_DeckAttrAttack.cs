@@ -620,7 +620,7 @@ public partial class Card
 			// ダメージパラメータの取得 苦肉.
 			int iDmgRate	= 0;
 			int iDmgFixed	= 0;
-			if(skillData.paramType == SkillData.PARAM_PERCENT)
+			if(skillData.paramType == (int)SkillData.PARAM_TYPE.Damage)
 			{
 				iDmgRate	= dmgParam;
 				iDmgFixed	= _card.CalcFinalAdvAttack();

@@ -258,11 +258,9 @@ public class SkillData : AbstractData
         ///<summary>パネル爆弾</summary>
         PanelBomber,
         // 119
-        /// <summary>ヘイスト(チャージ済み)</summary>
-        HasteCharged,
+        BLANK119,
         // 120
-        /// <summary>宝集め: 集めた値でダメージ(援軍スキル)</summary>
-        CollectTreasureUseSkill,
+        BLANK120,
         // 121
         BLANK121,
         // 122
@@ -289,6 +287,10 @@ public class SkillData : AbstractData
         HPUpperContinuous2,
         /// <summary>超覚醒付与: 第二覚醒スキル</summary>
         SecondAwakeSkill,
+        /// <summary>ヘイスト(チャージ済み)</summary>
+        HasteCharged,
+        /// <summary>宝集め: 集めた値でダメージ(援軍スキル)</summary>
+        CollectTreasureUseSkill,
         /// <summary>行動をコピー (CopyAction の別名)</summary>
         COPY_MAGIC = CopyAction
     }
@@ -521,6 +523,23 @@ public class SkillData : AbstractData
         EX_AWAKE,
         /// <summary>チャージブースト</summary>
         ChargeBoostTo
+    }
+
+    /// <summary>
+    /// 効果値(param)のビット
+    /// </summary>
+    public enum Param
+    {
+        /// <summary>ディスペル効果</summary>
+        EFFECT_DISPEL = 0,
+    }
+
+    /// <summary>
+    /// 効果値の種類 (ダメージは攻撃力に対する割合)
+    /// </summary>
+    public enum PARAM_TYPE
+    {
+        Damage = PARAM_PERCENT,
     }
 
     /// <summary>

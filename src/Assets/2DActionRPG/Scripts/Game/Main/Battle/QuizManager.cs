@@ -1110,7 +1110,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		{
 			case (int)SkillData.Type.Dispel:
 			case (int)SkillData.Type.BreakAttack:
-				if (skillData.param == 0)
+				if ((skillData.param & (1 << (int)SkillData.Param.EFFECT_DISPEL)) == 0)
 				{
 					return isSpSkillAvailable;
 				}
