@@ -25,7 +25,7 @@ public class Utils
         AndroidScreenType_16_9      = 1,        ///< 16:9 1280 x  720
         AndroidScreenType_16_10     = 2,        ///< 16:10 1280 x  800
         AndroidScreenTypeOther      = 3,        ///< その他
-        AndroidScreenType_3_2       = 4,        ///< 3:2  960 x  640
+        AndroidScreenType_3_2       = AndroidScreenTypeOther,   ///< 3:2  960 x  640 (この版では「その他」)
         AS_16_10                    = AndroidScreenType_16_10,
         SMALLEST                    = AndroidScreenType_4_3,    ///< 一番縦の短い画面(4:3)
         AndroidScreenType_fit_u43   = AndroidScreenType_4_3,    ///< 4:3 に合わせる画面
@@ -492,10 +492,6 @@ public class Utils
 		else if(Mathf.Abs(aspect - (10.0f / 16.0f)) <= 0.01f) // 16:10 = 0.625
 		{
 			return AndroidScreenType.AndroidScreenType_16_10;
-		}
-		else if(Mathf.Abs(aspect - (2.0f / 3.0f)) <= 0.01f) // 3:2 = 0.666
-		{
-			return AndroidScreenType.AndroidScreenType_3_2;
 		}
 
 		return AndroidScreenType.AndroidScreenTypeOther;
@@ -2710,7 +2706,7 @@ public class Utils
 #if USE_ANDROID_NATIVE_PLUGIN
 							Native.launchMyselfMarket();
 #else
-								Native.launchMyselfMarket();
+								iPhoneNative.RequestOpenAppStore();
 #endif
 							return;
 							}
