@@ -50,7 +50,7 @@ public class VoteEntryList : MonoBehaviour
 	private GameObject m_window;
 
 	[SerializeField]
-	private VoteEffectManager m_voteEffectManager;
+	private KonyEventVoteEffectManager m_voteEffectManager;
 
 	private VoteEvData m_voteEvData;
 
@@ -62,7 +62,7 @@ public class VoteEntryList : MonoBehaviour
 
 	private VoteInfoListManager m_voteInfoListManager;
 
-	private VoteInfoListManager m_konyEvVoteInfoListMgr;
+	private KonyEventVoteInfoListManager m_konyEvVoteInfoListMgr;
 
 	private Action<EX2D_Button> CallBack_PressedBackButton;
 
@@ -74,7 +74,7 @@ public class VoteEntryList : MonoBehaviour
 
 	private VoteEntryList.STATE m_state;
 
-	public VoteInfoListManager konyEvVoteInfoListMgr
+	public KonyEventVoteInfoListManager konyEvVoteInfoListMgr
 	{
 		get
 		{
@@ -361,7 +361,7 @@ public class VoteEntryList : MonoBehaviour
 		{
 			if (this.m_konyEvVoteInfoListMgr == null)
 			{
-				this.m_konyEvVoteInfoListMgr = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Event/Kony/KonyEventVoteInfoListManager"))).GetComponent<VoteInfoListManager>();
+				this.m_konyEvVoteInfoListMgr = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Event/Kony/KonyEventVoteInfoListManager"))).GetComponent<KonyEventVoteInfoListManager>();
 				this.m_konyEvVoteInfoListMgr.transform.SetParent(this.m_touchCollision.transform, false);
 				this.m_konyEvVoteInfoListMgr.transform.localPosition = new Vector3(0f, -80f, 0f);
 				this.m_konyEvVoteInfoListMgr.Initialize();
