@@ -11,7 +11,7 @@ using UnityEngine;
  * @brief サーバーから受け取ったJSONデータの基底クラス.
  *        各データクラスは json2Data でJSONから値を取り出し、validateData で正当性を返す.
  */
-public abstract class AbstractData
+public abstract class AbstractData : AbstractDataBase
 {
 	/**
 	 * JSONからデータを設定する
@@ -57,71 +57,25 @@ public abstract class AbstractData
 	/**
 	 * int値の取得 (文字列で来た場合は変換する)
 	 */
-	protected int getJsonIntField(JSONObject jsonObject, string name, int defaultValue = 0)
+	protected new int getJsonIntField(JSONObject jsonObject, string name, int defaultValue = 0)
 	{
-		JSONObject obj = getJsonField(jsonObject, name);
-		if (obj == null)
-		{
-			return defaultValue;
-		}
-		if (obj.type == JSONObject.Type.STRING)
-		{
-			int val;
-			return int.TryParse(obj.str, out val) ? val : defaultValue;
-		}
-		if (obj.type == JSONObject.Type.BOOL)
-		{
-			return obj.b ? 1 : 0;
-		}
-		if (obj.type != JSONObject.Type.NUMBER)
-		{
-			return defaultValue;
-		}
-		return (int)obj.n;
+		return AbstractDataBase.getJsonIntField(jsonObject, name, defaultValue);
 	}
 
 	/**
 	 * long値の取得
 	 */
-	protected long getJsonLongField(JSONObject jsonObject, string name, long defaultValue = 0)
+	protected new long getJsonLongField(JSONObject jsonObject, string name, long defaultValue = 0)
 	{
-		JSONObject obj = getJsonField(jsonObject, name);
-		if (obj == null)
-		{
-			return defaultValue;
-		}
-		if (obj.type == JSONObject.Type.STRING)
-		{
-			long val;
-			return long.TryParse(obj.str, out val) ? val : defaultValue;
-		}
-		if (obj.type != JSONObject.Type.NUMBER)
-		{
-			return defaultValue;
-		}
-		return (long)obj.n;
+		return AbstractDataBase.getJsonLongField(jsonObject, name, defaultValue);
 	}
 
 	/**
 	 * float値の取得
 	 */
-	protected float getJsonFloatField(JSONObject jsonObject, string name, float defaultValue = 0.0f)
+	protected new float getJsonFloatField(JSONObject jsonObject, string name, float defaultValue = 0.0f)
 	{
-		JSONObject obj = getJsonField(jsonObject, name);
-		if (obj == null)
-		{
-			return defaultValue;
-		}
-		if (obj.type == JSONObject.Type.STRING)
-		{
-			float val;
-			return float.TryParse(obj.str, NumberStyles.Float, CultureInfo.InvariantCulture, out val) ? val : defaultValue;
-		}
-		if (obj.type != JSONObject.Type.NUMBER)
-		{
-			return defaultValue;
-		}
-		return (float)obj.n;
+		return AbstractDataBase.getJsonFloatField(jsonObject, name, defaultValue);
 	}
 
 	/**
@@ -149,30 +103,9 @@ public abstract class AbstractData
 	/**
 	 * 文字列の取得 (無い場合は空文字)
 	 */
-	protected string getJsonStrField(JSONObject jsonObject, string name)
+	protected new string getJsonStrField(JSONObject jsonObject, string name)
 	{
-		JSONObject obj = getJsonField(jsonObject, name);
-		if (obj == null)
-		{
-			return string.Empty;
-		}
-		if (obj.type == JSONObject.Type.NUMBER)
-		{
-			return obj.n.ToString(CultureInfo.InvariantCulture);
-		}
-		if (obj.type != JSONObject.Type.STRING || obj.str == null)
-		{
-			return string.Empty;
-		}
-		return obj.str;
-	}
-
-	/**
-	 * 文字列をUTF8に変換して取得
-	 */
-	protected string getJsonStrFieldWithConvert(JSONObject jsonObject, string name)
-	{
-		return convertJSONUnicode2UTF8(getJsonStrField(jsonObject, name));
+		return AbstractDataBase.getJsonStrField(jsonObject, name);
 	}
 
 	/**
@@ -207,20 +140,6 @@ public abstract class AbstractData
 			list.Add(data);
 		}
 		return list;
-	}
-
-	static JSONObject getJsonField(JSONObject jsonObject, string name)
-	{
-		if (jsonObject == null || !jsonObject.HasField(name))
-		{
-			return null;
-		}
-		JSONObject obj = jsonObject.GetField(name);
-		if (obj == null || obj.type == JSONObject.Type.NULL)
-		{
-			return null;
-		}
-		return obj;
 	}
 
 	/**

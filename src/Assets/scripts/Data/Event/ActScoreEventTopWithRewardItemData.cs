@@ -44,13 +44,13 @@ public class ActScoreEventTopWithRewardItemData : AbstractData
 
 	public override void json2Data(JSONObject jsonObj)
 	{
-		this.eventAreaType = base.getJsonIntField(jsonObj, "evArType", 0);
-		this.topBannerImgPath = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "backBannerImg"));
-		this.classIconImgPath = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "classIcn"));
-		this.currentPoint = base.getJsonIntField(jsonObj, "crrntPt", 0);
-		this.nextPoint = base.getJsonIntField(jsonObj, "nextPt", 0);
-		this.ruleUrl = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "ruleUrl"));
-		this.ruleTitle = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "ruleTitle"));
+		this.eventAreaType = AbstractData.getJsonIntField(jsonObj, "evArType", 0);
+		this.topBannerImgPath = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "backBannerImg"));
+		this.classIconImgPath = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "classIcn"));
+		this.currentPoint = AbstractData.getJsonIntField(jsonObj, "crrntPt", 0);
+		this.nextPoint = AbstractData.getJsonIntField(jsonObj, "nextPt", 0);
+		this.ruleUrl = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "ruleUrl"));
+		this.ruleTitle = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "ruleTitle"));
 		this.completeImagePath();
 		if (jsonObj.HasField("psnlRwd"))
 		{
@@ -59,7 +59,7 @@ public class ActScoreEventTopWithRewardItemData : AbstractData
 		}
 		if (jsonObj.HasField("ruleOpen"))
 		{
-			this.ruleOpen = base.getJsonIntField(jsonObj, "ruleOpen", 0);
+			this.ruleOpen = AbstractData.getJsonIntField(jsonObj, "ruleOpen", 0);
 		}
 	}
 
@@ -100,15 +100,15 @@ public class ActScoreEventTopWithRewardItemData : AbstractData
 		{
 			if (jsonObject.HasField(this.KEY_NEXT_POINT))
 			{
-				this.nextPoint = base.getJsonIntField(jsonObject, this.KEY_NEXT_POINT, 0);
+				this.nextPoint = AbstractData.getJsonIntField(jsonObject, this.KEY_NEXT_POINT, 0);
 			}
 			if (jsonObject.HasField(this.KEY_REWARD_TYPE))
 			{
-				this.rewardType = base.getJsonIntField(jsonObject, this.KEY_REWARD_TYPE, 0);
+				this.rewardType = AbstractData.getJsonIntField(jsonObject, this.KEY_REWARD_TYPE, 0);
 			}
 			if (jsonObject.HasField(this.KEY_REWARD_TEXT))
 			{
-				this.rewardText = AbstractData.convertJSONUnicode2UTF8WithoutEncoding(base.getJsonStrField(jsonObject, this.KEY_REWARD_TEXT), false);
+				this.rewardText = AbstractData.convertJSONUnicode2UTF8WithoutEncoding(AbstractData.getJsonStrField(jsonObject, this.KEY_REWARD_TEXT), false);
 			}
 		}
 

@@ -236,7 +236,7 @@ public class ActScoreQuestData : AbstractData
 
 	public override void json2Data(JSONObject jsonObj)
 	{
-		this.resultEventType = base.getJsonIntField(jsonObj, "rsltEventType", 0);
+		this.resultEventType = AbstractData.getJsonIntField(jsonObj, "rsltEventType", 0);
 		QuestData.AdditionalEventType additionalEventType = (QuestData.AdditionalEventType)this.resultEventType;
 		if (additionalEventType == QuestData.AdditionalEventType.HighQuiz || additionalEventType == QuestData.AdditionalEventType.TurnReward)
 		{
@@ -262,21 +262,21 @@ public class ActScoreQuestData : AbstractData
 
 	private void ParseTurnRewardEventData(JSONObject jsonObj)
 	{
-		this.clearTurn = base.getJsonIntField(jsonObj, "cTurn", 0);
-		this.topIconImg = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "topIcnImg"));
+		this.clearTurn = AbstractData.getJsonIntField(jsonObj, "cTurn", 0);
+		this.topIconImg = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "topIcnImg"));
 		if (!string.IsNullOrEmpty(this.topIconImg))
 		{
 			this.topIconImg = "event/icon/" + this.topIconImg + ".png";
 		}
-		this.clearTurnGrade = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "gradeIcn"));
+		this.clearTurnGrade = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "gradeIcn"));
 		if (!string.IsNullOrEmpty(this.clearTurnGrade))
 		{
 			this.clearTurnGrade = "event/grade/" + this.clearTurnGrade + ".png";
 		}
 		if (jsonObj.HasField("cmAst"))
 		{
-			this.iconAssetBundleName = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "cmAst"));
-			this.iconAssetBundleVer = base.getJsonIntField(jsonObj, "cmAstVer", 0);
+			this.iconAssetBundleName = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "cmAst"));
+			this.iconAssetBundleVer = AbstractData.getJsonIntField(jsonObj, "cmAstVer", 0);
 		}
 		if (jsonObj.HasField("rewardItem"))
 		{
@@ -297,12 +297,12 @@ public class ActScoreQuestData : AbstractData
 			if (field.HasField("trAnim"))
 			{
 				JSONObject field2 = field.GetField("trAnim");
-				this.assetBundleName = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(field2, "animAst"));
-				this.assetBundleVer = base.getJsonIntField(field2, "animAstVer", 0);
-				this.animationName = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(field2, "animName"));
+				this.assetBundleName = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(field2, "animAst"));
+				this.assetBundleVer = AbstractData.getJsonIntField(field2, "animAstVer", 0);
+				this.animationName = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(field2, "animName"));
 			}
 		}
-		this.resultMessage = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "rsltMsg"));
+		this.resultMessage = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "rsltMsg"));
 		if (!string.IsNullOrEmpty(this.resultMessage))
 		{
 			this.resultMessage = Utils.ReplaceReturnCodeToLocal(this.resultMessage);
@@ -311,31 +311,31 @@ public class ActScoreQuestData : AbstractData
 
 	private void ParseRouletteEventData(JSONObject jsonObj)
 	{
-		this.rouletteWinIndex = base.getJsonIntField(jsonObj, "winIndex", 0);
+		this.rouletteWinIndex = AbstractData.getJsonIntField(jsonObj, "winIndex", 0);
 		this.rouletteViewItemList = base.getJsonListField<PresentData>(jsonObj, "rouletteArray");
 		this.rouletteRewardItemList = base.getJsonListField<PresentData>(jsonObj, "rewardDataArray");
-		this.rouletteBundleName = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "cmAst"));
-		this.rouletteBundleVer = base.getJsonIntField(jsonObj, "cmAstVer", 0);
-		this.rouletteRewardBgName = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "rewardBgImg"));
+		this.rouletteBundleName = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "cmAst"));
+		this.rouletteBundleVer = AbstractData.getJsonIntField(jsonObj, "cmAstVer", 0);
+		this.rouletteRewardBgName = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "rewardBgImg"));
 	}
 
 	private void ParsePointRewardEventData(JSONObject jsonObj)
 	{
-		this.overKillPoint = base.getJsonFloatField(jsonObj, "ovrKllPt", 0f);
-		this.topIconImg = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "topIcnImg"));
+		this.overKillPoint = AbstractData.getJsonFloatField(jsonObj, "ovrKllPt", 0f);
+		this.topIconImg = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "topIcnImg"));
 		if (!string.IsNullOrEmpty(this.topIconImg))
 		{
 			this.topIconImg = "event/icon/" + this.topIconImg + ".png";
 		}
-		this.clearTurnGrade = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "gradeIcn"));
+		this.clearTurnGrade = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "gradeIcn"));
 		if (!string.IsNullOrEmpty(this.clearTurnGrade))
 		{
 			this.clearTurnGrade = "event/grade/" + this.clearTurnGrade + ".png";
 		}
 		if (jsonObj.HasField("cmAst"))
 		{
-			this.iconAssetBundleName = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "cmAst"));
-			this.iconAssetBundleVer = base.getJsonIntField(jsonObj, "cmAstVer", 0);
+			this.iconAssetBundleName = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "cmAst"));
+			this.iconAssetBundleVer = AbstractData.getJsonIntField(jsonObj, "cmAstVer", 0);
 		}
 		if (jsonObj.HasField("rewardItem"))
 		{
@@ -356,12 +356,12 @@ public class ActScoreQuestData : AbstractData
 			if (field.HasField("trAnim"))
 			{
 				JSONObject field2 = field.GetField("trAnim");
-				this.assetBundleName = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(field2, "animAst"));
-				this.assetBundleVer = base.getJsonIntField(field2, "animAstVer", 0);
-				this.animationName = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(field2, "animName"));
+				this.assetBundleName = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(field2, "animAst"));
+				this.assetBundleVer = AbstractData.getJsonIntField(field2, "animAstVer", 0);
+				this.animationName = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(field2, "animName"));
 			}
 		}
-		this.resultMessage = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "rsltMsg"));
+		this.resultMessage = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "rsltMsg"));
 		if (!string.IsNullOrEmpty(this.resultMessage))
 		{
 			this.resultMessage = Utils.ReplaceReturnCodeToLocal(this.resultMessage);
@@ -388,23 +388,23 @@ public class ActScoreQuestData : AbstractData
 
 	private void ParseDefaultEventData(JSONObject jsonObj)
 	{
-		this.assetBundleName = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "rsltAsset"));
-		this.assetBundleVer = base.getJsonIntField(jsonObj, "rsltAssetVer", 0);
-		this.topIconImg = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "topIcnImg"));
-		this.clearTurnCount = base.getJsonIntField(jsonObj, "cTurn", 0);
-		this.clearTurnPoint = base.getJsonIntField(jsonObj, "cTurnPt", 0);
-		this.clearTurnGrade = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "cTurnGrd"));
-		this.avgAnswerTimeCount = base.getJsonFloatField(jsonObj, "cAvgAnswerTime", 0f);
-		this.avgAnswerTimePoint = base.getJsonIntField(jsonObj, "cAvgAnswerPt", 0);
-		this.avgAnswerTimeGrade = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "cAvgAnswerTimeGrd"));
-		this.getPoint = base.getJsonIntField(jsonObj, "getPt", 0);
-		this.totalPoint = (int)base.getJsonLongField(jsonObj, "totalPt", 0L);
-		this.nextPoint = base.getJsonIntField(jsonObj, "nextClassPt", 0);
-		this.clearGrade = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "gradeIcn"));
-		this.classIcon = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "classIcn"));
-		this.resultMessage = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "rsltMsg"));
-		this.itemBgBanner = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "itemBgBanner"));
-		this.totalScoreBgImage = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "scrBg"));
+		this.assetBundleName = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "rsltAsset"));
+		this.assetBundleVer = AbstractData.getJsonIntField(jsonObj, "rsltAssetVer", 0);
+		this.topIconImg = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "topIcnImg"));
+		this.clearTurnCount = AbstractData.getJsonIntField(jsonObj, "cTurn", 0);
+		this.clearTurnPoint = AbstractData.getJsonIntField(jsonObj, "cTurnPt", 0);
+		this.clearTurnGrade = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "cTurnGrd"));
+		this.avgAnswerTimeCount = AbstractData.getJsonFloatField(jsonObj, "cAvgAnswerTime", 0f);
+		this.avgAnswerTimePoint = AbstractData.getJsonIntField(jsonObj, "cAvgAnswerPt", 0);
+		this.avgAnswerTimeGrade = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "cAvgAnswerTimeGrd"));
+		this.getPoint = AbstractData.getJsonIntField(jsonObj, "getPt", 0);
+		this.totalPoint = (int)AbstractData.getJsonLongField(jsonObj, "totalPt", 0L);
+		this.nextPoint = AbstractData.getJsonIntField(jsonObj, "nextClassPt", 0);
+		this.clearGrade = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "gradeIcn"));
+		this.classIcon = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "classIcn"));
+		this.resultMessage = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "rsltMsg"));
+		this.itemBgBanner = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "itemBgBanner"));
+		this.totalScoreBgImage = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "scrBg"));
 		if (!string.IsNullOrEmpty(this.resultMessage))
 		{
 			this.resultMessage = Utils.ReplaceReturnCodeToLocal(this.resultMessage);
@@ -443,9 +443,9 @@ public class ActScoreQuestData : AbstractData
 				}
 			}
 		}
-		this.clearTurnAddTime = base.getJsonFloatField(jsonObj, "cTurnTime", 0f);
-		this.clearTime = base.getJsonFloatField(jsonObj, "cTime", 0f);
-		this.totalTime = base.getJsonFloatField(jsonObj, "totalTime", 0f);
+		this.clearTurnAddTime = AbstractData.getJsonFloatField(jsonObj, "cTurnTime", 0f);
+		this.clearTime = AbstractData.getJsonFloatField(jsonObj, "cTime", 0f);
+		this.totalTime = AbstractData.getJsonFloatField(jsonObj, "totalTime", 0f);
 		if (jsonObj.HasField("rewardItem"))
 		{
 			ArrayList list3 = jsonObj.GetField("rewardItem").list;
@@ -459,9 +459,9 @@ public class ActScoreQuestData : AbstractData
 				}
 			}
 		}
-		this.scoreAttackScore = base.getJsonIntField(jsonObj, "clientScr", 0);
-		this.scoreAttackScorePoint = base.getJsonIntField(jsonObj, "clientScrPt", 0);
-		this.scoreAttackScoreGrade = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "clientScrGrd"));
+		this.scoreAttackScore = AbstractData.getJsonIntField(jsonObj, "clientScr", 0);
+		this.scoreAttackScorePoint = AbstractData.getJsonIntField(jsonObj, "clientScrPt", 0);
+		this.scoreAttackScoreGrade = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "clientScrGrd"));
 		if (jsonObj.HasField("bonusScrs"))
 		{
 			ArrayList list4 = jsonObj.GetField("bonusScrs").list;
@@ -477,15 +477,15 @@ public class ActScoreQuestData : AbstractData
 			this.actAdData = new ActScoreADData();
 			this.actAdData.json2Data(field2);
 		}
-		this.upRatio = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "scrUpRatio"));
-		this.clearPoint = base.getJsonIntField(jsonObj, "clearPt", 0);
-		this.charBigImage = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "chrBgImg"));
-		this.secondCharBigImage = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "chrBgImg2"));
-		this.piecePoint = base.getJsonIntField(jsonObj, "piecePt", 0);
-		this.pointUpEventScore = base.getJsonIntField(jsonObj, "aftClearPt", 0);
-		this.ptUpRatioImg = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "clearPtRatioIcn"));
+		this.upRatio = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "scrUpRatio"));
+		this.clearPoint = AbstractData.getJsonIntField(jsonObj, "clearPt", 0);
+		this.charBigImage = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "chrBgImg"));
+		this.secondCharBigImage = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "chrBgImg2"));
+		this.piecePoint = AbstractData.getJsonIntField(jsonObj, "piecePt", 0);
+		this.pointUpEventScore = AbstractData.getJsonIntField(jsonObj, "aftClearPt", 0);
+		this.ptUpRatioImg = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "clearPtRatioIcn"));
 		this.ptRatio = jsonObj.GetFloat("ptRatio", 1f);
-		this.aceKillPoint = base.getJsonIntField(jsonObj, "rEnemyPt", 0);
+		this.aceKillPoint = AbstractData.getJsonIntField(jsonObj, "rEnemyPt", 0);
 		this.completeImagePath();
 	}
 

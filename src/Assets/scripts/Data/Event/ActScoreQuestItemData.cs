@@ -14,8 +14,8 @@ public class ActScoreQuestItemData : AbstractData
 
 	public override void json2Data(JSONObject jsonObj)
 	{
-		this.type = base.getJsonIntField(jsonObj, "tp", 0);
-		this.itemCount = base.getJsonIntField(jsonObj, "val", 0);
+		this.type = AbstractData.getJsonIntField(jsonObj, "tp", 0);
+		this.itemCount = AbstractData.getJsonIntField(jsonObj, "val", 0);
 		if (this.type == 4 && jsonObj.HasField("card"))
 		{
 			this.cardData = new CardData();

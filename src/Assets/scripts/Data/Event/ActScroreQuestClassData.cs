@@ -35,11 +35,11 @@ public class ActScroreQuestClassData : AbstractData
 
 	public override void json2Data(JSONObject jsonObj)
 	{
-		this.nextRankIcon = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "nxtClassIcn"));
-		this.beforeRankIcon = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "bfrClassIcn"));
-		this.nextClassPoint = base.getJsonIntField(jsonObj, "nxtClassPt", 0);
-		this.beforeClassPoint = base.getJsonIntField(jsonObj, "bfrClassPt", 0);
-		this.message = AbstractData.convertJSONUnicode2UTF8(base.getJsonStrField(jsonObj, "openMsg"));
+		this.nextRankIcon = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "nxtClassIcn"));
+		this.beforeRankIcon = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "bfrClassIcn"));
+		this.nextClassPoint = AbstractData.getJsonIntField(jsonObj, "nxtClassPt", 0);
+		this.beforeClassPoint = AbstractData.getJsonIntField(jsonObj, "bfrClassPt", 0);
+		this.message = AbstractData.convertJSONUnicode2UTF8(AbstractData.getJsonStrField(jsonObj, "openMsg"));
 		if (!string.IsNullOrEmpty(this.message))
 		{
 			this.message = Utils.ReplaceReturnCodeToLocal(this.message);
@@ -51,8 +51,8 @@ public class ActScroreQuestClassData : AbstractData
 			{
 				ActScroreQuestClassData.ClassReward classReward = new ActScroreQuestClassData.ClassReward();
 				JSONObject jsonObj2 = (JSONObject)field.list[i];
-				classReward.type = base.getJsonIntField(jsonObj2, "tp", 0);
-				classReward.itemCount = base.getJsonIntField(jsonObj2, "val", 0);
+				classReward.type = AbstractData.getJsonIntField(jsonObj2, "tp", 0);
+				classReward.itemCount = AbstractData.getJsonIntField(jsonObj2, "val", 0);
 				if (classReward.type == 4 && jsonObj2.HasField("card"))
 				{
 					classReward.cardData = new CardData();

@@ -22,10 +22,10 @@ public class ActScroreQuestRankData : AbstractData
 
 	public override void json2Data(JSONObject jsonObj)
 	{
-		this.beforePoint = base.getJsonIntField(jsonObj, "bfrPt", 0);
-		this.nextRankPoint = base.getJsonIntField(jsonObj, "nxtPt", 0);
-		this.type = base.getJsonIntField(jsonObj, "tp", 0);
-		this.itemCount = base.getJsonIntField(jsonObj, "val", 0);
+		this.beforePoint = AbstractData.getJsonIntField(jsonObj, "bfrPt", 0);
+		this.nextRankPoint = AbstractData.getJsonIntField(jsonObj, "nxtPt", 0);
+		this.type = AbstractData.getJsonIntField(jsonObj, "tp", 0);
+		this.itemCount = AbstractData.getJsonIntField(jsonObj, "val", 0);
 		if (this.type == 4 && jsonObj.HasField("card"))
 		{
 			this.cardData = new CardData();
