@@ -311,7 +311,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, _result =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.DEFAULT, result, _result =>
             {
                 EL_Singleton<GameManager>.GetInstance().ChangeScene(EL_Singleton<GameManager>.GetInstance().GetCurrentScene());
             });
@@ -339,7 +339,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
             {
                 if (_result == 0)
                 {
@@ -462,7 +462,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             {
                 if (pathMaxIndex != textureArray.Length)
                 {
-                    EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate (int _result)
+                    EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.DEFAULT, result, delegate (int _result)
                     {
                         this.ShowStoryPrologue(scriptText, imgList, onCloseComplete, endBgmId, _bgmStrings, _seStrings, needBackImg);
                     });
@@ -3274,7 +3274,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             }
             else
             {
-                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
+                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
                 {
                     if (_result == 0)
                     {
@@ -3435,7 +3435,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
             {
                 if (_result == 0)
                 {
@@ -3515,7 +3515,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             }
             else
             {
-                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
+                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
                 {
                     if (_result == 0)
                     {
@@ -3605,7 +3605,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0 || evPictBookData == null)
         {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) => 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) => 
             {
 				if (_result == 0) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
@@ -3660,7 +3660,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) => 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) => 
             {
 				if (_result == 0) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
@@ -4011,7 +4011,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
             {
                 if (_result == 0)
                 {
@@ -4099,7 +4099,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             {
                 if (pathMaxIndex != textureArray.Length)
                 {
-                    EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate (int _result)
+                    EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.DEFAULT, result, delegate (int _result)
                     {
                         this.ShowPrologue(_talkText, talkImg, _needFadeOut, _callback, isSkip, _bgmStrings, _seStrings, uiType, needBackImg);
                     });
@@ -4430,7 +4430,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         if (result < 0)
         {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
 			{
 				if (_result == 0)
 				{
@@ -4553,7 +4553,7 @@ public class AreaManager : EL_Singleton<AreaManager>
         {
             if (pathMaxIndex != textureArray.Length)
             {
-                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate (int _result)
+                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.DEFAULT, result, delegate (int _result)
                 {
                     TutorialAreaImg(OnComp);
                 });

@@ -722,6 +722,10 @@ public class DialogManager : EL_Singleton<DialogManager>
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
 
+	public Dialog InvokeNetworkErrorDialog(NetworkErrorDialog.Type type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
 	public Dialog InvokeNetworkErrorDialog(NetworkDialogType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
