@@ -268,11 +268,12 @@ public class Consts : MonoBehaviour
 		COMPLETE = 33,
 		// 別の版の名前
 		BATTLE_SKILLAUTO = FRIEND_OPEN,
-		BATTLE_TATE = TOURNAMENT_OPEN,
+		// フレンドを閉じるチュートリアルの間: この版でメニューを閉じる大会のチュートリアル (BottomMenuManager.CheckButtonEnableQuest)
+		BATTLE_TATE = TOURNAMENT,
 		TOWER_END = TOURNAMENT_CLEAR,
 		AFTER_GAMECLEAR_TUTORIAL = COMPLETE,
 		FIRSTHELPERSELECT = HELPER_SELECT,
-		ALL_RELEASE_AREA = COMPLETE,
+		ALL_RELEASE_AREA = COMPLETE,		// 全エリア開放の設定が効くのはチュートリアルを終えてから
 		TUTORIAL_32 = EVENT_WIZ_CAT
 	}
 

@@ -362,7 +362,7 @@ public class SoundManager : EL_Singleton<SoundManager>
         SYS_523 = Decide,
         SYS_550 = Cancel,
         SE_END = Max,
-        Magic1 = Set,
+        Magic1 = Set,                   //線が伸びてつながる音(LineMatchButton): この版のスライドインの音
         TimeWarning1 = TIMEUP,
     }
     #endregion Enums
