@@ -45,26 +45,6 @@ public class SupporterResourceManager : EL_Singleton< SupporterResourceManager >
 	private System.Action< int > m_onCompleteDownload = null;
 	#endregion
 
-	#region public変数
-	
-	/// <summary>
-	/// ダウンロード中か.
-	/// </summary>
-	public bool IsDownloadingBundle
-	{
-		get{ return m_isDownloadingBundle; }
-	}
-
-	/// <summary>
-	/// バンドルのホルダー.
-	/// </summary>
-	public Dictionary< string, ResourceHolder > BundleHolderDict
-	{
-		get{ return m_bundleHolderDict; }
-	}
-
-	#endregion
-
 	#region EL_Singleton
 	
 	/// <summary>
@@ -141,14 +121,6 @@ public class SupporterResourceManager : EL_Singleton< SupporterResourceManager >
 			});
 	}
 
-	/// <summary>
-	/// パーツの開放．
-	/// </summary>
-	public void ReleaseAll()
-	{
-		ReleaseBundleHolderAll();
-	}
-	
 	/// <summary>
 	/// バンドルのリソースの参照を監視から開放する
 	/// </summary>

@@ -20,11 +20,6 @@ public class SupporterUIBase : MonoBehaviour
 	protected static readonly string BUNDLE_BUTTON_NAME = "Button";
 	protected static readonly string BUNDLE_TURN_NUM_NAME = "TurnNum";
 
-	public List< Supporter > SupporterList
-	{
-		get { return m_supporterList; }
-	}
-
 	protected void Awake()
 	{
 		Initialized();

@@ -43,14 +43,6 @@ public class UnSupporter : MonoBehaviour
 		get { return m_data == null ? 0 : m_data.id; }
 	}
 
-	public bool IsIdle {
-		get { return m_state == State.Idle; }
-	}
-
-	public bool HasBattleAction {
-		get { return m_data != null && m_data.hasBattleAction(); }
-	}
-
 	public UnSupporterType Type {
 		get { return m_data == null ? UnSupporterType.Invalid : m_data.unSupporterType; }
 	}
@@ -91,15 +83,6 @@ public class UnSupporter : MonoBehaviour
 			SetFirstTurnUpdateFlag( true );
 		}
 		_ChangeState( State.Idle );
-	}
-
-	/// <summary>
-	/// 残りターンを表示するUIを設定します.
-	/// </summary>
-	public void SetupUI( UnSupporterUIBase ui )
-	{
-		m_unSupporterUI = ui;
-		UpdateRemainTurnUI();
 	}
 
 	/// <summary>

@@ -470,43 +470,19 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 		return Game.SaveData.GetIntNotEncrypt("OPTION_TUTORIAL_EASYQUIZBUTTON", 0);
 	}
 
-	public void SetConfigStatus_PERTEXTURE(int in_param = 0)
-	{
-		Game.SaveData.SetIntNotEncrypt("PERFORMANCE_TEXTURE", in_param);
-	}
 	public int GetConfigStatus_PERTEXTURE()
 	{
 		return Game.SaveData.GetIntNotEncrypt("PERFORMANCE_TEXTURE", 0);
 	}
-	public void DeleteConfigStatus_PERTEXTURE()
-	{
-		Game.SaveData.DeleteKey("PERFORMANCE_TEXTURE");
-	}
 
-	public void SetConfigStatus_PEREFFECT(int in_param = 0)
-	{
-		Game.SaveData.SetIntNotEncrypt("PERFORMANCE_EFFECT", in_param);
-	}
 	public int GetConfigStatus_PEREFFECT()
 	{
 		return Game.SaveData.GetIntNotEncrypt("PERFORMANCE_EFFECT", 0);
 	}
-	public void DeleteConfigStatus_PEREFFECT()
-	{
-		Game.SaveData.DeleteKey("PERFORMANCE_EFFECT");
-	}
 
-	public void SetConfigStatus_PERFPS(int in_param = 0)
-	{
-		Game.SaveData.SetIntNotEncrypt("PERFORMANCE_FPS", in_param);
-	}
 	public int GetConfigStatus_PERFPS()
 	{
 		return Game.SaveData.GetIntNotEncrypt("PERFORMANCE_FPS", 0);
-	}
-	public void DeleteConfigStatus_PERFPS()
-	{
-		Game.SaveData.DeleteKey("PERFORMANCE_FPS");
 	}
 
 	/// <summary>高画質のカード画像を使うか</summary>

@@ -47,15 +47,8 @@ public class ASLabelAnimationWithAttributeIcon : ASLabelAnimation
 	private const string ATTR_ICON_PREFIX = "attr_";
 	private const int ATTR_NUM = 5;
 
-	private int m_attrBit = 0;
-
-	public int AttrBit {
-		get { return m_attrBit; }
-	}
-
 	public void SetSmallAttrIconFromBit(int attrBit)
 	{
-		m_attrBit = attrBit;
 		for (int i = 0; i < ATTR_NUM; i++) {
 			GameObject icon = GameObjectExtension.FindChildWithAll(gameObject, ATTR_ICON_PREFIX + i, true);
 			if (icon != null) {

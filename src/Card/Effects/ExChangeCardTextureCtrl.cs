@@ -8,10 +8,6 @@ public class ExChangeCardTextureCtrl : MonoBehaviour
 {
 	private bool m_isConvertRectangleToSquare = false;
 
-	public bool IsConvertRectangleToSquare {
-		get { return m_isConvertRectangleToSquare; }
-	}
-
 	public void SetConvertRectangleToSquareFlag(bool flag)
 	{
 		m_isConvertRectangleToSquare = flag;

@@ -21,8 +21,6 @@ public class EventRuleBannerData : AbstractData
     /// </summary>
     public static class DESIGN_TYPE
     {
-        // 通常 (アクションボタンなし)
-        public const int DESIGN_NORMAL = 0;
         // アクションボタンで extUrl のWebビューを開く
         public const int DESIGN_BIWA = 1;
     }

@@ -222,12 +222,6 @@ public class UserStatusData : AbstractData
 		}
 	}
 
-	public void printUser()
-	{
-		Debug.Log("UserStatus userId:" + userId + " name:" + name + " level:" + level + " exp:" + exp + "/" + maxExp
-			+ " money:" + money + " crystal:" + crystal + " action:" + action + "/" + actionMax);
-	}
-
 	public override bool validateData()
 	{
 		return userId > 0;

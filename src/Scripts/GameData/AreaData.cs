@@ -352,11 +352,6 @@ public class AreaData : AbstractData
         }
     }
 
-    public void printAreaData()
-    {
-        Debug.Log("AreaData id:" + id + " worldId:" + worldId + " name:" + name + " state:" + state);
-    }
-
     public override bool validateData()
     {
         return id > 0;

@@ -13,7 +13,6 @@ public class GoldDungeonRewardItem : MonoBehaviour
 	}
 
 	// MissionReward.type
-	private const int REWARD_TYPE_PRISM	= 1;
 	private const int REWARD_TYPE_CARD	= 2;
 
 	[SerializeField] GameObject m_questLabel = null;
@@ -24,17 +23,8 @@ public class GoldDungeonRewardItem : MonoBehaviour
 	[SerializeField] MeshRenderer m_cardIcon = null;
 	[SerializeField] GameObject m_receivedMark = null;
 
-	DifficultyMode m_mode;
-	Type m_type;
-
-	public DifficultyMode Mode { get { return m_mode; } }
-	public Type RewardType { get { return m_type; } }
-
 	public void SetData(DifficultyMode mode, Type type, GoldDungeonProductInfo.Reward info, Texture2D iconTex)
 	{
-		m_mode = mode;
-		m_type = type;
-
 		m_questLabel.SetActive(type == Type.Quest);
 		m_subQuestLabel.SetActive(type == Type.SubQuest);
 		m_receivedMark.SetActive(info.r);

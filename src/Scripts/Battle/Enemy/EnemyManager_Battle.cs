@@ -1281,12 +1281,6 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 		return list.ToArray();
 	}
 
-	public Enemy GetRaidEnemy()
-	{
-		Enemy[] raidEnemys = GetRaidEnemys();
-		return raidEnemys.Length > 0 ? raidEnemys[0] : null;
-	}
-
 	public Enemy GetRaidEnemyByIndex(int index)
 	{
 		foreach (Enemy enemy in GetRaidEnemys())

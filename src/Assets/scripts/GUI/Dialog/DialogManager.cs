@@ -469,9 +469,6 @@ public class DialogManager : EL_Singleton<DialogManager>
 	public void SetDialogInfo(DIALOG_TYPE _type, string _header, string _text) {
 		SetDialogInfo((int)_type, _header, _text, false);
 	}
-	public void SetDialogInfo(ButtonType _type, string _header, string _text) {
-		SetDialogInfo((int)_type, _header, _text);
-	}
 	public void SetDialogInfo(DialogType _type, string _header, string _text) {
 		SetDialogInfo((int)_type, _header, _text);
 	}
@@ -707,10 +704,6 @@ public class DialogManager : EL_Singleton<DialogManager>
 	}
 
 	public Dialog InvokeNetworkErrorDialog(NETWORK_ERROR_TYPE type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
-		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
-	}
-
-	public Dialog InvokeNetworkErrorDialog(ButtonType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
 

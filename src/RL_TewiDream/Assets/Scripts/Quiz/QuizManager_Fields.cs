@@ -188,7 +188,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
     private bool enemyTapped;
     private bool enemyPushed;
     private bool m_isProcessingBuff;
-    public bool IsProcessingBuff { get { return m_isProcessingBuff; } set { m_isProcessingBuff = value; } }
+    public bool IsProcessingBuff { set { m_isProcessingBuff = value; } }
     public bool m_afterPanelBomber;
     public bool m_doingActionAwakeSkill;
     public bool m_existAttacker;
@@ -242,7 +242,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
     private bool m_isSendBattleStartObserver;
     private bool m_isSentEffectiveMemberSS;
     private bool m_isShowTalkInBattle;
-    public bool IsShowTalkInBattle { get { return m_isShowTalkInBattle; } set { m_isShowTalkInBattle = value; } }
+    public bool IsShowTalkInBattle { set { m_isShowTalkInBattle = value; } }
     private bool m_isSkillBoost;
     private bool m_isSkipPanelCloseAnimation;
     private bool m_isSkipTurnStartVoice;

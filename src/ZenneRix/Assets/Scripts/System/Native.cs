@@ -126,10 +126,6 @@ public class Native
 	{
 	}
 
-	public static void OpenLocationSetting()
-	{
-	}
-
 	public static void launchMyselfMarket()
 	{
 		Debug.Log("Native.launchMyselfMarket");

@@ -8,10 +8,6 @@ using System.Collections.Generic;
 public class AreaAwakeFacilityImproveResultDialog : DialogBase
 {
 	/// <summary>
-	/// ボタン1つ(OK)のダイアログ
-	/// </summary>
-	public const int DIALOG_TYPE_OK		= 1;
-	/// <summary>
 	/// ボタン2つ(はい/いいえ)のダイアログ
 	/// </summary>
 	public const int DIALOG_TYPE_YESNO	= 2;
