@@ -57,11 +57,14 @@ public static partial class PrefabContent
 			Button(dialog, "m_YesButton", "Yes", "OnYesButtonPressed");
 			Button(dialog, "m_NoButton", "No", "OnNoButtonPressed");
 		});
-		// how many to exchange: the slide bar, decide or cancel
+		// how many to exchange: the slide bar (one more, one fewer), decide or cancel
 		Host.AddPrefab("Prefabs/Event/Common/EventItemCountSelectDialog", prefab =>
 		{
 			EventItemCountSelectDialog dialog = prefab.AddComponent<EventItemCountSelectDialog>();
-			Set(dialog, "m_SlideBar", Child(prefab, "m_SlideBar").AddComponent<CustomSlideBar>());
+			GameObject bar = Child(prefab, "m_SlideBar");
+			Set(dialog, "m_SlideBar", bar.AddComponent<CustomSlideBar>());
+			Button(bar, "Plus", bar, "OnPressPlus");
+			Button(bar, "Minus", bar, "OnPressMinus");
 			Button(prefab, "Decide", prefab, "OnPressedDecide");
 			Button(prefab, "Cancel", prefab, "OnPressedCancel");
 		});

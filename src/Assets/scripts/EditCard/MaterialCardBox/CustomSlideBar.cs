@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 数を選ぶスライドバー（つまみを横に動かすか、＋／－ボタンで1つずつ変える）
+/// 数を選ぶスライドバー（＋／－ボタンで1つずつ変える）
 /// </summary>
 public class CustomSlideBar : MonoBehaviour
 {
@@ -43,13 +43,6 @@ public class CustomSlideBar : MonoBehaviour
 		{
 			m_onUpdateValue(m_value);
 		}
-	}
-
-	// つまみのドラッグ
-	private void OnMoved(Vector3 pos)
-	{
-		float rate = transform.InverseTransformPoint(pos).x / m_barLength + 0.5f;
-		SetValue(m_min + (m_max - m_min) * rate);
 	}
 
 	private void OnPressPlus(EX2D_Button button)

@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// ログインクイズ(2版) (Prefabs/LoginQuiz/WizQuiz).
 /// クイズ(loginquiz2/get)を取得し、全体の制限時間の中で通常問題、続いてクライマックス問題を出します.
-/// 50:50・パス・ヒント・時間延長・オーディエンスの能力を使え、間違えるか時間切れかリタイアで終わり、
+/// 間違えるか時間切れで終わり、
 /// 結果(loginquiz2/result)を送って、正解数の報酬のスタンプと結果のダイアログを出します.
 /// </summary>
 public class WizQuizManager : EL_Singleton<WizQuizManager>
@@ -15,16 +15,9 @@ public class WizQuizManager : EL_Singleton<WizQuizManager>
 
 	[SerializeField] private SysFontText m_quizText = null;
 	[SerializeField] private Renderer m_quizImage = null;
-	[SerializeField] private SysFontText m_hintText = null;
 	[SerializeField] private LoginQuizAnswer[] m_answers = null;
 	[SerializeField] private WizQuizTimeGauge m_timeGauge = null;
 	[SerializeField] private WizQuizRewardController m_rewardController = null;
-	[SerializeField] private EX2D_Button m_fiftyButton = null;
-	[SerializeField] private EX2D_Button m_passButton = null;
-	[SerializeField] private EX2D_Button m_hintButton = null;
-	[SerializeField] private EX2D_Button m_longButton = null;
-	[SerializeField] private EX2D_Button m_audienceButton = null;
-	[SerializeField] private EX2D_Button m_retireButton = null;
 
 	private WizQuizData m_quizData = null;
 	private Dictionary<string, Texture2D> m_textures = new Dictionary<string, Texture2D>();
@@ -32,9 +25,7 @@ public class WizQuizManager : EL_Singleton<WizQuizManager>
 	private bool m_isClimax = false;
 	private int m_quizIndex = 0;
 	private int m_quizId = 0;
-	private string m_hint = string.Empty;
 	private bool m_isAnswerEnable = false;
-	private bool m_isRetire = false;
 
 	public WizQuizData QuizData { get { return m_quizData; } }
 	public Dictionary<string, Texture2D> Textures { get { return m_textures; } }
@@ -103,7 +94,6 @@ public class WizQuizManager : EL_Singleton<WizQuizManager>
 		float wholeTime = (m_quizData.quizInfo != null) ? m_quizData.quizInfo.wholeQuizTime : 0.0f;
 		m_timeGauge.Setup(wholeTime, wholeTime);
 		m_timeGauge.Startup();
-		m_retireButton.gameObject.SetActive(m_quizData.quizInfo != null && m_quizData.quizInfo.isCanRetire == 1);
 		m_isClimax = false;
 		m_quizIndex = 0;
 		ShowQuiz();
@@ -136,7 +126,6 @@ public class WizQuizManager : EL_Singleton<WizQuizManager>
 			m_quizId = quiz.id;
 			text = quiz.quizText;
 			img = quiz.img;
-			m_hint = quiz.hintText;
 			answerInfos = quiz.ToAnswerInfoList(true);
 		}
 		else
@@ -145,12 +134,10 @@ public class WizQuizManager : EL_Singleton<WizQuizManager>
 			m_quizId = quiz.id;
 			text = quiz.quizText;
 			img = quiz.img;
-			m_hint = quiz.hintText;
 			answerInfos = quiz.ToAnswerInfoList(true);
 		}
 
 		m_quizText.Text = text;
-		m_hintText.gameObject.SetActive(false);
 		Texture2D tex;
 		m_textures.TryGetValue(img ?? string.Empty, out tex);
 		m_quizImage.gameObject.SetActive(tex != null);
@@ -170,18 +157,7 @@ public class WizQuizManager : EL_Singleton<WizQuizManager>
 				m_answers[i].Hide();
 			}
 		}
-		RefreshAbilityButtons();
 		m_isAnswerEnable = true;
-	}
-
-	private void RefreshAbilityButtons()
-	{
-		WizQuizData.UserAbility ability = m_playerStatus.userAbility;
-		m_fiftyButton.ButtonEnable = ability.fifty > 0;
-		m_passButton.ButtonEnable = ability.pass > 0;
-		m_hintButton.ButtonEnable = ability.hint > 0 && !string.IsNullOrEmpty(m_hint);
-		m_longButton.ButtonEnable = ability.long_ > 0;
-		m_audienceButton.ButtonEnable = ability.audience > 0;
 	}
 
 	/// <summary>
@@ -248,108 +224,6 @@ public class WizQuizManager : EL_Singleton<WizQuizManager>
 	}
 
 	//------------------------------
-	// 能力
-	//------------------------------
-	// 50:50 (間違いの回答を2つ消す)
-	private void OnPressedFifty(EX2D_Button button)
-	{
-		if (!m_isAnswerEnable || m_playerStatus.userAbility.fifty <= 0)
-		{
-			return;
-		}
-		m_playerStatus.userAbility.fifty--;
-		int hideCount = 0;
-		foreach (LoginQuizAnswer answer in m_answers)
-		{
-			if (hideCount < 2 && !answer.IsHide && !answer.IsCorrect)
-			{
-				answer.Hide();
-				hideCount++;
-			}
-		}
-		RefreshAbilityButtons();
-	}
-
-	// パス (正解扱いで次の問題へ)
-	private void OnPressedPass(EX2D_Button button)
-	{
-		if (!m_isAnswerEnable || m_playerStatus.userAbility.pass <= 0)
-		{
-			return;
-		}
-		m_playerStatus.userAbility.pass--;
-		if (m_isClimax)
-		{
-			m_playerStatus.climaxPassCount++;
-		}
-		else
-		{
-			m_playerStatus.normalPassCount++;
-		}
-		NextQuiz();
-	}
-
-	// ヒント
-	private void OnPressedHint(EX2D_Button button)
-	{
-		if (!m_isAnswerEnable || m_playerStatus.userAbility.hint <= 0 || string.IsNullOrEmpty(m_hint))
-		{
-			return;
-		}
-		m_playerStatus.userAbility.hint--;
-		m_hintText.Text = m_hint;
-		m_hintText.gameObject.SetActive(true);
-		RefreshAbilityButtons();
-	}
-
-	// 制限時間延長 (延長の秒数だけ時間を止める)
-	private void OnPressedLong(EX2D_Button button)
-	{
-		if (!m_isAnswerEnable || m_playerStatus.userAbility.long_ <= 0)
-		{
-			return;
-		}
-		m_playerStatus.userAbility.long_--;
-		float addTime = (m_quizData.quizInfo != null) ? m_quizData.quizInfo.abilityAnswerLongTime : 0.0f;
-		if (m_isClimax)
-		{
-			m_playerStatus.climaxAdditionalTime += addTime;
-		}
-		else
-		{
-			m_playerStatus.normalAdditionalTime += addTime;
-		}
-		m_timeGauge.Pause(addTime);
-		RefreshAbilityButtons();
-	}
-
-	// オーディエンス (回答率を出す)
-	private void OnPressedAudience(EX2D_Button button)
-	{
-		if (!m_isAnswerEnable || m_playerStatus.userAbility.audience <= 0)
-		{
-			return;
-		}
-		m_playerStatus.userAbility.audience--;
-		foreach (LoginQuizAnswer answer in m_answers)
-		{
-			answer.SetRatioActive(true);
-		}
-		RefreshAbilityButtons();
-	}
-
-	// リタイア
-	private void OnPressedRetire(EX2D_Button button)
-	{
-		if (!m_isAnswerEnable)
-		{
-			return;
-		}
-		m_isRetire = true;
-		EndQuiz();
-	}
-
-	//------------------------------
 	// 終了
 	//------------------------------
 	private void EndQuiz()
@@ -379,7 +253,7 @@ public class WizQuizManager : EL_Singleton<WizQuizManager>
 			climaxResults.Add(json);
 		}
 		JSONObject post = new JSONObject();
-		post.AddField("Retire", m_isRetire ? 1 : 0);
+		post.AddField("Retire", 0);
 		post.AddField("NormalQuizResult", normalResults);
 		post.AddField("ClimaxQuizResult", climaxResults);
 
