@@ -469,9 +469,6 @@ public class DialogManager : EL_Singleton<DialogManager>
 	public void SetDialogInfo(DIALOG_TYPE _type, string _header, string _text) {
 		SetDialogInfo((int)_type, _header, _text, false);
 	}
-	public void SetDialogInfo(ButtonType _type, string _header, string _text) {
-		SetDialogInfo((int)_type, _header, _text);
-	}
 	public void SetDialogInfo(DialogType _type, string _header, string _text) {
 		SetDialogInfo((int)_type, _header, _text);
 	}
@@ -710,15 +707,15 @@ public class DialogManager : EL_Singleton<DialogManager>
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
 
-	public Dialog InvokeNetworkErrorDialog(ButtonType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
-		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
-	}
-
 	public Dialog InvokeNetworkErrorDialog(DialogType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
 
 	public Dialog InvokeNetworkErrorDialog(NetworkErrorType type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
+		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
+	}
+
+	public Dialog InvokeNetworkErrorDialog(NetworkErrorDialog.Type type, int errorCode, System.Action<int> onCompleteHandle, int subErrorCode = 0) {
 		return InvokeNetworkErrorDialog((int)type, errorCode, onCompleteHandle, subErrorCode);
 	}
 
