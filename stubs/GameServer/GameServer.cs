@@ -14,6 +14,9 @@
 //   accounts/T/a/b.json, accounts/T/a/b@x=1.json
 //                  the answer to the device whose guest token (form field `t`) is T, where it is not the others'
 //                  (a second player on the same server: its own user)
+//   accounts/newdevice/a/b.json
+//                  the answer to a device that sends no guest token (an empty `t`, or none): one that has not
+//                  registered yet, until an answer hands it a token
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +42,9 @@ namespace GameServer
 			public string Data;
 			public int Status;
 		}
+
+		// The accounts/ folder of the device that has no guest token yet.
+		public const string NewDevice = "newdevice";
 
 		public static string DefaultDataFolder
 		{
@@ -181,6 +187,7 @@ namespace GameServer
 			string key;
 			string account;
 			request.Form.TryGetValue("t", out account);
+			if (string.IsNullOrEmpty(account)) account = NewDevice;
 			lock (gate)
 			{
 				if (request.Form.TryGetValue("ver", out version)) ClientVersion = version;

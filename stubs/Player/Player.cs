@@ -56,9 +56,10 @@ public static class Player
 		Host.Requested -= Requested;
 		Host.Requested += Requested;
 
-		// a device that has registered before keeps its guest token; --account is another device's (a second player)
-		if (account != null) PlayerPrefs.SetString(AbstractNetworkAction.GUESTUSERTOKEN, account);
-		else if (!PlayerPrefs.HasKey(AbstractNetworkAction.GUESTUSERTOKEN))
+		// a device that has registered before keeps its guest token; --account is another device's (a second player),
+		// but for the new device, which has none until the server answers its registration (or its takeover) with one
+		if (account != null && account != GameServer.GameServer.NewDevice) PlayerPrefs.SetString(AbstractNetworkAction.GUESTUSERTOKEN, account);
+		else if (account == null && !PlayerPrefs.HasKey(AbstractNetworkAction.GUESTUSERTOKEN))
 		{
 			PlayerPrefs.SetString(AbstractNetworkAction.GUESTUSERTOKEN, "player");
 		}
@@ -393,8 +394,11 @@ public static class Player
 		Host.LogToConsole = !quiet;
 		Host.SceneLoaded += name => { Console.WriteLine("[scene] " + name); lastChange = Time.time; };
 		Host.Requested += url => { Console.WriteLine("[api] " + new Uri(url).AbsolutePath); lastChange = Time.time; };
-		// the device's storage: one for each port and account, so that players on one machine keep their own
-		Boot(host, Path.Combine(Path.GetTempPath(), "player", account == null ? port.ToString() : port + "-" + account), account);
+		// the device's storage: one for each port and account, so that players on one machine keep their own; the new
+		// device's starts empty at each run
+		string storage = Path.Combine(Path.GetTempPath(), "player", account == null ? port.ToString() : port + "-" + account);
+		if (account == GameServer.GameServer.NewDevice && Directory.Exists(storage)) Directory.Delete(storage, true);
+		Boot(host, storage, account);
 		foreach (KeyValuePair<bool, string> step in steps) s_Steps.Enqueue(step);
 
 		GameManager.SceneState shown = GameManager.SceneState.NONE;

@@ -195,7 +195,8 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue)
 		{
 			string v;
-			return Values.TryGetValue(key, out v) && v[0] == 's' ? v.Substring(1) : defaultValue;
+			// as Unity's, never null: a null default comes back empty
+			return Values.TryGetValue(key, out v) && v[0] == 's' ? v.Substring(1) : defaultValue ?? "";
 		}
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
