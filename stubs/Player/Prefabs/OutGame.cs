@@ -1,8 +1,9 @@
 // Stands in for the host: what the prefabs of the out-game screens (part 8) hold that the code reads (see Content.cs):
-// the login bonus's board, the top menu's list, the options, the parental PIN, the serial codes, the profile and the
-// friend screens, the shop, the account (its password, its secret question, the phone change), the banned player's
-// notice, the age, New Game+, the prologue (its story, the name, the terms, the first card), the talk story, the
-// memoirs, the missions (the beginner missions, the travel journal), the login quiz, the present box.
+// the login bonus's board, the top menu's list, the options, the parental PIN, the stopper, the serial codes, the
+// profile and the friend screens (the invite), the shop, the account (made, its password, its secret question, the
+// phone change), the banned player's notice, the age, New Game+, the prologue (its story, the name, the terms, the
+// first card), the talk story (its skip), the memoirs, the missions (the beginner missions, the travel journal), the
+// login quiz and its rewards, the present box.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -171,8 +172,8 @@ public static partial class PrefabContent
 			Button(search, "obj_search_invite_code_text_field", "InviteCode", "OnPressedTextField", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
 			Button(search, "obj_search_invite_code_exec_button", "Find", "OnPressedSearchByInviteCodeExec", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
 			Button(search, "obj_search_invite_code_close_button", "Close", "OnPressedSearchByInviteCodeClose", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
-			Button(search, "obj_arrow_l_button", "Prev", "OnPressedArrowL");
-			Button(search, "obj_arrow_r_button", "Next", "OnPressedArrowR");
+			Button(search, "obj_arrow_l_button", "Prev", "OnPressedArrowL", 0, Get<GameObject>(search, "obj_arrow_l"));
+			Button(search, "obj_arrow_r_button", "Next", "OnPressedArrowR", 0, Get<GameObject>(search, "obj_arrow_r"));
 		});
 		Host.AddPrefab("Prefabs/Friend/FriendSearchResult", prefab => prefab.AddComponent<FriendSearchResult>());
 		Host.AddPrefab("Prefabs/Friend/FriendMessage", prefab =>
@@ -191,11 +192,21 @@ public static partial class PrefabContent
 			Button(view, "button_back", "Back", "OnBackButton");
 			Button(view, "button_text_field", "Message", "OnPressedTextField");
 			Button(view, "button_text_field_send", "Send", "OnPressedSendMessage");
-			Button(view, "button_arrow_l", "Prev", "OnPressedArrowL");
-			Button(view, "button_arrow_r", "Next", "OnPressedArrowR");
+			Button(view, "button_arrow_l", "Prev", "OnPressedArrowL", 0, Get<GameObject>(view, "obj_arrow_l"));
+			Button(view, "button_arrow_r", "Next", "OnPressedArrowR", 0, Get<GameObject>(view, "obj_arrow_r"));
 		});
 		Host.AddPrefab("Prefabs/Friend/FriendMessageList", prefab => prefab.AddComponent<FriendMessageList>());
 		Host.AddPrefab("Prefabs/Friend/FriendMyMessageList", prefab => prefab.AddComponent<FriendMessageList>());
+		// the invite of friends: the server's banner, its text to share (posted, copied) and its page of details
+		Host.AddPrefab("Prefabs/Friend/FriendFollowerDialog", prefab =>
+		{
+			prefab.AddComponent<FriendFollowerDialog>();
+			Button(prefab, "Close", prefab, "OnPressClose");
+			Button(prefab, "Twitter", prefab, "OnPressedTwitter");
+			Button(prefab, "Line", prefab, "OnPressedLine");
+			Button(prefab, "Copy", prefab, "OnPressedCopy");
+			Button(prefab, "Detail", prefab, "OnPressedDetailInfo");
+		});
 
 		// the shop: crystals spent on the card box and on stamina, and the crystals' shop (three items, whose buttons the
 		// code numbers by their names)
@@ -254,10 +265,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Advanced/AdvancedSecretChange", prefab =>
 		{
 			AdvancedSecretChange change = prefab.AddComponent<AdvancedSecretChange>();
-			EX2D_Select select = Child(prefab, "Question").AddComponent<EX2D_Select>();
-			Set(change, "m_SecretQuestion", select);
-			Button(prefab, "Question", select.gameObject, "SelectStart");
-			Button(select.gameObject, "ListItem", select.gameObject, "SelectItem");
+			Set(change, "m_SecretQuestion", Select(prefab, "Question"));
 			Button(prefab, "Answer", prefab, "OnPressedSecretAnswer");
 			Button(prefab, "Send", prefab, "OnPressedSend");
 			Button(prefab, "Back", prefab, "OnPressedBack");
@@ -267,6 +275,7 @@ public static partial class PrefabContent
 			PhoneChangeManager change = prefab.AddComponent<PhoneChangeManager>();
 			Set(change, "m_PrefabMenu", Resources.Load("Prefabs/Advanced/PhoneChangeMenu"));
 			Set(change, "m_PrefabInput", Resources.Load("Prefabs/Advanced/PhoneChangeInputQuiz"));
+			Set(change, "m_PrefabInputGoogle_iOS", Resources.Load("Prefabs/Advanced/PhoneChangeInputGoogle_iOS"));
 		});
 		Host.AddPrefab("Prefabs/Advanced/PhoneChangeMenu", prefab =>
 		{
@@ -283,6 +292,64 @@ public static partial class PrefabContent
 			Button(prefab, "Send", prefab, "OnPressedSend");
 			Button(prefab, "Back", prefab, "OnPressedBack");
 		});
+
+		// the Google account's mail and password, where the device is no Android phone
+		Host.AddPrefab("Prefabs/Advanced/PhoneChangeInputGoogle_iOS", prefab =>
+		{
+			prefab.AddComponent<PhoneChangeInputGoogle_iOS>();
+			Button(prefab, "Mail", prefab, "OnPressedMail");
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(prefab, "Send", prefab, "OnPressedSend");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+
+		// the account made on a device that has none (from the options, or asked at the title): the notice, then the menu
+		// (a quiz account or the device's Google account), the quiz account's mail, password twice, secret question and
+		// answer, or the Google account picked
+		foreach (string path in new[] { "Prefabs/Advanced/AdvancedInfo0001", "Prefabs/Advanced/AdvancedInfo0002" })
+		{
+			Host.AddPrefab(path, prefab =>
+			{
+				prefab.AddComponent<AdvancedInfo>();
+				Button(prefab, "OK", prefab, "OnPressedOK");
+				Button(prefab, "Close", prefab, "OnPressedClose");
+			});
+		}
+		Host.AddPrefab("Prefabs/Advanced/AdvancedManager", prefab =>
+		{
+			AdvancedManager manager = prefab.AddComponent<AdvancedManager>();
+			Set(manager, "m_PrefabMenu", Resources.Load("Prefabs/Advanced/AdvancedMenu"));
+			Set(manager, "m_PrefabInput", Resources.Load("Prefabs/Advanced/AdvancedInputQuiz"));
+			Set(manager, "m_PrefabInputGoogle", Resources.Load("Prefabs/Advanced/AdvancedInputGoogle"));
+		});
+		Host.AddPrefab("Prefabs/Advanced/AdvancedMenu", prefab =>
+		{
+			AdvancedMenu menu = prefab.AddComponent<AdvancedMenu>();
+			Button(prefab, "Quiz", prefab, "OnPressedQuiz");
+			Button(menu, "m_ButtonGoogle", "Google", "OnPressedGoogle");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+		Host.AddPrefab("Prefabs/Advanced/AdvancedInputQuiz", prefab =>
+		{
+			AdvancedInputQuiz input = prefab.AddComponent<AdvancedInputQuiz>();
+			Button(prefab, "Mail", prefab, "OnPressedMail");
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(prefab, "Password2", prefab, "OnPressedPassword2");
+			Set(input, "m_SecretQuestion", Select(prefab, "Question"));
+			Button(prefab, "Answer", prefab, "OnPressedSecretAnswer");
+			Button(prefab, "Send", prefab, "OnPressedSend");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+		Host.AddPrefab("Prefabs/Advanced/AdvancedInputGoogle", prefab =>
+		{
+			AdvancedInputGoogle input = prefab.AddComponent<AdvancedInputGoogle>();
+			input.m_GoogleAccountSelect = Select(prefab, "Account");
+			Button(prefab, "Send", prefab, "OnPressedSend");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+
+		// the stopper turned on from the options: its manager asks the server and says so
+		Host.AddPrefab("Prefabs/Advanced/StopperManager", prefab => prefab.AddComponent<StopperManager>());
 
 		// a banned player's notice at the title; the age asked (year and month typed); New Game+'s confirmation
 		Host.AddPrefab("Prefabs/System/BAN", prefab =>
@@ -367,6 +434,8 @@ public static partial class PrefabContent
 			Button(talk, "m_autoButton", "Auto", "OnAutoTalkPressed", 0, Get<GameObject>(talk, "obj_launcher_menu"));
 			Button(prefab, "Talk", prefab, "OnPressed");
 		});
+		// the talk's skip asked (the system dialog), which the talk story reads
+		Host.AddPrefab("Prefabs/System/SkipMenu", prefab => prefab.AddComponent<SkipMenu>());
 
 		// the missions: the world map's icon, the window of missions (not done, done) and a line each
 		Host.AddPrefab("Prefabs/Mission/MissionIcon", prefab => Button(prefab.AddComponent<MissionIcon>().gameObject, "Mission", prefab, "OnMissionPressed"));
@@ -434,6 +503,17 @@ public static partial class PrefabContent
 			Set(quiz, "m_dialog", dialog);
 		});
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizDialogItem", prefab => prefab.AddComponent<LoginQuizDialogItem>());
+		// the login quiz's rewards for the answers right (the top menu list's): its manager, the window of rewards (not
+		// taken, taken) and a line each
+		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizRewardManager", prefab =>
+		{
+			LoginQuizRewaradWindow window = Child(prefab, "m_window").AddComponent<LoginQuizRewaradWindow>();
+			Set(prefab.AddComponent<LoginQuizRewardManager>(), "m_window", window);
+			Button(window.gameObject, "Close", window.gameObject, "OnButtonClose");
+			Button(window, "m_incompButton", "Incomplete", "OnChangeIncompList");
+			Button(window, "m_compButton", "Complete", "OnChangeCompList");
+		});
+		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizRewardListItem", prefab => prefab.AddComponent<LoginQuizRewardListItem>());
 
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
 		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
@@ -447,6 +527,15 @@ public static partial class PrefabContent
 		Set(scroll, "m_touchCollision", g.AddComponent<TouchCollision>());
 		Get<Camera>(scroll, "m_scrollCamera").gameObject.AddComponent<UIViewport>();
 		return scroll;
+	}
+
+	// A drop-down (EX2D_Select): its box, which opens the list, and the item that it copies for each choice.
+	static EX2D_Select Select(GameObject prefab, string name)
+	{
+		EX2D_Select select = Child(prefab, name).AddComponent<EX2D_Select>();
+		Button(prefab, name, select.gameObject, "SelectStart");
+		Button(select.gameObject, "ListItem", select.gameObject, "SelectItem");
+		return select;
 	}
 
 	// A button on the object of a sprite that a script's field holds, named as the player sees it.
