@@ -36,6 +36,8 @@ public static partial class PrefabContent
 		{
 			BottomMenuManager menu = prefab.AddComponent<BottomMenuManager>();
 			menu.Button = new[] { "Quest", "Tournament", "Card", "Gacha", "Raid", "Shop" }.Select(name => Button(prefab, name, prefab, "OnMenuPressed").gameObject).ToArray();
+			// its back button, named apart from the screens' own Back
+			Button(prefab, "BottomBack", prefab, "OnBackButton");
 		});
 	}
 
