@@ -475,7 +475,20 @@ public static partial class PrefabContent
 		// the travel journal (the missions where the user status turns it on): the book (an asset that the journal's answer
 		// names, its page 0 rendered), the journal's window, the page of its missions (a scroll list) and a line each
 		Host.AddPrefab("uip_tj_book", prefab => Child(prefab, "Paeg00"));
-		Host.AddPrefab("Prefabs/Mission/TravelJournalWindow", prefab => prefab.AddComponent<TravelJournalWindow>());
+		Host.AddPrefab("Prefabs/Mission/TravelJournalWindow", prefab =>
+		{
+			// its tabs (shown as the journal's answer enables them), each loading its page
+			TravelJournalWindow window = prefab.AddComponent<TravelJournalWindow>();
+			Button(window, "m_normalTab", "NormalTab", "OnPressedNormalTab");
+			Button(window, "m_eventTab", "EventTab", "OnPressedEventTab");
+		});
+		// the page of the events' missions (not taken, taken)
+		Host.AddPrefab("Prefabs/Mission/EventMissionWindow", prefab =>
+		{
+			EventMissionWindow window = prefab.AddComponent<EventMissionWindow>();
+			Button(window, "m_incompButton", "Incomplete", "OnChangeIncompList");
+			Button(window, "m_compButton", "Complete", "OnChangeCompList");
+		});
 		Host.AddPrefab("Prefabs/Mission/NormalMissionWindow", prefab => ScrollList<VerticalScrollList>(Get<GameObject>(prefab.AddComponent<NormalMissionWindow>(), "m_scrollList")));
 		Host.AddPrefab("Prefabs/Mission/JournalMissionListItem", prefab =>
 		{
