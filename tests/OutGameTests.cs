@@ -318,20 +318,24 @@ public class OutGameTests
 		}
 	}
 
-	// A new device (the server knows it not) plays the prologue: its story, its talk, the name typed, the terms agreed
-	// and the first card chosen (the second of the server's three) are registered; the device keeps the token that the
-	// server gives, and the talk's end shows the world map.
+	// A new device has no guest token: its login sends an empty one, which the server knows not, and it plays the
+	// prologue: its story, its talk, the name typed, the terms agreed and the first card chosen (the second of the
+	// server's three) are registered; the device keeps the token that the server gives and sends it from then on, and
+	// the talk's end shows the world map.
 	[Fact]
 	public void NewDeviceRegistersThroughThePrologue()
 	{
-		using (GameHost game = new GameHost(server => server.SetAnswer("/register/checkregister", "{\"result\":-2}")))
+		using (GameHost game = new GameHost(account: GameServer.GameServer.NewDevice))
 		{
 			Play(game, "Next", "Next", "Talk", "Name", "=Alice", "OK", "OK", "Talk", "Card#2", "Decide", "Yes");
+			Assert.Equal("", game.Server.Requests.First(r => r.Path == "/register/checkregister").Form["t"]);
 			Assert.True(Sent(game, "/register/create", "\"name\":\"Alice\",\"agreement\":\"True\""));
 			Assert.Contains("\"chosenCardId\":\"2\"", game.Server.Requests.Last().Data);
+			Assert.Equal("", game.Server.Requests.Last(r => r.Path == "/register/create").Form["t"]);
 			Play(game, "Talk");
 			Assert.True(game.RunUntil(Player.IsWorldShown, 30f));
 			Assert.Equal("standin-guest-token-1001", PlayerPrefs.GetString(AbstractNetworkAction.GUESTUSERTOKEN));
+			Assert.Equal("standin-guest-token-1001", game.Server.Requests.Last(r => r.Path == "/dataresponse").Form["t"]);
 		}
 	}
 
@@ -428,6 +432,208 @@ public class OutGameTests
 			Assert.True(game.RunUntil(() => dialog.DialogType == LoginQuizDialog.Type.CORRECT && dialog.GetComponent<iTween>() == null, 10f));
 			Play(game, "ButtonOK");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoginQuizManager>() == null, 10f));
+		}
+	}
+
+	// The texts that the screen shows now.
+	static bool Shows(string text)
+	{
+		return UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(t => t.Text == text);
+	}
+
+	// The login quiz's rewards, from the top menu's list: the server's rewards not taken are listed, the taken ones
+	// on their tab; the list closes.
+	[Fact]
+	public void LoginQuizRewardsAreListed()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "LoginQuizReward");
+			Assert.True(game.RunUntil(() => Shows("30 right answers: 3000 gold") && !Shows("10 right answers: 1 crystal"), 10f));
+			Play(game, "Complete");
+			Assert.True(game.RunUntil(() => Shows("10 right answers: 1 crystal") && !Shows("30 right answers: 3000 gold"), 10f));
+			Play(game, "Close");
+			Assert.True(game.RunUntil(() => !EL_Singleton<LoginQuizRewardManager>.IsValid(), 10f));
+		}
+	}
+
+	// A talk story's skip, asked and confirmed, ends the memoir at once: the list of memoirs is back.
+	[Fact]
+	public void MemoirIsSkipped()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Area", "Memoirs", "Memoir", "Skip");
+			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("SKIP_MENU_STR"));
+			Play(game, "Yes");
+			Assert.True(game.RunUntil(() => !EL_Singleton<TalkStoryManager>.IsValid() && Player.FindButton("Memoir") != null, 10f));
+		}
+	}
+
+	// From a friend's profile the player unfollows one followed and removes a follower: each friend's id is sent and the
+	// follow counts are the server's after it.
+	[Fact]
+	public void FriendIsUnfollowedAndAFollowerRemoved()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Friend", "Following", "FriendProfile", "Unfollow", "OK");
+			Assert.True(Sent(game, "/friend/deletefollow", "2001"));
+			Assert.Equal(0, EL_Singleton<GameManager>.I.GetFriendTotalNumData().followNum);
+			Play(game, "Close", "Back", "Followers", "FriendProfile", "RemoveFollower", "OK");
+			Assert.True(Sent(game, "/friend/deletefollower", "2001"));
+			Assert.Equal(0, EL_Singleton<GameManager>.I.GetFriendTotalNumData().followerNum);
+		}
+	}
+
+	// The friend search by name sends nothing while no name is typed; a name typed, and then an invite code, each find
+	// the server's player.
+	[Fact]
+	public void FriendsAreSearchedByNameAndInviteCode()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Friend", "Search", "SearchByName", "Find");
+			Assert.False(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/friend/friendselectlistfromname"), 3f));
+			Play(game, "Name", "=Bob", "Find");
+			Assert.True(Sent(game, "/friend/friendselectlistfromname", "\"name\":\"Bob\""));
+			Assert.True(game.RunUntil(() => Shows("Bob"), 10f));
+			Play(game, "SearchByInviteCode", "InviteCode", "=ABC123", "Find");
+			Assert.True(Sent(game, "/friend/friendselectlistfrominvitecode", "\"inviteCode\":\"ABC123\""));
+			Assert.True(game.RunUntil(() => Shows("Carol"), 10f));
+		}
+	}
+
+	// The search by level's list has two pages in the server's data: its right arrow asks for the second, its left
+	// arrow (shown there only) for the first again.
+	[Fact]
+	public void FriendSearchPagesByItsArrows()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Friend", "Search", "SearchByLevel");
+			Assert.True(game.RunUntil(() => Shows("Bob"), 10f));
+			Assert.Null(Player.FindButton("Prev"));
+			Play(game, "Next");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Query.StartsWith("pageNo=2")) && Shows("Dave"), 10f));
+			Assert.Null(Player.FindButton("Next"));
+			Play(game, "Prev");
+			Assert.True(game.RunUntil(() => Shows("Bob"), 10f));
+		}
+	}
+
+	// The friend menu's invite (the friend data turns its button on) shows the server's invite and its banner, and
+	// closes.
+	[Fact]
+	public void FriendInviteIsShown()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Friend", "Invite");
+			Assert.True(game.RunUntil(() => Shows(string.Format(GameString.GetString("FRIEND_FOLLOW_REWARD_REMAIN_NUM"), 5)), 10f));
+			Assert.Contains(game.Server.Requests, r => r.Path.EndsWith("/friend/friendFollow/invite.png"));
+			Play(game, "Close");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<FriendFollowerDialog>() == null, 10f));
+		}
+	}
+
+	// A friend's leader card from the profile: its images are asked for and its status view shows, and closes.
+	[Fact]
+	public void FriendsLeaderCardIsShown()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Friend", "Following", "FriendProfile", "CardDetail");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<cardStatusView>() != null, 10f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/card/big/card_9_2.png");
+			Play(game, "cardstatusview(Clone)/m_DefaultButtonUIMan/Close");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<cardStatusView>() == null && EL_Singleton<ProfileManager>.IsValid(), 10f));
+		}
+	}
+
+	// A player without a takeover account is asked for one at the title (closed here) and makes one from the options:
+	// the device's Google account is none (the sign-in stand-in's), so it is refused; the quiz account's passwords that
+	// differ are refused before anything is sent; then the mail, the password twice, the secret question and its answer
+	// are sent, and the account says the mail.
+	[Fact]
+	public void AccountIsMadeOnADeviceWithoutOne()
+	{
+		string noAccount = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "register", "checkregister.json")).Replace("\"QuizUser\"", "\"NoQuizUser\"");
+		using (GameHost game = new GameHost(server => server.SetAnswer("/register/checkregister", noAccount)))
+		{
+			Play(game, "Close");
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+			Play(game, "Menu", "Option", "Account", "OK", "Google", "Send");
+			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("ADVANCED_ERROR_MAIL"));
+			Play(game, "OK", "Back", "Quiz", "Mail", "=alice@example.com", "Password", "=secret1", "Password2", "=secret2", "Question", "SelectItem_1", "Answer", "=Tokyo", "Send");
+			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
+			Play(game, "OK", "Password2", "=secret1", "Send");
+			Assert.True(Sent(game, "/register/createquizaccount", "\"email\":\"alice@example.com\",\"password\":\"secret1\",\"confirmPassword\":\"secret1\",\"secretQuestionType\":\"1\",\"secretQuestionAnswer\":\"Tokyo\""));
+			Assert.Single(game.Server.Requests, r => r.Path == "/register/createquizaccount");
+			Play(game, "OK");
+			Assert.Equal("alice@example.com", EL_Singleton<PlayersStatus>.I.GetAdvancedUserAccount(false));
+		}
+	}
+
+	// On a new device the title's phone change takes the account over by the Google account's mail and password, and the
+	// start then logs in with the token that the server gives.
+	[Fact]
+	public void AccountIsTakenOverByGoogleOnANewDevice()
+	{
+		using (GameHost game = new GameHost(account: GameServer.GameServer.NewDevice))
+		{
+			Play(game, "PhoneChange", "Google", "Mail", "=player@gmail.com", "Password", "=secret22", "Send", "OK");
+			Assert.True(Sent(game, "/register/authgoogleforios", "\"password\":\"secret22\""));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+			Assert.Equal("standin-guest-token-1001", game.Server.Requests.Last(r => r.Path == "/register/checkregister").Form["t"]);
+		}
+	}
+
+	// The stopper from the options: turned on, then off, each sent to the server and shown on the options' buttons.
+	[Fact]
+	public void StopperIsTurnedOnAndOff()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "StopperON", "OK", "OK");
+			Assert.True(Sent(game, "/parentalpassword/setstopperflag", "\"stopperFlag\":\"1\""));
+			Assert.Equal(1, EL_Singleton<PlayersStatus>.I.GetConfigStatus_STOPPER());
+			Play(game, "StopperOFF", "OK");
+			Assert.True(Sent(game, "/parentalpassword/setstopperflag", "\"stopperFlag\":\"0\""));
+			Assert.Equal(0, EL_Singleton<PlayersStatus>.I.GetConfigStatus_STOPPER());
+			Assert.NotNull(Player.FindButton("StopperON"));
+		}
+	}
+
+	// The bottom menu's back button: the present box and the serial codes go back to the world map, and the world map
+	// back to the title.
+	[Fact]
+	public void BottomMenusBackLeavesTheScreens()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Present", "BottomBack");
+			Assert.True(game.RunUntil(Player.IsWorldShown, 20f));
+			Play(game, "Menu", "SerialCode", "BottomBack");
+			Assert.True(game.RunUntil(Player.IsWorldShown, 20f));
+			Play(game, "BottomBack");
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.TITLE_MAIN, 20f));
+		}
+	}
+
+	// The travel journal's event tab (the journal's answer enables it) asks for the events' missions and shows them; the
+	// normal tab shows the journal's own again.
+	[Fact]
+	public void TravelJournalsTabsChangeItsPage()
+	{
+		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "accounts", "journal", "dataresponse@rt=8.json"));
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		{
+			Play(game, "Mission", "EventTab");
+			Assert.True(Sent(game, "/mission/get-journal", "\"a\":\"Event\""));
+			Assert.True(game.RunUntil(() => Shows("Clear the event quest"), 10f));
+			Play(game, "NormalTab");
+			Assert.True(game.RunUntil(() => Shows("Visit three areas") && !Shows("Clear the event quest"), 10f));
 		}
 	}
 }
