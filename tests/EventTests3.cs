@@ -173,4 +173,52 @@ public class EventTests3
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Found in the event's quests."), 20f), "the way to the card was not told");
 		}
 	}
+
+	// The prize box's draw of many, from its menu: the draw is sent for as many cards as the points and the box allow
+	// (2), the result lists both; the box emptied, the menu offers its reset, which the server answers with a new box.
+	[Fact]
+	public void PrizeBoxDrawOfManyEmptiesTheBoxForItsReset()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#2"));
+			Assert.True(game.Tap("PrizeBox"));
+			Assert.True(game.Tap("DrawMany"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.Tap("Skip"));
+			Assert.True(game.RunUntil(() => Shown<GachaResultIcon>().Length == 2, 20f), "the cards drawn were not shown");
+			Assert.Contains("\"num\":\"2\"", game.Server.Requests.Single(r => r.Path == "/prize-box/open").Data);
+			Assert.True(game.Tap("Back"));
+			Assert.True(game.RunUntil(() => Shown<PrizeBoxMenu>().Length == 1, 20f), "the menu was not shown");
+			PrizeBoxMenu menu = Shown<PrizeBoxMenu>().Single();
+			Assert.True(game.RunUntil(() => !Field<bool>(menu, "isLock"), 20f), "the box's cards were not shown");
+			Assert.False(Field<EX2D_Button>(menu, "multiButton").gameObject.activeSelf);
+			Assert.True(game.Tap("Reset"));
+			Assert.True(game.RunUntil(() => EL_Singleton<PrizeBoxManager>.I.prizeBoxData.boxId == 2, 20f), "the new box was not taken");
+			Assert.Contains("\"tok\":\"prize-box-token-2\"", game.Server.Requests.Single(r => r.Path == "/prize-box/reset").Data);
+		}
+	}
+
+	// The raid's open rooms filtered, from the room list's Filter: a tag, a boss (its banner the server's) and its
+	// difficulty chosen, back to the list, which is asked for with them and lists the server's rooms of that filter.
+	[Fact]
+	public void RaidRoomListIsFilteredByTagBossAndDifficulty()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#2"));
+			Assert.True(game.Tap("Public"));
+			Assert.True(game.Tap("Filter"));
+			Assert.True(game.Tap("TagNewComer"));
+			Assert.True(game.Tap("Boss"));
+			Assert.True(game.Tap("Difficulty"));
+			Assert.True(game.Tap("DifficultyItem"));
+			Assert.True(game.Tap("Back"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/coopraidv2battle/roomlist") == 2 && Shown<RaidRoomListItem>().Length == 1, 20f), "the filtered list was not shown");
+
+			Assert.Equal("{\"rqLevel\":\"0\",\"tags\":\"2\",\"grId\":\"1\",\"lblDif\":\"1\",\"isAndSearch\":\"0\"}", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/roomlist").Data);
+			Assert.Equal(8, Field<RaidRoomListData.RoomListInfo>(Shown<RaidRoomListItem>().Single(), "m_data").roomID);
+		}
+	}
 }

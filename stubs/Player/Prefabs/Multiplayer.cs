@@ -53,6 +53,28 @@ public static partial class PrefabContent
 			Button(list, "m_filterButton", "Filter", "OnClickFilterButton");
 			Button(list, "m_RaidLevelSwitchButton", "SubMission", "OnPressSwitchButton");
 		});
+		// the open rooms' filter: a button for each tag (its bit the ButtonID), the AND search's check, a banner for each
+		// boss (the server's bossBannerImg), the chosen boss's difficulties, and back to the list that it filters
+		Host.AddPrefab("Prefabs/Area/Raid/RaidRoomFilter/RaidRoomFilter", prefab =>
+		{
+			RaidRoomFilter filter = prefab.AddComponent<RaidRoomFilter>();
+			RaidRoomFilter.TagBit[] tags = (RaidRoomFilter.TagBit[])System.Enum.GetValues(typeof(RaidRoomFilter.TagBit));
+			exSprite[] tagSprites = new exSprite[tags.Length];
+			for (int i = 0; i < tags.Length; i++) tagSprites[i] = Button(prefab, "Tag" + tags[i], prefab, "OnPressTagButton", (int)tags[i]).gameObject.AddComponent<exSprite>();
+			Set(filter, "m_TagButtonSpritList", tagSprites);
+			Button(filter, "m_BtnBack", "Back", "OnPressBackButton");
+			Button(prefab, "AndSearch", prefab, "OnPressedCheck");
+			Holds<TouchCollision>(Holds<RaidBossScrollView>(filter, "m_RaidBossScrollView"), "m_touchCollision");
+			RaidRoomFilterDifficultSwitchButton difficulty = Holds<RaidRoomFilterDifficultSwitchButton>(filter, "m_RaidRoomFilterDifficultSwitchButton");
+			Button(difficulty.gameObject, "Difficulty", difficulty.gameObject, "OnPressedButton");
+		});
+		Host.AddPrefab("Prefabs/Area/Raid/RaidRoomFilter/RaidRoomFilterBossItem", prefab =>
+		{
+			RaidRoomFilterBossItem item = prefab.AddComponent<RaidRoomFilterBossItem>();
+			Renderer(item, "m_BossBannerRenderer");
+			Button(item, "m_BannerButton", "Boss", "OnPressBossItemButton");
+		});
+		Host.AddPrefab("Prefabs/Area/Raid/RaidRoomFilter/RaidRoomFilterDifficultSwitchItem", prefab => Button(prefab.AddComponent<RaidRoomFilterDifficultSwitchItem>().gameObject, "DifficultyItem", prefab, "OnPressedButton"));
 		Host.AddPrefab("Prefabs/Area/Raid/RaidRoomListItem", prefab =>
 		{
 			RaidRoomListItem item = prefab.AddComponent<RaidRoomListItem>();
