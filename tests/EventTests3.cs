@@ -221,4 +221,27 @@ public class EventTests3
 			Assert.Equal(8, Field<RaidRoomListData.RoomListInfo>(Shown<RaidRoomListItem>().Single(), "m_data").roomID);
 		}
 	}
+
+	// The EVE event's leader card edited, from its list: the card's pilot speaks, its level and the skill that it has
+	// chosen (of the server's skills) show; the leader cards' tab takes the player back to the list.
+	[Fact]
+	public void EveLeaderCardEditShowsItsChosenSkill()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#5"));
+			Assert.True(game.Tap("EVEEventButton(Clone)"));
+			Assert.True(game.Tap("LeaderCards"));
+			Assert.True(game.Tap("Edit"));
+			HoldLIConfirm hold = Shown<HoldLIConfirm>().Single();
+			Assert.True(game.RunUntil(() => Field<SysFontText>(hold, "m_info").Text == "Ready.", 20f), "the pilot did not speak");
+			Assert.Equal("3", Field<exSpriteFont>(hold, "m_LvLabel").text);
+			LCLItemSKillShort skill = Field<LCLItemSKillShort>(Field<HorizontalSkillList>(hold, "m_HorizontalSkillList"), "m_MainSkill");
+			Assert.Equal("Full Charge", Field<SysFontText>(skill, "m_SKillName").Text);
+			Assert.True(Field<GameObject>(skill, "m_SelectedIcon").activeSelf);
+
+			Assert.True(game.Tap("LeaderCards"));
+			Assert.True(game.RunUntil(() => Field<SysFontText>(hold, "m_info").Text == "Choose the leader card's skill.", 20f), "the list was not shown again");
+		}
+	}
 }

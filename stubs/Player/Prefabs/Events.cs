@@ -314,6 +314,15 @@ public static partial class PrefabContent
 			Renderer(hold, "m_btnLCLRenderer");
 			Renderer(hold, "m_bannerRenderer");
 			Renderer(hold, "m_modelBG");
+			// a leader card's edit: its model and its skills, one shown (the selected one marked) and the next beside it
+			Part<EVEModelCtrl>(hold, "m_EVEModelCtrl");
+			HorizontalSkillList skills = Part<HorizontalSkillList>(hold, "m_HorizontalSkillList");
+			foreach (string skill in new[] { "m_MainSkill", "m_SubSkill" })
+			{
+				LCLItemSKillShort shown = Part<LCLItemSKillShort>(skills, skill);
+				Button(shown, "m_SelectedButton", "Skill", "OnSkillSelectd");
+				Get<GameObject>(shown, "m_SelectedIcon").AddComponent<exSprite>().gameObject.AddComponent<_ImageTrans03>();
+			}
 		});
 		Host.AddPrefab("Prefabs/Event/EVE/LCLItem", prefab =>
 		{
