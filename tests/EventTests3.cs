@@ -244,4 +244,21 @@ public class EventTests3
 			Assert.True(game.RunUntil(() => Field<SysFontText>(hold, "m_info").Text == "Choose the leader card's skill.", 20f), "the list was not shown again");
 		}
 	}
+
+	// The guild's PvN point shop, from the guild's menu (its button shown while the server says the shop is open): it
+	// asks for the server's shop of the guild's id and, closed, keeps the points that the shop gave.
+	[Fact]
+	public void GuildPvnPointShopOpensTheGuildsShop()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("PvnPointShop"));
+			Assert.True(game.RunUntil(() => Shown<EventItemShopContainer>().Length == 1, 20f), "the shop was not shown");
+			Assert.Contains("\"id\":\"2\"", game.Server.Requests.Single(r => r.Path == "/point-store").Data);
+
+			Assert.True(game.Tap("Close"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetPvnOlyShopPoint() == 300, 20f), "the shop's points were not kept");
+		}
+	}
 }

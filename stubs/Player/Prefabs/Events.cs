@@ -163,6 +163,8 @@ public static partial class PrefabContent
 			Button(menu, "m_history", "History", "OnPvnEventHistory");
 			Button(menu, "m_buttonRanking", "Ranking", "OnPressedEventRanking");
 			Button(menu, "m_buttonRules", "Rules", "OnPressedEventRules");
+			// the PvN point shop, shown while the server says that it is open
+			Button(Get<GameObject>(menu, "m_pvnOlympicShopObject"), "PvnPointShop", prefab, "OnPvnOlympicPointShop");
 		});
 		Host.AddPrefab("Prefabs/Guild/GuildEventNumber", prefab => prefab.AddComponent<exSpriteAnimation>());
 		// the guild battle event's ranking: the player's place, a page of places (its rows at the path that the code names)

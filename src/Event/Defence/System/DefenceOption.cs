@@ -22,20 +22,4 @@ public class DefenceOption : MonoBehaviour {
 		m_shoutOnObj.SetActive( m_isShout );
 		m_shoutOffObj.SetActive( !m_isShout );
 	}
-
-	private void OnShoutButton()
-	{
-		m_isShout = !m_isShout;
-		UpdateShoutDisp();
-	}
-
-	private void OnCloseButton()
-	{
-		// セーブして閉じる
-		Game.SaveData.SetInt( SAVE_NAME_SHOUT, m_isShout ? 1 : 0 );
-		Game.SaveData.Save();
-		EL_Singleton<DefenceManager>.GetInstance().GetOptionData().SetShout( m_isShout );
-
-		Destroy( gameObject );
-	}
 }

@@ -336,6 +336,7 @@ public class DieEventHQDialog : MonoBehaviour
 
 	private void StartIn()
 	{
+		m_state = State.In;
 		FadeOut(m_openSec);
 
 		iTween.MoveTo(m_moveRoot,iTween.Hash("x",0f,"islocal",true,"time",m_inSec,"easetype",iTween.EaseType.easeOutCubic,"oncompletetarget",gameObject,"oncomplete","ShowHQInfo"));
