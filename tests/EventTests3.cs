@@ -200,9 +200,10 @@ public class EventTests3
 	}
 
 	// The raid's open rooms filtered, from the room list's Filter: a tag, a boss (its banner the server's) and its
-	// difficulty chosen, back to the list, which is asked for with them and lists the server's rooms of that filter.
+	// difficulty chosen, back to the list, which is asked for with them and lists the server's rooms of that filter;
+	// the list's Update keeps the filter.
 	[Fact]
-	public void RaidRoomListIsFilteredByTagBossAndDifficulty()
+	public void RaidRoomListIsFilteredByTagBossAndDifficultyAndUpdatedSo()
 	{
 		using (GameHost game = StartAtWorld())
 		{
@@ -219,6 +220,11 @@ public class EventTests3
 
 			Assert.Equal("{\"rqLevel\":\"0\",\"tags\":\"2\",\"grId\":\"1\",\"lblDif\":\"1\",\"isAndSearch\":\"0\"}", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/roomlist").Data);
 			Assert.Equal(8, Field<RaidRoomListData.RoomListInfo>(Shown<RaidRoomListItem>().Single(), "m_data").roomID);
+
+			// the list's Update asks again with the filter kept
+			Assert.True(game.Tap("Update"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/coopraidv2battle/roomlist") == 3, 20f), "the list was not asked for again");
+			Assert.Contains("\"tags\":\"2\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/roomlist").Data);
 		}
 	}
 
@@ -259,6 +265,53 @@ public class EventTests3
 
 			Assert.True(game.Tap("Close"));
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetPvnOlyShopPoint() == 300, 20f), "the shop's points were not kept");
+		}
+	}
+
+	// A raid room entered by its pass code, from the raid's join icon: the five keys typed, the rooms are asked for by
+	// that code and the room that the server finds is entered as one by pass code.
+	[Fact]
+	public void RaidRoomIsEnteredByItsPassCode()
+	{
+		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
+		try
+		{
+			using (GameHost game = StartAtWorld(server => server.RelayPort = relay.Port))
+			{
+				Assert.True(game.Tap("Raid"));
+				Assert.True(game.Tap("Icon(Clone)#2"));
+				Assert.True(game.Tap("Friend"));
+				foreach (string key in new[] { "Key1", "Key2", "Key3", "Key4", "Key5" }) Assert.True(game.Tap(key));
+				Assert.True(game.Tap("OK"));
+				Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/enterroom"), 20f), "the room was not entered");
+
+				Assert.StartsWith("{\"isPass\":\"1\",\"pass\":\"12345\"", game.Server.Requests.Single(r => r.Path == "/coopraidv2battle/roomlist").Data);
+				Assert.Contains("\"ri\":\"7\",\"edn\":\"3\",\"isPass\":\"1\"", game.Server.Requests.Single(r => r.Path == "/coopraidv2battle/enterroom").Data);
+			}
+		}
+		finally
+		{
+			relay.Stop();
+		}
+	}
+
+	// The guild ranking's total, from its daily first page: asked for as the total's first page; the daily tapped once
+	// the total is shown is asked for again.
+	[Fact]
+	public void GuildRankingSwitchesBetweenDailyAndTotal()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("Ranking"));
+			Func<string[]> asked = () => game.Server.Requests.Where(r => r.Path == "/pvneventranking/getranking").Select(r => r.Query.Substring(r.Query.Length - 10)).ToArray();
+			Func<bool> shown = () => Shown<GuildEvRanking>().Length == 1 && Field<object>(Shown<GuildEvRanking>().Single(), "m_state").ToString() == "RUN";
+			Assert.True(game.RunUntil(shown, 20f), "the daily ranking was not shown");
+			Assert.True(game.Tap("Total"));
+			Assert.True(game.RunUntil(() => asked().Length == 2 && shown(), 20f), "the total ranking was not shown");
+			Assert.True(game.Tap("Daily"));
+			Assert.True(game.RunUntil(() => asked().Length == 3, 20f), "the daily ranking was not asked for again");
+			Assert.Equal(new[] { "rankType=0", "rankType=1", "rankType=0" }, asked());
 		}
 	}
 }
