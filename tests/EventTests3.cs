@@ -314,4 +314,67 @@ public class EventTests3
 			Assert.Equal(new[] { "rankType=0", "rankType=1", "rankType=0" }, asked());
 		}
 	}
+
+	// Boots the program to the world map as the veteran's device (its longer history, its quests of two modes with sub
+	// missions, its raid levels with sub missions).
+	static GameHost StartAsVeteran()
+	{
+		GameHost game = new GameHost(null, "veteran");
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+		return game;
+	}
+
+	// The guild battle event's rank history of more than a page: Next asks for the second page and shows its lines,
+	// Previous the first again.
+	[Fact]
+	public void GuildHistoryPagesThroughTheServersRecords()
+	{
+		using (GameHost game = StartAsVeteran())
+		{
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("History"));
+			Assert.True(game.Tap("Next"));
+			Func<int> lines = () => Shown<GuildEventRankHistoryObj>().Length;
+			Assert.True(game.RunUntil(() => lines() == 2, 20f), "the second page was not shown");
+			Assert.True(game.Tap("Previous"));
+			Assert.True(game.RunUntil(() => lines() == 10, 20f), "the first page was not shown again");
+			Assert.Equal(new[] { "pageNo=1", "pageNo=2", "pageNo=1" }, game.Server.Requests.Where(r => r.Path == "/pvneventranking/gethistory").Select(r => r.Query.Split('&')[0]));
+		}
+	}
+
+	// An event's quest list with quests of two modes and sub missions: SubMission shows the quests' sub missions (their
+	// texts), the mode menu's Hard lists the hard quests.
+	[Fact]
+	public void EventQuestListShowsSubMissionsAndTheOtherMode()
+	{
+		using (GameHost game = StartAsVeteran())
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("SubMission"));
+			Assert.True(game.RunUntil(() => Shown<QuestListMenu>().Single().GetDisplaySubMissionMode() == Consts.SUBMISSION_MODE.SUBMISSION_TASK, 20f), "the sub missions were not shown");
+			Assert.Contains(Shown<SysFontText>(), text => text.Text == "Clear it without a continue");
+
+			Assert.True(game.Tap("Mode"));
+			Assert.True(game.Tap("Hard"));
+			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Floor 1 (hard)"), 20f), "the hard quests were not listed");
+			Assert.Equal(DifficultyMode.Hard, EL_Singleton<GameManager>.I.GetCurrentDifficultyMode());
+		}
+	}
+
+	// A raid boss's levels with sub missions: SubMission shows each level's sub missions in place of its title.
+	[Fact]
+	public void RaidLevelListShowsTheLevelsSubMissions()
+	{
+		using (GameHost game = StartAsVeteran())
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("SubMission"));
+			RaidAreaLevelButtonNew level = Shown<RaidAreaLevelButtonNew>().Single();
+			Assert.True(game.RunUntil(() => Field<GameObject>(level, "m_SubMissionRoot").activeSelf && !Field<GameObject>(level, "m_MainInfoRoot").activeSelf, 20f), "the sub missions were not shown");
+			Assert.Equal("Defeat it in 10 turns", Field<SysFontText[]>(level, "m_SubMissionTextList")[1].Text);
+		}
+	}
 }

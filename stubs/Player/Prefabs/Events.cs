@@ -49,6 +49,12 @@ public static partial class PrefabContent
 		return Part<MeshRenderer>(script, field);
 	}
 
+	// a part on each of three new children of that name and their number (a quest's sub missions)
+	static T[] Parts<T>(GameObject parent, string name) where T : Component
+	{
+		return new[] { Part<T>(parent, name + 1), Part<T>(parent, name + 2), Part<T>(parent, name + 3) };
+	}
+
 	// a part on a new child of that name
 	static T Part<T>(GameObject parent, string name) where T : Component
 	{
@@ -200,6 +206,15 @@ public static partial class PrefabContent
 			Part<TouchCollision>(quest, "helperTouchCollision");
 			Part<TouchCollision>(quest, "helperDetailTouchCollision");
 		});
+		// the quest list's menu of modes (an event's quests of other modes): a button for each mode
+		Host.AddToPrefab("Prefabs/Quest/QuestListMenu", prefab =>
+		{
+			SwitchModeButton modes = Get<SwitchModeButton>(prefab.GetComponent<QuestListMenu>(), "m_SwitchModeButton");
+			foreach (DifficultyMode mode in new[] { DifficultyMode.Easy, DifficultyMode.Normal, DifficultyMode.Hard, DifficultyMode.Extra })
+			{
+				Button(modes, "m_Menu" + mode, mode.ToString(), "On" + mode + "Selected");
+			}
+		});
 		Host.AddPrefab("Prefabs/Quest/QuestListCollision", prefab => prefab.AddComponent<TouchCollision>());
 		Host.AddPrefab("Prefabs/Quest/QuestList", prefab => Part<ScrollBarCtrl>(prefab.AddComponent<QuestListManager>(), "m_scrollBarRoot"));
 		// a score event's banner on the event window: its points, the next class's, and its event's scenes
@@ -231,6 +246,13 @@ public static partial class PrefabContent
 			Button(item, "obj_button_bg", "Item", "OnPressedBG");
 			Get<GameObject>(item, "m_Banner").AddComponent<MeshRenderer>();
 			Set(item, "subMissionClearIconList", new[] { Part<exSprite>(prefab, "ClearIcon1"), Part<exSprite>(prefab, "ClearIcon2"), Part<exSprite>(prefab, "ClearIcon3") });
+			// a quest's three sub missions: each one's text, its reward (a card's icon, or another reward's icon and
+			// amount) and its mark of got
+			Set(item, "subMissionConditionTextList", Parts<SysFontText>(prefab, "SubMissionText"));
+			Set(item, "m_cardIcon", new[] { Child(prefab, "RewardCard1"), Child(prefab, "RewardCard2"), Child(prefab, "RewardCard3") });
+			Set(item, "m_commonIcon", Parts<exSprite>(prefab, "RewardIcon"));
+			Set(item, "m_labelNum", Parts<exSpriteFont>(prefab, "RewardNum"));
+			Set(item, "m_gotIcon", Parts<exSprite>(prefab, "GotIcon"));
 		});
 	}
 

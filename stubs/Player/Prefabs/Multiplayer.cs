@@ -29,7 +29,14 @@ public static partial class PrefabContent
 			Button(list, "m_RaidLevelSwitchButton", "SubMission", "OnPressSwitchButton");
 			Button(list, "m_BackBotton", "Back", "OnClickBack");
 		});
-		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaLevelButtonNew", prefab => Button(prefab.AddComponent<RaidAreaLevelButtonNew>(), "m_Button", "Level", "OnClick"));
+		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaLevelButtonNew", prefab =>
+		{
+			RaidAreaLevelButtonNew level = prefab.AddComponent<RaidAreaLevelButtonNew>();
+			Button(level, "m_Button", "Level", "OnClick");
+			// the level's sub missions (shown by the list's SubMission): each one's text and its mark of cleared
+			Set(level, "m_SubMissionTextList", Parts<SysFontText>(prefab, "SubMissionText"));
+			Set(level, "m_SubMissionIconList", Parts<exSprite>(prefab, "SubMissionIcon"));
+		});
 
 		// joining a room: with friends (a pass code) or with everybody (the list of open rooms)
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaRoomSelector", prefab => prefab.AddComponent<RaidAreaRoomSelector>());
