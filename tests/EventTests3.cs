@@ -252,7 +252,8 @@ public class EventTests3
 	}
 
 	// The guild's PvN point shop, from the guild's menu (its button shown while the server says the shop is open): it
-	// asks for the server's shop of the guild's id and, closed, keeps the points that the shop gave.
+	// asks for the server's shop of the guild's id, an item's icon tells its detail, and the shop closed keeps the
+	// points that it gave.
 	[Fact]
 	public void GuildPvnPointShopOpensTheGuildsShop()
 	{
@@ -262,6 +263,9 @@ public class EventTests3
 			Assert.True(game.Tap("PvnPointShop"));
 			Assert.True(game.RunUntil(() => Shown<EventItemShopContainer>().Length == 1, 20f), "the shop was not shown");
 			Assert.Contains("\"id\":\"2\"", game.Server.Requests.Single(r => r.Path == "/point-store").Data);
+			Assert.True(game.Tap("ItemIcon"));
+			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "One crystal."), 20f), "the item's detail was not told");
+			Assert.True(game.Tap("OK"));
 
 			Assert.True(game.Tap("Close"));
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetPvnOlyShopPoint() == 300, 20f), "the shop's points were not kept");
@@ -375,6 +379,28 @@ public class EventTests3
 			RaidAreaLevelButtonNew level = Shown<RaidAreaLevelButtonNew>().Single();
 			Assert.True(game.RunUntil(() => Field<GameObject>(level, "m_SubMissionRoot").activeSelf && !Field<GameObject>(level, "m_MainInfoRoot").activeSelf, 20f), "the sub missions were not shown");
 			Assert.Equal("Defeat it in 10 turns", Field<SysFontText[]>(level, "m_SubMissionTextList")[1].Text);
+		}
+	}
+
+	// The Die event's headquarters' Move: the server's teams listed (the player's own marked, not to move to), closed
+	// back to the headquarters, whose rules open its page.
+	[Fact]
+	public void DieHeadquartersListTheTeamsToMoveTo()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#3"));
+			Assert.True(game.Tap("Special"));
+			Assert.True(game.Tap("Move"));
+			Assert.True(game.RunUntil(() => Shown<DieEventMoveItem>().Length == 1, 20f), "the teams were not listed");
+			DieEventMoveItem team = Shown<DieEventMoveItem>().Single();
+			Assert.True(Field<GameObject>(team, "m_isNowObject").activeSelf);
+			Assert.False(Field<EX2D_Button>(team, "m_moveButton").ButtonEnable);
+
+			Assert.True(game.Tap("Close"));
+			Assert.True(game.RunUntil(() => Shown<DieEventMoveDialog>().Length == 0, 20f), "the teams were not closed");
+			Assert.True(game.Tap("Rule"));
+			Assert.True(game.RunUntil(() => Shown<NotificationManager>().Length == 1, 20f), "the rules were not opened");
 		}
 	}
 }

@@ -302,6 +302,22 @@ public static partial class PrefabContent
 			Button(prefab, "Move", prefab, "OnPressedMove");
 			Button(prefab, "Rule", prefab, "OnPressedRule");
 		});
+		// the headquarters' Move: the teams to move to (each its leader and its move button), the rules, close
+		Host.AddPrefab("Prefabs/Event/Die/DieEventMoveDialog", prefab =>
+		{
+			DieEventMoveDialog move = prefab.AddComponent<DieEventMoveDialog>();
+			Button(move, "m_closeButton", "Close", "OnPressedBack");
+			Button(prefab, "Rule", prefab, "OnPressedRule");
+		});
+		foreach (string team in new[] { "Prefabs/Event/Die/DieEventMoveItem_H", "Prefabs/Event/Die/DieEventMoveItem_H_Boss" })
+		{
+			Host.AddPrefab(team, prefab =>
+			{
+				DieEventMoveItem item = prefab.AddComponent<DieEventMoveItem>();
+				Renderer(item, "m_teamRender");
+				Button(item, "m_moveButton", "MoveTeam", "OnPressedMoveButton");
+			});
+		}
 
 		// the Kony event area: its evidence notes' button, the notes (the testimonies and the evidence, each a card),
 		// a collected one's detail
