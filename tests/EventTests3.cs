@@ -403,4 +403,23 @@ public class EventTests3
 			Assert.True(game.RunUntil(() => Shown<NotificationManager>().Length == 1, 20f), "the rules were not opened");
 		}
 	}
+
+	// The Kony event's notes switched to their sketch map: the map shows its corners, tables and members in place of the
+	// notes' list, and the same button switches back to the list.
+	[Fact]
+	public void KonyNotesSwitchToTheSketchMapAndBack()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#4"));
+			Assert.True(game.Tap("KonyEvidenceUIButton(Clone)"));
+			Assert.True(game.Tap("SketchMap"));
+			Assert.True(game.RunUntil(() => EL_Singleton<KonyEvidenceManager>.I.State == KonyEvidenceManager.STATE.SKETCH_MAP, 20f), "the sketch map was not shown");
+			Assert.Equal(4 + 1 + 6 + 12, Shown<KonySketchMapTouchableObject>().Length);
+			Assert.Empty(Shown<KonyEvidenceListTouchableObject>());
+
+			Assert.True(game.Tap("SketchMap"));
+			Assert.True(game.RunUntil(() => Shown<KonyEvidenceListTouchableObject>().Length == 2 && Shown<KonySketchMapTouchableObject>().Length == 0, 20f), "the notes were not shown again");
+		}
+	}
 }

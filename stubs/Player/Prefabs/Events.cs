@@ -49,6 +49,12 @@ public static partial class PrefabContent
 		return Part<MeshRenderer>(script, field);
 	}
 
+	// the roots that a script's fields hold, under the root that it shows and hides
+	static void Under(Component script, string root, params string[] fields)
+	{
+		foreach (string field in fields) Get<GameObject>(script, field).transform.parent = Get<GameObject>(script, root).transform;
+	}
+
 	// a part on each of three new children of that name and their number (a quest's sub missions)
 	static T[] Parts<T>(GameObject parent, string name) where T : Component
 	{
@@ -329,7 +335,18 @@ public static partial class PrefabContent
 			Button(notes, "m_backButtonObj", "Back", "OnBackButtonPressed");
 			Button(prefab, "SketchMap", prefab, "OnUIButtonPressed");
 		});
-		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListUIManager", prefab => prefab.AddComponent<KonyEvidenceListUIManager>());
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListUIManager", prefab => Under(prefab.AddComponent<KonyEvidenceListUIManager>(), "m_rootObj", "m_witnessObjRoot", "m_evidenceObjRoot"));
+		// the notes' sketch map (the notes' SketchMap): its corners, tables and members, each a touchable object, and the
+		// drum reel that lists what to put on one
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapUIManager", prefab => Under(prefab.AddComponent<KonySketchMapUIManager>(), "m_rootObj", "m_cornerObjRoot", "m_tableObjRoot", "m_memberObjRoot"));
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyScrollItemReel", prefab =>
+		{
+			KonyScrollDrumReel reel = prefab.AddComponent<KonyScrollDrumReel>();
+			Set(reel, "m_scrollItems", new[] { Part<KonySketchMapScrollItem>(prefab, "Item1"), Part<KonySketchMapScrollItem>(prefab, "Item2"), Part<KonySketchMapScrollItem>(prefab, "Item3") });
+			Part<ScrollBarCtrl>(reel, "m_scrollBarRoot");
+			Part<TouchCollision>(reel, "m_touchCollision");
+		});
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapTouchableObject", prefab => prefab.AddComponent<KonySketchMapTouchableObject>());
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListTouchableObject", prefab => Button(prefab.AddComponent<KonyEvidenceListTouchableObject>(), "m_button", "Note", "OnButtonPressed"));
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceDetailDialog", prefab =>
 		{
