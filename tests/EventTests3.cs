@@ -422,4 +422,28 @@ public class EventTests3
 			Assert.True(game.RunUntil(() => Shown<KonyEvidenceListTouchableObject>().Length == 2 && Shown<KonySketchMapTouchableObject>().Length == 0, 20f), "the notes were not shown again");
 		}
 	}
+
+	// A shout in a raid room made from the raid's portal: its balloon says the string table's words for it.
+	[Fact]
+	public void RaidRoomShoutSaysTheTablesWords()
+	{
+		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
+		try
+		{
+			using (GameHost game = StartAtWorld(server => server.RelayPort = relay.Port))
+			{
+				Assert.True(game.Tap("Raid"));
+				Assert.True(game.Tap("Icon(Clone)#1"));
+				Assert.True(game.Tap("Level"));
+				Assert.True(game.Tap("Yes"));
+				Assert.True(game.Tap("Shout"));
+				Assert.True(game.Tap("Button2"));
+				Assert.True(game.RunUntil(() => Shown<RaidShoutObj>().Any(balloon => balloon.GetComponentInChildren<exSpriteFont>().text == "準備OKです！"), 20f), "the shout was not said");
+			}
+		}
+		finally
+		{
+			relay.Stop();
+		}
+	}
 }
