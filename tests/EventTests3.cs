@@ -173,4 +173,277 @@ public class EventTests3
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Found in the event's quests."), 20f), "the way to the card was not told");
 		}
 	}
+
+	// The prize box's draw of many, from its menu: the draw is sent for as many cards as the points and the box allow
+	// (2), the result lists both; the box emptied, the menu offers its reset, which the server answers with a new box.
+	[Fact]
+	public void PrizeBoxDrawOfManyEmptiesTheBoxForItsReset()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#2"));
+			Assert.True(game.Tap("PrizeBox"));
+			Assert.True(game.Tap("DrawMany"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.Tap("Skip"));
+			Assert.True(game.RunUntil(() => Shown<GachaResultIcon>().Length == 2, 20f), "the cards drawn were not shown");
+			Assert.Contains("\"num\":\"2\"", game.Server.Requests.Single(r => r.Path == "/prize-box/open").Data);
+			Assert.True(game.Tap("Back"));
+			Assert.True(game.RunUntil(() => Shown<PrizeBoxMenu>().Length == 1, 20f), "the menu was not shown");
+			PrizeBoxMenu menu = Shown<PrizeBoxMenu>().Single();
+			Assert.True(game.RunUntil(() => !Field<bool>(menu, "isLock"), 20f), "the box's cards were not shown");
+			Assert.False(Field<EX2D_Button>(menu, "multiButton").gameObject.activeSelf);
+			Assert.True(game.Tap("Reset"));
+			Assert.True(game.RunUntil(() => EL_Singleton<PrizeBoxManager>.I.prizeBoxData.boxId == 2, 20f), "the new box was not taken");
+			Assert.Contains("\"tok\":\"prize-box-token-2\"", game.Server.Requests.Single(r => r.Path == "/prize-box/reset").Data);
+		}
+	}
+
+	// The raid's open rooms filtered, from the room list's Filter: a tag, a boss (its banner the server's) and its
+	// difficulty chosen, back to the list, which is asked for with them and lists the server's rooms of that filter;
+	// the list's Update keeps the filter.
+	[Fact]
+	public void RaidRoomListIsFilteredByTagBossAndDifficultyAndUpdatedSo()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#2"));
+			Assert.True(game.Tap("Public"));
+			Assert.True(game.Tap("Filter"));
+			Assert.True(game.Tap("TagNewComer"));
+			Assert.True(game.Tap("Boss"));
+			Assert.True(game.Tap("Difficulty"));
+			Assert.True(game.Tap("DifficultyItem"));
+			Assert.True(game.Tap("Back"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/coopraidv2battle/roomlist") == 2 && Shown<RaidRoomListItem>().Length == 1, 20f), "the filtered list was not shown");
+
+			Assert.Equal("{\"rqLevel\":\"0\",\"tags\":\"2\",\"grId\":\"1\",\"lblDif\":\"1\",\"isAndSearch\":\"0\"}", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/roomlist").Data);
+			Assert.Equal(8, Field<RaidRoomListData.RoomListInfo>(Shown<RaidRoomListItem>().Single(), "m_data").roomID);
+
+			// the list's Update asks again with the filter kept
+			Assert.True(game.Tap("Update"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/coopraidv2battle/roomlist") == 3, 20f), "the list was not asked for again");
+			Assert.Contains("\"tags\":\"2\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/roomlist").Data);
+		}
+	}
+
+	// The EVE event's leader card edited, from its list: the card's pilot speaks, its level and the skill that it has
+	// chosen (of the server's skills) show; the leader cards' tab takes the player back to the list.
+	[Fact]
+	public void EveLeaderCardEditShowsItsChosenSkill()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#5"));
+			Assert.True(game.Tap("EVEEventButton(Clone)"));
+			Assert.True(game.Tap("LeaderCards"));
+			Assert.True(game.Tap("Edit"));
+			HoldLIConfirm hold = Shown<HoldLIConfirm>().Single();
+			Assert.True(game.RunUntil(() => Field<SysFontText>(hold, "m_info").Text == "Ready.", 20f), "the pilot did not speak");
+			Assert.Equal("3", Field<exSpriteFont>(hold, "m_LvLabel").text);
+			LCLItemSKillShort skill = Field<LCLItemSKillShort>(Field<HorizontalSkillList>(hold, "m_HorizontalSkillList"), "m_MainSkill");
+			Assert.Equal("Full Charge", Field<SysFontText>(skill, "m_SKillName").Text);
+			Assert.True(Field<GameObject>(skill, "m_SelectedIcon").activeSelf);
+
+			Assert.True(game.Tap("LeaderCards"));
+			Assert.True(game.RunUntil(() => Field<SysFontText>(hold, "m_info").Text == "Choose the leader card's skill.", 20f), "the list was not shown again");
+		}
+	}
+
+	// The guild's PvN point shop, from the guild's menu (its button shown while the server says the shop is open): it
+	// asks for the server's shop of the guild's id, an item's icon tells its detail, and the shop closed keeps the
+	// points that it gave.
+	[Fact]
+	public void GuildPvnPointShopOpensTheGuildsShop()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("PvnPointShop"));
+			Assert.True(game.RunUntil(() => Shown<EventItemShopContainer>().Length == 1, 20f), "the shop was not shown");
+			Assert.Contains("\"id\":\"2\"", game.Server.Requests.Single(r => r.Path == "/point-store").Data);
+			Assert.True(game.Tap("ItemIcon"));
+			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "One crystal."), 20f), "the item's detail was not told");
+			Assert.True(game.Tap("OK"));
+
+			Assert.True(game.Tap("Close"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetPvnOlyShopPoint() == 300, 20f), "the shop's points were not kept");
+		}
+	}
+
+	// A raid room entered by its pass code, from the raid's join icon: the five keys typed, the rooms are asked for by
+	// that code and the room that the server finds is entered as one by pass code.
+	[Fact]
+	public void RaidRoomIsEnteredByItsPassCode()
+	{
+		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
+		try
+		{
+			using (GameHost game = StartAtWorld(server => server.RelayPort = relay.Port))
+			{
+				Assert.True(game.Tap("Raid"));
+				Assert.True(game.Tap("Icon(Clone)#2"));
+				Assert.True(game.Tap("Friend"));
+				foreach (string key in new[] { "Key1", "Key2", "Key3", "Key4", "Key5" }) Assert.True(game.Tap(key));
+				Assert.True(game.Tap("OK"));
+				Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/enterroom"), 20f), "the room was not entered");
+
+				Assert.StartsWith("{\"isPass\":\"1\",\"pass\":\"12345\"", game.Server.Requests.Single(r => r.Path == "/coopraidv2battle/roomlist").Data);
+				Assert.Contains("\"ri\":\"7\",\"edn\":\"3\",\"isPass\":\"1\"", game.Server.Requests.Single(r => r.Path == "/coopraidv2battle/enterroom").Data);
+			}
+		}
+		finally
+		{
+			relay.Stop();
+		}
+	}
+
+	// The guild ranking's total, from its daily first page: asked for as the total's first page; the daily tapped once
+	// the total is shown is asked for again.
+	[Fact]
+	public void GuildRankingSwitchesBetweenDailyAndTotal()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("Ranking"));
+			Func<string[]> asked = () => game.Server.Requests.Where(r => r.Path == "/pvneventranking/getranking").Select(r => r.Query.Substring(r.Query.Length - 10)).ToArray();
+			Func<bool> shown = () => Shown<GuildEvRanking>().Length == 1 && Field<object>(Shown<GuildEvRanking>().Single(), "m_state").ToString() == "RUN";
+			Assert.True(game.RunUntil(shown, 20f), "the daily ranking was not shown");
+			Assert.True(game.Tap("Total"));
+			Assert.True(game.RunUntil(() => asked().Length == 2 && shown(), 20f), "the total ranking was not shown");
+			Assert.True(game.Tap("Daily"));
+			Assert.True(game.RunUntil(() => asked().Length == 3, 20f), "the daily ranking was not asked for again");
+			Assert.Equal(new[] { "rankType=0", "rankType=1", "rankType=0" }, asked());
+		}
+	}
+
+	// Boots the program to the world map as the veteran's device (its longer history, its quests of two modes with sub
+	// missions, its raid levels with sub missions).
+	static GameHost StartAsVeteran()
+	{
+		GameHost game = new GameHost(null, "veteran");
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+		return game;
+	}
+
+	// The guild battle event's rank history of more than a page: Next asks for the second page and shows its lines,
+	// Previous the first again.
+	[Fact]
+	public void GuildHistoryPagesThroughTheServersRecords()
+	{
+		using (GameHost game = StartAsVeteran())
+		{
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("History"));
+			Assert.True(game.Tap("Next"));
+			Func<int> lines = () => Shown<GuildEventRankHistoryObj>().Length;
+			Assert.True(game.RunUntil(() => lines() == 2, 20f), "the second page was not shown");
+			Assert.True(game.Tap("Previous"));
+			Assert.True(game.RunUntil(() => lines() == 10, 20f), "the first page was not shown again");
+			Assert.Equal(new[] { "pageNo=1", "pageNo=2", "pageNo=1" }, game.Server.Requests.Where(r => r.Path == "/pvneventranking/gethistory").Select(r => r.Query.Split('&')[0]));
+		}
+	}
+
+	// An event's quest list with quests of two modes and sub missions: SubMission shows the quests' sub missions (their
+	// texts), the mode menu's Hard lists the hard quests.
+	[Fact]
+	public void EventQuestListShowsSubMissionsAndTheOtherMode()
+	{
+		using (GameHost game = StartAsVeteran())
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("SubMission"));
+			Assert.True(game.RunUntil(() => Shown<QuestListMenu>().Single().GetDisplaySubMissionMode() == Consts.SUBMISSION_MODE.SUBMISSION_TASK, 20f), "the sub missions were not shown");
+			Assert.Contains(Shown<SysFontText>(), text => text.Text == "Clear it without a continue");
+
+			Assert.True(game.Tap("Mode"));
+			Assert.True(game.Tap("Hard"));
+			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Floor 1 (hard)"), 20f), "the hard quests were not listed");
+			Assert.Equal(DifficultyMode.Hard, EL_Singleton<GameManager>.I.GetCurrentDifficultyMode());
+		}
+	}
+
+	// A raid boss's levels with sub missions: SubMission shows each level's sub missions in place of its title.
+	[Fact]
+	public void RaidLevelListShowsTheLevelsSubMissions()
+	{
+		using (GameHost game = StartAsVeteran())
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("SubMission"));
+			RaidAreaLevelButtonNew level = Shown<RaidAreaLevelButtonNew>().Single();
+			Assert.True(game.RunUntil(() => Field<GameObject>(level, "m_SubMissionRoot").activeSelf && !Field<GameObject>(level, "m_MainInfoRoot").activeSelf, 20f), "the sub missions were not shown");
+			Assert.Equal("Defeat it in 10 turns", Field<SysFontText[]>(level, "m_SubMissionTextList")[1].Text);
+		}
+	}
+
+	// The Die event's headquarters' Move: the server's teams listed (the player's own marked, not to move to), closed
+	// back to the headquarters, whose rules open its page.
+	[Fact]
+	public void DieHeadquartersListTheTeamsToMoveTo()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#3"));
+			Assert.True(game.Tap("Special"));
+			Assert.True(game.Tap("Move"));
+			Assert.True(game.RunUntil(() => Shown<DieEventMoveItem>().Length == 1, 20f), "the teams were not listed");
+			DieEventMoveItem team = Shown<DieEventMoveItem>().Single();
+			Assert.True(Field<GameObject>(team, "m_isNowObject").activeSelf);
+			Assert.False(Field<EX2D_Button>(team, "m_moveButton").ButtonEnable);
+
+			Assert.True(game.Tap("Close"));
+			Assert.True(game.RunUntil(() => Shown<DieEventMoveDialog>().Length == 0, 20f), "the teams were not closed");
+			Assert.True(game.Tap("Rule"));
+			Assert.True(game.RunUntil(() => Shown<NotificationManager>().Length == 1, 20f), "the rules were not opened");
+		}
+	}
+
+	// The Kony event's notes switched to their sketch map: the map shows its corners, tables and members in place of the
+	// notes' list, and the same button switches back to the list.
+	[Fact]
+	public void KonyNotesSwitchToTheSketchMapAndBack()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#4"));
+			Assert.True(game.Tap("KonyEvidenceUIButton(Clone)"));
+			Assert.True(game.Tap("SketchMap"));
+			Assert.True(game.RunUntil(() => EL_Singleton<KonyEvidenceManager>.I.State == KonyEvidenceManager.STATE.SKETCH_MAP, 20f), "the sketch map was not shown");
+			Assert.Equal(4 + 1 + 6 + 12, Shown<KonySketchMapTouchableObject>().Length);
+			Assert.Empty(Shown<KonyEvidenceListTouchableObject>());
+
+			Assert.True(game.Tap("SketchMap"));
+			Assert.True(game.RunUntil(() => Shown<KonyEvidenceListTouchableObject>().Length == 2 && Shown<KonySketchMapTouchableObject>().Length == 0, 20f), "the notes were not shown again");
+		}
+	}
+
+	// A shout in a raid room made from the raid's portal: its balloon says the string table's words for it.
+	[Fact]
+	public void RaidRoomShoutSaysTheTablesWords()
+	{
+		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
+		try
+		{
+			using (GameHost game = StartAtWorld(server => server.RelayPort = relay.Port))
+			{
+				Assert.True(game.Tap("Raid"));
+				Assert.True(game.Tap("Icon(Clone)#1"));
+				Assert.True(game.Tap("Level"));
+				Assert.True(game.Tap("Yes"));
+				Assert.True(game.Tap("Shout"));
+				Assert.True(game.Tap("Button2"));
+				Assert.True(game.RunUntil(() => Shown<RaidShoutObj>().Any(balloon => balloon.GetComponentInChildren<exSpriteFont>().text == "準備OKです！"), 20f), "the shout was not said");
+			}
+		}
+		finally
+		{
+			relay.Stop();
+		}
+	}
 }

@@ -49,6 +49,18 @@ public static partial class PrefabContent
 		return Part<MeshRenderer>(script, field);
 	}
 
+	// the roots that a script's fields hold, under the root that it shows and hides
+	static void Under(Component script, string root, params string[] fields)
+	{
+		foreach (string field in fields) Get<GameObject>(script, field).transform.parent = Get<GameObject>(script, root).transform;
+	}
+
+	// a part on each of three new children of that name and their number (a quest's sub missions)
+	static T[] Parts<T>(GameObject parent, string name) where T : Component
+	{
+		return new[] { Part<T>(parent, name + 1), Part<T>(parent, name + 2), Part<T>(parent, name + 3) };
+	}
+
 	// a part on a new child of that name
 	static T Part<T>(GameObject parent, string name) where T : Component
 	{
@@ -163,6 +175,8 @@ public static partial class PrefabContent
 			Button(menu, "m_history", "History", "OnPvnEventHistory");
 			Button(menu, "m_buttonRanking", "Ranking", "OnPressedEventRanking");
 			Button(menu, "m_buttonRules", "Rules", "OnPressedEventRules");
+			// the PvN point shop, shown while the server says that it is open
+			Button(Get<GameObject>(menu, "m_pvnOlympicShopObject"), "PvnPointShop", prefab, "OnPvnOlympicPointShop");
 		});
 		Host.AddPrefab("Prefabs/Guild/GuildEventNumber", prefab => prefab.AddComponent<exSpriteAnimation>());
 		// the guild battle event's ranking: the player's place, a page of places (its rows at the path that the code names)
@@ -198,6 +212,15 @@ public static partial class PrefabContent
 			Part<TouchCollision>(quest, "helperTouchCollision");
 			Part<TouchCollision>(quest, "helperDetailTouchCollision");
 		});
+		// the quest list's menu of modes (an event's quests of other modes): a button for each mode
+		Host.AddToPrefab("Prefabs/Quest/QuestListMenu", prefab =>
+		{
+			SwitchModeButton modes = Get<SwitchModeButton>(prefab.GetComponent<QuestListMenu>(), "m_SwitchModeButton");
+			foreach (DifficultyMode mode in new[] { DifficultyMode.Easy, DifficultyMode.Normal, DifficultyMode.Hard, DifficultyMode.Extra })
+			{
+				Button(modes, "m_Menu" + mode, mode.ToString(), "On" + mode + "Selected");
+			}
+		});
 		Host.AddPrefab("Prefabs/Quest/QuestListCollision", prefab => prefab.AddComponent<TouchCollision>());
 		Host.AddPrefab("Prefabs/Quest/QuestList", prefab => Part<ScrollBarCtrl>(prefab.AddComponent<QuestListManager>(), "m_scrollBarRoot"));
 		// a score event's banner on the event window: its points, the next class's, and its event's scenes
@@ -229,6 +252,13 @@ public static partial class PrefabContent
 			Button(item, "obj_button_bg", "Item", "OnPressedBG");
 			Get<GameObject>(item, "m_Banner").AddComponent<MeshRenderer>();
 			Set(item, "subMissionClearIconList", new[] { Part<exSprite>(prefab, "ClearIcon1"), Part<exSprite>(prefab, "ClearIcon2"), Part<exSprite>(prefab, "ClearIcon3") });
+			// a quest's three sub missions: each one's text, its reward (a card's icon, or another reward's icon and
+			// amount) and its mark of got
+			Set(item, "subMissionConditionTextList", Parts<SysFontText>(prefab, "SubMissionText"));
+			Set(item, "m_cardIcon", new[] { Child(prefab, "RewardCard1"), Child(prefab, "RewardCard2"), Child(prefab, "RewardCard3") });
+			Set(item, "m_commonIcon", Parts<exSprite>(prefab, "RewardIcon"));
+			Set(item, "m_labelNum", Parts<exSpriteFont>(prefab, "RewardNum"));
+			Set(item, "m_gotIcon", Parts<exSprite>(prefab, "GotIcon"));
 		});
 	}
 
@@ -278,6 +308,22 @@ public static partial class PrefabContent
 			Button(prefab, "Move", prefab, "OnPressedMove");
 			Button(prefab, "Rule", prefab, "OnPressedRule");
 		});
+		// the headquarters' Move: the teams to move to (each its leader and its move button), the rules, close
+		Host.AddPrefab("Prefabs/Event/Die/DieEventMoveDialog", prefab =>
+		{
+			DieEventMoveDialog move = prefab.AddComponent<DieEventMoveDialog>();
+			Button(move, "m_closeButton", "Close", "OnPressedBack");
+			Button(prefab, "Rule", prefab, "OnPressedRule");
+		});
+		foreach (string team in new[] { "Prefabs/Event/Die/DieEventMoveItem_H", "Prefabs/Event/Die/DieEventMoveItem_H_Boss" })
+		{
+			Host.AddPrefab(team, prefab =>
+			{
+				DieEventMoveItem item = prefab.AddComponent<DieEventMoveItem>();
+				Renderer(item, "m_teamRender");
+				Button(item, "m_moveButton", "MoveTeam", "OnPressedMoveButton");
+			});
+		}
 
 		// the Kony event area: its evidence notes' button, the notes (the testimonies and the evidence, each a card),
 		// a collected one's detail
@@ -289,7 +335,18 @@ public static partial class PrefabContent
 			Button(notes, "m_backButtonObj", "Back", "OnBackButtonPressed");
 			Button(prefab, "SketchMap", prefab, "OnUIButtonPressed");
 		});
-		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListUIManager", prefab => prefab.AddComponent<KonyEvidenceListUIManager>());
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListUIManager", prefab => Under(prefab.AddComponent<KonyEvidenceListUIManager>(), "m_rootObj", "m_witnessObjRoot", "m_evidenceObjRoot"));
+		// the notes' sketch map (the notes' SketchMap): its corners, tables and members, each a touchable object, and the
+		// drum reel that lists what to put on one
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapUIManager", prefab => Under(prefab.AddComponent<KonySketchMapUIManager>(), "m_rootObj", "m_cornerObjRoot", "m_tableObjRoot", "m_memberObjRoot"));
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyScrollItemReel", prefab =>
+		{
+			KonyScrollDrumReel reel = prefab.AddComponent<KonyScrollDrumReel>();
+			Set(reel, "m_scrollItems", new[] { Part<KonySketchMapScrollItem>(prefab, "Item1"), Part<KonySketchMapScrollItem>(prefab, "Item2"), Part<KonySketchMapScrollItem>(prefab, "Item3") });
+			Part<ScrollBarCtrl>(reel, "m_scrollBarRoot");
+			Part<TouchCollision>(reel, "m_touchCollision");
+		});
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapTouchableObject", prefab => prefab.AddComponent<KonySketchMapTouchableObject>());
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListTouchableObject", prefab => Button(prefab.AddComponent<KonyEvidenceListTouchableObject>(), "m_button", "Note", "OnButtonPressed"));
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceDetailDialog", prefab =>
 		{
@@ -314,6 +371,15 @@ public static partial class PrefabContent
 			Renderer(hold, "m_btnLCLRenderer");
 			Renderer(hold, "m_bannerRenderer");
 			Renderer(hold, "m_modelBG");
+			// a leader card's edit: its model and its skills, one shown (the selected one marked) and the next beside it
+			Part<EVEModelCtrl>(hold, "m_EVEModelCtrl");
+			HorizontalSkillList skills = Part<HorizontalSkillList>(hold, "m_HorizontalSkillList");
+			foreach (string skill in new[] { "m_MainSkill", "m_SubSkill" })
+			{
+				LCLItemSKillShort shown = Part<LCLItemSKillShort>(skills, skill);
+				Button(shown, "m_SelectedButton", "Skill", "OnSkillSelectd");
+				Get<GameObject>(shown, "m_SelectedIcon").AddComponent<exSprite>().gameObject.AddComponent<_ImageTrans03>();
+			}
 		});
 		Host.AddPrefab("Prefabs/Event/EVE/LCLItem", prefab =>
 		{
@@ -381,6 +447,8 @@ public static partial class PrefabContent
 			Button(result, "m_multiMoreObject", "DrawManyAgain", "OnMultiPrizeBoxButton");
 			Button(prefab, "Back", prefab, "OnBackButton");
 		});
+		// a card among the many of a draw, on the result's list
+		Host.AddPrefab("Prefabs/Gacha/GachaIcon", prefab => prefab.AddComponent<GachaResultIcon>());
 		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMenuListItem", prefab => Button(prefab.AddComponent<PrizeBoxMenuListItem>(), "detailButton", "Detail", "OnPressedDetailButton"));
 		Host.AddPrefab("Prefabs/System/Dialog/ImageDialog", prefab =>
 		{
