@@ -25,4 +25,25 @@ public class QuestTests
 			Assert.Equal(new[] { 100, 120, 110, 90 }, EL_Singleton<DeckManager>.I.GetCardListAll().Take(4).Select(c => (int)c.param.attack));
 		}
 	}
+
+	// The battle's menu, its retry and yes (issue 25 item 1): the quest's steps are asked again as a retry, the old quest
+	// is retired (/battlelog), and the retried quest starts (RETRY_QUEST) to its battle instead of the area.
+	[Fact]
+	public void RetryFromTheBattlesMenuStartsTheQuestAgain()
+	{
+		using (GameHost game = new GameHost())
+		{
+			QuestWay.PlayToBattle(game);
+			foreach (string tap in new[] { "Menu", "Retry", "RetryDialog(Clone)/m_window/Yes" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RETRY_QUEST, 20f));
+			QuestWay.GenreSelect(game);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/battlelog");
+			Assert.Contains("\"again\":\"1\"", game.Server.Requests.Last(r => r.Path == "/quest/getstepdeck").Data);
+			Assert.True(game.RunUntil(() => !EL_Singleton<GameManager>.I.isRetry, 10f));
+			Assert.Equal(GameManager.SceneState.BATTLE, EL_Singleton<GameManager>.I.GetCurrentScene());
+		}
+	}
 }

@@ -353,6 +353,11 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 			return;
 		}
 		connectMode = CONNECT_MODE.NONE;
+		// the retry's retire (RetryDialog): the retried quest is on its way, its data kept
+		if (EL_Singleton<GameManager>.GetInstance().isRetry) {
+			EL_Singleton<GameManager>.GetInstance().isRetry = false;
+			return;
+		}
 		EL_Singleton<GameManager>.GetInstance().SetGotoOutGame(true);
 		EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.AREA);
 	}
