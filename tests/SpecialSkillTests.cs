@@ -73,4 +73,30 @@ public class SpecialSkillTests
 			Assert.Equal(new[] { 5000, 5000 }, EnemyHp());
 		}
 	}
+
+	// An answer-deleting skill (type Answer, 3: all the wrong answers) charged by one correct answer, fired in a quiz of
+	// several answers (Multi, issue 25 item 2): its balls hit the wrong answers, which fall away and go, and then the
+	// quiz takes the right answer as the player's.
+	[Fact]
+	public void AnAnswerSkillTakesTheWrongAnswersOfAMultiQuizAway()
+	{
+		string step = BattleRuleTests.Step.Replace(@"""type"": 0, ""genre""", @"""type"": 2, ""genre""").Replace(
+			@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
+			@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 502, ""name"": ""Clear"", ""type"": 4, ""timing"": 1, ""ratioValue"": 3, ""info"": ""Clear""},");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz;
+			Card card = Begin(game, out quiz);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.IsSSkillActive(), 30f));
+			QuestWay.PickAPanel(game, quiz);
+			Quiz.Answers4 answers = Object.FindObjectOfType<Quiz.Answers4>();
+			Assert.Equal(4, answers.GetActiveAnswersNum());
+
+			Assert.True(game.Tap("Card1/CardBody"));
+			QuestWay.PressDialog(game, null, "Yes");
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Correct, 20f));
+			Assert.Equal(1, answers.GetActiveAnswersNum());
+		}
+	}
 }

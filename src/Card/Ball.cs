@@ -88,7 +88,7 @@ public class Ball : MonoBehaviour
 		isEnd = false;
 	}
 
-	//!< 到着時に、完了メッセージより先に awayCallbackName で callback を到着先(param)へ渡す.
+	//!< 到着時に、完了メッセージより先に awayCallbackName で callback を完了メッセージの送り先(target)へ渡す.
 	public void SetupWithCallBack(int vertex_num, Vector3[] path, float time, string callbackName, GameObject param, string awayCallbackName, Action callback, GameObject target, bool isPersistent, int attr)
 	{
 		Setup(vertex_num, path, time, callbackName, param, target, isPersistent, attr);
@@ -128,10 +128,9 @@ public class Ball : MonoBehaviour
 	{
 		Utils.DeactivateChildren(gameObject, false);
 
-		GameObject awayTarget = completeParam as GameObject;
-		if (awayTarget != null && !string.IsNullOrEmpty(m_awayCallbackName))
+		if (m_target != null && !string.IsNullOrEmpty(m_awayCallbackName))
 		{
-			awayTarget.SendMessage(m_awayCallbackName, m_awayCallback, SendMessageOptions.DontRequireReceiver);
+			m_target.SendMessage(m_awayCallbackName, m_awayCallback, SendMessageOptions.DontRequireReceiver);
 		}
 
 		isEnd = true;
