@@ -56,16 +56,6 @@ public static partial class PrefabContent
 			Set(menu, "m_centerIcons", Enumerable.Range(0, 3).Select(i => Child(prefab, "CenterIcon" + i)).ToArray());
 		});
 		Host.AddPrefab("Prefabs/Stage/HelperListItem", prefab => Button(prefab, "Helper", prefab.AddComponent<HelperListItem>().gameObject, "OnPressed"));
-		Host.AddPrefab("Prefabs/Card/Common/CardIcon", prefab => prefab.AddComponent<CardIconBase>());
-		Host.AddPrefab("Prefabs/Card/Common/CardIconAppend", prefab =>
-		{
-			CardIconAppend icon = prefab.AddComponent<CardIconAppend>();
-			Get<exSprite>(icon, "m_Rarity").gameObject.AddComponent<_ImageTrans05>();
-			Get<GameObject>(icon, "m_NewIcon").AddComponent<_ImageTrans03>();
-			Get<GameObject>(icon, "m_infiniteEvoLabel").AddComponent<_ImageTrans07>();
-			Get<GameObject>(icon, "m_infiniteEvoIcon").AddComponent<_ImageTrans07>();
-			Part<Badge>(icon, "m_badge");
-		});
 
 		// the quest: its manager, the two children that its start moves on a 16:9 screen
 		Host.AddPrefab("Prefabs/Quest/Quest", prefab =>
