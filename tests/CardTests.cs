@@ -551,4 +551,106 @@ public class CardTests
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/point-store") == 2, 20f));
 		}
 	}
+
+	// The picture book's reward page (issue 25 item 4): the server's rewards, those not yet reached first (Water General,
+	// at 3 cards), those received on their tab (a crystal at 2 cards, checked); the page closes.
+	[Fact]
+	public void PictureBookRewardPageShowsTheRewardsReceived()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "pictbook");
+			Func<string[]> rewards = () => Shown<PictBookRewardList>().Where(r => r.gameObject.activeInHierarchy).Select(r => Field<SysFontText>(r, "m_rewardMainText").Text).ToArray();
+			Assert.True(game.Tap("Reward"));
+			Assert.True(game.RunUntil(() => rewards().SequenceEqual(new[] { "Water General" }), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/cardcollect/usercompleterewardlist");
+			Assert.True(game.Tap("Received"));
+			Assert.True(game.RunUntil(() => rewards().SequenceEqual(new[] { "a Crystal" }), 20f));
+			Assert.True(Field<GameObject>(Shown<PictBookRewardList>().Single(r => r.gameObject.activeInHierarchy), "m_iconCheck").activeSelf);
+			Assert.True(game.Tap("Close"));
+			Assert.True(game.RunUntil(() => Shown<PictBookReward>().Length == 0, 20f));
+		}
+	}
+
+	// The collector's picture book (issue 25 items 4 and 6): the reward that its collection has just reached is told
+	// (the server's recievedReward), and its 30 cards take two pages, turned by the arrows.
+	[Fact]
+	public void PictureBookTellsTheRewardReceivedAndTurnsItsPages()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "pictbook");
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && DialogText() == string.Format(GameString.GetString("COLLECT_REWARD_MESSAGE"), "a Crystal"), 20f));
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+			PictBookCardList list = Shown<PictBookCardList>()[0];
+			Assert.True(game.Tap("NextPage"));
+			Assert.True(game.RunUntil(() => Field<exSpriteFont>(list, "m_pageText").text == "2/2", 20f));
+			Assert.True(game.Tap("PrevPage"));
+			Assert.True(game.RunUntil(() => Field<exSpriteFont>(list, "m_pageText").text == "1/2", 20f));
+		}
+	}
+
+	// The collector's card list (issue 25 item 6): sixteen cards, a page of fifteen and one more; the arrow turns to
+	// the second page (the oldest card alone) and back.
+	[Fact]
+	public void CardListTurnsItsPages()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("PageRight"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.SelectedInventoryPage == 1, 20f));
+			Assert.Equal(21, EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(15).id);
+			Assert.True(game.Tap("PageLeft"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.SelectedInventoryPage == 0, 20f));
+		}
+	}
+
+	// The collector's Fire Mage in its status view (issue 25 item 6): its answer skill's and special skill's buttons
+	// each show the skill (its name, what it does, the special skill's charge).
+	[Fact]
+	public void StatusViewShowsTheCardsSkills()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("Card4"));
+			Assert.True(game.Tap("AnswerSkill"));
+			Assert.True(game.RunUntil(() => DialogTitleAndText() == "Flame Answer|Fire cards attack 10% more.", 20f));
+			Assert.True(game.Tap("DialogBasic(Clone)/OK"));
+			Assert.True(game.Tap("SpecialSkill"));
+			Assert.True(game.RunUntil(() => DialogTitleAndText() == "Fire Storm|" + string.Format(GameString.GetString("CARD_SKILL_DESCRIPTION"), "500 fire damage to all enemies.", 3), 20f));
+		}
+	}
+
+	// The header and text of the basic dialog on screen.
+	static string DialogTitleAndText()
+	{
+		Dialog dialog = Shown<Dialog>().LastOrDefault();
+		return dialog == null ? null : Field<SysFontText>(dialog, "Header").Text + "|" + Field<SysFontText>(dialog, "Text").Text;
+	}
+
+	// The collector's ex-awake taken off in the mix screen (issue 25 item 5): Mud Crab, its Guard Up equipped, as the
+	// mix's base; its status view, its ex-awakes, the one tapped and yes: the server takes it off (the card, the skill,
+	// its slot and count), the base holds the card without it, and the Guard Crystal that it was joins the card list.
+	[Fact]
+	public void MixTakesAnExAwakeOffItsBase()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "mix");
+			Assert.True(game.Drag("Card5", "Base"));
+			MixCardWindow window = Shown<MixCardWindow>()[0];
+			Assert.True(game.RunUntil(() => window.LeaderCell.CurrentInfo != null, 20f));
+			Assert.Equal(new[] { 502 }, window.LeaderCell.CurrentInfo.exceedAwakeSkills.Select(a => a.id));
+			foreach (string tap in new[] { "Card5", "ExAwake", "ExAwakeSkill", "ExAwakeDialog(Clone)/Yes" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && EL_Singleton<EditCardManager>.I.SearchCardInfoByID(41, 41) != null, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/detach-awake-slot" && r.Data == "{\"usercardid\":\"32\",\"awakeskillid\":\"502\",\"index\":\"0\",\"num\":\"1\"}");
+			Assert.Equal(32, window.LeaderCell.CurrentInfo.id);
+			Assert.Null(window.LeaderCell.CurrentInfo.exceedAwakeSkills);
+		}
+	}
 }

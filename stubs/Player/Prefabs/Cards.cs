@@ -246,7 +246,22 @@ public static partial class PrefabContent
 			Button(list, "m_arrowLeft", "PrevPage", "OnPrevButton");
 			Button(list, "m_moveTop", "FirstPage", "OnTopButton");
 			Button(list, "m_moveLast", "LastPage", "OnLastButton");
+			Button(prefab, "Reward", prefab, "OnRewardPage");
 		});
+		// the book's reward page: the rewards not yet reached and those received, a tab each, page by page, its close
+		Host.AddPrefab("Prefabs/PictBook/PictBookRewardMenu", prefab =>
+		{
+			PictBookReward reward = prefab.AddComponent<PictBookReward>();
+			Button(reward, "m_incompButton", "NotYet", "OnChangeIncompList");
+			Button(reward, "m_compButton", "Received", "OnChangeCompList");
+			Button(reward, "m_pageArrowRight", "NextPage", "OnNextPage");
+			Button(reward, "m_pageArrowLeft", "PrevPage", "OnPrevPage");
+			Button(reward, "m_pageArrowEnd", "LastPage", "OnEndPage");
+			Button(reward, "m_pageArrowTop", "FirstPage", "OnTopPage");
+			Button(prefab, "Close", prefab, "OnButtonClose");
+		});
+		// a reward of the page: its card's icon, or the present's icon from an atlas
+		Host.AddPrefab("Prefabs/PictBook/PictBookRewardList", prefab => Get<exSprite>(prefab.AddComponent<PictBookRewardList>(), "m_itemIcon").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1));
 		Host.AddPrefab("Prefabs/PictBook/PictBookCardIcon", prefab =>
 		{
 			PictBookCardIcon icon = prefab.AddComponent<PictBookCardIcon>();
@@ -316,10 +331,26 @@ public static partial class PrefabContent
 	// The parts that the status view makes: its status (breed, awakenings, evolutions), its basic parameters, its level.
 	static void AddStatusViewParts()
 	{
+		// the status UI's button of the card's ex-awakes (its CallBackClass the view, StatusNewUI.Attach)
 		foreach (string path in new[] { "BreedExAwakeUI", "BreedAwakeExAwakeUI" })
 		{
-			Host.AddPrefab("Prefabs/Card/CardStatusUI/" + path, prefab => prefab.AddComponent<StatusNewUI>());
+			Host.AddPrefab("Prefabs/Card/CardStatusUI/" + path, prefab => Button(prefab.AddComponent<StatusNewUI>(), "m_ex2D_Button", "ExAwake", "OnButtonExAwake"));
 		}
+		// the window of the card's ex-awakes, an item each (a tap on one asks to take it off), OK; the dialog that takes it off
+		Host.AddPrefab("Prefabs/Card/ExAwakeInfoDialog", prefab =>
+		{
+			CardExAwakeInfoDialog dialog = prefab.AddComponent<CardExAwakeInfoDialog>();
+			Set(dialog, "m_exAwakePrefab", Resources.Load<CardExAwakeItem>("Prefabs/Card/ExAwakeItem"));
+			Button(dialog, "m_okButtonObj", "OK", "OnOKButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Card/ExAwakeItem", prefab => Button(prefab.AddComponent<CardExAwakeItem>(), "m_ButtonExAwake", "ExAwakeSkill", "OnButtonReleased"));
+		Host.AddPrefab("Prefabs/EditCard/Decompo/ExAwakeDialog", prefab =>
+		{
+			ExAwakeDialog dialog = prefab.AddComponent<ExAwakeDialog>();
+			Button(dialog, "m_buttonYes", "Yes", "OnYesButtonPressed");
+			Button(dialog, "m_buttonNo", "No", "OnNoButtonPressed");
+			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed");
+		});
 		Host.AddPrefab("Prefabs/Card/Common/CardManaResetDialog", prefab =>
 		{
 			CardManaResetDialog dialog = prefab.AddComponent<CardManaResetDialog>();
