@@ -653,4 +653,39 @@ public class CardTests
 			Assert.Null(window.LeaderCell.CurrentInfo.exceedAwakeSkills);
 		}
 	}
+
+	// The collector's Fire Mage's awake skills from its status view (issue 28 item 5): the window of its two awake
+	// skills (the first reached) closes with the card's view.
+	[Fact]
+	public void AwakeSkillsWindowClosesWithTheCard()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("Card4"));
+			Assert.True(game.Tap("Awake"));
+			Assert.True(game.RunUntil(() => Shown<CardAwakeItem>().Length == 2, 20f));
+			Assert.True(game.Tap("CloseCard"));
+			Assert.True(game.RunUntil(() => Shown<CardAwakeDialog>().Length == 0 && Shown<cardStatusView>().Length == 0, 20f));
+		}
+	}
+
+	// The card list filtered by its answer skills' kinds (issue 28 item 5): the sort dialog's skill filter, the kinds'
+	// skills listed and closed, the first kind (attack) left out: only Fire Mage, whose answer skill raises attack, is
+	// listed once the sort dialog closes.
+	[Fact]
+	public void CardListIsFilteredByTheAnswerSkillsKind()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			foreach (string tap in new[] { "Sort", "SkillFilter", "ASDetail", "EditCardSkillFilterList(Clone)/Close", "AS1", "Decide", "Close" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoListFiltered().Count == 1, 20f));
+			Assert.Equal(1, EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).id);
+			Assert.Equal(new[] { 10002, 10003, 10004, 10005, 10006 }, EL_Singleton<EditCardManager>.I.GetSeletedFilterASSkillCategorys());
+		}
+	}
 }

@@ -331,11 +331,24 @@ public static partial class PrefabContent
 	// The parts that the status view makes: its status (breed, awakenings, evolutions), its basic parameters, its level.
 	static void AddStatusViewParts()
 	{
-		// the status UI's button of the card's ex-awakes (its CallBackClass the view, StatusNewUI.Attach)
-		foreach (string path in new[] { "BreedExAwakeUI", "BreedAwakeExAwakeUI" })
+		// the status UI's buttons (their CallBackClass the view, StatusNewUI.Attach): the card's ex-awakes, and for a card
+		// of awake skills too (StatusAwakeExAwakeUI) its awake skills
+		Host.AddPrefab("Prefabs/Card/CardStatusUI/BreedExAwakeUI", prefab => Button(prefab.AddComponent<StatusNewUI>(), "m_ex2D_Button", "ExAwake", "OnButtonExAwake"));
+		Host.AddPrefab("Prefabs/Card/CardStatusUI/BreedAwakeExAwakeUI", prefab =>
 		{
-			Host.AddPrefab("Prefabs/Card/CardStatusUI/" + path, prefab => Button(prefab.AddComponent<StatusNewUI>(), "m_ex2D_Button", "ExAwake", "OnButtonExAwake"));
-		}
+			StatusAwakeExAwakeUI ui = prefab.AddComponent<StatusAwakeExAwakeUI>();
+			Button(ui, "m_ex2D_Button_ExAwake", "ExAwake", "OnButtonExAwake");
+			Button(ui, "m_ex2D_Button_Awake", "Awake", "OnButtonAwake");
+		});
+		// the window of the card's awake skills (those reached lit), OK, or the card closed with it
+		Host.AddPrefab("Prefabs/Card/AwakeInfoDialog", prefab =>
+		{
+			CardAwakeDialog dialog = prefab.AddComponent<CardAwakeDialog>();
+			Set(dialog, "m_awakePrefab", Resources.Load<CardAwakeItem>("Prefabs/Card/AwakeItem"));
+			Button(prefab, "OK", prefab, "OnOKButtonPressed");
+			Button(prefab, "CloseCard", prefab, "OnCardCloseButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Card/AwakeItem", prefab => prefab.AddComponent<CardAwakeItem>());
 		// the window of the card's ex-awakes, an item each (a tap on one asks to take it off), OK; the dialog that takes it off
 		Host.AddPrefab("Prefabs/Card/ExAwakeInfoDialog", prefab =>
 		{
@@ -420,7 +433,22 @@ public static partial class PrefabContent
 			Button(dialog, "m_sortAscendig", "Ascending", "onSortAscending");
 			Button(dialog, "m_sortDescending", "Descending", "onSortDescending");
 			Button(dialog, "m_dialogClose", "Close", "onButtonClose");
+			Button(dialog, "m_sortKindSkill", "SkillFilter", "OnSortKindSkill");
 		});
+		// the filter by the skills' kinds: a button a kind of answer skill and of special skill (its ButtonID the kind,
+		// its sprite lit while chosen), each kind's skills listed, decide
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardSkillFilterDialog", prefab =>
+		{
+			EditCardSkillFilterDialog dialog = prefab.AddComponent<EditCardSkillFilterDialog>();
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = new[] { new exAtlas.Element { name = "4_btn_card_ok" }, new exAtlas.Element { name = "2_btn_sort" } };
+			Set(dialog, "m_asButtonSprites", SkillKindButtons(prefab, "AS", System.Enum.GetValues(typeof(UserCardListAction.SkillFilterASCategory)), "OnPressASButton", atlas));
+			Set(dialog, "m_ssButtonSprites", SkillKindButtons(prefab, "SS", new[] { UserCardListAction.SkillFilterSSCategory.SS_ATTACK, UserCardListAction.SkillFilterSSCategory.SS_ATTACK_ALL, UserCardListAction.SkillFilterSSCategory.SS_DEFENCE, UserCardListAction.SkillFilterSSCategory.SS_PANEL, UserCardListAction.SkillFilterSSCategory.SS_SUPPORT, UserCardListAction.SkillFilterSSCategory.SS_RECOVERY }, "OnPressSSButton", atlas));
+			Button(prefab, "ASDetail", prefab, "OnPressASDetailButton");
+			Button(prefab, "SSDetail", prefab, "OnPressSSDetailButton");
+			Button(prefab, "Decide", prefab, "OnPressDecideButton");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardSkillFilterList", prefab => Button(prefab.AddComponent<EditCardSkillFilterList>().gameObject, "Close", prefab, "OnPressCloseButton"));
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardIconSet", prefab => prefab.AddComponent<EditCardIconSet>());
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardIconSetLarge", prefab => prefab.AddComponent<EditCardIconSetLarge>());
 		Host.AddPrefab("Prefabs/Card/Common/CardIcon", prefab => prefab.AddComponent<CardIconBase>());
@@ -431,6 +459,20 @@ public static partial class PrefabContent
 		// the ball that a card icon shows for each ex-awake equipped (the icon's field holds it), its sprite from an atlas
 		Host.AddPrefab("Prefabs/Card/CardExAwakeEquipBall", prefab => Get<exSprite>(prefab.AddComponent<CardExAwakeEquipBall>(), "m_baseSprite").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1));
 		Host.AddPrefab("Prefabs/Card/Common/CardIconWithParamLabel", prefab => IconAppend(prefab.AddComponent<CardIconAppendWithParam>()));
+	}
+
+	// The skill filter's buttons of the kinds given, named NAME1, NAME2, ... in their order, each lit by its sprite.
+	static exSprite[] SkillKindButtons(GameObject prefab, string name, System.Collections.IEnumerable kinds, string method, exAtlas atlas)
+	{
+		System.Collections.Generic.List<exSprite> sprites = new System.Collections.Generic.List<exSprite>();
+		foreach (object kind in kinds)
+		{
+			EX2D_Button button = Button(prefab, name + (sprites.Count + 1), prefab, method, (int)kind);
+			exSprite sprite = button.gameObject.AddComponent<exSprite>();
+			sprite.SetSprite(atlas, 0);
+			sprites.Add(sprite);
+		}
+		return sprites.ToArray();
 	}
 
 	// What a card icon's marks hold: the blinks of the rarity, the new mark and the endless evolution, the badge, the

@@ -11,6 +11,16 @@ public class EditCardSkillFilterDialog : MonoBehaviour
 	[SerializeField]
 	private exSprite[] m_ssButtonSprites;	// SS の分類ボタン
 
+	// 分類ボタンの分類番号（表示順、サーバーの分類一覧 UserCardListAction と同じ並び）
+	private static readonly int[] AS_CATEGORIES = {
+		(int)UserCardListAction.SkillFilterASCategory.AS_ATTACK, (int)UserCardListAction.SkillFilterASCategory.AS_ATTACK_ALL,
+		(int)UserCardListAction.SkillFilterASCategory.AS_ATK_UP, (int)UserCardListAction.SkillFilterASCategory.AS_SPECIAL_ATTACK,
+		(int)UserCardListAction.SkillFilterASCategory.AS_COMBO_ATTACK, (int)UserCardListAction.SkillFilterASCategory.AS_RECOVERY };
+	private static readonly int[] SS_CATEGORIES = {
+		(int)UserCardListAction.SkillFilterSSCategory.SS_ATTACK, (int)UserCardListAction.SkillFilterSSCategory.SS_ATTACK_ALL,
+		(int)UserCardListAction.SkillFilterSSCategory.SS_DEFENCE, (int)UserCardListAction.SkillFilterSSCategory.SS_PANEL,
+		(int)UserCardListAction.SkillFilterSSCategory.SS_SUPPORT, (int)UserCardListAction.SkillFilterSSCategory.SS_RECOVERY };
+
 	private EditCardSortDialog m_sortDialog;
 	private List<int> m_selectedAS = new List<int>();
 	private List<int> m_selectedSS = new List<int>();
@@ -26,23 +36,18 @@ public class EditCardSkillFilterDialog : MonoBehaviour
 	{
 		gameObject.SetActive(true);
 		EditCardManager manager = EL_Singleton<EditCardManager>.GetInstance();
-		m_selectedAS = LoadSelected(manager.GetSeletedFilterASSkillCategorys());
-		m_selectedSS = LoadSelected(manager.GetSeletedFilterSSSkillCategorys());
+		m_selectedAS = LoadSelected(manager.GetSeletedFilterASSkillCategorys(), AS_CATEGORIES);
+		m_selectedSS = LoadSelected(manager.GetSeletedFilterSSSkillCategorys(), SS_CATEGORIES);
 		UpdateSprites();
 	}
 
-	private static List<int> LoadSelected(List<int> saved)
+	private static List<int> LoadSelected(List<int> saved, int[] categories)
 	{
 		if (saved != null && saved.Count > 0)
 		{
 			return new List<int>(saved);
 		}
-		List<int> all = new List<int>();
-		for (int i = 0; i < EditCardManager.SKILL_FILTER_COUT; i++)
-		{
-			all.Add(i);
-		}
-		return all;
+		return new List<int>(categories);
 	}
 
 	public void DisableDialog(bool isActive)
@@ -54,11 +59,11 @@ public class EditCardSkillFilterDialog : MonoBehaviour
 	{
 		for (int i = 0; i < m_asButtonSprites.Length; i++)
 		{
-			SetButtonSprite(m_asButtonSprites[i], m_selectedAS.Contains(i));
+			SetButtonSprite(m_asButtonSprites[i], m_selectedAS.Contains(AS_CATEGORIES[i]));
 		}
 		for (int i = 0; i < m_ssButtonSprites.Length; i++)
 		{
-			SetButtonSprite(m_ssButtonSprites[i], m_selectedSS.Contains(i));
+			SetButtonSprite(m_ssButtonSprites[i], m_selectedSS.Contains(SS_CATEGORIES[i]));
 		}
 	}
 
