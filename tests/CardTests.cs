@@ -35,7 +35,8 @@ public class CardTests
 		return text.Text;
 	}
 
-	// The gacha screen, from the bottom menu: it asks the server for its gachas and lists each one.
+	// The gacha screen, from the bottom menu: it asks the server for its gachas and lists each one (the friend and
+	// crystal gachas, the 10-draw, the event gacha, the medal gacha with the medals held), under the server's banner.
 	[Fact]
 	public void GachaScreenListsTheServersGachas()
 	{
@@ -44,8 +45,103 @@ public class CardTests
 			Assert.True(game.Tap("Gacha"));
 			Assert.True(game.RunUntil(() => Shown<GachaList>().Length > 0, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/list");
-			Assert.Equal(new[] { 1, 2 }, EL_Singleton<GameManager>.I.GetGachaDataList().Cast<GachaData>().Select(g => g.id));
-			Assert.Equal(2, Shown<GachaList>().Length);
+			Assert.Equal(new[] { 1, 2, 3, 4, 200 }, EL_Singleton<GameManager>.I.GetGachaDataList().Cast<GachaData>().Select(g => g.id));
+			Assert.Equal(5, Shown<GachaList>().Length);
+			Assert.Single(Shown<GachaList_banner>());
+			Assert.Equal("300pt", Field<SysFontText>(Shown<GachaList_eventPointCard>().Single(), "m_pointText").Text);
+		}
+	}
+
+	// A draw from the gacha list (its button, yes to its cost) through its movie to its result.
+	static void Draw(GameHost game, string button)
+	{
+		Assert.True(game.Tap("Gacha"));
+		Assert.True(game.Tap(button));
+		Assert.True(game.Tap("Dialog(Clone)/Yes"));
+		Assert.True(game.Tap("Screen", 30f));
+	}
+
+	// The friend gacha drawn, and again from its result's OneMore: the server is asked twice for the friend gacha.
+	[Fact]
+	public void FriendDrawIsDrawnAgainFromItsResult()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Draw(game, "DrawFriend");
+			Assert.True(game.Tap("OneMore", 30f));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"1\"")) == 2, 20f));
+		}
+	}
+
+	// The 10-draw (issue 25 item 3): its cost of 50 crystals, the server's ten cards, the best kept for last (Water
+	// General), an icon each on its result.
+	[Fact]
+	public void TenDrawShowsItsTenCards()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Draw(game, "Draw10");
+			Assert.True(game.RunUntil(() => Shown<GachaResultIcon>().Length == 10, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"3\"") && r.Data.Contains("\"crystal\":\"50\""));
+			Assert.Equal("Water General", ((GachaUserCardData)EL_Singleton<GachaManager>.I.GetResultList()[9]).cardData.name);
+			Assert.Equal(5, EL_Singleton<PlayersStatus>.I.Crystal);
+		}
+	}
+
+	// The event gacha (issue 25 item 3), under its event's card: its card drawn (Water General), and its result offers
+	// one more.
+	[Fact]
+	public void EventGachaDrawsItsEventsCard()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Draw(game, "DrawEvent");
+			Assert.True(game.RunUntil(() => Shown<GachaResult>().Length > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"4\""));
+			Assert.Equal("Water General", Field<SysFontText>(Shown<GachaResult>()[0], "text_name").Text);
+			Assert.True(Field<GameObject>(Shown<GachaResult>()[0], "obj_onemore_event").activeSelf);
+		}
+	}
+
+	// The medal gacha (issue 25 item 3): it asks for 100 of the 300 medals held, draws, and back on the list the medals
+	// held are the server's 200.
+	[Fact]
+	public void PointGachaSpendsTheEventsMedals()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Gacha"));
+			Assert.True(game.Tap("DrawPoint"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && Field<SysFontText>(Shown<Dialog>().Last(), "Text").Text == string.Format(GameString.GetString("GACHA_CONF_EVENT_POINT"), "Medals", 100, "pt", 300), 20f));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.Tap("Screen", 30f));
+			Assert.True(game.Tap("Back", 30f));
+			Assert.True(game.RunUntil(() => Shown<GachaList_eventPointCard>().Length == 1 && Field<SysFontText>(Shown<GachaList_eventPointCard>()[0], "m_pointText").Text == "200pt", 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"200\""));
+		}
+	}
+
+	// The gacha list's terms and rates (issue 25 item 3): each link opens its page of the server in the web view.
+	[Fact]
+	public void GachaTermsOpenTheirPages()
+	{
+		System.Collections.Generic.List<string> pages = new System.Collections.Generic.List<string>();
+		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) pages.Add(new Uri(text.Split(' ')[2]).AbsolutePath); };
+		using (GameHost game = StartAtWorld())
+		{
+			UnityEngine.StandIn.Host.Logged += logged;
+			try
+			{
+				Assert.True(game.Tap("Gacha"));
+				foreach (string link in new[] { "TermCrystal", "TermSpecifi", "TermSettlement", "Probability" })
+				{
+					Assert.True(game.Tap(link), link);
+					Assert.True(game.Tap("Notification(Clone)/Close"));
+				}
+			}
+			finally { UnityEngine.StandIn.Host.Logged -= logged; }
+			Assert.Equal(new[] { "/help/termscrystal", "/help/commercialtransactions", "/help/paymenthelp/", "/help/gacharates" }, pages);
 		}
 	}
 
@@ -61,7 +157,7 @@ public class CardTests
 			Assert.True(game.Tap("Dialog(Clone)/Yes"));
 			Assert.True(game.RunUntil(() => Shown<GachaEventUI>().Length > 0 && Field<GameObject>(Shown<GachaEventUI>()[0], "m_window").activeSelf, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"2\"") && r.Data.Contains("\"crystal\":\"5\""));
-			Assert.Equal(0, EL_Singleton<PlayersStatus>.I.Crystal);
+			Assert.Equal(50, EL_Singleton<PlayersStatus>.I.Crystal);
 			Assert.Equal("Crystal Knight", Field<SysFontText>(Shown<GachaEventUI>()[0], "m_cardName").Text);
 
 			Assert.True(game.RunUntil(() => Field<GachaEvent.STATE>(Shown<GachaEvent>()[0], "state") == GachaEvent.STATE.SKIP_OK, 20f));
@@ -82,7 +178,7 @@ public class CardTests
 			Assert.True(game.Tap("DrawCrystal"));
 			Assert.True(game.Tap("Dialog(Clone)/Yes"));
 			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && DialogText() == GameString.GetString("GACHA_ERROR_CRYSTAL"), 20f));
-			Assert.Equal(5, EL_Singleton<PlayersStatus>.I.Crystal);
+			Assert.Equal(55, EL_Singleton<PlayersStatus>.I.Crystal);
 			Assert.Empty(Shown<GachaEvent>());
 		}
 	}

@@ -708,7 +708,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		}
 		if(pathList.Count <= 0)
 		{
-			CheckDownloadGachaResource();
+			RequestGachaIconTexture();
 			return;
 		}
 		NetworkRequestManager.GetInstance().requestImagesByPath(pathList, (int result, Texture2D[] textureArray) => {
@@ -726,8 +726,61 @@ public partial class GameManager : EL_Singleton<GameManager>
 			}
 			Utils.DestroyTexture(ref gachaBannerDataTexture);
 			gachaBannerDataTexture = textureArray;
-			CheckDownloadGachaResource();
+			RequestGachaIconTexture();
 		}, 0, false);
+	}
+
+	// ガチャボタンのアイコン画像(GachaMenu が並べるボタン画像のあるガチャの順)
+	private void RequestGachaIconTexture()
+	{
+		List<string> pathList = new List<string>();
+		foreach(GachaData gacha in gachaDataList)
+		{
+			if(!string.IsNullOrEmpty(gacha.imageName))
+			{
+				pathList.Add("gacha/button/" + gacha.imageName + ".png");
+			}
+		}
+		if(pathList.Count <= 0)
+		{
+			RequestEventGachaTexture();
+			return;
+		}
+		NetworkRequestManager.GetInstance().requestImagesByPath(pathList, (int result, Texture2D[] textureArray) => {
+			if(result < 0)
+			{
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
+					{
+						if(_result == DialogManager.RESULT_NO)
+							ChangeScene(SceneState.FATAL);
+						else
+							RequestGachaIconTexture();
+					}
+				);
+				return;
+			}
+			Utils.DestroyTexture(ref gachaCardIconTexture);
+			gachaCardIconTexture = textureArray;
+			RequestEventGachaTexture();
+		}, 0, false);
+	}
+
+	// GachaMenu のイベントガチャ(ポイント制、多言語)の表示画像 (GachaMenuNew はイベントのタブを開く時に読む)
+	private void RequestEventGachaTexture()
+	{
+		if(EL_Singleton<PlayersStatus>.GetInstance().getIsNewGacha() == 1 || !HasEventGacha())
+		{
+			CheckDownloadGachaResource();
+			return;
+		}
+		bool isFinished = false;
+		PrepareMultiEventGacha((bool isSuccess) => {
+			if(!isFinished)
+			{
+				isFinished = true;
+				CheckDownloadGachaResource();
+			}
+		});
 	}
 
 	#endregion

@@ -656,7 +656,29 @@ public static partial class PrefabContent
 			prefab.AddComponent<GachaList>();
 			Button(prefab.AddComponent<GachaList_crystal>(), "obj_button", "DrawCrystal", "OnPressed");
 		});
-		Host.AddPrefab("Prefabs/Gacha/GachaList_agreement", prefab => prefab.AddComponent<GachaList_agreement>());
+		// the gachas that the menu lists when the server has them: banners, the crystal gacha beside the 10-draw (its card
+		// shown above them), the 10-draw, the event gachas (their card above), the event point gachas (the points held
+		// above); each a list item with its icon and its draw button
+		Host.AddPrefab("Prefabs/Gacha/GachaList_banner", prefab => prefab.AddComponent<GachaList_banner>());
+		foreach (string path in new[] { "Prefabs/Gacha/GachaList_crystalCard", "Prefabs/Gacha/GachaList_eventCard" })
+		{
+			Host.AddPrefab(path, prefab => Get<GameObject>(prefab.AddComponent<GachaCardReplace>(), "m_exAnimObj").AddComponent<exSpriteAnimation>());
+		}
+		Host.AddPrefab("Prefabs/Gacha/GachaList_eventPointCard", prefab => prefab.AddComponent<GachaList_eventPointCard>());
+		Host.AddPrefab("Prefabs/Gacha/GachaList_crystal", prefab => Button(GachaListItem<GachaList_crystal>(prefab), "obj_button", "DrawCrystal", "OnPressed"));
+		Host.AddPrefab("Prefabs/Gacha/GachaList_10card", prefab => Button(GachaListItem<GachaList_10Card>(prefab), "m_button", "Draw10", "OnPressed"));
+		Host.AddPrefab("Prefabs/Gacha/GachaList_event", prefab => Button(GachaListItem<GachaList_Event>(prefab), "m_button", "DrawEvent", "OnPressed"));
+		Host.AddPrefab("Prefabs/Gacha/GachaList_event10Len", prefab => Button(GachaListItem<GachaList_Event10>(prefab), "m_button", "DrawEvent10", "OnPressed"));
+		Host.AddPrefab("Prefabs/Gacha/GachaList_eventPoint", prefab => Button(GachaListItem<GachaList_Icon>(prefab).gameObject, "DrawPoint", prefab, "OnPressed"));
+		// the terms (crystal payment, the specified commercial transactions, settlement) and the rates, each a web page
+		Host.AddPrefab("Prefabs/Gacha/GachaList_agreement", prefab =>
+		{
+			GachaList_agreement agreement = prefab.AddComponent<GachaList_agreement>();
+			Button(prefab, "TermCrystal", prefab, "OnPressedTermCrystal");
+			Button(prefab, "TermSpecifi", prefab, "OnPressedTermSpecifi");
+			Button(prefab, "TermSettlement", prefab, "OnPressedTermSettlement");
+			Button(agreement, "probLinkObj", "Probability", "OnPressedProbability");
+		});
 
 		// a draw: the door opening (tapped through once it may be skipped), then the card drawn
 		foreach (string path in new[] { "Prefabs/Gacha/GachaEventCrystal", "Prefabs/Gacha/GachaEvent" })
@@ -674,8 +696,52 @@ public static partial class PrefabContent
 			GachaResult result = prefab.AddComponent<GachaResult>();
 			Button(result, "m_ButtonAnswerSkill", "AnswerSkill", "OnPressedAnswerSkill");
 			Button(result, "m_ButtonSpecialSkill", "SpecialSkill", "OnPressedSpecialSkill");
-			Button(result, "obj_onemore_crystal", "OneMore", "OnPressedOnemore");
+			foreach (string field in new[] { "obj_onemore_mate", "obj_onemore_crystal", "obj_onemore_event", "obj_onemore_eventPoint" })
+			{
+				Button(result, field, "OneMore", "OnPressedOnemore");
+			}
 			Button(prefab, "Back", prefab, "OnBackButton");
 		});
+		// a 10-draw: its ten cards' boards and lights, tapped through once it may be skipped; its result, an icon a card
+		Host.AddPrefab("Prefabs/Gacha/GachaEvent_10Len", prefab =>
+		{
+			GachaEvent_10Card gacha = prefab.AddComponent<GachaEvent_10Card>();
+			GameObject[] cards = Children(prefab, "Card");
+			foreach (GameObject card in cards) Child(card, "Legend");
+			Set(gacha, "m_cardObj", cards);
+			foreach (string field in new[] { "m_boardMaterial", "m_lightKira", "m_lightA", "m_lightB", "m_light_L_rare" })
+			{
+				Set(gacha, field, Children(Child(prefab, field), "Card"));
+			}
+			Button(gacha, "m_skipButton", "Skip", "OnPressedButton");
+			Button(prefab, "Screen", prefab, "OnPressedScreen");
+		});
+		Host.AddPrefab("Prefabs/Gacha/GachaResult_10Card", prefab =>
+		{
+			GachaResult_10Card result = prefab.AddComponent<GachaResult_10Card>();
+			foreach (string field in new[] { "m_crystalOneMoreObject", "m_eventOneMoreObject", "m_eventPointOneMoreObject", "m_mateOneMoreObject" })
+			{
+				Button(result, field, "OneMore", "OnReGacha");
+			}
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Gacha/GachaIcon", prefab => Button(prefab.AddComponent<GachaResultIcon>(), "m_CardBody", "Icon", "OnPressed"));
+	}
+
+	// A gacha's list item: the gacha (its draw button sends OnPressed to it), its icon, and the script of its kind.
+	static T GachaListItem<T>(GameObject prefab) where T : Component
+	{
+		prefab.AddComponent<GachaList>();
+		if (typeof(T) == typeof(GachaList_Icon)) return prefab.AddComponent<T>();
+		prefab.AddComponent<GachaList_Icon>();
+		return prefab.AddComponent<T>();
+	}
+
+	// The ten parts of a 10-draw, named NAME1 to NAME10.
+	static GameObject[] Children(GameObject parent, string name)
+	{
+		GameObject[] children = new GameObject[10];
+		for (int i = 0; i < children.Length; i++) children[i] = Child(parent, name + (i + 1));
+		return children;
 	}
 }
