@@ -13,7 +13,6 @@ public class GachaCrystalContainer : MonoBehaviour
 	[SerializeField] private MeshRenderer m_charaRenderer;		// キャラ画像
 	[SerializeField] private MeshRenderer m_discountRenderer;	// 10回の割引アイコン
 
-	private GachaMenuNew m_menu;
 	private int m_cardIdx;
 	private int m_nextIdx;
 
@@ -28,7 +27,6 @@ public class GachaCrystalContainer : MonoBehaviour
 
 	public void SetInfo(GachaMenuNew menu, GachaData gachaData, GachaData gacha10Data, Action<Consts.GACHA_ID, string> onPressed)
 	{
-		m_menu = menu;
 		SetButton(m_gachaButton, gachaData, onPressed);
 		SetButton(m_gacha10Button, gacha10Data, onPressed);
 
@@ -82,35 +80,5 @@ public class GachaCrystalContainer : MonoBehaviour
 		m_cardRenderer.material.mainTexture = null;
 		m_charaRenderer.material.mainTexture = null;
 		m_discountRenderer.material.mainTexture = null;
-	}
-
-	private void OnPressLeftArrow(EX2D_Button button)
-	{
-		ChangeCard(-1);
-	}
-
-	private void OnPressRightArrow(EX2D_Button button)
-	{
-		ChangeCard(1);
-	}
-
-	private void ChangeCard(int add)
-	{
-		if (CardCount <= 0 || m_menu.GetIsDownloadingCardTexture())
-		{
-			return;
-		}
-		m_nextIdx = (m_cardIdx + add + CardCount) % CardCount;
-		m_menu.OnCrystalCardArrowPressed(m_nextIdx);
-	}
-
-	private void OnPressCard(EX2D_Button button)
-	{
-		if (CardCount <= 0)
-		{
-			return;
-		}
-		CardData cardData = (CardData)EL_Singleton<GameManager>.GetInstance().GetGachaCardDataList()[m_cardIdx];
-		m_menu.OnCardPressed(cardData, GetTexture(EL_Singleton<GameManager>.GetInstance().GetNewGachaCrystalCardTexture(), m_cardIdx));
 	}
 }

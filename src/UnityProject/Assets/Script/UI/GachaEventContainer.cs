@@ -17,7 +17,6 @@ public class GachaEventContainer : MonoBehaviour
 	[SerializeField] private MeshRenderer m_cardRenderer;			// ピックアップカード
 	[SerializeField] private MeshRenderer m_charaRenderer;			// キャラ画像
 
-	private GachaMenuNew m_menu;
 	private GachaEventDisplayData m_displayData;
 	private GachaData m_gacha10Data;
 	private int m_cardIdx;
@@ -25,7 +24,6 @@ public class GachaEventContainer : MonoBehaviour
 
 	public void SetInfo(GachaMenuNew menu, GachaEventDisplayData displayData, GachaData gachaData, GachaData gacha10Data, Action<Consts.GACHA_ID, string> onPressed)
 	{
-		m_menu = menu;
 		m_displayData = displayData;
 		m_gacha10Data = gacha10Data;
 		GachaCrystalContainer.SetButton(m_gachaButton, gachaData, onPressed);
@@ -96,39 +94,5 @@ public class GachaEventContainer : MonoBehaviour
 	public Transform GetEventContainerButtonRoot()
 	{
 		return m_buttonRoot;
-	}
-
-	private void OnPressGrabBagGachaButton(EX2D_Button button)
-	{
-		m_menu.OnTapGrabBagGachaButton(m_gacha10Data);
-	}
-
-	private void OnPressLeftArrow(EX2D_Button button)
-	{
-		ChangeCard(-1);
-	}
-
-	private void OnPressRightArrow(EX2D_Button button)
-	{
-		ChangeCard(1);
-	}
-
-	private void ChangeCard(int add)
-	{
-		if (CardCount <= 1 || m_menu.GetIsDownloadingCardTexture())
-		{
-			return;
-		}
-		m_nextIdx = (m_cardIdx + add + CardCount) % CardCount;
-		m_menu.OnEventCardArrowPressed(this, m_displayData, m_nextIdx);
-	}
-
-	private void OnPressCard(EX2D_Button button)
-	{
-		if (CardCount <= 0)
-		{
-			return;
-		}
-		m_menu.OnCardPressed((CardData)m_displayData.data.cardList[m_cardIdx], GachaCrystalContainer.GetTexture(m_displayData.cardTextureList, m_cardIdx));
 	}
 }
