@@ -784,4 +784,39 @@ public class CardTests
 			Assert.Equal(new[] { 10002, 10003, 10004, 10005, 10006 }, EL_Singleton<EditCardManager>.I.GetSeletedFilterASSkillCategorys());
 		}
 	}
+
+	// The warehouse's capacity raised from the card screen for a crystal: yes to its dialog, the crystal is used
+	// through the server (its item of the warehouse), and the server's answer is told.
+	[Fact]
+	public void WarehouseCapacityRaisedForACrystal()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("window_no_header/OK"));
+			Assert.True(game.Tap("limithouseup"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/item/use"), 20f));
+			Assert.StartsWith("{\"actionId\":\"5\"", game.Server.Requests.Single(r => r.Path == "/item/use").Data);
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+		}
+	}
+
+	// The collector's card exchange: a Fire Slime on its cell, its targets asked of the server and shown in the
+	// exchange's dialog (Thunder Slime), which only shows them (OK).
+	[Fact]
+	public void CardExchangeShowsWhatACardMayBring()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "exchange");
+			Assert.True(game.Drag("Card1", "Give1"));
+			Assert.True(game.Tap("Targets"));
+			Assert.True(game.RunUntil(() => Shown<CardExchangeDialog>().Length > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card-exchange/items" && r.Data.Contains("\"userCardId\":\"11\""));
+			Assert.Equal(new[] { "Thunder Slime" }, Shown<CardExchangeDialogDestCell>().Select(c => Field<CardData>(c, "m_cardData")).Where(c => c != null).Select(c => c.name));
+			Assert.True(game.Tap("CardExchangeDialog(Clone)/OK"));
+			Assert.True(game.RunUntil(() => Shown<CardExchangeDialog>().Length == 0, 20f));
+		}
+	}
 }

@@ -46,4 +46,19 @@ public class QuestTests
 			Assert.Equal(GameManager.SceneState.BATTLE, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
 	}
+
+	// The battle's menu, its retire and yes: the quest is sent as lost (/battlelog) and ends on the area's map.
+	[Fact]
+	public void RetireFromTheBattlesMenuEndsOnTheArea()
+	{
+		using (GameHost game = new GameHost())
+		{
+			QuestWay.PlayToBattle(game);
+			Assert.True(game.Tap("Menu"));
+			Assert.True(game.Tap("Retire"));
+			QuestWay.PressDialog(game, null, "Yes");
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.AREA, 20f));
+			Assert.Contains("\"questfinished\":false", game.Server.Requests.Single(r => r.Path == "/battlelog").Data);
+		}
+	}
 }
