@@ -35,7 +35,8 @@ public class CardTests
 		return text.Text;
 	}
 
-	// The gacha screen, from the bottom menu: it asks the server for its gachas and lists each one.
+	// The gacha screen, from the bottom menu: it asks the server for its gachas and lists each one (the friend and
+	// crystal gachas, the 10-draw, the event gacha, the medal gacha with the medals held), under the server's banner.
 	[Fact]
 	public void GachaScreenListsTheServersGachas()
 	{
@@ -44,8 +45,103 @@ public class CardTests
 			Assert.True(game.Tap("Gacha"));
 			Assert.True(game.RunUntil(() => Shown<GachaList>().Length > 0, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/list");
-			Assert.Equal(new[] { 1, 2 }, EL_Singleton<GameManager>.I.GetGachaDataList().Cast<GachaData>().Select(g => g.id));
-			Assert.Equal(2, Shown<GachaList>().Length);
+			Assert.Equal(new[] { 1, 2, 3, 4, 200 }, EL_Singleton<GameManager>.I.GetGachaDataList().Cast<GachaData>().Select(g => g.id));
+			Assert.Equal(5, Shown<GachaList>().Length);
+			Assert.Single(Shown<GachaList_banner>());
+			Assert.Equal("300pt", Field<SysFontText>(Shown<GachaList_eventPointCard>().Single(), "m_pointText").Text);
+		}
+	}
+
+	// A draw from the gacha list (its button, yes to its cost) through its movie to its result.
+	static void Draw(GameHost game, string button)
+	{
+		Assert.True(game.Tap("Gacha"));
+		Assert.True(game.Tap(button));
+		Assert.True(game.Tap("Dialog(Clone)/Yes"));
+		Assert.True(game.Tap("Screen", 30f));
+	}
+
+	// The friend gacha drawn, and again from its result's OneMore: the server is asked twice for the friend gacha.
+	[Fact]
+	public void FriendDrawIsDrawnAgainFromItsResult()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Draw(game, "DrawFriend");
+			Assert.True(game.Tap("OneMore", 30f));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"1\"")) == 2, 20f));
+		}
+	}
+
+	// The 10-draw (issue 25 item 3): its cost of 50 crystals, the server's ten cards, the best kept for last (Water
+	// General), an icon each on its result.
+	[Fact]
+	public void TenDrawShowsItsTenCards()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Draw(game, "Draw10");
+			Assert.True(game.RunUntil(() => Shown<GachaResultIcon>().Length == 10, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"3\"") && r.Data.Contains("\"crystal\":\"50\""));
+			Assert.Equal("Water General", ((GachaUserCardData)EL_Singleton<GachaManager>.I.GetResultList()[9]).cardData.name);
+			Assert.Equal(5, EL_Singleton<PlayersStatus>.I.Crystal);
+		}
+	}
+
+	// The event gacha (issue 25 item 3), under its event's card: its card drawn (Water General), and its result offers
+	// one more.
+	[Fact]
+	public void EventGachaDrawsItsEventsCard()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Draw(game, "DrawEvent");
+			Assert.True(game.RunUntil(() => Shown<GachaResult>().Length > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"4\""));
+			Assert.Equal("Water General", Field<SysFontText>(Shown<GachaResult>()[0], "text_name").Text);
+			Assert.True(Field<GameObject>(Shown<GachaResult>()[0], "obj_onemore_event").activeSelf);
+		}
+	}
+
+	// The medal gacha (issue 25 item 3): it asks for 100 of the 300 medals held, draws, and back on the list the medals
+	// held are the server's 200.
+	[Fact]
+	public void PointGachaSpendsTheEventsMedals()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Gacha"));
+			Assert.True(game.Tap("DrawPoint"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && Field<SysFontText>(Shown<Dialog>().Last(), "Text").Text == string.Format(GameString.GetString("GACHA_CONF_EVENT_POINT"), "Medals", 100, "pt", 300), 20f));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.Tap("Screen", 30f));
+			Assert.True(game.Tap("Back", 30f));
+			Assert.True(game.RunUntil(() => Shown<GachaList_eventPointCard>().Length == 1 && Field<SysFontText>(Shown<GachaList_eventPointCard>()[0], "m_pointText").Text == "200pt", 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"200\""));
+		}
+	}
+
+	// The gacha list's terms and rates (issue 25 item 3): each link opens its page of the server in the web view.
+	[Fact]
+	public void GachaTermsOpenTheirPages()
+	{
+		System.Collections.Generic.List<string> pages = new System.Collections.Generic.List<string>();
+		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) pages.Add(new Uri(text.Split(' ')[2]).AbsolutePath); };
+		using (GameHost game = StartAtWorld())
+		{
+			UnityEngine.StandIn.Host.Logged += logged;
+			try
+			{
+				Assert.True(game.Tap("Gacha"));
+				foreach (string link in new[] { "TermCrystal", "TermSpecifi", "TermSettlement", "Probability" })
+				{
+					Assert.True(game.Tap(link), link);
+					Assert.True(game.Tap("Notification(Clone)/Close"));
+				}
+			}
+			finally { UnityEngine.StandIn.Host.Logged -= logged; }
+			Assert.Equal(new[] { "/help/termscrystal", "/help/commercialtransactions", "/help/paymenthelp/", "/help/gacharates" }, pages);
 		}
 	}
 
@@ -61,7 +157,7 @@ public class CardTests
 			Assert.True(game.Tap("Dialog(Clone)/Yes"));
 			Assert.True(game.RunUntil(() => Shown<GachaEventUI>().Length > 0 && Field<GameObject>(Shown<GachaEventUI>()[0], "m_window").activeSelf, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"2\"") && r.Data.Contains("\"crystal\":\"5\""));
-			Assert.Equal(0, EL_Singleton<PlayersStatus>.I.Crystal);
+			Assert.Equal(50, EL_Singleton<PlayersStatus>.I.Crystal);
 			Assert.Equal("Crystal Knight", Field<SysFontText>(Shown<GachaEventUI>()[0], "m_cardName").Text);
 
 			Assert.True(game.RunUntil(() => Field<GachaEvent.STATE>(Shown<GachaEvent>()[0], "state") == GachaEvent.STATE.SKIP_OK, 20f));
@@ -82,7 +178,7 @@ public class CardTests
 			Assert.True(game.Tap("DrawCrystal"));
 			Assert.True(game.Tap("Dialog(Clone)/Yes"));
 			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && DialogText() == GameString.GetString("GACHA_ERROR_CRYSTAL"), 20f));
-			Assert.Equal(5, EL_Singleton<PlayersStatus>.I.Crystal);
+			Assert.Equal(55, EL_Singleton<PlayersStatus>.I.Crystal);
 			Assert.Empty(Shown<GachaEvent>());
 		}
 	}
@@ -539,6 +635,178 @@ public class CardTests
 			Assert.Contains(game.Server.Requests, r => r.Path == "/point-store/purchase" && r.Data.StartsWith("{\"id\":\"1\",\"pid\":\"1\",\"num\":\"1\",\"nowPt\":\"300\""));
 			Assert.True(game.Tap("window_no_header/OK"));
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/point-store") == 2, 20f));
+		}
+	}
+
+	// The picture book's reward page (issue 25 item 4): the server's rewards, those not yet reached first (Water General,
+	// at 3 cards), those received on their tab (a crystal at 2 cards, checked); the page closes.
+	[Fact]
+	public void PictureBookRewardPageShowsTheRewardsReceived()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenCardScreen(game, "pictbook");
+			Func<string[]> rewards = () => Shown<PictBookRewardList>().Where(r => r.gameObject.activeInHierarchy).Select(r => Field<SysFontText>(r, "m_rewardMainText").Text).ToArray();
+			Assert.True(game.Tap("Reward"));
+			Assert.True(game.RunUntil(() => rewards().SequenceEqual(new[] { "Water General" }), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/cardcollect/usercompleterewardlist");
+			Assert.True(game.Tap("Received"));
+			Assert.True(game.RunUntil(() => rewards().SequenceEqual(new[] { "a Crystal" }), 20f));
+			Assert.True(Field<GameObject>(Shown<PictBookRewardList>().Single(r => r.gameObject.activeInHierarchy), "m_iconCheck").activeSelf);
+			Assert.True(game.Tap("Close"));
+			Assert.True(game.RunUntil(() => Shown<PictBookReward>().Length == 0, 20f));
+		}
+	}
+
+	// The collector's picture book (issue 25 items 4 and 6): the reward that its collection has just reached is told
+	// (the server's recievedReward), and its 30 cards take two pages, turned by the arrows.
+	[Fact]
+	public void PictureBookTellsTheRewardReceivedAndTurnsItsPages()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "pictbook");
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && DialogText() == string.Format(GameString.GetString("COLLECT_REWARD_MESSAGE"), "a Crystal"), 20f));
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+			PictBookCardList list = Shown<PictBookCardList>()[0];
+			Assert.True(game.Tap("NextPage"));
+			Assert.True(game.RunUntil(() => Field<exSpriteFont>(list, "m_pageText").text == "2/2", 20f));
+			Assert.True(game.Tap("PrevPage"));
+			Assert.True(game.RunUntil(() => Field<exSpriteFont>(list, "m_pageText").text == "1/2", 20f));
+		}
+	}
+
+	// The collector's card list (issue 25 item 6): sixteen cards, a page of fifteen and one more; the arrow turns to
+	// the second page (the oldest card alone) and back.
+	[Fact]
+	public void CardListTurnsItsPages()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("PageRight"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.SelectedInventoryPage == 1, 20f));
+			Assert.Equal(21, EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(15).id);
+			Assert.True(game.Tap("PageLeft"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.SelectedInventoryPage == 0, 20f));
+		}
+	}
+
+	// The collector's Fire Mage in its status view (issue 25 item 6): its answer skill's and special skill's buttons
+	// each show the skill (its name, what it does, the special skill's charge).
+	[Fact]
+	public void StatusViewShowsTheCardsSkills()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("Card4"));
+			Assert.True(game.Tap("AnswerSkill"));
+			Assert.True(game.RunUntil(() => DialogTitleAndText() == "Flame Answer|Fire cards attack 10% more.", 20f));
+			Assert.True(game.Tap("DialogBasic(Clone)/OK"));
+			Assert.True(game.Tap("SpecialSkill"));
+			Assert.True(game.RunUntil(() => DialogTitleAndText() == "Fire Storm|" + string.Format(GameString.GetString("CARD_SKILL_DESCRIPTION"), "500 fire damage to all enemies.", 3), 20f));
+		}
+	}
+
+	// The header and text of the basic dialog on screen.
+	static string DialogTitleAndText()
+	{
+		Dialog dialog = Shown<Dialog>().LastOrDefault();
+		return dialog == null ? null : Field<SysFontText>(dialog, "Header").Text + "|" + Field<SysFontText>(dialog, "Text").Text;
+	}
+
+	// The collector's ex-awake taken off in the mix screen (issue 25 item 5): Mud Crab, its Guard Up equipped, as the
+	// mix's base; its status view, its ex-awakes, the one tapped and yes: the server takes it off (the card, the skill,
+	// its slot and count), the base holds the card without it, and the Guard Crystal that it was joins the card list.
+	[Fact]
+	public void MixTakesAnExAwakeOffItsBase()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "mix");
+			Assert.True(game.Drag("Card5", "Base"));
+			MixCardWindow window = Shown<MixCardWindow>()[0];
+			Assert.True(game.RunUntil(() => window.LeaderCell.CurrentInfo != null, 20f));
+			Assert.Equal(new[] { 502 }, window.LeaderCell.CurrentInfo.exceedAwakeSkills.Select(a => a.id));
+			foreach (string tap in new[] { "Card5", "ExAwake", "ExAwakeSkill", "ExAwakeDialog(Clone)/Yes" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && EL_Singleton<EditCardManager>.I.SearchCardInfoByID(41, 41) != null, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card/detach-awake-slot" && r.Data == "{\"usercardid\":\"32\",\"awakeskillid\":\"502\",\"index\":\"0\",\"num\":\"1\"}");
+			Assert.Equal(32, window.LeaderCell.CurrentInfo.id);
+			Assert.Null(window.LeaderCell.CurrentInfo.exceedAwakeSkills);
+		}
+	}
+
+	// The collector's Fire Mage's awake skills from its status view (issue 28 item 5): the window of its two awake
+	// skills (the first reached) closes with the card's view.
+	[Fact]
+	public void AwakeSkillsWindowClosesWithTheCard()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("Card4"));
+			Assert.True(game.Tap("Awake"));
+			Assert.True(game.RunUntil(() => Shown<CardAwakeItem>().Length == 2, 20f));
+			Assert.True(game.Tap("CloseCard"));
+			Assert.True(game.RunUntil(() => Shown<CardAwakeDialog>().Length == 0 && Shown<cardStatusView>().Length == 0, 20f));
+		}
+	}
+
+	// The card list filtered by its answer skills' kinds (issue 28 item 5): the sort dialog's skill filter, the kinds'
+	// skills listed and closed, the first kind (attack) left out: only Fire Mage, whose answer skill raises attack, is
+	// listed once the sort dialog closes.
+	[Fact]
+	public void CardListIsFilteredByTheAnswerSkillsKind()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			foreach (string tap in new[] { "Sort", "SkillFilter", "ASDetail", "EditCardSkillFilterList(Clone)/Close", "AS1", "Decide", "Close" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoListFiltered().Count == 1, 20f));
+			Assert.Equal(1, EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).id);
+			Assert.Equal(new[] { 10002, 10003, 10004, 10005, 10006 }, EL_Singleton<EditCardManager>.I.GetSeletedFilterASSkillCategorys());
+		}
+	}
+
+	// The warehouse's capacity raised from the card screen for a crystal: yes to its dialog, the crystal is used
+	// through the server (its item of the warehouse), and the server's answer is told.
+	[Fact]
+	public void WarehouseCapacityRaisedForACrystal()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("window_no_header/OK"));
+			Assert.True(game.Tap("limithouseup"));
+			Assert.True(game.Tap("Dialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/item/use"), 20f));
+			Assert.StartsWith("{\"actionId\":\"5\"", game.Server.Requests.Single(r => r.Path == "/item/use").Data);
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+		}
+	}
+
+	// The collector's card exchange: a Fire Slime on its cell, its targets asked of the server and shown in the
+	// exchange's dialog (Thunder Slime), which only shows them (OK).
+	[Fact]
+	public void CardExchangeShowsWhatACardMayBring()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "exchange");
+			Assert.True(game.Drag("Card1", "Give1"));
+			Assert.True(game.Tap("Targets"));
+			Assert.True(game.RunUntil(() => Shown<CardExchangeDialog>().Length > 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/card-exchange/items" && r.Data.Contains("\"userCardId\":\"11\""));
+			Assert.Equal(new[] { "Thunder Slime" }, Shown<CardExchangeDialogDestCell>().Select(c => Field<CardData>(c, "m_cardData")).Where(c => c != null).Select(c => c.name));
+			Assert.True(game.Tap("CardExchangeDialog(Clone)/OK"));
+			Assert.True(game.RunUntil(() => Shown<CardExchangeDialog>().Length == 0, 20f));
 		}
 	}
 }

@@ -249,7 +249,22 @@ public static partial class PrefabContent
 			Button(list, "m_arrowLeft", "PrevPage", "OnPrevButton");
 			Button(list, "m_moveTop", "FirstPage", "OnTopButton");
 			Button(list, "m_moveLast", "LastPage", "OnLastButton");
+			Button(prefab, "Reward", prefab, "OnRewardPage");
 		});
+		// the book's reward page: the rewards not yet reached and those received, a tab each, page by page, its close
+		Host.AddPrefab("Prefabs/PictBook/PictBookRewardMenu", prefab =>
+		{
+			PictBookReward reward = prefab.AddComponent<PictBookReward>();
+			Button(reward, "m_incompButton", "NotYet", "OnChangeIncompList");
+			Button(reward, "m_compButton", "Received", "OnChangeCompList");
+			Button(reward, "m_pageArrowRight", "NextPage", "OnNextPage");
+			Button(reward, "m_pageArrowLeft", "PrevPage", "OnPrevPage");
+			Button(reward, "m_pageArrowEnd", "LastPage", "OnEndPage");
+			Button(reward, "m_pageArrowTop", "FirstPage", "OnTopPage");
+			Button(prefab, "Close", prefab, "OnButtonClose");
+		});
+		// a reward of the page: its card's icon, or the present's icon from an atlas
+		Host.AddPrefab("Prefabs/PictBook/PictBookRewardList", prefab => Get<exSprite>(prefab.AddComponent<PictBookRewardList>(), "m_itemIcon").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1));
 		Host.AddPrefab("Prefabs/PictBook/PictBookCardIcon", prefab =>
 		{
 			PictBookCardIcon icon = prefab.AddComponent<PictBookCardIcon>();
@@ -319,10 +334,39 @@ public static partial class PrefabContent
 	// The parts that the status view makes: its status (breed, awakenings, evolutions), its basic parameters, its level.
 	static void AddStatusViewParts()
 	{
-		foreach (string path in new[] { "BreedExAwakeUI", "BreedAwakeExAwakeUI" })
+		// the status UI's buttons (their CallBackClass the view, StatusNewUI.Attach): the card's ex-awakes, and for a card
+		// of awake skills too (StatusAwakeExAwakeUI) its awake skills
+		Host.AddPrefab("Prefabs/Card/CardStatusUI/BreedExAwakeUI", prefab => Button(prefab.AddComponent<StatusNewUI>(), "m_ex2D_Button", "ExAwake", "OnButtonExAwake"));
+		Host.AddPrefab("Prefabs/Card/CardStatusUI/BreedAwakeExAwakeUI", prefab =>
 		{
-			Host.AddPrefab("Prefabs/Card/CardStatusUI/" + path, prefab => prefab.AddComponent<StatusNewUI>());
-		}
+			StatusAwakeExAwakeUI ui = prefab.AddComponent<StatusAwakeExAwakeUI>();
+			Button(ui, "m_ex2D_Button_ExAwake", "ExAwake", "OnButtonExAwake");
+			Button(ui, "m_ex2D_Button_Awake", "Awake", "OnButtonAwake");
+		});
+		// the window of the card's awake skills (those reached lit), OK, or the card closed with it
+		Host.AddPrefab("Prefabs/Card/AwakeInfoDialog", prefab =>
+		{
+			CardAwakeDialog dialog = prefab.AddComponent<CardAwakeDialog>();
+			Set(dialog, "m_awakePrefab", Resources.Load<CardAwakeItem>("Prefabs/Card/AwakeItem"));
+			Button(prefab, "OK", prefab, "OnOKButtonPressed");
+			Button(prefab, "CloseCard", prefab, "OnCardCloseButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Card/AwakeItem", prefab => prefab.AddComponent<CardAwakeItem>());
+		// the window of the card's ex-awakes, an item each (a tap on one asks to take it off), OK; the dialog that takes it off
+		Host.AddPrefab("Prefabs/Card/ExAwakeInfoDialog", prefab =>
+		{
+			CardExAwakeInfoDialog dialog = prefab.AddComponent<CardExAwakeInfoDialog>();
+			Set(dialog, "m_exAwakePrefab", Resources.Load<CardExAwakeItem>("Prefabs/Card/ExAwakeItem"));
+			Button(dialog, "m_okButtonObj", "OK", "OnOKButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Card/ExAwakeItem", prefab => Button(prefab.AddComponent<CardExAwakeItem>(), "m_ButtonExAwake", "ExAwakeSkill", "OnButtonReleased"));
+		Host.AddPrefab("Prefabs/EditCard/Decompo/ExAwakeDialog", prefab =>
+		{
+			ExAwakeDialog dialog = prefab.AddComponent<ExAwakeDialog>();
+			Button(dialog, "m_buttonYes", "Yes", "OnYesButtonPressed");
+			Button(dialog, "m_buttonNo", "No", "OnNoButtonPressed");
+			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed");
+		});
 		Host.AddPrefab("Prefabs/Card/Common/CardManaResetDialog", prefab =>
 		{
 			CardManaResetDialog dialog = prefab.AddComponent<CardManaResetDialog>();
@@ -392,7 +436,22 @@ public static partial class PrefabContent
 			Button(dialog, "m_sortAscendig", "Ascending", "onSortAscending");
 			Button(dialog, "m_sortDescending", "Descending", "onSortDescending");
 			Button(dialog, "m_dialogClose", "Close", "onButtonClose");
+			Button(dialog, "m_sortKindSkill", "SkillFilter", "OnSortKindSkill");
 		});
+		// the filter by the skills' kinds: a button a kind of answer skill and of special skill (its ButtonID the kind,
+		// its sprite lit while chosen), each kind's skills listed, decide
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardSkillFilterDialog", prefab =>
+		{
+			EditCardSkillFilterDialog dialog = prefab.AddComponent<EditCardSkillFilterDialog>();
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = new[] { new exAtlas.Element { name = "4_btn_card_ok" }, new exAtlas.Element { name = "2_btn_sort" } };
+			Set(dialog, "m_asButtonSprites", SkillKindButtons(prefab, "AS", System.Enum.GetValues(typeof(UserCardListAction.SkillFilterASCategory)), "OnPressASButton", atlas));
+			Set(dialog, "m_ssButtonSprites", SkillKindButtons(prefab, "SS", new[] { UserCardListAction.SkillFilterSSCategory.SS_ATTACK, UserCardListAction.SkillFilterSSCategory.SS_ATTACK_ALL, UserCardListAction.SkillFilterSSCategory.SS_DEFENCE, UserCardListAction.SkillFilterSSCategory.SS_PANEL, UserCardListAction.SkillFilterSSCategory.SS_SUPPORT, UserCardListAction.SkillFilterSSCategory.SS_RECOVERY }, "OnPressSSButton", atlas));
+			Button(prefab, "ASDetail", prefab, "OnPressASDetailButton");
+			Button(prefab, "SSDetail", prefab, "OnPressSSDetailButton");
+			Button(prefab, "Decide", prefab, "OnPressDecideButton");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardSkillFilterList", prefab => Button(prefab.AddComponent<EditCardSkillFilterList>().gameObject, "Close", prefab, "OnPressCloseButton"));
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardIconSet", prefab => prefab.AddComponent<EditCardIconSet>());
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardIconSetLarge", prefab => prefab.AddComponent<EditCardIconSetLarge>());
 		Host.AddPrefab("Prefabs/Card/Common/CardIcon", prefab => prefab.AddComponent<CardIconBase>());
@@ -403,6 +462,20 @@ public static partial class PrefabContent
 		// the ball that a card icon shows for each ex-awake equipped (the icon's field holds it), its sprite from an atlas
 		Host.AddPrefab("Prefabs/Card/CardExAwakeEquipBall", prefab => Get<exSprite>(prefab.AddComponent<CardExAwakeEquipBall>(), "m_baseSprite").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1));
 		Host.AddPrefab("Prefabs/Card/Common/CardIconWithParamLabel", prefab => IconAppend(prefab.AddComponent<CardIconAppendWithParam>()));
+	}
+
+	// The skill filter's buttons of the kinds given, named NAME1, NAME2, ... in their order, each lit by its sprite.
+	static exSprite[] SkillKindButtons(GameObject prefab, string name, System.Collections.IEnumerable kinds, string method, exAtlas atlas)
+	{
+		System.Collections.Generic.List<exSprite> sprites = new System.Collections.Generic.List<exSprite>();
+		foreach (object kind in kinds)
+		{
+			EX2D_Button button = Button(prefab, name + (sprites.Count + 1), prefab, method, (int)kind);
+			exSprite sprite = button.gameObject.AddComponent<exSprite>();
+			sprite.SetSprite(atlas, 0);
+			sprites.Add(sprite);
+		}
+		return sprites.ToArray();
 	}
 
 	// What a card icon's marks hold: the blinks of the rarity, the new mark and the endless evolution, the badge, the
@@ -586,7 +659,29 @@ public static partial class PrefabContent
 			prefab.AddComponent<GachaList>();
 			Button(prefab.AddComponent<GachaList_crystal>(), "obj_button", "DrawCrystal", "OnPressed");
 		});
-		Host.AddPrefab("Prefabs/Gacha/GachaList_agreement", prefab => prefab.AddComponent<GachaList_agreement>());
+		// the gachas that the menu lists when the server has them: banners, the crystal gacha beside the 10-draw (its card
+		// shown above them), the 10-draw, the event gachas (their card above), the event point gachas (the points held
+		// above); each a list item with its icon and its draw button
+		Host.AddPrefab("Prefabs/Gacha/GachaList_banner", prefab => prefab.AddComponent<GachaList_banner>());
+		foreach (string path in new[] { "Prefabs/Gacha/GachaList_crystalCard", "Prefabs/Gacha/GachaList_eventCard" })
+		{
+			Host.AddPrefab(path, prefab => Get<GameObject>(prefab.AddComponent<GachaCardReplace>(), "m_exAnimObj").AddComponent<exSpriteAnimation>());
+		}
+		Host.AddPrefab("Prefabs/Gacha/GachaList_eventPointCard", prefab => prefab.AddComponent<GachaList_eventPointCard>());
+		Host.AddPrefab("Prefabs/Gacha/GachaList_crystal", prefab => Button(GachaListItem<GachaList_crystal>(prefab), "obj_button", "DrawCrystal", "OnPressed"));
+		Host.AddPrefab("Prefabs/Gacha/GachaList_10card", prefab => Button(GachaListItem<GachaList_10Card>(prefab), "m_button", "Draw10", "OnPressed"));
+		Host.AddPrefab("Prefabs/Gacha/GachaList_event", prefab => Button(GachaListItem<GachaList_Event>(prefab), "m_button", "DrawEvent", "OnPressed"));
+		Host.AddPrefab("Prefabs/Gacha/GachaList_event10Len", prefab => Button(GachaListItem<GachaList_Event10>(prefab), "m_button", "DrawEvent10", "OnPressed"));
+		Host.AddPrefab("Prefabs/Gacha/GachaList_eventPoint", prefab => Button(GachaListItem<GachaList_Icon>(prefab).gameObject, "DrawPoint", prefab, "OnPressed"));
+		// the terms (crystal payment, the specified commercial transactions, settlement) and the rates, each a web page
+		Host.AddPrefab("Prefabs/Gacha/GachaList_agreement", prefab =>
+		{
+			GachaList_agreement agreement = prefab.AddComponent<GachaList_agreement>();
+			Button(prefab, "TermCrystal", prefab, "OnPressedTermCrystal");
+			Button(prefab, "TermSpecifi", prefab, "OnPressedTermSpecifi");
+			Button(prefab, "TermSettlement", prefab, "OnPressedTermSettlement");
+			Button(agreement, "probLinkObj", "Probability", "OnPressedProbability");
+		});
 
 		// a draw: the door opening (tapped through once it may be skipped), then the card drawn
 		foreach (string path in new[] { "Prefabs/Gacha/GachaEventCrystal", "Prefabs/Gacha/GachaEvent" })
@@ -604,8 +699,52 @@ public static partial class PrefabContent
 			GachaResult result = prefab.AddComponent<GachaResult>();
 			Button(result, "m_ButtonAnswerSkill", "AnswerSkill", "OnPressedAnswerSkill");
 			Button(result, "m_ButtonSpecialSkill", "SpecialSkill", "OnPressedSpecialSkill");
-			Button(result, "obj_onemore_crystal", "OneMore", "OnPressedOnemore");
+			foreach (string field in new[] { "obj_onemore_mate", "obj_onemore_crystal", "obj_onemore_event", "obj_onemore_eventPoint" })
+			{
+				Button(result, field, "OneMore", "OnPressedOnemore");
+			}
 			Button(prefab, "Back", prefab, "OnBackButton");
 		});
+		// a 10-draw: its ten cards' boards and lights, tapped through once it may be skipped; its result, an icon a card
+		Host.AddPrefab("Prefabs/Gacha/GachaEvent_10Len", prefab =>
+		{
+			GachaEvent_10Card gacha = prefab.AddComponent<GachaEvent_10Card>();
+			GameObject[] cards = Children(prefab, "Card");
+			foreach (GameObject card in cards) Child(card, "Legend");
+			Set(gacha, "m_cardObj", cards);
+			foreach (string field in new[] { "m_boardMaterial", "m_lightKira", "m_lightA", "m_lightB", "m_light_L_rare" })
+			{
+				Set(gacha, field, Children(Child(prefab, field), "Card"));
+			}
+			Button(gacha, "m_skipButton", "Skip", "OnPressedButton");
+			Button(prefab, "Screen", prefab, "OnPressedScreen");
+		});
+		Host.AddPrefab("Prefabs/Gacha/GachaResult_10Card", prefab =>
+		{
+			GachaResult_10Card result = prefab.AddComponent<GachaResult_10Card>();
+			foreach (string field in new[] { "m_crystalOneMoreObject", "m_eventOneMoreObject", "m_eventPointOneMoreObject", "m_mateOneMoreObject" })
+			{
+				Button(result, field, "OneMore", "OnReGacha");
+			}
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Gacha/GachaIcon", prefab => Button(prefab.AddComponent<GachaResultIcon>(), "m_CardBody", "Icon", "OnPressed"));
+	}
+
+	// A gacha's list item: the gacha (its draw button sends OnPressed to it), its icon, and the script of its kind.
+	static T GachaListItem<T>(GameObject prefab) where T : Component
+	{
+		prefab.AddComponent<GachaList>();
+		if (typeof(T) == typeof(GachaList_Icon)) return prefab.AddComponent<T>();
+		prefab.AddComponent<GachaList_Icon>();
+		return prefab.AddComponent<T>();
+	}
+
+	// The ten parts of a 10-draw, named NAME1 to NAME10.
+	static GameObject[] Children(GameObject parent, string name)
+	{
+		GameObject[] children = new GameObject[10];
+		for (int i = 0; i < children.Length; i++) children[i] = Child(parent, name + (i + 1));
+		return children;
 	}
 }
