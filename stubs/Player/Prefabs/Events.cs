@@ -447,8 +447,6 @@ public static partial class PrefabContent
 			Button(result, "m_multiMoreObject", "DrawManyAgain", "OnMultiPrizeBoxButton");
 			Button(prefab, "Back", prefab, "OnBackButton");
 		});
-		// a card among the many of a draw, on the result's list
-		Host.AddPrefab("Prefabs/Gacha/GachaIcon", prefab => prefab.AddComponent<GachaResultIcon>());
 		Host.AddPrefab("Prefabs/Event/PrizeBox/PrizeBoxMenuListItem", prefab => Button(prefab.AddComponent<PrizeBoxMenuListItem>(), "detailButton", "Detail", "OnPressedDetailButton"));
 		Host.AddPrefab("Prefabs/System/Dialog/ImageDialog", prefab =>
 		{
