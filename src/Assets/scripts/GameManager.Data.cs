@@ -356,12 +356,10 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private Texture2D[] m_defBanner;
 	private DefenceDamageRankingData m_defDamageRankingData;
 	public List<DefenceEnemyData> m_defOldEnemyList;
-	private DefenceBattleRewardData m_defResultData;
 	private DefenceBattleRewardData m_defRewardData;
 	public DefenceRoomInfoData m_defRoomInfo;
 	private List<CommonIconData> m_defenceIconList;
 	private DifficultyPanelData m_difficultyPanelData;
-	private EVEQuestData m_eVEEventQuestData;
 	private EVEQuestData m_eVEQuestData;
 	private EndlessBattleData m_endlessBattleData;
 	private SpecialPanelData[] m_enemySpPanelList;
@@ -441,7 +439,6 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private PvnOlyEvData pvnOlyEvData;
 	private int m_pvnOlyShopPoint;
 	private string m_pvnRankUpComment;
-	private PvnEvResultData m_pvnResultData;
 	private QuestStepDialogData m_questStepDialogData;
 	public int m_quizCheatCount;
 	public string m_quizCheatStr;
@@ -449,14 +446,13 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private List<CardData> m_raidAdditionalRewardCardList;
 	private bool m_raidAgainFlag;
 	private RaidRoomData m_raidAreaRoomDataDeckJump;
-	private Texture2D m_raidBannerTexture;
+	private Texture2D m_raidBannerTexture { get { return m_texRaidTotalBanner; } }
 	private UserStatusData m_raidBattleUserStatudData;
 	private RaidBossInfo m_raidBossInfo;
 	private QuestData m_raidQuest;
 	private RaidRoomListData m_raidRoomListData;
 	private int m_raidSkillCommonAssetVerId;
 	private RaidSubmissionResultReceiveData m_raidSmResultRecvData;
-	private RaidSubmissionResultReceiveData m_raidSubmissionResultReceiveData;
 	private RaidRoomData m_raidRematchRoomData;
 	private RepopEnemyData m_repopEnemyData;
 	private ResourceHolder m_resourceHolderAreaBG;
@@ -876,12 +872,12 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public DefenceBattleRewardData GetDefResultData()
 	{
-		return m_defResultData;
+		return m_defRewardData;
 	}
 
 	public EVEQuestData GetEVEEventQuestData()
 	{
-		return m_eVEEventQuestData;
+		return m_eVEQuestData;
 	}
 
 	public Consts.EVENT_DUNGEON_PLAY_TYPE GetEventDungeonPlayType()
@@ -1156,7 +1152,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public PvnEvResultData GetPvnResultData()
 	{
-		return m_pvnResultData;
+		return pvnEvResultData;
 	}
 
 	public RaidRoomData GetRaidAreaRoomDataDeckJump()
@@ -1176,7 +1172,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 	public RaidSubmissionResultReceiveData GetRaidSubmissionResultReceiveData()
 	{
-		return m_raidSubmissionResultReceiveData;
+		return m_raidSmResultRecvData;
 	}
 
 	public ResourceHolder GetResourceHolderAreaBG()

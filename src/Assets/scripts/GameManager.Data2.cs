@@ -84,7 +84,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	private GameObject m_RaidAreaAsset;
 	private GameObject m_RaidAreaAssetGD;
 	private RaidAnimEventData m_raidAnimEvData;
-	private PvnEventPresentTotalData m_raidPresentTotal;
+	private RaidPresentTotalData m_raidPresentTotal;
 	private RaidRoomListData.RoomListInfo m_selectRoomListInfo;
 	private string m_raidSaveLog = string.Empty;
 	private int m_rematchQuestID;
@@ -549,15 +549,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 			scriptName = "tutorial_" + (int)tutorialId;
 		}
-		string[] lines;
-		try
-		{
-			lines = TalkStoryManager.readFileCSV("Voice/voice_" + scriptName);
-		}
-		catch(Exception)
-		{
-			return list;
-		}
+		string[] lines = TalkStoryManager.readFileCSV("Voice/voice_" + scriptName);
 		foreach(string line in lines)
 		{
 			string[] param = line.Split(',');

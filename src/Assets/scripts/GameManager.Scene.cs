@@ -367,6 +367,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		m_pvnEvPresentPersonal = data.personalPresent;
 		m_pvnEvPresentTotal = data.totalPresent;
 		m_pvnEvTeamPresent = data.pvnEvTeamPresent;
+		m_raidPresentTotal = data.raidReward;
 		pvnEvPresent = data.pvnEventPresent;
 		m_pvnEndingTalkData = data.pvnEventEndingTalk;
 		m_goldDungeonAreaData = data.goldDungeonAreaData;
