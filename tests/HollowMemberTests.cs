@@ -1,6 +1,9 @@
 // Tests of members that gave a fixed answer where their callers expect a computed one (issue 13): the copy-action
-// skill's copy of the special skill fired before it, and the quest result's retry after a network error.
+// skill's copy of the special skill fired before it, and the quest result's retry after a network error. And of the
+// values kept under one name and read under another, the callbacks that nobody called and the hollow members (issue
+// 28): the area's clear state, the answer window's place, the raid's turn damage, the co-op skill attacks.
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,9 +26,9 @@ public class HollowMemberTests
 		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 20f));
 	}
 
-	// The fire card's Blast fired, the skill that the copy-action's checks read as the last one fired (DeckManager's
-	// SearchLastExecSpSkillData) is Blast, and the water card's copy-action fires Blast in its turn: 700 of fire on
-	// each enemy, 353 and 1060 as in SpecialSkillTests.
+	// The fire card's Blast fired (the answer window, moved down out of the way, back at its place), the skill that the
+	// copy-action's checks read as the last one fired (DeckManager's SearchLastExecSpSkillData) is Blast, and the water
+	// card's copy-action fires Blast in its turn: 700 of fire on each enemy, 353 and 1060 as in SpecialSkillTests.
 	[Fact]
 	public void ACopyActionSkillCopiesTheSkillFiredBeforeIt()
 	{
@@ -39,6 +42,8 @@ public class HollowMemberTests
 			Assert.True(copier.IsSSkillActive());
 			Assert.True(copier.IsCopyActionSkill());
 			Fire(game, quiz, fire, 1);
+			// the skill over, the answer window is back at its place (the battle prefab's, as QuizManager keeps it)
+			Assert.True(game.RunUntil(() => quiz.AnswerWindow.transform.localPosition == new Vector3(0f, -450f, 0f), 5f));
 			Assert.Same(fire.param.spSkillData, EL_Singleton<DeckManager>.I.SearchLastExecSpSkillData(null));
 			int[] before = SpecialSkillTests.EnemyHp();
 			Fire(game, quiz, copier, 2);
@@ -69,6 +74,29 @@ public class HollowMemberTests
 			Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.RESULT, 30f));
 			Assert.Equal(2, game.Server.Requests.Count(r => r.Path == "/battlelog"));
 			Assert.Equal(5300, EL_Singleton<PlayersStatus>.I.Money);
+		}
+	}
+
+	// The area whose stage list says that it is cleared (GameManager's area clear state, read by AreaManager; the
+	// `areaclear` device: the third area has an easy and a hard mode, a reward card for each, and was cleared in hard
+	// mode) plays the area's clear: the guild master's two lines, then the reward card of the mode that the server
+	// names, the hard mode's; the card closed, the world map.
+	[Fact]
+	public void AnAreaClearedInHardModeGivesTheHardModesRewardCard()
+	{
+		using (GameHost game = new GameHost(account: "areaclear"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+			Assert.True(game.Tap("Area"));
+			Assert.True(game.Tap("Screen"));
+			Assert.True(game.Tap("Screen"));
+			Assert.True(game.Tap("GetCard"));
+			AreaClearCard card = Object.FindObjectOfType<AreaClearCard>();
+			Assert.Equal("Hard Card" + GameString.GetString("CARD_GET"), ((SysFontText)typeof(AreaClearCard).GetField("window_text_lower", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).Text);
+			FieldInfo state = typeof(AreaClearEvent).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True(game.RunUntil(() => (AreaClearEvent.STATE)state.GetValue(Object.FindObjectOfType<AreaClearEvent>()) == AreaClearEvent.STATE.CARD_OPENED, 10f));
+			Assert.True(game.Tap("Screen"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.WORLD, 30f));
 		}
 	}
 }

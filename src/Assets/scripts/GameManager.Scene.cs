@@ -441,6 +441,8 @@ public partial class GameManager : EL_Singleton<GameManager>
 		}
 
 		stageDataList = (StageData[])_stageDataList.ToArray( typeof(StageData) );
+		m_AreaClearFlag = areaClearFlg;
+		m_AreaClearMode = (DifficultyMode)areaClearMode;
 		CurrentState = State.CHANGE_SCENE;
 	}
 

@@ -20,6 +20,16 @@ public static partial class PrefabContent
 			Button(prefab, "Stage", prefab, "OnStagePressed");
 		});
 		Host.AddPrefab("Prefabs/System/Neko/Neko", prefab => prefab.AddComponent<NekoManager>());
+		// an area of several modes: its mode switch
+		Host.AddPrefab("Prefabs/Area/AreaModeButton", prefab =>
+			Button(Part<SwitchModeButton>(prefab.AddComponent<AreaModeButton>(), "m_SwitchModeButton"), "m_Button", "Mode", "OnButtonPressed"));
+		// the area's clear: the guild master's words (the screen goes on), the reward card's button, the card
+		Host.AddPrefab("Prefabs/Area/AreaClearEvent", prefab =>
+		{
+			Button(prefab.AddComponent<AreaClearEvent>(), "obj_get_card", "GetCard", "OnPressedGetCard");
+			Button(prefab, "Screen", prefab, "OnPressedClose");
+		});
+		Host.AddPrefab("Prefabs/Area/AreaClearCard", prefab => prefab.AddComponent<AreaClearCard>());
 
 		// the stage window: its quest list, the helpers, the deck and its yes and no
 		Host.AddPrefab("Prefabs/Stage/Stage", prefab =>
@@ -125,6 +135,8 @@ public static partial class PrefabContent
 			Set(quiz, "m_genreSphereAdd", panels.Select(p => p.transform.Find("GenreSphere_Add").gameObject).ToArray());
 			Set(quiz, "m_genreCircleAdd", panels.Select(p => p.transform.Find("GenreCircle_Add").gameObject).ToArray());
 			Child(quiz.AnswerWindow, "Magic");
+			// the answer window's place on screen, where the code shows it again (ShowWindowFromNPCSkill)
+			quiz.AnswerWindow.transform.localPosition = new Vector3(0f, -450f, 0f);
 			Part<Number>(quiz, "num");
 			Part<QuizTimeGauge>(quiz, "quizTimeGauge");
 			Part<QuizGenrePanelFlash>(quiz, "genrePanelFlash");

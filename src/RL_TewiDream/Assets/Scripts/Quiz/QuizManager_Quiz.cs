@@ -48,6 +48,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
         m_panelController = gameObject.AddComponent<PanelController>();
         m_panelController.Initialize(this);
         SpQuizCtrlInitialize();
+        pos_AnswerWindow = AnswerWindow.transform.localPosition;
     }
 
     //!< バトル開始時の初期化(GameManager.InvokeBattle から).
