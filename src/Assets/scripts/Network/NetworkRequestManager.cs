@@ -459,13 +459,6 @@ public partial class NetworkRequestManager {
     private TowerDungeonEventDelegate towerDungeonEventDelegate;
     private TowerDungeonFloorDelegate towerDungeonFloorDelegate;
     private IdolCats2EventDelegate idolCats2EventDelegate;
-    private CollectionEventItemRackDelegate collectionEventItemRackDelegate;
-    private GetRaidShoutNewInfoDelegate getRaidShoutNewInfoDelegate;
-    private RaidShoutNewEditDelegate raidShoutNewEditDelegate;
-    private PurchaseLockDelegate purchaseLockDelegate;
-    private UpdatePurchaseLockDelegate updatePurchaseLockDelegate;
-    private System.Action<int, UserStatusData, RaidPortalData> raidPortalDelegate;
-    private System.Action<int, bool, RaidRankInfoData, RaidRankData, List<RaidRankData>> raidRankingDelegate;
 
     public bool isConnecting() {
         return IsRequestingNewPresentBoxAction() || registerUserStatus == 1 || checkRegisteredStatus == 1 || newGamePlusStatus == 1 || requestBattleStatus == 1 || requestImageStatus == 1 || requestTipsImageStatus == 1 || requestNoErrorImageStatus == 1 || createQuizAccountStatus == 1 || authQuizAccountStatus == 1 || requestNewHashStatus == 1 || requestTutorialChoosingCardStatus == 1 || requestTutorialBossEnemyStatus == 1 || requestWorldDataStatus == 1 || requestAreaDataListStatus == 1 || requestStageDataListStatus == 1 || requestQuestDataListStatus == 1 || requestDefenderQuestDataStatus == 1 || requestAreaAwakeFacilityDataStatus == 1 || requestImproveAreaAwakeFacilityDataStatus == 1 || requestUserDeckDataListStatus == 1 || requestUserMultiDeckDataListStatus == 1 || requestUserDeckImageSmallStatus == 1 || requestUserDeckImageBigStatus == 1 || requestUserDeckChangeStatus == 1 || requestGachaDataListStatus == 1 || requestGachaExeStatus == 1 || requestPresentDataListStatus == 1 || requestPresentAcceptDataListStatus == 1 || requestQuestStepDataStatus == 1 || requestCardSellStatus == 1 || requestCardWarehouseStatus == 1 || requestCardWarehouseDrawStatus == 1 || requestCardCompoStatus == 1 || requestCardEvolveStatus == 1 || requestCardEvolveHintStatus == 1 || requestUserCardDataListStatus == 1 || requestUserWarehouseStatusStatus == 1 || requestUserWarehouseCardDataListStatus == 1 || requestMaterialBoxListStatus == 1 || setServerOptionParamStatus == 1 || requestReserveCardListStatus == 1 || requestSetReserveCardStatus == 1 || requestUserCardImageStatus == 1 || requestCardNewTagUpdateStatus == 1 || requestPictBookCardListStatus == 1 || requestPictBookRewardStatus == 1 || requestNewPictBookCardListStatus == 1 || requestMissionListStatus == 1 || requestMissionGetRewardStatus == 1 || requestUserCardSmallImageStatus == 1 || requestUserCardMiddleImageStatus == 1 || requestUserCardBigImageStatus == 1 || requestUserCardMiddleImage2Status == 1 || requestBattleLogSendStatus == 1 || requestEnemyImageStatus == 1 || requestAreaTextureListStatus == 1 || requestDungeonTextureListStatus == 1 || requestDungeonTextureListForCheckerStatus == 1 || requestAddFollowUserStatus == 1 || requestDeleteFollowUserStatus == 1 || requestDeleteFollowerUserStatus == 1 || requestListFollowingStatus == 1 || requestListFollowerStatus == 1 || requestFriendDetailStatus == 1 || requestFriendCandidateByLevelStatus == 1 || requestFriendCandidateByNameStatus == 1 || requestSendGreetingStatus == 1 || requestListMessageSendFriendStatus == 1 || requestSendMessageStatus == 1 || requestListMessageStatus == 1 || requestListMessageUserStatus == 1 || requestGuildInfoStatus == 1 || requestGuildMasterImageStatus == 1 || requestPvnGetQuestStatus == 1 || requestPvnMatchUserStatus == 1 || requestPvnStepStatus == 1 || requestPvnLogSendStatus == 1 || requestListEventDungeonStatus == 1 || requestEventDungeonStepStatus == 1 || requestEventDungeonTalkScriptStatus == 1 || requestTopBannerEventDataStatus == 1 || requestEventDungeonPrologTalkScriptStatus == 1 || requestUserStatusStatus == 1 || requestUserCommentUpdateStatus == 1 || requestUserNameUpdateStatus == 1 || requestStampGetStatus == 1 || requestLoginQuizDataStatus == 1 || requestLoginQuizImageStatus == 1 || requestLoginQuizResultDataStatus == 1 || requestLoginQuizRewardStatus == 1 || requestNotificationRegistrationStatus == 1 || requestAdditionalQuizStatus == 1 || requestFollowerFollowingNumStatus == 1 || storeFinishedTutorialStepStatus == 1 || usingCrystalDelegateStatus == 1 || checkPurchaseStatus == 1 || checkContinueStatus == 1 || parentalPasswordStatus == 1 || changeQuizAccountStatus == 1 || requestListPurchaseItemStatus == 1 || requestSendSerialListStatus == 1 || requestSendInputSerialStatus == 1 || setPasswordGoogleAccountStatus == 1 || googleAuthForIosStatus == 1 || requestPvnEventRankingStatus == 1 || requestPvnEventHistoryStatus == 1 || requestListEventStatus == 1 || requestListMemoirsStatus == 1 || requestListMemoirsTalkDataStatus == 1 || requestListTalkQuestDataStatus == 1 || requestRaidPortalStatus == 1 || requestRaidPortalAgainStatus == 1 || requestRaidCheckerStatus == 1 || requestRaidRoomListStatus == 1 || requestRaidCreateRoomStatus == 1 || requestRaidJoinRoomStatus == 1 || requestRaidLockRoomStatus == 1 || requestRaidStepStatus == 1 || requestRaidRoomInfoStatus == 1 || requestRaidTalkStatus == 1 || requestRaidSaveLoadStatus == 1 || requestRaidRankingStatus == 1 || m_requestRaidValidatePublicRoomStatus == 1 || requestUploadDataStatus == 1 || getNewGamePlusStatus == 1 || requestTipsDownloadStatus == 1 || requestVoteInfoStatus == 1 || requestDieEventStatus == 1 || requestEVEEventStatus == 1 || requestSetSupportSkillStatus == 1 || requestClearDeckByQuestStatus == 1 || requestFavoriteClearDeckStatus == 1 || requestClearDeckPostStatus == 1 || requestClearDeckPostFavoriteStatus == 1 || requestAreaEventPictBookSatus == 1 || requestDownloadGachaBadgeStatus == 1 || requestDownloadRaidBadgeStatus == 1 || requestCardDecompoStatus == 1 || requestCardDecompoDstStatus == 1 || requestCardDetachExAwakeStatus == 1 || requestRaidBossInfoStatus == 1 || requestAddWarehouseStatus == 1 || requestUpdateJoinRoomStatus == 1 || requestEventShopInfoStatus == 1 || requestPurchasedEventItemStatus == 1 || requestMassiveRaidBattleInfoStatus == 1 || requestMassiveRaidReinforcementStatus == 1 || requestMassiveRaidHistoryStatus == 1 || requestRaidShoutNewInfoStatus == 1 || requestPrizeBoxStatus == 1 || requestOpenPrizeBoxStatus == 1 || requestResetPrizeBoxStatus == 1 || requestGeneratePrizeBoxPointStatus == 1 || requestUpdatePurchaseLockStateStatus == 1 || requestPurchaseLockStateStatus == 1 || requestEditDeckExAwakeEquipStatus == 1 || requestEditDeckExAwakeSupporterEquipStatus == 1 || requestCardExchangeStateStatus == 1 || requestCardExchangeListStatus == 1 || requestCardExchangeExecStatus == 1 || requestCardExchangeTargetStatus == 1 || requestCommonStatus == 1 || IsConnectEvDefence() || IsConnectCoop2P() || m_ActionList.Count > 0;
@@ -1395,65 +1388,33 @@ public partial class NetworkRequestManager {
         if (data != null) {
             EL_Singleton<GameManager>.GetInstance().SetCollectionData(data);
         }
-        if (collectionEventItemRackDelegate != null) {
-            collectionEventItemRackDelegate(result);
-            collectionEventItemRackDelegate = null;
-        }
     }
 
     public void ReceiveRaidShoutNewInfo(int result, RaidShoutNewInfoData info) {
-        if (getRaidShoutNewInfoDelegate != null) {
-            getRaidShoutNewInfoDelegate(result, info);
-            getRaidShoutNewInfoDelegate = null;
-        }
         requestRaidShoutNewInfoStatus = 2;
     }
 
     public void ReceiveSetRaidShoutNewEdit(int result, int resultu) {
-        if (raidShoutNewEditDelegate != null) {
-            raidShoutNewEditDelegate(result, resultu);
-            raidShoutNewEditDelegate = null;
-        }
         requestRaidShoutNewInfoStatus = 2;
     }
 
     public void ReceivePurchaseLockState(int result, int resultu, string msg) {
-        if (purchaseLockDelegate != null) {
-            purchaseLockDelegate(result, resultu, msg);
-            purchaseLockDelegate = null;
-        }
         requestPurchaseLockStateStatus = 2;
     }
 
     public void ReceiveUpdatePurchaseLockState(int result, int resultu, string msg) {
-        if (updatePurchaseLockDelegate != null) {
-            updatePurchaseLockDelegate(result, resultu, msg);
-            updatePurchaseLockDelegate = null;
-        }
         requestUpdatePurchaseLockStateStatus = 2;
     }
 
     public void ReceiveRaidPortal(int result, UserStatusData userStatusData, RaidPortalData data) {
-        if (raidPortalDelegate != null) {
-            raidPortalDelegate(result, userStatusData, data);
-            raidPortalDelegate = null;
-        }
         requestRaidPortalStatus = 2;
     }
 
     public void ReceiveRaidAgain(int result, UserStatusData userStatusData, RaidPortalData data) {
-        if (raidPortalDelegate != null) {
-            raidPortalDelegate(result, userStatusData, data);
-            raidPortalDelegate = null;
-        }
         requestRaidPortalAgainStatus = 2;
     }
 
     public void receiveRaidRanking(int result, bool isComplete, RaidRankInfoData info, RaidRankData userRank, List<RaidRankData> rankList) {
-        if (raidRankingDelegate != null) {
-            raidRankingDelegate(result, isComplete, info, userRank, rankList);
-            raidRankingDelegate = null;
-        }
         requestRaidRankingStatus = 2;
     }
 }
