@@ -99,4 +99,35 @@ public class HollowMemberTests
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.WORLD, 30f));
 		}
 	}
+
+	// A raid battle's turn (MultiplayerTests' room, the member's game on the relay): the leader (the game) picks a panel
+	// that its cards attack for and answers right, the member wrong; the leader's cards strike the boss (40 HP) and each
+	// hit goes into the turn's damage list, which the cards' damage action fills: a normal hit on the boss with the
+	// stun of one, the hits together felling it.
+	[Fact]
+	public void ARaidLeadersHitsGoIntoTheTurnsDamageList()
+	{
+		MultiplayerTests.Play((game, relay) =>
+		{
+			RaidWebSocket member = MultiplayerTests.MakeRaidRoomWithMember(game, relay);
+			MultiplayerTests.AnswerAsAMembersGame(member);
+			MultiplayerTests.StartRaidBattle(game);
+			QuizManager quiz = null;
+			float next = 0f;
+			Assert.True(game.RunUntil(() =>
+			{
+				if (Time.time > next) { member.SendSyncReady(); next = Time.time + 1f; }
+				return EL_Singleton<QuizManager>.IsValid() && (quiz = EL_Singleton<QuizManager>.I).GetState() == QuizManager.State.GenreSelect;
+			}, 60f), "the leader's genre choice did not come");
+			// a panel of an attribute of the leader's deck (water to light; a quiz's attr is a bit set, 1 is fire)
+			Assert.True(game.Tap("Genre" + (System.Array.FindIndex(quiz.quizInfoList, panel => panel.data.attr != 1) + 1)));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f));
+			QuestWay.Answer(game, true);
+			member.SendMemberAnswer(1, quiz.QuizNum, 2f, 0, new System.Collections.Generic.List<RaidDamageInfo>());
+			var turn = (System.Collections.Generic.List<RaidDamageInfo>)typeof(QuizManager).GetField("m_localTurnDamage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(quiz);
+			Assert.True(game.RunUntil(() => turn.Sum(hit => hit.damage) >= 40 && SpecialSkillTests.EnemyHp()[0] == 0, 30f), "the hits did not go into the turn's damage list");
+			Assert.All(turn, hit => Assert.Equal(new[] { (int)RaidDamageInfo.Type.Normal, 1, 0 }, new[] { hit.type, hit.stun, hit.enemyID }));
+			member.Close();
+		});
+	}
 }

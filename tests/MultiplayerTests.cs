@@ -10,7 +10,7 @@ public class MultiplayerTests
 {
 	// Boots the program to the world map with the relay stand-in that the server's answers name, plays the test's part,
 	// and stops the relay.
-	static void Play(Action<GameHost, RaidRelay.Relay> play, Action<GameServer.GameServer> answers = null)
+	internal static void Play(Action<GameHost, RaidRelay.Relay> play, Action<GameServer.GameServer> answers = null)
 	{
 		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
 		try
@@ -45,7 +45,7 @@ public class MultiplayerTests
 	}
 
 	// A raid room made from the portal with a second member, who says it is ready when the room is.
-	static RaidWebSocket MakeRaidRoomWithMember(GameHost game, RaidRelay.Relay relay)
+	internal static RaidWebSocket MakeRaidRoomWithMember(GameHost game, RaidRelay.Relay relay)
 	{
 		Assert.True(game.Tap("Raid"));
 		Assert.True(game.Tap("Icon(Clone)#1"));
@@ -58,7 +58,7 @@ public class MultiplayerTests
 	}
 
 	// The leader's start of the battle once the member's login has arrived.
-	static void StartRaidBattle(GameHost game)
+	internal static void StartRaidBattle(GameHost game)
 	{
 		Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f));
 		Assert.True(game.Tap("BattleStart", 40f));
@@ -66,7 +66,7 @@ public class MultiplayerTests
 	}
 
 	// The member answers the leader's battle packets as a member's game does.
-	static void AnswerAsAMembersGame(RaidWebSocket member)
+	internal static void AnswerAsAMembersGame(RaidWebSocket member)
 	{
 		member.OnRecvPacket = (type, common, json) =>
 		{

@@ -573,7 +573,20 @@ public partial class Card : Character
 		if (enemy != null && enemy.param != null)
 		{
 			bool isMiss = HasGambleCritical() && m_isGambleMissAttack;
-			enemy.AddDamage(this, attackBall.contructDamage, attackBall.damageAttr, _attackType, false, -1, IsCriticalHit, 0, 0, false, false, isMiss, attackBall.transform.position);
+			Enemy.Damage damage = enemy.AddDamage(this, attackBall.contructDamage, attackBall.damageAttr, _attackType, false, -1, IsCriticalHit, 0, 0, false, false, isMiss, attackBall.transform.position);
+			// レイド: このターンのダメージとして渡す
+			if (m_damageAction != null && damage != null && enemy.RaidEnemyCtrl != null)
+			{
+				RaidDamageInfo info = new RaidDamageInfo();
+				info.type = (int)RaidDamageInfo.Type.Normal;
+				info.attr = attackBall.damageAttr;
+				info.damage = damage.val;
+				info.card_id = param.id;
+				info.partsID = enemy.PartsID;
+				info.enemyID = enemy.RaidEnemyCtrl.enemyIndex;
+				info.isCritical = IsCriticalHit ? 1 : 0;
+				m_damageAction(info);
+			}
 		}
 		m_attackBallList.Remove(attackBall);
 		if (m_attackBall == attackBall)
