@@ -130,4 +130,61 @@ public class HollowMemberTests
 			member.Close();
 		});
 	}
+
+	// The co-op partner's socket (MultiplayerTests.CoopMember's) that keeps the game's packets that it hears.
+	class HearingCoop2PWebSocket : Coop2PWebSocket
+	{
+		public readonly System.Collections.Generic.List<JSONObject> Heard = new System.Collections.Generic.List<JSONObject>();
+
+		protected override void ReceivedMessage(PACKET_TYPE packetType, int id, JSONObject jsonObj)
+		{
+			lock (Heard) Heard.Add(jsonObj);
+			base.ReceivedMessage(packetType, id, jsonObj);
+		}
+	}
+
+	// The co-op battle of MultiplayerTests (the host's room, the partner in it, both started) with the host's first card
+	// holding a percentage attack, charged from the start: half of each enemy's HP (300). At the first quiz the host
+	// fires it; the skill goes to the partner and so does its attack, the damage that each enemy took (150 each).
+	[Fact]
+	public void ACoopPercentageAttackSendsTheEnemiesDamageToThePartner()
+	{
+		string step = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "dungeon", "getstepdeck.json")).Replace(
+			@"""name"": ""Card 1"",",
+			@"""name"": ""Card 1"", ""SpecialSkill"": {""id"": 503, ""name"": ""Half"", ""type"": " + (int)SkillData.Type.PercentageAttack + @", ""target"": 3, ""timing"": 0, ""ratioValue"": 50, ""info"": ""Half""},");
+		MultiplayerTests.Play((game, relay) =>
+		{
+			MultiplayerTests.MakeCoopRoom(game);
+			HearingCoop2PWebSocket partner = (HearingCoop2PWebSocket)MultiplayerTests.CoopMember(relay, 2002, 200, new GameObject("Member2002").AddComponent<HearingCoop2PWebSocket>());
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/twomancellbattle/roominfo") == 2 && !NetworkRequestManager.GetInstance().isConnecting(), 10f), "the partner's login did not arrive");
+			MultiplayerTests.CoopSend(partner, new Coop2PUserInfoModel(Enumerable.Range(0, 5).Select(i => new Coop2PUserCardInfoData { cardName = "card_9_0", cardRare = 1, cardAttr = 1,
+				cardSkills = new[] { new Coop2PUserCardSkillInfoDta(), new Coop2PUserCardSkillInfoDta() } }).ToList(), 1), 1001);
+			MultiplayerTests.CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncPortalStart), 1001);
+			Assert.True(game.RunUntil(() => EL_Singleton<Coop2PManager>.I.GetMemberData(2002).syncData.state == Coop2PManager.State.SyncPortalStart, 10f), "the partner's ready did not arrive");
+			Assert.True(game.Tap("Start"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
+			MultiplayerTests.CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncStartQuest), 1001);
+			Assert.True(game.RunUntil(() => EL_Singleton<QuestManager>.IsValid() && EL_Singleton<QuestManager>.I.state == QuestManager.STATE_COOP2P_WAIT, 20f), "the quest did not go on to the boss");
+			MultiplayerTests.CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncStartBattle), 1001);
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE && EL_Singleton<QuizManager>.IsValid(), 20f), "the boss's battle did not start");
+			QuizManager quiz = EL_Singleton<QuizManager>.I;
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Coop2PWaitMemberReady, 10f), "the host did not send the battle's data");
+			MultiplayerTests.CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncBattleData), 1001);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f), "no quiz was put");
+
+			Assert.True(game.Tap("Card1/CardBody"));
+			QuestWay.PressDialog(game, null, "Yes");
+			Coop2PSkillAttackModel attack = null;
+			Assert.True(game.RunUntil(() =>
+			{
+				lock (partner.Heard) attack = partner.Heard.Where(p => p.GetInt("d", 0) == (int)PACKET_TYPE_DETAIL.SS_ATTACK).Select(Coop2PSkillAttackModel.Deserialize).FirstOrDefault();
+				return attack != null;
+			}, 30f), "the skill's attack did not reach the partner");
+			Assert.Equal((int)SkillData.Type.PercentageAttack, attack.data.skillData.type);
+			Assert.Equal(new[] { "0:150", "1:150" }, attack.data.damages.Select(d => d.index + ":" + d.damage));
+			partner.Close();
+			EL_Singleton<Coop2PManager>.I.GetWebSocket().Close();
+			game.RunUntil(() => false, 2f);
+		}, server => server.SetAnswer("/dungeon/getstepdeck", step));
+	}
 }

@@ -344,7 +344,7 @@ public class MultiplayerTests
 	}
 
 	// The event dungeons' window switched to co-op, a room made for the co-op dungeon's quest and shown.
-	static void MakeCoopRoom(GameHost game)
+	internal static void MakeCoopRoom(GameHost game)
 	{
 		Assert.True(game.Tap("EventArea#1"));
 		Assert.True(game.Tap("Guild"));
@@ -373,9 +373,9 @@ public class MultiplayerTests
 
 	// The other member of the co-op room 8 (room DB 4) that the default data's new room and pass code 12345 name: the
 	// game's own socket.
-	static Coop2PWebSocket CoopMember(RaidRelay.Relay relay, long id, long loginTime)
+	internal static Coop2PWebSocket CoopMember(RaidRelay.Relay relay, long id, long loginTime, Coop2PWebSocket member = null)
 	{
-		Coop2PWebSocket member = new GameObject("Member" + id).AddComponent<Coop2PWebSocket>();
+		member = member ?? new GameObject("Member" + id).AddComponent<Coop2PWebSocket>();
 		member.SetMyID(id);
 		member.LoginTime = loginTime;
 		member.SetDBID(4);
@@ -389,7 +389,7 @@ public class MultiplayerTests
 
 	// A packet of the co-op room's other member to the game (its own id and login time in it, not the game's, which a
 	// packet takes when it is made).
-	static void CoopSend(Coop2PWebSocket from, Coop2PModelBase packet, long to)
+	internal static void CoopSend(Coop2PWebSocket from, Coop2PModelBase packet, long to)
 	{
 		from.PacketInit(packet);
 		packet.ToID.Add(to);

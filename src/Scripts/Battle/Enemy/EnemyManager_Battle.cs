@@ -820,7 +820,9 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 		}
 		SkillData.ContructParam param = MakeSpSkillDamageParam(card, target, attr, damage, percentageUp, valueUp, value1, value2, type, effectType, isIgnoreEffect);
 		param.isLast = true;
-		target.AddSSDamage(param, true);
+		List<Coop2PAttackData> coopDamages = new List<Coop2PAttackData>();
+		AddSSDamageCoop2P(coopDamages, Coop2PAttackData.Type.Meteor, effectType, target, attr, target.AddSSDamage(param, true));
+		SendSSDamageCoop2P(coopDamages);
 	}
 
 	//!< 全体へのスペシャルスキル攻撃(順番に).
@@ -840,12 +842,14 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 				targets.Add(enemys[i]);
 			}
 		}
+		List<Coop2PAttackData> coopDamages = new List<Coop2PAttackData>();
 		for (int i = 0; i < targets.Count; i++)
 		{
 			SkillData.ContructParam param = MakeSpSkillDamageParam(card, targets[i], attr, damage, percentageUp, valueUp, value1, value2, type, effectType, isIgnoreEffect);
 			param.isLast = i == targets.Count - 1;
-			targets[i].AddSSDamage(param, true);
+			AddSSDamageCoop2P(coopDamages, Coop2PAttackData.Type.Meteor, effectType, targets[i], attr, targets[i].AddSSDamage(param, true));
 		}
+		SendSSDamageCoop2P(coopDamages);
 	}
 
 	//!< 割合ダメージのスペシャルスキル攻撃(HP の power % を削る).
@@ -866,6 +870,7 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 				}
 			}
 		}
+		List<Coop2PAttackData> coopDamages = new List<Coop2PAttackData>();
 		foreach (Enemy enemy in targets)
 		{
 			int damage = enemy.GetHP() * power / 100;
@@ -873,7 +878,33 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 			{
 				damage = Mathf.Min(damage, maxDamage);
 			}
-			enemy.AddFixedSkillDamage(card, Mathf.Max(damage, 1), SkillData.Type.PercentageAttack);
+			AddSSDamageCoop2P(coopDamages, Coop2PAttackData.Type.PercentageAttack, null, enemy, Consts.NONE_ATTR, enemy.AddFixedSkillDamage(card, Mathf.Max(damage, 1), SkillData.Type.PercentageAttack));
+		}
+		SendSSDamageCoop2P(coopDamages);
+	}
+
+	//!< 協力プレイ: 割合ダメージ・メテオのスキル攻撃(Meteor の演出のもの)の、敵が受けたダメージを積む.
+	private void AddSSDamageCoop2P(List<Coop2PAttackData> damages, Coop2PAttackData.Type type, Enemy.Damage.EffectType? effectType, Enemy enemy, int attr, Enemy.Damage damage)
+	{
+		if (m_ssDamageCoop2PAction == null || damage == null || (type == Coop2PAttackData.Type.Meteor && effectType != Enemy.Damage.EffectType.Meteor))
+		{
+			return;
+		}
+		Coop2PAttackData data = new Coop2PAttackData();
+		data.type = (int)type;
+		data.attr = attr;
+		data.damage = damage.val;
+		data.index = FindEnemyIndex(enemy);
+		data.enemy_id = enemy.param.id;
+		damages.Add(data);
+	}
+
+	//!< 協力プレイ: 積んだスキル攻撃のダメージを相方へ送る(QuizManager の SetupSpSkillDamageCallback_Coop2P).
+	private void SendSSDamageCoop2P(List<Coop2PAttackData> damages)
+	{
+		if (m_ssDamageCoop2PAction != null && damages.Count > 0)
+		{
+			m_ssDamageCoop2PAction(damages);
 		}
 	}
 

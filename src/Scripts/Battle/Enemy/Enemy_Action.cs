@@ -191,14 +191,14 @@ public partial class Enemy : Character
 
 	#region スペシャルスキルのダメージ
 	//!< スペシャルスキルのダメージを受ける.
-	public void AddSSDamage(SkillData.ContructParam param, bool isAddContractDamage)
+	public Damage AddSSDamage(SkillData.ContructParam param, bool isAddContractDamage)
 	{
 		int damageVal = Utils.CalculateSSDamage(param.damage, param.percentageUp, param.valueUp, param.attr, this.param.attr,
 			EL_Singleton<QuestManager>.GetInstance().comboNum, 1.0f, param.type);
 		Damage damage = AddDamage(param.card, damageVal, param.attr, Card.AttackType.Single, true, (int)param.type);
 		if (damage == null)
 		{
-			return;
+			return null;
 		}
 		damage.isSpecialSkill = true;
 		if (isAddContractDamage)
@@ -209,10 +209,11 @@ public partial class Enemy : Character
 		{
 			CommitDamage(true, true);
 		}
+		return damage;
 	}
 
 	//!< 割合ダメージなど、計算済みのスキルのダメージを受ける.
-	public void AddFixedSkillDamage(Card card, int damageVal, SkillData.Type type)
+	public Damage AddFixedSkillDamage(Card card, int damageVal, SkillData.Type type)
 	{
 		Damage damage = AddDamage(card, damageVal, Consts.NONE_ATTR, Card.AttackType.Single, true, (int)type, false, 0, 0, true);
 		if (damage != null)
@@ -220,6 +221,7 @@ public partial class Enemy : Character
 			damage.isSpecialSkill = true;
 			CommitDamage(true, true);
 		}
+		return damage;
 	}
 
 	//!< 受けたスペシャルスキルのダメージを消す.

@@ -178,6 +178,11 @@ public partial class QuizManager : EL_Singleton<QuizManager>
     {
         SetState(State.SpecialSkill);
         sSkillCard.SetupSpecialSkill(true);
+        // 協力プレイ: 発動したスキルを相方へ送る
+        if (gameMan.IsCoop2P())
+        {
+            Coop2PSkillDelegate(sSkillCard.GetSpecialSkillType());
+        }
     }
 
     //!< チャージが必要なスキルは、カードがまずチャージする.
