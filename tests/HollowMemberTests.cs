@@ -1,7 +1,8 @@
 // Tests of members that gave a fixed answer where their callers expect a computed one (issue 13): the copy-action
 // skill's copy of the special skill fired before it, and the quest result's retry after a network error. And of the
 // values kept under one name and read under another, the callbacks that nobody called and the hollow members (issue
-// 28): the area's clear state, the answer window's place, the raid's turn damage, the co-op skill attacks.
+// 28): the area's clear state, the answer window's place, the raid's turn damage, the co-op skill attacks, a skill's
+// after effect on the party.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -186,5 +187,24 @@ public class HollowMemberTests
 			EL_Singleton<Coop2PManager>.I.GetWebSocket().Close();
 			game.RunUntil(() => false, 2f);
 		}, server => server.SetAnswer("/dungeon/getstepdeck", step));
+	}
+
+	// SpecialSkillTests' fire card whose Blast, once it has struck, takes 10% of each party card's HP (the skill's after
+	// effect on the party, param5 HpReducePartyPercentage, param6 10): fired after one correct answer, it takes 10% of
+	// each card's max HP, the fire card's own among them.
+	[Fact]
+	public void ASkillsPartyPercentageAfterEffectTakesEachCardsShare()
+	{
+		string step = SpecialSkillTests.Step.Replace(@"""ratioValue"": 700,", @"""ratioValue"": 700, ""ratioValue5"": " + (int)Card.PostActionType.HpReducePartyPercentage + @", ""ratioValue6"": 10,");
+		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			System.Collections.Generic.List<Card> cards = EL_Singleton<DeckManager>.I.GetCardList();
+			int[] before = cards.Select(c => (int)c.param.currentHp).ToArray();
+			Fire(game, quiz, cards[0], 1);
+			Assert.Equal(cards.Select(c => c.GetMaxHP() / 10), before.Zip(cards, (b, c) => b - (int)c.param.currentHp));
+		}
 	}
 }

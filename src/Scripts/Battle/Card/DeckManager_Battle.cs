@@ -418,13 +418,13 @@ public partial class DeckManager : EL_Singleton<DeckManager>
             m_ssPostActionPartyHp -= value;
             break;
         case Card.PostActionType.HpReducePartyPercentage:
-            m_ssPostActionPartyHp -= card.GetMaxHP() * value / 100;
+            m_cards.ForEach(c => m_ssPostActionPartyHp -= c.GetMaxHP() * value / 100);
             break;
         case Card.PostActionType.HpRecoverPartyValue:
             m_ssPostActionPartyHp += value;
             break;
         case Card.PostActionType.HpRecoverPartyPercentage:
-            m_ssPostActionPartyHp += card.GetMaxHP() * value / 100;
+            m_cards.ForEach(c => m_ssPostActionPartyHp += c.GetMaxHP() * value / 100);
             break;
         case Card.PostActionType.AddChain:
             m_ssPostActionChain += value;
