@@ -206,6 +206,10 @@ public partial class Card : Character
 		{
 			CardCharaBigTex.renderer.material.mainTexture = charaTexture;
 		}
+		if (cardTexture != null && CardBody != null && CardBody.renderer != null)
+		{
+			CardBody.renderer.material.mainTexture = cardTexture;
+		}
 	}
 	#endregion
 

@@ -89,6 +89,11 @@ public class FaderManager : EL_Singleton<FaderManager>
 	public void FadeOut(TYPE type, float sec, Color color, OnFaderCompleteDelegate onComplete = null)
 	{
 		StartFade(type, sec, color, true, onComplete);
+		// 画面全体の暗転中に始まったダウンロードは進捗を出す(EX2D_GUIController が付けたもの)
+		if(type == TYPE.MASTER && m_DownloadProgress != null)
+		{
+			m_DownloadProgress.RequestUpdateProgress();
+		}
 	}
 
 	/// <summary>
