@@ -10,7 +10,7 @@ public class MultiplayerTests
 {
 	// Boots the program to the world map with the relay stand-in that the server's answers name, plays the test's part,
 	// and stops the relay.
-	static void Play(Action<GameHost, RaidRelay.Relay> play, Action<GameServer.GameServer> answers = null)
+	internal static void Play(Action<GameHost, RaidRelay.Relay> play, Action<GameServer.GameServer> answers = null)
 	{
 		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
 		try
@@ -45,7 +45,7 @@ public class MultiplayerTests
 	}
 
 	// A raid room made from the portal with a second member, who says it is ready when the room is.
-	static RaidWebSocket MakeRaidRoomWithMember(GameHost game, RaidRelay.Relay relay)
+	internal static RaidWebSocket MakeRaidRoomWithMember(GameHost game, RaidRelay.Relay relay)
 	{
 		Assert.True(game.Tap("Raid"));
 		Assert.True(game.Tap("Icon(Clone)#1"));
@@ -58,7 +58,7 @@ public class MultiplayerTests
 	}
 
 	// The leader's start of the battle once the member's login has arrived.
-	static void StartRaidBattle(GameHost game)
+	internal static void StartRaidBattle(GameHost game)
 	{
 		Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f));
 		Assert.True(game.Tap("BattleStart", 40f));
@@ -66,7 +66,7 @@ public class MultiplayerTests
 	}
 
 	// The member answers the leader's battle packets as a member's game does.
-	static void AnswerAsAMembersGame(RaidWebSocket member)
+	internal static void AnswerAsAMembersGame(RaidWebSocket member)
 	{
 		member.OnRecvPacket = (type, common, json) =>
 		{
@@ -344,7 +344,7 @@ public class MultiplayerTests
 	}
 
 	// The event dungeons' window switched to co-op, a room made for the co-op dungeon's quest and shown.
-	static void MakeCoopRoom(GameHost game)
+	internal static void MakeCoopRoom(GameHost game)
 	{
 		Assert.True(game.Tap("EventArea#1"));
 		Assert.True(game.Tap("Guild"));
@@ -373,9 +373,9 @@ public class MultiplayerTests
 
 	// The other member of the co-op room 8 (room DB 4) that the default data's new room and pass code 12345 name: the
 	// game's own socket.
-	static Coop2PWebSocket CoopMember(RaidRelay.Relay relay, long id, long loginTime)
+	internal static Coop2PWebSocket CoopMember(RaidRelay.Relay relay, long id, long loginTime, Coop2PWebSocket member = null)
 	{
-		Coop2PWebSocket member = new GameObject("Member" + id).AddComponent<Coop2PWebSocket>();
+		member = member ?? new GameObject("Member" + id).AddComponent<Coop2PWebSocket>();
 		member.SetMyID(id);
 		member.LoginTime = loginTime;
 		member.SetDBID(4);
@@ -389,7 +389,7 @@ public class MultiplayerTests
 
 	// A packet of the co-op room's other member to the game (its own id and login time in it, not the game's, which a
 	// packet takes when it is made).
-	static void CoopSend(Coop2PWebSocket from, Coop2PModelBase packet, long to)
+	internal static void CoopSend(Coop2PWebSocket from, Coop2PModelBase packet, long to)
 	{
 		from.PacketInit(packet);
 		packet.ToID.Add(to);
