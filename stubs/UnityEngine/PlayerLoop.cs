@@ -121,8 +121,9 @@ namespace UnityEngine
 		{
 			if (g.m_Destroyed || !s_Destroying.Add(g)) return;
 			bool active = g.activeInHierarchy;
-			foreach (Transform child in g.transform.m_Children.ToArray()) DestroyGameObject(child.m_GameObject);
+			// the object's own components first, then its children, as in Unity (a manager's OnDestroy still finds its children)
 			foreach (Component c in g.m_Components.ToArray()) if (!(c is Transform)) DestroyComponent(c, active);
+			foreach (Transform child in g.transform.m_Children.ToArray()) DestroyGameObject(child.m_GameObject);
 			g.m_Destroyed = true;
 			g.transform.m_Destroyed = true;
 			if (g.transform.m_Parent != null) g.transform.m_Parent.m_Children.Remove(g.transform);
