@@ -14,31 +14,6 @@ public class EventTests
 		return game;
 	}
 
-	// The event portal, from its icon on the world map: asked for with the kind and id of the world's portal, it shows
-	// the server's first event; its start lists that event's quests, and a level chosen with its deck starts its quest.
-	[Fact]
-	public void EventPortalStartsTheQuestOfALevel()
-	{
-		using (GameHost game = StartAtWorld())
-		{
-			Assert.True(game.Tap("EventPortal"));
-			Assert.True(game.RunUntil(() => EL_Singleton<EventPortalManager>.IsValid() && EL_Singleton<EventPortalManager>.I.GetScene() == EventPortalManager.SCENE.MAIN, 20f), "the portal did not open");
-			GameServer.GameServer.Request portal = game.Server.Requests.Single(r => r.Path == "/event-portal");
-			Assert.Contains("\"type\":\"1\"", portal.Data);
-			Assert.Contains("\"id\":\"1\"", portal.Data);
-
-			Assert.True(game.Tap("Start"));
-			Assert.True(game.RunUntil(() => Object.FindObjectOfType<EventPortalLevelButton>() != null, 20f), "the quest list was not shown");
-			Assert.Equal("evid=1&reqhelplist=1", game.Server.Requests.Single(r => r.Path == "/dungeon/list").Query);
-			Assert.Contains(Object.FindObjectsOfType<SysFontText>(), text => text.Text == "Floor\n1");
-
-			Assert.True(game.Tap("Level"));
-			Assert.True(game.Tap("EventPortalDeckChoice(Clone)/Yes"));
-			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the quest did not start");
-			Assert.Contains("\"qdi\":\"2002\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
-		}
-	}
-
 	// A portal that the server refuses does not change the scene: it asks to retry or give up.
 	[Fact]
 	public void RefusedEventPortalStaysAndShowsTheErrorDialog()

@@ -92,22 +92,49 @@ public class PvnTests
 		}
 	}
 
-	// The event portal's level of the high quiz (PvN with the high-quiz mode): its quest starts the high quiz's battle
-	// manager with the rivals that the quest's answer gave (pvnAttack), each with its answer times.
+	// The event portal's high quiz (PvN with the high-quiz mode), from the world map: the portal, asked for with the
+	// world's portal (its kind and id), lists its event's quests, and a level with its deck starts its quest (qdi). Its
+	// entry lists the player and the rivals that the quest's answer gave (pvnAttack), from the event's assets that the
+	// battle's download loaded; after each battle the ranking counts the player's answers and the rivals' turns of that
+	// battle from their answers (3 and 3, then 2 and 3 more), the interim result, then the final, and the quest's result
+	// goes back to the portal.
 	[Fact]
-	public void HighQuizFromThePortalStartsWithItsRivals()
+	public void HighQuizFromThePortalRanksItsRivalsToTheEnd()
 	{
 		using (GameHost game = new GameHost())
 		{
 			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
-			foreach (string tap in new[] { "EventPortal", "Start", "Level", "EventPortalDeckChoice(Clone)/Yes" })
-			{
-				Assert.True(game.Tap(tap), tap);
-			}
-			Assert.True(game.RunUntil(() => EL_Singleton<EventPvnBattleManager>.IsValid(), 20f), "the high quiz has no battle manager");
-
+			Assert.True(game.Tap("EventPortal"));
+			Assert.True(game.Tap("Start"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<EventPortalLevelButton>() != null, 20f), "the quest list was not shown");
+			string portal = game.Server.Requests.Single(r => r.Path == "/event-portal").Data;
+			Assert.Contains("\"type\":\"1\"", portal);
+			Assert.Contains("\"id\":\"1\"", portal);
+			Assert.Equal("evid=1&reqhelplist=1", game.Server.Requests.Single(r => r.Path == "/dungeon/list").Query);
+			Assert.Contains(Object.FindObjectsOfType<SysFontText>(), text => text.Text == "Floor\n1");
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("EventPortalDeckChoice(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<HighQuizPvnResult>() != null, 20f), "the high quiz's members were not listed");
+			Assert.Contains("\"qdi\":\"2002\"", game.Server.Requests.Single(r => r.Path == "/dungeon/getstepdeck").Data);
 			Assert.Equal(GameManager.PVN_EX_MODE.HIGH_QUIZ, EL_Singleton<GameManager>.I.GetPvnExMode());
+			Assert.Equal(3, Object.FindObjectsOfType<HighQuizPvnMemberItem>().Length);
 			Assert.Equal(new[] { 3.5f, 5.0f }, Object.FindObjectsOfType<PvnPlayer>().Select(player => player.GetAnswerTime(0, 0)).OrderBy(time => time));
+
+			FieldInfo turn = typeof(HighQuizPvnResultItem).GetField("m_turnNum", BindingFlags.NonPublic | BindingFlags.Instance);
+			int answers = 0;
+			foreach (int[] rivals in new[] { new[] { 3, 3 }, new[] { 5, 6 } })
+			{
+				Assert.True(game.Tap("HighQuizPvnResult(Clone)/Next"));
+				QuizManager quiz = QuestWay.GenreSelect(game);
+				QuestWay.PickAPanel(game, quiz);
+				answers += QuestResultTests.AnswerUntilBothDie(game, quiz);
+				Assert.True(game.RunUntil(() => Object.FindObjectOfType<HighQuizPvnResultItem>() != null, 30f), "the ranking was not shown");
+				Assert.Equal(rivals.Concat(new[] { answers }).OrderBy(n => n), Object.FindObjectsOfType<HighQuizPvnResultItem>().Select(line => int.Parse(((exSpriteFont)turn.GetValue(line)).text)));
+			}
+			Assert.True(game.Tap("HighQuizPvnResult(Clone)/Next"));
+			Assert.True(game.RunUntil(() => EL_Singleton<ResultManager>.IsValid() && EL_Singleton<ResultManager>.I.state == ResultManager.STATE_IDLE, 30f), "the quest's result was not shown");
+			Assert.True(game.Tap("button_root/OK"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.EVENT_PORTAL, 30f), "the portal was not shown again");
 		}
 	}
 

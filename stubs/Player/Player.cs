@@ -112,6 +112,7 @@ public static class Player
 		new GameObject("BattleDataManager").AddComponent<BattleDataManager>();
 		new GameObject("WorkManager").AddComponent<WorkManager>();
 		new GameObject("AtlasBundleManager").AddComponent<AtlasBundleManager>();
+		new GameObject("BattleBundleManager").AddComponent<BattleBundleManager>();
 		new GameObject("AchievementManager").AddComponent<AchievementManager>();
 		GameObject resource = new GameObject("ResourceManager");
 		resource.AddComponent<ResourceManager>();

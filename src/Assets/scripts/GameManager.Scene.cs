@@ -468,12 +468,12 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.QUEST_MAP:			InvokeArea();				break;
 		case SceneState.EVENT_QUEST_AREA:	InvokeEventQuestArea();		break;
 		case SceneState.QUEST:
-			// バトルからはクエストへ戻るだけ(クエストは続く)
-			if( prevScene != SceneState.BATTLE ) InvokeQuest( false );
+			// バトルからはクエストへ戻るだけ(クエストは続く)。新しいクエストはバトルのアセットをDLしてから
+			if( prevScene != SceneState.BATTLE ) DownloadBattleAssets( () => InvokeQuest( false ) );
 			break;
 		case SceneState.BATTLE:				InvokeBattle( false );		break;
 		case SceneState.RESULT:				InvokeResult();				break;
-		case SceneState.RETRY_QUEST:		InvokeQuest( false );		break;
+		case SceneState.RETRY_QUEST:		DownloadBattleAssets( () => InvokeQuest( false ) );		break;
 		case SceneState.CARD_MAIN:			InvokeCardMain();			break;
 		case SceneState.CARD_DECK:			InvokeCardDeck();			break;
 		case SceneState.SHOP_MAIN:			InvokeShopMain();			break;
@@ -495,6 +495,22 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.SOFTWARE_RESET:		InvokeSoftWareReset();		break;
 		case SceneState.FATAL:				InvokeFatal();				break;
 		}
+	}
+
+	// クエストのバトルで使うアセット(パーティー、敵、イベントのUIなど)をDLしてからクエストを始めます.
+	private void DownloadBattleAssets( System.Action onComplete )
+	{
+		BattleBundleManager bundleManager = EL_Singleton<BattleBundleManager>.GetInstance();
+		foreach( UserDeckData card in GetUserDeckDataList() ) {
+			bundleManager.AddUserCard( card );
+		}
+		foreach( QuestStep step in GetCurrentQuestStepData().questStepList ) {
+			if( step.battleEnemyData == null ) continue;
+			foreach( EnemyData enemy in step.battleEnemyData.enemyDataList ) {
+				bundleManager.AddEnemy( enemy );
+			}
+		}
+		bundleManager.StartDownload( ( int result ) => { onComplete(); } );
 	}
 
 	/// <summary>

@@ -22,8 +22,28 @@ public static partial class PrefabContent
 		// the event portal's high quiz: its players beside the quiz, on a faded background (the event's assets go under
 		// instanceChachRoot once downloaded)
 		Host.AddPrefab("Prefabs/Battle/HighQuiz/EventPvnBattleManager", prefab => Get<GameObject>(prefab.AddComponent<EventPvnBattleManager>(), "bg").AddComponent<exSprite>());
-		// the battle's asset bundles live with the quest: the high quiz's manager asks them for the event's assets at its start
-		Host.AddToPrefab("Prefabs/Quest/Quest", prefab => prefab.AddComponent<BattleBundleManager>());
+		// the high quiz's own result over the quest: its members at the entry, its ranking between the battles and at the
+		// end (each line from the event's assets), on to the next battle
+		Host.AddPrefab("Prefabs/Battle/HighQuiz/HighQuizPvnResult", prefab =>
+		{
+			HighQuizPvnResult result = prefab.AddComponent<HighQuizPvnResult>();
+			Set(result, "m_nextButton", Button(prefab, "Next", prefab, "OnPressedNext").transform);
+		});
+		Host.AddPrefab("Prefabs/Battle/HighQuiz/HighQuizMemberItem", prefab => prefab.AddComponent<HighQuizPvnMemberItem>());
+		Host.AddPrefab("Prefabs/Battle/HighQuiz/HighQuizRankingItem", prefab =>
+		{
+			HighQuizPvnResultItem item = prefab.AddComponent<HighQuizPvnResultItem>();
+			Get<GameObject>(item, "m_rankInBatch").AddComponent<exSprite>();
+			Child(Get<GameObject>(item, "m_normalBatch"), "Rank").AddComponent<exSpriteFont>();
+		});
+		Host.AddPrefab("Prefabs/Battle/HighQuiz/HighQuizPvnResultRankIn", prefab => prefab.AddComponent<HighQuizPvnResultRankIn>());
+		// the event's assets that the battle's download loads (epc_ and the names of the portal quest's answer): the parts
+		// that the high quiz's screens copy
+		Host.AddPrefab("epc_hq_quest", prefab =>
+		{
+			foreach (string name in new[] { "Title_Member", "Title_Interval", "Title_Result", "ResultBoader", "BG_Player", "BG_Npc" }) Child(prefab, name);
+		});
+		Host.AddPrefab("epc_hq_chara", prefab => Child(prefab, "Stand"));
 		Host.AddPrefab("Prefabs/Battle/PvnPlayer", prefab => Part<GuildEventRankCtrl>(prefab.AddComponent<PvnPlayer>(), "rankCtrl"));
 		// the result after each battle: the players' lines in their order, on to the next battle or the quest's result
 		Host.AddPrefab("Prefabs/Battle/PvnResult", prefab => Button(prefab, "Next", prefab.AddComponent<PvnResult>().gameObject, "OnPressedNext"));

@@ -478,17 +478,25 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	private void SetupPvnResult()
 	{
+		bool isEntry = state == STATE_PVN_EVENT_ENTRY || state == STATE_PVN_TALK;
 		SetState(STATE_SUSPEND);
 		QuestStepData stepData = EL_Singleton<GameManager>.GetInstance().GetCurrentQuestStepData();
 		bool isFinal = currentStep >= stepData.questStepList.Count;
-		pvnResult = (GameObject)Instantiate(Resources.Load("Prefabs/Battle/PvnResult"));
+		// ハイクイズは自前の画面 (開始時は参加メンバー、バトルの間は中間順位、最後は最終順位)
+		bool isHighQuiz = EL_Singleton<GameManager>.GetInstance().GetPvnExMode() == GameManager.PVN_EX_MODE.HIGH_QUIZ;
+		pvnResult = (GameObject)Instantiate(Resources.Load(isHighQuiz ? "Prefabs/Battle/HighQuiz/HighQuizPvnResult" : "Prefabs/Battle/PvnResult"));
 		pvnResult.transform.parent = this.transform;
 		pvnResult.transform.localPosition = Vector3.zero;
-		pvnResult.GetComponent<PvnResult>().Open(isFinal ? PvnResult.TYPE.FINAL : PvnResult.TYPE.INTERRIM, () => {
+		Action onClose = () => {
 			Destroy(pvnResult);
 			pvnResult = null;
 			SetState(isFinal ? STATE_PVN_RESULT : STATE_INIT);
-		});
+		};
+		if (isHighQuiz) {
+			pvnResult.GetComponent<HighQuizPvnResult>().Open(isEntry ? HighQuizPvnResult.TYPE.ENTRY : (isFinal ? HighQuizPvnResult.TYPE.FINAL : HighQuizPvnResult.TYPE.INTERRIM), onClose.Invoke);
+		} else {
+			pvnResult.GetComponent<PvnResult>().Open(isFinal ? PvnResult.TYPE.FINAL : PvnResult.TYPE.INTERRIM, onClose.Invoke);
+		}
 	}
 
 	/// <summary>

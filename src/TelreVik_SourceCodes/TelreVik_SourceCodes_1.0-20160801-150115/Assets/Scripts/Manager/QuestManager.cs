@@ -620,6 +620,9 @@ public partial class QuestManager : EL_Singleton<QuestManager> {
 			if (PvnBattleManager.IsValid()) {
 				PvnBattleManager.GetInstance().AddRivalsScore();
 			}//end if
+			if (EventPvnBattleManager.IsValid()) {
+				EventPvnBattleManager.GetInstance().AddRivalsScore();
+			}//end if
 			currentStep++;
 			SetupPvnResult();
 			break;
