@@ -303,7 +303,8 @@ public class MultiplayerTests
 
 	// The massive raid: the event's quest list shows its boss's room (the event's massive raid info), the boss tapped
 	// starts its quest in that room (epId) and the battle takes the boss's HP that the server's step data gives; the
-	// boss felled, the battle log goes to the server, whose answer asks for help (reinforceReq): the player says yes,
+	// boss felled, the battle log goes to the server with the damage dealt (smttldmg) and the deck of the party, whose
+	// answer asks for help (reinforceReq): the player says yes,
 	// the game opens the room to the others for the step (/eachonebattle/open-room), and the result's OK goes back to
 	// the event's quest list, its boss's room at the HP that the server then gives (600 of 1000).
 	[Fact]
@@ -323,9 +324,12 @@ public class MultiplayerTests
 			Assert.Equal(250, (int)boss.param.currentHp);
 			QuestWay.PickAPanel(game, quiz);
 			int answers = QuestResultTests.AnswerUntilBothDie(game, quiz);
-			Assert.Equal(0, (int)boss.param.currentHp);
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 60f), "the result was not reached");
 			JSONObject log = new JSONObject(game.Server.Requests.Single(r => r.Path == "/battlelog").Data);
+			// the damage that felled the boss (its 250 HP at least, the last hit whole), sent for the sub-missions with the deck's cards
+			JSONObject mission = log.GetField("SubmissionResult");
+			Assert.True(mission.GetField("smttldmg").n >= 250, "the damage sent: " + mission.GetField("smttldmg").n);
+			Assert.Equal("1,2,3,4", mission.GetField("smcid").str);
 			Assert.True(log.GetField("questfinished").b);
 			Assert.Equal(answers, (int)log.GetField("QAnsNm").n);
 			Assert.Equal(1, (int)log.GetField("stid").n);

@@ -290,8 +290,11 @@ public partial class GameManager : EL_Singleton<GameManager>
 				PlayersStatus playersStatus = EL_Singleton<PlayersStatus>.GetInstance();
 				QuestManager questManager = EL_Singleton<QuestManager>.GetInstance();
 				onResultConnectionCompleteDelegate = ( int _result ) => { CurrentState = State.CHANGE_SCENE; };
+				// サブミッション(クエスト達成条件)の判定に使う、このクエストの結果
+				SubmissionResultData missionResultData = new SubmissionResultData();
+				missionResultData.MakeResultData( GetCurrentQuestData() );
 				m_resultRequest = () => NetworkRequestManager.GetInstance().requestBattleLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
-					playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, currentHelperUserId, questManager.treasureArrayList, DelegateQuestResult );
+					playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, currentHelperUserId, questManager.treasureArrayList, DelegateQuestResult, missionResultData );
 				if( IsTournament() ) {
 					// PvN: the PvN's log, answered with the player's place and the players matched
 					m_resultRequest = () => NetworkRequestManager.GetInstance().requestPvnLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,

@@ -420,8 +420,8 @@ public class SubmissionResultData : AbstractData
 			{
 
 				int			saverIndex		= PlayersStatus.GetInstance().saversIndex;
-				var cardStatusStringArray = new string[numDeckCards];
-				var cardHpRatioStringArray = new string[ numDeckCards ];
+				var cardStatusStringArray = new string[userDeckDataList.Count];
+				var cardHpRatioStringArray = new string[ userDeckDataList.Count ];
 				for( int i = 0; i < userDeckDataList.Count; i++ ) {
 					UserDeckData userDeckData = (UserDeckData) userDeckDataList[i];
 					if( i == saverIndex ) { userDeckData = gcm.currentHelper; }
