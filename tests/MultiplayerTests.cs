@@ -478,21 +478,29 @@ public class MultiplayerTests
 		CoopSend(partner, new Coop2PMemberAttackModel(damages.Select(d => new Coop2PAttackData { type = 1, attr = 1, index = d[0], enemy_id = d[1], damage = d[2] }).ToList()), 1001);
 	}
 
-	// The co-op battle in step with the partner to its result: the partner comes into the host's room at the relay with
-	// its deck, the host tells it the room's quest, the partner's ready arrives through the relay, and the host's start
-	// asks the server for the quest's steps with the host's deck; at each point where the quest and the battle wait for
-	// the partner, the packet that the partner's game sends lets them go on. Each turn both answer; the partner's damage
-	// comes through the relay and is shown by its attack's effect on the enemy (the host's cards hit the first enemy,
-	// the partner the second: 300 - 200), the turn ends for both and the partner chooses the next genre; the second
-	// turn's attacks fell both enemies, the battle is won for both, and the result asks the server for the battle's log
-	// and shows the co-op result with both members, then the result screen, back to the event area.
+	// The co-op battle in step with the partner to its result: the room lists the host alone, its start off, until the
+	// partner has entered it at the server; the partner comes into the host's room at the relay with its deck, the host
+	// tells it the room's quest, the partner's ready arrives through the relay, and the host's start asks the server for
+	// the quest's steps with the host's deck; at each point where the quest and the battle wait for the partner, the
+	// packet that the partner's game sends lets them go on. The host picks the first genre in its own time. Each turn
+	// both answer; the partner's damage comes through the relay and is shown by its attack's effect on the enemy (the
+	// host's cards hit the first enemy, the partner the second: 300 - 200), the turn ends for both and the partner
+	// chooses the next genre; the second turn's attacks fell both enemies, the battle is won for both, and the result
+	// asks the server for the battle's log and shows the co-op result with both members, then the result screen, back
+	// to the event area.
 	[Fact]
 	public void CoopBattleGoesInStepWithThePartnerToItsResult()
 	{
 		Play((game, relay) =>
 		{
 			MakeCoopRoom(game);
+			// the room lists the host alone until the partner has entered it: the start is off
+			Assert.Single(EL_Singleton<Coop2PManager>.I.MemberDataList);
+			Assert.Null(Player.FindButton("Start"));
 
+			// the partner's game enters the room by its pass code (its request, as its game sends it) and logs in at the relay
+			NetworkRequestManager.GetInstance().RequestCoop2PEnterRoom((result, code, room) => { }, 12345);
+			Assert.True(game.RunUntil(() => !NetworkRequestManager.GetInstance().isConnecting(), 10f));
 			Coop2PWebSocket partner = CoopMember(relay, 2002, 200);
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/twomancellbattle/roominfo") == 2 && !NetworkRequestManager.GetInstance().isConnecting(), 10f), "the partner's login did not arrive");
 			CoopSend(partner, new Coop2PUserInfoModel(Enumerable.Range(0, 5).Select(i => new Coop2PUserCardInfoData { cardName = "card_9_0", cardRare = 1, cardAttr = 1,
@@ -515,7 +523,11 @@ public class MultiplayerTests
 			QuizManager quiz = EL_Singleton<QuizManager>.I;
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Coop2PWaitMemberReady, 10f), "the host did not send the battle's data");
 			CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncBattleData), 1001);
-			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f), "no quiz was put");
+			// the host takes its time over the first genre (past the turn list's two seconds, when the genre select's time,
+			// the status's, starts to run), picks it, and its quiz is put
+			QuestWay.GenreSelect(game);
+			game.RunUntil(() => false, 4f);
+			QuestWay.PickAPanel(game, quiz);
 
 			Func<bool> follows = CoopPartnerFollows(partner, quiz);
 			CoopAnswer(game, partner, new[] { 1, 2, 200 });

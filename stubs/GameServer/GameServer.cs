@@ -2,7 +2,8 @@
 // form field `data` that the client encrypts, answers each API path with the JSON file of that path from a data
 // folder, encrypts and compresses the answer as the client's decryptWWW expects for the client's version, sends
 // the checksum headers the client checks, and logs each request. It computes nothing of the game's: the answers
-// are the files (or a test's overrides), with their result codes as they hold them.
+// are the files (or a test's overrides), with their result codes as they hold them; it keeps only who has entered a
+// co-op room, whose info lists those members.
 //
 // Data folder layout (for a request to /a/b?x=1):
 //   version.txt    the server's version, put into each answer that names none (the client checks it)
@@ -67,6 +68,8 @@ namespace GameServer
 		// each device's key (by its guest token), as the real server keeps each user's: the one that its requests were
 		// last encrypted with, or the one last handed to it; an answer to a request that sends no data is encrypted so
 		private readonly Dictionary<string, string> deviceKeys = new Dictionary<string, string>();
+		// the members that have entered each co-op room ("room/member")
+		private readonly HashSet<string> coopRoomMembers = new HashSet<string>();
 		private readonly object gate = new object();
 		private HttpListener listener;
 		private Task loop;
@@ -217,6 +220,7 @@ namespace GameServer
 
 			json = json.Replace("{relay.host}", RelayHost).Replace("{relay.port}", RelayPort.ToString());
 			JsonNode node = JsonNode.Parse(json);
+			KeepCoopRoomMembers(request.Path, request.Data, node as JsonObject);
 			if (node is JsonObject obj && !obj.ContainsKey("Version") && ServerVersion != null)
 			{
 				obj["Version"] = ServerVersion;
@@ -225,6 +229,29 @@ namespace GameServer
 			byte[] encoded = Protocol.EncodeAnswer(Protocol.VersionNumber(version), key, text);
 			Send(response, request, encoded, Protocol.ChecksumHeaders(encoded));
 			lock (gate) { if (AddKeyOf(text, true) && account != null) deviceKeys[account] = currentKey; }
+		}
+
+		// A 2-player co-op room, as the server keeps it: a member is in it once its entry (/twomancellbattle/enterroom) has
+		// been answered; the room's info (roominfo) lists its maker (the answer's first member) and the members that have
+		// entered, of the members that the answer names.
+		private void KeepCoopRoomMembers(string path, string data, JsonObject answer)
+		{
+			if (answer == null) return;
+			if (path == "/twomancellbattle/enterroom" && answer["result"]?.ToString() == "1")
+			{
+				lock (gate) coopRoomMembers.Add(answer["ri"] + "/" + answer["mi"]);
+			}
+			if (path == "/twomancellbattle/roominfo" && answer["rml"] is JsonArray members && data != null)
+			{
+				string room = JsonNode.Parse(data)["ri"]?.ToString();
+				lock (gate)
+				{
+					for (int i = members.Count - 1; i > 0; i--)
+					{
+						if (!coopRoomMembers.Contains(room + "/" + members[i]["mi"])) members.RemoveAt(i);
+					}
+				}
+			}
 		}
 
 		private void Send(HttpListenerResponse response, Request request, byte[] body, Dictionary<string, string> headers)
