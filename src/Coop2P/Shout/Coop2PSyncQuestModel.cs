@@ -20,7 +20,7 @@ public class Coop2PSyncQuestModel : Coop2PModelBase
 		if (null == obj) obj = new JSONObject(JSONObject.Type.OBJECT);
 
 		//クエスト固有データパラメータシリアライズ
-		JSONObject boostObj = new JSONObject();
+		JSONObject boostObj = new JSONObject(JSONObject.Type.ARRAY);
 		foreach(int color in data.boostColorStack)
 		{
 			boostObj.AddField(color);
