@@ -290,8 +290,11 @@ public partial class GameManager : EL_Singleton<GameManager>
 				PlayersStatus playersStatus = EL_Singleton<PlayersStatus>.GetInstance();
 				QuestManager questManager = EL_Singleton<QuestManager>.GetInstance();
 				onResultConnectionCompleteDelegate = ( int _result ) => { CurrentState = State.CHANGE_SCENE; };
+				// サブミッション(クエスト達成条件)の判定に使う、このクエストの結果
+				SubmissionResultData missionResultData = new SubmissionResultData();
+				missionResultData.MakeResultData( GetCurrentQuestData() );
 				m_resultRequest = () => NetworkRequestManager.GetInstance().requestBattleLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
-					playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, currentHelperUserId, questManager.treasureArrayList, DelegateQuestResult );
+					playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, currentHelperUserId, questManager.treasureArrayList, DelegateQuestResult, missionResultData );
 				if( IsTournament() ) {
 					// PvN: the PvN's log, answered with the player's place and the players matched
 					m_resultRequest = () => NetworkRequestManager.GetInstance().requestPvnLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
@@ -471,12 +474,12 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.QUEST_MAP:			InvokeArea();				break;
 		case SceneState.EVENT_QUEST_AREA:	InvokeEventQuestArea();		break;
 		case SceneState.QUEST:
-			// バトルからはクエストへ戻るだけ(クエストは続く)
-			if( prevScene != SceneState.BATTLE ) InvokeQuest( false );
+			// バトルからはクエストへ戻るだけ(クエストは続く)。新しいクエストはバトルのアセットをDLしてから
+			if( prevScene != SceneState.BATTLE ) DownloadBattleAssets( () => InvokeQuest( false ) );
 			break;
 		case SceneState.BATTLE:				InvokeBattle( false );		break;
 		case SceneState.RESULT:				InvokeResult();				break;
-		case SceneState.RETRY_QUEST:		InvokeQuest( false );		break;
+		case SceneState.RETRY_QUEST:		DownloadBattleAssets( () => InvokeQuest( false ) );		break;
 		case SceneState.CARD_MAIN:			InvokeCardMain();			break;
 		case SceneState.CARD_DECK:			InvokeCardDeck();			break;
 		case SceneState.SHOP_MAIN:			InvokeShopMain();			break;
@@ -498,6 +501,22 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.SOFTWARE_RESET:		InvokeSoftWareReset();		break;
 		case SceneState.FATAL:				InvokeFatal();				break;
 		}
+	}
+
+	// クエストのバトルで使うアセット(パーティー、敵、イベントのUIなど)をDLしてからクエストを始めます.
+	private void DownloadBattleAssets( System.Action onComplete )
+	{
+		BattleBundleManager bundleManager = EL_Singleton<BattleBundleManager>.GetInstance();
+		foreach( UserDeckData card in GetUserDeckDataList() ) {
+			bundleManager.AddUserCard( card );
+		}
+		foreach( QuestStep step in GetCurrentQuestStepData().questStepList ) {
+			if( step.battleEnemyData == null ) continue;
+			foreach( EnemyData enemy in step.battleEnemyData.enemyDataList ) {
+				bundleManager.AddEnemy( enemy );
+			}
+		}
+		bundleManager.StartDownload( ( int result ) => { onComplete(); } );
 	}
 
 	/// <summary>
