@@ -104,7 +104,6 @@ public static partial class PrefabContent
 			prefab.AddComponent<DeckManager>();
 			prefab.AddComponent<EnemyManager>();
 			prefab.AddComponent<EnemyPassiveManager>();
-			prefab.AddComponent<BattleBundleManager>();
 			prefab.AddComponent<FieldBuffManager>();
 			prefab.AddComponent<BattleSkillManager>();
 		});
