@@ -156,6 +156,9 @@ public class HollowMemberTests
 		MultiplayerTests.Play((game, relay) =>
 		{
 			MultiplayerTests.MakeCoopRoom(game);
+			// the partner's game enters the room by its pass code, then logs in at the relay
+			NetworkRequestManager.GetInstance().RequestCoop2PEnterRoom((result, code, room) => { }, 12345);
+			Assert.True(game.RunUntil(() => !NetworkRequestManager.GetInstance().isConnecting(), 10f));
 			HearingCoop2PWebSocket partner = (HearingCoop2PWebSocket)MultiplayerTests.CoopMember(relay, 2002, 200, new GameObject("Member2002").AddComponent<HearingCoop2PWebSocket>());
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/twomancellbattle/roominfo") == 2 && !NetworkRequestManager.GetInstance().isConnecting(), 10f), "the partner's login did not arrive");
 			MultiplayerTests.CoopSend(partner, new Coop2PUserInfoModel(Enumerable.Range(0, 5).Select(i => new Coop2PUserCardInfoData { cardName = "card_9_0", cardRare = 1, cardAttr = 1,
@@ -171,7 +174,8 @@ public class HollowMemberTests
 			QuizManager quiz = EL_Singleton<QuizManager>.I;
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Coop2PWaitMemberReady, 10f), "the host did not send the battle's data");
 			MultiplayerTests.CoopSend(partner, new Coop2PSyncStateModel(Coop2PManager.State.SyncBattleData), 1001);
-			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f), "no quiz was put");
+			QuestWay.GenreSelect(game);
+			QuestWay.PickAPanel(game, quiz);
 
 			Assert.True(game.Tap("Card1/CardBody"));
 			QuestWay.PressDialog(game, null, "Yes");
