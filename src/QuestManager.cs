@@ -102,6 +102,19 @@ public partial class QuestManager : EL_Singleton<QuestManager> {
 
 		if (gameManager.IsEventTalkScript()) {
 			progressPace = 0.125f;
+			// the talk-only quest's talks, fetched by their ids, played where the quest plays its own (start, clear)
+			foreach (TalkScriptData talkScript in gameManager.GetTalkScriptList()) {
+				for (int i = 0; i < (int)QuestData.TalkType.Max; i++) {
+					QuestData.TalkData talkData = questData.GetTalkData((QuestData.TalkType)i);
+					if (talkData.talkId == talkScript.id) {
+						talkData.talkText = talkScript.talkText;
+						talkData.talkImg = talkScript.imgList;
+						talkData.talkSound = talkScript.soundList;
+						talkData.talkSE = talkScript.seList;
+						talkData.uiType = talkScript.uiType;
+					}
+				}
+			}
 		} else if (gameManager.IsTalkQuest()) {
 			m_EncountInterval = (int)(100f / questData.step);
 			progressPace = questData.progressTime / m_EncountInterval;

@@ -446,4 +446,27 @@ public class EventTests3
 			relay.Stop();
 		}
 	}
+
+	// A talk-only quest from the event's quest list: its talks are asked for by the quest's talk ids, its first plays as
+	// the quest starts (each line typed out, then a tap) and its last at the quest's clear, which sends the quest's
+	// result as a quest finished.
+	[Fact]
+	public void EventTalkOnlyQuestPlaysItsTalksToTheResult()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("Story"));
+			Assert.Contains("\"tallkScriptId1\":\"31\",\"tallkScriptId2\":\"0\",\"tallkScriptId3\":\"32\"", game.Server.Requests.Single(r => r.Path == "/dungeon/talkscript").Data);
+			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Tomorrow the tower opens."), 20f), "the first talk was not played");
+			Assert.True(game.Tap("Talk"));
+			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Rest well tonight."), 30f), "the last talk was not played");
+			Assert.False(game.Server.Requests.Any(r => r.Path == "/battlelog"));
+			Assert.True(game.Tap("Talk"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 20f), "the result was not shown");
+			Assert.StartsWith("{\"questfinished\":true", game.Server.Requests.Single(r => r.Path == "/battlelog").Data);
+		}
+	}
 }

@@ -260,6 +260,8 @@ public static partial class PrefabContent
 			Set(item, "m_labelNum", Parts<exSpriteFont>(prefab, "RewardNum"));
 			Set(item, "m_gotIcon", Parts<exSprite>(prefab, "GotIcon"));
 		});
+		// a talk-only quest's line in the quest list (its title and its mark of new): the line is its button
+		Host.AddPrefab("Prefabs/Guild/GuildEventQuestTalkScriptListWithNew", prefab => Button(prefab.AddComponent<GuildEventQuestTalkScriptList>().gameObject, "Story", prefab, "OnPressedBG"));
 	}
 
 	static void AddTowerDungeon()

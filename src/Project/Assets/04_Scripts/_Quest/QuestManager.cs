@@ -110,7 +110,9 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 
                 progressTime -= Time.deltaTime;
-                if (this.m_BeginProgress == false) {
+                if (this.m_BeginProgress == false && gm.IsEventTalkScript()) {
+				    UpdateProgress((int)progress, 100); // 会話のみ: ステップ無しでクリアまで
+                } else if (this.m_BeginProgress == false) {
 				    CheckCurrentStep();
 
 				    int progTo;
