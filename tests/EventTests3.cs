@@ -469,4 +469,32 @@ public class EventTests3
 			Assert.StartsWith("{\"questfinished\":true", game.Server.Requests.Single(r => r.Path == "/battlelog").Data);
 		}
 	}
+
+	// A friend's room (the friendroom device's: its pass code, its public button) made public: the dialog's tags (the
+	// first one chosen from the start, a second tapped) are sent with the boss's quest, and the dialog closes.
+	[Fact]
+	public void RaidFriendRoomIsMadePublicWithItsTags()
+	{
+		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
+		try
+		{
+			using (GameHost game = new GameHost(server => server.RelayPort = relay.Port, "friendroom"))
+			{
+				Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+				Assert.True(game.Tap("Raid"));
+				Assert.True(game.Tap("Icon(Clone)#1"));
+				Assert.True(game.Tap("Level"));
+				Assert.True(game.Tap("Yes"));
+				Assert.True(game.Tap("Public"));
+				Assert.True(game.Tap("TagNewComer"));
+				Assert.True(game.Tap("OK"));
+				Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roompublic") && Shown<PublicRoomConfirmDialog>().Length == 0, 20f), "the room was not made public");
+				Assert.Equal("{\"qid\":\"9001\",\"tags\":\"3\"}", game.Server.Requests.Single(r => r.Path == "/coopraidv2battle/roompublic").Data);
+			}
+		}
+		finally
+		{
+			relay.Stop();
+		}
+	}
 }

@@ -120,6 +120,17 @@ public static partial class PrefabContent
 			Set(room, "m_WaitTextLavel", Fonts(prefab, "Wait", 5));
 			Set(room, "m_DeckSelectTextLavel", Fonts(prefab, "DeckSelect", 5));
 		});
+		// the friend's room made public: a button for each of the six tags (its bit the ButtonID), OK and Close
+		Host.AddPrefab("Prefabs/Area/Raid/PublicRoomConfirmDialog", prefab =>
+		{
+			PublicRoomConfirmDialog dialog = prefab.AddComponent<PublicRoomConfirmDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_Window");
+			exSprite[] tagSprites = new exSprite[6];
+			for (int i = 0; i < tagSprites.Length; i++) tagSprites[i] = Button(window, "Tag" + (RaidRoomFilter.TagBit)(1 << i), prefab, "OnPressTagButton", 1 << i).gameObject.AddComponent<exSprite>();
+			Set(dialog, "m_TagButtonSpritList", tagSprites);
+			Button(window, "OK", prefab, "OnOKButtonPressed");
+			Button(window, "Close", prefab, "OnCloseButtonPressed");
+		});
 		Host.AddPrefab("Prefabs/System/LoadingText", prefab => prefab.AddComponent<NowLoadingText>());
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidEmoCtrl_New", prefab =>
 		{
