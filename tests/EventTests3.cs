@@ -459,8 +459,8 @@ public class EventTests3
 			Assert.True(game.Tap("Guild"));
 			Assert.True(game.Tap("Item#1"));
 			Assert.True(game.Tap("Story"));
-			Assert.Contains("\"tallkScriptId1\":\"31\",\"tallkScriptId2\":\"0\",\"tallkScriptId3\":\"32\"", game.Server.Requests.Single(r => r.Path == "/dungeon/talkscript").Data);
 			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Tomorrow the tower opens."), 20f), "the first talk was not played");
+			Assert.Contains("\"tallkScriptId1\":\"31\",\"tallkScriptId2\":\"0\",\"tallkScriptId3\":\"32\"", game.Server.Requests.Single(r => r.Path == "/dungeon/talkscript").Data);
 			Assert.True(game.Tap("Talk"));
 			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Rest well tonight."), 30f), "the last talk was not played");
 			Assert.False(game.Server.Requests.Any(r => r.Path == "/battlelog"));
