@@ -446,4 +446,55 @@ public class EventTests3
 			relay.Stop();
 		}
 	}
+
+	// A talk-only quest from the event's quest list: its talks are asked for by the quest's talk ids, its first plays as
+	// the quest starts (each line typed out, then a tap) and its last at the quest's clear, which sends the quest's
+	// result as a quest finished.
+	[Fact]
+	public void EventTalkOnlyQuestPlaysItsTalksToTheResult()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("Story"));
+			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Tomorrow the tower opens."), 20f), "the first talk was not played");
+			Assert.Contains("\"tallkScriptId1\":\"31\",\"tallkScriptId2\":\"0\",\"tallkScriptId3\":\"32\"", game.Server.Requests.Single(r => r.Path == "/dungeon/talkscript").Data);
+			Assert.True(game.Tap("Talk"));
+			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Rest well tonight."), 30f), "the last talk was not played");
+			Assert.False(game.Server.Requests.Any(r => r.Path == "/battlelog"));
+			Assert.True(game.Tap("Talk"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 20f), "the result was not shown");
+			Assert.StartsWith("{\"questfinished\":true", game.Server.Requests.Single(r => r.Path == "/battlelog").Data);
+		}
+	}
+
+	// A friend's room (the friendroom device's: its pass code, its public button) made public: the dialog's tags (the
+	// first one chosen from the start, a second tapped) are sent with the boss's quest, and the dialog closes.
+	[Fact]
+	public void RaidFriendRoomIsMadePublicWithItsTags()
+	{
+		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
+		try
+		{
+			using (GameHost game = new GameHost(server => server.RelayPort = relay.Port, "friendroom"))
+			{
+				Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+				Assert.True(game.Tap("Raid"));
+				Assert.True(game.Tap("Icon(Clone)#1"));
+				Assert.True(game.Tap("Level"));
+				Assert.True(game.Tap("Yes"));
+				Assert.True(game.Tap("Public"));
+				Assert.True(game.Tap("TagNewComer"));
+				Assert.True(game.Tap("OK"));
+				Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roompublic") && Shown<PublicRoomConfirmDialog>().Length == 0, 20f), "the room was not made public");
+				Assert.Equal("{\"qid\":\"9001\",\"tags\":\"3\"}", game.Server.Requests.Single(r => r.Path == "/coopraidv2battle/roompublic").Data);
+			}
+		}
+		finally
+		{
+			relay.Stop();
+		}
+	}
 }
