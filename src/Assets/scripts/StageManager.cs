@@ -4,7 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using static Consts;
+using TUTORIAL_ID = Consts.TUTORIAL_ID;
 
 /// <summary>
 /// StageManager.

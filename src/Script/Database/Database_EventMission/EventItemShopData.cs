@@ -1,5 +1,5 @@
 using UnityEngine;
-using static Consts;
+using SUBMISSION_REWARD_TYPE = Consts.SUBMISSION_REWARD_TYPE;
 
 // イベントミッションポイント交換所
 public class EventItemShopData : AbstractData

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using static Consts;
+using SUBMISSION_MODE = Consts.SUBMISSION_MODE;
 using System;
 
 public class QuestListMenu : MonoBehaviour

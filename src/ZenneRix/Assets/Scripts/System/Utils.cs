@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using System.Reflection;
 
 using UnityEngine;
-using static Brarovik.ScreenSafeArea;
+using EdgeInsets = Brarovik.ScreenSafeArea.EdgeInsets;
 using MsgPack;
 
 /**

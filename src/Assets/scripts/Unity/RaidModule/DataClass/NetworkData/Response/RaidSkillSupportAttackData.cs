@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using static RaidDamageSimulator;
+using Damage = RaidDamageSimulator.Damage;
 
 public class RaidSkillSupportAttackData : RaidSkillData
 {
