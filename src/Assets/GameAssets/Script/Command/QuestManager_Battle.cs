@@ -41,9 +41,12 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	void Update()
 	{
-		if (EL_Singleton<GameManager>.GetInstance().IsTournament()) {
+		if (EL_Singleton<GameManager>.GetInstance().IsTournament())
+		{
 			updatePvn();
-		} else {
+		}
+		else
+		{
 			DefaultQuestUpdate();
 		}
 	}
@@ -54,7 +57,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	/// </summary>
 	public void SetBattle()
 	{
-		if (state != STATE_BOSS) {
+		if (state != STATE_BOSS)
+		{
 			state = STATE_ENCOUNT;
 			EL_Singleton<SoundManager>.GetInstance().PlayBgmWithParam(GetBattleBgm(), null);
 		}
@@ -62,7 +66,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 		HideNavigator();
 
 		GameManager gameManager = EL_Singleton<GameManager>.GetInstance();
-		EL_Singleton<FaderManager>.GetInstance().FadeOut_Master(() => {
+		EL_Singleton<FaderManager>.GetInstance().FadeOut_Master(() =>
+		{
 			gameManager.InvokeBattle(false);
 			StartCoroutine(WaitBattleEnd());
 			EL_Singleton<FaderManager>.GetInstance().FadeIn_Master();
@@ -73,16 +78,19 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	private IEnumerator WaitBattleEnd()
 	{
 		GameManager gameManager = EL_Singleton<GameManager>.GetInstance();
-		while (gameManager.GetCurrentScene() == GameManager.SceneState.BATTLE) {
+		while (gameManager.GetCurrentScene() == GameManager.SceneState.BATTLE)
+		{
 			yield return null;
 		}
 		SetActive_FieldModel(true);
-		if (HasMapManager) {
+		if (HasMapManager)
+		{
 			m_mapManager.RequestFieldMode();
 		}
 		ShowNavigator();
 		SetState(STATE_PROGRESS);
-		if ((int)progress < STATE_DEBUG_BOSS) {
+		if ((int)progress < STATE_DEBUG_BOSS)
+		{
 			playCurrentBGM();
 		}
 	}
@@ -100,7 +108,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	/// </summary>
 	public int GetBattleRound()
 	{
-		if (currentQuestStep == null) {
+		if (currentQuestStep == null)
+		{
 			return 0;
 		}
 		return CountBattleRound(currentQuestStep);
@@ -118,16 +127,20 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	private int CountBattleRound(QuestStep lastStep)
 	{
 		QuestStepData stepData = EL_Singleton<GameManager>.GetInstance().GetCurrentQuestStepData();
-		if (stepData == null || stepData.questStepList == null) {
+		if (stepData == null || stepData.questStepList == null)
+		{
 			return 0;
 		}
 		int round = 0;
-		for (int i = 0; i < stepData.questStepList.Count; i++) {
+		for (int i = 0; i < stepData.questStepList.Count; i++)
+		{
 			QuestStep step = (QuestStep)stepData.questStepList[i];
-			if (step.type == (int)QuestStep.ENCOUNT_EVENT_TYPE.BATTLE || i == stepData.questStepList.Count - 1) {
+			if (step.type == (int)QuestStep.ENCOUNT_EVENT_TYPE.BATTLE || i == stepData.questStepList.Count - 1)
+			{
 				round++;
 			}
-			if (step == lastStep) {
+			if (step == lastStep)
+			{
 				break;
 			}
 		}
@@ -154,10 +167,12 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	/// </summary>
 	public GameObject PrepareBattleMap(int battleNum = -1)
 	{
-		if (!HasMapManager) {
+		if (!HasMapManager)
+		{
 			return null;
 		}
-		if (battleNum < 0) {
+		if (battleNum < 0)
+		{
 			return m_mapManager.RequestBattleMode();
 		}
 		return m_mapManager.RequestBattleModeAtPvn(battleNum);
@@ -165,25 +180,31 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	public void SetActive_FieldModel(bool isActive)
 	{
-		for (int i = 0; i < m_fieldModel.Length; i++) {
-			if (m_fieldModel[i] != null) {
+		for (int i = 0; i < m_fieldModel.Length; i++)
+		{
+			if (m_fieldModel[i] != null)
+			{
 				m_fieldModel[i].SetActive(isActive);
 			}
 		}
-		if (m_fieldBg != null) {
+		if (m_fieldBg != null)
+		{
 			m_fieldBg.SetActive(isActive);
 		}
-		if (m_fieldSubBg != null) {
+		if (m_fieldSubBg != null)
+		{
 			m_fieldSubBg.SetActive(isActive);
 		}
-		if (m_middleGround != null) {
+		if (m_middleGround != null)
+		{
 			m_middleGround.SetActive(isActive);
 		}
 	}
 
 	public void SetActiveWeatherEffect(bool isActive)
 	{
-		if (weatherEffect != null) {
+		if (weatherEffect != null)
+		{
 			weatherEffect.SetActive(isActive);
 		}
 	}
@@ -201,9 +222,12 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	/// </summary>
 	public void EmitReservedMapAngryEffect()
 	{
-		if (HasMapManager) {
-			foreach (MapAngryEffectReserveData data in m_MAEReserveDataList) {
-				if (data.isBoss) {
+		if (HasMapManager)
+		{
+			foreach (MapAngryEffectReserveData data in m_MAEReserveDataList)
+			{
+				if (data.isBoss)
+				{
 					m_mapManager.CheckBossAngryBattleFieldEffect();
 				}
 				m_mapManager.CheckAngryEffect(data.enemyId, data.isResume);
@@ -219,7 +243,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	/// </summary>
 	public void SetTresure()
 	{
-		if (tresureBoxMan == null) {
+		if (tresureBoxMan == null)
+		{
 			tresureBoxMan = gameObject.AddComponent<TreasureBoxManager>();
 		}
 		tresureBoxMan.SetupManager();
@@ -228,14 +253,16 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	public void DestroyTreasureBox()
 	{
-		if (tresureBoxMan != null) {
+		if (tresureBoxMan != null)
+		{
 			tresureBoxMan.DestroyTreasureBox();
 		}
 	}
 
 	public Transform GetTreasureBoxTransform()
 	{
-		if (!HasMapManager) {
+		if (!HasMapManager)
+		{
 			return null;
 		}
 		return m_mapManager.GetTreasureBoxLocaterTransform();
@@ -248,7 +275,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	public void InstantiateDropItemMain()
 	{
-		if (drop != null) {
+		if (drop != null)
+		{
 			return;
 		}
 		drop = (GameObject)Instantiate(Resources.Load("Prefabs/Quest/DropItemMain"));
@@ -258,7 +286,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	public void SetDropUIVisible(bool isVisible)
 	{
-		if (drop != null) {
+		if (drop != null)
+		{
 			drop.SetActive(isVisible);
 		}
 	}
@@ -279,7 +308,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 		timeSpawn = STAGE_CLEAR_WAIT_TIME;
 		SetResultType(QuestResult.Win);
 		HideNavigator();
-		if (logoClear != null) {
+		if (logoClear != null)
+		{
 			logoClear.SetActive(true);
 		}
 		EL_Singleton<SoundManager>.GetInstance().PlayJingle(SoundManager.JINGLE.QuestClear);
@@ -291,7 +321,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	public void SetStageClearTalk(QuestData quest)
 	{
 		QuestData.TalkData talkData = quest.GetTalkData(QuestData.TalkType.FinishQuest);
-		if (QuestData.TalkData.IsNullOrEmpty(talkData)) {
+		if (QuestData.TalkData.IsNullOrEmpty(talkData))
+		{
 			return;
 		}
 		state = STATE_SUSPEND;
@@ -299,7 +330,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 		NotifyMapManagerPlayingTalkStory(true);
 		var sound = new TalkScriptSoundParam(-1, -1, 0f, talkData.talkSound, talkData.talkSE);
 		StartCoroutine(ShowStoryPrologueSync(talkData.uiType, talkData.talkText, talkData.talkId, talkData.talkImg,
-			() => {
+			() =>
+			{
 				NotifyMapManagerPlayingTalkStory(false);
 				SwitchTalkUI(true);
 				state = STATE_RESULT;
@@ -313,9 +345,12 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	public void RequestResultWithChangeState(int nextState)
 	{
 		SetState(nextState);
-		if (m_questResult == QuestResult.Win) {
+		if (m_questResult == QuestResult.Win)
+		{
 			RequestWinResult();
-		} else {
+		}
+		else
+		{
 			RequestLoseResult(m_loseType);
 		}
 	}
@@ -342,11 +377,16 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	private void DelegateRetire(int result, RewardData _qReward, RewardData _sReward, RewardData _aReward, RewardData _tReward, RewardAdData adData, UserStatusData _user, ArrayList levelDataList, SubmissionReceiveData smRecvData = null, EvDungeonPointData evDungeonPointData = null, ActScoreQuestData actScroreQuestData = null, EventResultData evaEventResultData = null, EventPictBookResultData eventPictBookResultData = null, AdditionalResultUesrStatusData addResultUserStatusData = null, int overwriteLimitType = -1)
 	{
-		if (result < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NETWORK_ERROR_TYPE.QUEST_RESULT, result, (int _result) => {
-				if (_result == DialogManager.RESULT_YES) {
+		if (result < 0)
+		{
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NETWORK_ERROR_TYPE.QUEST_RESULT, result, (int _result) =>
+			{
+				if (_result == DialogManager.RESULT_YES)
+				{
 					RetireQuest();
-				} else {
+				}
+				else
+				{
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				}
 			});
@@ -354,7 +394,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 		}
 		connectMode = CONNECT_MODE.NONE;
 		// the retry's retire (RetryDialog): the retried quest is on its way, its data kept
-		if (EL_Singleton<GameManager>.GetInstance().isRetry) {
+		if (EL_Singleton<GameManager>.GetInstance().isRetry)
+		{
 			EL_Singleton<GameManager>.GetInstance().isRetry = false;
 			return;
 		}
@@ -364,7 +405,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	public void OnMenuPressed(GameObject obj)
 	{
-		if (state != STATE_PROGRESS && state != STATE_COOP2P_WAIT) {
+		if (state != STATE_PROGRESS && state != STATE_COOP2P_WAIT)
+		{
 			return;
 		}
 		state_bk = state;
@@ -372,9 +414,12 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 		iTween.Pause(this.gameObject, false);
 
 		QuestData questData = EL_Singleton<GameManager>.GetInstance().GetCurrentQuestData();
-		if (EL_Singleton<PlayersStatus>.GetInstance().IsQuestMenuPlusEnabled() && questData != null && !questData.isPvnMode) {
+		if (EL_Singleton<PlayersStatus>.GetInstance().IsQuestMenuPlusEnabled() && questData != null && !questData.isPvnMode)
+		{
 			m_QuestMenuObj = Instantiate(Resources.Load("Prefabs/System/QuestMenu")) as GameObject;
-		} else {
+		}
+		else
+		{
 			m_QuestMenuObj = Instantiate(Resources.Load("Prefabs/System/RetireMenu")) as GameObject;
 		}
 		m_QuestMenuObj.transform.parent = this.transform;
@@ -385,10 +430,12 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	private void CreateLogoClear()
 	{
-		if (bundleLogoClear == null) {
+		if (bundleLogoClear == null)
+		{
 			return;
 		}
-		if (logoClear != null) {
+		if (logoClear != null)
+		{
 			Destroy(logoClear);
 		}
 		logoClear = (GameObject)Instantiate(bundleLogoClear);
@@ -398,7 +445,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	private void DeactivateLogoClear()
 	{
-		if (logoClear != null) {
+		if (logoClear != null)
+		{
 			logoClear.SetActive(false);
 		}
 	}
@@ -419,21 +467,24 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	public void HideNavigator()
 	{
-		if (m_navigator != null && m_navigator.obj != null) {
+		if (m_navigator != null && m_navigator.obj != null)
+		{
 			m_navigator.obj.SetActive(false);
 		}
 	}
 
 	public void ShowNavigator()
 	{
-		if (m_navigator != null && m_navigator.obj != null) {
+		if (m_navigator != null && m_navigator.obj != null)
+		{
 			m_navigator.obj.SetActive(true);
 		}
 	}
 
 	private void SwitchTalkUI(bool isActive)
 	{
-		if (m_questData != null && m_questData.fieldSkipFlag) {
+		if (m_questData != null && m_questData.fieldSkipFlag)
+		{
 			return;
 		}
 		info.SetActive(isActive);
@@ -443,7 +494,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	private void NotifyMapManagerPlayingTalkStory(bool isPlaying)
 	{
-		if (HasMapManager) {
+		if (HasMapManager)
+		{
 			m_mapManager.NotifyMePlayingTalk(isPlaying);
 		}
 	}
@@ -455,10 +507,12 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	{
 		bool isEnd = false;
 		TalkStoryManager.CreateAndOpen(this.gameObject, () => { isEnd = true; }, talkImg, sound.bgmStrings, sound.seStrings, talkText, true, talkId);
-		while (!isEnd) {
+		while (!isEnd)
+		{
 			yield return null;
 		}
-		if (onEnd != null) {
+		if (onEnd != null)
+		{
 			onEnd();
 		}
 	}
@@ -492,14 +546,18 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 		pvnResult = (GameObject)Instantiate(Resources.Load(isHighQuiz ? "Prefabs/Battle/HighQuiz/HighQuizPvnResult" : "Prefabs/Battle/PvnResult"));
 		pvnResult.transform.parent = this.transform;
 		pvnResult.transform.localPosition = Vector3.zero;
-		Action onClose = () => {
+		Action onClose = () =>
+		{
 			Destroy(pvnResult);
 			pvnResult = null;
 			SetState(isFinal ? STATE_PVN_RESULT : STATE_INIT);
 		};
-		if (isHighQuiz) {
+		if (isHighQuiz)
+		{
 			pvnResult.GetComponent<HighQuizPvnResult>().Open(isEntry ? HighQuizPvnResult.TYPE.ENTRY : (isFinal ? HighQuizPvnResult.TYPE.FINAL : HighQuizPvnResult.TYPE.INTERRIM), onClose.Invoke);
-		} else {
+		}
+		else
+		{
 			pvnResult.GetComponent<PvnResult>().Open(isFinal ? PvnResult.TYPE.FINAL : PvnResult.TYPE.INTERRIM, onClose.Invoke);
 		}
 	}
@@ -509,7 +567,8 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 	/// </summary>
 	public void SetVortex(float time)
 	{
-		if (!EL_Singleton<PostEffectController>.IsValid()) {
+		if (!EL_Singleton<PostEffectController>.IsValid())
+		{
 			return;
 		}
 		DestroyScreenEffect();
@@ -520,10 +579,12 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 
 	private void DestroyScreenEffect()
 	{
-		if (m_vortexEffect == null) {
+		if (m_vortexEffect == null)
+		{
 			return;
 		}
-		if (EL_Singleton<PostEffectController>.IsValid()) {
+		if (EL_Singleton<PostEffectController>.IsValid())
+		{
 			EL_Singleton<PostEffectController>.I.RemovePostEffect(m_vortexEffect);
 		}
 		m_vortexEffect = null;

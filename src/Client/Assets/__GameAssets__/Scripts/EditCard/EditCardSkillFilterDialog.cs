@@ -4,8 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// スキル(AS/SS)の分類で絞り込むダイアログ（ボタンの ButtonID は分類番号）
 /// </summary>
-public class EditCardSkillFilterDialog : MonoBehaviour
-{
+public class EditCardSkillFilterDialog : MonoBehaviour {
 	[SerializeField]
 	private exSprite[] m_asButtonSprites;	// AS の分類ボタン
 	[SerializeField]
@@ -25,15 +24,13 @@ public class EditCardSkillFilterDialog : MonoBehaviour
 	private List<int> m_selectedAS = new List<int>();
 	private List<int> m_selectedSS = new List<int>();
 
-	public void Initialize(EditCardSortDialog sortDialog)
-	{
+	public void Initialize(EditCardSortDialog sortDialog) {
 		m_sortDialog = sortDialog;
 		ReOpenInit();
 	}
 
 	// 保存してある選択状態で開き直す（未選択は全て選択）
-	public void ReOpenInit()
-	{
+	public void ReOpenInit() {
 		gameObject.SetActive(true);
 		EditCardManager manager = EL_Singleton<EditCardManager>.GetInstance();
 		m_selectedAS = LoadSelected(manager.GetSeletedFilterASSkillCategorys(), AS_CATEGORIES);
@@ -41,69 +38,55 @@ public class EditCardSkillFilterDialog : MonoBehaviour
 		UpdateSprites();
 	}
 
-	private static List<int> LoadSelected(List<int> saved, int[] categories)
-	{
-		if (saved != null && saved.Count > 0)
-		{
+	private static List<int> LoadSelected(List<int> saved, int[] categories) {
+		if (saved != null && saved.Count > 0) {
 			return new List<int>(saved);
 		}
 		return new List<int>(categories);
 	}
 
-	public void DisableDialog(bool isActive)
-	{
+	public void DisableDialog(bool isActive) {
 		gameObject.SetActive(isActive);
 	}
 
-	private void UpdateSprites()
-	{
-		for (int i = 0; i < m_asButtonSprites.Length; i++)
-		{
+	private void UpdateSprites() {
+		for (int i = 0; i < m_asButtonSprites.Length; i++) {
 			SetButtonSprite(m_asButtonSprites[i], m_selectedAS.Contains(AS_CATEGORIES[i]));
 		}
-		for (int i = 0; i < m_ssButtonSprites.Length; i++)
-		{
+		for (int i = 0; i < m_ssButtonSprites.Length; i++) {
 			SetButtonSprite(m_ssButtonSprites[i], m_selectedSS.Contains(SS_CATEGORIES[i]));
 		}
 	}
 
-	private void SetButtonSprite(exSprite sprite, bool isEnable)
-	{
+	private void SetButtonSprite(exSprite sprite, bool isEnable) {
 		sprite.SetSprite(sprite.atlas, sprite.atlas.GetIndexByName(isEnable ? "4_btn_card_ok" : "2_btn_sort"), false);
 	}
 
-	private static void Toggle(List<int> list, int id)
-	{
-		if (!list.Remove(id))
-		{
+	private static void Toggle(List<int> list, int id) {
+		if (!list.Remove(id)) {
 			list.Add(id);
 		}
 	}
 
-	private void OnPressASButton(EX2D_Button button)
-	{
+	private void OnPressASButton(EX2D_Button button) {
 		Toggle(m_selectedAS, button.ButtonID);
 		UpdateSprites();
 	}
 
-	private void OnPressSSButton(EX2D_Button button)
-	{
+	private void OnPressSSButton(EX2D_Button button) {
 		Toggle(m_selectedSS, button.ButtonID);
 		UpdateSprites();
 	}
 
-	private void OnPressASDetailButton(EX2D_Button button)
-	{
+	private void OnPressASDetailButton(EX2D_Button button) {
 		m_sortDialog.OpenDetailSkillList(EditCardManager.SkillFilterKind.AS);
 	}
 
-	private void OnPressSSDetailButton(EX2D_Button button)
-	{
+	private void OnPressSSDetailButton(EX2D_Button button) {
 		m_sortDialog.OpenDetailSkillList(EditCardManager.SkillFilterKind.SS);
 	}
 
-	private void OnPressDecideButton(EX2D_Button button)
-	{
+	private void OnPressDecideButton(EX2D_Button button) {
 		m_sortDialog.OnEditCardSkillFilterDialogClosed(new List<int>(m_selectedAS), new List<int>(m_selectedSS));
 	}
 }
