@@ -290,9 +290,12 @@ public partial class GameManager : EL_Singleton<GameManager>
 				PlayersStatus playersStatus = EL_Singleton<PlayersStatus>.GetInstance();
 				QuestManager questManager = EL_Singleton<QuestManager>.GetInstance();
 				onResultConnectionCompleteDelegate = ( int _result ) => { CurrentState = State.CHANGE_SCENE; };
-				// サブミッション(クエスト達成条件)の判定に使う、このクエストの結果
-				SubmissionResultData missionResultData = new SubmissionResultData();
-				missionResultData.MakeResultData( GetCurrentQuestData() );
+				// サブミッション(クエスト達成条件)の判定に使う、このクエストの結果 (会話だけのクエストにはパーティーもバトルも無い)
+				SubmissionResultData missionResultData = null;
+				if( !IsEventTalkScript() ) {
+					missionResultData = new SubmissionResultData();
+					missionResultData.MakeResultData( GetCurrentQuestData() );
+				}
 				m_resultRequest = () => NetworkRequestManager.GetInstance().requestBattleLogSendResult( questManager.m_questResult == QuestManager.QuestResult.Win, playersStatus.quizLog,
 					playersStatus.pvnSendLogCollect, playersStatus.pvnSendLogTime, currentHelperUserId, questManager.treasureArrayList, DelegateQuestResult, missionResultData );
 				if( IsTournament() ) {
@@ -506,6 +509,11 @@ public partial class GameManager : EL_Singleton<GameManager>
 	// クエストのバトルで使うアセット(パーティー、敵、イベントのUIなど)をDLしてからクエストを始めます.
 	private void DownloadBattleAssets( System.Action onComplete )
 	{
+		// 会話だけのクエストにはバトルが無い
+		if( IsEventTalkScript() ) {
+			onComplete();
+			return;
+		}
 		BattleBundleManager bundleManager = EL_Singleton<BattleBundleManager>.GetInstance();
 		foreach( UserDeckData card in GetUserDeckDataList() ) {
 			bundleManager.AddUserCard( card );
