@@ -12,7 +12,9 @@ namespace UnityEngine
 {
 	public sealed class WWW : IDisposable, IPolledYield
 	{
-		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseCookies = false, UseProxy = false, AllowAutoRedirect = true }) { Timeout = TimeSpan.FromSeconds(100) };
+		// a connection idle for 10 s is not used again: the server's listener closes an idle one at 15 s, and a request sent on it
+		// as it closes fails (the raid's close-room request comes about 15 s after the last one)
+		static readonly HttpClient s_Client = new HttpClient(new SocketsHttpHandler { UseCookies = false, UseProxy = false, AllowAutoRedirect = true, PooledConnectionIdleTimeout = TimeSpan.FromSeconds(10) }) { Timeout = TimeSpan.FromSeconds(100) };
 		static readonly List<Task> s_Pending = new List<Task>();
 
 		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
