@@ -594,17 +594,6 @@ public class RaidWebSocket : QuizWebSocketBase {
     #endregion // Send系
 
     #region Receive系パケット
-    bool CheckPacketSequence(List<int> list, int seqNo) {
-        if(list.Contains(seqNo)) {
-            return false;
-        }
-        if(list.Count >= PacketSeqListSize) {
-            list.RemoveAt(0);
-        }
-        list.Add(seqNo);
-        return true;
-    }
-
     // メッセージを受け取った
     protected override void ReceivedMessage(PACKET_TYPE packetType, int id, JSONObject jsonObj) {
         if((packetType == PACKET_TYPE.HEARTBEAT) || (packetType == PACKET_TYPE.ACK)) {
@@ -622,7 +611,7 @@ public class RaidWebSocket : QuizWebSocketBase {
                 seqNoList = new List<int>();
                 m_seqList.Add(fromID, seqNoList);
             }
-            if(!CheckPacketSequence(seqNoList, seqNo)) {
+            if(!CheckPacketSequence(seqNoList, seqNo, PacketSeqListSize)) {
                 return;
             }
         }

@@ -334,19 +334,6 @@ public class Coop2PWebSocket : QuizWebSocketBase {
 	#endregion // Send系
 
 	#region Receive系パレット
-	private bool CheckPacketSequence(List<int> _list, int _seqNo, int size) {
-		foreach(int it in _list) {
-			if(it == _seqNo) {
-				return false;
-			}
-		}
-		if(_list.Count >= size) {
-			_list.RemoveAt(0);
-		}
-		_list.Add(_seqNo);
-		return true;
-	}
-
 	// メッセージを受け取った
 	protected override void ReceivedMessage(PACKET_TYPE packetType,int id,JSONObject jsonObj) {
 		if((packetType == PACKET_TYPE.HEARTBEAT) ||

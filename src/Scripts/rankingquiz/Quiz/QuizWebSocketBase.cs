@@ -551,6 +551,21 @@ public abstract class QuizWebSocketBase
         }
     }
 
+    // 再送されたパケットか (受け取った順番の番号を覚えておく)
+    protected bool CheckPacketSequence(List<int> _list, int _seqNo, int size)
+    {
+        foreach(int it in _list) {
+            if(it == _seqNo) {
+                return false;
+            }
+        }
+        if(_list.Count >= size) {
+            _list.RemoveAt(0);
+        }
+        _list.Add(_seqNo);
+        return true;
+    }
+
     protected void DebugPutSendSize()
     {
         foreach (var text in m_sendList)
