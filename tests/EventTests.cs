@@ -47,7 +47,7 @@ public class EventTests
 			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<EX2D_Button>().Any(b => b.name == "ProductButton"), 20f), "the group's quests were not listed");
 			Assert.Contains("\"ggid\":\"1\"", game.Server.Requests.Single(r => r.Path == "/golddungeon/group-info").Data);
 			Assert.Equal("Gold Quest", EL_Singleton<GameManager>.I.GetGoldDungeonGroupInfo().gldPd.Single().eventDungeon.title);
-			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/banner/small/gd_quest_1.png");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/img/event/banner/small/gd_quest_1.png"), 10f));
 
 			Assert.True(game.Tap("ProductButton"));
 			Assert.True(game.Tap("BuyButton"));

@@ -26,7 +26,7 @@ public class EventTests2
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Welcome"), 20f), "the guild master's message was not shown");
 
 			Assert.Equal("a=" + EL_Singleton<PlayersStatus>.I.currentAreaId, game.Server.Requests.Last(r => r.Path == "/guild/info").Query);
-			Assert.Contains(game.Server.Requests, r => r.Path == "/img/pvn/banner/pvn_ev.png");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/img/pvn/banner/pvn_ev.png"), 10f));
 			GuildMenu menu = UnityEngine.Object.FindObjectOfType<GuildMenu>();
 			Assert.Equal("120", ((exSpriteFont)typeof(GuildMenu).GetField("m_dailyScore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(menu)).text);
 		}

@@ -532,7 +532,7 @@ public class OutGameTests
 		{
 			Play(game, "Menu", "Friend", "Invite");
 			Assert.True(game.RunUntil(() => Shows(string.Format(GameString.GetString("FRIEND_FOLLOW_REWARD_REMAIN_NUM"), 5)), 10f));
-			Assert.Contains(game.Server.Requests, r => r.Path.EndsWith("/friend/friendFollow/invite.png"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path.EndsWith("/friend/friendFollow/invite.png")), 10f));
 			Play(game, "Close");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<FriendFollowerDialog>() == null, 10f));
 		}
@@ -546,7 +546,7 @@ public class OutGameTests
 		{
 			Play(game, "Menu", "Friend", "Following", "FriendProfile", "CardDetail");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<cardStatusView>() != null, 10f));
-			Assert.Contains(game.Server.Requests, r => r.Path == "/img/card/big/card_9_2.png");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/img/card/big/card_9_2.png"), 10f));
 			Play(game, "cardstatusview(Clone)/m_DefaultButtonUIMan/Close");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<cardStatusView>() == null && EL_Singleton<ProfileManager>.IsValid(), 10f));
 		}
