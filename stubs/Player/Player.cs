@@ -360,6 +360,22 @@ public static class Player
 	public const string TitleStart = "TitleMain(Clone)/Start";
 	public const string NoticeClose = "Notification(Clone)/Close";
 
+	// Each dialog as it opens, once, with the texts that it shows: [dialog] NAME: TEXT | TEXT
+	static void PrintDialogs()
+	{
+		foreach (DialogBase dialog in UnityEngine.Object.FindObjectsOfType<DialogBase>())
+		{
+			if (!s_Printed.Add(dialog)) continue;
+			List<string> texts = new List<string>();
+			foreach (SysFontText text in dialog.GetComponentsInChildren<SysFontText>())
+			{
+				if (!string.IsNullOrEmpty(text.Text)) texts.Add(text.Text.Replace("\n", " "));
+			}
+			Console.WriteLine("[dialog] " + dialog.name + ": " + string.Join(" | ", texts));
+		}
+	}
+	static readonly HashSet<DialogBase> s_Printed = new HashSet<DialogBase>();
+
 	public static int Main(string[] args)
 	{
 		string host = null, data = null, account = null;
@@ -413,6 +429,7 @@ public static class Player
 				lastChange = Time.time;
 			}
 			if (StepsLeft != left) { left = StepsLeft; lastChange = Time.time; }
+			PrintDialogs();
 			if (steps.Count == 0) return IsWorldShown();
 			return StepsLeft == 0 && Time.time - lastChange >= 3f;
 		}, seconds);
