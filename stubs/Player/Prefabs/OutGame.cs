@@ -471,6 +471,14 @@ public static partial class PrefabContent
 			Button(line, "m_getButton", "Receive", "OnPressedGetButton").gameObject.SetActive(false);
 			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
 		});
+		// a beginner mission's detail (its tips image, which the mission's answer names, "tipsImg"): closed, or gone to the
+		// screen that the mission names
+		Host.AddPrefab("Prefabs/Mission/BeginnerMissionDetailDialog", prefab =>
+		{
+			BeginnerMissionDetailDialog dialog = prefab.AddComponent<BeginnerMissionDetailDialog>();
+			Button(Get<GameObject>(dialog, "m_window"), "Close", prefab, "OnCloseButton");
+			Button(dialog, "m_destinationButton", "Destination", "OnPressedDestinationButton");
+		});
 
 		// the travel journal (the missions where the user status turns it on): the book (an asset that the journal's answer
 		// names, its page 0 rendered), the journal's window, the page of its missions (a scroll list) and a line each
