@@ -48,4 +48,19 @@ public class OutGameTests2
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<BeginnerMissionController>());
 		}
 	}
+
+	// The name left empty at the registration of a new device is refused by the screen's own dialog before anything
+	// is sent; its OK takes the player back to the name.
+	[Fact]
+	public void RegistrationWithNoNameIsRefused()
+	{
+		using (GameHost game = new GameHost(account: GameServer.GameServer.NewDevice))
+		{
+			Play(game, "Next", "Next", "Talk", "OK");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Dialog>() != null && Shows(GameString.GetString("TUTORIAL_NAME_ERROR")), 10f));
+			Play(game, "Dialog(Clone)/window_no_header/OK");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Dialog>() == null && Player.FindButton("Name") != null, 10f));
+			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/register/create");
+		}
+	}
 }

@@ -187,7 +187,7 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	public int currentStageId = -1;
 	public int currentEventPoint;
 	public int currentGateEnemyId;
-	public RegisterUserParam register_user_param;
+	public RegisterUserParam register_user_param = new RegisterUserParam { name = string.Empty, invite = string.Empty };
 
 	// 引き継ぎアカウント
 
