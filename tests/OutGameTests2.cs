@@ -63,4 +63,20 @@ public class OutGameTests2
 			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/register/create");
 		}
 	}
+
+	// The player's own leader card from the profile (the top menu's list): the deck leader's images, its big one among
+	// them, are asked for and its status view shows, and closes back to the profile.
+	[Fact]
+	public void OwnLeaderCardIsShownFromTheProfile()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Profile", "CardDetail");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<cardStatusView>() != null, 10f));
+			Assert.True(Asked(game, "/img/card/big/card_1_2.png"));
+			Play(game, "cardstatusview(Clone)/m_DefaultButtonUIMan/Close");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<cardStatusView>() == null && EL_Singleton<ProfileManager>.IsValid(), 10f));
+			Assert.Null(UnityEngine.Object.FindObjectOfType<Dialog>());
+		}
+	}
 }
