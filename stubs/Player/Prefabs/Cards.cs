@@ -140,6 +140,28 @@ public static partial class PrefabContent
 			Set(window, "m_cells", CardCells<MaterialBoxCardCell>(prefab, "PutIn", 10));
 			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
 		});
+		// the material box's sort (the inventory's sort while it shows the material box): a button a category (its ButtonID
+		// the category), a kind of sort, an attribute, ascending or descending, each lit by its sprite while chosen; OK, back
+		Host.AddPrefab("Prefabs/EditCard/MaterialBox/MaterialBoxSortResizableDialog", prefab =>
+		{
+			MaterialBoxSortDialog dialog = prefab.AddComponent<MaterialBoxSortDialog>();
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = new[] { new exAtlas.Element { name = "4_btn_card_ok" }, new exAtlas.Element { name = "2_btn_sort" } };
+			System.Collections.Generic.List<MaterialBoxDefine.Category> categories = new System.Collections.Generic.List<MaterialBoxDefine.Category>();
+			for (int i = 0; i < (int)MaterialBoxDefine.CategoryButtonIndex.Max; i++) categories.Add(MaterialBoxDefine.GetCategory((MaterialBoxDefine.CategoryButtonIndex)i));
+			exSprite[] categoryButtons = SortButtons(prefab, "Category", categories, "OnPressCategory", atlas);
+			Set(dialog, "m_spriteCategoryButtonList", categoryButtons);
+			Set(dialog, "m_categoryButtonList", System.Array.ConvertAll(categoryButtons, sprite => sprite.gameObject));
+			Set(dialog, "m_spriteSortButtonList", SortButtons(prefab, "Sort", System.Enum.GetValues(typeof(MaterialBoxDefine.Sort)), "OnPressSortType", atlas));
+			Set(dialog, "m_spriteAttrButtonList", SortButtons(prefab, "Attr", System.Enum.GetValues(typeof(MaterialBoxDefine.SortAttrButtonIndex)), "OnPressAttr", atlas));
+			exSprite[] order = SortButtons(prefab, "Order", new[] { 0, 1 }, "OnSortOrder", atlas);
+			order[0].name = "Ascending";
+			order[1].name = "Descending";
+			Set(dialog, "m_spriteAscOrder", order[0]);
+			Set(dialog, "m_spriteDecOrder", order[1]);
+			Button(dialog, "m_btnOK", "OK", "OnOkButtonPressed");
+			Button(dialog, "m_btnBack", "Back", "OnBackButtonPressed");
+		});
 		foreach (string path in new[] { "CardInitWarningDialog", "MaterialBoxAllocationWarningDialog" })
 		{
 			Host.AddPrefab("Prefabs/EditCard/MaterialBox/" + path, prefab =>
@@ -315,11 +337,11 @@ public static partial class PrefabContent
 			Button(view, "m_ButtonSpecialSkill", "SpecialSkill", "OnViewSpecialSkill").gameObject.AddComponent<BoxCollider>();
 			Button(view, "m_zoomButton_L", "ZoomLegend", "OnStartZoomMode");
 			Button(view, "m_zoomButton_SS", "ZoomSpecialSkill", "OnStartZoomMode");
-			Set(view, "m_DefaultButtonUIMan", StatusButtons<ButtonUIManager>(view, "m_DefaultButtonUIMan"));
-			Set(view, "m_AdvancedSpSkillButtonUIMan", StatusButtons<ButtonUIManager>(view, "m_AdvancedSpSkillButtonUIMan"));
+			Set(view, "m_DefaultButtonUIMan", StatusButtons<ButtonUIManager>(view, "m_DefaultButtonUIMan", false));
+			Set(view, "m_AdvancedSpSkillButtonUIMan", StatusButtons<ButtonUIManager>(view, "m_AdvancedSpSkillButtonUIMan", true));
 			MaskObject mask = Child(prefab, "m_Mask").AddComponent<MaskObject>();
 			Set(view, "m_Mask", mask);
-			Set(view, "m_Mask_ButtonUIMan", StatusButtons<MaskButtonUIManager>(view, "m_Mask_ButtonUIMan", mask.gameObject));
+			Set(view, "m_Mask_ButtonUIMan", StatusButtons<MaskButtonUIManager>(view, "m_Mask_ButtonUIMan", true, mask.gameObject));
 			Set(view, "m_zoomModeBackButton", Child(prefab, "m_zoomModeBackButton").AddComponent<CardStatusViewZoomModeBackButton>());
 			Set(view, "m_cardStatusViewDetail", Child(prefab, "m_cardStatusViewDetail").AddComponent<cardStatusView_Detail>());
 			Button(view, "m_plusStatus", "Mana", "ChangePlusView");
@@ -328,6 +350,11 @@ public static partial class PrefabContent
 			root.name = "Root";
 			Child(root, "3DCardFlash");
 			Child(root, "3DCardFlashSS");
+			// the stand that the card's full view lowers: its mana, its skills' plates
+			GameObject daiza = Get<GameObject>(view, "DaizaSet");
+			Child(daiza, "PlusStatus");
+			Child(daiza, "Skill1_BG");
+			Child(daiza, "Skill2_BG");
 		});
 	}
 
@@ -374,19 +401,22 @@ public static partial class PrefabContent
 			Button(dialog, "m_noButton", "KeepMana", "OnPressedNO");
 		});
 		Host.AddPrefab("Prefabs/Card/_Hoshi/3Dcard", prefab => prefab.AddComponent<cardStatusView_Card>());
+		// the camera of the magic circle under the card's full view (the view moves its viewport)
+		Host.AddPrefab("Prefabs/Card/_Hoshi/StatusMahoujinCam", prefab => Child(prefab, "Main Camera").AddComponent<Camera>());
 		Host.AddPrefab("Prefabs/Card/CardStatusViewPrefabs/BasicParameterUI", prefab => prefab.AddComponent<BasicParameterUIController>());
 		Host.AddPrefab("Prefabs/Card/CardStatusViewPrefabs/LevelFieldUI", prefab => prefab.AddComponent<LevelFieldUIController>());
 	}
 
-	// The buttons of a status view's row (ButtonUIManager): each sends its press to the view.
-	static T StatusButtons<T>(cardStatusView view, string name, GameObject parent = null) where T : ButtonUIManager
+	// The buttons of a status view's row (ButtonUIManager): each sends its press to the view; the switch between a legend
+	// card's skills only on the rows of a legend card (the default row has none).
+	static T StatusButtons<T>(cardStatusView view, string name, bool legend, GameObject parent = null) where T : ButtonUIManager
 	{
 		T row = Child(parent != null ? parent : view.gameObject, name).AddComponent<T>();
 		Button(row.gameObject, "m_Button_close", view.gameObject, "OnButtonClosed").name = "Close";
 		Button(row.gameObject, "m_Button_decide", view.gameObject, "OnButtonDecide").name = "Decide";
 		Button(row.gameObject, "m_Button_cancel", view.gameObject, "OnButtonCancel").name = "Cancel";
 		Button(row.gameObject, "m_Button_select", view.gameObject, "OnButtonSelect").name = "Select";
-		Button(row.gameObject, "m_Button_SwitchSS", view.gameObject, "OnSwitchSSExplanation").name = "SwitchSkill";
+		if (legend) Button(row.gameObject, "m_Button_SwitchSS", view.gameObject, "OnSwitchSSExplanation").name = "SwitchSkill";
 		Set(row, "m_buttonFavorite", Button(row.gameObject, "Favorite", view.gameObject, "OnFavorite"));
 		return row;
 	}
@@ -478,6 +508,14 @@ public static partial class PrefabContent
 		return sprites.ToArray();
 	}
 
+	// The sort's buttons of the kinds given (SkillKindButtons), each taking the touch on its collider, which the sort locks.
+	static exSprite[] SortButtons(GameObject prefab, string name, System.Collections.IEnumerable kinds, string method, exAtlas atlas)
+	{
+		exSprite[] sprites = SkillKindButtons(prefab, name, kinds, method, atlas);
+		foreach (exSprite sprite in sprites) sprite.gameObject.AddComponent<BoxCollider>();
+		return sprites;
+	}
+
 	// What a card icon's marks hold: the blinks of the rarity, the new mark and the endless evolution, the badge, the
 	// ex-awake's stamp (its atlas's two stamps, the ex-awake's shown), the ball of an ex-awake equipped.
 	static void IconAppend(CardIconAppend append)
@@ -543,6 +581,27 @@ public static partial class PrefabContent
 			Button(tabs, "m_btnDeckMemberSelect", "DeckMembers", "OnPresseModeChangeButton");
 			Button(tabs, "m_btnExAwakeEquip", "ExAwakeEquip", "OnPresseModeChangeButton");
 			Button(tabs, "m_btnExAwakeSupporterEquip", "ExAwakeSupporter", "OnPresseModeChangeButton");
+			// the list of the decks by name that a deck's name opens (hidden till then), its close; the field of a deck's
+			// name being typed (hidden till then), its cancel and decide
+			GameObject editor = Get<GameObject>(window, "m_deckNameEditor");
+			editor.SetActive(false);
+			Get<GameObject>(window, "m_itemRoot").transform.parent = editor.transform;
+			Button(window, "m_closeButtonInList", "CloseList", "HideNameEditor", 0, editor);
+			GameObject field = Get<GameObject>(window, "m_TextField");
+			field.SetActive(false);
+			Button(window, "m_closeButtonInEdit", "CancelName", "CancelEdit", 0, field);
+			Button(field, "DecideName", prefab, "DecideEdit");
+		});
+		// the list of the decks by name: its touch area, the list (its scroll bar), a deck's item (its leader's icon, the
+		// buttons that rename it and that go to it; its name's own button the list's touch presses)
+		Host.AddPrefab("Prefabs/EditCard/Deck/EditSliderCollision", prefab => prefab.AddComponent<TouchCollision>());
+		Host.AddPrefab("Prefabs/EditCard/Deck/EditDeckListManager", prefab => Set(prefab.AddComponent<EditDeckListManager>(), "m_scrollBarRoot", Child(prefab, "m_scrollBarRoot").AddComponent<ScrollBarCtrl>()));
+		Host.AddPrefab("Prefabs/EditCard/Deck/EditDeckNameItem", prefab =>
+		{
+			EditDeckNameItem item = prefab.AddComponent<EditDeckNameItem>();
+			Button(item, "m_deckNameButton", "DeckName", null);
+			Button(item, "m_editButton", "EditButton", "EditDeckName");
+			Button(item, "m_jumpButton", "JumpButton", "DeckChange");
 		});
 		// the clear decks: the favourite clear deck (its cards in a holder, its quest's names), the buttons that set it
 		// into the deck on screen, show all and close
@@ -552,11 +611,38 @@ public static partial class PrefabContent
 			Button(window, "m_autoSetButton", "AutoSet", "OnPressAutoSet");
 			Button(window, "m_showAllButton", "ShowAll", "OnPressShowAll");
 			Button(window, "m_closeButton", "Close", "OnPressClose");
-			DeckHolder holder = Child(prefab, "m_deckHolder").AddComponent<DeckHolder>();
-			DeckCardSprite[] cards = new DeckCardSprite[5];
-			for (int i = 0; i < cards.Length; i++) cards[i] = Child(holder.gameObject, "ClearDeckCard" + (i + 1)).AddComponent<DeckCardSprite>();
-			Set(holder, "cards", cards);
-			Set(window, "m_deckHolder", holder);
+			Set(window, "m_deckHolder", ClearDeckHolder(prefab));
+		});
+		// all the favourite clear decks (show all): a scroll list of them, each an item with its cards and the button that
+		// picks it (which closes the dialog), and the dialog's close
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckDialog", prefab =>
+		{
+			ClearDeckDialog dialog = prefab.AddComponent<ClearDeckDialog>();
+			VerticalScrollList scroll = ScrollList<VerticalScrollList>(Child(prefab, "m_scrollList"));
+			Set(dialog, "m_scrollList", scroll);
+			Set(dialog, "m_swipeRoot", scroll.swipeRoot);
+			Set(dialog, "m_scrollCamera", scroll.ScrollCamera.gameObject);
+			Set(dialog, "m_uiArrangement", Child(prefab, "m_uiArrangement").AddComponent<UIArrangementScrollListItem>());
+			Button(prefab, "Close", prefab, "OnPressClose");
+		});
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckFavoriteItem", prefab =>
+		{
+			ClearDeckItem item = prefab.AddComponent<ClearDeckItem>();
+			prefab.AddComponent<UIScrollListItem>();
+			Set(item, "m_deckHolder", ClearDeckHolder(prefab));
+			EffectableSysfontLabel cost = Child(prefab, "m_costLabel").AddComponent<EffectableSysfontLabel>();
+			Child(cost.gameObject, "Text").AddComponent<SysFontText>();
+			Set(item, "m_costLabel", cost);
+			GameObject tags = Get<GameObject>(item, "m_tagsRoot");
+			Set(item, "m_tags", new[] { Child(tags, "Tag1"), Child(tags, "Tag2") });
+			Button(prefab, "Select", prefab, "OnPressButton");
+		});
+		// a clear deck's tag: its icon, from an atlas of the tags' icons
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckTagIcon", prefab =>
+		{
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = System.Array.ConvertAll(ClearDeckData.ICON_SPRITE_NAME, name => new exAtlas.Element { name = name });
+			Get<exSprite>(prefab.AddComponent<ClearDeckTagIcon>(), "m_iconSprite").SetSprite(atlas, 0);
 		});
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardRecommendDeckDialog", prefab =>
 		{
@@ -591,6 +677,16 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/ExAwakeUnEquipItem", prefab => Button(prefab.AddComponent<ExAwakeUnEquipItem>(), "m_ButtonExAwake", "ExAwake", "OnButtonReleased"));
 		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/EditDeckExAwakeEquipIconController", prefab => Set(prefab.AddComponent<EditDeckExAwakeEquipIconController>(), "m_awakeIconWidth", 30f));
+	}
+
+	// The holder of a clear deck's five cards.
+	static DeckHolder ClearDeckHolder(GameObject prefab)
+	{
+		DeckHolder holder = Child(prefab, "m_deckHolder").AddComponent<DeckHolder>();
+		DeckCardSprite[] cards = new DeckCardSprite[5];
+		for (int i = 0; i < cards.Length; i++) cards[i] = Child(holder.gameObject, "ClearDeckCard" + (i + 1)).AddComponent<DeckCardSprite>();
+		Set(holder, "cards", cards);
+		return holder;
 	}
 
 	// A deck container: five cells, the deck's name and cost, the recommended deck's button.
