@@ -113,6 +113,8 @@ public static partial class PrefabContent
 			Set(level, "subMissionClearIconList", new[] { Part<exSprite>(prefab, "ClearIcon1"), Part<exSprite>(prefab, "ClearIcon2"), Part<exSprite>(prefab, "ClearIcon3") });
 			Button(prefab, "Level", prefab, "OnClick");
 		});
+		// a talk-only quest's line in the portal's quest list (its title and its mark of new): the line is its button
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalLevelTalkButton", prefab => Button(prefab.AddComponent<EventPortalLevelTalkButton>(), "obj_button_bg", "Story", "OnPressedBG"));
 		// a level's deck choice: the deck that its quest starts with
 		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalDeckChoice", prefab =>
 		{
@@ -382,6 +384,8 @@ public static partial class PrefabContent
 				Button(shown, "m_SelectedButton", "Skill", "OnSkillSelectd");
 				Get<GameObject>(shown, "m_SelectedIcon").AddComponent<exSprite>().gameObject.AddComponent<_ImageTrans03>();
 			}
+			// its close: back from a leader card's edit to the list, else the window closed (the area's Back shown again)
+			Button(prefab, "Close", prefab, "Close");
 		});
 		Host.AddPrefab("Prefabs/Event/EVE/LCLItem", prefab =>
 		{
@@ -500,7 +504,49 @@ public static partial class PrefabContent
 			}
 		});
 		// the event's gallery (its pictures, from the score event's banner)
-		Host.AddPrefab("Prefabs/Gallery/GallerySceneManager", prefab => prefab.AddComponent<GallerySceneManager>());
+		Host.AddPrefab("Prefabs/Gallery/GallerySceneManager", prefab =>
+		{
+			GallerySceneManager gallery = prefab.AddComponent<GallerySceneManager>();
+			Button(gallery, "m_returnButton", "Back", "OnClickReturn");
+			Button(gallery, "m_leftButton", "Left", "OnClickLeft");
+			Button(gallery, "m_rightButton", "Right", "OnClickRight");
+			// the list of the event's pictures that the picture's title opens: an item for each picture, its button picks it
+			GalleryScrollViewDialog list = Part<GalleryScrollViewDialog>(gallery, "m_eventListDialog");
+			Set(list, "scrollList", ScrollList<VerticalScrollList>(Child(list.gameObject, "scrollList")));
+			Button(list, "backButton", "Close", "OnClickClose");
+			Part<UIGrid>(list, "m_grid");
+			GalleryScrollViewDialogItem item = Get<GameObject>(list, "m_itemBase").AddComponent<GalleryScrollViewDialogItem>();
+			Set(item, "m_button", Button(item.gameObject, "Picture", list.gameObject, "OnSelectItem"));
+			Part<UIScrollListItem>(item, "m_scrollItem");
+		});
+		// a picture of the gallery: its image, its frame and the 15 pieces not yet open over it (named by their number)
+		Host.AddPrefab("Prefabs/Gallery/GalleryKeyVisualWindow", prefab =>
+		{
+			GalleryKeyVisualWindow window = prefab.AddComponent<GalleryKeyVisualWindow>();
+			Renderer(window, "m_imageRenderer");
+			Renderer(window, "m_frameRenderer");
+			Transform pieces = Get<Transform>(window, "m_notOpenPieceRoot");
+			for (int i = 1; i <= GallerySceneManager.PIECE_NUM; i++) Part<MeshRenderer>(pieces.gameObject, "Piece" + i.ToString("D2"));
+		});
+		// a picture's title: pressed, it opens the list of the pictures
+		Host.AddPrefab("Prefabs/Gallery/GalleryKeyVisualTitleWindow", prefab => Button(prefab.AddComponent<GalleryKeyVisualTitleWindow>(), "m_button", "Title", "OnPressedTitle"));
+		// the quiz genres to choose (the idol cats' genre button): a button for each genre (its ButtonID the genre's bit)
+		// with its mark of chosen, and the close that hands the choice back
+		Host.AddPrefab("Prefabs/TopMenu/SelectGenre", prefab =>
+		{
+			SelectGenre select = prefab.AddComponent<SelectGenre>();
+			UserStatusData.SELECT_GENRE_BIT[] genres = { UserStatusData.SELECT_GENRE_BIT.Geinou, UserStatusData.SELECT_GENRE_BIT.Anime, UserStatusData.SELECT_GENRE_BIT.Bunkei, UserStatusData.SELECT_GENRE_BIT.Rikei, UserStatusData.SELECT_GENRE_BIT.Seikatu, UserStatusData.SELECT_GENRE_BIT.Sports };
+			EX2D_Button[] buttons = new EX2D_Button[genres.Length];
+			GameObject[] marks = new GameObject[genres.Length];
+			for (int i = 0; i < genres.Length; i++)
+			{
+				buttons[i] = Button(prefab, genres[i].ToString(), prefab, "OnPressedGenre", (int)genres[i]);
+				marks[i] = Child(buttons[i].gameObject, "Check");
+			}
+			Set(select, "m_genreButtons", buttons);
+			Set(select, "m_checkMarks", marks);
+			Button(prefab, "Close", prefab, "OnPressedClose");
+		});
 		// a card's awake ball, which the laboratory's grow-up buttons show (the cards' status view shows it too)
 		Host.AddPrefab("Prefabs/Card/CardAwakeBall", prefab => prefab.AddComponent<CardAwakeBall>());
 		// an idol of the production: its icon, and its fans on its base
