@@ -378,12 +378,7 @@ public static partial class PrefabContent
 			// a leader card's edit: its model and its skills, one shown (the selected one marked) and the next beside it
 			Part<EVEModelCtrl>(hold, "m_EVEModelCtrl");
 			HorizontalSkillList skills = Part<HorizontalSkillList>(hold, "m_HorizontalSkillList");
-			foreach (string skill in new[] { "m_MainSkill", "m_SubSkill" })
-			{
-				LCLItemSKillShort shown = Part<LCLItemSKillShort>(skills, skill);
-				Button(shown, "m_SelectedButton", "Skill", "OnSkillSelectd");
-				Get<GameObject>(shown, "m_SelectedIcon").AddComponent<exSprite>().gameObject.AddComponent<_ImageTrans03>();
-			}
+			foreach (string skill in new[] { "m_MainSkill", "m_SubSkill" }) SkillShort(Part<LCLItemSKillShort>(skills, skill));
 			// its close: back from a leader card's edit to the list, else the window closed (the area's Back shown again)
 			Button(prefab, "Close", prefab, "Close");
 		});
@@ -395,11 +390,35 @@ public static partial class PrefabContent
 			Part<LCLItemSKill>(item, "m_LCLItemSKill");
 			Button(item, "m_EditButton", "Edit", "OnPressedEditButton");
 		});
+		// the leader card that supports an EVE area's quest (the event's leader card of the deck's leader), beside the
+		// quest's deck: its level, colour, skill and edit; else the picture of no support
+		Host.AddPrefab("Prefabs/Event/EVE/LCLItemShort", prefab =>
+		{
+			LCLItemShort item = prefab.AddComponent<LCLItemShort>();
+			GameObject support = Get<GameObject>(item, "m_SupportObj");
+			Renderer(item, "m_LCLIconRenderer").transform.parent = support.transform;
+			Renderer(item, "m_LCLNoSupportRenderer").transform.parent = Get<GameObject>(item, "m_NoSupportObj").transform;
+			Set(item, "m_Bg", new[] { Child(support, "BgYellow"), Child(support, "BgRed"), Child(support, "BgPink") });
+			SkillShort(Part<LCLItemSKillShort>(item, "m_LCLItemSKillShort")).transform.parent = support.transform;
+			Button(item, "m_EditButton", "Edit", "OnPressedEditButtonDelegate", 0, support);
+			Button(prefab, "Rules", prefab, "OnPressedRuleBtn");
+		});
+		// the edit's list of the leader card's skills (each a skill's line, its button the choice), and its close
+		Host.AddPrefab("Prefabs/Event/EVE/LCLItemSkillList", prefab => Button(prefab.AddComponent<LCLItemSkillList>().gameObject, "Close", prefab, "OnPressedCloseButton"));
+		Host.AddPrefab("Prefabs/Event/EVE/LCLItemSKillShort", prefab => SkillShort(prefab.AddComponent<LCLItemSKillShort>()));
 		Host.AddPrefab("Prefabs/Event/EVE/EVEItemWithHintDialog", prefab =>
 		{
 			Renderer(prefab.AddComponent<EVEItemWithHintDialog>(), "m_IconRenderer");
 			Button(prefab, "Card", prefab, "OnPressedItem");
 		});
+	}
+
+	// a leader card's skill shown in a line: its choice (a button) and the mark of the one chosen
+	static LCLItemSKillShort SkillShort(LCLItemSKillShort skill)
+	{
+		Button(skill, "m_SelectedButton", "Skill", "OnSkillSelectd");
+		Get<GameObject>(skill, "m_SelectedIcon").AddComponent<exSprite>().gameObject.AddComponent<_ImageTrans03>();
+		return skill;
 	}
 
 	static void AddPrizeBox()
@@ -485,8 +504,9 @@ public static partial class PrefabContent
 		Host.AddPrefab("uip_lab", prefab =>
 		{
 			Child(prefab, "COMMENT_TEXT").AddComponent<exSprite>();
-			Child(prefab, "SKILL_INFO_BUTTON").AddComponent<EX2D_Button>();
-			Child(prefab, "RULE_BUTTON").AddComponent<EX2D_Button>();
+			// the awake skill's and the rules' buttons, sent to the laboratory's controller (GrowUpAvatarSceneController)
+			Button(prefab, "SKILL_INFO_BUTTON", prefab, "OnPushedSkillButton");
+			Button(prefab, "RULE_BUTTON", prefab, "OnPushedRuleButton");
 			GameObject board = Child(prefab, "AVATAR_BOARD");
 			Child(board, "CHARACTOR_BIG_ICON").AddComponent<exSprite>();
 			Child(board, "GROW_UP_BUTTON_1");
@@ -502,6 +522,14 @@ public static partial class PrefabContent
 				Child(change, "DISABLE");
 				Child(change, "SELECTED");
 			}
+		});
+		// a grow-up's dialog in the laboratory (its awake skill, title and text): OK, or yes and no (found by name)
+		Host.AddPrefab("Prefabs/Area/Event/UHG/AreaAwakeFacilityImproveResultDialog", prefab =>
+		{
+			AreaAwakeFacilityImproveResultDialog dialog = prefab.AddComponent<AreaAwakeFacilityImproveResultDialog>();
+			Button(dialog, "m_okButton", "ButtonOK", "OnOKButtonPressed");
+			Button(dialog, "m_yesButton", "ButtonYes", "OnYesButtonPressed");
+			Button(dialog, "m_noButton", "ButtonNo", "OnNoButtonPressed");
 		});
 		// the event's gallery (its pictures, from the score event's banner)
 		Host.AddPrefab("Prefabs/Gallery/GallerySceneManager", prefab =>
