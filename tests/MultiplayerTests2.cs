@@ -1,0 +1,26 @@
+// Tests of the multiplayer screens that a tap reaches (issue 31 item 11): each played from the world map through the
+// Player's taps against the server stand-in's default data and the WebSocket relay stand-in.
+using UnityEngine;
+using Xunit;
+
+public class MultiplayerTests2
+{
+	// The open raid rooms' list: a room's leader card tapped opens the card's status view with its middle and big
+	// images (the room list's card names them), and its close goes back to the list.
+	[Fact]
+	public void RaidRoomListShowsARoomsLeaderCard()
+	{
+		MultiplayerTests.Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#2"));
+			Assert.True(game.Tap("Public"));
+			Assert.True(game.Tap("m_leaderCard/Card"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<cardStatusView>() != null, 20f), "the leader card's status was not shown");
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/card/big/card_9_2.png");
+			Assert.Null(EL_Singleton<DialogManager>.I.GetDialog());
+			Assert.True(game.Tap("cardstatusview(Clone)/m_DefaultButtonUIMan/Close"));
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<cardStatusView>() == null && Player.FindButton("RaidAreaRoomList(Clone)/Update") != null, 20f), "the room list did not come back");
+		});
+	}
+}
