@@ -23,4 +23,25 @@ public class MultiplayerTests2
 			Assert.True(game.RunUntil(() => Object.FindObjectOfType<cardStatusView>() == null && Player.FindButton("RaidAreaRoomList(Clone)/Update") != null, 20f), "the room list did not come back");
 		});
 	}
+
+	// The co-op room's shouts: the shout window opens with the room's shouts, and the one picked is shown in a balloon
+	// over the player's place in the room, in the string table's words.
+	[Fact]
+	public void CoopRoomShoutIsShownOverThePlayer()
+	{
+		MultiplayerTests.Play((game, relay) =>
+		{
+			MultiplayerTests.MakeCoopRoom(game);
+			Assert.True(game.Tap("Shout"));
+			Assert.True(game.Tap("Button1"));
+			Coop2PShoutObj balloon = null;
+			Assert.True(game.RunUntil(() => (balloon = Object.FindObjectOfType<Coop2PShoutObj>()) != null, 10f), "the shout was not shown");
+			Assert.Equal("RoomShout0", balloon.transform.parent.name);
+			Assert.Equal("よろしくお願いします！", balloon.GetComponentInChildren<exSpriteFont>().text);
+
+			// the room's socket closed here, so that nothing of this room reaches the next test's
+			EL_Singleton<Coop2PManager>.I.GetWebSocket().Close();
+			game.RunUntil(() => false, 2f);
+		});
+	}
 }

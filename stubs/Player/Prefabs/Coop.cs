@@ -43,20 +43,28 @@ public static partial class PrefabContent
 			Button(calculator, "m_okButton", "OK", "OnPressedOK");
 		});
 
-		// the room's socket and the co-op UI over the battle: the shouts, the genre select's timer, the members' turns
+		// the room's socket and the co-op UI over the battle: the shouts, the genre select's timer, the members' turns,
+		// and in the room each member's place where its shouts show
 		Host.AddPrefab("Prefabs/Coop2P/Coop2PWebSocket", prefab => prefab.AddComponent<Coop2PWebSocket>());
 		Host.AddPrefab("Prefabs/Coop2P/Coop2PUI", prefab =>
 		{
 			Coop2PUI ui = prefab.AddComponent<Coop2PUI>();
 			Holds<Coop2PShoutCtrl>(ui, "m_shoutCtrl");
 			Holds<RaidGenreSelectTimerCtrl>(ui, "m_genreSelectTimer");
+			ui.roomShoutRoot = new[] { Child(prefab, "RoomShout0").transform, Child(prefab, "RoomShout1").transform };
 		});
+		// the shout window: its button, the stamps' switch and the window's shouts (each named as the window knows them)
 		Host.AddPrefab("Prefabs/Coop2P/Coop2PEmoCtrl", prefab =>
 		{
 			Coop2PEmoCtrl emo = prefab.AddComponent<Coop2PEmoCtrl>();
 			Button(emo, "m_btn", "Shout", "OnButtonPressed");
 			Button(emo, "m_switchBtn", "ShoutSwitch", "OnSwitchButtonPressed");
+			Coop2PEmo[] emos = new Coop2PEmo[4];
+			for (int i = 0; i < emos.Length; i++) emos[i] = Button(prefab, "Button" + (i + 1), prefab, "OnEmo").gameObject.AddComponent<Coop2PEmo>();
+			Set(emo, "m_emoButtonList", emos);
 		});
+		// a shout's balloon with its text
+		Host.AddPrefab("Prefabs/Coop2P/Coop2PShout", prefab => Get<GameObject>(prefab.AddComponent<Coop2PShoutObj>(), "m_animObj").AddComponent<Animation>());
 		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PTurnList", prefab => prefab.AddComponent<Coop2PTurnList>());
 		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PTurnListItem", prefab => prefab.AddComponent<Coop2PTurnListItem>());
 		Host.AddPrefab("Prefabs/Coop2P/Battle/Coop2PWaitReadyDialog", prefab => prefab.AddComponent<Coop2PWaitForReadyDialog>());
