@@ -1,6 +1,7 @@
 // A lost quest (issue 7): strong enemies and wrong answers until every card is dead, the game over with its continue
 // dialog, the player giving up, and the return to the area's stage list that the quest was started from (the world
-// map's area that the Area tap takes, the last of the server's three).
+// map's area that the Area tap takes, the last of the server's three). The fallen device (the data's accounts/fallen/)
+// plays such a quest from the start, one that may be tried again: its continue, its give-up and its retry.
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -72,6 +73,110 @@ public class QuestLostTests
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/item/continue") == 2, 10f));
 			Assert.True(EL_Singleton<DeckManager>.I.IsGameOver());
 			Assert.Equal(QuizManager.State.GameOver, quiz.GetState());
+		}
+	}
+
+	// The fallen device's way to its quest's first quiz: the stage's quest of that button (its first, QuestItem#1: four
+	// cards; its second, QuestItem#2: three), the helper, the deck, the first genre panel. Its quests' four enemies of
+	// 5000 attack act after every answer.
+	static QuizManager PlayToFallenQuiz(GameHost game, string quest)
+	{
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+		foreach (string tap in new[] { "Area", "Stage", quest, "Helper", "Yes" })
+		{
+			Assert.True(game.Tap(tap), tap);
+		}
+		QuizManager quiz = QuestWay.GenreSelect(game);
+		QuestWay.PickAPanel(game, quiz);
+		return quiz;
+	}
+
+	// The game over as the fallen device plays it: a wrong answer, no to continuing, yes to giving up.
+	static void GiveUp(GameHost game, QuizManager quiz)
+	{
+		QuestWay.Answer(game, false);
+		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
+		QuestWay.PressDialog(game, null, "No");
+		QuestWay.PressDialog(game, GameString.GetString("CONTINUE_CHECK"), "Yes");
+	}
+
+	// On the fallen device a right answer too is followed by the enemies' attacks, which fell the party: game over
+	// (issue 32 items 1 and 2). Yes to continuing: the server grants it (/item/continue, its status with the crystal
+	// spent), every card stands again at its full HP, and the battle goes on where it fell, its quiz put again; answered,
+	// the enemies act again and the game over asks again, under the crystals left.
+	[Fact]
+	public void AContinueRevivesThePartyAndTheBattleGoesOn()
+	{
+		using (GameHost game = new GameHost(null, "fallen"))
+		{
+			QuizManager quiz = PlayToFallenQuiz(game, "QuestItem#1");
+			DeckManager deck = EL_Singleton<DeckManager>.I;
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
+			Assert.True(deck.IsGameOver());
+
+			QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), 5), "Yes");
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f));
+			Assert.Single(game.Server.Requests, r => r.Path == "/item/continue");
+			Assert.False(deck.IsGameOver());
+			Assert.All(deck.GetCardListAll(), c => Assert.Equal((int)c.param.health, (int)c.param.currentHp));
+			Assert.Null(Object.FindObjectOfType<GameOverManager>());
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
+			QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), 4), "No");
+		}
+	}
+
+	// Giving up a quest that may be tried again (its answer's `again`, the player's retry status yes) offers the retry
+	// in words, with its retire and retry buttons (issue 32 item 3); retire: the tip, and the area's stage list comes back.
+	[Fact]
+	public void GivingUpAQuestThatMayBeTriedAgainOffersItsRetry()
+	{
+		using (GameHost game = new GameHost(null, "fallen"))
+		{
+			QuizManager quiz = PlayToFallenQuiz(game, "QuestItem#1");
+			GiveUp(game, quiz);
+			Readable(QuestWay.PressDialog(game, GameString.GetString("RETIRE_MENU_RETRY"), "QuestRetryButton(Clone)#1"));
+			Readable(QuestWay.PressDialog(game, null, "OK"));
+			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.AREA), 30f));
+			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/quest/getstepdeck" && r.Data.Contains("\"again\""));
+		}
+	}
+
+	// The retry offered at the give-up (issue 32 item 3), and yes under its stamina: the quest's steps are asked again as
+	// a retry, the lost quest is sent (/battlelog), and the retried quest starts to its battle.
+	[Fact]
+	public void TheRetryOfferedAtTheGiveUpStartsTheQuestAgain()
+	{
+		using (GameHost game = new GameHost(null, "fallen"))
+		{
+			QuizManager quiz = PlayToFallenQuiz(game, "QuestItem#1");
+			GiveUp(game, quiz);
+			Assert.True(game.Tap("QuestRetryButton(Clone)#2"));
+			Assert.True(game.Tap("RetryDialog(Clone)/m_window/Yes"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RETRY_QUEST, 20f));
+			QuestWay.GenreSelect(game);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/battlelog");
+			Assert.Contains("\"again\":\"1\"", game.Server.Requests.Last(r => r.Path == "/quest/getstepdeck").Data);
+			Assert.False(EL_Singleton<DeckManager>.I.IsGameOver());
+		}
+	}
+
+	// The fallen device's second quest (issue 32 item 4): three cards, which the first three of the four enemies fell;
+	// the fourth, whose turn has come, does not act on a fallen party, and the quiz goes on from its defence to the game
+	// over and its continue dialog.
+	[Fact]
+	public void APartyFallenBeforeTheLastEnemyActsReachesTheGameOver()
+	{
+		using (GameHost game = new GameHost(null, "fallen"))
+		{
+			QuizManager quiz = PlayToFallenQuiz(game, "QuestItem#2");
+			Assert.Equal(3, EL_Singleton<DeckManager>.I.GetTargets().Length);
+			Assert.Equal(4, EL_Singleton<EnemyManager>.I.GetAllEnemy().Length);
+			QuestWay.Answer(game, false);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f), quiz.GetState().ToString());
+			Assert.False(EL_Singleton<EnemyManager>.I.IsAttacking());
+			QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), 5), "No");
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stands in for the host: what the prefabs of the quest battle (part 6) hold that the code reads (see Content.cs): the
-// area map and its stages, the stage window (its quest list, helper list and deck), the quest, the battle and the result.
+// area map and its stages, the stage window (its quest list, helper list and deck), the quest, the battle, its game
+// over and the result.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -300,6 +301,12 @@ public static partial class PrefabContent
 			Button(retry, "m_buttonOk", "OK", "OnPressedButtonOk", 0, window);
 			Button(retry, "m_buttonNo", "No", "OnPressedButtonNo", 0, window);
 			Button(retry, "m_buttonYes", "Yes", "OnPressedButtonYes", 0, window);
+		});
+		// the game over's retire and retry (the dialog's type 7 makes both from this button and sets their callbacks)
+		Host.AddPrefab("Prefabs/Quest/QuestRetryButton", prefab =>
+		{
+			prefab.AddComponent<QuestRetryButton>();
+			CallBack(prefab.AddComponent<EX2D_Button>(), null, null, 0);
 		});
 	}
 

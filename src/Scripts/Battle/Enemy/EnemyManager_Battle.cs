@@ -82,13 +82,13 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 			{
 				continue;
 			}
+			if (EL_Singleton<DeckManager>.GetInstance().IsGameOver())
+			{
+				break;
+			}
 			enemy.SetupAction();
 			while (enemy.HasAction())
 			{
-				if (EL_Singleton<DeckManager>.GetInstance().IsGameOver())
-				{
-					break;
-				}
 				enemy.DoAction();
 				yield return null;
 				while (!enemy.IsCurrentActionFinished())
