@@ -179,4 +179,19 @@ public class QuestLostTests
 			QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), 5), "No");
 		}
 	}
+
+	// The battle's speed button (issue 32 item 11: BattleUI takes its script from the prefab that it loads): its press
+	// takes the battle to the next speed, twice as fast.
+	[Fact]
+	public void TheBattlesSpeedButtonTakesTheNextSpeed()
+	{
+		using (GameHost game = new GameHost())
+		{
+			QuestWay.PlayToBattle(game);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(game.Tap("BattleSpeedButton(Clone)"));
+			Assert.Equal(TimeScaleController.SpeedID.MiddleSpeed, EL_Singleton<TimeScaleController>.I.CurrentSpeedID);
+			Assert.Equal(2f, Time.timeScale);
+		}
+	}
 }

@@ -270,6 +270,23 @@ public static partial class PrefabContent
 			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0);
 			prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
 		});
+		// the battle's speed button, which the battle's UI puts where its speed goes: its press the next speed, its three
+		// arrows lined up by its grid
+		Host.AddPrefab("Prefabs/Battle/BattleSpeedButton", prefab =>
+		{
+			BattleSpeedButton speed = prefab.AddComponent<BattleSpeedButton>();
+			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnChangeSpeed", 0);
+			UIGrid grid = Part<UIGrid>(speed, "m_grid");
+			System.Array arrows = (System.Array)Get<object>(speed, "m_arrows");
+			for (int i = 0; i < arrows.Length; i++)
+			{
+				object arrow = System.Activator.CreateInstance(arrows.GetType().GetElementType(), true);
+				GameObject sprite = Child(grid.gameObject, "Arrow" + (i + 1));
+				Set(arrow, "sprite", sprite.AddComponent<exSprite>());
+				Set(arrow, "baseSprite", Child(sprite, "Base").AddComponent<exSprite>());
+				arrows.SetValue(arrow, i);
+			}
+		});
 		// the battle's menu button, which the battle's UI turns off while the QTE stands
 		Host.AddToPrefab("Prefabs/Battle/BattleUI", prefab =>
 		{
