@@ -1,5 +1,6 @@
 // Stands in for the host: what the prefabs of the quest battle (part 6) hold that the code reads (see Content.cs): the
-// area map and its stages, the stage window (its quest list, helper list and deck), the quest, the battle and the result.
+// area map and its stages, the stage window (its quest list, helper list and deck), the quest, the battle, its game
+// over and the result.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -269,6 +270,23 @@ public static partial class PrefabContent
 			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0);
 			prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
 		});
+		// the battle's speed button, which the battle's UI puts where its speed goes: its press the next speed, its three
+		// arrows lined up by its grid
+		Host.AddPrefab("Prefabs/Battle/BattleSpeedButton", prefab =>
+		{
+			BattleSpeedButton speed = prefab.AddComponent<BattleSpeedButton>();
+			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnChangeSpeed", 0);
+			UIGrid grid = Part<UIGrid>(speed, "m_grid");
+			System.Array arrows = (System.Array)Get<object>(speed, "m_arrows");
+			for (int i = 0; i < arrows.Length; i++)
+			{
+				object arrow = System.Activator.CreateInstance(arrows.GetType().GetElementType(), true);
+				GameObject sprite = Child(grid.gameObject, "Arrow" + (i + 1));
+				Set(arrow, "sprite", sprite.AddComponent<exSprite>());
+				Set(arrow, "baseSprite", Child(sprite, "Base").AddComponent<exSprite>());
+				arrows.SetValue(arrow, i);
+			}
+		});
 		// the battle's menu button, which the battle's UI turns off while the QTE stands
 		Host.AddToPrefab("Prefabs/Battle/BattleUI", prefab =>
 		{
@@ -300,6 +318,12 @@ public static partial class PrefabContent
 			Button(retry, "m_buttonOk", "OK", "OnPressedButtonOk", 0, window);
 			Button(retry, "m_buttonNo", "No", "OnPressedButtonNo", 0, window);
 			Button(retry, "m_buttonYes", "Yes", "OnPressedButtonYes", 0, window);
+		});
+		// the game over's retire and retry (the dialog's type 7 makes both from this button and sets their callbacks)
+		Host.AddPrefab("Prefabs/Quest/QuestRetryButton", prefab =>
+		{
+			prefab.AddComponent<QuestRetryButton>();
+			CallBack(prefab.AddComponent<EX2D_Button>(), null, null, 0);
 		});
 	}
 
