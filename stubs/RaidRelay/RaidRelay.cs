@@ -87,7 +87,9 @@ namespace RaidRelay
 		public void Stop()
 		{
 			if (listener == null) return;
-			listener.Close();
+			// a connection that its client has dropped throws as the listener closes it (its response can't be written
+			// out): the relay stops all the same
+			try { listener.Close(); } catch (Exception) { }
 			listener = null;
 			try { loop.Wait(1000); } catch (AggregateException) { }
 		}
