@@ -1,7 +1,9 @@
 // A lost quest (issue 7): strong enemies and wrong answers until every card is dead, the game over with its continue
 // dialog, the player giving up, and the return to the area's stage list that the quest was started from (the world
 // map's area that the Area tap takes, the last of the server's three). The fallen device (the data's accounts/fallen/)
-// plays such a quest from the start, one that may be tried again: its continue, its give-up and its retry.
+// plays such a quest from the start, one that may be tried again: its continue, its give-up and its retry (its stage's
+// first quest, QuestItem#1, of four cards; its second, QuestItem#2, of three; their four enemies of 5000 attack act
+// after every answer).
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -76,21 +78,6 @@ public class QuestLostTests
 		}
 	}
 
-	// The fallen device's way to its quest's first quiz: the stage's quest of that button (its first, QuestItem#1: four
-	// cards; its second, QuestItem#2: three), the helper, the deck, the first genre panel. Its quests' four enemies of
-	// 5000 attack act after every answer.
-	static QuizManager PlayToFallenQuiz(GameHost game, string quest)
-	{
-		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
-		foreach (string tap in new[] { "Area", "Stage", quest, "Helper", "Yes" })
-		{
-			Assert.True(game.Tap(tap), tap);
-		}
-		QuizManager quiz = QuestWay.GenreSelect(game);
-		QuestWay.PickAPanel(game, quiz);
-		return quiz;
-	}
-
 	// The game over as the fallen device plays it: a wrong answer, no to continuing, yes to giving up.
 	static void GiveUp(GameHost game, QuizManager quiz)
 	{
@@ -109,7 +96,7 @@ public class QuestLostTests
 	{
 		using (GameHost game = new GameHost(null, "fallen"))
 		{
-			QuizManager quiz = PlayToFallenQuiz(game, "QuestItem#1");
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#1");
 			DeckManager deck = EL_Singleton<DeckManager>.I;
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
@@ -134,7 +121,7 @@ public class QuestLostTests
 	{
 		using (GameHost game = new GameHost(null, "fallen"))
 		{
-			QuizManager quiz = PlayToFallenQuiz(game, "QuestItem#1");
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#1");
 			GiveUp(game, quiz);
 			Readable(QuestWay.PressDialog(game, GameString.GetString("RETIRE_MENU_RETRY"), "QuestRetryButton(Clone)#1"));
 			Readable(QuestWay.PressDialog(game, null, "OK"));
@@ -150,7 +137,7 @@ public class QuestLostTests
 	{
 		using (GameHost game = new GameHost(null, "fallen"))
 		{
-			QuizManager quiz = PlayToFallenQuiz(game, "QuestItem#1");
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#1");
 			GiveUp(game, quiz);
 			Assert.True(game.Tap("QuestRetryButton(Clone)#2"));
 			Assert.True(game.Tap("RetryDialog(Clone)/m_window/Yes"));
@@ -170,7 +157,7 @@ public class QuestLostTests
 	{
 		using (GameHost game = new GameHost(null, "fallen"))
 		{
-			QuizManager quiz = PlayToFallenQuiz(game, "QuestItem#2");
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#2");
 			Assert.Equal(3, EL_Singleton<DeckManager>.I.GetTargets().Length);
 			Assert.Equal(4, EL_Singleton<EnemyManager>.I.GetAllEnemy().Length);
 			QuestWay.Answer(game, false);

@@ -12,14 +12,14 @@ public static class QuestWay
 	public static readonly string[] Taps = { "Area", "Stage", "QuestItem", "Helper", "Yes" };
 
 	/// <summary>
-	/// From the start to the battle's first genre select: the battle's quiz.
+	/// From the start to the battle's first genre select (of the stage's quest of that button): the battle's quiz.
 	/// </summary>
-	public static QuizManager PlayToBattle(GameHost game)
+	public static QuizManager PlayToBattle(GameHost game, string quest = "QuestItem")
 	{
 		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 		foreach (string tap in Taps)
 		{
-			Assert.True(game.Tap(tap), tap);
+			Assert.True(game.Tap(tap == "QuestItem" ? quest : tap), tap);
 		}
 		return GenreSelect(game);
 	}
@@ -37,9 +37,9 @@ public static class QuestWay
 	/// <summary>
 	/// From the start to the first quiz of the battle: the player picks the first genre panel and its quiz is put.
 	/// </summary>
-	public static QuizManager PlayToQuiz(GameHost game)
+	public static QuizManager PlayToQuiz(GameHost game, string quest = "QuestItem")
 	{
-		QuizManager quiz = PlayToBattle(game);
+		QuizManager quiz = PlayToBattle(game, quest);
 		PickAPanel(game, quiz);
 		return quiz;
 	}
