@@ -912,6 +912,32 @@ public class CardTests
 		}
 	}
 
+	// The collector's material box filtered by its evolve materials (issue 35 item 2): the sort's evolve category opens
+	// the filter over the sort, all switched off and one kind picked; its OK goes back to the sort, whose OK asks the
+	// server for that kind, and the box lists the server's Roche.
+	[Fact]
+	public void MaterialBoxIsFilteredByEvolveMaterial()
+	{
+		using (GameHost game = StartAtWorld(null, "collector"))
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("sell"));
+			Assert.True(game.Tap("MaterialBoxCards"));
+			Assert.True(game.Tap("Sort"));
+			Assert.True(game.Tap("Category3"));
+			Assert.True(game.RunUntil(() => Shown<MaterialBoxFilterDialog>().Length > 0, 20f));
+			Assert.True(game.Tap("OnOff"));
+			Assert.True(game.Tap("Filter1"));
+			Assert.True(game.Tap("OK"));
+			Assert.True(game.RunUntil(() => Shown<MaterialBoxFilterDialog>().Length == 0, 20f));
+			Assert.Equal(new[] { (int)MaterialBoxDefine.EvolType.Roche }, Shown<MaterialBoxSortDialog>().Single().GetNowFilterEvolTypeList());
+			Assert.True(game.Tap("OK"));
+			Assert.True(game.RunUntil(() => Shown<MaterialBoxSortDialog>().Length == 0 && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0) != null && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).name == "Roche", 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/material-box/list" && r.Data.Contains("\"category1\":\"3\"") && r.Data.Contains("\"cardType\":\"1\""));
+			Assert.Equal("1", EL_Singleton<PlayersStatus>.I.MaterialBoxFilterEvolType);
+		}
+	}
+
 	// The collector's decks by name (issue 31 item 11), from the deck's name: the first deck renamed through the
 	// keyboard, its name kept.
 	[Fact]

@@ -162,6 +162,28 @@ public static partial class PrefabContent
 			Button(dialog, "m_btnOK", "OK", "OnOkButtonPressed");
 			Button(dialog, "m_btnBack", "Back", "OnBackButtonPressed");
 		});
+		// the evolve materials' filter (the sort's evolve category opens it over the sort): a button a kind of material in
+		// the order of MaterialBoxDefine.EvolButtonIndex (its ButtonID the kind), each lit by its sprite while picked; all
+		// on or off (its sprite and its label's); OK, back
+		Host.AddPrefab("Prefabs/EditCard/MaterialBox/MaterialBoxFilterResizableDialog", prefab =>
+		{
+			MaterialBoxFilterDialog dialog = prefab.AddComponent<MaterialBoxFilterDialog>();
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = new[] { new exAtlas.Element { name = "4_btn_card_ok" }, new exAtlas.Element { name = "2_btn_sort" }, new exAtlas.Element { name = "4_btn_card_ng" }, new exAtlas.Element { name = "sort_family_on" }, new exAtlas.Element { name = "sort_family_off" } };
+			System.Collections.Generic.List<MaterialBoxDefine.EvolType> kinds = new System.Collections.Generic.List<MaterialBoxDefine.EvolType>();
+			for (int i = 0; i < (int)MaterialBoxDefine.EvolButtonIndex.Max; i++) kinds.Add(MaterialBoxDefine.GetEvolType((MaterialBoxDefine.EvolButtonIndex)i));
+			exSprite[] filterButtons = SkillKindButtons(prefab, "Filter", kinds, "OnClickFilterButton", atlas);
+			Set(dialog, "m_spriteMaterialButtonList", filterButtons);
+			Set(dialog, "m_filterButtonList", System.Array.ConvertAll(filterButtons, sprite => sprite.gameObject));
+			exSprite onOff = Button(prefab, "OnOff", prefab, "OnClickOnOffButton").gameObject.AddComponent<exSprite>();
+			onOff.SetSprite(atlas, 0);
+			Set(dialog, "m_spriteOnOffButton", onOff);
+			exSprite onOffLabel = Child(onOff.gameObject, "m_spriteOnOffLabel").AddComponent<exSprite>();
+			onOffLabel.SetSprite(atlas, 0);
+			Set(dialog, "m_spriteOnOffLabel", onOffLabel);
+			Button(dialog, "m_btnOK", "OK", "OnOkButtonPressed");
+			Button(dialog, "m_btnBack", "Back", "OnBackButtonPressed");
+		});
 		foreach (string path in new[] { "CardInitWarningDialog", "MaterialBoxAllocationWarningDialog" })
 		{
 			Host.AddPrefab("Prefabs/EditCard/MaterialBox/" + path, prefab =>
