@@ -416,6 +416,10 @@ public partial class QuizManager : EL_Singleton<QuizManager>
     //!< ジャンルの名前.
     public string GetGenreString(int genre)
     {
+        if (m_genreStrings == null)
+        {
+            InitializeGenreStrings();
+        }
         string text;
         if (m_genreStrings != null && m_genreStrings.TryGetValue(genre, out text))
         {
