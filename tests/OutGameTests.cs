@@ -10,9 +10,9 @@ using Xunit;
 
 public class OutGameTests
 {
-	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
+	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null, string account = null)
 	{
-		GameHost game = new GameHost(answers);
+		GameHost game = new GameHost(answers, account);
 		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 		return game;
 	}
@@ -403,8 +403,7 @@ public class OutGameTests
 	[Fact]
 	public void TravelJournalRewardIsTaken()
 	{
-		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "accounts", "journal", "dataresponse@rt=8.json"));
-		using (GameHost game = StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		using (GameHost game = StartAtWorld(account: "journal"))
 		{
 			Play(game, "Mission");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<JournalMissionListItem>().Any(m => m.GetComponentsInChildren<SysFontText>().Any(t => t.Text == "Visit three areas")), 10f));
@@ -627,14 +626,32 @@ public class OutGameTests
 	[Fact]
 	public void TravelJournalsTabsChangeItsPage()
 	{
-		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "accounts", "journal", "dataresponse@rt=8.json"));
-		using (GameHost game = StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		using (GameHost game = StartAtWorld(account: "journal"))
 		{
 			Play(game, "Mission", "EventTab");
 			Assert.True(Sent(game, "/mission/get-journal", "\"a\":\"Event\""));
 			Assert.True(game.RunUntil(() => Shows("Clear the event quest"), 10f));
 			Play(game, "NormalTab");
 			Assert.True(game.RunUntil(() => Shows("Visit three areas") && !Shows("Clear the event quest"), 10f));
+		}
+	}
+
+	// The travel journal's page of its own missions: its tab of those taken lists the one whose reward was taken (the
+	// journal's answer has one) in place of those not taken; the journal's close ends the missions back at the world map,
+	// whose menus take the player's taps again.
+	[Fact]
+	public void TravelJournalListsTheMissionsTakenAndClosesToTheWorldMap()
+	{
+		using (GameHost game = StartAtWorld(account: "journal"))
+		{
+			Play(game, "Mission");
+			Assert.True(game.RunUntil(() => Shows("Visit three areas") && !Shows("Answer five quizzes"), 10f));
+			Play(game, "Complete");
+			Assert.True(game.RunUntil(() => Shows("Answer five quizzes") && !Shows("Visit three areas"), 10f));
+			Play(game, "Close");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MissionManager>() == null, 10f));
+			Play(game, "Mission");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/mission/get-journal") == 2, 10f));
 		}
 	}
 

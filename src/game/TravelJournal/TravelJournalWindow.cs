@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// 旅の手帳のウィンドウ (Prefabs/Mission/TravelJournalWindow).
 /// とくべつ・いべんと・うぃーくりーのタブを持ち、押されたタブのデータを読み込んでからそのページを開きます.
+/// 閉じるボタンで本を閉じ、ミッションを終えます.
 /// </summary>
 public class TravelJournalWindow : MonoBehaviour
 {
@@ -183,5 +184,20 @@ public class TravelJournalWindow : MonoBehaviour
 				onPressed();
 			}
 		});
+	}
+
+	//------------------------------
+	// 閉じる
+	//------------------------------
+	void OnPressedClose(EX2D_Button button)
+	{
+		if (NetworkRequestManager.GetInstance().isConnecting())
+		{
+			return;
+		}
+
+		// 本を閉じてからミッションを終える (開いた画面へ戻る)
+		SetInputBlock(true);
+		transform.parent.GetComponent<TravelJournalController>().PlayAnimation(TravelJournalController.UIP_TJ_ANIM_CLOSE, EL_Singleton<MissionManager>.GetInstance().OnFinish);
 	}
 }

@@ -485,10 +485,11 @@ public static partial class PrefabContent
 		Host.AddPrefab("uip_tj_book", prefab => Child(prefab, "Paeg00"));
 		Host.AddPrefab("Prefabs/Mission/TravelJournalWindow", prefab =>
 		{
-			// its tabs (shown as the journal's answer enables them), each loading its page
+			// its tabs (shown as the journal's answer enables them), each loading its page, and its close
 			TravelJournalWindow window = prefab.AddComponent<TravelJournalWindow>();
 			Button(window, "m_normalTab", "NormalTab", "OnPressedNormalTab");
 			Button(window, "m_eventTab", "EventTab", "OnPressedEventTab");
+			Button(prefab, "Close", prefab, "OnPressedClose");
 		});
 		// the page of the events' missions (not taken, taken)
 		Host.AddPrefab("Prefabs/Mission/EventMissionWindow", prefab =>
@@ -497,7 +498,20 @@ public static partial class PrefabContent
 			Button(window, "m_incompButton", "Incomplete", "OnChangeIncompList");
 			Button(window, "m_compButton", "Complete", "OnChangeCompList");
 		});
-		Host.AddPrefab("Prefabs/Mission/NormalMissionWindow", prefab => ScrollList<VerticalScrollList>(Get<GameObject>(prefab.AddComponent<NormalMissionWindow>(), "m_scrollList")));
+		// the page of the journal's own missions (not taken, taken), page by page, and its receive-together (shown where the
+		// journal's answer allows it)
+		Host.AddPrefab("Prefabs/Mission/NormalMissionWindow", prefab =>
+		{
+			NormalMissionWindow window = prefab.AddComponent<NormalMissionWindow>();
+			ScrollList<VerticalScrollList>(Get<GameObject>(window, "m_scrollList"));
+			Button(window, "m_incompButton", "Incomplete", "OnChangeIncompList");
+			Button(window, "m_compButton", "Complete", "OnChangeCompList");
+			Button(window, "m_pageArrowRight", "NextPage", "OnNextPage");
+			Button(window, "m_pageArrowLeft", "PrevPage", "OnPrevPage");
+			Button(window, "m_pageArrowEnd", "LastPage", "OnEndPage");
+			Button(window, "m_pageArrowTop", "FirstPage", "OnTopPage");
+			Button(window, "m_receiveTogetherButton", "ReceiveTogether", "OnPressedReceiveTogether").gameObject.SetActive(false);
+		});
 		Host.AddPrefab("Prefabs/Mission/JournalMissionListItem", prefab =>
 		{
 			JournalMissionListItem line = prefab.AddComponent<JournalMissionListItem>();
