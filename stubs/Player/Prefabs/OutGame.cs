@@ -67,6 +67,18 @@ public static partial class PrefabContent
 				"m_sameEvolMaterialAllocationON", "OnButton_ENABLE_SameEvolMaterialAllocation", "m_sameEvolMaterialAllocationOFF", "OnButton_DISABLE_SameEvolMaterialAllocation",
 				"m_easyQuizOnButton", "OnButton_EASY_MODE_Easy", "m_easyQuizOffButton", "OnButton_EASY_MODE_Normal",
 			};
+			// the rows that the user status may hide hold their options' buttons
+			string[] rows =
+			{
+				"Allocation", "AllocationON", "AllocationOFF",
+				"FollowBlock", "FollowBlockON", "FollowBlockOFF",
+				"m_releaseAllAreaRoot", "m_releaseAllAreaON", "m_releaseAllAreaOFF",
+				"m_sameEvolMaterialAllocationRoot", "m_sameEvolMaterialAllocationON", "m_sameEvolMaterialAllocationOFF",
+			};
+			for (int i = 0; i < rows.Length; i += 3)
+			{
+				for (int j = 1; j < 3; j++) Get<Component>(config, rows[i + j]).transform.parent = Get<GameObject>(config, rows[i]).transform;
+			}
 			for (int i = 0; i < options.Length; i += 2) SpriteButton(config, options[i], options[i].Replace("m_", ""), options[i + 1]);
 			SpriteButton(config, "BackButton", "Back", "OnButtonPressed_Close");
 			Button(config, "AccountButton", "Account", "OnButtonAccount");
