@@ -67,6 +67,18 @@ public static partial class PrefabContent
 				"m_sameEvolMaterialAllocationON", "OnButton_ENABLE_SameEvolMaterialAllocation", "m_sameEvolMaterialAllocationOFF", "OnButton_DISABLE_SameEvolMaterialAllocation",
 				"m_easyQuizOnButton", "OnButton_EASY_MODE_Easy", "m_easyQuizOffButton", "OnButton_EASY_MODE_Normal",
 			};
+			// the rows that the user status may hide hold their options' buttons
+			string[] rows =
+			{
+				"Allocation", "AllocationON", "AllocationOFF",
+				"FollowBlock", "FollowBlockON", "FollowBlockOFF",
+				"m_releaseAllAreaRoot", "m_releaseAllAreaON", "m_releaseAllAreaOFF",
+				"m_sameEvolMaterialAllocationRoot", "m_sameEvolMaterialAllocationON", "m_sameEvolMaterialAllocationOFF",
+			};
+			for (int i = 0; i < rows.Length; i += 3)
+			{
+				for (int j = 1; j < 3; j++) Get<Component>(config, rows[i + j]).transform.parent = Get<GameObject>(config, rows[i]).transform;
+			}
 			for (int i = 0; i < options.Length; i += 2) SpriteButton(config, options[i], options[i].Replace("m_", ""), options[i + 1]);
 			SpriteButton(config, "BackButton", "Back", "OnButtonPressed_Close");
 			Button(config, "AccountButton", "Account", "OnButtonAccount");
@@ -485,10 +497,11 @@ public static partial class PrefabContent
 		Host.AddPrefab("uip_tj_book", prefab => Child(prefab, "Paeg00"));
 		Host.AddPrefab("Prefabs/Mission/TravelJournalWindow", prefab =>
 		{
-			// its tabs (shown as the journal's answer enables them), each loading its page
+			// its tabs (shown as the journal's answer enables them), each loading its page, and its close
 			TravelJournalWindow window = prefab.AddComponent<TravelJournalWindow>();
 			Button(window, "m_normalTab", "NormalTab", "OnPressedNormalTab");
 			Button(window, "m_eventTab", "EventTab", "OnPressedEventTab");
+			Button(prefab, "Close", prefab, "OnPressedClose");
 		});
 		// the page of the events' missions (not taken, taken)
 		Host.AddPrefab("Prefabs/Mission/EventMissionWindow", prefab =>
@@ -497,7 +510,20 @@ public static partial class PrefabContent
 			Button(window, "m_incompButton", "Incomplete", "OnChangeIncompList");
 			Button(window, "m_compButton", "Complete", "OnChangeCompList");
 		});
-		Host.AddPrefab("Prefabs/Mission/NormalMissionWindow", prefab => ScrollList<VerticalScrollList>(Get<GameObject>(prefab.AddComponent<NormalMissionWindow>(), "m_scrollList")));
+		// the page of the journal's own missions (not taken, taken), page by page, and its receive-together (shown where the
+		// journal's answer allows it)
+		Host.AddPrefab("Prefabs/Mission/NormalMissionWindow", prefab =>
+		{
+			NormalMissionWindow window = prefab.AddComponent<NormalMissionWindow>();
+			ScrollList<VerticalScrollList>(Get<GameObject>(window, "m_scrollList"));
+			Button(window, "m_incompButton", "Incomplete", "OnChangeIncompList");
+			Button(window, "m_compButton", "Complete", "OnChangeCompList");
+			Button(window, "m_pageArrowRight", "NextPage", "OnNextPage");
+			Button(window, "m_pageArrowLeft", "PrevPage", "OnPrevPage");
+			Button(window, "m_pageArrowEnd", "LastPage", "OnEndPage");
+			Button(window, "m_pageArrowTop", "FirstPage", "OnTopPage");
+			Button(window, "m_receiveTogetherButton", "ReceiveTogether", "OnPressedReceiveTogether").gameObject.SetActive(false);
+		});
 		Host.AddPrefab("Prefabs/Mission/JournalMissionListItem", prefab =>
 		{
 			JournalMissionListItem line = prefab.AddComponent<JournalMissionListItem>();
