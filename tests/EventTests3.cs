@@ -382,6 +382,22 @@ public class EventTests3
 		}
 	}
 
+	// The event portal's quest list of quests with sub missions: each level's line marks its sub missions (their texts
+	// set for its tap), with no error dialog.
+	[Fact]
+	public void EventPortalLevelsShowTheirSubMissions()
+	{
+		using (GameHost game = StartAsVeteran())
+		{
+			Assert.True(game.Tap("EventPortal"));
+			Assert.True(game.Tap("Start"));
+			Func<EventPortalLevelButton> level = () => Shown<EventPortalLevelButton>().FirstOrDefault(line => Field<SysFontText[]>(line, "subMissionConditionTextList").Any(text => text.Text == "Clear it without a continue"));
+			Assert.True(game.RunUntil(() => level() != null, 20f), "the sub missions were not set");
+			Assert.True(Field<exSprite[]>(level(), "subMissionClearIconList").All(icon => icon.gameObject.activeSelf));
+			Assert.Null(EL_Singleton<DialogManager>.I.GetDialog());
+		}
+	}
+
 	// The Die event's headquarters' Move: the server's teams listed (the player's own marked, not to move to), closed
 	// back to the headquarters, whose rules open its page.
 	[Fact]

@@ -111,6 +111,12 @@ public static partial class PrefabContent
 		{
 			EventPortalLevelButton level = prefab.AddComponent<EventPortalLevelButton>();
 			Set(level, "subMissionClearIconList", new[] { Part<exSprite>(prefab, "ClearIcon1"), Part<exSprite>(prefab, "ClearIcon2"), Part<exSprite>(prefab, "ClearIcon3") });
+			// a level's three sub missions, as the event quest list's line holds them
+			Set(level, "subMissionConditionTextList", Parts<SysFontText>(prefab, "SubMissionText"));
+			Set(level, "m_cardIcon", new[] { Child(prefab, "RewardCard1"), Child(prefab, "RewardCard2"), Child(prefab, "RewardCard3") });
+			Set(level, "m_commonIcon", Parts<exSprite>(prefab, "RewardIcon"));
+			Set(level, "m_labelNum", Parts<exSpriteFont>(prefab, "RewardNum"));
+			Set(level, "m_gotIcon", Parts<exSprite>(prefab, "GotIcon"));
 			Button(prefab, "Level", prefab, "OnClick");
 		});
 		// a talk-only quest's line in the portal's quest list (its title and its mark of new): the line is its button
