@@ -398,6 +398,36 @@ public class EventTests3
 		}
 	}
 
+	// The events' rules and help pages (issue 35 item 5): the event portal's, the prize box's, the vote's, the tower's,
+	// the score event's, the laboratory's, the guild menu's and its PvN point shop's, each opened at the page on the
+	// server that its data names and closed back to its screen.
+	[Fact]
+	public void EventRulesOpenTheirOwnPages()
+	{
+		System.Collections.Generic.List<string> pages = new System.Collections.Generic.List<string>();
+		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) pages.Add(new Uri(text.Split(' ')[2]).AbsolutePath); };
+		using (GameHost game = StartAtWorld())
+		{
+			UnityEngine.StandIn.Host.Logged += logged;
+			try
+			{
+				foreach (string tap in new[] {
+					"EventPortal", "Rules", "Notification(Clone)/Close", "Back",
+					"EventArea#2", "PrizeBox", "Rules", "Notification(Clone)/Close", "Back", "Back",
+					"EventArea#1", "Special", "Rules", "Notification(Clone)/Close", "Back",
+					"Guild", "Item#3", "Rules", "Notification(Clone)/Close", "Back",
+					"EventArea#1", "Guild", "Item#1", "Rules", "Notification(Clone)/Close", "Expansion", "RULE_BUTTON", "Notification(Clone)/Close", "Back",
+					"Tournament", "Rules", "Notification(Clone)/Close", "PvnPointShop", "Help", "Notification(Clone)/Close" })
+				{
+					Assert.True(game.Tap(tap), tap);
+				}
+				Assert.True(game.RunUntil(() => Shown<NotificationManager>().Length == 0, 20f), "the last page was not closed");
+			}
+			finally { UnityEngine.StandIn.Host.Logged -= logged; }
+			Assert.Equal(new[] { "/news/event_portal_rule", "/news/prize_box_rule", "/news/vote_rule", "/news/tower_rule", "/news/score_event_rule", "/news/laboratory_rule", "/news/guild_battle_rule", "/news/pvn_point_shop_rule" }, pages);
+		}
+	}
+
 	// The Die event's headquarters' Move: the server's teams listed (the player's own marked, not to move to), closed
 	// back to the headquarters, whose rules open its page.
 	[Fact]
