@@ -893,6 +893,38 @@ public class CardTests
 		}
 	}
 
+	// The collector's quest list (its status opens the clear decks): the menu's ClearDeck shows the quest's clear-deck
+	// button, which asks the server for the quest's clear decks (those of an area's quest, qt 0) and shows them (by Sage,
+	// a favourite) in the quest list's place; its favourite taken back is sent at the close, the quest list is back and
+	// its quest starts as usual, to its battle.
+	[Fact]
+	public void QuestListClearDeckIsShownAndLeftAndTheQuestStarts()
+	{
+		using (GameHost game = StartAtWorld(null, "collector"))
+		{
+			Assert.True(game.Tap("Area"));
+			Assert.True(game.Tap("Stage"));
+			Assert.True(game.Tap("ClearDeck"));
+			Assert.True(game.Tap("QuestClearDeck"));
+			Assert.True(game.RunUntil(() => Shown<ClearDeckItem>().Length == 1, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/clear-deck/get-list" && r.Data == "{\"qt\":\"0\",\"qi\":\"1001\"}");
+			Assert.Equal("Sage", Field<SysFontText>(Shown<ClearDeckItem>()[0], "m_userName").Text);
+			Assert.Equal("Quest 1", Field<SysFontText>(Shown<ClearDeckDialog>()[0], "m_headerText").Text);
+			QuestScroll quests = EL_Singleton<StageManager>.I.questScroll;
+			Assert.False(quests.gameObject.activeSelf);
+			Assert.True(game.Tap("Favorite"));
+			Assert.True(game.Tap("ClearDeckDialog(Clone)/Close"));
+			Assert.True(game.RunUntil(() => Shown<ClearDeckDialog>().Length == 0, 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/clear-deck/favorite" && r.Data == "{\"rm\":\"31\"}");
+			Assert.True(quests.gameObject.activeSelf);
+			foreach (string tap in new[] { "QuestItem", "Helper", "Yes" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			QuestWay.GenreSelect(game);
+		}
+	}
+
 	// The collector's material box sorted (issue 31 item 11): the sell screen's card list switched to the material
 	// box, its sort's dialog; the experience cards' category chosen and OK asks the server for them.
 	[Fact]

@@ -22,6 +22,30 @@ public static partial class PrefabContent
 		AddExchange();
 		AddDecompo();
 		AddPointShop();
+		AddQuestListClearDeck();
+	}
+
+	// The quest list's clear decks: the menu's button that shows or hides the quests' clear-deck buttons (its text and
+	// check mark), a quest's clear-deck button, and the item of the quest's clear decks that the dialog lists (its cards,
+	// cost and tags, the favourite button).
+	static void AddQuestListClearDeck()
+	{
+		// the quest list's window, which holds its menu and the clear decks' dialog, stands beside the quest list, which
+		// the dialog hides while it is open (QuestScroll.SetActiveQuestListMenu)
+		Host.AddToPrefab("Prefabs/Stage/Stage", prefab =>
+		{
+			StageManager stage = prefab.transform.Find("StageManager").GetComponent<StageManager>();
+			Get<GameObject>(stage.questScroll, "m_WindowObj").transform.parent = stage.transform;
+		});
+		Host.AddPrefab("Prefabs/ClearDeck/QuestListClearDeckController", prefab =>
+		{
+			QuestListClearDeckController controller = prefab.AddComponent<QuestListClearDeckController>();
+			GameObject show = Button(controller, "m_showButton", "ClearDeck", "OnPressShow").gameObject;
+			Get<GameObject>(controller, "m_textImageObject").transform.parent = show.transform;
+			Get<GameObject>(controller, "m_checkIconImageObject").transform.parent = show.transform;
+		});
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckButton", prefab => Button(prefab, "QuestClearDeck", prefab.AddComponent<ClearDeckButton>().gameObject, "OnPressedButton"));
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckItem", prefab => Button(ClearDeckListItem(prefab), "m_favoriteButton", "Favorite", "OnPressButton").gameObject.AddComponent<exSprite>());
 	}
 
 	// The event point shop: its icon on the world map, the shop (its list of the server's items, the point it holds).
@@ -649,14 +673,7 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckFavoriteItem", prefab =>
 		{
-			ClearDeckItem item = prefab.AddComponent<ClearDeckItem>();
-			prefab.AddComponent<UIScrollListItem>();
-			Set(item, "m_deckHolder", ClearDeckHolder(prefab));
-			EffectableSysfontLabel cost = Child(prefab, "m_costLabel").AddComponent<EffectableSysfontLabel>();
-			Child(cost.gameObject, "Text").AddComponent<SysFontText>();
-			Set(item, "m_costLabel", cost);
-			GameObject tags = Get<GameObject>(item, "m_tagsRoot");
-			Set(item, "m_tags", new[] { Child(tags, "Tag1"), Child(tags, "Tag2") });
+			ClearDeckListItem(prefab);
 			Button(prefab, "Select", prefab, "OnPressButton");
 		});
 		// a clear deck's tag: its icon, from an atlas of the tags' icons
@@ -699,6 +716,20 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/ExAwakeUnEquipItem", prefab => Button(prefab.AddComponent<ExAwakeUnEquipItem>(), "m_ButtonExAwake", "ExAwake", "OnButtonReleased"));
 		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/EditDeckExAwakeEquipIconController", prefab => Set(prefab.AddComponent<EditDeckExAwakeEquipIconController>(), "m_awakeIconWidth", 30f));
+	}
+
+	// A clear deck of a list: the item of a scroll list, its cards in a holder, its cost and the places of its tags.
+	static ClearDeckItem ClearDeckListItem(GameObject prefab)
+	{
+		ClearDeckItem item = prefab.AddComponent<ClearDeckItem>();
+		prefab.AddComponent<UIScrollListItem>();
+		Set(item, "m_deckHolder", ClearDeckHolder(prefab));
+		EffectableSysfontLabel cost = Child(prefab, "m_costLabel").AddComponent<EffectableSysfontLabel>();
+		Child(cost.gameObject, "Text").AddComponent<SysFontText>();
+		Set(item, "m_costLabel", cost);
+		GameObject tags = Get<GameObject>(item, "m_tagsRoot");
+		Set(item, "m_tags", new[] { Child(tags, "Tag1"), Child(tags, "Tag2") });
+		return item;
 	}
 
 	// The holder of a clear deck's five cards.
