@@ -44,7 +44,19 @@ public class MultiplayerTests
 		return member;
 	}
 
-	// A raid room made from the portal with a second member, who says it is ready when the room is.
+	// The partner's game enters the raid room 7 at the server as its device does (/coopraidv2battle/enterroom, answered
+	// from the `partner` device's data: member 2002), so that the room's info lists it.
+	internal static void PartnerEntersRaidRoom(GameHost game)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			System.Net.Http.FormUrlEncodedContent form = new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { { "t", "partner" } });
+			Assert.True(http.PostAsync(game.Server.BaseUrl + "/coopraidv2battle/enterroom", form).Result.IsSuccessStatusCode);
+		}
+	}
+
+	// A raid room made from the portal with a second member (the partner, entered at the server), who says it is ready
+	// when the room is.
 	internal static RaidWebSocket MakeRaidRoomWithMember(GameHost game, RaidRelay.Relay relay)
 	{
 		Assert.True(game.Tap("Raid"));
@@ -52,6 +64,7 @@ public class MultiplayerTests
 		Assert.True(game.Tap("Level"));
 		Assert.True(game.Tap("Yes"));
 		Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f));
+		PartnerEntersRaidRoom(game);
 		RaidWebSocket member = RaidMember(relay, 2002, 200);
 		member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
 		return member;
@@ -93,6 +106,7 @@ public class MultiplayerTests
 			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
 			Assert.Contains("\"qdi\":\"9001\",\"dif\":\"1\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/createroom").Data);
 
+			PartnerEntersRaidRoom(game);
 			RaidWebSocket member = RaidMember(relay, 2002, 200);
 			member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
 			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f), "the member's login did not arrive");
@@ -105,6 +119,25 @@ public class MultiplayerTests
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
 			Assert.Contains("\"deck\":\"1\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/getstepdeck").Data);
 			Assert.Equal(new[] { 1, 2 }, EL_Singleton<RaidManager>.I.MemberDataList.Select(m => m.playerNo));
+		});
+	}
+
+	// A raid room made alone: the room's info lists its maker alone, so the room waits for others as the code means,
+	// its start not offered; a minute on it is still open, with no dialog (no member that never comes is waited for).
+	[Fact]
+	public void RaidRoomMadeAloneWaitsForOthers()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
+			Assert.False(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<DialogBase>() != null, 60f), "a dialog came up");
+			Assert.Equal(typeof(RaidAreaRoom), UnityEngine.Object.FindObjectOfType<RaidAreaManager>().GetCurrentStateType());
+			Assert.Equal(new long[] { 1001 }, EL_Singleton<RaidAreaDataHolder>.I.MemberList.Select(m => m.memberID));
+			Assert.Null(Player.FindButton("BattleStart"));
 		});
 	}
 
@@ -247,19 +280,16 @@ public class MultiplayerTests
 		}, server => server.SetAnswer("/coopraidv2battle/savememberstate", "{\"result\":-1}"));
 	}
 
-	// A raid room joined from the list of open rooms: the game enters the leader's room at the server, registers at the
-	// relay with the member id that the answer gives, its ready reaches the leader when the leader closes the room, and
-	// it goes on to the battle in the leader's order.
+	// A raid room joined from the list of open rooms: the game enters the leader's room at the server (the partner's,
+	// who entered it first), registers at the relay with the member id that the answer gives (3003), its ready reaches
+	// the leader when the leader closes the room, and it goes on to the battle in the leader's order.
 	[Fact]
 	public void RaidRoomJoinedFromTheListAnswersTheLeadersReady()
 	{
-		// the room as the server sees it: the leader (member 1001, another user) and this game (member 2002)
-		string room = "{\"result\":1,\"rmbs\":0,\"rml\":["
-			+ "{\"mi\":1001,\"ert\":100,\"ers\":1,\"data\":{\"status\":{\"userId\":2002,\"level\":12,\"name\":\"Partner\"},\"card\":{\"id\":9,\"smallImg\":\"card_9_0\"}}},"
-			+ "{\"mi\":2002,\"ert\":200,\"ers\":1,\"data\":{\"status\":{\"userId\":1001,\"level\":10,\"name\":\"Player\"},\"card\":{\"id\":1,\"smallImg\":\"card_9_0\"}}}]}";
 		Play((game, relay) =>
 		{
-			RaidWebSocket leader = RaidMember(relay, 1001, 100);
+			PartnerEntersRaidRoom(game);
+			RaidWebSocket leader = RaidMember(relay, 2002, 200);
 			long ready = 0;
 			leader.OnMemberReady = common => ready = common.fromID;
 			Assert.True(game.Tap("Raid"));
@@ -267,18 +297,18 @@ public class MultiplayerTests
 			Assert.True(game.Tap("Public"));
 			Assert.True(game.Tap("Room"), "the open room was not listed");
 			Assert.True(game.Tap("Yes"));
-			Assert.True(game.RunUntil(() => leader.IsIncludeMemberList(2002) && game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roominfo"), 10f), "the game did not come into the leader's room");
+			Assert.True(game.RunUntil(() => leader.IsIncludeMemberList(3003) && game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roominfo"), 10f), "the game did not come into the leader's room");
 			Assert.Contains("\"ri\":\"7\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/enterroom").Data);
 
 			leader.SendRoomReady(new RaidRoomInfoData());
-			Assert.True(game.RunUntil(() => ready == 2002, 10f), "the game's ready did not reach the leader");
+			Assert.True(game.RunUntil(() => ready == 3003, 10f), "the game's ready did not reach the leader");
 
 			// the leader's order of the genre choice: the member goes on to the battle
 			leader.SendInit(new System.Collections.Generic.List<RaidInitData.Selector> {
-				new RaidInitData.Selector { memberID = 1001, turnNo = 0 }, new RaidInitData.Selector { memberID = 2002, turnNo = 1 } });
+				new RaidInitData.Selector { memberID = 2002, turnNo = 0 }, new RaidInitData.Selector { memberID = 3003, turnNo = 1 } });
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
-			Assert.Equal(1, EL_Singleton<RaidManager>.I.MemberDataList.Single(m => m.memberID == 2002).turnNo);
-		}, server => server.SetAnswer("/coopraidv2battle/roominfo", room));
+			Assert.Equal(1, EL_Singleton<RaidManager>.I.MemberDataList.Single(m => m.memberID == 3003).turnNo);
+		});
 	}
 
 	// A room that is full when the game asks to enter it: the server refuses, the game says so and goes back to the

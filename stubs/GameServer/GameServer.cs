@@ -2,8 +2,8 @@
 // form field `data` that the client encrypts, answers each API path with the JSON file of that path from a data
 // folder, encrypts and compresses the answer as the client's decryptWWW expects for the client's version, sends
 // the checksum headers the client checks, and logs each request. It computes nothing of the game's: the answers
-// are the files (or a test's overrides), with their result codes as they hold them; it keeps only who has entered a
-// co-op room, whose info lists those members.
+// are the files (or a test's overrides), with their result codes as they hold them; it keeps only who is in a co-op
+// or raid room (who made it, who entered it), whose info lists those members.
 //
 // Data folder layout (for a request to /a/b?x=1):
 //   version.txt    the server's version, put into each answer that names none (the client checks it)
@@ -76,6 +76,8 @@ namespace GameServer
 		private readonly Dictionary<string, string> deviceKeys = new Dictionary<string, string>();
 		// the members that have entered each co-op room ("room/member")
 		private readonly HashSet<string> coopRoomMembers = new HashSet<string>();
+		// the raid room that each member has made or entered last ("db/room", by member)
+		private readonly Dictionary<string, string> raidMemberRooms = new Dictionary<string, string>();
 		private readonly object gate = new object();
 		private HttpListener listener;
 		private Task loop;
@@ -228,6 +230,7 @@ namespace GameServer
 			json = json.Replace("{relay.host}", RelayHost).Replace("{relay.port}", RelayPort.ToString());
 			JsonNode node = JsonNode.Parse(json);
 			KeepCoopRoomMembers(request.Path, request.Data, node as JsonObject);
+			KeepRaidRoomMembers(request.Path, request.Data, node as JsonObject);
 			if (node is JsonObject obj && !obj.ContainsKey("Version") && ServerVersion != null)
 			{
 				obj["Version"] = ServerVersion;
@@ -256,6 +259,31 @@ namespace GameServer
 					for (int i = members.Count - 1; i > 0; i--)
 					{
 						if (!coopRoomMembers.Contains(room + "/" + members[i]["mi"])) members.RemoveAt(i);
+					}
+				}
+			}
+		}
+
+		// A raid room, as the server keeps it: a member is in the room that it has made (/coopraidv2battle/createroom) or
+		// entered (/coopraidv2battle/enterroom) last, once the server has answered it, and has left the one before; the
+		// room's info (roominfo) lists those in it, of the members that the answer names.
+		private void KeepRaidRoomMembers(string path, string data, JsonObject answer)
+		{
+			if (answer == null) return;
+			if ((path == "/coopraidv2battle/createroom" || path == "/coopraidv2battle/enterroom") && answer["result"]?.ToString() == "1")
+			{
+				lock (gate) raidMemberRooms[answer["mi"].ToString()] = answer["edn"] + "/" + answer["ri"];
+			}
+			if (path == "/coopraidv2battle/roominfo" && answer["rml"] is JsonArray members && data != null)
+			{
+				JsonNode asked = JsonNode.Parse(data);
+				string room = asked["edn"] + "/" + asked["ri"];
+				lock (gate)
+				{
+					for (int i = members.Count - 1; i >= 0; i--)
+					{
+						string entered;
+						if (!raidMemberRooms.TryGetValue(members[i]["mi"].ToString(), out entered) || entered != room) members.RemoveAt(i);
 					}
 				}
 			}
