@@ -1,6 +1,7 @@
-// Tests of the quest battle's rules (issue 7): the quest started through the player's taps (QuestWay) with the step
-// data below as the server's answer to /quest/getstepdeck, then the player's answers on the player loop, each with two
-// enemies and a deck of several cards.
+// Tests of the quest battle's rules (issue 7): the quest started through the player's taps (QuestWay), the default
+// data's (its two enemies of 20 HP, four cards and the helper's, four-answer quizzes) or the quizzes device's (the data's
+// accounts/quizzes/, the step data below with its quizzes' types and the enemies' QTEs as each quest holds them), then
+// the player's answers on the player loop.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,7 +12,8 @@ public class BattleRuleTests
 	static readonly string Quizzes = string.Join(",", Enumerable.Range(1, 12).Select(i =>
 		@"{""id"": " + i + @", ""type"": 0, ""genre"": 1, ""timelimit"": 20, ""text"": ""Q" + i + @""", ""answer"": [""a"", ""b"", ""c"", ""d""], ""correctNo"": 0}"));
 
-	// One battle step of two enemies, a deck of four cards of four attributes, the helper's card, a quiz per turn.
+	// One battle step of two enemies, a deck of four cards of four attributes, the helper's card, a quiz per turn: the
+	// quizzes device's quests' (and the step of the tests that give the server a state that no quest offers).
 	internal static readonly string Step = @"{
   ""result"": 1,
   ""stid"": 1,
@@ -38,7 +40,7 @@ public class BattleRuleTests
 	[Fact]
 	public void ATimedOutAnswerIsJudgedIncorrect()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
+		using (GameHost game = new GameHost())
 		{
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			float start = Time.time;
@@ -47,7 +49,7 @@ public class BattleRuleTests
 			Assert.True(Time.time - start >= QuizManager.DefaultQuizTime - 0.5f);
 			Assert.True(quiz.GetQuizRestTime() <= 0f);
 			Assert.DoesNotContain(EL_Singleton<DeckManager>.I.GetCardList(), c => c.state == Card.State.Attack);
-			Assert.Equal(new[] { 5000, 5000 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.Equal(new[] { 20, 20 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
 		}
 	}
 
@@ -55,7 +57,7 @@ public class BattleRuleTests
 	[Fact]
 	public void AWrongAnswerIsJudgedIncorrect()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
+		using (GameHost game = new GameHost())
 		{
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			QuestWay.Answer(game, false);
@@ -65,15 +67,14 @@ public class BattleRuleTests
 		}
 	}
 
-	// Four quizzes in the step, the panels' number: the battle asks the server for more (/battlelog/additionalquiz)
-	// before its genre select, and goes on to a quiz with what it is given.
+	// Four quizzes in the step (the quizzes device's QuestItem#20), the panels' number: the battle asks the server for
+	// more (/battlelog/additionalquiz) before its genre select, and goes on to a quiz with what it is given.
 	[Fact]
 	public void AStepOfFewQuizzesFetchesMoreBeforeItsGenreSelect()
 	{
-		string step = Step.Replace(Quizzes, Quizzes.Substring(0, Quizzes.IndexOf(@",{""id"": 5,")));
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuestWay.PlayToQuiz(game);
+			QuestWay.PlayToQuiz(game, "QuestItem#20");
 			Assert.Contains(game.Server.Requests, r => r.Path == "/battlelog/additionalquiz");
 		}
 	}

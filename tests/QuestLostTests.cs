@@ -2,20 +2,15 @@
 // dialog, the player giving up, and the return to the area's stage list that the quest was started from (the world
 // map's area that the Area tap takes, the last of the server's three). The fallen device (the data's accounts/fallen/)
 // plays such a quest from the start, one that may be tried again: its continue, its give-up and its retry (its stage's
-// first quest, QuestItem#1, of four cards; its second, QuestItem#2, of three; their four enemies of 5000 attack act
-// after every answer).
+// first quest, QuestItem#1, of four cards; its second, QuestItem#2, of three; their four enemies of dark (x1 on every
+// card) and 5000 attack act after every answer (turn 1), each killing a card).
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class QuestLostTests
 {
-	// BattleRuleTests' step with four enemies of dark (x1 on every card) of 5000 attack, each acting after every
-	// answer (turn 1): after one wrong answer each kills one of the four cards of 300 HP.
-	static readonly string Strong = Regex.Replace(BattleRuleTests.Step, @"(?s)\[\[.*\]\]", "[[" + string.Join(",", Enumerable.Range(1, 4).Select(i =>
-		@"{""id"": " + i + @", ""cardId"": " + (9000 + i) + @", ""name"": ""Ogre" + i + @""", ""attr"": 3, ""level"": 1, ""hp"": 5000, ""attack"": 5000, ""turn"": 1, ""currentTurn"": 1, ""target"": 2}")) + "]]");
 
 	static bool Shown(GameManager.SceneState scene)
 	{
@@ -32,15 +27,16 @@ public class QuestLostTests
 	}
 
 	// A wrong answer: the enemies kill the four cards, and with every card dead the quiz is over. The game over asks
-	// whether to continue; the player says no, yes to giving up, and reads the tip, each dialog in words (issue 14
-	// item 7): the quest ends with nothing sent of the battle (no battle log, no continue), and the area's stage list
-	// comes back.
+	// whether to continue; the player says no and yes to giving up, each dialog in words (issue 14 item 7); the quest
+	// may be tried again, so the retry is offered in words, with its retire and retry buttons (issue 32 item 3); retire:
+	// the tip, and the quest ends with nothing sent of the battle (no battle log, no continue, no retry), and the area's
+	// stage list comes back.
 	[Fact]
 	public void ALostQuestGoesBackToTheArea()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Strong)))
+		using (GameHost game = new GameHost(account: "fallen"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#1");
 			DeckManager deck = EL_Singleton<DeckManager>.I;
 			Assert.False(deck.IsGameOver());
 			QuestWay.Answer(game, false);
@@ -50,6 +46,7 @@ public class QuestLostTests
 
 			Readable(QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "No"));
 			Readable(QuestWay.PressDialog(game, GameString.GetString("CONTINUE_CHECK"), "Yes"));
+			Readable(QuestWay.PressDialog(game, GameString.GetString("RETIRE_MENU_RETRY"), "QuestRetryButton(Clone)#1"));
 			Readable(QuestWay.PressDialog(game, GameString.GetString("GAMEOVER_TIPS_00"), "OK"));
 			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.AREA), 30f));
 			Assert.Equal(3, EL_Singleton<GameManager>.I.GetCurrentAreaData().id);
@@ -65,9 +62,9 @@ public class QuestLostTests
 	[Fact]
 	public void ARefusedContinueRevivesNoCard()
 	{
-		using (GameHost game = new GameHost(s => { s.SetAnswer("/quest/getstepdeck", Strong); s.SetAnswer("/item/continue", @"{""result"": -100}"); }))
+		using (GameHost game = new GameHost(s => s.SetAnswer("/item/continue", @"{""result"": -100}"), "fallen"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#1");
 			QuestWay.Answer(game, false);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
 			QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), EL_Singleton<PlayersStatus>.I.Crystal), "Yes");
@@ -111,22 +108,6 @@ public class QuestLostTests
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GameOver, 20f));
 			QuestWay.PressDialog(game, string.Format(GameString.GetString("CONTINUE_BODY"), 4), "No");
-		}
-	}
-
-	// Giving up a quest that may be tried again (its answer's `again`, the player's retry status yes) offers the retry
-	// in words, with its retire and retry buttons (issue 32 item 3); retire: the tip, and the area's stage list comes back.
-	[Fact]
-	public void GivingUpAQuestThatMayBeTriedAgainOffersItsRetry()
-	{
-		using (GameHost game = new GameHost(null, "fallen"))
-		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#1");
-			GiveUp(game, quiz);
-			Readable(QuestWay.PressDialog(game, GameString.GetString("RETIRE_MENU_RETRY"), "QuestRetryButton(Clone)#1"));
-			Readable(QuestWay.PressDialog(game, null, "OK"));
-			Assert.True(game.RunUntil(() => Shown(GameManager.SceneState.AREA), 30f));
-			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/quest/getstepdeck" && r.Data.Contains("\"again\""));
 		}
 	}
 

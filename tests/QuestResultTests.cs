@@ -30,12 +30,12 @@ public class QuestResultTests
 		return answers;
 	}
 
-	// The quest of one step won: the battle goes back to the quest, the stage is cleared, the battle log goes to the
+	// The default quest of one step won: the battle goes back to the quest, the stage is cleared, the battle log goes to the
 	// server (finished, one quiz result a correct answer, the correct answers counted), and the result screen counts the reply's money up.
 	[Fact]
 	public void AWonQuestSendsTheResultAndShowsTheReply()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Weak)))
+		using (GameHost game = new GameHost())
 		{
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			int answers = AnswerUntilBothDie(game, quiz);
@@ -56,20 +56,14 @@ public class QuestResultTests
 		}
 	}
 
-	// A quest of two battle steps: when the first step's enemies are dead the quest goes on to the second step's
-	// enemies, not to the result.
+	// A quest of two battle steps (the quizzes device's QuestItem#19, Weak's step and a second one of a golem and a
+	// wolf): when the first step's enemies are dead the quest goes on to the second step's enemies, not to the result.
 	[Fact]
 	public void AfterTheFirstStepTheNextStepsEnemiesCome()
 	{
-		string second = @"{""type"": 1, ""Quiz"": [], ""BattleEnemies"": [[
-      {""id"": 3, ""cardId"": 9003, ""name"": ""Golem"", ""attr"": 0, ""level"": 1, ""hp"": 10, ""attack"": 10, ""turn"": 3, ""currentTurn"": 3, ""target"": 2},
-      {""id"": 4, ""cardId"": 9004, ""name"": ""Wolf"", ""attr"": 1, ""level"": 1, ""hp"": 10, ""attack"": 10, ""turn"": 3, ""currentTurn"": 3, ""target"": 2}
-    ]]}
-  ],";
-		string twoSteps = Weak.Replace("]]}\n  ],", "]]},\n    " + second);
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", twoSteps)))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#19");
 			AnswerUntilBothDie(game, quiz);
 			GameManager gm = EL_Singleton<GameManager>.I;
 			Assert.True(game.RunUntil(() => gm.GetCurrentScene() == GameManager.SceneState.QUEST, 20f));

@@ -12,15 +12,29 @@ public static class QuestWay
 	public static readonly string[] Taps = { "Area", "Stage", "QuestItem", "Helper", "Yes" };
 
 	/// <summary>
-	/// From the start to the battle's first genre select (of the stage's quest of that button): the battle's quiz.
+	/// From the start into the stage's quest of that button: the quest asked of the server and started. The stage's list
+	/// takes a tap once its quests have slid in, the last of a long list two seconds after the first (a tap before is
+	/// ignored, and the player taps again): the player taps the quest then.
 	/// </summary>
-	public static QuizManager PlayToBattle(GameHost game, string quest = "QuestItem")
+	public static void StartQuest(GameHost game, string quest = "QuestItem")
 	{
 		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 		foreach (string tap in Taps)
 		{
+			if (tap == "QuestItem")
+			{
+				Assert.True(game.RunUntil(() => EL_Singleton<StageManager>.IsValid() && EL_Singleton<StageManager>.I.IsEnable(), 20f));
+			}
 			Assert.True(game.Tap(tap == "QuestItem" ? quest : tap), tap);
 		}
+	}
+
+	/// <summary>
+	/// From the start to the battle's first genre select (of the stage's quest of that button): the battle's quiz.
+	/// </summary>
+	public static QuizManager PlayToBattle(GameHost game, string quest = "QuestItem")
+	{
+		StartQuest(game, quest);
 		return GenreSelect(game);
 	}
 

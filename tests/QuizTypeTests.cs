@@ -1,36 +1,35 @@
 // The quiz types in the quest battle (issue 14 item 4): the quiz data's type selects the question object
-// (QuizManager.CreateQuestionObject, Prefabs/Battle/Quiz/<type>), which takes the player's answer and judges it.
+// (QuizManager.CreateQuestionObject, Prefabs/Battle/Quiz/<type>), which takes the player's answer and judges it. The
+// quizzes device (the data's accounts/quizzes/) offers a quest of each, in the order of the README's rows: its stage's
+// QuestItem#1 MaruBatu, #2 NewMaruBatu, #3 Multi, #4 Sort, #5 Slide, #6 ChangeChara, #7 QSMultiAnswers, #8 LineMatching,
+// #9 JudgeGroup, #10 TraceChara, #11 an enemy's QTE, #12-14 the SingleQTE panel's timing, count-up and right-brain QTEs,
+// #15 a treasure's BlankPicture, #16 SpotPicture, #17 NewSpotPicture: BattleRuleTests.Step with its twelve quizzes of
+// that type.
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class QuizTypeTests
 {
-	// BattleRuleTests.Step with its twelve quizzes of the type given, their answers as given.
-	static string Step(int type, string answers)
-	{
-		string quizzes = string.Join(",", Enumerable.Range(1, 12).Select(i =>
-			@"{""id"": " + i + @", ""type"": " + type + @", ""genre"": 1, ""timelimit"": 20, ""text"": ""Q" + i + @""", ""answer"": [" + answers + @"], ""correctNo"": 0}"));
-		return Regex.Replace(BattleRuleTests.Step, @"(?s)""Quiz"": \[\{.*\]\s*\}\s*$", @"""Quiz"": [" + quizzes + "]}");
-	}
-
 	// Each type's question, put on the first panel, and the player's taps on it (NAME>ONTO: a drag): judged correct or
-	// incorrect at once. The slide quiz's strip (put wrong) has its first character made, the answer's, dragged onto the
-	// line. The judge-group quiz's two choices both go left (their order is shuffled).
+	// incorrect at once. The four-answer types' first answer ("a") is the correct one, wherever the shuffle put it. The
+	// slide quiz's strip (put wrong) has its first character made, the answer's, dragged onto the line. The judge-group
+	// quiz's two choices both go left (their order is shuffled).
 	[Theory]
-	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer1", QuizManager.State.Correct)]
-	[InlineData((int)Quiz.Type.MaruBatu, @"""1""", "Answer2", QuizManager.State.Incorrect)]
-	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#2 TextButton#3 TextButton#4", QuizManager.State.Correct)]
-	[InlineData((int)Quiz.Type.LineMatching, @"""A_1"", ""B_2""", "TextButton#1 TextButton#4 TextButton#3 TextButton#2", QuizManager.State.Incorrect)]
-	[InlineData((int)Quiz.Type.Slide, @"""AB""", "Slide(Clone)/SlideQuizSlider(Clone)/sliderParent/SlideQuizCharacter(Clone)#1>AnswerLine", QuizManager.State.Correct)]
-	[InlineData((int)Quiz.Type.JudgeGroup, @"""Fruit_Animal"", ""L_Apple"", ""L_Pear""", "Choice1>Choice1/ArrowL Choice2>Choice2/ArrowL", QuizManager.State.Correct)]
-	[InlineData((int)Quiz.Type.JudgeGroup, @"""Fruit_Animal"", ""L_Apple"", ""L_Pear""", "Choice1>Choice1/ArrowL Choice2>Choice2/ArrowR", QuizManager.State.Incorrect)]
-	public void EachQuizTypeIsPutAndJudged(int type, string answers, string tap, QuizManager.State judged)
+	[InlineData("QuestItem#1", "Answer1", QuizManager.State.Correct)]
+	[InlineData("QuestItem#2", "Answer2", QuizManager.State.Incorrect)]
+	[InlineData("QuestItem#3", "\"a\"", QuizManager.State.Correct)]
+	[InlineData("QuestItem#4", "\"a\"", QuizManager.State.Correct)]
+	[InlineData("QuestItem#5", "Slide(Clone)/SlideQuizSlider(Clone)/sliderParent/SlideQuizCharacter(Clone)#1>AnswerLine", QuizManager.State.Correct)]
+	[InlineData("QuestItem#8", "TextButton#1 TextButton#2 TextButton#3 TextButton#4", QuizManager.State.Correct)]
+	[InlineData("QuestItem#8", "TextButton#1 TextButton#4 TextButton#3 TextButton#2", QuizManager.State.Incorrect)]
+	[InlineData("QuestItem#9", "Choice1>Choice1/ArrowL Choice2>Choice2/ArrowL", QuizManager.State.Correct)]
+	[InlineData("QuestItem#9", "Choice1>Choice1/ArrowL Choice2>Choice2/ArrowR", QuizManager.State.Incorrect)]
+	public void EachQuizTypeIsPutAndJudged(string quest, string tap, QuizManager.State judged)
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step(type, answers))))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, quest);
 			foreach (string name in tap.Split(' '))
 			{
 				string[] drag = name.Split('>');
@@ -47,15 +46,9 @@ public class QuizTypeTests
 	[Fact]
 	public void ATreasureBlankPictureQuizWithItsBlanksPieceTappedIsCorrect()
 	{
-		string step = BattleRuleTests.Step.Replace(@"""QuestStep"": [", @"""QuestStep"": [
-  {""type"": 2, ""value"": 9, ""boxt"": 1, ""Quiz"": [{""id"": 50, ""type"": " + (int)Quiz.Type.BlankPicture + @", ""genre"": 1, ""timelimit"": 20, ""text"": ""T1"", ""blankPictureImgName"": ""bp_1""}]},");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
-			foreach (string tap in QuestWay.Taps)
-			{
-				Assert.True(game.Tap(tap), tap);
-			}
+			QuestWay.StartQuest(game, "QuestItem#15");
 			BlankPictureQuizButton piece = null;
 			Assert.True(game.RunUntil(() => (piece = Object.FindObjectsOfType<BlankPictureQuizButton>().SingleOrDefault(b => b.IsCorrect)) != null, 30f));
 			Assert.True(game.Tap(piece.name, 10f));
@@ -68,23 +61,19 @@ public class QuizTypeTests
 
 	// The spot-picture quiz (SpotPicture, NewSpotPicture): its pictures downloaded from the server (img/spotquiz), the
 	// question naming one of four answers, whose colour marks its quarter of the answer picture (red, blue below; green,
-	// magenta above); the player touches the picture in the named quarter, or in the next one, and it is judged at once.
+	// magenta above); the player touches the picture (its corners 400 by 300 apart) in the named quarter, or in the next
+	// one, and it is judged at once.
 	[Theory]
-	[InlineData((int)Quiz.Type.SpotPicture, true, QuizManager.State.Correct)]
-	[InlineData((int)Quiz.Type.NewSpotPicture, false, QuizManager.State.Incorrect)]
-	public void ASpotPictureQuizIsJudgedByTheColourUnderTheTouch(int type, bool named, QuizManager.State judged)
+	[InlineData("QuestItem#16", true, QuizManager.State.Correct)]
+	[InlineData("QuestItem#17", false, QuizManager.State.Incorrect)]
+	public void ASpotPictureQuizIsJudgedByTheColourUnderTheTouch(string quest, bool named, QuizManager.State judged)
 	{
 		string[] answers = { "Red", "Blue", "Green", "Magenta" };
-		string step = Step(type, @"""Red"", ""Blue"", ""Green"", ""Magenta""").Replace(@"""text"": ""Q", @"""spotPictureQuizImgName"": ""sp_1_q"", ""spotPictureAnswerImgName"": ""sp_1_a"", ""text"": ""Tap ## Q");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, quest);
 			int spot = (System.Array.FindIndex(answers, a => quiz.currentQuiz.text.StartsWith("Tap " + a + " ")) + (named ? 0 : 1)) % 4;
-			Camera camera = EL_Singleton<GameManager>.I.UICamera;
-			Vector3 leftBottom = camera.WorldToScreenPoint(Object.FindObjectsOfType<Transform>().Single(t => t.name == "m_locatorLeftBottom").position);
-			Vector3 rightTop = camera.WorldToScreenPoint(Object.FindObjectsOfType<Transform>().Single(t => t.name == "m_locatorRightTop").position);
-			UnityEngine.StandIn.Host.MousePosition = new Vector3(Mathf.Lerp(leftBottom.x, rightTop.x, spot % 2 == 0 ? 0.25f : 0.75f), Mathf.Lerp(leftBottom.y, rightTop.y, spot < 2 ? 0.25f : 0.75f), 0f);
-			Assert.True(game.Tap("Picture"));
+			Assert.True(game.Tap("Picture@" + (spot % 2 == 0 ? -100 : 100) + "," + (spot < 2 ? -75 : 75)));
 			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
 			Assert.Equal(judged, quiz.GetState());
 			Assert.True(game.Server.Requests.Any(r => r.Path == "/img/spotquiz/sp_1_a.png"));
@@ -96,9 +85,9 @@ public class QuizTypeTests
 	[Fact]
 	public void AChangeCharaQuizFilledWithTheLostCharactersIsCorrect()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step((int)Quiz.Type.ChangeChara, @"""ABCD"", ""WXYZ"""))))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#6");
 			SelectionChara[] charas = Object.FindObjectsOfType<SelectionChara>();
 			foreach (TargetChara blank in Object.FindObjectsOfType<TargetChara>().Where(t => t.GetBlank()).OrderBy(t => t.GetMyPosition()).ToArray())
 			{
@@ -114,9 +103,9 @@ public class QuizTypeTests
 	[Fact]
 	public void ATraceCharaQuizTracedToItsLastCharacterIsCorrect()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step((int)Quiz.Type.TraceChara, @"""AB"", ""WXYZ"""))))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#10");
 			TraceCharaButton last = Object.FindObjectsOfType<TraceCharaButton>().Single(b => b.IsCorrectChara && b.StringIndex == 1);
 			Assert.True(game.Tap("TraceCharaButton(Clone)#" + (last.Id + 1)));
 			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 3f));
@@ -128,10 +117,9 @@ public class QuizTypeTests
 	[Fact]
 	public void AMultiAnswersQuizWithItsCorrectAnswersPickedIsCorrect()
 	{
-		string step = Step((int)Quiz.Type.QSMultiAnswers, @"""a""").Replace(@"""answer"": [""a""]", @"""answer"": [""a""], ""maAnswer"": [""a"", ""b"", ""c"", ""d"", ""e"", ""f""], ""maCorrect"": [0, 1]");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#7");
 			QSMultiAnswersItem[] correct = Object.FindObjectsOfType<QSMultiAnswersItem>().Where(i => i.isCorrect).ToArray();
 			Assert.Equal(2, correct.Length);
 			foreach (QSMultiAnswersItem item in correct)
@@ -151,11 +139,9 @@ public class QuizTypeTests
 	[InlineData(false)]
 	public void AnEnemysQTEIsPutAndJudged(bool correct)
 	{
-		string qte = @"""SingleQteInfo"": [{""a"": 1, ""b"": ""1,1,0"", ""c"": 120, ""i"": 700, ""m"": 0, ""g"": {""id"": 99, ""type"": 0, ""genre"": 1, ""timelimit"": 60, ""text"": ""QTE"", ""answer"": [""a"", ""b"", ""c"", ""d""]}}], ""BattleEnemies""";
-		string step = Step((int)Quiz.Type.Answers4, @"""a"", ""b"", ""c"", ""d""").Replace(@"""BattleEnemies""", qte);
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#11");
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.SpQuiz, 30f));
 			int[] enemyHps = SpecialSkillTests.EnemyHp();
@@ -167,14 +153,6 @@ public class QuizTypeTests
 			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(correct ? 300 : 180, c.GetHP()));
 		}
 	}
-	// BattleRuleTests.Step with its quizzes SingleQTE panels of QTE number 1 and the step's SingleQteInfo of flag
-	// SelectPanel: its counter 700 of fire, its wrong answer's attack 120, the fields given (its quiz, the counter's cap).
-	static string SingleQTEPanelStep(string qte)
-	{
-		return Step((int)Quiz.Type.SingleQTE, @"""a"", ""b"", ""c"", ""d""").Replace(@"""correctNo"": 0}", @"""correctNo"": 0, ""qteNo"": 1}")
-			.Replace(@"""BattleEnemies""", @"""SingleQteInfo"": [{""a"": 3, ""b"": 1, ""c"": 120, ""i"": 700, ""m"": 0, " + qte + @"}], ""BattleEnemies""");
-	}
-
 	// The SingleQTE panel (its QTE number 1, the step's SingleQteInfo of flag SelectPanel): picked and answered, it sets
 	// off its QTE at the turn's end, of the timing kind (its quiz's genre); with no QTE effect to time the tap against
 	// (an asset of the battle's downloads) the code counts it hit, and the counter, 700 of fire, hits each enemy by its
@@ -182,10 +160,9 @@ public class QuizTypeTests
 	[Fact]
 	public void ASingleQTEPanelSetsOffItsQTE()
 	{
-		string step = SingleQTEPanelStep(@"""g"": {""id"": 99, ""type"": 0, ""genre"": 202, ""timelimit"": 60, ""text"": ""QTE"", ""answer"": [""a""]}");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#12");
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.InitSingleQTE, 30f));
 			int[] enemyHps = SpecialSkillTests.EnemyHp();
@@ -200,10 +177,9 @@ public class QuizTypeTests
 	[Fact]
 	public void ASingleQTEPanelsCountUpIsJudgedByItsPanelsTappedInOrder()
 	{
-		string step = SingleQTEPanelStep(@"""k"": 5000, ""g"": {""id"": 99, ""type"": 0, ""genre"": 201, ""subGenre"": 1, ""timelimit"": 60, ""text"": ""QTE"", ""min"": 1, ""max"": 100, ""span"": 10, ""panelCount"": 4, ""damageRate"": 0.5}");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#13");
 			QuestWay.Answer(game, true);
 			CountUpElementBase[] panels = null;
 			Assert.True(game.RunUntil(() => (panels = Object.FindObjectsOfType<CountUpElementBase>()).Length == 4, 30f));
@@ -223,10 +199,9 @@ public class QuizTypeTests
 	[Fact]
 	public void ASingleQTEPanelsRightBrainCountsItsCombo()
 	{
-		string step = SingleQTEPanelStep(@"""k"": 5000, ""g"": {""id"": 99, ""type"": 0, ""genre"": 200, ""subGenre"": 1, ""timelimit"": 20, ""text"": ""QTE"", ""min"": 1, ""max"": 100, ""span"": 10}");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#14");
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.InitSingleQTE, 30f));
 			int[] enemyHps = SpecialSkillTests.EnemyHp();

@@ -1,7 +1,7 @@
-// Treasure boxes in the quest (issue 14 item 5): the default quest with a treasure step before its battle, whose box
-// opens with a yes/no quiz (QuizData type 1, the answer's first entry the correct button: 1, maru); its reward on the
-// result, and its retire to the area's map (issue 14 item 6's QUEST_MAP).
-using System.IO;
+// Treasure boxes in the quest (issue 14 item 5): the quizzes device's (the data's accounts/quizzes/) QuestItem#18, the
+// default quest with a treasure step before its battle, whose box opens with a yes/no quiz (QuizData type 1, the
+// answer's first entry the correct button: 1, maru); its reward on the result (the server's answer to its battle log,
+// battlelog@stid=18), and its retire to the area's map (issue 14 item 6's QUEST_MAP).
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -9,24 +9,15 @@ using Xunit;
 
 public class TreasureTests
 {
-	static readonly string Step = File.ReadAllText(Path.Combine(GameServer.GameServer.DefaultDataFolder, "quest", "getstepdeck.json")).Replace(@"""QuestStep"": [", @"""QuestStep"": [
-  {""type"": 2, ""value"": 9, ""boxt"": 1, ""Quiz"": [{""id"": 50, ""type"": 1, ""genre"": 1, ""timelimit"": 20, ""text"": ""T1"", ""answer"": [""1"", ""2""]}]},");
-
 	// The box's card (its step's value) counts into the quest's drops; the battle log tells the server of the box
 	// opened (its step 0, right), and the server's treasure reward (100 money, a card) joins the quest's on the result:
 	// 300 + 100 money, and the card marked as the treasure's.
 	[Fact]
 	public void ATreasureQuizAnsweredRightBringsItsRewardToTheResult()
 	{
-		string log = File.ReadAllText(Path.Combine(GameServer.GameServer.DefaultDataFolder, "battlelog.json")).Replace(@"""BattleResult"": {", @"""BattleResult"": {
-    ""TreasureReward"": {""money"": 100, ""card"": [{""id"": 9, ""name"": ""Treasure card"", ""attr"": 1, ""smallImg"": ""card_9_0""}]},");
-		using (GameHost game = new GameHost(s => { s.SetAnswer("/quest/getstepdeck", Step); s.SetAnswer("/battlelog", log); }))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
-			foreach (string tap in QuestWay.Taps)
-			{
-				Assert.True(game.Tap(tap), tap);
-			}
+			QuestWay.StartQuest(game, "QuestItem#18");
 			Assert.True(game.Tap("ButtonMaru", 30f));
 			QuizManager quiz = QuestWay.GenreSelect(game);
 			Assert.Equal(new[] { 9 }, EL_Singleton<PlayersStatus>.I.dropCardList);
@@ -51,13 +42,9 @@ public class TreasureTests
 	[Fact]
 	public void ATreasureQuizsRetireGoesToTheAreasMap()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
+		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
-			foreach (string tap in QuestWay.Taps)
-			{
-				Assert.True(game.Tap(tap), tap);
-			}
+			QuestWay.StartQuest(game, "QuestItem#18");
 			Assert.True(game.Tap("YesNoQuiz(Clone)/Menu", 30f));
 			Assert.True(game.Tap("Retire"));
 			QuestWay.PressDialog(game, "クエストをリタイアしますか？", "Yes");

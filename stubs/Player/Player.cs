@@ -212,10 +212,23 @@ public static class Player
 		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 	}
 
-	// A press as EX2D_GUIController's Update makes it after its raycast hit the button: pressed, released, its callback.
-	static void Press(EX2D_Button button)
+	// NAME@X,Y: the button NAME touched at the point X,Y from its middle, in its own units (a picture touched where the
+	// quiz reads the touch); else the name, touched at its middle
+	static string TouchPoint(string name, out Vector3 point)
+	{
+		point = Vector3.zero;
+		int at = name.LastIndexOf('@');
+		string[] xy = at > 0 ? name.Substring(at + 1).Split(',') : null;
+		if (xy == null || xy.Length != 2 || !float.TryParse(xy[0], out point.x) || !float.TryParse(xy[1], out point.y)) return name;
+		return name.Substring(0, at);
+	}
+
+	// A press as EX2D_GUIController's Update makes it after its raycast hit the button: pressed, released, its callback;
+	// touched off its middle, the touch's point is the input's (Input.mousePosition).
+	static void Press(EX2D_Button button, Vector3 point = default(Vector3))
 	{
 		Vector3 at = button.transform.position;
+		if (point != Vector3.zero) Host.MousePosition = EL_Singleton<GameManager>.I.UICamera.WorldToScreenPoint(at = button.transform.TransformPoint(point));
 		button.OnPressed(at);
 		button.OnReleased(at);
 		button.InvokeCallBack();
@@ -246,7 +259,8 @@ public static class Player
 			}
 			// a player reads the screen before tapping (the screen's buttons slide in, and its code takes no press before):
 			// the button is pressed once it has been on screen for ReadSeconds
-			EX2D_Button button = FindButton(step.Value);
+			Vector3 point;
+			EX2D_Button button = FindButton(TouchPoint(step.Value, out point));
 			if (button != s_Seen) { s_Seen = button; s_SeenAt = Time.time; }
 			if (button != null && Time.time - s_SeenAt >= ReadSeconds && Time.time >= s_TypedUntil && Time.time >= s_TappedAt + TapSeconds && Time.frameCount >= s_RequestedFrame + 2)
 			{
@@ -255,7 +269,7 @@ public static class Player
 				s_TappedAt = Time.time;
 				// the text typed next goes to the keyboard that this press opens
 				if (s_Steps.Count > 0 && s_Steps.Peek().Key && !s_Typing) { Host.Type(s_Steps.Peek().Value); s_Typing = true; }
-				Press(button);
+				Press(button, point);
 				return;
 			}
 			// else a part that takes the touch on its own collider, no button (Unity sends it OnMouseUpAsButton)

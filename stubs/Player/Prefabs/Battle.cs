@@ -262,12 +262,12 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/Quiz_CountUp/CountUpRoot", prefab => prefab.AddComponent<Quiz.CountUpQuiz>());
 		Host.AddPrefab("Prefabs/Battle/Quiz_CountUp/CountUpElement", prefab => Set(prefab.AddComponent<CountUpElementNumber>(), "m_Collider", prefab.AddComponent<BoxCollider>()));
 		// the SingleQTE panel's right-brain QTE: its window, the quiz's grid that holds its four answers (of the quiz's
-		// sub-genre: here numbers), each a button that sends its press to itself
+		// sub-genre: here numbers), each a button that sends its press to itself, off until the quiz deals its numbers
 		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpRightBrainQuizUI", prefab => prefab.AddComponent<SpRightBrainQuizUI>());
 		Host.AddPrefab("Prefabs/Battle/Quiz_RightBrain", prefab => Child(prefab, "Grid").AddComponent<UIGrid>());
 		Host.AddPrefab("Prefabs/Battle/Quiz_RightBrain/Quiz_RightBrain_Number", prefab =>
 		{
-			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0);
+			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0).ButtonEnable = false;
 			prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
 		});
 		// the battle's speed button, which the battle's UI puts where its speed goes: its press the next speed, its three
