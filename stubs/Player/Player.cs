@@ -247,6 +247,13 @@ public static class Player
 			// a player reads the screen before tapping (the screen's buttons slide in, and its code takes no press before):
 			// the button is pressed once it has been on screen for ReadSeconds
 			EX2D_Button button = FindButton(step.Value);
+			// a stage's quest list takes a press only once its last quest has come in (a long list takes longer than that)
+			if (button != null && button.GetComponentInParent<StageQuest>() != null && !StageManager.I.IsEnable()) button = null;
+			// in battle the player watches a card's special skill play out, and taps a card (its skill) when the quiz waits
+			// for the player: at the genre select or in the quiz, once it is shown
+			QuizManager.State battle = EL_Singleton<QuizManager>.IsValid() ? QuizManager.I.GetState() : QuizManager.State.GenreSelect;
+			if (battle == QuizManager.State.SpecialSkill) button = null;
+			if (button != null && button.GetComponentInParent<Card>() != null && battle != QuizManager.State.GenreSelect && battle != QuizManager.State.Quiz) button = null;
 			if (button != s_Seen) { s_Seen = button; s_SeenAt = Time.time; }
 			if (button != null && Time.time - s_SeenAt >= ReadSeconds && Time.time >= s_TypedUntil && Time.time >= s_TappedAt + TapSeconds && Time.frameCount >= s_RequestedFrame + 2)
 			{
