@@ -1,22 +1,20 @@
 // A card's awake skill and the quest's supporter in the quest battle (issue 14 item 3): each fired when its condition
-// holds, with its effect on the battle.
+// holds, with its effect on the battle; played from the start on the skills device's quests (the data's
+// accounts/skills/: enemies of water and thunder of 5000 HP, a deck of fire, water, wind and fire cards of 300 HP).
 using System.Linq;
 using Xunit;
 
 public class AwakeSkillAndSupporterTests
 {
-	// The fire card's awake skill (awake level 1): after each kill (ratioValue 1), the party's HP goes down by a fixed 40
-	// (ratioType 2, target 1: the party). The first enemy has 10 HP: the first correct answer kills it, and each card
-	// is at 300 - 40 when the next turn's genres are dealt.
+	// The third quest's fire card's awake skill (awake level 1): after each kill (ratioValue 1), the party's HP goes down
+	// by a fixed 40 (ratioType 2, target 1: the party). The first enemy has 10 HP: the first correct answer kills it, and
+	// each card is at 300 - 40 when the next turn's genres are dealt.
 	[Fact]
 	public void AKillTriggeredAwakeSkillFiresAfterTheKill()
 	{
-		string step = BattleRuleTests.Step.Replace(@"""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000,", @"""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 10,")
-			.Replace(@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,", @"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""awakeSkillLevel"": 1,
-      ""AwakeSkills"": [{""id"": 801, ""type"": " + (int)SkillData.AwakeType.KillEnemyHPReduce + @", ""target"": 1, ""ratioType"": 2, ""ratioValue"": 1, ""ratioValue2"": 40}],");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#3");
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
 			Assert.True(EL_Singleton<EnemyManager>.I.GetAllEnemy()[0].IsDead());
@@ -24,18 +22,15 @@ public class AwakeSkillAndSupporterTests
 		}
 	}
 
-	// A supporter of the quest's step (evInfo): it comes on a genre panel (ratio 100, any quiz type), and the correct
-	// answer on that panel calls it: its attack boost (fire and water, +500 for two turns) is on the fire, water and
-	// second fire cards, not on the wind card, and has a turn left when the next turn's genres are dealt.
+	// A supporter of the fourth quest's step (evInfo): it comes on a genre panel (ratio 100, any quiz type), and the
+	// correct answer on that panel calls it: its attack boost (fire and water, +500 for two turns) is on the fire, water
+	// and second fire cards, not on the wind card, and has a turn left when the next turn's genres are dealt.
 	[Fact]
 	public void ASupporterOnThePanelAnsweredBoostsTheCardsOfItsColours()
 	{
-		string step = BattleRuleTests.Step.Replace(@"""stid"": 1,", @"""stid"": 1, ""evInfo"": {""supporters"": [{""id"": 7, ""supType"": 1,
-      ""battleAction"": {""assetName"": ""supporter7"", ""condition"": {""ratio"": 100, ""quizType"": ""-1""},
-      ""skillData"": {""id"": 900, ""type"": " + (int)SkillData.Type.AttackBoost + @", ""attrFire"": 1, ""attrWater"": 1, ""ratioType"": 2, ""ratioValue"": 500, ""ratioValue3"": 2}}}]},");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#4");
 			Assert.Equal(7, quiz.currentQuiz.supporterId);
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
@@ -44,19 +39,16 @@ public class AwakeSkillAndSupporterTests
 		}
 	}
 
-	// The ex-awake supporter (the step's UserExtAwake): its condition (type 1: a correct answer on a panel of at least one
-	// colour) holds at the first correct answer, which fills its gauge (one success needed); at the next genre select
-	// one panel becomes its own, and the correct answer on that panel summons it: its fire attack of 1000 on every
-	// enemy strikes the water enemy for 500 and the thunder one for 1500, before the cards attack.
+	// The ex-awake supporter (the fifth quest's step's UserExtAwake): its condition (type 1: a correct answer on a panel
+	// of at least one colour) holds at the first correct answer, which fills its gauge (one success needed); at the next
+	// genre select one panel becomes its own, and the correct answer on that panel summons it: its fire attack of 1000
+	// on every enemy strikes the water enemy for 500 and the thunder one for 1500, before the cards attack.
 	[Fact]
 	public void AnExAwakeSupporterWhoseConditionHoldsIsSummonedFromItsPanel()
 	{
-		string step = BattleRuleTests.Step.Replace(@"""stid"": 1,", @"""stid"": 1, ""UserExtAwake"": {""skills"": [{""id"": 1, ""type"": 1}], ""exAwakeSupporter"": {""id"": 5, ""name"": ""Ally"",
-      ""exSkill"": {""requireSuccessCount"": 1, ""conditions"": [{""type"": 1, ""values"": [1]}],
-      ""actionSkills"": [{""id"": 950, ""type"": 1, ""target"": 3, ""attrFire"": 1, ""ratioType"": 2, ""ratioValue"": 1000}]}}},");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#5");
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && quiz.quizInfoList.Any(i => i.data.exAwakeSupporterId == 5), 30f));
 			int panel = System.Array.FindIndex(quiz.quizInfoList, i => i.data.exAwakeSupporterId == 5);

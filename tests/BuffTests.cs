@@ -1,29 +1,23 @@
 // Buffs in the quest battle (issue 14 item 1): given by a card's special skill, acting on the damage of the next
-// attack, ticking down at the turn's end and ending; a field buff given by an enemy's skill, acting on the cards' HP.
+// attack, ticking down at the turn's end and ending; a field buff given by an enemy's skill, acting on the cards' HP;
+// played from the start on the skills device's quests (the data's accounts/skills/: enemies of water and thunder of
+// 5000 HP, or one dark enemy; a deck of fire, water, wind and fire cards of 300 HP).
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class BuffTests
 {
-	// BattleRuleTests' step (enemies of water and thunder, 5000 HP) with its second fire card dark (one card a panel
-	// colour), the fire card holding an attack boost for the party's fire, water and thunder cards: +500 (ratioType 2,
-	// a value) for one turn (ratioValue3), charged after one correct answer.
-	static readonly string Boost = BattleRuleTests.Step.Replace(@"""name"": ""Fire2"", ""attr"": 0", @"""name"": ""Fire2"", ""attr"": 3").Replace(
-		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
-		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 502, ""name"": ""Boost"", ""type"": 16, ""target"": 1, ""attrFire"": 1, ""attrWater"": 1, ""attrThunder"": 1, ""timing"": 1, ""ratioType"": 2, ""ratioValue"": 500, ""ratioValue3"": 1, ""info"": ""Boost""},");
-
 	static int[] EnemyHp()
 	{
 		return EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
 	}
 
-	// From the start to the first quiz, its correct answer charging the first card's skill, and the player firing it
-	// (the card, then yes): the battle's quiz once the skill is done and the next genres are dealt.
-	static QuizManager FireTheFirstCardsSkill(GameHost game)
+	// From the start to the quest's first quiz, its correct answer charging the first card's skill, and the player
+	// firing it (the card, then yes): the battle's quiz once the skill is done and the next genres are dealt.
+	static QuizManager FireTheFirstCardsSkill(GameHost game, string quest)
 	{
-		QuizManager quiz = QuestWay.PlayToQuiz(game);
+		QuizManager quiz = QuestWay.PlayToQuiz(game, quest);
 		QuestWay.Answer(game, true);
 		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
 		Assert.True(game.Tap("Card1/CardBody"));
@@ -34,17 +28,20 @@ public class BuffTests
 		return quiz;
 	}
 
-	// The boost fired from the card: each fire, water and thunder card holds it (500, one turn), the dark one not. The next correct answer's card strikes for
-	// Utils.CalculateDamage with the boost's value added after the random factor (valueSS):
+	// The thirteenth quest, its second fire card dark (one card a panel colour), the fire card holding an attack boost
+	// for the party's fire, water and thunder cards: +500 (ratioType 2, a value) for one turn (ratioValue3), charged
+	// after one correct answer. The boost fired from the card: each fire, water and thunder card holds it (500, one
+	// turn), the dark one not. The next correct answer's card strikes for Utils.CalculateDamage with the boost's value
+	// added after the random factor (valueSS):
 	//   d = (int)(attack / 2 * AISHOU[card, enemy]);  d += (int)(d * 2 * 0.01) (the second correct answer's combo);
 	//   d = (int)(d * Random.Range(0.9f, 1.1f)) (seeded with the card's attackSeed) + 500.
 	// At that turn's end the boost is gone from every card.
 	[Fact]
 	public void AnAttackBoostAddsToTheNextAttackForItsTurnThenEnds()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Boost)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = FireTheFirstCardsSkill(game);
+			QuizManager quiz = FireTheFirstCardsSkill(game, "QuestItem#13");
 			Card[] cards = EL_Singleton<DeckManager>.I.GetCardList().ToArray();
 			Assert.All(cards.Take(3), c => Assert.Equal(new[] { 500, 1 }, new[] { c.GetBuff(Card.BuffType.AttackBoost).value, c.GetBuff(Card.BuffType.AttackBoost).turn }));
 			Assert.Null(cards[3].GetBuff(Card.BuffType.AttackBoost));
@@ -67,18 +64,16 @@ public class BuffTests
 		}
 	}
 
-	// A field attack (enemy skill 32, fixed values: paramType 2) from the only enemy (dark, x1 on each card) after the
-	// first (wrong) answer: each card takes 40 / 2 = 20 at once, and the field holds a buff of 30 for two turns, which
-	// strikes each card for 30 / 2 = 15 at each turn's end and ticks down then; after the second turn it is gone.
+	// The fourteenth quest: a field attack (enemy skill 32, fixed values: paramType 2) from the only enemy (dark, x1 on
+	// each card) after the first (wrong) answer: each card takes 40 / 2 = 20 at once, and the field holds a buff of 30
+	// for two turns, which strikes each card for 30 / 2 = 15 at each turn's end and ticks down then; after the second
+	// turn it is gone.
 	[Fact]
 	public void AnEnemysFieldAttackStrikesEachCardAtEachTurnsEndForItsTurnsThenEnds()
 	{
-		string step = Regex.Replace(BattleRuleTests.Step, @"(?s)\[\[.*\]\]", @"[[{""id"": 1, ""cardId"": 9001, ""name"": ""Golem"", ""attr"": 3, ""level"": 1, ""hp"": 5000, ""attack"": 10, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
-        ""enemySkills"": [{""id"": 532, ""name"": ""Field"", ""type"": 32, ""target"": 0, ""targetNum"": 4, ""paramType"": 2, ""param1"": 40, ""param2"": 30, ""param3"": 2}],
-        ""enemyAI"": {""Gambits"": [{""Target"": 0, ""Condition"": 0, ""Action"": 3, ""SkillNo"": 0}]}}]]");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#14");
 			QuestWay.Answer(game, false);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.ProcessBuffs, 30f));
 			Card[] cards = EL_Singleton<DeckManager>.I.GetCardList().ToArray();
@@ -97,19 +92,17 @@ public class BuffTests
 		}
 	}
 
-	// A field attack from a card (issue 14 item 1, FieldBuffManager): the fire card's special skill (FLDAttack, on every
-	// enemy, charged after one correct answer) strikes at once and leaves a field buff of its attack for two turns
-	// (ratioValue3). At each turn's end the field strikes each enemy for the card's attack with the combo's 1%,
-	// (int)((int)(101 x AISHOU) x 0.9..1.1): fire on water 45..55, fire on thunder 135..166; the buff has a turn less at
-	// the next turn's start, and after the second turn it is gone and the enemies lose no more.
+	// A field attack from a card (issue 14 item 1, FieldBuffManager, the fifteenth quest): the fire card's special
+	// skill (FLDAttack, on every enemy, charged after one correct answer) strikes at once and leaves a field buff of
+	// its attack for two turns (ratioValue3). At each turn's end the field strikes each enemy for the card's attack
+	// with the combo's 1%, (int)((int)(101 x AISHOU) x 0.9..1.1): fire on water 45..55, fire on thunder 135..166; the
+	// buff has a turn less at the next turn's start, and after the second turn it is gone and the enemies lose no more.
 	[Fact]
 	public void ACardsFieldAttackStrikesEachEnemyAtEachTurnsEndForItsTurnsThenEnds()
 	{
-		string step = BattleRuleTests.Step.Replace(@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
-			@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 503, ""name"": ""Field"", ""type"": " + (int)SkillData.Type.FLDAttack + @", ""target"": 3, ""attrFire"": 1, ""timing"": 1, ""ratioType"": 2, ""ratioValue"": 700, ""ratioValue3"": 2, ""info"": ""Field""},");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = FireTheFirstCardsSkill(game);
+			QuizManager quiz = FireTheFirstCardsSkill(game, "QuestItem#15");
 			FieldBuff buff = EL_Singleton<FieldBuffManager>.I.GetFieldBuff(FieldBuff.BuffType.FLDAttackOnEnemy);
 			Assert.Equal(new[] { 101, 2 }, new[] { buff.value1, buff.turn });
 			for (int turn = 2; turn >= 0; turn--)

@@ -1,42 +1,32 @@
 // Tests of an enemy's action in the quest battle (issue 7): the enemies' attack turns counting down per quiz turn,
-// and the enemy whose turn comes acting on the cards, by its skill (as its AI picks it) or by a plain attack.
+// and the enemy whose turn comes acting on the cards, by its skill (as its AI picks it) or by a plain attack; played
+// from the start on the skills device's quests (the data's accounts/skills/: a deck of fire, water, wind and fire
+// cards of 300 HP; enemies of water and thunder, the first's turn coming after the first answer, or one enemy alone).
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class EnemySkillTests
 {
-	const string Slime = @"{""id"": 1, ""cardId"": 9001, ""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000, ""attack"": 10, ""turn"": 3, ""currentTurn"": 3, ""target"": 2},";
-
-	// BattleRuleTests.Step with its first enemy replaced: its turn comes after the first answer (currentTurn 1).
-	static string Step(string enemy)
+	// The skills device's quest from the start, a wrong answer, then the quiz on until it leaves the state given.
+	static QuizManager AnswerWrongAndRunPast(GameHost game, string quest, QuizManager.State state)
 	{
-		return BattleRuleTests.Step.Replace(Slime, enemy + ",");
-	}
-
-	// A wrong answer, then the quiz on until it leaves the state given.
-	static QuizManager AnswerWrongAndRunPast(GameHost game, QuizManager.State state)
-	{
-		QuizManager quiz = QuestWay.PlayToQuiz(game);
+		QuizManager quiz = QuestWay.PlayToQuiz(game, quest);
 		QuestWay.Answer(game, false);
 		Assert.True(game.RunUntil(() => quiz.GetState() == state, 15f));
 		Assert.True(game.RunUntil(() => quiz.GetState() != state, 15f));
 		return quiz;
 	}
 
-	// The first enemy's AI picks its skill 0, a poison (20 a turn) on four cards: after the answer the enemy acts,
-	// every card is poisoned, and at the turn's end each loses 20 HP. The enemy's turn starts again at its turn (3);
-	// the other enemy's counts down from 3 to 2 and it doesn't act.
+	// The eighth quest: the first enemy's AI picks its skill 0, a poison (20 a turn) on four cards: after the answer
+	// the enemy acts, every card is poisoned, and at the turn's end each loses 20 HP. The enemy's turn starts again at
+	// its turn (3); the other enemy's counts down from 3 to 2 and it doesn't act.
 	[Fact]
 	public void AnEnemySkillPoisonsTheCards()
 	{
-		string step = Step(@"{""id"": 1, ""cardId"": 9001, ""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000, ""attack"": 10, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
-        ""enemySkills"": [{""id"": 501, ""name"": ""Venom"", ""type"": 10, ""target"": 0, ""targetNum"": 4, ""paramType"": 2, ""param1"": 20}],
-        ""enemyAI"": {""Gambits"": [{""Target"": 0, ""Condition"": 0, ""Action"": 3, ""SkillNo"": 0}]}}");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = AnswerWrongAndRunPast(game, QuizManager.State.Defense);
+			QuizManager quiz = AnswerWrongAndRunPast(game, "QuestItem#8", QuizManager.State.Defense);
 			Card[] cards = EL_Singleton<DeckManager>.I.GetCardList().ToArray();
 			Assert.All(cards, c => Assert.Equal(20, c.GetBuff(Card.BuffType.Poison).value));
 			Assert.All(cards, c => Assert.Equal(300, c.GetHP()));
@@ -46,15 +36,15 @@ public class EnemySkillTests
 		}
 	}
 
-	// Without a skill the enemy attacks one card, and the quiz waits for it while it defends: when it leaves
-	// Defense, one card has lost (attack 200 / 1 target / 2) x 0.9..1.1 (dark on fire, water, wind: x1), the others none.
+	// The sixteenth quest: without a skill the enemy attacks one card, and the quiz waits for it while it defends: when
+	// it leaves Defense, one card has lost (attack 200 / 1 target / 2) x 0.9..1.1 (dark on fire, water, wind: x1), the
+	// others none.
 	[Fact]
 	public void WithoutASkillTheEnemyAttacksOneCardWhileTheQuizDefends()
 	{
-		string step = Step(@"{""id"": 1, ""cardId"": 9001, ""name"": ""Shade"", ""attr"": 3, ""level"": 1, ""hp"": 5000, ""attack"": 200, ""turn"": 3, ""currentTurn"": 1, ""target"": 2}");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			AnswerWrongAndRunPast(game, QuizManager.State.Defense);
+			AnswerWrongAndRunPast(game, "QuestItem#16", QuizManager.State.Defense);
 			int[] hp = EL_Singleton<DeckManager>.I.GetCardList().Select(c => c.GetHP()).ToArray();
 			Assert.Equal(3, hp.Count(h => h == 300));
 			int lost = 300 - hp.Single(h => h != 300);
@@ -62,18 +52,15 @@ public class EnemySkillTests
 		}
 	}
 
-	// A counter (issue 14 item 2): the only enemy's AI picks its counter skill after the first (wrong) answer, a
-	// fixed 50 (paramType 2) for three turns; on the next correct answer the card that strikes it takes 50 back and
-	// the others none, and the counter has a turn less.
+	// A counter (issue 14 item 2, the ninth quest): the only enemy's AI picks its counter skill after the first (wrong)
+	// answer, a fixed 50 (paramType 2) for three turns; on the next correct answer the card that strikes it takes 50
+	// back and the others none, and the counter has a turn less.
 	[Fact]
 	public void ACounteringEnemyStrikesBackTheCardThatHitsIt()
 	{
-		string step = Regex.Replace(BattleRuleTests.Step, @"(?s)\[\[.*\]\]", @"[[{""id"": 1, ""cardId"": 9001, ""name"": ""Golem"", ""attr"": 3, ""level"": 1, ""hp"": 5000, ""attack"": 10, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
-        ""enemySkills"": [{""id"": 507, ""name"": ""Counter"", ""type"": 7, ""target"": 0, ""paramType"": 2, ""param1"": 50, ""param2"": 3}],
-        ""enemyAI"": {""Gambits"": [{""Target"": 0, ""Condition"": 0, ""Action"": 3, ""SkillNo"": 0}]}}]]");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = AnswerWrongAndRunPast(game, QuizManager.State.Defense);
+			QuizManager quiz = AnswerWrongAndRunPast(game, "QuestItem#9", QuizManager.State.Defense);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
 			Enemy golem = EL_Singleton<EnemyManager>.I.GetAllEnemy().Single();
 			Assert.Equal(new[] { 50, 2 }, new[] { golem.GetBuff(Enemy.BuffType.AttackCounter).value, golem.GetBuff(Enemy.BuffType.AttackCounter).turn });
@@ -86,42 +73,31 @@ public class EnemySkillTests
 		}
 	}
 
-	// The angry mode (issue 14 item 2): its condition (ToAngryType 3, total answers at most 100) holds from the start,
-	// so after the first (wrong) answer the enemy acts by its angry AI, the poison on four cards (20 each at the turn's
-	// end), not by its normal AI's attack of 200.
+	// The angry mode (issue 14 item 2, the tenth quest): its condition (ToAngryType 3, total answers at most 100) holds
+	// from the start, so after the first (wrong) answer the enemy acts by its angry AI, the poison on four cards (20
+	// each at the turn's end), not by its normal AI's attack of 200.
 	[Fact]
 	public void AnAngryEnemyActsByItsAngryAi()
 	{
-		string step = Regex.Replace(BattleRuleTests.Step, @"(?s)\[\[.*\]\]", @"[[{""id"": 1, ""cardId"": 9001, ""name"": ""Golem"", ""attr"": 3, ""level"": 1, ""hp"": 5000, ""attack"": 200, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
-        ""enemySkills"": [{""id"": 501, ""name"": ""Venom"", ""type"": 10, ""target"": 0, ""targetNum"": 4, ""paramType"": 2, ""param1"": 20}],
-        ""enemyAI"": {""Gambits"": [{""Target"": 0, ""Condition"": 0, ""Action"": 2}]},
-        ""angAi"": {""Gambits"": [{""Target"": 0, ""Condition"": 0, ""Action"": 3, ""SkillNo"": 0}]},
-        ""angCnd"": {""ToAngryType"": 3, ""ToAngryValue"": 100}}]]");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = AnswerWrongAndRunPast(game, QuizManager.State.Defense);
+			QuizManager quiz = AnswerWrongAndRunPast(game, "QuestItem#10", QuizManager.State.Defense);
 			Assert.True(EL_Singleton<EnemyManager>.I.GetAllEnemy().Single().ai.data.isAngryMode);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
 			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(new[] { 20, 280 }, new[] { c.GetBuff(Card.BuffType.Poison).value, c.GetHP() }));
 		}
 	}
 
-	// An AI that picks its skill by its gambits' conditions (issue 14 item 2): the first gambit (a card under 25% HP:
-	// skill 1, a poison of 90) finds no card and is passed over; the second (the water cards: skill 0, a poison of 20,
-	// on the cards that the AI picked) holds for the Water card alone; the plain attack after it is not reached. So
-	// after the first (wrong) answer only the Water card is poisoned, and loses 20 at the turn's end.
+	// An AI that picks its skill by its gambits' conditions (issue 14 item 2, the eleventh quest): the first gambit (a
+	// card under 25% HP: skill 1, a poison of 90) finds no card and is passed over; the second (the water cards: skill
+	// 0, a poison of 20, on the cards that the AI picked) holds for the Water card alone; the plain attack after it is
+	// not reached. So after the first (wrong) answer only the Water card is poisoned, and loses 20 at the turn's end.
 	[Fact]
 	public void AnEnemysAiPicksTheSkillWhoseConditionHoldsOnTheCardsItPicks()
 	{
-		string step = Step(@"{""id"": 1, ""cardId"": 9001, ""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000, ""attack"": 200, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
-        ""enemySkills"": [{""id"": 501, ""name"": ""Venom"", ""type"": 10, ""target"": 0, ""targetNum"": 4, ""paramType"": 2, ""param1"": 20},
-          {""id"": 502, ""name"": ""Toxin"", ""type"": 10, ""target"": 0, ""targetNum"": 4, ""paramType"": 2, ""param1"": 90}],
-        ""enemyAI"": {""Gambits"": [{""Target"": 1, ""Condition"": 4, ""Action"": 5, ""SkillNo"": 1},
-          {""Target"": 1, ""Condition"": 8, ""Action"": 5, ""SkillNo"": 0},
-          {""Target"": 1, ""Condition"": 0, ""Action"": 2}]}}");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = AnswerWrongAndRunPast(game, QuizManager.State.Defense);
+			QuizManager quiz = AnswerWrongAndRunPast(game, "QuestItem#11", QuizManager.State.Defense);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
 			Card[] cards = EL_Singleton<DeckManager>.I.GetCardList().ToArray();
 			Assert.Equal(new[] { 300, 280, 300, 300 }, cards.Select(c => c.GetHP()));
@@ -129,20 +105,17 @@ public class EnemySkillTests
 		}
 	}
 
-	// The panic (issue 14 item 2): the quest's panel supporter (ratio 100) panics the first enemy (a Hagan panic:
-	// PANIC_TYPE HAGAN4) when its panel is answered right. That enemy's turn comes at this answer, and instead of its
-	// attack of 300 on the cards it strikes each enemy, itself too, for (int)(300 / 2 x AISHOU x 0.9..1.1) + 2: water
-	// on water 137..167, water on thunder 69..84. The cards keep their HP, and its turn starts again.
+	// The panic (issue 14 item 2, the twelfth quest): the quest's panel supporter (ratio 100) panics the first enemy (a
+	// Hagan panic: PANIC_TYPE HAGAN4) when its panel is answered right. That enemy's turn comes at this answer, and
+	// instead of its attack of 300 on the cards it strikes each enemy, itself too, for (int)(300 / 2 x AISHOU x
+	// 0.9..1.1) + 2: water on water 137..167, water on thunder 69..84. The cards keep their HP, and its turn starts
+	// again.
 	[Fact]
 	public void APanickedEnemyStrikesTheEnemiesInsteadOfTheCards()
 	{
-		string step = BattleRuleTests.Step.Replace(@"""stid"": 1,", @"""stid"": 1, ""evInfo"": {""supporters"": [{""id"": 7, ""supType"": 1,
-      ""battleAction"": {""assetName"": ""supporter7"", ""condition"": {""ratio"": 100, ""quizType"": ""-1""}, ""skillData"": {""id"": 900, ""type"": " + (int)SkillData.Type.SupporterAddEnemyHaganPanic + @"}}}]},")
-			.Replace(Slime, @"{""id"": 1, ""cardId"": 9001, ""name"": ""Slime"", ""attr"": 1, ""level"": 1, ""hp"": 5000, ""attack"": 300, ""turn"": 3, ""currentTurn"": 1, ""target"": 2,
-        ""enemyAI"": {""Gambits"": [{""Target"": 1, ""Condition"": 0, ""Action"": 2}]}},");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#12");
 			QuestWay.Answer(game, true);
 			Enemy[] enemies = EL_Singleton<EnemyManager>.I.GetAllEnemy().ToArray();
 			Assert.True(game.RunUntil(() => enemies[0].GetBuff(Enemy.BuffType.Panic) != null, 15f));

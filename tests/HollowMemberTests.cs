@@ -10,12 +10,6 @@ using Xunit;
 
 public class HollowMemberTests
 {
-	// SpecialSkillTests' step (the fire card's Blast: 700 of fire on all enemies), the water card holding a copy-action
-	// skill, charged with the fire card after one correct answer.
-	static readonly string CopyStep = SpecialSkillTests.Step.Replace(
-		@"""name"": ""Water"", ""attr"": 1, ""level"": 1,",
-		@"""name"": ""Water"", ""attr"": 1, ""level"": 1, ""SpecialSkill"": {""id"": 502, ""name"": ""Copy"", ""type"": " + (int)SkillData.Type.CopyAction + @", ""timing"": 1, ""info"": ""Copy""},");
-
 	// The player taps the charged card (the deck's card of that number) and says yes; the skill runs and the battle is
 	// back at the genre select.
 	static void Fire(GameHost game, QuizManager quiz, Card card, int number)
@@ -27,15 +21,17 @@ public class HollowMemberTests
 		Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 20f));
 	}
 
-	// The fire card's Blast fired (the answer window, moved down out of the way, back at its place), the skill that the
-	// copy-action's checks read as the last one fired (DeckManager's SearchLastExecSpSkillData) is Blast, and the water
-	// card's copy-action fires Blast in its turn: 700 of fire on each enemy, 353 and 1060 as in SpecialSkillTests.
+	// The skills device's sixth quest (accounts/skills/): SpecialSkillTests' fire card's Blast (700 of fire on all
+	// enemies), the water card holding a copy-action skill, both charged after one correct answer. The fire card's Blast
+	// fired (the answer window, moved down out of the way, back at its place), the skill that the copy-action's checks
+	// read as the last one fired (DeckManager's SearchLastExecSpSkillData) is Blast, and the water card's copy-action
+	// fires Blast in its turn: 700 of fire on each enemy, 353 and 1060 as in SpecialSkillTests.
 	[Fact]
 	public void ACopyActionSkillCopiesTheSkillFiredBeforeIt()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", CopyStep)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#6");
 			Card fire = EL_Singleton<DeckManager>.I.GetCardList()[0];
 			Card copier = EL_Singleton<DeckManager>.I.GetCardList()[1];
 			QuestWay.Answer(game, true);
@@ -193,16 +189,15 @@ public class HollowMemberTests
 		}, server => server.SetAnswer("/dungeon/getstepdeck", step));
 	}
 
-	// SpecialSkillTests' fire card whose Blast, once it has struck, takes 10% of each party card's HP (the skill's after
-	// effect on the party, param5 HpReducePartyPercentage, param6 10): fired after one correct answer, it takes 10% of
-	// each card's max HP, the fire card's own among them.
+	// The skills device's seventh quest: SpecialSkillTests' fire card whose Blast, once it has struck, takes 10% of each
+	// party card's HP (the skill's after effect on the party, param5 HpReducePartyPercentage, param6 10): fired after
+	// one correct answer, it takes 10% of each card's max HP, the fire card's own among them.
 	[Fact]
 	public void ASkillsPartyPercentageAfterEffectTakesEachCardsShare()
 	{
-		string step = SpecialSkillTests.Step.Replace(@"""ratioValue"": 700,", @"""ratioValue"": 700, ""ratioValue5"": " + (int)Card.PostActionType.HpReducePartyPercentage + @", ""ratioValue6"": 10,");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#7");
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
 			System.Collections.Generic.List<Card> cards = EL_Singleton<DeckManager>.I.GetCardList();

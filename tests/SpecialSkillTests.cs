@@ -1,21 +1,17 @@
 // Tests of a card's special skill in the quest battle (issue 7): charged by correct answers, fired by the player from
-// the card (its button opens the skill dialog), and its damage to the enemies as the code computes it.
+// the card (its button opens the skill dialog), and its damage to the enemies as the code computes it; played from the
+// start on the skills device's quests (the data's accounts/skills/, a quest a job).
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class SpecialSkillTests
 {
-	// The battle step of BattleRuleTests (enemies of water and thunder, 5000 HP each), the fire card holding an attack
-	// skill on all enemies: a fixed 700 (ratioType 2) of fire, charged after one correct answer (timing 1).
-	internal static readonly string Step = BattleRuleTests.Step.Replace(
-		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
-		@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 501, ""name"": ""Blast"", ""type"": 1, ""target"": 3, ""attrFire"": 1, ""timing"": 1, ""ratioType"": 2, ""ratioValue"": 700, ""info"": ""Blast""},");
-
-	// The battle at its first quiz with the skill's card.
-	static Card Begin(GameHost game, out QuizManager quiz)
+	// The skills device's quest (QuestItem#N, accounts/skills/) at its first quiz with the skill's card: the deck's
+	// first card, Fire. Its two enemies are of water and thunder, 5000 HP each.
+	static Card Begin(GameHost game, string quest, out QuizManager quiz)
 	{
-		quiz = QuestWay.PlayToQuiz(game);
+		quiz = QuestWay.PlayToQuiz(game, quest);
 		return EL_Singleton<DeckManager>.I.GetCardList()[0];
 	}
 
@@ -24,16 +20,17 @@ public class SpecialSkillTests
 		return EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
 	}
 
-	// A correct answer charges the skill; back at the genre select the player taps the card and says yes: the skill
-	// strikes each enemy for 700 by the attribute table (fire on water 0.5, on thunder 1.5) plus 1% for the one-answer
-	// combo: 353 and 1060. The charge is used up.
+	// The first quest's fire card holds an attack skill on all enemies: a fixed 700 (ratioType 2) of fire, charged
+	// after one correct answer (timing 1). A correct answer charges the skill; back at the genre select the player taps
+	// the card and says yes: the skill strikes each enemy for 700 by the attribute table (fire on water 0.5, on thunder
+	// 1.5) plus 1% for the one-answer combo: 353 and 1060. The charge is used up.
 	[Fact]
 	public void ACardsSpecialSkillFiresWhenCharged()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
 			QuizManager quiz;
-			Card card = Begin(game, out quiz);
+			Card card = Begin(game, "QuestItem#1", out quiz);
 			Assert.Equal(SkillData.Type.Attack, card.GetSpecialSkillType());
 			Assert.False(card.IsSSkillActive());
 			QuestWay.Answer(game, true);
@@ -59,10 +56,10 @@ public class SpecialSkillTests
 	[Fact]
 	public void AnUnchargedSkillDoesNotFire()
 	{
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", Step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
 			QuizManager quiz;
-			Card card = Begin(game, out quiz);
+			Card card = Begin(game, "QuestItem#1", out quiz);
 			Assert.True(game.Tap("Card1/CardBody"));
 			Assert.Equal(QuizManager.State.SpecialSkillDialog, quiz.GetState());
 			QuestWay.PressDialog(game, null, "Close");
@@ -74,19 +71,16 @@ public class SpecialSkillTests
 		}
 	}
 
-	// An answer-deleting skill (type Answer, 3: all the wrong answers) charged by one correct answer, fired in a quiz of
-	// several answers (Multi, issue 25 item 2): its balls hit the wrong answers, which fall away and go, and then the
-	// quiz takes the right answer as the player's.
+	// An answer-deleting skill (the second quest's fire card: type Answer, 3: all the wrong answers) charged by one
+	// correct answer, fired in a quiz of several answers (the quest's quizzes are Multi, issue 25 item 2): its balls hit
+	// the wrong answers, which fall away and go, and then the quiz takes the right answer as the player's.
 	[Fact]
 	public void AnAnswerSkillTakesTheWrongAnswersOfAMultiQuizAway()
 	{
-		string step = BattleRuleTests.Step.Replace(@"""type"": 0, ""genre""", @"""type"": 2, ""genre""").Replace(
-			@"""name"": ""Fire"", ""attr"": 0, ""level"": 1,",
-			@"""name"": ""Fire"", ""attr"": 0, ""level"": 1, ""SpecialSkill"": {""id"": 502, ""name"": ""Clear"", ""type"": 4, ""timing"": 1, ""ratioValue"": 3, ""info"": ""Clear""},");
-		using (GameHost game = new GameHost(s => s.SetAnswer("/quest/getstepdeck", step)))
+		using (GameHost game = new GameHost(account: "skills"))
 		{
 			QuizManager quiz;
-			Card card = Begin(game, out quiz);
+			Card card = Begin(game, "QuestItem#2", out quiz);
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.IsSSkillActive(), 30f));
 			QuestWay.PickAPanel(game, quiz);
