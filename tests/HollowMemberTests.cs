@@ -49,17 +49,14 @@ public class HollowMemberTests
 		}
 	}
 
-	// The battle log of a won quest fails once (the answer is not the protocol's: the client cannot decrypt it): the
-	// quest result's network error dialog, retry only, comes up; its retry sends the battle log again, which the
-	// server now answers, and the result screen shows the reply's money.
+	// The battle log of a won quest (the default data's, whose two enemies of 20 HP fall to right answers) fails once
+	// (the answer is not the protocol's: the client cannot decrypt it): the quest result's network error dialog, retry
+	// only, comes up; its retry sends the battle log again, which the server now answers, and the result screen shows
+	// the reply's money.
 	[Fact]
 	public void AFailedBattleLogRetriedFromTheDialogReachesTheResult()
 	{
-		using (GameHost game = new GameHost(s =>
-		{
-			s.SetAnswer("/quest/getstepdeck", QuestResultTests.Weak);
-			s.SetRawAnswer("/battlelog", System.Text.Encoding.UTF8.GetBytes("not the protocol"));
-		}))
+		using (GameHost game = new GameHost(s => s.SetRawAnswer("/battlelog", System.Text.Encoding.UTF8.GetBytes("not the protocol"))))
 		{
 			QuizManager quiz = QuestWay.PlayToQuiz(game);
 			QuestResultTests.AnswerUntilBothDie(game, quiz);
@@ -140,15 +137,13 @@ public class HollowMemberTests
 		}
 	}
 
-	// The co-op battle of MultiplayerTests (the host's room, the partner in it, both started) with the host's first card
-	// holding a percentage attack, charged from the start: half of each enemy's HP (300). At the first quiz the host
-	// fires it; the skill goes to the partner and so does its attack, the damage that each enemy took (150 each).
+	// The co-op battle of MultiplayerTests (the host's room, the partner in it, both started) on the skills device, whose
+	// co-op quest (accounts/skills/dungeon/) gives the host's first card a percentage attack, charged from the start:
+	// half of each enemy's HP (300). At the first quiz the host fires it; the skill goes to the partner and so does its
+	// attack, the damage that each enemy took (150 each).
 	[Fact]
 	public void ACoopPercentageAttackSendsTheEnemiesDamageToThePartner()
 	{
-		string step = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "dungeon", "getstepdeck.json")).Replace(
-			@"""name"": ""Card 1"",",
-			@"""name"": ""Card 1"", ""SpecialSkill"": {""id"": 503, ""name"": ""Half"", ""type"": " + (int)SkillData.Type.PercentageAttack + @", ""target"": 3, ""timing"": 0, ""ratioValue"": 50, ""info"": ""Half""},");
 		MultiplayerTests.Play((game, relay) =>
 		{
 			MultiplayerTests.MakeCoopRoom(game);
@@ -186,7 +181,7 @@ public class HollowMemberTests
 			partner.Close();
 			EL_Singleton<Coop2PManager>.I.GetWebSocket().Close();
 			game.RunUntil(() => false, 2f);
-		}, server => server.SetAnswer("/dungeon/getstepdeck", step));
+		}, account: "skills");
 	}
 
 	// The skills device's seventh quest: SpecialSkillTests' fire card whose Blast, once it has struck, takes 10% of each

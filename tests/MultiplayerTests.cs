@@ -8,9 +8,9 @@ using Xunit;
 
 public class MultiplayerTests
 {
-	// Boots the program to the world map with the relay stand-in that the server's answers name, plays the test's part,
-	// and stops the relay.
-	internal static void Play(Action<GameHost, RaidRelay.Relay> play, Action<GameServer.GameServer> answers = null)
+	// Boots the program to the world map (of the account's device, else the player's own) with the relay stand-in that
+	// the server's answers name, plays the test's part, and stops the relay.
+	internal static void Play(Action<GameHost, RaidRelay.Relay> play, Action<GameServer.GameServer> answers = null, string account = null)
 	{
 		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
 		try
@@ -19,7 +19,7 @@ public class MultiplayerTests
 			{
 				server.RelayPort = relay.Port;
 				if (answers != null) answers(server);
-			}))
+			}, account))
 			{
 				Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
 				play(game, relay);
