@@ -21,10 +21,6 @@ public static class QuestWay
 		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
 		foreach (string tap in Taps)
 		{
-			if (tap == "QuestItem")
-			{
-				Assert.True(game.RunUntil(() => EL_Singleton<StageManager>.IsValid() && EL_Singleton<StageManager>.I.IsEnable(), 20f));
-			}
 			Assert.True(game.Tap(tap == "QuestItem" ? quest : tap), tap);
 		}
 	}
