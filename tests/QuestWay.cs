@@ -12,9 +12,7 @@ public static class QuestWay
 	public static readonly string[] Taps = { "Area", "Stage", "QuestItem", "Helper", "Yes" };
 
 	/// <summary>
-	/// From the start into the stage's quest of that button: the quest asked of the server and started. The stage's list
-	/// takes a tap once its quests have slid in, the last of a long list two seconds after the first (a tap before is
-	/// ignored, and the player taps again): the player taps the quest then.
+	/// From the start into the stage's quest of that button: the quest asked of the server and started.
 	/// </summary>
 	public static void StartQuest(GameHost game, string quest = "QuestItem")
 	{
