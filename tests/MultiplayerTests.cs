@@ -55,15 +55,21 @@ public class MultiplayerTests
 		}
 	}
 
-	// A raid room made from the portal with a second member (the partner, entered at the server), who says it is ready
-	// when the room is.
-	internal static RaidWebSocket MakeRaidRoomWithMember(GameHost game, RaidRelay.Relay relay)
+	// A raid room made from the portal (the first boss's level): the game registers at the relay in its room.
+	internal static void MakeRaidRoom(GameHost game, RaidRelay.Relay relay)
 	{
 		Assert.True(game.Tap("Raid"));
 		Assert.True(game.Tap("Icon(Clone)#1"));
 		Assert.True(game.Tap("Level"));
 		Assert.True(game.Tap("Yes"));
-		Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f));
+		Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
+	}
+
+	// A raid room made from the portal with a second member (the partner, entered at the server), who says it is ready
+	// when the room is.
+	internal static RaidWebSocket MakeRaidRoomWithMember(GameHost game, RaidRelay.Relay relay)
+	{
+		MakeRaidRoom(game, relay);
 		PartnerEntersRaidRoom(game);
 		RaidWebSocket member = RaidMember(relay, 2002, 200);
 		member.OnRoomReady = (common, info, speed) => member.SendMemberReady();
@@ -129,11 +135,7 @@ public class MultiplayerTests
 	{
 		Play((game, relay) =>
 		{
-			Assert.True(game.Tap("Raid"));
-			Assert.True(game.Tap("Icon(Clone)#1"));
-			Assert.True(game.Tap("Level"));
-			Assert.True(game.Tap("Yes"));
-			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
+			MakeRaidRoom(game, relay);
 			Assert.False(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<DialogBase>() != null, 60f), "a dialog came up");
 			Assert.Equal(typeof(RaidAreaRoom), UnityEngine.Object.FindObjectOfType<RaidAreaManager>().GetCurrentStateType());
 			Assert.Equal(new long[] { 1001 }, EL_Singleton<RaidAreaDataHolder>.I.MemberList.Select(m => m.memberID));
@@ -148,11 +150,7 @@ public class MultiplayerTests
 	{
 		Play((game, relay) =>
 		{
-			Assert.True(game.Tap("Raid"));
-			Assert.True(game.Tap("Icon(Clone)#1"));
-			Assert.True(game.Tap("Level"));
-			Assert.True(game.Tap("Yes"));
-			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
+			MakeRaidRoom(game, relay);
 			RaidWebSocket member = RaidMember(relay, 2002, 200);
 			RaidShoutData.Type heard = RaidShoutData.Type.NONE;
 			member.OnShout = (common, shout) => heard = shout.type;
