@@ -6,9 +6,6 @@ using Xunit;
 
 public class QuestResultTests
 {
-	// BattleRuleTests' step with enemies of 10 HP: a card's attack kills one.
-	internal static readonly string Weak = BattleRuleTests.Step.Replace(@"""hp"": 5000", @"""hp"": 10");
-
 	static bool AllDead()
 	{
 		return EL_Singleton<EnemyManager>.I.GetAllEnemy().All(e => e.IsDead());
@@ -56,7 +53,7 @@ public class QuestResultTests
 		}
 	}
 
-	// A quest of two battle steps (the quizzes device's QuestItem#19, Weak's step and a second one of a golem and a
+	// A quest of two battle steps (the quizzes device's QuestItem#19, a step of two enemies of 10 HP and a second one of a golem and a
 	// wolf): when the first step's enemies are dead the quest goes on to the second step's enemies, not to the result.
 	[Fact]
 	public void AfterTheFirstStepTheNextStepsEnemiesCome()
