@@ -656,13 +656,13 @@ public class OutGameTests
 	}
 
 	// The options' rows that the user status may hide (the material box's allocation, the follow block, the release of
-	// all areas, the same-evolve material allocation): where the status has none of them (the default data) their
-	// buttons are gone with them; where it opens them (the device "options") each is turned on, all sent at Back, and the
-	// areas' release reloads the world map.
+	// all areas, the same-evolve material allocation, the easy quiz): where the status has none of them (the default
+	// data) their buttons are gone with them; where it opens them (the device "options") each is turned on, the easy
+	// quiz sent at once and the others at Back, and the areas' release reloads the world map.
 	[Fact]
 	public void OptionsRowsAreShownWhereTheStatusOpensThem()
 	{
-		string[] buttons = { "AllocationON", "FollowBlockON", "releaseAllAreaON", "sameEvolMaterialAllocationON" };
+		string[] buttons = { "AllocationON", "FollowBlockON", "releaseAllAreaON", "sameEvolMaterialAllocationON", "easyQuizOnButton" };
 		using (GameHost game = StartAtWorld())
 		{
 			Play(game, "Menu", "Option");
@@ -672,7 +672,8 @@ public class OutGameTests
 		using (GameHost game = StartAtWorld(account: "options"))
 		{
 			int statuses = game.Server.Requests.Count(r => r.Path == "/dataresponse");
-			Play(game, "Menu", "Option", "AllocationON", "OK", "FollowBlockON", "OK", "releaseAllAreaON", "OK", "sameEvolMaterialAllocationON", "Yes", "Back");
+			Play(game, "Menu", "Option", "easyQuizOnButton", "AllocationON", "OK", "FollowBlockON", "OK", "releaseAllAreaON", "OK", "sameEvolMaterialAllocationON", "Yes", "Back");
+			Assert.True(Sent(game, "/user/set-option", "{\"easyQuizStatus\":\"2\"}"));
 			Assert.True(Sent(game, "/user/set-option", "{\"mtralBoxStatus\":\"2\",\"fwblkStatus\":\"1\",\"alAraOpn\":\"1\",\"smEvlMtrlBox\":\"1\"}"));
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/dataresponse") == statuses + 2 && Player.IsWorldShown(), 20f));
 		}

@@ -74,6 +74,7 @@ public static partial class PrefabContent
 				"FollowBlock", "FollowBlockON", "FollowBlockOFF",
 				"m_releaseAllAreaRoot", "m_releaseAllAreaON", "m_releaseAllAreaOFF",
 				"m_sameEvolMaterialAllocationRoot", "m_sameEvolMaterialAllocationON", "m_sameEvolMaterialAllocationOFF",
+				"m_easyQuizRoot", "m_easyQuizOnButton", "m_easyQuizOffButton",
 			};
 			for (int i = 0; i < rows.Length; i += 3)
 			{
