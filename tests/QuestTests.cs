@@ -27,7 +27,8 @@ public class QuestTests
 	}
 
 	// The battle's menu, its retry and yes (issue 25 item 1): the quest's steps are asked again as a retry, the old quest
-	// is retired (/battlelog), and the retried quest starts (RETRY_QUEST) to its battle instead of the area.
+	// is retired (/battlelog), and the retried quest starts (RETRY_QUEST) to its battle instead of the area, with the
+	// menu's dialog and its retry dialog gone (issue 40 item 1).
 	[Fact]
 	public void RetryFromTheBattlesMenuStartsTheQuestAgain()
 	{
@@ -40,6 +41,8 @@ public class QuestTests
 			}
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RETRY_QUEST, 20f));
 			QuestWay.GenreSelect(game);
+			Assert.Null(Player.FindButton("QuestDialog(Clone)/Retire"));
+			Assert.Null(Player.FindButton("QuestDialog(Clone)/RetryDialog(Clone)/m_window/Yes"));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/battlelog");
 			Assert.Contains("\"again\":\"1\"", game.Server.Requests.Last(r => r.Path == "/quest/getstepdeck").Data);
 			Assert.True(game.RunUntil(() => !EL_Singleton<GameManager>.I.isRetry, 10f));

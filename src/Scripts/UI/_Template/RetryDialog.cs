@@ -956,6 +956,7 @@ public class RetryDialog : MonoBehaviour
     private void ChangeSceneToQuest()
     {
         FaderManager.GetInstance().FadeIn_MaskingMenu(null);
+		DialogManager.GetInstance().DestroyAll();
 		GameManager.GetInstance().ChangeScene(GameManager.SceneState.RETRY_QUEST);
 		
 		if( SoundManager.IsValid() )
