@@ -87,7 +87,8 @@ public static partial class PrefabContent
 			Button(prefab, "ButtonBatu", prefab, "OnPressedAnswer");
 			Button(prefab, "Menu", prefab, "OnMenuPressed");
 		});
-		// the quest's menu: its dialog's retire, back and retry
+		// the quest's menu: its dialog's retire, back and retry, and its rows of the quest's current states (answers, best
+		// combo, average time, excellents), a title and a value each
 		Host.AddPrefab("Prefabs/System/QuestMenu", prefab => prefab.AddComponent<QuestMenu>());
 		Host.AddPrefab("Prefabs/System/QuestDialog", prefab =>
 		{
@@ -95,6 +96,15 @@ public static partial class PrefabContent
 			Button(dialog, "ButtonRetire", "Retire", "OnRetireButtonPressed");
 			Button(dialog, "ButtonBack", "Back", "OnBackButtonPressed");
 			Button(dialog, "ButtonRetry", "Retry", "OnRetryButtonPressed");
+			GameObject states = Get<GameObject>(dialog, "m_CurrentStates");
+			SysFontText[] titles = new SysFontText[4], values = new SysFontText[4];
+			for (int i = 0; i < 4; i++)
+			{
+				titles[i] = Child(states, "Title" + (i + 1)).AddComponent<SysFontText>();
+				values[i] = Child(states, "Value" + (i + 1)).AddComponent<SysFontText>();
+			}
+			Set(dialog, "m_CurrentStateTitleList", titles);
+			Set(dialog, "m_CurrentStateValueList", values);
 		});
 
 		// the battle: its managers on the field, the quiz under the battle UI with its four genre panels, a quiz's four
