@@ -643,27 +643,30 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 		Game.SaveData.SetInt(key, Game.SaveData.GetInt(key, 0) + add);
 	}
 
-	public void IncrementCurrentBattleTurn()	{ AddSaveInt("CURRENT_BATTLE_TURN", 1); }
-	public void DecrementCurrentBattleTurn()	{ AddSaveInt("CURRENT_BATTLE_TURN", -1); }
-	public void IncrementTotalAnswerCnt()		{ AddSaveInt("TOTAL_ANSWER_CNT", 1); }
-	public void DecrementTotalAnswerCnt()		{ AddSaveInt("TOTAL_ANSWER_CNT", -1); }
-	public void IncrementTotalCorrectCnt()		{ AddSaveInt("TOTAL_CORRECT_CNT", 1); }
-	public void DecrementTotalCorrectCnt()		{ AddSaveInt("TOTAL_CORRECT_CNT", -1); }
-	public void IncrementTotalMultipleStick()	{ AddSaveInt("TOTAL_MULTIPLE_STICK", 1); }
-	public void DecrementTotalMultipleStick()	{ AddSaveInt("TOTAL_MULTIPLE_STICK", -1); }
-	public void IncrementTotalClearTurn()		{ AddSaveInt("TOTAL_CLEAR_TURN_CNT", 1); }
-	public void DecrementTotalClearTurn()		{ AddSaveInt("TOTAL_CLEAR_TURN_CNT", -1); }
-	public void IncrementTotalDeadCnt()			{ AddSaveInt("TOTAL_DEAD_CNT", 1); }
-	public void IncrementContinueCnt()			{ AddSaveInt("CONTINUE_CNT", 1); }
+	// クエスト中の集計はQuestManagerが持ち、SaveAllPlayerStatusが保存する
+	private QuestManager Quest { get { return EL_Singleton<QuestManager>.GetInstance(); } }
+
+	public void IncrementCurrentBattleTurn()	{ Quest.currentBattleTurn++; }
+	public void DecrementCurrentBattleTurn()	{ Quest.currentBattleTurn--; }
+	public void IncrementTotalAnswerCnt()		{ Quest.totalAnswerCnt++; }
+	public void DecrementTotalAnswerCnt()		{ Quest.totalAnswerCnt--; }
+	public void IncrementTotalCorrectCnt()		{ Quest.totalCorrectCnt++; }
+	public void DecrementTotalCorrectCnt()		{ Quest.totalCorrectCnt--; }
+	public void IncrementTotalMultipleStick()	{ Quest.totalMultipleStick++; }
+	public void DecrementTotalMultipleStick()	{ Quest.totalMultipleStick--; }
+	public void IncrementTotalClearTurn()		{ Quest.totalClearTurn++; }
+	public void DecrementTotalClearTurn()		{ Quest.totalClearTurn--; }
+	public void IncrementTotalDeadCnt()			{ Quest.totalDeadCnt++; }
+	public void IncrementContinueCnt()			{ Quest.continueCnt++; }
 
 	public int GetTotalAnswerCnt()
 	{
-		return Game.SaveData.GetInt("TOTAL_ANSWER_CNT", 0);
+		return Quest.totalAnswerCnt;
 	}
 
 	public int GetTotalCorrectCnt()
 	{
-		return Game.SaveData.GetInt("TOTAL_CORRECT_CNT", 0);
+		return Quest.totalCorrectCnt;
 	}
 
 	public int GetRaidResurreectionCount()
