@@ -614,6 +614,30 @@ public class EventTests3
 		}
 	}
 
+	// The event dungeons' lists once the game holds the helpers (the score event's list, asked for first, brought them):
+	// the collect event's and the tower's, asked for without the helpers, are still their own: the collect event's
+	// banner, the tower's rules page.
+	[Fact]
+	public void EventListsAskedWithoutTheHelpersAreTheirOwn()
+	{
+		string page = null;
+		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) page = new Uri(text.Split(' ')[2]).AbsolutePath; };
+		using (GameHost game = StartAtWorld())
+		{
+			OpenEventDungeon(game, 1);
+			Assert.True(game.Tap("Back"));
+			Assert.True(game.Tap("Item#4"));
+			Assert.True(game.RunUntil(() => Shown<CollectVariousPieceEventBanner>().Length > 0, 20f), "the collect event's banner was not shown");
+			Assert.True(game.Tap("Back"));
+			Assert.True(game.Tap("Item#3"));
+			UnityEngine.StandIn.Host.Logged += logged;
+			try { Assert.True(game.Tap("Rules")); }
+			finally { UnityEngine.StandIn.Host.Logged -= logged; }
+			Assert.Equal("/news/tower_rule", page);
+			Assert.Equal(new[] { "evid=1&reqhelplist=1", "evid=3", "evid=5" }, game.Server.Requests.Where(r => r.Path == "/dungeon/list").Select(r => r.Query));
+		}
+	}
+
 	// The EVE event's list of leader cards closed: the area's back is shown again and leaves to the world map.
 	[Fact]
 	public void EveAreaBackLeavesOnceItsListIsClosed()

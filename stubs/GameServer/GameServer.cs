@@ -7,7 +7,8 @@
 //
 // Data folder layout (for a request to /a/b?x=1):
 //   version.txt    the server's version, put into each answer that names none (the client checks it)
-//   a/b@x=1.json   the answer to that path and query
+//   a/b@x=1.json   the answer to that path and query, and to that query with more fields after it (?x=1&y=2) that
+//                  have no file of their own
 //   a/b@x=1&y=2.json   the answer to that path and query when the request's data holds y=2 (the data's fields count as
 //                  the query's, after it: a/b@y=2.json when there is no query)
 //   a/b.json       the answer to that path
@@ -335,7 +336,10 @@ namespace GameServer
 				string keyed = file + "@" + (query.Length > 0 ? query + "&" : "") + field.Key + "=" + field.Value + ".json";
 				if (field.Value is JsonValue && File.Exists(keyed)) return File.ReadAllText(keyed);
 			}
-			if (query.Length > 0 && File.Exists(file + "@" + query + ".json")) return File.ReadAllText(file + "@" + query + ".json");
+			for (string q = query; q.Length > 0; q = q.Substring(0, Math.Max(q.LastIndexOf('&'), 0)))
+			{
+				if (File.Exists(file + "@" + q + ".json")) return File.ReadAllText(file + "@" + q + ".json");
+			}
 			return File.Exists(file + ".json") ? File.ReadAllText(file + ".json") : null;
 		}
 
