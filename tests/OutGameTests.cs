@@ -122,6 +122,18 @@ public class OutGameTests
 		}
 	}
 
+	// The parental PIN set on the device whose status opens the options' rows ("options"): the PIN's answer carries the
+	// device's status, so the rows are as they were and Back sends no options.
+	[Fact]
+	public void ParentalPinSetKeepsTheDevicesOptions()
+	{
+		using (GameHost game = StartAtWorld(account: "options"))
+		{
+			Play(game, "Menu", "Option", "AnshinON", "OK", "Password", "=1234", "Password2", "=1234", "OK", "OK", "Back");
+			Assert.False(Asked(game, "/user/set-option"));
+		}
+	}
+
 	// Notices and help open the server's pages in the web view from the top menu's list; the world map's banner (the
 	// world's answer) asks first, and then opens its page.
 	[Fact]
