@@ -52,4 +52,30 @@ public class TreasureTests
 			Assert.Equal(GameManager.SceneState.AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
 	}
+
+	// A second quest in one run (issue 40 item 2): the first quest's treasure quiz retired, the second's answered and
+	// its battle won; its battle log holds the treasure's quiz (50) beside its box's result.
+	[Fact]
+	public void ASecondQuestsTreasureQuizIsInItsBattleLog()
+	{
+		using (GameHost game = new GameHost(account: "quizzes"))
+		{
+			QuestWay.StartQuest(game, "QuestItem#18");
+			Assert.True(game.Tap("YesNoQuiz(Clone)/Menu", 30f));
+			Assert.True(game.Tap("Retire"));
+			QuestWay.PressDialog(game, "クエストをリタイアしますか？", "Yes");
+			foreach (string tap in new[] { "QuestItem#18", "Helper", "Yes", "ButtonMaru" })
+			{
+				Assert.True(game.Tap(tap, 30f), tap);
+			}
+			QuizManager quiz = QuestWay.GenreSelect(game);
+			for (int i = 0; i < 2; i++)
+			{
+				QuestWay.PickAPanel(game, quiz);
+				QuestWay.Answer(game, true);
+				Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT || quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			}
+			Assert.Contains(@"{""i"":1001,""z"":50,", game.Server.Requests.Last(r => r.Path == "/battlelog").Data);
+		}
+	}
 }

@@ -192,6 +192,11 @@ public partial class GameManager : EL_Singleton<GameManager>
 				CurrentState = State.IDLE;
 				DestroyScene( currentScene );
 				currentScene = nextScene;
+				// クエストのシーンに切り替わったら、クエストの開始と前のクエストの終了(開始時の保存でデータを消去済み)のフラグを戻します
+				if( currentScene == SceneState.QUEST || currentScene == SceneState.RETRY_QUEST ) {
+					isGotoInGame = false;
+					isGotoOutGame = false;
+				}
 				StartCoroutine( InvokeSceneNextFrame( nextScene ) );
 			}
 			break;
