@@ -51,4 +51,21 @@ public class BattleRuleTests
 			Assert.Contains(game.Server.Requests, r => r.Path == "/battlelog/additionalquiz");
 		}
 	}
+
+	// The battle's speed button (issue 40 item 3), one button with its press: the enemy's QTE (the quizzes device's
+	// QuestItem#11) turns it off while its quiz stands, and after the QTE its press takes the battle to the next speed.
+	[Fact]
+	public void TheSpeedButtonIsOffWhileAQTEStands()
+	{
+		using (GameHost game = new GameHost(account: "quizzes"))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#11");
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.SpQuiz, 30f));
+			Assert.Null(Player.FindButton("BattleSpeedButton(Clone)"));
+			Assert.True(game.Tap("\"e\""));
+			Assert.True(game.Tap("BattleSpeedButton(Clone)", 30f));
+			Assert.Equal(TimeScaleController.SpeedID.MiddleSpeed, EL_Singleton<TimeScaleController>.I.CurrentSpeedID);
+		}
+	}
 }

@@ -270,12 +270,12 @@ public static partial class PrefabContent
 			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0).ButtonEnable = false;
 			prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
 		});
-		// the battle's speed button, which the battle's UI puts where its speed goes: its press the next speed, its three
-		// arrows lined up by its grid
+		// the battle's speed button, which the battle's UI puts where its speed goes: its press (on the button that its
+		// script requires) the next speed, its three arrows lined up by its grid
 		Host.AddPrefab("Prefabs/Battle/BattleSpeedButton", prefab =>
 		{
 			BattleSpeedButton speed = prefab.AddComponent<BattleSpeedButton>();
-			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnChangeSpeed", 0);
+			CallBack(prefab.GetComponent<EX2D_Button>(), prefab, "OnChangeSpeed", 0);
 			UIGrid grid = Part<UIGrid>(speed, "m_grid");
 			System.Array arrows = (System.Array)Get<object>(speed, "m_arrows");
 			for (int i = 0; i < arrows.Length; i++)
