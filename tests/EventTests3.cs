@@ -329,7 +329,7 @@ public class EventTests3
 	}
 
 	// The guild battle event's rank history of more than a page: Next asks for the second page and shows its lines,
-	// Previous the first again.
+	// Previous the first again; Back, tapped at once as the README's row does, goes to the guild menu once it has slid in.
 	[Fact]
 	public void GuildHistoryPagesThroughTheServersRecords()
 	{
@@ -341,7 +341,9 @@ public class EventTests3
 			Func<int> lines = () => Shown<GuildEventRankHistoryObj>().Length;
 			Assert.True(game.RunUntil(() => lines() == 2, 20f), "the second page was not shown");
 			Assert.True(game.Tap("Previous"));
+			Player.Tap("GuildEventHistory(Clone)/Back");
 			Assert.True(game.RunUntil(() => lines() == 10, 20f), "the first page was not shown again");
+			Assert.True(game.RunUntil(() => Shown<GuildMenu>().Length == 1, 20f), "the guild menu was not shown again");
 			Assert.Equal(new[] { "pageNo=1", "pageNo=2", "pageNo=1" }, game.Server.Requests.Where(r => r.Path == "/pvneventranking/gethistory").Select(r => r.Query.Split('&')[0]));
 		}
 	}

@@ -14,7 +14,8 @@ public class QuizTypeTests
 	// Each type's question, put on the first panel, and the player's taps on it (NAME>ONTO: a drag): judged correct or
 	// incorrect at once. The four-answer types' first answer ("a") is the correct one, wherever the shuffle put it. The
 	// slide quiz's strip (put wrong) has its first character made, the answer's, dragged onto the line. The judge-group
-	// quiz's two choices both go left (their order is shuffled).
+	// quiz's two choices both go left (their order is shuffled). As the README's rows, the taps follow the genre panel's at
+	// once: the Player answers when the quiz has opened.
 	[Theory]
 	[InlineData("QuestItem#1", "Answer1", QuizManager.State.Correct)]
 	[InlineData("QuestItem#2", "Answer2", QuizManager.State.Incorrect)]
@@ -29,7 +30,8 @@ public class QuizTypeTests
 	{
 		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuizManager quiz = QuestWay.PlayToQuiz(game, quest);
+			QuizManager quiz = QuestWay.PlayToBattle(game, quest);
+			Assert.True(game.Tap("Genre1"));
 			foreach (string name in tap.Split(' '))
 			{
 				string[] drag = name.Split('>');

@@ -16,6 +16,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -268,6 +269,10 @@ public static class Player
 			QuizManager.State battle = EL_Singleton<QuizManager>.IsValid() ? QuizManager.I.GetState() : QuizManager.State.GenreSelect;
 			if (battle == QuizManager.State.SpecialSkill) button = null;
 			if (button != null && button.GetComponentInParent<Card>() != null && battle != QuizManager.State.GenreSelect && battle != QuizManager.State.Quiz) button = null;
+			if (button != null && QuizWaits(button)) button = null;
+			// the guild's rank history takes no press while its page's lines slide in or out (its touch block)
+			GuildEventRankHistory history = button != null ? button.GetComponentInParent<GuildEventRankHistory>() : null;
+			if (history != null && (bool)typeof(GuildEventRankHistory).GetField("m_touchBlock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(history)) button = null;
 			if (button != s_Seen) { s_Seen = button; s_SeenAt = Time.time; }
 			if (button != null && Time.time - s_SeenAt >= ReadSeconds && Time.time >= s_TypedUntil && Time.time >= s_TappedAt + TapSeconds && Time.frameCount >= s_RequestedFrame + 2)
 			{
@@ -302,6 +307,13 @@ public static class Player
 	}
 	static bool s_Typing;
 
+	// A quiz's answer (or a part of one, as a slide quiz's strip) takes a press or a drag once its quiz is shown and waits
+	// for the answer, as the quiz's own buttons check: not while the quiz opens (its state Pre) nor once it is judged.
+	static bool QuizWaits(EX2D_Button button)
+	{
+		return button.GetComponentInParent<Quiz.Base>() != null && !QuizManager.I.IsQuizButtonEnableState();
+	}
+
 	// The live, active, enabled collider of that name (or path ending) on an object that is no button, or null.
 	static Collider FindTouched(string name)
 	{
@@ -322,7 +334,7 @@ public static class Player
 			EX2D_Button button = FindButton(name);
 			Transform at = button != null ? button.transform : FindOnto(name);
 			if (button == null && at != null) button = at.GetComponentInParent<EX2D_Button>();
-			if (button == null) return;
+			if (button == null || QuizWaits(button)) return;
 			button.OnPressed(at.position);
 			s_Held = button;
 			s_HeldSince = Time.unscaledTime;
