@@ -38,16 +38,22 @@ public class TreasureTests
 		}
 	}
 
-	// The treasure quiz's menu, its retire and the yes to the retire's question: the quest ends on the area's map (QUEST_MAP), its stages shown.
+	// The quest started, its treasure quiz's menu, its retire and the yes to the retire's question.
+	static void RetireTheTreasureQuiz(GameHost game)
+	{
+		QuestWay.StartQuest(game, "QuestItem#18");
+		Assert.True(game.Tap("YesNoQuiz(Clone)/Menu", 30f));
+		Assert.True(game.Tap("Retire"));
+		QuestWay.PressDialog(game, "クエストをリタイアしますか？", "Yes");
+	}
+
+	// The treasure quiz's retire: the quest ends on the area's map (QUEST_MAP), its stages shown.
 	[Fact]
 	public void ATreasureQuizsRetireGoesToTheAreasMap()
 	{
 		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuestWay.StartQuest(game, "QuestItem#18");
-			Assert.True(game.Tap("YesNoQuiz(Clone)/Menu", 30f));
-			Assert.True(game.Tap("Retire"));
-			QuestWay.PressDialog(game, "クエストをリタイアしますか？", "Yes");
+			RetireTheTreasureQuiz(game);
 			Assert.True(game.RunUntil(() => Object.FindObjectOfType<AreaManager>() != null && Object.FindObjectOfType<QuestManager>() == null, 20f));
 			Assert.Equal(GameManager.SceneState.AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
@@ -60,10 +66,7 @@ public class TreasureTests
 	{
 		using (GameHost game = new GameHost(account: "quizzes"))
 		{
-			QuestWay.StartQuest(game, "QuestItem#18");
-			Assert.True(game.Tap("YesNoQuiz(Clone)/Menu", 30f));
-			Assert.True(game.Tap("Retire"));
-			QuestWay.PressDialog(game, "クエストをリタイアしますか？", "Yes");
+			RetireTheTreasureQuiz(game);
 			foreach (string tap in new[] { "QuestItem#18", "Helper", "Yes", "ButtonMaru" })
 			{
 				Assert.True(game.Tap(tap, 30f), tap);
