@@ -45,10 +45,10 @@ public class PvnEvData : AbstractData
 		url = convertJSONUnicode2UTF8WithoutEncoding(getJsonStrField(jsonObject, "url"));
 
 		totalData = null;
-		if (jsonObject.HasField("psnlReward"))
+		if (jsonObject.HasField("psnlRwd"))
 		{
 			totalData = new TotalData();
-			totalData.json2Data(jsonObject.GetField("psnlReward"));
+			totalData.json2Data(jsonObject.GetField("psnlRwd"));
 		}
 	}
 
