@@ -212,6 +212,17 @@ public class OutGameTests
 		}
 	}
 
+	// Stamina over its maximum (the server's 40 of 30) shows on the top menu as it is, not cut to the maximum.
+	[Fact]
+	public void StaminaOverItsMaximumShowsAsItIs()
+	{
+		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "dataresponse@rt=8.json")).Replace("\"action\": 20", "\"action\": 40");
+		using (GameHost game = StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		{
+			Assert.Equal("40", EL_Singleton<TopMenuManager>.I.Stamina.text);
+		}
+	}
+
 	// The shop (the bottom menu's): crystals spent on the card box and on stamina, each as the server's user status says
 	// after it; a crystal bought is refused by the billing (unpaid): nothing is credited and the shop's list is back.
 	[Fact]

@@ -104,7 +104,7 @@ public partial class PlayersStatus
 			t_time = 0;
 			m_userStatusSetTime = Time.realtimeSinceStartup;
 		}
-		StaminaView = Mathf.Min(Stamina, MaxStamina);
+		StaminaView = Stamina;
 
 		UserMaxCard = userStatusData.maxCard;
 		UserNowCard = userStatusData.nowCard;
