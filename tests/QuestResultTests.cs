@@ -28,7 +28,7 @@ public class QuestResultTests
 	}
 
 	// The default quest of one step won: the battle goes back to the quest, the stage is cleared, the battle log goes to the
-	// server (finished, one quiz result a correct answer, the correct answers counted, the turns kept for the clear deck's post), and the result screen counts the reply's money up.
+	// server (finished, one quiz result a correct answer, the correct answers counted, the turns kept for the clear deck's post, the two enemies killed), and the result screen counts the reply's money up.
 	[Fact]
 	public void AWonQuestSendsTheResultAndShowsTheReply()
 	{
@@ -46,6 +46,7 @@ public class QuestResultTests
 			Assert.Equal(answers, (int)log.GetField("QAnsNm").n);
 			Assert.All(log.GetField("QuizResult").list.Cast<JSONObject>(), q => Assert.Equal(1, (int)q.GetField("r").n));
 			Assert.Equal(answers, gm.cacheClearTurn);
+			Assert.Equal(2, (int)log.GetField("SubmissionResult").GetField("smkllcnt").n);
 			Assert.True(game.RunUntil(() => EL_Singleton<ResultManager>.IsValid() && EL_Singleton<ResultManager>.I.state == ResultManager.STATE_IDLE, 20f));
 			ResultManager result = EL_Singleton<ResultManager>.I;
 			exSpriteFont money = (exSpriteFont)typeof(ResultManager).GetField("money", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);

@@ -17,6 +17,7 @@ public class EnemyStateObserver
 			questManager.ReserveMapAngryEffect(enemy.param.id, isResume, questManager.IsBossBattle());
 			break;
 		case Enemy.State.Dead:
+			questManager.IncrementTotalEnemyKillCount();
 			if (questManager.HasMapManager)
 			{
 				questManager.MapManager.DeactivateAngryEffectByEnemyDying(enemy.param.id);
