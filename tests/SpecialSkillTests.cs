@@ -23,7 +23,7 @@ public class SpecialSkillTests
 	// The first quest's fire card holds an attack skill on all enemies: a fixed 700 (ratioType 2) of fire, charged
 	// after one correct answer (timing 1). A correct answer charges the skill; back at the genre select the player taps
 	// the card and says yes: the skill strikes each enemy for 700 by the attribute table (fire on water 0.5, on thunder
-	// 1.5) plus 1% for the one-answer combo: 353 and 1060. The charge is used up.
+	// 1.5) plus 1% for the one-answer combo: 353 and 1060. The charge is used up, the use counted for the battle log's mission.
 	[Fact]
 	public void ACardsSpecialSkillFiresWhenCharged()
 	{
@@ -48,6 +48,7 @@ public class SpecialSkillTests
 			Assert.Equal(new[] { 353, 1060 }, before.Zip(after, (b, a) => b - a));
 			Assert.Equal(0, (int)card.param.currentSPTurn);
 			Assert.False(card.IsSSkillActive());
+			Assert.Equal(1, EL_Singleton<QuestManager>.I.SubMissionParams.GeSkillIdCountDict()[501]);
 		}
 	}
 

@@ -148,6 +148,10 @@ public partial class Card : Character
 		param.specialSkillUsageCount = (XorInt)((int)param.specialSkillUsageCount + 1);
 		m_lastKillCountBySS = m_killCountBySS;
 		m_killCountBySS = 0;
+		if (EL_Singleton<QuestManager>.IsValid())
+		{
+			EL_Singleton<QuestManager>.GetInstance().SubMissionParams.IncrementSkillCount((SkillData.Type)spSkillData.type, spSkillData.id);
+		}
 
 		// コピーアクションのために最後に発動したスキルを覚えておく
 		if (!IsCopyActionSkill())
