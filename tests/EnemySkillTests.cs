@@ -74,7 +74,7 @@ public class EnemySkillTests
 	}
 
 	// The angry mode (issue 14 item 2, the tenth quest): its condition (ToAngryType 3, total answers at most 100) holds
-	// from the start, so after the first (wrong) answer the enemy acts by its angry AI, the poison on four cards (20
+	// from the start (the boss's anger counted for the battle log's mission), so after the first (wrong) answer the enemy acts by its angry AI, the poison on four cards (20
 	// each at the turn's end), not by its normal AI's attack of 200.
 	[Fact]
 	public void AnAngryEnemyActsByItsAngryAi()
@@ -83,6 +83,7 @@ public class EnemySkillTests
 		{
 			QuizManager quiz = AnswerWrongAndRunPast(game, "QuestItem#10", QuizManager.State.Defense);
 			Assert.True(EL_Singleton<EnemyManager>.I.GetAllEnemy().Single().ai.data.isAngryMode);
+			Assert.Equal(1, EL_Singleton<QuestManager>.I.GetSmBossAngryCount());
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
 			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(new[] { 20, 280 }, new[] { c.GetBuff(Card.BuffType.Poison).value, c.GetHP() }));
 		}

@@ -15,6 +15,10 @@ public class EnemyStateObserver
 		case Enemy.State.Angry:
 			// 怒りのエフェクトはマップに予約しておき、敵の攻撃が終わってから出す
 			questManager.ReserveMapAngryEffect(enemy.param.id, isResume, questManager.IsBossBattle());
+			if (!isResume && questManager.IsBossBattle())
+			{
+				questManager.IncrementSmBossAngryCount();
+			}
 			break;
 		case Enemy.State.Dead:
 			questManager.IncrementTotalEnemyKillCount();
