@@ -126,12 +126,9 @@ public class CardTests
 	[Fact]
 	public void GachaTermsOpenTheirPages()
 	{
-		System.Collections.Generic.List<string> pages = new System.Collections.Generic.List<string>();
-		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) pages.Add(new Uri(text.Split(' ')[2]).AbsolutePath); };
 		using (GameHost game = StartAtWorld())
 		{
-			UnityEngine.StandIn.Host.Logged += logged;
-			try
+			System.Collections.Generic.List<string> pages = GameHost.PagesOpened(() =>
 			{
 				Assert.True(game.Tap("Gacha"));
 				foreach (string link in new[] { "TermCrystal", "TermSpecifi", "TermSettlement", "Probability" })
@@ -139,8 +136,7 @@ public class CardTests
 					Assert.True(game.Tap(link), link);
 					Assert.True(game.Tap("Notification(Clone)/Close"));
 				}
-			}
-			finally { UnityEngine.StandIn.Host.Logged -= logged; }
+			});
 			Assert.Equal(new[] { "/help/termscrystal", "/help/commercialtransactions", "/help/paymenthelp/", "/help/gacharates" }, pages);
 		}
 	}

@@ -406,12 +406,9 @@ public class EventTests3
 	[Fact]
 	public void EventRulesOpenTheirOwnPages()
 	{
-		System.Collections.Generic.List<string> pages = new System.Collections.Generic.List<string>();
-		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) pages.Add(new Uri(text.Split(' ')[2]).AbsolutePath); };
 		using (GameHost game = StartAtWorld())
 		{
-			UnityEngine.StandIn.Host.Logged += logged;
-			try
+			System.Collections.Generic.List<string> pages = GameHost.PagesOpened(() =>
 			{
 				foreach (string tap in new[] {
 					"EventPortal", "Rules", "Notification(Clone)/Close", "Back",
@@ -424,8 +421,7 @@ public class EventTests3
 					Assert.True(game.Tap(tap), tap);
 				}
 				Assert.True(game.RunUntil(() => Shown<NotificationManager>().Length == 0, 20f), "the last page was not closed");
-			}
-			finally { UnityEngine.StandIn.Host.Logged -= logged; }
+			});
 			Assert.Equal(new[] { "/news/event_portal_rule", "/news/prize_box_rule", "/news/vote_rule", "/news/tower_rule", "/news/score_event_rule", "/news/laboratory_rule", "/news/guild_battle_rule", "/news/pvn_point_shop_rule" }, pages);
 		}
 	}
@@ -622,8 +618,6 @@ public class EventTests3
 	[Fact]
 	public void EventListsAskedWithoutTheHelpersAreTheirOwn()
 	{
-		string page = null;
-		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) page = new Uri(text.Split(' ')[2]).AbsolutePath; };
 		using (GameHost game = StartAtWorld())
 		{
 			OpenEventDungeon(game, 1);
@@ -632,10 +626,7 @@ public class EventTests3
 			Assert.True(game.RunUntil(() => Shown<CollectVariousPieceEventBanner>().Length > 0, 20f), "the collect event's banner was not shown");
 			Assert.True(game.Tap("Back"));
 			Assert.True(game.Tap("Item#3"));
-			UnityEngine.StandIn.Host.Logged += logged;
-			try { Assert.True(game.Tap("Rules")); }
-			finally { UnityEngine.StandIn.Host.Logged -= logged; }
-			Assert.Equal("/news/tower_rule", page);
+			Assert.Equal(new[] { "/news/tower_rule" }, GameHost.PagesOpened(() => Assert.True(game.Tap("Rules"))));
 			Assert.Equal(new[] { "evid=1&reqhelplist=1", "evid=3", "evid=5" }, game.Server.Requests.Where(r => r.Path == "/dungeon/list").Select(r => r.Query));
 		}
 	}

@@ -69,6 +69,17 @@ public sealed class GameHost : IDisposable
 		}
 	}
 
+	// The paths of the pages that the web view stand-in opens (its LoadURL lines) while the steps run, in turn.
+	public static System.Collections.Generic.List<string> PagesOpened(Action steps)
+	{
+		System.Collections.Generic.List<string> pages = new System.Collections.Generic.List<string>();
+		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) pages.Add(new Uri(text.Split(' ')[2]).AbsolutePath); };
+		Host.Logged += logged;
+		try { steps(); }
+		finally { Host.Logged -= logged; }
+		return pages;
+	}
+
 	public void Dispose()
 	{
 		Host.Reset();

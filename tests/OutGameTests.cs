@@ -139,16 +139,9 @@ public class OutGameTests
 	[Fact]
 	public void NoticesHelpAndTheBannerOpenTheServersPages()
 	{
-		List<string> pages = new List<string>();
-		Action<LogType, string> logged = (type, text) => { if (text.StartsWith("WebViewObject: LoadURL ")) pages.Add(new Uri(text.Split(' ')[2]).AbsolutePath); };
 		using (GameHost game = StartAtWorld())
 		{
-			Host.Logged += logged;
-			try
-			{
-				Play(game, "Menu", "Notice", "Close", "Help", "Close", "Back", "BUTTON", "Yes", "Close");
-			}
-			finally { Host.Logged -= logged; }
+			List<string> pages = GameHost.PagesOpened(() => Play(game, "Menu", "Notice", "Close", "Help", "Close", "Back", "BUTTON", "Yes", "Close"));
 			Assert.Equal(new[] { "/news/show/", "/help/list", "/news/campaign" }, pages);
 		}
 	}
