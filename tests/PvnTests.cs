@@ -68,6 +68,38 @@ public class PvnTests
 		}
 	}
 
+	// The PvN's battle won while the guild battle event runs (the guildbattle device, whose PvN log is answered with the
+	// event's result, evResult): the final result's OK opens the event's result, which counts the points won onto the
+	// total and shows the guild's place, and whose OK goes back to the guild.
+	[Fact]
+	public void PvnEventResultAfterTheFinalResultGoesBackToTheGuild()
+	{
+		using (GameHost game = new GameHost(account: "guildbattle"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			foreach (string tap in new[] { "Tournament", "GuildMenu(Clone)/obj_button/Tournament", "Battle", "Yes", "Next" })
+			{
+				Assert.True(game.Tap(tap), tap);
+			}
+			QuizManager quiz = QuestWay.GenreSelect(game);
+			QuestWay.PickAPanel(game, quiz);
+			QuestResultTests.AnswerUntilBothDie(game, quiz);
+			Assert.True(game.Tap("PvnResult(Clone)/Next", 40f));
+			Assert.True(game.Tap("PvnResult(Clone)/Next", 40f));
+			Assert.True(game.Tap("button_root/OK", 40f));
+			Assert.True(game.Tap("PvnResultFinal(Clone)/OK"));
+
+			Assert.True(game.RunUntil(() => Object.FindObjectOfType<GuildEventResult>() != null, 20f), "the event's result was not shown");
+			GuildEventResult result = Object.FindObjectOfType<GuildEventResult>();
+			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			Assert.True(game.RunUntil(() => typeof(GuildEventResult).GetField("m_state", flags).GetValue(result).ToString() == "STATE_END", 30f), "the event's result did not end");
+			Assert.Equal("30 150", ((exSpriteFont)typeof(GuildEventResult).GetField("m_curPointText", flags).GetValue(result)).text + " "
+				+ ((exSpriteFont)typeof(GuildEventResult).GetField("m_totalPointText", flags).GetValue(result)).text);
+			Assert.True(game.Tap("GuildEventResult(Clone)/OK"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.GUILD_MAIN, 30f), "the guild was not shown again");
+		}
+	}
+
 	// The guild battle event's rank history from the guild menu: a line for each past event that the server lists, with
 	// its points and dates (one page of two), back to the guild menu.
 	[Fact]

@@ -67,5 +67,15 @@ public static partial class PrefabContent
 		});
 		// the PvN's final result after the quest's result: the player's place, rank and reward, OK back to the guild
 		Host.AddPrefab("Prefabs/Battle/PvnResultFinal", prefab => Button(prefab, "OK", prefab.AddComponent<PvnResultFinal>().gameObject, "OnPressedOK"));
+		// the guild battle event's result after the final result (the PvN's log answered with evResult): the event's banner,
+		// the points won and the total, the guild's place and, when it went up, the guild overtaken; OK back to the guild
+		Host.AddPrefab("Prefabs/Guild/GuildEventResult", prefab =>
+		{
+			GuildEventResult result = prefab.AddComponent<GuildEventResult>();
+			Get<GameObject>(result, "m_banner").AddComponent<MeshRenderer>();
+			Part<GuildEventRankCtrl>(result, "m_rankCtrl");
+			Button(result, "m_buttonOk", "OK", "OnButtonOK");
+		});
+		Host.AddPrefab("prefabs/Guild/GuildEventOvertake", prefab => Part<GuildEventRankCtrl>(prefab.AddComponent<GuildEventOvertake>(), "m_rank"));
 	}
 }
