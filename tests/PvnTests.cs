@@ -100,6 +100,35 @@ public class PvnTests
 		}
 	}
 
+	// The PvN Olympic world (the olympic device, whose guild/info has evO2Info) opens in the guild instead of its menu; its
+	// team ranking opens on the teams, and a tag of the players' ranking (the daily of the player's team) asks for that
+	// ranking and lists its players, after which the ranking takes the next tag (the teams again).
+	[Fact]
+	public void PvnOlympicRankingListsThePlayersOfATag()
+	{
+		using (GameHost game = new GameHost(account: "olympic"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("Ranking"));
+			PvnOlyRankingMenu ranking = null;
+			FieldInfo state = typeof(PvnOlyRankingMenu).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True(game.RunUntil(() => (ranking = Object.FindObjectOfType<PvnOlyRankingMenu>()) != null && state.GetValue(ranking).ToString() == "RUN", 20f), "the teams were not listed");
+			Assert.Equal(3, Object.FindObjectsOfType<PvnOlyHQRankItem>().Length);
+			Assert.True(game.Tap("Tag2"));
+
+			FieldInfo name = typeof(GuildEvRankingList).GetField("m_name", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<GuildEvRankingList>().Length == 3, 20f), "the players were not listed");
+			Assert.Equal(new[] { "Helper", "Rival" }, Object.FindObjectsOfType<GuildEvRankingList>().Select(line => ((SysFontText)name.GetValue(line)).Text).Where(text => text.Length > 0).OrderBy(text => text));
+			Assert.Contains("teamId=1", game.Server.Requests.Last(r => r.Path == "/pvneventranking/getranking").Query);
+
+			// the players' lines in, the ranking takes the next tag: the teams again
+			Assert.True(game.RunUntil(() => state.GetValue(ranking).ToString() == "RUN", 20f), "the players' ranking did not end its list");
+			Assert.True(game.Tap("Tag1"));
+			Assert.True(game.RunUntil(() => typeof(PvnOlyRankingMenu).GetField("m_teamRoot", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ranking) is GameObject teams && teams.activeSelf, 20f), "the teams were not shown again");
+		}
+	}
+
 	// The guild battle event's rank history from the guild menu: a line for each past event that the server lists, with
 	// its points and dates (one page of two), back to the guild menu.
 	[Fact]

@@ -400,7 +400,7 @@ public class PvnOlyRankingMenu : MonoBehaviour
 		}
 		
         m_page.Text = pageNo + "/" + m_pageMax;
-		EX2D_SwipeController.SwipeInfo info = default(EX2D_SwipeController.SwipeInfo);
+		EX2D_SwipeController.SwipeInfo info = new EX2D_SwipeController.SwipeInfo();
 		info.target = m_rankTrans;
 		info.pos_min = new Vector2(0f, m_baseSwipeTrans);
 		info.pos_max = new Vector2(0f, Mathf.Max(m_baseSwipeTrans, m_baseSwipeTrans + RANK_OFFSET_Y * (float)(m_rankObj.Count - 3)));

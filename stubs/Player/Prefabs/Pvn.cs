@@ -1,4 +1,7 @@
 // Stands in for the host: the PvN's prefabs (the guild's tournament), as Content.cs says.
+using System;
+using System.Collections;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -77,5 +80,95 @@ public static partial class PrefabContent
 			Button(result, "m_buttonOk", "OK", "OnButtonOK");
 		});
 		Host.AddPrefab("prefabs/Guild/GuildEventOvertake", prefab => Part<GuildEventRankCtrl>(prefab.AddComponent<GuildEventOvertake>(), "m_rank"));
+		AddPvnOlympic();
+	}
+
+	// The PvN Olympic world, which the guild opens while guild/info has evO2Info: its quest buttons, the bottom info (the
+	// team, the guild master, the ranking, rules and missions), the point shop and the effects; the quest list and the
+	// PvN's entry that a quest button opens; the team ranking that the bottom info's ranking opens.
+	static void AddPvnOlympic()
+	{
+		Host.AddPrefab("Prefabs/Guild/PvnOly/PvnOlyWorld", prefab =>
+		{
+			PvnOlyWorld world = prefab.AddComponent<PvnOlyWorld>();
+			Get<GameObject>(world, "m_banner").AddComponent<MeshRenderer>();
+			// the effects' input blocker, shown while an effect plays (a medal won), whose tap ends the medal's effect
+			PvnOlyWorldEffectManager effects = Part<PvnOlyWorldEffectManager>(world, "m_effectManager");
+			Button(effects, "m_inputBlocker", "Blocker", "OnPressedBlocker").gameObject.SetActive(false);
+			PvnOlyShopButton shop = Part<PvnOlyShopButton>(world, "m_pvnOlympicShopObject");
+			Button(shop.gameObject, "PvnPointShop", prefab, "OnPvnOlympicPointShop");
+		});
+		// a quest button of the world (its image from the server), which asks for its quests
+		Host.AddPrefab("Prefabs/Guild/PvnOly/PvnOlyWorldButton", prefab =>
+		{
+			PvnOlyWorldButton button = prefab.AddComponent<PvnOlyWorldButton>();
+			Button(button, "button_icon", "WorldQuest", "OnPressedButton");
+			Renderer(button, "icon_renderer");
+			Renderer(button, "bonus_tag_renderer");
+		});
+		Host.AddPrefab("Prefabs/Guild/PvnOly/PvnOlyBottomInfo", prefab =>
+		{
+			PvnOlyBottomInfo info = prefab.AddComponent<PvnOlyBottomInfo>();
+			Part<GuildEventRankCtrl>(info, "m_rankCtrl");
+			Renderer(info, "m_charaRenderer").transform.parent = Get<GameObject>(info, "m_charaAnimRoot").transform;
+			Renderer(info, "m_charaAlphaRenderer").gameObject.AddComponent<exSprite>();
+			Button(Get<GameObject>(info, "m_charaAnimRoot"), "GuildMaster", prefab, "OnPushGM");
+			Button(info, "m_rankingButton", "Ranking", "OnPressedRankingButton");
+			Button(info, "m_ruleButton", "Rules", "OnPressedRuleButton");
+			Button(info, "m_missionButton", "Missions", "OnPressedMissionButton");
+		});
+		// the quest list of a world's button: its banner (the quests' rule), its quests, back to the world
+		Host.AddPrefab("Prefabs/Guild/PvnOly/PvnOlyQuestListWindow", prefab =>
+		{
+			PvnOlyQuestListWindow window = prefab.AddComponent<PvnOlyQuestListWindow>();
+			Renderer(window, "m_bannerRenderer");
+			Renderer(window, "m_bonusTagRenderer");
+			Button(window, "m_bannerButton", "Banner", "OnBannerButton");
+			Button(window, "m_backButton", "Back", "OnBackButton");
+		});
+		Host.AddPrefab("Prefabs/Guild/PvnOly/PvnOlyQuestListCollision", prefab => prefab.AddComponent<TouchCollision>());
+		Host.AddPrefab("Prefabs/Guild/PvnOly/PvnOlyQuestList", prefab => Part<ScrollBarCtrl>(prefab.AddComponent<PvnOlyQuestListManager>(), "m_scrollBarRoot"));
+		// the PvN's entry of the quest chosen: its deck, its start, back to the quest list
+		Host.AddPrefab("Prefabs/Guild/PvnOly/PvnOlyGuildPvn", prefab =>
+		{
+			GuildPvN pvn = prefab.AddComponent<GuildPvN>();
+			DeckChoice(pvn, "selector", "m_deckListManager");
+			Button(pvn, "obj_button", "Battle", "OnPressedTournament");
+			Button(pvn, "obj_button_back", "Back", "OnBackButton");
+		});
+		// the team ranking: the teams, each with its guild master's banner and medals; the tags of the players' daily
+		// and total ranking (two tags a page, the tag arrows between the pages), their pages, the history, back
+		Host.AddPrefab("Prefabs/Guild/PvnOly/PvnOlyRuleRanking", prefab =>
+		{
+			PvnOlyRankingMenu ranking = prefab.AddComponent<PvnOlyRankingMenu>();
+			RankingRow(Part<GuildEvRankingList>(ranking, "m_playerRank"));
+			Get<GameObject>(ranking, "m_banner").AddComponent<MeshRenderer>();
+			Renderer(ranking, "m_ruleTextImg");
+			Get<Transform>(ranking, "m_teamListRoot").parent = Get<GameObject>(ranking, "m_teamRoot").transform;
+			IList tags = Get<IList>(ranking, "m_tagViewList");
+			foreach (string name in new[] { "Tag1", "Tag2" })
+			{
+				object tag = Activator.CreateInstance(typeof(PvnOlyRankingMenu).GetNestedType("TagView", BindingFlags.NonPublic), true);
+				exSprite sprite = Part<exSprite>(prefab, name);
+				CallBack(sprite.gameObject.AddComponent<EX2D_Button>(), prefab, "OnPressedTag", 0);
+				Set(tag, "sprite", sprite);
+				Set(tag, "label", Part<SysFontText>(sprite.gameObject, "Label"));
+				tags.Add(tag);
+			}
+			Button(ranking, "m_tagArrowL", "TagPrevious", "OnPressedTagArrowL");
+			Button(ranking, "m_tagArrowR", "TagNext", "OnPressedTagArrowR");
+			Button(ranking, "m_rightArrow", "Next", "OnPressedArrowR").gameObject.AddComponent<MeshRenderer>();
+			Button(ranking, "m_leftArrow", "Previous", "OnPressedArrowL").gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "History", prefab, "OnPressedHistory");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+		Host.AddPrefab("Prefabs/Guild/PvnOly/PvnOlyHQRankItem", prefab =>
+		{
+			PvnOlyHQRankItem item = prefab.AddComponent<PvnOlyHQRankItem>();
+			Renderer(item, "bannerCharaRenderer");
+			Renderer(item, "bannerBgRenderer");
+			Renderer(item, "teamLogoRenderer");
+			Button(Get<Transform>(item, "bannerScaleRoot").gameObject, "TeamBanner", prefab, "OnPressedBanner");
+		});
 	}
 }
