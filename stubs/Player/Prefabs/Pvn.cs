@@ -48,8 +48,14 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("epc_hq_chara", prefab => Child(prefab, "Stand"));
 		Host.AddPrefab("Prefabs/Battle/PvnPlayer", prefab => Part<GuildEventRankCtrl>(prefab.AddComponent<PvnPlayer>(), "rankCtrl"));
-		// the result after each battle: the players' lines in their order, on to the next battle or the quest's result
-		Host.AddPrefab("Prefabs/Battle/PvnResult", prefab => Button(prefab, "Next", prefab.AddComponent<PvnResult>().gameObject, "OnPressedNext"));
+		// the result after each battle: the players' lines in their order, on to the next battle or the quest's result; the
+		// block shown while the list moves to the player's line, whose tap ends the move
+		Host.AddPrefab("Prefabs/Battle/PvnResult", prefab =>
+		{
+			PvnResult result = prefab.AddComponent<PvnResult>();
+			Button(prefab, "Next", prefab, "OnPressedNext");
+			Button(result, "overtake_block", "OvertakeSkip", "OnOvertakeSkip").gameObject.SetActive(false);
+		});
 		Host.AddPrefab("Prefabs/Guild/GuildPvNList", prefab => prefab.AddComponent<GuildPvNList>());
 		Host.AddPrefab("Prefabs/Guild/GuildPvNListWithTeamName", prefab => prefab.AddComponent<GuildPvNList>());
 		// the guild battle event's rank history: a line for each past event (its banner, place and points), back to the guild
