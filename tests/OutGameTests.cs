@@ -748,4 +748,22 @@ public class OutGameTests
 			Assert.Null(UnityEngine.Object.FindObjectOfType<Dialog>());
 		}
 	}
+
+	// The options' genres (their row shown while the genres are not off, the default): the genres' choice opens with the
+	// player's genres checked; a genre taken off and the choice closed, the row shows the genres changed, and Back sends
+	// the genres left (quiz genre ids) to the server.
+	[Fact]
+	public void OptionsGenresChosenAreSentAtBack()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			Play(game, "Menu", "Option", "SelectGenre");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectGenre>() != null, 10f));
+			Play(game, "Anime", "Close");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectGenre>() == null && Player.FindButton("SelectGenreChanged") != null, 10f));
+			Play(game, "Back");
+			Assert.True(Sent(game, "/user/set-option", "{\"choiceQuizGenre\":\"0,2,3,4,5\"}"));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 20f));
+		}
+	}
 }

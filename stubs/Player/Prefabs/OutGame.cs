@@ -81,9 +81,35 @@ public static partial class PrefabContent
 				for (int j = 1; j < 3; j++) Get<Component>(config, rows[i + j]).transform.parent = Get<GameObject>(config, rows[i]).transform;
 			}
 			for (int i = 0; i < options.Length; i += 2) SpriteButton(config, options[i], options[i].Replace("m_", ""), options[i + 1]);
+			// the genres' row (shown while the genres are not off): its button as the genres are the default or changed,
+			// each opening the genres' choice
+			string[] genres = { "m_selectGenreDefaultButton", "SelectGenre", "m_selectGenreChangedButton", "SelectGenreChanged" };
+			for (int i = 0; i < genres.Length; i += 2)
+			{
+				Get<Component>(config, genres[i]).transform.parent = Get<GameObject>(config, "m_selectGenreRoot").transform;
+				SpriteButton(config, genres[i], genres[i + 1], "OnButtonSelectGenre");
+			}
 			SpriteButton(config, "BackButton", "Back", "OnButtonPressed_Close");
 			Button(config, "AccountButton", "Account", "OnButtonAccount");
 			Button(config, "CacheButton", "CacheClear", "OnButtonPressed_CacheClear");
+		});
+
+		// the genres' choice from the options: a button a genre (its bit its ButtonID, named as the genre) with its check
+		// mark, and its close, which hands the genres chosen back to the options
+		Host.AddPrefab("Prefabs/TopMenu/SelectGenre", prefab =>
+		{
+			SelectGenre select = prefab.AddComponent<SelectGenre>();
+			List<EX2D_Button> buttons = new List<EX2D_Button>();
+			List<GameObject> marks = new List<GameObject>();
+			foreach (UserStatusData.SELECT_GENRE_BIT genre in System.Enum.GetValues(typeof(UserStatusData.SELECT_GENRE_BIT)))
+			{
+				if (genre == UserStatusData.SELECT_GENRE_BIT.OFF) continue;
+				buttons.Add(Button(prefab, genre.ToString(), prefab, "OnPressedGenre", (int)genre));
+				marks.Add(Child(buttons[buttons.Count - 1].gameObject, "Check"));
+			}
+			Set(select, "m_genreButtons", buttons.ToArray());
+			Set(select, "m_checkMarks", marks.ToArray());
+			Button(prefab, "Close", prefab, "OnPressedClose");
 		});
 
 		// the game's keyboard, which opens the device's keyboard (TouchScreenKeyboard: the Player's --type)
