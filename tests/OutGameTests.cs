@@ -766,4 +766,56 @@ public class OutGameTests
 			Assert.True(game.RunUntil(Player.IsWorldShown, 20f));
 		}
 	}
+
+	// The present box of two pages (the device "presents"): the page dialog's figure turned up and OK asks for the second
+	// page and lists its presents; the arrows go to the first, the last, the one before and the one after.
+	[Fact]
+	public void PresentBoxPagesByItsArrowsAndItsPageDialog()
+	{
+		using (GameHost game = StartAtWorld(account: "presents"))
+		{
+			Play(game, "Menu", "Present");
+			Assert.True(game.RunUntil(() => Presents().Length == 10, 20f));
+			Play(game, "Page", "Drum@0,60", "OK");
+			Assert.True(Sent(game, "/present/list", "\"pg\":\"2\""));
+			Assert.True(game.RunUntil(() => Presents().Length == 2 && Presents().All(p => p.GetPresentData().id > 30), 20f));
+			int asked = game.Server.Requests.Count(r => r.Path == "/present/list");
+			Play(game, "FirstPage", "LastPage", "PrevPage", "NextPage");
+			Assert.Equal(new[] { "1", "2", "1", "2" }, game.Server.Requests.Where(r => r.Path == "/present/list").Skip(asked).Select(r => r.Data.Contains("\"pg\":\"2\"") ? "2" : "1"));
+			Assert.True(game.RunUntil(() => Presents().Length == 2, 20f));
+		}
+	}
+
+	// The new present box (the device "newbox"): its filter's category asks the new box's list of that category, whose
+	// count (fewer than all) the box warns of; the category of all asks for all again.
+	[Fact]
+	public void NewPresentBoxIsFilteredByCategory()
+	{
+		using (GameHost game = StartAtWorld(account: "newbox"))
+		{
+			Play(game, "Menu", "Present");
+			Assert.True(game.RunUntil(() => Presents().Length == 3, 20f));
+			Play(game, "Filter", "CategoryGold", "OK");
+			Assert.True(Sent(game, "/present2/list", "\"category1\":\"6\""));
+			Assert.True(game.RunUntil(() => Presents().Length == 2 && Shows(GameString.GetString("PRESENT_WARNING")), 20f));
+			Play(game, "Filter", "CategoryAll", "OK");
+			Assert.True(game.RunUntil(() => Presents().Length == 3, 20f));
+		}
+	}
+
+	// The move to the new present box (the device "presents", whose status offers it): the server's confirmation asked
+	// and shown, yes starts the move, whose message's OK resets the game back to the title.
+	[Fact]
+	public void PresentsAreMovedToTheNewBox()
+	{
+		using (GameHost game = StartAtWorld(account: "presents"))
+		{
+			Play(game, "Menu", "Present", "MoveToNewBox");
+			Assert.True(Asked(game, "/present2/movingconfirm"));
+			Play(game, "Yes");
+			Assert.True(Asked(game, "/present2/movingstart"));
+			Play(game, "OK");
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.TITLE_MAIN, 20f));
+		}
+	}
 }

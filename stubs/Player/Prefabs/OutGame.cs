@@ -589,9 +589,79 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizRewardListItem", prefab => prefab.AddComponent<LoginQuizRewardListItem>());
 
+		AddPageChange();
+		// the dialog of long texts (the move to the new present box asked), the system dialog's content
+		Host.AddPrefab("Prefabs/System/DialogL", AddDialog);
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
-		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
+		// the present box: receive all, the page arrows and the page (its page dialog); the new box's filter and the move to
+		// the new box, which the box shows as the user status says
+		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab =>
+		{
+			PresentMenu menu = prefab.AddComponent<PresentMenu>();
+			Button(menu, "obj_collective_button", "ReceiveAll", "OnPressedCollective");
+			Button(menu, "obj_arrow_l", "PrevPage", "OnPressedArrowL");
+			Button(menu, "obj_arrow_r", "NextPage", "OnPressedArrowR");
+			Button(menu, "obj_arrow_top", "FirstPage", "OnPressedArrowTop");
+			Button(menu, "obj_arrow_end", "LastPage", "OnPressedArrowEnd");
+			Button(menu, "obj_page", "Page", "OnPressedPageChangeDialog");
+			Button(menu, "m_btnFilter", "Filter", "OnClickOpenFilterDialog").gameObject.SetActive(false);
+			Button(menu, "m_btnMigrate", "MoveToNewBox", "OnClickMigrateNewPresentBox").gameObject.SetActive(false);
+		});
 		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
+		// the new present box's filter: a button a category (its ButtonID the category, named after it), a button an
+		// attribute (its ButtonID the attribute), all attributes on or off, OK and Back; the evolve materials' category
+		// opens the materials' filter over it: a button a kind of material (PresentBoxDefine.EvolButtonIndex's order, its
+		// ButtonID the material), all on or off, OK and Back
+		Host.AddPrefab("Prefabs/Present/PresentFilterDialog", prefab =>
+		{
+			PresentFilterDialog dialog = prefab.AddComponent<PresentFilterDialog>();
+			List<exSprite> categories = new List<exSprite>();
+			foreach (PresentBoxDefine.Category category in System.Enum.GetValues(typeof(PresentBoxDefine.Category)))
+			{
+				if (category != PresentBoxDefine.Category.Invalid) categories.Add(Button(prefab, "Category" + category, prefab, "OnPressCategory", (int)category).gameObject.AddComponent<exSprite>());
+			}
+			Set(dialog, "m_spriteCategoryButtonList", categories.ToArray());
+			string[] attrs = { "Fire", "Water", "Thunder" };
+			exSprite[] attrSprites = new exSprite[attrs.Length];
+			for (int i = 0; i < attrs.Length; i++) attrSprites[i] = Button(prefab, attrs[i], prefab, "OnPressAttr", i).gameObject.AddComponent<exSprite>();
+			Set(dialog, "m_spriteAttrButtonList", attrSprites);
+			Set(dialog, "m_spriteOnOffButton", Button(prefab, "OnOff", prefab, "OnClickOnOffButton").gameObject.AddComponent<exSprite>());
+			Button(dialog, "m_btnOK", "OK", "OnOkButtonPressed");
+			Button(dialog, "m_btnBack", "Back", "OnBackButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Present/PresentEvolveMaterialFilterResizableDialog", prefab =>
+		{
+			PresentEvolveMaterialFilterDialog dialog = prefab.AddComponent<PresentEvolveMaterialFilterDialog>();
+			exSprite[] materials = new exSprite[(int)PresentBoxDefine.EvolButtonIndex.Max];
+			for (int i = 0; i < materials.Length; i++)
+			{
+				PresentBoxDefine.EvolButtonIndex index = (PresentBoxDefine.EvolButtonIndex)i;
+				materials[i] = Button(prefab, "Material" + index, prefab, "OnClickFilterButton", (int)PresentBoxDefine.GetPresentEvolType(index)).gameObject.AddComponent<exSprite>();
+			}
+			Set(dialog, "m_spriteMaterialButtonList", materials);
+			Set(dialog, "m_filterButtonList", System.Array.ConvertAll(materials, sprite => sprite.gameObject));
+			Set(dialog, "m_spriteOnOffButton", Button(prefab, "OnOff", prefab, "OnClickOnOffButton").gameObject.AddComponent<exSprite>());
+			Button(dialog, "m_btnOK", "OK", "OnOkButtonPressed");
+			Button(dialog, "m_btnBack", "Back", "OnBackButtonPressed");
+		});
+	}
+
+	// The page dialog that the lists' page opens (the present box's, the friend screens'): its drum a figure (each turned by
+	// a touch above or below its middle), OK and Close.
+	static void AddPageChange()
+	{
+		Host.AddPrefab("Prefabs/System/PageChangeDialog", prefab =>
+		{
+			Set(prefab.AddComponent<PageChangeDialog>(), "m_numberRoot", Child(prefab, "m_numberRoot").AddComponent<PageChangeCtrl>());
+			Button(prefab, "OK", prefab, "OnButtonOK");
+			Button(prefab, "Close", prefab, "OnButtonClose");
+		});
+		Host.AddPrefab("Prefabs/System/NumberCtrlDrum", prefab =>
+		{
+			NumberCtrlDrum drum = prefab.AddComponent<NumberCtrlDrum>();
+			Get<exSprite>(drum, "m_frame").gameObject.AddComponent<BoxCollider>();
+			Button(drum, "m_swipeCtrl", "Drum", "");
+		});
 	}
 
 	// A scroll list: its touch area and its camera's viewport.

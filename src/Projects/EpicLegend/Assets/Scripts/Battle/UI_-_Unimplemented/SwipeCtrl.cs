@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// スワイプ操作コンポーネント（指の移動量を加速度にして、離すと減速させる。動かさずに離すとタッチとして通知）
 /// </summary>
-public class SwipeCtrl : MonoBehaviour
+public class SwipeCtrl : EX2D_Button
 {
 	private const float MAX_ACC = 20f;			// 加速度の上限
 	private const float MIN_ACC = 1f;			// これ未満の加速度は止める
@@ -49,7 +49,7 @@ public class SwipeCtrl : MonoBehaviour
 		m_moveWeight = weight;
 	}
 
-	private void OnPressed(Vector3 pos)
+	public override void OnPressed(Vector3 pos)
 	{
 		m_state = State.PRESS;
 		m_pressPos = pos;
@@ -57,7 +57,7 @@ public class SwipeCtrl : MonoBehaviour
 		m_acc = Vector3.zero;
 	}
 
-	private void OnMoved(Vector3 pos)
+	public override void OnMoved(Vector3 pos)
 	{
 		if (m_state == State.IDLE)
 		{
@@ -76,7 +76,7 @@ public class SwipeCtrl : MonoBehaviour
 		m_movePos = pos;
 	}
 
-	private void OnReleased(Vector3 pos)
+	public override void OnReleased(Vector3 pos)
 	{
 		if (m_state == State.PRESS && m_touched != null)
 		{
