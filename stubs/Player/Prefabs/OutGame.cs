@@ -318,9 +318,25 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/Advanced/PhoneChangeMenu", prefab =>
 		{
-			prefab.AddComponent<PhoneChangeMenu>();
+			Set(prefab.AddComponent<PhoneChangeMenu>(), "m_PrefabHelp", Resources.Load("Prefabs/Advanced/PhoneChangeHelp"));
 			Button(prefab, "Quiz", prefab, "OnPressedQuiz");
 			Button(prefab, "Google", prefab, "OnPressedGoogle");
+			Button(prefab, "Help", prefab, "OnPressedHelp");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+		// the takeover's help (the account forgotten): the account's kind (a quiz account or Google), the nickname, the level,
+		// and for a quiz account its mail (and domain), secret question and answer, sent as a mail to the support
+		Host.AddPrefab("Prefabs/Advanced/PhoneChangeHelp", prefab =>
+		{
+			PhoneChangeHelp help = prefab.AddComponent<PhoneChangeHelp>();
+			Set(help, "m_AccountKind", Select(prefab, "AccountKind"));
+			Button(prefab, "NickName", prefab, "OnPressedNickName");
+			Button(prefab, "Level", prefab, "OnPressedLevel");
+			Button(prefab, "Mail", prefab, "OnPressedMail");
+			Set(help, "m_MailDomain", Select(prefab, "MailDomain"));
+			Set(help, "m_SecretQuestion", Select(prefab, "Question"));
+			Button(prefab, "Answer", prefab, "OnPressedSecretAnswer");
+			Button(prefab, "Send", prefab, "OnPressedSend");
 			Button(prefab, "Back", prefab, "OnPressedBack");
 		});
 		Host.AddPrefab("Prefabs/Advanced/PhoneChangeInputQuiz", prefab =>
@@ -471,6 +487,8 @@ public static partial class PrefabContent
 			Button(Get<GameObject>(talk, "obj_window").AddComponent<SpeakWindow>(), "m_backLogButton", "Voice", "OnPressedBackLogVoice");
 			Button(talk, "m_skipButton", "Skip", "OnSkipPressed", 0, Get<GameObject>(talk, "obj_launcher_menu"));
 			Button(talk, "m_autoButton", "Auto", "OnAutoTalkPressed", 0, Get<GameObject>(talk, "obj_launcher_menu"));
+			// the launcher (shown until the tutorial is complete), its icon, which opens and closes that menu
+			Get<GameObject>(talk, "obj_launcher_icon").transform.parent = Button(talk, "obj_launcher", "Launcher", "OnLauncherPressed").transform;
 			Button(prefab, "Talk", prefab, "OnPressed");
 		});
 		// the talk's skip asked (the system dialog), which the talk story reads
