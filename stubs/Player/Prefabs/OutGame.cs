@@ -608,6 +608,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizRewardListItem", prefab => prefab.AddComponent<LoginQuizRewardListItem>());
 
 		AddPageChange();
+		AddNewGacha();
 		// the dialog of long texts (the move to the new present box asked), the system dialog's content
 		Host.AddPrefab("Prefabs/System/DialogL", AddDialog);
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
@@ -661,6 +662,37 @@ public static partial class PrefabContent
 			Set(dialog, "m_spriteOnOffButton", Button(prefab, "OnOff", prefab, "OnClickOnOffButton").gameObject.AddComponent<exSprite>());
 			Button(dialog, "m_btnOK", "OK", "OnOkButtonPressed");
 			Button(dialog, "m_btnBack", "Back", "OnBackButtonPressed");
+		});
+	}
+
+	// The gacha menu where the user status has newGacha 1 (Prefabs/Gacha's menu is Cards.cs's): its scroll's touch area,
+	// its tabs (mate, crystal, event: each a button whose ButtonID is its GachaMenuNew.GACHATAB, shown on or off), and the
+	// friend gacha's page that the mate tab shows (the draw of one and of ten, each a GachaList item).
+	static void AddNewGacha()
+	{
+		Host.AddPrefab("Prefabs/GachaMenuNew/GachaMenuNew", prefab =>
+		{
+			GachaMenuNew menu = prefab.AddComponent<GachaMenuNew>();
+			Set(menu, "m_touchCollision", Child(prefab, "m_touchCollision").AddComponent<TouchCollision>());
+			string[] tabs = { "TabMate", "TabCrystal", "TabEvent" };
+			GachaTabCtrl[] tabCtrls = new GachaTabCtrl[tabs.Length];
+			for (int i = 0; i < tabs.Length; i++)
+			{
+				tabCtrls[i] = Button(prefab, tabs[i], prefab, "OnPressTabButton", (int)GachaMenuNew.GACHATAB.MATE + i).gameObject.AddComponent<GachaTabCtrl>();
+			}
+			Set(menu, "m_GachaTabCtrls", tabCtrls);
+		});
+		Host.AddPrefab("Prefabs/GachaMenuNew/GachaMateContainer", prefab =>
+		{
+			GachaMateContainer mate = prefab.AddComponent<GachaMateContainer>();
+			Set(mate, "m_mateInfo", Child(prefab, "m_mateInfo").AddComponent<GachaList_mate>());
+			string[] draws = { "m_gachaButton", "DrawFriend", "m_gacha10Button", "DrawFriend10" };
+			for (int i = 0; i < draws.Length; i += 2)
+			{
+				GameObject draw = Child(prefab, draws[i]);
+				Set(mate, draws[i], draw.AddComponent<GachaList>());
+				Button(draw, draws[i + 1], draw, "OnPressed");
+			}
 		});
 	}
 
