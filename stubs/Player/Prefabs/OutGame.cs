@@ -187,8 +187,14 @@ public static partial class PrefabContent
 			FriendFollowing following = prefab.AddComponent<FriendFollowing>();
 			Button(following, "obj_back_button", "Back", "OnBackButton");
 			Button(following, "obj_collective_cheer", "CheerAll", "OnPressedCollectiveCheer");
+			Button(following, "obj_page", "Page", "OnPressedChange");
 		});
-		Host.AddPrefab("Prefabs/Friend/FriendFollower", prefab => Button(prefab.AddComponent<FriendFollower>(), "obj_back_button", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Friend/FriendFollower", prefab =>
+		{
+			FriendFollower follower = prefab.AddComponent<FriendFollower>();
+			Button(follower, "obj_back_button", "Back", "OnBackButton");
+			Button(follower, "obj_page", "Page", "OnPressedChange");
+		});
 		Host.AddPrefab("Prefabs/Friend/FriendList", prefab =>
 		{
 			FriendList line = prefab.AddComponent<FriendList>();
@@ -213,6 +219,7 @@ public static partial class PrefabContent
 			Button(search, "obj_search_invite_code_close_button", "Close", "OnPressedSearchByInviteCodeClose", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
 			Button(search, "obj_arrow_l_button", "Prev", "OnPressedArrowL", 0, Get<GameObject>(search, "obj_arrow_l"));
 			Button(search, "obj_arrow_r_button", "Next", "OnPressedArrowR", 0, Get<GameObject>(search, "obj_arrow_r"));
+			Button(search, "obj_page", "Page", "OnPressedChange");
 		});
 		Host.AddPrefab("Prefabs/Friend/FriendSearchResult", prefab => prefab.AddComponent<FriendSearchResult>());
 		Host.AddPrefab("Prefabs/Friend/FriendMessage", prefab =>
@@ -224,6 +231,7 @@ public static partial class PrefabContent
 			Button(message, "button_text_field", "Message", "OnPressedTextField", 0, field);
 			Button(message, "button_text_field_send", "Send", "OnPressedCollectiveMessageSend", 0, field);
 			Button(message, "button_text_field_close", "Close", "OnPressedCollectiveMessageClose", 0, field);
+			Button(message, "obj_page", "Page", "OnPressedChange");
 		});
 		Host.AddPrefab("Prefabs/Friend/FriendMessageView", prefab =>
 		{
