@@ -537,13 +537,18 @@ public static partial class PrefabContent
 			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
 		});
 		// a beginner mission's detail (its tips image, which the mission's answer names, "tipsImg"): closed, or gone to the
-		// screen that the mission names
-		Host.AddPrefab("Prefabs/Mission/BeginnerMissionDetailDialog", prefab =>
+		// screen that the mission names; the detail of a mission of evolving (its "dialogType" 1) has the button of the
+		// evolution's page (its "evolUrl")
+		foreach (string path in new[] { "Prefabs/Mission/BeginnerMissionDetailDialog", "Prefabs/Mission/BeginnerMissionDetailDialogEvo" })
 		{
-			BeginnerMissionDetailDialog dialog = prefab.AddComponent<BeginnerMissionDetailDialog>();
-			Button(Get<GameObject>(dialog, "m_window"), "Close", prefab, "OnCloseButton");
-			Button(dialog, "m_destinationButton", "Destination", "OnPressedDestinationButton");
-		});
+			Host.AddPrefab(path, prefab =>
+			{
+				BeginnerMissionDetailDialog dialog = prefab.AddComponent<BeginnerMissionDetailDialog>();
+				Button(Get<GameObject>(dialog, "m_window"), "Close", prefab, "OnCloseButton");
+				Button(dialog, "m_destinationButton", "Destination", "OnPressedDestinationButton");
+				if (path.EndsWith("Evo")) Button(dialog, "m_evoDescriptionButton", "EvoDetail", "OnPressedEvoDetailButton");
+			});
+		}
 
 		// the travel journal (the missions where the user status turns it on): the book (an asset that the journal's answer
 		// names, its page 0 rendered), the journal's window, the page of its missions (a scroll list) and a line each
@@ -617,6 +622,7 @@ public static partial class PrefabContent
 
 		AddPageChange();
 		AddNewGacha();
+		AddGachaExplain();
 		// the dialog of long texts (the move to the new present box asked), the system dialog's content
 		Host.AddPrefab("Prefabs/System/DialogL", AddDialog);
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
@@ -702,6 +708,12 @@ public static partial class PrefabContent
 				Button(draw, draws[i + 1], draw, "OnPressed");
 			}
 		});
+	}
+
+	// The gacha menu's explanation (the gacha list's "explain"), under the gachas: its text and its link to the rates' page.
+	static void AddGachaExplain()
+	{
+		Host.AddPrefab("Prefabs/Gacha/GachaList_explain", prefab => Button(prefab.AddComponent<GachaList_explain>(), "m_probLinkObj", "ExplainProbability", "OnPressedProbLink"));
 	}
 
 	// The page dialog that the lists' page opens (the present box's, the friend screens'): its drum a figure (each turned by
