@@ -621,6 +621,13 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizRewardListItem", prefab => prefab.AddComponent<LoginQuizRewardListItem>());
 
 		AddPageChange();
+		// the OK dialog with a button to a notice's page (its page where the server gives one)
+		Host.AddPrefab("Prefabs/System/SimpleOkDialogWithNotification", prefab =>
+		{
+			SimpleOkDialogWithNotification dialog = prefab.AddComponent<SimpleOkDialogWithNotification>();
+			Button(dialog, "m_okButton", "OK", "OnPressOK");
+			Button(dialog, "m_notificationButton", "Notification", "OnPressNotification");
+		});
 		AddNewGacha();
 		AddGachaExplain();
 		// the dialog of long texts (the move to the new present box asked), the system dialog's content
