@@ -3,7 +3,8 @@
 // profile and the friend screens (the invite), the shop, the account (made, its password, its secret question, the
 // phone change), the banned player's notice, the age, New Game+, the prologue (its story, the name, the terms, the
 // first card), the talk story (its skip), the memoirs, the missions (the beginner missions, the travel journal), the
-// login quiz and its rewards, the present box.
+// login quiz and its rewards, the present box (its filter, the move to the new box), the lists' page dialog, the new
+// gacha menu and the gacha list's explanation.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
