@@ -3,7 +3,8 @@
 // profile and the friend screens (the invite), the shop, the account (made, its password, its secret question, the
 // phone change), the banned player's notice, the age, New Game+, the prologue (its story, the name, the terms, the
 // first card), the talk story (its skip), the memoirs, the missions (the beginner missions, the travel journal), the
-// login quiz and its rewards, the present box.
+// login quiz and its rewards, the present box (its filter, the move to the new box), the lists' page dialog, the new
+// gacha menu and the gacha list's explanation.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -81,9 +82,35 @@ public static partial class PrefabContent
 				for (int j = 1; j < 3; j++) Get<Component>(config, rows[i + j]).transform.parent = Get<GameObject>(config, rows[i]).transform;
 			}
 			for (int i = 0; i < options.Length; i += 2) SpriteButton(config, options[i], options[i].Replace("m_", ""), options[i + 1]);
+			// the genres' row (shown while the genres are not off): its button as the genres are the default or changed,
+			// each opening the genres' choice
+			string[] genres = { "m_selectGenreDefaultButton", "SelectGenre", "m_selectGenreChangedButton", "SelectGenreChanged" };
+			for (int i = 0; i < genres.Length; i += 2)
+			{
+				Get<Component>(config, genres[i]).transform.parent = Get<GameObject>(config, "m_selectGenreRoot").transform;
+				SpriteButton(config, genres[i], genres[i + 1], "OnButtonSelectGenre");
+			}
 			SpriteButton(config, "BackButton", "Back", "OnButtonPressed_Close");
 			Button(config, "AccountButton", "Account", "OnButtonAccount");
 			Button(config, "CacheButton", "CacheClear", "OnButtonPressed_CacheClear");
+		});
+
+		// the genres' choice from the options: a button a genre (its bit its ButtonID, named as the genre) with its check
+		// mark, and its close, which hands the genres chosen back to the options
+		Host.AddPrefab("Prefabs/TopMenu/SelectGenre", prefab =>
+		{
+			SelectGenre select = prefab.AddComponent<SelectGenre>();
+			List<EX2D_Button> buttons = new List<EX2D_Button>();
+			List<GameObject> marks = new List<GameObject>();
+			foreach (UserStatusData.SELECT_GENRE_BIT genre in System.Enum.GetValues(typeof(UserStatusData.SELECT_GENRE_BIT)))
+			{
+				if (genre == UserStatusData.SELECT_GENRE_BIT.OFF) continue;
+				buttons.Add(Button(prefab, genre.ToString(), prefab, "OnPressedGenre", (int)genre));
+				marks.Add(Child(buttons[buttons.Count - 1].gameObject, "Check"));
+			}
+			Set(select, "m_genreButtons", buttons.ToArray());
+			Set(select, "m_checkMarks", marks.ToArray());
+			Button(prefab, "Close", prefab, "OnPressedClose");
 		});
 
 		// the game's keyboard, which opens the device's keyboard (TouchScreenKeyboard: the Player's --type)
@@ -161,8 +188,14 @@ public static partial class PrefabContent
 			FriendFollowing following = prefab.AddComponent<FriendFollowing>();
 			Button(following, "obj_back_button", "Back", "OnBackButton");
 			Button(following, "obj_collective_cheer", "CheerAll", "OnPressedCollectiveCheer");
+			Button(following, "obj_page", "Page", "OnPressedChange");
 		});
-		Host.AddPrefab("Prefabs/Friend/FriendFollower", prefab => Button(prefab.AddComponent<FriendFollower>(), "obj_back_button", "Back", "OnBackButton"));
+		Host.AddPrefab("Prefabs/Friend/FriendFollower", prefab =>
+		{
+			FriendFollower follower = prefab.AddComponent<FriendFollower>();
+			Button(follower, "obj_back_button", "Back", "OnBackButton");
+			Button(follower, "obj_page", "Page", "OnPressedChange");
+		});
 		Host.AddPrefab("Prefabs/Friend/FriendList", prefab =>
 		{
 			FriendList line = prefab.AddComponent<FriendList>();
@@ -187,6 +220,7 @@ public static partial class PrefabContent
 			Button(search, "obj_search_invite_code_close_button", "Close", "OnPressedSearchByInviteCodeClose", 0, Get<GameObject>(search, "obj_text_field_invite_code"));
 			Button(search, "obj_arrow_l_button", "Prev", "OnPressedArrowL", 0, Get<GameObject>(search, "obj_arrow_l"));
 			Button(search, "obj_arrow_r_button", "Next", "OnPressedArrowR", 0, Get<GameObject>(search, "obj_arrow_r"));
+			Button(search, "obj_page", "Page", "OnPressedChange");
 		});
 		Host.AddPrefab("Prefabs/Friend/FriendSearchResult", prefab => prefab.AddComponent<FriendSearchResult>());
 		Host.AddPrefab("Prefabs/Friend/FriendMessage", prefab =>
@@ -198,6 +232,7 @@ public static partial class PrefabContent
 			Button(message, "button_text_field", "Message", "OnPressedTextField", 0, field);
 			Button(message, "button_text_field_send", "Send", "OnPressedCollectiveMessageSend", 0, field);
 			Button(message, "button_text_field_close", "Close", "OnPressedCollectiveMessageClose", 0, field);
+			Button(message, "obj_page", "Page", "OnPressedChange");
 		});
 		Host.AddPrefab("Prefabs/Friend/FriendMessageView", prefab =>
 		{
@@ -292,9 +327,25 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/Advanced/PhoneChangeMenu", prefab =>
 		{
-			prefab.AddComponent<PhoneChangeMenu>();
+			Set(prefab.AddComponent<PhoneChangeMenu>(), "m_PrefabHelp", Resources.Load("Prefabs/Advanced/PhoneChangeHelp"));
 			Button(prefab, "Quiz", prefab, "OnPressedQuiz");
 			Button(prefab, "Google", prefab, "OnPressedGoogle");
+			Button(prefab, "Help", prefab, "OnPressedHelp");
+			Button(prefab, "Back", prefab, "OnPressedBack");
+		});
+		// the takeover's help (the account forgotten): the account's kind (a quiz account or Google), the nickname, the level,
+		// and for a quiz account its mail (and domain), secret question and answer, sent as a mail to the support
+		Host.AddPrefab("Prefabs/Advanced/PhoneChangeHelp", prefab =>
+		{
+			PhoneChangeHelp help = prefab.AddComponent<PhoneChangeHelp>();
+			Set(help, "m_AccountKind", Select(prefab, "AccountKind"));
+			Button(prefab, "NickName", prefab, "OnPressedNickName");
+			Button(prefab, "Level", prefab, "OnPressedLevel");
+			Button(prefab, "Mail", prefab, "OnPressedMail");
+			Set(help, "m_MailDomain", Select(prefab, "MailDomain"));
+			Set(help, "m_SecretQuestion", Select(prefab, "Question"));
+			Button(prefab, "Answer", prefab, "OnPressedSecretAnswer");
+			Button(prefab, "Send", prefab, "OnPressedSend");
 			Button(prefab, "Back", prefab, "OnPressedBack");
 		});
 		Host.AddPrefab("Prefabs/Advanced/PhoneChangeInputQuiz", prefab =>
@@ -445,6 +496,8 @@ public static partial class PrefabContent
 			Button(Get<GameObject>(talk, "obj_window").AddComponent<SpeakWindow>(), "m_backLogButton", "Voice", "OnPressedBackLogVoice");
 			Button(talk, "m_skipButton", "Skip", "OnSkipPressed", 0, Get<GameObject>(talk, "obj_launcher_menu"));
 			Button(talk, "m_autoButton", "Auto", "OnAutoTalkPressed", 0, Get<GameObject>(talk, "obj_launcher_menu"));
+			// the launcher (shown until the tutorial is complete), its icon, which opens and closes that menu
+			Get<GameObject>(talk, "obj_launcher_icon").transform.parent = Button(talk, "obj_launcher", "Launcher", "OnLauncherPressed").transform;
 			Button(prefab, "Talk", prefab, "OnPressed");
 		});
 		// the talk's skip asked (the system dialog), which the talk story reads
@@ -485,13 +538,18 @@ public static partial class PrefabContent
 			Button(line, "m_detailButton", "Detail", "OnPressedDetailButton");
 		});
 		// a beginner mission's detail (its tips image, which the mission's answer names, "tipsImg"): closed, or gone to the
-		// screen that the mission names
-		Host.AddPrefab("Prefabs/Mission/BeginnerMissionDetailDialog", prefab =>
+		// screen that the mission names; the detail of a mission of evolving (its "dialogType" 1) has the button of the
+		// evolution's page (its "evolUrl")
+		foreach (string path in new[] { "Prefabs/Mission/BeginnerMissionDetailDialog", "Prefabs/Mission/BeginnerMissionDetailDialogEvo" })
 		{
-			BeginnerMissionDetailDialog dialog = prefab.AddComponent<BeginnerMissionDetailDialog>();
-			Button(Get<GameObject>(dialog, "m_window"), "Close", prefab, "OnCloseButton");
-			Button(dialog, "m_destinationButton", "Destination", "OnPressedDestinationButton");
-		});
+			Host.AddPrefab(path, prefab =>
+			{
+				BeginnerMissionDetailDialog dialog = prefab.AddComponent<BeginnerMissionDetailDialog>();
+				Button(Get<GameObject>(dialog, "m_window"), "Close", prefab, "OnCloseButton");
+				Button(dialog, "m_destinationButton", "Destination", "OnPressedDestinationButton");
+				if (path.EndsWith("Evo")) Button(dialog, "m_evoDescriptionButton", "EvoDetail", "OnPressedEvoDetailButton");
+			});
+		}
 
 		// the travel journal (the missions where the user status turns it on): the book (an asset that the journal's answer
 		// names, its page 0 rendered), the journal's window, the page of its missions (a scroll list) and a line each
@@ -563,9 +621,125 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizRewardListItem", prefab => prefab.AddComponent<LoginQuizRewardListItem>());
 
+		AddPageChange();
+		// the OK dialog with a button to a notice's page (its page where the server gives one)
+		Host.AddPrefab("Prefabs/System/SimpleOkDialogWithNotification", prefab =>
+		{
+			SimpleOkDialogWithNotification dialog = prefab.AddComponent<SimpleOkDialogWithNotification>();
+			Button(dialog, "m_okButton", "OK", "OnPressOK");
+			Button(dialog, "m_notificationButton", "Notification", "OnPressNotification");
+		});
+		AddNewGacha();
+		AddGachaExplain();
+		// the dialog of long texts (the move to the new present box asked), the system dialog's content
+		Host.AddPrefab("Prefabs/System/DialogL", AddDialog);
 		Host.AddPrefab("Prefabs/Present/PresentMain", prefab => prefab.AddComponent<PresentManager>());
-		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab => Button(prefab.AddComponent<PresentMenu>(), "obj_collective_button", "ReceiveAll", "OnPressedCollective"));
+		// the present box: receive all, the page arrows and the page (its page dialog); the new box's filter and the move to
+		// the new box, which the box shows as the user status says
+		Host.AddPrefab("Prefabs/Present/PresentMenu", prefab =>
+		{
+			PresentMenu menu = prefab.AddComponent<PresentMenu>();
+			Button(menu, "obj_collective_button", "ReceiveAll", "OnPressedCollective");
+			Button(menu, "obj_arrow_l", "PrevPage", "OnPressedArrowL");
+			Button(menu, "obj_arrow_r", "NextPage", "OnPressedArrowR");
+			Button(menu, "obj_arrow_top", "FirstPage", "OnPressedArrowTop");
+			Button(menu, "obj_arrow_end", "LastPage", "OnPressedArrowEnd");
+			Button(menu, "obj_page", "Page", "OnPressedPageChangeDialog");
+			Button(menu, "m_btnFilter", "Filter", "OnClickOpenFilterDialog").gameObject.SetActive(false);
+			Button(menu, "m_btnMigrate", "MoveToNewBox", "OnClickMigrateNewPresentBox").gameObject.SetActive(false);
+		});
 		Host.AddPrefab("Prefabs/Present/PresentList", prefab => Button(prefab, "Receive", prefab.AddComponent<PresentList>().gameObject, "OnPressed"));
+		// the new present box's filter: a button a category (its ButtonID the category, named after it), a button an
+		// attribute (its ButtonID the attribute), all attributes on or off, OK and Back; the evolve materials' category
+		// opens the materials' filter over it: a button a kind of material (PresentBoxDefine.EvolButtonIndex's order, its
+		// ButtonID the material), all on or off, OK and Back
+		Host.AddPrefab("Prefabs/Present/PresentFilterDialog", prefab =>
+		{
+			PresentFilterDialog dialog = prefab.AddComponent<PresentFilterDialog>();
+			List<exSprite> categories = new List<exSprite>();
+			foreach (PresentBoxDefine.Category category in System.Enum.GetValues(typeof(PresentBoxDefine.Category)))
+			{
+				if (category != PresentBoxDefine.Category.Invalid) categories.Add(Button(prefab, "Category" + category, prefab, "OnPressCategory", (int)category).gameObject.AddComponent<exSprite>());
+			}
+			Set(dialog, "m_spriteCategoryButtonList", categories.ToArray());
+			string[] attrs = { "Fire", "Water", "Thunder" };
+			exSprite[] attrSprites = new exSprite[attrs.Length];
+			for (int i = 0; i < attrs.Length; i++) attrSprites[i] = Button(prefab, attrs[i], prefab, "OnPressAttr", i).gameObject.AddComponent<exSprite>();
+			Set(dialog, "m_spriteAttrButtonList", attrSprites);
+			Set(dialog, "m_spriteOnOffButton", Button(prefab, "OnOff", prefab, "OnClickOnOffButton").gameObject.AddComponent<exSprite>());
+			Button(dialog, "m_btnOK", "OK", "OnOkButtonPressed");
+			Button(dialog, "m_btnBack", "Back", "OnBackButtonPressed");
+		});
+		Host.AddPrefab("Prefabs/Present/PresentEvolveMaterialFilterResizableDialog", prefab =>
+		{
+			PresentEvolveMaterialFilterDialog dialog = prefab.AddComponent<PresentEvolveMaterialFilterDialog>();
+			exSprite[] materials = new exSprite[(int)PresentBoxDefine.EvolButtonIndex.Max];
+			for (int i = 0; i < materials.Length; i++)
+			{
+				PresentBoxDefine.EvolButtonIndex index = (PresentBoxDefine.EvolButtonIndex)i;
+				materials[i] = Button(prefab, "Material" + index, prefab, "OnClickFilterButton", (int)PresentBoxDefine.GetPresentEvolType(index)).gameObject.AddComponent<exSprite>();
+			}
+			Set(dialog, "m_spriteMaterialButtonList", materials);
+			Set(dialog, "m_filterButtonList", System.Array.ConvertAll(materials, sprite => sprite.gameObject));
+			Set(dialog, "m_spriteOnOffButton", Button(prefab, "OnOff", prefab, "OnClickOnOffButton").gameObject.AddComponent<exSprite>());
+			Button(dialog, "m_btnOK", "OK", "OnOkButtonPressed");
+			Button(dialog, "m_btnBack", "Back", "OnBackButtonPressed");
+		});
+	}
+
+	// The gacha menu where the user status has newGacha 1 (Prefabs/Gacha's menu is Cards.cs's): its scroll's touch area,
+	// its tabs (mate, crystal, event: each a button whose ButtonID is its GachaMenuNew.GACHATAB, shown on or off), and the
+	// friend gacha's page that the mate tab shows (the draw of one and of ten, each a GachaList item).
+	static void AddNewGacha()
+	{
+		Host.AddPrefab("Prefabs/GachaMenuNew/GachaMenuNew", prefab =>
+		{
+			GachaMenuNew menu = prefab.AddComponent<GachaMenuNew>();
+			Set(menu, "m_touchCollision", Child(prefab, "m_touchCollision").AddComponent<TouchCollision>());
+			string[] tabs = { "TabMate", "TabCrystal", "TabEvent" };
+			GachaTabCtrl[] tabCtrls = new GachaTabCtrl[tabs.Length];
+			for (int i = 0; i < tabs.Length; i++)
+			{
+				tabCtrls[i] = Button(prefab, tabs[i], prefab, "OnPressTabButton", (int)GachaMenuNew.GACHATAB.MATE + i).gameObject.AddComponent<GachaTabCtrl>();
+			}
+			Set(menu, "m_GachaTabCtrls", tabCtrls);
+		});
+		Host.AddPrefab("Prefabs/GachaMenuNew/GachaMateContainer", prefab =>
+		{
+			GachaMateContainer mate = prefab.AddComponent<GachaMateContainer>();
+			Set(mate, "m_mateInfo", Child(prefab, "m_mateInfo").AddComponent<GachaList_mate>());
+			string[] draws = { "m_gachaButton", "DrawFriend", "m_gacha10Button", "DrawFriend10" };
+			for (int i = 0; i < draws.Length; i += 2)
+			{
+				GameObject draw = Child(prefab, draws[i]);
+				Set(mate, draws[i], draw.AddComponent<GachaList>());
+				Button(draw, draws[i + 1], draw, "OnPressed");
+			}
+		});
+	}
+
+	// The gacha menu's explanation (the gacha list's "explain"), under the gachas: its text and its link to the rates' page.
+	static void AddGachaExplain()
+	{
+		Host.AddPrefab("Prefabs/Gacha/GachaList_explain", prefab => Button(prefab.AddComponent<GachaList_explain>(), "m_probLinkObj", "ExplainProbability", "OnPressedProbLink"));
+	}
+
+	// The page dialog that the lists' page opens (the present box's, the friend screens'): its drum a figure (each turned by
+	// a touch above or below its middle), OK and Close.
+	static void AddPageChange()
+	{
+		Host.AddPrefab("Prefabs/System/PageChangeDialog", prefab =>
+		{
+			Set(prefab.AddComponent<PageChangeDialog>(), "m_numberRoot", Child(prefab, "m_numberRoot").AddComponent<PageChangeCtrl>());
+			Button(prefab, "OK", prefab, "OnButtonOK");
+			Button(prefab, "Close", prefab, "OnButtonClose");
+		});
+		Host.AddPrefab("Prefabs/System/NumberCtrlDrum", prefab =>
+		{
+			NumberCtrlDrum drum = prefab.AddComponent<NumberCtrlDrum>();
+			Get<exSprite>(drum, "m_frame").gameObject.AddComponent<BoxCollider>();
+			Button(drum, "m_swipeCtrl", "Drum", "");
+		});
 	}
 
 	// A scroll list: its touch area and its camera's viewport.
