@@ -728,4 +728,24 @@ public class EventTests3
 			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 20f), "the laboratory's buttons were not given back");
 		}
 	}
+
+	// The collector's point shop (issue 46 item 6): an item of 100 with a once-limit of 5, for the 300 points held; the
+	// count stops at the 3 that the points pay for (a fourth and fifth "more" refused), and 3 are sent.
+	[Fact]
+	public void PointShopCountStopsAtWhatThePointsPay()
+	{
+		using (GameHost game = new GameHost(null, "collector"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			Assert.True(game.Tap("PointShop"));
+			Assert.True(game.Tap("Exchange"));
+			for (int i = 0; i < 4; i++) Assert.True(game.Tap("Plus"));
+			Assert.Equal("300", Field<SysFontText>(Shown<EventItemCountSelectDialog>().Single(), "m_CurrentTotal").Text);
+
+			Assert.True(game.Tap("Decide"));
+			Assert.True(game.Tap("EventShopConfirmDialog(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/point-store/purchase"), 20f), "the exchange was not sent");
+			Assert.StartsWith("{\"id\":\"1\",\"pid\":\"1\",\"num\":\"3\",\"nowPt\":\"300\"", game.Server.Requests.Single(r => r.Path == "/point-store/purchase").Data);
+		}
+	}
 }

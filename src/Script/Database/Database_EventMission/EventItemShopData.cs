@@ -129,7 +129,7 @@ public class EventItemShopData : AbstractData
 				return Mathf.Min( oncePurchaseLimit, ablePriceLimit );
 			}
 			
-			limitCount = Mathf.Min( oncePurchaseLimit, rest ); // 1度に交換可能な上限を出す
+			limitCount = Mathf.Min( Mathf.Min( oncePurchaseLimit, rest ), ablePriceLimit ); // 1度に交換可能な上限を出す
 			return Mathf.Min( limitCount, PURCHASE_LIMIT );
 		}
 		else
