@@ -97,14 +97,15 @@ namespace UnityEngine
 		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_Done = true }; }
 
-		// an untyped load names no type: the asset's folder tells (textures, text data, sounds; else a prefab)
+		// an untyped load names no type: the asset's folder tells (textures, text data, sounds; else a prefab), and a voice's
+		// bundle (voice_NAME, SoundManager.MakeVoiceString) holds its clip
 		static Type GuessType(string path)
 		{
 			string p = path.Replace('\\', '/');
 			string file = p.Substring(p.LastIndexOf('/') + 1);
 			if (p.IndexOf("Textures/", StringComparison.OrdinalIgnoreCase) >= 0 || file.StartsWith("TX_", StringComparison.OrdinalIgnoreCase)) return typeof(Texture2D);
 			if (p.StartsWith("JSON/", StringComparison.OrdinalIgnoreCase) || p.StartsWith("CSV/", StringComparison.OrdinalIgnoreCase) || p.EndsWith(".json", StringComparison.OrdinalIgnoreCase) || p.EndsWith(".txt", StringComparison.OrdinalIgnoreCase)) return typeof(TextAsset);
-			if (p.StartsWith("Sound/", StringComparison.OrdinalIgnoreCase) || p.StartsWith("Sounds/", StringComparison.OrdinalIgnoreCase) || p.StartsWith("Audio/", StringComparison.OrdinalIgnoreCase)) return typeof(AudioClip);
+			if (p.StartsWith("Sound/", StringComparison.OrdinalIgnoreCase) || p.StartsWith("Sounds/", StringComparison.OrdinalIgnoreCase) || p.StartsWith("Audio/", StringComparison.OrdinalIgnoreCase) || file.StartsWith("voice_")) return typeof(AudioClip);
 			return typeof(GameObject);
 		}
 

@@ -29,6 +29,7 @@ public static partial class PrefabContent
 		AddPrizeBox();
 		AddAreaEvents();
 		AddShouts();
+		AddStageBanners();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -708,5 +709,85 @@ public static partial class PrefabContent
 		WorldEventQuestArea area = prefab.AddComponent<WorldEventQuestArea>();
 		Button(area, "m_buttonIcon", button, "OnPressedButton");
 		Get<GameObject>(area, "m_areaIcon").AddComponent<MeshRenderer>();
+	}
+
+	static void AddStageBanners()
+	{
+		// the stage window's event rules banner (quest/list's evInfo of evArType 6): its banner to the rules page, and its
+		// action to the page of the event's design (extUrl)
+		Host.AddPrefab("Prefabs/Guild/EventRuleBanner", prefab =>
+		{
+			EventRuleBanner banner = prefab.AddComponent<EventRuleBanner>();
+			Renderer(banner, "m_eventRuleBanner");
+			Button(prefab, "Rules", prefab, "OnEventBannerButton");
+			Button(prefab, "Action", prefab, "OnEventActionButton");
+		});
+		// the facility event's banner (evArType 7, its topBannerAsset; FacilityEventBanner finds its parts by name): the
+		// facility's awake skills (the button of their list), the facility points, the map's button
+		Host.AddPrefab("uip_facility_banner", prefab =>
+		{
+			AwakeBalls(Child(Button(prefab, "AwakeListRoot", prefab, "OnPressedAwakeList").gameObject, "AwakeList1"), "Awake");
+			Part<SysFontText>(prefab, "FacilityPointText");
+			Button(prefab, "FacilityMapButton", prefab, "OnPressedMapButton");
+			Child(prefab, "Complete");
+		});
+		// the facilities' map that the banner opens (AreaAwakeFacilityController, which asks for the facilities through
+		// AreaAwakeFacilityManager): its back
+		Host.AddPrefab("Prefabs/Area/Event/UHG/AreaAwakeFacility", prefab =>
+		{
+			AreaAwakeFacilityController map = prefab.AddComponent<AreaAwakeFacilityController>();
+			prefab.AddComponent<AreaAwakeFacilityManager>();
+			Button(map, "m_backButton", "Back", "OnPressedBackButton");
+		});
+		// the map's asset (the facilities' UIAssetName): a facility's detail (AreaAwakeFacilityInfo: its title, its awake
+		// skills, the points that its improvement needs, the buttons of its awake skills, improvement and voice), the
+		// map's facility buttons (named by facility id), the rules' button
+		Host.AddPrefab("uip_facility_map", prefab =>
+		{
+			GameObject detail = Child(prefab, "FacilityDetail");
+			Child(Child(Child(detail, "FacilityTitle"), "1"), "TitleTexture").AddComponent<MeshRenderer>();
+			GameObject comp = Child(detail, "CompDetailRoot");
+			AwakeBalls(Child(comp, "AwakeBalls"), "AwakeBall");
+			Button(comp, "AwakeBG", detail, "OnPressedAwakeDetail");
+			GameObject noComp = Child(detail, "NoCompDetailRoot");
+			Part<SysFontText>(noComp, "RequiredFacilityPoint");
+			Part<SysFontText>(noComp, "CurrentFacilityPoint");
+			AwakeBalls(Child(noComp, "AwakeBallsBefore"), "AwakeBall");
+			AwakeBalls(Child(noComp, "AwakeBallsAfter"), "AwakeBall");
+			Button(noComp, "AwakeBG", detail, "OnPressedAwakeDetail");
+			Button(noComp, "ImproveButton", detail, "OnPressedImproveButton").gameObject.AddComponent<exSprite>();
+			Button(detail, "VoiceIcon", detail, "OnPressedVoiceButton");
+			GameObject map = Child(prefab, "FacilityMap");
+			GameObject facility = Child(Child(map, "FacilityInfoButtonRoot"), "1");
+			AwakeBalls(Child(facility, "AwakeBallRoot"), "AwakeBall");
+			Button(facility, "Button", facility, "OnPressed");
+			Child(facility, "Icon");
+			Child(facility, "IconOn");
+			Child(map, "CongratulationAll");
+			Child(prefab, "RuleButton").AddComponent<EX2D_Button>();
+		});
+		// a facility's awake skills (its detail's AwakeBG): the card's awake window under the facility's title, OK
+		Host.AddPrefab("Prefabs/Area/Event/UHG/FacilityAwakeInfoDialog", prefab =>
+		{
+			FacilityAreaAwakeDialog dialog = prefab.AddComponent<FacilityAreaAwakeDialog>();
+			Set(dialog, "m_awakePrefab", Resources.Load<CardAwakeItem>("Prefabs/Card/AwakeItem"));
+			Button(prefab, "OK", prefab, "OnOKButtonPressed");
+		});
+		// the banner's list of the facilities' awake skills: a scroll dialog of a title for each facility and its skills,
+		// closed by its back
+		Host.AddPrefab("Prefabs/Area/Event/UHG/AreaAwakeInfoScrollDialog", prefab =>
+		{
+			ScrollViewDialog dialog = prefab.AddComponent<ScrollViewDialog>();
+			Set(dialog, "scrollList", ScrollList<VerticalScrollList>(Child(prefab, "scrollList")));
+			Button(dialog, "backButton", "Close", "OnPressedBack");
+		});
+		Host.AddPrefab("Prefabs/Area/Event/UHG/FacilityAwakeInfoTitleBG", prefab => prefab.AddComponent<FacilityAwakeInfoTitle>());
+	}
+
+	// the places of a facility's awake balls (NAME1, NAME2), which the code fills with the card's awake ball
+	static void AwakeBalls(GameObject root, string name)
+	{
+		Child(root, name + 1);
+		Child(root, name + 2);
 	}
 }
