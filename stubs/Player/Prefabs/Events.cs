@@ -505,6 +505,7 @@ public static partial class PrefabContent
 				Child(production, text).AddComponent<SysFontText>();
 			}
 			Child(production, "gauge").AddComponent<exSpriteBorder>();
+			IdolDetail(Child(prefab, "DetailRoot"));
 		});
 		// the event's expansion scene (the laboratory of the Reloaded2 event: its asset, uip_ + mainAstName)
 		Host.AddPrefab("Prefabs/Event/Common/EventExpansionSceneManager", prefab => Button(prefab.AddComponent<EventExpansionSceneManager>(), "m_returnButton", "Back", "OnClickReturn"));
@@ -584,10 +585,11 @@ public static partial class PrefabContent
 		});
 		// a card's awake ball, which the laboratory's grow-up buttons show (the cards' status view shows it too)
 		Host.AddPrefab("Prefabs/Card/CardAwakeBall", prefab => prefab.AddComponent<CardAwakeBall>());
-		// an idol of the production: its icon, and its fans on its base
+		// an idol of the production: its icon, its quiz genre, and its fans on its base
 		Host.AddPrefab("uip_idolcats_idol", prefab =>
 		{
 			Button(prefab, "Icon", null, "OnPushIdol").gameObject.AddComponent<MeshRenderer>();
+			Part<exSprite>(prefab, "condition_0");
 			Child(Child(Child(prefab, "Base"), "fanRoot"), "fan").AddComponent<SysFontText>();
 		});
 	}
@@ -782,6 +784,31 @@ public static partial class PrefabContent
 			Button(dialog, "backButton", "Close", "OnPressedBack");
 		});
 		Host.AddPrefab("Prefabs/Area/Event/UHG/FacilityAwakeInfoTitleBG", prefab => prefab.AddComponent<FacilityAwakeInfoTitle>());
+	}
+
+	// an idol's detail on the idol cats' stage (IdolCats2Base finds its parts by name): its collision and close, its
+	// paper with the idol's name and production, its genre, the profile (copied for each of its five lines), the large
+	// image and the description
+	static void IdolDetail(GameObject detail)
+	{
+		Button(detail, "DetailCollision", null, "OnClickDetailCollision");
+		Button(detail, "CloseButton", null, "OnClickDetailCloseButton").gameObject.AddComponent<exSprite>();
+		GameObject paper = Child(detail, "paper");
+		paper.AddComponent<exSpriteBorder>();
+		GameObject name = Child(paper, "Name");
+		name.AddComponent<exSprite>();
+		Part<SysFontText>(name, "NameText");
+		Part<SysFontText>(name, "GameText");
+		Part<exSpriteFont>(Part<exSprite>(Child(paper, "Genre"), "genre1").gameObject, "genreText");
+		GameObject profile = Child(paper, "Profile");
+		Part<SysFontText>(Part<exSpriteBorder>(profile, "Title").gameObject, "TitleText");
+		Part<SysFontText>(profile, "Text");
+		Part<exSprite>(paper, "Image");
+		GameObject description = Child(paper, "Description");
+		Part<SysFontText>(description, "Text");
+		Part<exSprite>(description, "Title");
+		Part<SysFontText>(description, "TitleText");
+		Part<exSprite>(description, "bg");
 	}
 
 	// the places of a facility's awake balls (NAME1, NAME2), which the code fills with the card's awake ball
