@@ -275,7 +275,7 @@ public static partial class PrefabContent
 
 	static void AddTowerDungeon()
 	{
-		// the tower dungeon: the player's floor, its deck and challenge, the floors' list
+		// the tower dungeon: the player's floor, its deck and challenge, the floors' list, its rules and its enemies' pages
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonManager", prefab => Part<TowerDungeonResourceManager>(prefab.AddComponent<TowerDungeonManager>(), "m_resourceManagerObject"));
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonUI", prefab =>
 		{
@@ -286,6 +286,7 @@ public static partial class PrefabContent
 			Button(prefab, "Yes", prefab, "OnPressedYes");
 			Button(prefab, "Floors", prefab, "OnTowerDungeonList");
 			Button(prefab, "Rules", prefab, "OnRulePage");
+			Button(prefab, "EnemyStatus", prefab, "OnTapEnemyStatus");
 		});
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonQuestList", prefab =>
 		{
@@ -347,9 +348,15 @@ public static partial class PrefabContent
 			Button(prefab, "SketchMap", prefab, "OnUIButtonPressed");
 		});
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListUIManager", prefab => Under(prefab.AddComponent<KonyEvidenceListUIManager>(), "m_rootObj", "m_witnessObjRoot", "m_evidenceObjRoot"));
-		// the notes' sketch map (the notes' SketchMap): its corners, tables and members, each a touchable object, and the
-		// drum reel that lists what to put on one
-		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapUIManager", prefab => Under(prefab.AddComponent<KonySketchMapUIManager>(), "m_rootObj", "m_cornerObjRoot", "m_tableObjRoot", "m_memberObjRoot"));
+		// the notes' sketch map (the notes' SketchMap): its corners, tables and members, each a touchable object, the
+		// drum reel that lists what to put on one, and its buttons to see the answer and to reset all the reports
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapUIManager", prefab =>
+		{
+			KonySketchMapUIManager map = prefab.AddComponent<KonySketchMapUIManager>();
+			Under(map, "m_rootObj", "m_cornerObjRoot", "m_tableObjRoot", "m_memberObjRoot", "m_UIRoot");
+			Button(Get<GameObject>(map, "m_UIRoot"), "ShowAnswer", prefab, "OnPressedShowAnswerButton");
+			Button(Get<GameObject>(map, "m_UIRoot"), "AllReset", prefab, "OnPressedAllResetButton");
+		});
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyScrollItemReel", prefab =>
 		{
 			KonyScrollDrumReel reel = prefab.AddComponent<KonyScrollDrumReel>();
@@ -546,6 +553,10 @@ public static partial class PrefabContent
 			Button(gallery, "m_returnButton", "Back", "OnClickReturn");
 			Button(gallery, "m_leftButton", "Left", "OnClickLeft");
 			Button(gallery, "m_rightButton", "Right", "OnClickRight");
+			// the picture's touch: its zoom once all its pieces are open, else the hint to get them
+			BoxCollider keyVisual = Get<BoxCollider>(gallery, "m_touchCollider");
+			keyVisual.name = "KeyVisual";
+			Button(keyVisual.transform.parent.gameObject, "KeyVisual", prefab, "OnClickKeyVisual");
 			// the list of the event's pictures that the picture's title opens: an item for each picture, its button picks it
 			GalleryScrollViewDialog list = Part<GalleryScrollViewDialog>(gallery, "m_eventListDialog");
 			Set(list, "scrollList", ScrollList<VerticalScrollList>(Child(list.gameObject, "scrollList")));
@@ -629,6 +640,10 @@ public static partial class PrefabContent
 			Set(portal, "m_rankListR", RankingItems(prefab, "RankR"));
 			Part<VoteEntryInfoSelector>(portal, "m_entryInfoSelector");
 			Button(portal, "m_goVoteButton", "GoVote", "OnGotoVoteButton");
+			// the rankings' more (their places past the third) and its close, on the button that follows the rankings' edge
+			GameObject more = Get<GameObject>(portal, "m_moreButton");
+			Button(portal, "m_openButton", "More", "OnPressedMore", 0, more);
+			Button(portal, "m_closeButton", "Less", "OnPressedClose", 0, more).gameObject.SetActive(false);
 			Button(prefab, "Back", prefab, "OnBackButton");
 			Button(prefab, "Rules", prefab, "OnPressedRule");
 		});
