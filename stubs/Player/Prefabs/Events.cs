@@ -363,8 +363,11 @@ public static partial class PrefabContent
 			Set(reel, "m_scrollItems", new[] { Part<KonySketchMapScrollItem>(prefab, "Item1"), Part<KonySketchMapScrollItem>(prefab, "Item2"), Part<KonySketchMapScrollItem>(prefab, "Item3") });
 			Part<ScrollBarCtrl>(reel, "m_scrollBarRoot");
 			Part<TouchCollision>(reel, "m_touchCollision");
+			Button(prefab, "OK", prefab, "OnPressedOKButton");
+			Button(prefab, "Close", prefab, "OnPressedCloseButton");
 		});
-		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapTouchableObject", prefab => prefab.AddComponent<KonySketchMapTouchableObject>());
+		// an object of the sketch map (a corner, the stage, a table, a member): pressed, it opens the reel
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapTouchableObject", prefab => Button(prefab.AddComponent<KonySketchMapTouchableObject>(), "m_button", "MapObject", "OnButtonPressed"));
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListTouchableObject", prefab => Button(prefab.AddComponent<KonyEvidenceListTouchableObject>(), "m_button", "Note", "OnButtonPressed"));
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceDetailDialog", prefab =>
 		{
