@@ -327,6 +327,8 @@ public static partial class PrefabContent
 			Button(move, "m_closeButton", "Close", "OnPressedBack");
 			Button(prefab, "Rule", prefab, "OnPressedRule");
 		});
+		// the words of the team's leader after a first move to it (the team's choice effect played): OK
+		Host.AddPrefab("Prefabs/Event/Die/DieEventMoveConfirmDialog", prefab => Button(prefab.AddComponent<DieEventMoveConfirmDialog>(), "m_moveButton", "OK", "OnPressedOKButton"));
 		foreach (string team in new[] { "Prefabs/Event/Die/DieEventMoveItem_H", "Prefabs/Event/Die/DieEventMoveItem_H_Boss" })
 		{
 			Host.AddPrefab(team, prefab =>
