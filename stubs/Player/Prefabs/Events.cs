@@ -29,6 +29,7 @@ public static partial class PrefabContent
 		AddPrizeBox();
 		AddAreaEvents();
 		AddShouts();
+		AddStageBanners();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -274,7 +275,7 @@ public static partial class PrefabContent
 
 	static void AddTowerDungeon()
 	{
-		// the tower dungeon: the player's floor, its deck and challenge, the floors' list
+		// the tower dungeon: the player's floor, its deck and challenge, the floors' list, its rules and its enemies' pages
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonManager", prefab => Part<TowerDungeonResourceManager>(prefab.AddComponent<TowerDungeonManager>(), "m_resourceManagerObject"));
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonUI", prefab =>
 		{
@@ -285,6 +286,7 @@ public static partial class PrefabContent
 			Button(prefab, "Yes", prefab, "OnPressedYes");
 			Button(prefab, "Floors", prefab, "OnTowerDungeonList");
 			Button(prefab, "Rules", prefab, "OnRulePage");
+			Button(prefab, "EnemyStatus", prefab, "OnTapEnemyStatus");
 		});
 		Host.AddPrefab("Prefabs/Event/TowerDungeon/TowerDungeonQuestList", prefab =>
 		{
@@ -325,6 +327,8 @@ public static partial class PrefabContent
 			Button(move, "m_closeButton", "Close", "OnPressedBack");
 			Button(prefab, "Rule", prefab, "OnPressedRule");
 		});
+		// the words of the team's leader after a first move to it (the team's choice effect played): OK
+		Host.AddPrefab("Prefabs/Event/Die/DieEventMoveConfirmDialog", prefab => Button(prefab.AddComponent<DieEventMoveConfirmDialog>(), "m_moveButton", "OK", "OnPressedOKButton"));
 		foreach (string team in new[] { "Prefabs/Event/Die/DieEventMoveItem_H", "Prefabs/Event/Die/DieEventMoveItem_H_Boss" })
 		{
 			Host.AddPrefab(team, prefab =>
@@ -346,17 +350,26 @@ public static partial class PrefabContent
 			Button(prefab, "SketchMap", prefab, "OnUIButtonPressed");
 		});
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListUIManager", prefab => Under(prefab.AddComponent<KonyEvidenceListUIManager>(), "m_rootObj", "m_witnessObjRoot", "m_evidenceObjRoot"));
-		// the notes' sketch map (the notes' SketchMap): its corners, tables and members, each a touchable object, and the
-		// drum reel that lists what to put on one
-		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapUIManager", prefab => Under(prefab.AddComponent<KonySketchMapUIManager>(), "m_rootObj", "m_cornerObjRoot", "m_tableObjRoot", "m_memberObjRoot"));
+		// the notes' sketch map (the notes' SketchMap): its corners, tables and members, each a touchable object, the
+		// drum reel that lists what to put on one, and its buttons to see the answer and to reset all the reports
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapUIManager", prefab =>
+		{
+			KonySketchMapUIManager map = prefab.AddComponent<KonySketchMapUIManager>();
+			Under(map, "m_rootObj", "m_cornerObjRoot", "m_tableObjRoot", "m_memberObjRoot", "m_UIRoot");
+			Button(Get<GameObject>(map, "m_UIRoot"), "ShowAnswer", prefab, "OnPressedShowAnswerButton");
+			Button(Get<GameObject>(map, "m_UIRoot"), "AllReset", prefab, "OnPressedAllResetButton");
+		});
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyScrollItemReel", prefab =>
 		{
 			KonyScrollDrumReel reel = prefab.AddComponent<KonyScrollDrumReel>();
 			Set(reel, "m_scrollItems", new[] { Part<KonySketchMapScrollItem>(prefab, "Item1"), Part<KonySketchMapScrollItem>(prefab, "Item2"), Part<KonySketchMapScrollItem>(prefab, "Item3") });
 			Part<ScrollBarCtrl>(reel, "m_scrollBarRoot");
 			Part<TouchCollision>(reel, "m_touchCollision");
+			Button(prefab, "OK", prefab, "OnPressedOKButton");
+			Button(prefab, "Close", prefab, "OnPressedCloseButton");
 		});
-		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapTouchableObject", prefab => prefab.AddComponent<KonySketchMapTouchableObject>());
+		// an object of the sketch map (a corner, the stage, a table, a member): pressed, it opens the reel
+		Host.AddPrefab("Prefabs/Area/Event/Kony/KonySketchMapTouchableObject", prefab => Button(prefab.AddComponent<KonySketchMapTouchableObject>(), "m_button", "MapObject", "OnButtonPressed"));
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceListTouchableObject", prefab => Button(prefab.AddComponent<KonyEvidenceListTouchableObject>(), "m_button", "Note", "OnButtonPressed"));
 		Host.AddPrefab("Prefabs/Area/Event/Kony/KonyEvidenceDetailDialog", prefab =>
 		{
@@ -504,6 +517,7 @@ public static partial class PrefabContent
 				Child(production, text).AddComponent<SysFontText>();
 			}
 			Child(production, "gauge").AddComponent<exSpriteBorder>();
+			IdolDetail(Child(prefab, "DetailRoot"));
 		});
 		// the event's expansion scene (the laboratory of the Reloaded2 event: its asset, uip_ + mainAstName)
 		Host.AddPrefab("Prefabs/Event/Common/EventExpansionSceneManager", prefab => Button(prefab.AddComponent<EventExpansionSceneManager>(), "m_returnButton", "Back", "OnClickReturn"));
@@ -544,6 +558,10 @@ public static partial class PrefabContent
 			Button(gallery, "m_returnButton", "Back", "OnClickReturn");
 			Button(gallery, "m_leftButton", "Left", "OnClickLeft");
 			Button(gallery, "m_rightButton", "Right", "OnClickRight");
+			// the picture's touch: its zoom once all its pieces are open, else the hint to get them
+			BoxCollider keyVisual = Get<BoxCollider>(gallery, "m_touchCollider");
+			keyVisual.name = "KeyVisual";
+			Button(keyVisual.transform.parent.gameObject, "KeyVisual", prefab, "OnClickKeyVisual");
 			// the list of the event's pictures that the picture's title opens: an item for each picture, its button picks it
 			GalleryScrollViewDialog list = Part<GalleryScrollViewDialog>(gallery, "m_eventListDialog");
 			Set(list, "scrollList", ScrollList<VerticalScrollList>(Child(list.gameObject, "scrollList")));
@@ -583,10 +601,11 @@ public static partial class PrefabContent
 		});
 		// a card's awake ball, which the laboratory's grow-up buttons show (the cards' status view shows it too)
 		Host.AddPrefab("Prefabs/Card/CardAwakeBall", prefab => prefab.AddComponent<CardAwakeBall>());
-		// an idol of the production: its icon, and its fans on its base
+		// an idol of the production: its icon, its quiz genre, and its fans on its base
 		Host.AddPrefab("uip_idolcats_idol", prefab =>
 		{
 			Button(prefab, "Icon", null, "OnPushIdol").gameObject.AddComponent<MeshRenderer>();
+			Part<exSprite>(prefab, "condition_0");
 			Child(Child(Child(prefab, "Base"), "fanRoot"), "fan").AddComponent<SysFontText>();
 		});
 	}
@@ -626,6 +645,10 @@ public static partial class PrefabContent
 			Set(portal, "m_rankListR", RankingItems(prefab, "RankR"));
 			Part<VoteEntryInfoSelector>(portal, "m_entryInfoSelector");
 			Button(portal, "m_goVoteButton", "GoVote", "OnGotoVoteButton");
+			// the rankings' more (their places past the third) and its close, on the button that follows the rankings' edge
+			GameObject more = Get<GameObject>(portal, "m_moreButton");
+			Button(portal, "m_openButton", "More", "OnPressedMore", 0, more);
+			Button(portal, "m_closeButton", "Less", "OnPressedClose", 0, more).gameObject.SetActive(false);
 			Button(prefab, "Back", prefab, "OnBackButton");
 			Button(prefab, "Rules", prefab, "OnPressedRule");
 		});
@@ -708,5 +731,110 @@ public static partial class PrefabContent
 		WorldEventQuestArea area = prefab.AddComponent<WorldEventQuestArea>();
 		Button(area, "m_buttonIcon", button, "OnPressedButton");
 		Get<GameObject>(area, "m_areaIcon").AddComponent<MeshRenderer>();
+	}
+
+	static void AddStageBanners()
+	{
+		// the stage window's event rules banner (quest/list's evInfo of evArType 6): its banner to the rules page, and its
+		// action to the page of the event's design (extUrl)
+		Host.AddPrefab("Prefabs/Guild/EventRuleBanner", prefab =>
+		{
+			EventRuleBanner banner = prefab.AddComponent<EventRuleBanner>();
+			Renderer(banner, "m_eventRuleBanner");
+			Button(prefab, "Rules", prefab, "OnEventBannerButton");
+			Button(prefab, "Action", prefab, "OnEventActionButton");
+		});
+		// the facility event's banner (evArType 7, its topBannerAsset; FacilityEventBanner finds its parts by name): the
+		// facility's awake skills (the button of their list), the facility points, the map's button
+		Host.AddPrefab("uip_facility_banner", prefab =>
+		{
+			AwakeBalls(Child(Button(prefab, "AwakeListRoot", prefab, "OnPressedAwakeList").gameObject, "AwakeList1"), "Awake");
+			Part<SysFontText>(prefab, "FacilityPointText");
+			Button(prefab, "FacilityMapButton", prefab, "OnPressedMapButton");
+			Child(prefab, "Complete");
+		});
+		// the facilities' map that the banner opens (AreaAwakeFacilityController, which asks for the facilities through
+		// AreaAwakeFacilityManager): its back
+		Host.AddPrefab("Prefabs/Area/Event/UHG/AreaAwakeFacility", prefab =>
+		{
+			AreaAwakeFacilityController map = prefab.AddComponent<AreaAwakeFacilityController>();
+			prefab.AddComponent<AreaAwakeFacilityManager>();
+			Button(map, "m_backButton", "Back", "OnPressedBackButton");
+		});
+		// the map's asset (the facilities' UIAssetName): a facility's detail (AreaAwakeFacilityInfo: its title, its awake
+		// skills, the points that its improvement needs, the buttons of its awake skills, improvement and voice), the
+		// map's facility buttons (named by facility id), the rules' button
+		Host.AddPrefab("uip_facility_map", prefab =>
+		{
+			GameObject detail = Child(prefab, "FacilityDetail");
+			Child(Child(Child(detail, "FacilityTitle"), "1"), "TitleTexture").AddComponent<MeshRenderer>();
+			GameObject comp = Child(detail, "CompDetailRoot");
+			AwakeBalls(Child(comp, "AwakeBalls"), "AwakeBall");
+			Button(comp, "AwakeBG", detail, "OnPressedAwakeDetail");
+			GameObject noComp = Child(detail, "NoCompDetailRoot");
+			Part<SysFontText>(noComp, "RequiredFacilityPoint");
+			Part<SysFontText>(noComp, "CurrentFacilityPoint");
+			AwakeBalls(Child(noComp, "AwakeBallsBefore"), "AwakeBall");
+			AwakeBalls(Child(noComp, "AwakeBallsAfter"), "AwakeBall");
+			Button(noComp, "AwakeBG", detail, "OnPressedAwakeDetail");
+			Button(noComp, "ImproveButton", detail, "OnPressedImproveButton").gameObject.AddComponent<exSprite>();
+			Button(detail, "VoiceIcon", detail, "OnPressedVoiceButton");
+			GameObject map = Child(prefab, "FacilityMap");
+			GameObject facility = Child(Child(map, "FacilityInfoButtonRoot"), "1");
+			AwakeBalls(Child(facility, "AwakeBallRoot"), "AwakeBall");
+			Button(facility, "Button", facility, "OnPressed");
+			Child(facility, "Icon");
+			Child(facility, "IconOn");
+			Child(map, "CongratulationAll");
+			Child(prefab, "RuleButton").AddComponent<EX2D_Button>();
+		});
+		// a facility's awake skills (its detail's AwakeBG): the card's awake window under the facility's title, OK
+		Host.AddPrefab("Prefabs/Area/Event/UHG/FacilityAwakeInfoDialog", prefab =>
+		{
+			FacilityAreaAwakeDialog dialog = prefab.AddComponent<FacilityAreaAwakeDialog>();
+			Set(dialog, "m_awakePrefab", Resources.Load<CardAwakeItem>("Prefabs/Card/AwakeItem"));
+			Button(prefab, "OK", prefab, "OnOKButtonPressed");
+		});
+		// the banner's list of the facilities' awake skills: a scroll dialog of a title for each facility and its skills,
+		// closed by its back
+		Host.AddPrefab("Prefabs/Area/Event/UHG/AreaAwakeInfoScrollDialog", prefab =>
+		{
+			ScrollViewDialog dialog = prefab.AddComponent<ScrollViewDialog>();
+			Set(dialog, "scrollList", ScrollList<VerticalScrollList>(Child(prefab, "scrollList")));
+			Button(dialog, "backButton", "Close", "OnPressedBack");
+		});
+		Host.AddPrefab("Prefabs/Area/Event/UHG/FacilityAwakeInfoTitleBG", prefab => prefab.AddComponent<FacilityAwakeInfoTitle>());
+	}
+
+	// an idol's detail on the idol cats' stage (IdolCats2Base finds its parts by name): its collision and close, its
+	// paper with the idol's name and production, its genre, the profile (copied for each of its five lines), the large
+	// image and the description
+	static void IdolDetail(GameObject detail)
+	{
+		Button(detail, "DetailCollision", null, "OnClickDetailCollision");
+		Button(detail, "CloseButton", null, "OnClickDetailCloseButton").gameObject.AddComponent<exSprite>();
+		GameObject paper = Child(detail, "paper");
+		paper.AddComponent<exSpriteBorder>();
+		GameObject name = Child(paper, "Name");
+		name.AddComponent<exSprite>();
+		Part<SysFontText>(name, "NameText");
+		Part<SysFontText>(name, "GameText");
+		Part<exSpriteFont>(Part<exSprite>(Child(paper, "Genre"), "genre1").gameObject, "genreText");
+		GameObject profile = Child(paper, "Profile");
+		Part<SysFontText>(Part<exSpriteBorder>(profile, "Title").gameObject, "TitleText");
+		Part<SysFontText>(profile, "Text");
+		Part<exSprite>(paper, "Image");
+		GameObject description = Child(paper, "Description");
+		Part<SysFontText>(description, "Text");
+		Part<exSprite>(description, "Title");
+		Part<SysFontText>(description, "TitleText");
+		Part<exSprite>(description, "bg");
+	}
+
+	// the places of a facility's awake balls (NAME1, NAME2), which the code fills with the card's awake ball
+	static void AwakeBalls(GameObject root, string name)
+	{
+		Child(root, name + 1);
+		Child(root, name + 2);
 	}
 }
