@@ -96,4 +96,28 @@ public class QuestResultTests
 			Assert.Equal(new[] { 20, 20 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
 		}
 	}
+
+	// The clear deck's post on the collector's quest result (issue 44 item 3): the battle log's answer allows it
+	// (clrDckPstSt), its dialog takes a comment through the keyboard, and yes sends /clear-deck/post with the quest, the
+	// deck played as the server counts decks (from 1, as the quest's /quest/getstepdeck sent it) and the comment.
+	[Fact]
+	public void AClearDeckPostSendsTheQuestTheDeckAndTheComment()
+	{
+		using (GameHost game = new GameHost(account: "collector"))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game);
+			AnswerUntilBothDie(game, quiz);
+			Assert.True(game.RunUntil(() => EL_Singleton<ResultManager>.IsValid(), 60f));
+			Player.Tap("DeckPost");
+			Player.Tap("Edit");
+			Player.Type("Fire first");
+			Player.Tap("ClearDeckPostDialog(Clone)/m_window/Yes");
+			Assert.True(game.RunUntil(() => Player.StepsLeft == 0 && game.Server.Requests.Any(r => r.Path == "/clear-deck/post"), 60f), Player.NextStep);
+			JSONObject step = new JSONObject(game.Server.Requests.Single(r => r.Path == "/quest/getstepdeck").Data);
+			JSONObject post = new JSONObject(game.Server.Requests.Single(r => r.Path == "/clear-deck/post").Data);
+			Assert.Equal(1, (int)post.GetField("stid").n);
+			Assert.Equal(step.GetField("deck").str, ((int)post.GetField("deck").n).ToString());
+			Assert.Equal("Fire+first", post.GetField("comment").str);
+		}
+	}
 }

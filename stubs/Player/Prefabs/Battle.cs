@@ -312,13 +312,16 @@ public static partial class PrefabContent
 			Part<CardIconBase>(card, "m_CharaIcon");
 		});
 
-		// the result: the screen (a tap skips the counting), OK back to the area, retry and its dialog
+		// the result: the screen (a tap skips the counting), OK back to the area, retry and its dialog, the clear deck's post
+		// (shown where the battle log's answer allows it), the quest's clear info
 		Host.AddPrefab("Prefabs/Result/ResultMain", prefab =>
 		{
 			ResultManager result = prefab.AddComponent<ResultManager>();
 			Button(result, "button_bg", "Screen", "OnBGPressed");
 			Button(result, "button_ok", "OK", "OnOKPressed", 0, Get<GameObject>(result, "button_root"));
 			Button(result, "button_retry", "Retry", "OnPressQuestChallengeAgain", 0, Get<GameObject>(result, "button_root"));
+			Button(result, "button_deckPost", "DeckPost", "OnPressClearDeckPost", 0, Get<GameObject>(result, "button_root"));
+			Button(result, "button_clearInfo", "ClearInfo", "OnClearInfoPressed");
 		});
 		Host.AddPrefab("Prefabs/Result/RewardCard", prefab => prefab.AddComponent<RewardCard>());
 		Host.AddPrefab("Prefabs/System/RetryDialog", prefab =>
@@ -335,6 +338,110 @@ public static partial class PrefabContent
 			prefab.AddComponent<QuestRetryButton>();
 			CallBack(prefab.AddComponent<EX2D_Button>(), null, null, 0);
 		});
+		AddBattleVoice();
+		AddResultClearInfo();
+		AddClearDeckPost();
+	}
+
+	// What the quest's screens add to prefabs that the other parts' files say (called after those: their AddPrefab
+	// replaces what was added before it).
+	static void AddBattleToOthers()
+	{
+		AddClearDeckParts();
+	}
+
+	// The stage's deck screen: the battle voice's button (shown where a card of the deck has a voice) and the mark of the
+	// card that speaks; the card picker that it opens: the deck's five cards, each a button (its ButtonID the card's
+	// place), the mark of the one picked, its OK and its close, in its window.
+	static void AddBattleVoice()
+	{
+		Host.AddPrefab("Prefabs/Stage/BattleVoiceSetting", prefab => Button(prefab.AddComponent<BattleVoiceSetting>(), "m_voiceSettingButtonObj", "Voice", "OnClickBattleVoice"));
+		Host.AddPrefab("Prefabs/Stage/CardSelectorDialog", prefab =>
+		{
+			CardSelectorDialog dialog = prefab.AddComponent<CardSelectorDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			Set(dialog, "m_cardSprites", Enumerable.Range(0, 5).Select(i => Button(window, "Card" + (i + 1), prefab, "OnPressedCardIcon", i).gameObject.AddComponent<DeckCardSprite>()).ToArray());
+			Get<SysFontText>(dialog, "m_title").transform.parent = window.transform;
+			Get<GameObject>(dialog, "m_selectedIcon").transform.parent = window.transform;
+			Button(window, "OK", prefab, "OnPressedOKButton");
+			Button(window, "Close", prefab, "OnPressedCloseButton");
+		});
+	}
+
+	// The result's clear info: the quest's answers, best combo, average time, excellents and clear count in its window,
+	// and its OK, which closes it.
+	static void AddResultClearInfo()
+	{
+		Host.AddPrefab("Prefabs/Result/ResultClearInfo", prefab =>
+		{
+			ResultClearInfo info = prefab.AddComponent<ResultClearInfo>();
+			GameObject window = Get<GameObject>(info, "m_window");
+			foreach (string text in new[] { "m_TotalCorrectCntText", "m_ComboNumMaxText", "m_AvgAnswerTimeText", "m_TotalExcellentCntText", "m_ClearCountText" })
+			{
+				Get<SysFontText>(info, text).transform.parent = window.transform;
+			}
+			Get<GameObject>(info, "m_ClearCountTitle5Text").transform.parent = window.transform;
+			Button(window, "OK", prefab, "OnOKPressed");
+		});
+	}
+
+	// The clear deck's post from the result: its window with the deck's cards in a holder, the clear turns and cost, the
+	// comment's field and its edit button (the keyboard), the places of the deck's tags (each, shown where the deck has
+	// it, opens the tags' dialog), no and yes (the post).
+	static void AddClearDeckPost()
+	{
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckPostDialog", prefab =>
+		{
+			ClearDeckPostDialog dialog = prefab.AddComponent<ClearDeckPostDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			Set(dialog, "m_deckHolder", ClearDeckHolder(window));
+			GameObject field = Get<GameObject>(dialog, "m_textFieldObject");
+			field.transform.parent = window.transform;
+			Get<SysFontText>(dialog, "m_showText").transform.parent = field.transform;
+			Button(field, "Edit", prefab, "OnPressEdit");
+			Set(dialog, "m_tags", Enumerable.Range(1, 2).Select(i =>
+			{
+				GameObject tag = Button(window, "Tag" + i, prefab, "OnPressTagIcon").gameObject;
+				tag.SetActive(false);
+				return tag;
+			}).ToArray());
+			Button(dialog, "m_buttonNo", "No", "OnPressedButtonNo", 0, window);
+			Button(dialog, "m_buttonYes", "Yes", "OnPressedButtonYes", 0, window);
+		});
+	}
+
+	// The clear decks' dialog of a quest: its refresh, the notification (shown where the list has a page of it) and, in
+	// its bottom menu, the card edit; a clear deck's tags in the lists (each, shown where the deck has it, opens the
+	// tags' dialog); the tags' dialog: its window, each tag's item (its text and icon), its OK.
+	static void AddClearDeckParts()
+	{
+		Host.AddToPrefab("Prefabs/ClearDeck/ClearDeckDialog", prefab =>
+		{
+			ClearDeckDialog dialog = prefab.GetComponent<ClearDeckDialog>();
+			Button(dialog, "m_refreshButton", "Refresh", "OnPressRefresh");
+			Button(dialog, "m_notificationButton", "Notification", "OnPressNotification");
+			Button(Get<GameObject>(dialog, "m_buttomMenuRoot"), "CardEdit", prefab, "OnPressCardEdit");
+		});
+		foreach (string path in new[] { "Prefabs/ClearDeck/ClearDeckItem", "Prefabs/ClearDeck/ClearDeckFavoriteItem" })
+		{
+			Host.AddToPrefab(path, prefab =>
+			{
+				foreach (GameObject tag in Get<GameObject[]>(prefab.GetComponent<ClearDeckItem>(), "m_tags"))
+				{
+					CallBack(tag.AddComponent<EX2D_Button>(), prefab, "OnPressTagIcon", 0);
+					tag.SetActive(false);
+				}
+			});
+		}
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckTagIconDialog", prefab =>
+		{
+			ClearDeckTagIconDialog dialog = prefab.AddComponent<ClearDeckTagIconDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_windowObj");
+			Get<GameObject>(dialog, "m_titleObj").transform.parent = window.transform;
+			Get<GameObject>(dialog, "m_tagIconItemRoot").transform.parent = window.transform;
+			Button(dialog, "m_okButtonObj", "OK", "OnOKButtonPressed", 0, window);
+		});
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckTagIconItem", prefab => prefab.AddComponent<ClearDeckTagIconItem>());
 	}
 
 	// A genre panel's parts that the quiz finds by name.

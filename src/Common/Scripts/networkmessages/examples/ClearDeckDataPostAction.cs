@@ -17,7 +17,7 @@ public class ClearDeckDataPostAction : AbstractNetworkAction
 
         JSONObject sendData = new JSONObject();
         sendData.AddField(CLEAR_DECK_QUEST_ID, data.questId);
-        sendData.AddField("deck", data.deckNo);
+        sendData.AddField("deck", data.deckNo + 1);
         sendData.AddField(CLEAR_DECK_COMMENT, WWW.EscapeURL(data.comment));
 
         if (gameInstance != null)
