@@ -21,9 +21,8 @@ public static partial class PrefabContent
 			Button(prefab, "Stage", prefab, "OnStagePressed");
 		});
 		Host.AddPrefab("Prefabs/System/Neko/Neko", prefab => prefab.AddComponent<NekoManager>());
-		// an area of several modes: its mode switch
-		Host.AddPrefab("Prefabs/Area/AreaModeButton", prefab =>
-			Button(Part<SwitchModeButton>(prefab.AddComponent<AreaModeButton>(), "m_SwitchModeButton"), "m_Button", "Mode", "OnButtonPressed"));
+		// an area of several modes: its mode switch and the menu of the modes that it opens, a button for each
+		Host.AddPrefab("Prefabs/Area/AreaModeButton", prefab => ModeMenu(Part<SwitchModeButton>(prefab.AddComponent<AreaModeButton>(), "m_SwitchModeButton")));
 		// the area's clear: the guild master's words (the screen goes on), the reward card's button, the card
 		Host.AddPrefab("Prefabs/Area/AreaClearEvent", prefab =>
 		{
@@ -341,6 +340,25 @@ public static partial class PrefabContent
 		AddBattleVoice();
 		AddResultClearInfo();
 		AddClearDeckPost();
+		AddMaterialList();
+	}
+
+	// The material area's (10007) button of the materials held, and the list that it opens: a kind's material cards
+	// (their icons under its icon root), a button for each kind (its ButtonID the kind's), its close.
+	static void AddMaterialList()
+	{
+		Host.AddPrefab("Prefabs/Area/AreaFixingUI", prefab => CallBack(prefab.AddComponent<EX2D_Button>(), null, "OnPressFixingUIButton", 0));
+		Host.AddPrefab("Prefabs/Area/Event/MaterialArea/MaterialListDialog", prefab =>
+		{
+			MaterialListDialog dialog = prefab.AddComponent<MaterialListDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			Get<GameObject>(dialog, "m_iconRoot").transform.parent = window.transform;
+			for (int i = 0; i < (int)MaterialListDialogInfo.ButtonIndex.Max; i++)
+			{
+				Button(window, ((MaterialListDialogInfo.ButtonIndex)i).ToString(), prefab, "OnPressTypeButton", i);
+			}
+			Button(window, "Close", prefab, "OnPressCloseButton");
+		});
 	}
 
 	// What the quest's screens add to prefabs that the other parts' files say (called after those: their AddPrefab
@@ -348,6 +366,8 @@ public static partial class PrefabContent
 	static void AddBattleToOthers()
 	{
 		AddClearDeckParts();
+		// the gold dungeon's quest detail: the mode switch of the rewards that the player has had (its modes)
+		Host.AddToPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab => ModeMenu(Get<SwitchModeButton>(prefab.GetComponent<GoldDungeonQuestDetailWindow>(), "m_switchButton")));
 	}
 
 	// The stage's deck screen: the battle voice's button (shown where a card of the deck has a voice) and the mark of the
@@ -469,6 +489,17 @@ public static partial class PrefabContent
 		swipe.Pressed = "OnChoicePressed";
 		swipe.Released = "OnChoiceReleased";
 		return chosen;
+	}
+
+	// A mode switch (SwitchModeButton): its button, which opens its menu, and the menu's button for each mode.
+	static void ModeMenu(SwitchModeButton modes)
+	{
+		Button(modes, "m_Button", "Mode", "OnButtonPressed");
+		GameObject menu = Get<GameObject>(modes, "m_Menu");
+		Button(modes, "m_MenuEasy", "Easy", "OnEasySelected", 0, menu);
+		Button(modes, "m_MenuNormal", "Normal", "OnNormalSelected", 0, menu);
+		Button(modes, "m_MenuHard", "Hard", "OnHardSelected", 0, menu);
+		Button(modes, "m_MenuExtra", "Extra", "OnExtraSelected", 0, menu);
 	}
 
 	// A game script that a script's field holds, on a child named as the field.
