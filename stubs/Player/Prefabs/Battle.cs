@@ -312,7 +312,8 @@ public static partial class PrefabContent
 		});
 
 		// the result: the screen (a tap skips the counting), OK back to the area, retry and its dialog, the clear deck's post
-		// (shown where the battle log's answer allows it), the quest's clear info
+		// (shown where the battle log's answer allows it), the quest's clear info, the banner of a collaboration ad (shown
+		// where the battle log's answer has one)
 		Host.AddPrefab("Prefabs/Result/ResultMain", prefab =>
 		{
 			ResultManager result = prefab.AddComponent<ResultManager>();
@@ -321,6 +322,15 @@ public static partial class PrefabContent
 			Button(result, "button_retry", "Retry", "OnPressQuestChallengeAgain", 0, Get<GameObject>(result, "button_root"));
 			Button(result, "button_deckPost", "DeckPost", "OnPressClearDeckPost", 0, Get<GameObject>(result, "button_root"));
 			Button(result, "button_clearInfo", "ClearInfo", "OnClearInfoPressed");
+			Button(result, "m_bannerImage", "Banner", "OnTouchBanner").gameObject.AddComponent<MeshRenderer>();
+		});
+		// the result's collaboration ad that the banner opens: its picture, the market's button and its close
+		Host.AddPrefab("Prefabs/Result/ResultAdDialog", prefab =>
+		{
+			ResultAdDialog ad = prefab.AddComponent<ResultAdDialog>();
+			Get<GameObject>(ad, "m_adObject").AddComponent<MeshRenderer>();
+			Button(ad, "m_marketButton", "Market", "OnPressedMarket").gameObject.AddComponent<MeshRenderer>();
+			Button(ad, "m_closeButton", "Close", "OnPressedClose").gameObject.AddComponent<MeshRenderer>();
 		});
 		Host.AddPrefab("Prefabs/Result/RewardCard", prefab => prefab.AddComponent<RewardCard>());
 		Host.AddPrefab("Prefabs/System/RetryDialog", prefab =>
