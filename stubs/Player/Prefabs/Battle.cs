@@ -21,9 +21,8 @@ public static partial class PrefabContent
 			Button(prefab, "Stage", prefab, "OnStagePressed");
 		});
 		Host.AddPrefab("Prefabs/System/Neko/Neko", prefab => prefab.AddComponent<NekoManager>());
-		// an area of several modes: its mode switch
-		Host.AddPrefab("Prefabs/Area/AreaModeButton", prefab =>
-			Button(Part<SwitchModeButton>(prefab.AddComponent<AreaModeButton>(), "m_SwitchModeButton"), "m_Button", "Mode", "OnButtonPressed"));
+		// an area of several modes: its mode switch and the menu of the modes that it opens, a button for each
+		Host.AddPrefab("Prefabs/Area/AreaModeButton", prefab => ModeMenu(Part<SwitchModeButton>(prefab.AddComponent<AreaModeButton>(), "m_SwitchModeButton")));
 		// the area's clear: the guild master's words (the screen goes on), the reward card's button, the card
 		Host.AddPrefab("Prefabs/Area/AreaClearEvent", prefab =>
 		{
@@ -312,13 +311,26 @@ public static partial class PrefabContent
 			Part<CardIconBase>(card, "m_CharaIcon");
 		});
 
-		// the result: the screen (a tap skips the counting), OK back to the area, retry and its dialog
+		// the result: the screen (a tap skips the counting), OK back to the area, retry and its dialog, the clear deck's post
+		// (shown where the battle log's answer allows it), the quest's clear info, the banner of a collaboration ad (shown
+		// where the battle log's answer has one)
 		Host.AddPrefab("Prefabs/Result/ResultMain", prefab =>
 		{
 			ResultManager result = prefab.AddComponent<ResultManager>();
 			Button(result, "button_bg", "Screen", "OnBGPressed");
 			Button(result, "button_ok", "OK", "OnOKPressed", 0, Get<GameObject>(result, "button_root"));
 			Button(result, "button_retry", "Retry", "OnPressQuestChallengeAgain", 0, Get<GameObject>(result, "button_root"));
+			Button(result, "button_deckPost", "DeckPost", "OnPressClearDeckPost", 0, Get<GameObject>(result, "button_root"));
+			Button(result, "button_clearInfo", "ClearInfo", "OnClearInfoPressed");
+			Button(result, "m_bannerImage", "Banner", "OnTouchBanner").gameObject.AddComponent<MeshRenderer>();
+		});
+		// the result's collaboration ad that the banner opens: its picture, the market's button and its close
+		Host.AddPrefab("Prefabs/Result/ResultAdDialog", prefab =>
+		{
+			ResultAdDialog ad = prefab.AddComponent<ResultAdDialog>();
+			Get<GameObject>(ad, "m_adObject").AddComponent<MeshRenderer>();
+			Button(ad, "m_marketButton", "Market", "OnPressedMarket").gameObject.AddComponent<MeshRenderer>();
+			Button(ad, "m_closeButton", "Close", "OnPressedClose").gameObject.AddComponent<MeshRenderer>();
 		});
 		Host.AddPrefab("Prefabs/Result/RewardCard", prefab => prefab.AddComponent<RewardCard>());
 		Host.AddPrefab("Prefabs/System/RetryDialog", prefab =>
@@ -335,6 +347,131 @@ public static partial class PrefabContent
 			prefab.AddComponent<QuestRetryButton>();
 			CallBack(prefab.AddComponent<EX2D_Button>(), null, null, 0);
 		});
+		AddBattleVoice();
+		AddResultClearInfo();
+		AddClearDeckPost();
+		AddMaterialList();
+	}
+
+	// The material area's (10007) button of the materials held, and the list that it opens: a kind's material cards
+	// (their icons under its icon root), a button for each kind (its ButtonID the kind's), its close.
+	static void AddMaterialList()
+	{
+		Host.AddPrefab("Prefabs/Area/AreaFixingUI", prefab => CallBack(prefab.AddComponent<EX2D_Button>(), null, "OnPressFixingUIButton", 0));
+		Host.AddPrefab("Prefabs/Area/Event/MaterialArea/MaterialListDialog", prefab =>
+		{
+			MaterialListDialog dialog = prefab.AddComponent<MaterialListDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			Get<GameObject>(dialog, "m_iconRoot").transform.parent = window.transform;
+			for (int i = 0; i < (int)MaterialListDialogInfo.ButtonIndex.Max; i++)
+			{
+				Button(window, ((MaterialListDialogInfo.ButtonIndex)i).ToString(), prefab, "OnPressTypeButton", i);
+			}
+			Button(window, "Close", prefab, "OnPressCloseButton");
+		});
+	}
+
+	// What the quest's screens add to prefabs that the other parts' files say (called after those: their AddPrefab
+	// replaces what was added before it).
+	static void AddBattleToOthers()
+	{
+		AddClearDeckParts();
+		// the gold dungeon's quest detail: the mode switch of the rewards that the player has had (its modes)
+		Host.AddToPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab => ModeMenu(Get<SwitchModeButton>(prefab.GetComponent<GoldDungeonQuestDetailWindow>(), "m_switchButton")));
+	}
+
+	// The stage's deck screen: the battle voice's button (shown where a card of the deck has a voice) and the mark of the
+	// card that speaks; the card picker that it opens: the deck's five cards, each a button (its ButtonID the card's
+	// place), the mark of the one picked, its OK and its close, in its window.
+	static void AddBattleVoice()
+	{
+		Host.AddPrefab("Prefabs/Stage/BattleVoiceSetting", prefab => Button(prefab.AddComponent<BattleVoiceSetting>(), "m_voiceSettingButtonObj", "Voice", "OnClickBattleVoice"));
+		Host.AddPrefab("Prefabs/Stage/CardSelectorDialog", prefab =>
+		{
+			CardSelectorDialog dialog = prefab.AddComponent<CardSelectorDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			Set(dialog, "m_cardSprites", Enumerable.Range(0, 5).Select(i => Button(window, "Card" + (i + 1), prefab, "OnPressedCardIcon", i).gameObject.AddComponent<DeckCardSprite>()).ToArray());
+			Get<SysFontText>(dialog, "m_title").transform.parent = window.transform;
+			Get<GameObject>(dialog, "m_selectedIcon").transform.parent = window.transform;
+			Button(window, "OK", prefab, "OnPressedOKButton");
+			Button(window, "Close", prefab, "OnPressedCloseButton");
+		});
+	}
+
+	// The result's clear info: the quest's answers, best combo, average time, excellents and clear count in its window,
+	// and its OK, which closes it.
+	static void AddResultClearInfo()
+	{
+		Host.AddPrefab("Prefabs/Result/ResultClearInfo", prefab =>
+		{
+			ResultClearInfo info = prefab.AddComponent<ResultClearInfo>();
+			GameObject window = Get<GameObject>(info, "m_window");
+			foreach (string text in new[] { "m_TotalCorrectCntText", "m_ComboNumMaxText", "m_AvgAnswerTimeText", "m_TotalExcellentCntText", "m_ClearCountText" })
+			{
+				Get<SysFontText>(info, text).transform.parent = window.transform;
+			}
+			Get<GameObject>(info, "m_ClearCountTitle5Text").transform.parent = window.transform;
+			Button(window, "OK", prefab, "OnOKPressed");
+		});
+	}
+
+	// The clear deck's post from the result: its window with the deck's cards in a holder, the clear turns and cost, the
+	// comment's field and its edit button (the keyboard), the places of the deck's tags (each, shown where the deck has
+	// it, opens the tags' dialog), no and yes (the post).
+	static void AddClearDeckPost()
+	{
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckPostDialog", prefab =>
+		{
+			ClearDeckPostDialog dialog = prefab.AddComponent<ClearDeckPostDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			Set(dialog, "m_deckHolder", ClearDeckHolder(window));
+			GameObject field = Get<GameObject>(dialog, "m_textFieldObject");
+			field.transform.parent = window.transform;
+			Get<SysFontText>(dialog, "m_showText").transform.parent = field.transform;
+			Button(field, "Edit", prefab, "OnPressEdit");
+			Set(dialog, "m_tags", Enumerable.Range(1, 2).Select(i =>
+			{
+				GameObject tag = Button(window, "Tag" + i, prefab, "OnPressTagIcon").gameObject;
+				tag.SetActive(false);
+				return tag;
+			}).ToArray());
+			Button(dialog, "m_buttonNo", "No", "OnPressedButtonNo", 0, window);
+			Button(dialog, "m_buttonYes", "Yes", "OnPressedButtonYes", 0, window);
+		});
+	}
+
+	// The clear decks' dialog of a quest: its refresh, the notification (shown where the list has a page of it) and, in
+	// its bottom menu, the card edit; a clear deck's tags in the lists (each, shown where the deck has it, opens the
+	// tags' dialog); the tags' dialog: its window, each tag's item (its text and icon), its OK.
+	static void AddClearDeckParts()
+	{
+		Host.AddToPrefab("Prefabs/ClearDeck/ClearDeckDialog", prefab =>
+		{
+			ClearDeckDialog dialog = prefab.GetComponent<ClearDeckDialog>();
+			Button(dialog, "m_refreshButton", "Refresh", "OnPressRefresh");
+			Button(dialog, "m_notificationButton", "Notification", "OnPressNotification");
+			Button(Get<GameObject>(dialog, "m_buttomMenuRoot"), "CardEdit", prefab, "OnPressCardEdit");
+		});
+		foreach (string path in new[] { "Prefabs/ClearDeck/ClearDeckItem", "Prefabs/ClearDeck/ClearDeckFavoriteItem" })
+		{
+			Host.AddToPrefab(path, prefab =>
+			{
+				foreach (GameObject tag in Get<GameObject[]>(prefab.GetComponent<ClearDeckItem>(), "m_tags"))
+				{
+					CallBack(tag.AddComponent<EX2D_Button>(), prefab, "OnPressTagIcon", 0);
+					tag.SetActive(false);
+				}
+			});
+		}
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckTagIconDialog", prefab =>
+		{
+			ClearDeckTagIconDialog dialog = prefab.AddComponent<ClearDeckTagIconDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_windowObj");
+			Get<GameObject>(dialog, "m_titleObj").transform.parent = window.transform;
+			Get<GameObject>(dialog, "m_tagIconItemRoot").transform.parent = window.transform;
+			Button(dialog, "m_okButtonObj", "OK", "OnOKButtonPressed", 0, window);
+		});
+		Host.AddPrefab("Prefabs/ClearDeck/ClearDeckTagIconItem", prefab => prefab.AddComponent<ClearDeckTagIconItem>());
 	}
 
 	// A genre panel's parts that the quiz finds by name.
@@ -362,6 +499,17 @@ public static partial class PrefabContent
 		swipe.Pressed = "OnChoicePressed";
 		swipe.Released = "OnChoiceReleased";
 		return chosen;
+	}
+
+	// A mode switch (SwitchModeButton): its button, which opens its menu, and the menu's button for each mode.
+	static void ModeMenu(SwitchModeButton modes)
+	{
+		Button(modes, "m_Button", "Mode", "OnButtonPressed");
+		GameObject menu = Get<GameObject>(modes, "m_Menu");
+		Button(modes, "m_MenuEasy", "Easy", "OnEasySelected", 0, menu);
+		Button(modes, "m_MenuNormal", "Normal", "OnNormalSelected", 0, menu);
+		Button(modes, "m_MenuHard", "Hard", "OnHardSelected", 0, menu);
+		Button(modes, "m_MenuExtra", "Extra", "OnExtraSelected", 0, menu);
 	}
 
 	// A game script that a script's field holds, on a child named as the field.
