@@ -161,6 +161,11 @@ public class TravelJournalWindow : MonoBehaviour
 		ChangeTab(Consts.MISSION_TYPE.EVENT, m_onPressedEventTab);
 	}
 
+	void OnPressedWeeklyTab(EX2D_Button button)
+	{
+		ChangeTab(Consts.MISSION_TYPE.WEEKLY, m_onPressedWeeklyTab);
+	}
+
 	private void ChangeTab(Consts.MISSION_TYPE type, System.Action onPressed)
 	{
 		MissionManager missionManager = EL_Singleton<MissionManager>.GetInstance();

@@ -2,9 +2,9 @@
 // the login bonus's board, the top menu's list, the options, the parental PIN, the stopper, the serial codes, the
 // profile and the friend screens (the invite), the shop, the account (made, its password, its secret question, the
 // phone change), the banned player's notice, the age, New Game+, the prologue (its story, the name, the terms, the
-// first card), the talk story (its skip), the memoirs, the missions (the beginner missions, the travel journal), the
-// login quiz and its rewards, the present box (its filter, the move to the new box), the lists' page dialog, the new
-// gacha menu and the gacha list's explanation.
+// first card), the talk story (its skip), the memoirs, the missions (the beginner missions, the travel journal, its
+// weekly page and gacha), the login quiz and its rewards, the present box (its filter, the move to the new box), the
+// lists' page dialog, the new gacha menu and the gacha list's explanation.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -560,6 +560,7 @@ public static partial class PrefabContent
 			TravelJournalWindow window = prefab.AddComponent<TravelJournalWindow>();
 			Button(window, "m_normalTab", "NormalTab", "OnPressedNormalTab");
 			Button(window, "m_eventTab", "EventTab", "OnPressedEventTab");
+			Button(window, "m_weeklyTab", "WeeklyTab", "OnPressedWeeklyTab");
 			Button(prefab, "Close", prefab, "OnPressedClose");
 		});
 		// the page of the events' missions (not taken, taken)
@@ -590,6 +591,7 @@ public static partial class PrefabContent
 			Button(line, "m_getButton", "Receive", "OnPressedJournalGetButton").gameObject.SetActive(false);
 			Button(line, "m_detailButton", "Detail", "OnPressedJournalDetailButton");
 		});
+		AddWeeklyMission();
 
 		// the daily login quiz: its manager, its quiz (four answers) and its dialog (the explanation, the result)
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizManager", prefab => prefab.AddComponent<LoginQuizManager>());
@@ -684,6 +686,40 @@ public static partial class PrefabContent
 			Set(dialog, "m_spriteOnOffButton", Button(prefab, "OnOff", prefab, "OnClickOnOffButton").gameObject.AddComponent<exSprite>());
 			Button(dialog, "m_btnOK", "OK", "OnOkButtonPressed");
 			Button(dialog, "m_btnBack", "Back", "OnBackButtonPressed");
+		});
+	}
+
+	// The travel journal's weekly page (its tab shown where the journal's answer enables it): its window (the period, the
+	// head's message, the rules' button to their page, the five witch badges, the twelve missions' icons under their root
+	// and the chosen mission's detail, with its receive), each mission's icon (its background, its image, the
+	// marks of a badge won, none and achieved), and the weekly gacha's button, which opens its confirm dialog (its title,
+	// its message, OK to the weekly gacha once the five badges are won, and Close).
+	static void AddWeeklyMission()
+	{
+		Host.AddPrefab("Prefabs/Mission/WeeklyMissionWindow", prefab =>
+		{
+			// its content under its Window, which the journal hides while a reward card's status shows
+			WeeklyMissionWindow window = prefab.AddComponent<WeeklyMissionWindow>();
+			GameObject frame = Child(prefab, "Window");
+			foreach (string field in new[] { "m_gachaBG", "m_missionIconListRoot", "m_missionInfo", "m_missionSelectIcon", "m_missionPanel" })
+			{
+				Get<GameObject>(window, field).transform.parent = frame.transform;
+			}
+			Button(window, "m_ruleButton", "Rule", "OnPressedRurleButton", 0, frame);
+			EX2D_Button gacha = Button(window, "m_gachaButton", "Gacha", "OnPressedGachaButton", 0, frame);
+			gacha.gameObject.AddComponent<BoxCollider>();
+			gacha.gameObject.AddComponent<exSprite>();
+			Set(window, "m_wizBadgeList", Sprites(frame, "Badge", 5));
+			JournalMissionListItem info = Get<GameObject>(window, "m_missionInfo").AddComponent<JournalMissionListItem>();
+			Set(info, "m_stateIcon", Child(info.gameObject, "m_stateIcon").AddComponent<MissionStateIcon>());
+			Button(info, "m_getButton", "Receive", "OnPressedJournalGetButton").gameObject.SetActive(false);
+		});
+		Host.AddPrefab("Prefabs/Mission/WeeklyMissionIcon", prefab => Button(prefab, "WeeklyIcon", prefab.AddComponent<WeeklyMissionIcon>().gameObject, "OnPressedIcon"));
+		Host.AddPrefab("Prefabs/Mission/WeeklyMissionGachaConfirmDialog", prefab =>
+		{
+			WeeklyMissionGachaConfirmDialog dialog = prefab.AddComponent<WeeklyMissionGachaConfirmDialog>();
+			Button(dialog, "m_okButton", "OK", "OnPressedOk");
+			Button(prefab, "Close", prefab, "OnPressedClose");
 		});
 	}
 
