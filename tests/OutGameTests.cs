@@ -671,6 +671,24 @@ public class OutGameTests
 		}
 	}
 
+	// The travel journal's weekly page (its tab enabled by the journal's answer): the week's missions with the head's
+	// message, the rules' page; five badges won (the missions of a gacha mark taken), the weekly gacha's button opens its
+	// confirm dialog, whose OK draws the weekly gacha (its id, the week's time id and token sent) in the gacha scene.
+	[Fact]
+	public void WeeklyGachaIsDrawnThroughItsConfirmDialog()
+	{
+		using (GameHost game = StartAtWorld(account: "journal"))
+		{
+			Play(game, "Mission", "WeeklyTab");
+			Assert.True(Sent(game, "/mission/get-journal", "\"a\":\"Weekly\""));
+			Assert.True(game.RunUntil(() => Shows("Five badges draw the weekly gacha.") && Player.FindButton("Gacha") != null, 10f));
+			Assert.Equal(new[] { "/help/weekly" }, GameHost.PagesOpened(() => Play(game, "Rule", "Notification(Clone)/Close")));
+			Play(game, "Gacha", "WeeklyMissionGachaConfirmDialog(Clone)/OK");
+			Assert.True(Sent(game, "/gacha/exe", "{\"gachaid\":\"500\",\"journal\":\"2026w50\",\"evTok\":\"weekly500\"}"));
+			Assert.Equal(GameManager.SceneState.GACHA_MAIN, EL_Singleton<GameManager>.I.GetCurrentScene());
+		}
+	}
+
 	// The options' rows that the user status may hide (the material box's allocation, the follow block, the release of
 	// all areas, the same-evolve material allocation, the easy quiz): where the status has none of them (the default
 	// data) their buttons are gone with them; where it opens them (the device "options") each is turned on, the easy
