@@ -799,6 +799,7 @@ public class OutGameTests
 			Assert.True(game.RunUntil(() => Presents().Length == 2 && Presents().All(p => p.GetPresentData().id > 30), 20f));
 			int asked = game.Server.Requests.Count(r => r.Path == "/present/list");
 			Play(game, "FirstPage", "LastPage", "PrevPage", "NextPage");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/present/list") == asked + 4, 20f));
 			Assert.Equal(new[] { "1", "2", "1", "2" }, game.Server.Requests.Where(r => r.Path == "/present/list").Skip(asked).Select(r => r.Data.Contains("\"pg\":\"2\"") ? "2" : "1"));
 			Assert.True(game.RunUntil(() => Presents().Length == 2, 20f));
 		}
