@@ -303,6 +303,23 @@ public class CardTests
 		}
 	}
 
+	// The deck that the arrows slide in takes the cards dropped on its cells once it has slid in (the first Member1 on
+	// screen is its own, not the first deck's slid away beside it); the second deck is sent.
+	[Fact]
+	public void SecondDeckTakesDroppedCardsAndSavesThem()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("NextDeck"));
+			Assert.True(game.Drag("Card1", "Member1#1"));
+			Assert.True(game.Drag("Card2", "Member2#1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/deck/deckupdate"), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/deck/deckupdate" && r.Data == "{\"udc\":\"5,4\",\"deck\":\"2\"}");
+		}
+	}
+
 	// A deck over the player's cost limit (8 + 10 + 2 = 20 over 19) is not sent: the code says so instead.
 	[Fact]
 	public void DeckOverTheCostLimitIsNotSaved()

@@ -174,13 +174,13 @@ public static class Player
 	/// The live, active, enabled button of that name (or path ending) that is on screen, the one made last, or null.
 	/// NAME#N is the Nth of them in the order made, where one prefab is copied into several buttons of one name.
 	/// </summary>
-	public static EX2D_Button FindButton(string name)
+	public static EX2D_Button FindButton(string name, bool inView = false)
 	{
 		int nth = Nth(ref name);
 		EX2D_Button found = null;
 		foreach (EX2D_Button button in UnityEngine.Object.FindObjectsOfType<EX2D_Button>())
 		{
-			if (!button.enabled || !button.ButtonEnable || !Named(button.transform, name)) continue;
+			if (!button.enabled || !button.ButtonEnable || !Named(button.transform, name) || inView && !InView(button.transform)) continue;
 			found = button;
 			if (--nth == 0) return found;
 		}
@@ -340,8 +340,10 @@ public static class Player
 			s_HeldSince = Time.unscaledTime;
 			return;
 		}
-		Transform target = FindOnto(onto);
-		if (target == null || Time.unscaledTime - s_HeldSince < HoldSeconds) return;
+		Transform target = FindOnto(onto, true);
+		// a deck's cell takes the card once the deck has slid in (the deck arrows slide the next one in)
+		EditDeckWindow deck = target != null ? target.GetComponentInParent<EditDeckWindow>() : null;
+		if (target == null || Time.unscaledTime - s_HeldSince < HoldSeconds || deck != null && deck.IsDeckSliding) return;
 		s_Steps.Dequeue();
 		s_Held.OnReleased(target.position);
 		Console.WriteLine("[drag] " + PathOf(s_Held.transform) + " -> " + PathOf(target));
@@ -349,17 +351,25 @@ public static class Player
 	}
 
 	// Where a drag is let go: over the button of that name, else over the shown object of that name (or path ending, NAME#N
-	// the Nth in the order made), a part of the screen that is no button (a quiz's choice let go over its left arrow).
-	static Transform FindOnto(string name)
+	// the Nth in the order made), a part of the screen that is no button (a quiz's choice let go over its left arrow);
+	// inView: only those within the screen, where the player's finger can be (not the deck slid away beside the one shown).
+	static Transform FindOnto(string name, bool inView = false)
 	{
-		EX2D_Button button = FindButton(name);
+		EX2D_Button button = FindButton(name, inView);
 		if (button != null) return button.transform;
 		int nth = Math.Max(Nth(ref name), 1);
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 		{
-			if (Named(t, name) && --nth == 0) return t;
+			if (Named(t, name) && (!inView || InView(t)) && --nth == 0) return t;
 		}
 		return null;
+	}
+
+	// Within the UI camera's view.
+	static bool InView(Transform t)
+	{
+		Vector3 point = EL_Singleton<GameManager>.I.UICamera.WorldToViewportPoint(t.position);
+		return point.x >= 0f && point.x <= 1f && point.y >= 0f && point.y <= 1f;
 	}
 	static EX2D_Button s_Held;
 	static float s_HeldSince;
