@@ -583,6 +583,29 @@ public class CardTests
 		}
 	}
 
+	// The material box's two warnings, each with its "never again" box ticked, yes: the next card put in (Fire Slime)
+	// goes in asking neither.
+	[Fact]
+	public void MaterialBoxWarningsTickedNeverAgainAreNotAskedAgain()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "materialbox");
+			Assert.True(game.Drag("Card1", "PutIn1"));
+			Assert.True(game.Tap("Submit"));
+			foreach (string dialog in new[] { "CardInitWarningDialog(Clone)", "MaterialBoxAllocationWarningDialog(Clone)" })
+			{
+				Assert.True(game.Tap(dialog + "/NeverAgain"));
+				Assert.True(game.Tap(dialog + "/Yes"));
+			}
+			Assert.True(game.RunUntil(() => ListedCards(3).SequenceEqual(new long[] { 4, 2, 1 }), 20f));
+			Assert.True(game.Drag("Card1", "PutIn1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/material-box/deposit" && r.Data == "{\"userCardId\":\"4\"}"), 20f));
+			Assert.Empty(Shown<CheckBoxDialog>());
+		}
+	}
+
 	// The collector's card exchange: three Fire Slimes of one kind dropped on its cells, the dialog of what they may
 	// bring, yes: the three are exchanged, the exchange's movie shows the card that came (tapped through once it may be
 	// skipped), its result names it (Thunder Slime), and back is the exchange screen, asked for again.

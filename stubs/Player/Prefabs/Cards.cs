@@ -155,7 +155,7 @@ public static partial class PrefabContent
 		});
 	}
 
-	// The material box: the cells that take the cards to put in, and the warnings asked before (yes or no).
+	// The material box: the cells that take the cards to put in, and the warnings asked before (yes or no, never again).
 	static void AddMaterialBox()
 	{
 		Host.AddPrefab("Prefabs/EditCard/MaterialBox/MaterialBoxWindow", prefab =>
@@ -210,13 +210,20 @@ public static partial class PrefabContent
 		});
 		foreach (string path in new[] { "CardInitWarningDialog", "MaterialBoxAllocationWarningDialog" })
 		{
-			Host.AddPrefab("Prefabs/EditCard/MaterialBox/" + path, prefab =>
-			{
-				CheckBoxDialog dialog = prefab.AddComponent<CheckBoxDialog>();
-				Button(dialog, "buttonYes", "Yes", "OnPressedYES");
-				Button(dialog, "buttonNo", "No", "OnPressedNO");
-			});
+			Host.AddPrefab("Prefabs/EditCard/MaterialBox/" + path, CheckBoxDialog);
 		}
+	}
+
+	// A warning with its "never again" box (CheckBoxDialog): yes, no, and the box, whose mark shows while it is ticked.
+	static void CheckBoxDialog(GameObject prefab)
+	{
+		CheckBoxDialog dialog = prefab.AddComponent<CheckBoxDialog>();
+		Button(dialog, "buttonYes", "Yes", "OnPressedYES");
+		Button(dialog, "buttonNo", "No", "OnPressedNO");
+		GameObject box = Button(prefab, "NeverAgain", prefab, "OnPressedCheckBox").gameObject;
+		GameObject mark = Get<GameObject>(dialog, "checkedIcon");
+		mark.transform.parent = box.transform;
+		mark.SetActive(false);
 	}
 
 	// The warehouse: the cells that take the cards to move, the count of the warehouse's cards, the button that switches
