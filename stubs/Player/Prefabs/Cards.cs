@@ -19,6 +19,7 @@ public static partial class PrefabContent
 		AddMovies();
 		AddWarehouse();
 		AddMaterialBox();
+		AddQuestCheckBoxDialogs();
 		AddExchange();
 		AddDecompo();
 		AddPointShop();
@@ -212,6 +213,14 @@ public static partial class PrefabContent
 		{
 			Host.AddPrefab("Prefabs/EditCard/MaterialBox/" + path, CheckBoxDialog);
 		}
+	}
+
+	// The warnings with a "never again" box that a quest's start asks: the quest takes no easy quiz (while the options
+	// have it on); the deck is over its cost (while the status lowers an over-cost deck's strength), its text the quest's.
+	static void AddQuestCheckBoxDialogs()
+	{
+		Host.AddPrefab("Prefabs/System/Dialog/QuizEasyModeDisabledDialog", CheckBoxDialog);
+		Host.AddPrefab("Prefabs/System/Dialog/CostOverEntryWarningDialog", CheckBoxDialog);
 	}
 
 	// A warning with its "never again" box (CheckBoxDialog): yes, no, and the box, whose mark shows while it is ticked.
