@@ -287,6 +287,28 @@ public class CardTests
 		}
 	}
 
+	// The card sort's attribute filters: fire and water turned off leave the thunder card listed; thunder, the last one
+	// on, is refused by the dialog that says so and stays on.
+	[Fact]
+	public void CardListIsFilteredByAttribute()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("Sort"));
+			Assert.True(game.Tap("FilterFire"));
+			Assert.True(game.Tap("FilterWater"));
+			Assert.True(game.Tap("FilterThunder"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0, 20f));
+			Assert.Equal(GameString.GetString("CARD_SOTR_ATTR_DIALOG_WARNING_DESCRIPTION"), DialogText());
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+			Assert.True(game.Tap("Close"));
+			Assert.Equal(Consts.THUNDER, EL_Singleton<PlayersStatus>.I.GetCardFilterMode());
+			Assert.Equal(new long[] { 5 }, ListedCards(1));
+			Assert.Null(EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(1));
+		}
+	}
+
 	// A card dropped from the list on the deck's third cell joins the deck; the deck is sent, and the game keeps the
 	// decks that the server answers.
 	[Fact]

@@ -529,7 +529,24 @@ public static partial class PrefabContent
 			Button(dialog, "m_sortDescending", "Descending", "onSortDescending");
 			Button(dialog, "m_dialogClose", "Close", "onButtonClose");
 			Button(dialog, "m_sortKindSkill", "SkillFilter", "OnSortKindSkill");
+			// the filters: an attribute each (on while lit), the kinds (the breeds', ex-awakes' and sub-attributes' open
+			// their dialogs), each lit by its sprite
+			exAtlas atlas = FilterAtlas();
+			FilterButton(dialog, "m_sortAttrFire", "FilterFire", "OnSortAttrFire", atlas);
+			FilterButton(dialog, "m_sortAttrWater", "FilterWater", "OnSortAttrWater", atlas);
+			FilterButton(dialog, "m_sortAttrThunder", "FilterThunder", "OnSortAttrThunder", atlas);
+			FilterButton(dialog, "m_sortKindRace", "FilterRace", "OnSortKindRace", atlas);
+			FilterButton(dialog, "m_sortKindFinalEvolution", "FilterFinalEvolution", "OnSortKindFinalEvolution", atlas);
+			FilterButton(dialog, "m_sortKindBreed", "FilterBreed", "OnSortKindBreed", atlas);
+			FilterButton(dialog, "m_sortKindExAwake", "FilterExAwake", "OnSortKindAwake", atlas);
+			FilterButton(dialog, "m_sortKindSubAttr", "FilterSubAttr", "OnSortKindSubAttr", atlas);
 		});
+		// the kinds' dialogs over the sort: a button a breed (Consts.BREED_TYPE), a count of ex-awakes set (-1 a card with
+		// no slot for them) or a sub-attribute (its ButtonID the kind), each lit by its sprite while picked; all on or off
+		// (its sprite and its label's); close
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardBreedFilterDialog", prefab => KindFilterDialog(prefab.AddComponent<EditCardBreedFilterDialog>(), "m_breedButtons", "Breed", System.Enum.GetValues(typeof(Consts.BREED_TYPE)), "OnClickFilterButton"));
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardExAwakeFilter", prefab => KindFilterDialog(prefab.AddComponent<EditCardExAwakeFilter>(), "m_exAwakeCountButtons", "ExAwakeCount", new[] { -1, 0, 1, 2, 3 }, "OnClickFilterButton"));
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardSubAttrFilter", prefab => KindFilterDialog(prefab.AddComponent<EditCardSubAttrFilter>(), "m_subAttrButtons", "SubAttr", new[] { Consts.ATTR_F, Consts.ATTR_W, Consts.ATTR_T }, "OnClickSubAttrFilterButton"));
 		// the filter by the skills' kinds: a button a kind of answer skill and of special skill (its ButtonID the kind,
 		// its sprite lit while chosen), each kind's skills listed, decide
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardSkillFilterDialog", prefab =>
@@ -554,6 +571,35 @@ public static partial class PrefabContent
 		// the ball that a card icon shows for each ex-awake equipped (the icon's field holds it), its sprite from an atlas
 		Host.AddPrefab("Prefabs/Card/CardExAwakeEquipBall", prefab => Get<exSprite>(prefab.AddComponent<CardExAwakeEquipBall>(), "m_baseSprite").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1));
 		Host.AddPrefab("Prefabs/Card/Common/CardIconWithParamLabel", prefab => IconAppend(prefab.AddComponent<CardIconAppendWithParam>()));
+	}
+
+	// The sprites of the sort's and filters' buttons: lit, plain, partly lit; all on or off's labels.
+	static exAtlas FilterAtlas()
+	{
+		exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+		atlas.elements = new[] { new exAtlas.Element { name = "4_btn_card_ok" }, new exAtlas.Element { name = "2_btn_sort" }, new exAtlas.Element { name = "4_btn_card_ng" }, new exAtlas.Element { name = "sort_family_on" }, new exAtlas.Element { name = "sort_family_off" } };
+		return atlas;
+	}
+
+	// A filter's button that a script's field holds, lit by its sprite.
+	static void FilterButton(Component script, string field, string name, string method, exAtlas atlas)
+	{
+		Button(script, field, name, method).gameObject.AddComponent<exSprite>().SetSprite(atlas, 0);
+	}
+
+	// A dialog of a kind's filter: its buttons of the kinds given (SkillKindButtons), all on or off (its sprite and its
+	// label's), close.
+	static void KindFilterDialog(Component dialog, string buttons, string name, System.Collections.IEnumerable kinds, string method)
+	{
+		exAtlas atlas = FilterAtlas();
+		Set(dialog, buttons, System.Array.ConvertAll(SkillKindButtons(dialog.gameObject, name, kinds, method, atlas), sprite => sprite.GetComponent<EX2D_Button>()));
+		exSprite onOff = Button(dialog.gameObject, "OnOff", dialog.gameObject, "OnClickOnOffButton").gameObject.AddComponent<exSprite>();
+		onOff.SetSprite(atlas, 0);
+		Set(dialog, "m_btnOnOffBG", onOff);
+		exSprite onOffLabel = Child(onOff.gameObject, "m_btnOnOffLabel").AddComponent<exSprite>();
+		onOffLabel.SetSprite(atlas, 3);
+		Set(dialog, "m_btnOnOffLabel", onOffLabel);
+		Button(dialog, "m_backButton", "Close", "OnClickCloseButton");
 	}
 
 	// The skill filter's buttons of the kinds given, named NAME1, NAME2, ... in their order, each lit by its sprite.
