@@ -116,7 +116,8 @@ public static partial class PrefabContent
 		});
 	}
 
-	// The card exchange: the cells of the cards to give (three of one kind), the list of what they may bring; its dialog
+	// The card exchange: the cells of the cards to give (three of one kind), the list of what they may bring, its help
+	// (shown where the server's list names its page); its dialog
 	// (the cards given, a page of the cards that may come, yes or no); the movie of the exchange (an asset: the card's
 	// parts, its screen); the card that came, and the way back.
 	static void AddExchange()
@@ -126,6 +127,7 @@ public static partial class PrefabContent
 			CardExchangeWindow window = prefab.AddComponent<CardExchangeWindow>();
 			Set(window, "m_cells", CardCells<CardExchangeCell>(prefab, "Give", 3));
 			Button(window, "m_exchangeTargetButton", "Targets", "OnPressedTargetButton");
+			Button(window, "m_helpButton", "Help", "OnPressedHelpButton");
 		});
 		Host.AddPrefab("Prefabs/EditCard/CardExchange/CardExchangeDialog", prefab =>
 		{
@@ -372,6 +374,8 @@ public static partial class PrefabContent
 			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoney");
 			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoneyRequire");
 			Label<EffectableLabel, exSpriteFont>(window, "m_labelAwakePercentage");
+			// the experience it gives, a tap shows the experience to the base's next level instead
+			Button(prefab, "Exp", prefab, "OnTapAwakeBG");
 			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
 		});
 	}
@@ -794,12 +798,16 @@ public static partial class PrefabContent
 		return item;
 	}
 
-	// The holder of a clear deck's five cards.
+	// The holder of a clear deck's five cards, each a button (a tap shows the card).
 	static DeckHolder ClearDeckHolder(GameObject prefab)
 	{
 		DeckHolder holder = Child(prefab, "m_deckHolder").AddComponent<DeckHolder>();
 		DeckCardSprite[] cards = new DeckCardSprite[5];
-		for (int i = 0; i < cards.Length; i++) cards[i] = Child(holder.gameObject, "ClearDeckCard" + (i + 1)).AddComponent<DeckCardSprite>();
+		for (int i = 0; i < cards.Length; i++)
+		{
+			cards[i] = Child(holder.gameObject, "ClearDeckCard" + (i + 1)).AddComponent<DeckCardSprite>();
+			CallBack(cards[i].gameObject.AddComponent<EX2D_Button>(), cards[i].gameObject, "OnButtonTapped", 0);
+		}
 		Set(holder, "cards", cards);
 		return holder;
 	}
