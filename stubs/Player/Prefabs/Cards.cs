@@ -362,9 +362,22 @@ public static partial class PrefabContent
 		});
 	}
 
-	// The mix screen: the base card's cell, the materials' cells, the money it costs and the experience it gives.
+	// The mix screen: the base card's cell, the materials' cells, the money it costs and the experience it gives; the
+	// dialog of how many of the material box's mana elements go in (its icon, the slide bar: one more, one fewer; OK,
+	// close).
 	static void AddMix()
 	{
+		Host.AddPrefab("Prefabs/EditCard/MaterialBox/MaterialBoxManaElementCountDialog", prefab =>
+		{
+			MaterialBoxManaElementCountDialog dialog = prefab.AddComponent<MaterialBoxManaElementCountDialog>();
+			GameObject bar = Child(prefab, "m_SlideBar");
+			Set(dialog, "m_SlideBar", bar.AddComponent<CustomSlideBar>());
+			Button(bar, "Plus", bar, "OnPressPlus");
+			Button(bar, "Minus", bar, "OnPressMinus");
+			Set(dialog, "m_IconBase", Child(prefab, "m_IconBase").AddComponent<CardIconBase>());
+			Button(prefab, "OK", prefab, "OnButtonOK");
+			Button(prefab, "Close", prefab, "OnButtonClose");
+		});
 		Host.AddPrefab("Prefabs/EditCard/Mix/MixCardWindow", prefab =>
 		{
 			MixCardWindow window = prefab.AddComponent<MixCardWindow>();
