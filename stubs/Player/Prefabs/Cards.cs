@@ -521,7 +521,11 @@ public static partial class PrefabContent
 			Button(inventory, "m_btnToLastPage", "LastPage", "OnLastButton");
 			Button(inventory, "m_btnMaterialBox", "MaterialBoxCards", "OnPresseMaterialBox");
 			Button(inventory, "m_btnDeck", "DeckCards", "OnPresseDeck");
+			// the search by name (its form shown where the status lets cards be searched): a tap opens the keyboard
+			Button(inventory, "m_searchButton", "Search", "OnSearchOpen", 0, Get<GameObject>(inventory, "m_searchButtonObj"));
 		});
+		// the board over the screen while the search's keyboard is open
+		Host.AddPrefab("Prefabs/EditCard/Common/TouchTrigerFader", prefab => prefab.AddComponent<TouchTrigerFader>());
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardInventoryPage", prefab =>
 		{
 			prefab.AddComponent<EditCardInventoryPage>();
