@@ -287,6 +287,28 @@ public class CardTests
 		}
 	}
 
+	// The card sort's attribute filters: fire and water turned off leave the thunder card listed; thunder, the last one
+	// on, is refused by the dialog that says so and stays on.
+	[Fact]
+	public void CardListIsFilteredByAttribute()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("Sort"));
+			Assert.True(game.Tap("FilterFire"));
+			Assert.True(game.Tap("FilterWater"));
+			Assert.True(game.Tap("FilterThunder"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0, 20f));
+			Assert.Equal(GameString.GetString("CARD_SOTR_ATTR_DIALOG_WARNING_DESCRIPTION"), DialogText());
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+			Assert.True(game.Tap("Close"));
+			Assert.Equal(Consts.THUNDER, EL_Singleton<PlayersStatus>.I.GetCardFilterMode());
+			Assert.Equal(new long[] { 5 }, ListedCards(1));
+			Assert.Null(EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(1));
+		}
+	}
+
 	// A card dropped from the list on the deck's third cell joins the deck; the deck is sent, and the game keeps the
 	// decks that the server answers.
 	[Fact]
@@ -300,6 +322,23 @@ public class CardTests
 			Assert.True(game.Tap("Submit"));
 			Assert.True(game.RunUntil(() => Deck(0) == "1,2,5", 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/deck/deckupdate" && r.Data == "{\"udc\":\"1,2,5\",\"deck\":\"1\"}");
+		}
+	}
+
+	// The deck that the arrows slide in takes the cards dropped on its cells once it has slid in (the first Member1 on
+	// screen is its own, not the first deck's slid away beside it); the second deck is sent.
+	[Fact]
+	public void SecondDeckTakesDroppedCardsAndSavesThem()
+	{
+		using (GameHost game = StartAtWorld())
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("NextDeck"));
+			Assert.True(game.Drag("Card1", "Member1#1"));
+			Assert.True(game.Drag("Card2", "Member2#1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/deck/deckupdate"), 20f));
+			Assert.Contains(game.Server.Requests, r => r.Path == "/deck/deckupdate" && r.Data == "{\"udc\":\"5,4\",\"deck\":\"2\"}");
 		}
 	}
 
@@ -563,6 +602,29 @@ public class CardTests
 			Assert.True(game.RunUntil(() => ListedCards(3).SequenceEqual(new long[] { 4, 2, 1 }), 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/user/set-option" && r.Data == "{\"mtralBoxStatus\":\"2\"}");
 			Assert.Contains(game.Server.Requests, r => r.Path == "/material-box/deposit" && r.Data == "{\"userCardId\":\"5\"}");
+		}
+	}
+
+	// The material box's two warnings, each with its "never again" box ticked, yes: the next card put in (Fire Slime)
+	// goes in asking neither.
+	[Fact]
+	public void MaterialBoxWarningsTickedNeverAgainAreNotAskedAgain()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenCardScreen(game, "materialbox");
+			Assert.True(game.Drag("Card1", "PutIn1"));
+			Assert.True(game.Tap("Submit"));
+			foreach (string dialog in new[] { "CardInitWarningDialog(Clone)", "MaterialBoxAllocationWarningDialog(Clone)" })
+			{
+				Assert.True(game.Tap(dialog + "/NeverAgain"));
+				Assert.True(game.Tap(dialog + "/Yes"));
+			}
+			Assert.True(game.RunUntil(() => ListedCards(3).SequenceEqual(new long[] { 4, 2, 1 }), 20f));
+			Assert.True(game.Drag("Card1", "PutIn1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/material-box/deposit" && r.Data == "{\"userCardId\":\"4\"}"), 20f));
+			Assert.Empty(Shown<CheckBoxDialog>());
 		}
 	}
 

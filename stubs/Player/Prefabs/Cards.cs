@@ -19,6 +19,7 @@ public static partial class PrefabContent
 		AddMovies();
 		AddWarehouse();
 		AddMaterialBox();
+		AddQuestCheckBoxDialogs();
 		AddExchange();
 		AddDecompo();
 		AddPointShop();
@@ -115,7 +116,8 @@ public static partial class PrefabContent
 		});
 	}
 
-	// The card exchange: the cells of the cards to give (three of one kind), the list of what they may bring; its dialog
+	// The card exchange: the cells of the cards to give (three of one kind), the list of what they may bring, its help
+	// (shown where the server's list names its page); its dialog
 	// (the cards given, a page of the cards that may come, yes or no); the movie of the exchange (an asset: the card's
 	// parts, its screen); the card that came, and the way back.
 	static void AddExchange()
@@ -125,6 +127,7 @@ public static partial class PrefabContent
 			CardExchangeWindow window = prefab.AddComponent<CardExchangeWindow>();
 			Set(window, "m_cells", CardCells<CardExchangeCell>(prefab, "Give", 3));
 			Button(window, "m_exchangeTargetButton", "Targets", "OnPressedTargetButton");
+			Button(window, "m_helpButton", "Help", "OnPressedHelpButton");
 		});
 		Host.AddPrefab("Prefabs/EditCard/CardExchange/CardExchangeDialog", prefab =>
 		{
@@ -155,7 +158,7 @@ public static partial class PrefabContent
 		});
 	}
 
-	// The material box: the cells that take the cards to put in, and the warnings asked before (yes or no).
+	// The material box: the cells that take the cards to put in, and the warnings asked before (yes or no, never again).
 	static void AddMaterialBox()
 	{
 		Host.AddPrefab("Prefabs/EditCard/MaterialBox/MaterialBoxWindow", prefab =>
@@ -210,13 +213,28 @@ public static partial class PrefabContent
 		});
 		foreach (string path in new[] { "CardInitWarningDialog", "MaterialBoxAllocationWarningDialog" })
 		{
-			Host.AddPrefab("Prefabs/EditCard/MaterialBox/" + path, prefab =>
-			{
-				CheckBoxDialog dialog = prefab.AddComponent<CheckBoxDialog>();
-				Button(dialog, "buttonYes", "Yes", "OnPressedYES");
-				Button(dialog, "buttonNo", "No", "OnPressedNO");
-			});
+			Host.AddPrefab("Prefabs/EditCard/MaterialBox/" + path, CheckBoxDialog);
 		}
+	}
+
+	// The warnings with a "never again" box that a quest's start asks: the quest takes no easy quiz (while the options
+	// have it on); the deck is over its cost (while the status lowers an over-cost deck's strength), its text the quest's.
+	static void AddQuestCheckBoxDialogs()
+	{
+		Host.AddPrefab("Prefabs/System/Dialog/QuizEasyModeDisabledDialog", CheckBoxDialog);
+		Host.AddPrefab("Prefabs/System/Dialog/CostOverEntryWarningDialog", CheckBoxDialog);
+	}
+
+	// A warning with its "never again" box (CheckBoxDialog): yes, no, and the box, whose mark shows while it is ticked.
+	static void CheckBoxDialog(GameObject prefab)
+	{
+		CheckBoxDialog dialog = prefab.AddComponent<CheckBoxDialog>();
+		Button(dialog, "buttonYes", "Yes", "OnPressedYES");
+		Button(dialog, "buttonNo", "No", "OnPressedNO");
+		GameObject box = Button(prefab, "NeverAgain", prefab, "OnPressedCheckBox").gameObject;
+		GameObject mark = Get<GameObject>(dialog, "checkedIcon");
+		mark.transform.parent = box.transform;
+		mark.SetActive(false);
 	}
 
 	// The warehouse: the cells that take the cards to move, the count of the warehouse's cards, the button that switches
@@ -344,9 +362,22 @@ public static partial class PrefabContent
 		});
 	}
 
-	// The mix screen: the base card's cell, the materials' cells, the money it costs and the experience it gives.
+	// The mix screen: the base card's cell, the materials' cells, the money it costs and the experience it gives; the
+	// dialog of how many of the material box's mana elements go in (its icon, the slide bar: one more, one fewer; OK,
+	// close).
 	static void AddMix()
 	{
+		Host.AddPrefab("Prefabs/EditCard/MaterialBox/MaterialBoxManaElementCountDialog", prefab =>
+		{
+			MaterialBoxManaElementCountDialog dialog = prefab.AddComponent<MaterialBoxManaElementCountDialog>();
+			GameObject bar = Child(prefab, "m_SlideBar");
+			Set(dialog, "m_SlideBar", bar.AddComponent<CustomSlideBar>());
+			Button(bar, "Plus", bar, "OnPressPlus");
+			Button(bar, "Minus", bar, "OnPressMinus");
+			Set(dialog, "m_IconBase", Child(prefab, "m_IconBase").AddComponent<CardIconBase>());
+			Button(prefab, "OK", prefab, "OnButtonOK");
+			Button(prefab, "Close", prefab, "OnButtonClose");
+		});
 		Host.AddPrefab("Prefabs/EditCard/Mix/MixCardWindow", prefab =>
 		{
 			MixCardWindow window = prefab.AddComponent<MixCardWindow>();
@@ -356,6 +387,8 @@ public static partial class PrefabContent
 			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoney");
 			Label<EffectableLabel, exSpriteFont>(window, "m_labelMoneyRequire");
 			Label<EffectableLabel, exSpriteFont>(window, "m_labelAwakePercentage");
+			// the experience it gives, a tap shows the experience to the base's next level instead
+			Button(prefab, "Exp", prefab, "OnTapAwakeBG");
 			Set(window, "m_materialFieldCover", Child(prefab, "m_materialFieldCover").AddComponent<MaterialFieldCover>());
 		});
 	}
@@ -488,7 +521,11 @@ public static partial class PrefabContent
 			Button(inventory, "m_btnToLastPage", "LastPage", "OnLastButton");
 			Button(inventory, "m_btnMaterialBox", "MaterialBoxCards", "OnPresseMaterialBox");
 			Button(inventory, "m_btnDeck", "DeckCards", "OnPresseDeck");
+			// the search by name (its form shown where the status lets cards be searched): a tap opens the keyboard
+			Button(inventory, "m_searchButton", "Search", "OnSearchOpen", 0, Get<GameObject>(inventory, "m_searchButtonObj"));
 		});
+		// the board over the screen while the search's keyboard is open
+		Host.AddPrefab("Prefabs/EditCard/Common/TouchTrigerFader", prefab => prefab.AddComponent<TouchTrigerFader>());
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardInventoryPage", prefab =>
 		{
 			prefab.AddComponent<EditCardInventoryPage>();
@@ -513,7 +550,24 @@ public static partial class PrefabContent
 			Button(dialog, "m_sortDescending", "Descending", "onSortDescending");
 			Button(dialog, "m_dialogClose", "Close", "onButtonClose");
 			Button(dialog, "m_sortKindSkill", "SkillFilter", "OnSortKindSkill");
+			// the filters: an attribute each (on while lit), the kinds (the breeds', ex-awakes' and sub-attributes' open
+			// their dialogs), each lit by its sprite
+			exAtlas atlas = FilterAtlas();
+			FilterButton(dialog, "m_sortAttrFire", "FilterFire", "OnSortAttrFire", atlas);
+			FilterButton(dialog, "m_sortAttrWater", "FilterWater", "OnSortAttrWater", atlas);
+			FilterButton(dialog, "m_sortAttrThunder", "FilterThunder", "OnSortAttrThunder", atlas);
+			FilterButton(dialog, "m_sortKindRace", "FilterRace", "OnSortKindRace", atlas);
+			FilterButton(dialog, "m_sortKindFinalEvolution", "FilterFinalEvolution", "OnSortKindFinalEvolution", atlas);
+			FilterButton(dialog, "m_sortKindBreed", "FilterBreed", "OnSortKindBreed", atlas);
+			FilterButton(dialog, "m_sortKindExAwake", "FilterExAwake", "OnSortKindAwake", atlas);
+			FilterButton(dialog, "m_sortKindSubAttr", "FilterSubAttr", "OnSortKindSubAttr", atlas);
 		});
+		// the kinds' dialogs over the sort: a button a breed (Consts.BREED_TYPE), a count of ex-awakes set (-1 a card with
+		// no slot for them) or a sub-attribute (its ButtonID the kind), each lit by its sprite while picked; all on or off
+		// (its sprite and its label's); close
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardBreedFilterDialog", prefab => KindFilterDialog(prefab.AddComponent<EditCardBreedFilterDialog>(), "m_breedButtons", "Breed", System.Enum.GetValues(typeof(Consts.BREED_TYPE)), "OnClickFilterButton"));
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardExAwakeFilter", prefab => KindFilterDialog(prefab.AddComponent<EditCardExAwakeFilter>(), "m_exAwakeCountButtons", "ExAwakeCount", new[] { -1, 0, 1, 2, 3 }, "OnClickFilterButton"));
+		Host.AddPrefab("Prefabs/EditCard/Common/EditCardSubAttrFilter", prefab => KindFilterDialog(prefab.AddComponent<EditCardSubAttrFilter>(), "m_subAttrButtons", "SubAttr", new[] { Consts.ATTR_F, Consts.ATTR_W, Consts.ATTR_T }, "OnClickSubAttrFilterButton"));
 		// the filter by the skills' kinds: a button a kind of answer skill and of special skill (its ButtonID the kind,
 		// its sprite lit while chosen), each kind's skills listed, decide
 		Host.AddPrefab("Prefabs/EditCard/Common/EditCardSkillFilterDialog", prefab =>
@@ -538,6 +592,35 @@ public static partial class PrefabContent
 		// the ball that a card icon shows for each ex-awake equipped (the icon's field holds it), its sprite from an atlas
 		Host.AddPrefab("Prefabs/Card/CardExAwakeEquipBall", prefab => Get<exSprite>(prefab.AddComponent<CardExAwakeEquipBall>(), "m_baseSprite").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1));
 		Host.AddPrefab("Prefabs/Card/Common/CardIconWithParamLabel", prefab => IconAppend(prefab.AddComponent<CardIconAppendWithParam>()));
+	}
+
+	// The sprites of the sort's and filters' buttons: lit, plain, partly lit; all on or off's labels.
+	static exAtlas FilterAtlas()
+	{
+		exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+		atlas.elements = new[] { new exAtlas.Element { name = "4_btn_card_ok" }, new exAtlas.Element { name = "2_btn_sort" }, new exAtlas.Element { name = "4_btn_card_ng" }, new exAtlas.Element { name = "sort_family_on" }, new exAtlas.Element { name = "sort_family_off" } };
+		return atlas;
+	}
+
+	// A filter's button that a script's field holds, lit by its sprite.
+	static void FilterButton(Component script, string field, string name, string method, exAtlas atlas)
+	{
+		Button(script, field, name, method).gameObject.AddComponent<exSprite>().SetSprite(atlas, 0);
+	}
+
+	// A dialog of a kind's filter: its buttons of the kinds given (SkillKindButtons), all on or off (its sprite and its
+	// label's), close.
+	static void KindFilterDialog(Component dialog, string buttons, string name, System.Collections.IEnumerable kinds, string method)
+	{
+		exAtlas atlas = FilterAtlas();
+		Set(dialog, buttons, System.Array.ConvertAll(SkillKindButtons(dialog.gameObject, name, kinds, method, atlas), sprite => sprite.GetComponent<EX2D_Button>()));
+		exSprite onOff = Button(dialog.gameObject, "OnOff", dialog.gameObject, "OnClickOnOffButton").gameObject.AddComponent<exSprite>();
+		onOff.SetSprite(atlas, 0);
+		Set(dialog, "m_btnOnOffBG", onOff);
+		exSprite onOffLabel = Child(onOff.gameObject, "m_btnOnOffLabel").AddComponent<exSprite>();
+		onOffLabel.SetSprite(atlas, 3);
+		Set(dialog, "m_btnOnOffLabel", onOffLabel);
+		Button(dialog, "m_backButton", "Close", "OnClickCloseButton");
 	}
 
 	// The skill filter's buttons of the kinds given, named NAME1, NAME2, ... in their order, each lit by its sprite.
@@ -732,12 +815,16 @@ public static partial class PrefabContent
 		return item;
 	}
 
-	// The holder of a clear deck's five cards.
+	// The holder of a clear deck's five cards, each a button (a tap shows the card).
 	static DeckHolder ClearDeckHolder(GameObject prefab)
 	{
 		DeckHolder holder = Child(prefab, "m_deckHolder").AddComponent<DeckHolder>();
 		DeckCardSprite[] cards = new DeckCardSprite[5];
-		for (int i = 0; i < cards.Length; i++) cards[i] = Child(holder.gameObject, "ClearDeckCard" + (i + 1)).AddComponent<DeckCardSprite>();
+		for (int i = 0; i < cards.Length; i++)
+		{
+			cards[i] = Child(holder.gameObject, "ClearDeckCard" + (i + 1)).AddComponent<DeckCardSprite>();
+			CallBack(cards[i].gameObject.AddComponent<EX2D_Button>(), cards[i].gameObject, "OnButtonTapped", 0);
+		}
 		Set(holder, "cards", cards);
 		return holder;
 	}
