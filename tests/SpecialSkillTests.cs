@@ -94,4 +94,30 @@ public class SpecialSkillTests
 			Assert.Equal(1, answers.GetActiveAnswersNum());
 		}
 	}
+
+	// A skill of one target (the nineteenth quest's fire card: the attack boost of the thirteenth, +500 for a turn, on one
+	// card of the party, target 4): its yes opens the picker of the deck's cards (Prefabs/Battle/SkillSingleTargetSelector,
+	// the skill's own card picked), the player picks the third card, Wind, and OK: the skill fires and Wind alone holds
+	// the boost.
+	[Fact]
+	public void ASkillOfOneTargetActsOnTheCardPicked()
+	{
+		using (GameHost game = new GameHost(account: "skills"))
+		{
+			QuizManager quiz;
+			Card card = Begin(game, "QuestItem#19", out quiz);
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.IsSSkillActive(), 30f));
+			Assert.True(game.Tap("Card1/CardBody"));
+			QuestWay.PressDialog(game, null, "Yes");
+			Assert.True(game.Tap("Card3"));
+			Assert.True(game.Tap("OK"));
+			Assert.True(game.RunUntil(() => card.state == Card.State.SpecialSkill, 5f));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && card.state == Card.State.Idle, 30f));
+
+			Card[] cards = EL_Singleton<DeckManager>.I.GetCardList().ToArray();
+			Assert.Equal(new[] { 500, 1 }, new[] { cards[2].GetBuff(Card.BuffType.AttackBoost).value, cards[2].GetBuff(Card.BuffType.AttackBoost).turn });
+			Assert.All(new[] { cards[0], cards[1], cards[3] }, c => Assert.Null(c.GetBuff(Card.BuffType.AttackBoost)));
+		}
+	}
 }

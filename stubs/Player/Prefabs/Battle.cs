@@ -348,6 +348,7 @@ public static partial class PrefabContent
 			CallBack(prefab.AddComponent<EX2D_Button>(), null, null, 0);
 		});
 		AddBattleVoice();
+		AddSkillTargetSelector();
 		AddResultClearInfo();
 		AddClearDeckPost();
 		AddMaterialList();
@@ -388,14 +389,35 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Stage/BattleVoiceSetting", prefab => Button(prefab.AddComponent<BattleVoiceSetting>(), "m_voiceSettingButtonObj", "Voice", "OnClickBattleVoice"));
 		Host.AddPrefab("Prefabs/Stage/CardSelectorDialog", prefab =>
 		{
-			CardSelectorDialog dialog = prefab.AddComponent<CardSelectorDialog>();
-			GameObject window = Get<GameObject>(dialog, "m_window");
-			Set(dialog, "m_cardSprites", Enumerable.Range(0, 5).Select(i => Button(window, "Card" + (i + 1), prefab, "OnPressedCardIcon", i).gameObject.AddComponent<DeckCardSprite>()).ToArray());
-			Get<SysFontText>(dialog, "m_title").transform.parent = window.transform;
-			Get<GameObject>(dialog, "m_selectedIcon").transform.parent = window.transform;
-			Button(window, "OK", prefab, "OnPressedOKButton");
+			GameObject window = CardSelector(prefab.AddComponent<CardSelectorDialog>());
 			Button(window, "Close", prefab, "OnPressedCloseButton");
 		});
+	}
+
+	// The battle's picker of one card for a special skill of one target: the card picker's window (above), the text of a
+	// skill that no card can take, and its back (Close) to the skill's dialog; a card's HP gauge under each card.
+	static void AddSkillTargetSelector()
+	{
+		Host.AddPrefab("Prefabs/Battle/SkillSingleTargetSelector", prefab =>
+		{
+			SkillSingleTargetSelectorDialog dialog = prefab.AddComponent<SkillSingleTargetSelectorDialog>();
+			GameObject window = CardSelector(dialog);
+			Get<SysFontText>(dialog, "m_errorText").transform.parent = window.transform;
+			Button(dialog, "m_backButton", "Close", "OnPressedCloseButton", 0, window);
+		});
+		Host.AddPrefab("Prefabs/Battle/HpGauge", prefab => Get<GameObject>(prefab.AddComponent<Card_HpGauge>(), "m_gauge").AddComponent<exSprite>());
+	}
+
+	// A card picker's window: the deck's five cards, each a button (its ButtonID the card's place), its title, the mark
+	// of the one picked and its OK.
+	static GameObject CardSelector(CardSelectorDialog dialog)
+	{
+		GameObject window = Get<GameObject>(dialog, "m_window");
+		Set(dialog, "m_cardSprites", Enumerable.Range(0, 5).Select(i => Button(window, "Card" + (i + 1), dialog.gameObject, "OnPressedCardIcon", i).gameObject.AddComponent<DeckCardSprite>()).ToArray());
+		Get<SysFontText>(dialog, "m_title").transform.parent = window.transform;
+		Get<GameObject>(dialog, "m_selectedIcon").transform.parent = window.transform;
+		Button(window, "OK", dialog.gameObject, "OnPressedOKButton");
+		return window;
 	}
 
 	// The result's clear info: the quest's answers, best combo, average time, excellents and clear count in its window,
