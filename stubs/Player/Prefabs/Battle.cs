@@ -31,7 +31,7 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/Area/AreaClearCard", prefab => prefab.AddComponent<AreaClearCard>());
 
-		// the stage window: its quest list, the helpers, the deck and its yes and no
+		// the stage window: its quest list, the helpers, the deck (its arrows to the previous and next deck) and its yes and no
 		Host.AddPrefab("Prefabs/Stage/Stage", prefab =>
 		{
 			StageManager stage = Child(prefab, "StageManager").AddComponent<StageManager>();
@@ -40,6 +40,8 @@ public static partial class PrefabContent
 			Button(stage, "ButtonNo", "No", "OnPressedNo");
 			DeckSelector deck = Part<DeckSelector>(stage, "Deck");
 			Child(deck.gameObject, "DeckCollision");
+			Button(deck, "arrowL", "PrevDeck", "OnLHit");
+			Button(deck, "arrowR", "NextDeck", "OnRHit");
 			Part<DeckHolder>(deck, "mainHolder");
 			Part<DeckHolder>(deck, "subHolder");
 			Part<ScrollBarCtrl>(Part<HelperListManager>(stage, "helperList"), "m_scrollBarRoot");
