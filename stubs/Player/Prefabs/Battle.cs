@@ -31,7 +31,7 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/Area/AreaClearCard", prefab => prefab.AddComponent<AreaClearCard>());
 
-		// the stage window: its quest list, the helpers, the deck (its arrows to the previous and next deck) and its yes and no
+		// the stage window: its quest list, the helpers, the deck (its arrows to the other decks) and its yes and no
 		Host.AddPrefab("Prefabs/Stage/Stage", prefab =>
 		{
 			StageManager stage = Child(prefab, "StageManager").AddComponent<StageManager>();
