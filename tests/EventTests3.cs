@@ -748,4 +748,25 @@ public class EventTests3
 			Assert.StartsWith("{\"id\":\"1\",\"pid\":\"1\",\"num\":\"3\",\"nowPt\":\"300\"", game.Server.Requests.Single(r => r.Path == "/point-store/purchase").Data);
 		}
 	}
+
+	// The Mareless Reverie area's facility (the mareless device's sixth event area): its button changes to the area's
+	// expansion scene, which asks for the facility by the area's id and shows it (the server's points); its back returns
+	// to the area.
+	[Fact]
+	public void MarelessFacilityOpensFromItsAreaAndGoesBack()
+	{
+		using (GameHost game = new GameHost(null, "mareless"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			Assert.True(game.Tap("EventArea#6"));
+			Assert.True(game.Tap("Facility"));
+			Assert.True(game.RunUntil(() => Shown<MarelessReverieFacilityViewer>().Length == 1, 20f), "the facility was not shown");
+			Assert.Equal(GameManager.SceneState.EVENT_AREA_EXPANSION_SCENE, Scene());
+			Assert.Equal("{\"areaId\":\"16\"}", game.Server.Requests.Single(r => r.Path == "/area-event/get-area-event-info").Data);
+			Assert.Equal("40", Shown<exSpriteFont>().Single(f => f.name == "TOTAL_POINT_TEXT").text);
+
+			Assert.True(game.Tap("Back"));
+			Assert.True(game.RunUntil(() => Scene() == GameManager.SceneState.EVENT_QUEST_AREA && Shown<MarelessReverieEventAreaManager>().Length == 1, 20f), "the area was not shown again");
+		}
+	}
 }

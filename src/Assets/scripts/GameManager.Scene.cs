@@ -340,6 +340,11 @@ public partial class GameManager : EL_Singleton<GameManager>
 			NetworkRequestManager.GetInstance().RequestIdolCats2Data( GetEventQuestTopBannerEventDungeonIdChoice(), OnChangeSceneRequestComplete );
 			break;
 
+		// the event area's facility (its button on the area, or its banner on the stage window) is the current area's
+		case SceneState.EVENT_AREA_EXPANSION_SCENE:
+			NetworkRequestManager.GetInstance().RequestEventAreaExpansionSceneData( currentAreaData.id, OnChangeSceneRequestComplete );
+			break;
+
 		default:
 			CurrentState = State.CHANGE_SCENE;
 			break;
@@ -505,6 +510,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.TOWER_DUNGEON:		InvokeTowerDungeon();		break;
 		case SceneState.GALLERY:			GallerySceneManager.CreateInstance();			break;
 		case SceneState.EVENT_IDOL_CATS2:	IdolCats2SceneManager.CreateInstance();			break;
+		case SceneState.EVENT_AREA_EXPANSION_SCENE:
 		case SceneState.EVENT_EXPANSION_SCENE:	EventExpansionSceneManager.CreateInstance();	break;
 		case SceneState.SOFTWARE_RESET:		InvokeSoftWareReset();		break;
 		case SceneState.FATAL:				InvokeFatal();				break;

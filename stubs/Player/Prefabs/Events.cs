@@ -30,6 +30,8 @@ public static partial class PrefabContent
 		AddAreaEvents();
 		AddShouts();
 		AddStageBanners();
+		AddMarelessReverie();
+		AddCardExchangeShop();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -836,5 +838,83 @@ public static partial class PrefabContent
 	{
 		Child(root, name + 1);
 		Child(root, name + 2);
+	}
+
+	static void AddMarelessReverie()
+	{
+		// the Mareless Reverie event area (evArType 10): its facility's button, which shows the area's image (mapIcn), to
+		// the facility's scene (EVENT_AREA_EXPANSION_SCENE)
+		Host.AddPrefab("Prefabs/Area/Event/MarelessReverie/MarelessReverieEventArea", prefab =>
+		{
+			MarelessReverieEventAreaManager area = prefab.AddComponent<MarelessReverieEventAreaManager>();
+			Button(area, "BackButton", "Back", "OnBackButton");
+			Button(area, "m_facilityButtonObject", "Facility", "OnPressedFacilityButton");
+			Renderer(area, "m_facilityButtonRenderer");
+		});
+		// the facility (its asset, uip_ + mainAstName; MarelessReverieFacilityViewer finds its parts by name): the rules'
+		// button, the memo, the points, a character's weapon; the board (the shop's button, the character's grow-up
+		// buttons, each with its points and effect, and their circuits), copied for the board that swaps in; the footer's
+		// character icons and change buttons
+		Host.AddPrefab("uip_mareless_facility", prefab =>
+		{
+			Button(prefab, "RULE_BUTTON", prefab, "OnPressedRuleButton");
+			Part<MeshRenderer>(prefab, "MEMO");
+			Part<exSpriteFont>(prefab, "TOTAL_POINT_TEXT");
+			Child(prefab, "WEAPON_ICON_1");
+			GameObject board = Child(prefab, "AVATAR_BOARD");
+			Button(board, "SHOP_BUTTON", prefab, "OnPressedShopButton");
+			Part<exSprite>(board, "CHARACTOR_BIG_ICON");
+			GameObject growUp = Child(board, "GROW_UP_BUTTON_1");
+			Part<exSpriteFont>(Child(growUp, "REQUIRED_POINT"), "POINT_TEXT");
+			Child(growUp, "BUTTON_EFFECT");
+			Child(board, "CIRCUIT_1");
+			GameObject footer = Child(prefab, "FOOTER");
+			Child(footer, "AVATAR_ICON_1");
+			GameObject change = Child(footer, "AVATAR_CHANGE_1");
+			change.AddComponent<EX2D_Button>();
+			Child(change, "ACTIVE");
+			Child(change, "DISABLE");
+			Child(change, "SELECTED");
+		});
+		// the stage window's banner of the facility (quest/list's evInfo of evArType 10, its topBannerAsset): the button
+		// to the facility's scene, the button of the characters' awake skills (a character's balls under CHARACTER_ + id)
+		Host.AddPrefab("uip_mareless_banner", prefab =>
+		{
+			Button(prefab, "FacilityButton", prefab, "OnPressedEventExpansionSceneButton");
+			Button(prefab, "AwakeInfoButton", prefab, "OnPressedAwakeInfoButton");
+			Child(Child(prefab, "CHARACTER_1"), "AWAKE_0");
+		});
+		// the characters' awake skills: a scroll dialog (AreaAwakeInfoScrollDialog's) of a title for each character
+		Host.AddPrefab("Prefabs/Event/Reloaded2/AwakeScrollDialog", prefab => prefab.AddComponent<AwakeScrollDialog>());
+		Host.AddPrefab("Prefabs/Event/MarelessReverie/MarelessReverie_AwakeScrollDialogRegionTitle", prefab =>
+		{
+			prefab.AddComponent<AwakeScrollDialogRegionTitle>();
+			Part<SysFontText>(prefab, "Title");
+		});
+	}
+
+	static void AddCardExchangeShop()
+	{
+		// the point shop's card exchange (a store of storeType 1): an item of the list (the card that it asks for, its
+		// icon, which tells the item's detail; what it gives, its exchange), the count to exchange (the card asked for,
+		// the slide bar, decide or cancel)
+		Host.AddPrefab("Prefabs/Event/Common/EventItemShopCardExchangeContainer", prefab =>
+		{
+			EventItemShopCardExchangeContainer item = prefab.AddComponent<EventItemShopCardExchangeContainer>();
+			Button(item, "m_PurchaseButton", "Exchange", "OnPressedPurchase");
+			Button(item, "m_IconRoot", "ItemIcon", "OnPressedIcon");
+			Button(item, "m_requestIconRoot", "CardIcon", "OnPressedPointIcon");
+		});
+		Host.AddPrefab("Prefabs/Event/Common/ItemCommonIcon", prefab => prefab.AddComponent<ItemCommonIcon>());
+		Host.AddPrefab("Prefabs/Event/Common/CardExchangeCountSelectDialog", prefab =>
+		{
+			CardExchangeCountSelectDialog dialog = prefab.AddComponent<CardExchangeCountSelectDialog>();
+			GameObject bar = Child(prefab, "m_SlideBar");
+			Set(dialog, "m_SlideBar", bar.AddComponent<CustomSlideBar>());
+			Button(bar, "Plus", bar, "OnPressPlus");
+			Button(bar, "Minus", bar, "OnPressMinus");
+			Button(prefab, "Decide", prefab, "OnPressedDecide");
+			Button(prefab, "Cancel", prefab, "OnPressedCancel");
+		});
 	}
 }
