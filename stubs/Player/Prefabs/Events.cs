@@ -32,6 +32,7 @@ public static partial class PrefabContent
 		AddStageBanners();
 		AddMarelessReverie();
 		AddCardExchangeShop();
+		AddReloaded2Banner();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -915,6 +916,30 @@ public static partial class PrefabContent
 			Button(bar, "Minus", bar, "OnPressMinus");
 			Button(prefab, "Decide", prefab, "OnPressedDecide");
 			Button(prefab, "Cancel", prefab, "OnPressedCancel");
+		});
+	}
+
+	static void AddReloaded2Banner()
+	{
+		// the score event's banner of designType 8 (its topBannerAsset; Reloaded2EventBannerCommonView finds its parts by
+		// name): the points; the main view, each character's four awake balls (REGULU, the first) and the button of the
+		// characters' awake skills; the chosen quest's character (its background, its skills' balls) and its skill info
+		Host.AddPrefab("uip_reloaded_banner", prefab =>
+		{
+			Part<SysFontText>(prefab, "POINT_TEXT");
+			GameObject main = Child(prefab, "MAIN");
+			GameObject regulu = Child(main, "REGULU");
+			for (int i = 1; i <= 4; i++) Child(regulu, "AWAKE_" + i);
+			Button(main, "AwakeInfo", prefab, "OnPushedAwakeInfoButton");
+			GameObject avatar = Child(prefab, "AVATAR");
+			Child(avatar, "REGULU");
+			Child(avatar, "SKILL_INFO_1");
+			Button(avatar, "SkillInfo", prefab, "OnPressedSkillInfoButton");
+		});
+		Host.AddPrefab("Prefabs/Event/Reloaded2/Reloaded2_AwakeScrollDialogRegionTitle", prefab =>
+		{
+			prefab.AddComponent<AwakeScrollDialogRegionTitle>();
+			Part<SysFontText>(prefab, "Title");
 		});
 	}
 }
