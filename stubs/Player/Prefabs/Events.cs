@@ -33,6 +33,7 @@ public static partial class PrefabContent
 		AddMarelessReverie();
 		AddCardExchangeShop();
 		AddReloaded2Banner();
+		AddQuestRewardExplain();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -941,5 +942,61 @@ public static partial class PrefabContent
 			prefab.AddComponent<AwakeScrollDialogRegionTitle>();
 			Part<SysFontText>(prefab, "Title");
 		});
+	}
+
+	static void AddQuestRewardExplain()
+	{
+		// the event dungeons' window: its top banner (its image) and the banner's rewards button (shown while dungeonlist's
+		// topBannerEventDungeonId flags the chosen event)
+		Host.AddToPrefab("Prefabs/Guild/GuildEventQuest", prefab =>
+		{
+			GuildEventQuest quest = prefab.GetComponent<GuildEventQuest>();
+			Get<GameObject>(quest, "m_BannerImage").AddComponent<MeshRenderer>();
+			Button(quest, "m_kuwasiku", "Rewards", "OnTopBannerEventButton");
+		});
+		// the rewards that it opens (QuestRewardExplain): the banner, the frame and its tabs, the list's camera, touch and
+		// swipe roots, the close
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplain", prefab =>
+		{
+			QuestRewardExplain rewards = prefab.AddComponent<QuestRewardExplain>();
+			Get<GameObject>(rewards, "m_BannerImage").AddComponent<MeshRenderer>();
+			Get<GameObject>(rewards, "window_obj").AddComponent<exSpriteBorder>();
+			Get<GameObject>(rewards, "window_left_tab").AddComponent<exSprite>();
+			Get<GameObject>(rewards, "window_rught_tab").AddComponent<exSprite>();
+			Part<TouchCollision>(rewards, "m_touchCollision");
+			Under(rewards, "swipe_parent_root", "swipe_parent");
+			Button(prefab, "Close", prefab, "OnButtonPressed_Close");
+		});
+		// the buttons of the quests' rewards (a button for each, its title; the chosen one's sprite of the atlas)
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainButton", prefab => prefab.AddComponent<QuestRewardExplainButton>());
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainButtonObject", prefab =>
+		{
+			prefab.AddComponent<QuestRewardExplainButtonObject>();
+			prefab.AddComponent<EX2D_Button>();
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = new[] { new exAtlas.Element { name = "4_btn_card_ok" }, new exAtlas.Element { name = "2_btn_sort" } };
+			prefab.AddComponent<exSprite>().SetSprite(atlas, 1);
+		});
+		// a quest's rewards: its title, the boss's card, the frame's backgrounds, a line for each reward (its text and
+		// the reward's icon, present_ + its kind of the atlas), the drops and the notes under them
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainCard", prefab =>
+		{
+			QuestRewardExplainCard card = prefab.AddComponent<QuestRewardExplainCard>();
+			Get<GameObject>(card, "BlueBG").AddComponent<exSpriteBorder>();
+			Get<GameObject>(card, "RedBG").AddComponent<MeshRenderer>();
+			Get<GameObject>(card, "bossCard").AddComponent<MeshRenderer>();
+			Get<GameObject>(card, "m_exAnimObj").AddComponent<exSpriteAnimation>();
+		});
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainLine", prefab =>
+		{
+			QuestRewardExplainLine line = prefab.AddComponent<QuestRewardExplainLine>();
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			string[] kinds = { "crystal", "money", "mate", "cost", "box", "exp" };
+			atlas.elements = System.Array.ConvertAll(kinds, kind => new exAtlas.Element { name = "present_" + kind });
+			line.icon_common.SetSprite(atlas, 0);
+			line.icon_common.gameObject.SetActive(false);
+		});
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainDrop", prefab => prefab.AddComponent<QuestRewardExplainDrop>());
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainAlert", prefab => prefab.AddComponent<QuestRewardExplainAlert>());
 	}
 }
