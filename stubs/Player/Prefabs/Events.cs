@@ -30,6 +30,10 @@ public static partial class PrefabContent
 		AddAreaEvents();
 		AddShouts();
 		AddStageBanners();
+		AddMarelessReverie();
+		AddCardExchangeShop();
+		AddReloaded2Banner();
+		AddQuestRewardExplain();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -836,5 +840,163 @@ public static partial class PrefabContent
 	{
 		Child(root, name + 1);
 		Child(root, name + 2);
+	}
+
+	static void AddMarelessReverie()
+	{
+		// the Mareless Reverie event area (evArType 10): its facility's button, which shows the area's image (mapIcn), to
+		// the facility's scene (EVENT_AREA_EXPANSION_SCENE)
+		Host.AddPrefab("Prefabs/Area/Event/MarelessReverie/MarelessReverieEventArea", prefab =>
+		{
+			MarelessReverieEventAreaManager area = prefab.AddComponent<MarelessReverieEventAreaManager>();
+			Button(area, "BackButton", "Back", "OnBackButton");
+			Button(area, "m_facilityButtonObject", "Facility", "OnPressedFacilityButton");
+			Renderer(area, "m_facilityButtonRenderer");
+		});
+		// the facility (its asset, uip_ + mainAstName; MarelessReverieFacilityViewer finds its parts by name): the rules'
+		// button, the memo, the points, a character's weapon; the board (the shop's button, the character's grow-up
+		// buttons, each with its points and effect, and their circuits), copied for the board that swaps in; the footer's
+		// character icons and change buttons
+		Host.AddPrefab("uip_mareless_facility", prefab =>
+		{
+			Button(prefab, "RULE_BUTTON", prefab, "OnPressedRuleButton");
+			Part<MeshRenderer>(prefab, "MEMO");
+			Part<exSpriteFont>(prefab, "TOTAL_POINT_TEXT");
+			Child(prefab, "WEAPON_ICON_1");
+			GameObject board = Child(prefab, "AVATAR_BOARD");
+			Button(board, "SHOP_BUTTON", prefab, "OnPressedShopButton");
+			Part<exSprite>(board, "CHARACTOR_BIG_ICON");
+			GameObject growUp = Child(board, "GROW_UP_BUTTON_1");
+			Part<exSpriteFont>(Child(growUp, "REQUIRED_POINT"), "POINT_TEXT");
+			Child(growUp, "BUTTON_EFFECT");
+			Child(board, "CIRCUIT_1");
+			GameObject footer = Child(prefab, "FOOTER");
+			Child(footer, "AVATAR_ICON_1");
+			GameObject change = Child(footer, "AVATAR_CHANGE_1");
+			change.AddComponent<EX2D_Button>();
+			Child(change, "ACTIVE");
+			Child(change, "DISABLE");
+			Child(change, "SELECTED");
+		});
+		// the stage window's banner of the facility (quest/list's evInfo of evArType 10, its topBannerAsset): the button
+		// to the facility's scene, the button of the characters' awake skills (a character's balls under CHARACTER_ + id)
+		Host.AddPrefab("uip_mareless_banner", prefab =>
+		{
+			Button(prefab, "FacilityButton", prefab, "OnPressedEventExpansionSceneButton");
+			Button(prefab, "AwakeInfoButton", prefab, "OnPressedAwakeInfoButton");
+			Child(Child(prefab, "CHARACTER_1"), "AWAKE_0");
+		});
+		// the characters' awake skills: a scroll dialog (AreaAwakeInfoScrollDialog's) of a title for each character
+		Host.AddPrefab("Prefabs/Event/Reloaded2/AwakeScrollDialog", prefab => prefab.AddComponent<AwakeScrollDialog>());
+		Host.AddPrefab("Prefabs/Event/MarelessReverie/MarelessReverie_AwakeScrollDialogRegionTitle", prefab =>
+		{
+			prefab.AddComponent<AwakeScrollDialogRegionTitle>();
+			Part<SysFontText>(prefab, "Title");
+		});
+	}
+
+	static void AddCardExchangeShop()
+	{
+		// the point shop's card exchange (a store of storeType 1): an item of the list (the card that it asks for, its
+		// icon, which tells the item's detail; what it gives, its exchange), the count to exchange (the card asked for,
+		// the slide bar, decide or cancel)
+		Host.AddPrefab("Prefabs/Event/Common/EventItemShopCardExchangeContainer", prefab =>
+		{
+			EventItemShopCardExchangeContainer item = prefab.AddComponent<EventItemShopCardExchangeContainer>();
+			Button(item, "m_PurchaseButton", "Exchange", "OnPressedPurchase");
+			Button(item, "m_IconRoot", "ItemIcon", "OnPressedIcon");
+			Button(item, "m_requestIconRoot", "CardIcon", "OnPressedPointIcon");
+		});
+		Host.AddPrefab("Prefabs/Event/Common/ItemCommonIcon", prefab => prefab.AddComponent<ItemCommonIcon>());
+		Host.AddPrefab("Prefabs/Event/Common/CardExchangeCountSelectDialog", prefab =>
+		{
+			CardExchangeCountSelectDialog dialog = prefab.AddComponent<CardExchangeCountSelectDialog>();
+			GameObject bar = Child(prefab, "m_SlideBar");
+			Set(dialog, "m_SlideBar", bar.AddComponent<CustomSlideBar>());
+			Button(bar, "Plus", bar, "OnPressPlus");
+			Button(bar, "Minus", bar, "OnPressMinus");
+			Button(prefab, "Decide", prefab, "OnPressedDecide");
+			Button(prefab, "Cancel", prefab, "OnPressedCancel");
+		});
+	}
+
+	static void AddReloaded2Banner()
+	{
+		// the score event's banner of designType 8 (its topBannerAsset; Reloaded2EventBannerCommonView finds its parts by
+		// name): the points; the main view, each character's four awake balls (REGULU, the first) and the button of the
+		// characters' awake skills; the chosen quest's character (its background, its skills' balls) and its skill info
+		Host.AddPrefab("uip_reloaded_banner", prefab =>
+		{
+			Part<SysFontText>(prefab, "POINT_TEXT");
+			GameObject main = Child(prefab, "MAIN");
+			GameObject regulu = Child(main, "REGULU");
+			for (int i = 1; i <= 4; i++) Child(regulu, "AWAKE_" + i);
+			Button(main, "AwakeInfo", prefab, "OnPushedAwakeInfoButton");
+			GameObject avatar = Child(prefab, "AVATAR");
+			Child(avatar, "REGULU");
+			Child(avatar, "SKILL_INFO_1");
+			Button(avatar, "SkillInfo", prefab, "OnPressedSkillInfoButton");
+		});
+		Host.AddPrefab("Prefabs/Event/Reloaded2/Reloaded2_AwakeScrollDialogRegionTitle", prefab =>
+		{
+			prefab.AddComponent<AwakeScrollDialogRegionTitle>();
+			Part<SysFontText>(prefab, "Title");
+		});
+	}
+
+	static void AddQuestRewardExplain()
+	{
+		// the event dungeons' window: its top banner (its image) and the banner's rewards button (shown while dungeonlist's
+		// topBannerEventDungeonId flags the chosen event)
+		Host.AddToPrefab("Prefabs/Guild/GuildEventQuest", prefab =>
+		{
+			GuildEventQuest quest = prefab.GetComponent<GuildEventQuest>();
+			Get<GameObject>(quest, "m_BannerImage").AddComponent<MeshRenderer>();
+			Button(quest, "m_kuwasiku", "Rewards", "OnTopBannerEventButton");
+		});
+		// the rewards that it opens (QuestRewardExplain): the banner, the frame and its tabs, the list's camera, touch and
+		// swipe roots, the close
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplain", prefab =>
+		{
+			QuestRewardExplain rewards = prefab.AddComponent<QuestRewardExplain>();
+			Get<GameObject>(rewards, "m_BannerImage").AddComponent<MeshRenderer>();
+			Get<GameObject>(rewards, "window_obj").AddComponent<exSpriteBorder>();
+			Get<GameObject>(rewards, "window_left_tab").AddComponent<exSprite>();
+			Get<GameObject>(rewards, "window_rught_tab").AddComponent<exSprite>();
+			Part<TouchCollision>(rewards, "m_touchCollision");
+			Under(rewards, "swipe_parent_root", "swipe_parent");
+			Button(prefab, "Close", prefab, "OnButtonPressed_Close");
+		});
+		// the buttons of the quests' rewards (a button for each, its title; the chosen one's sprite of the atlas)
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainButton", prefab => prefab.AddComponent<QuestRewardExplainButton>());
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainButtonObject", prefab =>
+		{
+			prefab.AddComponent<QuestRewardExplainButtonObject>();
+			prefab.AddComponent<EX2D_Button>();
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = new[] { new exAtlas.Element { name = "4_btn_card_ok" }, new exAtlas.Element { name = "2_btn_sort" } };
+			prefab.AddComponent<exSprite>().SetSprite(atlas, 1);
+		});
+		// a quest's rewards: its title, the boss's card, the frame's backgrounds, a line for each reward (its text and
+		// the reward's icon, present_ + its kind of the atlas), the drops and the notes under them
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainCard", prefab =>
+		{
+			QuestRewardExplainCard card = prefab.AddComponent<QuestRewardExplainCard>();
+			Get<GameObject>(card, "BlueBG").AddComponent<exSpriteBorder>();
+			Get<GameObject>(card, "RedBG").AddComponent<MeshRenderer>();
+			Get<GameObject>(card, "bossCard").AddComponent<MeshRenderer>();
+			Get<GameObject>(card, "m_exAnimObj").AddComponent<exSpriteAnimation>();
+		});
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainLine", prefab =>
+		{
+			QuestRewardExplainLine line = prefab.AddComponent<QuestRewardExplainLine>();
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			string[] kinds = { "crystal", "money", "mate", "cost", "box", "exp" };
+			atlas.elements = System.Array.ConvertAll(kinds, kind => new exAtlas.Element { name = "present_" + kind });
+			line.icon_common.SetSprite(atlas, 0);
+			line.icon_common.gameObject.SetActive(false);
+		});
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainDrop", prefab => prefab.AddComponent<QuestRewardExplainDrop>());
+		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainAlert", prefab => prefab.AddComponent<QuestRewardExplainAlert>());
 	}
 }
