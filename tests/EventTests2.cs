@@ -246,4 +246,30 @@ public class EventTests2
 			Assert.Equal(GameManager.SceneState.GALLERY, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
 	}
+
+	// The score event's result, after an event dungeon's quest on the scoreevent device (whose battle log answers the
+	// event's score data, rsltEventType 7): after the quest's result it shows the server's score and average answer
+	// time; the all skip of its rewards, asked and taken, lets its OK leave it for the event's area.
+	[Fact]
+	public void ScoreEventResultShowsTheScoreAndLeavesToTheArea()
+	{
+		using (GameHost game = new GameHost(null, "scoreevent"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			foreach (string tap in new[] { "EventArea#1", "Guild", "Item#1", "Item#1", "Helper", "GuildEventQuest(Clone)/Yes", "Genre1", "\"A\"", "Screen", "OK" })
+			{
+				Assert.True(game.Tap(tap, 60f), tap);
+			}
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoreEventResult>() != null, 20f), "the score event's result was not shown");
+			ScoreEventResult result = UnityEngine.Object.FindObjectOfType<ScoreEventResult>();
+			Func<string, string> text = field => ((exSpriteFont)typeof(ScoreEventResult).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result)).text;
+			Assert.Equal("1500", text("m_scoreCount"));
+			Assert.Equal("2.13", text("m_avgAnswerTime"));
+
+			Assert.True(game.Tap("AllSkip"));
+			QuestWay.PressDialog(game, GameString.GetString("SKIP_MENU_STR2"), "Dialog(Clone)/Yes");
+			Assert.True(game.Tap("ScoreEventResult(Clone)/OK"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.EVENT_QUEST_AREA, 20f), "the result was not left for the event's area");
+		}
+	}
 }

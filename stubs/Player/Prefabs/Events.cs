@@ -20,6 +20,7 @@ public static partial class PrefabContent
 		});
 
 		AddEventPortal();
+		AddEventResults();
 		AddGoldDungeon();
 		AddGuild();
 		AddEventDungeons();
@@ -689,6 +690,60 @@ public static partial class PrefabContent
 			Renderer(info, "m_iconMain");
 			Renderer(info, "m_iconBg");
 			Renderer(info, "m_iconMsg");
+		});
+	}
+
+	static void AddEventResults()
+	{
+		// the score event's result (the battle log's qstActScrEvent of rsltEventType 7), after the quest's result: the
+		// score, the average answer time and the points counted up (a tap on the screen skips the count that runs), the
+		// rewards got, one banner after another (all skipped at once, once asked), its OK back
+		Host.AddPrefab("Prefabs/Result/ScoreEventResult", prefab =>
+		{
+			ScoreEventResult result = prefab.AddComponent<ScoreEventResult>();
+			foreach (string field in new[] { "m_scoreRank", "m_avgAnswerRank", "m_totalRank", "m_eventIconRenderer", "m_charaIconRenderer" }) Renderer(result, field);
+			Button(prefab, "Skip", prefab, "onSkipPressed");
+			Button(result, "m_allSkipButton", "AllSkip", "OnPressAllSkip").gameObject.SetActive(false);
+			Button(result, "m_buttomRetry", "Retry", "OnRetryButtonPressed");
+			Button(prefab, "OK", prefab, "OnOKPressed");
+		});
+		// the rank event's result (rsltEventType 13): the clear turns, the average answer time and their points, the points
+		// got and the total counted up (a tap on the screen skips the count that runs), the rewards got (all skipped at
+		// once, once asked), its OK back
+		Host.AddPrefab("Prefabs/Result/RankEventResultNew", prefab =>
+		{
+			RankEventResultNew result = prefab.AddComponent<RankEventResultNew>();
+			foreach (string field in new[] { "m_eventRank", "m_eventIconRenderer", "m_charaIconRenderer", "m_totalScoreBgRenderer", "m_clearTurnRankTexture", "m_avgTimeRankTexture" }) Renderer(result, field);
+			Button(prefab, "Skip", prefab, "OnSkipPressed");
+			Button(result, "m_allSkipButton", "AllSkip", "OnPressAllSkip").gameObject.SetActive(false);
+			Button(result, "m_buttomRetry", "Retry", "OnRetryButtonPressed");
+			Button(prefab, "OK", prefab, "OnOKPressed");
+		});
+		// the score attack's result (the rsltEventType of no result of its own): the clear turns, the average answer time
+		// and the points counted up (a tap on the screen skips the count that runs), its OK back
+		Host.AddPrefab("Prefabs/Result/RankEventResult", prefab =>
+		{
+			RankEventResult result = prefab.AddComponent<RankEventResult>();
+			foreach (string field in new[] { "m_TurnRank", "m_AvgAnswerRank", "m_BattleRank", "m_EventIconRenderer", "m_CharaIconRenderer" }) Renderer(result, field);
+			Button(prefab, "Skip", prefab, "onSkipPressed");
+			Button(result, "m_buttomRetry", "Retry", "OnRetryButtonPressed");
+			Button(result, "m_buttomOK", "OK", "OnOKPressed");
+		});
+		// the score event's opening on its result (the answer's rsltAsset, eact_NAME): its first part played, its own BG
+		Host.AddPrefab("eact_score_event", prefab =>
+		{
+			Child(prefab, "First").AddComponent<Animation>();
+			Child(prefab, "BG");
+		});
+		// a reward's banner on the event results: the quest's clear rewards (each a card's icon or a reward's sprite)
+		Host.AddPrefab("Prefabs/Result/ScoreEventResultItemParts/ScoreEventResultItemClearRank", prefab =>
+		{
+			ScoreEventResultItemClearRank item = prefab.AddComponent<ScoreEventResultItemClearRank>();
+			Renderer(item, "m_bgRenderer");
+			Renderer(item, "m_rankIcon");
+			exSprite[] rewards = new exSprite[10];
+			for (int i = 0; i < rewards.Length; i++) rewards[i] = Part<exSprite>(Get<GameObject>(item, "m_root"), "Reward" + (i + 1));
+			Set(item, "m_rewardSprite", rewards);
 		});
 	}
 
