@@ -21,6 +21,7 @@ public static partial class PrefabContent
 
 		AddEventPortal();
 		AddEventResults();
+		AddTournamentPortal();
 		AddGoldDungeon();
 		AddGuild();
 		AddEventDungeons();
@@ -744,6 +745,60 @@ public static partial class PrefabContent
 			exSprite[] rewards = new exSprite[10];
 			for (int i = 0; i < rewards.Length; i++) rewards[i] = Part<exSprite>(Get<GameObject>(item, "m_root"), "Reward" + (i + 1));
 			Set(item, "m_rewardSprite", rewards);
+		});
+	}
+
+	static void AddTournamentPortal()
+	{
+		// the tournament portal (an event portal of ptlType 2; its event's quests the tournament's rounds, the last the next
+		// one): the bracket (a line from each entrant's place up to the round that it reached, its piece at the line's end,
+		// its name plate), the next round's challenge, its sub missions, the study of the rounds (the portal's quest list)
+		// and the back to the portal
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalTournament", prefab =>
+		{
+			EventPortalTonamentUIController tournament = prefab.AddComponent<EventPortalTonamentUIController>();
+			GameObject parts = Get<GameObject>(tournament, "m_uiPartsRoot");
+			Transform[] plates = new Transform[8], lines = new Transform[8], pieces = new Transform[8];
+			for (int i = 0; i < 8; i++)
+			{
+				plates[i] = Child(parts, "NamePlate" + (i + 1)).transform;
+				lines[i] = Child(parts, "Line" + (i + 1)).transform;
+				pieces[i] = Child(parts, "Piece" + (i + 1)).transform;
+			}
+			Set(tournament, "m_namePlateRoot", plates);
+			Set(tournament, "m_lineStartRoot", lines);
+			Set(tournament, "m_moveIconRoot", pieces);
+			Button(tournament, "m_nextButton", "Next", "OnPressedNext");
+			Button(tournament, "m_reflectButton", "Reflect", "OnPressedReflect");
+			Button(tournament, "m_backButton", "Back", "OnPressBackButton");
+			Button(prefab, "SubMission", prefab, "OnPressSubMissionButton");
+		});
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalTournamentLine", prefab => prefab.AddComponent<LineRenderer>());
+		// the tournament portal's asset (cmAst): the entrants' name plates and pieces, the buttons' faces and the next's
+		// text, the background, the trophy
+		Host.AddPrefab("epc_HighQuizTournamentCommon", prefab =>
+		{
+			GameObject names = Child(prefab, "SchoolNameRoot");
+			GameObject icons = Child(prefab, "IconRoot");
+			for (int i = 1; i <= 8; i++)
+			{
+				Part<exSprite>(names, "name" + i.ToString("d2"));
+				Part<exSprite>(icons, "icon" + i.ToString("d2"));
+			}
+			GameObject common = Child(prefab, "CommonRoot");
+			Child(common, "button01");
+			Child(common, "button02");
+			Part<exSprite>(common, "buttonNextText");
+			Child(prefab, "Background");
+			Child(prefab, "HSQ_Trophy");
+		});
+		// a round's sub missions (the tournament's SubMission): the round's title and its conditions, OK
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalSubMissionDialog", prefab =>
+		{
+			EventPortalSubMissionDialog dialog = prefab.AddComponent<EventPortalSubMissionDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			Set(dialog, "m_conditionTextList", Parts<SysFontText>(window, "Condition"));
+			Button(window, "OK", prefab, "OnClickButtonOK");
 		});
 	}
 
