@@ -22,6 +22,7 @@ public static partial class PrefabContent
 		AddEventPortal();
 		AddEventResults();
 		AddTournamentPortal();
+		AddRaidPortalParts();
 		AddGoldDungeon();
 		AddGuild();
 		AddEventDungeons();
@@ -799,6 +800,32 @@ public static partial class PrefabContent
 			GameObject window = Get<GameObject>(dialog, "m_window");
 			Set(dialog, "m_conditionTextList", Parts<SysFontText>(window, "Condition"));
 			Button(window, "OK", prefab, "OnClickButtonOK");
+		});
+	}
+
+	static void AddRaidPortalParts()
+	{
+		// the raid portal's parts of a special event (the portal's evInfo of portalUIType LZ): the event's time left, the
+		// player's points and the next reward, its banner, ticker and character, the event's news (Info), and its button
+		// to tweet (the event's dfnsInfoImg), whose dialog asks before it (OK: /coopraidv2/tweet, then the tweet's page;
+		// Close)
+		Host.AddPrefab("Prefabs/Area/Raid/EventPortalParts/Lz/LzPortalParts", prefab =>
+		{
+			LzPortalParts parts = prefab.AddComponent<LzPortalParts>();
+			foreach (string field in new[] { "m_BannerImage", "m_TickerImage", "m_CharacterImage" }) Renderer(parts, field);
+			Button(Renderer(parts, "m_SpEventButtonImage").gameObject, "Tweet", prefab, "OnTapTwitterBtn");
+			Button(parts, "m_InfoButton", "Info", "OnTapInfoButton");
+			GameObject dialog = Get<GameObject>(parts, "m_ConfirmDialog");
+			dialog.SetActive(false);
+			Button(parts, "m_BackButton", "Close", "OnTapClosedBtn", 0, dialog);
+			Button(dialog, "OK", prefab, "OnTapConfrimBtn");
+		});
+		// the raid portal's parts of the HKT event (portalUIType HKT): the same without the tweet, the event's news (Info)
+		Host.AddPrefab("Prefabs/Area/Raid/EventPortalParts/HKT/HKTPortalParts", prefab =>
+		{
+			HKTPortalParts parts = prefab.AddComponent<HKTPortalParts>();
+			foreach (string field in new[] { "m_BannerImage", "m_TickerImage", "m_CharacterImage", "m_SpEventButtonImage" }) Renderer(parts, field);
+			Button(parts, "m_InfoButton", "Info", "OnTapInfoButton");
 		});
 	}
 
