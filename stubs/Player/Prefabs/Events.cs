@@ -20,6 +20,9 @@ public static partial class PrefabContent
 		});
 
 		AddEventPortal();
+		AddEventResults();
+		AddTournamentPortal();
+		AddRaidPortalParts();
 		AddGoldDungeon();
 		AddGuild();
 		AddEventDungeons();
@@ -693,6 +696,140 @@ public static partial class PrefabContent
 			Renderer(info, "m_iconMain");
 			Renderer(info, "m_iconBg");
 			Renderer(info, "m_iconMsg");
+		});
+	}
+
+	static void AddEventResults()
+	{
+		// the score event's result (the battle log's qstActScrEvent of rsltEventType 7), after the quest's result: the
+		// score, the average answer time and the points counted up (a tap on the screen skips the count that runs), the
+		// rewards got, one banner after another (all skipped at once, once asked), its OK back
+		Host.AddPrefab("Prefabs/Result/ScoreEventResult", prefab =>
+		{
+			ScoreEventResult result = prefab.AddComponent<ScoreEventResult>();
+			foreach (string field in new[] { "m_scoreRank", "m_avgAnswerRank", "m_totalRank", "m_eventIconRenderer", "m_charaIconRenderer" }) Renderer(result, field);
+			Button(prefab, "Skip", prefab, "onSkipPressed");
+			Button(result, "m_allSkipButton", "AllSkip", "OnPressAllSkip").gameObject.SetActive(false);
+			Button(result, "m_buttomRetry", "Retry", "OnRetryButtonPressed");
+			Button(prefab, "OK", prefab, "OnOKPressed");
+		});
+		// the rank event's result (rsltEventType 13): the clear turns, the average answer time and their points, the points
+		// got and the total counted up (a tap on the screen skips the count that runs), the rewards got (all skipped at
+		// once, once asked), its OK back
+		Host.AddPrefab("Prefabs/Result/RankEventResultNew", prefab =>
+		{
+			RankEventResultNew result = prefab.AddComponent<RankEventResultNew>();
+			foreach (string field in new[] { "m_eventRank", "m_eventIconRenderer", "m_charaIconRenderer", "m_totalScoreBgRenderer", "m_clearTurnRankTexture", "m_avgTimeRankTexture" }) Renderer(result, field);
+			Button(prefab, "Skip", prefab, "OnSkipPressed");
+			Button(result, "m_allSkipButton", "AllSkip", "OnPressAllSkip").gameObject.SetActive(false);
+			Button(result, "m_buttomRetry", "Retry", "OnRetryButtonPressed");
+			Button(prefab, "OK", prefab, "OnOKPressed");
+		});
+		// the score attack's result (the rsltEventType of no result of its own): the clear turns, the average answer time
+		// and the points counted up (a tap on the screen skips the count that runs), its OK back
+		Host.AddPrefab("Prefabs/Result/RankEventResult", prefab =>
+		{
+			RankEventResult result = prefab.AddComponent<RankEventResult>();
+			foreach (string field in new[] { "m_TurnRank", "m_AvgAnswerRank", "m_BattleRank", "m_EventIconRenderer", "m_CharaIconRenderer" }) Renderer(result, field);
+			Button(prefab, "Skip", prefab, "onSkipPressed");
+			Button(result, "m_buttomRetry", "Retry", "OnRetryButtonPressed");
+			Button(result, "m_buttomOK", "OK", "OnOKPressed");
+		});
+		// the score event's opening on its result (the answer's rsltAsset, eact_NAME): its first part played, its own BG
+		Host.AddPrefab("eact_score_event", prefab =>
+		{
+			Child(prefab, "First").AddComponent<Animation>();
+			Child(prefab, "BG");
+		});
+		// a reward's banner on the event results: the quest's clear rewards (each a card's icon or a reward's sprite)
+		Host.AddPrefab("Prefabs/Result/ScoreEventResultItemParts/ScoreEventResultItemClearRank", prefab =>
+		{
+			ScoreEventResultItemClearRank item = prefab.AddComponent<ScoreEventResultItemClearRank>();
+			Renderer(item, "m_bgRenderer");
+			Renderer(item, "m_rankIcon");
+			exSprite[] rewards = new exSprite[10];
+			for (int i = 0; i < rewards.Length; i++) rewards[i] = Part<exSprite>(Get<GameObject>(item, "m_root"), "Reward" + (i + 1));
+			Set(item, "m_rewardSprite", rewards);
+		});
+	}
+
+	static void AddTournamentPortal()
+	{
+		// the tournament portal (an event portal of ptlType 2; its event's quests the tournament's rounds, the last the next
+		// one): the bracket (a line from each entrant's place up to the round that it reached, its piece at the line's end,
+		// its name plate), the next round's challenge, its sub missions, the study of the rounds (the portal's quest list)
+		// and the back to the portal
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalTournament", prefab =>
+		{
+			EventPortalTonamentUIController tournament = prefab.AddComponent<EventPortalTonamentUIController>();
+			GameObject parts = Get<GameObject>(tournament, "m_uiPartsRoot");
+			Transform[] plates = new Transform[8], lines = new Transform[8], pieces = new Transform[8];
+			for (int i = 0; i < 8; i++)
+			{
+				plates[i] = Child(parts, "NamePlate" + (i + 1)).transform;
+				lines[i] = Child(parts, "Line" + (i + 1)).transform;
+				pieces[i] = Child(parts, "Piece" + (i + 1)).transform;
+			}
+			Set(tournament, "m_namePlateRoot", plates);
+			Set(tournament, "m_lineStartRoot", lines);
+			Set(tournament, "m_moveIconRoot", pieces);
+			Button(tournament, "m_nextButton", "Next", "OnPressedNext");
+			Button(tournament, "m_reflectButton", "Reflect", "OnPressedReflect");
+			Button(tournament, "m_backButton", "Back", "OnPressBackButton");
+			Button(prefab, "SubMission", prefab, "OnPressSubMissionButton");
+		});
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalTournamentLine", prefab => prefab.AddComponent<LineRenderer>());
+		// the tournament portal's asset (cmAst): the entrants' name plates and pieces, the buttons' faces and the next's
+		// text, the background, the trophy
+		Host.AddPrefab("epc_HighQuizTournamentCommon", prefab =>
+		{
+			GameObject names = Child(prefab, "SchoolNameRoot");
+			GameObject icons = Child(prefab, "IconRoot");
+			for (int i = 1; i <= 8; i++)
+			{
+				Part<exSprite>(names, "name" + i.ToString("d2"));
+				Part<exSprite>(icons, "icon" + i.ToString("d2"));
+			}
+			GameObject common = Child(prefab, "CommonRoot");
+			Child(common, "button01");
+			Child(common, "button02");
+			Part<exSprite>(common, "buttonNextText");
+			Child(prefab, "Background");
+			Child(prefab, "HSQ_Trophy");
+		});
+		// a round's sub missions (the tournament's SubMission): the round's title and its conditions, OK
+		Host.AddPrefab("Prefabs/Event/HightQuiz/UI/EventPortalSubMissionDialog", prefab =>
+		{
+			EventPortalSubMissionDialog dialog = prefab.AddComponent<EventPortalSubMissionDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			Set(dialog, "m_conditionTextList", Parts<SysFontText>(window, "Condition"));
+			Button(window, "OK", prefab, "OnClickButtonOK");
+		});
+	}
+
+	static void AddRaidPortalParts()
+	{
+		// the raid portal's parts of a special event (the portal's evInfo of portalUIType LZ): the event's time left, the
+		// player's points and the next reward, its banner, ticker and character, the event's news (Info), and its button
+		// to tweet (the event's dfnsInfoImg), whose dialog asks before it (OK: /coopraidv2/tweet, then the tweet's page;
+		// Close)
+		Host.AddPrefab("Prefabs/Area/Raid/EventPortalParts/Lz/LzPortalParts", prefab =>
+		{
+			LzPortalParts parts = prefab.AddComponent<LzPortalParts>();
+			foreach (string field in new[] { "m_BannerImage", "m_TickerImage", "m_CharacterImage" }) Renderer(parts, field);
+			Button(Renderer(parts, "m_SpEventButtonImage").gameObject, "Tweet", prefab, "OnTapTwitterBtn");
+			Button(parts, "m_InfoButton", "Info", "OnTapInfoButton");
+			GameObject dialog = Get<GameObject>(parts, "m_ConfirmDialog");
+			dialog.SetActive(false);
+			Button(parts, "m_BackButton", "Close", "OnTapClosedBtn", 0, dialog);
+			Button(dialog, "OK", prefab, "OnTapConfrimBtn");
+		});
+		// the raid portal's parts of the HKT event (portalUIType HKT): the same without the tweet, the event's news (Info)
+		Host.AddPrefab("Prefabs/Area/Raid/EventPortalParts/HKT/HKTPortalParts", prefab =>
+		{
+			HKTPortalParts parts = prefab.AddComponent<HKTPortalParts>();
+			foreach (string field in new[] { "m_BannerImage", "m_TickerImage", "m_CharacterImage", "m_SpEventButtonImage" }) Renderer(parts, field);
+			Button(parts, "m_InfoButton", "Info", "OnTapInfoButton");
 		});
 	}
 
