@@ -750,6 +750,23 @@ public class CardTests
 		}
 	}
 
+	// The collector's card list of two pages (issue 44 item 9): its page number opens the page dialog, whose figure
+	// turned up (a touch above the drum's middle) and OK move the list to the second page, the oldest card shown.
+	[Fact]
+	public void CardListMovesToThePageChosenInItsPageDialog()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("Page"));
+			Assert.True(game.Tap("Drum@0,60"));
+			Assert.True(game.Tap("OK"));
+			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.SelectedInventoryPage == 1, 20f));
+			Assert.Empty(Shown<PageChangeDialog>());
+			Assert.Equal(21, Field<EditCardInventoryPage>(Shown<EditCardInventory>().Single(), "m_currentPage").GetAllCardID().Single());
+		}
+	}
+
 	// The collector's Fire Mage in its status view (issue 25 item 6): its answer skill's and special skill's buttons
 	// each show the skill (its name, what it does, the special skill's charge).
 	[Fact]

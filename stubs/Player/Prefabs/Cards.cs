@@ -24,6 +24,19 @@ public static partial class PrefabContent
 		AddDecompo();
 		AddPointShop();
 		AddQuestListClearDeck();
+		AddPageNumbers();
+	}
+
+	// The lists' page numbers, each a button that opens the page dialog (its content OutGame.cs's): the card list's (its
+	// page count's label under it) and the picture book's (its page's text; the event's picture book's in Events.cs).
+	static void AddPageNumbers()
+	{
+		Host.AddToPrefab("Prefabs/EditCard/Common/EditCardInventory", prefab =>
+		{
+			EditCardInventory inventory = prefab.GetComponent<EditCardInventory>();
+			Get<exSpriteFont>(inventory, "m_pageCountLabel").transform.parent = Button(inventory, "m_pageController", "Page", "OnSetPageMove").transform;
+		});
+		Host.AddToPrefab("Prefabs/PictBook/PictBookCardList", prefab => SpriteButton(prefab.GetComponent<PictBookCardList>(), "m_pageText", "Page", "OnPressedChange"));
 	}
 
 	// The quest list's clear decks: the menu's button that shows or hides the quests' clear-deck buttons (its text and

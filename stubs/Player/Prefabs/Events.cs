@@ -631,7 +631,7 @@ public static partial class PrefabContent
 			GuildEventPictBookWindow book = prefab.AddComponent<GuildEventPictBookWindow>();
 			Button(book, "m_backButton", "PictBookBackButton", "OnPressed");
 		});
-		Host.AddPrefab("Prefabs/Guild/GuildEventPictBookCardList", prefab => prefab.AddComponent<GuildEventPictBookCardList>());
+		Host.AddPrefab("Prefabs/Guild/GuildEventPictBookCardList", prefab => SpriteButton(prefab.AddComponent<GuildEventPictBookCardList>(), "m_pageText", "Page", "OnPressedChange"));
 		// the vote: its portal with the contest's two rankings, each ranking's entries
 		Host.AddPrefab("Prefabs/Event/Vote/VoteMain", prefab => prefab.AddComponent<VoteManager>());
 		Host.AddPrefab("Prefabs/Event/Vote/VotePortal", prefab =>
