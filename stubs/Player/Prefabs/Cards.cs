@@ -436,6 +436,7 @@ public static partial class PrefabContent
 			Set(view, "m_Mask_ButtonUIMan", StatusButtons<MaskButtonUIManager>(view, "m_Mask_ButtonUIMan", true, mask.gameObject));
 			Set(view, "m_zoomModeBackButton", Child(prefab, "m_zoomModeBackButton").AddComponent<CardStatusViewZoomModeBackButton>());
 			Set(view, "m_cardStatusViewDetail", Child(prefab, "m_cardStatusViewDetail").AddComponent<cardStatusView_Detail>());
+			StatusViewVoiceAndDetail(view);
 			Button(view, "m_plusStatus", "Mana", "ChangePlusView");
 			Button(view, "m_viewCardHit", "CardImage", "OnButtonFullView");
 			GameObject root = Get<GameObject>(view, "m_Root");
@@ -448,6 +449,36 @@ public static partial class PrefabContent
 			Child(daiza, "Skill1_BG");
 			Child(daiza, "Skill2_BG");
 		});
+	}
+
+	// A status view's voice and detail, shown for a card whose data has them: the buttons that play the card's voice (the
+	// view's and its mask's, in the high quality and the old form, each hidden till the card shows) and the gauges that
+	// the voice runs down; the detail button, ex2D's pull button that sends its press and release to the view; the detail
+	// (hidden till then) and its close.
+	static void StatusViewVoiceAndDetail(cardStatusView view)
+	{
+		GameObject mask = Get<MaskObject>(view, "m_Mask").gameObject;
+		foreach (string field in new[] { "m_playVoiceButton", "m_oldPlayVoiceButton", "m_maskPlayVoiceButton", "m_oldMaskPlayVoiceButton" })
+		{
+			Button(view, field, "PlayVoice", "OnPressedPlayVoice", 0, field.Contains("Mask") ? mask : null).gameObject.SetActive(false);
+		}
+		foreach (string field in new[] { "m_voiceScroll", "m_oldVoiceScroll", "m_maskVoiceScroll", "m_oldMaskVoiceScroll" })
+		{
+			Get<GameObject>(view, field).AddComponent<MeshRenderer>();
+		}
+		GameObject detailButton = Get<GameObject>(view, "m_cardDetailButton");
+		detailButton.name = "CardDetail";
+		EX2D_Swipe swipe = (EX2D_Swipe)CallBack(detailButton.AddComponent<EX2D_Swipe>(), view.gameObject, null, 0);
+		swipe.Pressed = "OnPressedCardDetail";
+		swipe.Released = "OnReleasedCardDetail";
+		cardStatusView_Detail detail = Get<cardStatusView_Detail>(view, "m_cardStatusViewDetail");
+		UnityEngine.Object.DestroyImmediate(Get<GameObject>(view, "m_cardDetailDialog"));
+		Set(view, "m_cardDetailDialog", detail.gameObject);
+		EX2D_Button close = Button(detail, "m_backButton", "Close", "OnPressedCardDetailClose");
+		close.CallBackClass = view.gameObject;
+		UnityEngine.Object.DestroyImmediate(Get<GameObject>(view, "m_cardDetailCloseButton"));
+		Set(view, "m_cardDetailCloseButton", close.gameObject);
+		detail.gameObject.SetActive(false);
 	}
 
 	// The parts that the status view makes: its status (breed, awakenings, evolutions), its basic parameters, its level.

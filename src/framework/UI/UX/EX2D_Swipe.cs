@@ -4,6 +4,7 @@ using UnityEngine;
 /// 押して引っ張るボタン.
 /// MinPosition と MaxPosition の間を縦に引っ張れます. 押した時と離した時に
 /// 自分のオブジェクトの Pressed / Released のメソッドを SendMessage で呼びます (引数はタッチ位置).
+/// CallBackClass が別のオブジェクトならそちらのも呼びます.
 /// </summary>
 public class EX2D_Swipe : EX2D_Button {
 
@@ -45,6 +46,9 @@ public class EX2D_Swipe : EX2D_Button {
         m_isDragging = true;
         if ( !string.IsNullOrEmpty( Pressed ) ) {
             SendMessage( Pressed, pos, SendMessageOptions.DontRequireReceiver );
+            if ( CallBackClass != null && CallBackClass != gameObject ) {
+                CallBackClass.SendMessage( Pressed, pos, SendMessageOptions.DontRequireReceiver );
+            }
         }
     }
 
@@ -71,6 +75,9 @@ public class EX2D_Swipe : EX2D_Button {
         m_positionDiff = pos - m_pressedPos;
         if ( !string.IsNullOrEmpty( Released ) ) {
             SendMessage( Released, pos, SendMessageOptions.DontRequireReceiver );
+            if ( CallBackClass != null && CallBackClass != gameObject ) {
+                CallBackClass.SendMessage( Released, pos, SendMessageOptions.DontRequireReceiver );
+            }
         }
     }
 
