@@ -25,6 +25,41 @@ public static partial class PrefabContent
 		AddPointShop();
 		AddQuestListClearDeck();
 		AddPageNumbers();
+		AddExAwakeSupporterEquip();
+	}
+
+	// The deck's ex-awake supporter tab (the status's exAwakeSupporterUI): its container of five cells, each holding a
+	// material box's ex-awake (ex2D's pull button, its collider), a tap on one opens the ex-awake's window over the deck:
+	// its card's icon (a tap shows the card), the unequip button (shown as the window's Setup says), OK, and the board
+	// around the window (a tap there hides it); the ex-awake's item in it.
+	static void AddExAwakeSupporterEquip()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/EditDeckExAwakeSupporterEquipContainer", prefab =>
+		{
+			EditDeckExAwakeSupporterEquipContainer container = prefab.AddComponent<EditDeckExAwakeSupporterEquipContainer>();
+			container.m_cells = new System.Collections.Generic.List<EditDeckCellBase>();
+			for (int i = 0; i < 5; i++)
+			{
+				EditDeckExAwakeSupporterEquipCell cell = CardCell<EditDeckExAwakeSupporterEquipCell>(prefab, "Supporter" + (i + 1));
+				cell.transform.localPosition = new Vector3(-200f + 100f * i, 0f, 0f);
+				Set(cell, "m_button", cell.GetComponent<EX2D_Swipe>());
+				Set(cell, "m_buttonCollider", cell.GetComponent<BoxCollider>());
+				container.m_cells.Add(cell);
+			}
+		});
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/DirectExAwakeDescriptionDialog", prefab =>
+		{
+			DirectExAwakeDescriptionDialog dialog = prefab.AddComponent<DirectExAwakeDescriptionDialog>();
+			GameObject window = Get<GameObject>(dialog, "window");
+			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed", 0, window);
+			Button(dialog, "m_cardIconButton", "CardIcon", "OnCardIconPress", 0, window);
+			Button(dialog, "m_unEquipButton", "UnEquip", "OnUnEquipPress", 0, window);
+			Transform board = Get<Transform>(dialog, "coll");
+			board.name = "Outside";
+			board.gameObject.AddComponent<BoxCollider>();
+			Button(prefab, "Outside", prefab, "OnHideWindow");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/DirectExAwakeDescriptionItem", prefab => prefab.AddComponent<DirectExAwakeDescriptionItem>());
 	}
 
 	// The lists' page numbers, each a button that opens the page dialog (its content OutGame.cs's): the card list's (its
