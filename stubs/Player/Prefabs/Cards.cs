@@ -24,6 +24,54 @@ public static partial class PrefabContent
 		AddDecompo();
 		AddPointShop();
 		AddQuestListClearDeck();
+		AddPageNumbers();
+		AddExAwakeSupporterEquip();
+	}
+
+	// The deck's ex-awake supporter tab (the status's exAwakeSupporterUI): its container of five cells, each holding a
+	// material box's ex-awake (ex2D's pull button, its collider), a tap on one opens the ex-awake's window over the deck:
+	// its card's icon (a tap shows the card), the unequip button (shown as the window's Setup says), OK, and the board
+	// around the window (a tap there hides it); the ex-awake's item in it.
+	static void AddExAwakeSupporterEquip()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/EditDeckExAwakeSupporterEquipContainer", prefab =>
+		{
+			EditDeckExAwakeSupporterEquipContainer container = prefab.AddComponent<EditDeckExAwakeSupporterEquipContainer>();
+			container.m_cells = new System.Collections.Generic.List<EditDeckCellBase>();
+			for (int i = 0; i < 5; i++)
+			{
+				EditDeckExAwakeSupporterEquipCell cell = CardCell<EditDeckExAwakeSupporterEquipCell>(prefab, "Supporter" + (i + 1));
+				cell.transform.localPosition = new Vector3(-200f + 100f * i, 0f, 0f);
+				Set(cell, "m_button", cell.GetComponent<EX2D_Swipe>());
+				Set(cell, "m_buttonCollider", cell.GetComponent<BoxCollider>());
+				container.m_cells.Add(cell);
+			}
+		});
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/DirectExAwakeDescriptionDialog", prefab =>
+		{
+			DirectExAwakeDescriptionDialog dialog = prefab.AddComponent<DirectExAwakeDescriptionDialog>();
+			GameObject window = Get<GameObject>(dialog, "window");
+			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed", 0, window);
+			Button(dialog, "m_cardIconButton", "CardIcon", "OnCardIconPress", 0, window);
+			Button(dialog, "m_unEquipButton", "UnEquip", "OnUnEquipPress", 0, window);
+			Transform board = Get<Transform>(dialog, "coll");
+			board.name = "Outside";
+			board.gameObject.AddComponent<BoxCollider>();
+			Button(prefab, "Outside", prefab, "OnHideWindow");
+		});
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckExAwakeSupporterEquip/DirectExAwakeDescriptionItem", prefab => prefab.AddComponent<DirectExAwakeDescriptionItem>());
+	}
+
+	// The lists' page numbers, each a button that opens the page dialog (its content OutGame.cs's): the card list's (its
+	// page count's label under it) and the picture book's (its page's text; the event's picture book's in Events.cs).
+	static void AddPageNumbers()
+	{
+		Host.AddToPrefab("Prefabs/EditCard/Common/EditCardInventory", prefab =>
+		{
+			EditCardInventory inventory = prefab.GetComponent<EditCardInventory>();
+			Get<exSpriteFont>(inventory, "m_pageCountLabel").transform.parent = Button(inventory, "m_pageController", "Page", "OnSetPageMove").transform;
+		});
+		Host.AddToPrefab("Prefabs/PictBook/PictBookCardList", prefab => SpriteButton(prefab.GetComponent<PictBookCardList>(), "m_pageText", "Page", "OnPressedChange"));
 	}
 
 	// The quest list's clear decks: the menu's button that shows or hides the quests' clear-deck buttons (its text and
@@ -423,6 +471,7 @@ public static partial class PrefabContent
 			Set(view, "m_Mask_ButtonUIMan", StatusButtons<MaskButtonUIManager>(view, "m_Mask_ButtonUIMan", true, mask.gameObject));
 			Set(view, "m_zoomModeBackButton", Child(prefab, "m_zoomModeBackButton").AddComponent<CardStatusViewZoomModeBackButton>());
 			Set(view, "m_cardStatusViewDetail", Child(prefab, "m_cardStatusViewDetail").AddComponent<cardStatusView_Detail>());
+			StatusViewVoiceAndDetail(view);
 			Button(view, "m_plusStatus", "Mana", "ChangePlusView");
 			Button(view, "m_viewCardHit", "CardImage", "OnButtonFullView");
 			GameObject root = Get<GameObject>(view, "m_Root");
@@ -435,6 +484,36 @@ public static partial class PrefabContent
 			Child(daiza, "Skill1_BG");
 			Child(daiza, "Skill2_BG");
 		});
+	}
+
+	// A status view's voice and detail, shown for a card whose data has them: the buttons that play the card's voice (the
+	// view's and its mask's, in the high quality and the old form, each hidden till the card shows) and the gauges that
+	// the voice runs down; the detail button, ex2D's pull button that sends its press and release to the view; the detail
+	// (hidden till then) and its close.
+	static void StatusViewVoiceAndDetail(cardStatusView view)
+	{
+		GameObject mask = Get<MaskObject>(view, "m_Mask").gameObject;
+		foreach (string field in new[] { "m_playVoiceButton", "m_oldPlayVoiceButton", "m_maskPlayVoiceButton", "m_oldMaskPlayVoiceButton" })
+		{
+			Button(view, field, "PlayVoice", "OnPressedPlayVoice", 0, field.Contains("Mask") ? mask : null).gameObject.SetActive(false);
+		}
+		foreach (string field in new[] { "m_voiceScroll", "m_oldVoiceScroll", "m_maskVoiceScroll", "m_oldMaskVoiceScroll" })
+		{
+			Get<GameObject>(view, field).AddComponent<MeshRenderer>();
+		}
+		GameObject detailButton = Get<GameObject>(view, "m_cardDetailButton");
+		detailButton.name = "CardDetail";
+		EX2D_Swipe swipe = (EX2D_Swipe)CallBack(detailButton.AddComponent<EX2D_Swipe>(), view.gameObject, null, 0);
+		swipe.Pressed = "OnPressedCardDetail";
+		swipe.Released = "OnReleasedCardDetail";
+		cardStatusView_Detail detail = Get<cardStatusView_Detail>(view, "m_cardStatusViewDetail");
+		UnityEngine.Object.DestroyImmediate(Get<GameObject>(view, "m_cardDetailDialog"));
+		Set(view, "m_cardDetailDialog", detail.gameObject);
+		EX2D_Button close = Button(detail, "m_backButton", "Close", "OnPressedCardDetailClose");
+		close.CallBackClass = view.gameObject;
+		UnityEngine.Object.DestroyImmediate(Get<GameObject>(view, "m_cardDetailCloseButton"));
+		Set(view, "m_cardDetailCloseButton", close.gameObject);
+		detail.gameObject.SetActive(false);
 	}
 
 	// The parts that the status view makes: its status (breed, awakenings, evolutions), its basic parameters, its level.
