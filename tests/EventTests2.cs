@@ -272,4 +272,32 @@ public class EventTests2
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.EVENT_QUEST_AREA, 20f), "the result was not left for the event's area");
 		}
 	}
+
+	// The score event's result without ranks, after the scoreevent device's fourth quest (whose battle log answers the
+	// event's score data of rsltEventType 8): it shows the server's next reward beside the total (1000 gold); a tap on the
+	// screen skips the part that runs (the score, its two bonuses, the points got, the total), and once all are shown its
+	// OK leaves it for the event's area.
+	[Fact]
+	public void ScoreEventResultWithoutRanksShowsTheNextRewardAndLeavesToTheArea()
+	{
+		using (GameHost game = new GameHost(null, "scoreevent"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			foreach (string tap in new[] { "EventArea#1", "Guild", "Item#1", "Item#4", "Helper", "GuildEventQuest(Clone)/Yes", "Genre1", "\"A\"", "Screen", "OK" })
+			{
+				Assert.True(game.Tap(tap, 60f), tap);
+			}
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoreEventResultNoRank>() != null, 20f), "the score event's result without ranks was not shown");
+			ScoreEventResultNoRank result = UnityEngine.Object.FindObjectOfType<ScoreEventResultNoRank>();
+			exSpriteFont next = (exSpriteFont)typeof(ScoreEventResultNoRank).GetField("m_nextRewardItemCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
+			Assert.True(game.RunUntil(() => next.text == "1000", 10f), "the next reward was not shown");
+
+			for (int i = 0; i < 6; i++)
+			{
+				Assert.True(game.Tap("Skip"));
+			}
+			Assert.True(game.Tap("ScoreEventResultNoRank(Clone)/OK"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.EVENT_QUEST_AREA, 20f), "the result was not left for the event's area");
+		}
+	}
 }

@@ -21,6 +21,7 @@ public static partial class PrefabContent
 
 		AddEventPortal();
 		AddEventResults();
+		AddScoreEventResultNoRank();
 		AddTournamentPortal();
 		AddRaidPortalParts();
 		AddGoldDungeon();
@@ -751,6 +752,29 @@ public static partial class PrefabContent
 			for (int i = 0; i < rewards.Length; i++) rewards[i] = Part<exSprite>(Get<GameObject>(item, "m_root"), "Reward" + (i + 1));
 			Set(item, "m_rewardSprite", rewards);
 		});
+	}
+
+	static void AddScoreEventResultNoRank()
+	{
+		// the score event's result without ranks (the battle log's qstActScrEvent of rsltEventType 8), after the quest's
+		// result: its five parts played in turn (the score and its two bonuses moved in and counted up, the points got, the
+		// total counted up to each reward reached and that reward's banner; a tap on the screen skips the part that runs, and
+		// at the total or a reward asks to skip them all), the next reward beside the total, its OK back once all are shown
+		Host.AddPrefab("Prefabs/Result/ScoreEventResultNoRank", prefab =>
+		{
+			ScoreEventResultNoRank result = prefab.AddComponent<ScoreEventResultNoRank>();
+			Renderer(result, "m_eventIconRenderer");
+			foreach (string field in new[] { "m_score", "m_allCorrectBonus", "m_unUsedSSAnswerBonus" }) Part<ScoreEventResultNoRankScoreAnimation>(result, field);
+			Part<ScoreEventResultNoRankGetPointAnimation>(result, "m_getPoint");
+			Part<ScoreEventResultNoRankTotalPointAnimation>(result, "m_totalPoint");
+			Part<ScoreEventResultNoRankItemGetAnimation>(result, "m_itemGet");
+			Button(prefab, "Skip", prefab, "onSkipPressed");
+			Button(result, "m_buttomRetry", "Retry", "OnRetryButtonPressed");
+			Button(prefab, "OK", prefab, "OnOKPressed");
+		});
+		// a reward's banner on that result: the reward reached (a card's icon and name, or a reward's sprite, count and name)
+		// and the points that reached it
+		Host.AddPrefab("Prefabs/Result/ScoreEventResultItemParts/ScoreEventResultNoRankItem", prefab => Renderer(prefab.AddComponent<ScoreEventResultNoRankItem>(), "m_bgRenderer"));
 	}
 
 	static void AddTournamentPortal()
