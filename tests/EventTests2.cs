@@ -300,4 +300,21 @@ public class EventTests2
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.EVENT_QUEST_AREA, 20f), "the result was not left for the event's area");
 		}
 	}
+
+	// Its Retry, on a quest that may be tried again (the fourth quest's answer has again, and the player's status
+	// retryStatus 1, as every other result reads it): once all its parts are shown, the quest is asked again.
+	[Fact]
+	public void ScoreEventResultWithoutRanksTriesTheQuestAgain()
+	{
+		using (GameHost game = new GameHost(null, "scoreevent"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			foreach (string tap in new[] { "EventArea#1", "Guild", "Item#1", "Item#4", "Helper", "GuildEventQuest(Clone)/Yes", "Genre1", "\"A\"", "Screen", "OK", "Skip", "Skip", "Skip", "Skip", "Skip", "Skip", "ScoreEventResultNoRank(Clone)/Retry", "Yes" })
+			{
+				Assert.True(game.Tap(tap, 60f), tap);
+			}
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 20f), "the quest was not tried again");
+			Assert.Contains(game.Server.Requests, r => r.Path == "/dungeon/getstepdeck" && r.Data.Contains("\"qdi\":\"2004\"") && r.Data.Contains("\"again\":\"1\""));
+		}
+	}
 }

@@ -57,7 +57,7 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	/// <summary>リトライ</summary>
 	public static class RetryStatus
 	{
-		public const int RETRY_STATUS_DEFAULT = 0;
+		public const int RETRY_STATUS_DEFAULT = 1;
 	}
 
 	/// <summary>次元覚醒の取り外し</summary>
