@@ -211,6 +211,36 @@ public class MultiplayerTests
 		});
 	}
 
+	// A raid battle that the player retires once its member has left: the raid's retire (the raid hides the quiz's Menu
+	// and Retire) asks yes or no; with nobody else in the battle the room is finished at the server before the lost
+	// battle's log goes, and the game goes back to the raid area.
+	[Fact]
+	public void RaidBattleRetiredAloneFinishesTheRoomAndGoesBackToTheRaidArea()
+	{
+		Play((game, relay) =>
+		{
+			RaidWebSocket member = MakeRaidRoomWithMember(game, relay);
+			AnswerAsAMembersGame(member);
+			StartRaidBattle(game);
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 40f), "the battle did not start");
+			float next = 0f;
+			Assert.True(game.RunUntil(() =>
+			{
+				if (Time.time > next) { member.SendSyncReady(); next = Time.time + 1f; }
+				return EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect;
+			}, 30f), "the leader's genre choice did not come");
+			member.Close();
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.MemberDataList.Single(m => m.memberID == 2002).isLogout, 10f), "the member's leaving did not arrive");
+
+			Assert.True(game.Tap("Retire"), "the raid's retire was not offered");
+			QuestWay.PressDialog(game, null, "Yes");
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RAID_BATTLE, 30f), "the raid area did not come back");
+			string[] paths = game.Server.Requests.Select(r => r.Path).ToArray();
+			Assert.True(Array.IndexOf(paths, "/coopraidv2battle/finish") >= 0 && Array.IndexOf(paths, "/coopraidv2battle/finish") < Array.LastIndexOf(paths, "/battlelog"), "the room was not finished before the battle's log");
+			Assert.False(new JSONObject(game.Server.Requests.Last(r => r.Path == "/battlelog").Data).GetField("questfinished").b);
+		});
+	}
+
 	// A raid battle whose connection drops: the leader's first save of the battle state fails at the server, the game
 	// tells the player and, on OK, boots the raid battle again (REBOOT_RAID_BATTLE), which asks the server to take
 	// the room up again, opens the room's socket anew from the room's data saved when the battle started, loads the

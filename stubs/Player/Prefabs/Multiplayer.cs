@@ -190,6 +190,8 @@ public static partial class PrefabContent
 			Holds<RaidShoutCtrl>(ui, "m_shoutCtrl");
 			Holds<RaidGenreSelectTimerCtrl>(ui, "m_genreSelectTimer");
 			Holds<RaidStunTextAnim>(ui, "m_attackChanceText");
+			// the raid's retire, in place of the quiz's Menu and Retire that the raid hides
+			Button(prefab, "Retire", prefab, "OnRaidRetirePressed");
 		});
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidEnemyUI2D", prefab => prefab.AddComponent<RaidEnemyUI>());
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidLogManager", prefab => prefab.AddComponent<RaidLogManager>());
