@@ -90,6 +90,8 @@ public static partial class PrefabContent
 			Holds<exSprite>(item, "m_iconArrow");
 			foreach (string text in new[] { "m_name", "m_lv", "m_coment" }) Holds<SysFontText>(item, text);
 			Holds<exSpriteFont>(item, "m_accuracyRate");
+			// the line opens the member's profile
+			Button(prefab, "Member", prefab, "OnPressedMember");
 		});
 
 		// the room: its pass code, its two members (the player's deck, the partner's deck and ready mark), the host's

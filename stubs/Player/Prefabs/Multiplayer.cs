@@ -227,7 +227,8 @@ public static partial class PrefabContent
 			Button(ranking, "m_buttonOK", "OK", "OnRankingOKPressed").CallBackClass = prefab;
 			Holds<RaidShoutCtrl>(ranking, "m_raidShoutCtrl");
 		});
-		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidRankingItem", prefab => prefab.AddComponent<RaidRankingItem>());
+		// a member's line of the ranking, which opens the member's profile once the ranking has been shown
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidRankingItem", prefab => Button(prefab.AddComponent<RaidRankingItem>().gameObject, "Member", prefab, "OnPressedMember"));
 		// the player's place among the first three, shown before the ranking
 		Host.AddPrefab("Prefabs/Battle/PvnResultRankIn", prefab => prefab.AddComponent<PvnResultRankIn>());
 		// the massive raid's boss in the event quests' list (a room of the event's massive raid), which the player taps
