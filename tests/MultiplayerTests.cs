@@ -339,6 +339,50 @@ public class MultiplayerTests
 		});
 	}
 
+	// A raid level's sub missions from the deck dialog (the veteran device, whose level's quest has them, cpSm): the
+	// dialog's sub-mission button opens the sub missions' dialog with each condition's text, its OK closes it, and the
+	// deck dialog goes on to make the room.
+	[Fact]
+	public void RaidDeckDialogShowsTheLevelsSubMissions()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("RaidAreaJoinRoomDialog(Clone)/SubMission"), "the sub missions were not offered");
+			RaidAreaSubmissionDialog dialog = null;
+			Assert.True(game.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<RaidAreaSubmissionDialog>()) != null, 10f), "the sub missions were not shown");
+			Assert.Equal(new[] { "・Clear it in 10 turns", "・A team's correct answers of 80% or more", "・No continue" }, dialog.GetComponentsInChildren<SysFontText>().Select(t => t.Text));
+			Assert.True(game.Tap("RaidAreaSubmissionDialog(Clone)/OK"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<RaidAreaSubmissionDialog>() == null, 10f), "the sub missions stayed");
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the room was not made");
+		}, account: "veteran");
+	}
+
+	// The room maker's speed mode (the friendroom device, whose boss's group has it, spdUp): the deck dialog's speed
+	// button sets it, the friend's room shows it, and the room made public carries it in its tags (32768).
+	[Fact]
+	public void RaidRoomMadeInSpeedModeCarriesIt()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("Speed"), "the speed mode was not offered");
+			Assert.True(EL_Singleton<GameManager>.I.IsRaidSpeedMode);
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.Tap("Public"));
+			GameObject mark = (GameObject)typeof(RaidRoom).GetField("m_SpeedModeObj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<RaidRoom>());
+			Assert.True(mark.activeSelf, "the room did not show the speed mode");
+			Assert.True(game.Tap("OK"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roompublic"), 20f), "the room was not made public");
+			Assert.Equal("{\"qid\":\"9001\",\"tags\":\"32769\"}", game.Server.Requests.Single(r => r.Path == "/coopraidv2battle/roompublic").Data);
+		}, account: "friendroom");
+	}
+
 	// A room that is full when the game asks to enter it: the server refuses, the game says so and goes back to the
 	// raid area without meeting the room at the relay.
 	[Fact]

@@ -89,7 +89,7 @@ public static partial class PrefabContent
 			Button(Get<GameObject>(item, "m_leaderCard"), "Card", prefab, "OnPressedCard");
 		});
 
-		// the deck to go with: the selector and its dialog (the deck, yes and no)
+		// the deck to go with: the selector and its dialog (the deck, the sub missions, yes and no)
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaDeckSelector", prefab => prefab.AddComponent<RaidAreaDeckSelector>());
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaJoinRoomDialog", prefab =>
 		{
@@ -98,9 +98,23 @@ public static partial class PrefabContent
 			Child(deck.gameObject, "DeckCollision");
 			Holds<DeckHolder>(deck, "mainHolder");
 			Holds<DeckHolder>(deck, "subHolder");
-			Holds<RaidAreaSpeedModeButton>(dialog, "m_speedModeButton");
+			// the room maker's speed mode (shown when the boss's group has it): the speed and the normal button, each lit by its sprite
+			RaidAreaSpeedModeButton speed = Holds<RaidAreaSpeedModeButton>(dialog, "m_speedModeButton");
+			Set(speed, "m_SpeedModeSprite", ModeSprite(Button(speed.gameObject, "Speed", speed.gameObject, "OnClickSpeedButton")));
+			Set(speed, "m_NormalModeSprite", ModeSprite(Button(speed.gameObject, "Normal", speed.gameObject, "OnClickNormalButton")));
+			Button(prefab, "SubMission", prefab, "OnPressedSubmission");
 			Button(dialog, "m_yesButton", "Yes", "OnPressedYes");
 			Button(dialog, "m_noButton", "No", "OnPressedNo");
+		});
+		// the level's sub missions (the quest's cpSm): a text for each of its three conditions in the window, and its OK
+		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaSubmissionDialog", prefab =>
+		{
+			RaidAreaSubmissionDialog dialog = prefab.AddComponent<RaidAreaSubmissionDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			SysFontText[] conditions = new SysFontText[3];
+			for (int i = 0; i < conditions.Length; i++) conditions[i] = Child(window, "Condition" + i).AddComponent<SysFontText>();
+			Set(dialog, "m_conditionTextList", conditions);
+			Button(prefab, "OK", prefab, "OnClickButtonOK");
 		});
 
 		// the room: its members, back, the battle's start and making the room public; the raid manager and its socket
@@ -238,6 +252,14 @@ public static partial class PrefabContent
 			prefab.AddComponent<exSprite>();
 			prefab.AddComponent<RaidMemberCursor>();
 		});
+	}
+
+	// The sprite of a button that the code lights by its name in the sprite's atlas.
+	static exSprite ModeSprite(EX2D_Button button)
+	{
+		exSprite sprite = button.gameObject.AddComponent<exSprite>();
+		sprite.SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1);
+		return sprite;
 	}
 
 	// Sprites of a list that the code indexes (one for each member of a room), as children named with their index.
