@@ -117,8 +117,26 @@ public static partial class PrefabContent
 			Button(room, "m_buttonStart", "Start", "OnPressedStart");
 			Button(room, "m_buttonReady", "Ready", "OnPressedReady");
 			Button(room, "m_buttonChancel", "Cancel", "OnPressedChancel");
-			Set(room, "subMissionClearIconList", Sprites(prefab, "ClearIcon", 3));
+			Set(room, "subMissionClearIconList", AtlasSprites(Sprites(prefab, "ClearIcon", 3)));
+			// the quest's sub missions (a quest that has them): the title turns between the quest's lines, the missions' texts
+			// and their rewards (each one's card or icon, its amount, its mark of got)
+			Button(prefab, "QuestTitle", prefab, "OnPressedQuestTitle");
+			SysFontText[] conditions = new SysFontText[3];
+			for (int i = 0; i < conditions.Length; i++) conditions[i] = Child(prefab, "SubMission" + i).AddComponent<SysFontText>();
+			Set(room, "subMissionConditionTextList", conditions);
+			GameObject rewards = Get<GameObject>(room, "m_submissionRewardRoot");
+			Set(room, "m_cardIcon", new[] { Child(rewards, "Card0"), Child(rewards, "Card1"), Child(rewards, "Card2") });
+			Set(room, "m_commonIcon", AtlasSprites(Sprites(rewards, "Icon", 3)));
+			Set(room, "m_labelNum", Fonts(rewards, "Amount", 3));
+			Set(room, "m_gotIcon", AtlasSprites(Sprites(rewards, "Got", 3)));
 		});
+	}
+
+	// sprites that the code lights by their names in their atlas
+	static exSprite[] AtlasSprites(exSprite[] sprites)
+	{
+		foreach (exSprite sprite in sprites) sprite.SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1);
+		return sprites;
 	}
 
 	// a key of the keypad: its button sends OnPressed to its CalcButton
