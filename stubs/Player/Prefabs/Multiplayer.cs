@@ -18,6 +18,9 @@ public static partial class PrefabContent
 			Child(anim, "AreaCloud");
 		});
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaPortal", prefab => prefab.AddComponent<RaidAreaPortal>());
+		// the portal's stamp editing (the status's stampShout): its button, and the screen that it opens, with its back
+		Host.AddPrefab("Prefabs/StampEditing/StampEditButton", prefab => CallBack(prefab.AddComponent<StampEditButton>().gameObject.AddComponent<EX2D_Button>(), prefab, "OnPressedStampButton", 0));
+		Host.AddPrefab("Prefabs/StampEditing/StampEditingManager", prefab => Button(prefab.AddComponent<StampEditingManager>().gameObject, "Back", prefab, "OnPressedBackButton"));
 
 		// a boss's levels: the list and a button for each level
 		Host.AddPrefab("Prefabs/Area/Raid/RaidQuestLevelList", prefab =>
