@@ -211,6 +211,36 @@ public class MultiplayerTests
 		});
 	}
 
+	// A raid battle that the player retires once its member has left: the raid's retire (the raid hides the quiz's Menu
+	// and Retire) asks yes or no; with nobody else in the battle the room is finished at the server before the lost
+	// battle's log goes, and the game goes back to the raid area.
+	[Fact]
+	public void RaidBattleRetiredAloneFinishesTheRoomAndGoesBackToTheRaidArea()
+	{
+		Play((game, relay) =>
+		{
+			RaidWebSocket member = MakeRaidRoomWithMember(game, relay);
+			AnswerAsAMembersGame(member);
+			StartRaidBattle(game);
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 40f), "the battle did not start");
+			float next = 0f;
+			Assert.True(game.RunUntil(() =>
+			{
+				if (Time.time > next) { member.SendSyncReady(); next = Time.time + 1f; }
+				return EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect;
+			}, 30f), "the leader's genre choice did not come");
+			member.Close();
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.MemberDataList.Single(m => m.memberID == 2002).isLogout, 10f), "the member's leaving did not arrive");
+
+			Assert.True(game.Tap("Retire"), "the raid's retire was not offered");
+			QuestWay.PressDialog(game, null, "Yes");
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RAID_BATTLE, 30f), "the raid area did not come back");
+			string[] paths = game.Server.Requests.Select(r => r.Path).ToArray();
+			Assert.True(Array.IndexOf(paths, "/coopraidv2battle/finish") >= 0 && Array.IndexOf(paths, "/coopraidv2battle/finish") < Array.LastIndexOf(paths, "/battlelog"), "the room was not finished before the battle's log");
+			Assert.False(new JSONObject(game.Server.Requests.Last(r => r.Path == "/battlelog").Data).GetField("questfinished").b);
+		});
+	}
+
 	// A raid battle whose connection drops: the leader's first save of the battle state fails at the server, the game
 	// tells the player and, on OK, boots the raid battle again (REBOOT_RAID_BATTLE), which asks the server to take
 	// the room up again, opens the room's socket anew from the room's data saved when the battle started, loads the
@@ -307,6 +337,50 @@ public class MultiplayerTests
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.QUEST, 20f), "the battle did not start");
 			Assert.Equal(1, EL_Singleton<RaidManager>.I.MemberDataList.Single(m => m.memberID == 3003).turnNo);
 		});
+	}
+
+	// A raid level's sub missions from the deck dialog (the veteran device, whose level's quest has them, cpSm): the
+	// dialog's sub-mission button opens the sub missions' dialog with each condition's text, its OK closes it, and the
+	// deck dialog goes on to make the room.
+	[Fact]
+	public void RaidDeckDialogShowsTheLevelsSubMissions()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("RaidAreaJoinRoomDialog(Clone)/SubMission"), "the sub missions were not offered");
+			RaidAreaSubmissionDialog dialog = null;
+			Assert.True(game.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<RaidAreaSubmissionDialog>()) != null, 10f), "the sub missions were not shown");
+			Assert.Equal(new[] { "・Clear it in 10 turns", "・A team's correct answers of 80% or more", "・No continue" }, dialog.GetComponentsInChildren<SysFontText>().Select(t => t.Text));
+			Assert.True(game.Tap("RaidAreaSubmissionDialog(Clone)/OK"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<RaidAreaSubmissionDialog>() == null, 10f), "the sub missions stayed");
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the room was not made");
+		}, account: "veteran");
+	}
+
+	// The room maker's speed mode (the friendroom device, whose boss's group has it, spdUp): the deck dialog's speed
+	// button sets it, the friend's room shows it, and the room made public carries it in its tags (32768).
+	[Fact]
+	public void RaidRoomMadeInSpeedModeCarriesIt()
+	{
+		Play((game, relay) =>
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.Tap("Icon(Clone)#1"));
+			Assert.True(game.Tap("Level"));
+			Assert.True(game.Tap("Speed"), "the speed mode was not offered");
+			Assert.True(EL_Singleton<GameManager>.I.IsRaidSpeedMode);
+			Assert.True(game.Tap("Yes"));
+			Assert.True(game.Tap("Public"));
+			GameObject mark = (GameObject)typeof(RaidRoom).GetField("m_SpeedModeObj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<RaidRoom>());
+			Assert.True(mark.activeSelf, "the room did not show the speed mode");
+			Assert.True(game.Tap("OK"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roompublic"), 20f), "the room was not made public");
+			Assert.Equal("{\"qid\":\"9001\",\"tags\":\"32769\"}", game.Server.Requests.Single(r => r.Path == "/coopraidv2battle/roompublic").Data);
+		}, account: "friendroom");
 	}
 
 	// A room that is full when the game asks to enter it: the server refuses, the game says so and goes back to the

@@ -18,6 +18,9 @@ public static partial class PrefabContent
 			Child(anim, "AreaCloud");
 		});
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaPortal", prefab => prefab.AddComponent<RaidAreaPortal>());
+		// the portal's stamp editing (the status's stampShout): its button, and the screen that it opens, with its back
+		Host.AddPrefab("Prefabs/StampEditing/StampEditButton", prefab => CallBack(prefab.AddComponent<StampEditButton>().gameObject.AddComponent<EX2D_Button>(), prefab, "OnPressedStampButton", 0));
+		Host.AddPrefab("Prefabs/StampEditing/StampEditingManager", prefab => Button(prefab.AddComponent<StampEditingManager>().gameObject, "Back", prefab, "OnPressedBackButton"));
 
 		// a boss's levels: the list and a button for each level
 		Host.AddPrefab("Prefabs/Area/Raid/RaidQuestLevelList", prefab =>
@@ -89,7 +92,7 @@ public static partial class PrefabContent
 			Button(Get<GameObject>(item, "m_leaderCard"), "Card", prefab, "OnPressedCard");
 		});
 
-		// the deck to go with: the selector and its dialog (the deck, yes and no)
+		// the deck to go with: the selector and its dialog (the deck, the sub missions, yes and no)
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaDeckSelector", prefab => prefab.AddComponent<RaidAreaDeckSelector>());
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaJoinRoomDialog", prefab =>
 		{
@@ -98,9 +101,23 @@ public static partial class PrefabContent
 			Child(deck.gameObject, "DeckCollision");
 			Holds<DeckHolder>(deck, "mainHolder");
 			Holds<DeckHolder>(deck, "subHolder");
-			Holds<RaidAreaSpeedModeButton>(dialog, "m_speedModeButton");
+			// the room maker's speed mode (shown when the boss's group has it): the speed and the normal button, each lit by its sprite
+			RaidAreaSpeedModeButton speed = Holds<RaidAreaSpeedModeButton>(dialog, "m_speedModeButton");
+			Set(speed, "m_SpeedModeSprite", ModeSprite(Button(speed.gameObject, "Speed", speed.gameObject, "OnClickSpeedButton")));
+			Set(speed, "m_NormalModeSprite", ModeSprite(Button(speed.gameObject, "Normal", speed.gameObject, "OnClickNormalButton")));
+			Button(prefab, "SubMission", prefab, "OnPressedSubmission");
 			Button(dialog, "m_yesButton", "Yes", "OnPressedYes");
 			Button(dialog, "m_noButton", "No", "OnPressedNo");
+		});
+		// the level's sub missions (the quest's cpSm): a text for each of its three conditions in the window, and its OK
+		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaSubmissionDialog", prefab =>
+		{
+			RaidAreaSubmissionDialog dialog = prefab.AddComponent<RaidAreaSubmissionDialog>();
+			GameObject window = Get<GameObject>(dialog, "m_window");
+			SysFontText[] conditions = new SysFontText[3];
+			for (int i = 0; i < conditions.Length; i++) conditions[i] = Child(window, "Condition" + i).AddComponent<SysFontText>();
+			Set(dialog, "m_conditionTextList", conditions);
+			Button(prefab, "OK", prefab, "OnClickButtonOK");
 		});
 
 		// the room: its members, back, the battle's start and making the room public; the raid manager and its socket
@@ -190,6 +207,8 @@ public static partial class PrefabContent
 			Holds<RaidShoutCtrl>(ui, "m_shoutCtrl");
 			Holds<RaidGenreSelectTimerCtrl>(ui, "m_genreSelectTimer");
 			Holds<RaidStunTextAnim>(ui, "m_attackChanceText");
+			// the raid's retire, in place of the quiz's Menu and Retire that the raid hides
+			Button(prefab, "Retire", prefab, "OnRaidRetirePressed");
 		});
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidEnemyUI2D", prefab => prefab.AddComponent<RaidEnemyUI>());
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidLogManager", prefab => prefab.AddComponent<RaidLogManager>());
@@ -225,7 +244,8 @@ public static partial class PrefabContent
 			Button(ranking, "m_buttonOK", "OK", "OnRankingOKPressed").CallBackClass = prefab;
 			Holds<RaidShoutCtrl>(ranking, "m_raidShoutCtrl");
 		});
-		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidRankingItem", prefab => prefab.AddComponent<RaidRankingItem>());
+		// a member's line of the ranking, which opens the member's profile once the ranking has been shown
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidRankingItem", prefab => Button(prefab.AddComponent<RaidRankingItem>().gameObject, "Member", prefab, "OnPressedMember"));
 		// the player's place among the first three, shown before the ranking
 		Host.AddPrefab("Prefabs/Battle/PvnResultRankIn", prefab => prefab.AddComponent<PvnResultRankIn>());
 		// the massive raid's boss in the event quests' list (a room of the event's massive raid), which the player taps
@@ -235,6 +255,14 @@ public static partial class PrefabContent
 			prefab.AddComponent<exSprite>();
 			prefab.AddComponent<RaidMemberCursor>();
 		});
+	}
+
+	// The sprite of a button that the code lights by its name in the sprite's atlas.
+	static exSprite ModeSprite(EX2D_Button button)
+	{
+		exSprite sprite = button.gameObject.AddComponent<exSprite>();
+		sprite.SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1);
+		return sprite;
 	}
 
 	// Sprites of a list that the code indexes (one for each member of a room), as children named with their index.
