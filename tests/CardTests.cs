@@ -272,6 +272,33 @@ public class CardTests
 		return cell;
 	}
 
+	// The collector's ex-awake supporter tab (its status shows it): sorting materials automatically switched on, the
+	// material box's supporter (the Knight Emblem) dropped on the first slot and submitted is sent, and the server's
+	// answer, listing it among the deck's saved supporters, shows it again in that slot, which opens its window.
+	[Fact]
+	public void ExAwakeSupporterSubmittedIsSentAndShownAgain()
+	{
+		using (GameHost game = StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("ExAwakeSupporter"));
+			Assert.True(game.Tap("DialogBasic(Clone)/Yes"));
+			Func<EditDeckContainerBase> current = () => Field<EditDeckContainerBase>(Shown<EditDeckWindow>()[0], "m_currentDeckContainer");
+			Assert.True(game.RunUntil(() => current() is EditDeckExAwakeSupporterEquipContainer && current().IsLoad, 20f));
+			EditDeckExAwakeSupporterEquipContainer container = (EditDeckExAwakeSupporterEquipContainer)current();
+			Assert.True(game.Drag("Card1", "Supporter1#1"));
+			Assert.True(container.IsEdit());
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/card/update-user-ext-awake") && !container.IsConnecting(), 20f));
+			Assert.Equal("{\"cardIds\":\"12\"}", game.Server.Requests.Single(r => r.Path == "/card/update-user-ext-awake").Data);
+			Assert.False(container.IsEdit());
+			Assert.False(container.m_cells[0].IsEmpty);
+			Assert.Equal("Knight Emblem", container.m_cells[0].CurrentInfo.name);
+			Assert.True(game.Tap("Supporter1#1"));
+			Assert.True(game.RunUntil(() => Shown<DirectExAwakeDescriptionDialog>().Length > 0, 20f));
+		}
+	}
+
 	// The card list, as the deck screen shows it: newest first, then sorted by attack, strongest first.
 	[Fact]
 	public void CardListSortsByAttack()

@@ -114,7 +114,7 @@ public class EditDeckExAwakeSupporterEquipContainer : EditDeckContainerBase
     EditCardManager manager = EL_Singleton<EditCardManager>.GetInstance();
     foreach (int cardId in cardIds)
     {
-      EditCardInfo info = manager.FindInfoByCardIDFromMaterialBox(cardId);
+      EditCardInfo info = manager.SearchCardInfoByID(0, cardId);
       if (info == null)
       {
         continue;
