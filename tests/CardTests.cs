@@ -274,7 +274,7 @@ public class CardTests
 
 	// The collector's ex-awake supporter tab (its status shows it): sorting materials automatically switched on, the
 	// material box's supporter (the Knight Emblem) dropped on the first slot and submitted is sent, and the server's
-	// answer, listing it among the deck's saved supporters, shows it again in that slot, which opens its window.
+	// answer, listing it among the deck's saved supporters, shows it again in that slot (counted once), which opens its window.
 	[Fact]
 	public void ExAwakeSupporterSubmittedIsSentAndShownAgain()
 	{
@@ -294,6 +294,7 @@ public class CardTests
 			Assert.False(container.IsEdit());
 			Assert.False(container.m_cells[0].IsEmpty);
 			Assert.Equal("Knight Emblem", container.m_cells[0].CurrentInfo.name);
+			Assert.Equal(1, container.m_cells[0].CurrentInfo.selectCount);
 			Assert.True(game.Tap("Supporter1#1"));
 			Assert.True(game.RunUntil(() => Shown<DirectExAwakeDescriptionDialog>().Length > 0, 20f));
 		}

@@ -109,6 +109,7 @@ public class EditDeckExAwakeSupporterEquipContainer : EditDeckContainerBase
     m_shareCells.Clear();
     foreach (EditDeckExAwakeSupporterEquipCell cell in SupporterCells)
     {
+      RemoveMaterialCard(cell);
       cell.Initialize(null, null);
     }
     EditCardManager manager = EL_Singleton<EditCardManager>.GetInstance();
