@@ -170,6 +170,37 @@ public class MultiplayerTests
 		});
 	}
 
+	// The raid room's stamps (the stamps device, whose status has stampShout and whose line of the room's info gives its
+	// own stamps): the shout window switched to the stamps, the second stamp pressed reaches the other member through the
+	// relay and is shown in a balloon over the player with the stamp's image that the server gave.
+	[Fact]
+	public void RaidRoomStampIsShownOverThePlayer()
+	{
+		Play((game, relay) =>
+		{
+			MakeRaidRoom(game, relay);
+			RaidWebSocket member = RaidMember(relay, 2002, 200);
+			int heard = 0;
+			member.OnShoutNew = (common, stamp) => heard = stamp.shoutID;
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f), "the member's login did not arrive");
+
+			Assert.True(game.Tap("Shout"));
+			Assert.True(game.Tap("ShoutSwitch"), "the stamps were not offered");
+			Assert.True(game.Tap("Stamp2"));
+			Assert.True(game.RunUntil(() => heard == 2, 10f), "the stamp did not reach the member");
+			ShoutNewObj balloon = UnityEngine.Object.FindObjectOfType<ShoutNewObj>();
+			Assert.NotNull(balloon);
+			Assert.Equal(0, balloon.GetMemberNo());
+			Assert.Same(EL_Singleton<GameManager>.I.GetShoutTextureByID(2), balloon.GetComponentInChildren<MeshRenderer>().material.mainTexture);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/coopraid/shout/stamp_2.png");
+
+			// both sockets closed here, so that nothing of this room reaches the next test's
+			member.Close();
+			EL_Singleton<RaidManager>.I.GetWebSocket().Close();
+			game.RunUntil(() => false, 2f);
+		}, account: "stamps");
+	}
+
 	// The raid battle to its result: the leader (the game) and a member (the game's own socket, which answers the
 	// leader's packets as a member's game does) start the battle; the leader chooses the genre and answers, the
 	// member's answer brings its damage through the relay, which fells the boss (40 HP); the room is finished at the

@@ -255,6 +255,28 @@ public static partial class PrefabContent
 			prefab.AddComponent<exSprite>();
 			prefab.AddComponent<RaidMemberCursor>();
 		});
+		AddStamps();
+	}
+
+	static void AddStamps()
+	{
+		// the shout window's stamps (the status's stampShout, the player's own stamps that the room's info gives): a button
+		// for each of the six places of the player's stamps, showing its image
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/ShoutNew/ShoutController", prefab =>
+		{
+			EX2D_Button[] stamps = new EX2D_Button[6];
+			for (int i = 0; i < stamps.Length; i++)
+			{
+				stamps[i] = Button(prefab, "Stamp" + (i + 1), prefab, "OnPressedStamp");
+				stamps[i].gameObject.AddComponent<MeshRenderer>();
+			}
+			Set(prefab.AddComponent<ShoutController>(), "m_stampButtons", stamps);
+		});
+		// a stamp's balloon with its image (the common stamps' and the characters')
+		foreach (string balloon in new[] { "Prefabs/Battle/RaidBattle/ShoutNew/ShoutNewObjCommon", "Prefabs/Battle/RaidBattle/ShoutNew/ShoutNewObj" })
+		{
+			Host.AddPrefab(balloon, prefab => Get<GameObject>(prefab.AddComponent<ShoutNewObj>(), "m_animObj").AddComponent<Animation>());
+		}
 	}
 
 	// The sprite of a button that the code lights by its name in the sprite's atlas.
