@@ -480,6 +480,38 @@ public class MultiplayerTests
 		}
 	}
 
+	// The massive raid event's banner over the event's quest list (the massive device, whose dungeon list has
+	// qstRaidEventTop): its expedition history asks the server for the event's bosses felled and lists them, closed; the
+	// boss's room chosen, its battle information asks for the room's members and lists them, the other player's line
+	// opens that player's profile, and the list's close gives the quest list back.
+	[Fact]
+	public void MassiveRaidBannerListsTheHistoryAndTheRoomsMembers()
+	{
+		using (GameHost game = new GameHost(account: "massive"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("ExpeditionHistory"), "the expedition history was not offered");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<MassiveRaidBattleLogContainer>().Length == 2, 20f), "the history was not listed");
+			Assert.Equal("{\"evId\":\"1\"}", game.Server.Requests.Single(r => r.Path == "/eachonebattle/history").Data);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<SysFontText>(), t => t.Text == "Golem's room");
+			Assert.True(game.Tap("MassiveRaidBattleLogController(Clone)/m_root/Close"));
+
+			Assert.True(game.Tap("Boss"));
+			Assert.True(game.Tap("BattleInformation"), "the battle information was not offered");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<MassiveRaidUserInfoContainer>().Length == 2, 20f), "the room's members were not listed");
+			Assert.Equal("{\"epId\":\"1\"}", game.Server.Requests.Single(r => r.Path == "/eachonebattle/get-room-info").Data);
+			Assert.True(game.Tap("Member#2"));
+			Assert.True(game.Tap("Profile(Clone)/Close"), "the member's profile was not shown");
+			Assert.Equal("{\"friendId\":\"2002\"}", game.Server.Requests.Single(r => r.Path == "/friend/frienddetails").Data);
+			Assert.True(game.Tap("MassiveRaidUserInfoController(Clone)/m_root/Close"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MassiveRaidUserInfoController>() == null, 10f), "the battle information stayed");
+			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
+		}
+	}
+
 	// The event dungeons' window switched to co-op, a room made for the co-op dungeon's quest and shown.
 	internal static void MakeCoopRoom(GameHost game)
 	{

@@ -256,6 +256,58 @@ public static partial class PrefabContent
 			prefab.AddComponent<RaidMemberCursor>();
 		});
 		AddStamps();
+		AddMassiveRaidBanner();
+	}
+
+	static void AddMassiveRaidBanner()
+	{
+		// the massive raid event's banner over the event's quest list (the dungeon list's qstRaidEventTop): its image, the
+		// player's points, the rules, the expedition history, and the battle information of the room chosen (its icon the
+		// event's infoButtonImg)
+		Host.AddPrefab("Prefabs/Guild/MassiveRaidEventBanner", prefab =>
+		{
+			MassiveRaidEventBanner banner = prefab.AddComponent<MassiveRaidEventBanner>();
+			Renderer(banner, "m_eventBanner");
+			Button(prefab, "Rules", prefab, "OnEventBannerButton");
+			Button(banner, "m_expeditionHistory", "ExpeditionHistory", "OnPressedExpeditionHistory");
+			Button(banner, "m_battleInformation", "BattleInformation", "OnPressedBattleInformation");
+			Renderer(banner, "m_battleInfoIcon").transform.parent = Get<GameObject>(banner, "m_battleInformation").transform;
+		});
+		// its two lists, each a page at a time with its close: the bosses felled (the expedition history) and the room's
+		// members (the battle information), whose line of another player opens the player's profile
+		Host.AddPrefab("Prefabs/Event/MassiveRaid/MassiveRaidBattleLogController", prefab =>
+		{
+			prefab.AddComponent<MassiveRaidHistoryManager>();
+			MassiveRaidList(prefab.AddComponent<MassiveRaidBattleLogController>());
+		});
+		Host.AddPrefab("Prefabs/Event/MassiveRaid/MassiveRaidUserInfoController", prefab =>
+		{
+			prefab.AddComponent<MassiveRaidBattleInfoManager>();
+			MassiveRaidList(prefab.AddComponent<MassiveRaidUserInfoController>());
+		});
+		Host.AddPrefab("Prefabs/Event/MassiveRaid/BattleLogContainer", prefab => prefab.AddComponent<MassiveRaidBattleLogContainer>());
+		Host.AddPrefab("Prefabs/Event/MassiveRaid/UserInfoContainer", prefab =>
+		{
+			MassiveRaidUserInfoContainer line = prefab.AddComponent<MassiveRaidUserInfoContainer>();
+			Button(prefab, "Member", prefab, "OnPressedListBG");
+			// the first three's place and its frame, lit by their names
+			foreach (string rank in new[] { "m_rank", "m_rank_frame" }) Holds<exSprite>(line, rank).SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1);
+		});
+		// a list's pages: back and on (shown where there is a page before or after) and the page's number
+		Host.AddPrefab("Prefabs/Event/Common/PagingController", prefab =>
+		{
+			PagingController paging = prefab.AddComponent<PagingController>();
+			Button(paging, "m_PrevButton", "Prev", "OnPressedPrev");
+			Button(paging, "m_NextButton", "Next", "OnPressedNext");
+		});
+	}
+
+	// A massive raid's list: its root (where the close and the pages stand) and the list's root under it.
+	static void MassiveRaidList(MassiveRaidControllerBase list)
+	{
+		GameObject root = Get<GameObject>(list, "m_root");
+		Get<GameObject>(list, "m_listRoot").transform.parent = root.transform;
+		Button(root, "Close", list.gameObject, "OnPressedClose");
 	}
 
 	static void AddStamps()
