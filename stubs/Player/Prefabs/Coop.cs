@@ -130,6 +130,8 @@ public static partial class PrefabContent
 			Set(room, "m_labelNum", Fonts(rewards, "Amount", 3));
 			Set(room, "m_gotIcon", AtlasSprites(Sprites(rewards, "Got", 3)));
 		});
+		// the raid portal's event character (Multiplayer.cs), over the events' portal parts said before this
+		AddPortalCharaTap();
 	}
 
 	// sprites that the code lights by their names in their atlas

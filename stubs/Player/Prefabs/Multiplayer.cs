@@ -259,6 +259,25 @@ public static partial class PrefabContent
 		AddMassiveRaidBanner();
 	}
 
+	// The raid portal's event character (the portal's evInfo, its character image and tap voices) in the special event's
+	// parts that Events.cs says (LZ and HKT): the character taken by the touch, whose controller plays a voice of the event's
+	// and swells the character. Called after the events' content (AddCoop), which it adds to.
+	static void AddPortalCharaTap()
+	{
+		foreach (System.Type parts in new[] { typeof(LzPortalParts), typeof(HKTPortalParts) })
+		{
+			Host.AddToPrefab("Prefabs/Area/Raid/EventPortalParts/" + (parts == typeof(LzPortalParts) ? "Lz/" : "HKT/") + parts.Name, prefab =>
+			{
+				Component portal = prefab.GetComponent(parts);
+				RaidPortalCharaTapController tap = Holds<RaidPortalCharaTapController>(portal, "m_TapVoiceCtrl");
+				GameObject chara = Get<Renderer>(portal, "m_CharacterImage").gameObject;
+				Set(tap, "m_chara", chara);
+				CallBack(chara.AddComponent<EX2D_Button>(), tap.gameObject, "OnTapChara", 0);
+				chara.name = "Chara";
+			});
+		}
+	}
+
 	static void AddMassiveRaidBanner()
 	{
 		// the massive raid event's banner over the event's quest list (the dungeon list's qstRaidEventTop): its image, the
