@@ -170,6 +170,37 @@ public class MultiplayerTests
 		});
 	}
 
+	// The raid room's stamps (the stamps device, whose status has stampShout and whose line of the room's info gives its
+	// own stamps): the shout window switched to the stamps, the second stamp pressed reaches the other member through the
+	// relay and is shown in a balloon over the player with the stamp's image that the server gave.
+	[Fact]
+	public void RaidRoomStampIsShownOverThePlayer()
+	{
+		Play((game, relay) =>
+		{
+			MakeRaidRoom(game, relay);
+			RaidWebSocket member = RaidMember(relay, 2002, 200);
+			int heard = 0;
+			member.OnShoutNew = (common, stamp) => heard = stamp.shoutID;
+			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.IsIncludeWebSocketMemberList(2002), 10f), "the member's login did not arrive");
+
+			Assert.True(game.Tap("Shout"));
+			Assert.True(game.Tap("ShoutSwitch"), "the stamps were not offered");
+			Assert.True(game.Tap("Stamp2"));
+			Assert.True(game.RunUntil(() => heard == 2, 10f), "the stamp did not reach the member");
+			ShoutNewObj balloon = UnityEngine.Object.FindObjectOfType<ShoutNewObj>();
+			Assert.NotNull(balloon);
+			Assert.Equal(0, balloon.GetMemberNo());
+			Assert.Same(EL_Singleton<GameManager>.I.GetShoutTextureByID(2), balloon.GetComponentInChildren<MeshRenderer>().material.mainTexture);
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/coopraid/shout/stamp_2.png");
+
+			// both sockets closed here, so that nothing of this room reaches the next test's
+			member.Close();
+			EL_Singleton<RaidManager>.I.GetWebSocket().Close();
+			game.RunUntil(() => false, 2f);
+		}, account: "stamps");
+	}
+
 	// The raid battle to its result: the leader (the game) and a member (the game's own socket, which answers the
 	// leader's packets as a member's game does) start the battle; the leader chooses the genre and answers, the
 	// member's answer brings its damage through the relay, which fells the boss (40 HP); the room is finished at the
@@ -446,6 +477,38 @@ public class MultiplayerTests
 			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
 			exSprite gauge = (exSprite)typeof(GuildEventQuestMassiveRaidList).GetField("m_hpGauge", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(room);
 			Assert.Equal(0.6f, gauge.scale.x);
+		}
+	}
+
+	// The massive raid event's banner over the event's quest list (the massive device, whose dungeon list has
+	// qstRaidEventTop): its expedition history asks the server for the event's bosses felled and lists them, closed; the
+	// boss's room chosen, its battle information asks for the room's members and lists them, the other player's line
+	// opens that player's profile, and the list's close gives the quest list back.
+	[Fact]
+	public void MassiveRaidBannerListsTheHistoryAndTheRoomsMembers()
+	{
+		using (GameHost game = new GameHost(account: "massive"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Item#1"));
+			Assert.True(game.Tap("ExpeditionHistory"), "the expedition history was not offered");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<MassiveRaidBattleLogContainer>().Length == 2, 20f), "the history was not listed");
+			Assert.Equal("{\"evId\":\"1\"}", game.Server.Requests.Single(r => r.Path == "/eachonebattle/history").Data);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<SysFontText>(), t => t.Text == "Golem's room");
+			Assert.True(game.Tap("MassiveRaidBattleLogController(Clone)/m_root/Close"));
+
+			Assert.True(game.Tap("Boss"));
+			Assert.True(game.Tap("BattleInformation"), "the battle information was not offered");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<MassiveRaidUserInfoContainer>().Length == 2, 20f), "the room's members were not listed");
+			Assert.Equal("{\"epId\":\"1\"}", game.Server.Requests.Single(r => r.Path == "/eachonebattle/get-room-info").Data);
+			Assert.True(game.Tap("Member#2"));
+			Assert.True(game.Tap("Profile(Clone)/Close"), "the member's profile was not shown");
+			Assert.Equal("{\"friendId\":\"2002\"}", game.Server.Requests.Single(r => r.Path == "/friend/frienddetails").Data);
+			Assert.True(game.Tap("MassiveRaidUserInfoController(Clone)/m_root/Close"));
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MassiveRaidUserInfoController>() == null, 10f), "the battle information stayed");
+			Assert.Equal(GameManager.SceneState.EVENT_QUEST_AREA, EL_Singleton<GameManager>.I.GetCurrentScene());
 		}
 	}
 

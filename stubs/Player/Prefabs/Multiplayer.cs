@@ -255,6 +255,99 @@ public static partial class PrefabContent
 			prefab.AddComponent<exSprite>();
 			prefab.AddComponent<RaidMemberCursor>();
 		});
+		AddStamps();
+		AddMassiveRaidBanner();
+	}
+
+	// The raid portal's event character (the portal's evInfo, its character image and tap voices) in the special event's
+	// parts that Events.cs says (LZ and HKT): the character taken by the touch, whose controller plays a voice of the event's
+	// and swells the character. Called after the events' content (AddCoop), which it adds to.
+	static void AddPortalCharaTap()
+	{
+		foreach (System.Type parts in new[] { typeof(LzPortalParts), typeof(HKTPortalParts) })
+		{
+			Host.AddToPrefab("Prefabs/Area/Raid/EventPortalParts/" + (parts == typeof(LzPortalParts) ? "Lz/" : "HKT/") + parts.Name, prefab =>
+			{
+				Component portal = prefab.GetComponent(parts);
+				RaidPortalCharaTapController tap = Holds<RaidPortalCharaTapController>(portal, "m_TapVoiceCtrl");
+				GameObject chara = Get<Renderer>(portal, "m_CharacterImage").gameObject;
+				Set(tap, "m_chara", chara);
+				CallBack(chara.AddComponent<EX2D_Button>(), tap.gameObject, "OnTapChara", 0);
+				chara.name = "Chara";
+			});
+		}
+	}
+
+	static void AddMassiveRaidBanner()
+	{
+		// the massive raid event's banner over the event's quest list (the dungeon list's qstRaidEventTop): its image, the
+		// player's points, the rules, the expedition history, and the battle information of the room chosen (its icon the
+		// event's infoButtonImg)
+		Host.AddPrefab("Prefabs/Guild/MassiveRaidEventBanner", prefab =>
+		{
+			MassiveRaidEventBanner banner = prefab.AddComponent<MassiveRaidEventBanner>();
+			Renderer(banner, "m_eventBanner");
+			Button(prefab, "Rules", prefab, "OnEventBannerButton");
+			Button(banner, "m_expeditionHistory", "ExpeditionHistory", "OnPressedExpeditionHistory");
+			Button(banner, "m_battleInformation", "BattleInformation", "OnPressedBattleInformation");
+			Renderer(banner, "m_battleInfoIcon").transform.parent = Get<GameObject>(banner, "m_battleInformation").transform;
+		});
+		// its two lists, each a page at a time with its close: the bosses felled (the expedition history) and the room's
+		// members (the battle information), whose line of another player opens the player's profile
+		Host.AddPrefab("Prefabs/Event/MassiveRaid/MassiveRaidBattleLogController", prefab =>
+		{
+			prefab.AddComponent<MassiveRaidHistoryManager>();
+			MassiveRaidList(prefab.AddComponent<MassiveRaidBattleLogController>());
+		});
+		Host.AddPrefab("Prefabs/Event/MassiveRaid/MassiveRaidUserInfoController", prefab =>
+		{
+			prefab.AddComponent<MassiveRaidBattleInfoManager>();
+			MassiveRaidList(prefab.AddComponent<MassiveRaidUserInfoController>());
+		});
+		Host.AddPrefab("Prefabs/Event/MassiveRaid/BattleLogContainer", prefab => prefab.AddComponent<MassiveRaidBattleLogContainer>());
+		Host.AddPrefab("Prefabs/Event/MassiveRaid/UserInfoContainer", prefab =>
+		{
+			MassiveRaidUserInfoContainer line = prefab.AddComponent<MassiveRaidUserInfoContainer>();
+			Button(prefab, "Member", prefab, "OnPressedListBG");
+			// the first three's place and its frame, lit by their names
+			foreach (string rank in new[] { "m_rank", "m_rank_frame" }) Holds<exSprite>(line, rank).SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1);
+		});
+		// a list's pages: back and on (shown where there is a page before or after) and the page's number
+		Host.AddPrefab("Prefabs/Event/Common/PagingController", prefab =>
+		{
+			PagingController paging = prefab.AddComponent<PagingController>();
+			Button(paging, "m_PrevButton", "Prev", "OnPressedPrev");
+			Button(paging, "m_NextButton", "Next", "OnPressedNext");
+		});
+	}
+
+	// A massive raid's list: its root (where the close and the pages stand) and the list's root under it.
+	static void MassiveRaidList(MassiveRaidControllerBase list)
+	{
+		GameObject root = Get<GameObject>(list, "m_root");
+		Get<GameObject>(list, "m_listRoot").transform.parent = root.transform;
+		Button(root, "Close", list.gameObject, "OnPressedClose");
+	}
+
+	static void AddStamps()
+	{
+		// the shout window's stamps (the status's stampShout, the player's own stamps that the room's info gives): a button
+		// for each of the six places of the player's stamps, showing its image
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/ShoutNew/ShoutController", prefab =>
+		{
+			EX2D_Button[] stamps = new EX2D_Button[6];
+			for (int i = 0; i < stamps.Length; i++)
+			{
+				stamps[i] = Button(prefab, "Stamp" + (i + 1), prefab, "OnPressedStamp");
+				stamps[i].gameObject.AddComponent<MeshRenderer>();
+			}
+			Set(prefab.AddComponent<ShoutController>(), "m_stampButtons", stamps);
+		});
+		// a stamp's balloon with its image (the common stamps' and the characters')
+		foreach (string balloon in new[] { "Prefabs/Battle/RaidBattle/ShoutNew/ShoutNewObjCommon", "Prefabs/Battle/RaidBattle/ShoutNew/ShoutNewObj" })
+		{
+			Host.AddPrefab(balloon, prefab => Get<GameObject>(prefab.AddComponent<ShoutNewObj>(), "m_animObj").AddComponent<Animation>());
+		}
 	}
 
 	// The sprite of a button that the code lights by its name in the sprite's atlas.
