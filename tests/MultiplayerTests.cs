@@ -97,7 +97,8 @@ public class MultiplayerTests
 		};
 	}
 
-	// A raid room made from the portal: the boss, its level and the deck chosen, the room is made at the server and the
+	// A raid room made from the portal: the boss, its level and the deck chosen (the level has no sub missions: the deck
+	// dialog offers none), the room is made at the server and the
 	// game registers at the relay that the answer names; a second member comes in, the leader starts the battle once
 	// the member's ready packet has arrived through the relay, and the battle asks for the room's step data.
 	[Fact]
@@ -108,6 +109,9 @@ public class MultiplayerTests
 			Assert.True(game.Tap("Raid"));
 			Assert.True(game.Tap("Icon(Clone)#1"), "the boss's icon was not on screen");
 			Assert.True(game.Tap("Level"));
+			RaidAreaJoinRoomDialog dialog = null;
+			Assert.True(game.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<RaidAreaJoinRoomDialog>()) != null, 10f));
+			Assert.False(dialog.transform.Find("SubMission").gameObject.activeSelf, "the level without sub missions offered them");
 			Assert.True(game.Tap("Yes"));
 			Assert.True(game.RunUntil(() => relay.Members("3/7").Contains(1001L), 10f), "the game did not register at the relay");
 			Assert.Contains("\"qdi\":\"9001\",\"dif\":\"1\"", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/createroom").Data);

@@ -12,6 +12,7 @@ public class RaidAreaJoinRoomDialog : MonoBehaviour, RaidAreaUIInterface {
 	[SerializeField] private RaidAreaSpeedModeButton m_speedModeButton;
 	[SerializeField] private EX2D_Button m_yesButton;
 	[SerializeField] private EX2D_Button m_noButton;
+	[SerializeField] private EX2D_Button m_submissionButton;
 
 	private QuestData m_questData;
 	private Action<bool, int> m_onClose;
@@ -33,6 +34,8 @@ public class RaidAreaJoinRoomDialog : MonoBehaviour, RaidAreaUIInterface {
 
 		m_titleText.Text = title;
 		m_npcSerifText.Text = npcSerif;
+		// サブミッションのあるクエストだけ報酬一覧を開ける
+		m_submissionButton.gameObject.SetActive(questData.isExistRaidSubmission);
 
 		m_speedModeButton.gameObject.SetActive(isEnableHurry);
 		if (isEnableHurry)

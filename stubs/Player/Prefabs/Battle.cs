@@ -385,10 +385,12 @@ public static partial class PrefabContent
 
 	// The stage's deck screen: the battle voice's button (shown where a card of the deck has a voice) and the mark of the
 	// card that speaks; the card picker that it opens: the deck's five cards, each a button (its ButtonID the card's
-	// place), the mark of the one picked, its OK and its close, in its window.
+	// place), the mark of the one picked, its OK and its close, in its window; the easy quiz's mark beside the voice's
+	// button (where the options have the easy quiz on).
 	static void AddBattleVoice()
 	{
 		Host.AddPrefab("Prefabs/Stage/BattleVoiceSetting", prefab => Button(prefab.AddComponent<BattleVoiceSetting>(), "m_voiceSettingButtonObj", "Voice", "OnClickBattleVoice"));
+		Host.AddPrefab("Prefabs/Stage/QuizEasyModeIcon", prefab => prefab.AddComponent<QuizEasyModeIcon>());
 		Host.AddPrefab("Prefabs/Stage/CardSelectorDialog", prefab =>
 		{
 			GameObject window = CardSelector(prefab.AddComponent<CardSelectorDialog>());

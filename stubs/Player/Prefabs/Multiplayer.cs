@@ -105,7 +105,7 @@ public static partial class PrefabContent
 			RaidAreaSpeedModeButton speed = Holds<RaidAreaSpeedModeButton>(dialog, "m_speedModeButton");
 			Set(speed, "m_SpeedModeSprite", ModeSprite(Button(speed.gameObject, "Speed", speed.gameObject, "OnClickSpeedButton")));
 			Set(speed, "m_NormalModeSprite", ModeSprite(Button(speed.gameObject, "Normal", speed.gameObject, "OnClickNormalButton")));
-			Button(prefab, "SubMission", prefab, "OnPressedSubmission");
+			Button(dialog, "m_submissionButton", "SubMission", "OnPressedSubmission");
 			Button(dialog, "m_yesButton", "Yes", "OnPressedYes");
 			Button(dialog, "m_noButton", "No", "OnPressedNo");
 		});
