@@ -40,16 +40,18 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
-		// what the host says a prefab holds (Host.AddPrefab): it fills the blank prefab when it is loaded
+		// what the host says a prefab holds (Host.AddPrefab): it fills the blank prefab when it is loaded, and what the
+		// host adds to it (Host.AddToPrefab) after that, whichever was said first
 		static readonly Dictionary<string, Action<GameObject>> s_Prefabs = new Dictionary<string, Action<GameObject>>();
+		static readonly Dictionary<string, Action<GameObject>> s_Additions = new Dictionary<string, Action<GameObject>>();
 
-		internal static void Clear() { s_Loaded.Clear(); s_Prefabs.Clear(); }
+		internal static void Clear() { s_Loaded.Clear(); s_Prefabs.Clear(); s_Additions.Clear(); }
 		internal static void AddPrefab(string path, Action<GameObject> populate) { s_Prefabs[path] = populate; }
 		internal static void AddToPrefab(string path, Action<GameObject> populate)
 		{
 			Action<GameObject> before;
-			s_Prefabs.TryGetValue(path, out before);
-			s_Prefabs[path] = before + populate;
+			s_Additions.TryGetValue(path, out before);
+			s_Additions[path] = before + populate;
 		}
 
 		public static Object Load(string path) { return Load(path, GuessType(path)); }
@@ -132,6 +134,7 @@ namespace UnityEngine
 			GameObject g = Placeholders.BlankPrefab(name);
 			Action<GameObject> populate;
 			if (s_Prefabs.TryGetValue(path, out populate)) populate(g);
+			if (s_Additions.TryGetValue(path, out populate)) populate(g);
 			return g;
 		}
 

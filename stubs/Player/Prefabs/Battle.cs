@@ -353,7 +353,10 @@ public static partial class PrefabContent
 		AddSkillTargetSelector();
 		AddResultClearInfo();
 		AddClearDeckPost();
+		AddClearDeckParts();
 		AddMaterialList();
+		// the gold dungeon's quest detail: the mode switch of the rewards that the player has had (its modes)
+		Host.AddToPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab => ModeMenu(Get<SwitchModeButton>(prefab.GetComponent<GoldDungeonQuestDetailWindow>(), "m_switchButton")));
 	}
 
 	// The material area's (10007) button of the materials held, and the list that it opens: a kind's material cards
@@ -372,15 +375,6 @@ public static partial class PrefabContent
 			}
 			Button(window, "Close", prefab, "OnPressCloseButton");
 		});
-	}
-
-	// What the quest's screens add to prefabs that the other parts' files say (called after those: their AddPrefab
-	// replaces what was added before it).
-	static void AddBattleToOthers()
-	{
-		AddClearDeckParts();
-		// the gold dungeon's quest detail: the mode switch of the rewards that the player has had (its modes)
-		Host.AddToPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab => ModeMenu(Get<SwitchModeButton>(prefab.GetComponent<GoldDungeonQuestDetailWindow>(), "m_switchButton")));
 	}
 
 	// The stage's deck screen: the battle voice's button (shown where a card of the deck has a voice) and the mark of the

@@ -23,7 +23,6 @@ public static partial class PrefabContent
 		AddEvents();
 		AddCoop();
 		AddPvn();
-		AddBattleToOthers();
 	}
 
 	// A child of a prefab (or of a prefab's child), named as the code finds it.

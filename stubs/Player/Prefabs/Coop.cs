@@ -121,17 +121,13 @@ public static partial class PrefabContent
 			// the quest's sub missions (a quest that has them): the title turns between the quest's lines, the missions' texts
 			// and their rewards (each one's card or icon, its amount, its mark of got)
 			Button(prefab, "QuestTitle", prefab, "OnPressedQuestTitle");
-			SysFontText[] conditions = new SysFontText[3];
-			for (int i = 0; i < conditions.Length; i++) conditions[i] = Child(prefab, "SubMission" + i).AddComponent<SysFontText>();
-			Set(room, "subMissionConditionTextList", conditions);
+			Set(room, "subMissionConditionTextList", Parts<SysFontText>(prefab, "SubMission"));
 			GameObject rewards = Get<GameObject>(room, "m_submissionRewardRoot");
 			Set(room, "m_cardIcon", new[] { Child(rewards, "Card0"), Child(rewards, "Card1"), Child(rewards, "Card2") });
 			Set(room, "m_commonIcon", AtlasSprites(Sprites(rewards, "Icon", 3)));
 			Set(room, "m_labelNum", Fonts(rewards, "Amount", 3));
 			Set(room, "m_gotIcon", AtlasSprites(Sprites(rewards, "Got", 3)));
 		});
-		// the raid portal's event character (Multiplayer.cs), over the events' portal parts said before this
-		AddPortalCharaTap();
 	}
 
 	// sprites that the code lights by their names in their atlas

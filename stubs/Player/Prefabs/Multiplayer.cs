@@ -113,10 +113,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Area/Raid/RaidAreaSubmissionDialog", prefab =>
 		{
 			RaidAreaSubmissionDialog dialog = prefab.AddComponent<RaidAreaSubmissionDialog>();
-			GameObject window = Get<GameObject>(dialog, "m_window");
-			SysFontText[] conditions = new SysFontText[3];
-			for (int i = 0; i < conditions.Length; i++) conditions[i] = Child(window, "Condition" + i).AddComponent<SysFontText>();
-			Set(dialog, "m_conditionTextList", conditions);
+			Set(dialog, "m_conditionTextList", Parts<SysFontText>(Get<GameObject>(dialog, "m_window"), "Condition"));
 			Button(prefab, "OK", prefab, "OnClickButtonOK");
 		});
 
@@ -257,11 +254,12 @@ public static partial class PrefabContent
 		});
 		AddStamps();
 		AddMassiveRaidBanner();
+		AddPortalCharaTap();
 	}
 
 	// The raid portal's event character (the portal's evInfo, its character image and tap voices) in the special event's
 	// parts that Events.cs says (LZ and HKT): the character taken by the touch, whose controller plays a voice of the event's
-	// and swells the character. Called after the events' content (AddCoop), which it adds to.
+	// and swells the character.
 	static void AddPortalCharaTap()
 	{
 		foreach (System.Type parts in new[] { typeof(LzPortalParts), typeof(HKTPortalParts) })
