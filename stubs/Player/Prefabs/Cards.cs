@@ -134,13 +134,19 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Event/Common/EventItemCountSelectDialog", prefab =>
 		{
 			EventItemCountSelectDialog dialog = prefab.AddComponent<EventItemCountSelectDialog>();
-			GameObject bar = Child(prefab, "m_SlideBar");
-			Set(dialog, "m_SlideBar", bar.AddComponent<CustomSlideBar>());
-			Button(bar, "Plus", bar, "OnPressPlus");
-			Button(bar, "Minus", bar, "OnPressMinus");
+			SlideBar(dialog);
 			Button(prefab, "Decide", prefab, "OnPressedDecide");
 			Button(prefab, "Cancel", prefab, "OnPressedCancel");
 		});
+	}
+
+	// A count's slide bar (m_SlideBar): one more, one fewer.
+	static void SlideBar(Component dialog)
+	{
+		GameObject bar = Child(dialog.gameObject, "m_SlideBar");
+		Set(dialog, "m_SlideBar", bar.AddComponent<CustomSlideBar>());
+		Button(bar, "Plus", bar, "OnPressPlus");
+		Button(bar, "Minus", bar, "OnPressMinus");
 	}
 
 	// Decompose: the card to decompose and the cells of what it becomes, the money; the dialog of what it became (a
@@ -243,8 +249,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/EditCard/MaterialBox/MaterialBoxFilterResizableDialog", prefab =>
 		{
 			MaterialBoxFilterDialog dialog = prefab.AddComponent<MaterialBoxFilterDialog>();
-			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
-			atlas.elements = new[] { new exAtlas.Element { name = "4_btn_card_ok" }, new exAtlas.Element { name = "2_btn_sort" }, new exAtlas.Element { name = "4_btn_card_ng" }, new exAtlas.Element { name = "sort_family_on" }, new exAtlas.Element { name = "sort_family_off" } };
+			exAtlas atlas = FilterAtlas();
 			System.Collections.Generic.List<MaterialBoxDefine.EvolType> kinds = new System.Collections.Generic.List<MaterialBoxDefine.EvolType>();
 			for (int i = 0; i < (int)MaterialBoxDefine.EvolButtonIndex.Max; i++) kinds.Add(MaterialBoxDefine.GetEvolType((MaterialBoxDefine.EvolButtonIndex)i));
 			exSprite[] filterButtons = SkillKindButtons(prefab, "Filter", kinds, "OnClickFilterButton", atlas);
@@ -418,10 +423,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/EditCard/MaterialBox/MaterialBoxManaElementCountDialog", prefab =>
 		{
 			MaterialBoxManaElementCountDialog dialog = prefab.AddComponent<MaterialBoxManaElementCountDialog>();
-			GameObject bar = Child(prefab, "m_SlideBar");
-			Set(dialog, "m_SlideBar", bar.AddComponent<CustomSlideBar>());
-			Button(bar, "Plus", bar, "OnPressPlus");
-			Button(bar, "Minus", bar, "OnPressMinus");
+			SlideBar(dialog);
 			Set(dialog, "m_IconBase", Child(prefab, "m_IconBase").AddComponent<CardIconBase>());
 			Button(prefab, "OK", prefab, "OnButtonOK");
 			Button(prefab, "Close", prefab, "OnButtonClose");

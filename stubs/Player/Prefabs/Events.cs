@@ -1049,11 +1049,7 @@ public static partial class PrefabContent
 		});
 		// the characters' awake skills: a scroll dialog (AreaAwakeInfoScrollDialog's) of a title for each character
 		Host.AddPrefab("Prefabs/Event/Reloaded2/AwakeScrollDialog", prefab => prefab.AddComponent<AwakeScrollDialog>());
-		Host.AddPrefab("Prefabs/Event/MarelessReverie/MarelessReverie_AwakeScrollDialogRegionTitle", prefab =>
-		{
-			prefab.AddComponent<AwakeScrollDialogRegionTitle>();
-			Part<SysFontText>(prefab, "Title");
-		});
+		Host.AddPrefab("Prefabs/Event/MarelessReverie/MarelessReverie_AwakeScrollDialogRegionTitle", AwakeScrollDialogRegionTitle);
 	}
 
 	static void AddCardExchangeShop()
@@ -1072,10 +1068,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Event/Common/CardExchangeCountSelectDialog", prefab =>
 		{
 			CardExchangeCountSelectDialog dialog = prefab.AddComponent<CardExchangeCountSelectDialog>();
-			GameObject bar = Child(prefab, "m_SlideBar");
-			Set(dialog, "m_SlideBar", bar.AddComponent<CustomSlideBar>());
-			Button(bar, "Plus", bar, "OnPressPlus");
-			Button(bar, "Minus", bar, "OnPressMinus");
+			SlideBar(dialog);
 			Button(prefab, "Decide", prefab, "OnPressedDecide");
 			Button(prefab, "Cancel", prefab, "OnPressedCancel");
 		});
@@ -1098,11 +1091,14 @@ public static partial class PrefabContent
 			Child(avatar, "SKILL_INFO_1");
 			Button(avatar, "SkillInfo", prefab, "OnPressedSkillInfoButton");
 		});
-		Host.AddPrefab("Prefabs/Event/Reloaded2/Reloaded2_AwakeScrollDialogRegionTitle", prefab =>
-		{
-			prefab.AddComponent<AwakeScrollDialogRegionTitle>();
-			Part<SysFontText>(prefab, "Title");
-		});
+		Host.AddPrefab("Prefabs/Event/Reloaded2/Reloaded2_AwakeScrollDialogRegionTitle", AwakeScrollDialogRegionTitle);
+	}
+
+	// a title of the characters' awake skills' scroll dialog: its text
+	static void AwakeScrollDialogRegionTitle(GameObject prefab)
+	{
+		prefab.AddComponent<AwakeScrollDialogRegionTitle>();
+		Part<SysFontText>(prefab, "Title");
 	}
 
 	static void AddQuestRewardExplain()
@@ -1134,9 +1130,7 @@ public static partial class PrefabContent
 		{
 			prefab.AddComponent<QuestRewardExplainButtonObject>();
 			prefab.AddComponent<EX2D_Button>();
-			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
-			atlas.elements = new[] { new exAtlas.Element { name = "4_btn_card_ok" }, new exAtlas.Element { name = "2_btn_sort" } };
-			prefab.AddComponent<exSprite>().SetSprite(atlas, 1);
+			prefab.AddComponent<exSprite>().SetSprite(FilterAtlas(), 1);
 		});
 		// a quest's rewards: its title, the boss's card, the frame's backgrounds, a line for each reward (its text and
 		// the reward's icon, present_ + its kind of the atlas), the drops and the notes under them
