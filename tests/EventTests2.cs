@@ -247,6 +247,17 @@ public class EventTests2
 		}
 	}
 
+	// A quest of the scoreevent device's event dungeon (the quest's item given) played to its result, whose OK leads on to
+	// the event's result; then the taps given.
+	static void PlayScoreEventQuest(GameHost game, string quest, params string[] then)
+	{
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+		foreach (string tap in new[] { "EventArea#1", "Guild", "Item#1", quest, "Helper", "GuildEventQuest(Clone)/Yes", "Genre1", "\"A\"", "Screen", "OK" }.Concat(then))
+		{
+			Assert.True(game.Tap(tap, 60f), tap);
+		}
+	}
+
 	// The score event's result, after an event dungeon's quest on the scoreevent device (whose battle log answers the
 	// event's score data, rsltEventType 7): after the quest's result it shows the server's score and average answer
 	// time; the all skip of its rewards, asked and taken, lets its OK leave it for the event's area.
@@ -255,11 +266,7 @@ public class EventTests2
 	{
 		using (GameHost game = new GameHost(null, "scoreevent"))
 		{
-			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
-			foreach (string tap in new[] { "EventArea#1", "Guild", "Item#1", "Item#1", "Helper", "GuildEventQuest(Clone)/Yes", "Genre1", "\"A\"", "Screen", "OK" })
-			{
-				Assert.True(game.Tap(tap, 60f), tap);
-			}
+			PlayScoreEventQuest(game, "Item#1");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoreEventResult>() != null, 20f), "the score event's result was not shown");
 			ScoreEventResult result = UnityEngine.Object.FindObjectOfType<ScoreEventResult>();
 			Func<string, string> text = field => ((exSpriteFont)typeof(ScoreEventResult).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result)).text;
@@ -282,11 +289,7 @@ public class EventTests2
 	{
 		using (GameHost game = new GameHost(null, "scoreevent"))
 		{
-			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
-			foreach (string tap in new[] { "EventArea#1", "Guild", "Item#1", "Item#4", "Helper", "GuildEventQuest(Clone)/Yes", "Genre1", "\"A\"", "Screen", "OK" })
-			{
-				Assert.True(game.Tap(tap, 60f), tap);
-			}
+			PlayScoreEventQuest(game, "Item#4");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoreEventResultNoRank>() != null, 20f), "the score event's result without ranks was not shown");
 			ScoreEventResultNoRank result = UnityEngine.Object.FindObjectOfType<ScoreEventResultNoRank>();
 			exSpriteFont next = (exSpriteFont)typeof(ScoreEventResultNoRank).GetField("m_nextRewardItemCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
@@ -308,11 +311,7 @@ public class EventTests2
 	{
 		using (GameHost game = new GameHost(null, "scoreevent"))
 		{
-			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
-			foreach (string tap in new[] { "EventArea#1", "Guild", "Item#1", "Item#4", "Helper", "GuildEventQuest(Clone)/Yes", "Genre1", "\"A\"", "Screen", "OK", "Skip", "Skip", "Skip", "Skip", "Skip", "Skip", "ScoreEventResultNoRank(Clone)/Retry", "Yes" })
-			{
-				Assert.True(game.Tap(tap, 60f), tap);
-			}
+			PlayScoreEventQuest(game, "Item#4", "Skip", "Skip", "Skip", "Skip", "Skip", "Skip", "ScoreEventResultNoRank(Clone)/Retry", "Yes");
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 20f), "the quest was not tried again");
 			Assert.Contains(game.Server.Requests, r => r.Path == "/dungeon/getstepdeck" && r.Data.Contains("\"qdi\":\"2004\"") && r.Data.Contains("\"again\":\"1\""));
 		}

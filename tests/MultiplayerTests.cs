@@ -84,6 +84,23 @@ public class MultiplayerTests
 		Assert.True(game.Tap("Yes"));
 	}
 
+	// A raid battle started with a member that answers as a member's game does, up to the leader's first genre choice
+	// (the member's game tells the leader that it is ready until that choice comes).
+	internal static RaidWebSocket StartRaidBattleWithMember(GameHost game, RaidRelay.Relay relay)
+	{
+		RaidWebSocket member = MakeRaidRoomWithMember(game, relay);
+		AnswerAsAMembersGame(member);
+		StartRaidBattle(game);
+		Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 40f), "the battle did not start");
+		float next = 0f;
+		Assert.True(game.RunUntil(() =>
+		{
+			if (Time.time > next) { member.SendSyncReady(); next = Time.time + 1f; }
+			return EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect;
+		}, 30f), "the leader's genre choice did not come");
+		return member;
+	}
+
 	// The member answers the leader's battle packets as a member's game does.
 	internal static void AnswerAsAMembersGame(RaidWebSocket member)
 	{
@@ -214,17 +231,7 @@ public class MultiplayerTests
 	{
 		Play((game, relay) =>
 		{
-			RaidWebSocket member = MakeRaidRoomWithMember(game, relay);
-			AnswerAsAMembersGame(member);
-			StartRaidBattle(game);
-			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 40f), "the battle did not start");
-			// the member's game tells the leader that it is ready until the first genre choice comes
-			float next = 0f;
-			Assert.True(game.RunUntil(() =>
-			{
-				if (Time.time > next) { member.SendSyncReady(); next = Time.time + 1f; }
-				return EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect;
-			}, 30f), "the leader's genre choice did not come");
+			RaidWebSocket member = StartRaidBattleWithMember(game, relay);
 			Assert.True(game.Tap("Genre1", 10f));
 			Assert.True(game.RunUntil(() => EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.Quiz, 20f), "the quiz did not come");
 			Assert.True(game.Tap("Answer1", 10f));
@@ -254,16 +261,7 @@ public class MultiplayerTests
 	{
 		Play((game, relay) =>
 		{
-			RaidWebSocket member = MakeRaidRoomWithMember(game, relay);
-			AnswerAsAMembersGame(member);
-			StartRaidBattle(game);
-			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.BATTLE, 40f), "the battle did not start");
-			float next = 0f;
-			Assert.True(game.RunUntil(() =>
-			{
-				if (Time.time > next) { member.SendSyncReady(); next = Time.time + 1f; }
-				return EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect;
-			}, 30f), "the leader's genre choice did not come");
+			RaidWebSocket member = StartRaidBattleWithMember(game, relay);
 			member.Close();
 			Assert.True(game.RunUntil(() => EL_Singleton<RaidManager>.I.MemberDataList.Single(m => m.memberID == 2002).isLogout, 10f), "the member's leaving did not arrive");
 
