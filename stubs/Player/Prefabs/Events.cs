@@ -719,12 +719,8 @@ public static partial class PrefabContent
 		// once, once asked), its OK back
 		Host.AddPrefab("Prefabs/Result/RankEventResultNew", prefab =>
 		{
-			RankEventResultNew result = prefab.AddComponent<RankEventResultNew>();
-			foreach (string field in new[] { "m_eventRank", "m_eventIconRenderer", "m_charaIconRenderer", "m_totalScoreBgRenderer", "m_clearTurnRankTexture", "m_avgTimeRankTexture" }) Renderer(result, field);
-			Button(prefab, "Skip", prefab, "OnSkipPressed");
-			Button(result, "m_allSkipButton", "AllSkip", "OnPressAllSkip").gameObject.SetActive(false);
-			Button(result, "m_buttomRetry", "Retry", "OnRetryButtonPressed");
-			Button(prefab, "OK", prefab, "OnOKPressed");
+			RankEventResultNew result = PointResult<RankEventResultNew>(prefab);
+			foreach (string field in new[] { "m_clearTurnRankTexture", "m_avgTimeRankTexture" }) Renderer(result, field);
 		});
 		// the score attack's result (the rsltEventType of no result of its own): the clear turns, the average answer time
 		// and the points counted up (a tap on the screen skips the count that runs), its OK back
@@ -752,6 +748,19 @@ public static partial class PrefabContent
 			for (int i = 0; i < rewards.Length; i++) rewards[i] = Part<exSprite>(Get<GameObject>(item, "m_root"), "Reward" + (i + 1));
 			Set(item, "m_rewardSprite", rewards);
 		});
+	}
+
+	// what each point result (PointResultBase) holds: its rank's, event's, character's and total's renderers, the skip by
+	// a tap on the screen, the skip of all the rewards (shown once asked), the retry and the OK; its own parts beside them
+	static T PointResult<T>(GameObject prefab) where T : PointResultBase
+	{
+		T result = prefab.AddComponent<T>();
+		foreach (string field in new[] { "m_eventRank", "m_eventIconRenderer", "m_charaIconRenderer", "m_totalScoreBgRenderer" }) Renderer(result, field);
+		Button(prefab, "Skip", prefab, "OnSkipPressed");
+		Button(result, "m_allSkipButton", "AllSkip", "OnPressAllSkip").gameObject.SetActive(false);
+		Button(result, "m_buttomRetry", "Retry", "OnRetryButtonPressed");
+		Button(prefab, "OK", prefab, "OnOKPressed");
+		return result;
 	}
 
 	static void AddScoreEventResultNoRank()
