@@ -30,12 +30,29 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/World/World", prefab => prefab.AddComponent<WorldManager>());
 		Host.AddPrefab("Prefabs/World/WorldMenu", prefab => Button(prefab.AddComponent<WorldMenu>(), "m_loginQuizButton", "LoginQuiz", "OnPressedLoginQuiz"));
 		Host.AddPrefab("Prefabs/World/WorldArea", prefab => Button(prefab.AddComponent<WorldArea>(), "button_icon", "Area", "OnPressedButton"));
+		// an area's icon that the area list names ("iconAssetName"): WorldAreaController finds its parts by name under ROOT,
+		// the area's name, the new mark, the icon on (its button) and off
+		Host.AddPrefab("wai_area1", prefab =>
+		{
+			GameObject root = Child(prefab, "ROOT");
+			Child(root, "NAME");
+			Child(root, "NEW");
+			Child(root, "ICON_ON").AddComponent<EX2D_Button>();
+			Child(root, "ICON_OFF");
+		});
+		// the world's performances of a first opening in place of the menu: a new area's and the gold dungeon's, the raid's
+		Host.AddPrefab("Prefabs/World/WorldEvent", prefab => prefab.AddComponent<WorldEvent>());
+		Host.AddPrefab("Prefabs/World/WorldEventNoArea", prefab => prefab.AddComponent<WorldEventNoArea>());
+		// the world's coming-soon image (the area list's "tbnImg"), over the world until the player taps it
+		Host.AddPrefab("Prefabs/System/ComingSoon", prefab => Button(prefab.AddComponent<ComingSoon>().gameObject, "Screen", prefab, "OnPressedBG"));
 		Host.AddPrefab("Prefabs/World/WorldUIIconMoveController", prefab => prefab.AddComponent<WorldUIIconMoveController>());
 		Host.AddPrefab("Prefabs/TopMenu/TopMenu", prefab => Button(prefab, "Menu", prefab.AddComponent<TopMenuManager>().Menu.AddComponent<TopMenu>().gameObject, "OnMenuList"));
 		Host.AddPrefab("Prefabs/BottomMenu/BottomMenu", prefab =>
 		{
 			BottomMenuManager menu = prefab.AddComponent<BottomMenuManager>();
 			menu.Button = new[] { "Quest", "Tournament", "Card", "Gacha", "Raid", "Shop" }.Select(name => Button(prefab, name, prefab, "OnMenuPressed").gameObject).ToArray();
+			// the raid's button flashes after the raid's first opening: its sweep line reads the sprite's mesh, a quad's uvs
+			menu.Button[(int)BottomMenuManager.ID.RAID].AddComponent<MeshFilter>().mesh.uv = new[] { Vector2.zero, Vector2.up, Vector2.one, Vector2.right };
 			// its back button, named apart from the screens' own Back
 			Button(prefab, "BottomBack", prefab, "OnBackButton");
 		});
