@@ -1,6 +1,7 @@
 // Tests of the world map's and the out-game's screens that a field of the server's answer opens (issue 53): each run
 // from the program's start through the Player's taps on the device whose answer sends the field.
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -33,5 +34,53 @@ public class WorldAndAccountTests
 			Assert.True(game.RunUntil(() => Object.FindObjectOfType<WorldMenu>()?.GetCurrentState() == WorldMenu.STATE.MAIN, 20f));
 			Assert.NotNull(Object.FindObjectOfType<WorldGoldDungeonArea>());
 		}
+	}
+
+	// A Google account (the google device, whose check-register answer has GoogleUser, no password set): the options'
+	// account sets its password (/advanced/setgooglepassword), and, once set, offers its change, which sends the password
+	// set and the new one.
+	[Fact]
+	public void AGoogleAccountsPasswordIsSetThenChanged()
+	{
+		using (GameHost game = new GameHost(account: "google"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+			foreach (string step in new[] { "Menu", "Option", "Account", "Password", "Password", "=secret1", "Password2", "=secret1", "Send", "OK",
+				"Account", "Password", "Password", "=secret1", "NewPassword", "=secret22", "NewPassword2", "=secret22", "Send", "OK" })
+			{
+				if (step.StartsWith("=")) Player.Type(step.Substring(1));
+				else Player.Tap(step);
+			}
+			Assert.True(game.RunUntil(() => Player.StepsLeft == 0, 300f), Player.NextStep);
+			Assert.Equal(new[] { "\"currentPassword\":\"\",\"newPassword\":\"secret1\"", "\"currentPassword\":\"secret1\",\"newPassword\":\"secret22\"" },
+				game.Server.Requests.Where(r => r.Path == "/advanced/setgooglepassword").Select(r => r.Data.Substring(1, r.Data.IndexOf(",\"newPasswordConfirm") - 1)));
+			Assert.True(EL_Singleton<PlayersStatus>.I.IsGoogleAccountPasswordSet());
+		}
+	}
+
+	// The PvN event's rewards that the guild shows as it opens (the guildreward device's guild/info: the daily reward of
+	// 3rd place and the total's of 120th): the daily's dialog, its OK, then the total's, whose skip leaves the guild menu.
+	[Fact]
+	public void TheGuildShowsItsEventRewardsUntilSkipped()
+	{
+		using (GameHost game = new GameHost(account: "guildreward"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(ShowsReward(game, 3));
+			Assert.True(game.Tap("OK"));
+			Assert.True(ShowsReward(game, 120));
+			Assert.True(game.Tap("Skip"));
+			FieldInfo state = typeof(GuildMenu).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True(game.RunUntil(() => (GuildMenu.STATE)state.GetValue(Object.FindObjectOfType<GuildMenu>()) == GuildMenu.STATE.MAIN, 20f));
+			Assert.Null(Object.FindObjectOfType<GuildEventDialog>());
+		}
+	}
+
+	// a reward's dialog of the guild shows the rank given (within a few seconds)
+	static bool ShowsReward(GameHost game, int rank)
+	{
+		FieldInfo text = typeof(GuildEventDialog).GetField("m_rankText", BindingFlags.NonPublic | BindingFlags.Instance);
+		return game.RunUntil(() => Object.FindObjectsOfType<GuildEventDialog>().Any(d => ((SysFontText)text.GetValue(d)).Text == string.Format(GameString.GetString("RESULT_ORDER"), rank)), 20f);
 	}
 }

@@ -1,10 +1,11 @@
 // Stands in for the host: what the prefabs of the out-game screens (part 8) hold that the code reads (see Content.cs):
 // the login bonus's board, the top menu's list, the options, the parental PIN, the stopper, the serial codes, the
-// profile and the friend screens (the invite), the shop, the account (made, its password, its secret question, the
-// phone change), the banned player's notice, the age, New Game+, the prologue (its story, the name, the terms, the
-// first card), the talk story (its skip), the memoirs, the missions (the beginner missions, the travel journal, its
-// weekly page and gacha), the login quiz and its rewards, the present box (its filter, the move to the new box), the
-// lists' page dialog, the new gacha menu and the gacha list's explanation.
+// profile and the friend screens (the invite), the shop, the account (made, its password, a Google account's, its
+// secret question, the phone change), the banned player's notice, the age, New Game+, the prologue (its story, the name,
+// the terms, the first card), the talk story (its skip), the memoirs, the missions (the beginner missions, the travel
+// journal, its weekly page and gacha), the login quiz (its second version) and its rewards, the present box (its
+// filter, the move to the new box), the lists' page dialog, the new gacha menu, the gacha list's explanation and the
+// guild's PvN event rewards.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -289,22 +290,38 @@ public static partial class PrefabContent
 			Set(shop, "shopItemNameShadowLabels", labels[3]);
 		});
 
-		// the account: from the options, its password changed; at the title of a new device, taken over with its mail
-		// and password (the phone change's menu and input are prefabs that its manager's fields hold)
-		Host.AddPrefab("Prefabs/Advanced/AdvancedConfirmQuiz", prefab =>
+		// the account: from the options (a quiz account's, or a Google account's, whose check-register answer has GoogleUser),
+		// its password changed (a Google account's set first, where it has none), a quiz account's secret question; at the
+		// title of a new device, taken over with its mail and password (the phone change's menu and input are prefabs that
+		// its manager's fields hold)
+		foreach (System.Type script in new[] { typeof(AdvancedConfirmQuiz), typeof(AdvancedConfirmGoogle) })
 		{
-			AdvancedConfirmQuiz account = prefab.AddComponent<AdvancedConfirmQuiz>();
-			Button(prefab, "Password", prefab, "OnPressedPasswordChange");
-			Button(prefab, "Secret", prefab, "OnPressedSecretChange");
-			Button(prefab, "Back", prefab, "OnPressedBack");
-			Button(account, "m_newGamePlusBtn", "NewGamePlus", "OnPressedNewGamePlus");
-		});
-		Host.AddPrefab("Prefabs/Advanced/AdvancedPasswordChangeQuiz", prefab =>
+			Host.AddPrefab("Prefabs/Advanced/" + script.Name, prefab =>
+			{
+				Component account = prefab.AddComponent(script);
+				Button(prefab, "Password", prefab, "OnPressedPasswordChange");
+				if (script == typeof(AdvancedConfirmQuiz)) Button(prefab, "Secret", prefab, "OnPressedSecretChange");
+				Button(prefab, "Back", prefab, "OnPressedBack");
+				Button(account, "m_newGamePlusBtn", "NewGamePlus", "OnPressedNewGamePlus");
+			});
+		}
+		foreach (System.Type script in new[] { typeof(AdvancedPasswordChangeQuiz), typeof(AdvancedPasswordChangeGoogle) })
 		{
-			prefab.AddComponent<AdvancedPasswordChangeQuiz>();
-			Button(prefab, "Password", prefab, "OnPressedPasswordNow");
-			Button(prefab, "NewPassword", prefab, "OnPressedPasswordNew");
-			Button(prefab, "NewPassword2", prefab, "OnPressedPasswordNew2");
+			Host.AddPrefab("Prefabs/Advanced/" + script.Name, prefab =>
+			{
+				prefab.AddComponent(script);
+				Button(prefab, "Password", prefab, "OnPressedPasswordNow");
+				Button(prefab, "NewPassword", prefab, "OnPressedPasswordNew");
+				Button(prefab, "NewPassword2", prefab, "OnPressedPasswordNew2");
+				Button(prefab, "Send", prefab, "OnPressedSend");
+				Button(prefab, "Back", prefab, "OnPressedBack");
+			});
+		}
+		Host.AddPrefab("Prefabs/Advanced/AdvancedInputGooglePassword", prefab =>
+		{
+			prefab.AddComponent<AdvancedInputGooglePassword>();
+			Button(prefab, "Password", prefab, "OnPressedPassword");
+			Button(prefab, "Password2", prefab, "OnPressedPassword2");
 			Button(prefab, "Send", prefab, "OnPressedSend");
 			Button(prefab, "Back", prefab, "OnPressedBack");
 		});
@@ -598,13 +615,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/LoginQuiz/LoginQuizUI", prefab =>
 		{
 			LoginQuizController quiz = prefab.AddComponent<LoginQuizController>();
-			LoginQuizAnswer[] answers = new LoginQuizAnswer[4];
-			for (int i = 0; i < 4; i++)
-			{
-				answers[i] = Child(prefab, "Answer" + (i + 1)).AddComponent<LoginQuizAnswer>();
-				Button(prefab, "Answer" + (i + 1), answers[i].gameObject, "OnSelected");
-			}
-			Set(quiz, "m_answers", answers);
+			Set(quiz, "m_answers", LoginQuizAnswers(prefab));
 			LoginQuizDialog dialog = Child(prefab, "Dialog").AddComponent<LoginQuizDialog>();
 			Button(Child(dialog.gameObject, "collider"), "ButtonOK", dialog.gameObject, "OnClose");
 			Set(dialog, "originalItem", Resources.Load("Prefabs/LoginQuiz/LoginQuizDialogItem"));
@@ -687,6 +698,8 @@ public static partial class PrefabContent
 			Button(dialog, "m_btnOK", "OK", "OnOkButtonPressed");
 			Button(dialog, "m_btnBack", "Back", "OnBackButtonPressed");
 		});
+		AddGuildEventReward();
+		AddWizQuiz();
 	}
 
 	// The travel journal's weekly page (its tab shown where the journal's answer enables it): its window (the period, the
@@ -802,5 +815,52 @@ public static partial class PrefabContent
 		GameObject sprite = Get<Component>(script, field).gameObject;
 		sprite.name = name;
 		return Button(sprite.transform.parent.gameObject, name, script.gameObject, method);
+	}
+
+	// The PvN event's rewards that the guild shows as it opens (guild/info's pvnEveReward, pvnEvntPsnlRwd, pvnEvntTtlRwd,
+	// pvnEvntTmRwd), one dialog each: the reward's banner, its OK (under the message of a reward sent, else its second
+	// OK), and the skip of those left, shown where there are more.
+	static void AddGuildEventReward()
+	{
+		Host.AddPrefab("Prefabs/Guild/GuildEventDialog", prefab =>
+		{
+			GuildEventDialog dialog = prefab.AddComponent<GuildEventDialog>();
+			Button(dialog, "m_buttonOK", "OK", "OnPressedOK");
+			Button(dialog, "m_buttonOK2", "OK", "OnPressedOK");
+			Button(dialog, "m_skipButton", "Skip", "onClickSkipBtn");
+		});
+	}
+
+	// A login quiz's four answers, each a button (Answer1 to Answer4) whose label the player reads.
+	static LoginQuizAnswer[] LoginQuizAnswers(GameObject prefab)
+	{
+		LoginQuizAnswer[] answers = new LoginQuizAnswer[4];
+		for (int i = 0; i < 4; i++)
+		{
+			answers[i] = Child(prefab, "Answer" + (i + 1)).AddComponent<LoginQuizAnswer>();
+			Button(prefab, "Answer" + (i + 1), answers[i].gameObject, "OnSelected");
+		}
+		return answers;
+	}
+
+	// The login quiz of the user status's loginQuizVer 2 (its manager asks /loginquiz2/status): the quiz's text and image,
+	// its answers (shuffled by the code), the whole quiz's time gauge, the stamps of the rewards for the answers right (ten
+	// points, one for each count of them, each holding its reward's item), then the result's dialog, its rewards' icons
+	// and OK.
+	static void AddWizQuiz()
+	{
+		Host.AddPrefab("Prefabs/LoginQuiz/WizQuiz", prefab =>
+		{
+			WizQuizManager quiz = prefab.AddComponent<WizQuizManager>();
+			Renderer(quiz, "m_quizImage");
+			Set(quiz, "m_answers", LoginQuizAnswers(prefab));
+			Part<WizQuizTimeGauge>(quiz, "m_timeGauge");
+			WizQuizRewardController rewards = Part<WizQuizRewardController>(quiz, "m_rewardController");
+			Part<EventNotify>(rewards, "m_stampAnimationNotify");
+			Set(rewards, "m_rewardPoints", Children(rewards.gameObject, "Point"));
+		});
+		Host.AddPrefab("Prefabs/LoginQuiz/WizQuizRewardItem", prefab => prefab.AddComponent<WizQuizRewardItem>());
+		Host.AddPrefab("Prefabs/LoginQuiz/WizQuizResultDialog", prefab => Button(prefab.AddComponent<WizQuizResultDialog>().gameObject, "OK", prefab, "OnButtonPressed"));
+		Host.AddPrefab("Prefabs/LoginQuiz/WizQuizRewardIcon", prefab => prefab.AddComponent<WizQuizRewardIcon>());
 	}
 }

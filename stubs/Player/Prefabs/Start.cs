@@ -1,6 +1,6 @@
 // Stands in for the host: what the prefabs of the start hold that the code reads (see Content.cs): the sound objects,
-// the download progress, the dialog, the title, the login bonus, the notice, the world map with its top and bottom
-// menus.
+// the download progress, the dialog, the title, the login bonus, the notice, the world map (an area's own icon, the
+// first openings, the coming-soon image) with its top and bottom menus.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
