@@ -23,6 +23,7 @@ public static partial class PrefabContent
 		AddEventResults();
 		AddScoreEventResultNoRank();
 		AddTournamentPortal();
+		AddEventResultKinds();
 		AddRaidPortalParts();
 		AddGoldDungeon();
 		AddGuild();
@@ -837,6 +838,19 @@ public static partial class PrefabContent
 			GameObject window = Get<GameObject>(dialog, "m_window");
 			Set(dialog, "m_conditionTextList", Parts<SysFontText>(window, "Condition"));
 			Button(window, "OK", prefab, "OnClickButtonOK");
+		});
+	}
+
+	static void AddEventResultKinds()
+	{
+		// the time attack's result (the battle log's qstActScrEvent of rsltEventType 1), after the quest's result: the total
+		// time counted up, its grade, the rewards' cards (a tap on the screen skips the part that runs), its OK back
+		Host.AddPrefab("Prefabs/Result/TimeAttackEventResult", prefab =>
+		{
+			TimeAttackEventResult result = prefab.AddComponent<TimeAttackEventResult>();
+			foreach (string field in new[] { "m_battleRank", "m_eventIconRenderer" }) Renderer(result, field);
+			Button(prefab, "Skip", prefab, "OnSkipPressed");
+			Button(result, "m_buttomOK", "OK", "OnOKPressed");
 		});
 	}
 
