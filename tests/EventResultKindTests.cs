@@ -1,6 +1,6 @@
 // The event results of the kinds that no area of the default data names (issue 51): the resultkinds device's event
 // dungeon has a quest of each, in the order of the README's rows, whose battle log answers that kind's score data
-// (qstActScrEvent's rsltEventType).
+// (qstActScrEvent's rsltEventType), the last of them the collection's new item (ItemRackEvent).
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -8,11 +8,22 @@ using Xunit;
 
 public class EventResultKindTests
 {
-	// Each kind's quest played to its result, whose OK opens the kind's own screen: the screen shows the server's value in
-	// its part (a text of its own), its parts run (each tap on the screen skips the one that runs) and its OK leaves it for
-	// the event's area.
+	// Each kind's quest played to its result, whose OK opens the kind's own screen: its parts run (a tap on the screen skips
+	// the one that runs; the rewards' banners skipped all at once, where the screen has them) and show the server's value (a
+	// text of the screen's own; the collection's rack shows its items, the new one's name told at a touch), and its OK
+	// leaves it for the event's area.
 	[Theory]
 	[InlineData("Item#1", "TimeAttackEventResult", "m_totalTimeScoreFont", "01:23.50", "Skip", "Skip")]
+	[InlineData("Item#2", "HeighQuizEventResult", "m_clearTurnFont", "3", "Skip", "Skip", "Skip")]
+	[InlineData("Item#3", "TurnRewardEventResult", "m_clearTurnFont", "3", "Skip", "Skip", "Skip")]
+	[InlineData("Item#4", "PointRewardEventResult", "m_overKillPointFont", "12345", "Skip", "Skip", "Skip")]
+	[InlineData("Item#5", "PointAndTurnEventResult", "m_clearTurnCount", "3", "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
+	[InlineData("Item#6", "TurnAndAverageTimeNoRankResult", "m_avgTimeText", "2.5", "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
+	[InlineData("Item#7", "ScoreAndTurnPieceCollectEventResult", "m_clearTurnCount", "3", "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
+	[InlineData("Item#8", "CollectPieceOfWishEventResult", "m_clearBonusPoint", "x1.5", "Skip", "Skip", "Skip", "Skip", "Skip", "Skip", "Skip", "Skip", "Skip")]
+	[InlineData("Item#9", "RewardGaugeScoreLine3EventResult", "m_clearTurnText", "3", "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
+	[InlineData("Item#10", "RewardGaugeScoreLine2EventResult", "m_clearBonusPoint", "x1.5", "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
+	[InlineData("Item#11", "CollectionResult", null, null, "CollectionItem#2", "Dialog(Clone)/OK")]
 	public void EachKindsResultShowsItsPartsAndLeavesToTheArea(string quest, string screen, string part, string text, params string[] skips)
 	{
 		using (GameHost game = new GameHost(account: "resultkinds"))
@@ -23,8 +34,11 @@ public class EventResultKindTests
 				Assert.True(game.Tap(tap, 60f), tap);
 			}
 			Component result = (Component)Object.FindObjectOfType(typeof(ResultManager).Assembly.GetType(screen));
-			exSpriteFont shown = (exSpriteFont)result.GetType().GetField(part, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(result);
-			Assert.True(game.RunUntil(() => shown.text == text, 10f), part + " shows " + shown.text);
+			if (part != null)
+			{
+				exSpriteFont shown = (exSpriteFont)result.GetType().GetField(part, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(result);
+				Assert.True(game.RunUntil(() => shown.text == text, 10f), part + " shows " + shown.text);
+			}
 
 			Assert.True(game.Tap(screen + "(Clone)/OK"));
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.EVENT_QUEST_AREA, 20f), "the result was not left for the event's area");

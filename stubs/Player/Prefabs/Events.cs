@@ -852,6 +852,68 @@ public static partial class PrefabContent
 			Button(prefab, "Skip", prefab, "OnSkipPressed");
 			Button(result, "m_buttomOK", "OK", "OnOKPressed");
 		});
+		// the tournament's result (rsltEventType 2): the tournament's bracket (the portal's, with the entrants' names, icons
+		// and trophy of the event's asset, cmAst) over the asset's background, then the clear turns, its grade and the
+		// rewards' cards (a tap on the screen skips the part that runs), its retry and OK
+		Host.AddPrefab("Prefabs/Result/HeighQuizEventResult", prefab => TurnResult(prefab.AddComponent<HeighQuizEventResult>()));
+		// its animation (the answer's exEffect.trAnim, epc_ + its animAst): the entrants' places, which take their icons, and
+		// its clip (animName), played before the result's panel opens
+		Host.AddPrefab("epc_HighQuizTournamentResult", prefab =>
+		{
+			for (int i = 1; i <= 8; i++) Child(prefab, "LOC_" + i.ToString("d2"));
+			prefab.AddComponent<Animation>().AddClip(new AnimationClip { name = "result", length = 1f }, "result");
+		});
+		// the turn reward's result (rsltEventType 4): the clear turns, its grade and the rewards' cards, as the tournament's
+		Host.AddPrefab("Prefabs/Result/TurnRewardEventResult", prefab => TurnResult(prefab.AddComponent<TurnRewardEventResult>()));
+		// the point reward's result (rsltEventType 6): the overkill points, its grade and the rewards' cards, as the
+		// tournament's
+		Host.AddPrefab("Prefabs/Result/PointRewardEventResult", prefab => TurnResult(prefab.AddComponent<PointRewardEventResult>()));
+		// the point and turn event's result (rsltEventType 9): the combo, the clear turns and their points, the points got
+		// and the total with the gauge to the next class (its own parts are the plain ones that the prefab fills)
+		Host.AddPrefab("Prefabs/Result/PointAndTurnEventResult", prefab => PointResult<PointAndTurnEventResult>(prefab));
+		// the turn and average time result without ranks (rsltEventType 15): the clear turns and the average answer time,
+		// each with its grade and points, the points got and the total
+		Host.AddPrefab("Prefabs/Result/TurnAndAverageTimeNoRankResult", prefab =>
+		{
+			TurnAndAverageTimeNoRankResult result = PointResult<TurnAndAverageTimeNoRankResult>(prefab);
+			foreach (string field in new[] { "m_clearTurnRankTexture", "m_avgTimeRankTexture" }) Renderer(result, field);
+		});
+		// the score and turn piece collect event's result (rsltEventType 17): the clear turns, their grade and points, the
+		// clear bonus, the pieces' bonus, the point-up's icon where it ran, the points got and the total
+		Host.AddPrefab("Prefabs/Result/ScoreAndTurnPieceCollectEventResult", prefab => Renderer(PointResult<ScoreAndTurnPieceCollectEventResult>(prefab), "m_pointUpIconRenderer"));
+		// the reward gauge results of three lines (rsltEventType 23: the first kills, the clear turns and the average answer
+		// time, each with its grade and points) and of two (26: the pieces sent, the points' rate): the points got, the total
+		// filling the gauge to the next reward, whose card is beside it
+		Host.AddPrefab("Prefabs/Result/RewardGaugeScoreLine3EventResult", prefab =>
+		{
+			RewardGaugeScoreLine3EventResult result = PointResult<RewardGaugeScoreLine3EventResult>(prefab);
+			foreach (string field in new[] { "m_clearTurnRankTexture", "m_avgTimeRankTexture" }) Renderer(result, field);
+			Part<RewardCard>(result, "m_rewardCard");
+		});
+		Host.AddPrefab("Prefabs/Result/RewardGaugeScoreLine2EventResult", prefab => Part<RewardCard>(PointResult<RewardGaugeScoreLine2EventResult>(prefab), "m_rewardCard"));
+		// the collection's item result (the battle log's ItemRackEvent with a new item): the collection's rack of items
+		// (each item's picture, a touch telling its name and text, or its hint), the new item's get and its effect, its OK
+		Host.AddPrefab("Prefabs/Result/CollectionResult", prefab =>
+		{
+			CollectionResult result = PointResult<CollectionResult>(prefab);
+			Set(result, "m_okButton", prefab.transform.Find("OK").GetComponent<EX2D_Button>());
+		});
+		Host.AddPrefab("Prefabs/Event/Collection/CollectionItemRack", prefab => prefab.AddComponent<CollectionItemRack>());
+		Host.AddPrefab("Prefabs/Event/Collection/CollectionItem", prefab =>
+		{
+			prefab.AddComponent<MeshRenderer>();
+			prefab.AddComponent<EX2D_Button>();
+		});
+	}
+
+	// what the results of a turn's or points' count hold (HeighQuizEventResult and its likes): the grade's and event's
+	// renderers, the skip by a tap on the screen, the retry and the OK
+	static void TurnResult(MonoBehaviour result)
+	{
+		foreach (string field in new[] { "m_battleRank", "m_eventIconRenderer" }) Renderer(result, field);
+		Button(result.gameObject, "Skip", result.gameObject, "OnSkipPressed");
+		Button(result, "m_buttomRetry", "Retry", "OnRetryButtonPressed");
+		Button(result, "m_buttomOK", "OK", "OnOKPressed");
 	}
 
 	static void AddRaidPortalParts()
