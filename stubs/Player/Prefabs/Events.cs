@@ -869,7 +869,8 @@ public static partial class PrefabContent
 		// tournament's
 		Host.AddPrefab("Prefabs/Result/PointRewardEventResult", prefab => TurnResult(prefab.AddComponent<PointRewardEventResult>()));
 		// the point and turn event's result (rsltEventType 9): the combo, the clear turns and their points, the points got
-		// and the total with the gauge to the next class (its own parts are the plain ones that the prefab fills)
+		// and the total with the gauge to the next class and the class reached (its own parts are the plain ones that the
+		// prefab fills)
 		Host.AddPrefab("Prefabs/Result/PointAndTurnEventResult", prefab => PointResult<PointAndTurnEventResult>(prefab));
 		// the turn and average time result without ranks (rsltEventType 15): the clear turns and the average answer time,
 		// each with its grade and points, the points got and the total
@@ -883,7 +884,7 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Result/ScoreAndTurnPieceCollectEventResult", prefab => Renderer(PointResult<ScoreAndTurnPieceCollectEventResult>(prefab), "m_pointUpIconRenderer"));
 		// the reward gauge results of three lines (rsltEventType 23: the first kills, the clear turns and the average answer
 		// time, each with its grade and points) and of two (26: the pieces sent, the points' rate): the points got, the total
-		// filling the gauge to the next reward, whose card is beside it
+		// filling the gauge to each reward, whose card is beside it
 		Host.AddPrefab("Prefabs/Result/RewardGaugeScoreLine3EventResult", prefab =>
 		{
 			RewardGaugeScoreLine3EventResult result = PointResult<RewardGaugeScoreLine3EventResult>(prefab);
