@@ -38,6 +38,12 @@ public static partial class PrefabContent
 		AddCardExchangeShop();
 		AddReloaded2Banner();
 		AddQuestRewardExplain();
+		AddSacredWorldAndUHG();
+		AddAreaItemShop();
+		AddScoreEventBannerWithRewardItem();
+		AddVoteResult();
+		AddDungeonListBanners();
+		AddDungeonPlayTypes();
 	}
 
 	// the deck that an event's quest starts with, and the list of decks to change it (as the stage window holds them)
@@ -660,24 +666,31 @@ public static partial class PrefabContent
 			Button(prefab, "Back", prefab, "OnBackButton");
 			Button(prefab, "Rules", prefab, "OnPressedRule");
 		});
-		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryList", prefab =>
+		// a ranking's entries (the Kony event's list, of a contest of id 2, holds the same): the rankings' tabs, the rules
+		foreach (string entries in new[] { "Prefabs/Event/Vote/VoteEntryList", "Prefabs/Event/Kony/KonyEventVoteEntryList" })
 		{
-			VoteEntryList list = prefab.AddComponent<VoteEntryList>();
-			Renderer(list, "m_msTabRenderer");
-			Renderer(list, "m_mrTabRenderer");
-			Button(list, "m_buttonBack", "Back", "OnBackButton");
-			Button(list, "m_ruleButton", "Rules", "OnPressedRule");
-			Button(prefab, "FirstRanking", prefab, "OnPressedMsTab");
-			Button(prefab, "SecondRanking", prefab, "OnPressedMrTab");
-		});
+			Host.AddPrefab(entries, prefab =>
+			{
+				VoteEntryList list = prefab.AddComponent<VoteEntryList>();
+				Renderer(list, "m_msTabRenderer");
+				Renderer(list, "m_mrTabRenderer");
+				Button(list, "m_buttonBack", "Back", "OnBackButton");
+				Button(list, "m_ruleButton", "Rules", "OnPressedRule");
+				Button(prefab, "FirstRanking", prefab, "OnPressedMsTab");
+				Button(prefab, "SecondRanking", prefab, "OnPressedMrTab");
+			});
+		}
 		Host.AddPrefab("Prefabs/Event/Vote/VoteCollisionList", prefab => prefab.AddComponent<TouchCollision>());
 		Host.AddPrefab("Prefabs/Event/Vote/VoteInfoListManager", prefab => Part<ScrollBarCtrl>(prefab.AddComponent<VoteInfoListManager>(), "m_scrollBarRoot"));
-		Host.AddPrefab("Prefabs/Event/Vote/VoteEntryItem", prefab =>
+		foreach (string entry in new[] { "Prefabs/Event/Vote/VoteEntryItem", "Prefabs/Event/Kony/KonyEventVoteEntryItem" })
 		{
-			VoteEntryItem item = prefab.AddComponent<VoteEntryItem>();
-			Get<GameObject>(item, "m_CharaObj").AddComponent<MeshRenderer>();
-			Button(item, "m_VoteButton", "ButtonVote", "OnPressedVoteButton");
-		});
+			Host.AddPrefab(entry, prefab =>
+			{
+				VoteEntryItem item = prefab.AddComponent<VoteEntryItem>();
+				Get<GameObject>(item, "m_CharaObj").AddComponent<MeshRenderer>();
+				Button(item, "m_VoteButton", "ButtonVote", "OnPressedVoteButton");
+			});
+		}
 		// an entry's vote: the points to give (more, fewer), the vote and the way back
 		Host.AddPrefab("Prefabs/Event/Vote/VoteDialog", prefab =>
 		{
@@ -1162,5 +1175,144 @@ public static partial class PrefabContent
 		});
 		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainDrop", prefab => prefab.AddComponent<QuestRewardExplainDrop>());
 		Host.AddPrefab("Prefabs/Quest/QuestRewardExplainAlert", prefab => prefab.AddComponent<QuestRewardExplainAlert>());
+	}
+
+	static void AddSacredWorldAndUHG()
+	{
+		// the Sacred World event area (evArType 5): an area of its own manager, its back
+		Host.AddPrefab("Prefabs/Area/Event/SacredWorld/SacredWorldEventArea", prefab => Button(prefab.AddComponent<SacredWorldEventAreaManager>(), "BackButton", "Back", "OnBackButton"));
+		// the UHG event area (evArType 7): its map button, which shows the area's image (mapIcn), to the facilities' map
+		Host.AddPrefab("Prefabs/Area/Event/UHG/UHGEventArea", prefab =>
+		{
+			UHGEventAreaManager area = prefab.AddComponent<UHGEventAreaManager>();
+			Button(area, "BackButton", "Back", "OnBackButton");
+			Button(area, "m_facilityMapButtonObj", "Map", "OnPressedMapButton");
+			Set(area, "m_facilityMapButtonRenderer", Get<GameObject>(area, "m_facilityMapButtonObj").AddComponent<MeshRenderer>());
+		});
+	}
+
+	static void AddAreaItemShop()
+	{
+		// the area's item shop (a stage of stageType 6): its icon (the stage's iconImg), pressed, to the stage's point shop
+		Host.AddPrefab("Prefabs/Area/AreaItemShop", prefab =>
+		{
+			AreaItemShop shop = prefab.AddComponent<AreaItemShop>();
+			shop.m_Icon.gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "ItemShop", prefab, "OnSpecialPressed");
+		});
+	}
+
+	static void AddScoreEventBannerWithRewardItem()
+	{
+		// the stage window's score event banner (quest/list's evInfo of evArType 5 or 9): its banner, the points and the
+		// points to the next reward, that reward (its icon of the atlas, its text), its banner to the rules page
+		Host.AddPrefab("Prefabs/Guild/ScoreEventBannerWithRewardItem", prefab =>
+		{
+			ScoreEventBannerWithRewardItem banner = prefab.AddComponent<ScoreEventBannerWithRewardItem>();
+			Renderer(banner, "m_scoreEventBanner");
+			Get<exSprite>(banner, "m_rewardImg").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1);
+			Button(prefab, "Rules", prefab, "OnEventBannerButton");
+		});
+	}
+
+	static void AddVoteResult()
+	{
+		// the vote's result (get-info's contestStatus 2): the two rankings' titles and their first three places, its back
+		Host.AddPrefab("Prefabs/Event/Vote/VoteResultPortal", prefab =>
+		{
+			VoteResult result = prefab.AddComponent<VoteResult>();
+			foreach (string field in new[] { "m_rankingTitle_L", "m_rankingTitle_R" }) Get<exSprite>(result, field).gameObject.AddComponent<MeshRenderer>();
+			Set(result, "m_rankListL", RankingItems(prefab, "RankL"));
+			Set(result, "m_rankListR", RankingItems(prefab, "RankR"));
+			Button(prefab, "Back", prefab, "OnBackButton");
+		});
+		// the result's asset (the contest stage's assetName, voevm_NAME): the rankings' title and the result's effect
+		Host.AddPrefab("voevm_cat_contest", prefab =>
+		{
+			Child(prefab, "VoteResultRankTitle");
+			Child(prefab, "VoteResultEffect");
+		});
+		// the Kony event's list of entries (its list and its entries hold the vote's, see AddVote): the list's manager
+		Host.AddPrefab("Prefabs/Event/Kony/KonyEventVoteInfoListManager", prefab => Part<ScrollBarCtrl>(prefab.AddComponent<KonyEventVoteInfoListManager>(), "m_scrollBarRoot"));
+	}
+
+	static void AddDungeonListBanners()
+	{
+		// the collect treasure event's banner over the event's quest list (qstCollectTreasureEventTop): its banner, the
+		// event's points (a sprite font, or the Tanabata design's text), its button to the rules page
+		Host.AddPrefab("Prefabs/Guild/CollectTreasureEventBanner", prefab =>
+		{
+			Renderer(prefab.AddComponent<CollectTreasureEventBanner>(), "m_eventBanner");
+			Button(prefab, "Rules", prefab, "OnEventBannerButton");
+		});
+		// the same banner as an asset (its topBannerAsset; CollectTreasureEventBanner finds the points by name)
+		Host.AddPrefab("uip_treasure_banner", prefab =>
+		{
+			Part<exSpriteFont>(prefab, "CollectTreasureEventValueFont");
+			Part<SysFontText>(prefab, "CollectTreasureEventValueSysFont");
+			Button(prefab, "Rules", prefab, "OnEventBannerButton");
+		});
+		// the event's picture book at the head of its quest list (qstPictBookEvent): its logo, its button to the book, its
+		// button to the rewards page
+		Host.AddPrefab("Prefabs/Guild/GuildEventQuestPictBook", prefab =>
+		{
+			Renderer(prefab.AddComponent<GuildEventQuestPictBook>(), "m_logo");
+			Button(prefab, "PictBookButton", prefab, "OnPressedPictBook");
+			Button(prefab, "RewardButton", prefab, "OnPressedReward");
+		});
+		// the extension event's banner (qstExtensionEventTop, its topBannerAsset; EventExtentionBanner finds its buttons by
+		// name): its button to the rules page
+		Host.AddPrefab("uip_extension_banner", prefab => Button(prefab, "RuleButton", prefab, "OnEventBannerButton"));
+		// the banner of a quest's deck condition (its clientDeckCondition) at the deck: the event's frame, the condition's
+		// text, its icons of met and not met
+		Host.AddPrefab("Prefabs/Guild/ConditionalEventBanner", prefab =>
+		{
+			ConditionalEventBanner banner = prefab.AddComponent<ConditionalEventBanner>();
+			Renderer(banner, "m_bannerBG");
+			Get<exSprite>(banner, "m_conditionClearIcon").gameObject.AddComponent<MeshRenderer>();
+			Get<exSprite>(banner, "m_conditionNotCleardIcon").gameObject.AddComponent<MeshRenderer>();
+		});
+		// the score event's banner of designType 4 (a ScoreEventBanner): its banner, the points, the shop's icon and
+		// button, the gallery's button and tickets, its button to the rules page
+		Host.AddPrefab("Prefabs/Guild/GalleryEventBanner", prefab =>
+		{
+			ScoreEventBanner banner = prefab.AddComponent<ScoreEventBanner>();
+			Renderer(banner, "m_scoreEventBanner");
+			Renderer(banner, "m_itemShopIcon");
+			Button(banner, "m_itemShopButton", "Shop", "OnItemShopButton");
+			Button(banner, "m_galleryButton", "Gallery", "OnGalleryButton").gameObject.AddComponent<MeshRenderer>();
+			Button(prefab, "Rules", prefab, "OnEventBannerButton");
+		});
+		// the score event banner's reward (designType 7, its psnlRwd): the reward's icon of the atlas, or a card's, and
+		// the collider of its rules button, which the design narrows
+		Host.AddToPrefab("Prefabs/Guild/ScoreEventBanner", prefab =>
+		{
+			ScoreEventBanner banner = prefab.GetComponent<ScoreEventBanner>();
+			exSprite item = Get<exSprite>(banner, "m_rewardItem");
+			item.gameObject.AddComponent<MeshRenderer>();
+			item.SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1);
+			Part<RewardCard>(banner, "m_rewardCard");
+			Set(banner, "m_buttonCollider", prefab.transform.Find("Rules").gameObject.AddComponent<BoxCollider>());
+		});
+	}
+
+	static void AddDungeonPlayTypes()
+	{
+		// the Die event's battleship at the deck (evntDngnPlayType 16 with spSupInfo): its banner, the chosen skill's image,
+		// name and directions, the crew's words, its button to the rules page
+		Host.AddPrefab("Prefabs/Event/Die2/BattleShipController", prefab =>
+		{
+			BattleShipController ship = prefab.AddComponent<BattleShipController>();
+			Renderer(ship, "m_banner");
+			Renderer(ship, "m_skillImage");
+			Button(prefab, "Rule", prefab, "OnPressedRule");
+		});
+		// the air pirates' aces at the deck (evntDngnPlayType 17, the score event's rEnemyInfo): the banner, the quest's
+		// ace and its medal, its count of kills and its killer's title and name
+		Host.AddPrefab("Prefabs/Event/AirPirates/AceKillCountController", prefab =>
+		{
+			AceKillCountController aces = prefab.AddComponent<AceKillCountController>();
+			foreach (string field in new[] { "m_bgRenderer", "m_iconRenderer", "m_medalRenderer" }) Renderer(aces, field);
+		});
 	}
 }

@@ -1,0 +1,141 @@
+// Tests of the event parts that the server's answers choose (the event areas' types, the dungeon list's banners, the
+// stage window's banner, the area's item shop, the vote's result): each entered from the program's start on the device
+// whose answer sends the value, through the player's taps, and the server's data on its part.
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class EventPartTests
+{
+	// Boots the program on that device to the world map.
+	static GameHost StartAtWorld(string account)
+	{
+		GameHost game = new GameHost(null, account);
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+		return game;
+	}
+
+	// The live objects of that script that are on screen.
+	static T[] Shown<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToArray();
+	}
+
+	// A field of a script, as the screen holds it.
+	static T Field<T>(object script, string name)
+	{
+		for (Type t = script.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+			if (f != null) return (T)f.GetValue(script);
+		}
+		throw new MissingFieldException(script.GetType().Name, name);
+	}
+
+	static GameManager.SceneState Scene()
+	{
+		return EL_Singleton<GameManager>.I.GetCurrentScene();
+	}
+
+	// The event areas of evArType 5 and 7 (the eventareas device's sixth and seventh): the Sacred World area is shown
+	// and left; the UHG area's map button shows the server's image and opens the facilities' map, asked for by the
+	// area's id, whose back returns to the area.
+	[Fact]
+	public void SacredWorldAndUHGAreasAreShownAndLeft()
+	{
+		using (GameHost game = StartAtWorld("eventareas"))
+		{
+			Assert.True(game.Tap("EventArea#6"));
+			Assert.True(game.RunUntil(() => Shown<SacredWorldEventAreaManager>().Length == 1, 20f), "the Sacred World area was not shown");
+			Assert.True(game.Tap("Back"));
+			Assert.True(game.RunUntil(Player.IsWorldShown, 20f), "the world map was not shown again");
+
+			Assert.True(game.Tap("EventArea#7"));
+			Assert.True(game.Tap("Map"));
+			Assert.True(game.RunUntil(() => Shown<AreaAwakeFacilityController>().Length == 1, 20f), "the facilities' map was not shown");
+			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/areaEvent/uhg_facility.png");
+			Assert.Equal("{\"areaId\":\"18\"}", game.Server.Requests.Single(r => r.Path == "/area-event/get-area-event-data").Data);
+			Assert.True(game.Tap("AreaAwakeFacility(Clone)/Back"));
+			Assert.True(game.RunUntil(() => Shown<AreaAwakeFacilityController>().Length == 0 && Shown<UHGEventAreaManager>().Length == 1, 20f), "the area was not shown again");
+		}
+	}
+
+	// The event's picture book over its quest list (the eventbanners device's third event, qstPictBookEvent): the list
+	// shows its quest, the book counts the server's collected cards, and the rewards button opens the rewards page.
+	[Fact]
+	public void EventPictBookOverTheQuestListOpensTheBookAndItsRewards()
+	{
+		using (GameHost game = StartAtWorld("eventbanners"))
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Item#3"));
+			Assert.True(game.RunUntil(() => Shown<GuildEventQuestPictBook>().Length == 1 && Shown<GuildEventQuestList>().Length == 1, 20f), "the quest list was not shown");
+
+			Assert.True(game.Tap("PictBookButton"));
+			Assert.True(game.RunUntil(() => Shown<GuildEventPictBookWindow>().Length == 1, 20f), "the picture book was not shown");
+			GuildEventPictBookWindow book = Shown<GuildEventPictBookWindow>().Single();
+			Assert.Equal("1", Field<exSpriteFont>(book, "m_currentCountFont").text);
+			Assert.Equal("2", Field<exSpriteFont>(book, "m_allCountFont").text);
+			Assert.True(game.Tap("PictBookBackButton"));
+			Assert.Equal(new[] { "/news/pictbook_reward" }, GameHost.PagesOpened(() => Assert.True(game.Tap("RewardButton"))));
+		}
+	}
+
+	// The stage window's score event banner of evArType 5 (the eventareas device's Sacred World stage): it shows the
+	// server's points, the points to the next reward and that reward, and the stage's quest takes a press.
+	[Fact]
+	public void StageWindowShowsTheScoreEventBannerWithItsReward()
+	{
+		using (GameHost game = StartAtWorld("eventareas"))
+		{
+			Assert.True(game.Tap("EventArea#6"));
+			Assert.True(game.Tap("Stage"));
+			Func<ScoreEventBannerWithRewardItem> banner = () => Shown<ScoreEventBannerWithRewardItem>().SingleOrDefault();
+			Assert.True(game.RunUntil(() => banner() != null && Field<exSpriteFont>(banner(), "m_CurrentPoint").text == "120", 20f), "the banner's points were not shown");
+
+			Assert.Equal("80", Field<exSpriteFont>(banner(), "m_scoreEventNextScore").text);
+			Assert.Equal("x3", Field<exSpriteFont>(banner(), "m_rewardText").text);
+			Assert.True(game.Tap("QuestItem"));
+		}
+	}
+
+	// The area's item shop (the eventareas device's Sacred World area, a stage of stageType 6): its icon shows the
+	// stage's image beside the area's event entrance, and opens the stage's point shop, asked for by its id.
+	[Fact]
+	public void AreaItemShopIconOpensTheStagesShop()
+	{
+		using (GameHost game = StartAtWorld("eventareas"))
+		{
+			Assert.True(game.Tap("EventArea#6"));
+			Assert.True(game.RunUntil(() => Shown<AreaItemShop>().Length == 1, 20f), "the item shop's icon was not shown");
+			Assert.NotNull(Shown<AreaItemShop>().Single().m_Icon.renderer.material.mainTexture);
+			Assert.Single(Shown<AreaGuild>());
+
+			Assert.True(game.Tap("ItemShop"));
+			Assert.True(game.RunUntil(() => Shown<EventItemShopController>().Length == 1, 20f), "the shop was not shown");
+			Assert.Equal("{\"id\":\"1\"}", game.Server.Requests.Single(r => r.Path == "/point-store").Data);
+		}
+	}
+
+	// The vote's result (the voteresult device, whose contest's status is 2): the two rankings list the server's places
+	// by name and votes, and its back returns to the event's area.
+	[Fact]
+	public void VoteResultShowsTheRankingsAndGoesBack()
+	{
+		using (GameHost game = StartAtWorld("voteresult"))
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Special"));
+			Func<VoteRankingItem[]> places = () => Shown<VoteRankingItem>().Where(item => item.HasInfo).OrderBy(item => item.name).ToArray();
+			Assert.True(game.RunUntil(() => places().Length == 2, 20f), "the rankings were not shown");
+
+			Assert.Equal(new[] { "Tama", "Kuro" }, places().Select(item => Field<exSpriteFont>(item, "m_charNameSpriteFont").text));
+			Assert.Equal(new[] { "10", "8" }, places().Select(item => Field<exSpriteFont>(item, "m_pointSpriteFont").text));
+			Assert.True(game.Tap("Back"));
+			Assert.True(game.RunUntil(() => Scene() == GameManager.SceneState.EVENT_QUEST_AREA, 20f), "the event's area was not shown again");
+		}
+	}
+}
