@@ -54,7 +54,7 @@ public class EventPartTests
 
 			Assert.True(game.Tap("EventArea#7"));
 			Assert.True(game.Tap("Map"));
-			Assert.True(game.RunUntil(() => Shown<AreaAwakeFacilityController>().Length == 1, 20f), "the facilities' map was not shown");
+			Assert.True(game.RunUntil(() => Shown<AreaAwakeFacilityController>().Length == 1 && game.Server.Requests.Any(r => r.Path == "/area-event/get-area-event-data"), 20f), "the facilities' map was not shown");
 			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/areaEvent/uhg_facility.png");
 			Assert.Equal("{\"areaId\":\"18\"}", game.Server.Requests.Single(r => r.Path == "/area-event/get-area-event-data").Data);
 			Assert.True(game.Tap("AreaAwakeFacility(Clone)/Back"));
@@ -75,10 +75,9 @@ public class EventPartTests
 			Assert.True(game.RunUntil(() => Shown<GuildEventQuestPictBook>().Length == 1 && Shown<GuildEventQuestList>().Length == 1, 20f), "the quest list was not shown");
 
 			Assert.True(game.Tap("PictBookButton"));
-			Assert.True(game.RunUntil(() => Shown<GuildEventPictBookWindow>().Length == 1, 20f), "the picture book was not shown");
-			GuildEventPictBookWindow book = Shown<GuildEventPictBookWindow>().Single();
-			Assert.Equal("1", Field<exSpriteFont>(book, "m_currentCountFont").text);
-			Assert.Equal("2", Field<exSpriteFont>(book, "m_allCountFont").text);
+			Func<GuildEventPictBookWindow> book = () => Shown<GuildEventPictBookWindow>().SingleOrDefault();
+			Assert.True(game.RunUntil(() => book() != null && Field<exSpriteFont>(book(), "m_allCountFont").text == "2", 20f), "the picture book's cards were not counted");
+			Assert.Equal("1", Field<exSpriteFont>(book(), "m_currentCountFont").text);
 			Assert.True(game.Tap("PictBookBackButton"));
 			Assert.Equal(new[] { "/news/pictbook_reward" }, GameHost.PagesOpened(() => Assert.True(game.Tap("RewardButton"))));
 		}
@@ -115,7 +114,7 @@ public class EventPartTests
 			Assert.Single(Shown<AreaGuild>());
 
 			Assert.True(game.Tap("ItemShop"));
-			Assert.True(game.RunUntil(() => Shown<EventItemShopController>().Length == 1, 20f), "the shop was not shown");
+			Assert.True(game.RunUntil(() => Shown<EventItemShopController>().Length == 1 && game.Server.Requests.Any(r => r.Path == "/point-store"), 20f), "the shop was not shown");
 			Assert.Equal("{\"id\":\"1\"}", game.Server.Requests.Single(r => r.Path == "/point-store").Data);
 		}
 	}
