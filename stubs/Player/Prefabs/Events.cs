@@ -22,6 +22,8 @@ public static partial class PrefabContent
 		AddEventPortal();
 		AddEventResults();
 		AddScoreEventResultNoRank();
+		AddEventAreaResults();
+		AddPointResultBanners();
 		AddTournamentPortal();
 		AddRaidPortalParts();
 		AddGoldDungeon();
@@ -744,9 +746,7 @@ public static partial class PrefabContent
 			ScoreEventResultItemClearRank item = prefab.AddComponent<ScoreEventResultItemClearRank>();
 			Renderer(item, "m_bgRenderer");
 			Renderer(item, "m_rankIcon");
-			exSprite[] rewards = new exSprite[10];
-			for (int i = 0; i < rewards.Length; i++) rewards[i] = Part<exSprite>(Get<GameObject>(item, "m_root"), "Reward" + (i + 1));
-			Set(item, "m_rewardSprite", rewards);
+			RewardSprites(item);
 		});
 	}
 
@@ -784,6 +784,45 @@ public static partial class PrefabContent
 		// a reward's banner on that result: the reward reached (a card's icon and name, or a reward's sprite, count and name)
 		// and the points that reached it
 		Host.AddPrefab("Prefabs/Result/ScoreEventResultItemParts/ScoreEventResultNoRankItem", prefab => Renderer(prefab.AddComponent<ScoreEventResultNoRankItem>(), "m_bgRenderer"));
+	}
+
+	static void AddEventAreaResults()
+	{
+		// the tower dungeon's result (the battle log's qstActScrEvent of rsltEventType 22), after the quest's result: the
+		// clear bonus, the points' ratio, the points got and the total counted up (a tap on the screen skips the count that
+		// runs), the rewards got (all skipped at once, once asked), its OK back to the tower (its Retry greyed: the tower's
+		// quests are not tried again)
+		Host.AddPrefab("Prefabs/Result/TowerDungeonResult", prefab => PointResult<TowerDungeonResult>(prefab));
+	}
+
+	// the reward banners of the point results (PointResultBase): the class reached (its rewards one after another, a
+	// card's icon or a reward's sprite and its name, the points that reached it, the class's icon) and the rewards of the
+	// total reached (each a card's icon or a reward's sprite; IdolCats2's and the pirates' in a longer banner)
+	static void AddPointResultBanners()
+	{
+		Host.AddPrefab("Prefabs/Result/ScoreEventResultItemParts/ScoreEventResultItemClassUp", prefab =>
+		{
+			ScoreEventResultItemClassUp item = prefab.AddComponent<ScoreEventResultItemClassUp>();
+			Renderer(item, "m_bgRenderer");
+			Renderer(item, "m_rankIcon");
+		});
+		foreach (string banner in new[] { "ScoreEventResultItemTotalPoint", "ScoreEventResultItemTotalPointLong" })
+		{
+			Host.AddPrefab("Prefabs/Result/ScoreEventResultItemParts/" + banner, prefab =>
+			{
+				ScoreEventResultItemTotalPoint item = prefab.AddComponent<ScoreEventResultItemTotalPoint>();
+				Renderer(item, "m_bgRenderer");
+				RewardSprites(item);
+			});
+		}
+	}
+
+	// the ten rewards' sprites of a reward's banner, under its root
+	static void RewardSprites(ScoreEventResultItemBase item)
+	{
+		exSprite[] rewards = new exSprite[10];
+		for (int i = 0; i < rewards.Length; i++) rewards[i] = Part<exSprite>(Get<GameObject>(item, "m_root"), "Reward" + (i + 1));
+		Set(item, "m_rewardSprite", rewards);
 	}
 
 	static void AddTournamentPortal()

@@ -1,0 +1,73 @@
+// The event areas' own results (issue 51): the tower's, IdolCats2's and the gallery's quests played to the quest's result,
+// whose OK opens the event's own screen with the battle log's event data (qstActScrEvent, GalleryEvent).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class EventResultTests
+{
+	// Boots the program on that device and plays the quest that the taps reach: a right answer, the quest's result, its OK.
+	static GameHost PlayToResult(string account, params string[] taps)
+	{
+		GameHost game = new GameHost(account: account);
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+		foreach (string tap in taps.Concat(new[] { "Genre1", "\"A\"", "Screen", "OK" }))
+		{
+			Assert.True(game.Tap(tap, 60f), tap);
+		}
+		return game;
+	}
+
+	static T Shown<T>(GameHost game) where T : Component
+	{
+		T shown = null;
+		Assert.True(game.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<T>()) != null, 20f), typeof(T).Name + " was not shown");
+		return shown;
+	}
+
+	// A field of a script, as the screen holds it.
+	static T Field<T>(object script, string name)
+	{
+		for (Type t = script.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+			if (f != null) return (T)f.GetValue(script);
+		}
+		throw new MissingFieldException(script.GetType().Name, name);
+	}
+
+	static bool Scene(GameManager.SceneState scene)
+	{
+		return EL_Singleton<GameManager>.I.GetCurrentScene() == scene;
+	}
+
+	// The rewards' banners skipped all at once (yes), as the player asks.
+	static void SkipAll(GameHost game)
+	{
+		Assert.True(game.Tap("AllSkip"));
+		QuestWay.PressDialog(game, GameString.GetString("SKIP_MENU_STR2"), "Dialog(Clone)/Yes");
+	}
+
+	// The tower dungeon's result (the tower device, whose tower's quests end with the tower's points, rsltEventType 22):
+	// it counts the server's points' ratio up, and its total's reward banner shows the total that the quest brought; the
+	// rewards skipped, its OK goes back to the tower.
+	[Fact]
+	public void TowerDungeonResultCountsTheTowersPoints()
+	{
+		using (GameHost game = PlayToResult("tower", "EventArea#1", "Guild", "Item#3", "TowerDungeonUI(Clone)/Yes"))
+		{
+			TowerDungeonResult result = Shown<TowerDungeonResult>(game);
+			Assert.True(game.RunUntil(() => Field<exSpriteFont>(result, "m_comboRatioCount").text == "1.50", 20f), "the ratio was not counted up");
+			ScoreEventResultItemTotalPoint banner = Shown<ScoreEventResultItemTotalPoint>(game);
+			Assert.True(game.RunUntil(() => banner.gameObject.activeSelf, 20f), "the total's reward was not shown");
+			Assert.Equal("1450", Field<exSpriteFont>(banner, "m_totalPoint").text);
+
+			SkipAll(game);
+			Assert.True(game.Tap("TowerDungeonResult(Clone)/OK"));
+			Assert.True(game.RunUntil(() => Scene(GameManager.SceneState.TOWER_DUNGEON), 20f), "the tower was not shown again");
+		}
+	}
+}
