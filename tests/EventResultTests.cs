@@ -70,4 +70,27 @@ public class EventResultTests
 			Assert.True(game.RunUntil(() => Scene(GameManager.SceneState.TOWER_DUNGEON), 20f), "the tower was not shown again");
 		}
 	}
+
+	// IdolCats2's result (its dungeon's quest, rsltEventType 21): it counts the server's ratio, the points got and the
+	// total up to the next class (its effect over the character) and on; its OK opens the production,
+	// whose fans the quest's answers bring from 1,200 to the server's 1,500, and whose OK goes back to the event's area.
+	[Fact]
+	public void IdolCats2ResultCountsToTheNextClassAndShowsTheProduction()
+	{
+		using (GameHost game = PlayToResult(null, "EventArea#1", "Guild", "Item#2", "Item#1", "Helper", "GuildEventQuest(Clone)/Yes"))
+		{
+			IdolCats2Result result = Shown<IdolCats2Result>(game);
+			Assert.True(game.RunUntil(() => Field<exSpriteFont>(result, "m_totalPoint").text == "1500", 20f), "the total was not counted up");
+			Assert.NotNull(Field<GameObject>(result, "m_rewardGetGaugeEffect"));
+			Assert.Equal(new[] { "1.5", "300" }, new[] { "m_bonusRate", "m_getPointText" }.Select(f => Field<exSpriteFont>(result, f).text));
+
+			SkipAll(game);
+			Assert.True(game.Tap("IdolCats2Result(Clone)/OK"));
+			IdolCats2Base production = Shown<IdolCats2Base>(game);
+			Assert.True(game.RunUntil(() => Field<IdolCats2Base.STATE>(production, "m_state") == IdolCats2Base.STATE.STAY, 30f), "the production did not stay");
+			Assert.Equal("1,500", Field<SysFontText>(production, "m_uiFanText").Text);
+			Assert.True(game.Tap("IdolCats2Result(Clone)/OK"));
+			Assert.True(game.RunUntil(() => Scene(GameManager.SceneState.EVENT_QUEST_AREA), 20f), "the event's area was not shown again");
+		}
+	}
 }

@@ -527,8 +527,14 @@ public static partial class PrefabContent
 				Child(production, text).AddComponent<SysFontText>();
 			}
 			Child(production, "gauge").AddComponent<exSpriteBorder>();
+			// the production's frame, its bonus (a font of its own) and the fans that a quest brought (its result's second page)
+			Child(production, "frame").AddComponent<MeshRenderer>();
+			Child(production, "bonusPtRoot");
+			Child(Child(production, "increFanRoot"), "increNum").AddComponent<SysFontText>();
 			IdolDetail(Child(prefab, "DetailRoot"));
 		});
+		// the event's bonus in its own font (the production's bonus)
+		Host.AddPrefab("Prefabs/Font/EventScoreBonusFont", prefab => prefab.AddComponent<exSpriteFont>());
 		// the event's expansion scene (the laboratory of the Reloaded2 event: its asset, uip_ + mainAstName)
 		Host.AddPrefab("Prefabs/Event/Common/EventExpansionSceneManager", prefab => Button(prefab.AddComponent<EventExpansionSceneManager>(), "m_returnButton", "Back", "OnClickReturn"));
 		Host.AddPrefab("uip_lab", prefab =>
@@ -793,6 +799,25 @@ public static partial class PrefabContent
 		// runs), the rewards got (all skipped at once, once asked), its OK back to the tower (its Retry greyed: the tower's
 		// quests are not tried again)
 		Host.AddPrefab("Prefabs/Result/TowerDungeonResult", prefab => PointResult<TowerDungeonResult>(prefab));
+		// IdolCats2's result (rsltEventType 21): the combo, the clear turns and their points, the points' ratio, the rank,
+		// the points got and the total counted up to the next class (the class reached: its effect over the character's
+		// icon), the rewards got; its OK opens its second page, the production's stage (IdolCats2Base), which shows the
+		// same OK and Retry once the production stays
+		Host.AddPrefab("Prefabs/Result/IdolCats2Result", prefab =>
+		{
+			IdolCats2Result result = PointResult<IdolCats2Result>(prefab);
+			Set(result, "m_okButton", prefab.transform.Find("OK").gameObject);
+			Set(result, "m_retryButton", Get<GameObject>(result, "m_buttomRetry"));
+		});
+		// the piece collection's result (rsltEventType 25, and 18): the pieces' points, the clear turns, their rank and
+		// points, the clear bonus, the points got and the total counted up (a tap on the screen skips the part that runs),
+		// its OK back once all are shown, its Retry; the two labels of the event's item, which the collection's piece takes
+		Host.AddPrefab("Prefabs/Result/CollectPieceOfWishEventResult", prefab =>
+		{
+			PointResult<CollectPieceOfWishEventResult>(prefab);
+			Child(prefab, "EventItemTextSprite").AddComponent<exSprite>();
+			Child(prefab, "EventItemNameSprite").AddComponent<exSprite>();
+		});
 	}
 
 	// the reward banners of the point results (PointResultBase): the class reached (its rewards one after another, a
