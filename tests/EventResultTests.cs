@@ -93,4 +93,23 @@ public class EventResultTests
 			Assert.True(game.RunUntil(() => Scene(GameManager.SceneState.EVENT_QUEST_AREA), 20f), "the event's area was not shown again");
 		}
 	}
+
+	// The gallery's result (the gallery device, whose event's quests end with the gallery's pieces, GalleryEvent): the
+	// event's picture with its hint, the two pieces that the quest got opened over it after the three before, the rest
+	// still shut; its OK goes back to the event's area.
+	[Fact]
+	public void GalleryResultOpensThePiecesThatTheQuestGot()
+	{
+		using (GameHost game = PlayToResult("gallery", "EventArea#1", "Guild", "Item#1", "Item#1", "Helper", "GuildEventQuest(Clone)/Yes"))
+		{
+			GalleryResult result = Shown<GalleryResult>(game);
+			Assert.True(game.RunUntil(() => Field<EX2D_Button>(result, "m_okButton").gameObject.activeSelf, 20f), "the pieces were not opened");
+			Assert.Equal("Clear the event quests", Field<SysFontText>(result, "m_hintText").Text);
+			List<Transform> shut = Field<List<Transform>>(result.GetComponentInChildren<GalleryKeyVisualWindow>(), "m_notOpenPieceList");
+			Assert.Equal(new[] { false, false, false, false, false, true }, shut.Take(6).Select(piece => piece.gameObject.activeSelf));
+
+			Assert.True(game.Tap("GalleryResult(Clone)/OK"));
+			Assert.True(game.RunUntil(() => Scene(GameManager.SceneState.EVENT_QUEST_AREA), 20f), "the event's area was not shown again");
+		}
+	}
 }

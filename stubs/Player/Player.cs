@@ -240,6 +240,8 @@ public static class Player
 	// else, at the title, the player's part on the way to the world map (tap the title, close the notice).
 	static void PressSteps()
 	{
+		// the touch of the screen made in the frame before is let go (the screen read it in this frame's Update)
+		if (s_Touching) { Host.MouseButtons.Remove(0); s_Touching = false; }
 		if (EL_Singleton<EX2D_GUIController>.IsValid() && (!EX2D_GUIController.I.ControllerEnabled || !EX2D_GUIController.I.enable)) return;
 		// the master fader's board takes the touch while it fades (a scene change, a screen that waits for the server)
 		if (EL_Singleton<FaderManager>.IsValid() && FaderManager.I.isFading(FaderManager.TYPE.MASTER)) return;
@@ -284,6 +286,18 @@ public static class Player
 				Press(button, point);
 				return;
 			}
+			// else a screen (a prefab's copy, NAME(Clone)) that is no button and reads the touch itself (Input's mouse button,
+			// as the EVE event's result closes on a touch): the screen touched for a frame
+			GameObject screen = button == null && Time.time >= s_TappedAt + TapSeconds ? FindScreen(step.Value) : null;
+			if (screen != null)
+			{
+				s_Steps.Dequeue();
+				s_TappedAt = Time.time;
+				Host.MouseButtons.Add(0);
+				s_Touching = true;
+				Console.WriteLine("[tap] " + PathOf(screen.transform));
+				return;
+			}
 			// else a part that takes the touch on its own collider, no button (Unity sends it OnMouseUpAsButton)
 			Collider touched = button == null && Time.time >= s_TappedAt + TapSeconds ? FindTouched(step.Value) : null;
 			if (touched != null)
@@ -306,6 +320,7 @@ public static class Player
 		}
 	}
 	static bool s_Typing;
+	static bool s_Touching;
 
 	// A quiz's answer (or a part of one, as a slide quiz's strip) takes a press or a drag once its quiz is shown and waits
 	// for the answer, as the quiz's own buttons check: not while the quiz opens (its state Pre) nor once it is judged.
@@ -320,6 +335,17 @@ public static class Player
 		foreach (Collider touched in UnityEngine.Object.FindObjectsOfType<Collider>())
 		{
 			if (touched.enabled && touched.GetComponent<EX2D_Button>() == null && Named(touched.transform, name)) return touched;
+		}
+		return null;
+	}
+
+	// The live, active copy of a prefab of that name (NAME(Clone)) that is no button, or null.
+	static GameObject FindScreen(string name)
+	{
+		if (!name.EndsWith("(Clone)")) return null;
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			if (t.gameObject.activeInHierarchy && t.GetComponent<EX2D_Button>() == null && Named(t, name)) return t.gameObject;
 		}
 		return null;
 	}

@@ -818,6 +818,11 @@ public static partial class PrefabContent
 			Child(prefab, "EventItemTextSprite").AddComponent<exSprite>();
 			Child(prefab, "EventItemNameSprite").AddComponent<exSprite>();
 		});
+		// the gallery's result (the battle log's GalleryEvent): the event's picture (GalleryKeyVisualWindow, under its
+		// window root) with the hint, the pieces that the quest got opened one by one, then its OK
+		Host.AddPrefab("Prefabs/Result/GalleryResult", prefab => Button(prefab.AddComponent<GalleryResult>(), "m_okButton", "OK", "OnPressedOK"));
+		// the EVE event's result (the battle log's evInfo of the EVE area): a touch of the screen closes it
+		Host.AddPrefab("Prefabs/Event/EVE/EVEEventResult", prefab => prefab.AddComponent<EVEEventResult>());
 	}
 
 	// the reward banners of the point results (PointResultBase): the class reached (its rewards one after another, a
