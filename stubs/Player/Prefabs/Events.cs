@@ -22,6 +22,8 @@ public static partial class PrefabContent
 		AddEventPortal();
 		AddEventResults();
 		AddScoreEventResultNoRank();
+		AddEventAreaResults();
+		AddPointResultBanners();
 		AddTournamentPortal();
 		AddEventResultKinds();
 		AddRaidPortalParts();
@@ -532,8 +534,14 @@ public static partial class PrefabContent
 				Child(production, text).AddComponent<SysFontText>();
 			}
 			Child(production, "gauge").AddComponent<exSpriteBorder>();
+			// the production's frame, its bonus (a font of its own) and the fans that a quest brought (its result's second page)
+			Child(production, "frame").AddComponent<MeshRenderer>();
+			Child(production, "bonusPtRoot");
+			Child(Child(production, "increFanRoot"), "increNum").AddComponent<SysFontText>();
 			IdolDetail(Child(prefab, "DetailRoot"));
 		});
+		// the event's bonus in its own font (the production's bonus)
+		Host.AddPrefab("Prefabs/Font/EventScoreBonusFont", prefab => prefab.AddComponent<exSpriteFont>());
 		// the event's expansion scene (the laboratory of the Reloaded2 event: its asset, uip_ + mainAstName)
 		Host.AddPrefab("Prefabs/Event/Common/EventExpansionSceneManager", prefab => Button(prefab.AddComponent<EventExpansionSceneManager>(), "m_returnButton", "Back", "OnClickReturn"));
 		Host.AddPrefab("uip_lab", prefab =>
@@ -758,9 +766,7 @@ public static partial class PrefabContent
 			ScoreEventResultItemClearRank item = prefab.AddComponent<ScoreEventResultItemClearRank>();
 			Renderer(item, "m_bgRenderer");
 			Renderer(item, "m_rankIcon");
-			exSprite[] rewards = new exSprite[10];
-			for (int i = 0; i < rewards.Length; i++) rewards[i] = Part<exSprite>(Get<GameObject>(item, "m_root"), "Reward" + (i + 1));
-			Set(item, "m_rewardSprite", rewards);
+			RewardSprites(item);
 		});
 	}
 
@@ -798,6 +804,69 @@ public static partial class PrefabContent
 		// a reward's banner on that result: the reward reached (a card's icon and name, or a reward's sprite, count and name)
 		// and the points that reached it
 		Host.AddPrefab("Prefabs/Result/ScoreEventResultItemParts/ScoreEventResultNoRankItem", prefab => Renderer(prefab.AddComponent<ScoreEventResultNoRankItem>(), "m_bgRenderer"));
+	}
+
+	static void AddEventAreaResults()
+	{
+		// the tower dungeon's result (the battle log's qstActScrEvent of rsltEventType 22), after the quest's result: the
+		// clear bonus, the points' ratio, the points got and the total counted up (a tap on the screen skips the count that
+		// runs), the rewards got (all skipped at once, once asked), its OK back to the tower (its Retry greyed: the tower's
+		// quests are not tried again)
+		Host.AddPrefab("Prefabs/Result/TowerDungeonResult", prefab => PointResult<TowerDungeonResult>(prefab));
+		// IdolCats2's result (rsltEventType 21): the combo, the clear turns and their points, the points' ratio, the rank,
+		// the points got and the total counted up to the next class (the class reached: its effect over the character's
+		// icon), the rewards got; its OK opens its second page, the production's stage (IdolCats2Base), which shows the
+		// same OK and Retry once the production stays
+		Host.AddPrefab("Prefabs/Result/IdolCats2Result", prefab =>
+		{
+			IdolCats2Result result = PointResult<IdolCats2Result>(prefab);
+			Set(result, "m_okButton", prefab.transform.Find("OK").gameObject);
+			Set(result, "m_retryButton", Get<GameObject>(result, "m_buttomRetry"));
+		});
+		// the piece collection's result (rsltEventType 25, and 18): the pieces' points, the clear turns, their rank and
+		// points, the clear bonus, the points got and the total counted up (a tap on the screen skips the part that runs),
+		// its OK back once all are shown, its Retry; the two labels of the event's item, which the collection's piece takes
+		Host.AddPrefab("Prefabs/Result/CollectPieceOfWishEventResult", prefab =>
+		{
+			PointResult<CollectPieceOfWishEventResult>(prefab);
+			Child(prefab, "EventItemTextSprite").AddComponent<exSprite>();
+			Child(prefab, "EventItemNameSprite").AddComponent<exSprite>();
+		});
+		// the gallery's result (the battle log's GalleryEvent): the event's picture (GalleryKeyVisualWindow, under its
+		// window root) with the hint, the pieces that the quest got opened one by one, then its OK
+		Host.AddPrefab("Prefabs/Result/GalleryResult", prefab => Button(prefab.AddComponent<GalleryResult>(), "m_okButton", "OK", "OnPressedOK"));
+		// the EVE event's result (the battle log's evInfo of the EVE area): a touch of the screen closes it
+		Host.AddPrefab("Prefabs/Event/EVE/EVEEventResult", prefab => prefab.AddComponent<EVEEventResult>());
+	}
+
+	// the reward banners of the point results (PointResultBase): the class reached (its rewards one after another, a
+	// card's icon or a reward's sprite and its name, the points that reached it, the class's icon) and the rewards of the
+	// total reached (each a card's icon or a reward's sprite; IdolCats2's and the pirates' in a longer banner)
+	static void AddPointResultBanners()
+	{
+		Host.AddPrefab("Prefabs/Result/ScoreEventResultItemParts/ScoreEventResultItemClassUp", prefab =>
+		{
+			ScoreEventResultItemClassUp item = prefab.AddComponent<ScoreEventResultItemClassUp>();
+			Renderer(item, "m_bgRenderer");
+			Renderer(item, "m_rankIcon");
+		});
+		foreach (string banner in new[] { "ScoreEventResultItemTotalPoint", "ScoreEventResultItemTotalPointLong" })
+		{
+			Host.AddPrefab("Prefabs/Result/ScoreEventResultItemParts/" + banner, prefab =>
+			{
+				ScoreEventResultItemTotalPoint item = prefab.AddComponent<ScoreEventResultItemTotalPoint>();
+				Renderer(item, "m_bgRenderer");
+				RewardSprites(item);
+			});
+		}
+	}
+
+	// the ten rewards' sprites of a reward's banner, under its root
+	static void RewardSprites(ScoreEventResultItemBase item)
+	{
+		exSprite[] rewards = new exSprite[10];
+		for (int i = 0; i < rewards.Length; i++) rewards[i] = Part<exSprite>(Get<GameObject>(item, "m_root"), "Reward" + (i + 1));
+		Set(item, "m_rewardSprite", rewards);
 	}
 
 	static void AddTournamentPortal()
