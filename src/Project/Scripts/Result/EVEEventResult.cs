@@ -11,6 +11,8 @@ public class EVEEventResult : MonoBehaviour
 	public void SetupInfo(Action onCompleted)
 	{
 		m_onCompleted = onCompleted;
+		// 結果を開く前に消したフェーダーを戻す
+		EL_Singleton<FaderManager>.GetInstance().FadeIn_Master();
 	}
 
 	void Update()
