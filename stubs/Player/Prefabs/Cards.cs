@@ -26,6 +26,7 @@ public static partial class PrefabContent
 		AddQuestListClearDeck();
 		AddPageNumbers();
 		AddExAwakeSupporterEquip();
+		AddMixAfterEvol();
 	}
 
 	// The deck's ex-awake supporter tab (the status's exAwakeSupporterUI): its container of five cells, each holding a
@@ -313,7 +314,13 @@ public static partial class PrefabContent
 			prefab.AddComponent<CardsMov_Gousei>();
 			Movie(prefab, prefab.AddComponent<CardsMovEventControll>(), "On3DGUI");
 		});
-		Host.AddPrefab("Prefabs/Card/_Hoshi/Gousei_3DUI", prefab => prefab.AddComponent<CardsMov3DUI_MIX>());
+		// the mix's result: the level's figures, each an animation of the sprite on its object (hidden with the level's
+		// letters when the base reaches its max level, whose MAX is put at PT_point)
+		Host.AddPrefab("Prefabs/Card/_Hoshi/Gousei_3DUI", prefab =>
+		{
+			CardsMov3DUI_MIX ui = prefab.AddComponent<CardsMov3DUI_MIX>();
+			foreach (exSpriteAnimation font in new[] { ui.font0, ui.font1, ui.font2 }) font.gameObject.AddComponent<exSprite>();
+		});
 		foreach (string path in new[] { "Prefabs/Card/_Hoshi/Evol_mov", "Prefabs/Card/_Hoshi/AwakeEvol_mov" })
 		{
 			Host.AddPrefab(path, prefab =>
@@ -1063,5 +1070,26 @@ public static partial class PrefabContent
 		GameObject[] children = new GameObject[10];
 		for (int i = 0; i < children.Length; i++) children[i] = Child(parent, name + (i + 1));
 		return children;
+	}
+
+	// The evolve offered after a mix that brought an evolvable base to its max level: the base's cell, the cells of its
+	// evolve's materials, the money held and the money it costs, the label of its submit (from an atlas); Evol (asked
+	// again, then the evolve), or OK where it can't evolve, and Close.
+	static void AddMixAfterEvol()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Mix/MixAfterEvolDialog", prefab =>
+		{
+			MixAfterEvolDialog dialog = prefab.AddComponent<MixAfterEvolDialog>();
+			Set(dialog, "m_baseCell", CardCell<EvolCardCell>(prefab, "EvolBase"));
+			Set(dialog, "m_materialCells", CardCells<EvolMaterialCell>(prefab, "EvolMaterial", 5).ToArray());
+			Label<EffectableLabel, exSpriteFont>(dialog, "m_labelMoney");
+			Label<EffectableLabel, exSpriteFont>(dialog, "m_labelMoneyRequire");
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = new[] { new exAtlas.Element { name = "3_bt_text_evol" } };
+			Get<exSprite>(dialog, "m_submitLabel").SetSprite(atlas, 0);
+			Button(dialog, "m_buttonOK", "OK", "OnPressedOK");
+			Button(dialog, "m_buttonEvol", "Evol", "OnPressedEvol");
+			Button(dialog, "m_buttonClose", "Close", "OnPressedClose");
+		});
 	}
 }
