@@ -44,4 +44,23 @@ public class CardScreenTests
 			Assert.Equal("Fire Sage", EL_Singleton<MixCardScene>.I.evolCardInfo.name);
 		}
 	}
+
+	// The viewcard device's Water Knight has replacement images (viewChangeFlg): its detail lists the server's two; the
+	// second tapped shows its image, OK takes it, and the detail's close sends it to the server.
+	[Fact]
+	public void ReplacementImageIsTakenAndSent()
+	{
+		using (GameHost game = StartAtWorld("viewcard"))
+		{
+			Assert.True(game.Tap("Card"));
+			Assert.True(game.Tap("deck"));
+			Assert.True(game.Tap("Card3"));
+			Assert.True(game.Tap("CardDetail"));
+			Assert.True(game.Tap("m_ReplaceImgRoot/CardIcon(Clone)#2"));
+			Assert.True(game.Tap("ReplaceCardTextureInBattleDetailDialog(Clone)/OK"));
+			Assert.True(game.Tap("m_cardStatusViewDetail/Close"));
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/card/set-view-card-id"), 20f), "the image was not sent");
+			Assert.Equal("{\"baseusercardid\":\"2\",\"cardId\":\"7\"}", game.Server.Requests.Single(r => r.Path == "/card/set-view-card-id").Data);
+		}
+	}
 }

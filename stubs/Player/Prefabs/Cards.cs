@@ -27,6 +27,7 @@ public static partial class PrefabContent
 		AddPageNumbers();
 		AddExAwakeSupporterEquip();
 		AddMixAfterEvol();
+		AddReplaceCardTexture();
 	}
 
 	// The deck's ex-awake supporter tab (the status's exAwakeSupporterUI): its container of five cells, each holding a
@@ -1090,6 +1091,20 @@ public static partial class PrefabContent
 			Button(dialog, "m_buttonOK", "OK", "OnPressedOK");
 			Button(dialog, "m_buttonEvol", "Evol", "OnPressedEvol");
 			Button(dialog, "m_buttonClose", "Close", "OnPressedClose");
+		});
+	}
+
+	// A replacement image of the card's detail, tapped: its image (a tap plays its voice) and name; OK takes it (the
+	// detail's close then sends it), Close leaves it.
+	static void AddReplaceCardTexture()
+	{
+		Host.AddPrefab("Prefabs/Card/ReplaceCardTextureInBattleDetailDialog", prefab =>
+		{
+			ReplaceCardTextureInBattleDetailDialog dialog = prefab.AddComponent<ReplaceCardTextureInBattleDetailDialog>();
+			Renderer(dialog, "m_cardDetailRenderer").name = "Card";
+			Button(prefab, "Card", prefab, "OnCardPressed");
+			Button(prefab, "OK", prefab, "OnOKPressed");
+			Button(prefab, "Close", prefab, "OnCloseButton");
 		});
 	}
 }
