@@ -28,6 +28,7 @@ public static partial class PrefabContent
 		AddExAwakeSupporterEquip();
 		AddMixAfterEvol();
 		AddReplaceCardTexture();
+		AddDeckList();
 	}
 
 	// The deck's ex-awake supporter tab (the status's exAwakeSupporterUI): its container of five cells, each holding a
@@ -1108,6 +1109,27 @@ public static partial class PrefabContent
 			Button(prefab, "Card", prefab, "OnCardPressed");
 			Button(prefab, "OK", prefab, "OnOKPressed");
 			Button(prefab, "Close", prefab, "OnCloseButton");
+		});
+	}
+
+	// The stage's list of decks (while the status lets the deck be changed from it, deckJump): the button of the deck
+	// holders that opens it (sent to their DeckSelector), a deck of it (its leader, name and number): the button that
+	// changes the stage's deck to it and the one that goes to the deck screen with it (their ButtonID the code's).
+	static void AddDeckList()
+	{
+		Host.AddToPrefab("Prefabs/Stage/Stage", prefab =>
+		{
+			DeckSelector deck = prefab.transform.Find("StageManager").GetComponent<StageManager>().Deck;
+			foreach (string holder in new[] { "mainHolder", "subHolder" })
+			{
+				Button(Get<DeckHolder>(deck, holder).gameObject, "m_editBtn", deck.gameObject, "onClickShowListBtn").name = "DeckList";
+			}
+		});
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckListItem", prefab =>
+		{
+			DeckListItem item = prefab.AddComponent<DeckListItem>();
+			Button(item, "m_changeDeckButton", "ChangeDeckButton", "DeckChange");
+			Button(item, "m_jumpButton", "JumpButton", "DeckJump");
 		});
 	}
 }
