@@ -66,7 +66,7 @@ public static partial class PrefabContent
 	}
 
 	// The lists' page numbers, each a button that opens the page dialog (its content OutGame.cs's): the card list's (its
-	// page count's label under it) and the picture book's (its page's text; the event's picture book's in Events.cs).
+	// page count's label under it) and the picture books' (their page's text; the event's picture book's in Events.cs).
 	static void AddPageNumbers()
 	{
 		Host.AddToPrefab("Prefabs/EditCard/Common/EditCardInventory", prefab =>
@@ -74,7 +74,10 @@ public static partial class PrefabContent
 			EditCardInventory inventory = prefab.GetComponent<EditCardInventory>();
 			Get<exSpriteFont>(inventory, "m_pageCountLabel").transform.parent = Button(inventory, "m_pageController", "Page", "OnSetPageMove").transform;
 		});
-		Host.AddToPrefab("Prefabs/PictBook/PictBookCardList", prefab => SpriteButton(prefab.GetComponent<PictBookCardList>(), "m_pageText", "Page", "OnPressedChange"));
+		foreach (string path in new[] { "Prefabs/PictBook/PictBookCardList", "Prefabs/PictBook/NewPictBookCardList" })
+		{
+			Host.AddToPrefab(path, prefab => SpriteButton(prefab.GetComponent<IPictBookScene>(), "m_pageText", "Page", "OnPressedChange"));
+		}
 	}
 
 	// The quest list's clear decks: the menu's button that shows or hides the quests' clear-deck buttons (its text and
@@ -388,17 +391,13 @@ public static partial class PrefabContent
 		{
 			PictBookManager manager = prefab.AddComponent<PictBookManager>();
 			Set(manager, "m_cardListPrefab", Resources.Load("Prefabs/PictBook/PictBookCardList"));
+			Set(manager, "m_newCardListPrefab", Resources.Load("Prefabs/PictBook/NewPictBookCardList"));
 			Button(prefab, "Back", prefab, "OnBackButton");
 		});
-		Host.AddPrefab("Prefabs/PictBook/PictBookCardList", prefab =>
-		{
-			PictBookCardList list = prefab.AddComponent<PictBookCardList>();
-			Button(list, "m_arrowRight", "NextPage", "OnNextButton");
-			Button(list, "m_arrowLeft", "PrevPage", "OnPrevButton");
-			Button(list, "m_moveTop", "FirstPage", "OnTopButton");
-			Button(list, "m_moveLast", "LastPage", "OnLastButton");
-			Button(prefab, "Reward", prefab, "OnRewardPage");
-		});
+		Host.AddPrefab("Prefabs/PictBook/PictBookCardList", prefab => PictBookPages(prefab.AddComponent<PictBookCardList>()));
+		// the book that the server sends a few pages at a time (the status's crdCllctn2ApiFlg, its crdCllctnPgNm pages
+		// around the one shown), of the same parts
+		Host.AddPrefab("Prefabs/PictBook/NewPictBookCardList", prefab => PictBookPages(prefab.AddComponent<NewPictBookCardList>()));
 		// the book's reward page: the rewards not yet reached and those received, a tab each, page by page, its close
 		Host.AddPrefab("Prefabs/PictBook/PictBookRewardMenu", prefab =>
 		{
@@ -413,15 +412,28 @@ public static partial class PrefabContent
 		});
 		// a reward of the page: its card's icon, or the present's icon from an atlas
 		Host.AddPrefab("Prefabs/PictBook/PictBookRewardList", prefab => Get<exSprite>(prefab.AddComponent<PictBookRewardList>(), "m_itemIcon").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1));
-		Host.AddPrefab("Prefabs/PictBook/PictBookCardIcon", prefab =>
-		{
-			PictBookCardIcon icon = prefab.AddComponent<PictBookCardIcon>();
-			Set(icon, "m_cardIcon", Child(prefab, "m_cardIcon").AddComponent<CardIconBase>());
-			EX2D_Swipe button = prefab.AddComponent<EX2D_Swipe>();
-			button.Pressed = "OnPressButton";
-			button.Released = "OnReleaseButton";
-			Set(icon, "m_button", button);
-		});
+		Host.AddPrefab("Prefabs/PictBook/PictBookCardIcon", prefab => PictBookIcon(prefab.AddComponent<PictBookCardIcon>()));
+		Host.AddPrefab("Prefabs/PictBook/NewPictBookCardIcon", prefab => PictBookIcon(prefab.AddComponent<NewPictBookCardIcon>()));
+	}
+
+	// A list of the book's cards: its page arrows (next, previous, first, last) and its reward page's button.
+	static void PictBookPages(IPictBookScene list)
+	{
+		Button(list, "m_arrowRight", "NextPage", "OnNextButton");
+		Button(list, "m_arrowLeft", "PrevPage", "OnPrevButton");
+		Button(list, "m_moveTop", "FirstPage", "OnTopButton");
+		Button(list, "m_moveLast", "LastPage", "OnLastButton");
+		Button(list.gameObject, "Reward", list.gameObject, "OnRewardPage");
+	}
+
+	// A card's icon of the book, which ex2D's pull button passes its press and release to.
+	static void PictBookIcon(PictBookCardIcon icon)
+	{
+		Set(icon, "m_cardIcon", Child(icon.gameObject, "m_cardIcon").AddComponent<CardIconBase>());
+		EX2D_Swipe button = icon.gameObject.AddComponent<EX2D_Swipe>();
+		button.Pressed = "OnPressButton";
+		button.Released = "OnReleaseButton";
+		Set(icon, "m_button", button);
 	}
 
 	// The mix screen: the base card's cell, the materials' cells, the money it costs and the experience it gives; the
