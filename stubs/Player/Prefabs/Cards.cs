@@ -492,8 +492,9 @@ public static partial class PrefabContent
 			MaskObject mask = Child(prefab, "m_Mask").AddComponent<MaskObject>();
 			Set(view, "m_Mask", mask);
 			Set(view, "m_Mask_ButtonUIMan", StatusButtons<MaskButtonUIManager>(view, "m_Mask_ButtonUIMan", true, mask.gameObject));
-			// the zoom mode's back (its callback the code's), which takes a touch while it is shown (its collider)
-			CardStatusViewZoomModeBackButton zoomBack = Button(prefab, "ZoomBack", null, null).gameObject.AddComponent<CardStatusViewZoomModeBackButton>();
+			// the zoom mode's back, under the zoom mode's root (its callback the code's), which takes a touch while it is
+			// shown (its collider)
+			CardStatusViewZoomModeBackButton zoomBack = Button(Get<GameObject>(view, "m_zoomModeRoot"), "ZoomBack", null, null).gameObject.AddComponent<CardStatusViewZoomModeBackButton>();
 			zoomBack.gameObject.AddComponent<BoxCollider>();
 			Set(view, "m_zoomModeBackButton", zoomBack);
 			Set(view, "m_cardStatusViewDetail", Child(prefab, "m_cardStatusViewDetail").AddComponent<cardStatusView_Detail>());
