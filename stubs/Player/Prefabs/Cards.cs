@@ -26,6 +26,9 @@ public static partial class PrefabContent
 		AddQuestListClearDeck();
 		AddPageNumbers();
 		AddExAwakeSupporterEquip();
+		AddMixAfterEvol();
+		AddReplaceCardTexture();
+		AddDeckList();
 	}
 
 	// The deck's ex-awake supporter tab (the status's exAwakeSupporterUI): its container of five cells, each holding a
@@ -63,7 +66,7 @@ public static partial class PrefabContent
 	}
 
 	// The lists' page numbers, each a button that opens the page dialog (its content OutGame.cs's): the card list's (its
-	// page count's label under it) and the picture book's (its page's text; the event's picture book's in Events.cs).
+	// page count's label under it) and the picture books' (their page's text; the event's picture book's in Events.cs).
 	static void AddPageNumbers()
 	{
 		Host.AddToPrefab("Prefabs/EditCard/Common/EditCardInventory", prefab =>
@@ -71,7 +74,10 @@ public static partial class PrefabContent
 			EditCardInventory inventory = prefab.GetComponent<EditCardInventory>();
 			Get<exSpriteFont>(inventory, "m_pageCountLabel").transform.parent = Button(inventory, "m_pageController", "Page", "OnSetPageMove").transform;
 		});
-		Host.AddToPrefab("Prefabs/PictBook/PictBookCardList", prefab => SpriteButton(prefab.GetComponent<PictBookCardList>(), "m_pageText", "Page", "OnPressedChange"));
+		foreach (string path in new[] { "Prefabs/PictBook/PictBookCardList", "Prefabs/PictBook/NewPictBookCardList" })
+		{
+			Host.AddToPrefab(path, prefab => SpriteButton(prefab.GetComponent<IPictBookScene>(), "m_pageText", "Page", "OnPressedChange"));
+		}
 	}
 
 	// The quest list's clear decks: the menu's button that shows or hides the quests' clear-deck buttons (its text and
@@ -313,7 +319,13 @@ public static partial class PrefabContent
 			prefab.AddComponent<CardsMov_Gousei>();
 			Movie(prefab, prefab.AddComponent<CardsMovEventControll>(), "On3DGUI");
 		});
-		Host.AddPrefab("Prefabs/Card/_Hoshi/Gousei_3DUI", prefab => prefab.AddComponent<CardsMov3DUI_MIX>());
+		// the mix's result: the level's figures, each an animation of the sprite on its object (hidden with the level's
+		// letters when the base reaches its max level, whose MAX is put at PT_point)
+		Host.AddPrefab("Prefabs/Card/_Hoshi/Gousei_3DUI", prefab =>
+		{
+			CardsMov3DUI_MIX ui = prefab.AddComponent<CardsMov3DUI_MIX>();
+			foreach (exSpriteAnimation font in new[] { ui.font0, ui.font1, ui.font2 }) font.gameObject.AddComponent<exSprite>();
+		});
 		foreach (string path in new[] { "Prefabs/Card/_Hoshi/Evol_mov", "Prefabs/Card/_Hoshi/AwakeEvol_mov" })
 		{
 			Host.AddPrefab(path, prefab =>
@@ -379,17 +391,13 @@ public static partial class PrefabContent
 		{
 			PictBookManager manager = prefab.AddComponent<PictBookManager>();
 			Set(manager, "m_cardListPrefab", Resources.Load("Prefabs/PictBook/PictBookCardList"));
+			Set(manager, "m_newCardListPrefab", Resources.Load("Prefabs/PictBook/NewPictBookCardList"));
 			Button(prefab, "Back", prefab, "OnBackButton");
 		});
-		Host.AddPrefab("Prefabs/PictBook/PictBookCardList", prefab =>
-		{
-			PictBookCardList list = prefab.AddComponent<PictBookCardList>();
-			Button(list, "m_arrowRight", "NextPage", "OnNextButton");
-			Button(list, "m_arrowLeft", "PrevPage", "OnPrevButton");
-			Button(list, "m_moveTop", "FirstPage", "OnTopButton");
-			Button(list, "m_moveLast", "LastPage", "OnLastButton");
-			Button(prefab, "Reward", prefab, "OnRewardPage");
-		});
+		Host.AddPrefab("Prefabs/PictBook/PictBookCardList", prefab => PictBookPages(prefab.AddComponent<PictBookCardList>()));
+		// the book that the server sends a few pages at a time (the status's crdCllctn2ApiFlg, its crdCllctnPgNm pages
+		// around the one shown), of the same parts
+		Host.AddPrefab("Prefabs/PictBook/NewPictBookCardList", prefab => PictBookPages(prefab.AddComponent<NewPictBookCardList>()));
 		// the book's reward page: the rewards not yet reached and those received, a tab each, page by page, its close
 		Host.AddPrefab("Prefabs/PictBook/PictBookRewardMenu", prefab =>
 		{
@@ -404,15 +412,28 @@ public static partial class PrefabContent
 		});
 		// a reward of the page: its card's icon, or the present's icon from an atlas
 		Host.AddPrefab("Prefabs/PictBook/PictBookRewardList", prefab => Get<exSprite>(prefab.AddComponent<PictBookRewardList>(), "m_itemIcon").SetSprite(ScriptableObject.CreateInstance<exAtlas>(), -1));
-		Host.AddPrefab("Prefabs/PictBook/PictBookCardIcon", prefab =>
-		{
-			PictBookCardIcon icon = prefab.AddComponent<PictBookCardIcon>();
-			Set(icon, "m_cardIcon", Child(prefab, "m_cardIcon").AddComponent<CardIconBase>());
-			EX2D_Swipe button = prefab.AddComponent<EX2D_Swipe>();
-			button.Pressed = "OnPressButton";
-			button.Released = "OnReleaseButton";
-			Set(icon, "m_button", button);
-		});
+		Host.AddPrefab("Prefabs/PictBook/PictBookCardIcon", prefab => PictBookIcon(prefab.AddComponent<PictBookCardIcon>()));
+		Host.AddPrefab("Prefabs/PictBook/NewPictBookCardIcon", prefab => PictBookIcon(prefab.AddComponent<NewPictBookCardIcon>()));
+	}
+
+	// A list of the book's cards: its page arrows (next, previous, first, last) and its reward page's button.
+	static void PictBookPages(IPictBookScene list)
+	{
+		Button(list, "m_arrowRight", "NextPage", "OnNextButton");
+		Button(list, "m_arrowLeft", "PrevPage", "OnPrevButton");
+		Button(list, "m_moveTop", "FirstPage", "OnTopButton");
+		Button(list, "m_moveLast", "LastPage", "OnLastButton");
+		Button(list.gameObject, "Reward", list.gameObject, "OnRewardPage");
+	}
+
+	// A card's icon of the book, which ex2D's pull button passes its press and release to.
+	static void PictBookIcon(PictBookCardIcon icon)
+	{
+		Set(icon, "m_cardIcon", Child(icon.gameObject, "m_cardIcon").AddComponent<CardIconBase>());
+		EX2D_Swipe button = icon.gameObject.AddComponent<EX2D_Swipe>();
+		button.Pressed = "OnPressButton";
+		button.Released = "OnReleaseButton";
+		Set(icon, "m_button", button);
 	}
 
 	// The mix screen: the base card's cell, the materials' cells, the money it costs and the experience it gives; the
@@ -471,7 +492,11 @@ public static partial class PrefabContent
 			MaskObject mask = Child(prefab, "m_Mask").AddComponent<MaskObject>();
 			Set(view, "m_Mask", mask);
 			Set(view, "m_Mask_ButtonUIMan", StatusButtons<MaskButtonUIManager>(view, "m_Mask_ButtonUIMan", true, mask.gameObject));
-			Set(view, "m_zoomModeBackButton", Child(prefab, "m_zoomModeBackButton").AddComponent<CardStatusViewZoomModeBackButton>());
+			// the zoom mode's back, under the zoom mode's root (its callback the code's), which takes a touch while it is
+			// shown (its collider)
+			CardStatusViewZoomModeBackButton zoomBack = Button(Get<GameObject>(view, "m_zoomModeRoot"), "ZoomBack", null, null).gameObject.AddComponent<CardStatusViewZoomModeBackButton>();
+			zoomBack.gameObject.AddComponent<BoxCollider>();
+			Set(view, "m_zoomModeBackButton", zoomBack);
 			Set(view, "m_cardStatusViewDetail", Child(prefab, "m_cardStatusViewDetail").AddComponent<cardStatusView_Detail>());
 			StatusViewVoiceAndDetail(view);
 			Button(view, "m_plusStatus", "Mana", "ChangePlusView");
@@ -1063,5 +1088,61 @@ public static partial class PrefabContent
 		GameObject[] children = new GameObject[10];
 		for (int i = 0; i < children.Length; i++) children[i] = Child(parent, name + (i + 1));
 		return children;
+	}
+
+	// The evolve offered after a mix that brought an evolvable base to its max level: the base's cell, the cells of its
+	// evolve's materials, the money held and the money it costs, the label of its submit (from an atlas); Evol (asked
+	// again, then the evolve), or OK where it can't evolve, and Close.
+	static void AddMixAfterEvol()
+	{
+		Host.AddPrefab("Prefabs/EditCard/Mix/MixAfterEvolDialog", prefab =>
+		{
+			MixAfterEvolDialog dialog = prefab.AddComponent<MixAfterEvolDialog>();
+			Set(dialog, "m_baseCell", CardCell<EvolCardCell>(prefab, "EvolBase"));
+			Set(dialog, "m_materialCells", CardCells<EvolMaterialCell>(prefab, "EvolMaterial", 5).ToArray());
+			Label<EffectableLabel, exSpriteFont>(dialog, "m_labelMoney");
+			Label<EffectableLabel, exSpriteFont>(dialog, "m_labelMoneyRequire");
+			exAtlas atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = new[] { new exAtlas.Element { name = "3_bt_text_evol" } };
+			Get<exSprite>(dialog, "m_submitLabel").SetSprite(atlas, 0);
+			Button(dialog, "m_buttonOK", "OK", "OnPressedOK");
+			Button(dialog, "m_buttonEvol", "Evol", "OnPressedEvol");
+			Button(dialog, "m_buttonClose", "Close", "OnPressedClose");
+		});
+	}
+
+	// A replacement image of the card's detail, tapped: its image (a tap plays its voice) and name; OK takes it (the
+	// detail's close then sends it), Close leaves it.
+	static void AddReplaceCardTexture()
+	{
+		Host.AddPrefab("Prefabs/Card/ReplaceCardTextureInBattleDetailDialog", prefab =>
+		{
+			ReplaceCardTextureInBattleDetailDialog dialog = prefab.AddComponent<ReplaceCardTextureInBattleDetailDialog>();
+			Renderer(dialog, "m_cardDetailRenderer").name = "Card";
+			Button(prefab, "Card", prefab, "OnCardPressed");
+			Button(prefab, "OK", prefab, "OnOKPressed");
+			Button(prefab, "Close", prefab, "OnCloseButton");
+		});
+	}
+
+	// The stage's list of decks (while the status lets the deck be changed from it, deckJump): the button of the deck
+	// holders that opens it (sent to their DeckSelector), a deck of it (its leader, name and number): the button that
+	// changes the stage's deck to it and the one that goes to the deck screen with it (their ButtonID the code's).
+	static void AddDeckList()
+	{
+		Host.AddToPrefab("Prefabs/Stage/Stage", prefab =>
+		{
+			DeckSelector deck = prefab.transform.Find("StageManager").GetComponent<StageManager>().Deck;
+			foreach (string holder in new[] { "mainHolder", "subHolder" })
+			{
+				Button(Get<DeckHolder>(deck, holder).gameObject, "m_editBtn", deck.gameObject, "onClickShowListBtn").name = "DeckList";
+			}
+		});
+		Host.AddPrefab("Prefabs/EditCard/Deck/DeckListItem", prefab =>
+		{
+			DeckListItem item = prefab.AddComponent<DeckListItem>();
+			Button(item, "m_changeDeckButton", "ChangeDeckButton", "DeckChange");
+			Button(item, "m_jumpButton", "JumpButton", "DeckJump");
+		});
 	}
 }
