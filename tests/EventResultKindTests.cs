@@ -24,6 +24,10 @@ public class EventResultKindTests
 	[InlineData("Item#9", "RewardGaugeScoreLine3EventResult", "m_clearTurnText", "3", "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
 	[InlineData("Item#10", "RewardGaugeScoreLine2EventResult", "m_clearBonusPoint", "x1.5", "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
 	[InlineData("Item#11", "CollectionResult", null, null, "CollectionItem#2", "Dialog(Clone)/OK")]
+	[InlineData("Item#12", "EdoTraditionalCoinAndTurnEventResult", null, null, "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
+	[InlineData("Item#13", "ScoreAndTurnCoinEventResult", "m_clearTurnCount", "3", "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
+	[InlineData("Item#14", "EndlessBattleEventResult", "m_totalPoint", "35", "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
+	[InlineData("Item#15", "EndlessBattleWithOrbEventResult", null, null, "Skip", "Skip", "AllSkip", "Dialog(Clone)/Yes")]
 	public void EachKindsResultShowsItsPartsAndLeavesToTheArea(string quest, string screen, string part, string text, params string[] skips)
 	{
 		using (GameHost game = new GameHost(account: "resultkinds"))

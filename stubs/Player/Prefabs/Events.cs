@@ -905,6 +905,13 @@ public static partial class PrefabContent
 			prefab.AddComponent<MeshRenderer>();
 			prefab.AddComponent<EX2D_Button>();
 		});
+		// the coin and turn results (rsltEventType 11, Edo's, and 12: the clear turns beside) and the endless battles' (16,
+		// and 19 with orbs): the rank, the points got and the total counted up (their texts the plain ones that the prefab
+		// fills)
+		Host.AddPrefab("Prefabs/Result/EdoTraditionalCoinAndTurnEventResult", prefab => PointResult<EdoTraditionalCoinAndTurnEventResult>(prefab));
+		Host.AddPrefab("Prefabs/Result/ScoreAndTurnCoinEventResult", prefab => PointResult<ScoreAndTurnCoinEventResult>(prefab));
+		Host.AddPrefab("Prefabs/Result/EndlessBattleEventResult", prefab => PointResult<EndlessBattleEventResult>(prefab));
+		Host.AddPrefab("Prefabs/Result/EndlessBattleWithOrbEventResult", prefab => PointResult<EndlessBattleWithOrbEventResult>(prefab));
 	}
 
 	// what the results of a turn's or points' count hold (HeighQuizEventResult and its likes): the grade's and event's

@@ -1,6 +1,6 @@
 /// <summary>
-/// コイン＆ターン(江戸)イベントのリザルト. 獲得ポイントとランク、報酬の表示は PointResultBase のとおり.
+/// コイン＆ターン(江戸)イベントのリザルト. 獲得ポイントとランク、クリアターン数、報酬の表示は ScoreAndTurnCoinEventResult のとおり.
 /// </summary>
-public class EdoTraditionalCoinAndTurnEventResult : PointResultBase
+public class EdoTraditionalCoinAndTurnEventResult : ScoreAndTurnCoinEventResult
 {
 }

@@ -1,6 +1,6 @@
 /// <summary>
-/// オーブ付きエンドレスバトルイベントのリザルト. 獲得ポイントとランク、報酬の表示は PointResultBase のとおり.
+/// オーブ付きエンドレスバトルイベントのリザルト. 獲得ポイントとランク、報酬の表示は EndlessBattleEventResult のとおり.
 /// </summary>
-public class EndlessBattleWithOrbEventResult : PointResultBase
+public class EndlessBattleWithOrbEventResult : EndlessBattleEventResult
 {
 }
