@@ -264,10 +264,12 @@ public static class Player
 			EX2D_Button button = FindButton(TouchPoint(step.Value, out point));
 			// a stage's quest list takes a press only once its last quest has come in (a long list takes longer than that)
 			if (button != null && button.GetComponentInParent<StageQuest>() != null && !StageManager.I.IsEnable()) button = null;
-			// in battle the player watches a card's special skill play out, and taps a card (its skill) when the quiz waits
-			// for the player: at the genre select or in the quiz, once it is shown
+			// in battle the player watches a card's special skill play out (but answers the quizzes of a skill of the quiz
+			// kind), and taps a card (its skill) when the quiz waits for the player: at the genre select or in the quiz, once
+			// it is shown
 			QuizManager.State battle = EL_Singleton<QuizManager>.IsValid() ? QuizManager.I.GetState() : QuizManager.State.GenreSelect;
-			if (battle == QuizManager.State.SpecialSkill) button = null;
+			if (battle == QuizManager.State.SpecialSkill && button != null && button.GetComponentInParent<SSQuizController>() == null
+				&& button.GetComponentInParent<SSRightBrainQuizController>() == null) button = null;
 			if (button != null && button.GetComponentInParent<Card>() != null && battle != QuizManager.State.GenreSelect && battle != QuizManager.State.Quiz) button = null;
 			if (button != null && QuizWaits(button)) button = null;
 			// the guild's rank history takes no press while its page's lines slide in or out (its touch block)

@@ -276,11 +276,14 @@ public static partial class PrefabContent
 		// sub-genre: here numbers), each a button that sends its press to itself, off until the quiz deals its numbers
 		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpRightBrainQuizUI", prefab => prefab.AddComponent<SpRightBrainQuizUI>());
 		Host.AddPrefab("Prefabs/Battle/Quiz_RightBrain", prefab => Child(prefab, "Grid").AddComponent<UIGrid>());
-		Host.AddPrefab("Prefabs/Battle/Quiz_RightBrain/Quiz_RightBrain_Number", prefab =>
+		foreach (string path in new[] { "Prefabs/Battle/Quiz_RightBrain/Quiz_RightBrain_Number", "Prefabs/Battle/QuizSkill/Quiz_RightBrain_Number" })
 		{
-			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0).ButtonEnable = false;
-			prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
-		});
+			Host.AddPrefab(path, prefab =>
+			{
+				CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0).ButtonEnable = false;
+				prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
+			});
+		}
 		// the battle's speed button, which the battle's UI puts where its speed goes: its press (on the button that its
 		// script requires) the next speed, its three arrows lined up by its grid
 		Host.AddPrefab("Prefabs/Battle/BattleSpeedButton", prefab =>
@@ -355,6 +358,7 @@ public static partial class PrefabContent
 		AddClearDeckPost();
 		AddClearDeckParts();
 		AddMaterialList();
+		AddSpecialSkillQuizzes();
 		// the gold dungeon's quest detail: the mode switch of the rewards that the player has had (its modes)
 		Host.AddToPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab => ModeMenu(Get<SwitchModeButton>(prefab.GetComponent<GoldDungeonQuestDetailWindow>(), "m_switchButton")));
 	}
@@ -538,5 +542,19 @@ public static partial class PrefabContent
 		T part = Child(script.gameObject, field).AddComponent<T>();
 		Set(script, field, part);
 		return part;
+	}
+
+	// A card's special skills of the quiz kind: QuizAttack's window of yes/no quizzes, shown while they are put, with maru
+	// and batsu, each sending its press to the controller, which reads the button's name; QuizMeteor's right-brain quiz,
+	// whose grid holds its four answers (numbers, as the SingleQTE panel's right-brain QTE's).
+	static void AddSpecialSkillQuizzes()
+	{
+		Host.AddPrefab("Prefabs/Battle/SSQuizController", prefab =>
+		{
+			GameObject window = Get<GameObject>(prefab.AddComponent<SSQuizController>(), "m_window");
+			Button(window, "ButtonMaru", prefab, "OnPressedAnswer");
+			Button(window, "ButtonBatu", prefab, "OnPressedAnswer");
+		});
+		Host.AddPrefab("Prefabs/Battle/SSRightBrainQuizController", prefab => Part<UIGrid>(prefab.AddComponent<SSRightBrainQuizController>(), "m_grid"));
 	}
 }

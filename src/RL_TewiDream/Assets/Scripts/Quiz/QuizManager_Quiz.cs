@@ -222,13 +222,15 @@ public partial class QuizManager : EL_Singleton<QuizManager>
         }
     }
 
-    public object GetSSQuizInfosList(int index)
+    //!< SS クイズの先頭から num 問.
+    public List<QuizData> GetSSQuizInfosList(int num)
     {
-        if (index < 0 || index >= m_ssQuizInfosList.Count)
+        List<QuizData> list = new List<QuizData>();
+        for (int i = 0; i < num && i < m_ssQuizInfosList.Count; i++)
         {
-            return null;
+            list.Add((QuizData)m_ssQuizInfosList[i]);
         }
-        return m_ssQuizInfosList[index];
+        return list;
     }
 
     public int GetSSQuizInfosListCount()
