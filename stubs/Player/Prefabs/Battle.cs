@@ -359,6 +359,7 @@ public static partial class PrefabContent
 		AddClearDeckParts();
 		AddMaterialList();
 		AddSpecialSkillQuizzes();
+		AddExAwakeSupporterCutIn();
 		// the gold dungeon's quest detail: the mode switch of the rewards that the player has had (its modes)
 		Host.AddToPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab => ModeMenu(Get<SwitchModeButton>(prefab.GetComponent<GoldDungeonQuestDetailWindow>(), "m_switchButton")));
 	}
@@ -556,5 +557,12 @@ public static partial class PrefabContent
 			Button(window, "ButtonBatu", prefab, "OnPressedAnswer");
 		});
 		Host.AddPrefab("Prefabs/Battle/SSRightBrainQuizController", prefab => Part<UIGrid>(prefab.AddComponent<SSRightBrainQuizController>(), "m_grid"));
+	}
+
+	// The ex-awake supporter's cut-in, made where its skill names its assets (actionSkillAssetName): the controller of its
+	// bundles and its skip button.
+	static void AddExAwakeSupporterCutIn()
+	{
+		Host.AddPrefab("Prefabs/Battle/ExAwakeSupporter/ExAwakeSupporterBundleController", prefab => Button(prefab.AddComponent<ExAwakeSupporterBundleController>(), "m_skipButton", "Skip", "OnPressedSkipUI"));
 	}
 }
