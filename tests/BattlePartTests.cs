@@ -27,4 +27,19 @@ public class BattlePartTests
 			Assert.All(before.Zip(SpecialSkillTests.EnemyHp(), (b, a) => b - a), d => Assert.True(d > 0));
 		}
 	}
+
+	// The twenty-third quest's step has an enemies' supporter (evInfo.unSupporters, acting every 2 turns): the battle
+	// starts with it on the enemies' side, at its full count of turns, and goes on to the next genre select.
+	[Fact]
+	public void AnEnemiesSupporterJoinsTheBattle()
+	{
+		using (GameHost game = new GameHost(account: "skills"))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#23");
+			UnSupporter rival = Assert.Single(EL_Singleton<EnemyManager>.I.GetUnSupporterList());
+			Assert.Equal(new[] { 8, 2 }, new[] { rival.ID, rival.GetRemainTurn() });
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+		}
+	}
 }

@@ -360,6 +360,8 @@ public static partial class PrefabContent
 		AddMaterialList();
 		AddSpecialSkillQuizzes();
 		AddExAwakeSupporterCutIn();
+		// the enemies' supporter (the step's evInfo.unSupporters)
+		Host.AddPrefab("Prefabs/Battle/UnSupporter", prefab => prefab.AddComponent<UnSupporter>());
 		// the gold dungeon's quest detail: the mode switch of the rewards that the player has had (its modes)
 		Host.AddToPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab => ModeMenu(Get<SwitchModeButton>(prefab.GetComponent<GoldDungeonQuestDetailWindow>(), "m_switchButton")));
 	}
