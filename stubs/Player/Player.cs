@@ -271,6 +271,8 @@ public static class Player
 			if (battle == QuizManager.State.SpecialSkill && button != null && button.GetComponentInParent<SSQuizController>() == null
 				&& button.GetComponentInParent<SSRightBrainQuizController>() == null) button = null;
 			if (button != null && button.GetComponentInParent<Card>() != null && battle != QuizManager.State.GenreSelect && battle != QuizManager.State.Quiz) button = null;
+			// and a quest event's rules (over the battle) at the genre select
+			if (button != null && button.GetComponentInParent<QuestEventControllerBase>() != null && battle != QuizManager.State.GenreSelect) button = null;
 			if (button != null && QuizWaits(button)) button = null;
 			// the guild's rank history takes no press while its page's lines slide in or out (its touch block)
 			GuildEventRankHistory history = button != null ? button.GetComponentInParent<GuildEventRankHistory>() : null;

@@ -360,6 +360,7 @@ public static partial class PrefabContent
 		AddMaterialList();
 		AddSpecialSkillQuizzes();
 		AddExAwakeSupporterCutIn();
+		AddQuestEventControllers();
 		// the enemies' supporter (the step's evInfo.unSupporters)
 		Host.AddPrefab("Prefabs/Battle/UnSupporter", prefab => prefab.AddComponent<UnSupporter>());
 		// the gold dungeon's quest detail: the mode switch of the rewards that the player has had (its modes)
@@ -566,5 +567,42 @@ public static partial class PrefabContent
 	static void AddExAwakeSupporterCutIn()
 	{
 		Host.AddPrefab("Prefabs/Battle/ExAwakeSupporter/ExAwakeSupporterBundleController", prefab => Button(prefab.AddComponent<ExAwakeSupporterBundleController>(), "m_skipButton", "Skip", "OnPressedSkipUI"));
+	}
+
+	// The quest's event controllers that the quest's addEvType chooses (QuestEventObserver), over the battle: the time
+	// attack's, the over kill's and the score attack's (each with its rules page's button), the kill reward's; the parts
+	// that the others load.
+	static void AddQuestEventControllers()
+	{
+		Host.AddPrefab("Prefabs/Quest/TimeAttackController", prefab => prefab.AddComponent<TimeAttackController>());
+		Host.AddPrefab("Prefabs/Quest/OverKillController", prefab => Button(prefab.AddComponent<OverKillController>(), "m_rulePageButton", "Rules", "OnPressed"));
+		Host.AddPrefab("Prefabs/Quest/ScoreAttackController", prefab => Button(prefab.AddComponent<ScoreAttackController>(), "m_rulePageButton", "Rules", "OnPressed"));
+		Host.AddPrefab("Prefabs/Quest/KillRewardController", prefab => prefab.AddComponent<KillRewardController>());
+		// the collect coins event's score (its asset, uip_ + the step's assetName; ScoreAttackNoRankUIParser finds its parts)
+		Host.AddPrefab("uip_collect_coins", prefab =>
+		{
+			GameObject root = Child(prefab, "ROOT");
+			Child(root, "UI_SCORE_COUNTER");
+			Child(root, "UI_SCORE_QUEUE_LOCATOR");
+		});
+		// the pieces of wish and various pieces events' counts (their assets, uip_ + the step's assetName): the piece that
+		// the controller copies for each piece got (and the various pieces' special one), the count's font
+		foreach (string name in new[] { "uip_piece_of_wish", "uip_various_piece" })
+		{
+			Host.AddPrefab(name, prefab =>
+			{
+				Child(prefab, "Piece");
+				Child(prefab, "SpecialPiece");
+				Part<exSpriteFont>(prefab, "CountFont");
+			});
+		}
+		// the endless battle with orbs: its controller, and its counts of kills and orbs (its asset, uip_ + the edls'
+		// uiAstName)
+		Host.AddPrefab("Prefabs/Quest/EndlessBattleWithOrbController", prefab => prefab.AddComponent<EndlessBattleWithOrbController>());
+		Host.AddPrefab("uip_endless_orb", prefab =>
+		{
+			Part<exSpriteFont>(prefab, "KillCountNumber");
+			Part<exSpriteFont>(prefab, "OrbCount");
+		});
 	}
 }
