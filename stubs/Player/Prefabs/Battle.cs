@@ -363,6 +363,8 @@ public static partial class PrefabContent
 		AddQuestEventControllers();
 		// the enemies' supporter (the step's evInfo.unSupporters)
 		Host.AddPrefab("Prefabs/Battle/UnSupporter", prefab => prefab.AddComponent<UnSupporter>());
+		// a card's HP in its skill's dialog, where the status shows it (showCardHpStatus)
+		Host.AddPrefab("Prefabs/Battle/ShowOwnHpPercent", prefab => prefab.AddComponent<ShowOwnHpPercent>());
 		// the gold dungeon's quest detail: the mode switch of the rewards that the player has had (its modes)
 		Host.AddToPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab => ModeMenu(Get<SwitchModeButton>(prefab.GetComponent<GoldDungeonQuestDetailWindow>(), "m_switchButton")));
 	}
