@@ -303,6 +303,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 		// サポーターパネルのスキル発動
 		UnSupporterPanelChangeSkill();
 		SupporterSpecialPanelSkill();
+		SetGenreSellectSupporter();
 
 		// 大脳人格マスター用の問題発生チェック
 		CheckOverrideQuiz();

@@ -30,7 +30,7 @@ public class SupporterData : AbstractData {
 	public string naviText2 = string.Empty;
 
 	// 現在のスペシャルスキルのターン数.
-	public XorInt currentSpTurn;
+	public XorInt currentSpTurn = 0;
 
 	// 現在のクイズターン数.
 	public int currentQuizTurn;

@@ -265,12 +265,13 @@ public static class Player
 			// a stage's quest list takes a press only once its last quest has come in (a long list takes longer than that)
 			if (button != null && button.GetComponentInParent<StageQuest>() != null && !StageManager.I.IsEnable()) button = null;
 			// in battle the player watches a card's special skill play out (but answers the quizzes of a skill of the quiz
-			// kind), and taps a card (its skill) when the quiz waits for the player: at the genre select or in the quiz, once
-			// it is shown
+			// kind), and taps a card (its skill), or a supporter's skill button, when the quiz waits for the player: at the
+			// genre select or in the quiz, once it is shown
 			QuizManager.State battle = EL_Singleton<QuizManager>.IsValid() ? QuizManager.I.GetState() : QuizManager.State.GenreSelect;
 			if (battle == QuizManager.State.SpecialSkill && button != null && button.GetComponentInParent<SSQuizController>() == null
 				&& button.GetComponentInParent<SSRightBrainQuizController>() == null) button = null;
-			if (button != null && button.GetComponentInParent<Card>() != null && battle != QuizManager.State.GenreSelect && battle != QuizManager.State.Quiz) button = null;
+			if (button != null && (button.GetComponentInParent<Card>() != null || button.GetComponentInParent<ButtonStartingBase>() != null)
+				&& (!EL_Singleton<QuizManager>.IsValid() || battle != QuizManager.State.GenreSelect && battle != QuizManager.State.Quiz)) button = null;
 			// and a quest event's rules (over the battle) at the genre select
 			if (button != null && button.GetComponentInParent<QuestEventControllerBase>() != null && battle != QuizManager.State.GenreSelect) button = null;
 			if (button != null && QuizWaits(button)) button = null;

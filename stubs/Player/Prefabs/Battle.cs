@@ -361,6 +361,7 @@ public static partial class PrefabContent
 		AddSpecialSkillQuizzes();
 		AddExAwakeSupporterCutIn();
 		AddQuestEventControllers();
+		AddSupporterSkills();
 		// the enemies' supporter (the step's evInfo.unSupporters)
 		Host.AddPrefab("Prefabs/Battle/UnSupporter", prefab => prefab.AddComponent<UnSupporter>());
 		// a card's HP in its skill's dialog, where the status shows it (showCardHpStatus)
@@ -605,6 +606,52 @@ public static partial class PrefabContent
 		{
 			Part<exSpriteFont>(prefab, "KillCountNumber");
 			Part<exSpriteFont>(prefab, "OrbCount");
+		});
+	}
+
+	// The special-skill supporters of the event dungeons' play types, their parts the step's evInfo chooses. A supporter's
+	// button (its asset, uip_ + the step's uiAstName; ButtonStartingBase finds its parts: the button, which sends its
+	// press to the UI's script, its charge and loop effects, its gauge, its turns' count); the panic event's (play type
+	// 12; ButtonStartingHagan4 finds its effect, its off button, its count of uses and its eyes); the treasure
+	// collection's controller (play type 4, the quest's addEvType 10) and its button (CollectTreasureUseSkillButton finds
+	// the button, its effects, the quest's and the battle's roots, each with its item's kind, and their counts); the
+	// synchro rate's controller (play type 5, addEvType 14); the dialog of a supporter's skill, OK and Close.
+	static void AddSupporterSkills()
+	{
+		Host.AddPrefab("uip_sp_supporter", prefab =>
+		{
+			Button(prefab, "Button", prefab, "OnPressedStartingButton").gameObject.AddComponent<exSprite>();
+			Child(prefab, "Charge");
+			Child(prefab, "Loop");
+			Child(prefab, "Gauge").AddComponent<MeshRenderer>();
+			Part<exSpriteFont>(prefab, "TurnNum");
+		});
+		Host.AddPrefab("uip_hagan_supporter", prefab =>
+		{
+			Button(prefab, "Button", prefab, "OnPressedStartingButton").gameObject.AddComponent<exSprite>();
+			Child(prefab, "Effect").AddComponent<Animator>();
+			Child(prefab, "ButtonOff");
+			Child(prefab, "SkillLimitCount").AddComponent<MeshRenderer>();
+			for (int i = 1; i <= 5; i++) Child(prefab, "UseEyeOn" + i);
+		});
+		Host.AddPrefab("Prefabs/Quest/CollectTreasureUseSkillController", prefab => prefab.AddComponent<CollectTreasureUseSkillController>());
+		Host.AddPrefab("uip_treasure_skill", prefab =>
+		{
+			Button(prefab, "Button", prefab, "OnPressedStartingButton").gameObject.AddComponent<exSprite>();
+			Child(prefab, "Charge");
+			Child(prefab, "Loop");
+			Child(Child(prefab, "QuestRoot"), "ItemType1");
+			Child(Child(prefab, "BattleRoot"), "ItemType1");
+			Part<exSpriteFont>(prefab, "QuestCollectNum");
+			Part<exSpriteFont>(prefab, "BattleCollectNum");
+		});
+		Host.AddPrefab("Prefabs/Quest/SynchropanelController", prefab => prefab.AddComponent<SynchroPanelController>());
+		Host.AddPrefab("Prefabs/System/SupporterSkillDialog", prefab =>
+		{
+			SupporterSkillDialog dialog = prefab.AddComponent<SupporterSkillDialog>();
+			GameObject window = Get<GameObject>(dialog, "window");
+			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed", 0, window);
+			Button(window, "Close", prefab, "OnCloseButtonPressed");
 		});
 	}
 }

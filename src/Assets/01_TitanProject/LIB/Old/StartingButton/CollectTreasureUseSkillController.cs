@@ -45,6 +45,7 @@ public class CollectTreasureUseSkillController : QuestEventControllerBase
         if ( m_button != null ) {
             m_button.ChangeViewMode( mode );
             m_button.SetDisplayCount( m_ctusData.currentParam );
+            m_button.SetupEnableButton( mode == VIEW_MODE.BATTLE && m_ctusData.currentParam > 0 );
         }
     }
 }
