@@ -609,7 +609,7 @@ public static partial class PrefabContent
 		});
 	}
 
-	// The special-skill supporters of the event dungeons' play types, their parts the step's evInfo chooses. A supporter's
+	// The parts of the special-skill supporters that the step's evInfo chooses by its evntDngnPlayType. A supporter's
 	// button (its asset, uip_ + the step's uiAstName; ButtonStartingBase finds its parts: the button, which sends its
 	// press to the UI's script, its charge and loop effects, its gauge, its turns' count); the panic event's (play type
 	// 12; ButtonStartingHagan4 finds its effect, its off button, its count of uses and its eyes); the treasure
