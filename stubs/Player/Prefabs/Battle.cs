@@ -276,11 +276,14 @@ public static partial class PrefabContent
 		// sub-genre: here numbers), each a button that sends its press to itself, off until the quiz deals its numbers
 		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpRightBrainQuizUI", prefab => prefab.AddComponent<SpRightBrainQuizUI>());
 		Host.AddPrefab("Prefabs/Battle/Quiz_RightBrain", prefab => Child(prefab, "Grid").AddComponent<UIGrid>());
-		Host.AddPrefab("Prefabs/Battle/Quiz_RightBrain/Quiz_RightBrain_Number", prefab =>
+		foreach (string path in new[] { "Prefabs/Battle/Quiz_RightBrain/Quiz_RightBrain_Number", "Prefabs/Battle/QuizSkill/Quiz_RightBrain_Number" })
 		{
-			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0).ButtonEnable = false;
-			prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
-		});
+			Host.AddPrefab(path, prefab =>
+			{
+				CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0).ButtonEnable = false;
+				prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
+			});
+		}
 		// the battle's speed button, which the battle's UI puts where its speed goes: its press (on the button that its
 		// script requires) the next speed, its three arrows lined up by its grid
 		Host.AddPrefab("Prefabs/Battle/BattleSpeedButton", prefab =>
@@ -355,6 +358,14 @@ public static partial class PrefabContent
 		AddClearDeckPost();
 		AddClearDeckParts();
 		AddMaterialList();
+		AddSpecialSkillQuizzes();
+		AddExAwakeSupporterCutIn();
+		AddQuestEventControllers();
+		AddSupporterSkills();
+		// the enemies' supporter (the step's evInfo.unSupporters)
+		Host.AddPrefab("Prefabs/Battle/UnSupporter", prefab => prefab.AddComponent<UnSupporter>());
+		// a card's HP in its skill's dialog, where the status shows it (showCardHpStatus)
+		Host.AddPrefab("Prefabs/Battle/ShowOwnHpPercent", prefab => prefab.AddComponent<ShowOwnHpPercent>());
 		// the gold dungeon's quest detail: the mode switch of the rewards that the player has had (its modes)
 		Host.AddToPrefab("Prefabs/GoldDungeon/GoldDungeonQuestDetailWindow", prefab => ModeMenu(Get<SwitchModeButton>(prefab.GetComponent<GoldDungeonQuestDetailWindow>(), "m_switchButton")));
 	}
@@ -538,5 +549,109 @@ public static partial class PrefabContent
 		T part = Child(script.gameObject, field).AddComponent<T>();
 		Set(script, field, part);
 		return part;
+	}
+
+	// A card's special skills of the quiz kind: QuizAttack's window of yes/no quizzes, shown while they are put, with maru
+	// and batsu, each sending its press to the controller, which reads the button's name; QuizMeteor's right-brain quiz,
+	// whose grid holds its four answers (numbers, as the SingleQTE panel's right-brain QTE's).
+	static void AddSpecialSkillQuizzes()
+	{
+		Host.AddPrefab("Prefabs/Battle/SSQuizController", prefab =>
+		{
+			GameObject window = Get<GameObject>(prefab.AddComponent<SSQuizController>(), "m_window");
+			Button(window, "ButtonMaru", prefab, "OnPressedAnswer");
+			Button(window, "ButtonBatu", prefab, "OnPressedAnswer");
+		});
+		Host.AddPrefab("Prefabs/Battle/SSRightBrainQuizController", prefab => Part<UIGrid>(prefab.AddComponent<SSRightBrainQuizController>(), "m_grid"));
+	}
+
+	// The ex-awake supporter's cut-in, made where its skill names its assets (actionSkillAssetName): the controller of its
+	// bundles and its skip button.
+	static void AddExAwakeSupporterCutIn()
+	{
+		Host.AddPrefab("Prefabs/Battle/ExAwakeSupporter/ExAwakeSupporterBundleController", prefab => Button(prefab.AddComponent<ExAwakeSupporterBundleController>(), "m_skipButton", "Skip", "OnPressedSkipUI"));
+	}
+
+	// The quest's event controllers that the quest's addEvType chooses (QuestEventObserver), over the battle: the time
+	// attack's, the over kill's and the score attack's (each with its rules page's button), the kill reward's; the parts
+	// that the others load.
+	static void AddQuestEventControllers()
+	{
+		Host.AddPrefab("Prefabs/Quest/TimeAttackController", prefab => prefab.AddComponent<TimeAttackController>());
+		Host.AddPrefab("Prefabs/Quest/OverKillController", prefab => Button(prefab.AddComponent<OverKillController>(), "m_rulePageButton", "Rules", "OnPressed"));
+		Host.AddPrefab("Prefabs/Quest/ScoreAttackController", prefab => Button(prefab.AddComponent<ScoreAttackController>(), "m_rulePageButton", "Rules", "OnPressed"));
+		Host.AddPrefab("Prefabs/Quest/KillRewardController", prefab => prefab.AddComponent<KillRewardController>());
+		// the collect coins event's score (its asset, uip_ + the step's assetName; ScoreAttackNoRankUIParser finds its parts)
+		Host.AddPrefab("uip_collect_coins", prefab =>
+		{
+			GameObject root = Child(prefab, "ROOT");
+			Child(root, "UI_SCORE_COUNTER");
+			Child(root, "UI_SCORE_QUEUE_LOCATOR");
+		});
+		// the pieces of wish and various pieces events' counts (their assets, uip_ + the step's assetName): the piece that
+		// the controller copies for each piece got (and the various pieces' special one), the count's font
+		foreach (string name in new[] { "uip_piece_of_wish", "uip_various_piece" })
+		{
+			Host.AddPrefab(name, prefab =>
+			{
+				Child(prefab, "Piece");
+				Child(prefab, "SpecialPiece");
+				Part<exSpriteFont>(prefab, "CountFont");
+			});
+		}
+		// the endless battle with orbs: its controller, and its counts of kills and orbs (its asset, uip_ + the edls'
+		// uiAstName)
+		Host.AddPrefab("Prefabs/Quest/EndlessBattleWithOrbController", prefab => prefab.AddComponent<EndlessBattleWithOrbController>());
+		Host.AddPrefab("uip_endless_orb", prefab =>
+		{
+			Part<exSpriteFont>(prefab, "KillCountNumber");
+			Part<exSpriteFont>(prefab, "OrbCount");
+		});
+	}
+
+	// The parts of the special-skill supporters that the step's evInfo chooses by its evntDngnPlayType. A supporter's
+	// button (its asset, uip_ + the step's uiAstName; ButtonStartingBase finds its parts: the button, which sends its
+	// press to the UI's script, its charge and loop effects, its gauge, its turns' count); the panic event's (play type
+	// 12; ButtonStartingHagan4 finds its effect, its off button, its count of uses and its eyes); the treasure
+	// collection's controller (play type 4, the quest's addEvType 10) and its button (CollectTreasureUseSkillButton finds
+	// the button, its effects, the quest's and the battle's roots, each with its item's kind, and their counts); the
+	// synchro rate's controller (play type 5, addEvType 14); the dialog of a supporter's skill, OK and Close.
+	static void AddSupporterSkills()
+	{
+		Host.AddPrefab("uip_sp_supporter", prefab =>
+		{
+			Button(prefab, "Button", prefab, "OnPressedStartingButton").gameObject.AddComponent<exSprite>();
+			Child(prefab, "Charge");
+			Child(prefab, "Loop");
+			Child(prefab, "Gauge").AddComponent<MeshRenderer>();
+			Part<exSpriteFont>(prefab, "TurnNum");
+		});
+		Host.AddPrefab("uip_hagan_supporter", prefab =>
+		{
+			Button(prefab, "Button", prefab, "OnPressedStartingButton").gameObject.AddComponent<exSprite>();
+			Child(prefab, "Effect").AddComponent<Animator>();
+			Child(prefab, "ButtonOff");
+			Child(prefab, "SkillLimitCount").AddComponent<MeshRenderer>();
+			for (int i = 1; i <= 5; i++) Child(prefab, "UseEyeOn" + i);
+		});
+		Host.AddPrefab("Prefabs/Quest/CollectTreasureUseSkillController", prefab => prefab.AddComponent<CollectTreasureUseSkillController>());
+		Host.AddPrefab("uip_treasure_skill", prefab =>
+		{
+			Button(prefab, "Button", prefab, "OnPressedStartingButton").gameObject.AddComponent<exSprite>();
+			Child(prefab, "Charge");
+			Child(prefab, "Loop");
+			Child(Child(prefab, "QuestRoot"), "ItemType1");
+			Child(Child(prefab, "BattleRoot"), "ItemType1");
+			Part<exSpriteFont>(prefab, "QuestCollectNum");
+			Part<exSpriteFont>(prefab, "BattleCollectNum");
+		});
+		Host.AddPrefab("Prefabs/Quest/SynchropanelController", prefab => prefab.AddComponent<SynchroPanelController>());
+		Host.AddPrefab("Prefabs/System/SupporterSkillDialog", prefab =>
+		{
+			SupporterSkillDialog dialog = prefab.AddComponent<SupporterSkillDialog>();
+			GameObject window = Get<GameObject>(dialog, "window");
+			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed", 0, window);
+			Button(window, "Close", prefab, "OnCloseButtonPressed");
+		});
 	}
 }
