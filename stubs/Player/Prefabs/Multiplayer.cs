@@ -1,6 +1,7 @@
 // Stands in for the host: what the prefabs of raids, 2-player co-op, PvN and the tournament (part 7) hold that the
 // code reads (see Content.cs): the raid area (its asset bundle, the portal, the boss's level list, the deck selector,
 // the room, the open rooms to join), the raid manager, its socket and the battle's watchers.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -255,6 +256,7 @@ public static partial class PrefabContent
 		AddStamps();
 		AddMassiveRaidBanner();
 		AddPortalCharaTap();
+		AddRaidResultMvp();
 	}
 
 	// The raid portal's event character (the portal's evInfo, its character image and tap voices) in the special event's
@@ -378,5 +380,31 @@ public static partial class PrefabContent
 		T part = Child(script.gameObject, field).AddComponent<T>();
 		Set(script, field, part);
 		return part;
+	}
+
+	static void AddRaidResultMvp()
+	{
+		// a medal (MVP) of the ranking's line and of the medals won, its image the server's icon for the medal's bit
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/eff_get_mvpicon2", prefab => Renderer(prefab.AddComponent<RaidResultRankingBadge>(), "m_icon"));
+		// the medals that the player won, each with its name and its reward's icon, and its OK
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidRankingMVP", prefab =>
+		{
+			RaidResultRankingMVP mvp = prefab.AddComponent<RaidResultRankingMVP>();
+			Set(mvp, "m_medalNameList", Parts<SysFontText>(prefab, "MedalName"));
+			Set(mvp, "m_rewardIconList", AtlasSprites(Parts<exSprite>(prefab, "RewardIcon")));
+			Button(mvp, "m_okButton", "OK", "OnPressedOK");
+		});
+		// the sub missions cleared in the raid (the battle log's cprSm): the marks of one, two and three cleared, each
+		// under its root with the condition's text, and its OK
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidSubmission/RaidSubmissionResultWindow", prefab =>
+		{
+			RaidSubmissionResultWindow window = prefab.AddComponent<RaidSubmissionResultWindow>();
+			for (int n = 1; n <= 3; n++)
+			{
+				GameObject root = Get<Transform>(window, "m_iconRootTrans" + n).gameObject;
+				Set(window, "m_clearIconList" + n, Enumerable.Range(1, n).Select(i => Child(root, "Icon" + i).AddComponent<SubMissionClearIcon>()).ToArray());
+			}
+			Button(window, "m_buttonOK", "OK", "OnPressedOK");
+		});
 	}
 }

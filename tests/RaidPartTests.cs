@@ -1,0 +1,44 @@
+// Tests of the raid's parts that the server's answers choose (issue 54): the raid result's medals and sub missions,
+// played from the world map through the Player's taps against the devices' data and the WebSocket relay stand-in, the
+// room's other member the game's own socket classes on the same relay (MultiplayerTests).
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RaidPartTests
+{
+	// The raid's result on the mvp device, whose battle log's ranking gives the player the damage medal (evBtRwd 8) and
+	// a sub mission cleared (cprSm): the player's line shows the medal, the medals won show it with its name and the
+	// server's icon, their OK tells the sub mission cleared, whose window shows the level's condition, and the ranking's
+	// OK is offered.
+	[Fact]
+	public void RaidResultShowsTheMedalWonAndTheSubMissionCleared()
+	{
+		MultiplayerTests.Play((game, relay) =>
+		{
+			RaidWebSocket member = MultiplayerTests.StartRaidBattleWithMember(game, relay);
+			Assert.True(game.Tap("Genre1", 10f));
+			Assert.True(game.RunUntil(() => EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.Quiz, 20f), "the quiz did not come");
+			Assert.True(game.Tap("Answer1", 10f));
+			member.SendMemberAnswer(0, EL_Singleton<QuizManager>.I.QuizNum, 2f, 0, new System.Collections.Generic.List<RaidDamageInfo> {
+				new RaidDamageInfo { type = 1, attr = 0, damage = 500, enemyID = 0 } });
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 60f), "the result was not reached");
+
+			RaidResultRankingMVP medals = null;
+			Assert.True(game.RunUntil(() => (medals = Object.FindObjectOfType<RaidResultRankingMVP>()) != null, 30f), "the medals won were not shown");
+			RaidResultRankingBadge[] badges = null;
+			Assert.True(game.RunUntil(() => (badges = Object.FindObjectsOfType<RaidResultRankingBadge>()).Length == 2, 10f), "the medal was not shown on the line and among the medals won");
+			Texture2D icon = EL_Singleton<GameManager>.I.GetDefDamageRankingData().iconResData.mvpTextureDic[8];
+			Assert.All(badges, badge => Assert.Same(icon, badge.GetComponentInChildren<MeshRenderer>().material.mainTexture));
+			Assert.Contains(medals.GetComponentsInChildren<SysFontText>(), t => t.Text == "Top damage");
+			Assert.True(game.Tap("RaidRankingMVP(Clone)/OK"), "the medals' OK was not offered");
+
+			QuestWay.PressDialog(game, null, "Dialog(Clone)/window_no_header/OK");
+			RaidSubmissionResultWindow window = Object.FindObjectOfType<RaidSubmissionResultWindow>();
+			Assert.Equal("Clear it in \n10\n turns", window.GetComponentsInChildren<SysFontText>().Select(t => t.Text).Single(t => t.Length > 0));
+			Assert.True(game.Tap("RaidSubmissionResultWindow(Clone)/OK"));
+			Assert.True(game.Tap("Ranking/OK", 30f), "the ranking's OK was not offered");
+			member.Close();
+		}, account: "mvp");
+	}
+}
