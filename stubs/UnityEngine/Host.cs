@@ -9,6 +9,8 @@
 //   void AddToPrefab(string path, Action<GameObject> populate)
 //                                                 more that the prefab at that path holds, after what AddPrefab said (a part
 //                                                 of the game that reads a prefab of another part's)
+//   void AddText(string path, string text)        what the text asset at Resources path holds (an asset bundle's TextAsset
+//                                                 that the game loads by name)
 //   GameObject AddChild(GameObject parent, string name)
 //                                                 a blank child of a prefab (or of a scene object), as the prefab holds it
 //   event Action BeforeUpdate                     in each frame before Update: where the host presses the player's taps
@@ -69,6 +71,7 @@ namespace UnityEngine.StandIn
 		public static void AddScene(string name, Action populate) { Application.AddScene(name, populate); }
 		public static void AddPrefab(string path, Action<GameObject> populate) { Resources.AddPrefab(path, populate); }
 		public static void AddToPrefab(string path, Action<GameObject> populate) { Resources.AddToPrefab(path, populate); }
+		public static void AddText(string path, string text) { Resources.AddText(path, text); }
 		public static GameObject AddChild(GameObject parent, string name) { return Placeholders.Child(name, parent); }
 
 		public static event Action BeforeUpdate;

@@ -1,7 +1,8 @@
 // Stands in for the Unity engine (Resources, AsyncOperation, TextAsset, PlayerPrefs): a plain stand-in, not the engine.
 // The project has no assets: Resources.Load of a missing asset gives a blank placeholder (shared/parts.md):
 // an 8x8 blank Texture2D, an empty AudioClip, an empty TextAsset, and for a prefab a blank GameObject.
-// A file under Host.ResourcesPath with the asset's path (any extension) is read as a TextAsset or a texture.
+// A file under Host.ResourcesPath with the asset's path (any extension) is read as a TextAsset or a texture; a text that
+// the host says an asset holds (Host.AddText) is a TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,8 +45,10 @@ namespace UnityEngine
 		// host adds to it (Host.AddToPrefab) after that, whichever was said first
 		static readonly Dictionary<string, Action<GameObject>> s_Prefabs = new Dictionary<string, Action<GameObject>>();
 		static readonly Dictionary<string, Action<GameObject>> s_Additions = new Dictionary<string, Action<GameObject>>();
+		static readonly Dictionary<string, string> s_Texts = new Dictionary<string, string>();
 
-		internal static void Clear() { s_Loaded.Clear(); s_Prefabs.Clear(); s_Additions.Clear(); }
+		internal static void Clear() { s_Loaded.Clear(); s_Prefabs.Clear(); s_Additions.Clear(); s_Texts.Clear(); }
+		internal static void AddText(string path, string text) { s_Texts[path] = text; }
 		internal static void AddPrefab(string path, Action<GameObject> populate) { s_Prefabs[path] = populate; }
 		internal static void AddToPrefab(string path, Action<GameObject> populate)
 		{
@@ -99,10 +102,11 @@ namespace UnityEngine
 		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_Done = true }; }
 
-		// an untyped load names no type: the asset's folder tells (textures, text data, sounds; else a prefab), and a voice's
-		// bundle (voice_NAME, SoundManager.MakeVoiceString) holds its clip
+		// an untyped load names no type: a text said by the host is a text asset, else the asset's folder tells (textures, text
+		// data, sounds; else a prefab), and a voice's bundle (voice_NAME, SoundManager.MakeVoiceString) holds its clip
 		static Type GuessType(string path)
 		{
+			if (s_Texts.ContainsKey(path)) return typeof(TextAsset);
 			string p = path.Replace('\\', '/');
 			string file = p.Substring(p.LastIndexOf('/') + 1);
 			if (p.IndexOf("Textures/", StringComparison.OrdinalIgnoreCase) >= 0 || file.StartsWith("TX_", StringComparison.OrdinalIgnoreCase)) return typeof(Texture2D);
@@ -142,7 +146,8 @@ namespace UnityEngine
 		{
 			string name = path.Substring(path.Replace('\\', '/').LastIndexOf('/') + 1);
 			if (type == typeof(GameObject)) return Prefab(path, name);
-			if (type == typeof(TextAsset)) return new TextAsset { name = name };
+			string text;
+			if (type == typeof(TextAsset)) return s_Texts.TryGetValue(path, out text) ? new TextAsset(text) { name = name } : new TextAsset { name = name };
 			if (typeof(Component).IsAssignableFrom(type)) return Prefab(path, name).GetComponent(type);
 			return Placeholders.BlankAsset(type, name);
 		}
