@@ -2,6 +2,7 @@
 // played from the world map through the Player's taps against the devices' data and the WebSocket relay stand-in, the
 // room's other member the game's own socket classes on the same relay (MultiplayerTests).
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -40,5 +41,51 @@ public class RaidPartTests
 			Assert.True(game.Tap("Ranking/OK", 30f), "the ranking's OK was not offered");
 			member.Close();
 		}, account: "mvp");
+	}
+
+	// A raid turn with the member (the game's own socket): the genre picked by the player on odd turns and by the member on
+	// even ones, the player's answer, the member's damage to the boss; then the member's game ready for the next turn.
+	static void PlayRaidTurn(GameHost game, RaidWebSocket member, int turn, bool correct, int damage)
+	{
+		if (turn % 2 == 1) Assert.True(game.Tap("Genre1", 30f), "the player's genre choice did not come");
+		else member.SendGenreSelect(0);
+		Assert.True(game.RunUntil(() => EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.Quiz, 20f), "the quiz did not come");
+		QuestWay.Answer(game, correct);
+		member.SendMemberAnswer(0, EL_Singleton<QuizManager>.I.QuizNum, 2f, 0, new System.Collections.Generic.List<RaidDamageInfo>(damage > 0 ? new[] { new RaidDamageInfo { type = 1, attr = 0, damage = damage, enemyID = 0 } } : new RaidDamageInfo[0]));
+		if (damage > 0) return;
+		float next = 0f;
+		Assert.True(game.RunUntil(() =>
+		{
+			if (Time.time > next) { member.SendTurnEnd(false, 0, 0); member.SendSyncReady(); next = Time.time + 1f; }
+			return EL_Singleton<QuizManager>.I.GetState() == QuizManager.State.GenreSelect;
+		}, 30f), "the next turn did not come");
+	}
+
+	// The raid boss's AI script (the raidqte device's boss, whose enemy asset names its script, rai_raid_boss): run at the
+	// boss's fall, it starts the QTE of the turn that the boss falls on. Felled on the second turn, the memory QTE shows
+	// its arrows one after another, the player presses them in that order, which the QTE judges right, and once the
+	// member's answer is in the battle goes on to its result.
+	[Fact]
+	public void RaidBossScriptStartsTheMemoryQuizOfTheTurnItFallsOn()
+	{
+		MultiplayerTests.Play((game, relay) =>
+		{
+			RaidWebSocket member = MultiplayerTests.StartRaidBattleWithMember(game, relay);
+			PlayRaidTurn(game, member, 1, false, 0);
+			PlayRaidTurn(game, member, 2, true, 500);
+
+			RaidQuizQTEMemory memory = null;
+			Assert.True(game.RunUntil(() => (memory = Object.FindObjectOfType<RaidQuizQTEMemory>()) != null && memory.GameState == (int)RaidQuizQTEMemory.ActionState.Answer
+				&& (bool)typeof(RaidQuizQTEMemory).GetField("m_isAllowAnswer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(memory), 60f), "the memory quiz did not take the arrows");
+			string[] arrows = { "ArrowUp", "ArrowDown", "ArrowLeft", "ArrowRight" };
+			foreach (int arrow in (System.Collections.Generic.List<int>)typeof(RaidQuizQTEMemory).GetField("m_quizIndexData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(memory))
+			{
+				Assert.True(game.Tap(arrows[arrow], 5f));
+			}
+			Assert.True(game.RunUntil(() => memory.GameState == (int)RaidQuizQTEMemory.ActionState.Correct, 5f), "the arrows were not judged right");
+			member.SendQuizYesNoAnser(0, false, 2002, true);
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 90f), "the result was not reached");
+			member.Close();
+		}, account: "raidqte");
 	}
 }

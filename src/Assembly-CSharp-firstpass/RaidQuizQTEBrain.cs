@@ -95,7 +95,7 @@ public class RaidQuizQTEBrain : RaidQuizQTEBase
     if ((UnityEngine.Object) webSocket != (UnityEngine.Object) null)
       webSocket.OnRaidQuizYesNoData = new Action<RaidWebSocket.CommonData, RaidQuizYesNoData>(this.OnReceiveYesNoAnswerData);
     this.m_raidParty = QuizManager.GetInstance().raidPartyManager;
-    this.RequestFunction((int) RaidQuizQTEBrain.ActionState.Init);
+    this.SetState((int) RaidQuizQTEBrain.ActionState.Init);
   }
 
   protected override void Update()

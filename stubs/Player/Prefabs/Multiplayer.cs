@@ -257,6 +257,7 @@ public static partial class PrefabContent
 		AddMassiveRaidBanner();
 		AddPortalCharaTap();
 		AddRaidResultMvp();
+		AddRaidBossScript();
 	}
 
 	// The raid portal's event character (the portal's evInfo, its character image and tap voices) in the special event's
@@ -405,6 +406,96 @@ public static partial class PrefabContent
 				Set(window, "m_clearIconList" + n, Enumerable.Range(1, n).Select(i => Child(root, "Icon" + i).AddComponent<SubMissionClearIcon>()).ToArray());
 			}
 			Button(window, "m_buttonOK", "OK", "OnPressedOK");
+		});
+	}
+
+	static void AddRaidBossScript()
+	{
+		// the boss's AI script (the quest's enemy asset emAiSctAsstNm "raid_boss", a TextAsset of the script's compiled code):
+		// run at the boss's fall (enmdd), it starts the QTE of the turns left before the boss's attack (ENEMY_GET_TURN, 9
+		// at the start): felled on the first turn the yes/no QTE, then the memory QTE (its quiz of two arrows, the boss's
+		// four loop motions and its motion of a right answer), the change-character, the multi-answer and the brain QTE
+		// (numbers), each with its time and no motions of its own
+		Host.AddText("rai_raid_boss", """
+			{"ver": 2, "enmdd": 2, "stl": [{"ss": ""}, {"ss": "Arrows"}, {"ss": "loop1"}, {"ss": "loop2"}, {"ss": "loop3"}, {"ss": "loop4"}, {"ss": "correct"}], "cdl": [
+				{"op": 1, "data": 0}, {"op": 34},
+				{"op": 33, "data": 6}, {"op": 5, "data": 9}, {"op": 10}, {"op": 25, "data": 23},
+				{"op": 33, "data": 6}, {"op": 5, "data": 8}, {"op": 10}, {"op": 25, "data": 34},
+				{"op": 33, "data": 6}, {"op": 5, "data": 7}, {"op": 10}, {"op": 25, "data": 71},
+				{"op": 33, "data": 6}, {"op": 5, "data": 6}, {"op": 10}, {"op": 25, "data": 79},
+				{"op": 33, "data": 6}, {"op": 5, "data": 5}, {"op": 10}, {"op": 25, "data": 87},
+				{"op": 2},
+				{"op": 5, "data": 0}, {"op": 5, "data": 100}, {"op": 5, "data": 4}, {"op": 5, "data": 1}, {"op": 5, "data": 1}, {"op": 5, "data": 1}, {"op": 5, "data": 2}, {"op": 5, "data": 0}, {"op": 5, "data": 0}, {"op": 33, "data": 179}, {"op": 2},
+				{"op": 5, "data": 4}, {"op": 5, "data": 2}, {"op": 5, "data": 300}, {"op": 5, "data": 300}, {"op": 5, "data": 1}, {"op": 5, "data": 0}, {"op": 5, "data": 10}, {"op": 5, "data": 1}, {"op": 33, "data": 187},
+				{"op": 5, "data": 2}, {"op": 5, "data": 2}, {"op": 33, "data": 188}, {"op": 5, "data": 3}, {"op": 5, "data": 3}, {"op": 33, "data": 188}, {"op": 5, "data": 4}, {"op": 5, "data": 4}, {"op": 33, "data": 188}, {"op": 5, "data": 5}, {"op": 5, "data": 5}, {"op": 33, "data": 188},
+				{"op": 5, "data": 0}, {"op": 5, "data": 6}, {"op": 5, "data": 6}, {"op": 5, "data": 0}, {"op": 5, "data": 0}, {"op": 33, "data": 189},
+				{"op": 5, "data": 8}, {"op": 5, "data": 1}, {"op": 5, "data": 0}, {"op": 5, "data": 0}, {"op": 5, "data": 0}, {"op": 5, "data": 0}, {"op": 5, "data": 0}, {"op": 33, "data": 186}, {"op": 27}, {"op": 2},
+				{"op": 5, "data": 0}, {"op": 5, "data": 100}, {"op": 5, "data": 4}, {"op": 5, "data": 0}, {"op": 5, "data": 0}, {"op": 33, "data": 169}, {"op": 27}, {"op": 2},
+				{"op": 5, "data": 0}, {"op": 5, "data": 100}, {"op": 5, "data": 4}, {"op": 5, "data": 0}, {"op": 5, "data": 0}, {"op": 33, "data": 174}, {"op": 27}, {"op": 2},
+				{"op": 5, "data": 0}, {"op": 5, "data": 100}, {"op": 5, "data": 4}, {"op": 5, "data": 1}, {"op": 5, "data": 1}, {"op": 5, "data": 1}, {"op": 5, "data": 1}, {"op": 5, "data": 2}, {"op": 5, "data": 10}, {"op": 5, "data": 0}, {"op": 5, "data": 0}, {"op": 33, "data": 182}, {"op": 2}]}
+			""");
+		// the yes/no QTE: its window's two answers (the code reads their names) and a member's mark of the team's count
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/Quiz/RaidQuizQTEYesNo", prefab =>
+		{
+			GameObject window = Get<GameObject>(prefab.AddComponent<RaidQuizQTEYesNo>(), "m_window");
+			Button(window, "ButtonMaru", prefab, "OnPressedAnswer");
+			Button(window, "ButtonBatu", prefab, "OnPressedAnswer");
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/Quiz/RaidQuizYesNoMemberItem", prefab => prefab.AddComponent<RaidQuizYesNoMemberItem>());
+		// the memory QTE: its window's four arrows (their ButtonID the arrow's index, their objects where the arrows shown
+		// before stand) and the team's gauge
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/Quiz/RaidQuizQTEMemory", prefab =>
+		{
+			RaidQuizQTEMemory memory = prefab.AddComponent<RaidQuizQTEMemory>();
+			GameObject window = Get<GameObject>(memory, "m_window");
+			string[] arrows = { "ArrowUp", "ArrowDown", "ArrowLeft", "ArrowRight" };
+			Set(memory, "m_arrowObjectList", Enumerable.Range(0, 4).Select(i => Button(window, arrows[i], prefab, "OnPressArrow", i).gameObject).ToList());
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/Quiz/RaidQuizQTEMemoryGauge", prefab => prefab.AddComponent<RaidQuizQTEMemoryGauge>());
+		// the change-character QTE: the word's letters (each member's the blank of its turn), the right word shown after, and
+		// the letters to choose from; a letter of the word (its tap clears the player's own) and a letter to choose, each
+		// showing its letter
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/Quiz/RaidQuizChangeChara", prefab =>
+		{
+			RaidQuizChangeChara change = prefab.AddComponent<RaidQuizChangeChara>();
+			Holds<TargetArea>(change, "m_targetArea");
+			Holds<TargetArea>(change, "m_correctAnswerArea");
+			Holds<SelectionCharaArea>(change, "m_selectionCharaArea");
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/Quiz/RaidTargetChara", prefab =>
+		{
+			RaidTargetChara target = prefab.AddComponent<RaidTargetChara>();
+			AtlasSprites(new[] { Get<exSprite>(target, "m_spritePlayerIcon") });
+			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClickTargetChara", 0);
+		});
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/Quiz/RaidSelectionChara", prefab => CallBack(prefab.AddComponent<RaidSelectionChara>().gameObject.AddComponent<EX2D_Button>(), prefab, "OnCharaTaped", 0));
+		// the multi-answer QTE: the members' turns (a cursor for each of the five answers) and the eight answers, each a
+		// button showing its text
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/Quiz/RaidQuizMultiAnswer", prefab =>
+		{
+			RaidQuizMultiAnswer multi = prefab.AddComponent<RaidQuizMultiAnswer>();
+			GameObject members = Get<GameObject>(multi, "m_MemberList");
+			Set(multi, "m_MemberCusorList", Enumerable.Range(1, 5).Select(i =>
+			{
+				RaidQuizMemberCusor cursor = Child(members, "Cursor" + i).AddComponent<RaidQuizMemberCusor>();
+				AtlasSprites(new[] { Get<exSprite>(cursor, "m_Icon") });
+				return cursor;
+			}).ToArray());
+			GameObject answers = Get<GameObject>(multi, "m_AnswerRoot");
+			Set(multi, "m_AnswerItemList", Enumerable.Range(1, 8).Select(i =>
+			{
+				RaidQuizMultiAnswerItem item = Child(answers, "Item" + i).AddComponent<RaidQuizMultiAnswerItem>();
+				AtlasSprites(new[] { Get<exSprite>(item, "m_MemberCursor") });
+				CallBack(item.gameObject.AddComponent<EX2D_Button>(), item.gameObject, "OnClick", 0);
+				return item;
+			}).ToArray());
+		});
+		// the brain QTE: its grid of four answers, each a number's button that sends its press to itself
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/Quiz/RaidQuizQTEBrain", prefab => Holds<UIGrid>(prefab.AddComponent<RaidQuizQTEBrain>(), "m_grid"));
+		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidBrainQte/Quiz_RightBrain_Number", prefab =>
+		{
+			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0).ButtonEnable = false;
+			prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
 		});
 	}
 }

@@ -782,6 +782,7 @@ public class RaidQuizChangeChara : CustomBehaviour
 		if (webSocket != null)
 		{
 			webSocket.SendAnswerQuizChangeChara(targetCh, m_myBlankIndex, isFinalAnswer);
+			EL_Singleton<RaidManager>.I.SetQuizChangeCharaAnswerData(webSocket.GetMyID(), new RaidQuizChangeCharaData { selectChara = targetCh, blankIndex = m_myBlankIndex, finishFlag = isFinalAnswer ? 1 : 0 });
 		}
 		m_selectedChara = targetCh;
 	}
