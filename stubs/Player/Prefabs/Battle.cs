@@ -42,8 +42,7 @@ public static partial class PrefabContent
 			Child(deck.gameObject, "DeckCollision");
 			Button(deck, "arrowL", "PrevDeck", "OnLHit");
 			Button(deck, "arrowR", "NextDeck", "OnRHit");
-			Part<DeckHolder>(deck, "mainHolder");
-			Part<DeckHolder>(deck, "subHolder");
+			DeckHolders(deck);
 			Part<ScrollBarCtrl>(Part<HelperListManager>(stage, "helperList"), "m_scrollBarRoot");
 			Part<TouchCollision>(stage, "touchCollision");
 			Part<TouchCollision>(stage, "m_HelperDetailCollision");

@@ -1125,19 +1125,20 @@ public static partial class PrefabContent
 		});
 	}
 
-	// The stage's list of decks (while the status lets the deck be changed from it, deckJump): the button of the deck
-	// holders that opens it (sent to their DeckSelector), a deck of it (its leader, name and number): the button that
-	// changes the stage's deck to it and the one that goes to the deck screen with it (their ButtonID the code's).
+	// The deck choice's two deck holders, each with its button to the list of decks (shown while the status lets the deck
+	// be changed from it, deckJump), sent to their DeckSelector.
+	static void DeckHolders(DeckSelector deck)
+	{
+		foreach (string holder in new[] { "mainHolder", "subHolder" })
+		{
+			Button(Part<DeckHolder>(deck, holder).gameObject, "m_editBtn", deck.gameObject, "onClickShowListBtn").name = "DeckList";
+		}
+	}
+
+	// A deck of the list of decks (its leader, name and number): the button that changes the deck choice's deck to it and
+	// the one that goes to the deck screen with it (their ButtonID the code's).
 	static void AddDeckList()
 	{
-		Host.AddToPrefab("Prefabs/Stage/Stage", prefab =>
-		{
-			DeckSelector deck = prefab.transform.Find("StageManager").GetComponent<StageManager>().Deck;
-			foreach (string holder in new[] { "mainHolder", "subHolder" })
-			{
-				Button(Get<DeckHolder>(deck, holder).gameObject, "m_editBtn", deck.gameObject, "onClickShowListBtn").name = "DeckList";
-			}
-		});
 		Host.AddPrefab("Prefabs/EditCard/Deck/DeckListItem", prefab =>
 		{
 			DeckListItem item = prefab.AddComponent<DeckListItem>();

@@ -54,8 +54,7 @@ public static partial class PrefabContent
 	{
 		DeckSelector deck = Part<DeckSelector>(script, deckField);
 		Child(deck.gameObject, "DeckCollision");
-		Part<DeckHolder>(deck, "mainHolder");
-		Part<DeckHolder>(deck, "subHolder");
+		DeckHolders(deck);
 		DeckListManager decks = Part<DeckListManager>(script, decksField);
 		Button(decks.m_deckList, "BackButton", decks.gameObject, "onClickBackBtn");
 		Part<ScrollBarCtrl>(decks, "m_scrollBarRoot");
