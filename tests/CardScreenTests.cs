@@ -7,27 +7,13 @@ using Xunit;
 
 public class CardScreenTests
 {
-	// Boots the program on that device to the world map.
-	static GameHost StartAtWorld(string account)
-	{
-		GameHost game = new GameHost(null, account);
-		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
-		return game;
-	}
-
-	// The live objects of that script that are on screen.
-	static T[] Shown<T>() where T : Component
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToArray();
-	}
-
 	// The maxmix device's mix brings its Fire Mage to its max level (50): the movie ends on the level's MAX, and as the
 	// status offers the evolve after a mix and the base evolves (its Fire Slime in hand), the evolve's dialog follows;
 	// its Evol, yes, evolves the base with the Fire Slime, and the evolve's movie plays.
 	[Fact]
 	public void MixToMaxLevelOffersTheEvolveAndEvolves()
 	{
-		using (GameHost game = StartAtWorld("maxmix"))
+		using (GameHost game = GameHost.StartAtWorld(account: "maxmix"))
 		{
 			Assert.True(game.Tap("Card"));
 			Assert.True(game.Tap("mix"));
@@ -36,10 +22,10 @@ public class CardScreenTests
 			Assert.True(game.Tap("Submit"));
 			Assert.True(game.Tap("Gousei_mov(Clone)"));
 			Assert.True(game.Tap("Gousei_mov(Clone)"));
-			Assert.True(game.RunUntil(() => Shown<MixAfterEvolDialog>().Length > 0, 20f), "the evolve was not offered");
+			Assert.True(game.RunUntil(() => GameHost.Shown<MixAfterEvolDialog>().Length > 0, 20f), "the evolve was not offered");
 			Assert.True(game.Tap("Evol"));
 			Assert.True(game.Tap("Dialog(Clone)/Yes"));
-			Assert.True(game.RunUntil(() => Shown<CardsMov_Evol>().Length > 0, 20f), "the evolve's movie did not play");
+			Assert.True(game.RunUntil(() => GameHost.Shown<CardsMov_Evol>().Length > 0, 20f), "the evolve's movie did not play");
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card/evolution" && r.Data == "{\"baseusercardid\":\"1\",\"usercardid\":\"4\"}");
 			Assert.Equal("Fire Sage", EL_Singleton<MixCardScene>.I.evolCardInfo.name);
 		}
@@ -50,7 +36,7 @@ public class CardScreenTests
 	[Fact]
 	public void ReplacementImageIsTakenAndSent()
 	{
-		using (GameHost game = StartAtWorld("viewcard"))
+		using (GameHost game = GameHost.StartAtWorld(account: "viewcard"))
 		{
 			Assert.True(game.Tap("Card"));
 			Assert.True(game.Tap("deck"));

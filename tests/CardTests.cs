@@ -9,29 +9,16 @@ using Xunit;
 
 public class CardTests
 {
-	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null, string account = null)
-	{
-		GameHost game = new GameHost(answers, account);
-		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
-		return game;
-	}
-
 	static T[] Shown<T>() where T : Component
 	{
 		return UnityEngine.Object.FindObjectsOfType<T>();
-	}
-
-	// A private field of a screen's script, as it holds it now.
-	static T Field<T>(object script, string name)
-	{
-		return (T)script.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(script);
 	}
 
 	// The text of the dialog on screen (with or without its header).
 	static string DialogText()
 	{
 		Dialog dialog = Shown<Dialog>().Last();
-		SysFontText text = Field<GameObject>(dialog, "window_no_header").activeSelf ? Field<SysFontText>(dialog, "Text_no_header") : Field<SysFontText>(dialog, "Text");
+		SysFontText text = GameHost.Field<GameObject>(dialog, "window_no_header").activeSelf ? GameHost.Field<SysFontText>(dialog, "Text_no_header") : GameHost.Field<SysFontText>(dialog, "Text");
 		return text.Text;
 	}
 
@@ -40,7 +27,7 @@ public class CardTests
 	[Fact]
 	public void GachaScreenListsTheServersGachas()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Gacha"));
 			Assert.True(game.RunUntil(() => Shown<GachaList>().Length > 0, 20f));
@@ -48,7 +35,7 @@ public class CardTests
 			Assert.Equal(new[] { 1, 2, 3, 4, 200 }, EL_Singleton<GameManager>.I.GetGachaDataList().Cast<GachaData>().Select(g => g.id));
 			Assert.Equal(5, Shown<GachaList>().Length);
 			Assert.Single(Shown<GachaList_banner>());
-			Assert.Equal("300pt", Field<SysFontText>(Shown<GachaList_eventPointCard>().Single(), "m_pointText").Text);
+			Assert.Equal("300pt", GameHost.Field<SysFontText>(Shown<GachaList_eventPointCard>().Single(), "m_pointText").Text);
 		}
 	}
 
@@ -65,7 +52,7 @@ public class CardTests
 	[Fact]
 	public void FriendDrawIsDrawnAgainFromItsResult()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Draw(game, "DrawFriend");
 			Assert.True(game.Tap("OneMore", 30f));
@@ -79,7 +66,7 @@ public class CardTests
 	[Fact]
 	public void TenDrawShowsItsTenCards()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Draw(game, "Draw10");
 			Assert.True(game.RunUntil(() => Shown<GachaResultIcon>().Length == 10, 20f));
@@ -94,13 +81,13 @@ public class CardTests
 	[Fact]
 	public void EventGachaDrawsItsEventsCard()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Draw(game, "DrawEvent");
 			Assert.True(game.RunUntil(() => Shown<GachaResult>().Length > 0, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"4\""));
-			Assert.Equal("Water General", Field<SysFontText>(Shown<GachaResult>()[0], "text_name").Text);
-			Assert.True(Field<GameObject>(Shown<GachaResult>()[0], "obj_onemore_event").activeSelf);
+			Assert.Equal("Water General", GameHost.Field<SysFontText>(Shown<GachaResult>()[0], "text_name").Text);
+			Assert.True(GameHost.Field<GameObject>(Shown<GachaResult>()[0], "obj_onemore_event").activeSelf);
 		}
 	}
 
@@ -109,15 +96,15 @@ public class CardTests
 	[Fact]
 	public void PointGachaSpendsTheEventsMedals()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Gacha"));
 			Assert.True(game.Tap("DrawPoint"));
-			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && Field<SysFontText>(Shown<Dialog>().Last(), "Text").Text == string.Format(GameString.GetString("GACHA_CONF_EVENT_POINT"), "Medals", 100, "pt", 300), 20f));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && GameHost.Field<SysFontText>(Shown<Dialog>().Last(), "Text").Text == string.Format(GameString.GetString("GACHA_CONF_EVENT_POINT"), "Medals", 100, "pt", 300), 20f));
 			Assert.True(game.Tap("Dialog(Clone)/Yes"));
 			Assert.True(game.Tap("Screen", 30f));
 			Assert.True(game.Tap("Back", 30f));
-			Assert.True(game.RunUntil(() => Shown<GachaList_eventPointCard>().Length == 1 && Field<SysFontText>(Shown<GachaList_eventPointCard>()[0], "m_pointText").Text == "200pt", 20f));
+			Assert.True(game.RunUntil(() => Shown<GachaList_eventPointCard>().Length == 1 && GameHost.Field<SysFontText>(Shown<GachaList_eventPointCard>()[0], "m_pointText").Text == "200pt", 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"200\""));
 		}
 	}
@@ -126,7 +113,7 @@ public class CardTests
 	[Fact]
 	public void GachaTermsOpenTheirPages()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			System.Collections.Generic.List<string> pages = GameHost.PagesOpened(() =>
 			{
@@ -146,20 +133,20 @@ public class CardTests
 	[Fact]
 	public void CrystalDrawTakesItsCostAndShowsTheCard()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Gacha"));
 			Assert.True(game.Tap("DrawCrystal"));
 			Assert.True(game.Tap("Dialog(Clone)/Yes"));
-			Assert.True(game.RunUntil(() => Shown<GachaEventUI>().Length > 0 && Field<GameObject>(Shown<GachaEventUI>()[0], "m_window").activeSelf, 20f));
+			Assert.True(game.RunUntil(() => Shown<GachaEventUI>().Length > 0 && GameHost.Field<GameObject>(Shown<GachaEventUI>()[0], "m_window").activeSelf, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/gacha/exe" && r.Data.Contains("\"gachaid\":\"2\"") && r.Data.Contains("\"crystal\":\"5\""));
 			Assert.Equal(50, EL_Singleton<PlayersStatus>.I.Crystal);
-			Assert.Equal("Crystal Knight", Field<SysFontText>(Shown<GachaEventUI>()[0], "m_cardName").Text);
+			Assert.Equal("Crystal Knight", GameHost.Field<SysFontText>(Shown<GachaEventUI>()[0], "m_cardName").Text);
 
-			Assert.True(game.RunUntil(() => Field<GachaEvent.STATE>(Shown<GachaEvent>()[0], "state") == GachaEvent.STATE.SKIP_OK, 20f));
+			Assert.True(game.RunUntil(() => GameHost.Field<GachaEvent.STATE>(Shown<GachaEvent>()[0], "state") == GachaEvent.STATE.SKIP_OK, 20f));
 			Assert.True(game.Tap("Screen"));
 			Assert.True(game.RunUntil(() => Shown<GachaResult>().Length > 0, 20f));
-			Assert.Equal("Crystal Knight", Field<SysFontText>(Shown<GachaResult>()[0], "text_name").Text);
+			Assert.Equal("Crystal Knight", GameHost.Field<SysFontText>(Shown<GachaResult>()[0], "text_name").Text);
 		}
 	}
 
@@ -168,7 +155,7 @@ public class CardTests
 	[Fact]
 	public void CrystalDrawWithoutCrystalsIsRefused()
 	{
-		using (GameHost game = StartAtWorld(server => server.SetAnswer("/gacha/exe", "{\"result\":-1}")))
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/gacha/exe", "{\"result\":-1}")))
 		{
 			Assert.True(game.Tap("Gacha"));
 			Assert.True(game.Tap("DrawCrystal"));
@@ -196,7 +183,7 @@ public class CardTests
 	// The deck on screen (the window's current container).
 	static EditDeckContainer CurrentDeck()
 	{
-		return (EditDeckContainer)Field<EditDeckContainerBase>(Shown<EditDeckWindow>()[0], "m_currentDeckContainer");
+		return (EditDeckContainer)GameHost.Field<EditDeckContainerBase>(Shown<EditDeckWindow>()[0], "m_currentDeckContainer");
 	}
 
 	// The ids of the first cards of the card list, in the order listed.
@@ -216,13 +203,13 @@ public class CardTests
 	[Fact]
 	public void ClearDeckSetsItsCardsIntoTheDeck()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("ClearDeck"));
 			Assert.True(game.RunUntil(() => Shown<EditDeckFavoriteWindow>().Length > 0, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/clear-deck/get-favorite" && r.Data == "{\"i\":\"1003\"}");
-			Assert.Equal("The Red Slime", Field<SysFontText>(Shown<EditDeckFavoriteWindow>()[0], "m_questName").Text);
+			Assert.Equal("The Red Slime", GameHost.Field<SysFontText>(Shown<EditDeckFavoriteWindow>()[0], "m_questName").Text);
 			Assert.True(game.Tap("AutoSet"));
 			Assert.True(game.RunUntil(() => CurrentDeck().m_cells.Where(c => !c.IsEmpty).Select(c => c.CurrentInfo.id).SequenceEqual(new long[] { 1, 4 }), 20f));
 			Assert.True(CurrentDeck().IsEdit());
@@ -237,7 +224,7 @@ public class CardTests
 	[Fact]
 	public void ExAwakeEquippedOnADeckCardAndTakenOffIsSaved()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			EditDeckExAwakeEquipCell cell = EquipFlameCrystal(game);
 			Assert.Equal(new[] { 501 }, cell.CurrentInfo.exceedAwakeSkills.Select(s => s.id).ToArray());
@@ -278,12 +265,12 @@ public class CardTests
 	[Fact]
 	public void ExAwakeSupporterSubmittedIsSentAndShownAgain()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("ExAwakeSupporter"));
 			Assert.True(game.Tap("DialogBasic(Clone)/Yes"));
-			Func<EditDeckContainerBase> current = () => Field<EditDeckContainerBase>(Shown<EditDeckWindow>()[0], "m_currentDeckContainer");
+			Func<EditDeckContainerBase> current = () => GameHost.Field<EditDeckContainerBase>(Shown<EditDeckWindow>()[0], "m_currentDeckContainer");
 			Assert.True(game.RunUntil(() => current() is EditDeckExAwakeSupporterEquipContainer && current().IsLoad, 20f));
 			EditDeckExAwakeSupporterEquipContainer container = (EditDeckExAwakeSupporterEquipContainer)current();
 			Assert.True(game.Drag("Card1", "Supporter1#1"));
@@ -304,7 +291,7 @@ public class CardTests
 	[Fact]
 	public void CardListSortsByAttack()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenDeck(game);
 			Assert.Equal(new long[] { 5, 4, 2, 1 }, ListedCards(4));
@@ -320,7 +307,7 @@ public class CardTests
 	[Fact]
 	public void CardListIsFilteredByAttribute()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("Sort"));
@@ -342,7 +329,7 @@ public class CardTests
 	[Fact]
 	public void DeckTakesADroppedCardAndSavesIt()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenDeck(game);
 			Assert.True(game.Drag("Card1", "Member3#1"));
@@ -358,7 +345,7 @@ public class CardTests
 	[Fact]
 	public void SecondDeckTakesDroppedCardsAndSavesThem()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("NextDeck"));
@@ -375,7 +362,7 @@ public class CardTests
 	public void DeckOverTheCostLimitIsNotSaved()
 	{
 		string status = File.ReadAllText(Path.Combine(GameServer.GameServer.DefaultDataFolder, "dataresponse@rt=8.json")).Replace("\"costMax\": 30", "\"costMax\": 19");
-		using (GameHost game = StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
 		{
 			OpenDeck(game);
 			Assert.True(game.Drag("Card1", "Member3#1"));
@@ -392,7 +379,7 @@ public class CardTests
 	[Fact]
 	public void RecommendedDeckFillsAnEmptyDeck()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("NextDeck"));
@@ -409,7 +396,7 @@ public class CardTests
 	// The text of a label that a screen's script holds in a field (EffectableLabel).
 	static string LabelText(object script, string field)
 	{
-		return Field<EffectableLabel>(script, field).m_labelObj.GetComponentInChildren<exSpriteFont>().text;
+		return GameHost.Field<EffectableLabel>(script, field).m_labelObj.GetComponentInChildren<exSpriteFont>().text;
 	}
 
 	// Two cards dropped on the sell cells: the screen sums their prices (60 + 50), the sale sends their ids, and they
@@ -417,7 +404,7 @@ public class CardTests
 	[Fact]
 	public void SellSumsThePricesAndSellsTheCards()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenCardScreen(game, "sell");
 			Assert.True(game.Drag("Card1", "Sell1"));
@@ -438,7 +425,7 @@ public class CardTests
 	[Fact]
 	public void MixComputesItsCostAndMixesTheMaterialsIntoTheBase()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenCardScreen(game, "mix");
 			Assert.True(game.Drag("Card4", "Base"));
@@ -455,7 +442,7 @@ public class CardTests
 			Assert.True(game.RunUntil(() => Shown<CardsMov3DUI_MIX>().Length > 0 && Shown<CardsMov3DUI_MIX>()[0].exText_afterATK.text == "130", 20f));
 			Assert.True(game.Tap("Gousei_mov(Clone)"));
 			Assert.True(game.RunUntil(() => Shown<CardsMov_Gousei>().Length == 0 && window.LeaderCell.CurrentInfo != null && window.LeaderCell.CurrentInfo.attack == 130, 20f));
-			Assert.True(Field<System.Collections.Generic.List<MixCardCell>>(window, "m_cells").Skip(1).All(c => c.CurrentInfo == null));
+			Assert.True(GameHost.Field<System.Collections.Generic.List<MixCardCell>>(window, "m_cells").Skip(1).All(c => c.CurrentInfo == null));
 		}
 	}
 
@@ -464,12 +451,12 @@ public class CardTests
 	[Fact]
 	public void StatusViewShowsTheCardAndResetsItsMana()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("Card4"));
 			Assert.True(game.RunUntil(() => Shown<cardStatusView>().Length > 0, 20f));
-			Assert.Equal("Fire Mage", Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
+			Assert.Equal("Fire Mage", GameHost.Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
 			Assert.Equal(3, EL_Singleton<EditCardManager>.I.SearchCardInfoByID(1, 1).plusStatus);
 			Assert.True(game.Tap("Mana"));
 			Assert.True(game.Tap("ResetMana"));
@@ -484,14 +471,14 @@ public class CardTests
 	[Fact]
 	public void PictureBookListsTheServersBook()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenCardScreen(game, "pictbook");
 			Func<int[]> firstPage = () => Shown<PictBookCardIcon>().Where(i => i.transform.parent.name == "m_iconCtrlLeft").Take(3).Select(i => i.GetCardID()).ToArray();
 			Assert.True(game.RunUntil(() => firstPage().SequenceEqual(new[] { 1, 2, -1 }), 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/cardcollect/usercardcollectlist");
-			Assert.Equal("3", Field<exSpriteFont>(Shown<PictBookCardList>()[0], "m_maxCardText").text);
-			Assert.Equal("2", Field<exSpriteFont>(Shown<PictBookCardList>()[0], "m_getCardText").text);
+			Assert.Equal("3", GameHost.Field<exSpriteFont>(Shown<PictBookCardList>()[0], "m_maxCardText").text);
+			Assert.Equal("2", GameHost.Field<exSpriteFont>(Shown<PictBookCardList>()[0], "m_getCardText").text);
 		}
 	}
 
@@ -499,12 +486,12 @@ public class CardTests
 	[Fact]
 	public void PictureBookOpensACardsPage()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenCardScreen(game, "pictbook");
 			Assert.True(game.Tap("m_iconCtrlLeft/PictBookCardIcon(Clone)#1"));
 			Assert.True(game.RunUntil(() => Shown<cardStatusView>().Length > 0, 20f));
-			Assert.Equal("Fire Mage", Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
+			Assert.Equal("Fire Mage", GameHost.Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
 		}
 	}
 
@@ -513,7 +500,7 @@ public class CardTests
 	[Fact]
 	public void CardCapacityRaisedForACrystal()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenCardScreen(game, "limitup");
 			Assert.True(game.Tap("Dialog(Clone)/Yes"));
@@ -530,7 +517,7 @@ public class CardTests
 	[Fact]
 	public void EvolveTakesTheBaseAndItsMaterial()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenCardScreen(game, "evol");
 			Assert.True(game.Drag("Card3", "EvolBase"));
@@ -542,7 +529,7 @@ public class CardTests
 			Assert.Equal(new long[] { 2, 5, 1 }, ListedCards(3));
 
 			Assert.True(game.Tap("Evol_mov(Clone)"));
-			Assert.True(game.RunUntil(() => Shown<CardEvolUI>().Length > 0 && Field<SysFontText>(Shown<CardEvolUI>()[0], "text_window").Text == "Water General" + GameString.GetString("CARD_EVOL"), 20f));
+			Assert.True(game.RunUntil(() => Shown<CardEvolUI>().Length > 0 && GameHost.Field<SysFontText>(Shown<CardEvolUI>()[0], "text_window").Text == "Water General" + GameString.GetString("CARD_EVOL"), 20f));
 			Assert.True(game.Tap("Evol_mov(Clone)"));
 			Assert.True(game.RunUntil(() => Shown<CardsMov_Evol>().Length == 0 && Shown<EvolCardWindow>()[0].BaseCell.CurrentInfo == null, 20f));
 		}
@@ -555,14 +542,14 @@ public class CardTests
 	[Fact]
 	public void BulkEvolveTakesAllThatTheEvolutionNeeds()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenCardScreen(game, "evol");
 			Assert.True(game.Drag("Card3", "EvolBase"));
 			Assert.True(game.Tap("BulkEvolve"));
 			Assert.True(game.RunUntil(() => Shown<BulkEvolveDialog>().Length > 0, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card/list-bulk-evolve-materials" && r.Data == "{\"baseusercardid\":\"2\"}");
-			Assert.Equal(GameString.GetString("CARD_BULK_EVOLVE_DLG"), Field<SysFontText>(Shown<BulkEvolveDialog>()[0], "description").Text);
+			Assert.Equal(GameString.GetString("CARD_BULK_EVOLVE_DLG"), GameHost.Field<SysFontText>(Shown<BulkEvolveDialog>()[0], "description").Text);
 			Assert.True(game.Tap("BulkEvolveDialog(Clone)/Yes"));
 			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).cardID == 7, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card/bulk-evolve" && r.Data == "{\"baseusercardid\":\"2\",\"mtrialBoxData\":\"4|0|1,5|0|2\"}");
@@ -578,12 +565,12 @@ public class CardTests
 	[Fact]
 	public void EvolveHintShowsTheServersHintForTheMaterial()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenCardScreen(game, "evol");
 			Assert.True(game.Drag("Card3", "EvolBase"));
 			Assert.True(game.Tap("EvolMaterial1"));
-			Assert.True(game.RunUntil(() => Shown<CardEvolHintDialog>().Length > 0 && Field<SysFontText>(Shown<CardEvolHintDialog>()[0], "Text").Text == "Fire Slime is found in the first area's quests.\nIts evolution waits for it.", 20f));
+			Assert.True(game.RunUntil(() => Shown<CardEvolHintDialog>().Length > 0 && GameHost.Field<SysFontText>(Shown<CardEvolHintDialog>()[0], "Text").Text == "Fire Slime is found in the first area's quests.\nIts evolution waits for it.", 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card/get-evolve-hint" && r.Data == "{\"cardId\":\"4\"}");
 			Assert.True(game.Tap("CardEvolHintDialog(Clone)/OK"));
 			Assert.True(game.RunUntil(() => Shown<CardEvolHintDialog>().Length == 0, 20f));
@@ -595,7 +582,7 @@ public class CardTests
 	[Fact]
 	public void WarehouseTakesACardInAndGivesOneBack()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Card"));
 			Assert.True(game.Tap("window_no_header/OK"));
@@ -620,7 +607,7 @@ public class CardTests
 	[Fact]
 	public void MaterialBoxTakesACard()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenCardScreen(game, "materialbox");
 			Assert.True(game.Drag("Card1", "PutIn1"));
@@ -638,7 +625,7 @@ public class CardTests
 	[Fact]
 	public void MaterialBoxWarningsTickedNeverAgainAreNotAskedAgain()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenCardScreen(game, "materialbox");
 			Assert.True(game.Drag("Card1", "PutIn1"));
@@ -662,7 +649,7 @@ public class CardTests
 	[Fact]
 	public void CardExchangeGivesThreeCardsOfAKindForTheServersCard()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenCardScreen(game, "exchange");
 			Assert.True(game.Drag("Card1", "Give1"));
@@ -672,7 +659,7 @@ public class CardTests
 			Assert.True(game.Tap("CardExchangeDialog(Clone)/Yes"));
 			Assert.True(game.Tap("eact_exchange(Clone)/Screen"));
 			Assert.True(game.RunUntil(() => Shown<CardExchangeResult>().Length > 0, 20f));
-			Assert.Equal("Thunder Slime", Field<SysFontText>(Shown<CardExchangeResult>()[0], "m_textName").Text);
+			Assert.Equal("Thunder Slime", GameHost.Field<SysFontText>(Shown<CardExchangeResult>()[0], "m_textName").Text);
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card-exchange/draw" && r.Data.Contains("\"userCardIds\":\"11,12,13\""));
 			Assert.True(game.Tap("CardExchangeResult(Clone)/Back"));
 			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/card-exchange") == 2 && Shown<CardExchangeWindow>().Length > 0, 20f));
@@ -685,12 +672,12 @@ public class CardTests
 	[Fact]
 	public void DecomposeTurnsACardIntoTheServersCards()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenCardScreen(game, "decompo");
 			Assert.True(game.Drag("Card1", "DecompoBase"));
 			DecompoCardWindow window = Shown<DecompoCardWindow>()[0];
-			Assert.True(game.RunUntil(() => !Field<System.Collections.Generic.List<DecompoEquipCardCell>>(window, "m_cells")[0].IsEmpty, 20f));
+			Assert.True(game.RunUntil(() => !GameHost.Field<System.Collections.Generic.List<DecompoEquipCardCell>>(window, "m_cells")[0].IsEmpty, 20f));
 			Assert.Equal(GameString.GetString("CARD_VALUE_TOTAL") + "100", LabelText(window, "m_decompoMoneyLabel"));
 			Assert.True(game.Tap("Submit"));
 			Assert.True(game.Tap("Dialog(Clone)/Yes"));
@@ -708,12 +695,12 @@ public class CardTests
 	[Fact]
 	public void PointShopExchangesPointsForAnItem()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			Assert.True(game.Tap("PointShop"));
 			Assert.True(game.RunUntil(() => Shown<EventItemShopContainer>().Length == 1, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/point-store" && r.Data == "{\"id\":\"1\"}");
-			Assert.Equal("300", Field<SysFontText>(Shown<EventItemShopController>()[0], "m_UserPoint").Text);
+			Assert.Equal("300", GameHost.Field<SysFontText>(Shown<EventItemShopController>()[0], "m_UserPoint").Text);
 			Assert.True(game.Tap("Exchange"));
 			Assert.True(game.Tap("Decide"));
 			Assert.True(game.Tap("EventShopConfirmDialog(Clone)/Yes"));
@@ -729,16 +716,16 @@ public class CardTests
 	[Fact]
 	public void PictureBookRewardPageShowsTheRewardsReceived()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenCardScreen(game, "pictbook");
-			Func<string[]> rewards = () => Shown<PictBookRewardList>().Where(r => r.gameObject.activeInHierarchy).Select(r => Field<SysFontText>(r, "m_rewardMainText").Text).ToArray();
+			Func<string[]> rewards = () => Shown<PictBookRewardList>().Where(r => r.gameObject.activeInHierarchy).Select(r => GameHost.Field<SysFontText>(r, "m_rewardMainText").Text).ToArray();
 			Assert.True(game.Tap("Reward"));
 			Assert.True(game.RunUntil(() => rewards().SequenceEqual(new[] { "Water General" }), 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/cardcollect/usercompleterewardlist");
 			Assert.True(game.Tap("Received"));
 			Assert.True(game.RunUntil(() => rewards().SequenceEqual(new[] { "a Crystal" }), 20f));
-			Assert.True(Field<GameObject>(Shown<PictBookRewardList>().Single(r => r.gameObject.activeInHierarchy), "m_iconCheck").activeSelf);
+			Assert.True(GameHost.Field<GameObject>(Shown<PictBookRewardList>().Single(r => r.gameObject.activeInHierarchy), "m_iconCheck").activeSelf);
 			Assert.True(game.Tap("Close"));
 			Assert.True(game.RunUntil(() => Shown<PictBookReward>().Length == 0, 20f));
 		}
@@ -749,16 +736,16 @@ public class CardTests
 	[Fact]
 	public void PictureBookTellsTheRewardReceivedAndTurnsItsPages()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenCardScreen(game, "pictbook");
 			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0 && DialogText() == string.Format(GameString.GetString("COLLECT_REWARD_MESSAGE"), "a Crystal"), 20f));
 			Assert.True(game.Tap("Dialog(Clone)/OK"));
 			PictBookCardList list = Shown<PictBookCardList>()[0];
 			Assert.True(game.Tap("NextPage"));
-			Assert.True(game.RunUntil(() => Field<exSpriteFont>(list, "m_pageText").text == "2/2", 20f));
+			Assert.True(game.RunUntil(() => GameHost.Field<exSpriteFont>(list, "m_pageText").text == "2/2", 20f));
 			Assert.True(game.Tap("PrevPage"));
-			Assert.True(game.RunUntil(() => Field<exSpriteFont>(list, "m_pageText").text == "1/2", 20f));
+			Assert.True(game.RunUntil(() => GameHost.Field<exSpriteFont>(list, "m_pageText").text == "1/2", 20f));
 		}
 	}
 
@@ -767,7 +754,7 @@ public class CardTests
 	[Fact]
 	public void CardListTurnsItsPages()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("PageRight"));
@@ -783,7 +770,7 @@ public class CardTests
 	[Fact]
 	public void CardListMovesToThePageChosenInItsPageDialog()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("Page"));
@@ -791,7 +778,7 @@ public class CardTests
 			Assert.True(game.Tap("OK"));
 			Assert.True(game.RunUntil(() => EL_Singleton<EditCardManager>.I.SelectedInventoryPage == 1, 20f));
 			Assert.Empty(Shown<PageChangeDialog>());
-			Assert.Equal(21, Field<EditCardInventoryPage>(Shown<EditCardInventory>().Single(), "m_currentPage").GetAllCardID().Single());
+			Assert.Equal(21, GameHost.Field<EditCardInventoryPage>(Shown<EditCardInventory>().Single(), "m_currentPage").GetAllCardID().Single());
 		}
 	}
 
@@ -800,7 +787,7 @@ public class CardTests
 	[Fact]
 	public void StatusViewShowsTheCardsSkills()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("Card4"));
@@ -816,7 +803,7 @@ public class CardTests
 	static string DialogTitleAndText()
 	{
 		Dialog dialog = Shown<Dialog>().LastOrDefault();
-		return dialog == null ? null : Field<SysFontText>(dialog, "Header").Text + "|" + Field<SysFontText>(dialog, "Text").Text;
+		return dialog == null ? null : GameHost.Field<SysFontText>(dialog, "Header").Text + "|" + GameHost.Field<SysFontText>(dialog, "Text").Text;
 	}
 
 	// The collector's ex-awake taken off in the mix screen (issue 25 item 5): Mud Crab, its Guard Up equipped, as the
@@ -825,7 +812,7 @@ public class CardTests
 	[Fact]
 	public void MixTakesAnExAwakeOffItsBase()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenCardScreen(game, "mix");
 			Assert.True(game.Drag("Card5", "Base"));
@@ -848,7 +835,7 @@ public class CardTests
 	[Fact]
 	public void AwakeSkillsWindowClosesWithTheCard()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("Card4"));
@@ -865,7 +852,7 @@ public class CardTests
 	[Fact]
 	public void CardListIsFilteredByTheAnswerSkillsKind()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenDeck(game);
 			foreach (string tap in new[] { "Sort", "SkillFilter", "ASDetail", "EditCardSkillFilterList(Clone)/Close", "AS1", "Decide", "Close" })
@@ -883,7 +870,7 @@ public class CardTests
 	[Fact]
 	public void WarehouseCapacityRaisedForACrystal()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Card"));
 			Assert.True(game.Tap("window_no_header/OK"));
@@ -900,14 +887,14 @@ public class CardTests
 	[Fact]
 	public void CardExchangeShowsWhatACardMayBring()
 	{
-		using (GameHost game = StartAtWorld(account: "collector"))
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
 		{
 			OpenCardScreen(game, "exchange");
 			Assert.True(game.Drag("Card1", "Give1"));
 			Assert.True(game.Tap("Targets"));
 			Assert.True(game.RunUntil(() => Shown<CardExchangeDialog>().Length > 0, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/card-exchange/items" && r.Data.Contains("\"userCardId\":\"11\""));
-			Assert.Equal(new[] { "Thunder Slime" }, Shown<CardExchangeDialogDestCell>().Select(c => Field<CardData>(c, "m_cardData")).Where(c => c != null).Select(c => c.name));
+			Assert.Equal(new[] { "Thunder Slime" }, Shown<CardExchangeDialogDestCell>().Select(c => GameHost.Field<CardData>(c, "m_cardData")).Where(c => c != null).Select(c => c.name));
 			Assert.True(game.Tap("CardExchangeDialog(Clone)/OK"));
 			Assert.True(game.RunUntil(() => Shown<CardExchangeDialog>().Length == 0, 20f));
 		}
@@ -918,25 +905,25 @@ public class CardTests
 	// and the plates with it.
 	static void FullViewShowsAndGoesBack(GameHost game)
 	{
-		Assert.True(game.RunUntil(() => Shown<cardStatusView>().Length > 0 && Field<bool>(Shown<cardStatusView>()[0], "IsCardOn"), 20f));
+		Assert.True(game.RunUntil(() => Shown<cardStatusView>().Length > 0 && GameHost.Field<bool>(Shown<cardStatusView>()[0], "IsCardOn"), 20f));
 		cardStatusView view = Shown<cardStatusView>()[0];
 		Transform plusStatus = view.DaizaSet.transform.Find("PlusStatus");
 		Assert.True(game.Tap("CardImage"));
-		Assert.True(game.RunUntil(() => Field<bool>(view, "IsCharaInit") && Field<bool>(view, "IsMahoujin") && plusStatus.localScale == Vector3.zero, 20f));
+		Assert.True(game.RunUntil(() => GameHost.Field<bool>(view, "IsCharaInit") && GameHost.Field<bool>(view, "IsMahoujin") && plusStatus.localScale == Vector3.zero, 20f));
 		Assert.True(game.Tap("CardImage"));
-		Assert.True(game.RunUntil(() => !Field<bool>(view, "IsMahoujin") && Field<bool>(view, "IsCardOn") && plusStatus.localScale == Vector3.one, 20f));
+		Assert.True(game.RunUntil(() => !GameHost.Field<bool>(view, "IsMahoujin") && GameHost.Field<bool>(view, "IsCardOn") && plusStatus.localScale == Vector3.one, 20f));
 	}
 
 	// A card of the card list (Fire Mage) in its full view, and back to its card.
 	[Fact]
 	public void CardListsCardShowsItsFullView()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("Card4"));
 			FullViewShowsAndGoesBack(game);
-			Assert.Equal("Fire Mage", Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
+			Assert.Equal("Fire Mage", GameHost.Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
 		}
 	}
 
@@ -944,7 +931,7 @@ public class CardTests
 	[Fact]
 	public void TenDrawsCardShowsItsFullView()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Gacha"));
 			Assert.True(game.Tap("Draw10"));
@@ -953,7 +940,7 @@ public class CardTests
 			Assert.True(game.RunUntil(() => Shown<GachaResultIcon>().Length == 10, 20f));
 			Assert.True(game.Tap("Icon"));
 			FullViewShowsAndGoesBack(game);
-			Assert.Equal("Water General", Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
+			Assert.Equal("Water General", GameHost.Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
 		}
 	}
 
@@ -961,13 +948,13 @@ public class CardTests
 	[Fact]
 	public void PictureBooksCardShowsItsFullView()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Card"));
 			Assert.True(game.Tap("pictbook"));
 			Assert.True(game.Tap("m_iconCtrlLeft/PictBookCardIcon(Clone)#1"));
 			FullViewShowsAndGoesBack(game);
-			Assert.Equal("Fire Mage", Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
+			Assert.Equal("Fire Mage", GameHost.Field<SysFontText>(Shown<cardStatusView>()[0], "text_Name").Text);
 		}
 	}
 
@@ -976,16 +963,16 @@ public class CardTests
 	[Fact]
 	public void ClearDecksAreShownAllAndOneIsPicked()
 	{
-		using (GameHost game = StartAtWorld(null, "collector"))
+		using (GameHost game = GameHost.StartAtWorld(null, "collector"))
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("ClearDeck"));
 			Assert.True(game.Tap("ShowAll"));
 			Assert.True(game.RunUntil(() => Shown<ClearDeckItem>().Length == 1, 20f));
 			ClearDeckItem item = Shown<ClearDeckItem>()[0];
-			Assert.Equal("Sage", Field<SysFontText>(item, "m_userName").Text);
-			Assert.Equal("The Red Slime", Field<SysFontText>(item, "m_questName").Text);
-			exSprite tag = Field<exSprite>(Shown<ClearDeckTagIcon>().Single(), "m_iconSprite");
+			Assert.Equal("Sage", GameHost.Field<SysFontText>(item, "m_userName").Text);
+			Assert.Equal("The Red Slime", GameHost.Field<SysFontText>(item, "m_questName").Text);
+			exSprite tag = GameHost.Field<exSprite>(Shown<ClearDeckTagIcon>().Single(), "m_iconSprite");
 			Assert.Equal(ClearDeckData.ICON_SPRITE_NAME[(int)ClearDeckData.TAG_TYPE.NO_DEATH], tag.atlas.elements[tag.index].name);
 			Assert.True(game.Tap("Select"));
 			Assert.True(game.RunUntil(() => Shown<ClearDeckDialog>().Length == 0, 20f));
@@ -1003,7 +990,7 @@ public class CardTests
 	[Fact]
 	public void QuestListClearDeckIsShownAndLeftAndTheQuestStarts()
 	{
-		using (GameHost game = StartAtWorld(null, "collector"))
+		using (GameHost game = GameHost.StartAtWorld(null, "collector"))
 		{
 			Assert.True(game.Tap("Area"));
 			Assert.True(game.Tap("Stage"));
@@ -1011,8 +998,8 @@ public class CardTests
 			Assert.True(game.Tap("QuestClearDeck"));
 			Assert.True(game.RunUntil(() => Shown<ClearDeckItem>().Length == 1, 20f));
 			Assert.Contains(game.Server.Requests, r => r.Path == "/clear-deck/get-list" && r.Data == "{\"qt\":\"0\",\"qi\":\"1001\"}");
-			Assert.Equal("Sage", Field<SysFontText>(Shown<ClearDeckItem>()[0], "m_userName").Text);
-			Assert.Equal("Quest 1", Field<SysFontText>(Shown<ClearDeckDialog>()[0], "m_headerText").Text);
+			Assert.Equal("Sage", GameHost.Field<SysFontText>(Shown<ClearDeckItem>()[0], "m_userName").Text);
+			Assert.Equal("Quest 1", GameHost.Field<SysFontText>(Shown<ClearDeckDialog>()[0], "m_headerText").Text);
 			QuestScroll quests = EL_Singleton<StageManager>.I.questScroll;
 			Assert.False(quests.gameObject.activeSelf);
 			Assert.True(game.Tap("Favorite"));
@@ -1033,7 +1020,7 @@ public class CardTests
 	[Fact]
 	public void MaterialBoxIsSortedByCategory()
 	{
-		using (GameHost game = StartAtWorld(null, "collector"))
+		using (GameHost game = GameHost.StartAtWorld(null, "collector"))
 		{
 			Assert.True(game.Tap("Card"));
 			Assert.True(game.Tap("sell"));
@@ -1053,7 +1040,7 @@ public class CardTests
 	[Fact]
 	public void MaterialBoxIsFilteredByEvolveMaterial()
 	{
-		using (GameHost game = StartAtWorld(null, "collector"))
+		using (GameHost game = GameHost.StartAtWorld(null, "collector"))
 		{
 			Assert.True(game.Tap("Card"));
 			Assert.True(game.Tap("sell"));
@@ -1078,7 +1065,7 @@ public class CardTests
 	[Fact]
 	public void DeckIsRenamedFromTheDeckList()
 	{
-		using (GameHost game = StartAtWorld(null, "collector"))
+		using (GameHost game = GameHost.StartAtWorld(null, "collector"))
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("DeckName#1"));
@@ -1097,12 +1084,12 @@ public class CardTests
 	[Fact]
 	public void DeckListGoesToTheDeckPicked()
 	{
-		using (GameHost game = StartAtWorld(null, "collector"))
+		using (GameHost game = GameHost.StartAtWorld(null, "collector"))
 		{
 			OpenDeck(game);
 			Assert.True(game.Tap("DeckName#1"));
 			Assert.True(game.Tap("JumpButton#2"));
-			Assert.True(game.RunUntil(() => CurrentDeck().No == 1 && !Field<GameObject>(Shown<EditDeckWindow>()[0], "m_deckNameEditor").activeSelf, 20f));
+			Assert.True(game.RunUntil(() => CurrentDeck().No == 1 && !GameHost.Field<GameObject>(Shown<EditDeckWindow>()[0], "m_deckNameEditor").activeSelf, 20f));
 		}
 	}
 }

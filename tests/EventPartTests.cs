@@ -9,31 +9,6 @@ using Xunit;
 
 public class EventPartTests
 {
-	// Boots the program on that device to the world map.
-	static GameHost StartAtWorld(string account)
-	{
-		GameHost game = new GameHost(null, account);
-		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
-		return game;
-	}
-
-	// The live objects of that script that are on screen.
-	static T[] Shown<T>() where T : Component
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToArray();
-	}
-
-	// A field of a script, as the screen holds it.
-	static T Field<T>(object script, string name)
-	{
-		for (Type t = script.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(script);
-		}
-		throw new MissingFieldException(script.GetType().Name, name);
-	}
-
 	static GameManager.SceneState Scene()
 	{
 		return EL_Singleton<GameManager>.I.GetCurrentScene();
@@ -45,20 +20,20 @@ public class EventPartTests
 	[Fact]
 	public void SacredWorldAndUHGAreasAreShownAndLeft()
 	{
-		using (GameHost game = StartAtWorld("eventareas"))
+		using (GameHost game = GameHost.StartAtWorld(account: "eventareas"))
 		{
 			Assert.True(game.Tap("EventArea#6"));
-			Assert.True(game.RunUntil(() => Shown<SacredWorldEventAreaManager>().Length == 1, 20f), "the Sacred World area was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<SacredWorldEventAreaManager>().Length == 1, 20f), "the Sacred World area was not shown");
 			Assert.True(game.Tap("Back"));
 			Assert.True(game.RunUntil(Player.IsWorldShown, 20f), "the world map was not shown again");
 
 			Assert.True(game.Tap("EventArea#7"));
 			Assert.True(game.Tap("Map"));
-			Assert.True(game.RunUntil(() => Shown<AreaAwakeFacilityController>().Length == 1 && game.Server.Requests.Any(r => r.Path == "/area-event/get-area-event-data"), 20f), "the facilities' map was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<AreaAwakeFacilityController>().Length == 1 && game.Server.Requests.Any(r => r.Path == "/area-event/get-area-event-data"), 20f), "the facilities' map was not shown");
 			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/areaEvent/uhg_facility.png");
 			Assert.Equal("{\"areaId\":\"18\"}", game.Server.Requests.Single(r => r.Path == "/area-event/get-area-event-data").Data);
 			Assert.True(game.Tap("AreaAwakeFacility(Clone)/Back"));
-			Assert.True(game.RunUntil(() => Shown<AreaAwakeFacilityController>().Length == 0 && Shown<UHGEventAreaManager>().Length == 1, 20f), "the area was not shown again");
+			Assert.True(game.RunUntil(() => GameHost.Shown<AreaAwakeFacilityController>().Length == 0 && GameHost.Shown<UHGEventAreaManager>().Length == 1, 20f), "the area was not shown again");
 		}
 	}
 
@@ -67,17 +42,17 @@ public class EventPartTests
 	[Fact]
 	public void EventPictBookOverTheQuestListOpensTheBookAndItsRewards()
 	{
-		using (GameHost game = StartAtWorld("eventbanners"))
+		using (GameHost game = GameHost.StartAtWorld(account: "eventbanners"))
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Guild"));
 			Assert.True(game.Tap("Item#3"));
-			Assert.True(game.RunUntil(() => Shown<GuildEventQuestPictBook>().Length == 1 && Shown<GuildEventQuestList>().Length == 1, 20f), "the quest list was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<GuildEventQuestPictBook>().Length == 1 && GameHost.Shown<GuildEventQuestList>().Length == 1, 20f), "the quest list was not shown");
 
 			Assert.True(game.Tap("PictBookButton"));
-			Func<GuildEventPictBookWindow> book = () => Shown<GuildEventPictBookWindow>().SingleOrDefault();
-			Assert.True(game.RunUntil(() => book() != null && Field<exSpriteFont>(book(), "m_allCountFont").text == "2", 20f), "the picture book's cards were not counted");
-			Assert.Equal("1", Field<exSpriteFont>(book(), "m_currentCountFont").text);
+			Func<GuildEventPictBookWindow> book = () => GameHost.Shown<GuildEventPictBookWindow>().SingleOrDefault();
+			Assert.True(game.RunUntil(() => book() != null && GameHost.Field<exSpriteFont>(book(), "m_allCountFont").text == "2", 20f), "the picture book's cards were not counted");
+			Assert.Equal("1", GameHost.Field<exSpriteFont>(book(), "m_currentCountFont").text);
 			Assert.True(game.Tap("PictBookBackButton"));
 			Assert.Equal(new[] { "/news/pictbook_reward" }, GameHost.PagesOpened(() => Assert.True(game.Tap("RewardButton"))));
 		}
@@ -88,15 +63,15 @@ public class EventPartTests
 	[Fact]
 	public void StageWindowShowsTheScoreEventBannerWithItsReward()
 	{
-		using (GameHost game = StartAtWorld("eventareas"))
+		using (GameHost game = GameHost.StartAtWorld(account: "eventareas"))
 		{
 			Assert.True(game.Tap("EventArea#6"));
 			Assert.True(game.Tap("Stage"));
-			Func<ScoreEventBannerWithRewardItem> banner = () => Shown<ScoreEventBannerWithRewardItem>().SingleOrDefault();
-			Assert.True(game.RunUntil(() => banner() != null && Field<exSpriteFont>(banner(), "m_CurrentPoint").text == "120", 20f), "the banner's points were not shown");
+			Func<ScoreEventBannerWithRewardItem> banner = () => GameHost.Shown<ScoreEventBannerWithRewardItem>().SingleOrDefault();
+			Assert.True(game.RunUntil(() => banner() != null && GameHost.Field<exSpriteFont>(banner(), "m_CurrentPoint").text == "120", 20f), "the banner's points were not shown");
 
-			Assert.Equal("80", Field<exSpriteFont>(banner(), "m_scoreEventNextScore").text);
-			Assert.Equal("x3", Field<exSpriteFont>(banner(), "m_rewardText").text);
+			Assert.Equal("80", GameHost.Field<exSpriteFont>(banner(), "m_scoreEventNextScore").text);
+			Assert.Equal("x3", GameHost.Field<exSpriteFont>(banner(), "m_rewardText").text);
 			Assert.True(game.Tap("QuestItem"));
 		}
 	}
@@ -106,15 +81,15 @@ public class EventPartTests
 	[Fact]
 	public void AreaItemShopIconOpensTheStagesShop()
 	{
-		using (GameHost game = StartAtWorld("eventareas"))
+		using (GameHost game = GameHost.StartAtWorld(account: "eventareas"))
 		{
 			Assert.True(game.Tap("EventArea#6"));
-			Assert.True(game.RunUntil(() => Shown<AreaItemShop>().Length == 1, 20f), "the item shop's icon was not shown");
-			Assert.NotNull(Shown<AreaItemShop>().Single().m_Icon.renderer.material.mainTexture);
-			Assert.Single(Shown<AreaGuild>());
+			Assert.True(game.RunUntil(() => GameHost.Shown<AreaItemShop>().Length == 1, 20f), "the item shop's icon was not shown");
+			Assert.NotNull(GameHost.Shown<AreaItemShop>().Single().m_Icon.renderer.material.mainTexture);
+			Assert.Single(GameHost.Shown<AreaGuild>());
 
 			Assert.True(game.Tap("ItemShop"));
-			Assert.True(game.RunUntil(() => Shown<EventItemShopController>().Length == 1 && game.Server.Requests.Any(r => r.Path == "/point-store"), 20f), "the shop was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<EventItemShopController>().Length == 1 && game.Server.Requests.Any(r => r.Path == "/point-store"), 20f), "the shop was not shown");
 			Assert.Equal("{\"id\":\"1\"}", game.Server.Requests.Single(r => r.Path == "/point-store").Data);
 		}
 	}
@@ -124,15 +99,15 @@ public class EventPartTests
 	[Fact]
 	public void VoteResultShowsTheRankingsAndGoesBack()
 	{
-		using (GameHost game = StartAtWorld("voteresult"))
+		using (GameHost game = GameHost.StartAtWorld(account: "voteresult"))
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Special"));
-			Func<VoteRankingItem[]> places = () => Shown<VoteRankingItem>().Where(item => item.HasInfo).OrderBy(item => item.name).ToArray();
+			Func<VoteRankingItem[]> places = () => GameHost.Shown<VoteRankingItem>().Where(item => item.HasInfo).OrderBy(item => item.name).ToArray();
 			Assert.True(game.RunUntil(() => places().Length == 2, 20f), "the rankings were not shown");
 
-			Assert.Equal(new[] { "Tama", "Kuro" }, places().Select(item => Field<exSpriteFont>(item, "m_charNameSpriteFont").text));
-			Assert.Equal(new[] { "10", "8" }, places().Select(item => Field<exSpriteFont>(item, "m_pointSpriteFont").text));
+			Assert.Equal(new[] { "Tama", "Kuro" }, places().Select(item => GameHost.Field<exSpriteFont>(item, "m_charNameSpriteFont").text));
+			Assert.Equal(new[] { "10", "8" }, places().Select(item => GameHost.Field<exSpriteFont>(item, "m_pointSpriteFont").text));
 			Assert.True(game.Tap("Back"));
 			Assert.True(game.RunUntil(() => Scene() == GameManager.SceneState.EVENT_QUEST_AREA, 20f), "the event's area was not shown again");
 		}

@@ -28,17 +28,6 @@ public class EventResultTests
 		return shown;
 	}
 
-	// A field of a script, as the screen holds it.
-	static T Field<T>(object script, string name)
-	{
-		for (Type t = script.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(script);
-		}
-		throw new MissingFieldException(script.GetType().Name, name);
-	}
-
 	static bool Scene(GameManager.SceneState scene)
 	{
 		return EL_Singleton<GameManager>.I.GetCurrentScene() == scene;
@@ -60,10 +49,10 @@ public class EventResultTests
 		using (GameHost game = PlayToResult("tower", "EventArea#1", "Guild", "Item#3", "TowerDungeonUI(Clone)/Yes"))
 		{
 			TowerDungeonResult result = Shown<TowerDungeonResult>(game);
-			Assert.True(game.RunUntil(() => Field<exSpriteFont>(result, "m_comboRatioCount").text == "1.50", 20f), "the ratio was not counted up");
+			Assert.True(game.RunUntil(() => GameHost.Field<exSpriteFont>(result, "m_comboRatioCount").text == "1.50", 20f), "the ratio was not counted up");
 			ScoreEventResultItemTotalPoint banner = Shown<ScoreEventResultItemTotalPoint>(game);
 			Assert.True(game.RunUntil(() => banner.gameObject.activeSelf, 20f), "the total's reward was not shown");
-			Assert.Equal("1450", Field<exSpriteFont>(banner, "m_totalPoint").text);
+			Assert.Equal("1450", GameHost.Field<exSpriteFont>(banner, "m_totalPoint").text);
 
 			SkipAll(game);
 			Assert.True(game.Tap("TowerDungeonResult(Clone)/OK"));
@@ -80,15 +69,15 @@ public class EventResultTests
 		using (GameHost game = PlayToResult(null, "EventArea#1", "Guild", "Item#2", "Item#1", "Helper", "GuildEventQuest(Clone)/Yes"))
 		{
 			IdolCats2Result result = Shown<IdolCats2Result>(game);
-			Assert.True(game.RunUntil(() => Field<exSpriteFont>(result, "m_totalPoint").text == "1500", 20f), "the total was not counted up");
-			Assert.NotNull(Field<GameObject>(result, "m_rewardGetGaugeEffect"));
-			Assert.Equal(new[] { "1.5", "300" }, new[] { "m_bonusRate", "m_getPointText" }.Select(f => Field<exSpriteFont>(result, f).text));
+			Assert.True(game.RunUntil(() => GameHost.Field<exSpriteFont>(result, "m_totalPoint").text == "1500", 20f), "the total was not counted up");
+			Assert.NotNull(GameHost.Field<GameObject>(result, "m_rewardGetGaugeEffect"));
+			Assert.Equal(new[] { "1.5", "300" }, new[] { "m_bonusRate", "m_getPointText" }.Select(f => GameHost.Field<exSpriteFont>(result, f).text));
 
 			SkipAll(game);
 			Assert.True(game.Tap("IdolCats2Result(Clone)/OK"));
 			IdolCats2Base production = Shown<IdolCats2Base>(game);
-			Assert.True(game.RunUntil(() => Field<IdolCats2Base.STATE>(production, "m_state") == IdolCats2Base.STATE.STAY, 30f), "the production did not stay");
-			Assert.Equal("1,500", Field<SysFontText>(production, "m_uiFanText").Text);
+			Assert.True(game.RunUntil(() => GameHost.Field<IdolCats2Base.STATE>(production, "m_state") == IdolCats2Base.STATE.STAY, 30f), "the production did not stay");
+			Assert.Equal("1,500", GameHost.Field<SysFontText>(production, "m_uiFanText").Text);
 			Assert.True(game.Tap("IdolCats2Result(Clone)/OK"));
 			Assert.True(game.RunUntil(() => Scene(GameManager.SceneState.EVENT_QUEST_AREA), 20f), "the event's area was not shown again");
 		}
@@ -103,9 +92,9 @@ public class EventResultTests
 		using (GameHost game = PlayToResult("gallery", "EventArea#1", "Guild", "Item#1", "Item#1", "Helper", "GuildEventQuest(Clone)/Yes"))
 		{
 			GalleryResult result = Shown<GalleryResult>(game);
-			Assert.True(game.RunUntil(() => Field<EX2D_Button>(result, "m_okButton").gameObject.activeSelf, 20f), "the pieces were not opened");
-			Assert.Equal("Clear the event quests", Field<SysFontText>(result, "m_hintText").Text);
-			List<Transform> shut = Field<List<Transform>>(result.GetComponentInChildren<GalleryKeyVisualWindow>(), "m_notOpenPieceList");
+			Assert.True(game.RunUntil(() => GameHost.Field<EX2D_Button>(result, "m_okButton").gameObject.activeSelf, 20f), "the pieces were not opened");
+			Assert.Equal("Clear the event quests", GameHost.Field<SysFontText>(result, "m_hintText").Text);
+			List<Transform> shut = GameHost.Field<List<Transform>>(result.GetComponentInChildren<GalleryKeyVisualWindow>(), "m_notOpenPieceList");
 			Assert.Equal(new[] { false, false, false, false, false, true }, shut.Take(6).Select(piece => piece.gameObject.activeSelf));
 
 			Assert.True(game.Tap("GalleryResult(Clone)/OK"));

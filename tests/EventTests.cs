@@ -6,19 +6,11 @@ using Xunit;
 
 public class EventTests
 {
-	// Boots the program to the world map.
-	static GameHost StartAtWorld(System.Action<GameServer.GameServer> answers = null)
-	{
-		GameHost game = new GameHost(answers);
-		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
-		return game;
-	}
-
 	// A portal that the server refuses does not change the scene: it asks to retry or give up; retried, it asks again.
 	[Fact]
 	public void RefusedEventPortalStaysAndShowsTheErrorDialog()
 	{
-		using (GameHost game = StartAtWorld(server => server.SetAnswer("/event-portal", "{\"result\":-20000}")))
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/event-portal", "{\"result\":-20000}")))
 		{
 			Assert.True(game.Tap("EventPortal"));
 			QuestWay.PressDialog(game, EL_Singleton<DialogManager>.I.GetNetworkErrorMessage((int)DialogManager.POPUP_KIND.CLOSE_AND_RETRY, -20000), "Yes");
@@ -33,7 +25,7 @@ public class EventTests
 	[Fact]
 	public void GoldDungeonGroupOpensItsQuests()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("GoldDungeon"));
 			Assert.True(game.RunUntil(() => Object.FindObjectsOfType<GoldDungeonMapPoint>().Length > 0, 20f), "the map was not shown");
@@ -71,7 +63,7 @@ public class EventTests
 	[Fact]
 	public void PrizeBoxDrawsFromTheServersBox()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenPrizeBox(game);
 			Assert.Contains("\"id\":\"1\"", game.Server.Requests.Single(r => r.Path == "/prize-box").Data);
@@ -96,7 +88,7 @@ public class EventTests
 	[Fact]
 	public void PrizeBoxDrawOfAnEndedEventGoesBackToTheWorld()
 	{
-		using (GameHost game = StartAtWorld(server => server.SetAnswer("/prize-box/open", "{\"result\":-3}")))
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/prize-box/open", "{\"result\":-3}")))
 		{
 			OpenPrizeBox(game);
 			Assert.True(game.Tap("Draw"));

@@ -7,20 +7,12 @@ using Xunit;
 
 public class EventTests2
 {
-	// Boots the program to the world map.
-	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
-	{
-		GameHost game = new GameHost(answers);
-		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
-		return game;
-	}
-
 	// The guild, from the bottom menu's tournament: asked for with the player's area, its menu shows the guild master's
 	// message and the score of the guild battle event that the server gives.
 	[Fact]
 	public void GuildShowsTheServersGuildAndItsEvent()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Tournament"));
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Welcome"), 20f), "the guild master's message was not shown");
@@ -36,7 +28,7 @@ public class EventTests2
 	[Fact]
 	public void RaidPortalKeepsTheServersRaidArea()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Raid"));
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RAID_BATTLE, 20f));
@@ -51,7 +43,7 @@ public class EventTests2
 	[Fact]
 	public void EventAreaListsItsStages()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.RunUntil(() => EL_Singleton<PlayersStatus>.I.currentAreaId == 11, 20f), "the event area was not entered");
@@ -68,7 +60,7 @@ public class EventTests2
 	[Fact]
 	public void EventDungeonListsItsQuestsAndStartsOne()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Guild"));
@@ -91,7 +83,7 @@ public class EventTests2
 	[Fact]
 	public void TowerDungeonShowsThePlayersFloorAndMovesToAnother()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Guild"));
@@ -116,7 +108,7 @@ public class EventTests2
 	[Fact]
 	public void VoteShowsTheServersContestAndItsEntries()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Special"));
@@ -138,7 +130,7 @@ public class EventTests2
 	[Fact]
 	public void RefusedContestStaysWithTheErrorDialog()
 	{
-		using (GameHost game = StartAtWorld(server => server.SetAnswer("/contest/get-info", "{\"result\":-20000}")))
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/contest/get-info", "{\"result\":-20000}")))
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Special"));
@@ -164,7 +156,7 @@ public class EventTests2
 	[Fact]
 	public void ScoreEventBannerShowsThePointsToTheNextClass()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 1);
 			ScoreEventBanner banner = UnityEngine.Object.FindObjectOfType<ScoreEventBanner>();
@@ -179,7 +171,7 @@ public class EventTests2
 	[Fact]
 	public void CollectEventBannerShowsThePiecesCollected()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 4);
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CollectVariousPieceEventBanner>() != null, 20f), "the collect event's banner was not shown");
@@ -199,7 +191,7 @@ public class EventTests2
 	[Fact]
 	public void IdolCats2ShowsTheServersProduction()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 2);
 			Assert.True(game.Tap("IdolCats2"));
@@ -218,7 +210,7 @@ public class EventTests2
 	[Fact]
 	public void ExpansionSceneBuildsTheServersLaboratory()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 1);
 			Assert.True(game.Tap("Expansion"));
@@ -235,7 +227,7 @@ public class EventTests2
 	[Fact]
 	public void GalleryLoadsTheServersPictures()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 1);
 			Assert.True(game.Tap("Gallery"));

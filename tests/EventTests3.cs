@@ -8,47 +8,22 @@ using Xunit;
 
 public class EventTests3
 {
-	// Boots the program to the world map.
-	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null)
-	{
-		GameHost game = new GameHost(answers);
-		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
-		return game;
-	}
-
-	// The live objects of that script that are on screen.
-	static T[] Shown<T>() where T : Component
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToArray();
-	}
-
-	// A field of a script, as the screen holds it.
-	static T Field<T>(object script, string name)
-	{
-		for (Type t = script.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(script);
-		}
-		throw new MissingFieldException(script.GetType().Name, name);
-	}
-
 	// The event's picture book, from the event area's picture book stage: asked for with the area's id, it shows the
 	// server's cards on its first page (the third not collected yet) and counts the collected ones.
 	[Fact]
 	public void EventPictBookShowsTheServersCards()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("PictBook"));
-			Func<int[]> firstPage = () => Shown<PictBookCardIcon>().Where(i => i.transform.parent.name == "m_iconCtrlLeft").Take(3).Select(i => i.GetCardID()).ToArray();
+			Func<int[]> firstPage = () => GameHost.Shown<PictBookCardIcon>().Where(i => i.transform.parent.name == "m_iconCtrlLeft").Take(3).Select(i => i.GetCardID()).ToArray();
 			Assert.True(game.RunUntil(() => firstPage().SequenceEqual(new[] { 4, 5, 7 }), 20f), "the book's cards were not shown");
 
 			Assert.Contains("\"areaId\":\"11\"", game.Server.Requests.Single(r => r.Path == "/area-event/get-pict-book").Data);
-			GuildEventPictBookWindow book = Shown<GuildEventPictBookWindow>().Single();
-			Assert.Equal("2", Field<exSpriteFont>(book, "m_currentCountFont").text);
-			Assert.Equal("3", Field<exSpriteFont>(book, "m_allCountFont").text);
+			GuildEventPictBookWindow book = GameHost.Shown<GuildEventPictBookWindow>().Single();
+			Assert.Equal("2", GameHost.Field<exSpriteFont>(book, "m_currentCountFont").text);
+			Assert.Equal("3", GameHost.Field<exSpriteFont>(book, "m_allCountFont").text);
 		}
 	}
 
@@ -57,21 +32,21 @@ public class EventTests3
 	[Fact]
 	public void VoteGivesNoMoreThanThePlayersPoints()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Special"));
 			Assert.True(game.Tap("GoVote"));
 			Assert.True(game.Tap("ButtonVote"));
 			for (int i = 0; i < 4; i++) Assert.True(game.Tap("Plus"));
-			Assert.Equal("3", Field<exSpriteFont>(Shown<VoteDialog>().Single(), "m_EventPointCounter").text);
+			Assert.Equal("3", GameHost.Field<exSpriteFont>(GameHost.Shown<VoteDialog>().Single(), "m_EventPointCounter").text);
 
 			Assert.True(game.Tap("VoteDialog(Clone)/Vote"));
 			Assert.True(game.Tap("Yes"));
 			Assert.True(game.Tap("OK"));
 			Assert.Contains("\"charaId\":\"1\",\"rankingId\":\"1\",\"usePoint\":\"3\"", game.Server.Requests.Single(r => r.Path == "/contest/vote").Data);
-			VoteEntryItem entry = Shown<VoteEntryItem>().Single(e => e.IsVoted(1));
-			Assert.True(game.RunUntil(() => Field<exSpriteFont>(entry, "m_TotalVotedPoint").text == "5", 20f), "the server's count was not shown");
+			VoteEntryItem entry = GameHost.Shown<VoteEntryItem>().Single(e => e.IsVoted(1));
+			Assert.True(game.RunUntil(() => GameHost.Field<exSpriteFont>(entry, "m_TotalVotedPoint").text == "5", 20f), "the server's count was not shown");
 		}
 	}
 
@@ -80,15 +55,15 @@ public class EventTests3
 	[Fact]
 	public void GuildRankingListsTheServersPlaces()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Tournament"));
 			Assert.True(game.Tap("Ranking"));
-			Assert.True(game.RunUntil(() => Shown<GuildEvRankingList>().Length == 3, 20f), "the ranking was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<GuildEvRankingList>().Length == 3, 20f), "the ranking was not shown");
 
 			Assert.Equal("startOrder=1&pageNo=1&numPerPage=10&rankType=0", game.Server.Requests.Single(r => r.Path == "/pvneventranking/getranking").Query);
-			Assert.Equal(new[] { "Helper", "Rival" }, Shown<GuildEvRankingList>().Select(row => Field<SysFontText>(row, "m_name").Text).Where(name => name != "").OrderBy(name => name));
-			Assert.Equal("120", Field<exSpriteFont>(Field<GuildEvRankingList>(Shown<GuildEvRanking>().Single(), "m_playerRank"), "m_myScore").text);
+			Assert.Equal(new[] { "Helper", "Rival" }, GameHost.Shown<GuildEvRankingList>().Select(row => GameHost.Field<SysFontText>(row, "m_name").Text).Where(name => name != "").OrderBy(name => name));
+			Assert.Equal("120", GameHost.Field<exSpriteFont>(GameHost.Field<GuildEvRankingList>(GameHost.Shown<GuildEvRanking>().Single(), "m_playerRank"), "m_myScore").text);
 		}
 	}
 
@@ -97,17 +72,17 @@ public class EventTests3
 	[Fact]
 	public void DieEventAreaShowsThePlayersTeamAndEmblem()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#3"));
-			Assert.True(game.RunUntil(() => Shown<DieEventAreaUI>().Length == 1, 20f), "the team was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<DieEventAreaUI>().Length == 1, 20f), "the team was not shown");
 
 			Assert.Contains("\"a\":\"13\"", game.Server.Requests.Last(r => r.Path == "/dataresponse").Data);
-			DieEventAreaUI team = Shown<DieEventAreaUI>().Single();
-			Assert.Equal("Red Lions", Field<SysFontText>(team, "m_teamNameText").Text);
+			DieEventAreaUI team = GameHost.Shown<DieEventAreaUI>().Single();
+			Assert.Equal("Red Lions", GameHost.Field<SysFontText>(team, "m_teamNameText").Text);
 			Texture emblem = ((DieEventAreaManager)EL_Singleton<AreaManager>.I).GetEmblemTexByID(1);
 			Assert.NotNull(emblem);
-			Assert.Equal(emblem, Field<Renderer>(team, "m_emblemRenderer").material.mainTexture);
+			Assert.Equal(emblem, GameHost.Field<Renderer>(team, "m_emblemRenderer").material.mainTexture);
 			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/dietrich/team/red_emblem.png");
 		}
 	}
@@ -117,17 +92,17 @@ public class EventTests3
 	[Fact]
 	public void DieEventHeadquartersShowThePlayersPoints()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#3"));
 			Assert.True(game.Tap("Special"));
-			Func<DieEventHQDialog> hq = () => Shown<DieEventHQDialog>().SingleOrDefault();
-			Assert.True(game.RunUntil(() => hq() != null && Field<exSpriteFont>(hq(), "m_totalPt").text == "1200", 20f), "the player's points were not shown");
+			Func<DieEventHQDialog> hq = () => GameHost.Shown<DieEventHQDialog>().SingleOrDefault();
+			Assert.True(game.RunUntil(() => hq() != null && GameHost.Field<exSpriteFont>(hq(), "m_totalPt").text == "1200", 20f), "the player's points were not shown");
 
-			Assert.Equal("300", Field<exSpriteFont>(hq(), "m_nextPt").text);
-			Assert.Equal("x5", Field<exSpriteFont>(hq(), "m_nextRewardText").text);
+			Assert.Equal("300", GameHost.Field<exSpriteFont>(hq(), "m_nextPt").text);
+			Assert.Equal("x5", GameHost.Field<exSpriteFont>(hq(), "m_nextRewardText").text);
 			Assert.Contains(game.Server.Requests, r => r.Path == "/img/event/dietrich/team/red_banner.png");
-			Assert.NotNull(Field<Renderer>(hq(), "m_bannerRenderer").material.mainTexture);
+			Assert.NotNull(GameHost.Field<Renderer>(hq(), "m_bannerRenderer").material.mainTexture);
 		}
 	}
 
@@ -136,16 +111,16 @@ public class EventTests3
 	[Fact]
 	public void KonyEventNotesShowTheServersEvidence()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#4"));
 			Assert.True(game.Tap("KonyEvidenceUIButton(Clone)"));
-			Assert.True(game.RunUntil(() => Shown<KonyEvidenceListTouchableObject>().Length == 2, 20f), "the notes were not listed");
-			Assert.Equal(new[] { "A paw print", "The cat's word" }, Shown<KonyEvidenceListTouchableObject>().Select(note => note.MyData.cardTitle).OrderBy(title => title));
+			Assert.True(game.RunUntil(() => GameHost.Shown<KonyEvidenceListTouchableObject>().Length == 2, 20f), "the notes were not listed");
+			Assert.Equal(new[] { "A paw print", "The cat's word" }, GameHost.Shown<KonyEvidenceListTouchableObject>().Select(note => note.MyData.cardTitle).OrderBy(title => title));
 
 			Assert.True(game.Tap("Note#1"));
-			Assert.True(game.RunUntil(() => Shown<KonyEvidenceDetailDialog>().Length == 1, 20f), "the testimony was not shown");
-			Assert.Equal("I saw the dog at noon.", Field<SysFontText>(Shown<KonyEvidenceDetailDialog>().Single(), "m_detailText").Text);
+			Assert.True(game.RunUntil(() => GameHost.Shown<KonyEvidenceDetailDialog>().Length == 1, 20f), "the testimony was not shown");
+			Assert.Equal("I saw the dog at noon.", GameHost.Field<SysFontText>(GameHost.Shown<KonyEvidenceDetailDialog>().Single(), "m_detailText").Text);
 			Assert.True(game.Tap("KonyEvidenceDetailDialog(Clone)/OK"));
 			Assert.True(game.Tap("Note#2"));
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<SysFontText>().Any(text => text.Text == "Clear Stage 2 to find it."), 20f), "the way to the evidence was not told");
@@ -158,15 +133,15 @@ public class EventTests3
 	[Fact]
 	public void EveEventListsTheLeaderCardsAndTheCardsItAsksFor()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#5"));
 			Assert.True(game.Tap("EVEEventButton(Clone)"));
-			Assert.True(game.RunUntil(() => Shown<LCLItem>().Length == 1, 20f), "the leader cards were not listed");
+			Assert.True(game.RunUntil(() => GameHost.Shown<LCLItem>().Length == 1, 20f), "the leader cards were not listed");
 
 			Assert.Contains(game.Server.Requests, r => r.Path == "/area-event/get-area-event-info");
-			Assert.Equal("3", Field<exSpriteFont>(Shown<LCLItem>().Single(), "m_LvLabel").text);
-			Assert.Equal("Choose the leader card's skill.", Field<SysFontText>(Shown<HoldLIConfirm>().Single(), "m_info").Text);
+			Assert.Equal("3", GameHost.Field<exSpriteFont>(GameHost.Shown<LCLItem>().Single(), "m_LvLabel").text);
+			Assert.Equal("Choose the leader card's skill.", GameHost.Field<SysFontText>(GameHost.Shown<HoldLIConfirm>().Single(), "m_info").Text);
 
 			Assert.True(game.Tap("Cards"));
 			Assert.True(game.Tap("Card"));
@@ -179,20 +154,20 @@ public class EventTests3
 	[Fact]
 	public void PrizeBoxDrawOfManyEmptiesTheBoxForItsReset()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#2"));
 			Assert.True(game.Tap("PrizeBox"));
 			Assert.True(game.Tap("DrawMany"));
 			Assert.True(game.Tap("Yes"));
 			Assert.True(game.Tap("Skip"));
-			Assert.True(game.RunUntil(() => Shown<GachaResultIcon>().Length == 2, 20f), "the cards drawn were not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<GachaResultIcon>().Length == 2, 20f), "the cards drawn were not shown");
 			Assert.Contains("\"num\":\"2\"", game.Server.Requests.Single(r => r.Path == "/prize-box/open").Data);
 			Assert.True(game.Tap("Back"));
-			Assert.True(game.RunUntil(() => Shown<PrizeBoxMenu>().Length == 1, 20f), "the menu was not shown");
-			PrizeBoxMenu menu = Shown<PrizeBoxMenu>().Single();
-			Assert.True(game.RunUntil(() => !Field<bool>(menu, "isLock"), 20f), "the box's cards were not shown");
-			Assert.False(Field<EX2D_Button>(menu, "multiButton").gameObject.activeSelf);
+			Assert.True(game.RunUntil(() => GameHost.Shown<PrizeBoxMenu>().Length == 1, 20f), "the menu was not shown");
+			PrizeBoxMenu menu = GameHost.Shown<PrizeBoxMenu>().Single();
+			Assert.True(game.RunUntil(() => !GameHost.Field<bool>(menu, "isLock"), 20f), "the box's cards were not shown");
+			Assert.False(GameHost.Field<EX2D_Button>(menu, "multiButton").gameObject.activeSelf);
 			Assert.True(game.Tap("Reset"));
 			Assert.True(game.RunUntil(() => EL_Singleton<PrizeBoxManager>.I.prizeBoxData.boxId == 2, 20f), "the new box was not taken");
 			Assert.Contains("\"tok\":\"prize-box-token-2\"", game.Server.Requests.Single(r => r.Path == "/prize-box/reset").Data);
@@ -205,7 +180,7 @@ public class EventTests3
 	[Fact]
 	public void RaidRoomListIsFilteredByTagBossAndDifficultyAndUpdatedSo()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Raid"));
 			Assert.True(game.Tap("Icon(Clone)#2"));
@@ -216,10 +191,10 @@ public class EventTests3
 			Assert.True(game.Tap("Difficulty"));
 			Assert.True(game.Tap("DifficultyItem"));
 			Assert.True(game.Tap("Back"));
-			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/coopraidv2battle/roomlist") == 2 && Shown<RaidRoomListItem>().Length == 1, 20f), "the filtered list was not shown");
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/coopraidv2battle/roomlist") == 2 && GameHost.Shown<RaidRoomListItem>().Length == 1, 20f), "the filtered list was not shown");
 
 			Assert.Equal("{\"rqLevel\":\"0\",\"tags\":\"2\",\"grId\":\"1\",\"lblDif\":\"1\",\"isAndSearch\":\"0\"}", game.Server.Requests.Last(r => r.Path == "/coopraidv2battle/roomlist").Data);
-			Assert.Equal(8, Field<RaidRoomListData.RoomListInfo>(Shown<RaidRoomListItem>().Single(), "m_data").roomID);
+			Assert.Equal(8, GameHost.Field<RaidRoomListData.RoomListInfo>(GameHost.Shown<RaidRoomListItem>().Single(), "m_data").roomID);
 
 			// the list's Update asks again with the filter kept
 			Assert.True(game.Tap("Update"));
@@ -233,21 +208,21 @@ public class EventTests3
 	[Fact]
 	public void EveLeaderCardEditShowsItsChosenSkill()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#5"));
 			Assert.True(game.Tap("EVEEventButton(Clone)"));
 			Assert.True(game.Tap("LeaderCards"));
 			Assert.True(game.Tap("Edit"));
-			HoldLIConfirm hold = Shown<HoldLIConfirm>().Single();
-			Assert.True(game.RunUntil(() => Field<SysFontText>(hold, "m_info").Text == "Ready.", 20f), "the pilot did not speak");
-			Assert.Equal("3", Field<exSpriteFont>(hold, "m_LvLabel").text);
-			LCLItemSKillShort skill = Field<LCLItemSKillShort>(Field<HorizontalSkillList>(hold, "m_HorizontalSkillList"), "m_MainSkill");
-			Assert.Equal("Full Charge", Field<SysFontText>(skill, "m_SKillName").Text);
-			Assert.True(Field<GameObject>(skill, "m_SelectedIcon").activeSelf);
+			HoldLIConfirm hold = GameHost.Shown<HoldLIConfirm>().Single();
+			Assert.True(game.RunUntil(() => GameHost.Field<SysFontText>(hold, "m_info").Text == "Ready.", 20f), "the pilot did not speak");
+			Assert.Equal("3", GameHost.Field<exSpriteFont>(hold, "m_LvLabel").text);
+			LCLItemSKillShort skill = GameHost.Field<LCLItemSKillShort>(GameHost.Field<HorizontalSkillList>(hold, "m_HorizontalSkillList"), "m_MainSkill");
+			Assert.Equal("Full Charge", GameHost.Field<SysFontText>(skill, "m_SKillName").Text);
+			Assert.True(GameHost.Field<GameObject>(skill, "m_SelectedIcon").activeSelf);
 
 			Assert.True(game.Tap("LeaderCards"));
-			Assert.True(game.RunUntil(() => Field<SysFontText>(hold, "m_info").Text == "Choose the leader card's skill.", 20f), "the list was not shown again");
+			Assert.True(game.RunUntil(() => GameHost.Field<SysFontText>(hold, "m_info").Text == "Choose the leader card's skill.", 20f), "the list was not shown again");
 		}
 	}
 
@@ -257,14 +232,14 @@ public class EventTests3
 	[Fact]
 	public void GuildPvnPointShopOpensTheGuildsShop()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Tournament"));
 			Assert.True(game.Tap("PvnPointShop"));
-			Assert.True(game.RunUntil(() => Shown<EventItemShopContainer>().Length == 1, 20f), "the shop was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<EventItemShopContainer>().Length == 1, 20f), "the shop was not shown");
 			Assert.Contains("\"id\":\"2\"", game.Server.Requests.Single(r => r.Path == "/point-store").Data);
 			Assert.True(game.Tap("ItemIcon"));
-			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "One crystal."), 20f), "the item's detail was not told");
+			Assert.True(game.RunUntil(() => GameHost.Shown<SysFontText>().Any(text => text.Text == "One crystal."), 20f), "the item's detail was not told");
 			Assert.True(game.Tap("OK"));
 
 			Assert.True(game.Tap("Close"));
@@ -280,7 +255,7 @@ public class EventTests3
 		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
 		try
 		{
-			using (GameHost game = StartAtWorld(server => server.RelayPort = relay.Port))
+			using (GameHost game = GameHost.StartAtWorld(server => server.RelayPort = relay.Port))
 			{
 				Assert.True(game.Tap("Raid"));
 				Assert.True(game.Tap("Icon(Clone)#2"));
@@ -304,12 +279,12 @@ public class EventTests3
 	[Fact]
 	public void GuildRankingSwitchesBetweenDailyAndTotal()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Tournament"));
 			Assert.True(game.Tap("Ranking"));
 			Func<string[]> asked = () => game.Server.Requests.Where(r => r.Path == "/pvneventranking/getranking").Select(r => r.Query.Substring(r.Query.Length - 10)).ToArray();
-			Func<bool> shown = () => Shown<GuildEvRanking>().Length == 1 && Field<object>(Shown<GuildEvRanking>().Single(), "m_state").ToString() == "RUN";
+			Func<bool> shown = () => GameHost.Shown<GuildEvRanking>().Length == 1 && GameHost.Field<object>(GameHost.Shown<GuildEvRanking>().Single(), "m_state").ToString() == "RUN";
 			Assert.True(game.RunUntil(shown, 20f), "the daily ranking was not shown");
 			Assert.True(game.Tap("Total"));
 			Assert.True(game.RunUntil(() => asked().Length == 2 && shown(), 20f), "the total ranking was not shown");
@@ -338,12 +313,12 @@ public class EventTests3
 			Assert.True(game.Tap("Tournament"));
 			Assert.True(game.Tap("History"));
 			Assert.True(game.Tap("Next"));
-			Func<int> lines = () => Shown<GuildEventRankHistoryObj>().Length;
+			Func<int> lines = () => GameHost.Shown<GuildEventRankHistoryObj>().Length;
 			Assert.True(game.RunUntil(() => lines() == 2, 20f), "the second page was not shown");
 			Assert.True(game.Tap("Previous"));
 			Player.Tap("GuildEventHistory(Clone)/Back");
 			Assert.True(game.RunUntil(() => lines() == 10, 20f), "the first page was not shown again");
-			Assert.True(game.RunUntil(() => Shown<GuildMenu>().Length == 1, 20f), "the guild menu was not shown again");
+			Assert.True(game.RunUntil(() => GameHost.Shown<GuildMenu>().Length == 1, 20f), "the guild menu was not shown again");
 			Assert.Equal(new[] { "pageNo=1", "pageNo=2", "pageNo=1" }, game.Server.Requests.Where(r => r.Path == "/pvneventranking/gethistory").Select(r => r.Query.Split('&')[0]));
 		}
 	}
@@ -359,12 +334,12 @@ public class EventTests3
 			Assert.True(game.Tap("Guild"));
 			Assert.True(game.Tap("Item#1"));
 			Assert.True(game.Tap("SubMission"));
-			Assert.True(game.RunUntil(() => Shown<QuestListMenu>().Single().GetDisplaySubMissionMode() == Consts.SUBMISSION_MODE.SUBMISSION_TASK, 20f), "the sub missions were not shown");
-			Assert.Contains(Shown<SysFontText>(), text => text.Text == "Clear it without a continue");
+			Assert.True(game.RunUntil(() => GameHost.Shown<QuestListMenu>().Single().GetDisplaySubMissionMode() == Consts.SUBMISSION_MODE.SUBMISSION_TASK, 20f), "the sub missions were not shown");
+			Assert.Contains(GameHost.Shown<SysFontText>(), text => text.Text == "Clear it without a continue");
 
 			Assert.True(game.Tap("Mode"));
 			Assert.True(game.Tap("Hard"));
-			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Floor 1 (hard)"), 20f), "the hard quests were not listed");
+			Assert.True(game.RunUntil(() => GameHost.Shown<SysFontText>().Any(text => text.Text == "Floor 1 (hard)"), 20f), "the hard quests were not listed");
 			Assert.Equal(DifficultyMode.Hard, EL_Singleton<GameManager>.I.GetCurrentDifficultyMode());
 		}
 	}
@@ -378,9 +353,9 @@ public class EventTests3
 			Assert.True(game.Tap("Raid"));
 			Assert.True(game.Tap("Icon(Clone)#1"));
 			Assert.True(game.Tap("SubMission"));
-			RaidAreaLevelButtonNew level = Shown<RaidAreaLevelButtonNew>().Single();
-			Assert.True(game.RunUntil(() => Field<GameObject>(level, "m_SubMissionRoot").activeSelf && !Field<GameObject>(level, "m_MainInfoRoot").activeSelf, 20f), "the sub missions were not shown");
-			Assert.Equal("Defeat it in 10 turns", Field<SysFontText[]>(level, "m_SubMissionTextList")[1].Text);
+			RaidAreaLevelButtonNew level = GameHost.Shown<RaidAreaLevelButtonNew>().Single();
+			Assert.True(game.RunUntil(() => GameHost.Field<GameObject>(level, "m_SubMissionRoot").activeSelf && !GameHost.Field<GameObject>(level, "m_MainInfoRoot").activeSelf, 20f), "the sub missions were not shown");
+			Assert.Equal("Defeat it in 10 turns", GameHost.Field<SysFontText[]>(level, "m_SubMissionTextList")[1].Text);
 		}
 	}
 
@@ -393,9 +368,9 @@ public class EventTests3
 		{
 			Assert.True(game.Tap("EventPortal"));
 			Assert.True(game.Tap("Start"));
-			Func<EventPortalLevelButton> level = () => Shown<EventPortalLevelButton>().FirstOrDefault(line => Field<SysFontText[]>(line, "subMissionConditionTextList").Any(text => text.Text == "Clear it without a continue"));
+			Func<EventPortalLevelButton> level = () => GameHost.Shown<EventPortalLevelButton>().FirstOrDefault(line => GameHost.Field<SysFontText[]>(line, "subMissionConditionTextList").Any(text => text.Text == "Clear it without a continue"));
 			Assert.True(game.RunUntil(() => level() != null, 20f), "the sub missions were not set");
-			Assert.True(Field<exSprite[]>(level(), "subMissionClearIconList").All(icon => icon.gameObject.activeSelf));
+			Assert.True(GameHost.Field<exSprite[]>(level(), "subMissionClearIconList").All(icon => icon.gameObject.activeSelf));
 			Assert.Null(EL_Singleton<DialogManager>.I.GetDialog());
 		}
 	}
@@ -406,7 +381,7 @@ public class EventTests3
 	[Fact]
 	public void EventRulesOpenTheirOwnPages()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			System.Collections.Generic.List<string> pages = GameHost.PagesOpened(() =>
 			{
@@ -420,7 +395,7 @@ public class EventTests3
 				{
 					Assert.True(game.Tap(tap), tap);
 				}
-				Assert.True(game.RunUntil(() => Shown<NotificationManager>().Length == 0, 20f), "the last page was not closed");
+				Assert.True(game.RunUntil(() => GameHost.Shown<NotificationManager>().Length == 0, 20f), "the last page was not closed");
 			});
 			Assert.Equal(new[] { "/news/event_portal_rule", "/news/prize_box_rule", "/news/vote_rule", "/news/tower_rule", "/news/score_event_rule", "/news/laboratory_rule", "/news/guild_battle_rule", "/news/pvn_point_shop_rule" }, pages);
 		}
@@ -431,20 +406,20 @@ public class EventTests3
 	[Fact]
 	public void DieHeadquartersListTheTeamsToMoveTo()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#3"));
 			Assert.True(game.Tap("Special"));
 			Assert.True(game.Tap("Move"));
-			Assert.True(game.RunUntil(() => Shown<DieEventMoveItem>().Length == 1, 20f), "the teams were not listed");
-			DieEventMoveItem team = Shown<DieEventMoveItem>().Single();
-			Assert.True(Field<GameObject>(team, "m_isNowObject").activeSelf);
-			Assert.False(Field<EX2D_Button>(team, "m_moveButton").ButtonEnable);
+			Assert.True(game.RunUntil(() => GameHost.Shown<DieEventMoveItem>().Length == 1, 20f), "the teams were not listed");
+			DieEventMoveItem team = GameHost.Shown<DieEventMoveItem>().Single();
+			Assert.True(GameHost.Field<GameObject>(team, "m_isNowObject").activeSelf);
+			Assert.False(GameHost.Field<EX2D_Button>(team, "m_moveButton").ButtonEnable);
 
 			Assert.True(game.Tap("Close"));
-			Assert.True(game.RunUntil(() => Shown<DieEventMoveDialog>().Length == 0, 20f), "the teams were not closed");
+			Assert.True(game.RunUntil(() => GameHost.Shown<DieEventMoveDialog>().Length == 0, 20f), "the teams were not closed");
 			Assert.True(game.Tap("Rule"));
-			Assert.True(game.RunUntil(() => Shown<NotificationManager>().Length == 1, 20f), "the rules were not opened");
+			Assert.True(game.RunUntil(() => GameHost.Shown<NotificationManager>().Length == 1, 20f), "the rules were not opened");
 		}
 	}
 
@@ -453,17 +428,17 @@ public class EventTests3
 	[Fact]
 	public void KonyNotesSwitchToTheSketchMapAndBack()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#4"));
 			Assert.True(game.Tap("KonyEvidenceUIButton(Clone)"));
 			Assert.True(game.Tap("SketchMap"));
 			Assert.True(game.RunUntil(() => EL_Singleton<KonyEvidenceManager>.I.State == KonyEvidenceManager.STATE.SKETCH_MAP, 20f), "the sketch map was not shown");
-			Assert.Equal(4 + 1 + 6 + 12, Shown<KonySketchMapTouchableObject>().Length);
-			Assert.Empty(Shown<KonyEvidenceListTouchableObject>());
+			Assert.Equal(4 + 1 + 6 + 12, GameHost.Shown<KonySketchMapTouchableObject>().Length);
+			Assert.Empty(GameHost.Shown<KonyEvidenceListTouchableObject>());
 
 			Assert.True(game.Tap("SketchMap"));
-			Assert.True(game.RunUntil(() => Shown<KonyEvidenceListTouchableObject>().Length == 2 && Shown<KonySketchMapTouchableObject>().Length == 0, 20f), "the notes were not shown again");
+			Assert.True(game.RunUntil(() => GameHost.Shown<KonyEvidenceListTouchableObject>().Length == 2 && GameHost.Shown<KonySketchMapTouchableObject>().Length == 0, 20f), "the notes were not shown again");
 		}
 	}
 
@@ -474,7 +449,7 @@ public class EventTests3
 		RaidRelay.Relay relay = new RaidRelay.Relay() { Log = System.IO.TextWriter.Null }.Start();
 		try
 		{
-			using (GameHost game = StartAtWorld(server => server.RelayPort = relay.Port))
+			using (GameHost game = GameHost.StartAtWorld(server => server.RelayPort = relay.Port))
 			{
 				Assert.True(game.Tap("Raid"));
 				Assert.True(game.Tap("Icon(Clone)#1"));
@@ -482,7 +457,7 @@ public class EventTests3
 				Assert.True(game.Tap("Yes"));
 				Assert.True(game.Tap("Shout"));
 				Assert.True(game.Tap("Button2"));
-				Assert.True(game.RunUntil(() => Shown<RaidShoutObj>().Any(balloon => balloon.GetComponentInChildren<exSpriteFont>().text == "準備OKです！"), 20f), "the shout was not said");
+				Assert.True(game.RunUntil(() => GameHost.Shown<RaidShoutObj>().Any(balloon => balloon.GetComponentInChildren<exSpriteFont>().text == "準備OKです！"), 20f), "the shout was not said");
 			}
 		}
 		finally
@@ -497,16 +472,16 @@ public class EventTests3
 	[Fact]
 	public void EventTalkOnlyQuestPlaysItsTalksToTheResult()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#1"));
 			Assert.True(game.Tap("Guild"));
 			Assert.True(game.Tap("Item#1"));
 			Assert.True(game.Tap("Story"));
-			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Tomorrow the tower opens."), 20f), "the first talk was not played");
+			Assert.True(game.RunUntil(() => GameHost.Shown<SysFontText>().Any(text => text.Text == "Tomorrow the tower opens."), 20f), "the first talk was not played");
 			Assert.Contains("\"tallkScriptId1\":\"31\",\"tallkScriptId2\":\"0\",\"tallkScriptId3\":\"32\"", game.Server.Requests.Single(r => r.Path == "/dungeon/talkscript").Data);
 			Assert.True(game.Tap("Talk"));
-			Assert.True(game.RunUntil(() => Shown<SysFontText>().Any(text => text.Text == "Rest well tonight."), 30f), "the last talk was not played");
+			Assert.True(game.RunUntil(() => GameHost.Shown<SysFontText>().Any(text => text.Text == "Rest well tonight."), 30f), "the last talk was not played");
 			Assert.False(game.Server.Requests.Any(r => r.Path == "/battlelog"));
 			Assert.True(game.Tap("Talk"));
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 20f), "the result was not shown");
@@ -532,7 +507,7 @@ public class EventTests3
 				Assert.True(game.Tap("Public"));
 				Assert.True(game.Tap("TagNewComer"));
 				Assert.True(game.Tap("OK"));
-				Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roompublic") && Shown<PublicRoomConfirmDialog>().Length == 0, 20f), "the room was not made public");
+				Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/coopraidv2battle/roompublic") && GameHost.Shown<PublicRoomConfirmDialog>().Length == 0, 20f), "the room was not made public");
 				Assert.Equal("{\"qid\":\"9001\",\"tags\":\"3\"}", game.Server.Requests.Single(r => r.Path == "/coopraidv2battle/roompublic").Data);
 			}
 		}
@@ -560,12 +535,12 @@ public class EventTests3
 	[Fact]
 	public void EventPortalBackClosesTheQuestListThenLeaves()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventPortal"));
 			Assert.True(game.Tap("Start"));
-			Assert.True(game.RunUntil(() => Shown<EventPortalLevelTalkButton>().Length == 1, 20f), "the talk-only quest was not listed");
-			Assert.Equal("The night before", Field<SysFontText>(Shown<EventPortalLevelTalkButton>().Single(), "text_name").Text);
+			Assert.True(game.RunUntil(() => GameHost.Shown<EventPortalLevelTalkButton>().Length == 1, 20f), "the talk-only quest was not listed");
+			Assert.Equal("The night before", GameHost.Field<SysFontText>(GameHost.Shown<EventPortalLevelTalkButton>().Single(), "text_name").Text);
 
 			Assert.True(game.Tap("Back"));
 			Assert.True(game.Tap("Back"));
@@ -579,7 +554,7 @@ public class EventTests3
 	[Fact]
 	public void EventDungeonRetireEndsOnTheEventArea()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 1);
 			Assert.True(game.Tap("Item#1"));
@@ -599,7 +574,7 @@ public class EventTests3
 	[Fact]
 	public void TowerDungeonRetireEndsOnTheTower()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 3);
 			Assert.True(game.Tap("TowerDungeonUI(Clone)/Yes"));
@@ -618,12 +593,12 @@ public class EventTests3
 	[Fact]
 	public void EventListsAskedWithoutTheHelpersAreTheirOwn()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 1);
 			Assert.True(game.Tap("Back"));
 			Assert.True(game.Tap("Item#4"));
-			Assert.True(game.RunUntil(() => Shown<CollectVariousPieceEventBanner>().Length > 0, 20f), "the collect event's banner was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<CollectVariousPieceEventBanner>().Length > 0, 20f), "the collect event's banner was not shown");
 			Assert.True(game.Tap("Back"));
 			Assert.True(game.Tap("Item#3"));
 			Assert.Equal(new[] { "/news/tower_rule" }, GameHost.PagesOpened(() => Assert.True(game.Tap("Rules"))));
@@ -635,11 +610,11 @@ public class EventTests3
 	[Fact]
 	public void EveAreaBackLeavesOnceItsListIsClosed()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#5"));
 			Assert.True(game.Tap("EVEEventButton(Clone)"));
-			Assert.True(game.RunUntil(() => Shown<LCLItem>().Length == 1, 20f), "the leader cards were not listed");
+			Assert.True(game.RunUntil(() => GameHost.Shown<LCLItem>().Length == 1, 20f), "the leader cards were not listed");
 			Assert.True(game.Tap("HoldLIConfirm(Clone)/Close"));
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<HoldLIConfirm>() == null, 20f), "the list was not closed");
 
@@ -653,12 +628,12 @@ public class EventTests3
 	[Fact]
 	public void IdolCats2GenreWindowSendsTheGenresChosen()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 2);
 			Assert.True(game.Tap("IdolCats2"));
 			Assert.True(game.Tap("genre_btn"));
-			Assert.True(game.RunUntil(() => Shown<SelectGenre>().Length == 1, 20f), "the genres were not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<SelectGenre>().Length == 1, 20f), "the genres were not shown");
 			Assert.True(game.Tap("SelectGenre(Clone)/Anime"));
 			Assert.True(game.Tap("SelectGenre(Clone)/Close"));
 
@@ -672,11 +647,11 @@ public class EventTests3
 	[Fact]
 	public void GalleryReturnGoesBackToTheEventArea()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 1);
 			Assert.True(game.Tap("Gallery"));
-			Assert.True(game.RunUntil(() => Shown<GalleryKeyVisualTitleWindow>().Any(title => title.Text == "Picture 1"), 20f), "the picture was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<GalleryKeyVisualTitleWindow>().Any(title => title.Text == "Picture 1"), 20f), "the picture was not shown");
 
 			Assert.True(game.Tap("GallerySceneManager(Clone)/Back"));
 			Assert.True(game.RunUntil(() => Scene() == GameManager.SceneState.EVENT_QUEST_AREA, 20f), "the event's area was not shown again");
@@ -689,21 +664,21 @@ public class EventTests3
 	[Fact]
 	public void EveQuestShowsTheLeaderCardAndSetsItsSkill()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("EventArea#5"));
 			Assert.True(game.Tap("Stage"));
 			Assert.True(game.Tap("QuestItem"));
 			Assert.True(game.Tap("Helper"));
-			Assert.True(game.RunUntil(() => Shown<LCLItemShort>().Length == 1, 20f), "the leader card was not shown");
-			LCLItemShort card = Shown<LCLItemShort>().Single();
-			Assert.Equal("3", Field<exSpriteFont>(card, "m_LvLabel").text);
+			Assert.True(game.RunUntil(() => GameHost.Shown<LCLItemShort>().Length == 1, 20f), "the leader card was not shown");
+			LCLItemShort card = GameHost.Shown<LCLItemShort>().Single();
+			Assert.Equal("3", GameHost.Field<exSpriteFont>(card, "m_LvLabel").text);
 
 			Assert.True(game.Tap("LCLItemShort(Clone)/m_SupportObj/Edit"));
 			Assert.True(game.Tap("LCLItemSKillShort(Clone)/Skill"));
 			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/area-event/set-area-event-data"), 20f), "the skill was not sent");
 			Assert.Contains("\"eveId\":\"1\",\"setSkillId\":\"2\"", game.Server.Requests.Single(r => r.Path == "/area-event/set-area-event-data").Data);
-			Assert.Equal("Shield", Field<SysFontText>(Field<LCLItemSKillShort>(card, "m_LCLItemSKillShort"), "m_SKillName").Text);
+			Assert.Equal("Shield", GameHost.Field<SysFontText>(GameHost.Field<LCLItemSKillShort>(card, "m_LCLItemSKillShort"), "m_SKillName").Text);
 		}
 	}
 
@@ -712,15 +687,15 @@ public class EventTests3
 	[Fact]
 	public void ExpansionGrowUpWithoutThePointsSaysSo()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			OpenEventDungeon(game, 1);
 			Assert.True(game.Tap("Expansion"));
 			Assert.True(game.Tap("GROW_UP_BUTTON_1/Button"));
-			Assert.True(game.RunUntil(() => Shown<AreaAwakeFacilityImproveResultDialog>().Length == 1, 20f), "the grow-up's dialog was not shown");
-			AreaAwakeFacilityImproveResultDialog dialog = Shown<AreaAwakeFacilityImproveResultDialog>().Single();
-			Assert.Equal("Grow up", Field<SysFontText>(dialog, "m_titleText").Text);
-			Assert.Equal("Not enough points.", Field<SysFontText>(dialog, "m_messageText").Text);
+			Assert.True(game.RunUntil(() => GameHost.Shown<AreaAwakeFacilityImproveResultDialog>().Length == 1, 20f), "the grow-up's dialog was not shown");
+			AreaAwakeFacilityImproveResultDialog dialog = GameHost.Shown<AreaAwakeFacilityImproveResultDialog>().Single();
+			Assert.Equal("Grow up", GameHost.Field<SysFontText>(dialog, "m_titleText").Text);
+			Assert.Equal("Not enough points.", GameHost.Field<SysFontText>(dialog, "m_messageText").Text);
 
 			Assert.True(game.Tap("ButtonOK"));
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AreaAwakeFacilityImproveResultDialog>() == null, 20f), "the dialog was not closed");
@@ -740,7 +715,7 @@ public class EventTests3
 			Assert.True(game.Tap("PointShop"));
 			Assert.True(game.Tap("Exchange"));
 			for (int i = 0; i < 4; i++) Assert.True(game.Tap("Plus"));
-			Assert.Equal("300", Field<SysFontText>(Shown<EventItemCountSelectDialog>().Single(), "m_CurrentTotal").Text);
+			Assert.Equal("300", GameHost.Field<SysFontText>(GameHost.Shown<EventItemCountSelectDialog>().Single(), "m_CurrentTotal").Text);
 
 			Assert.True(game.Tap("Decide"));
 			Assert.True(game.Tap("EventShopConfirmDialog(Clone)/Yes"));
@@ -760,13 +735,13 @@ public class EventTests3
 			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
 			Assert.True(game.Tap("EventArea#6"));
 			Assert.True(game.Tap("Facility"));
-			Assert.True(game.RunUntil(() => Shown<MarelessReverieFacilityViewer>().Length == 1, 20f), "the facility was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Shown<MarelessReverieFacilityViewer>().Length == 1, 20f), "the facility was not shown");
 			Assert.Equal(GameManager.SceneState.EVENT_AREA_EXPANSION_SCENE, Scene());
 			Assert.Equal("{\"areaId\":\"16\"}", game.Server.Requests.Single(r => r.Path == "/area-event/get-area-event-info").Data);
-			Assert.Equal("40", Shown<exSpriteFont>().Single(f => f.name == "TOTAL_POINT_TEXT").text);
+			Assert.Equal("40", GameHost.Shown<exSpriteFont>().Single(f => f.name == "TOTAL_POINT_TEXT").text);
 
 			Assert.True(game.Tap("Back"));
-			Assert.True(game.RunUntil(() => Scene() == GameManager.SceneState.EVENT_QUEST_AREA && Shown<MarelessReverieEventAreaManager>().Length == 1, 20f), "the area was not shown again");
+			Assert.True(game.RunUntil(() => Scene() == GameManager.SceneState.EVENT_QUEST_AREA && GameHost.Shown<MarelessReverieEventAreaManager>().Length == 1, 20f), "the area was not shown again");
 		}
 	}
 }

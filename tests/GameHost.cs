@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.StandIn;
+using Xunit;
 
 // The program as the host joins it, for one test: the game-server stand-in on a free port (its default data, with
 // the test's own answers over it) and the game booted by stubs/Player, stepped in real time.
@@ -25,6 +26,32 @@ public sealed class GameHost : IDisposable
 		Player.Boot(Server.BaseUrl, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")), account);
 		// the image cache's folder, which the game takes once for the process's life: this start's
 		ImageCache.IMAGECACHE_PATH = Application.temporaryCachePath;
+	}
+
+	// Boots the program to the world map: the server's default data with the test's own answers over it, the player's own
+	// device or another's.
+	public static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null, string account = null)
+	{
+		GameHost game = new GameHost(answers, account);
+		Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+		return game;
+	}
+
+	// The live objects of that script that are on screen.
+	public static T[] Shown<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToArray();
+	}
+
+	// A field of a script (its own or its base classes'), as the screen holds it.
+	public static T Field<T>(object script, string name)
+	{
+		for (Type t = script.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+			if (f != null) return (T)f.GetValue(script);
+		}
+		throw new MissingFieldException(script.GetType().Name, name);
 	}
 
 	// Steps the player loop at 30 frames a second of game time, as the Player runs it (each frame waits for the

@@ -10,13 +10,6 @@ using Xunit;
 
 public class OutGameTests
 {
-	static GameHost StartAtWorld(Action<GameServer.GameServer> answers = null, string account = null)
-	{
-		GameHost game = new GameHost(answers, account);
-		Assert.True(game.RunUntil(Player.IsWorldShown, 60f));
-		return game;
-	}
-
 	static PresentList[] Presents()
 	{
 		return UnityEngine.Object.FindObjectsOfType<PresentList>();
@@ -27,7 +20,7 @@ public class OutGameTests
 	[Fact]
 	public void PresentBoxListsThePresentsAndReceivesThem()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Assert.True(game.Tap("Menu"));
 			Assert.True(game.Tap("Present"));
@@ -70,7 +63,7 @@ public class OutGameTests
 	[Fact]
 	public void TopBarShowsTheStatusAndTheMenuResetsToTheTitle()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			TopMenuManager top = EL_Singleton<TopMenuManager>.I;
 			Assert.Equal(new[] { "Player", "5,000", "5", "10" }, new[] { top.Name.Text, top.Money.text, top.Crystal.text, top.Level.text });
@@ -92,7 +85,7 @@ public class OutGameTests
 	[Fact]
 	public void ParentalPinIsSetCheckedAndChanged()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Option", "AnshinON", "OK", "Password", "=1234", "Password2", "=1234", "OK", "OK");
 			Assert.True(Sent(game, "/parentalpassword/setpassword", "\"password\":\"1234\",\"confirmPassword\":\"1234\",\"newPassword\":\"\""));
@@ -113,7 +106,7 @@ public class OutGameTests
 	[Fact]
 	public void ParentalPinWhoseConfirmationDiffersIsRefused()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Option", "AnshinON", "OK", "Password", "=1234", "Password2", "=4321", "OK");
 			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("SAFETY_ERROR_PASSWORD"));
@@ -127,7 +120,7 @@ public class OutGameTests
 	[Fact]
 	public void ParentalPinSetKeepsTheDevicesOptions()
 	{
-		using (GameHost game = StartAtWorld(account: "options"))
+		using (GameHost game = GameHost.StartAtWorld(account: "options"))
 		{
 			Play(game, "Menu", "Option", "AnshinON", "OK", "Password", "=1234", "Password2", "=1234", "OK", "OK", "Back");
 			Assert.False(Asked(game, "/user/set-option"));
@@ -139,7 +132,7 @@ public class OutGameTests
 	[Fact]
 	public void NoticesHelpAndTheBannerOpenTheServersPages()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			List<string> pages = GameHost.PagesOpened(() => Play(game, "Menu", "Notice", "Close", "Help", "Close", "Back", "BUTTON", "Yes", "Close"));
 			Assert.Equal(new[] { "/news/show/", "/help/list", "/news/campaign" }, pages);
@@ -151,7 +144,7 @@ public class OutGameTests
 	[Fact]
 	public void ProfileFriendsFollowAndMessages()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Profile");
 			Assert.True(game.RunUntil(() => EL_Singleton<ProfileManager>.IsValid(), 10f));
@@ -181,7 +174,7 @@ public class OutGameTests
 	[Fact]
 	public void SerialCodeIsTypedAndSent()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "SerialCode", "Code", "=ABCD1234EFGH", "Send");
 			Assert.True(Sent(game, "/serial/input", "\"id\":\"1\",\"code\":\"ABCD1234EFGH\""));
@@ -194,7 +187,7 @@ public class OutGameTests
 	[Fact]
 	public void SerialCodeSentEmptyIsRefused()
 	{
-		using (GameHost game = StartAtWorld(server => server.SetAnswer("/serial/input", "{\"result\":-5}")))
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/serial/input", "{\"result\":-5}")))
 		{
 			Play(game, "Menu", "SerialCode", "Send");
 			Assert.True(Sent(game, "/serial/input", "\"code\":\"\""));
@@ -210,7 +203,7 @@ public class OutGameTests
 	public void StaminaOverItsMaximumShowsAsItIs()
 	{
 		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "dataresponse@rt=8.json")).Replace("\"action\": 20", "\"action\": 40");
-		using (GameHost game = StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status)))
 		{
 			Assert.Equal("40", EL_Singleton<TopMenuManager>.I.Stamina.text);
 		}
@@ -221,7 +214,7 @@ public class OutGameTests
 	[Fact]
 	public void ShopSpendsCrystalsAndBuyingIsUnpaid()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			PlayersStatus player = EL_Singleton<PlayersStatus>.I;
 			Play(game, "Shop", "CardUp", "Yes", "OK");
@@ -247,7 +240,7 @@ public class OutGameTests
 	[Fact]
 	public void AccountPasswordIsChangedAndTheAccountTakenOverOnANewDevice()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Option", "Account", "Password", "Password", "=secret1", "NewPassword", "=secret22", "NewPassword2", "=secret22", "Send", "OK");
 			Assert.True(Sent(game, "/advanced/changepassword", "\"currentPassword\":\"secret1\",\"newPassword\":\"secret22\",\"newPasswordConfirm\":\"secret22\""));
@@ -268,7 +261,7 @@ public class OutGameTests
 	[Fact]
 	public void AccountSecretQuestionIsChanged()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Option", "Account", "Secret", "Question", "SelectItem_2", "Answer", "=Tokyo", "Send", "OK");
 			Assert.True(Sent(game, "/advanced/changesecretquestion", "\"secretQuestionType\":\"2\",\"secretQuestionAnswer\":\"Tokyo\""));
@@ -312,7 +305,7 @@ public class OutGameTests
 	[Fact]
 	public void AgeIsAskedWhenTheServerKnowsItNot()
 	{
-		using (GameHost game = StartAtWorld(server => server.SetAnswer("/user/checkuserage", "{\"result\":1}")))
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/user/checkuserage", "{\"result\":1}")))
 		{
 			Play(game, "Menu", "Friend", "Messages", "OK", "Year", "=1990", "Month", "=5", "OK", "OK");
 			Assert.True(Sent(game, "/user/setuserage", "\"y\":\"1990\",\"m\":\"5\""));
@@ -324,7 +317,7 @@ public class OutGameTests
 	[Fact]
 	public void NewGamePlusGoesBackToTheTitleAndThePrologue()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Option", "Account", "NewGamePlus", "StartNewGamePlus", "Yes");
 			Assert.True(Sent(game, "/item/use", "\"actionId\":\"6\""));
@@ -361,7 +354,7 @@ public class OutGameTests
 	[Fact]
 	public void MemoirIsPlayedAgainAsATalkStory()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Area", "Memoirs", "Memoir");
 			Assert.True(Sent(game, "/talk/getscript", "\"type\":\"1\",\"id\":\"1\""));
@@ -384,7 +377,7 @@ public class OutGameTests
 	[Fact]
 	public void MissionRewardIsTaken()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Mission");
 			Assert.True(Sent(game, "/mission/get-list", "\"resetNew\":\"1\""));
@@ -401,7 +394,7 @@ public class OutGameTests
 	[Fact]
 	public void BeginnerMissionRewardIsTaken()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "BeginnerMission");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BeginnerMissionListItem>().Any(m => m.GetComponentsInChildren<SysFontText>().Any(t => t.Text == "Clear the first quest")), 10f));
@@ -419,7 +412,7 @@ public class OutGameTests
 	[Fact]
 	public void TravelJournalRewardIsTaken()
 	{
-		using (GameHost game = StartAtWorld(account: "journal"))
+		using (GameHost game = GameHost.StartAtWorld(account: "journal"))
 		{
 			Play(game, "Mission");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<JournalMissionListItem>().Any(m => m.GetComponentsInChildren<SysFontText>().Any(t => t.Text == "Visit three areas")), 10f));
@@ -436,7 +429,7 @@ public class OutGameTests
 	[Fact]
 	public void LoginQuizIsAnswered()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "LoginQuiz", "ButtonOK");
 			Assert.Equal("Which planet is known as the red planet?", Text(UnityEngine.Object.FindObjectOfType<LoginQuizController>(), "m_quizText"));
@@ -462,7 +455,7 @@ public class OutGameTests
 	[Fact]
 	public void LoginQuizRewardsAreListed()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "LoginQuizReward");
 			Assert.True(game.RunUntil(() => Shows("30 right answers: 3000 gold") && !Shows("10 right answers: 1 crystal"), 10f));
@@ -477,7 +470,7 @@ public class OutGameTests
 	[Fact]
 	public void MemoirIsSkipped()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Area", "Memoirs", "Memoir", "Skip");
 			Assert.Contains(UnityEngine.Object.FindObjectOfType<Dialog>().GetComponentsInChildren<SysFontText>(), t => t.Text == GameString.GetString("SKIP_MENU_STR"));
@@ -491,7 +484,7 @@ public class OutGameTests
 	[Fact]
 	public void FriendIsUnfollowedAndAFollowerRemoved()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Friend", "Following", "FriendProfile", "Unfollow", "OK");
 			Assert.True(Sent(game, "/friend/deletefollow", "2001"));
@@ -507,7 +500,7 @@ public class OutGameTests
 	[Fact]
 	public void FriendsAreSearchedByNameAndInviteCode()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Friend", "Search", "SearchByName", "Find");
 			Assert.False(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/friend/friendselectlistfromname"), 3f));
@@ -525,7 +518,7 @@ public class OutGameTests
 	[Fact]
 	public void FriendSearchPagesByItsArrows()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Friend", "Search", "SearchByLevel");
 			Assert.True(game.RunUntil(() => Shows("Bob"), 10f));
@@ -543,7 +536,7 @@ public class OutGameTests
 	[Fact]
 	public void FriendInviteIsShown()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Friend", "Invite");
 			Assert.True(game.RunUntil(() => Shows(string.Format(GameString.GetString("FRIEND_FOLLOW_REWARD_REMAIN_NUM"), 5)), 10f));
@@ -557,7 +550,7 @@ public class OutGameTests
 	[Fact]
 	public void FriendsLeaderCardIsShown()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Friend", "Following", "FriendProfile", "CardDetail");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<cardStatusView>() != null, 10f));
@@ -609,7 +602,7 @@ public class OutGameTests
 	[Fact]
 	public void StopperIsTurnedOnAndOff()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Option", "StopperON", "OK", "OK");
 			Assert.True(Sent(game, "/parentalpassword/setstopperflag", "\"stopperFlag\":\"1\""));
@@ -626,7 +619,7 @@ public class OutGameTests
 	[Fact]
 	public void BottomMenusBackLeavesTheScreens()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Present", "BottomBack");
 			Assert.True(game.RunUntil(Player.IsWorldShown, 20f));
@@ -642,7 +635,7 @@ public class OutGameTests
 	[Fact]
 	public void TravelJournalsTabsChangeItsPage()
 	{
-		using (GameHost game = StartAtWorld(account: "journal"))
+		using (GameHost game = GameHost.StartAtWorld(account: "journal"))
 		{
 			Play(game, "Mission", "EventTab");
 			Assert.True(Sent(game, "/mission/get-journal", "\"a\":\"Event\""));
@@ -658,7 +651,7 @@ public class OutGameTests
 	[Fact]
 	public void TravelJournalListsTheMissionsTakenAndClosesToTheWorldMap()
 	{
-		using (GameHost game = StartAtWorld(account: "journal"))
+		using (GameHost game = GameHost.StartAtWorld(account: "journal"))
 		{
 			Play(game, "Mission");
 			Assert.True(game.RunUntil(() => Shows("Visit three areas") && !Shows("Answer five quizzes"), 10f));
@@ -677,7 +670,7 @@ public class OutGameTests
 	[Fact]
 	public void WeeklyGachaIsDrawnThroughItsConfirmDialog()
 	{
-		using (GameHost game = StartAtWorld(account: "journal"))
+		using (GameHost game = GameHost.StartAtWorld(account: "journal"))
 		{
 			Play(game, "Mission", "WeeklyTab");
 			Assert.True(Sent(game, "/mission/get-journal", "\"a\":\"Weekly\""));
@@ -697,13 +690,13 @@ public class OutGameTests
 	public void OptionsRowsAreShownWhereTheStatusOpensThem()
 	{
 		string[] buttons = { "AllocationON", "FollowBlockON", "releaseAllAreaON", "sameEvolMaterialAllocationON", "easyQuizOnButton" };
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Option");
 			Assert.True(game.RunUntil(() => Player.FindButton("LoadSkipON") != null, 10f));
 			Assert.All(buttons, name => Assert.Null(Player.FindButton(name)));
 		}
-		using (GameHost game = StartAtWorld(account: "options"))
+		using (GameHost game = GameHost.StartAtWorld(account: "options"))
 		{
 			int statuses = game.Server.Requests.Count(r => r.Path == "/dataresponse");
 			Play(game, "Menu", "Option", "easyQuizOnButton", "AllocationON", "OK", "FollowBlockON", "OK", "releaseAllAreaON", "OK", "sameEvolMaterialAllocationON", "Yes", "Back");
@@ -725,7 +718,7 @@ public class OutGameTests
 	[Fact]
 	public void BeginnerMissionsDetailIsShownAndLeft()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "BeginnerMission", "Detail#2");
 			Assert.True(Asked(game, "/img/mission/beginners/bgn_tips.png"));
@@ -756,7 +749,7 @@ public class OutGameTests
 	[Fact]
 	public void OwnLeaderCardIsShownFromTheProfile()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Profile", "CardDetail");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<cardStatusView>() != null, 10f));
@@ -773,7 +766,7 @@ public class OutGameTests
 	[Fact]
 	public void OptionsGenresChosenAreSentAtBack()
 	{
-		using (GameHost game = StartAtWorld())
+		using (GameHost game = GameHost.StartAtWorld())
 		{
 			Play(game, "Menu", "Option", "SelectGenre");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<SelectGenre>() != null, 10f));
@@ -790,7 +783,7 @@ public class OutGameTests
 	[Fact]
 	public void PresentBoxPagesByItsArrowsAndItsPageDialog()
 	{
-		using (GameHost game = StartAtWorld(account: "presents"))
+		using (GameHost game = GameHost.StartAtWorld(account: "presents"))
 		{
 			Play(game, "Menu", "Present");
 			Assert.True(game.RunUntil(() => Presents().Length == 10, 20f));
@@ -810,7 +803,7 @@ public class OutGameTests
 	[Fact]
 	public void NewPresentBoxIsFilteredByCategory()
 	{
-		using (GameHost game = StartAtWorld(account: "newbox"))
+		using (GameHost game = GameHost.StartAtWorld(account: "newbox"))
 		{
 			Play(game, "Menu", "Present");
 			Assert.True(game.RunUntil(() => Presents().Length == 3, 20f));
@@ -827,7 +820,7 @@ public class OutGameTests
 	[Fact]
 	public void PresentsAreMovedToTheNewBox()
 	{
-		using (GameHost game = StartAtWorld(account: "presents"))
+		using (GameHost game = GameHost.StartAtWorld(account: "presents"))
 		{
 			Play(game, "Menu", "Present", "MoveToNewBox");
 			Assert.True(Asked(game, "/present2/movingconfirm"));
