@@ -275,7 +275,7 @@ public static partial class PrefabContent
 		// sub-genre: here numbers), each a button that sends its press to itself, off until the quiz deals its numbers
 		Host.AddPrefab("Prefabs/Battle/SpQuiz/UI/SpRightBrainQuizUI", prefab => prefab.AddComponent<SpRightBrainQuizUI>());
 		Host.AddPrefab("Prefabs/Battle/Quiz_RightBrain", prefab => Child(prefab, "Grid").AddComponent<UIGrid>());
-		foreach (string path in new[] { "Prefabs/Battle/Quiz_RightBrain/Quiz_RightBrain_Number", "Prefabs/Battle/QuizSkill/Quiz_RightBrain_Number" })
+		foreach (string path in new[] { "Prefabs/Battle/Quiz_RightBrain/Quiz_RightBrain_Number", "Prefabs/Battle/QuizSkill/Quiz_RightBrain_Number", "Prefabs/Battle/RaidBattle/RaidBrainQte/Quiz_RightBrain_Number" })
 		{
 			Host.AddPrefab(path, prefab =>
 			{

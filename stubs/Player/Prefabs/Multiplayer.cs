@@ -490,12 +490,8 @@ public static partial class PrefabContent
 				return item;
 			}).ToArray());
 		});
-		// the brain QTE: its grid of four answers, each a number's button that sends its press to itself
+		// the brain QTE: its grid of four answers, each a number's button that sends its press to itself (the right-brain
+		// number's, Battle.cs)
 		Host.AddPrefab("Prefabs/Battle/RaidBattle/Quiz/RaidQuizQTEBrain", prefab => Holds<UIGrid>(prefab.AddComponent<RaidQuizQTEBrain>(), "m_grid"));
-		Host.AddPrefab("Prefabs/Battle/RaidBattle/RaidBrainQte/Quiz_RightBrain_Number", prefab =>
-		{
-			CallBack(prefab.AddComponent<EX2D_Button>(), prefab, "OnClick", 0).ButtonEnable = false;
-			prefab.AddComponent<Quiz.RightBrainAnswerButton_Number>();
-		});
 	}
 }
