@@ -273,6 +273,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
         QuestManager questMan = EL_Singleton<QuestManager>.GetInstance();
         if (questMan != null)
         {
+            questMan.NotifyObserver(new EventData(EventData.Pattern.FinishAnswerBeforeCalaBuff, quizData));
             questMan.NotifyObserver(new EventData(EventData.Pattern.OnAnswered, quizData));
         }
 
@@ -292,6 +293,10 @@ public partial class QuizManager : EL_Singleton< QuizManager >
             AnswerIncorrect(quizData, 41.9f, PANEL_SELECT_ACT_INTERVAL);
             targetAnswerY = -372;
             targetPanelY = -128;
+        }
+        if (questMan != null)
+        {
+            questMan.NotifyObserver(new EventData(EventData.Pattern.FinishAnswer, quizData));
         }
         isPlaySpecialPanelEffect = false;
         if (isSkipMove)
