@@ -580,6 +580,11 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Quest/OverKillController", prefab => Button(prefab.AddComponent<OverKillController>(), "m_rulePageButton", "Rules", "OnPressed"));
 		Host.AddPrefab("Prefabs/Quest/ScoreAttackController", prefab => Button(prefab.AddComponent<ScoreAttackController>(), "m_rulePageButton", "Rules", "OnPressed"));
 		Host.AddPrefab("Prefabs/Quest/KillRewardController", prefab => prefab.AddComponent<KillRewardController>());
+		// the score font that the time attack's (and the CP challenge's), the over kill's and the score attack's controllers
+		// make for a score added (an enemy felled, an answer): its script, with the fonts of its fields
+		Host.AddPrefab("Prefabs/Battle/Effect/TimeAttackScoreFont", prefab => prefab.AddComponent<TimeAttackScoreFont>());
+		Host.AddPrefab("Prefabs/Battle/Effect/OverKillScoreFont", prefab => prefab.AddComponent<OverKillScoreFont>());
+		Host.AddPrefab("Prefabs/Battle/Effect/ScoreAttackScoreFont", prefab => prefab.AddComponent<ScoreAttackScoreFont>());
 		// the collect coins event's score (its asset, uip_ + the step's assetName; ScoreAttackNoRankUIParser finds its parts)
 		Host.AddPrefab("uip_collect_coins", prefab =>
 		{
