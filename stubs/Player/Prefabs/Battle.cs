@@ -610,11 +610,13 @@ public static partial class PrefabContent
 
 	// The parts of the special-skill supporters that the step's evInfo chooses by its evntDngnPlayType. A supporter's
 	// button (its asset, uip_ + the step's uiAstName; ButtonStartingBase finds its parts: the button, which sends its
-	// press to the UI's script, its charge and loop effects, its gauge, its turns' count); the panic event's (play type
+	// press to the UI's script, its charge and loop effects, its gauge, its turns' count; the CP challenge's script, of
+	// play type 11, ButtonStartingCPC, also sizes the gauge's sprite and moves its mark); the panic event's (play type
 	// 12; ButtonStartingHagan4 finds its effect, its off button, its count of uses and its eyes); the treasure
 	// collection's controller (play type 4, the quest's addEvType 10) and its button (CollectTreasureUseSkillButton finds
 	// the button, its effects, the quest's and the battle's roots, each with its item's kind, and their counts); the
-	// synchro rate's controller (play type 5, addEvType 14); the dialog of a supporter's skill, OK and Close.
+	// synchro rate's controller (play type 5, addEvType 14); the dialog of a supporter's skill, OK and Close, the same
+	// for the CP challenge's (play type 11), whose script first lays out its supporters' cards.
 	static void AddSupporterSkills()
 	{
 		Host.AddPrefab("uip_sp_supporter", prefab =>
@@ -622,7 +624,10 @@ public static partial class PrefabContent
 			Button(prefab, "Button", prefab, "OnPressedStartingButton").gameObject.AddComponent<exSprite>();
 			Child(prefab, "Charge");
 			Child(prefab, "Loop");
-			Child(prefab, "Gauge").AddComponent<MeshRenderer>();
+			GameObject gauge = Child(prefab, "Gauge");
+			gauge.AddComponent<MeshRenderer>();
+			gauge.AddComponent<exSpriteBorder>();
+			Child(gauge, "GaugeOption").AddComponent<exSprite>();
 			Part<exSpriteFont>(prefab, "TurnNum");
 		});
 		Host.AddPrefab("uip_hagan_supporter", prefab =>
@@ -645,12 +650,28 @@ public static partial class PrefabContent
 			Part<exSpriteFont>(prefab, "BattleCollectNum");
 		});
 		Host.AddPrefab("Prefabs/Quest/SynchropanelController", prefab => prefab.AddComponent<SynchroPanelController>());
-		Host.AddPrefab("Prefabs/System/SupporterSkillDialog", prefab =>
+		foreach (System.Type script in new[] { typeof(SupporterSkillDialog), typeof(SupporterSkillDialogCPC) })
 		{
-			SupporterSkillDialog dialog = prefab.AddComponent<SupporterSkillDialog>();
-			GameObject window = Get<GameObject>(dialog, "window");
-			Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed", 0, window);
-			Button(window, "Close", prefab, "OnCloseButtonPressed");
+			Host.AddPrefab("Prefabs/System/" + script.Name, prefab =>
+			{
+				SupporterSkillDialog dialog = (SupporterSkillDialog)prefab.AddComponent(script);
+				GameObject window = Get<GameObject>(dialog, "window");
+				Button(dialog, "m_buttonOK", "OK", "OnOKButtonPressed", 0, window);
+				Button(window, "Close", prefab, "OnCloseButtonPressed");
+			});
+		}
+		// the CP challenge's assets that its dialog and its skill lay out (the step's evData and the supporter's
+		// cardAssetName): the places of its cards (ButtonStartingCPC reads the children named Card3_), a card and the
+		// magic circle (their Animation), the camera (CPCCamera finds the one that the skill films with) and the select
+		// effect (its two effects)
+		Host.AddPrefab("spt_cpc_position", prefab => Child(prefab, "Card3_1"));
+		Host.AddPrefab("spt_cpc_card10", prefab => prefab.AddComponent<Animation>());
+		Host.AddPrefab("spt_cpc_magic_circle", prefab => prefab.AddComponent<Animation>());
+		Host.AddPrefab("spt_cpc_camera", prefab => Child(prefab, "Camera_Default").AddComponent<Camera>());
+		Host.AddPrefab("spt_cpc_select", prefab =>
+		{
+			Child(prefab, "Select_Flash");
+			Child(prefab, "Select_Loop");
 		});
 	}
 }
