@@ -48,4 +48,22 @@ public class EventResultKindTests
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.EVENT_QUEST_AREA, 20f), "the result was not left for the event's area");
 		}
 	}
+
+	// The endless battle's result (the fourteenth quest) left to run, with no tap on the screen: its counts run up to the
+	// server's points got and total (from 30 to 35).
+	[Fact]
+	public void EndlessBattleResultLeftToRunCountsUpToItsPoints()
+	{
+		using (GameHost game = GameHost.StartAtWorld(account: "resultkinds"))
+		{
+			foreach (string tap in new[] { "EventArea#1", "Guild", "Item#1", "Item#14", "Helper", "GuildEventQuest(Clone)/Yes", "Genre1", "\"A\"", "Screen", "OK" })
+			{
+				Assert.True(game.Tap(tap, 60f), tap);
+			}
+			EndlessBattleEventResult result = null;
+			Assert.True(game.RunUntil(() => (result = Object.FindObjectOfType<EndlessBattleEventResult>()) != null, 20f), "the result was not shown");
+			Assert.True(game.RunUntil(() => GameHost.Field<exSpriteFont>(result, "m_totalPoint").text == "35", 20f), "the total shows " + GameHost.Field<exSpriteFont>(result, "m_totalPoint").text);
+			Assert.Equal("5", GameHost.Field<exSpriteFont>(result, "m_getPointText").text);
+		}
+	}
 }

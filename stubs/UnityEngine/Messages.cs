@@ -27,7 +27,7 @@ namespace UnityEngine
 		}
 
 		// the method that takes the value (or any reference when the value is null), else the one that takes nothing;
-		// a message of the loop (no value) goes only to a method that takes nothing
+		// a message of the loop (no value) goes only to a method that takes nothing; an int goes to a float too
 		static MethodInfo Pick(Type type, string name, object arg, bool argGiven, bool loop = false)
 		{
 			MethodInfo noArg = null;
@@ -36,7 +36,7 @@ namespace UnityEngine
 				ParameterInfo[] ps = m.GetParameters();
 				if (ps.Length == 0) { if (noArg == null) noArg = m; continue; }
 				if (loop && !argGiven) continue;
-				if (arg == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(arg)) return m;
+				if (arg == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(arg) || arg is int && ps[0].ParameterType == typeof(float)) return m;
 				if (!argGiven && ps[0].IsOptional) return m;
 			}
 			return noArg;

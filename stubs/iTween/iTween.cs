@@ -26,7 +26,7 @@ public class iTween : MonoBehaviour
 
 	public enum LoopType { none, loop, pingPong }
 
-	enum ValueKind { Float, Vector2, Vector3, Color, Rect }
+	enum ValueKind { Float, Int, Vector2, Vector3, Color, Rect }
 
 	static readonly List<iTween> tweens = new List<iTween>();
 
@@ -529,6 +529,8 @@ public class iTween : MonoBehaviour
 		from = ToVector(args["from"], out valueKind);
 		ValueKind kind;
 		to = ToVector(args["to"], out kind);
+		// an int only from an int to an int
+		if(valueKind == ValueKind.Int && kind != ValueKind.Int) valueKind = ValueKind.Float;
 	}
 
 	static Vector4 ToVector(object o, out ValueKind kind)
@@ -537,6 +539,7 @@ public class iTween : MonoBehaviour
 		if(o is Vector3) { kind = ValueKind.Vector3; Vector3 v = (Vector3)o; return new Vector4(v.x, v.y, v.z, 0f); }
 		if(o is Color) { kind = ValueKind.Color; Color c = (Color)o; return new Vector4(c.r, c.g, c.b, c.a); }
 		if(o is Rect) { kind = ValueKind.Rect; Rect r = (Rect)o; return new Vector4(r.x, r.y, r.width, r.height); }
+		if(o is int) { kind = ValueKind.Int; return new Vector4((int)o, 0f, 0f, 0f); }
 		kind = ValueKind.Float;
 		return new Vector4(o == null ? 0f : Convert.ToSingle(o), 0f, 0f, 0f);
 	}
@@ -550,6 +553,7 @@ public class iTween : MonoBehaviour
 		case ValueKind.Vector3: return new Vector3(v.x, v.y, v.z);
 		case ValueKind.Color: return new Color(v.x, v.y, v.z, v.w);
 		case ValueKind.Rect: return new Rect(v.x, v.y, v.z, v.w);
+		case ValueKind.Int: return Mathf.RoundToInt(v.x);
 		}
 		return v.x;
 	}
