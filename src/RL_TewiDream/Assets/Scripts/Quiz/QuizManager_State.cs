@@ -270,6 +270,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
     {
         // the quest's events read the answer's result from its quiz (as a single raid's answer sets it)
         quizData.isCollect = isCorrect;
+        quizData.isExcellent = (timeState == TimeState.Excellent);
         QuestManager questMan = EL_Singleton<QuestManager>.GetInstance();
         if (questMan != null)
         {
