@@ -46,6 +46,23 @@ public class BattlePartTests
 		}
 	}
 
+	// The twenty-fourth quest's time attack takes 20 seconds for a wrong answer (its step's timeAttack.incorrect): the
+	// answer tells the controller that it has finished, and its timer reads 20 seconds less than when it was answered.
+	[Fact]
+	public void AWrongAnswerTakesTheTimeAttacksPenalty()
+	{
+		using (GameHost game = new GameHost(account: "skills"))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#24");
+			TimeAttackController timeAttack = GameHost.Shown<TimeAttackController>().Single();
+			QuestWay.Answer(game, false);
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 5f));
+			float left = GameHost.Field<float>(timeAttack, "m_timeScore");
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(TimeUtils.FloatTimeToMMSSxx(left - 20f), GameHost.Field<exSpriteFont>(timeAttack, "m_timeFont").text);
+		}
+	}
+
 	// The quest's event controllers that its addEvType chooses (QuestEventObserver), each of the skills device's quests
 	// with its step's data (timeAttack, edls; the kill reward by its step's evArType 6 and supporter of supType 4): the
 	// battle starts with the controller over it, and a right answer takes it to the next genre select, with no exception
