@@ -585,6 +585,12 @@ public static partial class PrefabContent
 		Host.AddPrefab("Prefabs/Battle/Effect/TimeAttackScoreFont", prefab => prefab.AddComponent<TimeAttackScoreFont>());
 		Host.AddPrefab("Prefabs/Battle/Effect/OverKillScoreFont", prefab => prefab.AddComponent<OverKillScoreFont>());
 		Host.AddPrefab("Prefabs/Battle/Effect/ScoreAttackScoreFont", prefab => prefab.AddComponent<ScoreAttackScoreFont>());
+		// the time attack's caution, shown while its time is short: its fade's sprite, blinked by its script
+		Host.AddPrefab("Prefabs/Battle/TimeAttackCautionFade", prefab =>
+		{
+			prefab.AddComponent<exSprite>();
+			prefab.AddComponent<TimeAttckCautionFadeController>();
+		});
 		// the collect coins event's score (its asset, uip_ + the step's assetName; ScoreAttackNoRankUIParser finds its parts)
 		Host.AddPrefab("uip_collect_coins", prefab =>
 		{
