@@ -25,10 +25,12 @@ namespace UnityEngine
 		}
 	}
 
-	// an event of a clip: when the clip's time passes it, the Animation sends functionName to its object's scripts
+	// an event of a clip: when the clip's time passes it, the Animation sends functionName to its object's scripts, with
+	// its stringParameter to a function that takes a string
 	public sealed class AnimationEvent
 	{
 		public string functionName { get; set; }
+		public string stringParameter { get; set; }
 		public float time { get; set; }
 	}
 
@@ -84,7 +86,7 @@ namespace UnityEngine
 			bool playing = enabled;
 			float t = playing ? time : length;
 			foreach (AnimationEvent e in clip.events)
-				if (e.time > m_EventsSent && e.time <= t) Messages.Send(target, e.functionName, null);
+				if (e.time > m_EventsSent && e.time <= t) Messages.Send(target, e.functionName, e.stringParameter);
 			m_EventsSent = t;
 			m_EventsDue = playing;
 		}

@@ -678,5 +678,15 @@ public static partial class PrefabContent
 			Child(prefab, "Select_Flash");
 			Child(prefab, "Select_Loop");
 		});
+		// the CP challenge's supporter's bundle (its battleAction's assetName): a clip that plays by itself, whose event
+		// SPACTION reaches the bundle's controller (OnRecvValueString), which fires the skill's effect then
+		Host.AddPrefab("spt_cpc_supporter10", prefab =>
+		{
+			AnimationClip clip = new AnimationClip { name = "SpAction", length = 1f };
+			clip.AddEvent(new AnimationEvent { functionName = "OnRecvValueString", stringParameter = "SPACTION", time = 0.5f });
+			prefab.AddComponent<Animation>().clip = clip;
+		});
+		// the line that a heal draws to each card (the supporter's Regeneration): a ball and its line
+		Host.AddPrefab("Prefabs/Battle/Effect/Ball", prefab => prefab.AddComponent<Ball>());
 	}
 }
