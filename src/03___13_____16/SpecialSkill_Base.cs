@@ -300,6 +300,9 @@ public abstract class SpecialSkill_Base
                 case 2: // 雷
                     this._card.MahoujinEffect = MonoBehaviour.Instantiate((GameObject)Resources.Load("Prefabs/Battle/Effect/MahoujinThunder")) as GameObject;
                     break;
+                default: // 魔方陣が無い属性は魔方陣を出さずに召喚へ進む
+                    this.SetupSummon();
+                    return;
             }
             _card.MahoujinEffect.transform.position = this.GetMahoujinPos();
             _card.MahoujinEffect.transform.rotation = Quaternion.Euler(new Vector3(90f, 0f, 0f));
