@@ -122,6 +122,11 @@ public class EventPortalResourceManager : MonoBehaviour
     /// </summary>
     private void RequestCharaImage()
     {
+        if (m_portalData.portalInfoList == null)
+        {
+            CallbackDownloadComplete(EventPortalResourceManager.DOWNLOAD_SUCCEEDED);
+            return;
+        }
         List<string> requestList = new List<string>();
 
         foreach (EventPortalData.PortalInfo info in m_portalData.portalInfoList)
