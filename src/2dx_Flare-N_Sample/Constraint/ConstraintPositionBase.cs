@@ -33,7 +33,7 @@ public abstract class ConstraintPositionBase : MonoBehaviour
 	public GameObject Target
 	{
 		get { return m_targetObject ; }
-		set { m_targetObject = value ; }
+		set { m_targetObject = value ; UpdatePrev() ; }
 	}
 	public GraphicsConsts.Axis AxisFlag
 	{
