@@ -181,6 +181,12 @@ public class RaidAnimEventData : AbstractData
 	{
 	}
 
+	// 読み込み時に付けたフォルダを外す.
+	private static string RemoveEffectFolder( string path )
+	{
+		return path.StartsWith( "Prefabs/Battle/" ) ? path.Substring( "Prefabs/Battle/".Length ) : path;
+	}
+
 	/// <summary>
 	/// 共通データ.
 	/// </summary>
@@ -287,7 +293,7 @@ public class RaidAnimEventData : AbstractData
 			{
 				obj = new JSONObject();
 			}
-			obj.AddField( EFFECT_PATH, effectPath );
+			obj.AddField( EFFECT_PATH, RemoveEffectFolder( effectPath ) );
 			obj.AddField( LOCATOR, locator );
 			return obj;
 		}
@@ -335,9 +341,9 @@ public class RaidAnimEventData : AbstractData
 			{
 				obj = new JSONObject();
 			}
-			obj.AddField( EFFECT_PATH_FIRE, effectPathFire );
-			obj.AddField( EFFECT_PATH_WATER, effectPathWater );
-			obj.AddField( EFFECT_PATH_THUNDER, effectPathThunder );
+			obj.AddField( EFFECT_PATH_FIRE, RemoveEffectFolder( effectPathFire ) );
+			obj.AddField( EFFECT_PATH_WATER, RemoveEffectFolder( effectPathWater ) );
+			obj.AddField( EFFECT_PATH_THUNDER, RemoveEffectFolder( effectPathThunder ) );
 			obj.AddField( LOCATOR, locator );
 			return obj;
 		}
@@ -377,7 +383,7 @@ public class RaidAnimEventData : AbstractData
 			{
 				obj = new JSONObject();
 			}
-			obj.AddField( EFFECT_PATH, effectPath );
+			obj.AddField( EFFECT_PATH, RemoveEffectFolder( effectPath ) );
 			obj.AddField( LOCATOR, locator );
 			obj.AddField( SOUND_ID, sndID );
 			return obj;
@@ -431,9 +437,9 @@ public class RaidAnimEventData : AbstractData
 			{
 				obj = new JSONObject();
 			}
-			obj.AddField( EFFECT_PATH_FIRE, effectPathFire );
-			obj.AddField( EFFECT_PATH_WATER, effectPathWater );
-			obj.AddField( EFFECT_PATH_THUNDER, effectPathThunder );
+			obj.AddField( EFFECT_PATH_FIRE, RemoveEffectFolder( effectPathFire ) );
+			obj.AddField( EFFECT_PATH_WATER, RemoveEffectFolder( effectPathWater ) );
+			obj.AddField( EFFECT_PATH_THUNDER, RemoveEffectFolder( effectPathThunder ) );
 			obj.AddField( LOCATOR, locator );
 			obj.AddField( SOUND_ID, sndID );
 			return obj;
