@@ -139,6 +139,12 @@ public class ActionAwakeSkillController {
     /// <summary>抱えているActionAwakeSkill達を開放する</summary>
     private void ClearActionAwakeSkills()
     {
+        if (m_onKillEnemyExecutor != null)
+        {
+            m_onKillEnemyExecutor.Destroy();
+            m_onKillEnemyExecutor = null;
+        }
+
         if (m_actionAwakeSkillList == null || m_actionAwakeSkillList.Count == 0)
             return;
 
