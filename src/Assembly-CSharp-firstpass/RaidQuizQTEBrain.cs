@@ -392,7 +392,7 @@ public class RaidQuizQTEBrain : RaidQuizQTEBase
     if (num3 < 5)
     {
       int num4 = Mathf.Max(1, num3);
-      num2 *= (float) (5 / num4);
+      num2 *= 5f / (float) num4;
     }
     this.m_currentTotalParam = Mathf.CeilToInt(num2);
     return num1;
