@@ -13,6 +13,8 @@ public class ScoreAttackNoRankUIParser : MonoBehaviour
 
 	protected GameObject m_rootObject;
 
+	protected GameObject m_buttonObject;
+
 	protected exSpriteFont m_scoreFont;
 
 	protected Transform m_scoreQueueLocator;
@@ -70,7 +72,7 @@ public class ScoreAttackNoRankUIParser : MonoBehaviour
 			}
 			else if (transform.name.Contains(this.UI_BUTTON))
 			{
-				this.m_rootObject = transform.gameObject;
+				this.m_buttonObject = transform.gameObject;
 			}
 			else if (transform.name.Contains(this.UI_SCORE_QUEUE_LOCATOR))
 			{
