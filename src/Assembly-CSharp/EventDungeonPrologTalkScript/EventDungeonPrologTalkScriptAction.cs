@@ -18,6 +18,8 @@ public class EventDungeonPrologTalkScriptAction : AbstractNetworkAction
 	{
 		int result = (int) jsonObject.GetField(RESULTDATA).n;
 		if (result < 0) {
+			NetworkRequestManager.GetInstance().recieveEventDungeonPrologTalkScript(result, new TalkScriptData());
+			return;
 		}
 		
 		ArrayList prologtalkscriptList = jsonObject.GetField("prologtalkscript").list;
