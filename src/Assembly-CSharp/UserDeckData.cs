@@ -660,7 +660,7 @@ public class UserDeckData : CardData
 		obj.AddField( CardData.COMPOCOSTRATIO, compoCostRatio );
 		obj.AddField( UserDeckData.CONPOEXPRATIO, compoExpRatio );
 		
-		obj.AddField( "currentHp", (int)health );
+		obj.AddField( "currentHp", (int)currentHp );
 		
 		obj.AddField( "currentSPTurn", (int)currentSPTurn );
         obj.AddField("specialSkillUsageCount", (int)specialSkillUsageCount);
