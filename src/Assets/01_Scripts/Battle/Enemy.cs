@@ -109,6 +109,7 @@ public partial class Enemy : Character
 			targetCard [i] = targetCard [i + 1];
 			targetCardIndex [i] = targetCardIndex [i + 1];
 		}
+		targetCard [targetCard.Length - 1] = null;
 		targetCardIndex [targetCardIndex.Length - 1] = -1;
 
 		for (int i = 0; i < targetCard.Length; ++i) {
