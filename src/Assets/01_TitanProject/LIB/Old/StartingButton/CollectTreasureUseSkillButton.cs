@@ -114,7 +114,9 @@ public class CollectTreasureUseSkillButton : ButtonStartingBase
             m_questModeRootObject.transform.Translate( Vector3.up * 30f );
         }
 
-        m_questModeRootObjectPosY = m_questModeRootObject.transform.localPosition.y;
+        if ( m_questModeRootObject != null ) {
+            m_questModeRootObjectPosY = m_questModeRootObject.transform.localPosition.y;
+        }
 
         m_viewMode = QuestEventControllerBase.VIEW_MODE.NONE;
         ChangeViewMode( m_viewMode );
