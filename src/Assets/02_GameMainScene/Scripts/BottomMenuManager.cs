@@ -64,7 +64,7 @@ public class BottomMenuManager : EL_Singleton<BottomMenuManager>
 		m_isEnableButtonByTutorial = new bool[ _num ];
 		for ( int i = 0 ; i < _num ; ++i )
 		{
-			m_isEnableButtonByTutorial[ i ] = false;
+			m_isEnableButtonByTutorial[ i ] = ( i == (int)ID.SHOP );
 			m_Buttons[i] = Button[i].GetComponent<EX2D_Button>();
 		}
 
