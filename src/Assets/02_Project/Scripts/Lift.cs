@@ -95,7 +95,7 @@ public class Lift : MonoBehaviour
 		m_endAdd = GetAddForce(m_normalSpeed, endDistance, MOVE_END_TIME);
 
 		//等速時間
-		m_startTime = Mathf.Max(normalDistance.x/m_normalSpeed.x,normalDistance.y / m_normalSpeed.y);
+		m_startTime = Mathf.Max(m_normalSpeed.x != 0.0f ? normalDistance.x/m_normalSpeed.x : 0.0f, m_normalSpeed.y != 0.0f ? normalDistance.y / m_normalSpeed.y : 0.0f, m_normalSpeed.z != 0.0f ? normalDistance.z / m_normalSpeed.z : 0.0f);
 	}
 
 	private void Update()
