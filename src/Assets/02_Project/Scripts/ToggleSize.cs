@@ -79,6 +79,6 @@ public class ToggleSize : MonoBehaviour
 
 	public void StopAnim()
 	{
-		iTween.Stop("ToggleSize");
+		iTween.StopByName(gameObject, "ToggleSize");
 	}
 }
