@@ -195,6 +195,7 @@ public class MarelessReverieFacilityModel
                                 EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                             }
                         }, 0);
+                    return;
                 }
 
                 Texture2D memoTexture = null;
