@@ -34,6 +34,11 @@ public partial class DeckManager : EL_Singleton<DeckManager>
 			bool    isEscapeCard       = card == m_escapeCard && card != m_saverCard;
 			bool    isSaver            = card == m_saverCard;
 
+			if ( null == card.param )
+			{
+				continue;
+			}
+
 			card.param.ResetHpMax();
 
 			if ( isEscapeCard )
