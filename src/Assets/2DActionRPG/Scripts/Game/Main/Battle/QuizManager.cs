@@ -506,7 +506,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		for (int i = 0; i < 4; i++)
 		{
 			// セットされているExAwakeサポーターのIDをチェックする
-			if (quizInfoList[i].data.exAwakeSupporterId > 0)
+			if (quizInfoList[i].data != null && quizInfoList[i].data.exAwakeSupporterId > 0)
 			{
 				return true;
 			}
@@ -577,6 +577,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
 		if (exAwakeSupporter == null)
 		{
+			SetState(state_backup);
 			return;
 		}
 
@@ -594,6 +595,14 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 					SetState(state_backup);
 				});
 			}
+			else
+			{
+				SetState(state_backup);
+			}
+		}
+		else
+		{
+			SetState(state_backup);
 		}
 	}
 
