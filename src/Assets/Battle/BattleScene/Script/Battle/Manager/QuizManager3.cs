@@ -326,7 +326,7 @@ public partial class QuizManager
                 act.Invoke();
             }
         }
-        else if (m_afterEncountEffectList.Count <= 0)
+        else if (m_afterEncountEffectList == null || m_afterEncountEffectList.Count <= 0)
         {
             //リスト上のエフェクトが終了し、次のステートに遷移
             SetState(m_backupStateAfterEncountEffect);
