@@ -542,7 +542,9 @@ public partial class Enemy : Character
 			AddRecoverFont(value);
 
 			SetActiveDeadRecoverBuffIcon(false);
-			yield return null;
+			m_resurrectionCorutine = null;
+			comp();
+			yield break;
 		}
 
 		Color cardColor = new Color(0.8f, 0.8f, 0.8f);
