@@ -321,6 +321,8 @@ public class YesNoQuizManager : TresureQuizBase
         // 次のクイズ
         case YesNoQuizManager.STATE_NEXTQUIZ:
             SetupNextQuiz();
+            m_timeMax = GetLimitTime();
+            m_time = m_timeMax;
             SetStopTime(false);
             state = 2;
             break;
