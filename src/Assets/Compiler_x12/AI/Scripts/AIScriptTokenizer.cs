@@ -644,7 +644,7 @@ public partial class AIScriptTokenizer
 							cNumChar++;
 							if ( cNumChar == 1 )
 							{
-								token.SetConstValue( cNumChar );
+								token.SetConstValue( tmpChar );
 							}
 						}
 						if ( tmpChar != '\'' )
