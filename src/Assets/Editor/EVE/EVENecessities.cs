@@ -133,6 +133,7 @@ public class EVENecessities : MonoBehaviour {
         ));
     }
     void OnCloseComplete () {
+        EL_Singleton<EX2D_SwipeController>.GetInstance ().SetEnable (true, gameObject);
         if (m_onUnlocked != null) m_onUnlocked();
 
         Destroy(gameObject);
