@@ -69,7 +69,7 @@ public class DefenceEnemyManager
 		}
 		foreach (LocalEnemyData d in list)
 		{
-			m_routeSelectLand.pushRoute(d.m_routeNo);
+			((d.m_routeType == DefenceField.PathType.SKY) ? m_routeSelectSky : m_routeSelectLand).pushRoute(d.m_routeNo);
 			m_enemyCtrlList.Remove(d);
 		}
 	}
@@ -124,14 +124,15 @@ public class DefenceEnemyManager
 				newEnemy.m_roomID = serverEnemy.roomID;
 				newEnemy.m_symbol = serverEnemy.moveType;
 				newEnemy.m_routeType = (serverEnemy.moveType == DefenceEnemyData.SymbolType.SKY) ? DefenceField.PathType.SKY : DefenceField.PathType.LAND;
+				RouteSelect routeSelect = (newEnemy.m_routeType == DefenceField.PathType.SKY) ? m_routeSelectSky : m_routeSelectLand;
 				if (serverEnemy.isSceneOver)
 				{
 					newEnemy.m_routeNo = serverEnemy.savedRouteNo;
-					m_routeSelectLand.popRoute(newEnemy.m_routeNo);
+					routeSelect.popRoute(newEnemy.m_routeNo);
 				}
 				else
 				{
-					newEnemy.m_routeNo = m_routeSelectLand.popRoute();
+					newEnemy.m_routeNo = routeSelect.popRoute();
 					serverEnemy.savedRouteNo = newEnemy.m_routeNo;
 				}
 
@@ -192,7 +193,7 @@ public class DefenceEnemyManager
 				isRefreshDepth = true;
 
 				// ルートを開放して始末
-				m_routeSelectLand.pushRoute(localEnemy.m_routeNo);
+				((localEnemy.m_routeType == DefenceField.PathType.SKY) ? m_routeSelectSky : m_routeSelectLand).pushRoute(localEnemy.m_routeNo);
 				localEnemy.m_obj.RequestDie();
 
 				pickList.Add(localEnemy);
