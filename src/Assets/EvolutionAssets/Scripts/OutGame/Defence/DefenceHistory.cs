@@ -130,7 +130,7 @@ public class DefenceHistory : IDefenceScene
 	// ページ表示
 	private void SetPage()
 	{
-		if (m_maxPage == 0)
+		if (m_info == null || m_info.entryCount <= 0)
 		{
 			m_noDataText.gameObject.SetActive(true);
 			m_pageText.gameObject.SetActive(false);
