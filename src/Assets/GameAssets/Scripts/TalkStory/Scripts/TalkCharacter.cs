@@ -78,12 +78,12 @@ public class TalkCharacter : MonoBehaviour {
 	{
 		yield return null;
 
-		if (quakeCoroutine != null) {
+		if (quakeCoroutine == null) {
+			quakeStartPosition = transform.localPosition;
+		} else {
 			StopCoroutine(quakeCoroutine);
 			quakeCoroutine = null;
 		}
-
-		quakeStartPosition = transform.localPosition;
 
 		quakeCoroutine = StartCoroutine(_Quake(duration, rangeX, rangeY, onCompleted));
 
@@ -98,9 +98,8 @@ public class TalkCharacter : MonoBehaviour {
 		if (quakeCoroutine != null) {
 			StopCoroutine(quakeCoroutine);
 			quakeCoroutine = null;
+			OnQuakeCompleted(null);
 		}
-
-		OnQuakeCompleted(null);
 	}
 
 	private IEnumerator _Quake(float duration, float rangeX , float rangeY, System.Action onCompleted)
@@ -180,9 +179,8 @@ public class TalkCharacter : MonoBehaviour {
 		if (pingPongCoroutine != null) {
 			StopCoroutine(pingPongCoroutine);
 			pingPongCoroutine = null;
+			OnPingPongCompleted(null);
 		}
-
-		OnPingPongCompleted(null);
 	}
 
 	private IEnumerator _WaitEndOfPingPong(float duration, System.Action onCompleted)
