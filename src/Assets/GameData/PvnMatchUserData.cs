@@ -149,11 +149,12 @@ public class PvnMatchUserData : AbstractData
                     totalKillCount.Add(prevNum);
                 }
             }
+            maxTurnCount = totalKillCount.Count;
         }
 
         public override bool validateData()
         {
-            return maxTurnCount == totalKillCount.Count;
+            return totalKillCount != null && maxTurnCount == totalKillCount.Count;
         }
 
         public void GenerateEmptyData( int _turn )
