@@ -441,6 +441,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 		ResourceManager resourceManager = EL_Singleton<ResourceManager>.GetInstance();
 		if(resourceManager.IsDownloadingAll == true)
 		{
+			onComplete((int)DOWNLOAD_RESULT.FAILED);
 			return;
 		}
 
@@ -1596,7 +1597,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 	}
 
 	public Texture2D GetOtherTexture(string fileName) {
-		if (m_otherTexture.ContainsKey(fileName)) {
+		if (m_otherTexture != null && m_otherTexture.ContainsKey(fileName)) {
 			return m_otherTexture[fileName];
 		}
 		return null;
@@ -1694,6 +1695,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 				break;
 			case TEXTURE_TYPE.SUPPORTER_PANEL_TEX:
 			{
+				while( string.IsNullOrEmpty(questData.supporterList[supporterIndex].battleAction.panelImg) ) { supporterIndex++; }
 				SupporterData supporter = questData.supporterList[supporterIndex];
 				if( !m_supporterPanelUITexture.ContainsKey(supporter.id) )
 				{
@@ -1704,6 +1706,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 				break;
 			case TEXTURE_TYPE.SUPPORTER_PANEL_BG_TEX:
 			{
+				while( string.IsNullOrEmpty(questData.supporterList[supporterBgIndex].battleAction.panelBgImg) ) { supporterBgIndex++; }
 				SupporterData supporter = questData.supporterList[supporterBgIndex];
 				if( !m_supporterPanelBgUITexture.ContainsKey(supporter.id) )
 				{
@@ -1715,6 +1718,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 			case TEXTURE_TYPE.TIMEATTACK_CHARA_TEX:
 			{
 				TimeAttackQuestData timeAttackData = gm.GetTimeAttackData();
+				while( string.IsNullOrEmpty(timeAttackData.rankInfoList[timeAttackCharaIndex].charaImage) ) { timeAttackCharaIndex++; }
 				TimeAttackQuestData.TimeAttackRankInfo rankInfo = timeAttackData.rankInfoList[timeAttackCharaIndex];
 				if( !m_timeAttackCharaTexture.ContainsKey(rankInfo.id) )
 				{
@@ -1726,6 +1730,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 			case TEXTURE_TYPE.TIMEATTACK_RANK_TEX:
 			{
 				TimeAttackQuestData timeAttackData = gm.GetTimeAttackData();
+				while( string.IsNullOrEmpty(timeAttackData.rankInfoList[timeAttackRankIndex].rankImage) ) { timeAttackRankIndex++; }
 				TimeAttackQuestData.TimeAttackRankInfo rankInfo = timeAttackData.rankInfoList[timeAttackRankIndex];
 				if( !m_timeAttackRankTexture.ContainsKey(rankInfo.id) )
 				{
@@ -1737,6 +1742,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 			case TEXTURE_TYPE.OVERKILL_CHARA_TEX:
 			{
 				OverKillQuestData overKillData = gm.GetOverKillQuestData();
+				while( string.IsNullOrEmpty(overKillData.RankInfoList[overKillCharaIndex].charaImage) ) { overKillCharaIndex++; }
 				OverKillQuestData.OverKillRankInfo rankInfo = overKillData.RankInfoList[overKillCharaIndex];
 				if( !m_overKillCharaTexture.ContainsKey(rankInfo.id) )
 				{
@@ -1748,6 +1754,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 			case TEXTURE_TYPE.OVERKILL_RANK_TEX:
 			{
 				OverKillQuestData overKillData = gm.GetOverKillQuestData();
+				while( string.IsNullOrEmpty(overKillData.RankInfoList[overKillRankIndex].rankImage) ) { overKillRankIndex++; }
 				OverKillQuestData.OverKillRankInfo rankInfo = overKillData.RankInfoList[overKillRankIndex];
 				if( !m_overKillRankTexture.ContainsKey(rankInfo.id) )
 				{
@@ -1800,6 +1807,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 			case TEXTURE_TYPE.SCOREATTACK_RANK_TEX:
 			{
 				ScoreAttackQuestData scoreAttackData = gm.GetScoreAttackQuestData();
+				while( string.IsNullOrEmpty(scoreAttackData.rankInfoList[scoreAttackRankIndex].rankImage) ) { scoreAttackRankIndex++; }
 				ScoreAttackQuestData.ScoreAttackRankInfo rankInfo = scoreAttackData.rankInfoList[scoreAttackRankIndex];
 				if( !m_scoreAttackRankTexture.ContainsKey(rankInfo.id) )
 				{
@@ -2105,6 +2113,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 		}
 		for (int i = 0; i < data.InfoList.Count; i++) {
 			TalkInBattleInfoData info = data.InfoList[i];
+			if (info.ContentsList == null) continue;
 			for (int j = 0; j < info.ContentsList.Count; j++) {
 				TalkInBattleContentsData model = info.ContentsList[j];
 				if (!string.IsNullOrEmpty(model.imgFilePath))
