@@ -31,7 +31,7 @@ public class GoldDungeonMap : MonoBehaviour
 
 	private Dictionary<string, Transform> m_mapIconTransformDic = new Dictionary<string, Transform>();
 
-	private List<GoldDungeonMapPoint.Description> m_descriptionList;
+	private List<GoldDungeonMapPoint.Description> m_descriptionList = new List<GoldDungeonMapPoint.Description>();
 
 	private bool m_swipeUpdateEnable;
 
