@@ -152,7 +152,7 @@ public class GoldDungeonMapPoint : MonoBehaviour
 	public void InForcus(float time = 0f)
 	{
 		base.transform.localScale = new Vector3(base.transform.localScale.x * 0.75f, base.transform.localScale.y * 0.75f, 1f);
-		iTween.ScaleTo(base.gameObject, iTween.Hash("x", base.transform.localScale.x * 1.1f, "y", base.transform.localScale.y * 1.1f, "time", time, "easetype", iTween.EaseType.easeInOutQuad, "islocal", true, "oncomplete", "ForcusComplete", "oncompletetarget", base.gameObject));
+		iTween.ScaleTo(base.gameObject, iTween.Hash("x", FORCUS_SCALE, "y", FORCUS_SCALE, "time", time, "easetype", iTween.EaseType.easeInOutQuad, "islocal", true, "oncomplete", "ForcusComplete", "oncompletetarget", base.gameObject));
 	}
 
 	private void ForcusComplete()
