@@ -101,7 +101,7 @@ public class PvnOlyHQMenu : MonoBehaviour {
                 float[] ofsset = new float[] {0f, -160f, 160f};
                 float[] posY  = new float[] { 0f, -96f,   -192f };
                 int order = Mathf.Clamp(info.order - 1, 0, m_teamCount - 1);
-                trans.localPosition = new Vector3(0f, posY[order], -1.0f);
+                trans.localPosition = new Vector3(0f, order < posY.Length ? posY[order] : posY[1] * order, -1.0f);
 
                 PvnOlyHQRankItem rankInfo = textObject.GetComponent<PvnOlyHQRankItem>();
                 if (rankInfo != null)
