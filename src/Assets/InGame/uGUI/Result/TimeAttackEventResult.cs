@@ -65,6 +65,7 @@ public class TimeAttackEventResult : MonoBehaviour
                 }
                 UnityEngine.Object rewardCardObject = Resources.Load("Prefabs/Result/RewardCard");
                 Vector3 pos = new Vector3(-50, 0, -10);
+                int texIndex = 0;
                 m_rewardCardArray = new RewardCard[itemDataList.Count];
                 for (int i = 0; i < itemDataList.Count; i++)
                 {
@@ -84,7 +85,10 @@ public class TimeAttackEventResult : MonoBehaviour
                     m_rewardCardArray[i] = ((GameObject)GameObject.Instantiate(rewardCardObject)).GetComponent<RewardCard>();
                     m_rewardCardArray[i].IsTreasure = false;
 
-                    cardData.smallTexture                 = rewardTex[i];
+                    if (!string.IsNullOrEmpty(cardData.smallImg))
+                    {
+                        cardData.smallTexture             = rewardTex[texIndex++];
+                    }
                     m_rewardCardArray[i].SetCardData(cardData);
                     m_rewardCardArray[i].transform.parent = m_rewardCardRoot.transform;
                     m_rewardCardArray[i].transform.localScale    = Vector3.one;
