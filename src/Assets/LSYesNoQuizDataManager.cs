@@ -90,7 +90,7 @@ public class LSYesNoQuizDataManager
             yesNoQuizData.id    = dataItem.id;
             yesNoQuizData.type  = dataItem.type;
             yesNoQuizData.ri    = dataItem.ri;
-            yesNoQuizData.text  = dataItem.text;
+            yesNoQuizData.text  = (dataItem.text != null) ? dataItem.text.Replace("@@", "\n") : null;
 
             yesNoQuizDataList.Add(yesNoQuizData);
         }
