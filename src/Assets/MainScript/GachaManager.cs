@@ -516,6 +516,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 					this.OnPlayComplete(0);
 				}
 			});
+			return;
 		}
 		NetworkRequestManager.GetInstance().requestGachaFromJournalOrLoginBonusExe((int)this.exec_gacha_id, this.m_journalDate, this.m_loginBonusId, this.m_execGachaToken, new NetworkRequestManager.GachaExeDelegate(this.OnGachaExeComplete));
 		this.travelJournalWeeklyGachaData = null;
