@@ -226,6 +226,9 @@ public class NotificationAreaLinkManager : EL_Singleton<NotificationAreaLinkMana
         if( area == null )
             return false;
 
+        if (EL_Singleton<WorldManager>.GetInstance() == null)
+            return false;
+
         // エリアへ遷移
         gm.immediateOpenEventDungeonId = 1;
         EL_Singleton<WorldManager>.GetInstance().InvokeArea(area);
