@@ -688,7 +688,7 @@ public partial class Card : Character
 
             if ( sp_turn <= 0 && !isEndless )
             {
-                return;
+                continue;
             }
 
             //Dev. Not enabled overwrite buff
