@@ -66,7 +66,7 @@ public class StageClearEvent : MonoBehaviour
 		text_bogy_l.text = string.Format(GameString.GetString("STAGE_CLEAR_BONUS_REWARD"), crystal_num.ToString("#,0"));
 		text_bogy_l.Commit();
 		
-		obj_chara.renderer.material.mainTexture = npc_texture[ 0 ];
+		if ( npc_texture != null ) obj_chara.renderer.material.mainTexture = npc_texture[ 0 ];
 
 		FaderManager.GetInstance().FadeOut_MaskingMenu ( OnFadeOutComplete );
 	}
