@@ -181,10 +181,13 @@ public class DeckListManager : MonoBehaviour
                 {
                     costOverInfos[i] = this.CheckUserDeckCostOver(userDeckData);
                 }
-                UserDeckData leader = userDeckData[0];
+                UserDeckData leader = (userDeckData != null && userDeckData.Length > 0) ? userDeckData[0] : null;
 
                 UserCardData userCardData = new UserCardData();
-                userCardData.setDataWithUserDeckData(leader);
+                if (leader != null)
+                {
+                    userCardData.setDataWithUserDeckData(leader);
+                }
                 EditCardInfo info = new EditCardInfo(userCardData);
 
                 leaderInfos[i] = info;
@@ -208,6 +211,10 @@ public class DeckListManager : MonoBehaviour
                 NetworkRequestManager.GetInstance().cancelCurrentlyImageByPathSuccessively();
 
                 NetworkRequestManager.GetInstance().requestImagesByPathSuccessively(fileNames, OnFinishRequestImageSmallTexture, OnCompleteSingleSmallTexture);
+            }
+            else
+            {
+                OnFinishRequestImageSmallTexture(0, new Texture2D[0]);
             }
         }
         else
@@ -293,7 +300,7 @@ public class DeckListManager : MonoBehaviour
 
     EditCardInfo[] HavingImageFilter(EditCardInfo[] infos, EditCardTextureManager.Size size)
     {
-        if (EditCardManager.I == null)
+        if (EditCardTextureManager.I == null)
         {
             GameObject go = new GameObject("EditCardTextureManager");
             go.AddComponent<EditCardTextureManager>();
