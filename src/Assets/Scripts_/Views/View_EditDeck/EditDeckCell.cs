@@ -60,6 +60,7 @@ public class EditDeckCell : EditDeckCellBase
         {
             if (IsntMatchCurrentIcon())
             {
+                if (dii != null) { GameObject.Destroy(dii.gameObject); dii = null; }
                 dii = CreateIconSetL(new Vector3(0, 0, -1), 1.0f);
                 dii.transform.parent = this.transform;
                 dii.transform.localScale = Vector3.one;
@@ -320,8 +321,11 @@ public class EditDeckCell : EditDeckCellBase
         EditCardIconSet icon = CreateIconSetS(new Vector3(0.0f, DRAG_UP_ICON_Y, DRAG_UP_ICON_Z), DRAGGING_ICON_SCALE);
         if (CurrentInfo.smallTex == null)
         {
+            m_ghost = icon.gameObject;
             EditCardManager.I.RequestImageSmall(new[] { CurrentInfo }, () =>
             {
+                if (icon == null) { return; }
+
                 if (CurrentInfo == null)
                 {
                     Destroy(icon.gameObject);
@@ -391,7 +395,7 @@ public class EditDeckCell : EditDeckCellBase
         {
             EditCardManager.I.RequestImageSmall(new[] { CurrentInfo }, () =>
             {
-                if (CurrentInfo == null) { GameObject.Destroy(dii.gameObject); return; }
+                if (CurrentInfo == null) { if (dii != null) { GameObject.Destroy(dii.gameObject); dii = null; } return; }
 
                 dii.Initialize(CurrentInfo, context);
                 dii.gameObject.transform.position = this.gameObject.transform.position + new Vector3(0, 0, -1);
