@@ -248,7 +248,7 @@ public class SoundObject : SoundObjectBase
         }
         if(IsFading)
         {
-            return;
+            ForceStopFadeCoroutine();
         }
         
         System.Action _onFade = () =>
@@ -457,7 +457,7 @@ public class SoundObject : SoundObjectBase
             param.source.volume = GetVolume(param.startVol, param.endVol, fadeRatio, param.curveType);
             if (isCrossFade)
             {
-                param.crossFadeObj.Volume = GetVolume(param.startVol, param.endVol, fadeRatio, pairCurveType);
+                param.crossFadeObj.Volume = GetVolume(param.endVol, param.startVol, fadeRatio, pairCurveType);
             }
             yield return null;
         }
@@ -524,7 +524,7 @@ public class SoundObject : SoundObjectBase
         switch(type)
         {
             case CurveType.COS:
-                vol = volTo * CosCurve(0.25f, 0f, ratio);
+                vol = Mathf.Lerp(volTo, volFrom, CosCurve(0.25f, 0f, ratio));
                 break;
 
             case CurveType.SIN:
