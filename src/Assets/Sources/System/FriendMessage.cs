@@ -304,6 +304,7 @@ public class FriendMessage : MonoBehaviour {
 		EL_Singleton<FriendManager>.GetInstance().RequestListMessage(1, (int result) => {
 			//通信エラー
 			if(result < 0) {
+				ChangeState(STATE.MAIN);
 				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_TYPE.OK, result, null, 0);
 				return;
 			}
