@@ -61,6 +61,11 @@ public class QuizOverrideInfoResourceManager : EL_Singleton<QuizOverrideInfoReso
 			this._CallbackWithNullCheck(onEnd, QuizOverrideInfoResourceManager.DOWNLOAD_RESULT.FAILED);
 			return;
 		}
+		if (this.m_isDownloading)
+		{
+			this._CallbackWithNullCheck(onEnd, QuizOverrideInfoResourceManager.DOWNLOAD_RESULT.FAILED);
+			return;
+		}
 		if (onEnd != null)
 		{
 			this.m_onCompleteDownload = onEnd;
@@ -117,7 +122,7 @@ public class QuizOverrideInfoResourceManager : EL_Singleton<QuizOverrideInfoReso
 
 	public Texture2D GetTexture(string imageName)
 	{
-		if (this.m_textureDict == null)
+		if (this.m_textureDict == null || imageName == null)
 		{
 			return null;
 		}
@@ -168,6 +173,7 @@ public class QuizOverrideInfoResourceManager : EL_Singleton<QuizOverrideInfoReso
 		{
 			list.Add(string.Format("{0}{1}{2}", "supporter/", this.m_ImagesName[i], ".png"));
 		}
+		this.m_isDownloading = true;
 		NetworkRequestManager.GetInstance().requestImagesByPath(list, new NetworkRequestManager.RecievedAllTextures(this.DelegateDownloadedTexture), 0, false);
 	}
 
