@@ -138,7 +138,7 @@ class SpecialSkill_TwoAttrMeteor : SpecialSkill_HPReduceAttack
 
 				case AttackState.AttackWait:
 					{
-						SkillData buffvalue = _card.CalcSpecialSkillParamUp(SkillData.Type.Meteor);
+						SkillData buffvalue = _card.CalcSpecialSkillParamUp(SkillData.Type.TwoAttrMeteor);
 						int maxAttackCount = SSParam2 + buffvalue.param2;
 
 						m_attackCount++;
