@@ -415,8 +415,13 @@ public class RaidBaseCharacter : MonoBehaviour
         {
             return;
         }
+        AnimationState playState = m_animation[animName];
+        if (playState == null)
+        {
+            return;
+        }
         m_animation.Play(animName);
-        m_animation[animName].speed = m_deltaTimeRate;
+        playState.speed = m_deltaTimeRate;
         m_nowAnimationName = animName;
     }
 
@@ -431,8 +436,13 @@ public class RaidBaseCharacter : MonoBehaviour
         {
             return;
         }
+        AnimationState fadeState = m_animation[animName];
+        if (fadeState == null)
+        {
+            return;
+        }
         m_animation.CrossFade(animName, fadeTime);
-        m_animation[animName].speed = m_deltaTimeRate;
+        fadeState.speed = m_deltaTimeRate;
         m_nowAnimationName = animName;
     }
 
