@@ -3391,11 +3391,13 @@ public class RaidEnemy : RaidBaseCharacter
                 int partsID = Pop();
                 if (partsID <= 0)
                 {
+                    Push(0);
                     break;
                 }
                 RaidEnemyPartsObject partsObject = SearchPartsObjectByID(partsID);
                 if (partsObject == null)
                 {
+                    Push(0);
                     break;
                 }
                 Push(((Enemy)partsObject).GetHP());
@@ -3823,7 +3825,8 @@ public class RaidEnemy : RaidBaseCharacter
                     if (string.IsNullOrEmpty(view_prefabName)==false 
                         && EL_Singleton<GameManager>.GetInstance().ResourceHolderExtraAssetDict != null)
                     {
-                        ResourceHolder resourceHolder = EL_Singleton<GameManager>.GetInstance().ResourceHolderExtraAssetDict[view_prefabName];
+                        ResourceHolder resourceHolder = null;
+                        EL_Singleton<GameManager>.GetInstance().ResourceHolderExtraAssetDict.TryGetValue(view_prefabName, out resourceHolder);
                         if (resourceHolder != null)
                         {
                             view_object = (GameObject)GameObject.Instantiate(resourceHolder.Resource);
@@ -4572,6 +4575,7 @@ public class RaidEnemy : RaidBaseCharacter
 
                 if (m_memoryQuizDataList == null)
                 {
+                    m_parentEnemy.SetState(Enemy.State.Idle);
                     Push((int)RaidQuizQTEMemory.RESULT.ERROR);
                     break;
                 }
