@@ -71,7 +71,7 @@ public class MassiveRaidUserInfoController : MassiveRaidControllerBase
 		{
 			if (this.m_userInfoDataList[i] != null)
 			{
-				this.InstantiateContainer(i);
+				this.InstantiateContainer(i - this.m_startIndex);
 			}
 		}
 	}
