@@ -699,6 +699,7 @@ public class RaidRoom : MonoBehaviour, RaidAreaUIInterface
 		if (item == null)
 		{
 			// 先にルーム情報更新の処理が行われた（メンバーIDを拾えず）場合はここで終了
+			m_HasRaidMembetStatusView = false;
 			return;
 		}
 
