@@ -55,7 +55,18 @@ public class ListFollowingCandidateAction : AbstractNetworkAction
 		
 		if(resultData < 0)
 		{
-			NetworkRequestManager.GetInstance().recieveFriendCandidateByLevelList(resultData , 0, new ArrayList());
+			if(requestType == REQUESTTYPE_LEVEL) 
+			{
+				NetworkRequestManager.GetInstance().recieveFriendCandidateByLevelList(resultData , 0, new ArrayList());
+			}
+			else if(requestType == REQUESTTYPE_INVITE_CODE)
+			{
+				NetworkRequestManager.GetInstance().recieveFriendCandidateByInviteCodeList(resultData , 0, new ArrayList());
+			}
+			else
+			{
+				NetworkRequestManager.GetInstance().recieveFriendCandidateByNameList(resultData , 0, new ArrayList());
+			}
 			return;
 		}
 	
