@@ -520,6 +520,11 @@ public class DefenceRanking : IDefenceScene
 	 */
 	private void		SetTeamRankingList(GameObject _obj, int _dataNo)
 	{
+		_dataNo += m_curPage * PAGE_PER_RANK;
+		if(_dataNo >= m_teamDataList.Count){
+			return ;
+		}
+
 		DefenceMemberTeamList						list		= _obj.GetComponent(typeof(DefenceMemberTeamList)) as DefenceMemberTeamList;
 		DefenceMemberTeamList.SetupData		data = new DefenceMemberTeamList.SetupData();
 		data.isPlayer			= m_teamInfo.ownTeamNo == m_teamDataList[_dataNo].teamNo;
