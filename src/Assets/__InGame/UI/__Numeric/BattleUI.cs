@@ -1007,6 +1007,7 @@ public class BattleUI : CustomBehaviour
 
         if (targetEnemy == null)
         {
+            RequestMain();
             return false;
         }
         
@@ -1506,8 +1507,10 @@ public class BattleUI : CustomBehaviour
             return;
         }
 
-        AttributeIcon.SetActive(isActive);
-        m_AttributeIcon_DarkLight.SetActive(isActive);
+        bool bIsReaPart = (PlayersStatus.I.GetConfigStatus_ZOKUSEI() == 0);
+        QuestData data = GameManager.I.GetCurrentQuestData();
+        AttributeIcon.SetActive(isActive && bIsReaPart);
+        m_AttributeIcon_DarkLight.SetActive(isActive && bIsReaPart && data != null && data.Is_EnableDispDarkLightIcon);
     }
 
     public void SetActiveEdgeUI( bool isActive )
