@@ -32,7 +32,7 @@ public class CardWarehouseLimitUpDialog : MonoBehaviour {
 	}
 	
 	public int GetNumber() {
-		return m_drumCtrl.GetNumber();
+		return (m_drumCtrl != null) ? m_drumCtrl.GetNumber() : 0;
 	}
 
 	//
