@@ -127,12 +127,24 @@ public class CameraCtrlBase : MonoBehaviour {
 		// [0]を今すぐ再生するデータとして保存
 		CtrlData _data = m_stackAnimList[0];
 
+		if (isOverwrite) {				// 上書き指定なら予約を破棄して停止
+			iTween.Stop(this.gameObject);
+			m_curPlayList.Clear();
+			m_state = State.Idle;
+		}
+		bool _isIdle = (m_state == State.Idle);
+		if (!_isIdle) {
+			Play(_data, _type);
+		}
+
 		// [1]以降を予約領域にスタック
 		for (int i=1; i < m_stackAnimList.Count; i++) {
 			m_curPlayList.Add(m_stackAnimList[i]);
 		}
 
-		Play(_data, _type, isOverwrite);
+		if (_isIdle) {
+			Play(_data, _type);
+		}
 		
 		m_stackAnimList.Clear();
 	}
