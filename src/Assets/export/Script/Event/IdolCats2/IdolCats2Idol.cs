@@ -231,7 +231,7 @@ public class IdolCats2Idol : MonoBehaviour {
 				tmpHashTable.Add("time",TIME_GENRE_BOUNDS);
 				tmpHashTable.Add("delay",TIME_GENRE_BOUNDS + delayTime);
 				tmpHashTable.Add("easetype",iTween.EaseType.easeInCubic);
-				if(quizCount == Mathf.Max(_quiz1Count,_quiz2Count) && count == quizCount - 1 ){
+				if(quizCount == Mathf.Max(_quiz1Count,_quiz2Count) && count == quizCount - 1 && (i == 0 || _quiz1Count < _quiz2Count)){
 					tmpHashTable.Add("oncomplete","OnCompleteGrowGenre");
 					tmpHashTable.Add("oncompletetarget",gameObject);
 				}
@@ -245,6 +245,11 @@ public class IdolCats2Idol : MonoBehaviour {
 
 		// ファン数値増加．
 		FanUp ((m_isFanUpOnlyCombo)? TIME_GENRE_BOUNDS : totalGenreTime);
+
+		// アニメーションが何も無い場合は即完了．
+		if(m_isFanUpOnlyCombo && !m_isExistFanUp && onComp != null){
+			onComp();
+		}
 	}
 
 	private IEnumerator PlayGenreEffect(float delay, Vector3 pos, bool isPlaySE)
