@@ -126,8 +126,13 @@ public class TopMenu : EL_Singleton<TopMenu>
         }
         else
         {
-            GameObject.Destroy(TopMenuList_Obj);
-            menu_mode = TopMenu.MENU_MODE.DISABLE;
+            TopMenuList_Button_PushBack();
+
+            AreaManager am = AreaManager.GetInstance();
+            if( am != null )
+            {
+                am.SetActive( true );
+            }
         }
     }
 
