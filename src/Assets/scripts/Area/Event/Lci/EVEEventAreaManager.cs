@@ -228,8 +228,22 @@ public class EVEEventAreaManager : AssetBundleAreaManager
                     if (StageObj[i] != null)
                     {
                         StageObj[i].GetComponent<AreaStage>().SetShowLockedPressedMethod(InvokeStage);
+
+                        if (StageDataArray[i].eveEventStageData.state == 1)
+                        {
+                            GameObject.Destroy(StageObj[i]);
+                            StageObj[i] = null;
+                            UnityEngine.Object obj = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Area/AreaStage"));
+                            GameObject buttonObj = obj as GameObject;
+                            Utils.ReplaceSpriteByName(buttonObj.transform.FindChild("Icon").GetComponent<exSprite>(), "quest_off");
+                            StageObj[i] = buttonObj;
+                            StageObj[i].transform.parent = BG.transform;
+                            StageObj[i].GetComponent<AreaStage>().SetShowLockedPressedMethod(InvokeStage);
+                            StageObj[i].GetComponent<AreaStage>().SetInfo(i, StageDataArray[i], EL_Singleton<GameManager>.GetInstance().GetCurrentDifficultyMode());
+                        }
                     }
                 }
+                DownloadUnlockEffect();
             });
         }
         else
@@ -403,7 +417,7 @@ public class EVEEventAreaManager : AssetBundleAreaManager
 	    loadedResourceList = null;
 	}
 
-	GameObject.Destroy(bundleCtrl.gameObject);
+	GameObject.Destroy(bundleObj);
 
         EL_Singleton<SoundManager>.GetInstance().PlayBgm((SoundManager.BGM)lastBgmIndex);
 
@@ -513,6 +527,8 @@ public class EVEEventAreaManager : AssetBundleAreaManager
         {
             if (string.IsNullOrEmpty(item.eveAssets))
             {
+                isInProgress = false;
+                m_coverObj.SetActive(false);
                 return;
             }
 
@@ -520,6 +536,8 @@ public class EVEEventAreaManager : AssetBundleAreaManager
             int assetVer = item.eveAssetsVer;
             if (assetVer <= 0)
             {
+                isInProgress = false;
+                m_coverObj.SetActive(false);
                 return;
             }
             commandList.Add(new LoadCommand(assetName, assetVer));
@@ -707,6 +725,12 @@ public class EVEEventAreaManager : AssetBundleAreaManager
         if(m_EveItemDataList == null ||
                 m_EveItemDataList.Count <= 0)
         {
+            isInProgress = false;
+            m_coverObj.SetActive(false);
+            if(onEnd != null)
+            {
+                onEnd();
+            }
             return;
         }
 
