@@ -1434,6 +1434,7 @@ public class RaidPortal : MonoBehaviour {
         if(m_selectedNormalQuest.isInvalidVersion)
         {
             Utils.ShowInvalidVersionDialog(GameString.GetString("EVENT_DUNGEON_ERROR_VERSION"));
+            m_IsAnimation = false;
             return;
         }
 
