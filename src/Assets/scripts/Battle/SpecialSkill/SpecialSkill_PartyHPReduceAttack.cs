@@ -366,7 +366,8 @@ class SpecialSkill_PartyHPReduceAttack : SpecialSkill_Attack
 		}
 
 		m_hasAttackedToParty = true;
-		EL_Singleton<DeckManager>.GetInstance().PartyHpReduce(SSParam2, SSParam3, false);
+		SkillData skillData = _card.CalcSpecialSkillParamUp(SkillData.Type.PartyHPReduceAttack);
+		EL_Singleton<DeckManager>.GetInstance().PartyHpReduce(SSParam2, SSParam3 + skillData.param3, false);
 		if (EL_Singleton<GameManager>.GetInstance().IsDefender())
 		{
 			EL_Singleton<QuizManager>.GetInstance().SyncMyInfo();
