@@ -220,9 +220,11 @@ public class SpecialSkill_Attack : SpecialSkill_Base
 			// mahojinを出す
 			CreateMahoujinEffect();
 
-			_card.MahoujinEffect.transform.position = GetMahoujinPos();
-			_card.MahoujinEffect.transform.rotation = Quaternion.Euler( new Vector3( 75, 0, 0 ) );
-			_card.MahoujinEffect.transform.localScale = new Vector3( 0.035f, 0.035f, 0.035f );
+			if( _card.MahoujinEffect != null ){
+				_card.MahoujinEffect.transform.position = GetMahoujinPos();
+				_card.MahoujinEffect.transform.rotation = Quaternion.Euler( new Vector3( 75, 0, 0 ) );
+				_card.MahoujinEffect.transform.localScale = new Vector3( 0.035f, 0.035f, 0.035f );
+			}
 
 			SetState( State.Mahoujin );
 		}
@@ -492,6 +494,10 @@ public class SpecialSkill_Attack : SpecialSkill_Base
 		{
 			fixAtk = _card.CalcFinalAdvAttack();
 			tsuyosaAtkRate += ( SSParam - 100 + skillData2.param ) / 100f;
+		}
+		else if( skillData.paramType == 2 )
+		{
+			fixAtk = SSParam + skillData2.param;
 		}
 		
 		int attr = -1;
