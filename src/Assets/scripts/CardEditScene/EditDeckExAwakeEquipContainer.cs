@@ -102,7 +102,7 @@ public class EditDeckExAwakeEquipContainer : EditDeckContainer
         {
             if (!PlayersStatus.GetInstance().GetIsEnableCostOverStatusDown())
             {
-                m_editDeckWindowScript.ShowCostoverDialog((int result) => { });
+                m_editDeckWindowScript.ShowCostoverDialog((int result) => { OnCloseCostoverDialog(); });
             }
             else
             {
@@ -118,6 +118,25 @@ public class EditDeckExAwakeEquipContainer : EditDeckContainer
         }
     }
 
+
+    private void OnCloseCostoverDialog()
+    {
+        //保存されていないので編集済みに戻す
+        m_isEdit = true;
+        m_editDeckWindowScript.RefreshInventoryAndSubmitBtn();
+        m_editDeckWindowScript.BlockTouch(false);
+        if (m_onCompleteSubmitDelegate != null)
+        {
+            m_onCompleteSubmitDelegate();
+            m_onCompleteSubmitDelegate = null;
+        }
+
+        if (m_onMoneyLimitCloseCompleteDelegate != null)
+        {
+            m_onMoneyLimitCloseCompleteDelegate();
+            m_onMoneyLimitCloseCompleteDelegate = null;
+        }
+    }
 
     private void CommitExAwakeEquip()
     {
