@@ -149,7 +149,7 @@ public class RaidMapManager : MonoBehaviour
                 Renderer render = fieldModel.GetComponent<Renderer>();
                 if( render != null && render.materials != null )
                 {
-                    int size = render.materials.Length;
+                    int size = Mathf.Min( render.materials.Length, textureList.Length, numTex );
 					for( int i = 0; i < size; ++i )
 					{
 						if( textureList[i] == null ){ continue; }
