@@ -738,12 +738,14 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
         m_SupporterSphereSprite[index].gameObject.SetActive(false);
       }
       else {
+        m_SupporterSphereSprite[index].gameObject.SetActive(true);
         m_SupporterSphereSprite[index].renderer.material.mainTexture = t1;
       }
       t1 = battleBundleManager.GetSupporterBgUITexture(supporterID);
       if (null == t1) {
         m_SupporterPanelSprite[index].gameObject.SetActive(false);
       } else {
+        m_SupporterPanelSprite[index].gameObject.SetActive(true);
         m_SupporterPanelSprite[index].renderer.material.mainTexture = t1;
       }
     }
