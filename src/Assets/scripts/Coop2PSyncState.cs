@@ -24,7 +24,7 @@ public class Coop2PSyncStateModel : Coop2PModelBase
 			obj = new JSONObject( JSONObject.Type.OBJECT );
 		}
 
-		obj.AddField( PKT_C2_RECEIVE_ID, ( float )data.m_memberId );
+		obj.AddField( PKT_C2_RECEIVE_ID, data.m_memberId );
 		obj.AddField( PKT_C2_STATE, data.m_state );
 
 		return base.Serialize ( obj );
