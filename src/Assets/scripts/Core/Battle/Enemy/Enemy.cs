@@ -582,11 +582,11 @@ public partial class Enemy : Character{
         RaidEnemyCtrl.PlayAnimation( RaidBaseCharacter.AnimationType.Idle );
         if( RaidEnemyCtrl.IsNpcSupporterNonAttackTarget() )
         {
-            UpdateDidRaidDeadProductForNpc( syncEnemyData.isDead );
+            UpdateDidRaidDeadProductForNpc( syncEnemyData != null && syncEnemyData.isDead );
         }
         else
         {
-            UpdateDidRaidDeadProduct( syncEnemyData.isDead );
+            UpdateDidRaidDeadProduct( syncEnemyData != null && syncEnemyData.isDead );
         }
 
         OnBossApperFinished();
