@@ -81,7 +81,7 @@ public partial class NetworkRequestManager
 						}
 					}
 
-					int result = checkImageRecieveResult (ref index, ref retrievedCnt, imageDataList.Count, ref requestImageStatus, ref imageRequestDelegate, ref reqRetryCnt, exception,
+					int result = checkImageRecieveResult (ref index, ref retrievedCnt, imageDataList.Count - reqCnt, ref requestImageStatus, ref imageRequestDelegate, ref reqRetryCnt, exception,
 						() => {
 							requestImageData (imageDataList, imageSizeType, createImageRequest, setImage, recieveImage, imageRequestDelegate, reqRetryCnt);
 						});
@@ -115,7 +115,7 @@ public partial class NetworkRequestManager
 
 		if (imageTasks.Length > 0 && imageTasks != null) {
 			requestImageStatus = 1;
-			gameObject.StartCoroutine (IteratorTasks.Task.WhenAll (imageTasks));
+			gameObject.StartCoroutine (IteratorTasks.Task.WhenAll (Array.FindAll (imageTasks, t => t != null)));
 			return (true);
 		}
 		return (false);
@@ -482,6 +482,7 @@ public partial class NetworkRequestManager
 
 		if (m_imageFailTaskList.Count > 0 && !m_isImageLoadCancel && !cancelRequestGUIDs.Contains (guid)) {
 			if (m_imageRetryCount > 0) {
+				m_imageRetryCount--;
 				retryLoadImage ();
 			} else {
 				EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (2, -1118, (int _result) => {
