@@ -200,7 +200,7 @@ enemys = EL_Singleton<EnemyManager>.I.GetAllEnemy();
 }
 foreach (Enemy enemy in enemys)
 {
-enemy.IsPreAllBarrier = false;
+if (!(enemy == null)) enemy.IsPreAllBarrier = false;
 }
 bool flag = enemySkillData.targetNum == 1;
 int paramType = enemySkillData.paramType;
