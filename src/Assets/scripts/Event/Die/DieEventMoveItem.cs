@@ -25,6 +25,8 @@ public class DieEventMoveItem : MonoBehaviour
 	private bool m_isMyTeam;
 	private DieEventTeamData m_teamData;
     private Action<DieEventTeamData> m_onPressButon;
+	private bool m_isAnimPlaying = false;
+	private bool m_isInputEnable = true;
 	#endregion
 
 	#region Public methods
@@ -70,9 +72,12 @@ public class DieEventMoveItem : MonoBehaviour
 		
 		private void Update ()
 		{
-			if( m_anim != null && m_anim.isPlaying == false && m_isMyTeam == false)
+			if( m_isAnimPlaying && m_anim != null && m_anim.isPlaying == false && m_isMyTeam == false)
 			{
-				_SetActiveMoveButton (true);
+				m_isAnimPlaying = false;
+				if (m_teamData != null) {
+					SetInputEnalbe (m_isInputEnable);
+				}
 			}
 		}
 
@@ -94,6 +99,7 @@ public class DieEventMoveItem : MonoBehaviour
 	// 入力の有効無効
 	public void SetInputEnalbe( bool isEnable )
 	{
+		m_isInputEnable = isEnable;
 		bool isActiveButton = true;
 		
 		if (m_teamData.state == 1 || m_teamData.state == 2) {
@@ -107,6 +113,7 @@ public class DieEventMoveItem : MonoBehaviour
 	{
 		if (m_anim != null) {
 			m_anim.Play();
+			m_isAnimPlaying = true;
 
 			eventNotify.AttachNotifyObject (this.gameObject, false);
 			
