@@ -265,7 +265,12 @@ public class GachaResult_10Card : MonoBehaviour
 	
 	private void loadStatusTextureComplete( int result, Texture2D[] texList )
 	{
-		if( result < 0 ) { return; }
+		if( result < 0 )
+		{
+			m_texturePath.Clear();
+			m_isLock = false;
+			return;
+		}
 		
 		this.bootStatusView( this.m_statusCardData, texList );
 	}
