@@ -37,6 +37,7 @@ public class EffectableLabel : MonoBehaviour
 			iTween.Stop(this.gameObject);
 			break;
 		case Effect.ALERT :
+			iTween.Stop(this.gameObject);
 			iTween.ValueTo(gameObject, iTween.Hash("from", 0.90f, "to", 0.0f, "time", 0.5f, 
 			               "onupdate", "UpdateFontColor", "looptype", iTween.LoopType.pingPong));
 			break;
