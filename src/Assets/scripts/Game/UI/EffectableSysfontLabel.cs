@@ -25,6 +25,7 @@ public class EffectableSysfontLabel : MonoBehaviour
 			iTween.Stop( this.gameObject );
 			break;
 		case EffectableLabel.Effect.ALERT :
+			iTween.Stop( this.gameObject, "value" );
 			iTween.ValueTo(gameObject, iTween.Hash("from", 1.0f, "to", 0.0f, "time", m_time, 
 			                                       "onupdate", "UpdateFontColor", "looptype", iTween.LoopType.pingPong));
 			break;
