@@ -401,6 +401,20 @@ public partial class GameManager : EL_Singleton<GameManager>
 	
 	private void DelegateTutorialChoosingCardTexture(int result, Texture2D[] textureArray)
 	{
+		if (result < 0)
+		{
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
+				{
+					if( 0 == _result )
+						ChangeScene( GameManager.SceneState.FATAL );
+					else
+						DelegateTutorialChoosingCardList(0, tutorialChoosingCardList);
+				}
+			);
+
+			return;
+		}
+
 		Utils.DestroyTexture(ref tutorialChoosingCardTexture);
 		tutorialChoosingCardTexture = textureArray;
 		
@@ -690,6 +704,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		//共闘ログ作成完了＆post処理
 		if ( EL_Singleton<RaidLogManager>.GetInstance() != null ){
 
+			if ( m_defDamageRankingData != null ){
 			foreach( DefenceDamageRankingData.RankingData each in m_defDamageRankingData.rankingList ){
 
 				RaidLogManager.FinishData.RecvData recv = new RaidLogManager.FinishData.RecvData();
@@ -707,6 +722,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 			if ( m_defDamageRankingData.teamAccuracyRate <= 0 ){
 				EL_Singleton<AsyncManager>.GetInstance().PostSubData( AsyncManager.PostType.RAID_RESULT_ERROR, EL_Singleton<RaidLogManager>.GetInstance().Parse() );
 			}
+			}
 
 			GameObject.Destroy( EL_Singleton<RaidLogManager>.GetInstance().gameObject );
 		}
@@ -715,7 +731,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 			StartCoroutine( m_defDamageRankingData.iconResData.LoadMVPTextureASync(null) );
 		}
 
-		if( _qReward != null && questReward.cardDataList.Count > 0)
+		if( ( _qReward != null || _tReward != null ) && questReward.cardDataList.Count > 0)
 		{
 			string[] pathList = new string[questReward.cardDataList.Count];
 			for( int index = 0; index < questReward.cardDataList.Count; index ++ )
