@@ -549,6 +549,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		case SceneState.PROLOGUE:			DestroyPrologue();			break;
 		case SceneState.WORLD:				DestroyWorld();				break;
 		case SceneState.AREA:
+		case SceneState.QUEST_MAP:
 		case SceneState.EVENT_QUEST_AREA:	DestroyArea();				break;
 		case SceneState.QUEST:
 			// the PvN's result screen reads the quest's result when it closes: the PvN's quest goes with the result
