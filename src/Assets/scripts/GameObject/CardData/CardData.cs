@@ -958,8 +958,8 @@ public class CardData : AbstractData
 
 
 		//スペシャルスキル
-		if( spSkillData != null)
-			carddata.AddField( SkillData.SPECIALSKILL_JSON, spSkillData.ToJson());
+		if( m_baseSpSkillData != null)
+			carddata.AddField( SkillData.SPECIALSKILL_JSON, m_baseSpSkillData.ToJson());
 
 		//進化時SPスキル
 		if( m_advancedSpSkillData != null)
@@ -1580,6 +1580,13 @@ public class CardData : AbstractData
 		decomposeDestination3 = data.decomposeDestination3;
 		decomposeMoney = data.decomposeMoney;
 		decomposeRandom = data.decomposeRandom;
+
+		m_userActionWarningType = data.m_userActionWarningType;
+		canBulkEvolve = data.canBulkEvolve;
+		canBulkEvolveDecompo = data.canBulkEvolveDecompo;
+		resetType = data.resetType;
+		awakeEvoType = data.awakeEvoType;
+		exceedAwakeSkillSlotNum = data.exceedAwakeSkillSlotNum;
 	}
 
 	public void SetCardRefelence(CardData data)
