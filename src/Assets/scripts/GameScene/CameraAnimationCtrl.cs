@@ -320,6 +320,7 @@ public class CameraAnimationCtrl : MonoBehaviour
 			}
 			
 			m_animationObj.animation.Stop();
+			m_onComplete = null;
 		}
 	}
 	
