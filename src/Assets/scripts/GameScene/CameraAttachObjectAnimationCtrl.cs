@@ -26,7 +26,7 @@ public class CameraAttachObjectAnimationCtrl : MonoBehaviour
 	/// 規定の名称で終わるクリップ名を保持する
 	/// </summary>
 	void Awake () {
-		string[] sufAnimNames = new string[(int)Type.MAX_COUNT] { "_CAM_ATTACH_OBJ_In", "_CAM_ATTACH_OBJ_Out" };
+		string[] sufAnimNames = new string[(int)Type.MAX_COUNT] { "_CAM_ATTACH_OBJ_Out", "_CAM_ATTACH_OBJ_In" };
 		
 		m_anim = GetComponent<Animation>();
 		if( m_anim != null )
