@@ -199,6 +199,16 @@ public class CameraAttachObjectController : MonoBehaviour
 			
 			attachObj.Play(type);
 			
+			// 前回の非アクティブ化待ちを中断し、別オブジェクトなら即座に非アクティブにする
+			if( m_activeRoutine_Deactivate != null )
+			{
+				StopCoroutine(m_activeRoutine_Deactivate);
+				
+				if( m_lastDeactivateTarget != null && m_lastDeactivateTarget != attachObj.gameObject )
+				{
+					m_lastDeactivateTarget.SetActive(false);
+				}
+			}
 			
 			m_lastDeactivateTarget = attachObj.gameObject;
 			m_activeRoutine_Deactivate = this.StartCoroutine(_WaitSecAndDeactivate(attachObj.GetLength(type)));
