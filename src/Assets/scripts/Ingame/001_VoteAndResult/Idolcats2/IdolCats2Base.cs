@@ -859,6 +859,10 @@ public class IdolCats2Base : MonoBehaviour
                 m_isFinishDownloadBGM = true;
             });
         }
+        else
+        {
+            m_isFinishDownloadBGM = true;
+        }
     }
 
     private void DownloadVoice()
@@ -1009,13 +1013,20 @@ public class IdolCats2Base : MonoBehaviour
                         for (int i = 0; i < m_data.idolDataList.Count; i++)
                         {
                             IdolCats2IdolData data = m_data.idolDataList[i];                            
-                            m_data.idolDataList[i].imgTexture = texDict[data.imgPath];
+                            if (!string.IsNullOrEmpty(data.imgPath))
+                            {
+                                m_data.idolDataList[i].imgTexture = texDict[data.imgPath];
+                            }
                             if (m_data.idolDataList[i].imgGenreTextures == null)
                             {
                                 m_data.idolDataList[i].imgGenreTextures = new List<Texture2D>();
                             }
-                            for (int j = 0; j < data.quizImgPathList.Length; j++)
+                            for (int j = 0; data.quizImgPathList != null && j < data.quizImgPathList.Length; j++)
                             {
+                                if (string.IsNullOrEmpty(data.quizImgPathList[j]))
+                                {
+                                    continue;
+                                }
                                 Texture2D _tex = texDict[data.quizImgPathList[j]];
                                 if (_tex != null)
                                 {
