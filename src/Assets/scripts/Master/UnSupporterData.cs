@@ -43,6 +43,9 @@ public class UnSupporterData : AbstractData {
 		if (jsonObject.HasField(KEY_EXPLAIN)) {
 			this.explain = convertJSONUnicode2UTF8WithoutEncoding(getJsonStrField(jsonObject, KEY_EXPLAIN));
 		}
+		if (jsonObject.HasField(KEY_SUPPORTER_TYPE)) {
+			this.unSupporterType = (UnSupporter.UnSupporterType)getJsonIntField(jsonObject, KEY_SUPPORTER_TYPE, (int)this.unSupporterType);
+		}
 		this.battleAction = null;
 		if (jsonObject.HasField(KEY_BATTLE_ACTION)) {
 			JSONObject battleJson = jsonObject.GetField(KEY_BATTLE_ACTION);
