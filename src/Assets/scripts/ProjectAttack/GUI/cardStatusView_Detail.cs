@@ -420,8 +420,14 @@ public class cardStatusView_Detail : MonoBehaviour
 				DialogManager.TYPE_YESNO,
 				result,
 				(int _result) => {
-					closeWindow();
-					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
+					if (_result == 0) {
+						closeWindow();
+						EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
+					} else {
+						List<string> imgPathList = new List<string>();
+						imgPathList.Add(Cards.GetImagePath(m_currentReserveCardData.reserveCardDataBigImg));
+						NetworkRequestManager.GetInstance().requestImagesByPath(imgPathList, OnCompleteRequestEquipCardLargeImg);
+					}
 				}
 			);
             return;
