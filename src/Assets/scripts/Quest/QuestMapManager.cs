@@ -902,6 +902,7 @@ public class QuestMapManager : CustomBehaviour
 		ABPCtrl.Initialize();
 
 		// 宝箱の大きさを上書き
+		m_assetBundleParamFlagList.Clear();
 		m_assetBundleParamFlagList.Add(ABPUtils.ABMAP_CONFIG_TREASUREBOX_OVERWRITE_SCALE,
 		                               ABPCtrl.GetBool(this.gameObject, ABPUtils.ABMAP_CONFIG_TREASUREBOX_OVERWRITE_SCALE, false));
 
