@@ -59,6 +59,7 @@ public class TalkInBattleController : QuestEventControllerBase
 	private string m_tmpSpFlg										= string.Empty;
 
 	private bool m_isExistSupporterUI								= false;
+	private bool m_isWaitSupporterUI								= false;
 
 	#region initialize関係
 	public void Initialize( TalkInBattleData data )
@@ -134,6 +135,10 @@ public class TalkInBattleController : QuestEventControllerBase
 
 		case STATE.APPEAR:		{
 			HideSupporterUI();
+			if( m_isWaitSupporterUI == true )
+			{
+				break;
+			}
 			m_collisionShadow.SetActive( true );
 
 			FadeBGM(true);
@@ -493,11 +498,13 @@ public class TalkInBattleController : QuestEventControllerBase
 					ButtonStartingCPC ctrl = (ButtonStartingCPC)ui;
 					if (ctrl.IsReady) {
 						// CPC発動中の場合、終了までwaitしてから再度実行.
+						m_isWaitSupporterUI = true;
 						StartCoroutine(Utils.WaitForUpdateFunction(
 						() => {
 							return !ctrl.IsReady;
 						},
 						() => {
+							m_isWaitSupporterUI = false;
 							InitState( STATE.APPEAR );
 						}));
 						return;
