@@ -42,6 +42,7 @@ namespace Quiz {
 
 			// 正解文字が5文字以上なら虫くいを3にする
 			m_blankNum = ( m_targetWords.Length > 4 ) ? 3 : 2;
+			m_blankNum = Mathf.Min( m_blankNum, new HashSet<char>( m_targetWords ).Count );
 			m_blankPositions = new int[m_blankNum];
 			m_lostCharas = new char[m_blankNum];
 			for( int i = 0; i < m_blankNum; i++ ) {
