@@ -233,6 +233,7 @@ public class ChangeCharaQuizManager : TresureQuizBase {
 		if(tarWords.Length > 4) {
 			this.blankNum = 3;
 		}
+		this.blankNum = Mathf.Min( this.blankNum, new HashSet<char>( tarWords ).Count );
 
 		//	穴あき文字と、そのポジションを格納するための配列を初期化
 		lostCharas = new char[ this.blankNum ];
@@ -250,6 +251,9 @@ public class ChangeCharaQuizManager : TresureQuizBase {
 	
 
 	private void SetQuizInfo( char[] tarWords ){
+		for( int i=0 ; i<blankPositions.Length ; i++ ){
+			blankPositions[i] = -1;
+		}
 		for( int i=0 ; i<this.blankNum ; i++ ){
 			int tempPos = Random.Range( 0 , tarWords.Length );
 			
