@@ -101,8 +101,8 @@ public class RaidAreaBundleEffectController : MonoBehaviour {
 			loadedResourceList.Clear();
 			loadedResourceList = null;
 		}
-		if (bundleCtrl != null) {
-			Destroy(bundleCtrl.gameObject);
+		if (bundleObj != null) {
+			Destroy(bundleObj);
 		}
 		gameMgr.PlayLastAreaBgm();
 		isWait = true;
