@@ -111,11 +111,12 @@ public class RaidAreaCloud : MonoBehaviour {
 		Vector2 newPos = m_orgMaskOffset;
 		while(t < sec) {
 			// 常に增加する推移
-			newPos = m_orgMaskOffset + ( (1f - Mathf.Pow(1f - (t / sec), 2f)) * maskInDir);
+			newPos = m_orgMaskOffset + ( Mathf.Pow(1f - (t / sec), 2f) * maskInDir);
 			mat.SetTextureOffset("_MaskTex", newPos);
 			
 			t += Time.deltaTime;
 			yield return 0;
 		}
+		mat.SetTextureOffset("_MaskTex", m_orgMaskOffset);
 	}
 }
