@@ -197,6 +197,8 @@ public class GallerySceneManager : EL_Singleton<GallerySceneManager>
                     string path;
                     UnityEngine.Object assetData;
 
+                    if(!string.IsNullOrEmpty(m_data.bgAsset))
+                    {
                     path = m_data.GetBGAssetPath();
                     if(!loadDatas.ContainsKey(path))
                     {
@@ -220,7 +222,10 @@ public class GallerySceneManager : EL_Singleton<GallerySceneManager>
                     {
                         throw new Exception("error!! load asset " + path );
                     }
+                    }
 
+                    if(!string.IsNullOrEmpty(m_data.effGlyCompleteAssetName))
+                    {
                     path = m_data.GetGlyCompleteAssetPath();
                     if(!loadDatas.ContainsKey(path))
                     {
@@ -230,6 +235,7 @@ public class GallerySceneManager : EL_Singleton<GallerySceneManager>
                     if(m_keyVisualEffectPrefab == null)
                     {
                         throw new Exception("error!! load asset " + path );
+                    }
                     }
                 }
                 catch(Exception)
