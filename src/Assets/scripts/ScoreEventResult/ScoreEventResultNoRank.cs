@@ -217,7 +217,7 @@ public class ScoreEventResultNoRank : MonoBehaviour
         NetworkRequestManager.GetInstance().requestImagesByPath(imagePathList.ToArray(),
             (result, texList) =>
             {
-                if (result >= 0)
+                if (result >= 0 && imagePathList.Count == texList.Length)
                 {
                     if (imagePathList.Count == texList.Length)
                     {
@@ -262,6 +262,16 @@ public class ScoreEventResultNoRank : MonoBehaviour
                         //アニメーション演出に1个然りAssetBundleが存在ていば先にダウンロード
                         DownOpeningAssetBundle();
                     }
+                }
+                else
+                {
+                    InitializeAnimationList();
+
+                    //次の报酬物の表示を初期化
+                    UpdateNextRewordItem();
+
+                    //アニメーション演出に1个然りAssetBundleが存在ていば先にダウンロード
+                    DownOpeningAssetBundle();
                 }
             },
             0);
