@@ -169,9 +169,18 @@ public class ScoreEventResultNoRankGetPointAnimation : EventResultAnimationBase
             "to", m_point,
             "time", time,
             "onupdatetarget", this.gameObject,
-            "onupdate", "OnUpdateCountUpAnimation",
+            "onupdate", "OnUpdateCountUpAnimationValue",
             "oncompletetarget", this.gameObject,
             "oncomplete", "OnComplete"));
+    }
+
+    /// <summary>
+    /// カウントアップが動いている最中に呼ばれる(float値受け取り)
+    /// </summary>
+    /// <param name="value">カウントの値</param>
+    private void OnUpdateCountUpAnimationValue(float value)
+    {
+        OnUpdateCountUpAnimation(Mathf.RoundToInt(value));
     }
 
     /// <summary>
