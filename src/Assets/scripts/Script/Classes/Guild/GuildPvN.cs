@@ -401,6 +401,8 @@ public class GuildPvN : MonoBehaviour
         param.Add("time",		time);
         param.Add("delay",		delay);
         param.Add("easetype",	iTween.EaseType.easeOutSine);
+        param.Add("oncompletetarget", this.gameObject);
+        param.Add("oncomplete",		  "OnEndIn");
         iTween.ScaleTo(this.gameObject, param);
     }
  
