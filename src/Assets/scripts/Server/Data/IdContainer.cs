@@ -22,7 +22,7 @@ public class IdContainer : AbstractData
 			string idGroupData = data.Value;
 			if(string.IsNullOrEmpty(idGroupData))
 			{
-				return;
+				continue;
 			}
 			// 配列を分解
 			string[] idGroupList = idGroupData.Split(',');
