@@ -201,7 +201,7 @@ public partial class NetworkRequestManager
 				modelPostDataList.Add(new PostData("csmtac",  numAliveChar));
 				modelPostDataList.Add(new PostData("csmtus",  numUsedSpSkill));
 				modelPostDataList.Add(new PostData("csmnca",  maxCorrectCntStreak));
-				if (!string.IsNullOrEmpty(logManager.BrokePartsIDList))
+				if (logManager != null && !string.IsNullOrEmpty(logManager.BrokePartsIDList))
 				{
 					modelPostDataList.Add(new PostData("csmbpl", logManager.BrokePartsIDList));
 				}
