@@ -473,6 +473,7 @@ public class TalkStoryManager : EL_Singleton<TalkStoryManager>
     {
         if (string.IsNullOrEmpty(script))
         {
+            if (onEnd != null) onEnd();
             yield break;
         }
 
