@@ -90,6 +90,8 @@ public class PhoneChangeInputGoogle : MonoBehaviour
 		}
 		else
 		{
+			this.ChangeState( STATE.REQ );
+
 			// キー取得.
 			string str = NetworkNative.getUniqueDeviceId();
 			
