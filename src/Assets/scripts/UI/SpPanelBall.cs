@@ -118,6 +118,9 @@ public class SpPanelBall : MonoBehaviour
 
 	public void OnUpdate()
 	{
+		if(lineVertexNum < 1) {
+			return;
+		}
 
 		int i = 0;
 
@@ -132,7 +135,9 @@ public class SpPanelBall : MonoBehaviour
 			posOld[i] = posOld[i - 1];
 		}
 
-		posOld[0] = ball.transform.position;
+		if(lineVertexNum > 1) {
+			posOld[0] = ball.transform.position;
+		}
 	}
 
 	void OnComplete()
