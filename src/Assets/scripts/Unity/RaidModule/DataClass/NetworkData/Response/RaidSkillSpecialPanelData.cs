@@ -99,10 +99,10 @@ public class RaidSkillSpecialPanelData : RaidSkillData
 			}
 		}
 
-		attr1			= jsonObj.GetInt( "sspat1", 0 );
-		attr2			= jsonObj.GetInt( "sspat2", 0 );
-		attr3			= jsonObj.GetInt( "sspat3", 0 );
-		attr4			= jsonObj.GetInt( "sspat4", 0 );
+		attr1			= jsonObj.GetInt( "sspat1", -1 );
+		attr2			= jsonObj.GetInt( "sspat2", -1 );
+		attr3			= jsonObj.GetInt( "sspat3", -1 );
+		attr4			= jsonObj.GetInt( "sspat4", -1 );
 		rate			= jsonObj.GetFloat( "ssrate", 1 );
 		skillDataType	= (SkillData.Type)jsonObj.GetInt( "sspct", 0 );
 
