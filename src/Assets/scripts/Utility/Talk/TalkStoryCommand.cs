@@ -477,6 +477,7 @@ public class Cmd_QuakeImage : Command
 			}
         }
 		
+		if(duringCount == 0) waitAction = null;
 		// キューが空になるまで実行する
 		while(targetQueue.Count > 0)
 		{
@@ -732,6 +733,7 @@ public class Cmd_SetTargetAlpha : Command
 			}
 		}
         
+		if(duringCount == 0) waitAction = null;
 		// キューにある処理を実行
         while(targetQueue.Count > 0)
         {
@@ -917,6 +919,7 @@ public class Cmd_MoveImage : Command
 	            }
 			}
 		}
+		if(duringCount == 0) onCompleted = null;
 		// キューの処理を実行
 		while(targetQueue.Count > 0)
 		{
@@ -1109,6 +1112,7 @@ public class Cmd_PingPong : Command
             }
         }
 		
+		if(duringCount == 0) waitAction = null;
 		// キューが空になるまで実行する
 		while(targetQueue.Count > 0)
 		{
