@@ -448,6 +448,9 @@ public abstract class AbstractRewardWindow : MonoBehaviour {
 				if( _result == DialogManager.NetworkErrorDialogResult.RETRY )
 				{
 					loadCardImage();
+				}else{
+					m_texturePath.Clear();
+					m_isButtonLock = false;
 				}
 			});
 			return;
