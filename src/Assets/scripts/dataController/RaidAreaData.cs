@@ -192,7 +192,7 @@ public class RaidAreaData : AbstractData
 
 			if (rgInfo.HasField(KEY_BGM_INDEX))
 			{
-				areaBgmIndex = jsonObject.GetInt(KEY_BGM_INDEX, 18);
+				areaBgmIndex = rgInfo.GetInt(KEY_BGM_INDEX, 18);
 			}
 
 			if (rgInfo.HasField(KEY_BOSS_GROUP))
