@@ -520,7 +520,7 @@ public class QuestData : AbstractData
 	public int eventCol_r;
 	public int eventCol_g;
 	public int eventCol_b;
-	public UnityEngine.Color eventColor { get { return new UnityEngine.Color(eventCol_r, eventCol_g, eventCol_b); } }
+	public UnityEngine.Color eventColor { get { return new UnityEngine.Color(eventCol_r / 255.0f, eventCol_g / 255.0f, eventCol_b / 255.0f); } }
 	
 	public  string				limitStr;		// 制限表示テキスト
 	public	bool				limitColChanged;// 制限表示は指定カラー
@@ -1088,7 +1088,7 @@ public class QuestData : AbstractData
 						int index = 0;
 						fieldSpeedList = new float[ speedNum ];
 						foreach( string speedStr in speedStrList ) {
-							fieldSpeedList[ index ] = float.Parse( speedStr );
+							fieldSpeedList[ index ] = float.Parse( speedStr, System.Globalization.CultureInfo.InvariantCulture );
 							index++;
 						}
 					}
