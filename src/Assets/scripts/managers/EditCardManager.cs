@@ -991,7 +991,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 
 	public EditCardInfo GetCardInfoFromMaterialBoxAll(int index)
 	{
-		if (m_allMaterialBoxCardInfoList == null || m_allMaterialBoxCardInfoList.Count <= 0 || index >= m_materialBoxCardInfoList.Count)
+		if (m_allMaterialBoxCardInfoList == null || m_allMaterialBoxCardInfoList.Count <= 0 || index >= m_allMaterialBoxCardInfoList.Count)
 		{
 			return null;
 		}
@@ -2704,6 +2704,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 					RequestImageMiddleDetail(m_imageRequestEntryBuff, onComplete);
 				}
 			});
+			return;
         }
 
 		for (int i = 0; i < textures.Length; i++)
@@ -4389,6 +4390,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 			{
 				materihalHoldCount = userInfo.materiaCardHoldCount + 1;
 				RefreshCardDataByCardID(userCardData.cardId, m_materialBoxCardDataList, materihalHoldCount);
+				RefreshCardDataByCardID(userCardData.cardId, m_allMaterialBoxCardDataList, materihalHoldCount);
 				RefreshCardInfoByCardID(userCardData.cardId, m_allMaterialBoxCardInfoList, materihalHoldCount);
 			}
 			else
