@@ -91,6 +91,7 @@ public class PlayerSkillEffect : MonoBehaviour
 	{
 		Vector3 textLocalPosition = sysFontText.transform.localPosition;
 		sysFontText.transform.localPosition = textLocalPosition;
+		m_animation = GetComponent<Animation>();
 	}
 
 	/// <summary>フレーム毎の処理</summary>
