@@ -36,7 +36,7 @@ public class RaidAgainAction : AbstractNetworkAction {
 
         if (apiResult < 0)
         {
-            NetworkRequestManager.GetInstance().ReceiveRaidPortal(apiResult, null, null);
+            NetworkRequestManager.GetInstance().ReceiveRaidAgain(apiResult, null, null);
             return;
         }
 
