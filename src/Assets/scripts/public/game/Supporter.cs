@@ -1286,7 +1286,7 @@ public class Supporter : Character
 		}
 
 		// スキルUI作成.
-		var eventType = questStepData.eventInfo.eventDungeonPlayType;
+		var eventType = questStepData.eventInfo != null ? questStepData.eventInfo.eventDungeonPlayType : Consts.EVENT_DUNGEON_PLAY_TYPE.NONE;
 
 		switch( eventType )
 		{
