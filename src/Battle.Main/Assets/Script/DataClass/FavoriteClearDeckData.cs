@@ -57,7 +57,7 @@ public class FavoriteClearDeckData : ClearDeckData
 	
 		foreach(FavoriteClearDeckUserData clearDeckData in m_favoriteClearDeckUserDataList)
 		{
-			if(clearDeckData.deckCardDataList == null && clearDeckData.deckCardDataList.Count <= 0 )
+			if(clearDeckData.deckCardDataList == null || clearDeckData.deckCardDataList.Count <= 0 )
 			{
 				continue;	
 			}
