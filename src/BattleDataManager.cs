@@ -66,6 +66,8 @@ public class BattleDataManager : EL_Singleton<BattleDataManager>
 		// 待ち合わせ初期化
 		m_isFinishDLEnemyImg = false;
 		m_isFinishDLEnemySubImg = false;
+		totalEnemySubImgCount = 0;
+		m_SubImgEnemyCount = 0;
 
 		if(battleEnemyDataList != null)
 		{
@@ -121,7 +123,7 @@ public class BattleDataManager : EL_Singleton<BattleDataManager>
 
         GameManager gm = EL_Singleton<GameManager>.GetInstance();
         // ディフェンス戦かランダム3人戦のときはリクエストしない
-        if (gm != null && !gm.IsDefender() && !gm.IsSingle3dBattle())
+        if (battleEnemyDataList != null && gm != null && !gm.IsDefender() && !gm.IsSingle3dBattle())
         {
             // 属性エネミーの無いデータがくるとサブ属性のロードが終らなくなるのでカウントを絞る
             for (int i = 0; i < battleEnemyDataList.Count; i++)
