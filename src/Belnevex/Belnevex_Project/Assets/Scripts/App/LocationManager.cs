@@ -80,7 +80,7 @@ public class LocationManager : EL_Singleton<LocationManager>
             yield break;
         }
 
-        if (Input.location.status == LocationServiceStatus.Failed)
+        if (Input.location.status != LocationServiceStatus.Running)
         {
             CurrentStatus = STATUS.FAILED;
             yield break;
