@@ -31,6 +31,7 @@ public class NekoAnimationController : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
+		StopAnimeLoop();
 		NekoManager manager = EL_Singleton<NekoManager>.GetInstance();
 		if( manager == null || manager.IsModeNeko() == true ){
 			NekoAnimation(NEKO_ANIM_TYPE.LOOP_1);
