@@ -129,6 +129,10 @@ public class FriendFollowerDialog : MonoBehaviour
 			list.Add(string.Format(this.FRIEND_FOLLOW_IMAGE_PATH_FORMAT, this.m_friendFollowData.topImage));
 			NetworkRequestManager.GetInstance().requestImagesByPath(list, new NetworkRequestManager.RecievedAllTextures(this.OnCompleteImageRequest), 0, false);
 		}
+		else
+		{
+			this.PlayOpenAnimation();
+		}
 	}
 
 	private void OnCompleteImageRequest(int result, Texture2D[] texArray)
