@@ -457,6 +457,7 @@ public class RaidEmoCtrl : MonoBehaviour
 		if ( isForced == true )
 		{
             ResetButtonList( m_battleTabType[1] );
+            m_IsOpenHistoryTab = false;
 
 			// もともと一番左にあったタブをもどす
 			m_currentTabNo = 1;
