@@ -385,7 +385,8 @@ public class EventPortalTonamentUIController : MonoBehaviour
         // ボタン情報を切り替える
         GameManager gameMgr = GameManager.GetInstance();
         var questDataList = m_questDict[gameMgr.GetCurrentDifficultyMode()];
-        m_nextQuest = (QuestDataForEventDungeon)questDataList[questDataList.Count - 1];
+        m_questIndex = questDataList.Count - 1;
+        m_nextQuest = (QuestDataForEventDungeon)questDataList[m_questIndex];
 
 		if (m_nextQuest.onlyTalkFlg == 1) {
 			m_nextButtonText_LOC.localPosition = new Vector3(23, 0, 0);
