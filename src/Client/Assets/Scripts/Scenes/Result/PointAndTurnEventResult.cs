@@ -315,10 +315,6 @@ public class PointAndTurnEventResult : PointResultBase
 				}
 			);
 		}
-		else
-		{
-			FinishShowClassUpDialog();
-		}
 		
 		// カウント合わせ
 		m_preCountClassPoint = m_currentCountValue;
@@ -326,6 +322,12 @@ public class PointAndTurnEventResult : PointResultBase
 		// ゲージ調整
 		m_rankGauge.width = m_defaultRankGaugewidth;
 		m_nextRankDiffPoint.text = "0";
+		
+		// メッセージがなければそのまま完了
+		if(string.IsNullOrEmpty(message))
+		{
+			FinishShowClassUpDialog();
+		}
 		
 		// エフェクト追加
 		m_rewardGetGaugeEffect = (GameObject)Instantiate(Resources.Load("Prefabs/Battle/RaidBattle/eff_DF_GetItem_ico"));
