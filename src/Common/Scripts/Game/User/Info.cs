@@ -35,7 +35,7 @@ namespace Game.User
 						if (retry == 0)
 							onComplete(-1);
 						else
-							CheckAge(onComplete);
+							CheckAgeForCommunity(onComplete);
 					}, 0);
 				}
 				else if (result == CheckUserAgeAction.RESULT_YET)
