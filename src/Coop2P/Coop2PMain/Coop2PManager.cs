@@ -1876,6 +1876,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
 
         if (m_step == State.Portal)
         {
+            m_isSinglePlay = true;
             BackToQuestSelect();
             return;
         }
@@ -1977,7 +1978,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
 
         float lastWebSocketConnectedTime = Time.realtimeSinceStartup;
 
-        if (m_webSocket != null)
+        if (m_webSocket != null && m_roomData != null)
         {
             while (!m_webSocket.IsConnected())
             {
@@ -2050,7 +2051,10 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
         NetworkRequestManager.GetInstance().RequestCoop2PRoomInfo((res, data) =>
         {
             m_roomInfoData = data;
-            m_memberDataList = data.MemberDataList;
+            if (data != null)
+            {
+                m_memberDataList = data.MemberDataList;
+            }
             if (res == 1)
             {
                 m_webSocket.ClearMemberSync();
