@@ -277,6 +277,15 @@ public partial class NetworkRequestManager {
 													   ref requestDungeonTextureListForCheckerStatus, OnComplete,
 													   ref reqRetryCnt);
 				}
+				else
+				{
+					texList[requestImageAct.index] = requestImageAct.imgTexture;
+					dungeonTextureCount.retrievedCount++;
+
+					CheckAndSendResultDungeonForEditor(ref dungeonTextureCount, textureNameList.Length,
+													   ref requestDungeonTextureListForCheckerStatus, OnComplete,
+													   ref reqRetryCnt);
+				}
 			});
 			
 			requestList.Add(task);
