@@ -103,7 +103,9 @@ public class RaidLogManager : EL_Singleton<RaidLogManager> {
 
 	public string SaveHistory() {
 		// 履歴のみ保存
-		backupHistory += ParseHistoryData();
+		if( m_historyData.Count > 0 ) {
+			backupHistory = ParseHistoryData();
+		}
 		return backupHistory;
 	}
 
