@@ -1287,6 +1287,7 @@ public class BattleSkillManager : EL_Singleton<BattleSkillManager>
     if (mgr.IsDownloadingAll)
     {
       // ダウンロード中は失敗にする
+      onComplete(SKILL_DOWNLOAD_FAILED);
       return;
     }
 
