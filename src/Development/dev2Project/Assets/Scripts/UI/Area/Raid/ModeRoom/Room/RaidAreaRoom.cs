@@ -168,6 +168,10 @@ public class RaidAreaRoom : AreaState
     public override void Exit() 
     {
         UnbindWebSocket();
+        if (m_RaidRoomUI == null)
+        {
+            return;
+        }
         m_RaidRoomUI.RemoveListenr ( OnClickBackButton,
                                         OnClickBattleStartButton,
                                         OnClickPublicButton,
@@ -285,7 +289,7 @@ public class RaidAreaRoom : AreaState
 			{
 				if (_result == 1)
 				{
-					NetworkRequestManager.GetInstance().RequestRaidGetRoomInfo(OnRequestRaidGetRoomInfo, EL_Singleton<RaidAreaDataHolder>.I.RoomData.roomID, EL_Singleton<RaidAreaDataHolder>.I.RoomData.dbID );
+					RequestRoomInfo();
 				}
 				else
 				{
@@ -377,7 +381,7 @@ public class RaidAreaRoom : AreaState
             {
                 if (ret == 1)
                 {
-                    RequestRoomPublic();
+                    RequestRoomPublic(tag);
                 }
                 else
                 {
