@@ -41,6 +41,7 @@ public class EvolFestivalTopMenuWindowController : EvolFestivalWindowControllerB
             if (go == null)
             {
                 // ダウンロードAssetがない…
+                EL_Singleton<BottomMenuManager>.I.SetAllButtonEnable();
                 return false;
             }
 
@@ -53,23 +54,27 @@ public class EvolFestivalTopMenuWindowController : EvolFestivalWindowControllerB
             // ウィンドウのスクリプトをアタッチして、初期化処理へ
             m_window = go.AddComponent<EvolFestivalTopMenuWindow>();
             if(Window == null){
+                EL_Singleton<BottomMenuManager>.I.SetAllButtonEnable();
                 return false;
             }
 
             // GYMオブジェクトの解析→各ボタンの設定
             if (!Window.Parse())
             {
+                EL_Singleton<BottomMenuManager>.I.SetAllButtonEnable();
                 return false;
             }
 
             // ボタン初期化
             if (!InitButtons())
             {
+                EL_Singleton<BottomMenuManager>.I.SetAllButtonEnable();
                 return false;
             }
 
             if (!InitEventName())
             {
+                EL_Singleton<BottomMenuManager>.I.SetAllButtonEnable();
                 return false;
             }
         }
