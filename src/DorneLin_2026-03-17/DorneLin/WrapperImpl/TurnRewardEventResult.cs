@@ -141,12 +141,18 @@ public class TurnRewardEventResult : MonoBehaviour {
             {
                 if (result1 < 0)
                 {
+                    EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogData.STYLE.OK_ONLY, result1, delegate(int _result)
+                    {
+                        EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
+                    }, 0);
+
                     return;
                 }
 
                 Object prefabReward = Resources.Load(REWARD_CARD);
                 Vector3 baseOffset = new Vector3(-50.0f, 0.0f, -10.0f);
                 m_rewardCardArray = new RewardCard[itemDataList.Count];
+                int texIndex = 0;
                 for (int i = 0; i < itemDataList.Count; ++i )
                 {
                     CardData cardData = itemDataList[i].cardData;
@@ -161,7 +167,7 @@ public class TurnRewardEventResult : MonoBehaviour {
 
                     m_rewardCardArray[i] = ((GameObject)Instantiate(prefabReward)).GetComponent<RewardCard> ();;
                     m_rewardCardArray[i].IsTreasure = false;
-                    cardData.smallTexture = rewardTex[i];
+                    cardData.smallTexture = string.IsNullOrEmpty(cardData.smallImg) ? null : rewardTex[texIndex++];
                     m_rewardCardArray[i].SetCardData(cardData);
                     m_rewardCardArray[i].transform.parent = m_rewardCardRoot.transform;
                     m_rewardCardArray[i].transform.localPosition = baseOffset;
