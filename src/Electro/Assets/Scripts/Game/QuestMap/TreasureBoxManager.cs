@@ -879,6 +879,11 @@ public class TreasureBoxManager : MonoBehaviour
 			m_TreasureQuizType = data[0].type;
 		}
 		
+		if (treasureQuiz == null)
+		{
+			return;
+		}
+		
 		// 宝箱のクイズを解いた
 		if (treasureQuiz.state == TresureQuizBase.STATE_FINISH)
 		{
