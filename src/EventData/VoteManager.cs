@@ -289,7 +289,7 @@ public class VoteManager : EL_Singleton<VoteManager>
             (DialogManager.NetworkErrorType.TIMEOUT, result,
              delegate (int _result)
              {
-                 if (_result == (int)DialogManager.NetworkErrorResult.RETRY)
+                 if (_result != (int)DialogManager.NetworkErrorResult.RETRY)
                  {
                      VoteEvData currentData = evData ?? m_voteEvData;
                      if (currentData.contestInfo.id == 2)
