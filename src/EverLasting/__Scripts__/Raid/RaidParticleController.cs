@@ -47,6 +47,7 @@ public class RaidParticleController
 		{
 			if( isImmediately )
 			{
+				p.Stop();
 				p.Clear();
 			}
 			else
