@@ -108,7 +108,7 @@ public class GachaCardReplace : MonoBehaviour {
   /// </summary>
   void OnDestroy()
   {
-    Utils.DestroyTexture(ref texture_card);
+    texture_card = null;
   }
 
   /// <summary>
