@@ -74,6 +74,7 @@ public class TowerDungeonResourceManager : MonoBehaviour
 		// すでにDL中な場合は中断。
 		if (resourceManager.IsDownloadingAll) 
 		{
+			CallbackDownloadComplete(DOWNLOAD_SKIP);
 			return;
 		}
 		
@@ -85,6 +86,7 @@ public class TowerDungeonResourceManager : MonoBehaviour
 	{
 		if( resourceHolderList == null || resourceHolderList.Count <= 0 )
 		{
+			CallbackDownloadComplete(DOWNLOAD_FAILED);
 			return;
 		}
 
@@ -186,6 +188,7 @@ public class TowerDungeonResourceManager : MonoBehaviour
 			return null;
 		}
 		
+		m_bundleObjectList[assetName] = instanceObj;
 		return instanceObj;
 	}
 	//--------------------------
