@@ -480,7 +480,7 @@ public class JsonManager
         ArrayList tmpUserDeckCardDataList = new ArrayList();
         ArrayList jsonUserDeckCardDataList = MATERIAL_BOX_CARDJsonObject.list;
 
-        if (MATERIAL_BOX_CARDJsonObject[0].GetField(UserCardData.MATERIALBOXCARDCOUNT) == null)
+        if (jsonUserDeckCardDataList.Count == 0 || MATERIAL_BOX_CARDJsonObject[0].GetField(UserCardData.MATERIALBOXCARDCOUNT) == null)
         {
             return tmpUserDeckCardDataList;
         }
