@@ -536,7 +536,7 @@ public partial class Card : Character
                                 continue;
 
                             m_panelSphereArray[i, attrIndex].SetActive(true);
-                            if (i + j < m_shotObjArray.Length)
+                            if (execObjLists.Count < m_shotObjArray.Length)
                             {
                                 generateObj = UnityEngine.Object.Instantiate(m_shotElementArray[attrIndex]) as GameObject;
                                 execObjLists.Add(generateObj);
