@@ -88,7 +88,7 @@ public class SupporterSkillDialogCPC : SupporterSkillDialog {
 
     private void ReloadOnDialogText() {
         // 立ち絵などの設定
-        if (m_ui.OnDialogObj != null) {
+        if (m_ui != null && m_ui.OnDialogObj != null) {
             var supporters = DeckManager.I.GetSupporterList();
             var supporter = supporters[m_eventInfo.currentUiType];
 
