@@ -555,6 +555,7 @@ public class Dialog : DialogBase {
 
 		if(m_Window_multicol == null) {
 			Close((int)ReturnState.NONE);
+			return;
 		}
 
 		//テキストの基本的な設定
