@@ -90,6 +90,18 @@ public class SafetyManager : EL_Singleton<SafetyManager> {
 			NetworkRequestManager.GetInstance().requestSetParentPassword(pass_text, pass_text_2, _new_password, 
 			1, SetParentPassword_CompleteDelegate);
 		}
+		else
+		{
+			string title = GameString.GetString("SAFETY_TITLE");
+			string text = GameString.GetString("SAFETY_ERROR_PASSWORD");
+			
+			Instantiate(Resources.Load("Prefabs/System/Dialog"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)DialogManager.DIALOG_TYPE.OK, title, text);
+			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( result => {
+				onConfirmCompleteDelegate_PassLengthError(result);
+			});
+			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
+		}
 	}
 
 	void OnSafetyInputNameCloseComplete(string _password, string _password2)
