@@ -62,6 +62,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	//ターゲットのガチャのカード画像のダウンロードが完了した
 	void OnFinishedEventGachaDownloadCardTextureByChangeCard(int result, Texture2D[] texArray)
 	{
+		int skipped = 0;
 		if (result < 0 || texArray == null || texArray.Length <= 0)
 		{
 			if (m_OnFinishedEventResourceDownloadByChangeCardDelegate != null)
@@ -77,12 +78,19 @@ public partial class GameManager : EL_Singleton<GameManager>
 			GachaEventDisplayData eventDisplayData = m_TargetGachaEventDisplayData[i];
 			int targetCardidx = m_TargetGachaEventDisplayIdx[i];
 			
+			System.Collections.ArrayList cardList = eventDisplayData.data.cardList;
+			CardData card = (cardList != null && targetCardidx < cardList.Count) ? (CardData)cardList[targetCardidx] : null;
+			if (card == null || string.IsNullOrEmpty(card.middleImg))
+			{
+				++skipped;
+				continue;
+			}
 			if(eventDisplayData.cardTextureList == null)
 			{
 				eventDisplayData.cardTextureList = new Texture2D[eventDisplayData.data.cardList.Count];
 			}
 			
-			eventDisplayData.cardTextureList[targetCardidx] = texArray[i];
+			eventDisplayData.cardTextureList[targetCardidx] = texArray[i - skipped];
 			
 		}	
 		
@@ -117,6 +125,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	//ターゲットのガチャのキャラ画像ダウンロードが完了した
 	void OnFinishedEventGachaDownloadCharaTextureByChangeCard(int result, Texture2D[] texArray)
 	{
+		int skipped = 0;
 		if (result < 0 || texArray == null || texArray.Length <= 0)
 		{
 			if (m_OnFinishedEventResourceDownloadByChangeCardDelegate != null)
@@ -132,12 +141,19 @@ public partial class GameManager : EL_Singleton<GameManager>
 			GachaEventDisplayData eventDisplayData = m_TargetGachaEventDisplayData[i];
 			int targetCardidx = m_TargetGachaEventDisplayIdx[i];
 			
+			System.Collections.ArrayList cardList = eventDisplayData.data.cardList;
+			CardData card = (cardList != null && targetCardidx < cardList.Count) ? (CardData)cardList[targetCardidx] : null;
+			if (card == null || string.IsNullOrEmpty(card.gachaCardAdditionData.charaImg))
+			{
+				++skipped;
+				continue;
+			}
 			if(eventDisplayData.charaTextureList == null)
 			{
 				eventDisplayData.charaTextureList = new Texture2D[eventDisplayData.data.cardList.Count];
 			}
 			
-			eventDisplayData.charaTextureList[targetCardidx] = texArray[i];
+			eventDisplayData.charaTextureList[targetCardidx] = texArray[i - skipped];
 			
 		}	
 		
@@ -584,6 +600,11 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 			for(int i=0; i<tenShotDiscontList.Count; i++)
 			{
+				if(String.IsNullOrEmpty(tenShotDiscontList[i].discountImageName))
+				{
+					--index;
+					continue;
+				}
 				GachaEventDisplayData eventData = SearchMultiEventGachaDisplayData(tenShotDiscontList[i].evGachaMultiInfoId);
 
 				if(eventData == null || texArray[i + index] == null)
