@@ -283,7 +283,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
             var stepData = GameManager.I.GetCurrentQuestStepData();
             if( stepData.eventInfo != null ) { //null対応
                 var data = stepData.eventInfo.tnStActData;
-                string key = Utils.MakeEffectActString( data.cardEffectAssetName );
+                string key = data != null ? Utils.MakeEffectActString( data.cardEffectAssetName ) : string.Empty;
                 if( bundleMgr.ResourceHolderList == null || bundleMgr.ResourceHolderList.ContainsKey( key ) == false ) {
                     if( handler != null ) {
                         handler();
