@@ -258,11 +258,10 @@ public class AreaAwakeFacilityManager : MonoBehaviour
 				return;
 			}
 
-			if( m_facilityLogoDictionary != null )
+			if( m_facilityLogoDictionary == null )
 			{
-				Utils.DestroyTexture( ref m_facilityLogoDictionary );
+				m_facilityLogoDictionary = new Dictionary<string, Texture2D>();
 			}
-			m_facilityLogoDictionary = new Dictionary<string, Texture2D>();
 
 			for( int i = 0; i < m_requestFacilityLogoImageList.Count; i++ )
 			{
