@@ -332,7 +332,12 @@ public class EventItemShopManager : MonoBehaviour
 		}
 
 		m_isDownloading = true;
-		NetworkRequestManager.GetInstance().requestImagesByPath( imageFullPath, DelegateDownloadedIconTexture, 0, false );
+		List<string> requestNameList = new List<string>( imageNameList );
+		NetworkRequestManager.GetInstance().requestImagesByPath( imageFullPath, delegate( int result, Texture2D[] texArray )
+		{
+			imageNameList = requestNameList;
+			DelegateDownloadedIconTexture( result, texArray );
+		}, 0, false );
 	}
 	
 	private void DelegateDownloadedIconTexture(int result, Texture2D[] texArray)
@@ -518,6 +523,11 @@ public class EventItemShopManager : MonoBehaviour
 	void OnDestory()
 	{
 		ReleaseResource();
+	}
+
+	void OnDestroy()
+	{
+		OnDestory();
 	}
 	
 	public void DownloadCardDetailTexture( CardData cardData, System.Action<Texture2D[]> OnCompleteDownload )
