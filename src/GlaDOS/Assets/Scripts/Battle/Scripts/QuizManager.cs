@@ -112,7 +112,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 	{
 		foreach( KeyValuePair<long, RaidMemberSyncData> item in m_raidSyncList )
 		{
-			if( item.Value.isTurnEnd == false || item.Value.isDied )
+			if( item.Value.isTurnEnd == false )
 			{
 				m_webSocket.SendKillMember( item.Key );
 			}
