@@ -90,7 +90,7 @@ public class DefenceUserDialog {
 
 	///リーダーアイコン取得完了
 	private void LoadLeaderIconComplete( int result, Texture2D[] texList ) {
-		this.m_leaderIcon = texList[0] as Texture2D;
+		this.m_leaderIcon = ( result >= 0 && texList != null && texList.Length > 0 ) ? texList[0] as Texture2D : null;
 
 		// プロフィール生成
 		Object.Instantiate(Resources.Load("Prefabs/System/Profile"));
