@@ -144,6 +144,8 @@ public partial class Card : Character
         int m_mainAttr = -1;
         int m_subAttr = -1;
         bool m_isSubForTarget = false;
+        Enemy m_finishMainTarget = null;
+        Enemy m_finishSubTarget = null;
         SkillData m_awakeAddSkill = null;
         #endregion
 
@@ -552,7 +554,15 @@ public partial class Card : Character
             }
             else
             {
-                Enemy enemy = GetAttackFinalTarget(isSub);
+                Enemy enemy = null;
+                if (isFinish && HasSubAttribute())
+                {
+                    enemy = isSub ? m_finishSubTarget : m_finishMainTarget;
+                }
+                if (enemy == null || enemy.IsDead())
+                {
+                    enemy = GetAttackFinalTarget(isSub);
+                }
                 if (enemy != null && !enemy.IsDead())
                 {
                     enemy.IsHittingSkill = true;
@@ -565,8 +575,10 @@ public partial class Card : Character
         {
             bool sameTarget = false;
 
-            Enemy main = GetAttackFinalTarget(false);
-            Enemy sub = GetAttackFinalTarget(true);
+            m_finishMainTarget = GetAttackFinalTarget(false);
+            m_finishSubTarget = GetAttackFinalTarget(true);
+            Enemy main = m_finishMainTarget;
+            Enemy sub = m_finishSubTarget;
             if (main != null && sub != null)
             {
                 sameTarget = main.Equals(sub);
