@@ -79,7 +79,7 @@ public class ImageCache
 
     public static void DeleteImageCacheAtPath(string imgName)
     {
-        string src = string.Format("/private/{0}/{1}", IMAGECACHE_PATH, imgName);
+        string src = string.Format("{0}/{1}", IMAGECACHE_PATH, imgName);
         File.Delete(src);
 
     }
