@@ -283,6 +283,12 @@ public class CollectionResult : PointResultBase
                 Destroy(eff); // エフェクトを消す
             }
         }
+        else if (m_openNum < 12)
+        {
+            m_itemRack.ChangeEnableItemButtons(true);
+
+            m_okButton.gameObject.SetActive(true);
+        }
 
         // 全て取得済みの場合は、取得アニメの後にコンプリートを再生
         if (m_openNum >= 12)
