@@ -106,7 +106,10 @@ public class SupporterBattleActionAddEnemyHaganPanic : SupporterSPActionBase {
 
 		this.InitializeBundleCtrl ();
 		
-		this.BundleCtrl.IsDontDestroyAnimBundleCtrl = true;
+		if (this.BundleCtrl != null) {
+
+			this.BundleCtrl.IsDontDestroyAnimBundleCtrl = true;
+		}
 	}
 
 
