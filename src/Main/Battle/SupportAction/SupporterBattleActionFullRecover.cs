@@ -49,15 +49,6 @@ public class SupporterBattleActionFullRecover : SupporterActionBase {
 			);
 		}
 		
-		// HP回復、復活　統合
-		EL_Singleton<DeckManager>.GetInstance().ResurrectionWithRecoverHp(
-			skill.MakeAttributeBit(),
-			skill.paramType,
-			skill.param,
-			skill.param2,
-			null
-		);
-
 		
 		yield return new WaitForSeconds(1.0f);
 		if (onEnd != null) { onEnd(); }
