@@ -19,6 +19,7 @@ public class SpSkillOKEffectMultiColor : MonoBehaviour {
 	 */
 	public void AttachData( int attrL, int attrR )
 	{
+		AttachAttr( m_leftObject, attrL );
 		AttachAttr( m_rightObject, attrR );
 	}
 
