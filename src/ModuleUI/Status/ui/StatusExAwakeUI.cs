@@ -75,7 +75,7 @@ public class StatusExAwakeUI : StatusNewUI {
 	
 	public override void CreateAwakeBalls(SetupInfo info , bool isTransMode = false){
 		//	超覚醒外経験コア不使用
-		if(info.exceedAwakeSkillSlotNum <= 0 && info.awakeSkills.Length <= 0)
+		if(info.exceedAwakeSkillSlotNum <= 0 && (info.awakeSkills == null || info.awakeSkills.Length <= 0))
 		{
 			SetActiveExAwake(false);
 		}
