@@ -1298,6 +1298,11 @@ public class MissionManager : EL_Singleton<MissionManager>
 	// カードステータス画面を開く時に呼び出される
 	public void ChangeObjSetActiveForCardStatusView(bool flag)
 	{
+		if (m_travelJournalCtrl == null)
+		{
+			return;
+		}
+
 		if (m_travelJournalCtrl != null)
 		{
 			TravelJournalWindow window = m_travelJournalCtrl.GetTravelJournalWindow();
