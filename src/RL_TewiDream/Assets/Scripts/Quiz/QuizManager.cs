@@ -3161,7 +3161,7 @@ public partial class QuizManager : EL_Singleton< QuizManager >
                             action();
                         }
                     }
-                    else if (this.m_afterEncountEffectList.Count <= 0)
+                    else if (this.m_afterEncountEffectList == null || this.m_afterEncountEffectList.Count <= 0)
                     {
                         SetState(this.m_backupStateAfterEncountEffect);
                     }
