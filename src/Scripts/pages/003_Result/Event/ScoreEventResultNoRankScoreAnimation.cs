@@ -199,10 +199,18 @@ public class ScoreEventResultNoRankScoreAnimation : EventResultAnimationBase
 				"to", m_point,
 				"time", time,
 				"onupdatetarget", gameObject,
-				"onupdate", "OnUpdateCountUpAnimation",
+				"onupdate", "OnUpdateCountUpAnimationValue",
 				"oncompletetarget", gameObject,
 				"oncomplete", "OnComplete"
 		));
+	}
+
+	/// <summary>
+	/// 计数动画中调用(接收float值)
+	/// </summary>
+	private void OnUpdateCountUpAnimationValue(float value)
+	{
+		OnUpdateCountUpAnimation(Mathf.RoundToInt(value));
 	}
 
 	/// <summary>
