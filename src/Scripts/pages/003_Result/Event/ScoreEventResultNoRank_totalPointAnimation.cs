@@ -224,11 +224,19 @@ public class ScoreEventResultNoRankTotalPointAnimation : EventResultAnimationBas
 				"to", m_nextPoint,
 				"time", time,
 				"onupdatetarget", gameObject,
-				"onupdate", "OnUpdateCountUpAnimation",
+				"onupdate", "OnUpdateCountUpAnimationValue",
 				"oncompletetarget", gameObject,
 				"oncomplete", "OnComplete"
 		));
 
+	}
+
+	/// <summary>
+	/// 计数动画中调用(接收float值)
+	/// </summary>
+	private void OnUpdateCountUpAnimationValue(float value)
+	{
+		OnUpdateCountUpAnimation(Mathf.RoundToInt(value));
 	}
 
 	/// <summary>
