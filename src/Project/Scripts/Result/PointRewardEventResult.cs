@@ -141,6 +141,7 @@ public class PointRewardEventResult : MonoBehaviour
 					Object original = Resources.Load(REWARD_CARD);
 					Vector3 localPosition = new Vector3(-50f, 0f, -10f);
 					m_rewardCardArray = new RewardCard[itemDataList.Count];
+					int texIndex = 0;
 					for (int i = 0; i < itemDataList.Count; i++)
 					{
 						CardData cardData = itemDataList[i].cardData;
@@ -156,7 +157,7 @@ public class PointRewardEventResult : MonoBehaviour
 						}
 						m_rewardCardArray[i] = ((GameObject)Object.Instantiate(original)).GetComponent<RewardCard>();
 						m_rewardCardArray[i].IsTreasure = false;
-						cardData.smallTexture = rewardTex[i];
+						cardData.smallTexture = string.IsNullOrEmpty(cardData.smallImg) ? null : rewardTex[texIndex++];
 						m_rewardCardArray[i].SetCardData(cardData);
 						m_rewardCardArray[i].transform.parent = m_rewardCardRoot.transform;
 						m_rewardCardArray[i].transform.localPosition = localPosition;
