@@ -145,6 +145,7 @@ public class HeighQuizEventResult : MonoBehaviour {
 				// +: 右    -:　左
 				Vector3 rewardCardPosition = new Vector3(-50f, 0f, -10f);
 				m_rewardCardArray = new RewardCard[itemDataList.Count];
+				int texIndex = 0;
 				for (int i = 0; i < itemDataList.Count; i++) {
 					CardData cardData = itemDataList [i].cardData;
 					if (cardData == null) {
@@ -159,7 +160,7 @@ public class HeighQuizEventResult : MonoBehaviour {
 					}
 					m_rewardCardArray [i] = ((GameObject)Instantiate (rewardCardPrefab)).GetComponent<RewardCard> ();
 					m_rewardCardArray [i].IsTreasure = false;
-					cardData.smallTexture = rewardTex [i];
+					cardData.smallTexture = String.IsNullOrEmpty (cardData.smallImg) ? null : rewardTex [texIndex++];
 					m_rewardCardArray [i].SetCardData (cardData);
 					m_rewardCardArray [i].transform.parent = m_rewardCardRoot.transform;
 					m_rewardCardArray [i].transform.localPosition = rewardCardPosition;
