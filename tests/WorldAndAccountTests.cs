@@ -77,6 +77,21 @@ public class WorldAndAccountTests
 		}
 	}
 
+	// The top bar's menu opened in an area and closed by its own button again (not by the list's Close): the area takes
+	// taps again, its stage opens its quest list.
+	[Fact]
+	public void TheTopMenuClosedByItsButtonGivesTheAreaBack()
+	{
+		using (GameHost game = GameHost.StartAtWorld())
+		{
+			Assert.True(game.Tap("Area"));
+			Assert.True(game.Tap("Menu"));
+			Assert.True(game.Tap("Menu"));
+			Assert.True(game.Tap("Stage"));
+			Assert.True(game.Tap("QuestItem"));
+		}
+	}
+
 	// a reward's dialog of the guild shows the rank given (within a few seconds)
 	static bool ShowsReward(GameHost game, int rank)
 	{
