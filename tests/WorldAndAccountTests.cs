@@ -92,6 +92,19 @@ public class WorldAndAccountTests
 		}
 	}
 
+	// A friend's messages that the server refuses (-2): after the error's dialog the messages' screen takes taps again,
+	// and the friend tapped again is asked for once more.
+	[Fact]
+	public void AFriendsMessagesRefusedLeaveTheScreenUsable()
+	{
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/Userboard/getusermessagefromfriend", "{\"result\":-2}")))
+		{
+			foreach (string step in new[] { "Menu", "Friend", "Messages", "FriendProfile", "OK", "FriendProfile" })
+				Assert.True(game.Tap(step), step);
+			Assert.True(game.RunUntil(() => game.Server.Requests.Count(r => r.Path == "/Userboard/getusermessagefromfriend") == 2, 10f));
+		}
+	}
+
 	// a reward's dialog of the guild shows the rank given (within a few seconds)
 	static bool ShowsReward(GameHost game, int rank)
 	{
