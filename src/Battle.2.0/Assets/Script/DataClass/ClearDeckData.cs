@@ -132,7 +132,7 @@ public class ClearDeckData : AbstractData
 	
 		foreach(ClearDeckUserData clearDeckData in m_clearDeckUserDataList)
 		{
-			if(clearDeckData.deckCardDataList == null && clearDeckData.deckCardDataList.Count <= 0 )
+			if(clearDeckData.deckCardDataList == null || clearDeckData.deckCardDataList.Count <= 0 )
 			{
 				continue;	
 			}
