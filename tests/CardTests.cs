@@ -259,6 +259,29 @@ public class CardTests
 		return cell;
 	}
 
+	// The collector's ex-awake tab with its deck over the cost limit (1): the Flame Crystal dropped on Fire Mage and
+	// submitted is not sent, the code says so, and once that is closed the tab is still edited, to be saved.
+	[Fact]
+	public void ExAwakeEquipOfADeckOverTheCostLimitIsNotSentAndStaysEdited()
+	{
+		string status = File.ReadAllText(Path.Combine(GameServer.GameServer.DefaultDataFolder, "accounts", "collector", "dataresponse@rt=8.json")).Replace("\"costMax\": 30", "\"costMax\": 1");
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/dataresponse?rt=8", status), "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("ExAwakeEquip"));
+			Assert.True(game.Tap("DialogBasic(Clone)/Yes"));
+			Assert.True(game.RunUntil(() => CurrentDeck() is EditDeckExAwakeEquipContainer && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0) != null && EL_Singleton<EditCardManager>.I.GetCardInfoFiltered(0).isExAwakeCard, 20f));
+			Assert.True(game.Drag("Card1", "Member1#1"));
+			Assert.True(game.Tap("Submit"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0, 20f));
+			Assert.Equal(GameString.GetString("CARD_DECK_DIALOG_WARNING_COSTOVER"), DialogText());
+			Assert.True(game.Tap("Dialog(Clone)/OK"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length == 0, 20f));
+			Assert.True(CurrentDeck().IsEdit());
+			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/card/equip-multi");
+		}
+	}
+
 	// The collector's ex-awake supporter tab (its status shows it): sorting materials automatically switched on, the
 	// material box's supporter (the Knight Emblem) dropped on the first slot and submitted is sent, and the server's
 	// answer, listing it among the deck's saved supporters, shows it again in that slot (counted once), which opens its window.
