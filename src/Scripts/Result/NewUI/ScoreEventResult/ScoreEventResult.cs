@@ -817,6 +817,9 @@ public class ScoreEventResult : MonoBehaviour
 				this.m_nextRankIcon = texList[0];
 				this.m_actScoreQuestData.rankIconTextureList.Add(texList[0]);
 				string message = this.m_actScoreQuestData.classDataList[this.m_showClassUpDialogCount].message;
+				this.m_preCountClassPoint = this.m_currentCountValue;
+				this.m_rankGauge.width = this.m_defaultRankGaugewidth;
+				this.m_nextPoint.text = "0";
 				if (!string.IsNullOrEmpty(message))
 				{
 					UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
@@ -831,9 +834,6 @@ public class ScoreEventResult : MonoBehaviour
 				{
 					this.FinishShowClassUpDialog();
 				}
-				this.m_preCountClassPoint = this.m_currentCountValue;
-				this.m_rankGauge.width = this.m_defaultRankGaugewidth;
-				this.m_nextPoint.text = "0";
 				this.m_rewardGetGaugeEffect = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Battle/RaidBattle/eff_DF_GetItem_ico"));
 				this.m_rewardGetGaugeEffect.transform.localScale = new Vector3(2f, 2f, 1f);
 				this.m_rewardGetGaugeEffect.transform.parent = this.m_charaIconRenderer.transform.parent;
