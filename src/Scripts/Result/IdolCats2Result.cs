@@ -386,6 +386,13 @@ public class IdolCats2Result : PointResultBase
 		m_nextRankIcon = GetTextureByName( m_actScoreQuestData.classDataList[ m_classCurrentIdx ].nextRankIcon );
 
 		string message  = m_actScoreQuestData.classDataList[ m_classCurrentIdx ].message;
+
+		m_preCountClassPoint = m_currentCountValue;
+
+		m_rankGauge.width = m_defaultRankGaugewidth;
+
+		m_nextRankDiffPoint.text = "0";
+
 		if ( !string.IsNullOrEmpty( message ) )
 		{
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
@@ -400,12 +407,6 @@ public class IdolCats2Result : PointResultBase
 		{
 			FinishShowClassUpDialog();
 		}
-
-		m_preCountClassPoint = m_currentCountValue;
-
-		m_rankGauge.width = m_defaultRankGaugewidth;
-
-		m_nextRankDiffPoint.text = "0";
 
 		// くりすたるエフェクト
 		m_rewardGetGaugeEffect = (GameObject)Instantiate(Resources.Load("Prefabs/Battle/RaidBattle/eff_DF_GetItem_ico"));
