@@ -303,6 +303,12 @@ public class RankEventResultNew : PointResultBase
 
 		string msg = m_actScoreQuestData.classDataList[ m_classCurrentIdx ].message;
 
+		m_preCountClassPoint = m_currentCountValue;
+
+		m_rankGauge.width = m_defaultRankGaugewidth;
+		
+		m_nextRankDiffPoint.text = "0";
+
 		if( !string.IsNullOrEmpty( msg ) )
 		{
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
@@ -323,12 +329,6 @@ public class RankEventResultNew : PointResultBase
 		{
 			FinishShowClassUpDialog();
 		}
-
-		m_preCountClassPoint = m_currentCountValue;
-
-		m_rankGauge.width = m_defaultRankGaugewidth;
-		
-		m_nextRankDiffPoint.text = "0";
 
 		m_rewardGetGaugeEffect = (GameObject)Instantiate(Resources.Load("Prefabs/Battle/RaidBattle/eff_DF_GetItem_ico"));
 		m_rewardGetGaugeEffect.transform.localScale = new Vector3( 2.0f , 2.0f , 1.0f );
