@@ -362,7 +362,7 @@ public partial class QuestManager : EL_Singleton<QuestManager>
 				}
 
 				if(_questData.fieldSpeedList != null) {
-					moveSpeed = _questData.fieldSpeedList[0] + MODEL_OFFSETZ_LONG;
+					moveSpeed = _questData.fieldSpeedList[0];
 				}
 
 				//移動
