@@ -161,6 +161,7 @@ public class VoteResult : MonoBehaviour
 					ShowRankingInfo( m_rankListL, m_schoolBadge_L );
 					ShowRankingInfo( m_rankListR, m_schoolBadge_R );
 					
+					StartCoroutine( WaitEndDownloadBundle( () => {
 					//演出を再生するかを確認.
 					if( m_isEndDownloadBundle )
 					{
@@ -199,6 +200,7 @@ public class VoteResult : MonoBehaviour
 					
 					//終了イベント呼び出し
 					m_onEndDownload.Invoke();
+					} ) );
 				}
 			} );
 	}
@@ -264,6 +266,15 @@ public class VoteResult : MonoBehaviour
 	private void ChangeState( STATE state )
 	{
 		m_state = state;
+	}
+	
+	private System.Collections.IEnumerator WaitEndDownloadBundle( Action onEnd )
+	{
+		while( !m_isEndDownloadBundle )
+		{
+			yield return null;
+		}
+		onEnd();
 	}
 	
 	private void ShowRankingInfo( VoteRankingItem[] rankItemList, GameObject budgeObj )
