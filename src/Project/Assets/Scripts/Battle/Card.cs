@@ -33,9 +33,9 @@ public partial class Card : Character {
 		as_invoke.transform.parent = CardBody.transform;
 		as_invoke.transform.localPosition = new Vector3 ( 0, 0, EFFECT_ROOT_POS );
 
-		string assetName = string.Empty;
 		int count = m_execAnswerSkillList.Count;
 		for (int i = 0; i < count; ++i, ++m_execAnswerSkillIndex) {
+			string assetName = string.Empty;
 			SkillData skillData = ActiveAnswerSkillData;
 
 			switch((SkillData.Type) skillData.type) {
@@ -158,7 +158,7 @@ public partial class Card : Character {
 				break;
 			}
 
-			GameObject resultObj = GameObject.Instantiate(Resources.Load(assetName)) as GameObject;
+			GameObject resultObj = string.IsNullOrEmpty(assetName) ? null : GameObject.Instantiate(Resources.Load(assetName)) as GameObject;
 			if (resultObj != null) {
 				m_ASLabelObjList[i] = resultObj;
 				resultObj.transform.parent = CardBody.transform;
