@@ -687,7 +687,7 @@ public class RaidBattleUserCtrl : MonoBehaviour {
     }
     
     void PlayAnimation(AnimType type) {
-        if (type == m_preAnim) {
+        if (type == m_curAnim) {
             return;
         }
 
@@ -875,7 +875,9 @@ public class RaidBattleUserCtrl : MonoBehaviour {
             Destroy(damageEffectObj, 3.0f);
         }
         PlayAnimation(AnimType.DAMAGE);
-        m_state = State.DAMAGE;
+        if (m_state != State.RESURRECT && m_state != State.ATTACK) {
+            m_state = State.DAMAGE;
+        }
     }
 	
 	public string DumpMemberInfo()
