@@ -52,6 +52,7 @@ public class VoteEntryInfo : MonoBehaviour
         m_iconMsg.materials[0].mainTexture = entryInfo.texMainComment;
         SetEntryInfo(entryInfo);
         m_orgCharaTrans.Set(m_iconMain.transform);
+        m_orgBgTrans.Set(m_moveRoot.transform);
     }
 
     private void SetEntryInfo(VoteEvData.EntryInfo entryInfo)
