@@ -238,7 +238,7 @@ public class AtlasBundleManager : EL_Singleton<AtlasBundleManager>
 				continue;
 			}
 
-			if(dat.atlasName.IndexOf(atlasName)>=0)
+			if(dat.atlasName.Substring (0, dat.atlasName.Length - ATLAS_BUNDLENAME_HASH_LENGTH) == atlasName)
 			{
 				return "atls_" + dat.atlasName;
 			}
