@@ -45,7 +45,7 @@ public class EditBoxCollier : MonoBehaviour
 		Vector2 min = new Vector2 (sizeDelta.x * anchorMin.x - pivot.x, sizeDelta.y * anchorMin.y - pivot.y);
 		Vector2 max = new Vector2 (sizeDelta.x * anchorMax.x - pivot.x, sizeDelta.y * anchorMax.y - pivot.y);
 		
-		Vector2 detCenter = (max - min) * 0.5f;
+		Vector2 detCenter = sizeDelta * 0.5f;
 		
 		m_collider.center = new Vector3 (detCenter.x - pivot.x, detCenter.y - pivot.y, m_collider.center.z);
 		m_collider.size = new Vector3 (sizeDelta.x, sizeDelta.y, m_collider.size.z);
