@@ -115,7 +115,7 @@ public class RaidAreaManager : MonoBehaviour {
                         raidRobjGD.transform.SetParent(animeRootGO.transform, false);
 
                         Vector3 prevPosition = raidRobjGD.transform.localPosition;
-                        Vector3 editPosition = new Vector3((float)eventInfo.areaGDAssetX, (float)eventInfo.areaGDAssetX, prevPosition.z);
+                        Vector3 editPosition = new Vector3((float)eventInfo.areaGDAssetX, (float)eventInfo.areaGDAssetY, prevPosition.z);
                         raidRobjGD.transform.localPosition = editPosition;
 
                     }
