@@ -663,7 +663,7 @@ public class PointResultBase : MonoBehaviour
 			for(int count = 0; count < m_actScoreQuestData.classDataList.Count; count ++)
 			{
 				tmpBeforeRankIcon = m_actScoreQuestData.classDataList[count].beforeRankIcon;
-				tmpAfterRankIcon = m_actScoreQuestData.classDataList[count].beforeRankIcon;
+				tmpAfterRankIcon = m_actScoreQuestData.classDataList[count].nextRankIcon;
 				// 変更前
 				if(! targetList.Contains(tmpBeforeRankIcon) && ! string.IsNullOrEmpty(tmpBeforeRankIcon))
 				{
