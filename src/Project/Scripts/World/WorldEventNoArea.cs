@@ -41,6 +41,7 @@ public class WorldEventNoArea : MonoBehaviour
 		// ワールドオブジェクトの作成
 		if( m_objectAreaContextList == null || m_objectAreaContextList.Count <= 0 )
 		{
+			OnExitComplete();
 			return;
 		}
 
