@@ -594,6 +594,11 @@ public class ClearDeckDialog : MonoBehaviour
         {
             foreach (var j in m_clearDeckData.clearDeckUserDataList)
             {
+                if (j == null)
+                {
+                    continue;
+                }
+
                 // テクスチャを持ってないものを検出
                 foreach (var i in j.deckCardDataList)
                 {
@@ -631,6 +636,13 @@ public class ClearDeckDialog : MonoBehaviour
         {
             m_addIdList.Remove(id);
             return FAVORITE_RESULT_TYPE.REMOVE;
+        }
+
+        // 削除リストに含まれている場合は削除を取り消す
+        if (m_rmIdList.Contains(id))
+        {
+            m_rmIdList.Remove(id);
+            return FAVORITE_RESULT_TYPE.SUCCESS;
         }
 
         // お気に入りの最大値を超える場合は入力失敗
