@@ -118,7 +118,7 @@ public class DieEventAreaManager : AreaManager
                 if (onEnd != null)  onEnd();
 
                 // チーム決定前オープニング
-                DieEventAreaData.TalkData talkData = this.m_dieEvData.openingTalkData;
+                DieEventAreaData.TalkData talkData = this.m_dieEvData != null ? this.m_dieEvData.openingTalkData : null;
                 if (talkData != null)
                 {
                     // 非アクティブにして会話UIは自分で作る
