@@ -501,6 +501,7 @@ public class ResultManager : EL_Singleton<ResultManager> {
 			if(!EL_Singleton<FaderManager>.GetInstance().isFading(FaderManager.TYPE.MASTER)){
 				if(EL_Singleton<GameManager>.GetInstance().IsDefender()){
 					RankingMove();
+					break;
 				}
 				if(EL_Singleton<GameManager>.GetInstance().IsCoop2P()){
 					if(!EL_Singleton<Coop2PManager>.GetInstance().IsResultDialogClosed()){
