@@ -297,8 +297,11 @@ public class DefenceCharaCtrl : DefenceHitCollider
                 effect.layer = LayerMask.NameToLayer("MyChara");
 
 				m_isIdleAttack = false;
-				m_state = State.IDLE;
-				m_isPlayAnim = true;
+				if(m_state == State.IDLE_ATTACK)
+				{
+					m_state = State.IDLE;
+					m_isPlayAnim = true;
+				}
 			});
 		}
 	}
