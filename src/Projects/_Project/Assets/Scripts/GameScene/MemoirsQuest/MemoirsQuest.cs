@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 {
@@ -614,6 +615,13 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 			// 一覧表示が成功と同時処理を終わらせる
 			NetworkRequestManager.GetInstance().requestListTalkDataMemoirs( MemoirsDataTemp, delegate( int resultStatus, ListMemoirsTalkData listMemoirsTalkData )
 			{
+				if( resultStatus < 0 || listMemoirsTalkData == null || listMemoirsTalkData.talkScript == null || !listMemoirsTalkData.talkScript.Any() )
+				{
+					OpenDeck();
+					m_questList.SetEnableScroll();
+					isPressLevelTalkScript = false;
+					return;
+				}
 				ListMemoirsTalkData.TalkScript talkScript = listMemoirsTalkData.talkScript[0];
 				// ストーリー会話
 				ShowStoryPrologue(
@@ -638,6 +646,13 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 			// 一覧表示が成功と同時処理を終わらせる
 			NetworkRequestManager.GetInstance().requestListTalkDataMemoirs( MemoirsDataTemp, delegate( int resultStatus, ListMemoirsTalkData listMemoirsTalkData )
 			{
+				if( resultStatus < 0 || listMemoirsTalkData == null )
+				{
+					OpenDeck();
+					m_questList.SetEnableScroll();
+					isPressLevelTalkScript = false;
+					return;
+				}
 				m_listMemoirsTalkData = listMemoirsTalkData;
 
 				// クエストデータ一覧取得
@@ -761,7 +776,7 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 			}
 			NetworkRequestManager.GetInstance().requestImagesByPath( pathList, delegate( int result, Texture2D[] textureArray )
 			{
-				if( pathMaxIndex != textureArray.Length )
+				if( textureArray == null || pathMaxIndex != textureArray.Length )
 				{
 					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate( int _result ) {
 						ShowStoryPrologue(scriptText, imgList, onCloseComplete, endBgmId, _bgmStrings, _seStrings, needBackImg, _scriptId);
