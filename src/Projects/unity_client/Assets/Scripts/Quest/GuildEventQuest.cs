@@ -1665,7 +1665,7 @@ public class GuildEventQuest : MonoBehaviour
 			}
 			NetworkRequestManager.GetInstance().requestImagesByPath(array2, delegate(int result, Texture2D[] textureArray)
 			{
-				if (imgList.Split('|').Length != textureArray.Length)
+				if (textureArray == null || imgList.Split('|').Length != textureArray.Length)
 				{
 					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).InvokeNetworkErrorDialog(1, result, delegate
 					{
