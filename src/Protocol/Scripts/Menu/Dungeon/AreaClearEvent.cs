@@ -191,7 +191,10 @@ public class AreaClearEvent : MonoBehaviour
 		obj_get_card.SetActive(false);
 		iTween.MoveTo(obj_trans,iTween.Hash("x",0,"islocal",true,"time",anim_time,"easetype",iTween.EaseType.linear,"oncomplete","OnTransComplete","oncompletetarget",gameObject));
 
-		EL_Singleton<AchievementManager>.GetInstance().UnlockAreaAchievement(area_data.id);
+		if(area_data != null)
+		{
+			EL_Singleton<AchievementManager>.GetInstance().UnlockAreaAchievement(area_data.id);
+		}
 	}
 	/// <summary>
 	/// Raises the trans complete event.
