@@ -133,6 +133,7 @@ public partial class QuestManager : EL_Singleton<QuestManager> {
 				}
 			} else {
 				m_EncountInterval = 95;
+				progressPace = questData.progressTime / m_EncountInterval;
 			}
 		}
 
