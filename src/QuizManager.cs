@@ -180,7 +180,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 							((data.type == (int)Quiz.Type.LineMatching) && m_CurrentLineMatchQuizCnt >= lineMatchPanelMaxCnt) ||
 							((data.type == (int)Quiz.Type.QSMultiAnswers) && m_CurrentMultiAnswerQuizCnt >= multiAnswerPanelMaxCnt) ||
 							((data.type == (int)Quiz.Type.JudgeGroup) && m_CurrentJudgeGroupQuizCnt >= judgeGroupPanelMaxCnt) ||
-							((data.type == defaultSingleColorStackSize) && m_CurrentTraceCharaQuizCnt >= traceCharaPanelMaxCnt)
+							((data.type == (int)Quiz.Type.TraceChara) && m_CurrentTraceCharaQuizCnt >= traceCharaPanelMaxCnt)
 					)) {
 						continue;
 					}
@@ -494,7 +494,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 					((data.type == (int)Quiz.Type.LineMatching) && m_CurrentLineMatchQuizCnt >= lineMatchPanelMaxCnt) ||
 					((data.type == (int)Quiz.Type.QSMultiAnswers) && m_CurrentMultiAnswerQuizCnt >= multiAnswerPanelMaxCnt) ||
 					((data.type == (int)Quiz.Type.JudgeGroup) && m_CurrentJudgeGroupQuizCnt >= judgeGroupPanelMaxCnt) ||
-					((data.type == defaultSingleColorStackSize) && m_CurrentTraceCharaQuizCnt >= traceCharaPanelMaxCnt)
+					((data.type == (int)Quiz.Type.TraceChara) && m_CurrentTraceCharaQuizCnt >= traceCharaPanelMaxCnt)
 			)) {
 				continue;
 			}
