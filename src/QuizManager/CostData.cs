@@ -10,7 +10,7 @@ public class CostData
 		{
 			public enum Type
 			{
-				Time = global::SkillData.Type.Invalid + 1,
+				Time = (int)global::SkillData.Type.Invalid + 1,
 				EnemyHpDownAndTime,
 				TimeMinusExpCylinderArrow,
 				KillSLvMax,
