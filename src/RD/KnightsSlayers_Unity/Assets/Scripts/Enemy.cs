@@ -125,7 +125,7 @@ public partial class Enemy : Character
 				this.m_enemy.AttachEnemySkillAnimationEventListenr(effectGo);
 				Transform effect = effectGo.transform;
 				effect.parent = m_enemy.transform.parent;
-				effect.localPosition = EnemyManager.I.ENEMY_POS[EnemyManager.I.EnemyNum][m_enemyIndex];
+				effect.localPosition = EnemyManager.I.ENEMY_POS[EnemyManager.I.EnemyNum - 1][m_enemyIndex];
 				effect.localRotation = Quaternion.identity;
 				effect.localScale = Vector3.one;
 
@@ -578,7 +578,17 @@ public partial class Enemy : Character
 				{
 					//ランダム
 					case PredationRepopOrder.Random:
-						ret = UnityEngine.Random.Range(0, m_repopEnemyIdList.Count);
+						{
+							List<int> validIndexList = new List<int>();
+							for (int i = 0; i < m_repopEnemyIdList.Count; i++)
+							{
+								if (repopEnemyData.enemyDatas.ContainsKey(m_repopEnemyIdList[i]))
+								{
+									validIndexList.Add(i);
+								}
+							}
+							ret = validIndexList.Count > 0 ? validIndexList[UnityEngine.Random.Range(0, validIndexList.Count)] : UnityEngine.Random.Range(0, m_repopEnemyIdList.Count);
+						}
 						break;
 
 					//先頭から取得
