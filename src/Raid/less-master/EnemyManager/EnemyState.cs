@@ -117,6 +117,7 @@ public class EnemyState
                 m_stateID = _stateID;
                 m_turn = _restTurn;
                 m_prio = stateData.priority;
+                m_curStateData = stateData;
             }
         }
 
