@@ -20,6 +20,8 @@ public class RaidBossScrollView : MonoBehaviour
 
     private Camera          m_ScrollViewCamera = null;
     private SwipeListController m_swipeListCtr = null;
+    private Camera          m_baseCamera = null;
+    private Vector3         m_cameraBasePos = Vector3.zero;
 
     private void Start()
     {
@@ -68,7 +70,12 @@ public class RaidBossScrollView : MonoBehaviour
             m_ScrollViewCamera.rect = viewportRect;
             m_ScrollViewCamera.orthographicSize = mainCamera.orthographicSize * viewportH;
 
-            Vector3 cameraPos = m_ScrollViewCamera.transform.localPosition;
+            if (m_baseCamera != m_ScrollViewCamera)
+            {
+                m_baseCamera = m_ScrollViewCamera;
+                m_cameraBasePos = m_ScrollViewCamera.transform.localPosition;
+            }
+            Vector3 cameraPos = m_cameraBasePos;
             cameraPos.y = cameraPos.y - 120;
             m_ScrollViewCamera.transform.localPosition = cameraPos;
         }
