@@ -250,7 +250,9 @@ public class RaidLevel : MonoBehaviour {
 		if(Deck!=null) {
 			Deck.SetForceNotToOpenStatusView(true);
 		}
-		m_RaidPortal.setActiveCover(true);
+		if (m_RaidPortal != null) {
+			m_RaidPortal.setActiveCover(true);
+		}
 		m_confirmDialog.SetActive(true);
 		m_confirmDialog.transform.localScale = new Vector3(1,0,1);
 		iTween.ScaleTo(m_confirmDialog, iTween.Hash("y", 1, "time", 0.2f));
@@ -308,7 +310,9 @@ public class RaidLevel : MonoBehaviour {
 
 	private void OnPressedConfirmNoButton(EX2D_Button button) {
 		Deck.SetForceNotToOpenStatusView(false);
-		m_RaidPortal.setActiveCover(false);
+		if (m_RaidPortal != null) {
+			m_RaidPortal.setActiveCover(false);
+		}
 		CloseConfirmDialog();
 	}
 
