@@ -103,7 +103,7 @@ public class GoldDungeonGroupList : AbstractData
 			this.gldD.talkImg = convertJSONUnicode2UTF8WithoutEncoding(getJsonStrField(objD, "talkImg"));		// 晶子の新開放演出テキスト画像名
 			this.gldD.talkSound = convertJSONUnicode2UTF8WithoutEncoding(getJsonStrField(objD, "talkSound"));		// 晶子の新開放演出サウンド名
 			this.gldD.talkSE = convertJSONUnicode2UTF8WithoutEncoding(getJsonStrField(objD, "talkSE"));		// 晶子の新開放演出SE名
-			this.gldD.talkUiType = getJsonIntField(jsonObject, "talkUiType", 0);	// 晶子の新開放UIのタイプ情報
+			this.gldD.talkUiType = getJsonIntField(objD, "talkUiType", 0);	// 晶子の新開放UIのタイプ情報
 		}
 
 		// 各アイコン群
