@@ -299,6 +299,10 @@ public class JudgeGroupChoiceObject : MonoBehaviour
         {
             m_positionIdentifier = "R";
         }
+        else
+        {
+            m_positionIdentifier = "C";
+        }
 
         // JudgeGroupPrefabsに通知する
         m_judgeGroupPrefabs.NotifyPosition(m_ChoiceNumber, m_positionIdentifier);
