@@ -15,7 +15,7 @@ public class RevivalEffectData : AbstractData {
 	}
 
 	public override bool validateData(){
-		if(revivalEffetObj != null){
+		if(!string.IsNullOrEmpty(m_assetBundleName)){
 			return true;
 		}
 		else return false;
