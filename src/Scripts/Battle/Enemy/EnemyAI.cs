@@ -505,7 +505,8 @@ public class EnemyAI
 			// 次の条件と組み合わせる
 			if (gambitData.action == GambitData.Actions.NextAnd || gambitData.action == GambitData.Actions.NextOr)
 			{
-				bool ok = gambitData.action == GambitData.Actions.NextAnd ? isChainSatisfied && result.isSuccess : isChainSatisfied || result.isSuccess;
+				bool ok = !isInChain ? result.isSuccess
+					: gambitData.action == GambitData.Actions.NextAnd ? isChainSatisfied && result.isSuccess : isChainSatisfied || result.isSuccess;
 				isChainSatisfied = ok;
 				isInChain = true;
 				prevList = result.pickupCharacterList;
