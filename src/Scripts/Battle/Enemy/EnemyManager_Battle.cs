@@ -158,6 +158,7 @@ public partial class EnemyManager : EL_Singleton<EnemyManager>
 
 	private IEnumerator PreemptiveAttackRoutine()
 	{
+		yield return null;	// m_attackRoutine が入ってから進める(攻撃する敵がいなくても終わりが分かるように)
 		for (int i = 0; i < m_enemyNum; i++)
 		{
 			Enemy enemy = enemys[i];
