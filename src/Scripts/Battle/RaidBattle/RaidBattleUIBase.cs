@@ -143,7 +143,7 @@ public class RaidBattleUIBase : MonoBehaviour {
 		m_logoClear.SetActive(false);
 		for(int i=0; i<m_raidEnemyUiList.Count; i++){
 			if(m_raidEnemyUiList[i] != null){
-				Destroy(m_raidEnemyUiList[i]);
+				Destroy(m_raidEnemyUiList[i].gameObject);
 			}
 		}
 
