@@ -855,7 +855,7 @@ public class RaidQuizQTEMemory : RaidQuizQTEBase {
             if(m_gaugeCtl.gameObject.activeSelf == true){
                 StartCoroutine(Utils.WaitForSecondsCallback(refreshDelayTime, 
                         ()=>{
-                            if(_isMe == true ){
+                            if(_isMe == true && myData.isFianlAnsered == false){
                                 myData.UpdateParam(param, isCorrect, _isFinalAnswered);
                             }
                             m_gaugeCtl.UpdateParam(( float )CalcResultCorrectParam(false));
