@@ -583,6 +583,12 @@ public class EditDeckWindow : EditCardWindowBase
 
 		DeckSlideTo( btn.ButtonID , false , false );
 
+		if (m_currentDeckContainer.No != btn.ButtonID) {
+			m_TextField.SetActive (false);
+			EL_Singleton<EX2D_GUIController>.GetInstance().RemoveBackButton(m_closeButtonInEdit.GetComponent<EX2D_Button>());
+			return;
+		}
+
 		m_deckNameItemText = text;
 		text_field.Text = m_currentDeckContainer.DeckName;
 		OnPressedTextField (btn);
