@@ -75,7 +75,10 @@ namespace Quiz
 
             if (GameManager.GetInstance().IsDefender() || GameManager.GetInstance().IsCoop2P())
             {
-                _correctNumber = data.correctNo;
+                if (data != null)
+                {
+                    _correctNumber = data.correctNo;
+                }
             }
             else
             {
@@ -83,7 +86,7 @@ namespace Quiz
 				this._correctNumber = 0;
 
 				int seed = UnityEngine.Random.seed;
-				if (data.isDoneShuffle) {
+				if (data != null && data.isDoneShuffle) {
 					seed = data.shuffleSeed;
 				}
 				UnityEngine.Random.seed = seed;
@@ -110,8 +113,10 @@ namespace Quiz
 					}
 				}
 
-				data.shuffleSeed = seed;
-				data.isDoneShuffle = true;
+				if (data != null) {
+					data.shuffleSeed = seed;
+					data.isDoneShuffle = true;
+				}
             }
 
             for (int i = 0; i < kAnswerNum; i++)
