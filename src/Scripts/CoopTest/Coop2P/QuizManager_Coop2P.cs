@@ -316,6 +316,8 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			qData.type = incomeQuizdata.type;
 			qData.answerRatio = incomeQuizdata.answerRatio;
 			qData.attr = incomeQuizdata.attr;
+			qData.isBoostAttr = incomeQuizdata.isBoost;
+			qData.boostedColor = incomeQuizdata.boostedColor;
 			qData.correctNo = incomeQuizdata.correctNo;
 			qData.state = (QuizData.State)incomeQuizdata.state;
 			qData.limitASTime = incomeQuizdata.limitASTime;
