@@ -781,6 +781,12 @@ public partial class GameManager : EL_Singleton<GameManager> {
 
 		CardData cardData = (CardData)gachaCardDataArrayList[m_CrystalTargetIdx];
 
+		if (cardData.gachaCardAdditionData == null) {
+			if (m_OnFinishedCrystalResourceDownloadByChangeCardDelegate != null) {
+				m_OnFinishedCrystalResourceDownloadByChangeCardDelegate(false);
+			}
+			return;
+		}
 		reqTextureUrlList.Add("gacha/spot/" + cardData.gachaCardAdditionData.charaImg + ".png");
 
 		NetworkRequestManager.GetInstance().requestImagesByPath(reqTextureUrlList, OnFinishedCrystalGachaDownloadCharaTextureByChangeCard, 0, false);
@@ -916,7 +922,12 @@ public partial class GameManager : EL_Singleton<GameManager> {
 			return;
 		}
 
-		int eventGachaCount = m_multiEventGachaDisplayDataList.Count;
+		int eventGachaCount = 0;
+		foreach (GachaEventDisplayData displayData in m_multiEventGachaDisplayDataList) {
+			if (!string.IsNullOrEmpty(displayData.data.titleBgImg)) {
+				eventGachaCount++;
+			}
+		}
 		if (texArray.Length != eventGachaCount) {
 			if (m_OnFinishedMultiEventResourceDownloadDelegate != null) {
 				m_OnFinishedMultiEventResourceDownloadDelegate(false);
@@ -924,11 +935,12 @@ public partial class GameManager : EL_Singleton<GameManager> {
 			return;
 		}
 
-		for (int i = 0; i < texArray.Length; i++) {
+		int texIdx = 0;
+		for (int i = 0; i < m_multiEventGachaDisplayDataList.Count; i++) {
 			GachaEventDisplayData eventDisplayData = (GachaEventDisplayData)m_multiEventGachaDisplayDataList[i];
 			if (!string.IsNullOrEmpty(eventDisplayData.data.titleBgImg)) {
 				Utils.DestroyTexture(ref eventDisplayData.titleBGTexture);
-				eventDisplayData.titleBGTexture = texArray[i];
+				eventDisplayData.titleBGTexture = texArray[texIdx++];
 				eventDisplayData.titleBGTexture.wrapMode = TextureWrapMode.Clamp;
 			}
 		}
