@@ -52,7 +52,8 @@ public class SerialData : AbstractData
         endDate     = convertJSONUnicode2UTF8WithoutEncoding( getJsonStrField ( jsonObject, "endDate"),false);
 
         cardId  = getJsonIntField ( jsonObject, "cardId", 0);
-        money   = getJsonIntField ( jsonObject, "crystal", 0);
+        money   = getJsonIntField ( jsonObject, "money", 0);
+        crystal = getJsonIntField ( jsonObject, "crystal", 0);
         friendPoint = getJsonIntField ( jsonObject, "friendPoint", 0);
 	}
 
