@@ -337,6 +337,7 @@ public partial class Enemy : Character {
 			}
 			int buffValue = 0;
 			int buffValue2 = 0;
+			Dictionary<Card, int> buffValueByCard = new Dictionary<Card, int>();
 			bool isNeedEffeHp = false;
 			bool isNeedEffeAtk = false;
 			if (skill.param1 > 0) {
@@ -365,6 +366,7 @@ public partial class Enemy : Character {
 				}
 				value = -value;
 				buffValue = value;
+				buffValueByCard[target2] = value;
 				value2 = -value2;
 				buffValue2 = value2;
 				target2.SetupBuff(Card.BuffType.Curse, value, skill.paramType, skill.MakeAttributeFlag(), turn, buffValue2, turn == -1);
@@ -432,7 +434,7 @@ public partial class Enemy : Character {
 			yield return new WaitForSeconds(1f);
 			foreach (Card target6 in cardList) {
 				if (!target6.RejectCurseFlag) {
-					target6.InvokeSetHpUpDownEffectOnHP(buffValue);
+					target6.InvokeSetHpUpDownEffectOnHP(buffValueByCard[target6]);
 				} else {
 					target6.RejectCurseFlag = false;
 				}
