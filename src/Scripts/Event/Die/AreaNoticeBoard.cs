@@ -27,7 +27,7 @@ public class AreaNoticeBoard : MonoBehaviour {
 	}
 	
 	void Update() {
-		if( m_noticeInfo == null || m_noticeInfo.Length <= 0 ) {
+		if( m_noticeInfo == null || m_noticeInfo.Length <= 0 || m_textArray == null ) {
 			return;
 		}
 
