@@ -314,6 +314,8 @@ public class DieEventHQInfo : MonoBehaviour {
 							"delay", delay,
 							"onupdate", "SetCharaAlpha",
 							"onupdatetarget", this.gameObject,
+							"oncomplete", "OnEndIn",
+							"oncompletetarget", this.gameObject,
 							"easetype", iTween.EaseType.easeOutCubic ) );
 	}
 
