@@ -240,10 +240,18 @@ public class VoteEntryList : MonoBehaviour
 		{
 			if (result < 0)
 			{
+				if (this.CallBack_OnEndDownload != null)
+				{
+					this.CallBack_OnEndDownload();
+				}
 				return;
 			}
 			if (list.Count != texList.Length)
 			{
+				if (this.CallBack_OnEndDownload != null)
+				{
+					this.CallBack_OnEndDownload();
+				}
 				return;
 			}
 			for (int i = 0; i < list.Count; i++)
@@ -281,7 +289,7 @@ public class VoteEntryList : MonoBehaviour
 		if (this.m_ticketImg != null)
 		{
 			string eventPointIconImg = this.m_voteEvData.eventPointIconImg;
-			string imgPath = VoteUtils.GetImgPath(eventPointIconImg);
+			string imgPath = VoteUtils.GetTicketImgPath(eventPointIconImg);
 			if (!string.IsNullOrEmpty(eventPointIconImg) && this.m_textureCache.ContainsKey(imgPath))
 			{
 				this.m_ticketImg.GetComponent<Renderer>().material.mainTexture = this.m_textureCache[imgPath];
