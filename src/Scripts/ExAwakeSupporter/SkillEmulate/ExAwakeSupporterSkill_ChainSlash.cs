@@ -147,8 +147,10 @@ public class ExAwakeSupporterSkill_ChainSlash : ExAwakeSupporterSkillBase {
       target.AddDamageByExAwakeSupporter(damageValue, skillAttr, false, false, needDamageFont, false, false);
     }
 
-    SoundManager.SE seIndex = GetAttackSEIndex(skillAttr, target.GetAttr());
-    SoundManager.GetInstance().PlaySE(seIndex, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
+    if (skillAttr != -1) {
+      SoundManager.SE seIndex = GetAttackSEIndex(skillAttr, target.GetAttr());
+      SoundManager.GetInstance().PlaySE(seIndex, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
+    }
 
     if (m_bundleCtrl != null) {
       if (needBundleSkipEffect) {
