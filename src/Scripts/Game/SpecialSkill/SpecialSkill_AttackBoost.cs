@@ -38,7 +38,7 @@ class SpecialSkill_AttackBoost : SpecialSkill_Recover {
 
 		if (this.SSParam4 > 0)
 		{
-			m_func = Function.Basis;
+			m_func = Function.AttackUpWithGuardDown;
 		}
 		else
 		{
