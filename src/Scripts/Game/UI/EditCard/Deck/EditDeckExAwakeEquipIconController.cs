@@ -343,6 +343,9 @@ public class EditDeckExAwakeEquipIconController : MonoBehaviour
 				EditCardInfo info = m_equipExAwakeInfos [i];
 				m_equipExAwakeInfos [i] = m_equipExAwakeInfos [next];
 				m_equipExAwakeInfos [next] = info;
+				isEmptyList [i] = false;
+				isEmptyList [next] = true;
+				i = -1;
 			}
 		}
 	}
