@@ -11,7 +11,7 @@ public class WizQuizStatus : AbstractData
 
 	public override bool validateData()
 	{
-		return this.status == Status.Invalid;
+		return this.status != Status.Invalid;
 	}
 
 	public bool IsExecutable()
