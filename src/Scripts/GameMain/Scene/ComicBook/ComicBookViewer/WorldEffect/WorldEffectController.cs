@@ -271,7 +271,7 @@ public class WorldEffectController : MonoBehaviour {
 
     if( m_data.countDownData != null ) {
       Texture2D charaTex = null;
-      m_texture2DDictionary.TryGetValue( m_data.countDownData.charaImgPath, out charaTex );
+      if( m_data.countDownData.charaImgPath != null ) m_texture2DDictionary.TryGetValue( m_data.countDownData.charaImgPath, out charaTex );
       if( charaTex != null ) {
         if ( !ReplaceImage(charaTex, BUNDLE_CHARA_NAME) ) {
           ReplaceImage(charaTex, BUNDLE_CHARA_NAME_BEFORE);
@@ -279,9 +279,9 @@ public class WorldEffectController : MonoBehaviour {
         }
       }
       Texture2D dateTex = null;
-      m_texture2DDictionary.TryGetValue( m_data.countDownData.dateImgPath, out dateTex );
+      if( m_data.countDownData.dateImgPath != null ) m_texture2DDictionary.TryGetValue( m_data.countDownData.dateImgPath, out dateTex );
       Texture2D dateTenDigitTex = null;
-      m_texture2DDictionary.TryGetValue( m_data.countDownData.dateImgPathTenDigit, out dateTenDigitTex );
+      if( m_data.countDownData.dateImgPathTenDigit != null ) m_texture2DDictionary.TryGetValue( m_data.countDownData.dateImgPathTenDigit, out dateTenDigitTex );
       if( dateTex != null ) {
         ReplaceImage( dateTex, BUNDLE_DATE_NAME );
         if( dateTenDigitTex != null ) {
@@ -289,7 +289,7 @@ public class WorldEffectController : MonoBehaviour {
         }
       }
       Texture2D bgTex = null;
-      m_texture2DDictionary.TryGetValue( m_data.countDownData.bgImgPath, out bgTex );
+      if( m_data.countDownData.bgImgPath != null ) m_texture2DDictionary.TryGetValue( m_data.countDownData.bgImgPath, out bgTex );
       if( bgTex != null ) {
         ReplaceImage( bgTex, BUNDLE_BG_NAME );
       }
