@@ -28,11 +28,11 @@ public class WorldChangeSceneIconController : WorldUIIconMoveTargetBase {
     path_list.Add( _imageName );
     NetworkRequestManager.GetInstance().requestImagesByPath( path_list, ( int result, Texture2D[] textureArray ) => {
       if ( result < 0 ) {
-        Initialize( _nextSceneIndex, _imageName );
+        Debug.LogWarning( "Image request failed: " + _imageName );
         return;
       }
       if ( textureArray == null || textureArray.Length < 1 ) {
-        Initialize( _nextSceneIndex, _imageName );
+        Debug.LogWarning( "Image request returned no texture: " + _imageName );
         return;
       }
 
