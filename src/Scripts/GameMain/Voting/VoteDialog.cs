@@ -239,7 +239,7 @@ public class VoteDialog : MonoBehaviour
 	{
 		var entryList = EL_Singleton<VoteManager>.GetInstance().VoteEnrtyList;
 
-		m_NameObj.renderer.material.mainTexture = entryList.GetTexFromCache( VoteUtils.GetVoteImgPath( m_MyEntry.nameImg ) );
+		m_NameObj.renderer.material.mainTexture = entryList.GetTexFromCache( VoteUtils.GetNameImgPath( m_MyEntry.nameImg ) );
 		m_CharaObj.renderer.material.mainTexture = entryList.GetTexFromCache( VoteUtils.GetVoteImgPath( m_MyEntry.voteImg ) );
 	}
 
@@ -542,7 +542,7 @@ public class VoteDialog : MonoBehaviour
 				EL_Singleton<VoteManager>.GetInstance().UpdateCurrentEventPointText();
 
 				//投票が終わったら、投票ボタンをオフにする + 投票先の顔写真にマスクをかける。
-				if ( voteEvData.contestInfo.id == (int)VoteConsts.CONTEST_TYPE.ONCE ) {
+				if ( contestType == (int)VoteConsts.CONTEST_TYPE.ONCE ) {
 					var entryList = EL_Singleton<VoteManager>.GetInstance().VoteEnrtyList.konyEvVoteInfoListMgr.GetVoteEntryItemList();
 					for ( int i=0; i < entryList.Count; ++i ) {
 
@@ -601,12 +601,15 @@ public class VoteDialog : MonoBehaviour
 		dialogManager.SetAutoDestroy( true );
 		
 		//SE と エフェクト出現
-		EL_Singleton<SoundManager>.GetInstance().PlaySE( SoundManager.SE.GreetingAll, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL );
-		Instantiate( Resources.Load( "Prefabs/Quest/QuestClearPresentParticle" ) );
+		if ( result >= 0 ) {
+			EL_Singleton<SoundManager>.GetInstance().PlaySE( SoundManager.SE.GreetingAll, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL );
+			Instantiate( Resources.Load( "Prefabs/Quest/QuestClearPresentParticle" ) );
+		}
 
 		dialogManager.SetOnCloseCompleteDelegate( delegate(int res) {
 			SwitchAllButtonAct( true );
-			m_AcceptButton.gameObject.SetActive( false );
+			if ( result >= 0 )
+				m_AcceptButton.gameObject.SetActive( false );
 		} );
 	}
 
