@@ -119,7 +119,7 @@ public class VoteEffectManager : MonoBehaviour {
 			}
 
 			if( bundleRes == null ) {
-				m_inputBlocker.SetActive( true );
+				m_inputBlocker.SetActive( false );
 				ChangeState( STATE.Idle );
 				yield break;
 			}
