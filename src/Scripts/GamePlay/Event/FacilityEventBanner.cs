@@ -379,13 +379,17 @@ public class FacilityEventBanner : EventTopBannerBase
 				if (facilityAwakeInfoTitle != null)
 				{
 					//	set logo image
-					if (m_facilityLogoDictionary != null)
+					if (m_facilityLogoDictionary != null && data.logoImgPath != null)
 					{
 						Texture2D logoTexture = null;
 						m_facilityLogoDictionary.TryGetValue(data.logoImgPath, out logoTexture);
 						if (logoTexture != null)
 						{
 							facilityAwakeInfoTitle.Setup(logoTexture, string.Empty);
+						}
+						else
+						{
+							facilityAwakeInfoTitle.Setup(null, data.name);
 						}
 					}
 					else
