@@ -114,7 +114,7 @@ public partial class Card : Character
 
             // 通常覚醒スキル
             List<SkillData> skills = Utils.GetValidAwakeSkillList(cards[i].param);
-            if (skills != null || skills.Count < 1)
+            if (skills != null && skills.Count >= 1)
             {
                 int val = CalcHealthDownValueByInverseAttr(skills.ToArray());
 
@@ -288,7 +288,7 @@ public partial class Card : Character
 
             // 通常覚醒スキル
             List<SkillData> skills = Utils.GetValidAwakeSkillList(cards[i].param);
-            if (skills != null || skills.Count < 1)
+            if (skills != null && skills.Count >= 1)
             {
                 int val = CalcAtkDownValueByInverseAttr(skills.ToArray());
 
@@ -616,7 +616,7 @@ public partial class Card : Character
 
         bool containsType = (skill != null && skill.type == (int)SkillData.Type.PanelBomber);
         bool containsNormalPanel = EL_Singleton<QuizManager>.GetInstance().CheckExistNormalPanel();
-        return (!containsType) || containsNormalPanel;
+        return (containsType && !containsNormalPanel);
     }
 
     /// <summary>
