@@ -239,7 +239,12 @@ public class GuildEventPictBookCardList : GoldDungeonPictBookCardList
 					cardList[num + i].smallTexture = tex;
 					PictBookCardIcon pictBookCardIcon = (PictBookCardIcon)leftIconObj[i].GetComponent(typeof(PictBookCardIcon));
 					PictBookCardData pictBookCardData = cardList[num + i];
-					if (pictBookCardData.collectStatus)
+					if (pictBookCardData.isSecret)
+					{
+						pictBookCardIcon.setUnknownCard(pictBookCardData.collectID);
+						pictBookCardIcon.ResetCardIDAndButtonEnable(pictBookCardData.cardId);
+					}
+					else if (pictBookCardData.collectStatus)
 					{
 						pictBookCardIcon.setCard(pictBookCardData.collectID, pictBookCardData.cardId, pictBookCardData.smallTexture, pictBookCardData.attr, pictBookCardData.GetSubAttribute(), pictBookCardData.race != 0, (Consts.RARITY)pictBookCardData.rarity);
 						pictBookCardIcon.resetCardColor();
