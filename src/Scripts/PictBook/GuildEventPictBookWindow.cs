@@ -86,8 +86,11 @@ public class GuildEventPictBookWindow : GoldDungeonPictBookWindow
 			m_pictBookCardList.transform.localPosition = Vector3.zero;
 			m_pictBookCardList.transform.localScale = Vector3.one;
 			List<PictBookCardData> list = new List<PictBookCardData>();
-			list.AddRange(m_description.cardList.complete);
-			yield return StartCoroutine(((GuildEventPictBookCardList)m_pictBookCardList).Init(0, m_description.cardList.complete.Length, list, new List<PictBookRewardData>(), frameTexture, barTexture));
+			if (m_description.cardList.complete != null)
+			{
+				list.AddRange(m_description.cardList.complete);
+			}
+			yield return StartCoroutine(((GuildEventPictBookCardList)m_pictBookCardList).Init(0, allCount, list, new List<PictBookRewardData>(), frameTexture, barTexture));
 		}
 	}
 
