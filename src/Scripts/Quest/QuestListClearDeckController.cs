@@ -309,6 +309,7 @@ public class QuestListClearDeckController : MonoBehaviour
                     return;
                 }
 
+                m_isOpenCardStatusView = false;
                 OnCardTapAction(m_currentShowUserDeckData);
 
             }, 0);
