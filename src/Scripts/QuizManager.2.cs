@@ -26,7 +26,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			if (EL_Singleton<GameManager>.GetInstance().IsDefender ()) {
 				isSpSkillAvailable = sSkillCard.IsValidSkillToDeck () || sSkillCard.IsValidSkillToRaidMember();
 			} else if (EL_Singleton<GameManager>.GetInstance().IsCoop2P ()) {
-				isSpSkillAvailable = sSkillCard.IsValidReraise () || sSkillCard.IsValidSkillToCoop2PMember ();
+				isSpSkillAvailable = sSkillCard.IsValidSkillToDeck () || sSkillCard.IsValidSkillToCoop2PMember ();
 			} else {
 				isSpSkillAvailable = sSkillCard.IsValidSkillToDeck ();
 			}
