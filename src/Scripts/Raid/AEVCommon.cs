@@ -265,6 +265,7 @@ public class AEVListenerBase : MonoBehaviour
         iTween.ValueTo(this.gameObject, tweenParam);
 
         bool isKeep = (datas[2] == "0000");
+        m_keepFlagColorBG |= isKeep;
         if (!isKeep)
         {
             tweenParam = iTween.Hash(
