@@ -238,15 +238,17 @@ public class RaidManager : EL_Singleton<RaidManager>
             return 0;
         }
 
-        RaidManager.RaidMemberCtrlData leader = MemberDataList[0];
+        RaidManager.RaidMemberCtrlData leader = null;
         for (int i = 0; i < MemberDataList.Count; ++i)
         {
             RaidManager.RaidMemberCtrlData member = MemberDataList[i];
-            if (leader.loginTime > member.loginTime)
+            if (member.memberID == 0 || member.loginTime == 0 || member.isLogout)
+                continue;
+            if (leader == null || leader.loginTime > member.loginTime)
                 leader = member;
         }
 
-        return leader.memberID;
+        return (leader == null) ? 0 : leader.memberID;
     }
 
     /// <summary>メンバー数取得(アクティブ)</summary>
