@@ -505,6 +505,11 @@ public class PvnOlyRankingMenu : MonoBehaviour
 			{
 				GuildManager.GetInstance().loadRankingImg(onLoadedRankingDataEmpty);
 			}
+			else
+			{
+				m_tagChangeFlag = false;
+				onLoadedRankingDataEmpty();
+			}
 		}
 		else
 		{
