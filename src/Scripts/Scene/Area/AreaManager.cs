@@ -3668,6 +3668,7 @@ public class AreaManager : EL_Singleton<AreaManager>
 					NetworkRequestManager.GetInstance().requestImagesByPath(m_pBookImagePathList, OnCompleteRequestPictBookImage);
 				}
 			});
+            return;
         }
 
         m_pBookTextureSet = new PictBookTextureSet();
@@ -3687,17 +3688,17 @@ public class AreaManager : EL_Singleton<AreaManager>
 
             Texture2D outTex = null;
 
-            m_pBookTextureCache.TryGetValue(m_pBookData.pictBookFrameImgPath, out outTex);
-            if (outTex != null) m_pBookTextureSet.frameTexture = outTex;
+            if (!string.IsNullOrEmpty(m_pBookData.pictBookFrameImgPath) && m_pBookTextureCache.TryGetValue(m_pBookData.pictBookFrameImgPath, out outTex) && outTex != null)
+                m_pBookTextureSet.frameTexture = outTex;
 
-            m_pBookTextureCache.TryGetValue(m_pBookData.pictBookCollectFrameImgPath, out outTex);
-            if (outTex != null) m_pBookTextureSet.collectFrameTexture = outTex;
+            if (!string.IsNullOrEmpty(m_pBookData.pictBookCollectFrameImgPath) && m_pBookTextureCache.TryGetValue(m_pBookData.pictBookCollectFrameImgPath, out outTex) && outTex != null)
+                m_pBookTextureSet.collectFrameTexture = outTex;
 
-            m_pBookTextureCache.TryGetValue(m_pBookData.pictBookBarImgPath, out outTex);
-            if (outTex != null) m_pBookTextureSet.barTexture = outTex;
+            if (!string.IsNullOrEmpty(m_pBookData.pictBookBarImgPath) && m_pBookTextureCache.TryGetValue(m_pBookData.pictBookBarImgPath, out outTex) && outTex != null)
+                m_pBookTextureSet.barTexture = outTex;
 
-            m_pBookTextureCache.TryGetValue(m_pBookBannerPath, out outTex);
-            if (outTex != null) m_pBookTextureSet.bannerTexture = outTex;
+            if (!string.IsNullOrEmpty(m_pBookBannerPath) && m_pBookTextureCache.TryGetValue(m_pBookBannerPath, out outTex) && outTex != null)
+                m_pBookTextureSet.bannerTexture = outTex;
         }
         m_isUsePictBookCache = true;
         StartCoroutine(OpenPictBook(this.m_pBookCardList));
