@@ -209,7 +209,7 @@ else
 	){
 		int count = GetVoiceCount( kind );
 		int rand = UnityEngine.Random.Range( 0, count );
-		if( m_voiceIndexHistory.ContainsKey( ((int) kind) ) )
+		if( count > 0 && m_voiceIndexHistory.ContainsKey( ((int) kind) ) )
 		{
 			if( rand == m_voiceIndexHistory[ (int) kind ] )
 			{
