@@ -39,7 +39,9 @@ public class ConfigVoiceAdd : ConfigBase
 	// Update is called once per frame
 	void Update ()
 	{	
-		ButtonItemChange();
+		//通信中や設定画面を開いている間はボタンを戻さない
+		if(!IsRequest && option_obj == null)
+			ButtonItemChange();
 	}
 
 	public override void Init()
