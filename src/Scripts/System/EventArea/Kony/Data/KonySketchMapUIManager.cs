@@ -219,6 +219,8 @@ public class KonySketchMapUIManager : EL_Singleton<KonySketchMapUIManager> {
 					System.Action onRequestEnd = delegate(){
 						if( konyAreaMgr.GetTextureFromCache( path, ref tex ) ){
 							OpenAnswerImage( tex, onEnd );
+						} else {
+							onEnd();
 						}
 					};
 					konyAreaMgr.ImageDownloadRequest( requestList, onRequestEnd );
