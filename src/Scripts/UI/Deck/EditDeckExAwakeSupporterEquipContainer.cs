@@ -29,6 +29,7 @@ public class EditDeckExAwakeSupporterEquipContainer : EditDeckContainerBase
   }
 
   private bool m_isConnecting;
+  private RequestData m_requestData;
   private Action<EditDeckContainerBase> m_onCompleteInitialize;
   private Action m_onCompleteSubmit;
   // 役職スキル持ちカードが使っている枠 (枠 -> 持ち主の枠)
@@ -58,6 +59,7 @@ public class EditDeckExAwakeSupporterEquipContainer : EditDeckContainerBase
   private void Request(RequestData requestData)
   {
     m_isConnecting = true;
+    m_requestData = requestData;
     NetworkRequestManager.GetInstance().RequestEditDeckExAwakeSupporterEquip(requestData, OnCompleteRequest);
   }
 
@@ -74,7 +76,7 @@ public class EditDeckExAwakeSupporterEquipContainer : EditDeckContainerBase
         }
         else
         {
-          Request(null);
+          Request(m_requestData);
         }
       }, resultu);
       return;
