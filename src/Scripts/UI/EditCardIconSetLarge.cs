@@ -96,7 +96,7 @@ public class EditCardIconSetLarge : CardIconSetBase
 
         if (m_CharaIconAppend != null)
         {
-            Destroy(m_CharaIconAppend);
+            Destroy(m_CharaIconAppend.gameObject);
             m_CharaIconAppend = null;
         }
         if (info.flashIconType == CardData.FlashIconType.Present) {
@@ -120,7 +120,7 @@ public class EditCardIconSetLarge : CardIconSetBase
 
         if (m_CharaIconAppend != null)
         {
-            Destroy(m_CharaIconAppend);
+            Destroy(m_CharaIconAppend.gameObject);
             m_CharaIconAppend = null;
         }
 
