@@ -220,6 +220,7 @@ public class GoldDungeonManager : EL_Singleton<GoldDungeonManager>
         {
             if (loadedResourceDictionary == null || loadedResourceDictionary.Count == 0)
             {
+                isComplete = true;
                 return;
             }
 
