@@ -678,6 +678,11 @@ public class QuestListManager : MonoBehaviour
 	//---------------------------------------------------------------
 	public void ShowList(float time, int index = -1)
 	{
+		int lastIndex = (index == m_questObjList.Count - 1) ? index - 1 : m_questObjList.Count - 1;
+		if (lastIndex < 0)
+		{
+			OnShowListComplete();
+		}
 		for (int i = 0; i < m_questObjList.Count; i++)
 		{
 			if(i == index)
@@ -685,7 +690,7 @@ public class QuestListManager : MonoBehaviour
 				continue;
 			}
 
-			iTween.MoveTo(m_questObjList[i], iTween.Hash("x", 0f, "islocal", true, "time", 0.3f, "easetype", iTween.EaseType.easeInOutQuad, "oncomplete", (i != m_questObjList.Count - 1) ? "dummy" : "OnShowListComplete", "oncompletetarget", gameObject));
+			iTween.MoveTo(m_questObjList[i], iTween.Hash("x", 0f, "islocal", true, "time", 0.3f, "easetype", iTween.EaseType.easeInOutQuad, "oncomplete", (i != lastIndex) ? "dummy" : "OnShowListComplete", "oncompletetarget", gameObject));
 		}
 
 		if (m_pictBook != null)
@@ -790,7 +795,7 @@ public class QuestListManager : MonoBehaviour
 	public void CancelQuest(Action _complete, int index)
 	{
 		m_questCancelComplete = _complete;
-		iTween.MoveTo(m_questObjList[index], iTween.Hash("y", LIST_BASE_Y - LIST_HEIGHT * index, "islocal", true, "time", 0.3f, "easetype", iTween.EaseType.easeInOutQuad, "oncomplete", "CancelQuestComplete", "oncompletetarget", gameObject));
+		iTween.MoveTo(m_questObjList[index], iTween.Hash("y", m_questSelectPosY, "islocal", true, "time", 0.3f, "easetype", iTween.EaseType.easeInOutQuad, "oncomplete", "CancelQuestComplete", "oncompletetarget", gameObject));
 		ShowList(0.3f, index);
 	}
 
