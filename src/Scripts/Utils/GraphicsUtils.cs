@@ -23,7 +23,7 @@ public class GraphicsUtils
         {
             for (int x = 0; x < tileX; x++)
             {
-                offsetArray[(y * tileX) + x] = new Vector2((chipSize.x * x), (1.0f - chipSize.y * y));
+                offsetArray[(y * tileX) + x] = new Vector2((chipSize.x * x), (1.0f - chipSize.y * (y + 1)));
             }
         }
 
