@@ -518,6 +518,7 @@ public abstract class QuizWebSocketBase
                 if (RESEND_INTERVAL <= (currentTime - tempData.SendTime))
                 {
                     NativeSend(tempData.Stream);
+                    tempData.SendTime = currentTime;
                     tempData.ResendCount++;
                 }
             }
