@@ -276,6 +276,7 @@ public class SingleRaidBattleUI : RaidBattleUIBase
         if (m_spPanelActiveEffetObjectDict.TryGetValue((int)type, out resultRootObject))
         {
             Destroy(resultRootObject);
+            m_spPanelActiveEffetObjectDict.Remove((int)type);
         }
     }
 
