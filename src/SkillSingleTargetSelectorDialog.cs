@@ -63,15 +63,18 @@ public class SkillSingleTargetSelectorDialog : CardSelectorDialog
 		//有効フラグ設定
 		m_isEnableArray = _isEnableSkillTarget;
 
-		bool isEnabled = false;
-		for (int i = 0; i < _isEnableSkillTarget.Length; i++)
+		bool isEnabled = _isEnableSkillTarget == null;
+		for (int i = 0; _isEnableSkillTarget != null && i < _isEnableSkillTarget.Length; i++)
 			isEnabled |= m_isEnableArray[i];
 		if (isEnabled == false)
 		{
 			m_onCloseSuccessDelegate = ((Card c)
 				=>
 			{
-				_onCloseFailed();
+				if (null != _onCloseFailed)
+				{
+					_onCloseFailed();
+				}
 			});
 			m_onCloseFailedDelegate = _onCloseFailed;
 			m_errorText.Text = GameString.GetString("SPECIAL_SKILL_DISABLE_RERAISE");
