@@ -104,14 +104,18 @@ public partial class Enemy : Character {
 			font.SetupMissAttackColor();
 			font.SetMissAttackText();
 
-			font.FitScreen(gc.GUICamera);
+			if (gc != null) {
+				font.FitScreen(gc.GUICamera);
+			}
 		}
 		else
 		{
 			font.SetupColor(damageAttr, (damageVal < 0));
 			font.SetNumber(System.Math.Abs(damageVal));
 
-			font.FitScreen(gc.GUICamera);
+			if (gc != null) {
+				font.FitScreen(gc.GUICamera);
+			}
 		}
 	}
 
