@@ -17,6 +17,7 @@ public class Cmd_AreaWind : Command {
 		bool ret = owner.CreateAreaWindow();
 		if (ret == false) {
 			owner.Next();
+			return;
 		}
 
 		// アニメーション制御
