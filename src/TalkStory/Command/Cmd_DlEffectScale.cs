@@ -29,11 +29,11 @@ public class Cmd_DlEffectScale : Command {
 		float x = 1f;
 		float y = 1f;
 		float z = 1f;
-		float.TryParse(TalkStoryUtil.GetParamString(items, index), out x);
+		if (!float.TryParse(TalkStoryUtil.GetParamString(items, index), out x)) x = 1f;
 		index++;
-		float.TryParse(TalkStoryUtil.GetParamString(items, index), out y);
+		if (!float.TryParse(TalkStoryUtil.GetParamString(items, index), out y)) y = 1f;
 		index++;
-		float.TryParse(TalkStoryUtil.GetParamString(items, index), out z);
+		if (!float.TryParse(TalkStoryUtil.GetParamString(items, index), out z)) z = 1f;
 		this.value = new Vector3(x, y, z);
 	}
 
