@@ -32,11 +32,12 @@ public class Cmd_Scale : Command {
 		float x = 1f;
 		float y = 1f;
 		float z = 1f;
-		float.TryParse(TalkStoryUtil.GetParamString(items, index), out x);
+		float parsed;
+		if (float.TryParse(TalkStoryUtil.GetParamString(items, index), out parsed)) { x = parsed; }
 		index++;
-		float.TryParse(TalkStoryUtil.GetParamString(items, index), out y);
+		if (float.TryParse(TalkStoryUtil.GetParamString(items, index), out parsed)) { y = parsed; }
 		index++;
-		float.TryParse(TalkStoryUtil.GetParamString(items, index), out z);
+		if (float.TryParse(TalkStoryUtil.GetParamString(items, index), out parsed)) { z = parsed; }
 		this.scale = new Vector3(x, y, z);
 	}
 
