@@ -119,6 +119,9 @@ public class Cmd_SetTargetRotate : Command {
 		}
 
 
+		if(duringCount == 0) {
+			onCompleted = null;
+		}
 		while(targetQueue.Count > 0) {
 			TalkCharacter chara = targetQueue.Dequeue();
 			chara.Rotate(rotateTime, targetRotationEuler, onCompleted);
