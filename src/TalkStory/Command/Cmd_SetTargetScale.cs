@@ -119,11 +119,12 @@ public class Cmd_SetTargetScale : Command {
 		}
 
 
+		bool hasTarget = duringCount > 0;
 		while(targetQueue.Count > 0) {
 			TalkCharacter chara = targetQueue.Dequeue();
 			chara.Scale(scaleTime, targetSize, onCompleted);
 		}
-		if(onCompleted == null) {
+		if(onCompleted == null || !hasTarget) {
 			owner.Next();
 		}
 	}
