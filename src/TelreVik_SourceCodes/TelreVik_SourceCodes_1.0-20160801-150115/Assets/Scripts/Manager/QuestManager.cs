@@ -372,14 +372,14 @@ public partial class QuestManager : EL_Singleton<QuestManager> {
 			// 中景マテリアル数＋フィールドマテリアル数以降は、背景用のテクスチャ
 			int fieldMaterialsNum = m_fieldModel[0].renderer.materials.Length;
 			int middleGroundMaterialsNum = 0;
-			int bTexture2dListLength = questData.bTexture2dList.Length;
+			int dTexture2dListLength = questData.dTexture2dList.Length;
 			Transform middle = m_middleGround.transform.FindChild("FLD26_OrlandiBridgeBack");
 			if (middle != null) {
 				Material[] materials = middle.renderer.materials;
 				middleGroundMaterialsNum = middle.renderer.materials.Length; 
 				for (int i = 0; i < middleGroundMaterialsNum; i++) {
-					for (int j = 0; j < bTexture2dListLength; j++) {
-						if (questData.bTexture2dList[j] != null) {
+					for (int j = 0; j < dTexture2dListLength; j++) {
+						if (questData.dTexture2dList[j] != null) {
 							string texturePath = questData.dTexture2dList[j].name.Split('.')[0];						// テクスチャの名前を"."で区切り、左の部分のみ取得
 							// latteで入力されたテクスチャの名前と、マテリアルの名前を比較し、同じ名前であればテクスチャを置き換える
 							if (materials[i].name.IndexOf(texturePath) >= 0) {
@@ -393,8 +393,8 @@ public partial class QuestManager : EL_Singleton<QuestManager> {
 			Transform windmill = m_middleGround.transform.FindChild("FLD26_OrlandiBridgeWindmillblade");
 			if (windmill != null) {
 				Material material = windmill.renderer.material;
-				for (int j = 0; j < bTexture2dListLength; j++) {
-					if (questData.bTexture2dList[j] != null) {
+				for (int j = 0; j < dTexture2dListLength; j++) {
+					if (questData.dTexture2dList[j] != null) {
 						string texturePath = questData.dTexture2dList[j].name.Split('.')[0];							// テクスチャの名前を"."で区切り、左の部分のみ取得
 						// latteで入力されたテクスチャの名前と、マテリアルの名前を比較し、同じ名前であればテクスチャを置き換える
 						if (material.name.IndexOf(texturePath) >= 0) {
