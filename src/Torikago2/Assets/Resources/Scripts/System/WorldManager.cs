@@ -279,7 +279,7 @@ public class WorldManager : EL_Singleton<WorldManager> {
 		m_needOpenMission = EL_Singleton<GameManager>.GetInstance().GetIsJumpFromJournalGacha();
 
 		// エリア情報初期化
-		m_areaDataList = _areaData;
+		m_areaDataList = _areaData ?? new System.Collections.ArrayList();
 		if( m_areaDataList == null || m_areaDataList.Count <= 0 ) {
 			return;
 		}
@@ -469,7 +469,7 @@ public class WorldManager : EL_Singleton<WorldManager> {
 						//ワールドマップがDLされていない場合はエリア下のマップがないので
                         //デフォルトのものを設定しておく
                         m_assetWorldMapTex = Resources.Load<Texture2D>(WORLDMAP_TEX_PATH);
-						m_State = STATE.NEW_GOLD_DUNGEON_EVENT_LOAD;
+						m_State = STATE.MAIN_BEGIN;
 					} else {
 						m_goldDungeonAreaTex = textureArray[ 0 ];
 						m_State = STATE.NEW_GOLD_DUNGEON_EVENT_BEGIN;
@@ -573,6 +573,7 @@ public class WorldManager : EL_Singleton<WorldManager> {
 				m_State = STATE.COMING_SOON_WAIT_DL;
 				NetworkRequestManager.GetInstance().requestImagesByPath( new string[] { MakeNextStoryImagePath( m_ComingSoonTextureName ) }, ( result, textures ) => {
 					if( result < 0 ) {
+						EL_Singleton<FaderManager>.GetInstance().FadeIn_Master( null );
 						if( !CheckNewGoldDungeonAreaEvent() ) {
 							m_State = STATE.MAIN_BEGIN;
 						} else {
