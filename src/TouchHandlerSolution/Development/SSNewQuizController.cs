@@ -282,6 +282,7 @@ public class SSRightBrainQuizController : MonoBehaviour
             if( m_timeSpawn < 0.0f ) {
                 m_state = State.STATE_OUT;
                 m_panel.animation.Play( "Out" );
+                m_timeSpawn = m_panel.animation["Out"].length;
                 m_window.SetActive( false );
             }
             break;
