@@ -401,7 +401,8 @@ public class CardMixMovCardChange : MonoBehaviour
     void SetEvolutionCompletedCard(EditCardInfo info)
     {
         Texture2D resultMidTex = GetResultCardMiddleTexture();
-        int resultCardRarity = GetResultCardInfo().rarity;
+        EditCardInfo resultInfo = GetResultCardInfo();
+        int resultCardRarity = (resultInfo != null) ? resultInfo.rarity : info.rarity;
 
         if ((CardCharaSS != null) && (resultCardRarity >= 9))
         {
@@ -419,13 +420,16 @@ public class CardMixMovCardChange : MonoBehaviour
                 {
                     type = resultCardInfo.type;
                 }
-                Texture2D legTex = (Texture2D)Resources.Load(Utils.GetLegendCardBackgroundPath(type));
-                CardCharaSSBG.renderer.material.mainTexture = legTex;
+                if (CardCharaSSBG != null)
+                {
+                    Texture2D legTex = (Texture2D)Resources.Load(Utils.GetLegendCardBackgroundPath(type));
+                    CardCharaSSBG.renderer.material.mainTexture = legTex;
 
-                // Zが合成の進行によって前後するので、強制的に0に
-                Vector3 pos = this.CardCharaSSBG.transform.localPosition;
-                pos.z = 0;
-                this.CardCharaSSBG.transform.localPosition = pos;
+                    // Zが合成の進行によって前後するので、強制的に0に
+                    Vector3 pos = this.CardCharaSSBG.transform.localPosition;
+                    pos.z = 0;
+                    this.CardCharaSSBG.transform.localPosition = pos;
+                }
 
                 if (LegendCardEffectRoot != null)
                 {
