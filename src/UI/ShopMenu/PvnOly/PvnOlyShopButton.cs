@@ -109,8 +109,8 @@ public partial class PvnOlyShopButton : MonoBehaviour {
 		PlayPointBackGroundWidthAnimation(pointBGWidthAnimParam, ANIMATION_TIME);
 		PlayTextsColorAnimation(textsColorAnimParam, ANIMATION_TIME);
 		yield return new WaitForSeconds(ANIMATION_TIME);
-		InvokeOnCompleteAnimationDelegate();
 		m_animationCoroutine = null;
+		InvokeOnCompleteAnimationDelegate();
 	}
 
 	private void InvokeOnCompleteAnimationDelegate() {
@@ -118,8 +118,9 @@ public partial class PvnOlyShopButton : MonoBehaviour {
 			return;
 		}
 
-		m_onCompleteAnimationDelegate();
+		Action onComplete = m_onCompleteAnimationDelegate;
 		m_onCompleteAnimationDelegate = null;
+		onComplete();
 	}
 	
 	private static void PlayAnimation<T>(GameObject targetObject, AnimationParam<T> animationParam, Action<T> updateHandler, Action onCompleteHandler, float animationTime) {
