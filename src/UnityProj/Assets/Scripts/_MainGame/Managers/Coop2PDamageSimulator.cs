@@ -84,7 +84,7 @@ public class Coop2PDamageSimulator
 	
 	private void SimulateRecover(Card card, CardStatus status, int recover)
 	{
-		if (status.hp < 0)
+		if (status.hp <= 0)
 		{
 			return;
 		}
@@ -335,7 +335,7 @@ public class Coop2PDamageSimulator
 									if (supportRangeHealRate == RATIO_TYPE_RATE)
 									{
 										// 割合回復
-										recover = (int)card.param.health * recover / 100;
+										recover = (int)healCard.param.health * recover / 100;
 									}
 									// BufManager効果を適用
 									recover = card.GetRecoverValueWithBuff(recover, true);
