@@ -40,7 +40,7 @@ public class EditDeckFavoriteWindow : MonoBehaviour
 	private void SetupCurrentWindow(Action OnComp)
 	{
 		FavoriteClearDeckUserData firstShowData = GetClearDeckUserData(m_currentShowId);
-		if (m_currentShowId <= 0 && m_favoriteClearDeckData != null && m_favoriteClearDeckData.clearDeckUserDataList != null)
+		if (m_currentShowId <= 0 && m_favoriteClearDeckData != null && m_favoriteClearDeckData.clearDeckUserDataList != null && m_favoriteClearDeckData.clearDeckUserDataList.Count > 0)
 		{
 			firstShowData = m_favoriteClearDeckData.clearDeckUserDataList[0];
 			this.m_currentShowId = firstShowData.id;
