@@ -922,6 +922,12 @@ public class GachaMenuNew : MonoBehaviour
             }
         }
 
+        if (heightList.Count <= 0)
+        {
+            DownloadFaildChangeToMate();
+            return;
+        }
+
         if (!isSetPlayBGM)
         {
             PlayGachaBGM(null);
@@ -1554,10 +1560,6 @@ public class GachaMenuNew : MonoBehaviour
         if (m_commandQueue == null)
         {
             m_commandQueue = new Queue<GachaMenuNewEventCommand>();
-        }
-        else
-        {
-            m_commandQueue.Clear();
         }
 
         // スワイプのリストを機能停止
