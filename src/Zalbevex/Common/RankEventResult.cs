@@ -184,6 +184,7 @@ public class RankEventResult : MonoBehaviour
                     GameObject dlg = (GameObject)Resources.Load("Prefabs/Result/RewardCard");
                     Vector3 pos = new Vector3(-50, 0, -10);
                     m_rewardCardArray = new RewardCard[itemDataList.Count];
+                    int texIdx = 0;
                     for (int i = 0; i < itemDataList.Count; ++i)
                     {
                         CardData card_data = itemDataList[i].cardData;
@@ -199,7 +200,7 @@ public class RankEventResult : MonoBehaviour
                         }
                         m_rewardCardArray[i] = ((GameObject)Instantiate(dlg)).GetComponent<RewardCard>();
                         m_rewardCardArray[i].IsTreasure = false;
-                        card_data.smallTexture = reawrdTex[i];
+                        card_data.smallTexture = string.IsNullOrEmpty(card_data.smallImg) ? null : reawrdTex[texIdx++];
                         m_rewardCardArray[i].SetCardData(card_data);
 
                         m_rewardCardArray[i].transform.parent = m_rewardCardRoot.transform;
@@ -1163,6 +1164,11 @@ public class RankEventResult : MonoBehaviour
 
             case STATE.STATE_COUNT_TOTAL_POINT: // 戦闘勝利ポイントカウントアニメーション中
                 iTween.Stop(gameObject);
+                if (IsTimeAttackEvent())
+                {
+                    m_totalTimeScoreFont.text = ConvertTimeScore(m_actScoreQuestData.totalTime);
+                    m_totalTimeScoreFont.Commit();
+                }
 
                 int battlePt = GetDisplayLimiteValue(m_actScoreQuestData.getPoint, VALUE_TYPE.VALUE_TYPE_BATTLE_POINT);
                 char[] array = battlePt.ToString().ToCharArray();
