@@ -1313,6 +1313,11 @@ public class Utils
 	 */
 	public static int CalculateConfuseDamage(int baseAttack, int targetCount, int confuseRate, int confuseValue, int attackerAttr, int defenderAttr, int comboNum, float random)
 	{
+		if(targetCount == 0)
+		{
+			targetCount = 1;
+		}
+
 		int damage = 0;
 		float attack = baseAttack / targetCount / 2;
 		float comboDamage = 1.0f;
@@ -3471,7 +3476,8 @@ public class Utils
 			{
 				continue;
 			}
-			var value = CreateJsonObject(field.GetValue(obj));
+			var fieldValue = field.GetValue(obj);
+			var value = fieldValue == null ? new JSONObject() : CreateJsonObject(fieldValue);
 			jsonObject.AddField(field.Name, value);
 		}
 	}
