@@ -582,6 +582,10 @@ public class ScoreAttackController : QuestEventControllerBase, IScoreAttackContr
 
 		// Gray Rank
 		int nextRank = GetRank(score);
+		if(nextRank < 1 && m_currentRankIndex >= 1)
+		{
+			nextRank = 1;
+		}
 		m_rankUpNum = nextRank - m_currentRankIndex;
 		float ratio = ((float)localScore/(float)maxScore);
 		if(ratio > 1.0f)
