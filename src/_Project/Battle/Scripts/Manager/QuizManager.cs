@@ -79,6 +79,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
                     if( j >= m_memberDataList.Count )
                     {
                         j = 0;
+                        if( j == i ) break;
                     }
                     bool enableContinue = true;
                     if( m_memberDataList[j].syncData.isDied )
