@@ -3027,8 +3027,13 @@ public class SoundManager : EL_Singleton<SoundManager>
                 var holder = item.Value[path];
                 var clip = holder.Resource as AudioClip;
                 PlayVoiceCore(clip, _priority, onComplete);
-                break;
+                return;
             }
+        }
+
+        if (onComplete != null)
+        {
+            onComplete();
         }
     }
 
@@ -3040,11 +3045,21 @@ public class SoundManager : EL_Singleton<SoundManager>
         if (m_voiceHolderList == null
         || !m_voiceHolderList.ContainsKey(group))
         {
+            if (onComplete != null)
+            {
+                onComplete();
+            }
+
             return;
         }
 
         if (!m_voiceHolderList[group].ContainsKey(path))
         {
+            if (onComplete != null)
+            {
+                onComplete();
+            }
+
             return;
         }
 
