@@ -130,7 +130,7 @@ public class CardExchangeDialog : DialogBase
 	{
 		List<CardData> list = new List<CardData>();
 		int start = pageNum * 6;				// ページ番号からページを戦闘から数えて何番目のデータが先頭かを取り出す
-		for (int i = start; i < m_param.destCardData.Count; i++) {
+		for (int i = start; i < m_param.destCardData.Count && i < start + 6; i++) {
 			list.Add(m_param.destCardData[i]);
 		}
 		return list;
@@ -260,7 +260,7 @@ public class CardExchangeDialog : DialogBase
 	{
 		if (m_sourceCells == null		// データをセルに反映する前提なのでセルの数が0以下はありえない(配置検討前として、nullかどうか検証)
 		 || m_sourceCells.Length <= 0	// セルを使うんだから0以下はありえないはず
-		 || m_sourceCells.Length > m_param.sourceCardInfo.Count) {	// セルの数以上の素材は使われないので、許容外
+		 || m_param.sourceCardInfo.Count > m_sourceCells.Length) {	// セルの数以上の素材は使われないので、許容外
 			return;
 		}
 		
