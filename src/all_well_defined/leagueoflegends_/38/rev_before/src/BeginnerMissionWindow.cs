@@ -289,7 +289,8 @@ public class BeginnerMissionWindow : AbstractRewardWindow
         effectObj.transform.localScale = Vector3.one;
         effectObj.AddComponent<VoteResultEffAudioCtrl>();
 
-        GameObject effectRootObj = effectObj.transform.FindChild(ROOT).gameObject;
+        Transform effectRootTrans = effectObj.transform.FindChild(ROOT);
+        GameObject effectRootObj = effectRootTrans != null ? effectRootTrans.gameObject : null;
 
         if (effectRootObj != null)
         {
