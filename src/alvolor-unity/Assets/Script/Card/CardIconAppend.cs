@@ -293,6 +293,7 @@ public class CardIconAppend : MonoBehaviour {
 		Vector3 localPos = this.m_Rarity.transform.localPosition;
 		localPos.z = z_shift ? RARITY_IN_MATERIAL_Z : RARITY_DEFAULT_Z;
 		this.m_Rarity.transform.localPosition = localPos;
+		this.m_Rarity.gameObject.SetActive(enabled);
 		if( enabled == false ) {
 			this.m_Rarity.gameObject.SetActive(enabled);
 			return;
@@ -343,7 +344,7 @@ public class CardIconAppend : MonoBehaviour {
     }
 
     public void SetMaterialBoxCountLabel(bool enabled, int count) {
-        if(m_badge.gameObject == null) {
+        if(m_badge == null) {
             return;
         }
         if(count < 0) {
