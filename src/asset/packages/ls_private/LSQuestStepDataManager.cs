@@ -565,7 +565,7 @@ public class LSQuestStepDataManager
 								treasureQuizData.spPanelRatioValueDic = new Dictionary<int, int>();
 							}
 						}
-						treasureQuizData.text = item.treasureQuizDataList[num].text;
+						treasureQuizData.text = item.treasureQuizDataList[num].text != null ? item.treasureQuizDataList[num].text.Replace("@@", "\n") : null;
 						for(int index = 0; index < item.treasureQuizDataList[num].answer.Length; index ++) 
 						{
 							treasureQuizData.answer[index] = item.treasureQuizDataList[num].answer[index];
