@@ -86,6 +86,8 @@ public class SwitchModeButton : MonoBehaviour {
 			if ( m_SelectedMode == DifficultyMode.Easy ) {
 				GetButtonObjectByMode(m_SelectedMode).SetActive(false);
 				returnFlag = false;
+			} else {
+				GetButtonObjectByMode(m_SelectedMode).SetActive(true);
 			}
 			return returnFlag;
 		}
