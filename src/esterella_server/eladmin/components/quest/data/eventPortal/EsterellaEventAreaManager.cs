@@ -146,6 +146,8 @@ public class EsterellaEventAreaManager : AssetBundleAreaManager {
 				}
 			});
 			imageDialog.Open();
+		} else if( onComplete != null ){
+			onComplete();
 		}
 		//! ポイントジェネレータ周りのUI表示
 		if (m_gachaButtonObj != null && (m_gachaButtonTexture != (Texture2D)null)) {
