@@ -145,7 +145,7 @@ public class KonyEventAreaManager : AreaManager
 		});
 
 
-		if (KonyEviUIData.isEnableShowUIFlag)
+		if (KonyEviUIData != null && KonyEviUIData.isEnableShowUIFlag)
 		{
 			m_evidenceMapUI = GameObject.Instantiate(Resources.Load("Prefabs/Area/Event/Kony/KonyEvidenceUIButton")) as GameObject;
 			m_evidenceMapUI.transform.parent = m_uiRoot.transform;
