@@ -540,6 +540,8 @@ public class KonyScrollDrumReel : ScrollListManagerBase
             m_currentItemIndex[i] = arrayIndex;
         }
 
+        m_currentCenterIndex = m_currentItemIndex[m_centerIndex];
+
         m_isInitialized = true;
     }
 
