@@ -1118,7 +1118,7 @@ public class EventPortalUI : MonoBehaviour
     {
         m_arrowLeft.SetActive(isActive);
         m_arrowRight.SetActive(isActive);
-        CheckArrowButtonEnable(true);
+        CheckArrowButtonEnable(!isActive);
     }
 
     public void CheckArrowButtonEnable(bool isForce = false)
