@@ -19,14 +19,17 @@ public partial class Enemy : Character
             int guardTurn = skill.param3;
             if (this.m_enemy.param == null)
             {
+                this.m_enemy.SkillFinish();
                 yield break;
             }
             if (this.m_enemy.param.currentHp <= 0)
             {
+                this.m_enemy.SkillFinish();
                 yield break;
             }
             if (!skill.CheckContainAttrByIndex(this.m_enemy.param.attr))
             {
+                this.m_enemy.SkillFinish();
                 yield break;
             }
             GameObject ef = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Battle/Effect/enemy/eff_enemy_shield_big"));
