@@ -344,7 +344,7 @@ public class GuildEventRankHistory : MonoBehaviour
 			if( this.m_delegateLoadImageComplete != null ) {
 				this.m_delegateLoadImageComplete();
 			}
-			if( this.m_delegateLoadComplete != null ) {
+			else if( this.m_delegateLoadComplete != null ) {
 				this.m_delegateLoadComplete( true );
 			}
 			return;
