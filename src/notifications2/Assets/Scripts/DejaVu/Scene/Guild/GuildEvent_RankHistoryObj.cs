@@ -35,10 +35,14 @@ public class GuildEventRankHistoryObj : MonoBehaviour {
 	[SerializeField]
 	private exSpriteFont	m_medalPt;
 
+	private bool			m_isSetData = false;
+
 
 	// Use this for initialization
 	void Start () {
-		this.setEnableMedalView(false);
+		if (!this.m_isSetData) {
+			this.setEnableMedalView(false);
+		}
 	}
 
 	public void setData(
@@ -58,6 +62,8 @@ public class GuildEventRankHistoryObj : MonoBehaviour {
 		this.m_period.Text = data.pvnEventDate;
 
 		PvnEventHistoryData.EvOInfo evoInfo = data.olyInfo;
+		this.m_isSetData = true;
+		this.setEnableMedalView(evoInfo != null);
 		if (this.m_normalRoot != null) {
 			this.m_normalRoot.SetActive(evoInfo == null);
 		}
