@@ -440,7 +440,7 @@ namespace Quiz
 				{
 					int slotNo = (m_comboCount + 1) / m_combo - 1;
 					SlotSetting setting = null;
-					if (0 <= slotNo && slotNo < m_slotSettings.Count && m_slotSettings[slotNo].reactionNo > 0)
+					if (0 <= slotNo && slotNo < m_slotSettings.Count && m_slotSettings[slotNo] != null && m_slotSettings[slotNo].reactionNo > 0)
 					{
 						for (int i = slotNo - 1; i >= 0; --i)
 						{
