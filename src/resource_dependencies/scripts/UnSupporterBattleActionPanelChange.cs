@@ -87,7 +87,11 @@ public class UnSupporterBattleActionPanelChange : UnSupporterActionBase
 	private IEnumerator _SetupPanelChangeSkill( Enemy.SkillArgs args, UnSupporter unSupporter, System.Action onEnd )
 	{
 		EnemySkillData skill = args.skillData;
-		if ( skill == null ) yield break;
+		if ( skill == null )
+		{
+			if ( onEnd != null ) onEnd();
+			yield break;
+		}
 
 		// 属性の決定
 		int attr = skill.MakeAttributeFlag();
@@ -98,7 +102,11 @@ public class UnSupporterBattleActionPanelChange : UnSupporterActionBase
 		int number = skill.targetNum;
 
 		QuizManager quizMgr = EL_Singleton<QuizManager>.GetInstance();
-		if ( quizMgr.GetState() == QuizManager.State.PreemptiveAttack ) yield break;
+		if ( quizMgr.GetState() == QuizManager.State.PreemptiveAttack )
+		{
+			if ( onEnd != null ) onEnd();
+			yield break;
+		}
 
 		//----------------------
 		// カメラの準備
