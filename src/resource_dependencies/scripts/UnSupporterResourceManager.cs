@@ -152,7 +152,11 @@ public class UnSupporterResourceManager : EL_Singleton< UnSupporterResourceManag
 	/// </summary>
 	public void ReleaseBundleHolderAll()
 	{
-		if ( m_bundleHolderDict == null ) return;
+		if ( m_bundleHolderDict == null )
+		{
+			m_unSupporterDataList.Clear();
+			return;
+		}
 
 		//----------------------
 		// モデルホルダーの開放
