@@ -112,6 +112,8 @@ public class DieEventStageUI : MonoBehaviour
 		iTween.MoveTo(m_moveRoot,
 			iTween.Hash(
 				"position",m_orgBgTrans.pos,
+				"oncomplete","OnEndIn",
+				"oncompletetarget",gameObject,
 				"islocal",true,
 				"time",sec,
 				"delay",delay,
