@@ -142,6 +142,7 @@ namespace Quiz
 		public override void EnterAnswers()
 		{
 			m_nowAnswerInfo = m_yesNoAnswerInfoQueue.Dequeue();
+			m_correctNumber = (int)m_nowAnswerInfo.quizData.ri;
 
 			int answerLength = m_answerObjects.Length;
 			for(int i = 0;i < answerLength;++i)
@@ -158,6 +159,7 @@ namespace Quiz
 				iTween.MoveTo(
 					answerObject,
 					iTween.Hash(
+						"isLocal",true,
 			            "x",m_defaultPositions[i].x,
 			            "time",0.3f,                      
 			            "delay",i*0.1f,                   
