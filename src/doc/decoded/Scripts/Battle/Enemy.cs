@@ -455,6 +455,7 @@ public partial class Enemy : Character
             }
             int turn = skill.param4;
             int hpValueForEffect = 0;
+            Dictionary<Card, int> hpValueForEffectByCard = new Dictionary<Card, int>();
             int atkValueForEffect = 0;
             bool isNeedEffeDestroyBuff = false;
             bool isNeedEffeHp = false;
@@ -513,6 +514,7 @@ public partial class Enemy : Character
                     }
                     hpValue = -hpValue;
                     hpValueForEffect = hpValue;
+                    hpValueForEffectByCard[target] = hpValue;
                     atkValue = -atkValue;
                     atkValueForEffect = atkValue;
                     target.SetupBuff(Card.BuffType.Curse, hpValue, skill.paramType, skill.MakeAttributeFlag(), turn, atkValueForEffect, turn == -1, -1, true, false, 0, -1L, false, false, false);
@@ -704,7 +706,7 @@ public partial class Enemy : Character
                     Card target = cardList[i];
                     if (target.RejectCurseFlag == false)
                     {
-                        target.InvokeSetHpUpDownEffectOnHP(hpValueForEffect);
+                        target.InvokeSetHpUpDownEffectOnHP(hpValueForEffectByCard[target]);
                     }
                     else
                     {
