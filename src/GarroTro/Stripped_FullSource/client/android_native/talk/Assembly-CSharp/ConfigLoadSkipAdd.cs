@@ -178,7 +178,10 @@ public class ConfigLoadSkipAdd : ConfigBase
 
 	private void Update()
 	{
-		ButtonItemChange();
+		if (!IsRequest && option_obj == null)
+		{
+			ButtonItemChange();
+		}
 	}
 
 	public override void Init()
