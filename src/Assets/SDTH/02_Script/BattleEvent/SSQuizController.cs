@@ -387,6 +387,7 @@ public class SSQuizController : MonoBehaviour {
 				{
 					m_state = State.STATE_OUT;
 					m_panel.animation.Play("Out");
+					m_timeSpawn = m_panel.animation["Out"].length;
 					m_window.SetActive(false);
 				}
 				break;
@@ -398,6 +399,7 @@ public class SSQuizController : MonoBehaviour {
 				{
 					m_state = State.STATE_OUT;
 					m_panel.animation.Play("Out");
+					m_timeSpawn = m_panel.animation["Out"].length;
 					m_window.SetActive(false);
 				}
 				break;
