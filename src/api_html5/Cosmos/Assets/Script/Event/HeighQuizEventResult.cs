@@ -213,6 +213,7 @@ public class HeighQuizEventResult : MonoBehaviour {
 		if(!m_actScoreQuestData.isHighQuizBundleValidateData()) {
 			m_bg.SetActive(true);
 			EL_Singleton<FaderManager>.GetInstance().FadeIn_Master(prepareShowPanel);
+			return;
 		}
 
 		List<LoadCommand> bundleList = new List<LoadCommand>();
@@ -235,7 +236,9 @@ public class HeighQuizEventResult : MonoBehaviour {
 					onBundleDownloadFinished();
 				}else if(loadedResourceList.Count > 0) {
 					SetBackGround();
-					EL_Singleton<FaderManager>.GetInstance().FadeIn_Master(prepareShowPanel);
+					if(!m_bg.activeSelf) {
+						EL_Singleton<FaderManager>.GetInstance().FadeIn_Master(prepareShowPanel);
+					}
 				}else if(loadedResourceList.Count == 0) {
 					m_bg.SetActive(true);
 					EL_Singleton<FaderManager>.GetInstance().FadeIn_Master(prepareShowPanel);
@@ -273,6 +276,9 @@ public class HeighQuizEventResult : MonoBehaviour {
 	#region Method
 	private void onBundleDownloadFinished() {
 		SetBackGround();
+		if(m_bg.activeSelf) {
+			return;
+		}
 		m_tournamentObj = (GameObject)Instantiate(Resources.Load(EVENTPORTAL_TOURNAMENT));
 		AddChild(m_tournamentObj, -1, m_animationRoot);
 		ResourceHolder animationBundleHolder;
