@@ -1038,6 +1038,26 @@ public class CardTests
 		}
 	}
 
+	// The collector's quest list's clear deck, its favourite taken back and given again before the close: nothing has
+	// changed, so nothing is sent at the close (not an add and a remove of the same deck).
+	[Fact]
+	public void QuestListClearDeckFavoriteTakenBackAndGivenAgainSendsNothing()
+	{
+		using (GameHost game = GameHost.StartAtWorld(null, "collector"))
+		{
+			Assert.True(game.Tap("Area"));
+			Assert.True(game.Tap("Stage"));
+			Assert.True(game.Tap("ClearDeck"));
+			Assert.True(game.Tap("QuestClearDeck"));
+			Assert.True(game.RunUntil(() => Shown<ClearDeckItem>().Length == 1, 20f));
+			Assert.True(game.Tap("Favorite"));
+			Assert.True(game.Tap("Favorite"));
+			Assert.True(game.Tap("ClearDeckDialog(Clone)/Close"));
+			Assert.True(game.RunUntil(() => Shown<ClearDeckDialog>().Length == 0, 20f));
+			Assert.DoesNotContain(game.Server.Requests, r => r.Path == "/clear-deck/favorite");
+		}
+	}
+
 	// The collector's material box sorted (issue 31 item 11): the sell screen's card list switched to the material
 	// box, its sort's dialog; the experience cards' category chosen and OK asks the server for them.
 	[Fact]
