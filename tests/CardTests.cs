@@ -1123,6 +1123,26 @@ public class CardTests
 		}
 	}
 
+	// The collector's decks by name (issue 67): the first deck edited and not saved, the second deck's rename asks
+	// first whether to leave the edit, and opens no name field onto the first deck's name.
+	[Fact]
+	public void RenameOfAnotherDeckWhileEditedAsksFirst()
+	{
+		using (GameHost game = GameHost.StartAtWorld(account: "collector"))
+		{
+			OpenDeck(game);
+			Assert.True(game.Tap("ClearDeck"));
+			Assert.True(game.Tap("AutoSet"));
+			Assert.True(game.RunUntil(() => CurrentDeck().IsEdit(), 20f));
+			Assert.True(game.Tap("DeckName#1"));
+			Assert.True(game.Tap("EditButton#2"));
+			Assert.True(game.RunUntil(() => Shown<Dialog>().Length > 0, 20f));
+			Assert.Equal(GameString.GetString("CARD_DECK_CHANGE_WARNING_DIALOG_BODY"), DialogText());
+			Assert.False(GameHost.Field<GameObject>(Shown<EditDeckWindow>()[0], "m_TextField").activeSelf);
+			Assert.Equal(0, CurrentDeck().No);
+		}
+	}
+
 	// The collector's decks by name (issue 31 item 11): the second deck's jump goes to it, and the list goes.
 	[Fact]
 	public void DeckListGoesToTheDeckPicked()
