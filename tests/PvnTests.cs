@@ -129,6 +129,28 @@ public class PvnTests
 		}
 	}
 
+	// A tag of the Olympic ranking whose answer has no places and neither the event's rank info nor the player's rank
+	// (no one of the team has played today): the ranking shows the empty page and takes taps again, its next tag the teams.
+	[Fact]
+	public void PvnOlympicRankingOfAnEmptyTagTakesTheNextTag()
+	{
+		using (GameHost game = new GameHost(account: "olympic"))
+		{
+			Assert.True(game.RunUntil(Player.IsWorldShown, 60f), "the world map was not shown");
+			Assert.True(game.Tap("Tournament"));
+			Assert.True(game.Tap("Ranking"));
+			PvnOlyRankingMenu ranking = null;
+			FieldInfo state = typeof(PvnOlyRankingMenu).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True(game.RunUntil(() => (ranking = Object.FindObjectOfType<PvnOlyRankingMenu>()) != null && state.GetValue(ranking).ToString() == "RUN", 20f), "the teams were not listed");
+			game.Server.SetAnswer("/pvneventranking/getranking", "{\"result\":1,\"comSt\":0,\"rankings\":[]}");
+			Assert.True(game.Tap("Tag2"));
+
+			Assert.True(game.RunUntil(() => game.Server.Requests.Any(r => r.Path == "/pvneventranking/getranking" && r.Query.Contains("teamId=1")) && state.GetValue(ranking).ToString() == "RUN", 20f), "the empty tag's ranking took no taps");
+			Assert.True(game.Tap("Tag1"));
+			Assert.True(game.RunUntil(() => typeof(PvnOlyRankingMenu).GetField("m_teamRoot", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ranking) is GameObject teams && teams.activeSelf, 20f), "the teams were not shown again");
+		}
+	}
+
 	// The guild battle event's rank history from the guild menu: a line for each past event that the server lists, with
 	// its points and dates (one page of two), back to the guild menu.
 	[Fact]
