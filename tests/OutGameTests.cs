@@ -366,6 +366,20 @@ public class OutGameTests
 		}
 	}
 
+	// A memoir whose talk scales, then turns, the right slot's characters and waits for them (SETTARGETSCALE,
+	// SETTARGETROTATE) while no character stands there goes on to its next line.
+	[Fact]
+	public void MemoirsScaleAndTurnOfAnEmptySlotGoOn()
+	{
+		using (GameHost game = GameHost.StartAtWorld())
+		{
+			string script = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "talk", "getscript.json"));
+			game.Server.SetAnswer("/talk/getscript", script.Replace("TALK,L,Long ago...", "SETTARGETSCALE,R,0.3,2,2,1@N@SETTARGETROTATE,R,0.3,0,0,90@N@TALK,L,Long ago..."));
+			Play(game, "Area", "Memoirs", "Memoir");
+			Assert.True(game.RunUntil(() => Said() == "Long ago...", 10f));
+		}
+	}
+
 	// The line that the talk story shows now.
 	static string Said()
 	{
