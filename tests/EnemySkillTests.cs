@@ -130,4 +130,23 @@ public class EnemySkillTests
 			Assert.Equal(3, enemies[0].param.currentTurn);
 		}
 	}
+
+	// A stand guard for other attributes (issue 67): the eighth quest's first enemy (water) with a stand guard of the
+	// thunder enemies in place of its poison; its AI picks it after the first (wrong) answer, as the thunder enemy is a
+	// target, but the caster's own attribute isn't guarded: it puts no guard up, ends its skill, and the battle goes on
+	// to the next genre select.
+	[Fact]
+	public void AStandGuardOfAnotherAttributeEndsTheEnemysSkill()
+	{
+		using (GameHost game = new GameHost(server => server.SetAnswer("/quest/getstepdeck", System.IO.File.ReadAllText(System.IO.Path.Combine(server.DataFolder, "accounts", "skills", "quest", "getstepdeck@qsi=1008.json")).Replace("\"type\": 10,", "\"type\": 14, \"attrThunder\": 1, \"param3\": 2,")), "skills"))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#8");
+			Enemy slime = EL_Singleton<EnemyManager>.I.GetAllEnemy()[0];
+			Assert.Equal((int)EnemySkillData.Type.StandGuard, slime.param.skill[0].type);
+			QuestWay.Answer(game, false);
+			Assert.True(game.RunUntil(() => slime.GetState() == Enemy.State.Skill, 15f));
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f), "the enemy's skill never ended");
+			Assert.Null(slime.GetBuff(Enemy.BuffType.Guard));
+		}
+	}
 }
