@@ -257,7 +257,6 @@ public class PointRewardEventResult : MonoBehaviour
 			if (value == null)
 			{
 				m_bg.SetActive(true);
-				FaderManager.GetInstance().FadeIn_Master(prepareShowPanel);
 				return;
 			}
 			m_codeInstantiatedPrefab = (GameObject)Object.Instantiate(value.Resource);
