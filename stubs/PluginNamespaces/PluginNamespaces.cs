@@ -3,7 +3,7 @@
 //   ExitGames.Client.Photon  Photon networking SDK   (GameManager.2.cs)
 //   SimpleJSON               SimpleJSON parser       (GameManager.2.cs)
 //   SimpleJson               SimpleJson parser       (WorldObjectBanner.cs)
-//   MiniJSON                 MiniJSON parser         (NetworkRequestManager.cs of mainpj/newbu)
+//   MiniJSON                 MiniJSON parser         (NetworkRequestManager_PvnAndEventDungeons.cs)
 //   Boomlagoon.JSON          Boomlagoon JSON parser  (Enemy.cs of Survivor4)
 //   M4u                      M4u (MVVM for Unity)    (PlayersStatus.cs)
 //   RSG                      RSG Promise library     (QuestEventMediator.cs)
