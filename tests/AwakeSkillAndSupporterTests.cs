@@ -1,4 +1,4 @@
-// A card's awake skill and the quest's supporter in the quest battle (issue 14 item 3): each fired when its condition
+// A card's awake skill and the quest's supporter in the quest battle: each fired when its condition
 // holds, with its effect on the battle; played from the start on the skills device's quests (the data's
 // accounts/skills/: enemies of water and thunder of 5000 HP, a deck of fire, water, wind and fire cards of 300 HP).
 using System.Linq;

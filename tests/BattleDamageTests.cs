@@ -1,4 +1,4 @@
-// Tests of a correct answer's damage (issue 7): the matching card attacks and the enemy's HP falls by exactly the
+// Tests of a correct answer's damage: the matching card attacks and the enemy's HP falls by exactly the
 // damage that the code's own rules give, and the rule of which enemy the card strikes; played from the start on the
 // skills device's quests (the data's accounts/skills/): three enemies of 5000 HP, one of each panel colour (fire,
 // water, thunder), so that every card has one enemy it is strong against; the deck a card of each panel colour and a

@@ -1,4 +1,4 @@
-// The battle's parts that the quest's answers choose (issue 54): a special skill's quizzes, the enemies' supporters,
+// The battle's parts that the quest's answers choose: a special skill's quizzes, the enemies' supporters,
 // the quest's event controllers; played from the start on the skills device's quests (the data's accounts/skills/).
 using System.Collections.Generic;
 using System.Linq;

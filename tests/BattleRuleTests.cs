@@ -1,4 +1,4 @@
-// Tests of the quest battle's rules (issue 7): the quest started through the player's taps (QuestWay), the default
+// Tests of the quest battle's rules: the quest started through the player's taps (QuestWay), the default
 // data's (its two enemies of 20 HP, four cards and the helper's, four-answer quizzes) or the quizzes device's (the data's
 // accounts/quizzes/, its quizzes' types and the enemies' QTEs as each quest holds them), then the player's answers on
 // the player loop.
@@ -52,7 +52,7 @@ public class BattleRuleTests
 		}
 	}
 
-	// The battle's speed button (issue 40 item 3), one button with its press: the enemy's QTE (the quizzes device's
+	// The battle's speed button, one button with its press: the enemy's QTE (the quizzes device's
 	// QuestItem#11) turns it off while its quiz stands, and after the QTE its press takes the battle to the next speed.
 	[Fact]
 	public void TheSpeedButtonIsOffWhileAQTEStands()

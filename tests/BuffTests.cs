@@ -1,4 +1,4 @@
-// Buffs in the quest battle (issue 14 item 1): given by a card's special skill, acting on the damage of the next
+// Buffs in the quest battle: given by a card's special skill, acting on the damage of the next
 // attack, ticking down at the turn's end and ending; a field buff given by an enemy's skill, acting on the cards' HP;
 // played from the start on the skills device's quests (the data's accounts/skills/: enemies of water and thunder of
 // 5000 HP, or one dark enemy; a deck of fire, water, wind and fire cards of 300 HP).
@@ -92,7 +92,7 @@ public class BuffTests
 		}
 	}
 
-	// A field attack from a card (issue 14 item 1, FieldBuffManager, the fifteenth quest): the fire card's special
+	// A field attack from a card (FieldBuffManager, the fifteenth quest): the fire card's special
 	// skill (FLDAttack, on every enemy, charged after one correct answer) strikes at once and leaves a field buff of
 	// its attack for two turns (ratioValue3). At each turn's end the field strikes each enemy for the card's attack
 	// with the combo's 1%, (int)((int)(101 x AISHOU) x 0.9..1.1): fire on water 45..55, fire on thunder 135..166; the

@@ -1,4 +1,4 @@
-// Tests of the card screens that a field of the server's answers opens (issue 53): each reached from the start through
+// Tests of the card screens that a field of the server's answers opens: each reached from the start through
 // the Player's taps on a device whose answer sends the field, its job done through the program's own code.
 using System;
 using System.Linq;

@@ -61,7 +61,7 @@ public class CardTests
 		}
 	}
 
-	// The 10-draw (issue 25 item 3): its cost of 50 crystals, the server's ten cards, the best kept for last (Water
+	// The 10-draw: its cost of 50 crystals, the server's ten cards, the best kept for last (Water
 	// General), an icon each on its result.
 	[Fact]
 	public void TenDrawShowsItsTenCards()
@@ -76,7 +76,7 @@ public class CardTests
 		}
 	}
 
-	// The event gacha (issue 25 item 3), under its event's card: its card drawn (Water General), and its result offers
+	// The event gacha, under its event's card: its card drawn (Water General), and its result offers
 	// one more.
 	[Fact]
 	public void EventGachaDrawsItsEventsCard()
@@ -91,7 +91,7 @@ public class CardTests
 		}
 	}
 
-	// The medal gacha (issue 25 item 3): it asks for 100 of the 300 medals held, draws, and back on the list the medals
+	// The medal gacha: it asks for 100 of the 300 medals held, draws, and back on the list the medals
 	// held are the server's 200.
 	[Fact]
 	public void PointGachaSpendsTheEventsMedals()
@@ -109,7 +109,7 @@ public class CardTests
 		}
 	}
 
-	// The gacha list's terms and rates (issue 25 item 3): each link opens its page of the server in the web view.
+	// The gacha list's terms and rates: each link opens its page of the server in the web view.
 	[Fact]
 	public void GachaTermsOpenTheirPages()
 	{
@@ -734,7 +734,7 @@ public class CardTests
 		}
 	}
 
-	// The picture book's reward page (issue 25 item 4): the server's rewards, those not yet reached first (Water General,
+	// The picture book's reward page: the server's rewards, those not yet reached first (Water General,
 	// at 3 cards), those received on their tab (a crystal at 2 cards, checked); the page closes.
 	[Fact]
 	public void PictureBookRewardPageShowsTheRewardsReceived()
@@ -754,7 +754,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's picture book (issue 25 items 4 and 6): the reward that its collection has just reached is told
+	// The collector's picture book: the reward that its collection has just reached is told
 	// (the server's recievedReward), and its 30 cards take two pages, turned by the arrows.
 	[Fact]
 	public void PictureBookTellsTheRewardReceivedAndTurnsItsPages()
@@ -772,7 +772,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's card list (issue 25 item 6): sixteen cards, a page of fifteen and one more; the arrow turns to
+	// The collector's card list: sixteen cards, a page of fifteen and one more; the arrow turns to
 	// the second page (the oldest card alone) and back.
 	[Fact]
 	public void CardListTurnsItsPages()
@@ -788,7 +788,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's card list of two pages (issue 44 item 9): its page number opens the page dialog, whose figure
+	// The collector's card list of two pages: its page number opens the page dialog, whose figure
 	// turned up (a touch above the drum's middle) and OK move the list to the second page, the oldest card shown.
 	[Fact]
 	public void CardListMovesToThePageChosenInItsPageDialog()
@@ -805,7 +805,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's Fire Mage in its status view (issue 25 item 6): its answer skill's and special skill's buttons
+	// The collector's Fire Mage in its status view: its answer skill's and special skill's buttons
 	// each show the skill (its name, what it does, the special skill's charge).
 	[Fact]
 	public void StatusViewShowsTheCardsSkills()
@@ -829,7 +829,7 @@ public class CardTests
 		return dialog == null ? null : GameHost.Field<SysFontText>(dialog, "Header").Text + "|" + GameHost.Field<SysFontText>(dialog, "Text").Text;
 	}
 
-	// The collector's ex-awake taken off in the mix screen (issue 25 item 5): Mud Crab, its Guard Up equipped, as the
+	// The collector's ex-awake taken off in the mix screen: Mud Crab, its Guard Up equipped, as the
 	// mix's base; its status view, its ex-awakes, the one tapped and yes: the server takes it off (the card, the skill,
 	// its slot and count), the base holds the card without it, and the Guard Crystal that it was joins the card list.
 	[Fact]
@@ -853,7 +853,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's Fire Mage's awake skills from its status view (issue 28 item 5): the window of its two awake
+	// The collector's Fire Mage's awake skills from its status view: the window of its two awake
 	// skills (the first reached) closes with the card's view.
 	[Fact]
 	public void AwakeSkillsWindowClosesWithTheCard()
@@ -869,7 +869,7 @@ public class CardTests
 		}
 	}
 
-	// The card list filtered by its answer skills' kinds (issue 28 item 5): the sort dialog's skill filter, the kinds'
+	// The card list filtered by its answer skills' kinds: the sort dialog's skill filter, the kinds'
 	// skills listed and closed, the first kind (attack) left out: only Fire Mage, whose answer skill raises attack, is
 	// listed once the sort dialog closes.
 	[Fact]
@@ -923,7 +923,7 @@ public class CardTests
 		}
 	}
 
-	// The card's full view from its status view (issue 31 item 6): the card's picture tapped stands the character on
+	// The card's full view from its status view: the card's picture tapped stands the character on
 	// its magic circle, the stand lowered and its mana and skills' plates shrunk away; tapped again, the card comes back
 	// and the plates with it.
 	static void FullViewShowsAndGoesBack(GameHost game)
@@ -981,7 +981,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's clear decks shown all (issue 31 item 7): the dialog lists its favourite clear deck (by Sage, of
+	// The collector's clear decks shown all: the dialog lists its favourite clear deck (by Sage, of
 	// "The Red Slime", tagged with no death); picked, the dialog goes and the pick is kept; shown again, it closes.
 	[Fact]
 	public void ClearDecksAreShownAllAndOneIsPicked()
@@ -1058,7 +1058,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's material box sorted (issue 31 item 11): the sell screen's card list switched to the material
+	// The collector's material box sorted: the sell screen's card list switched to the material
 	// box, its sort's dialog; the experience cards' category chosen and OK asks the server for them.
 	[Fact]
 	public void MaterialBoxIsSortedByCategory()
@@ -1077,7 +1077,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's material box filtered by its evolve materials (issue 35 item 2): the sort's evolve category opens
+	// The collector's material box filtered by its evolve materials: the sort's evolve category opens
 	// the filter over the sort, all switched off and one kind picked; its OK goes back to the sort, whose OK asks the
 	// server for that kind, and the box lists the server's Roche.
 	[Fact]
@@ -1103,7 +1103,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's decks by name (issue 31 item 11), from the deck's name: the first deck renamed through the
+	// The collector's decks by name, from the deck's name: the first deck renamed through the
 	// keyboard, its name kept.
 	[Fact]
 	public void DeckIsRenamedFromTheDeckList()
@@ -1123,7 +1123,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's decks by name (issue 67): the first deck edited and not saved, the second deck's rename asks
+	// The collector's decks by name: the first deck edited and not saved, the second deck's rename asks
 	// first whether to leave the edit, and opens no name field onto the first deck's name.
 	[Fact]
 	public void RenameOfAnotherDeckWhileEditedAsksFirst()
@@ -1143,7 +1143,7 @@ public class CardTests
 		}
 	}
 
-	// The collector's decks by name (issue 31 item 11): the second deck's jump goes to it, and the list goes.
+	// The collector's decks by name: the second deck's jump goes to it, and the list goes.
 	[Fact]
 	public void DeckListGoesToTheDeckPicked()
 	{

@@ -1,4 +1,4 @@
-// Tests of an enemy's action in the quest battle (issue 7): the enemies' attack turns counting down per quiz turn,
+// Tests of an enemy's action in the quest battle: the enemies' attack turns counting down per quiz turn,
 // and the enemy whose turn comes acting on the cards, by its skill (as its AI picks it) or by a plain attack; played
 // from the start on the skills device's quests (the data's accounts/skills/: a deck of fire, water, wind and fire
 // cards of 300 HP; enemies of water and thunder, the first's turn coming after the first answer, or one enemy alone).
@@ -52,7 +52,7 @@ public class EnemySkillTests
 		}
 	}
 
-	// A counter (issue 14 item 2, the ninth quest): the only enemy's AI picks its counter skill after the first (wrong)
+	// A counter (the ninth quest): the only enemy's AI picks its counter skill after the first (wrong)
 	// answer, a fixed 50 (paramType 2) for three turns; on the next correct answer the card that strikes it takes 50
 	// back and the others none, and the counter has a turn less.
 	[Fact]
@@ -73,7 +73,7 @@ public class EnemySkillTests
 		}
 	}
 
-	// The angry mode (issue 14 item 2, the tenth quest): its condition (ToAngryType 3, total answers at most 100) holds
+	// The angry mode (the tenth quest): its condition (ToAngryType 3, total answers at most 100) holds
 	// from the start (the boss's anger counted for the battle log's mission), so after the first (wrong) answer the enemy acts by its angry AI, the poison on four cards (20
 	// each at the turn's end), not by its normal AI's attack of 200.
 	[Fact]
@@ -89,7 +89,7 @@ public class EnemySkillTests
 		}
 	}
 
-	// An AI that picks its skill by its gambits' conditions (issue 14 item 2, the eleventh quest): the first gambit (a
+	// An AI that picks its skill by its gambits' conditions (the eleventh quest): the first gambit (a
 	// card under 25% HP: skill 1, a poison of 90) finds no card and is passed over; the second (the water cards: skill
 	// 0, a poison of 20, on the cards that the AI picked) holds for the Water card alone; the plain attack after it is
 	// not reached. So after the first (wrong) answer only the Water card is poisoned, and loses 20 at the turn's end.
@@ -106,7 +106,7 @@ public class EnemySkillTests
 		}
 	}
 
-	// The panic (issue 14 item 2, the twelfth quest): the quest's panel supporter (ratio 100) panics the first enemy (a
+	// The panic (the twelfth quest): the quest's panel supporter (ratio 100) panics the first enemy (a
 	// Hagan panic: PANIC_TYPE HAGAN4) when its panel is answered right. That enemy's turn comes at this answer, and
 	// instead of its attack of 300 on the cards it strikes each enemy, itself too, for (int)(300 / 2 x AISHOU x
 	// 0.9..1.1) + 2: water on water 137..167, water on thunder 69..84. The cards keep their HP, and its turn starts
@@ -131,7 +131,7 @@ public class EnemySkillTests
 		}
 	}
 
-	// A stand guard for other attributes (issue 67): the eighth quest's first enemy (water) with a stand guard of the
+	// A stand guard for other attributes: the eighth quest's first enemy (water) with a stand guard of the
 	// thunder enemies in place of its poison; its AI picks it after the first (wrong) answer, as the thunder enemy is a
 	// target, but the caster's own attribute isn't guarded: it puts no guard up, ends its skill, and the battle goes on
 	// to the next genre select.

@@ -1,4 +1,4 @@
-// The event results of the kinds that no area of the default data names (issue 51): the resultkinds device's event
+// The event results of the kinds that no area of the default data names: the resultkinds device's event
 // dungeon has a quest of each, in the order of the README's rows, whose battle log answers that kind's score data
 // (qstActScrEvent's rsltEventType), the last of them the collection's new item (ItemRackEvent).
 using System.Linq;

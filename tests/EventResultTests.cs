@@ -1,4 +1,4 @@
-// The event areas' own results (issue 51): the tower's, IdolCats2's and the gallery's quests played to the quest's result,
+// The event areas' own results: the tower's, IdolCats2's and the gallery's quests played to the quest's result,
 // whose OK opens the event's own screen with the battle log's event data (qstActScrEvent, GalleryEvent).
 using System;
 using System.Collections.Generic;

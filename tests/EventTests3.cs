@@ -375,7 +375,7 @@ public class EventTests3
 		}
 	}
 
-	// The events' rules and help pages (issue 35 item 5): the event portal's, the prize box's, the vote's, the tower's,
+	// The events' rules and help pages: the event portal's, the prize box's, the vote's, the tower's,
 	// the score event's, the laboratory's, the guild menu's and its PvN point shop's, each opened at the page on the
 	// server that its data names and closed back to its screen.
 	[Fact]
@@ -704,7 +704,7 @@ public class EventTests3
 		}
 	}
 
-	// The collector's point shop (issue 46 item 6): an item of 100 with a once-limit of 5, for the 300 points held; the
+	// The collector's point shop: an item of 100 with a once-limit of 5, for the 300 points held; the
 	// count stops at the 3 that the points pay for (a fourth and fifth "more" refused), and 3 are sent.
 	[Fact]
 	public void PointShopCountStopsAtWhatThePointsPay()

@@ -1,7 +1,7 @@
-// Tests of members that gave a fixed answer where their callers expect a computed one (issue 13): the copy-action
+// Tests of members that gave a fixed answer where their callers expect a computed one: the copy-action
 // skill's copy of the special skill fired before it, and the quest result's retry after a network error. And of the
-// values kept under one name and read under another, the callbacks that nobody called and the hollow members (issue
-// 28): the area's clear state, the answer window's place, the raid's turn damage, the co-op skill attacks, a skill's
+// values kept under one name and read under another, the callbacks that nobody called and the hollow members:
+// the area's clear state, the answer window's place, the raid's turn damage, the co-op skill attacks, a skill's
 // after effect on the party.
 using System.Linq;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Tests of the multiplayer jobs (issue 17): raids, 2-player co-op, PvN and the tournament, each played from the world
+// Tests of the multiplayer jobs: raids, 2-player co-op, PvN and the tournament, each played from the world
 // map through the Player's taps against the server stand-in's default data and the WebSocket relay stand-in. The
 // room's other member is a second set of the game's own socket classes on the same relay.
 using System;

@@ -1,4 +1,4 @@
-// Tests of jobs that rest on the plug-ins' real replacements (issue 4): the login bonus, whose board's tween (iTween)
+// Tests of jobs that rest on the plug-ins' real replacements: the login bonus, whose board's tween (iTween)
 // leads on to the day's stamp, and a save and read of local data (Game.SaveData through CryptoPrefs and PlayerPrefs)
 // over a fresh start.
 using System;

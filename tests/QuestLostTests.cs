@@ -1,4 +1,4 @@
-// A lost quest (issue 7): strong enemies and wrong answers until every card is dead, the game over with its continue
+// A lost quest: strong enemies and wrong answers until every card is dead, the game over with its continue
 // dialog, the player giving up, and the return to the area's stage list that the quest was started from (the world
 // map's area that the Area tap takes, the last of the server's three). The fallen device (the data's accounts/fallen/)
 // plays such a quest from the start, one that may be tried again: its continue, its give-up and its retry (its stage's
@@ -27,8 +27,8 @@ public class QuestLostTests
 	}
 
 	// A wrong answer: the enemies kill the four cards, and with every card dead the quiz is over. The game over asks
-	// whether to continue; the player says no and yes to giving up, each dialog in words (issue 14 item 7); the quest
-	// may be tried again, so the retry is offered in words, with its retire and retry buttons (issue 32 item 3); retire:
+	// whether to continue; the player says no and yes to giving up, each dialog in words; the quest
+	// may be tried again, so the retry is offered in words, with its retire and retry buttons; retire:
 	// the tip, and the quest ends with nothing sent of the battle (no battle log, no continue, no retry), and the area's
 	// stage list comes back.
 	[Fact]
@@ -84,8 +84,8 @@ public class QuestLostTests
 		QuestWay.PressDialog(game, GameString.GetString("CONTINUE_CHECK"), "Yes");
 	}
 
-	// On the fallen device a right answer too is followed by the enemies' attacks, which fell the party: game over
-	// (issue 32 items 1 and 2). Yes to continuing: the server grants it (/item/continue, its status with the crystal
+	// On the fallen device a right answer too is followed by the enemies' attacks, which fell the party: game over.
+	// Yes to continuing: the server grants it (/item/continue, its status with the crystal
 	// spent), every card stands again at its full HP, and the battle goes on where it fell, its quiz put again; answered,
 	// the enemies act again and the game over asks again, under the crystals left.
 	[Fact]
@@ -111,7 +111,7 @@ public class QuestLostTests
 		}
 	}
 
-	// The retry offered at the give-up (issue 32 item 3), and yes under its stamina: the quest's steps are asked again as
+	// The retry offered at the give-up, and yes under its stamina: the quest's steps are asked again as
 	// a retry, the lost quest is sent (/battlelog), and the retried quest starts to its battle.
 	[Fact]
 	public void TheRetryOfferedAtTheGiveUpStartsTheQuestAgain()
@@ -130,7 +130,7 @@ public class QuestLostTests
 		}
 	}
 
-	// The fallen device's second quest (issue 32 item 4): three cards, which the first three of the four enemies fell;
+	// The fallen device's second quest: three cards, which the first three of the four enemies fell;
 	// the fourth, whose turn has come, does not act on a fallen party, and the quiz goes on from its defence to the game
 	// over and its continue dialog.
 	[Fact]
@@ -148,7 +148,7 @@ public class QuestLostTests
 		}
 	}
 
-	// The battle's speed button (issue 32 item 11: BattleUI takes its script from the prefab that it loads): its press
+	// The battle's speed button (BattleUI takes its script from the prefab that it loads): its press
 	// takes the battle to the next speed, twice as fast.
 	[Fact]
 	public void TheBattlesSpeedButtonTakesTheNextSpeed()

@@ -1,4 +1,4 @@
-// A won quest and what follows it (issue 7): the battle's end when both enemies die, the return to the quest, the
+// A won quest and what follows it: the battle's end when both enemies die, the return to the quest, the
 // stage clear, the battle log sent to the server (/battlelog) and the result screen with the server's reply.
 using System.Linq;
 using UnityEngine;
@@ -75,7 +75,7 @@ public class QuestResultTests
 		}
 	}
 
-	// Retry on the result (issue 14 item 6): the server's quest allows it (stubs/GameServer/data: again, retryStatus),
+	// Retry on the result: the server's quest allows it (stubs/GameServer/data: again, retryStatus),
 	// the retry dialog asks the quest list again, the player says yes, the quest's steps are asked again as a retry and
 	// the quest starts anew (RETRY_QUEST) with the step's enemies alive.
 	[Fact]
@@ -97,7 +97,7 @@ public class QuestResultTests
 		}
 	}
 
-	// The clear deck's post on the collector's quest result (issue 44 item 3): the battle log's answer allows it
+	// The clear deck's post on the collector's quest result: the battle log's answer allows it
 	// (clrDckPstSt), its dialog takes a comment through the keyboard, and yes sends /clear-deck/post with the quest, the
 	// deck played as the server counts decks (from 1, as the quest's /quest/getstepdeck sent it) and the comment.
 	[Fact]

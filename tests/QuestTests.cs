@@ -1,4 +1,4 @@
-// Tests of the quest (issue 7): the quest start as the player takes it from the start (QuestWay), to the battle.
+// Tests of the quest: the quest start as the player takes it from the start (QuestWay), to the battle.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -26,9 +26,9 @@ public class QuestTests
 		}
 	}
 
-	// The battle's menu, its retry and yes (issue 25 item 1): the quest's steps are asked again as a retry, the old quest
+	// The battle's menu, its retry and yes: the quest's steps are asked again as a retry, the old quest
 	// is retired (/battlelog), and the retried quest starts (RETRY_QUEST) to its battle instead of the area, with the
-	// menu's dialog and its retry dialog gone (issue 40 item 1).
+	// menu's dialog and its retry dialog gone.
 	[Fact]
 	public void RetryFromTheBattlesMenuStartsTheQuestAgain()
 	{

@@ -1,4 +1,4 @@
-// The quiz types in the quest battle (issue 14 item 4): the quiz data's type selects the question object
+// The quiz types in the quest battle: the quiz data's type selects the question object
 // (QuizManager.CreateQuestionObject, Prefabs/Battle/Quiz/<type>), which takes the player's answer and judges it. The
 // quizzes device (the data's accounts/quizzes/) offers a quest of each, in the order of the README's rows: its stage's
 // QuestItem#1 MaruBatu, #2 NewMaruBatu, #3 Multi, #4 Sort, #5 Slide, #6 ChangeChara, #7 QSMultiAnswers, #8 LineMatching,

@@ -1,4 +1,4 @@
-// Tests of the raid's parts that the server's answers choose (issue 54): the raid result's medals and sub missions,
+// Tests of the raid's parts that the server's answers choose: the raid result's medals and sub missions,
 // played from the world map through the Player's taps against the devices' data and the WebSocket relay stand-in, the
 // room's other member the game's own socket classes on the same relay (MultiplayerTests).
 using System.Linq;

@@ -1,4 +1,4 @@
-// Tests of a card's special skill in the quest battle (issue 7): charged by correct answers, fired by the player from
+// Tests of a card's special skill in the quest battle: charged by correct answers, fired by the player from
 // the card (its button opens the skill dialog), and its damage to the enemies as the code computes it; played from the
 // start on the skills device's quests (the data's accounts/skills/, a quest a job).
 using System.Linq;
@@ -73,7 +73,7 @@ public class SpecialSkillTests
 	}
 
 	// An answer-deleting skill (the second quest's fire card: type Answer, 3: all the wrong answers) charged by one
-	// correct answer, fired in a quiz of several answers (the quest's quizzes are Multi, issue 25 item 2): its balls hit
+	// correct answer, fired in a quiz of several answers (the quest's quizzes are Multi): its balls hit
 	// the wrong answers, which fall away and go, and then the quiz takes the right answer as the player's.
 	[Fact]
 	public void AnAnswerSkillTakesTheWrongAnswersOfAMultiQuizAway()

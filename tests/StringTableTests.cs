@@ -1,4 +1,4 @@
-// The string table's keys that the quest's and the card screen's dialogs ask for (issue 14 item 7), read in the
+// The string table's keys that the quest's and the card screen's dialogs ask for, read in the
 // dialogs the player meets; GameString answers a key that the table lacks with the key itself.
 using System.Linq;
 using System.Reflection;

@@ -1,7 +1,7 @@
-// Treasure boxes in the quest (issue 14 item 5): the quizzes device's (the data's accounts/quizzes/) QuestItem#18, the
+// Treasure boxes in the quest: the quizzes device's (the data's accounts/quizzes/) QuestItem#18, the
 // default quest with a treasure step before its battle, whose box opens with a yes/no quiz (QuizData type 1, the
 // answer's first entry the correct button: 1, maru); its reward on the result (the server's answer to its battle log,
-// battlelog@stid=18), and its retire to the area's map (issue 14 item 6's QUEST_MAP).
+// battlelog@stid=18), and its retire to the area's map (QUEST_MAP).
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -59,7 +59,7 @@ public class TreasureTests
 		}
 	}
 
-	// A second quest in one run (issue 40 item 2): the first quest's treasure quiz retired, the second's answered and
+	// A second quest in one run: the first quest's treasure quiz retired, the second's answered and
 	// its battle won; its battle log holds the treasure's quiz (50) beside its box's result.
 	[Fact]
 	public void ASecondQuestsTreasureQuizIsInItsBattleLog()

@@ -1,4 +1,4 @@
-// Tests of the world map's and the out-game's screens that a field of the server's answer opens (issue 53): each run
+// Tests of the world map's and the out-game's screens that a field of the server's answer opens: each run
 // from the program's start through the Player's taps on the device whose answer sends the field.
 using System.Linq;
 using System.Reflection;
