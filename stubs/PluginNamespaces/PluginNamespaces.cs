@@ -1,13 +1,13 @@
 // Stands in for the namespaces of plug-ins that files of src/ name in a using and use nothing from:
 // a namespace exists in an assembly only through a type, so each holds one marker and nothing else.
-//   ExitGames.Client.Photon  Photon networking SDK   (GameManager.2.cs)
-//   SimpleJSON               SimpleJSON parser       (GameManager.2.cs)
+//   ExitGames.Client.Photon  Photon networking SDK   (GameManager.ChangeScene.cs)
+//   SimpleJSON               SimpleJSON parser       (GameManager.ChangeScene.cs)
 //   SimpleJson               SimpleJson parser       (WorldObjectBanner.cs)
 //   MiniJSON                 MiniJSON parser         (NetworkRequestManager_PvnAndEventDungeons.cs)
-//   Boomlagoon.JSON          Boomlagoon JSON parser  (Enemy.cs of Survivor4)
-//   M4u                      M4u (MVVM for Unity)    (PlayersStatus.cs)
+//   Boomlagoon.JSON          Boomlagoon JSON parser  (Enemy_Damage.cs)
+//   M4u                      M4u (MVVM for Unity)    (PlayersStatus.BattleData.cs)
 //   RSG                      RSG Promise library     (QuestEventMediator.cs)
-//   MadLevelManager          Mad Level Manager       (Card.cs of PelraLio)
+//   MadLevelManager          Mad Level Manager       (Card_UnifiedAttackSkills.cs)
 //   ExtensionMethods         extension-method library (PointRewardEventResult.cs)
 //   ExTables                 table library            (PointRewardEventResult.cs)
 //   PandoraTables.Tables     generated master tables  (MarelessReverieFacilityData.cs, MarelessReverieFacilityModel.cs)
