@@ -183,83 +183,83 @@ public partial class Card : Character
     {
         List<Card.BuffType> targetList = new List<BuffType>();
 
-        if ((GetBuff((Card.BuffType)Card.BuffType.Guard) != null) && (((int)dispelStatusBitFlag & 1) != 0))
+        if ((GetBuff(Card.BuffType.Guard) != null) && ((dispelStatusBitFlag & 1) != 0))
         {
             targetList.Add(Card.BuffType.Guard);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.Provoking) != null) && (((int)dispelStatusBitFlag & 2) != 0))
+        if ((GetBuff(Card.BuffType.Provoking) != null) && ((dispelStatusBitFlag & 2) != 0))
         {
             targetList.Add(Card.BuffType.Provoking);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.PartyATFiled) != null) && (((int)dispelStatusBitFlag & 4) != 0))
+        if ((GetBuff(Card.BuffType.PartyATFiled) != null) && ((dispelStatusBitFlag & 4) != 0))
         {
             targetList.Add(Card.BuffType.PartyATFiled);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.AttackBoost) != null) && (((int)dispelStatusBitFlag & 8) != 0))
+        if ((GetBuff(Card.BuffType.AttackBoost) != null) && ((dispelStatusBitFlag & 8) != 0))
         {
             targetList.Add(Card.BuffType.AttackBoost);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.Regeneration) != null) && (((int)dispelStatusBitFlag & 16) != 0))
+        if ((GetBuff(Card.BuffType.Regeneration) != null) && ((dispelStatusBitFlag & 16) != 0))
         {
             targetList.Add(Card.BuffType.Regeneration);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.Reraise) != null) && (((int)dispelStatusBitFlag & 32) != 0))
+        if ((GetBuff(Card.BuffType.Reraise) != null) && ((dispelStatusBitFlag & 32) != 0))
         {
             targetList.Add(Card.BuffType.Reraise);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.AttackReflection) != null) && (((int)dispelStatusBitFlag & 64) != 0))
+        if ((GetBuff(Card.BuffType.AttackReflection) != null) && ((dispelStatusBitFlag & 64) != 0))
         {
             targetList.Add(Card.BuffType.AttackReflection);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.SkillReflection) != null) && (((int)dispelStatusBitFlag & 128) != 0))
+        if ((GetBuff(Card.BuffType.SkillReflection) != null) && ((dispelStatusBitFlag & 128) != 0))
         {
             targetList.Add(Card.BuffType.SkillReflection);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.PowerUp) != null) && (((int)dispelStatusBitFlag & 256) != 0))
+        if ((GetBuff(Card.BuffType.PowerUp) != null) && ((dispelStatusBitFlag & 256) != 0))
         {
             targetList.Add(Card.BuffType.PowerUp);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.AwakeDamageBlock) != null) && (((int)dispelStatusBitFlag & 1024) != 0))
+        if ((GetBuff(Card.BuffType.AwakeDamageBlock) != null) && ((dispelStatusBitFlag & 1024) != 0))
         {
             targetList.Add(Card.BuffType.AwakeDamageBlock);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.Berserk) != null) && (((int)dispelStatusBitFlag & 2048) != 0))
+        if ((GetBuff(Card.BuffType.Berserk) != null) && ((dispelStatusBitFlag & 2048) != 0))
         {
             targetList.Add(Card.BuffType.Berserk);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.AwakeDamageBlockSuper) != null) && (((int)dispelStatusBitFlag & 16384) != 0))
+        if ((GetBuff(Card.BuffType.AwakeDamageBlockSuper) != null) && ((dispelStatusBitFlag & 16384) != 0))
         {
             targetList.Add(Card.BuffType.AwakeDamageBlockSuper);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.GambleCritical) != null) && (((int)dispelStatusBitFlag & 32768) != 0))
+        if ((GetBuff(Card.BuffType.GambleCritical) != null) && ((dispelStatusBitFlag & 32768) != 0))
         {
             targetList.Add(Card.BuffType.GambleCritical);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.SkillStock) != null) && (((int)dispelStatusBitFlag & 65536) != 0))
+        if ((GetBuff(Card.BuffType.SkillStock) != null) && ((dispelStatusBitFlag & 65536) != 0))
         {
             targetList.Add(Card.BuffType.SkillStock);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.Evasion) != null) && (((int)dispelStatusBitFlag & 131072) != 0))
+        if ((GetBuff(Card.BuffType.Evasion) != null) && ((dispelStatusBitFlag & 131072) != 0))
         {
             targetList.Add(Card.BuffType.Evasion);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.MoraleEnhance) != null) && (((int)dispelStatusBitFlag & 524288) != 0))
+        if ((GetBuff(Card.BuffType.MoraleEnhance) != null) && ((dispelStatusBitFlag & 524288) != 0))
         {
             targetList.Add(Card.BuffType.MoraleEnhance);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.ASDamageEnhance) != null) && (((int)dispelStatusBitFlag & 1048576) != 0))
+        if ((GetBuff(Card.BuffType.ASDamageEnhance) != null) && ((dispelStatusBitFlag & 1048576) != 0))
         {
             targetList.Add(Card.BuffType.ASDamageEnhance);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.CountStop) != null) && (((int)dispelStatusBitFlag & 2097152) != 0))
+        if ((GetBuff(Card.BuffType.CountStop) != null) && ((dispelStatusBitFlag & 2097152) != 0))
         {
             targetList.Add(Card.BuffType.CountStop);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.AwakeCriticalUp) != null) && (((int)dispelStatusBitFlag & 4194304) != 0))
+        if ((GetBuff(Card.BuffType.AwakeCriticalUp) != null) && ((dispelStatusBitFlag & 4194304) != 0))
         {
             targetList.Add(Card.BuffType.AwakeCriticalUp);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.KillEnemyAttackBoost) != null) && (((int)dispelStatusBitFlag & 8388608) != 0))
+        if ((GetBuff(Card.BuffType.KillEnemyAttackBoost) != null) && ((dispelStatusBitFlag & 8388608) != 0))
         {
             targetList.Add(Card.BuffType.KillEnemyAttackBoost);
         }
@@ -275,96 +275,96 @@ public partial class Card : Character
     {
         List<Card.BuffType> targetList = new List<BuffType>();
 
-        if ((GetBuff((Card.BuffType)Card.BuffType.Guard) != null) && (((int)curseStatusBitFlag & 1) != 0))
+        if ((GetBuff(Card.BuffType.Guard) != null) && ((curseStatusBitFlag & 1) != 0))
         {
             targetList.Add(Card.BuffType.Guard);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.Provoking) != null) && (((int)curseStatusBitFlag & 2) != 0))
+        if ((GetBuff(Card.BuffType.Provoking) != null) && ((curseStatusBitFlag & 2) != 0))
         {
             targetList.Add(Card.BuffType.Provoking);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.PartyATFiled) != null) && (((int)curseStatusBitFlag & 4) != 0))
+        if ((GetBuff(Card.BuffType.PartyATFiled) != null) && ((curseStatusBitFlag & 4) != 0))
         {
             targetList.Add(Card.BuffType.PartyATFiled);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.AttackBoost) != null) && (((int)curseStatusBitFlag & 8) != 0))
+        if ((GetBuff(Card.BuffType.AttackBoost) != null) && ((curseStatusBitFlag & 8) != 0))
         {
             targetList.Add(Card.BuffType.AttackBoost);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.Regeneration) != null) && (((int)curseStatusBitFlag & 16) != 0))
+        if ((GetBuff(Card.BuffType.Regeneration) != null) && ((curseStatusBitFlag & 16) != 0))
         {
             targetList.Add(Card.BuffType.Regeneration);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.Reraise) != null) && (((int)curseStatusBitFlag & 32) != 0))
+        if ((GetBuff(Card.BuffType.Reraise) != null) && ((curseStatusBitFlag & 32) != 0))
         {
             targetList.Add(Card.BuffType.Reraise);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.AttackReflection) != null) && (((int)curseStatusBitFlag & 64) != 0))
+        if ((GetBuff(Card.BuffType.AttackReflection) != null) && ((curseStatusBitFlag & 64) != 0))
         {
             targetList.Add(Card.BuffType.AttackReflection);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.SkillReflection) != null) && (((int)curseStatusBitFlag & 128) != 0))
+        if ((GetBuff(Card.BuffType.SkillReflection) != null) && ((curseStatusBitFlag & 128) != 0))
         {
             targetList.Add(Card.BuffType.SkillReflection);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.PowerUp) != null) && (((int)curseStatusBitFlag & 256) != 0))
+        if ((GetBuff(Card.BuffType.PowerUp) != null) && ((curseStatusBitFlag & 256) != 0))
         {
             targetList.Add(Card.BuffType.PowerUp);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.StatusGuard) != null) && (((int)curseStatusBitFlag & 512) != 0))
+        if ((GetBuff(Card.BuffType.StatusGuard) != null) && ((curseStatusBitFlag & 512) != 0))
         {
             targetList.Add(Card.BuffType.StatusGuard);
         }
 
-        if ((GetBuff((Card.BuffType)Card.BuffType.AwakeDamageBlock) != null) && (((int)curseStatusBitFlag & 1024) != 0))
+        if ((GetBuff(Card.BuffType.AwakeDamageBlock) != null) && ((curseStatusBitFlag & 1024) != 0))
         {
             targetList.Add(Card.BuffType.AwakeDamageBlock);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.Berserk) != null) && (((int)curseStatusBitFlag & 2048) != 0))
+        if ((GetBuff(Card.BuffType.Berserk) != null) && ((curseStatusBitFlag & 2048) != 0))
         {
             targetList.Add(Card.BuffType.Berserk);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.AbsoluteGuard) != null) && (((int)curseStatusBitFlag & 2048) != 0))
+        if ((GetBuff(Card.BuffType.AbsoluteGuard) != null) && ((curseStatusBitFlag & 2048) != 0))
         {
             targetList.Add(Card.BuffType.AbsoluteGuard);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.AwakeDamageBlockSuper) != null) && (((int)curseStatusBitFlag & 16384) != 0))
+        if ((GetBuff(Card.BuffType.AwakeDamageBlockSuper) != null) && ((curseStatusBitFlag & 16384) != 0))
         {
             targetList.Add(Card.BuffType.AwakeDamageBlockSuper);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.GambleCritical) != null) && (((int)curseStatusBitFlag & 32768) != 0))
+        if ((GetBuff(Card.BuffType.GambleCritical) != null) && ((curseStatusBitFlag & 32768) != 0))
         {
             targetList.Add(Card.BuffType.GambleCritical);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.SkillStock) != null) && (((int)curseStatusBitFlag & 65536) != 0))
+        if ((GetBuff(Card.BuffType.SkillStock) != null) && ((curseStatusBitFlag & 65536) != 0))
         {
             targetList.Add(Card.BuffType.SkillStock);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.Evasion) != null) && (((int)curseStatusBitFlag & 131072) != 0))
+        if ((GetBuff(Card.BuffType.Evasion) != null) && ((curseStatusBitFlag & 131072) != 0))
         {
             targetList.Add(Card.BuffType.Evasion);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.MultipleQuiz) != null) && (((int)curseStatusBitFlag & 262144) != 0))
+        if ((GetBuff(Card.BuffType.MultipleQuiz) != null) && ((curseStatusBitFlag & 262144) != 0))
         {
             targetList.Add(Card.BuffType.MultipleQuiz);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.MoraleEnhance) != null) && (((int)curseStatusBitFlag & 524288) != 0))
+        if ((GetBuff(Card.BuffType.MoraleEnhance) != null) && ((curseStatusBitFlag & 524288) != 0))
         {
             targetList.Add(Card.BuffType.MoraleEnhance);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.ASDamageEnhance) != null) && (((int)curseStatusBitFlag & 1048576) != 0))
+        if ((GetBuff(Card.BuffType.ASDamageEnhance) != null) && ((curseStatusBitFlag & 1048576) != 0))
         {
             targetList.Add(Card.BuffType.ASDamageEnhance);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.CountStop) != null) && (((int)curseStatusBitFlag & 2097152) != 0))
+        if ((GetBuff(Card.BuffType.CountStop) != null) && ((curseStatusBitFlag & 2097152) != 0))
         {
             targetList.Add(Card.BuffType.CountStop);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.AwakeCriticalUp) != null) && (((int)curseStatusBitFlag & 4194304) != 0))
+        if ((GetBuff(Card.BuffType.AwakeCriticalUp) != null) && ((curseStatusBitFlag & 4194304) != 0))
         {
             targetList.Add(Card.BuffType.AwakeCriticalUp);
         }
-        if ((GetBuff((Card.BuffType)Card.BuffType.KillEnemyAttackBoost) != null) && (((int)curseStatusBitFlag & 8388608) != 0))
+        if ((GetBuff(Card.BuffType.KillEnemyAttackBoost) != null) && ((curseStatusBitFlag & 8388608) != 0))
         {
             targetList.Add(Card.BuffType.KillEnemyAttackBoost);
         }
@@ -1029,7 +1029,7 @@ public partial class Card : Character
             return;
         }
 
-        String[] splitStr = value.Split((char)'|');
+        String[] splitStr = value.Split('|');
         foreach (String str in splitStr)
         {
             if (str.IndexOf("CAMSHAKE") == 0)
@@ -1057,7 +1057,7 @@ public partial class Card : Character
 
     private void EventFuncCameraShake(String scriptText)
     {
-        String[] splitStr = scriptText.Split((char)'-');
+        String[] splitStr = scriptText.Split('-');
         if (splitStr.Length < 3)
         {
             return;
@@ -1075,7 +1075,7 @@ public partial class Card : Character
 
     private void EventFuncPlayUniqueSE(String scriptText)
     {
-        String[] splitStr = scriptText.Split((char)'-');
+        String[] splitStr = scriptText.Split('-');
         if (splitStr.Length < 2)
         {
             return;
@@ -1110,7 +1110,7 @@ public partial class Card : Character
 
     private void EventFuncPlaySE(String scriptText)
     {
-        String[] splitStr = scriptText.Split((char)'-');
+        String[] splitStr = scriptText.Split('-');
         if (splitStr.Length < 2)
         {
             return;
@@ -1161,7 +1161,7 @@ public partial class Card : Character
 
     private void EventFuncBgColor(String scriptText)
     {
-        String[] splitStr = scriptText.Split((char)'-');
+        String[] splitStr = scriptText.Split('-');
         if (splitStr.Length < 7)
         {
             return;
