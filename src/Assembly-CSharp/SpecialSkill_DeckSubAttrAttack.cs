@@ -232,9 +232,9 @@ class SpecialSkill_DeckSubAttrAttack : Card.SpecialSKill_CmdBase
 			m_abpController = m_rootEffectObject.AddComponent<ABPController>();
 			m_abpController.Initialize();
 
-			m_workData.startIconMove	= m_abpController.GetFloat(EF_SS_ABP_START_ICON_MOVE,	(float)0.5f);
-			m_workData.iconMoveTime		= m_abpController.GetFloat(EF_SS_ABP_ICON_MOVE_TIME,	(float)1.0f);
-			m_workData.iconMoveDelay	= m_abpController.GetFloat(EF_SS_ABP_ICON_MOVE_DELAY,	(float)0.1f);
+			m_workData.startIconMove	= m_abpController.GetFloat(EF_SS_ABP_START_ICON_MOVE,	0.5f);
+			m_workData.iconMoveTime		= m_abpController.GetFloat(EF_SS_ABP_ICON_MOVE_TIME,	1.0f);
+			m_workData.iconMoveDelay	= m_abpController.GetFloat(EF_SS_ABP_ICON_MOVE_DELAY,	0.1f);
 
 			float posX = m_abpController.GetFloat(EF_SS_ABP_ICON_FIRE_START_X, 0f);
 			float posY = m_abpController.GetFloat(EF_SS_ABP_ICON_FIRE_START_Y, 1500f);

@@ -567,9 +567,9 @@ public class UserDeckData : CardData
 		
 		currentHp 			= (XorInt)	getJsonIntField( jsonObject, "currentHp", 	(int)health );
 		
-		currentSPTurn		=  (XorInt)	getJsonIntField( jsonObject,"currentSPTurn", (int)0 );
+		currentSPTurn		=  (XorInt)	getJsonIntField( jsonObject,"currentSPTurn", 0 );
 		
-		specialSkillUsageCount =  (XorInt)getJsonIntField(jsonObject, "specialSkillUsageCount", (int)0);
+		specialSkillUsageCount =  (XorInt)getJsonIntField(jsonObject, "specialSkillUsageCount", 0);
 		
 		attackAddition 		= getJsonIntField( jsonObject, UserDeckData.ATTACKADDITION, 0 );
 		healthAddition 		= getJsonIntField( jsonObject, UserDeckData.HEALTHADDITION, 0 );

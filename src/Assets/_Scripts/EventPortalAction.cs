@@ -61,8 +61,8 @@ public class EventPortalAction : AbstractNetworkAction
 				evPortalData.hasMissionData = true;
 				var missionData = jsonObject.GetField("mission");
 
-				int bNew = missionData.GetInt("newIconFlg",(int)0);
-				int bClear = missionData.GetInt("clearStatusFlg",(int)0);
+				int bNew = missionData.GetInt("newIconFlg",0);
+				int bClear = missionData.GetInt("clearStatusFlg",0);
 			
 				GameManager gm = EL_Singleton<GameManager>.GetInstance();
 				gm.SetMissionDisplayNew(bNew == 1);

@@ -194,7 +194,7 @@ public class ListEventDungeonAction : AbstractNetworkAction
 		}
 
 		int dungeonPlayType = 0;
-		dungeonPlayType = jsonObject.GetInt("evntDngnPlayType", (int)0);
+		dungeonPlayType = jsonObject.GetInt("evntDngnPlayType", 0);
 		gm.eventDungeonPlayType = (GameManager.EVENT_DUNGEON_PLAY_TYPE)dungeonPlayType;
 		
 		EventPictBookData eventPictBookData = null;

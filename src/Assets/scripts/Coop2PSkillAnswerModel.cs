@@ -58,7 +58,7 @@ public class Coop2PSkillAnswerModel : Coop2PSkillModelBase
 			dat.removeIndexes[i] = ( int )idObj.n;
 		}
 
-		dat.attr = obj.GetInt( PKT_K_SS_ATTR, (int)0);
+		dat.attr = obj.GetInt( PKT_K_SS_ATTR, 0);
 
 		dat.Deserialize( obj );
 

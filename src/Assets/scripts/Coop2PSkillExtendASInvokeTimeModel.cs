@@ -43,8 +43,8 @@ public class Coop2PSkillExtendASInvokeTimeModel : Coop2PSkillModelBase
 		Coop2PSkillExtendASInvokeTimeModel model = new Coop2PSkillExtendASInvokeTimeModel();
 		Coop2PSkillExtendASInvokeTimeData dat = model.data;
 		
-		dat.extendTime = (float)obj.GetFloat( "extm", (float)0.0f );
-		dat.numTurn = (int)obj.GetInt( "nmtn", (int)0 );
+		dat.extendTime = (float)obj.GetFloat( "extm", 0.0f );
+		dat.numTurn = (int)obj.GetInt( "nmtn", 0 );
 
 		dat.Deserialize( obj );
 

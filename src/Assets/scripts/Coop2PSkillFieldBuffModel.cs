@@ -58,10 +58,10 @@ public class Coop2PSkillFieldBuffModel : Coop2PSkillModelBase
 		
 		dat.skillData = new SkillData();
 		dat.skillData.json2RaidSkill( obj.GetField( PKT_K_SS_SKILLDATA ) );
-		dat.FLDAttackValue = (int)obj.GetInt( "fav", (int)0 );
-		dat.FLDAttackUpValue = (int)obj.GetInt( "fauv", (int)0 );
-		dat.FLDAttackAwakeUpRate = (int)obj.GetInt( "faar", (int)0 );
-		dat.FLDAttackAwakeUpValue = (int)obj.GetInt( "faav", (int)0 );
+		dat.FLDAttackValue = (int)obj.GetInt( "fav", 0 );
+		dat.FLDAttackUpValue = (int)obj.GetInt( "fauv", 0 );
+		dat.FLDAttackAwakeUpRate = (int)obj.GetInt( "faar", 0 );
+		dat.FLDAttackAwakeUpValue = (int)obj.GetInt( "faav", 0 );
 		if (!long.TryParse(obj.GetString( "ucid", string.Empty ), out dat.userCardID)) { }
 
 		dat.Deserialize( obj );

@@ -91,7 +91,7 @@ public class Coop2PSyncQuizModel : Coop2PModelBase
 			data.spRatioValueDic.TryGetValue( data.spPanelTypes[i], out spValue );
 			obj.AddField( spValueKey, spValue );
 		}
-		obj.AddField( IS_BOOST, this.data.isBoost ? (int)1 : (int)0 );
+		obj.AddField( IS_BOOST, this.data.isBoost ? 1 : 0 );
 		obj.AddField( BOOST_ATTR, this.data.boostedColor );
 
 		
@@ -182,13 +182,13 @@ public class Coop2PSyncQuizModel : Coop2PModelBase
 			if ( spType < 0 ) break;
 
 			sync.data.spPanelTypes.Add( spType );
-			int spTypeValue = obj.GetInt( spTypeKey, (int)0 );
+			int spTypeValue = obj.GetInt( spTypeKey, 0 );
 			sync.data.spRatioTypeDic.Add( spType, spTypeValue );
-			int spValueValue = obj.GetInt( spValueKey, (int)0 );
+			int spValueValue = obj.GetInt( spValueKey, 0 );
 			sync.data.spRatioValueDic.Add( spType, spValueValue );
 		}
-		sync.data.isBoost	=	(int)obj.GetInt( IS_BOOST, (int)0 ) == 1;
-		sync.data.boostedColor	=	(int)obj.GetInt( BOOST_ATTR, (int)0 );
+		sync.data.isBoost	=	(int)obj.GetInt( IS_BOOST, 0 ) == 1;
+		sync.data.boostedColor	=	(int)obj.GetInt( BOOST_ATTR, 0 );
 
 
 		sync.data.quizText				=	WWW.UnEscapeURL( Utils.ReplaceReturnCodeToLocal( (string)obj.GetString( QUIZ_TEXT, string.Empty ) ) );

@@ -776,7 +776,7 @@ public class QuestListManager : MonoBehaviour
 		m_questSelectPosY = m_questObjList[index].transform.localPosition.y;
 		if (withAnimation)
 		{
-			HideList((float)0.3f, index);
+			HideList(0.3f, index);
 		}
 		else
 		{

@@ -63,9 +63,9 @@ public class CardManaResetDialog : MonoBehaviour
 		this.ButtonTouchAble(false);
 
 		Hashtable hash = new Hashtable();
-		hash.Add("y", (float)0f);
-		hash.Add("islocal", (bool)true);
-		hash.Add("time", (float)0.2f);
+		hash.Add("y", 0f);
+		hash.Add("islocal", true);
+		hash.Add("time", 0.2f);
 		hash.Add("easetype", iTween.EaseType.easeInOutQuad);
 
 		if(isNeedCallBack)

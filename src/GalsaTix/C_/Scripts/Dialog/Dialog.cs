@@ -1184,7 +1184,7 @@ public class Dialog : DialogBase {
 		if(textObj != null) {
 			textObj.Pivot = SysFontText.PivotAlignment.MIDDLE_LEFT;
 			textObj.IsMultiLine = true;
-			textObj.MaxHeightPixels = (int)60;
+			textObj.MaxHeightPixels = 60;
 			textObj.Text = text.Replace("@@", "\n").Trim();
 		}
 

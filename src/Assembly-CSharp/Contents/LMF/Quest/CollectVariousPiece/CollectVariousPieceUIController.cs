@@ -370,15 +370,15 @@ public class CollectVariousPieceUIController : CollectPieceOfWishUIController
 			iTween.ScaleTo(this.m_compBonusLabelObj, iTween.Hash(new object[]
 			{
 				"x",
-				(float)1.3f,
+				1.3f,
 				"y",
-				(float)1.3f,
+				1.3f,
 				"z",
-				(float)1.0f,
+				1.0f,
 				"easetype",
 				iTween.EaseType.easeOutQuint,
 				"time",
-				(float)0.2f
+				0.2f
 			}));
 			iTween.ScaleTo(this.m_compBonusLabelObj, iTween.Hash(new object[]
 			{
@@ -387,11 +387,11 @@ public class CollectVariousPieceUIController : CollectPieceOfWishUIController
 				"y",
 				0f,
 				"delay",
-				(float)0.9f,
+				0.9f,
 				"easetype",
 				iTween.EaseType.easeInQuint,
 				"time",
-				(float)0.2f,
+				0.2f,
 				"oncomplete",
 				"OnFinishPlayCompBonusLabelScaleAnim",
 				"oncompletetarget",
@@ -417,13 +417,13 @@ public class CollectVariousPieceUIController : CollectPieceOfWishUIController
 			iTween.ScaleTo(this.m_duplicateBonusLabelObj, iTween.Hash(new object[]
 			{
 				"x",
-				(float)1.2f,
+				1.2f,
 				"y",
-				(float)1.2f,
+				1.2f,
 				"easetype",
 				iTween.EaseType.easeOutQuint,
 				"time",
-				(float)0.2f
+				0.2f
 			}));
 			iTween.ScaleTo(this.m_duplicateBonusLabelObj, iTween.Hash(new object[]
 			{
@@ -432,11 +432,11 @@ public class CollectVariousPieceUIController : CollectPieceOfWishUIController
 				"y",
 				0f,
 				"delay",
-				(float)0.9f,
+				0.9f,
 				"easetype",
 				iTween.EaseType.easeInQuint,
 				"time",
-				(float)0.2f,
+				0.2f,
 				"oncomplete",
 				"OnFinishDuplicationBonusLabelScaleAnim",
 				"oncompletetarget",

@@ -852,7 +852,7 @@ public class QuestData : AbstractData
 			additionalEventType = jsonObject.GetInt( KEY_ADDITIONAL_EVENT_TYPE, (int)AdditionalEventType.None );
 		}
 
-		clearDeckStatusQuest = jsonObject.GetInt( KEY_CLEARDECK_STATUS_QUEST, (int)0 );
+		clearDeckStatusQuest = jsonObject.GetInt( KEY_CLEARDECK_STATUS_QUEST, 0 );
 		
 		// イベントクエストでガチャ引く時に使うベースボスID 現在の仕様では不要になり、使われない
 		eventQuestRaidBossID = jsonObject.GetInt( KEY_EVENTQUEST_RAIDBOSSID, 0 );

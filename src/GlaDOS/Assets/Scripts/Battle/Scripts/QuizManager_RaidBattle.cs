@@ -783,7 +783,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			enemyData.CurrentTurn = enemy.param.currentTurn;
 			enemyData.StunValue = enemy.GetStun();
 			enemyData.Ailment = 0;
-			enemyData.DidEnemyDead = enemy.DidRaidDeadProduct ? ( int )1 : 0;
+			enemyData.DidEnemyDead = enemy.DidRaidDeadProduct ? 1 : 0;
 			enemyData.StateID = m_nextEnemyStateID;
 
 			list.Add( enemyData );
