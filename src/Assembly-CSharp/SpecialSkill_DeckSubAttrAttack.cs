@@ -780,7 +780,7 @@ class SpecialSkill_DeckSubAttrAttack : Card.SpecialSKill_CmdBase
 			finalParam = damageParam;
 		}
 
-		SkillData.ContructParam param = EL_Singleton<EnemyManager>.GetInstance().MakeSpSkillDamageParam(_card, target, (int)attr, finalParam, atkMagBonus, attribBonus, damageParam, 0, (SkillData.Type)skillData.type, new Enemy.Damage.EffectType?(Enemy.Damage.EffectType.Invalid), false);
+		SkillData.ContructParam param = EL_Singleton<EnemyManager>.GetInstance().MakeSpSkillDamageParam(_card, target, attr, finalParam, atkMagBonus, attribBonus, damageParam, 0, (SkillData.Type)skillData.type, new Enemy.Damage.EffectType?(Enemy.Damage.EffectType.Invalid), false);
 		param.isLast = isLast;
 		target.AddSSDamage(param, true);
 	}

@@ -1232,7 +1232,7 @@ public class Coop2PManager : EL_Singleton<Coop2PManager>
         m_coop2PUI.Init((_type) =>    //エモーションタップ時の送信処理.
         {
             m_webSocket.SendShout((Coop2PShoutData.Type)_type);
-            StartCoroutine(ShoutRoutine((int)_type, MyID));
+            StartCoroutine(ShoutRoutine(_type, MyID));
         }, (shoutID, shoutType) =>    // 台詞タップ時の送信処理
         {
             if (EL_Singleton<PlayersStatus>.GetInstance().isEnableStampShout())

@@ -135,7 +135,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		if (_result < 0) {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
 				(int)DialogManager.NetMode.RETRY,
-				(int)_result,
+				_result,
 				(_ret) => NetworkRequestManager.GetInstance().RequestRaidCloseRoom(OnRoomCloseComplete),
 				0);
 			if( gameMan.IsDefender())

@@ -594,7 +594,7 @@ public class GuildEvRanking : MonoBehaviour
 		for(int i = 0; i < m_rankObj.Count; i++)
 		{
 			yield return new WaitForSeconds(param.time);
-			param.func((int)i);
+			param.func(i);
 		}
 	}
 	

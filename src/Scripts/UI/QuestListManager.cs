@@ -1108,7 +1108,7 @@ public class QuestListManager : MonoBehaviour
 	{
 		if (m_QuestListMenu != null)
 		{
-			m_QuestListMenu.SetDisplaySubMissionMode((Consts.SUBMISSION_MODE)value);
+			m_QuestListMenu.SetDisplaySubMissionMode(value);
 		}
 	}
 

@@ -42,7 +42,7 @@ public class DefenseLineBattleUI : RaidBattleUIBase
 				m_raidEnemyUiList.Add (layerHp);
 
 				if (enemyList != null && enemyList.Count > i) {
-					layerHp.Init ((List<EnemyLayerHpInfoData>)hpInfoList, (EnemyData)enemyList [i]);
+					layerHp.Init (hpInfoList, (EnemyData)enemyList [i]);
 				}
 			}// for
 			SetStunGaugeSetActive (false);

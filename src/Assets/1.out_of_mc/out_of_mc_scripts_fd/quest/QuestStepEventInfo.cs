@@ -239,12 +239,12 @@ public class QuestStepEventInfo : AbstractData
         switch (this.eventAreaType)
         {
             case Consts.EVENT_AREA_TYPE.EVE:                    // EVEイベント
-                data.supporterType = (Supporter.SupporterType)Supporter.SupporterType.SpSkill;
+                data.supporterType = Supporter.SupporterType.SpSkill;
                 data.battleAction.condition = new SupportActionCondition();
                 data.battleAction.condition.quizTypes = new int[] { -1 };
                 break;
             case Consts.EVENT_AREA_TYPE.KILL_REWARD:
-                data.supporterType = (Supporter.SupporterType)Supporter.SupporterType.KillRewardSpSkill;
+                data.supporterType = Supporter.SupporterType.KillRewardSpSkill;
                 break;
         }
 
@@ -254,7 +254,7 @@ public class QuestStepEventInfo : AbstractData
             case Consts.EVENT_DUNGEON_PLAY_TYPE.DIETRICH2:
             case Consts.EVENT_DUNGEON_PLAY_TYPE.GATLIN:
             case Consts.EVENT_DUNGEON_PLAY_TYPE.CPC:
-                data.supporterType = (Supporter.SupporterType)Supporter.SupporterType.SpSkill;
+                data.supporterType = Supporter.SupporterType.SpSkill;
 
                 data.battleAction.condition = new SupportActionCondition();
                 data.battleAction.condition.quizTypes = new int[] { -1 };
@@ -262,7 +262,7 @@ public class QuestStepEventInfo : AbstractData
             case Consts.EVENT_DUNGEON_PLAY_TYPE.COLLECT_TREASURE_USE_SKILL:     // トレジャー集めてスキル
             case Consts.EVENT_DUNGEON_PLAY_TYPE.CORRECT_QUIZ_FOR_USE_SKILL:     // クイズ正解時発動スキル（干渉値スキル）
             case Consts.EVENT_DUNGEON_PLAY_TYPE.HAGAN_PANIC:                    // ハガン4 パニック変数演出用
-                data.supporterType = (Supporter.SupporterType)Supporter.SupporterType.SpSkill;
+                data.supporterType = Supporter.SupporterType.SpSkill;
                 break;
         }
     }

@@ -48,9 +48,9 @@ public class CardExchangeResult : MonoBehaviour {
 		int atk	= (int)cardData.attack;
 
 		m_textName.Text = cardData.name;
-		m_textHp.text	= String.Format(GameString.GetString("GACHA_HP"),	(int)hp);		// HP
+		m_textHp.text	= String.Format(GameString.GetString("GACHA_HP"),	hp);		// HP
 		m_textHp.Commit();
-		m_textAtk.text	= String.Format(GameString.GetString("GACHA_ATK"),	(int)atk);		// Atk
+		m_textAtk.text	= String.Format(GameString.GetString("GACHA_ATK"),	atk);		// Atk
 		m_textAtk.Commit();
 		m_textSkillSS.Text = cardData.spSkillData != null ? cardData.spSkillData.name : GameString.GetString("GACHA_SKILL_NONE");
 		m_textSkillAS.Text = cardData.answerSkillData != null ? cardData.answerSkillData.name : GameString.GetString("GACHA_SKILL_NONE");

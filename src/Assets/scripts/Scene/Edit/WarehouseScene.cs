@@ -189,7 +189,7 @@ public class WarehouseScene : EL_Singleton<WarehouseScene>
 			DialogManager.GetInstance().InvokeNetworkErrorDialog
 			(
 					(int)DialogManager.Type.CLOSE_RETRY,
-					(int)result,
+					result,
 					(System.Action<int>)delegate(int _result)
 					{
 						if(_result == 0)
@@ -216,7 +216,7 @@ public class WarehouseScene : EL_Singleton<WarehouseScene>
 		DialogManager.GetInstance().InvokeNetworkErrorDialog
 		(
 				(int)DialogManager.Type.CLOSE_RETRY,
-				(int)state,
+				state,
 				(System.Action<int>)delegate(int result)
 				{
 					if(result == 0)
@@ -257,7 +257,7 @@ public class WarehouseScene : EL_Singleton<WarehouseScene>
 			DialogManager.GetInstance().InvokeNetworkErrorDialog
 			(
 					(int)DialogManager.Type.CLOSE_RETRY,
-					(int)result,
+					result,
 					(System.Action<int>)delegate(int _result)
 					{
 						if(_result == 0)
@@ -286,7 +286,7 @@ public class WarehouseScene : EL_Singleton<WarehouseScene>
 			DialogManager.GetInstance().InvokeNetworkErrorDialog
 			(
 					(int)DialogManager.Type.CLOSE_RETRY,
-					(int)result,
+					result,
 					(System.Action<int>)delegate(int _result)
 					{
 						if(_result == 0)

@@ -97,7 +97,7 @@ public class StatusUI : MonoBehaviour {
 		//	隙間分引く
 		float width = -space;
 		foreach (float w in widths) {
-			float h = ((float)w);
+			float h = w;
 			width += h;
 			width += space;	//	次の分を足して置く
 		}

@@ -2571,7 +2571,7 @@ public class cardStatusView : MonoBehaviour
         float totalWidth = -space;
         foreach (float width in widths)
         {
-            totalWidth += (float)width;
+            totalWidth += width;
             totalWidth += space;
         }
         float position = -totalWidth / 2.0f;

@@ -499,7 +499,7 @@ namespace Quiz {
         }
 
         public override void Setup(QuizData _data) {
-            var data = (QuizData)_data;
+            var data = _data;
 			//基本情報保存
             m_correctText = data.answer[0];
             

@@ -4189,7 +4189,7 @@ public class Utils
 
 		float myHp = card.GetHP();
 		float maxHp = card.GetMaxHP();
-		float hpView = (float)myHp / (float)maxHp * 100.0f;
+		float hpView = myHp / maxHp * 100.0f;
 		int hpRatio = Mathf.FloorToInt(hpView);
 		float decimalRatio = hpView - Mathf.Floor(hpView);
 		int decimalView = Mathf.FloorToInt(decimalRatio * 10.0f);

@@ -851,7 +851,7 @@ public class SoundManager : EL_Singleton<SoundManager>
 
     public static string MakeJingleString(int index)
     {
-        return string.Format("se_JIN{0:000}", (int)index); // ジングルのみ "se_JIN" を使用
+        return string.Format("se_JIN{0:000}", index); // ジングルのみ "se_JIN" を使用
     }
     #endregion Make list
 

@@ -93,7 +93,7 @@ public class EditCardCategoryWindow : MonoBehaviour
         {
             if (btnName.Contains(type.ToString().ToLower()))
             {
-                m_manager.Open((EditCardManager.Category)type, false);
+                m_manager.Open(type, false);
                 break;
             }
         }

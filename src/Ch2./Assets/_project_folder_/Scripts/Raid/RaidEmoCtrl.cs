@@ -151,7 +151,7 @@ public class RaidEmoCtrl : MonoBehaviour
 				m_emoButtonList[i].gameObject.SetActive(false);
 			}
 			else {
-				m_emoButtonList[i].Initialize( (RaidShoutData.Type)_baseType+i );
+				m_emoButtonList[i].Initialize( _baseType+i );
 				m_emoList.Add("Button"+(i+1),(int)_baseType+i);
 			}
 		}

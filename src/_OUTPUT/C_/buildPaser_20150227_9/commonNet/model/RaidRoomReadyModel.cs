@@ -22,7 +22,7 @@ public class RaidRoomReadyModel : RaidModelBase
         }
 
         data.Data2Json( obj );
-		obj.AddField(KEY_BATTLE_SPEED_MODE, (int)battleSpeedMode );
+		obj.AddField(KEY_BATTLE_SPEED_MODE, battleSpeedMode );
 
         return base.Serialize(obj);
     }

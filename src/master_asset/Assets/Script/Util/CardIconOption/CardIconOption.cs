@@ -150,12 +150,12 @@ public class CardIconOption
 		this.m_SubAttrIconObject.gameObject.SetActive(false);
 
 		// 演出 for レジェンド
-		if((int)rarity > (int)Consts.RARITY.SS_PLUS){
+		if(rarity > (int)Consts.RARITY.SS_PLUS){
 			m_SubAttrIconObject.transform.localPosition = GetLegendRarityPos();
 			m_SubAttrIconObject.transform.localScale = GetLegendIconScale();
 		}
 		// 演出 for SS&SSP
-		else if((int)rarity == (int)Consts.RARITY.SS || (int)rarity == (int)Consts.RARITY.SS_PLUS) {
+		else if(rarity == (int)Consts.RARITY.SS || rarity == (int)Consts.RARITY.SS_PLUS) {
 			m_SubAttrIconObject.transform.localPosition = GetHighRarityPos();
 			m_SubAttrIconObject.transform.localScale = GetHighRarityIconScale();
 		}

@@ -41,7 +41,7 @@ public partial class Enemy : Character {
 		if (IntTarget == 3) {
 			SetAttackAll(is_resume);
 			return;
-		} else if ((int)IntTarget == 4) {
+		} else if (IntTarget == 4) {
 			SetAttackAISelected(is_resume, targets);
 			return;
 		}
