@@ -1251,7 +1251,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			if (textureArray == null || textureArray.Length != 1)
 			{
-				((DialogManager)EL_Singleton<DialogManager>.GetInstance()).InvokeNetworkErrorDialog(1, result, delegate
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate
 				{
 					downloadPrologueTextures(imgListForTalk, index, uiType);
 				});
@@ -1667,7 +1667,7 @@ public class GuildEventQuest : MonoBehaviour
 			{
 				if (textureArray == null || imgList.Split('|').Length != textureArray.Length)
 				{
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).InvokeNetworkErrorDialog(1, result, delegate
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate
 					{
 						ShowStoryPrologue(scriptText, imgList, onCloseComplete, endBgmId, _bgmStrings, _seStrings, _scriptId);
 					});
@@ -1904,7 +1904,7 @@ public class GuildEventQuest : MonoBehaviour
 		}
 		else if (result < 0)
 		{
-			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -2158,7 +2158,7 @@ public class GuildEventQuest : MonoBehaviour
 	{
 		if (result <= 0)
 		{
-			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -2414,9 +2414,9 @@ public class GuildEventQuest : MonoBehaviour
 				{
 					GameObject original6 = (GameObject)Resources.Load("Prefabs/System/Dialog");
 					UnityEngine.Object.Instantiate(original6);
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_BATTLE_STARTED"));
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_BATTLE_STARTED"));
+					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
+					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 					{
 						ButtonBack.gameObject.SetActive(true);
 						SwitchSingleMode();
@@ -2431,9 +2431,9 @@ public class GuildEventQuest : MonoBehaviour
 				{
 					GameObject original5 = (GameObject)Resources.Load("Prefabs/System/Dialog");
 					UnityEngine.Object.Instantiate(original5);
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"));
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"));
+					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
+					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 					{
 						ButtonBack.gameObject.SetActive(true);
 						SwitchSingleMode();
@@ -2445,9 +2445,9 @@ public class GuildEventQuest : MonoBehaviour
 				{
 					GameObject original3 = (GameObject)Resources.Load("Prefabs/System/Dialog");
 					UnityEngine.Object.Instantiate(original3);
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_VERSION_MISMATCH"));
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_VERSION_MISMATCH"));
+					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
+					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 					{
 						ButtonBack.gameObject.SetActive(true);
 						SwitchSingleMode();
@@ -2457,7 +2457,7 @@ public class GuildEventQuest : MonoBehaviour
 			default:
 				m_selectMakeJoinDialog.CloseWindow(delegate
 				{
-					((DialogManager)EL_Singleton<DialogManager>.GetInstance()).InvokeNetworkErrorDialog(1, resultu, delegate(int _result)
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, resultu, delegate(int _result)
 					{
 						ButtonBack.gameObject.SetActive(true);
 						SwitchSingleMode();
@@ -2468,7 +2468,7 @@ public class GuildEventQuest : MonoBehaviour
 		};
 		EL_Singleton<Coop2PManager>.GetInstance().OnFailedCreateRoom = delegate(int reuslt)
 		{
-			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).InvokeNetworkErrorDialog(1, reuslt, delegate
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, reuslt, delegate
 			{
 				ChangeState(STATE.SELECT_QUEST);
 				Open();
@@ -2549,9 +2549,9 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			EL_Singleton<Coop2PManager>.GetInstance().StopAllCoroutines();
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"));
-			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
-			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"));
+			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
+			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 			{
 				ButtonBack.gameObject.SetActive(true);
 				SwitchSingleMode();
@@ -2572,7 +2572,7 @@ public class GuildEventQuest : MonoBehaviour
 		Coop2PManager c2pMng = EL_Singleton<Coop2PManager>.GetInstance();
 		if (res != 1)
 		{
-			((DialogManager)EL_Singleton<DialogManager>.GetInstance()).InvokeNetworkErrorDialog(2, res, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, res, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -2639,9 +2639,9 @@ public class GuildEventQuest : MonoBehaviour
 			else
 			{
 				UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, GameString.GetString("COOP2P_ROOM_NETWORK_DISCONECTED"));
-				((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
-				((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("COOP2P_ROOM_NETWORK_DISCONECTED"));
+				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
+				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 				{
 					ButtonBack.gameObject.SetActive(true);
 					SwitchSingleMode();
@@ -2654,9 +2654,9 @@ public class GuildEventQuest : MonoBehaviour
 	{
 		EL_Singleton<Coop2PManager>.GetInstance().StopAllCoroutines();
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetDialogInfo(1, null, errorText);
-		((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetAutoDestroy(true);
-		((DialogManager)EL_Singleton<DialogManager>.GetInstance()).SetOnCloseCompleteDelegate(delegate
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, errorText);
+		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
+		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 		{
 			ButtonBack.gameObject.SetActive(true);
 			SwitchSingleMode();
