@@ -47,7 +47,7 @@ public class EditCardIconSet : CardIconSetBase
 
         if (m_CharaIconAppend == null)
         {
-            m_CharaIconAppend = ((GameObject)(object)Instantiate(Resources.Load("Prefabs/Card/Common/CardIconAppend"))).GetComponent<CardIconAppend>();
+            m_CharaIconAppend = ((GameObject)Instantiate(Resources.Load("Prefabs/Card/Common/CardIconAppend"))).GetComponent<CardIconAppend>();
             m_CharaIconAppend.transform.parent = this.transform;
             m_CharaIconAppend.transform.localPosition = new Vector3(0, 9, -1);
         }
@@ -133,7 +133,7 @@ public class EditCardIconSet : CardIconSetBase
 
         if (m_CharaIcon == null)
         {
-            m_CharaIcon = ((GameObject)(object)Instantiate(Resources.Load("Prefabs/Card/Common/CardIcon"))).GetComponent<CardIconBase>();
+            m_CharaIcon = ((GameObject)Instantiate(Resources.Load("Prefabs/Card/Common/CardIcon"))).GetComponent<CardIconBase>();
             m_CharaIcon.transform.parent = this.transform;
             m_CharaIcon.transform.localPosition = new Vector3(0, 9, 0);
         }
@@ -143,7 +143,7 @@ public class EditCardIconSet : CardIconSetBase
 
         if (m_CharaIconAppend == null)
         {
-            m_CharaIconAppend = ((GameObject)(object)Instantiate(Resources.Load("Prefabs/Card/Common/CardIconAppend"))).GetComponent<CardIconAppend>();
+            m_CharaIconAppend = ((GameObject)Instantiate(Resources.Load("Prefabs/Card/Common/CardIconAppend"))).GetComponent<CardIconAppend>();
             m_CharaIconAppend.transform.parent = this.transform;
             m_CharaIconAppend.transform.localPosition = new Vector3(0, 9, -1);
         }
@@ -214,7 +214,7 @@ public class EditCardIconSet : CardIconSetBase
 
         if (m_CharaIcon == null)
         {
-            m_CharaIcon = ((GameObject)(object)Instantiate(Resources.Load("Prefabs/Card/Common/CardIcon"))).GetComponent<CardIconBase>();
+            m_CharaIcon = ((GameObject)Instantiate(Resources.Load("Prefabs/Card/Common/CardIcon"))).GetComponent<CardIconBase>();
             m_CharaIcon.transform.parent = this.transform;
             m_CharaIcon.transform.localPosition = new Vector3(0, 9, 0);
         }
@@ -228,7 +228,7 @@ public class EditCardIconSet : CardIconSetBase
 
         if (m_CharaIconAppend == null)
         {
-            m_CharaIconAppend = ((GameObject)(object)Instantiate(Resources.Load("Prefabs/Card/Common/CardIconAppend"))).GetComponent<CardIconAppend>();
+            m_CharaIconAppend = ((GameObject)Instantiate(Resources.Load("Prefabs/Card/Common/CardIconAppend"))).GetComponent<CardIconAppend>();
             m_CharaIconAppend.transform.parent = this.transform;
             m_CharaIconAppend.transform.localPosition = new Vector3(0, 9, -1);
         }

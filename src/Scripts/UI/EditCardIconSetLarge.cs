@@ -26,7 +26,7 @@ public class EditCardIconSetLarge : CardIconSetBase
 
         if (m_CharaIconAppend == null)
         {
-            m_CharaIconAppend = ((GameObject)(object)Instantiate(Resources.Load("Prefabs/Card/Common/CardIconAppendLarge"))).GetComponent<CardIconAppendLarge>();
+            m_CharaIconAppend = ((GameObject)Instantiate(Resources.Load("Prefabs/Card/Common/CardIconAppendLarge"))).GetComponent<CardIconAppendLarge>();
             m_CharaIconAppend.transform.parent = this.transform;
             m_CharaIconAppend.transform.localPosition = new Vector3(0, 1, -1);
             m_CharaIconAppend.transform.localScale = Vector3.one;
@@ -126,7 +126,7 @@ public class EditCardIconSetLarge : CardIconSetBase
 
         if (m_CharaIconAppend == null)
         {
-            m_CharaIconAppend = ((GameObject)(object)Instantiate(Resources.Load("Prefabs/Card/Common/CardIconAppendLarge"))).GetComponent<CardIconAppendLarge>();
+            m_CharaIconAppend = ((GameObject)Instantiate(Resources.Load("Prefabs/Card/Common/CardIconAppendLarge"))).GetComponent<CardIconAppendLarge>();
             m_CharaIconAppend.transform.parent = this.transform;
             m_CharaIconAppend.transform.localPosition = new Vector3(0, 1, -1);
             m_CharaIconAppend.transform.localScale = Vector3.one;

@@ -225,7 +225,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 			int getPercent = perCulc(CulcGaugefloat, GaugeWidth);		// 赤ゲージ //白ゲージの基準
 			if(getPercent > 0)
 			{
-				StartScale = (float)((float)getPercent*0.01f);
+				StartScale = (float)getPercent*0.01f;
 				((exSpriteBase)(((Component)(gaugeIn)).GetComponentInChildren<exSpriteBorder>())).scale = new Vector2( StartScale, 1);
 				((Component)(gaugeIn)).GetComponentInChildren<exSpriteBorder>().Commit();
 			}
@@ -561,7 +561,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 				int getPercent = perCulc(CulcGaugefloat, GaugeWidth);
 				if(getPercent != 0)
 				{
-					LastScale = (float)((float)getPercent*0.01f);
+					LastScale = (float)getPercent*0.01f;
 					GaugeTime = 0.5f;
 				}
 				else
@@ -609,7 +609,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour
             float Percent = beforeEXP - beforeNowLvEXP;
             int getPercent = perCulc(Percent, BeforeGaugeWidth);
          
-            StartScale = (float)((float)getPercent * 0.01f);
+            StartScale = (float)getPercent * 0.01f;
             
             iTweenHPAction(beforeHP, AfterHP);
         	ChangeTextColor(PARAM_TYPE.HP, beforeHP, AfterHP);
@@ -775,7 +775,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 			int getPercent = perCulc(CulcGaugefloat, GaugeWidth);
 			if(getPercent != 0)
 			{
-				LastScale = (float)((float)getPercent*0.01f);
+				LastScale = (float)getPercent*0.01f;
 				GaugeTime = 0.5f;
 			}
 			else

@@ -950,7 +950,7 @@ public class RaidQuizChangeChara : CustomBehaviour
 	private void PlayQuestionTextAnimation()
 	{
 		string text = m_quizData.text;
-		iTween.ValueTo(base.gameObject, iTween.Hash("from", 0, "to", text.Length, "time", (float)((float)text.Length * 0.05f), "easetype", iTween.EaseType.linear, "onupdate", "OnUpdateText"));
+		iTween.ValueTo(base.gameObject, iTween.Hash("from", 0, "to", text.Length, "time", (float)text.Length * 0.05f, "easetype", iTween.EaseType.linear, "onupdate", "OnUpdateText"));
 	}
 
 	private void OnUpdateText(float val)
