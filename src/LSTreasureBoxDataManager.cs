@@ -18,8 +18,7 @@ public static class LSTreasureBoxDataManager
 		data.treasureBoxList = treasureBoxList;
 		
 		MsgPack.ObjectPacker packer = new MsgPack.ObjectPacker ();
-		string str = packer.PackAndStringizing (data);
-		return str;
+		return packer.PackAndStringizing (data);
 	}
 	
 	public static List<TreasureBoxData> Parse (string str)

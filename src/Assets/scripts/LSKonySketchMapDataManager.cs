@@ -92,8 +92,7 @@ public class LSKonySketchMapDataManager
 		}
 		
 		MsgPack.ObjectPacker op = new MsgPack.ObjectPacker();
-		string resultStr = op.PackAndStringizing( saveData );
-		return resultStr;
+		return op.PackAndStringizing( saveData );
 	}
 	
 	public static System.Collections.ArrayList Parse( string str )

@@ -28,8 +28,7 @@ public class  LSMassiveRaidDataManager
 		saveData.escapeVictoryJingleId = data.escapeVictoryJingleId;
 		
 		MsgPack.ObjectPacker op = new MsgPack.ObjectPacker();
-		string resultStr = op.PackAndStringizing( saveData );
-		return resultStr;
+		return op.PackAndStringizing( saveData );
 	}
 	
 	public static MassiveRaidData Parse( string str )

@@ -27,8 +27,7 @@ public class LSMulipleQuizStickInfoListDataManager
 		
 		// 出力にmsgpackを使用(4bitずつにばらばらにして返ってくる)
 		MsgPack.ObjectPacker op = new MsgPack.ObjectPacker();
-		string resultStr = op.PackAndStringizing( list );
-		return resultStr;
+		return op.PackAndStringizing( list );
 	}
 
 	public static List<PanelController.MultipleQuizStickInfo> ParseMulipleQuizStickInfoList( List<LSMulipleQuizStickInfoListData> lmqsi ){

@@ -83,8 +83,7 @@ public class LSOverKillQuestDataManager
 		
 		// 出力にmsgpackを使用(4bitずつにばらばらにして返ってくる)
 		MsgPack.ObjectPacker opTree = new MsgPack.ObjectPacker();
-		string resultStr = opTree.PackAndStringizing(resultData);
-		return resultStr;
+		return opTree.PackAndStringizing(resultData);
 	}
 	
 	public static OverKillQuestData Parse( string str )

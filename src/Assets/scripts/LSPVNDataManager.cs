@@ -120,8 +120,7 @@ public class LSPVNDataManager
 		}
 
 		MsgPack.ObjectPacker op = new MsgPack.ObjectPacker();
-		string resultStr = op.PackAndStringizing( saveData );
-		return resultStr;
+		return op.PackAndStringizing( saveData );
 	}
 
 	public static string MakeEventSaveString( EventPortalPvnData evPvnData )
@@ -262,8 +261,7 @@ public class LSPVNDataManager
 		}
 		
 		MsgPack.ObjectPacker op = new MsgPack.ObjectPacker();
-		string resultStr = op.PackAndStringizing( tmp );
-		return resultStr;
+		return op.PackAndStringizing( tmp );
 	}
 	
 	public static PvnMatchUserData ParseSelfData(string str )

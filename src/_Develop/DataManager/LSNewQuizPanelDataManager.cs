@@ -70,8 +70,7 @@ public class LSNewQuizPanelDataManager
 		#region temp save
 
 		var packer = new ObjectPacker();
-		var packStr = packer.PackAndStringizing(tmp);
-		return packStr;
+		return packer.PackAndStringizing(tmp);
 		#endregion
 	}
 	

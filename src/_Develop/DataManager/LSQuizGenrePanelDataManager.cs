@@ -66,8 +66,7 @@ public class LSQuizGenrePanelDataManager
 		#region temp save
 
 		var packer = new ObjectPacker();
-		var packStr = packer.PackAndStringizing(tmp);
-		return packStr;
+		return packer.PackAndStringizing(tmp);
 		#endregion
 	}
 	

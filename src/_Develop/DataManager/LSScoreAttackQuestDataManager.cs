@@ -54,8 +54,7 @@ public class LSScoreAttackQuestDataManager
         #region temp save
 
         var packer = new ObjectPacker();
-        var packStr = packer.PackAndStringizing(data);
-        return packStr;
+        return packer.PackAndStringizing(data);
         #endregion
 	}	
 

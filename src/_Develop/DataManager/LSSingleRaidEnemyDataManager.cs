@@ -103,8 +103,7 @@ public class LSSingleRaidEnemyDataManager
 		#region temp save
 
 		var packer = new ObjectPacker();
-		var packStr = packer.PackAndStringizing(tmpEnemy);
-		return packStr;
+		return packer.PackAndStringizing(tmpEnemy);
 		#endregion
 	}
 

@@ -63,8 +63,7 @@ public class LSSpSupportDataManager
 		#region temp save
 
 		var packer = new ObjectPacker();
-		var packStr = packer.PackAndStringizing(tmp);
-		return packStr;
+		return packer.PackAndStringizing(tmp);
 		#endregion
 	}
 

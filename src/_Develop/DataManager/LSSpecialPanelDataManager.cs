@@ -45,8 +45,7 @@ public class LSSpecialPanelDataManager
 		#region temp save
 
 		var packer = new ObjectPacker();
-		var packStr = packer.PackAndStringizing(tmp);
-		return packStr;
+		return packer.PackAndStringizing(tmp);
 		#endregion
 	}
 	

@@ -36,8 +36,7 @@ public class LSSubMissionParamDataManager
         #region temp save
 
         var packer = new ObjectPacker();
-        var packStr = packer.PackAndStringizing(data);
-        return packStr;
+        return packer.PackAndStringizing(data);
         #endregion
     }
 

@@ -195,8 +195,7 @@ public class LSQuestStepDataManager
 		}
 
 		MsgPack.ObjectPacker sPacker = new MsgPack.ObjectPacker();
-		string saveStr = sPacker.PackAndStringizing(saveData);
-		return saveStr;
+		return sPacker.PackAndStringizing(saveData);
 	}
 
 	public static LSEnemyData ConvertEnemyDataToLS( EnemyData enemy )

@@ -54,8 +54,7 @@ public partial class Card : Character {
 		/** パラメーターパック化 */
 		static public string Pack( SpSkillParam p ){
 			var packer = new MsgPack.ObjectPacker();
-			string str = packer.PackAndStringizing(p);
-			return str;
+			return packer.PackAndStringizing(p);
 		}
 
 		/** パラメーターアンパック化 */
