@@ -538,7 +538,6 @@ public class BattleField : EL_Singleton<BattleField>
 		{
 			return null;
 		}
-		Animation[] componentsInChildren = this.CurrentRaidMap.GetComponentsInChildren<Animation>();
-		return componentsInChildren;
+		return this.CurrentRaidMap.GetComponentsInChildren<Animation>();
 	}
 }

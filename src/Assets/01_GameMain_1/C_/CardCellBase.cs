@@ -218,8 +218,7 @@ public class CardCellBase : MonoBehaviour {
 		IconSetWP.transform.position = transform.position + positionOffset;
 		IconSetWP.transform.localScale = new Vector3(scaleRate, scaleRate, 1);
 
-		EditCardIconSetSmallWithParam comp = IconSetWP.GetComponent<EditCardIconSetSmallWithParam>();
-        return comp;
+		return IconSetWP.GetComponent<EditCardIconSetSmallWithParam>();
 	}
 
 	protected EditCardIconSetSmallWithParamAndAwake CreateIconSetSPA(Vector3 positionOffset, float scaleRate = 1f) {
@@ -228,8 +227,7 @@ public class CardCellBase : MonoBehaviour {
 		IconSetWPA.transform.position = transform.position + positionOffset;
 		IconSetWPA.transform.localScale = new Vector3(scaleRate, scaleRate, 1);
 
-		EditCardIconSetSmallWithParamAndAwake comp = IconSetWPA.GetComponent<EditCardIconSetSmallWithParamAndAwake>();
-		return comp;
+		return IconSetWPA.GetComponent<EditCardIconSetSmallWithParamAndAwake>();
 	}
 
 	#endregion

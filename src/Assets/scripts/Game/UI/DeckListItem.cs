@@ -83,8 +83,7 @@ public class DeckListItem : MonoBehaviour
 		iconSetObj.transform.localPosition = positionOffset;
 		iconSetObj.transform.localScale = new Vector3(scaleRate, scaleRate, 1.0f);
 
-		EditCardIconSet script = iconSetObj.GetComponent<EditCardIconSet>();
-		return script;
+		return iconSetObj.GetComponent<EditCardIconSet>();
 	}
 
 	public void SetIsSingleButton()

@@ -690,8 +690,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
             return null;
         }
 
-        DefenseLineBattleController ctrl = eventControllerObject.GetComponent<DefenseLineBattleController>();
-        return ctrl;
+        return eventControllerObject.GetComponent<DefenseLineBattleController>();
     }
 
     // レイド敵レイヤーHPアニメーションのセットアップ

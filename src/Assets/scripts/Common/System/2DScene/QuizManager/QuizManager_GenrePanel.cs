@@ -490,8 +490,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
     GameObject eventControllerObj = questManager.GetEventControllerObject(QuestData.AdditionalEventType.Estrella2);
     if (eventControllerObj == null) { return null; }
 
-    CollectPieceOfWishController controller = eventControllerObj.GetComponent<CollectPieceOfWishController>();
-    return controller;
+    return eventControllerObj.GetComponent<CollectPieceOfWishController>();
   }
 
   private CollectVariousPieceQuestController GetCollectVariousPieceController() {
@@ -499,8 +498,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
     GameObject eventControllerObj = questManager.GetEventControllerObject(QuestData.AdditionalEventType.CollectVariousPiece);
     if (eventControllerObj == null) { return null; }
 
-    CollectVariousPieceQuestController controller = eventControllerObj.GetComponent<CollectVariousPieceQuestController>();
-    return controller;
+    return eventControllerObj.GetComponent<CollectVariousPieceQuestController>();
   }
 
   private void SetupExAwakeSupporterPanel(int index, ExAwakeSupporter exAwakeSupporter) {

@@ -77,8 +77,7 @@ public class EditDeckNameItem : MonoBehaviour
         templateIconObj.transform.parent = this.transform;
         templateIconObj.transform.localPosition = positionOffset;
         templateIconObj.transform.localScale = new Vector3(scaleRate, scaleRate, 1.0f);
-        EditCardIconSet editCardIconSet = templateIconObj.GetComponent<EditCardIconSet>();
-        return editCardIconSet;
+        return templateIconObj.GetComponent<EditCardIconSet>();
     }
 
     public void EditDeckName(EX2D_Button btn)
