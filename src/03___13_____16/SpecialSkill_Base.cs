@@ -1018,8 +1018,7 @@ public abstract class SpecialSkill_Base
     protected List<Enemy> CreateEnemyStatusTargetList()
     {
         EnemyManager enemyManager = EL_Singleton<EnemyManager>.GetInstance();
-        List<Enemy> targetList = enemyManager.GetSSEnemyTargetList(_card, this);
-        return targetList;
+        return enemyManager.GetSSEnemyTargetList(_card, this);
     }
 
     protected bool IsWaitEffectState()

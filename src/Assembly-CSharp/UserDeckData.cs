@@ -911,8 +911,7 @@ public class UserDeckData : CardData
             spSkillAdd += (adSsAdd <= baseAdd) ? baseAdd : adSsAdd;
         }
 
-        int hp = initHpMax + awakeAdd + spSkillAdd;
-        return hp;
+        return initHpMax + awakeAdd + spSkillAdd;
     }
     private int CalcHpValue(int value, int paramType, int initHpMax)
     {

@@ -17,7 +17,6 @@ public class PictBookReward : AbstractRewardWindow
 
     protected override GameObject InstantiateRewardListItem()
     {
-        var obj = (GameObject)Instantiate(Resources.Load("Prefabs/PictBook/PictBookRewardList"));
-        return obj;
+        return (GameObject)Instantiate(Resources.Load("Prefabs/PictBook/PictBookRewardList"));
     }
 };

@@ -18,8 +18,7 @@ public class MarelessReverieEventBanner : EventTopBannerBase {
 	//データの取得
 	private List<AwakeGrowUpSceneCharacterData> GetCharacterDataList() {
 		MarelessReverieFacilityData facilityData = EL_Singleton<GameManager>.GetInstance().GetMarelessReverieEventData();
-		List<AwakeGrowUpSceneCharacterData> characterDataList = facilityData == null ? null : facilityData.characterDataList;
-		return characterDataList;
+		return facilityData == null ? null : facilityData.characterDataList;
 	}
 	
 	//リクエストパス一覧を作成

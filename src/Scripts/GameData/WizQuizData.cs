@@ -175,8 +175,7 @@ public class WizQuizData : AbstractData
 
     public string ConvertQuizText(string text)
     {
-        string p_str_ret = convertJSONUnicode2UTF8WithoutEncoding(text).Replace("@@", "\n");
-        return p_str_ret;
+        return convertJSONUnicode2UTF8WithoutEncoding(text).Replace("@@", "\n");
     }
 
     public List<string> GetTextureList()

@@ -18,8 +18,7 @@ public class TargetLine : MonoBehaviour
 		transform.position = start;
 		end += Vector3.up * -1f + Vector3.forward * 0.25f;
 		Vector3 goal = ((end - start) * 0.8f) + start;
-		Vector3[] path = new Vector3[] {goal + Vector3.up * -0.5f, end};
-		return path;
+		return new Vector3[] {goal + Vector3.up * -0.5f, end};
 	}
 
 	protected void OnComplete ()

@@ -283,8 +283,7 @@ public class DefenseLineProgressBar : MonoBehaviour
 		if (m_progressNum == PROGRESS_NUM_MAX) {
 			return MOVE_SMALL_CHARA_ANIM_MAX_POS_X;
 		}
-		float posX = MOVE_SMALL_CHARA_ANIM_INIT_POS_X + ((float)m_progressNum * SMALL_MOVE_CHARA_X_OFFSET);
-		return posX;
+		return MOVE_SMALL_CHARA_ANIM_INIT_POS_X + ((float)m_progressNum * SMALL_MOVE_CHARA_X_OFFSET);
 	}// GetMoveSmallCharaPosX
 
 	/// <summary>

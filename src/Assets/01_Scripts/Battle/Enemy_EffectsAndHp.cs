@@ -669,8 +669,7 @@ public partial class Enemy : Character
 
 	//外部で使用する
 	public Damage SimulateSingleAttackDamage (Card attacker_card) {
-		Damage damage = new Damage ();
-		return damage;
+		return new Damage ();
 	}
 
 	//外部で使用する

@@ -117,8 +117,7 @@ public class CameraAnimationBase : MonoBehaviour
             }
         }
 
-        string _expStr = string.Join("|", _exAnimList.ToArray());
-        return _expStr;
+        return string.Join("|", _exAnimList.ToArray());
     }
 
     // 保存されていたアニメーションリストの適用

@@ -161,12 +161,10 @@ public class Lift : MonoBehaviour
 
 		Vector3 div = 2.0f * dist;
 
-		Vector3 nowA = new Vector3(div.x != 0.0f?nowS.x / div.x : 0.0f,div.y != 0.0f?nowS.y/div.y:0.0f,div.z != 0.0f?nowS.z/div.z:0.0f);
-		return nowA;
+		return new Vector3(div.x != 0.0f?nowS.x / div.x : 0.0f,div.y != 0.0f?nowS.y/div.y:0.0f,div.z != 0.0f?nowS.z/div.z:0.0f);
 	}
 	private Vector3 GetAddForce(Vector3 curSpeed, Vector3 dist, float time)
 	{
-		Vector3 nowA = (dist - (curSpeed*time)) * (2.0f/(time*time));
-		return nowA;
+		return (dist - (curSpeed*time)) * (2.0f/(time*time));
 	}
 }

@@ -229,8 +229,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
     private string GetCamAttachObjName()
     {
         bool isRaid = gameMan.IsDefender() || gameMan.IsSingle3dBattle();
-        string attachObjName = !isRaid ? "BTL_CAM_ATTACH_OBJ" : "RAID_CAM_ATTACH_OBJ";
-        return attachObjName;
+        return !isRaid ? "BTL_CAM_ATTACH_OBJ" : "RAID_CAM_ATTACH_OBJ";
     }
 
     private void ForceCloseCurrentOpeningDialog()

@@ -671,8 +671,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 
 		if (IsLinkingPanelMode ()) {
 			int attackRatioIndex = Mathf.Clamp (rightCount - 1, 0, 3);
-			float attackRatio = GetLinkingPanelAttackRatio (attackRatioIndex) * 0.01f;
-			return attackRatio;
+			return GetLinkingPanelAttackRatio (attackRatioIndex) * 0.01f;
 		} else {
 			float attackRatio = m_MultipleAttackRatio * 0.01f;
 			attackRatio *= rightCount; // 正解数で乗算

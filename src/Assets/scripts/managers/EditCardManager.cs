@@ -1188,8 +1188,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		{
 			return null;
 		}
-		EditCardInfo info = (from i in m_allMaterialBoxCardInfoList where i.cardID == cardID where i.isMaterialBoxCard && i.selectCount < i.materiaCardHoldCount select i).FirstOrDefault();
-		return info;
+		return (from i in m_allMaterialBoxCardInfoList where i.cardID == cardID where i.isMaterialBoxCard && i.selectCount < i.materiaCardHoldCount select i).FirstOrDefault();
 	}
 
 	public int GetCardCount(EditCardInfo cardInfo)
@@ -2640,8 +2639,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 
 		public int GetHashCode(ImageRequestEntry e)
 		{
-			int key = e.info.cardID * 10 + ((int)e.size);
-			return key;
+			return e.info.cardID * 10 + ((int)e.size);
 		}
 	}
 

@@ -984,8 +984,7 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	}
 
 	public bool	HasKonyEventSaveData() {
-		bool ret = (Game.SaveData.GetInt(KONY_HAS_EVENT_UI_SAVEDATA, -1) < 0) ? (false) : (true);
-		return ret;
+		return (Game.SaveData.GetInt(KONY_HAS_EVENT_UI_SAVEDATA, -1) < 0) ? (false) : (true);
 	}
 
 	private void SetKonyEventSaveData() {

@@ -21,7 +21,6 @@ public class EventDungeonOpenData : AbstractData
 
 	public override string ToString()
 	{
-		string ret = string.Empty;
-		return ret;
+		return string.Empty;
 	}
 }

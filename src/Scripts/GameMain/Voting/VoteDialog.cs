@@ -361,8 +361,7 @@ public class VoteDialog : MonoBehaviour
 
 	float OnDragForeground( EX2D_Button button, GameObject bar )
 	{
-		float value = ScreenToValue( Input.mousePosition, button, bar );
-		return value;
+		return ScreenToValue( Input.mousePosition, button, bar );
 	}
 
 	float ScreenToValue( Vector2 screenPos, EX2D_Button button, GameObject bar )

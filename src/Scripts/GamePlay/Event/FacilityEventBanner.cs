@@ -330,8 +330,7 @@ public class FacilityEventBanner : EventTopBannerBase
 
 	private string CreateFullLogoImagePath(string imageName)
 	{
-		string path = "/event/areaEvent/" + imageName + ".png";		
-		return path;
+		return "/event/areaEvent/" + imageName + ".png";		
 	}
 
 	private void ShowAwakeListDialog()

@@ -103,12 +103,10 @@ public class cardStatusView_Card : MonoBehaviour
 
     }
 	private Texture GetDisTexture(string spriteName){
-		var tex = Resources.Load(string.Format ("Textures/CardStatusView/BigIcons/dis_{0}",spriteName)) as Texture;
-		return tex;
+		return Resources.Load(string.Format ("Textures/CardStatusView/BigIcons/dis_{0}",spriteName)) as Texture;
 	}
     private Texture GetExAwakeSupporterTexture(string spriteName){
         spriteName+="_Supporter";
-        var tex = Resources.Load(string.Format ("Textures/CardStatusView/BigIcons/{0}",spriteName)) as Texture;
-        return tex;
+        return Resources.Load(string.Format ("Textures/CardStatusView/BigIcons/{0}",spriteName)) as Texture;
     }
 }

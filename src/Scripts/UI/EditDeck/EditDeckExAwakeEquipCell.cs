@@ -175,8 +175,7 @@ public class EditDeckExAwakeEquipCell : EditDeckCellBase
             m_editDeckExAwakeEquipContainer.RemoveAwakeWihtoutRefreshDeck(removedInfo);
         }
 
-        bool hasDoneAnyChange = m_editDeckExAwakeEquipContainer.OnReceive(this, info);
-        return hasDoneAnyChange;
+        return m_editDeckExAwakeEquipContainer.OnReceive(this, info);
     }
 
     protected override float TimeToDrag()

@@ -113,8 +113,7 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	
 	public int GetEventPortalIndex()
 	{
-		var ret = Game.SaveData.GetIntNotEncrypt("EVENT_PORTAL_INDEX", 0);
-		return ret;
+		return Game.SaveData.GetIntNotEncrypt("EVENT_PORTAL_INDEX", 0);
 	}
 
 	public void GetMaterialFilterSettings()
@@ -183,8 +182,7 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 
 	public int GetCostOverEntryAlertStatus()
 	{
-		var ret = Game.SaveData.GetIntNotEncrypt("COST_OVER_ENTRY_ALERT_STATUS", (int)CostOverEntryAlertStatus.SHOW_DIALOG);
-		return ret;
+		return Game.SaveData.GetIntNotEncrypt("COST_OVER_ENTRY_ALERT_STATUS", (int)CostOverEntryAlertStatus.SHOW_DIALOG);
 	}
 
 	public void SetCostOverEntryAlertStatus(CostOverEntryAlertStatus status)
@@ -252,8 +250,7 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
 	/// <returns></returns>
 	public int GetSpeakCardIndex(int deckNum)
 	{
-		var ret = Game.SaveData.GetIntNotEncrypt("SPEAK_CARD_INDEX_DECK_" + deckNum, 0);
-		return ret;
+		return Game.SaveData.GetIntNotEncrypt("SPEAK_CARD_INDEX_DECK_" + deckNum, 0);
 	}
 
 	public void SetSpeakCardIndex(int index, int deckNum)

@@ -248,8 +248,7 @@ public partial class Card
 				baseValue = skillParam;
 			}
 			int attr = GetSkillAttribute(skillData);
-			SkillData.ContructParam result = EL_Singleton<EnemyManager>.GetInstance().MakeSpSkillDamageParam(_card, target, attr, baseValue, attackUpProb, passiveSkillID, skillParam, 0, (SkillData.Type)skillData.type, Enemy.Damage.EffectType.Invalid, false);
-			return result;
+			return EL_Singleton<EnemyManager>.GetInstance().MakeSpSkillDamageParam(_card, target, attr, baseValue, attackUpProb, passiveSkillID, skillParam, 0, (SkillData.Type)skillData.type, Enemy.Damage.EffectType.Invalid, false);
 		}
 
 		private int GetSkillAttribute(SkillData skillData)

@@ -81,8 +81,7 @@ public class StatusUI : MonoBehaviour {
 		float minY;
 		spriteFont.CalculateSize(out cum_w, out cum_h, out maxX, out minX, out maxY, out minY);
 		
-		float width = maxX * 2;
-		return width;
+		return maxX * 2;
 	}
 	
 	//-----------------------------------------------------------------------------------

@@ -180,8 +180,7 @@ public class JudgeGroupData
     private string GetCorrectAnswerForAnswerCut(int id)
     {
         if (!IsLoskPosition(id)) {
-            string result = m_choiceWithAnswerArray[id].GetAnswer();
-            return result;
+            return m_choiceWithAnswerArray[id].GetAnswer();
         }
         return null;
     }
@@ -364,8 +363,7 @@ public class JudgeGroupData
             return null;
         }
 
-        ChoiceWithAnswer choiceWithAnswer = new ChoiceWithAnswer(result[0], result[1]);
-        return choiceWithAnswer;
+        return new ChoiceWithAnswer(result[0], result[1]);
     }
 
     private void InitChoiceStatus()

@@ -2559,8 +2559,7 @@ public class cardStatusView : MonoBehaviour
 		float m_MinX, m_MinY, m_MaxX, m_MaxY;
 
 		spriteFont.CalculateSize(out m_arrangedTextsOffsetX, out m_arrangedTextsWidth, out m_MinX, out m_MinY, out m_MaxX, out m_MaxY);
-		float width = m_MinX * 2.0f;
-		return width;
+		return m_MinX * 2.0f;
 	}
 	private void CenteringObjects(GameObject[] objects, float[] widths, float space)
 	{

@@ -518,8 +518,7 @@ namespace Quiz
 		/// <param name="text">Text.</param>
 		private int SetFontSize(string text)
 		{
-			int fontSize = DEFAULT_FONT_SIZE - (2 * Mathf.Max(0, text.Length - 4));
-			return fontSize;
+			return DEFAULT_FONT_SIZE - (2 * Mathf.Max(0, text.Length - 4));
 		}
 
 		/// <summary>

@@ -1014,8 +1014,7 @@ namespace Quiz {
             return CorrectState.Unsettled;
         }
         bool IsCorrectAnswer() {
-            bool res = m_correctText.Equals(m_currentAnswer.ToString());
-            return res;
+            return m_correctText.Equals(m_currentAnswer.ToString());
         }
 
         public override void EnterAnswers() {

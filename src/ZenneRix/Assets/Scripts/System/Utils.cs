@@ -2626,8 +2626,7 @@ public class Utils
 	/// <param name="a">アルファ（0～255）、指定していなければ255</param>
 	public static Color MakeColorByInt(int r, int g, int b, int a = 255)
 	{
-		Color color = new Color((float)r / 255.0f, (float)g / 255.0f, (float)b / 255.0f, (float)a / 255.0f);
-		return color;
+		return new Color((float)r / 255.0f, (float)g / 255.0f, (float)b / 255.0f, (float)a / 255.0f);
 	}
 
 	/// <summary>
@@ -2681,8 +2680,7 @@ public class Utils
 	/// </summary>
 	public static string GetReflection(Type type, object obj)
 	{
-		string msg = string.Empty;
-		return msg;
+		return string.Empty;
 	}
 
 	/// <summary>

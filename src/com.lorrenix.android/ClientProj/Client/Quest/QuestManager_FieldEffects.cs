@@ -462,8 +462,7 @@ public float GetQuestAttPercentageUpBuffFromObserver()
 
 public int GetQuestAttValueUpBuffFromObserver()
 {
-    int upValue = 0;
-    return upValue;
+    return 0;
 }
 
 public bool IsNeedShowTalkInBattle()

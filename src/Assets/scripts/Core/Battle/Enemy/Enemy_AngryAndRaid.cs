@@ -47,8 +47,7 @@ public partial class Enemy : Character{
     {
         if( ai == null ) return false;
 
-        bool toAngry = ai.CheckAngryModeTiming( canShowInfo );
-        return toAngry;
+        return ai.CheckAngryModeTiming( canShowInfo );
     }
     public void DisplayAngryInfoWindow( string text, bool canShowPreAngryText, EnemyAIData.ToAngryType angryType = EnemyAIData.ToAngryType.None )
     {

@@ -1827,8 +1827,7 @@ public class IdolCats2Base : MonoBehaviour
 
     private GameObject CreateFanUpEffect()
     {
-        GameObject eff = SafeCreateAsset(m_data.GetFanAssetPath());
-        return eff;
+        return SafeCreateAsset(m_data.GetFanAssetPath());
     }
 
     private void OnClickSkipCollision(EX2D_Button sender)

@@ -110,8 +110,7 @@ public class FillInBlank : MonoBehaviour
     {
         var c = GameManager.GetInstance().UICamera;
         var s = c.orthographicSize;
-        var h = s - Mathf.Abs( m_bottomImage.transform.localPosition.y );
-        return h;
+        return s - Mathf.Abs( m_bottomImage.transform.localPosition.y );
     }
 
     private void SetPosZ(Transform target, float posZ)

@@ -114,8 +114,7 @@ public static class VoteUtils
 		
 		if( voiceDict.ContainsKey(key) )
 		{
-			AssetFileData afData = new AssetFileData( voiceDict[ key ], entryInfo.voiceVersiton );
-			return afData;
+			return new AssetFileData( voiceDict[ key ], entryInfo.voiceVersiton );
 		}
 		return null;
 	}
