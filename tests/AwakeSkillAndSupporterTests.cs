@@ -53,12 +53,12 @@ public class AwakeSkillAndSupporterTests
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect && quiz.quizInfoList.Any(i => i.data.exAwakeSupporterId == 5), 30f));
 			int panel = System.Array.FindIndex(quiz.quizInfoList, i => i.data.exAwakeSupporterId == 5);
 			Enemy[] enemies = EL_Singleton<EnemyManager>.I.GetAllEnemy().ToArray();
-			int[] before = enemies.Select(e => (int)e.param.currentHp).ToArray();
+			int[] before = enemies.Select(e => e.param.currentHp).ToArray();
 			Assert.True(game.Tap("Genre" + (panel + 1)));
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f));
 			QuestWay.Answer(game, true);
 			Assert.True(game.RunUntil(() => enemies[0].param.currentHp < before[0], 20f));
-			Assert.Equal(new[] { 500, 1500 }, enemies.Select((e, i) => before[i] - (int)e.param.currentHp));
+			Assert.Equal(new[] { 500, 1500 }, enemies.Select((e, i) => before[i] - e.param.currentHp));
 		}
 	}
 }

@@ -44,7 +44,7 @@ public class BattleDamageTests
 			d += (int)(d * (1 * 0.01f));
 			d = (int)(d * r);
 			int weak = (card.param.attr + 2) % 3;
-			Assert.Equal(EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.attr == weak ? 5000 - d : 5000), EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.Equal(EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.attr == weak ? 5000 - d : 5000), EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.currentHp));
 		}
 	}
 
@@ -58,7 +58,7 @@ public class BattleDamageTests
 		{
 			int seed;
 			AnswerAndAttack(game, "QuestItem#18", out seed);
-			Assert.Equal(new[] { 5000, 5000, 5000, 0 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.Equal(new[] { 5000, 5000, 5000, 0 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.currentHp));
 		}
 	}
 }

@@ -22,7 +22,7 @@ public class BattleRuleTests
 			Assert.True(Time.time - start >= QuizManager.DefaultQuizTime - 0.5f);
 			Assert.True(quiz.GetQuizRestTime() <= 0f);
 			Assert.DoesNotContain(EL_Singleton<DeckManager>.I.GetCardList(), c => c.state == Card.State.Attack);
-			Assert.Equal(new[] { 20, 20 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.Equal(new[] { 20, 20 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.currentHp));
 		}
 	}
 

@@ -10,7 +10,7 @@ public class BuffTests
 {
 	static int[] EnemyHp()
 	{
-		return EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+		return EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.currentHp).ToArray();
 	}
 
 	// From the start to the quest's first quiz, its correct answer charging the first card's skill, and the player
@@ -59,7 +59,7 @@ public class BuffTests
 			int d = (int)((int)card.param.attack / 2 * Consts.AISHOU[card.param.attr, enemies[struck].param.attr]);
 			d += (int)(d * (2 * 0.01f));
 			d = (int)(d * r) + 500;
-			Assert.Equal(d, before[struck] - (int)enemies[struck].param.currentHp);
+			Assert.Equal(d, before[struck] - enemies[struck].param.currentHp);
 			Assert.All(cards, c => Assert.Null(c.GetBuff(Card.BuffType.AttackBoost)));
 		}
 	}

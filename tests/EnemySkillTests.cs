@@ -122,10 +122,10 @@ public class EnemySkillTests
 			Assert.True(game.RunUntil(() => enemies[0].GetBuff(Enemy.BuffType.Panic) != null, 15f));
 			Assert.Equal((int)Enemy.PANIC_TYPE.HAGAN4, enemies[0].GetBuff(Enemy.BuffType.Panic).value);
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.EnemyPanic, 15f));
-			int[] before = enemies.Select(e => (int)e.param.currentHp).ToArray();
+			int[] before = enemies.Select(e => e.param.currentHp).ToArray();
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 15f));
-			Assert.InRange(before[0] - (int)enemies[0].param.currentHp, 137, 167);
-			Assert.InRange(before[1] - (int)enemies[1].param.currentHp, 69, 84);
+			Assert.InRange(before[0] - enemies[0].param.currentHp, 137, 167);
+			Assert.InRange(before[1] - enemies[1].param.currentHp, 69, 84);
 			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c => Assert.Equal(300, c.GetHP()));
 			Assert.Equal(3, enemies[0].param.currentTurn);
 		}

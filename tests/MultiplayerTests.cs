@@ -456,7 +456,7 @@ public class MultiplayerTests
 			QuizManager quiz = QuestWay.GenreSelect(game);
 			Assert.Contains("\"epId\":\"1\"", game.Server.Requests.Last(r => r.Path == "/dungeon/getstepdeck").Data);
 			Enemy boss = EL_Singleton<EnemyManager>.I.GetMassiveRaidBoss();
-			Assert.Equal(250, (int)boss.param.currentHp);
+			Assert.Equal(250, boss.param.currentHp);
 			QuestWay.PickAPanel(game, quiz);
 			int answers = QuestResultTests.AnswerUntilBothDie(game, quiz);
 			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RESULT, 60f), "the result was not reached");
@@ -699,7 +699,7 @@ public class MultiplayerTests
 			Func<bool> follows = CoopPartnerFollows(partner, quiz);
 			CoopAnswer(game, partner, new[] { 1, 2, 200 });
 			Assert.True(game.RunUntil(() => follows() || quiz.GetState() == QuizManager.State.GenreSelect, 40f), "the turn did not end for both");
-			Assert.Equal(100, (int)EL_Singleton<EnemyManager>.I.GetAllEnemy()[1].param.currentHp);
+			Assert.Equal(100, EL_Singleton<EnemyManager>.I.GetAllEnemy()[1].param.currentHp);
 			Assert.Equal(1, EL_Singleton<Coop2PManager>.I.GenreSelector);
 
 			// the partner's genre, the second quiz: the attacks fell both enemies

@@ -93,7 +93,7 @@ public class QuestResultTests
 			Assert.Equal(2, steps.Length);
 			Assert.DoesNotContain("\"again\"", steps[0].Data);
 			Assert.Contains("\"again\":\"1\"", steps[1].Data);
-			Assert.Equal(new[] { 20, 20 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp));
+			Assert.Equal(new[] { 20, 20 }, EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.currentHp));
 		}
 	}
 

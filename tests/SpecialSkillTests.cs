@@ -17,7 +17,7 @@ public class SpecialSkillTests
 
 	internal static int[] EnemyHp()
 	{
-		return EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => (int)e.param.currentHp).ToArray();
+		return EL_Singleton<EnemyManager>.I.GetAllEnemy().Select(e => e.param.currentHp).ToArray();
 	}
 
 	// The first quest's fire card holds an attack skill on all enemies: a fixed 700 (ratioType 2) of fire, charged
