@@ -376,7 +376,7 @@ public partial class NetworkRequestManager
 
 
 
-		((AbstractNetworkAction)questAction).preparePostData (parameterList);
+		questAction.preparePostData (parameterList);
 
 		questAction.request2Server ();
 

@@ -691,7 +691,7 @@ public partial class Card : Character
                     m_ssQuizController.SetAction(SSQuizController.ActionType.INCORRECT, OnIncorrect);
                     m_ssQuizController.SetAction(SSQuizController.ActionType.FINISH, OnFinish);
 
-                    m_ssQuizController.SetQuizData(QuizManager.GetInstance().GetSSQuizInfosList(num) as System.Collections.Generic.List<QuizData>);
+                    m_ssQuizController.SetQuizData(QuizManager.GetInstance().GetSSQuizInfosList(num));
                 }
             }
         }

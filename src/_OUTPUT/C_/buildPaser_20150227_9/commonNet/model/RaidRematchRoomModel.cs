@@ -27,8 +27,8 @@ public class RaidRematchRoomModel : RaidModelBase
         obj.AddField("rm4", data.port1);
         obj.AddField("rm5", data.port2);
         obj.AddField("rm6", data.endAddr);
-        obj.AddField("rm7", (long)data.memberID );
-        obj.AddField("rm8", (long)data.loginTime );
+        obj.AddField("rm7", data.memberID );
+        obj.AddField("rm8", data.loginTime );
         obj.AddField("rm9", data.passCode );
 
         return base.Serialize(obj);

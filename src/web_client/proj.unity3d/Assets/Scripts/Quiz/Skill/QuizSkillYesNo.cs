@@ -142,7 +142,7 @@ namespace Quiz
 		public override void EnterAnswers()
 		{
 			m_nowAnswerInfo = m_yesNoAnswerInfoQueue.Dequeue();
-			m_correctNumber = (int)m_nowAnswerInfo.quizData.ri;
+			m_correctNumber = m_nowAnswerInfo.quizData.ri;
 
 			int answerLength = m_answerObjects.Length;
 			for(int i = 0;i < answerLength;++i)
