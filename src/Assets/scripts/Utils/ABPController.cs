@@ -120,8 +120,7 @@ public class ABPController : MonoBehaviour
 		{
 			return defaultValue;
 		}
-		Vector3 result = new Vector3(x, y, z);
-		return result;
+		return new Vector3(x, y, z);
 	}
 
 	public T GetObject<T>(GameObject obj, string key) where T : Object
