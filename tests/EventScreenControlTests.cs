@@ -1,12 +1,12 @@
-// Tests of the event screens of the third wave: each entered from the program's start through the player's taps, its
-// request to the server and the server's data on its screen.
+// Tests of the event screens' own controls: each screen entered from the program's start through the player's taps, the
+// requests that its buttons send to the server and the server's data on its screen.
 using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class EventTests3
+public class EventScreenControlTests
 {
 	// The event's picture book, from the event area's picture book stage: asked for with the area's id, it shows the
 	// server's cards on its first page (the third not collected yet) and counts the collected ones.

@@ -1,11 +1,11 @@
-// Tests of the event screens not run before (wave 2): each screen entered from the world map through the player's taps,
-// its data asked of the server stand-in and shown on its screen.
+// Tests of the event screens as they open: each screen entered from the world map through the player's taps, its data
+// asked of the server stand-in and shown on its screen.
 using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class EventTests2
+public class EventScreenOpeningTests
 {
 	// The guild, from the bottom menu's tournament: asked for with the player's area, its menu shows the guild master's
 	// message and the score of the guild battle event that the server gives.
