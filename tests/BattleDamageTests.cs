@@ -40,7 +40,7 @@ public class BattleDamageTests
 			Card card = AnswerAndAttack(game, "QuestItem#17", out seed);
 			Random.seed = seed;
 			float r = Random.Range(0.9f, 1.1f);
-			int d = (int)((int)card.param.attack / 2 * 1.5f);
+			int d = (int)((int)card.param.attack / 2 * Consts.AISHOU_GOOD);
 			d += (int)(d * (1 * 0.01f));
 			d = (int)(d * r);
 			int weak = (card.param.attr + 2) % 3;
