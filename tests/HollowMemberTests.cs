@@ -113,8 +113,8 @@ public class HollowMemberTests
 				if (Time.time > next) { member.SendSyncReady(); next = Time.time + 1f; }
 				return EL_Singleton<QuizManager>.IsValid() && (quiz = EL_Singleton<QuizManager>.I).GetState() == QuizManager.State.GenreSelect;
 			}, 60f), "the leader's genre choice did not come");
-			// a panel of an attribute of the leader's deck (water to light; a quiz's attr is a bit set, 1 is fire)
-			Assert.True(game.Tap("Genre" + (System.Array.FindIndex(quiz.quizInfoList, panel => panel.data.attr != 1) + 1)));
+			// a panel of an attribute of the leader's deck (water to light; a quiz's attr is a bit set)
+			Assert.True(game.Tap("Genre" + (System.Array.FindIndex(quiz.quizInfoList, panel => panel.data.attr != Consts.CARD_ATTR_BIT_F) + 1)));
 			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.Quiz, 20f));
 			QuestWay.Answer(game, true);
 			member.SendMemberAnswer(1, quiz.QuizNum, 2f, 0, new System.Collections.Generic.List<RaidDamageInfo>());
