@@ -26,7 +26,7 @@ public class DefenseLineBattleUI : RaidBattleUIBase
 			// 既に生成されたListがあれば削除
 			for (int i = 0; i < m_raidEnemyUiList.Count; ++i) {
 				if (m_raidEnemyUiList [i] != null) {
-					GameObject.Destroy (((Component)m_raidEnemyUiList [i]).gameObject);
+					GameObject.Destroy (m_raidEnemyUiList [i].gameObject);
 				}
 			}//for
 			m_raidEnemyUiList.Clear ();
