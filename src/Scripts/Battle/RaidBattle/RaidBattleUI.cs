@@ -214,11 +214,11 @@ public class RaidBattleUI : RaidBattleUIBase {
 		m_isShowRetire = true;
 
 		Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-		DialogManager.GetInstance().SetDialogInfo( 2, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("RETIRE_MENU_STR1") );
+		DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("RETIRE_MENU_STR1") );
 		DialogManager.GetInstance().SetAutoDestroy( true );
 		DialogManager.GetInstance().SetOnCloseCompleteDelegate( ( int result ) =>
 		{
-			if ( result == 1 )
+			if ( result == DialogManager.RESULT_YES )
 			{
 				QuizManager.GetInstance().RetireRaidBattle();
 			}

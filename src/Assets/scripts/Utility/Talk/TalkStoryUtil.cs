@@ -38,7 +38,7 @@ public class TalkStoryUtil
 		{
 			if (textureArray == null || textureArray.Length != pathArray.Length)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate(int _result)
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int _result)
 				{
 					DownloadImages(images, onEnd);
 				});

@@ -66,9 +66,9 @@ public class RaidAreaQuestCheck : AreaState
 
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (ret) =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (ret) =>
             {
-                if (ret == 1)
+                if (ret == DialogManager.RESULT_YES)
                 {
                     RequestRaidChecker();
                 }
@@ -107,9 +107,9 @@ public class RaidAreaQuestCheck : AreaState
     {
         if (result < 0 || roomData == null)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (ret) =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (ret) =>
             {
-                if (ret == 1)
+                if (ret == DialogManager.RESULT_YES)
                 {
                     RequestCreateRoom();
                 }

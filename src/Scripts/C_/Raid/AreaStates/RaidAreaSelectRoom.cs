@@ -61,9 +61,9 @@ public class RaidAreaSelectRoom : AreaState
         {
             if (result < 0)
             {
-                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (ret) =>
+                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (ret) =>
                 {
-                    if (ret == 1)
+                    if (ret == DialogManager.RESULT_YES)
                     {
                         RequestRoomList(onCompleted);
                     }

@@ -119,9 +119,9 @@ public class PrizeBoxMenu : MonoBehaviour
 	{
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
-				if (_result == 1)
+				if (_result == DialogManager.RESULT_YES)
 				{
 					this.LoadTextures();
 				}
@@ -216,7 +216,7 @@ public class PrizeBoxMenu : MonoBehaviour
 	{
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int _result)
 			{
 				this.isLock = false;
 			}, 0);
