@@ -359,7 +359,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 				DialogManager.NetworkErrCallFunc.AREA_LIST,
 				result,
 				(int _result) => {
-					if( _result == 0 ) {
+					if( _result == DialogManager.RESULT_NO ) {
 						ChangeScene( SceneState.FATAL );
 					} else {
 						NetworkRequestManager.GetInstance().requestAreaDataList( nextWorldId, AbstractNetworkAction.userId, DelegateAreaDataList, false );
@@ -447,7 +447,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 				DialogManager.NetworkErrCallFunc.AREA_LIST,
 				result,
 				(int _result) => {
-					if( _result == 0 ) {
+					if( _result == DialogManager.RESULT_NO ) {
 						ChangeScene( SceneState.FATAL );
 					} else {
 						RequestStageDataList();

@@ -142,7 +142,7 @@ public class GoldDungeonQuestDialog : EL_Singleton<GoldDungeonQuestDialog>
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_TYPE.RETRY, result, (int _result) =>
             {
-                if (_result == 0)
+                if (_result == DialogManager.RESULT_NO)
                 {
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     return;
@@ -413,7 +413,7 @@ public class GoldDungeonQuestDialog : EL_Singleton<GoldDungeonQuestDialog>
             {
                 EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_TYPE.RETRY, result, (int _result) =>
                 {
-                    if (_result == 0)
+                    if (_result == DialogManager.RESULT_NO)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                         return;

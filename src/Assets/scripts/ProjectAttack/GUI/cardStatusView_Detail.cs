@@ -420,7 +420,7 @@ public class cardStatusView_Detail : MonoBehaviour
 				DialogManager.TYPE_YESNO,
 				result,
 				(int _result) => {
-					if (_result == 0) {
+					if (_result == DialogManager.RESULT_NO) {
 						closeWindow();
 						EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 					} else {

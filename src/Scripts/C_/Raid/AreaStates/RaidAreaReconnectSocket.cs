@@ -44,7 +44,7 @@ public class RaidAreaReconnectSocket : AreaState
 
         RaidAreaUIController.I.OpenDialog(RaidAreaUIController.DialogType.OK_CANCEL, GameString.GetString("EV_RAID_NETWORK_ERROR"), null, (_result) =>
         {
-            if (_result == 1)
+            if (_result == DialogManager.RESULT_YES)
             {
                 // リトライ
                 m_NextState = typeof(RaidAreaRoomReconnect);
