@@ -1,4 +1,4 @@
-// Tests of the out-game screens (part 8): each job run from the program's start through the Player's taps against the
+// Tests of the out-game screens: each job run from the program's start through the Player's taps against the
 // server stand-in's default data (with a test's own answers over it), its result read on its screen and in the
 // server's log.
 using System;

@@ -1,4 +1,4 @@
-// Stands in for the host: what the prefabs of the quest battle (part 6) hold that the code reads (see Content.cs): the
+// Stands in for the host: what the prefabs of the quest battle hold that the code reads (see Content.cs): the
 // area map and its stages, the stage window (its quest list, helper list and deck), the quest, the battle, its game
 // over and the result.
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stands in for the host: what the prefabs of the card and gacha screens (part 9) hold that the code reads (see Content.cs).
+// Stands in for the host: what the prefabs of the card and gacha screens hold that the code reads (see Content.cs).
 using UnityEngine;
 using UnityEngine.StandIn;
 

@@ -1,4 +1,4 @@
-// Stands in for the host: what the prefabs of 2-player co-op (part 7) hold that the code reads (see Content.cs): the
+// Stands in for the host: what the prefabs of 2-player co-op hold that the code reads (see Content.cs): the
 // event dungeons' window's single and co-op switch, the dialog that makes or joins a room, the pass code's keypad.
 using System.Collections.Generic;
 using UnityEngine;

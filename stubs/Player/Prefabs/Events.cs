@@ -1,4 +1,4 @@
-// Stands in for the host: what the prefabs of the event screens (part 10) hold that the code reads (see Content.cs):
+// Stands in for the host: what the prefabs of the event screens hold that the code reads (see Content.cs):
 // the world map's event icons (event areas, the event portal, the gold dungeon), the event portal, the gold dungeon's
 // map, the guild's menu, the area's event entrance and the event dungeons' window, the tower dungeon, the event area's
 // special stages and the vote, the score event's banner and its scenes (idol cats, the expansion scene, the gallery),

@@ -1,4 +1,4 @@
-// Stands in for the host: what the prefabs of raids, 2-player co-op, PvN and the tournament (part 7) hold that the
+// Stands in for the host: what the prefabs of raids, 2-player co-op, PvN and the tournament hold that the
 // code reads (see Content.cs): the raid area (its asset bundle, the portal, the boss's level list, the deck selector,
 // the room, the open rooms to join), the raid manager, its socket and the battle's watchers.
 using System.Linq;

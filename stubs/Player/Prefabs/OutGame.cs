@@ -1,4 +1,4 @@
-// Stands in for the host: what the prefabs of the out-game screens (part 8) hold that the code reads (see Content.cs):
+// Stands in for the host: what the prefabs of the out-game screens hold that the code reads (see Content.cs):
 // the login bonus's board, the top menu's list, the options, the parental PIN, the stopper, the serial codes, the
 // profile and the friend screens (the invite), the shop, the account (made, its password, a Google account's, its
 // secret question, the phone change), the banned player's notice, the age, New Game+, the prologue (its story, the name,
