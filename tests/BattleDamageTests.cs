@@ -24,12 +24,12 @@ public class BattleDamageTests
 
 	// The seventeenth quest: the card strikes the enemy it is strong against (Card.GetGoodAishouList: fire > thunder >
 	// water > fire), and that enemy's HP falls by Card.CalculateFinalDamage (Assets/scripts/Inazuma/Objects/Character/
-	// Card_TargetAndSummon.cs) through Utils.CalculateDamage (ZenneRix/Assets/Scripts/System/Utils.cs), with no buffs, awake skills or
+	// Card_TargetAndSummon.cs) through Utils.CalculateDamage (Utils.cs), with no buffs, awake skills or
 	// special panels:
 	//   d = attack / 1 target / 2;  d = (int)(d * 1.5)  (Consts.AISHOU, advantage);
 	//   d += (int)(d * combo * 0.01), combo 1 (the first correct answer; DeckManager.SetupAnswerSkill keeps it);
 	//   d = (int)(d * r), r = Random.Range(0.9f, 1.1f) drawn with Random.seed = the card's attackSeed;
-	// and Enemy.AddDamage / UpdateHP (Survivor4/Assets/Scripts/ExCards/Enemy_Damage.cs) take d whole (no guard or barrier).
+	// and Enemy.AddDamage / UpdateHP (Enemy_Damage.cs) take d whole (no guard or barrier).
 	// The other enemies keep their HP.
 	[Fact]
 	public void ACorrectAnswersCardStrikesTheEnemyItIsStrongAgainstForTheComputedDamage()
