@@ -682,7 +682,7 @@ public partial class Card : Character
             int grewAttackValuePerHit = GetGrewAttackValuePerHit(false);
 
             int attackValue = 0;
-            if ( spSkillData.paramType == 1 )
+            if ( spSkillData.paramType == SkillData.PARAM_PERCENT )
             {
                 // 回数分ブレークした時の平均値が基礎攻撃力になる.
                 attackValue = _card.CalcFinalAdvAttack();

@@ -654,13 +654,13 @@ internal class SpecialSkill_TwoAttrAttack
 
         // ダメージ計算式のタイプ
         // (攻撃力/100) × (SSパラメータ) × (属性相性倍率,タイプがDefault固定なのでここでは入れない)
-        if ( m_spSkillData.paramType == 1 ) // (攻撃力/100) × (SSパラメータ)　多属性
+        if ( m_spSkillData.paramType == SkillData.PARAM_PERCENT ) // (攻撃力/100) × (SSパラメータ)　多属性
         {
             m_tmpDamage     = _card.CalcFinalAdvAttack();
             m_tmpPercentage += (float)( l_skillParam - 100 ) / 100f;
         }
         // 攻撃力 × (SSパラメータ)　一点破壊
-        else if ( m_spSkillData.paramType == 2 ) 
+        else if ( m_spSkillData.paramType == SkillData.PARAM_VALUE ) 
         {
             m_tmpDamage	    = l_skillParam;
         }
@@ -1061,13 +1061,13 @@ internal class SpecialSkill_TwoAttrAttack
 
         // ダメージ計算式のタイプ
         // (攻撃力/100) × (SSパラメータ) × (属性相性倍率,タイプがDefault固定なのでここでは入れない)
-        if ( m_spSkillData.paramType == 1 ) // (攻撃力/100) × (SSパラメータ)
+        if ( m_spSkillData.paramType == SkillData.PARAM_PERCENT ) // (攻撃力/100) × (SSパラメータ)
         {
             damage          = _card.CalcFinalAdvAttack();
             percent         += (float)( l_skillParam - 100 ) / 100f;
         }
         // 攻撃力 × (SSパラメータ)
-        else if ( m_spSkillData.paramType == 2 ) 
+        else if ( m_spSkillData.paramType == SkillData.PARAM_VALUE ) 
         {
             damage	        = l_skillParam;
         }

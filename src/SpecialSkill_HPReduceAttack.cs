@@ -153,10 +153,10 @@ class SpecialSkill_HPReduceAttack : SpecialSkill_Base{
 		//攻撃力取得方法****************************
 		//攻撃力の取得方法によって計算を変える
 		SkillData skilldata = _card.param.spSkillData;
-		if(skilldata.paramType == 1){	//last		最終攻撃力
+		if(skilldata.paramType == SkillData.PARAM_PERCENT){	//last		最終攻撃力
 			finalAdvAttack = _card.CalcFinalAdvAttack();
 			damagePercent		+= (paramSp - 100)/100.0f;
-		}else if(skilldata.paramType == 2){	//default	固定値
+		}else if(skilldata.paramType == SkillData.PARAM_VALUE){	//default	固定値
 			finalAdvAttack = paramSp;
 		}
 		

@@ -49,7 +49,7 @@ class SpecialSkill_Kerplunk : SpecialSkill_Recover
 
 				// setup recovery value
 				int res_param = SSParam;
-				if (_card.param.spSkillData.paramType == 1) {
+				if (_card.param.spSkillData.paramType == SkillData.PARAM_PERCENT) {
 					res_param = (int)((int)obj.param.health * (SSParam / 100.0f));
 				}
 

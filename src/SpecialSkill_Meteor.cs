@@ -68,9 +68,9 @@ class SpecialSkill_Meteor : SpecialSkill_HPReduceAttack{
 
 		//攻撃力取得方法****************************
 		//攻撃力の取得方法によって計算を変える
-		if(_card.param.spSkillData.paramType == 1){	//last		最終攻撃力
+		if(_card.param.spSkillData.paramType == SkillData.PARAM_PERCENT){	//last		最終攻撃力
 			finalAdvAttack = _card.CalcFinalAdvAttack();
-		}else if(_card.param.spSkillData.paramType == 2){	//default	固定値
+		}else if(_card.param.spSkillData.paramType == SkillData.PARAM_VALUE){	//default	固定値
 			finalAdvAttack = SSParam + spSkill.param;
 		}
 

@@ -30,10 +30,10 @@ public partial class Card : Character {
 
 			// 効果量アップ
 			SkillData up = _card.CalcSpecialSkillParamUp(SkillData.Type.BreakAttack);
-			if (m_spSkillData.paramType == 1) {
+			if (m_spSkillData.paramType == SkillData.PARAM_PERCENT) {
 				// HPの割合
 				m_atkParamPercentage = (SSParam2 + up.param2);
-			} else if (m_spSkillData.paramType == 2) {
+			} else if (m_spSkillData.paramType == SkillData.PARAM_VALUE) {
 				// 固定値
 				m_atkValueParam = (SSParam2 + up.param2);
 			}
@@ -197,12 +197,12 @@ public partial class Card : Character {
 
 			_card.GetAttackUpBuff(out atkValue, out atkMagnification);
 			// HPの割合で攻撃
-			if (m_spSkillData.paramType == 1) {
+			if (m_spSkillData.paramType == SkillData.PARAM_PERCENT) {
 				atk = _card.CalcFinalAdvAttack();
 				atkValue += (m_atkParamPercentage - 100f)/100f;
 			}
 			// 固定値が入ってくる
-			else if (m_spSkillData.paramType == 2) {
+			else if (m_spSkillData.paramType == SkillData.PARAM_VALUE) {
 				atk = m_atkValueParam;
 			}
 

@@ -30,9 +30,9 @@ public partial class Card : Character {
 			m_delayParam = m_spSkillData.param;
 
 			SkillData up = _card.CalcSpecialSkillParamUp(SkillData.Type.DelayAttack);
-			if (m_spSkillData.paramType == 1) {
+			if (m_spSkillData.paramType == SkillData.PARAM_PERCENT) {
 				m_atkParamPercentage = (SSParam2 + up.param2);
-			} else if (m_spSkillData.paramType == 2) {
+			} else if (m_spSkillData.paramType == SkillData.PARAM_VALUE) {
 				m_atkParamValue = (SSParam2 + up.param2);
 			}
 		}
@@ -170,12 +170,12 @@ public partial class Card : Character {
 
 			_card.GetAttackUpBuff(out atkValue, out atkMagnification);
 			// HPの割合で攻撃
-			if (m_spSkillData.paramType == 1) {
+			if (m_spSkillData.paramType == SkillData.PARAM_PERCENT) {
 				atk = _card.CalcFinalAdvAttack();
 				atkValue += (m_atkParamPercentage - 100f)/100f;
 			}
 			// 固定値が入ってくる
-			else if (m_spSkillData.paramType == 2) {
+			else if (m_spSkillData.paramType == SkillData.PARAM_VALUE) {
 				atk = m_atkParamValue;
 			}
 

@@ -309,7 +309,7 @@ public partial class Card : Character {
 
 			// SSのパラメータタイプ毎の計算
 			int ssAttack = 0;
-			if( _card.param.spSkillData.paramType == 1 ) {	// 割合
+			if( _card.param.spSkillData.paramType == SkillData.PARAM_PERCENT ) {	// 割合
 				ssAttack	= _card.CalcFinalAdvAttack();
 				val	+= ( (float)(skillParam) * 0.01f );
 			} else {

@@ -274,7 +274,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                         continue;
                     }
                     value = skill.param;
-                    if (skill.paramType == 1) {
+                    if (skill.paramType == SkillData.PARAM_PERCENT) {
                         value = (int)((int)targetParam.m_initHealth * (float)skill.param / 100f);
                     }
                     break;
@@ -283,7 +283,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                         continue;
                     }
                     value = skill.param;
-                    if (skill.paramType == 1) {
+                    if (skill.paramType == SkillData.PARAM_PERCENT) {
                         value = (int)((int)targetParam.m_initHealth * (float)skill.param / 100f);
                     }
                     break;
@@ -311,7 +311,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                     switch ((SkillData.AwakeType)skill.type) {
                     case SkillData.AwakeType.HealthUp:
                         value = skill.param;
-                        if (skill.paramType == 1) {
+                        if (skill.paramType == SkillData.PARAM_PERCENT) {
                             value = (int)((int)targetParam.m_initHealth * (float)skill.param / 100f);
                         }
                         hpUp += value;
@@ -321,7 +321,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                             break;
                         }
                         value = skill.param;
-                        if (skill.paramType == 1) {
+                        if (skill.paramType == SkillData.PARAM_PERCENT) {
                             value = (int)((int)targetParam.m_initHealth * (float)skill.param / 100f);
                         }
                         hpUp += value;
@@ -331,7 +331,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                             break;
                         }
                         value = skill.param;
-                        if (skill.paramType == 1) {
+                        if (skill.paramType == SkillData.PARAM_PERCENT) {
                             value = (int)((int)targetParam.m_initHealth * (float)skill.param / 100f);
                         }
                         hpUp += value;
@@ -368,7 +368,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                 break;
             }
             value = _skill.param;
-            if (_skill.paramType == 1) {
+            if (_skill.paramType == SkillData.PARAM_PERCENT) {
                 value = (int)(initHealth * _skill.param / 100f);
             }
             hpUp += value;
@@ -378,7 +378,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                 break;
             }
             value = _skill.param;
-            if (_skill.paramType == 1) {
+            if (_skill.paramType == SkillData.PARAM_PERCENT) {
                 value = (int)(initHealth * _skill.param / 100f);
             }
             hpUp += value;
@@ -416,7 +416,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                         continue;
                     }
                     value = skill.param;
-                    if (skill.paramType == 1) {
+                    if (skill.paramType == SkillData.PARAM_PERCENT) {
                         value = (int)((int)targetParam.m_initHealth * (float)skill.param / 100f);
                     }
                     break;
@@ -425,7 +425,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                         continue;
                     }
                     value = skill.param;
-                    if (skill.paramType == 1) {
+                    if (skill.paramType == SkillData.PARAM_PERCENT) {
                         value = (int)((int)targetParam.m_initHealth * (float)skill.param / 100f);
                     }
                     break;
@@ -451,7 +451,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                     switch ((SkillData.AwakeType)skill.type) {
                     case SkillData.AwakeType.HealthUp:
                         value = skill.param;
-                        if (skill.paramType == 1) {
+                        if (skill.paramType == SkillData.PARAM_PERCENT) {
                             value = (int)((int)targetParam.m_initHealth * (float)skill.param / 100f);
                         }
                         hpUp += value;
@@ -461,7 +461,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                             break;
                         }
                         value = skill.param;
-                        if (skill.paramType == 1) {
+                        if (skill.paramType == SkillData.PARAM_PERCENT) {
                             value = (int)((int)targetParam.m_initHealth * (float)skill.param / 100f);
                         }
                         hpUp += value;
@@ -471,7 +471,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                             break;
                         }
                         value = skill.param;
-                        if (skill.paramType == 1) {
+                        if (skill.paramType == SkillData.PARAM_PERCENT) {
                             value = (int)((int)targetParam.m_initHealth * (float)skill.param / 100f);
                         }
                         hpUp += value;
@@ -643,7 +643,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                         continue;
                     }
                     float value = AwakeSkillUtils.GetAttackUpParam(skill, target);
-                    if (skill.paramType == 1) {
+                    if (skill.paramType == SkillData.PARAM_PERCENT) {
                         atkUpRate += value / 100f;
                     } else {
                         atkUpValue += (int)value;
@@ -653,7 +653,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
                     continue;
                 }
                 if (skill.target == 1) {
-                    if (skill.paramType == 1) {
+                    if (skill.paramType == SkillData.PARAM_PERCENT) {
                         atkUpRate += (skill.param - 100) / 100f;
                     } else {
                         atkUpValue += skill.param;

@@ -196,7 +196,7 @@ public partial class Card : Character
                 case SkillData.AwakeType.PartyHealthUp:
                     if (containsTarget)
                     {
-                        if (skills[i].paramType == 1)
+                        if (skills[i].paramType == SkillData.PARAM_PERCENT)
                         {
                             singleRemainder += skills[i].param;
                         }
@@ -207,7 +207,7 @@ public partial class Card : Character
                     }
                     if (invTarget)
                     {
-                        if (skills[i].paramType == 1)
+                        if (skills[i].paramType == SkillData.PARAM_PERCENT)
                         {
                             familyRemainder += skills[i].param;
                         }
@@ -370,7 +370,7 @@ public partial class Card : Character
                 case SkillData.AwakeType.PartyAttackUp:
                     if (containsTarget)
                     {
-                        if (skills[i].paramType == 1)
+                        if (skills[i].paramType == SkillData.PARAM_PERCENT)
                         {
                             singleRemainder += skills[i].param;
                         }
@@ -381,7 +381,7 @@ public partial class Card : Character
                     }
                     if (invTarget)
                     {
-                        if (skills[i].paramType == 1)
+                        if (skills[i].paramType == SkillData.PARAM_PERCENT)
                         {
                             familyRemainder += skills[i].param;
                         }

@@ -863,7 +863,7 @@ public partial class Card : Character
             int awakeParam = (m_awakeAddSkill == null) ? 0 : m_awakeAddSkill.param;
 
             // パラメータタイプを確認して、ダメージを計算方法が異なる.
-            if (spSkillData.paramType == 1)
+            if (spSkillData.paramType == SkillData.PARAM_PERCENT)
             {
                 //攻撃力依存
                 power = _card.CalcFinalAdvAttack();

@@ -11,7 +11,7 @@ internal class SpecialSkill_Reraise : SpecialSkill_Recover
 	public SpecialSkill_Reraise(Card card) : base(card)
 	{
 		m_awakeAddSkill = _card.CalcSpecialSkillParamUp(SkillData.Type.Reraise);
-		if (_card.param.spSkillData.paramType == 1)
+		if (_card.param.spSkillData.paramType == SkillData.PARAM_PERCENT)
 		{
 			m_reraiseHpValue = Mathf.Clamp(SSParam + m_awakeAddSkill.param, 0, 100);
 		}

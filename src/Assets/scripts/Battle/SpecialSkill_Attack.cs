@@ -490,12 +490,12 @@ public class SpecialSkill_Attack : SpecialSkill_Base
         SkillData skillData = _card.param.spSkillData;
 		SkillData skillData2 = _card.CalcSpecialSkillParamUp( SkillType );
 		
-		if( skillData.paramType == 1 )
+		if( skillData.paramType == SkillData.PARAM_PERCENT )
 		{
 			fixAtk = _card.CalcFinalAdvAttack();
 			tsuyosaAtkRate += ( SSParam - 100 + skillData2.param ) / 100f;
 		}
-		else if( skillData.paramType == 2 )
+		else if( skillData.paramType == SkillData.PARAM_VALUE )
 		{
 			fixAtk = SSParam + skillData2.param;
 		}
@@ -558,12 +558,12 @@ public class SpecialSkill_Attack : SpecialSkill_Base
             SkillData skillData = _card.param.spSkillData;
 			SkillData skillData2 = _card.CalcSpecialSkillParamUp( SkillType );
 
-			if( _card.param.spSkillData.paramType == 1 )
+			if( _card.param.spSkillData.paramType == SkillData.PARAM_PERCENT )
 			{
 				fixAtk = _card.CalcFinalAdvAttack();
 				tsuyosaAtkRate += ( SSParam - 100 + skillData2.param ) / 100f;
 			}
-			else if( _card.param.spSkillData.paramType == 2 )
+			else if( _card.param.spSkillData.paramType == SkillData.PARAM_VALUE )
 			{
 				fixAtk = SSParam + skillData2.param;
 			}

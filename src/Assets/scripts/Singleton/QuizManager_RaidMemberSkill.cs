@@ -501,7 +501,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
                         {
                             c.param.ResetHpMax();
                             int value = skillData.param;
-                            if (skillData.paramType == 1)
+                            if (skillData.paramType == SkillData.PARAM_PERCENT)
                             {
                                 value = (int)((int)c.param.health * ((float)skillData.param / 100f));
                             }

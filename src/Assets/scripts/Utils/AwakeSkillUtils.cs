@@ -112,7 +112,7 @@ public class AwakeSkillUtils
 		float value = attackParam;
 
 		//パーセント値の場合
-		if(skill.paramType == 1)
+		if(skill.paramType == SkillData.PARAM_PERCENT)
 		{
 			value = baseValue * (attackParam / 100f);
 		}
@@ -131,7 +131,7 @@ public class AwakeSkillUtils
 		float value = healthParam;
 		
 		//パーセント値の場合
-		if(skill.paramType == 1)
+		if(skill.paramType == SkillData.PARAM_PERCENT)
 		{
 			value = baseValue * (healthParam / 100f);
 		}
@@ -215,7 +215,7 @@ public class AwakeSkillUtils
 			return 0;
 		}
 		
-		if(skill.paramType == 1)
+		if(skill.paramType == SkillData.PARAM_PERCENT)
 		{
 			return (int)(((float)retValue/100f) * (float)originalValue);
 		}
@@ -261,7 +261,7 @@ public class AwakeSkillUtils
 			return 0;
 		}
 		
-		if(skill.paramType == 1)
+		if(skill.paramType == SkillData.PARAM_PERCENT)
 		{
 			return (int)(((float)retValue/100f) * (float)originalValue);
 		}
@@ -312,7 +312,7 @@ public class AwakeSkillUtils
 			return 0;
 		}
 		
-		if(skill.paramType == 1)
+		if(skill.paramType == SkillData.PARAM_PERCENT)
 		{
 			return (int)(((float)retValue/100f) * (float)originalValue);
 		}
@@ -358,7 +358,7 @@ public class AwakeSkillUtils
 			return 0;
 		}
 		
-		if(skill.paramType == 1)
+		if(skill.paramType == SkillData.PARAM_PERCENT)
 		{
 			return (int)(((float)retValue/100f) * (float)originalValue);
 		}
@@ -421,7 +421,7 @@ public class AwakeSkillUtils
 			return 0;
 		}
 		
-		if(skill.paramType == 1)
+		if(skill.paramType == SkillData.PARAM_PERCENT)
 		{
 			return (int)(((float)retValue/100f) * (float)originalValue);
 		}

@@ -444,10 +444,10 @@ public class RaidDamageSimulator
 				SkillData.ContructParam param = new SkillData.ContructParam();
 				card.GetAttackUpBuff(out param.percentageUp, out param.valueUp);
 
-				if (skillData.paramType == 1) {
+				if (skillData.paramType == SkillData.PARAM_PERCENT) {
 					param.damage = card.CalcFinalAdvAttack();
 					param.percentageUp = param.percentageUp + (skillData.param - 100) / (1.0f * 100);
-				} else if(skillData.paramType == 2) {
+				} else if(skillData.paramType == SkillData.PARAM_VALUE) {
 					param.damage = skillData.param;
 				}
 
@@ -486,13 +486,13 @@ public class RaidDamageSimulator
 
 					int deckCount = DeckManager.GetInstance().CalcNumAliveCharacter();
 
-					if (skillData.paramType == 1) {
+					if (skillData.paramType == SkillData.PARAM_PERCENT) {
 						param.damage = card.CalcFinalAdvAttack();
 						float percent = skillData.param;
 						float fPercent = percent / (1.0f * 100);
 						fPercent *= deckCount;
 						param.percentageUp += fPercent;
-					} else if (skillData.paramType == 2) {
+					} else if (skillData.paramType == SkillData.PARAM_VALUE) {
 						param.damage = skillData.param * deckCount;
 						param.percentageUp += 1;
 					}
@@ -529,10 +529,10 @@ public class RaidDamageSimulator
 				SkillData.ContructParam param = new SkillData.ContructParam();
 				card.GetAttackUpBuff(out param.percentageUp, out param.valueUp);
 
-				if (skillData.paramType == 1) {
+				if (skillData.paramType == SkillData.PARAM_PERCENT) {
 					param.damage = card.CalcFinalAdvAttack();
 					param.percentageUp += ((float)skillData.param2 - 100) / (1.0f * 100);
-				} else if (skillData.paramType == 2) {
+				} else if (skillData.paramType == SkillData.PARAM_VALUE) {
 					param.damage = skillData.param2;
 				}
 
@@ -601,10 +601,10 @@ public class RaidDamageSimulator
 					bool isEffective	= (orgAttrBit & (1 << target.param.attr)) != 0;
 					int maxDamage		= (isEffective) ? skillData.param : skillData.param2;
 
-					if (skillData.paramType == 1) {
+					if (skillData.paramType == SkillData.PARAM_PERCENT) {
 						param.damage = card.CalcFinalAdvAttack();
 						param.percentageUp = param.percentageUp + maxDamage / 100f;
-					} else if (skillData.paramType == 2) {
+					} else if (skillData.paramType == SkillData.PARAM_VALUE) {
 						param.damage = maxDamage;
 					}
 
@@ -654,10 +654,10 @@ public class RaidDamageSimulator
 				param.SetupAttributeBySkillData(skillData);
 				int spread = skillData.param;
 
-				if (skillData.paramType == 1) {
+				if (skillData.paramType == SkillData.PARAM_PERCENT) {
 					param.damage = card.CalcFinalAdvAttack();
 					param.percentageUp += (spread - 100) / (1.0f * 100);
-				} else if (skillData.paramType == 2) {
+				} else if (skillData.paramType == SkillData.PARAM_VALUE) {
 					param.damage = spread;
 				}
 
@@ -690,10 +690,10 @@ public class RaidDamageSimulator
 				SkillData.ContructParam param = new SkillData.ContructParam();
 				card.GetAttackUpBuff(out param.percentageUp, out param.valueUp);
 
-				if (skillData.paramType == 1) {
+				if (skillData.paramType == SkillData.PARAM_PERCENT) {
 					param.damage = card.CalcFinalAdvAttack();
 					param.percentageUp += skillData.param / (1.0f * 100);
-				} else if(skillData.paramType == 2) {
+				} else if(skillData.paramType == SkillData.PARAM_VALUE) {
 					param.damage = skillData.param;
 				}
 

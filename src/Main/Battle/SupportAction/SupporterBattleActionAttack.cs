@@ -46,8 +46,8 @@ public class SupporterBattleActionAttack : SupporterActionBase {
 			else if (Param.skillData.dark != 0)		{ attackAttr = 3; }
 			else if (Param.skillData.light != 0)	{ attackAttr = 4; }
 
-			if (Param.skillData.paramType == 1) { atkRatio	= ((float)Param.skillData.param - 100.0f) / 100.0f; }
-			if (Param.skillData.paramType == 2) { attackConst = Param.skillData.param; }
+			if (Param.skillData.paramType == SkillData.PARAM_PERCENT) { atkRatio	= ((float)Param.skillData.param - 100.0f) / 100.0f; }
+			if (Param.skillData.paramType == SkillData.PARAM_VALUE) { attackConst = Param.skillData.param; }
 		}
 
 		// ダメージ計算、適用

@@ -305,7 +305,7 @@ class SpecialSkill_PartyHPReduceAttack : SpecialSkill_Attack
 		SkillData skillData = _card.CalcSpecialSkillParamUp(SkillData.Type.PartyHPReduceAttack);
 		ssParam += skillData.param;
 		SkillData param = _card.param.spSkillData;
-		if (param.paramType == 1)
+		if (param.paramType == SkillData.PARAM_PERCENT)
 		{
 			attack = _card.CalcFinalAdvAttack();
 			float paramValue = (float)ssParam;
@@ -313,7 +313,7 @@ class SpecialSkill_PartyHPReduceAttack : SpecialSkill_Attack
 			rate *= (float)aliveCount;
 			attackUpRate += rate;
 		}
-		else if (param.paramType == 2)
+		else if (param.paramType == SkillData.PARAM_VALUE)
 		{
 			attack = ssParam;
 			attack *= aliveCount;

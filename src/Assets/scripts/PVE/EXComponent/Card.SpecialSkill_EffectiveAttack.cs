@@ -250,7 +250,7 @@ public partial class Card
 					int unmatchParam = SSParam2 + paramUp.param2;
 					int skillParam = (!isMatchTarget) ? unmatchParam : matchParam;
 					int baseValue = 0;
-					if (skillData.paramType == 1)
+					if (skillData.paramType == SkillData.PARAM_PERCENT)
 					{
 						baseValue = _card.CalcFinalAdvAttack();
 						attackUpProb += (float)skillParam / 100f;

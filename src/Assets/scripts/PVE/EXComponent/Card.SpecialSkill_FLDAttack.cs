@@ -238,7 +238,7 @@ public partial class Card
 			SkillData paramUp = _card.CalcSpecialSkillParamUp(SkillData.Type.FLDAttack);
 			skillParam += paramUp.param;
 			int baseValue = 0;
-			if (skillData.paramType == 1)
+			if (skillData.paramType == SkillData.PARAM_PERCENT)
 			{
 				baseValue = _card.CalcFinalAdvAttack();
 				attackUpProb = (float)skillParam / 100f + attackUpProb;

@@ -291,10 +291,10 @@ public partial class Card : Character {
 			{
 				int sum = EL_Singleton<DeckManager>.GetInstance().GetDeadCount();	// 該当ターンで倒れた味方の数
 				int param = ASParam + additionalSkillData.param;
-				if (skillData.paramType == 1) {
+				if (skillData.paramType == SkillData.PARAM_PERCENT) {
 					float value = param / 100f;
 					atkUpPercentageAS += value * sum;
-				} else if (skillData.paramType == 2) {
+				} else if (skillData.paramType == SkillData.PARAM_VALUE) {
 					atkUpValueAS += param * sum;
 				}
 				break;
@@ -341,10 +341,10 @@ public partial class Card : Character {
 				bit += (has_light)?1:0;
 
 				int param = ASParam + additionalSkillData.param;
-				if (skillData.paramType == 1) {
+				if (skillData.paramType == SkillData.PARAM_PERCENT) {
 					float value = param / 100f;
 					atkUpPercentageAS += value * bit;
-				} else if (skillData.paramType == 2) {
+				} else if (skillData.paramType == SkillData.PARAM_VALUE) {
 					atkUpValueAS += param * bit;
 				}
 				break;
@@ -365,10 +365,10 @@ public partial class Card : Character {
 					break;
 				}
 				
-				if (skillData.paramType == 1) {
+				if (skillData.paramType == SkillData.PARAM_PERCENT) {
 					float value = result / 100f;
 					atkUpPercentageAS += value;
-				} else if (skillData.paramType == 2) {
+				} else if (skillData.paramType == SkillData.PARAM_VALUE) {
 					atkUpValueAS += result;
 				}
 				break;
@@ -376,7 +376,7 @@ public partial class Card : Character {
 			case SkillData.Type.GoodHealthPowerUp:
 			{
 				int resultPower = ASParam2 + additionalSkillData.param2;
-				if (skillData.paramType == 1) {
+				if (skillData.paramType == SkillData.PARAM_PERCENT) {
 					atkUpPercentageAS += resultPower/100f;
 				} else {
 					atkUpValueAS += resultPower;
@@ -455,7 +455,7 @@ public partial class Card : Character {
 				
 				if (skillData.target == (int)SkillData.Target.Own || skillData.target == (int)SkillData.Target.All) {
 					// 味方パーティ力値強化
-					if (skillData.paramType == 1) {
+					if (skillData.paramType == SkillData.PARAM_PERCENT) {
 						atkUpPercentageAS += attack_param / 100f;
 					} else {
 						atkUpValueAS += attack_param;
@@ -479,7 +479,7 @@ public partial class Card : Character {
 				int attack_param                  = ASParam + additionalSkillData.param;
 
 				// 属性強化
-				if (skillData.paramType == 1) {
+				if (skillData.paramType == SkillData.PARAM_PERCENT) {
 					atkUpPercentageAS += attack_param / 100f;
 				} else {
 					atkUpValueAS += attack_param;
@@ -679,7 +679,7 @@ public partial class Card : Character {
 					int reduce_guard_param = ASParam2 + additionalSkillDataAttack.param2;
 
 					// 味方パーティ力値強化
-					if (skillData.paramType == 1) {
+					if (skillData.paramType == SkillData.PARAM_PERCENT) {
 						atkUpPercentage += attack_param / 100f;
 					} else {
 						atkUpValue += attack_param;
@@ -869,10 +869,10 @@ public partial class Card : Character {
 
 		//--攻撃力
 		int param = ASParam + additionalSkillData.param;
-		if (skillData.paramType == 1) {
+		if (skillData.paramType == SkillData.PARAM_PERCENT) {
 			float value = param / 100f;
 			atkUpPercentage += value * targetCount;
-		} else if (skillData.paramType == 2) {
+		} else if (skillData.paramType == SkillData.PARAM_VALUE) {
 			atkUpValue += param * targetCount;
 		}
 	}
@@ -892,7 +892,7 @@ public partial class Card : Character {
 		SkillData additionalSkillData = CalcAnswerSkillParamUp(SkillData.Type.BreedEnhance, SkillData.Target.Own, SkillData.TargetDamping.TargetCount);
 		int param = ASParam + additionalSkillData.param;
 		int param2 = ASParam2 + additionalSkillData.param2;
-		if (skillData.paramType == 1) {
+		if (skillData.paramType == SkillData.PARAM_PERCENT) {
 			atkUpPercentage += param / 100f;
 			breedAtkUpPercentage += param2 / 100f;
 		} else {
@@ -917,7 +917,7 @@ public partial class Card : Character {
 		SkillData additionalSkillDataAttrEnhance = CalcAnswerSkillParamUp (SkillData.Type.AttributeEnhance, SkillData.Target.Own, SkillData.TargetDamping.TargetCount);
 		int tmpVal = ASParam2 + additionalSkillDataAttrEnhance.param2;
 		int tmpVal2 = ASParam3 + additionalSkillDataAttrEnhance.param3;
-		if (asData.paramType == 1) {
+		if (asData.paramType == SkillData.PARAM_PERCENT) {
 			percentage += tmpVal / 100f;
 			subPercentage += (tmpVal2 - tmpVal) / 100f;
 		} else {

@@ -12,7 +12,7 @@ class SpecialSkill_Guard : SpecialSkill_Recover
 	public SpecialSkill_Guard(Card card) : base(card)
 	{
 		this.m_awakeAddSkill = this._card.CalcSpecialSkillParamUp(SkillData.Type.Guard);
-		if (this._card.param.spSkillData.paramType == 1)
+		if (this._card.param.spSkillData.paramType == SkillData.PARAM_PERCENT)
 		{
 			this.m_guardValue = Mathf.Clamp(this.SSParam + this.m_awakeAddSkill.param, 0, 100);
 		}

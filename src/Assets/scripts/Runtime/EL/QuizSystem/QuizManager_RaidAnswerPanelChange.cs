@@ -572,7 +572,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
 	public RaidSkillData.SkillType GetSkillParamTypeToRaid(SkillData skillData)
 	{
-		return skillData.paramType == 1 ? RaidSkillData.SkillType.RecoverPercent : RaidSkillData.SkillType.RecoverValue;
+		return skillData.paramType == SkillData.PARAM_PERCENT ? RaidSkillData.SkillType.RecoverPercent : RaidSkillData.SkillType.RecoverValue;
 	}
 
 	public void EnableUpdateComboCounterUI()

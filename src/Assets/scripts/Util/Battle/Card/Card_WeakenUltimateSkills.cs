@@ -731,7 +731,7 @@ public partial class Card : Character
 				SkillData paramUp = _card.CalcSpecialSkillParamUp(SkillData.Type.WeakenAttack);
 				int atkPlus = Mathf.Max (SSParam + paramUp.param, 0);
 				int finalAtk = 0;
-				if (skillData.paramType == 1) {
+				if (skillData.paramType == SkillData.PARAM_PERCENT) {
 					finalAtk = _card.CalcFinalAdvAttack ();
 					plusAtkRate += (atkPlus-100)/100f;
 				} else {
