@@ -91,7 +91,7 @@ public class DefenceMain : IDefenceScene {
 	/// </summary>
 	private void DelegateDefenceRoomInfo(int result, DefenceRoomInfoData _roomInfo){
 		if (result < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result, (_result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, (_result) => {
 				if (_result == 0) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene (GameManager.SceneState.FATAL);
 				} else {
@@ -114,7 +114,7 @@ public class DefenceMain : IDefenceScene {
 	/// </summary>
 	private void DelegateLoadDataFirst(int result){
 		if (result < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result, (_result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, (_result) => {
 				if (_result == 0) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene (GameManager.SceneState.FATAL);
 				} else {

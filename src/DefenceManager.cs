@@ -351,7 +351,7 @@ public class DefenceManager : EL_Singleton<DefenceManager>{
 		if (result < 0) {
 
 			// 通信エラーダイアログ表示
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result, (_result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, (_result) => {
 				if (_result == 0) {
 					// ゲーム終了
 					OnCloseStageComplete(-1);

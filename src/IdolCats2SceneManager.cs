@@ -61,7 +61,7 @@ public class IdolCats2SceneManager : EL_Singleton<IdolCats2SceneManager>
 	/// </summary>
 	private void OnErrorExit( )
 	{
-		EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog( 1, -1, (int _result) => 
+		EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog( DialogManager.TYPE_OK, -1, (int _result) => 
 		{
 			// エラー確定
 			GameManager.I.ChangeScene( GameManager.SceneState.FATAL );

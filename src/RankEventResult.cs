@@ -992,7 +992,7 @@ public class RankEventResult : MonoBehaviour
 
 		        	string message = m_actScoreQuestData.classDataList[m_showClassUpDialogCount].message;
 					Instantiate(Resources.Load("Prefabs/System/Dialog"));
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, message);
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, message);
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int dialogResult) =>
 					{
@@ -1048,7 +1048,7 @@ public class RankEventResult : MonoBehaviour
         if (string.IsNullOrEmpty(m_actScoreQuestData.resultMessage) == false)
         {
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, m_actScoreQuestData.resultMessage);
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, m_actScoreQuestData.resultMessage);
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) =>
             {

@@ -390,7 +390,7 @@ public class TowerDungeonUIController : MonoBehaviour
         }
         else if (errorCode != Game.Error.Code.NONE)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(1, (int)errorCode, (int ret) =>
+            EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(DialogManager.TYPE_OK, (int)errorCode, (int ret) =>
             {
                 EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
             });

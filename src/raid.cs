@@ -710,7 +710,7 @@ public class RaidSubmissionResultWindow : CustomBehaviour
 		
 		var dlgMan = DialogManager.GetInstance();
 		
-		dlgMan.SetDialogInfo(1, null, iMessage);
+		dlgMan.SetDialogInfo(DialogManager.TYPE_OK, null, iMessage);
 		dlgMan.SetAutoDestroy(true);
 		dlgMan.SetOnCloseCompleteDelegate((int result) =>
 		{

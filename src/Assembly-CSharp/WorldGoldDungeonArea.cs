@@ -65,7 +65,7 @@ public class WorldGoldDungeonArea : MonoBehaviour
 	{
 		if (loadedResourceDictionary == null || loadedResourceDictionary.Count <= 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, 0, delegate(int ret)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, 0, delegate(int ret)
 			{
 				if (ret == 1)
 				{

@@ -44,7 +44,7 @@ public class DefenceUserDialog {
 		if( result < 0 ) {
 			// ネットワーク系のダイアログ表示
 			DialogManager manager = EL_Singleton<DialogManager>.GetInstance();
-			manager.InvokeNetworkErrorDialog(2, result, (_result) => {
+			manager.InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) => {
 				if(_result == 0){
 					if(m_openAction != null){
 						m_openAction(true);

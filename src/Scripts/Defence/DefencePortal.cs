@@ -53,7 +53,7 @@ public class DefencePortal : IDefenceScene
     {
         if (0 > result)
         {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (_result) => 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) => 
 			{
 					if (_result == DialogManager.RESULT_YES)
 					{

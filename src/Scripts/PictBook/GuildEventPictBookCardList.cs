@@ -168,7 +168,7 @@ public class GuildEventPictBookCardList : GoldDungeonPictBookCardList
 	private void OnReceiveCardEvolveHintError(int result)
 	{
 		m_EvolHintDialogOpened = false;
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate(int r)
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int r)
 		{
 			if (r == 1)
 			{

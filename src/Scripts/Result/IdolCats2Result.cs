@@ -396,7 +396,7 @@ public class IdolCats2Result : PointResultBase
 		if ( !string.IsNullOrEmpty( message ) )
 		{
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, message);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, message);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int dialogResult) =>
 				{
@@ -803,7 +803,7 @@ public class IdolCats2Result : PointResultBase
 	private void OnErrorExit()
 	{
 		DialogManager manager = EL_Singleton<DialogManager>.GetInstance();
-		manager.InvokeCommonErrorDialog(1, -1, (int _result) =>
+		manager.InvokeCommonErrorDialog(DialogManager.TYPE_OK, -1, (int _result) =>
 			{
 				// 強制抜け
 				EL_Singleton<GameManager>.I.ChangeScene(GameManager.SceneState.FATAL);

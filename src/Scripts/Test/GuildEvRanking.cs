@@ -300,7 +300,7 @@ public class GuildEvRanking : MonoBehaviour
 	{
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result) { if (_result == 0) { EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, this.gameObject); } else { loadFriendData(); } }, 0);
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) { if (_result == 0) { EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, this.gameObject); } else { loadFriendData(); } }, 0);
 		}
 		else
 		{

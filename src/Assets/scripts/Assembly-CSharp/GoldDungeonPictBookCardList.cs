@@ -287,7 +287,7 @@ public class GoldDungeonPictBookCardList : IPictBookScene
 	{
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
 				if (_result == 1)
 				{
@@ -367,7 +367,7 @@ public class GoldDungeonPictBookCardList : IPictBookScene
 			}
 			return;
 		}
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 		{
 			if (_result == 1)
 			{
@@ -418,7 +418,7 @@ public class GoldDungeonPictBookCardList : IPictBookScene
 
 	private void networkFatalError(int result, Action _retry)
 	{
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 		{
 			if (_result == 0)
 			{

@@ -191,7 +191,7 @@ public class GachaResult : MonoBehaviour
 			result2.present = false;
 			
 			GameObject dialog = (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("GACHA_WARNING_CARD_NUM"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("GACHA_WARNING_CARD_NUM"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
 			{
@@ -310,7 +310,7 @@ public class GachaResult : MonoBehaviour
 		var text = cv.cardData.answerSkillData != null ? cv.cardData.answerSkillData.text : GameString.GetString("GACHA_SKILL_NONE");
 		
 		GameObject dialog = (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, name, text, true);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, name, text, true);
 	}
 
 	private void OnPressedSpecialSkill( EX2D_Button button )
@@ -325,6 +325,6 @@ public class GachaResult : MonoBehaviour
 		var header = timing <= 0 ? text : string.Format( GameString.GetString("CARD_SKILL_DESCRIPTION"), text, timing );
 
 		GameObject dialog = (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, name, header, true);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, name, header, true);
 	}
 }

@@ -143,7 +143,7 @@ public class GachaResult_10Card : MonoBehaviour
 		if(isPresent)
 		{
 			GameObject dialog = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("GACHA_WARNING_CARD_NUM"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("GACHA_WARNING_CARD_NUM"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
 			                                                                     {

@@ -656,7 +656,7 @@ public class ScoreEventResultNoRank : MonoBehaviour
         Instantiate(dialog_prefab);
 
         /* ダイアログセットアップ */
-        DialogManager.I.SetDialogInfo(2, GameString.GetString("SKIP_MENU_HEAD"), GameString.GetString("SKIP_MENU_STR2"));
+        DialogManager.I.SetDialogInfo(DialogManager.TYPE_YESNO, GameString.GetString("SKIP_MENU_HEAD"), GameString.GetString("SKIP_MENU_STR2"));
         DialogManager.I.SetOnCloseCompleteDelegate(
             (int result) =>
             {

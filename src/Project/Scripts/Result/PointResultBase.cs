@@ -544,7 +544,7 @@ public class PointResultBase : MonoBehaviour
 		if(!string.IsNullOrEmpty(m_actScoreQuestData.resultMessage))
 		{
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, m_actScoreQuestData.resultMessage );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, m_actScoreQuestData.resultMessage );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
 				if(onComp != null)
@@ -758,7 +758,7 @@ public class PointResultBase : MonoBehaviour
 	{
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-			2, GameString.GetString("SKIP_MENU_HEAD"), GameString.GetString("SKIP_MENU_STR2")
+			DialogManager.TYPE_YESNO, GameString.GetString("SKIP_MENU_HEAD"), GameString.GetString("SKIP_MENU_STR2")
 		);
 
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {

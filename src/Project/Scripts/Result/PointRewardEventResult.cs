@@ -186,7 +186,7 @@ public class PointRewardEventResult : MonoBehaviour
 		{
 			if (result < 0)
 			{
-				DialogManager.GetInstance().InvokeNetworkErrorDialog(1, result, delegate
+				DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate
 				{
 					GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				});
@@ -386,7 +386,7 @@ public class PointRewardEventResult : MonoBehaviour
 		if (!string.IsNullOrEmpty(m_actScoreQuestData.resultMessage))
 		{
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			DialogManager.GetInstance().SetDialogInfo(1, null, m_actScoreQuestData.resultMessage);
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, m_actScoreQuestData.resultMessage);
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 			{

@@ -224,7 +224,7 @@ public class WorldEvent : MonoBehaviour
 			string area_name = GameString.GetString(string.Format("AREA_{0,0:D2}_0", event_data.area_index));
 			string message = string.Format(GameString.GetString("WORLD_EVENT_CLEAR"), area_name);
 			string title = GameString.GetString("WORLD_EVENT_TITLE");
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, message);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, message);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnEvantOldAreaDialogCloseComplete);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		}
@@ -245,7 +245,7 @@ public class WorldEvent : MonoBehaviour
 		string prev_area_name = GameString.GetString(string.Format("AREA_{0,0:D2}_0", event_data.area_id - 1));
 		string message = string.Format(GameString.GetString("WORLD_EVENT_NEW"),prev_area_name);
 		string title = GameString.GetString("WORLD_EVENT_TITLE");
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, message);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, message);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result)=>{
 			OnEvantComplete();
 		});
@@ -292,7 +292,7 @@ public class WorldEvent : MonoBehaviour
 		Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		var message = GameString.GetString("AREA_GOLD_DUNGEON");
 		var title = GameString.GetString("WORLD_EVENT_TITLE");
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, message);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, message);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => { StartGoldDungeonExit(); });
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 	}

@@ -185,7 +185,7 @@ public class WorldEventNoArea : MonoBehaviour
 		Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		string message = GameString.GetString("WORLD_EVENT_RAID_OPEN");
 		string title = GameString.GetString("WORLD_EVENT_RAID_TITLE");
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, message);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, message);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => {
 			StartCoroutine( "ShowEventIcon" );
 		});

@@ -134,7 +134,7 @@ public class Coop2PResultDialog : MonoBehaviour {
             UserDeckData leaderCardDetail = null
             ){
         if(result < 0){
-            DialogManager.GetInstance().InvokeNetworkErrorDialog(2, result,
+            DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result,
                     delegate(int _result){
                         if( _result == 0 ) {
                         }else{

@@ -452,7 +452,7 @@ public class VoteDialog : MonoBehaviour
 
 		//はい、いいえ
 		string message = string.Format( GameString.GetString( "AREA_EV_VOTE_CONFIRM" ), m_MyEntry.name );
-		dialogManager.SetDialogInfo( 2, null, message );
+		dialogManager.SetDialogInfo( DialogManager.TYPE_YESNO, null, message );
 		dialogManager.SetAutoDestroy( true );
 		dialogManager.SetOnCloseCompleteDelegate( delegate( int result )
 		{
@@ -515,7 +515,7 @@ public class VoteDialog : MonoBehaviour
 			}
 			
 			//表示
-			dialogManager.SetDialogInfo( 1, null, str );
+			dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, str );
 			dialogManager.SetAutoDestroy( true );
 			dialogManager.SetOnCloseCompleteDelegate( delegate(int res) {
 				SwitchAllButtonAct( true );
@@ -532,7 +532,7 @@ public class VoteDialog : MonoBehaviour
 			}
 
 			//表示
-			dialogManager.SetDialogInfo( 1, null, postMessage );
+			dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, postMessage );
 			dialogManager.SetAutoDestroy( true );
 			dialogManager.SetOnCloseCompleteDelegate( delegate(int res) {
 				SwitchAllButtonAct( true );
@@ -596,7 +596,7 @@ public class VoteDialog : MonoBehaviour
 		}
 		
 		//表示
-		dialogManager.SetDialogInfo( 1, null, str );
+		dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, str );
 		dialogManager.SetAutoDestroy( true );
 		
 		//SE と エフェクト出現

@@ -402,7 +402,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             DialogManager dialogManager = EL_Singleton<DialogManager>.GetInstance();
             GameObject obj = Instantiate(Resources.Load("Prefabs/System/Dialog")) as GameObject;
 
-            dialogManager.SetDialogInfo(1, null, GameString.GetString("MISSION_CLEAR_DIALOG_MESSAGE"));
+            dialogManager.SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("MISSION_CLEAR_DIALOG_MESSAGE"));
             dialogManager.SetAutoDestroy(true);
 
             EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.GreetingAll);

@@ -240,7 +240,7 @@ public class EventPortalLevelButton : MonoBehaviour
 		}
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int _result)
 			{
 				this.RequestRewardCardIcon();
 			}, 0);

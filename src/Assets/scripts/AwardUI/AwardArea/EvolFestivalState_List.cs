@@ -44,7 +44,7 @@ public class EvolFestivalState_List : AwardAreaState
 		// リクエスト失敗のハンドリング
 		if ( result < 0 )
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result, ( int _result ) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, ( int _result ) =>
 			{
 				// リトライしない場合は戻る
 				if ( _result == 0 )

@@ -661,7 +661,7 @@ public class DieEventMoveDialog : MonoBehaviour
 	{
 		NetworkRequestManager.GetInstance ().RequestDieEventMoveTeam (targetTeam.id, delegate(int result, AreaData areaData) {
 			if (result < 0) {
-				EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog(2, result, delegate(int dlgResult) {
+				EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int dlgResult) {
 					if (dlgResult == 0) {
 						// リトライ取りやめ
 						if(onEnd != null){

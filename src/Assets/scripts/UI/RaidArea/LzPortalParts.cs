@@ -297,7 +297,7 @@ public class LzPortalParts : MonoBehaviour
 			SNS.Twitter.PostMessage (EL_Singleton<RaidAreaDataHolder>.I.RaidAreaData.eventInfo.lzData.eventDiffusionWord, SNS.Twitter.FormatType.Invite);
 		}else{
 			//サーバーエラー
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result,
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result,
 				_result => 
 				{
 					if (_result == 0){

@@ -139,7 +139,7 @@ public class RaidAreaLoadBattleData : AreaState
 		if (result < 0)
 		{
 			// エラー画面を開く.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (Action<int>)delegate(int ret)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (Action<int>)delegate(int ret)
 			{
 				if (ret == 1)
 				{
@@ -256,7 +256,7 @@ public class RaidAreaLoadBattleData : AreaState
 		else if (resultu < 0 || null == resultData)
 		{
 			// エラー画面を開く.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, resultu, (Action<int>)((ret) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, resultu, (Action<int>)((ret) =>
 			{
 				if (ret == 0)
 				{

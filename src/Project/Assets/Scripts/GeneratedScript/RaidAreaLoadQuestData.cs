@@ -124,7 +124,7 @@ public class RaidAreaLoadQuestData : AreaState
 			}
 
 			// エラー画面を開く.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (Action<int>)((ret) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (Action<int>)((ret) =>
 			{
 				if (ret == 1)
 				{

@@ -535,7 +535,7 @@ public class RaidAreaLoadReconnectData : AreaState
 		// なんらかの問題でエラー
 		if (ret < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, ret, (Action<int>)((result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, ret, (Action<int>)((result) =>
 			{
 				if (result == 1)
 				{

@@ -823,7 +823,7 @@ public class ScoreEventResult : MonoBehaviour
 				if (!string.IsNullOrEmpty(message))
 				{
 					UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, message);
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, message);
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int dialogResult)
 					{
@@ -914,7 +914,7 @@ public class ScoreEventResult : MonoBehaviour
 		if (!string.IsNullOrEmpty(this.m_actScoreQuestData.resultMessage))
 		{
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, this.m_actScoreQuestData.resultMessage);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, this.m_actScoreQuestData.resultMessage);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 			{
@@ -941,7 +941,7 @@ public class ScoreEventResult : MonoBehaviour
 	private void OnPressAllSkip()
 	{
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, GameString.GetString("SKIP_MENU_HEAD"), GameString.GetString("SKIP_MENU_STR2"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, GameString.GetString("SKIP_MENU_HEAD"), GameString.GetString("SKIP_MENU_STR2"));
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 		{
 			if (result == 1)

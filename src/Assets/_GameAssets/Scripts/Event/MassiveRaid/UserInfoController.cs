@@ -32,7 +32,7 @@ public class MassiveRaidUserInfoController : MassiveRaidControllerBase
 	{
 		if (getListResult == MassiveRaidDataManagerBase.GETLIST_RESULT.FAILED)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, -50002, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, -50002, delegate(int _result)
 			{
 				if (_result != 0)
 				{

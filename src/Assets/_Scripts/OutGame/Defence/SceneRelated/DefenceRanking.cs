@@ -581,7 +581,7 @@ public class DefenceRanking : IDefenceScene
 		// ネットワークエラー
 		if (result < 0) {
 			// ネットワークエラーを確認した後の挙動
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result) {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) {
 				// リトライ
 				if (_result == 1) {
 					RequestPersonalRanking();
@@ -622,7 +622,7 @@ public class DefenceRanking : IDefenceScene
 		// ネットワークエラー
 		if (result < 0) {
 			// ネットワークエラーを確認した後の挙動
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result) {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) {
 				// リトライ
 				if (_result == 1) {
 					RequestTotalRanking();
@@ -664,7 +664,7 @@ public class DefenceRanking : IDefenceScene
 		// ネットワークエラー
 		if (result < 0) {
 			// ネットワークエラーを確認した後の挙動
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result) {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) {
 				// リトライ
 				if (_result == 1) {
 					RequestTeamRanking();
@@ -1051,7 +1051,7 @@ public class DefenceRanking : IDefenceScene
 		// ネットワークエラー
 		if (result < 0) {
 			// ネットワークエラーを確認した後の挙動
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result) {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) {
 				if (_result == 0) {
 					m_isBlock = false;
 					// スワイプを有効

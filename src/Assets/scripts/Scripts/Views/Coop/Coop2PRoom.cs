@@ -327,7 +327,7 @@ public class Coop2PRoom : MonoBehaviour
         if (!IsMemberReady())
         {
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, GameString.GetString("COOP2P_ROOM_TITLE"), GameString.GetString("COOP2P_ROOM_START_CONFIRM"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, GameString.GetString("COOP2P_ROOM_TITLE"), GameString.GetString("COOP2P_ROOM_START_CONFIRM"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
                 (int result) =>

@@ -106,7 +106,7 @@ public class EventExpansionSceneManager : EL_Singleton<EventExpansionSceneManage
 	
 	void OnErrorExit()
 	{
-		DialogManager.GetInstance().InvokeCommonErrorDialog(1, -1, (int _result) =>
+		DialogManager.GetInstance().InvokeCommonErrorDialog(DialogManager.TYPE_OK, -1, (int _result) =>
 		{
 			GameManager.I.ChangeScene(GameManager.SceneState.FATAL);
 			Release();

@@ -694,7 +694,7 @@ public class GuildEventQuest : MonoBehaviour
 		if (selected != null && selected.needUpdate)
 		{
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("EVENT_DUNGEON_ERROR_VERSION"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("EVENT_DUNGEON_ERROR_VERSION"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 			{
@@ -1251,7 +1251,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			if (textureArray == null || textureArray.Length != 1)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate
 				{
 					downloadPrologueTextures(imgListForTalk, index, uiType);
 				});
@@ -1579,7 +1579,7 @@ public class GuildEventQuest : MonoBehaviour
 		}
 		else if (code != Game.Error.Code.NONE)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(1, (int)code, delegate
+			EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(DialogManager.TYPE_OK, (int)code, delegate
 			{
 				EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 			});
@@ -1667,7 +1667,7 @@ public class GuildEventQuest : MonoBehaviour
 			{
 				if (textureArray == null || imgList.Split('|').Length != textureArray.Length)
 				{
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate
 					{
 						ShowStoryPrologue(scriptText, imgList, onCloseComplete, endBgmId, _bgmStrings, _seStrings, _scriptId);
 					});
@@ -1760,7 +1760,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Cancel);
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("STAGE_ERROR_DECK_COST"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("STAGE_ERROR_DECK_COST"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 			{
@@ -1783,7 +1783,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Cancel);
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("STAGE_ERROR_INVALID_DECK"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("STAGE_ERROR_INVALID_DECK"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 			{
@@ -1822,7 +1822,7 @@ public class GuildEventQuest : MonoBehaviour
 		}
 		else if (resultu < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, resultu, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, resultu, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -1898,13 +1898,13 @@ public class GuildEventQuest : MonoBehaviour
 		if (result == -1)
 		{
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("STAGE_NO_CRYSTAL"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("STAGE_NO_CRYSTAL"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnShopDialogComplete);
 		}
 		else if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -1920,7 +1920,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(userStatusData, true);
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("STAGE_HEAL_MP"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("STAGE_HEAL_MP"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 			{
@@ -2158,7 +2158,7 @@ public class GuildEventQuest : MonoBehaviour
 	{
 		if (result <= 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -2414,7 +2414,7 @@ public class GuildEventQuest : MonoBehaviour
 				{
 					GameObject original6 = (GameObject)Resources.Load("Prefabs/System/Dialog");
 					UnityEngine.Object.Instantiate(original6);
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_BATTLE_STARTED"));
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("COOP2P_ERROR_BATTLE_STARTED"));
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 					{
@@ -2431,7 +2431,7 @@ public class GuildEventQuest : MonoBehaviour
 				{
 					GameObject original5 = (GameObject)Resources.Load("Prefabs/System/Dialog");
 					UnityEngine.Object.Instantiate(original5);
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"));
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"));
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 					{
@@ -2445,7 +2445,7 @@ public class GuildEventQuest : MonoBehaviour
 				{
 					GameObject original3 = (GameObject)Resources.Load("Prefabs/System/Dialog");
 					UnityEngine.Object.Instantiate(original3);
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_VERSION_MISMATCH"));
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("COOP2P_ERROR_VERSION_MISMATCH"));
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 					{
@@ -2457,7 +2457,7 @@ public class GuildEventQuest : MonoBehaviour
 			default:
 				m_selectMakeJoinDialog.CloseWindow(delegate
 				{
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, resultu, delegate(int _result)
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, resultu, delegate(int _result)
 					{
 						ButtonBack.gameObject.SetActive(true);
 						SwitchSingleMode();
@@ -2468,7 +2468,7 @@ public class GuildEventQuest : MonoBehaviour
 		};
 		EL_Singleton<Coop2PManager>.GetInstance().OnFailedCreateRoom = delegate(int reuslt)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, reuslt, delegate
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, reuslt, delegate
 			{
 				ChangeState(STATE.SELECT_QUEST);
 				Open();
@@ -2549,7 +2549,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			EL_Singleton<Coop2PManager>.GetInstance().StopAllCoroutines();
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("COOP2P_ERROR_NOT_FOUND_ROOM"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 			{
@@ -2572,7 +2572,7 @@ public class GuildEventQuest : MonoBehaviour
 		Coop2PManager c2pMng = EL_Singleton<Coop2PManager>.GetInstance();
 		if (res != 1)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, res, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, res, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -2639,7 +2639,7 @@ public class GuildEventQuest : MonoBehaviour
 			else
 			{
 				UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("COOP2P_ROOM_NETWORK_DISCONECTED"));
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("COOP2P_ROOM_NETWORK_DISCONECTED"));
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 				{
@@ -2654,7 +2654,7 @@ public class GuildEventQuest : MonoBehaviour
 	{
 		EL_Singleton<Coop2PManager>.GetInstance().StopAllCoroutines();
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, errorText);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, errorText);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 		{

@@ -486,7 +486,7 @@ public class RaidResultRanking : MonoBehaviour
 			{
 				// OKダイアログ
 				GameObject.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, _title, dlgMes );
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, _title, dlgMes );
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( ( int result )=>
 				{ //OK
@@ -760,7 +760,7 @@ public class RaidResultRanking : MonoBehaviour
 	{
 		if( result < 0 )
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result,
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result,
 	                                                                           ( int _result )=>{
 				if( _result != 0 ){
 					//再送する
@@ -1022,7 +1022,7 @@ public class RaidResultRanking : MonoBehaviour
 		// ダイアログ - 再挑戦リクエストボタンを押したことに対する確認を行う
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
-		dialog.SetDialogInfo(2, null, GameString.GetString("RAID_REMATCH_REQUEST_CONFIRM"));
+		dialog.SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("RAID_REMATCH_REQUEST_CONFIRM"));
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate((int _result) => { // OK/NO
 			if( _result == 1 ){
@@ -1061,7 +1061,7 @@ public class RaidResultRanking : MonoBehaviour
 			if( secondaryResult == NETWORK_ERROR_QUEST_CLOSED )
 			{	// プレミアムクエスト終了による閉鎖
 				Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, null, GameString.GetString( "RAID_ERROR_QUEST_CLOSED" ) );
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "RAID_ERROR_QUEST_CLOSED" ) );
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( (int dlgResult) =>
 				{	// OK
@@ -1075,7 +1075,7 @@ public class RaidResultRanking : MonoBehaviour
 			{	// ネットワークエラーダイアログ
 				//通信失敗ダイアログ
 				//通信エラー表示
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result, ( int dlgResult )=>
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, ( int dlgResult )=>
                 { //リトライ
 					if( dlgResult == 1 )
                     {	// コンティニュー
@@ -1125,7 +1125,7 @@ public class RaidResultRanking : MonoBehaviour
 		// ダイアログ - 再挑戦許諾ボタンを押したことに対する確認を行う
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
-		dialog.SetDialogInfo(2, null, GameString.GetString("RAID_REMATCH_REQUEST_CONFIRM"));
+		dialog.SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("RAID_REMATCH_REQUEST_CONFIRM"));
 		dialog.SetAutoDestroy(true);
 		dialog.SetOnCloseCompleteDelegate((int _result) => { // OK/NO
 			if( _result == 1 ){

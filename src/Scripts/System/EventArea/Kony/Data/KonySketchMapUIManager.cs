@@ -195,7 +195,7 @@ public class KonySketchMapUIManager : EL_Singleton<KonySketchMapUIManager> {
 				DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
 				GameObject prefab = (GameObject)Resources.Load( "Prefabs/System/Dialog" );
 				GameObject tmp = (GameObject)Instantiate( prefab );
-				dialog.SetDialogInfo( 1, null, commentText );
+				dialog.SetDialogInfo( DialogManager.TYPE_OK, null, commentText );
 				dialog.SetAutoDestroy( true );
 				dialog.SetOnCloseCompleteDelegate( (int _result) => {
 					ResetLock();
@@ -237,7 +237,7 @@ public class KonySketchMapUIManager : EL_Singleton<KonySketchMapUIManager> {
 		DialogManager dialog = EL_Singleton<DialogManager>.GetInstance();
 		GameObject prefab = (GameObject)Resources.Load( "Prefabs/System/Dialog" );
 		GameObject tmp = (GameObject)Instantiate( prefab );
-		dialog.SetDialogInfo( 2, null, GameString.GetString( "AREA_EV_UI_RESET_ALL" ) );
+		dialog.SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString( "AREA_EV_UI_RESET_ALL" ) );
 		dialog.SetAutoDestroy( true );
 		dialog.SetOnCloseCompleteDelegate( (int _result) => {
 			if( _result == 1 ){

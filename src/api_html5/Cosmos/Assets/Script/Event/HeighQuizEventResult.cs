@@ -183,7 +183,7 @@ public class HeighQuizEventResult : MonoBehaviour {
 		List<string> requestUrls = new List<string>{m_actScoreQuestData.topIconImg, m_actScoreQuestData.clearTurnGrade};
 		NetworkRequestManager.GetInstance ().requestImagesByPath (requestUrls, (int result, Texture2D[] texList) => {
 			if(result < 0) {
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, (int _result) => {
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, (int _result) => {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				},	0);
 				return;
@@ -471,7 +471,7 @@ public class HeighQuizEventResult : MonoBehaviour {
 			UnityEngine.Object originalPrefab = Resources.Load("Prefabs/System/Dialog");
 			Instantiate(originalPrefab);
 			
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, m_actScoreQuestData.resultMessage);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, m_actScoreQuestData.resultMessage);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
 				isAllowExit = true;

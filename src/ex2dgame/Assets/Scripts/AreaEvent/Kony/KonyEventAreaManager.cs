@@ -371,7 +371,7 @@ public class KonyEventAreaManager : AreaManager
 		else {
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			DialogManager dialogMng = EL_Singleton<DialogManager>.GetInstance();
-			dialogMng.SetDialogInfo(1, null, StageDataArray[index].konyEventStageData.dateLockedText);
+			dialogMng.SetDialogInfo(DialogManager.TYPE_OK, null, StageDataArray[index].konyEventStageData.dateLockedText);
 			dialogMng.SetAutoDestroy(true);
 			dialogMng.SetOnCloseCompleteDelegate((res)=>{
 				base.SetActive(true);

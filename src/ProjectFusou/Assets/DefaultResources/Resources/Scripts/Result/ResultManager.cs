@@ -821,7 +821,7 @@ public class ResultManager : EL_Singleton<ResultManager> {
         }
 
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, iMessage);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, iMessage);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
 			onClicked = true;
@@ -1133,7 +1133,7 @@ public class ResultManager : EL_Singleton<ResultManager> {
 		GameObject dialogObj = (GameObject)Instantiate(Resources.Load("Prefabs/System/ResultQuestStatusDialog"));
 		ResultQuestStatusDialog dlg = dialogObj.GetComponent<ResultQuestStatusDialog>();
 		SetQuestCurrentStates(dlg);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, string.Empty, string.Empty);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, string.Empty, string.Empty);
 	}
 
 	void SetQuestCurrentStates(ResultQuestStatusDialog dlg){
@@ -1158,7 +1158,7 @@ public class ResultManager : EL_Singleton<ResultManager> {
 	void SetupClearPresentDialog(){
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dlgMgr = EL_Singleton<DialogManager>.GetInstance();
-		dlgMgr.SetDialogInfo(1, questTitle.Text, String.Format(GameString.GetString("QUEST_CLEAR_PRESENT"), _clearNumForPresent));
+		dlgMgr.SetDialogInfo(DialogManager.TYPE_OK, questTitle.Text, String.Format(GameString.GetString("QUEST_CLEAR_PRESENT"), _clearNumForPresent));
 		dlgMgr.SetAutoDestroy(true);
 		dlgMgr.SetOnCloseCompleteDelegate((int result) => {
 			if(m_isExistEventPictBookResult){
@@ -1198,7 +1198,7 @@ public class ResultManager : EL_Singleton<ResultManager> {
 		case AddResultDialogData.DialogType.NORMAL:
 		default:
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			dlgMgr.SetDialogInfo(1, data.title, data.message);
+			dlgMgr.SetDialogInfo(DialogManager.TYPE_OK, data.title, data.message);
 			break;
 		}
 		dlgMgr.SetAutoDestroy(true);
@@ -1221,7 +1221,7 @@ public class ResultManager : EL_Singleton<ResultManager> {
 		}
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dlgMgr = EL_Singleton<DialogManager>.GetInstance();
-		dlgMgr.SetDialogInfo(2, string.Empty, String.Format(GameString.GetString("HELPER_FOLLOW"), gm.currentHelpUserStatusData.name));
+		dlgMgr.SetDialogInfo(DialogManager.TYPE_YESNO, string.Empty, String.Format(GameString.GetString("HELPER_FOLLOW"), gm.currentHelpUserStatusData.name));
 		dlgMgr.SetAutoDestroy(true);
 		dlgMgr.SetOnCloseCompleteDelegate((int result) => {
 			if(result == 1){
@@ -1272,7 +1272,7 @@ public class ResultManager : EL_Singleton<ResultManager> {
 		default:
 			if(status < 0){
 				// 通信エラーはリトライ確認
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, status, (int _result) => {
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, status, (int _result) => {
 					if(_result == 0){
 						OnQuestResultClosed();
 					}else{
@@ -1287,7 +1287,7 @@ public class ResultManager : EL_Singleton<ResultManager> {
 
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dlgMgr = EL_Singleton<DialogManager>.GetInstance();
-		dlgMgr.SetDialogInfo(1, null, message);
+		dlgMgr.SetDialogInfo(DialogManager.TYPE_OK, null, message);
 		dlgMgr.SetAutoDestroy(true);
 		dlgMgr.SetOnCloseCompleteDelegate((int _result) => {
 			OnQuestResultClosed();
@@ -1322,7 +1322,7 @@ public class ResultManager : EL_Singleton<ResultManager> {
 			}
 		}
 		DialogManager dlgMgr = EL_Singleton<DialogManager>.GetInstance();
-		dlgMgr.SetDialogInfo(1, questTitle.Text, sb.ToString(), true);
+		dlgMgr.SetDialogInfo(DialogManager.TYPE_OK, questTitle.Text, sb.ToString(), true);
 		dlgMgr.SetAutoDestroy(true);
 		dlgMgr.SetOnCloseCompleteDelegate((int result) => {
 			if(index + 5 >= m_eventPictBookCard.Count){

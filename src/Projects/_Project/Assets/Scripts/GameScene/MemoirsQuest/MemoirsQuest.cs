@@ -679,7 +679,7 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 			else
 			{
 				DialogManager DialogManagerTemp = EL_Singleton<DialogManager>.GetInstance( );
-				DialogManagerTemp.InvokeNetworkErrorDialog(2, result, delegate( int _result ) {
+				DialogManagerTemp.InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate( int _result ) {
 					if(_result == 0)
 					{
 						CloseWindow( -1 );
@@ -778,7 +778,7 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 			{
 				if( textureArray == null || pathMaxIndex != textureArray.Length )
 				{
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate( int _result ) {
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate( int _result ) {
 						ShowStoryPrologue(scriptText, imgList, onCloseComplete, endBgmId, _bgmStrings, _seStrings, needBackImg, _scriptId);
 					}, 0 );
 				}
@@ -1151,7 +1151,7 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 		NetworkRequestManager.GetInstance().requestImagesByPath(path, delegate(int result, Texture2D[] textureArray) {
 			if ((textureArray == null) || (textureArray.Length != 1)) {
 				// テクスチャがダウンロードできていない時（エラーを表示）
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate(int _result) {
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int _result) {
 					downloadPrologueTextures(imgListForTalk, index);
 					},
 					0 );
@@ -1180,7 +1180,7 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 			// デッキにキャラクターが存在しない場合（3×3Deckでは当てはまらない）
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1,null,GameString.GetString("STAGE_ERROR_INVALID_DECK"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK,null,GameString.GetString("STAGE_ERROR_INVALID_DECK"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate (int result) { });
 			return;
@@ -1319,7 +1319,7 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 			Utils.OpenGuildRankErrorDialog(OnQuestConfirmComplete);
 		} else if( ec != Game.Error.Code.NONE ) {
 			// 不正チェック
-			DialogManager.GetInstance().InvokeCommonErrorDialog(1, (int)ec, (ret)=> {
+			DialogManager.GetInstance().InvokeCommonErrorDialog(DialogManager.TYPE_OK, (int)ec, (ret)=> {
 				GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 			});
 		} else {
@@ -1374,7 +1374,7 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 		} else if (resultu == -2) {
 			EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Cancel);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			DialogManager.GetInstance().SetDialogInfo(2, null, GameString.GetString("STAGE_ERROR_DECK_COST"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("STAGE_ERROR_DECK_COST"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate(int result) {
 				if (result == 1) {
@@ -1387,13 +1387,13 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 			EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.Cancel);
 			// ゲーム的に進めない状態なので、デッキ構成できないエラー表示
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("STAGE_ERROR_INVALID_DECK"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("STAGE_ERROR_INVALID_DECK"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate(int result) {
 				OnQuestConfirmComplete();
 			});
 		}else if (resultu < 0) { // ネットワークSTEP実行が失敗した場合
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(2, resultu, delegate( int _result ) {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, resultu, delegate( int _result ) {
 				if(_result == 0)
 				{
 					OnQuestConfirmComplete();
@@ -1445,11 +1445,11 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 	{
 		if (result == -1) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			DialogManager.GetInstance().SetDialogInfo(2, null, GameString.GetString("STAGE_NO_CRYSTAL"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("STAGE_NO_CRYSTAL"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate(OnShopDialogComplete);
 		} else if (result < 0) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(2, result, delegate( int _result ) {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate( int _result ) {
 				if(_result == 0)
 				{
 					OnQuestConfirmComplete();
@@ -1462,7 +1462,7 @@ public class MemoirsQuest : EL_Singleton<MemoirsQuest>
 		} else {
 			EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(userStatusData, true);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("STAGE_HEAL_MP"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("STAGE_HEAL_MP"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate (int _result) {
 				NetworkRequestManager.GetInstance().requestEventDungeonStep( current_quest_data, Deck.currentDeckNo, 

@@ -113,7 +113,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
 	private void OpenNetworkErrorDialog(int result)
 	{
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, DelegateCloseNetworkErrorDialog);
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, DelegateCloseNetworkErrorDialog);
 		if (gameMan.IsDefender() || gameMan.IsSingle3dBattle())
 		{
 			EL_Singleton<DialogManager>.GetInstance().GetDialog().gameObject.transform.localPosition = DialogPosition;
@@ -122,7 +122,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
 	private void OpenNetworkErrorDialogYesNo(int result)
 	{
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, DelegateCloseNetworkErrorDialog);
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, DelegateCloseNetworkErrorDialog);
 		if (gameMan.IsDefender() || gameMan.IsSingle3dBattle())
 		{
 			EL_Singleton<DialogManager>.GetInstance().GetDialog().gameObject.transform.localPosition = DialogPosition;
@@ -220,7 +220,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			GameManager gameMan = EL_Singleton<GameManager>.I;
 			if (_result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, _result, delegate(int __result)
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, _result, delegate(int __result)
 				{
 					if (__result == 0)
 					{
@@ -503,7 +503,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		string text = Utils.AttributeToText(enemy.param.attr);
 		string text2 = string.Format(GameString.GetString("ENEMY_INFO_FORMAT"), enemy.param.breedName, text);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, text2, enemy, m_deckAnalyzeState);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, text2, enemy, m_deckAnalyzeState);
 		if (EL_Singleton<GameManager>.GetInstance().IsCoop2P())
 		{
 			Coop2PUI coop2PUI = EL_Singleton<Coop2PManager>.GetInstance().GetCoop2PUI();
