@@ -213,7 +213,7 @@ public class EditCardExAwakeFilter : MonoBehaviour
 			UnityEngine.Object.Instantiate( Resources.Load ( "Prefabs/System/Dialog" ) );
 			
 			// テキスト情報を入力
-			DialogManager.GetInstance().SetDialogInfo( 1, "セットされてる潜在結晶の数", "セットされてる潜在結晶の数を最低１つタイプは選択する必要があります。" );
+			DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, "セットされてる潜在結晶の数", "セットされてる潜在結晶の数を最低１つタイプは選択する必要があります。" );
 			DialogManager.GetInstance().SetAutoDestroy( true );
 
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( ( int result ) =>

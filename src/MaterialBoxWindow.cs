@@ -401,7 +401,7 @@ public class MaterialBoxWindow : EditCardWindowBase
 		//情報が無い場合、エラーにする
 		if (result < 0 || data == null)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2,
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO,
 			                                                                   result,
 			                                                                   (_result) =>
 			{
@@ -446,7 +446,7 @@ public class MaterialBoxWindow : EditCardWindowBase
 		//画像取得に失敗した時
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2,
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO,
 			                                                                   result,
 			                                                                   (_result) =>
 			{
@@ -577,7 +577,7 @@ public class MaterialBoxWindow : EditCardWindowBase
 		else
 		{
 			DialogManager manager = EL_Singleton<DialogManager>.GetInstance();
-			manager.InvokeNetworkErrorDialog(1, status, (int result)=>{
+			manager.InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, (int result)=>{
 				NetworkRequestManager.GetInstance().requestSetMaterialBoxStatus((int)m_materialBoxStatus, SetAutoAllocationSettingsComplete);
 			}, 0);
 		}

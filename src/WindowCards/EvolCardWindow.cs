@@ -154,7 +154,7 @@ public class EvolCardWindow : EditCardWindowBase
 			EL_Singleton<EX2D_GUIController>.I.enable = true;
 			if (result <= 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int r)
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int r)
 				{
 					if (r == 1)
 					{
@@ -348,7 +348,7 @@ public class EvolCardWindow : EditCardWindowBase
 		string @string = GameString.GetString("CARD_EVOL_DIALOG_TITLE");
 		GameObject original = Resources.Load<GameObject>("Prefabs/System/Dialog");
 		UnityEngine.Object.Instantiate(original);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, @string, text);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, @string, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int r)
 		{
@@ -509,7 +509,7 @@ public class EvolCardWindow : EditCardWindowBase
 		string string2 = GameString.GetString("CARD_EVOL_DIALOG_WARNING_INFINITE_EVOL_BODY");
 		GameObject original = Resources.Load<GameObject>("Prefabs/System/Dialog");
 		UnityEngine.Object.Instantiate(original);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, @string, string2);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, @string, string2);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 	}
 

@@ -114,7 +114,7 @@ public class CardManaResetDialog : MonoBehaviour
 		string title = GameString.GetString("CARD_MANA_RESET_TITLE");
 		string mes = GameString.GetString("CARD_MANA_RESET_CONFIRM");
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, title, mes);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, title, mes);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(ConfirmDialogCallBack);
 
@@ -154,7 +154,7 @@ public class CardManaResetDialog : MonoBehaviour
 		//問題が発生した場合は、リトライダイアログを出す
 		if(result < 0 || userCardData == null)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if(_result == 0)
 				{
 					this.Close();
@@ -182,7 +182,7 @@ public class CardManaResetDialog : MonoBehaviour
 		string title = GameString.GetString("CARD_MANA_RESET_TITLE");
 		string mes = GameString.GetString("CARD_MANA_RESET_ERR_FINISH");
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, mes);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, mes);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int type) => {
 			this.Close();

@@ -617,7 +617,7 @@ public class EditDeckContainer : EditDeckContainerBase
         string @string = GameString.GetString("CARD_DECKBACK_DIALOG_TITLE");
         string string2 = GameString.GetString("CARD_DECKBACK_DIALOG_BODY");
         UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, @string, string2);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, @string, string2);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate (int result)
         {
             confirmUpdateDeckCallback(result == 1);

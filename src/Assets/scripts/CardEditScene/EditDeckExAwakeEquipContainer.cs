@@ -81,7 +81,7 @@ public class EditDeckExAwakeEquipContainer : EditDeckContainer
         DialogManager dialogManager = DialogManager.GetInstance();
 
         //カードデッキ編集エラー表示
-        dialogManager.InvokeNetworkErrorDialog(2, result,
+        dialogManager.InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result,
                 (r) =>
         {
                 if (r == (int)DialogManager.RESPONSE.OK)

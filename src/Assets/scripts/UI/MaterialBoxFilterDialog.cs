@@ -177,7 +177,7 @@ public class MaterialBoxFilterDialog : MonoBehaviour
 	{
 		if (m_nowFilterEvolTypeList.Count <= 0) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK
 	                                                         , GameString.GetString ("PRESENT_EVOL_TITLE")
 	                                                         , GameString.GetString ("PRESENT_EVOL_BODY"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);

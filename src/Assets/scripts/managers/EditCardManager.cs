@@ -685,7 +685,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 			// ダイアログ
 			var go = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/System/Dialog"));
 			var message = GameString.GetString("MATERIALBOX_NEW_OPEN");
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, message);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, message);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);		
 			
 			EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.GreetingAll);
@@ -695,7 +695,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		}
 		else
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, status, (_result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, (_result) =>
 			{
 				NetworkRequestManager.GetInstance().requestSetMaterialBoxStatus(2, this.SetMaterialBoxStatusComplete);
 			});			
@@ -797,7 +797,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		}
 		
 		UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, iMessage);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, iMessage);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);		
 		
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
@@ -1321,7 +1321,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 	{
 		if(result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (_result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
 			{
 				if (_result == 0 )
 				{
@@ -1429,7 +1429,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 	{
 		if(result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (_result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
 			{
 				if (_result == 0)
 				{
@@ -1734,7 +1734,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 	{
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (_result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
 			{
 				if (_result == 0)
 				{
@@ -2570,7 +2570,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 	{
 		if (status < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, status, (_result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, status, (_result) =>
 			{
 				if (_result == 0)
 				{
@@ -2691,7 +2691,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 	{
         if (status < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, status, (_result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, status, (_result) =>
 			{
 				if (_result == 0)
 				{
@@ -3507,7 +3507,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 	{
 		if(result != 1)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (_result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
              {
                 if (_result == 0 )
                 {
@@ -3681,7 +3681,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 			onComplete,
 	        (state) =>
 	        {
-	            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, state, (result) =>
+	            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, state, (result) =>
 	            {
 	                if (result != 0)
 	                {
@@ -3734,7 +3734,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 			(result, data) => 
 			{
 				if (result <= 0) {
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (r) => 
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (r) => 
                     {
                         if (r == 1) {
 							RequestBulkEvolve(baseInfo, materialInfos, onComplete);

@@ -450,7 +450,7 @@ public class EditDeckWindow : EditCardWindowBase
 		string body = GameString.GetString ("CARD_DECK_DIALOG_WARNING_COSTOVER");
 
 		UnityEngine.Object.Instantiate(UnityEngine.Resources.Load ("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, body);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, body);
 		EL_Singleton<DialogManager>.GetInstance ().SetAutoDestroy ();
 		EL_Singleton<DialogManager>.GetInstance ().SetOnCloseCompleteDelegate (onClose);
 	}
@@ -460,7 +460,7 @@ public class EditDeckWindow : EditCardWindowBase
 		string body = GameString.GetString ("CARD_DECK_DIALOG_WARNING_COSTOVER_STATUS_DOWN");
 
 		UnityEngine.Object.Instantiate(UnityEngine.Resources.Load ("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, body);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, body);
 		EL_Singleton<DialogManager>.GetInstance ().SetAutoDestroy ();
 		EL_Singleton<DialogManager>.GetInstance ().SetOnCloseCompleteDelegate (onClose);
 
@@ -475,7 +475,7 @@ public class EditDeckWindow : EditCardWindowBase
 		string body = GameString.GetString ("CARD_DECK_CHANGE_WARNING_DIALOG_BODY");
 
 		UnityEngine.Object.Instantiate(UnityEngine.Resources.Load ("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, title, body);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, title, body);
 		EL_Singleton<DialogManager>.GetInstance ().SetOnCloseCompleteDelegate( (int result)=> {
 			if( result == 1 ) {
 				allowChangeDeckCallback( true );
@@ -496,7 +496,7 @@ public class EditDeckWindow : EditCardWindowBase
 		string body = GameString.GetString ("CARD_DECK_CHANGE_COST_OVER_BODY");
 
 		UnityEngine.Object.Instantiate(UnityEngine.Resources.Load ("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, body);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, body);
 		EL_Singleton<DialogManager>.GetInstance ().SetOnCloseCompleteDelegate ((int result) => {
 		});
 		EL_Singleton<DialogManager>.GetInstance ().SetAutoDestroy ();
@@ -1079,7 +1079,7 @@ public class EditDeckWindow : EditCardWindowBase
 		string body = GameString.GetString ("CARD_DECKBACK_DIALOG_BODY");
 
 		UnityEngine.Object.Instantiate(UnityEngine.Resources.Load ("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, title, body);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, title, body);
 		EL_Singleton<DialogManager>.GetInstance ().SetOnCloseCompleteDelegate( (int result) => {
 			if( result == 1 ) {
 				onCallback( true );

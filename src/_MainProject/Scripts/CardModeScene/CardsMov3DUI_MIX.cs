@@ -679,12 +679,12 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 				if(isAwakeSkillUp == true)
 				{
 					int upNum = newAwakeSkillLevel - oldAwakeSkillLevel;
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, GameString.GetString("CARD_AWAKE_DIALOG_TITLE"),
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_AWAKE_DIALOG_TITLE"),
 							 string.Format(GameString.GetString("CARD_AWAKE_DIALOG_DESCRIPTION"), upNum));
 				}
 				else
 				{
-                    EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, string.Empty, string.Empty);
+                    EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, string.Empty, string.Empty);
 				}
 			}
 			else
@@ -694,7 +694,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 					// スキル覚醒レベルアップダイアログ
 					Instantiate(Resources.Load("Prefabs/System/Dialog"));
 					int upNum = newAwakeSkillLevel - oldAwakeSkillLevel;
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, GameString.GetString("CARD_AWAKE_DIALOG_TITLE"),
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_AWAKE_DIALOG_TITLE"),
 							 string.Format(GameString.GetString("CARD_AWAKE_DIALOG_DESCRIPTION"), upNum));
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				}
@@ -702,7 +702,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 				{
 					// スキル覚醒レベルリセットダイアログ
 					Instantiate(Resources.Load("Prefabs/System/Dialog"));
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, GameString.GetString("CARD_AWAKE_RESET_DIALOG_TITLE"),
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_AWAKE_RESET_DIALOG_TITLE"),
 						 GameString.GetString("CARD_AWAKE_RESET_DIALOG_DESCRIPTION"));
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				}

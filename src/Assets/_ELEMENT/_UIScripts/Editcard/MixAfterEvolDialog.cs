@@ -166,7 +166,7 @@ public class MixAfterEvolDialog : MonoBehaviour {
 
         if(result < 1)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
             {
                 if (_result == 0)
                 {
@@ -346,7 +346,7 @@ public class MixAfterEvolDialog : MonoBehaviour {
         }
         string titleString = GameString.GetString("CARD_EVOL_DIALOG_TITLE");
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, titleString, bodyString);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, titleString, bodyString);
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int r)
         {
@@ -364,7 +364,7 @@ public class MixAfterEvolDialog : MonoBehaviour {
         string titleString = GameString.GetString("CARD_EVOL_DIALOG_WARNING_INFINITE_EVOL_TITLE");
         string bodyString = GameString.GetString("CARD_EVOL_DIALOG_WARNING_INFINITE_EVOL_BODY");
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, titleString, bodyString);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, titleString, bodyString);
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onClose);
     }
@@ -373,7 +373,7 @@ public class MixAfterEvolDialog : MonoBehaviour {
         string titleString = GameString.GetString("CARD_EVOL_DIALOG_TITLE");
         string bodyString = GameString.GetString("CARD_EVOL_DIALOG_BODY");
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, titleString, bodyString);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, titleString, bodyString);
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onCloseComplete);
     }

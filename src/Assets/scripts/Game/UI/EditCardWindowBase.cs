@@ -520,7 +520,7 @@ public class EditCardWindowBase : MonoBehaviour
 
 		BlockTouch(true);
 
-		dialogManager.SetDialogInfo( 1, title, body );
+		dialogManager.SetDialogInfo( DialogManager.TYPE_OK, title, body );
 		dialogManager.SetAutoDestroy(true);
 		dialogManager.SetOnCloseCompleteDelegate( ( int obj ) => {
 			BlockTouch( false );

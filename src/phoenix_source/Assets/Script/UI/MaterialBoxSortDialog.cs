@@ -387,7 +387,7 @@ public class MaterialBoxSortDialog : MonoBehaviour
 		if( m_nowFilterAttrList.Count <= 0 )
 		{	// 属性が選択されていないので戻す
 			Instantiate( Resources.Load("Prefabs/System/Dialog") );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, GameString.GetString("CARD_SOTR_ATTR_DIALOG_WARNING_TITLE"), GameString.GetString("CARD_SOTR_ATTR_DIALOG_WARNING_DESCRIPTION"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_SOTR_ATTR_DIALOG_WARNING_TITLE"), GameString.GetString("CARD_SOTR_ATTR_DIALOG_WARNING_DESCRIPTION"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>{
 				return;
@@ -578,7 +578,7 @@ public class MaterialBoxSortDialog : MonoBehaviour
             if ( m_nowFilterAttrList.Count == 1 )
             {
                 Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, GameString.GetString( "CARD_SOTR_ATTR_DIALOG_WARNING_TITLE" ), GameString.GetString( "CARD_SOTR_ATTR_DIALOG_WARNING_DESCRIPTION" ) );
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, GameString.GetString( "CARD_SOTR_ATTR_DIALOG_WARNING_TITLE" ), GameString.GetString( "CARD_SOTR_ATTR_DIALOG_WARNING_DESCRIPTION" ) );
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( ( result ) =>{
                     return;

@@ -457,7 +457,7 @@ public class ExAwakeUnEquipCardSearchDialog : CardCellBase
 	/// </summary>
 	private void OnErrorDetachExAwake(int state)
 	{
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, state, (int _result)=>{
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, state, (int _result)=>{
 			if(_result == 0)
 			{
 				EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
@@ -520,7 +520,7 @@ public class ExAwakeUnEquipCardSearchDialog : CardCellBase
 	{
 		if(result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result)=>{
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result)=>{
 				if(_result == 0)
 				{
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
@@ -551,7 +551,7 @@ public class ExAwakeUnEquipCardSearchDialog : CardCellBase
 		// 改修完了画面
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		DialogManager dialogInstance = EL_Singleton<DialogManager>.GetInstance();
-		dialogInstance.SetDialogInfo(1, GameString.GetString("CARD_EX_AWAKE_DETACH_DIALOG_TITLE"),
+		dialogInstance.SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_EX_AWAKE_DETACH_DIALOG_TITLE"),
 			GameString.GetString("CARD_EX_AWAKE_DETACH_COMPLETE_BODY"));
 		dialogInstance.SetAutoDestroy(true);
 	}

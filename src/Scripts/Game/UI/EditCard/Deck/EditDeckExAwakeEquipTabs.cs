@@ -289,7 +289,7 @@ public class EditDeckExAwakeEquipTabs : MonoBehaviour
 			}
 		} else {
 			//failed
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, status, 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, 
 			                                         (int result) => 
 			                                         { 
 				NetworkRequestManager.GetInstance().requestSetMaterialBoxStatus(

@@ -229,7 +229,7 @@ public class ExAwakeDialog : DialogBase
 			OnCloseWindowComplete(DialogManager.RESULT_YES);
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			var dialogInfo = EL_Singleton<DialogManager>.GetInstance();
-			dialogInfo.SetDialogInfo(1, GameString.GetString("CARD_EX_AWAKE_DETACH_DIALOG_TITLE"), GameString.GetString("CARD_EX_AWAKE_DETACH_COMPLETE_BODY"));
+			dialogInfo.SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_EX_AWAKE_DETACH_DIALOG_TITLE"), GameString.GetString("CARD_EX_AWAKE_DETACH_COMPLETE_BODY"));
 			dialogInfo.SetAutoDestroy(true);
 		}
 		
