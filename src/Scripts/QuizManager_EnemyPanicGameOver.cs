@@ -770,7 +770,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		{
 			if (gameMan.IsDefender() || gameMan.IsSingle3dBattle())
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _ret)
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _ret)
 				{
 					if (_ret == 1)
 					{

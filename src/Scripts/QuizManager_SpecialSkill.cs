@@ -168,7 +168,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		if(card.param.spSkillData == null || false == card.param.HasValidSpSkillData())
 		{
 			set_se_flg = true;
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, GameString.GetString("CARD_NONE"), GameString.GetString("CARD_NONE_SPSKILL"), card, m_showCardHp);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_NONE"), GameString.GetString("CARD_NONE_SPSKILL"), card, m_showCardHp);
 		}
 		else
 		{
@@ -181,7 +181,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			if(rarity < 11)//2枚以下
 			{
 				set_se_flg = true;
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, sSkillCard.param.spSkillData.name, sSkillCard.param.spSkillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), turn), false, true, card, m_showCardHp);
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, sSkillCard.param.spSkillData.name, sSkillCard.param.spSkillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), turn), false, true, card, m_showCardHp);
 			}
 			else//3枚目
 			{
@@ -189,7 +189,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 				int turn1_check = turn != 0 ? 0 : 1;
 				int turn2_check = turn2 != 0 ? 0 : 2;
 				int turn_sum = turn1_check + turn2_check;
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, sSkillCard.param.spSkillData.name, sSkillCard.param.spSkillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), turn), sSkillCard.param.m_advancedSpSkillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), turn2), turn_sum, card, m_showCardHp);
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, sSkillCard.param.spSkillData.name, sSkillCard.param.spSkillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), turn), sSkillCard.param.m_advancedSpSkillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), turn2), turn_sum, card, m_showCardHp);
 			}
 		}
 		if(set_se_flg)
@@ -216,7 +216,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			state = state_backup;
 		});
 		manager.SetAutoDestroy(true);
-		manager.SetDialogInfo(1, skillData.name, skillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), turn), false, false, null, false);
+		manager.SetDialogInfo(DialogManager.TYPE_OK, skillData.name, skillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), turn), false, false, null, false);
 	}
 	public void CallUsageSupporterSkillDialog(Supporter supporter, string addString)
 	{
@@ -453,7 +453,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		dialog.transform.localPosition = DialogPosition;
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(DelegateClosedSSkillInfoDialog);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, (skill == null)? card.param.spSkillData.name: skill.name, body, false, true, card, m_showCardHp);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, (skill == null)? card.param.spSkillData.name: skill.name, body, false, true, card, m_showCardHp);
 	}
 
 	string GetInvalidConditionDescription(SkillData skill)

@@ -454,7 +454,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 				DialogManager dmgr = EL_Singleton<DialogManager>.GetInstance();
 				dmgr.SetOnCloseCompleteDelegate(new System.Action<int>(DelegateClosedSSkillInfoDialog));
 				dmgr.SetAutoDestroy(true);
-				dmgr.SetDialogInfo(1, _card.GetSpSkillData().name, GameString.GetString("SPECIAL_SKILL_DISABLE_COPYACTION"), _card.param.IsAdSSActiveFlag, true, _card, m_showCardHp);
+				dmgr.SetDialogInfo(DialogManager.TYPE_OK, _card.GetSpSkillData().name, GameString.GetString("SPECIAL_SKILL_DISABLE_COPYACTION"), _card.param.IsAdSSActiveFlag, true, _card, m_showCardHp);
 				return;
 			}
 		}
@@ -477,7 +477,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 					waitDialog.transform.localPosition = DialogPosition;
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(new System.Action<int>(DelegateClosedSSkillInfoDialog));
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, spSkill.name, spSkill.text + "\n" + GameString.GetString("RAID_BATTLE_SS_WAIT_MY_TURN"), _card.param != null && _card.param.IsAdSSActiveFlag, true, _card, m_showCardHp);
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, spSkill.name, spSkill.text + "\n" + GameString.GetString("RAID_BATTLE_SS_WAIT_MY_TURN"), _card.param != null && _card.param.IsAdSSActiveFlag, true, _card, m_showCardHp);
 					_card.param.ResetTemporarySpSkillData();
 					return;
 				}
@@ -538,22 +538,22 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			string message = skillText + "\n" + GameString.GetString("SPECIAL_SKILL_USE");
 			if (rarity < 11)
 			{
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, skillName, message, false, true, _card, m_showCardHp);
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, skillName, message, false, true, _card, m_showCardHp);
 			}
 			else if (rarity == 11 && restAnswerNum > 0)
 			{
 				if (copyInvokerSkill != null)
 				{
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, skillName, message, true, true, _card, m_showCardHp);
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, skillName, message, true, true, _card, m_showCardHp);
 				}
 				else
 				{
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, skillName, message, sSkillCard.param.m_advancedSpSkillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), restAnswerNum), 1, _card, m_showCardHp);
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, skillName, message, sSkillCard.param.m_advancedSpSkillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), restAnswerNum), 1, _card, m_showCardHp);
 				}
 			}
 			else
 			{
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, skillName, message, true, true, _card, m_showCardHp);
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, skillName, message, true, true, _card, m_showCardHp);
 			}
 			isOpened = true;
 		}
@@ -606,7 +606,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 					message = GameString.GetString("SPECIAL_SKILL_DISABLE_QUIZ_ANSWER_UNSUPPORTED");
 					break;
 				}
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, sSkillCard.param.spSkillData.name, message, false, true, _card, m_showCardHp);
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, sSkillCard.param.spSkillData.name, message, false, true, _card, m_showCardHp);
 			}
 			else
 			{
@@ -696,22 +696,22 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			string message = spSkillData.text + "\n" + reason;
 			if (rarity < 11)
 			{
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, sSkillCard.param.spSkillData.name, message, false, true, _card, m_showCardHp);
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, sSkillCard.param.spSkillData.name, message, false, true, _card, m_showCardHp);
 			}
 			else if (rarity == 11 && restAnswerNum > 0)
 			{
 				if (copyInvokerSkill != null)
 				{
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, copyInvokerSkill.name, message, true, true, _card, m_showCardHp);
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, copyInvokerSkill.name, message, true, true, _card, m_showCardHp);
 				}
 				else
 				{
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, sSkillCard.param.spSkillData.name, message, sSkillCard.param.m_advancedSpSkillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), restAnswerNum), 0, _card, m_showCardHp);
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, sSkillCard.param.spSkillData.name, message, sSkillCard.param.m_advancedSpSkillData.text + "\n" + string.Format(GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM"), restAnswerNum), 0, _card, m_showCardHp);
 				}
 			}
 			else
 			{
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, sSkillCard.param.spSkillData.name, message, true, true, _card, m_showCardHp);
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, sSkillCard.param.spSkillData.name, message, true, true, _card, m_showCardHp);
 			}
 		}
 

@@ -1023,7 +1023,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
         state_backup = state;
         SetState(State.Shuffle);
 
-        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, -1117, OnClosedShuffleDialog, 0);
+        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, -1117, OnClosedShuffleDialog, 0);
 
         if (gameMan.IsDefender() || gameMan.IsSingle3dBattle()) {
             EL_Singleton<DialogManager>.GetInstance().GetDialog().gameObject.transform.localPosition = DialogPosition;

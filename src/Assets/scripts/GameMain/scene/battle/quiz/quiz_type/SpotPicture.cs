@@ -219,7 +219,7 @@ namespace Quiz
 		{
 			if( result < 0 )
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) =>
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) =>
 					{
 						if (_result == 0) 
 						{
