@@ -164,7 +164,7 @@ public class FriendFollower : MonoBehaviour
 			this.state = FriendFollower.STATE.MAIN;
 			if (result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, null, 0);
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null, 0);
 			}
 			else
 			{
@@ -185,7 +185,7 @@ public class FriendFollower : MonoBehaviour
 			this.state = FriendFollower.STATE.MAIN;
 			if (result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, null, 0);
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null, 0);
 			}
 			else
 			{
@@ -206,7 +206,7 @@ public class FriendFollower : MonoBehaviour
 			this.state = FriendFollower.STATE.MAIN;
 			if (result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, null, 0);
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null, 0);
 			}
 			else
 			{
@@ -229,7 +229,7 @@ public class FriendFollower : MonoBehaviour
 				this.state = FriendFollower.STATE.MAIN;
 				if (result < 0)
 				{
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, null, 0);
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null, 0);
 				}
 				else
 				{

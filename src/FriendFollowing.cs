@@ -166,7 +166,7 @@ public class FriendFollowing : MonoBehaviour
 			return;
 		}
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("FRIEND_ALL_CHEER_CONF"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("FRIEND_ALL_CHEER_CONF"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(new Action<int>(this.OnCollectiveCheerConfComplete));
 	}
@@ -208,13 +208,13 @@ public class FriendFollowing : MonoBehaviour
 		if (_result < 0 || _pointTotal <= 0)
 		{
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("FRIEND_CHEER_ERROR"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_CHEER_ERROR"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		}
 		else
 		{
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, string.Format(GameString.GetString("FRIEND_ALL_CHEER_SUCCESS"), _pointTotal));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, string.Format(GameString.GetString("FRIEND_ALL_CHEER_SUCCESS"), _pointTotal));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<SoundManager>.GetInstance().PlaySE(SoundManager.SE.GreetingAll, -1, false, false, false, OneShotSE.SE_TYPE.NORMAL);
 		}
@@ -232,7 +232,7 @@ public class FriendFollowing : MonoBehaviour
 			this.state = FriendFollowing.STATE.MAIN;
 			if (result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, null, 0);
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null, 0);
 			}
 			else
 			{
@@ -253,7 +253,7 @@ public class FriendFollowing : MonoBehaviour
 			this.state = FriendFollowing.STATE.MAIN;
 			if (result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, null, 0);
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null, 0);
 			}
 			else
 			{
@@ -276,7 +276,7 @@ public class FriendFollowing : MonoBehaviour
 				this.state = FriendFollowing.STATE.MAIN;
 				if (result < 0)
 				{
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, null, 0);
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null, 0);
 				}
 				else
 				{

@@ -170,7 +170,7 @@ public class FriendMessageView : MonoBehaviour
 
         Object item = Resources.Load("Prefabs/System/Dialog");
         Instantiate(item);
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("FRIEND_MESSAGE_CONF"));
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("FRIEND_MESSAGE_CONF"));
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnMessageConfirmComplete);
     }
@@ -194,13 +194,13 @@ public class FriendMessageView : MonoBehaviour
         {
             Object item = Resources.Load("Prefabs/System/Dialog");
             Instantiate(item);
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("FRIEND_MESSAGE_ERROR"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_MESSAGE_ERROR"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnMessageEndComplete);
         } else {
             Object item = Resources.Load("Prefabs/System/Dialog");
             Instantiate(item);
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("FRIEND_MESSAGE_SUCCESS"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_MESSAGE_SUCCESS"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnMessageEndComplete);
 
@@ -216,7 +216,7 @@ public class FriendMessageView : MonoBehaviour
 
             if (_result < 0)
             {
-                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, _result, delegate (int __result)
+                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, _result, delegate (int __result)
                 {
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                 }, 0);
@@ -246,7 +246,7 @@ public class FriendMessageView : MonoBehaviour
             ChangeState(STATE.NONE);
             if (result < 0)
             {
-                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, null, 0);
+                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null, 0);
             }
             else
             {
@@ -271,7 +271,7 @@ public class FriendMessageView : MonoBehaviour
             ChangeState(STATE.NONE);
             if (result < 0)
             {
-                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, null, 0);
+                EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null, 0);
             }
             else
             {
