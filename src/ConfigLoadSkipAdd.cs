@@ -448,7 +448,7 @@ public class ConfigLoadSkipAdd : ConfigBase
 		}
 		else
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, status, delegate
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, delegate
 			{
 				SetStopperOptionSettingCompleteDelegate_OK();
 			});
@@ -793,7 +793,7 @@ public class ConfigLoadSkipAdd : ConfigBase
 		}
 		else
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, status, delegate
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, delegate
 			{
 				SetAutoAllocationSettingCompleteDelegate_OK();
 			});
@@ -880,7 +880,7 @@ public class ConfigLoadSkipAdd : ConfigBase
 			}
 			else
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, status, delegate
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, delegate
 				{
 					ReloadWorld();
 				});
@@ -918,7 +918,7 @@ public class ConfigLoadSkipAdd : ConfigBase
 			EL_Singleton<EX2D_GUIController>.I.enable = true;
 			if (reciveData.result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, reciveData.result, delegate(int dialogResult)
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, reciveData.result, delegate(int dialogResult)
 				{
 				});
 			}

@@ -230,7 +230,7 @@ public class ConfigManager : ConfigBase
             string _title = GameString.GetString("STOPPER_TITLE");
             string _message = GameString.GetString("STOPPER_OFF");
             Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, _title, _message);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, _title, _message);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
 				SetStopperOptionSettingCompleteDelegate_OK(result);
 			});
@@ -242,7 +242,7 @@ public class ConfigManager : ConfigBase
         }
         else
         {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, status, (int result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, (int result) => {
 				SetStopperOptionSettingCompleteDelegate_OK(result);
 			});
 
@@ -342,7 +342,7 @@ public class ConfigManager : ConfigBase
     {
         if (status < 0)
         {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, status, (int result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, (int result) => {
 				EL_Singleton<PlayersStatus>.GetInstance().NetworkRequest_UserStatusData(DelegateUserStatus);
 			});
             return;
@@ -366,7 +366,7 @@ public class ConfigManager : ConfigBase
             string _title = GameString.GetString("SAFETY_TITLE");
             string _message = GameString.GetString("STOPPER_DIALOG_INFOMATION");
             Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, _title, _message);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, _title, _message);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onSafetyDelegate_OK);
         }
@@ -484,7 +484,7 @@ public class ConfigManager : ConfigBase
 		if (IsRequest == true) { return; }
 
 		Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("SYS_CACHE_CLEAR_WARNING"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("SYS_CACHE_CLEAR_WARNING"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
 			if (result == 1)
@@ -493,7 +493,7 @@ public class ConfigManager : ConfigBase
 				AssetCommon.DeleteAssetBundleCacheAll();
 
 				Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("SYS_CACHE_CLEAR_COMPLETED"));
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("SYS_CACHE_CLEAR_COMPLETED"));
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			}
 		} );

@@ -209,7 +209,7 @@ public class ConfigVoiceAdd : ConfigBase
 			string stopper_title = GameString.GetString("STOPPER_TITLE");
 			string message = GameString.GetString("STOPPER_OFF");
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			DialogManager.GetInstance().SetDialogInfo(1,stopper_title,message);
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK,stopper_title,message);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate(int result){
 				SetStopperOptionSettingCompleteDelegate_OK(result);
 			});
@@ -219,7 +219,7 @@ public class ConfigVoiceAdd : ConfigBase
 			
 			ButtonItemChange();
 		}else{
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(1,status,delegate(int result){
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK,status,delegate(int result){
 			SetStopperOptionSettingCompleteDelegate_OK(result);
 			},0);
 			ButtonItemChange();
@@ -332,7 +332,7 @@ public class ConfigVoiceAdd : ConfigBase
 		//通信エラー
 		if(status < 0)
 		{
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(1,status,
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK,status,
 				delegate(int result){
 								PlayersStatus.GetInstance().NetworkRequest_UserStatusData(DelegateUserStatus);
 				},
@@ -364,7 +364,7 @@ public class ConfigVoiceAdd : ConfigBase
 			string safety_message = GameString.GetString("STOPPER_DIALOG_INFOMATION");
 			
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			DialogManager.GetInstance().SetDialogInfo(1,safety_title,safety_message);
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK,safety_title,safety_message);
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate(new System.Action<int>(onSafetyDelegate_OK));
 		}
@@ -483,7 +483,7 @@ public class ConfigVoiceAdd : ConfigBase
 			return;
 
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		DialogManager.GetInstance().SetDialogInfo(2,null,GameString.GetString("SYS_CACHE_CLEAR_WARNING"));
+		DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO,null,GameString.GetString("SYS_CACHE_CLEAR_WARNING"));
 		DialogManager.GetInstance().SetAutoDestroy(true);
 		DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate(int result){
 			if(result == 1)
@@ -492,7 +492,7 @@ public class ConfigVoiceAdd : ConfigBase
 				AssetCommon.DeleteAssetBundleCacheAll();
 				
 				Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				DialogManager.GetInstance().SetDialogInfo(1,null,GameString.GetString("SYS_CACHE_CLEAR_COMPLETED"));
+				DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK,null,GameString.GetString("SYS_CACHE_CLEAR_COMPLETED"));
 				DialogManager.GetInstance().SetAutoDestroy(true);
 			}
 		});
