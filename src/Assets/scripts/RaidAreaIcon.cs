@@ -128,7 +128,7 @@ public class RaidAreaIcon : MonoBehaviour {
 	{
 		if(BossId != 0) {
 			RaidAreaData.BossGroup bg = EL_Singleton<RaidAreaDataHolder>.I.GetBossGroupByID(BossId);
-			if(bg.isValidApkVer) {
+			if(bg.isInvalidApkVer) {
 				Utils.ShowInvalidVersionDialog( GameString.GetString("RAID_ICON_ERROR_VERSION"), null );
 				return;
 			}

@@ -304,7 +304,7 @@ public class RaidAreaData : AbstractData
 		
 		// 国内APKバージョン一致判定
 		private string KEY_VALID_APK_VER = "pt";
-		public bool isValidApkVer;
+		public bool isInvalidApkVer;
 		
 		private string KEY_BANNER_IMG = "bannerImg";
 		private string KEY_TICKER_IMG = "tickerImg";
@@ -457,7 +457,7 @@ public class RaidAreaData : AbstractData
 			
 			if (jsonObj.HasField(KEY_VALID_APK_VER))
 			{
-				isValidApkVer = jsonObj.GetBool(KEY_VALID_APK_VER);
+				isInvalidApkVer = jsonObj.GetBool(KEY_VALID_APK_VER);
 			}
 			
 			if (jsonObj.HasField(KEY_BANNER_IMG))
@@ -738,7 +738,7 @@ public class RaidAreaData : AbstractData
 		// ボスの種類（特別演出エリアかなどのチェック）
 		public BossGroup.BOSS_TYPE bossType = BossGroup.BOSS_TYPE.NORMAL;//=> enum 0.エリアボス、1.共闘ボス
 		// 有効APKバージョン
-		public bool isValidApkVer;
+		public bool isInvalidApkVer;
 		// APK最低バージョン
 		public string apkMinVer = string.Empty;
 		// SimpleQuest用
@@ -797,7 +797,7 @@ public class RaidAreaData : AbstractData
 
 			if (jsonObj.HasField(KEY_VALID_APK_VER))
 			{
-				isValidApkVer = jsonObj.GetBool(KEY_VALID_APK_VER);
+				isInvalidApkVer = jsonObj.GetBool(KEY_VALID_APK_VER);
 			}
 
 			if (jsonObj.HasField(KEY_APK_MIN_VER))

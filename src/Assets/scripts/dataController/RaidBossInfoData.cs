@@ -105,9 +105,9 @@ public class RaidBossInfo : AbstractData
 		public float iconY;
 
 		/// <summary>
-		/// The is valid apk ver.
+		/// The is invalid apk ver.
 		/// </summary>
-		public bool isValidApkVer;
+		public bool isInvalidApkVer;
 
 		/// <summary>
 		/// The apk minimum version.
@@ -186,7 +186,7 @@ public class RaidBossInfo : AbstractData
 
 			if (jsonObj.HasField(KEY_VALID_APK_VER))
 			{
-				isValidApkVer = jsonObj.GetBool(KEY_VALID_APK_VER);
+				isInvalidApkVer = jsonObj.GetBool(KEY_VALID_APK_VER);
 			}
 
 			// 既存のクエストにも互換性が必要なので、JSONにパラがない場合はVerCheckを必ず通るようにする

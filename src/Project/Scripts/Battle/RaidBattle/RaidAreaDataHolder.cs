@@ -338,7 +338,7 @@ public class RaidAreaDataHolder : EL_Singleton<RaidAreaDataHolder> {
 
         foreach (var bossGroup in this.RaidAreaData.bossGroupList)
         {
-            if (bossGroup.isValidApkVer)
+            if (bossGroup.isInvalidApkVer)
                 continue;
 
             retList.Add(bossGroup);
