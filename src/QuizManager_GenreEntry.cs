@@ -639,8 +639,8 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 		int count = 0;
 		foreach (DifficultyPanelProbData prob2Data in list) {
 			count += prob2Data.Prob;
-			bool resultIndex = (rand <= count);
-			if (resultIndex) {
+			bool isChosen = (rand <= count);
+			if (isChosen) {
 				tempQuiz.spPanelTypes = prob2Data.Types;
 				tempQuiz.spPanelRatioTypeDic	= prob2Data.RatioTypeDic;
 				tempQuiz.spPanelRatioValueDic	= prob2Data.RatioValueDic;
@@ -703,8 +703,8 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 		int count = 0;
 		foreach (newQuizPanelProbData prob2Data in list) {
 			count += prob2Data.Prob;
-			bool resultIndex = (rand <= count);
-			if (resultIndex) {
+			bool isChosen = (rand <= count);
+			if (isChosen) {
 				tempQuiz.spPanelTypes = prob2Data.Types;
 				tempQuiz.spPanelRatioTypeDic	= prob2Data.RatioTypeDic;
 				tempQuiz.spPanelRatioValueDic	= prob2Data.RatioValueDic;
@@ -752,8 +752,8 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 		int count = 0;
 		foreach (SpPanelProbData prob2Data in list) {
 			count += prob2Data.Prob;
-			bool resultIndex = (rand <= count);
-			if (resultIndex) {
+			bool isChosen = (rand <= count);
+			if (isChosen) {
 				spPanelTypes		= prob2Data.Types;
 				spPanelRatioTypeDic	= prob2Data.RatioTypeDic;
 				spPanelRatioValueDic	= prob2Data.RatioValueDic;
@@ -818,8 +818,8 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 		int count = 0;
 		foreach (QuizGenrePanelProbData prob2Data in list) {
 			count += prob2Data.Prob;
-			bool resultIndex = (rand <= count);
-			if (resultIndex) {
+			bool isChosen = (rand <= count);
+			if (isChosen) {
 				tempQuiz.spPanelTypes = prob2Data.Types;
 				tempQuiz.spPanelRatioTypeDic	= prob2Data.RatioTypeDic;
 				tempQuiz.spPanelRatioValueDic	= prob2Data.RatioValueDic;
