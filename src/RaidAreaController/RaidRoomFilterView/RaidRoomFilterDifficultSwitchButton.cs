@@ -22,7 +22,7 @@ public class RaidRoomFilterDifficultSwitchButton : MonoBehaviour {
     private SysFontText m_CurrentText = null;
 
     private List<RaidRoomFilterDifficultSwitchItem> m_RaidRoomFilterDifficultSwitchItemList = new List<RaidRoomFilterDifficultSwitchItem>();
-    private bool m_isList = false;
+    private bool m_isListOpen = false;
     private bool m_isEmpty = true;
     private int m_CurrentDifficulty;
     private int m_CurrentDifficultyIdx = -1;
@@ -76,7 +76,7 @@ public class RaidRoomFilterDifficultSwitchButton : MonoBehaviour {
     {
         if (m_isEmpty)
         {
-            if (m_isList == true)
+            if (m_isListOpen == true)
             {
                 ClearData();
             }
@@ -85,7 +85,7 @@ public class RaidRoomFilterDifficultSwitchButton : MonoBehaviour {
             return;
         }
 
-        if (m_isList == false)
+        if (m_isListOpen == false)
         {
             m_fader.SetActive(true);
             m_RaidDifficutList.SetActive(true);
@@ -98,13 +98,13 @@ public class RaidRoomFilterDifficultSwitchButton : MonoBehaviour {
     }
     private void OnOpenedList()
     {
-        m_isList = true;
+        m_isListOpen = true;
     }
     private void OnClosedList()
     {
         m_fader.SetActive(false);
         m_RaidDifficutList.SetActive(false);
-        m_isList = false;
+        m_isListOpen = false;
     }
 
     public void ClearAllLabels()
@@ -118,7 +118,7 @@ public class RaidRoomFilterDifficultSwitchButton : MonoBehaviour {
     }
     private void ClearData()
     {
-        if (m_isList)
+        if (m_isListOpen)
         {
             Vector3 localScale = m_RaidDifficutListRoot.transform.localScale;
             localScale.y = 0;
