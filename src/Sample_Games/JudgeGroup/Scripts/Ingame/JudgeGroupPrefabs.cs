@@ -108,7 +108,7 @@ public class JudgeGroupPrefabs
         for (int i = 0; i < choiceStr.Length; i++)
         {
             this.m_choiceSysFontText[i].Text = choiceStr[i];
-            this.m_choiceSysFontText[i].FontSize = this.SetFontSize(choiceStr[i]);
+            this.m_choiceSysFontText[i].FontSize = this.GetFontSize(choiceStr[i]);
         }
     }
     /// <summary>
@@ -116,7 +116,7 @@ public class JudgeGroupPrefabs
     /// </summary>
     /// <param name="text"></param>
     /// <returns></returns>
-    private int SetFontSize(string text)
+    private int GetFontSize(string text)
     {
         // 6文字以上の場合は小さくする
         int fontSize = DEFAULT_FONT_SIZE - 2 * (Mathf.Max(0, text.Length - 6));

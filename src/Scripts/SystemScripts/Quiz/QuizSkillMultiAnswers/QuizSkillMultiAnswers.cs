@@ -507,7 +507,7 @@ namespace Quiz
 				if (sysFontText != null)
 				{
 					sysFontText.Text = m_answerInfoList[i].text;
-					sysFontText.FontSize = this.SetFontSize(sysFontText.Text);
+					sysFontText.FontSize = this.GetFontSize(sysFontText.Text);
 				}
 			}
 		}
@@ -516,7 +516,7 @@ namespace Quiz
 		/// 回答文の文字数に基づいて拡大縮小する(動かさなくて済んだ)
 		/// </summary>
 		/// <param name="text">Text.</param>
-		private int SetFontSize(string text)
+		private int GetFontSize(string text)
 		{
 			return DEFAULT_FONT_SIZE - (2 * Mathf.Max(0, text.Length - 4));
 		}
