@@ -95,7 +95,7 @@ public class WorldStampLoginBonusGacha : MonoBehaviour
 		}
 	}
 
-	public void IsGachaButton(bool flag)
+	public void SetGachaButtonActive(bool flag)
 	{
 		m_gachaButton.SetActive(flag);
 	}
