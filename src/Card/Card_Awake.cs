@@ -220,7 +220,7 @@ public partial class Card : Character
 	}
 
 	//!< 種族ガード(覚醒スキル)の軽減.
-	private void GetAwakeSkillReedGuardInfo(int breedNum, out float guardRatio, out int guardValue)
+	private void GetAwakeSkillBreedGuardInfo(int breedNum, out float guardRatio, out int guardValue)
 	{
 		guardRatio = 0f;
 		guardValue = 0;

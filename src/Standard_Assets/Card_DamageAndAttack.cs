@@ -157,7 +157,7 @@ public partial class Card : Character
 				{
 					float	wkGuardRatio	= 0.0f;
 					int		wkGuardValue	= 0;
-					GetAwakeSkillReedGuardInfo(enemyParam.breedNum, out wkGuardRatio, out wkGuardValue);
+					GetAwakeSkillBreedGuardInfo(enemyParam.breedNum, out wkGuardRatio, out wkGuardValue);
 					guardRatio	+= wkGuardRatio;
 					guardValue	+= wkGuardValue;
 				}
