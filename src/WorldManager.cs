@@ -401,7 +401,7 @@ public class WorldManager : EL_Singleton<WorldManager> {
 						//ワールド表示後に行うミッションがあったら開く
 						if( m_needOpenMission ) {
 							m_needOpenMission = false;
-							menu.IsNeedOpenMission();
+							menu.OpenPendingMission();
 						}
 					}
 				}

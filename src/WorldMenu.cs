@@ -426,7 +426,7 @@ public class WorldMenu : MonoBehaviour {
 	/// <summary>
 	/// ワールド表示後に開くミッション(旅の手帳からガチャへ移動して戻ってきた時)を開きます.
 	/// </summary>
-	public void IsNeedOpenMission() {
+	public void OpenPendingMission() {
 		OpenMission();
 	}
 	#endregion
