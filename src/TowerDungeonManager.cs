@@ -126,7 +126,7 @@ public class TowerDungeonManager : EL_Singleton<TowerDungeonManager>
 		case SCENE.MAIN:
 			{
 				ChangeScene( SCENE.NONE );
-				IsCheckSetFloorLevel();
+				CheckSetFloorLevel();
 
 				// 終了
 				EL_Singleton<GameManager>.GetInstance().ChangeScene( GameManager.SceneState.WORLD );
@@ -402,7 +402,7 @@ public class TowerDungeonManager : EL_Singleton<TowerDungeonManager>
 	}
 
 	// 最終的に、MAINのシーンに遷移する場面で確認を行う
-	public void IsCheckSetFloorLevel()
+	public void CheckSetFloorLevel()
 	{
 		// フロアが違っていたら通信する
 		if( m_eventTopData.towerdungeonData.towerLevel != m_currentFloorLevel )

@@ -285,7 +285,7 @@ public class TowerDungeonUIController : MonoBehaviour
 
     public void OnClickDeckJumpBtn(EX2D_Button btn)
     {
-        EL_Singleton<TowerDungeonManager>.GetInstance().IsCheckSetFloorLevel();
+        EL_Singleton<TowerDungeonManager>.GetInstance().CheckSetFloorLevel();
     }
 
     // 敵情報詳細情報
