@@ -352,7 +352,7 @@ public class ClearDeckPostDialog : MonoBehaviour {
     {
         // Prefab生成
         GameObject obj = Instantiate(Resources.Load("Prefabs/ClearDeck/ClearDeckTagIconDialog")) as GameObject;
-        ClearDeckTagIconDialog iconDialog = (ClearDeckTagIconDialog)obj.GetComponent<ClearDeckTagIconDialog>();
+        ClearDeckTagIconDialog iconDialog = obj.GetComponent<ClearDeckTagIconDialog>();
         
         iconDialog.Initalize(EL_Singleton<EX2D_GUIController>.I.transform, DEFAULT_POSITION_DETAIL_DIALOG);
         iconDialog.Open(ClearDeckData.GetTagInfoList(m_tagInfo), null);

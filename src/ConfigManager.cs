@@ -204,8 +204,8 @@ public class ConfigManager : ConfigBase
         BackButton.GetComponent<EX2D_Button>().ButtonEnable = false;
         BackButton.GetComponent<EX2D_Button>().IsLinkedInBackButton = false;		
 
-        ((EX2D_Button)ButtonOFF_4.GetComponent<EX2D_Button>()).ButtonEnable = false;
-        ((EX2D_Button)ButtonON_4.GetComponent<EX2D_Button>()).ButtonEnable = false;
+        ButtonOFF_4.GetComponent<EX2D_Button>().ButtonEnable = false;
+        ButtonON_4.GetComponent<EX2D_Button>().ButtonEnable = false;
 
         NetworkRequestManager.GetInstance().requestSetStopperFlag(0, SetStopperOptionSettingsComplete);
 
@@ -213,14 +213,14 @@ public class ConfigManager : ConfigBase
 
     public void SetStopperButton(bool _param_1, bool _param_2)
     {
-        ((EX2D_Button)ButtonOFF_4.GetComponent<EX2D_Button>()).ButtonEnable = _param_1;
-        ((EX2D_Button)ButtonON_4.GetComponent<EX2D_Button>()).ButtonEnable = _param_2;
+        ButtonOFF_4.GetComponent<EX2D_Button>().ButtonEnable = _param_1;
+        ButtonON_4.GetComponent<EX2D_Button>().ButtonEnable = _param_2;
     }
 
     public void SetAnshinButton(bool _param_1, bool _param_2)
     {
-        ((EX2D_Button)ButtonOFF_5.GetComponent<EX2D_Button>()).ButtonEnable = _param_1;
-        ((EX2D_Button)ButtonON_5.GetComponent<EX2D_Button>()).ButtonEnable = _param_2;
+        ButtonOFF_5.GetComponent<EX2D_Button>().ButtonEnable = _param_1;
+        ButtonON_5.GetComponent<EX2D_Button>().ButtonEnable = _param_2;
     }
 
     void SetStopperOptionSettingsComplete(int status)
@@ -261,8 +261,8 @@ public class ConfigManager : ConfigBase
     {
         if (IsBackButtonPress == true) { return; }
 
-        ((EX2D_Button)ButtonOFF_4.GetComponent<EX2D_Button>()).ButtonEnable = false;
-        ((EX2D_Button)ButtonON_4.GetComponent<EX2D_Button>()).ButtonEnable = false;
+        ButtonOFF_4.GetComponent<EX2D_Button>().ButtonEnable = false;
+        ButtonON_4.GetComponent<EX2D_Button>().ButtonEnable = false;
 
         option_obj = Instantiate(Resources.Load("Prefabs/Advanced/StopperManager")) as GameObject;
         option_obj.transform.parent = this.gameObject.transform;
@@ -273,8 +273,8 @@ public class ConfigManager : ConfigBase
     {
         if (IsBackButtonPress == true) { return; }
 
-        ((EX2D_Button)ButtonOFF_5.GetComponent<EX2D_Button>()).ButtonEnable = false;
-        ((EX2D_Button)ButtonON_5.GetComponent<EX2D_Button>()).ButtonEnable = false;
+        ButtonOFF_5.GetComponent<EX2D_Button>().ButtonEnable = false;
+        ButtonON_5.GetComponent<EX2D_Button>().ButtonEnable = false;
 
         if (EL_Singleton<PlayersStatus>.GetInstance().UserParentStatus == true)
         {
@@ -358,8 +358,8 @@ public class ConfigManager : ConfigBase
     {
         if (IsBackButtonPress == true) { return; }
 
-        ((EX2D_Button)ButtonOFF_5.GetComponent<EX2D_Button>()).ButtonEnable = false;
-        ((EX2D_Button)ButtonON_5.GetComponent<EX2D_Button>()).ButtonEnable = false;
+        ButtonOFF_5.GetComponent<EX2D_Button>().ButtonEnable = false;
+        ButtonON_5.GetComponent<EX2D_Button>().ButtonEnable = false;
 
         if (EL_Singleton<PlayersStatus>.GetInstance().UserParentStatus != true)
         {

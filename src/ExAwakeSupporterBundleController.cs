@@ -150,11 +150,11 @@ public class ExAwakeSupporterBundleController : MonoBehaviour
             // 選択した演出で再生する
             if (playPatternObj != null)
             {
-                m_cutInAnimCtrl = (AnimationBundleController)playPatternObj.AddComponent<AnimationBundleController>();
+                m_cutInAnimCtrl = playPatternObj.AddComponent<AnimationBundleController>();
             }
             else
             {
-                m_cutInAnimCtrl = (AnimationBundleController)m_cutInBundleObject.AddComponent<AnimationBundleController>();
+                m_cutInAnimCtrl = m_cutInBundleObject.AddComponent<AnimationBundleController>();
             }
             m_cutInAnimCtrl.gameObject.SetActive(false);
 
@@ -952,7 +952,7 @@ public class ExAwakeSupporterBundleController : MonoBehaviour
         var abpController = GetComponent<ABPController>();
         if (abpController == null)
         {
-            abpController = (ABPController)gameObject.AddComponent<ABPController>();
+            abpController = gameObject.AddComponent<ABPController>();
             abpController.Initialize();
         }
 

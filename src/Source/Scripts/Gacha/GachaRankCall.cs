@@ -13,7 +13,7 @@ public class GachaRankCall : MonoBehaviour {
 		obj.transform.localScale = Vector3.one;
 
 		
-		m_rankUI = (GachaEventRankUI)obj.GetComponent<GachaEventRankUI>(); 
+		m_rankUI = obj.GetComponent<GachaEventRankUI>(); 
 		m_rankUI.OpenRarity( (Consts.RARITY)data.cardData.rarity );
 	}
 	

@@ -315,7 +315,7 @@ public class RaidEnemy : RaidBaseCharacter
         }
 
 
-        m_eventCtrl = (RaidEnemyEventInfo)modelMesh.AddComponent<RaidEnemyEventInfo>();
+        m_eventCtrl = modelMesh.AddComponent<RaidEnemyEventInfo>();
         if (m_eventCtrl != null)
         {
             m_eventCtrl.Initialize(_enemy, _emData.attr, _evData);
@@ -402,7 +402,7 @@ public class RaidEnemy : RaidBaseCharacter
         }
 
 
-        m_eventCtrl = (RaidEnemyEventInfo)modelMesh.AddComponent<RaidEnemyEventInfo>();
+        m_eventCtrl = modelMesh.AddComponent<RaidEnemyEventInfo>();
         if (m_eventCtrl != null)
         {
             m_eventCtrl.Initialize(_enemy, _emData.attr, _evData);
@@ -1206,7 +1206,7 @@ public class RaidEnemy : RaidBaseCharacter
         }
         yield return new WaitForSeconds(0.8f);
 
-        GameObject renderObj = ((RaidEnemyEventInfo)m_model.GetComponent<RaidEnemyEventInfo>()).GetRenderer();
+        GameObject renderObj = m_model.GetComponent<RaidEnemyEventInfo>().GetRenderer();
         if (renderObj != null)
         {
             iTween.ColorTo(renderObj,
@@ -1256,7 +1256,7 @@ public class RaidEnemy : RaidBaseCharacter
 
     private void DeleteAngryEffect()
     {
-        GameObject renderObj = ((RaidEnemyEventInfo)m_model.GetComponent<RaidEnemyEventInfo>()).GetRenderer();
+        GameObject renderObj = m_model.GetComponent<RaidEnemyEventInfo>().GetRenderer();
         if (renderObj != null)
         {
             iTween.Stop(renderObj);
