@@ -823,7 +823,7 @@ public partial class Enemy : Character
 				// 目標ターンに切り替わる前に、ターン数を取得すると１として帰ってくる
 				if ( _isGetNextTurn )
 				{
-					return (int)GetAttackTurn();
+					return GetAttackTurn();
 				}
 			}
 			return turn;

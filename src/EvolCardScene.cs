@@ -358,9 +358,9 @@ public class EvolCardScene : EL_Singleton<EvolCardScene>
 
         EditCardInfo info = null;
         if (!manager.IsMaterialBox()) {
-		    info = manager.SearchCardInfoByID((long)composed.id, composed.cardId);
+		    info = manager.SearchCardInfoByID(composed.id, composed.cardId);
         } else {
-            info = manager.SearchCardInfoFromMaterialBox((long)composed.id, composed.cardId);
+            info = manager.SearchCardInfoFromMaterialBox(composed.id, composed.cardId);
         }
         if (info == null) {        //カード金庫がオンでない場合、カード情報はnullなので、仮で作る
             info = new EditCardInfo((UserCardData)composed);

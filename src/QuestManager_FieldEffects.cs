@@ -141,7 +141,7 @@ public void SetupSpCameraSettings(bool force = false)
 /// <returns></returns>
 public bool IsUseSpCameraSettings()
 { 
-    return (bool)m_noiseFlag || (bool)m_twirlFlag || (bool)m_distortionFlag|| (bool)m_spotLightMapFlag;
+    return m_noiseFlag || m_twirlFlag || m_distortionFlag|| m_spotLightMapFlag;
 }
 private void InitCoop2P() {
     var coop2pManager = Coop2PManager.GetInstance();

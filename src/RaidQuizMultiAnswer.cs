@@ -1184,7 +1184,7 @@ public class RaidQuizMultiAnswer : CustomBehaviour
             {
                 "from", 0,
                 "to", bufString.Length,
-                "time", (float)(bufString.Length * DEFAULT_SLOW_RATE),
+                "time", bufString.Length * DEFAULT_SLOW_RATE,
                 "easetype", iTween.EaseType.linear,
                 "onupdate", "OnUpdateText",
             }));

@@ -122,7 +122,7 @@ class SpecialSkill_DeckSubAttrAttack : Card.SpecialSKill_CmdBase
 
 	protected override void PreCalculate(Card card)
 	{
-        m_mainAttr = (int)card.param.attr;
+        m_mainAttr = card.param.attr;
 
 		m_isFullMatch = IsFullMatchAttr();
 

@@ -5,7 +5,7 @@ public class AwardViewLogData {
 	/// <summary>
 	/// 属性全てONの属性フラグ
 	/// </summary>
-	public const int BIT_ALL_ATTR_ENABLE = (int)( 1 | 1 << 1 | 1 << 2 );
+	public const int BIT_ALL_ATTR_ENABLE = 1 | 1 << 1 | 1 << 2;
 	/// <summary>
 	/// ログページ数を初期化するための定数
 	/// </summary>

@@ -225,7 +225,7 @@ public class LCLItemShort : MonoBehaviour {
 		EVEEventAreaData d = mgr.GetEVEEventData();
 		if (d != null && !string.IsNullOrEmpty(d.ruleURL)) {
 			GameObject.Instantiate(Resources.Load("Prefabs/System/Notification"));
-			EL_Singleton<NotificationManager>.GetInstance().Open(AbstractNetworkAction.HOST + (string)d.ruleURL, d.ruleTitle, true);
+			EL_Singleton<NotificationManager>.GetInstance().Open(AbstractNetworkAction.HOST + d.ruleURL, d.ruleTitle, true);
 		}
 	}
 

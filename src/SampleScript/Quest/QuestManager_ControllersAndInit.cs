@@ -938,7 +938,7 @@ public partial class QuestManager : EL_Singleton<QuestManager> {
                                                                                            0);
                 }
 
-                setProgressNum((int)Mathf.Max(floorID * 10, 0));
+                setProgressNum(Mathf.Max(floorID * 10, 0));
             }
         }
        

@@ -220,10 +220,10 @@ public class EditCardIconSet : CardIconSetBase
         }
 
         SetupInfo setupInfo = new SetupInfo();
-        setupInfo.rarity = (int)info.Rarity;
-        setupInfo.elem = (int)info.Attr;
+        setupInfo.rarity = info.Rarity;
+        setupInfo.elem = info.Attr;
         //サブ属性チェック
-        setupInfo.subElem = (int)info.SubAttr;
+        setupInfo.subElem = info.SubAttr;
         m_CharaIcon.SetupCardIconParam(setupInfo, info.SmallTex);
 
         if (m_CharaIconAppend == null)

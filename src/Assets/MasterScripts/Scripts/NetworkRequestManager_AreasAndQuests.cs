@@ -94,7 +94,7 @@ public partial class NetworkRequestManager
 
 	public void requestWorldData(int worldId, int userId, WorldDataDelegate _worldDataDelegate)
 	{
-		requestWorldDataStatus = (int)NETWORKREQUESTSTATUS_INIT;
+		requestWorldDataStatus = NETWORKREQUESTSTATUS_INIT;
 		worldDataDelegate = _worldDataDelegate;
 
 		DataRequestAction dataaction = new DataRequestAction ();
@@ -147,7 +147,7 @@ public partial class NetworkRequestManager
 
 	public void requestAreaDataList (int worldId, int userId, AreaDataListDelegate _areaDataListDelegate, bool _isNeedEffectRequest = true)
 	{
-		requestAreaDataListStatus = (int)NETWORKREQUESTSTATUS_INIT;
+		requestAreaDataListStatus = NETWORKREQUESTSTATUS_INIT;
 		areaDataListDelegate = _areaDataListDelegate;
 
 		DataRequestAction dataaction = new DataRequestAction ();
@@ -210,7 +210,7 @@ public partial class NetworkRequestManager
 	                                 SacredWorldEventDataDelegate _sacredWorldEventDataDelegate, UHGEventDataDelegate _uhgEventDataDelegate,
 	                                 EsterellaEventDataDelegate _esterellaEventDataDelegate, MarelessRiverieEventDataDelegate _marelessReverieEventDataDelegate) //CatMessage追加
 	{
-		requestStageDataListStatus = (int)NETWORKREQUESTSTATUS_INIT;
+		requestStageDataListStatus = NETWORKREQUESTSTATUS_INIT;
 		stageDataListDelegate = _stageDataListDelegate;  
 		catMessageDataListDelegate = _catMessageDataListDelegate; //CatMessage追加
 		dieEventDataDelegate = _dieEventDataDelegate;
@@ -361,7 +361,7 @@ public partial class NetworkRequestManager
 
 	public void requestQuestDataList(int stageId, int userId, QuestDataListDelegate _questDataListDelegate)
 	{
-		requestQuestDataListStatus = (int)NETWORKREQUESTSTATUS_INIT;
+		requestQuestDataListStatus = NETWORKREQUESTSTATUS_INIT;
 		questDataListDelegate = _questDataListDelegate;
 
 		QuestAction questAction = new QuestAction ();
@@ -746,7 +746,7 @@ public partial class NetworkRequestManager
 
 	public void requestAreaTexture(AreaData currentAreaData, ImageRequestDelegate imageRequestDelegate)
 	{
-		requestAreaTextureListStatus = (int)NETWORKREQUESTSTATUS_INIT;
+		requestAreaTextureListStatus = NETWORKREQUESTSTATUS_INIT;
 
 		requestImageData (currentAreaData, new CreateCommonImageRequest (createAreaBgImageRequest), new SetCommonImage (setAreaBgImage), imageRequestDelegate);
 
@@ -794,7 +794,7 @@ public partial class NetworkRequestManager
 
 	public void requestDungeonTextureList(QuestData currentQuestData, ImageRequestDelegate imageRequestDelegate, int reqRetryCnt = 0)
 	{
-		requestDungeonTextureListStatus = (int)NETWORKREQUESTSTATUS_INIT;
+		requestDungeonTextureListStatus = NETWORKREQUESTSTATUS_INIT;
 
 		bool hasRequests = requestDungeonImageData(currentQuestData, new CreateDungeonImageRequest(createDungeonImageRequest), imageRequestDelegate, reqRetryCnt);
 

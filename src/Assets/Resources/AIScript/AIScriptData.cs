@@ -193,7 +193,7 @@ public class AIScriptData
                 CodeInfo codeInfo = m_codeInfoList[i];
                 var codeInfoObj = new JSONObject(JSONObject.Type.OBJECT);
                 codeInfoObj.AddField(AIScriptData.KEY_OPERATE, (int)codeInfo.operate);
-                codeInfoObj.AddField(AIScriptData.KEY_FLAG, (int)(codeInfo.flag));
+                codeInfoObj.AddField(AIScriptData.KEY_FLAG, codeInfo.flag);
                 codeInfoObj.AddField(AIScriptData.KEY_DATA, codeInfo.data);
                 arr.Add(codeInfoObj);
             }

@@ -29,7 +29,7 @@ internal class SpecialSkill_Quick : SpecialSkill_Base
 				{
 					continue;
 				}
-				if ((1 << (int)item.param.attr & num) == 0)
+				if ((1 << item.param.attr & num) == 0)
 				{
 					continue;
 				}

@@ -48,7 +48,7 @@ internal class SpecialSkill_Resurrection : SpecialSkill_Recover
 				{
 					continue;
 				}
-				if ((1 << (int)current2.param.attr & num) == 0)
+				if ((1 << current2.param.attr & num) == 0)
 				{
 					continue;
 				}

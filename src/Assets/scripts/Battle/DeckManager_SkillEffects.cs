@@ -561,7 +561,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
 
 			int p = param;
 
-			if (c.param.HasSubAttribute && ((1 << (int)(c.GetSubAttr())) & _subAttr) > 0) {// 対象サブ属性
+			if (c.param.HasSubAttribute && ((1 << c.GetSubAttr()) & _subAttr) > 0) {// 対象サブ属性
 				p += param2;
 			}
 
@@ -916,7 +916,7 @@ public partial class DeckManager : EL_Singleton<DeckManager> {
 				card.attackUpValueAS += value;
 			
 				//サブ属性の追加増加値を加える
-				if(card.param.HasSubAttribute && (subAttr & (1 << (int)card.GetSubAttr())) != 0 ){ //引数subAttr
+				if(card.param.HasSubAttribute && (subAttr & (1 << card.GetSubAttr())) != 0 ){ //引数subAttr
 					card.attackUpPercentageAS += subPercentage;
 					card.attackUpValueAS += subValue;
 				}

@@ -2826,7 +2826,7 @@ public class AreaManager : EL_Singleton<AreaManager>
                     }
                     //ポップアップ生成
                     GameObject dialogObj = (GameObject)Instantiate(Resources.Load("Prefabs/TalkStory/TalkStory"));
-                    uiType = (int)m_AreaData.talkUiType;
+                    uiType = m_AreaData.talkUiType;
                     dialogObj.transform.parent = this.transform;
                     dialogObj.transform.localPosition = new Vector3(0, 0, -410);
                     EL_Singleton<FaderManager>.GetInstance().FadeOut_MaskingMenu();

@@ -981,7 +981,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour
         float return_value_float = 0;
         return_value_float = (in_a / in_base) * 100;
 
-        return (int)Mathf.CeilToInt(return_value_float);
+        return Mathf.CeilToInt(return_value_float);
     }
 	
     //Lvを表示.

@@ -60,7 +60,7 @@ public class EX2D_Select : MonoBehaviour {
 	public void SelectItem( EX2D_Button iButton ) {
 		// Index 保存
 		string name = iButton.name.Replace( "SelectItem_", string.Empty );
-		this.m_SelectedIndex = (int)(int.Parse( name )-1);
+		this.m_SelectedIndex = int.Parse( name )-1;
 		this.m_SelectedString = this.ListItems[this.SelectedIndex];
 
 		// 選択状態反映

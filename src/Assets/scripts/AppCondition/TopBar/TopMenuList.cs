@@ -170,7 +170,7 @@ public class TopMenuList : MonoBehaviour {
 			int serverShopStatus = PlayersStatus.GetInstance().shopStatus;
 			if (serverShopStatus > 0 && serverShopStatus <= this.crystalBadge.Length) {
 				for (int i=0; i<this.crystalBadge.Length; ++i) {
-					int index = (int)(serverShopStatus-1);
+					int index = serverShopStatus-1;
 					if (i == index) {
 						this.crystalBadge[i].enabled = true;
 					} else {

@@ -540,7 +540,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 		case SkillData.Type.PowerUp:
 			{
 				int targetAttr = GetSkillAttrBit(skillData);
-				int paramType = (int)skillData.paramType;
+				int paramType = skillData.paramType;
 				int healthUpParam = skillData.param;
 				int attackUpParam = skillData.param2;
 				int powerUpTurn = skillData.param3;
@@ -661,7 +661,7 @@ public class Coop2PSkillManager : MonoBehaviour {
 			case SkillData.Type.SingleAttrPowerUp:
 				{//属性マルチップ付き。
 					int targetAttr = GetSkillAttrBit(skillData);
-					int paramType = (int)skillData.paramType;
+					int paramType = skillData.paramType;
 					int healthParam = skillData.param;
 					int attackParam = skillData.param2;
 					int upMax = skillData.param3;

@@ -53,7 +53,7 @@ public class SupporterActionBase : MonoBehaviour {
 
 		if (m_param == null || m_param.skillData == null) { return false; }
 		Card.PostActionType postType = (Card.PostActionType)m_param.skillData.param5;
-		int value = (int)m_param.skillData.param6;
+		int value = m_param.skillData.param6;
 		if (postType == Card.PostActionType.None || postType == Card.PostActionType.Invalid) { return false; }
 		if (value <= 0) { return false; }
 		return true;
@@ -64,7 +64,7 @@ public class SupporterActionBase : MonoBehaviour {
 
 		if (m_param == null || m_param.skillData == null) { return; }
 		Card.PostActionType postType = (Card.PostActionType)m_param.skillData.param5;
-		int value = (int)m_param.skillData.param6;
+		int value = m_param.skillData.param6;
 		if (postType == Card.PostActionType.None || postType == Card.PostActionType.Invalid) { return; }
 		DeckManager deckMng = EL_Singleton<DeckManager>.GetInstance();
 

@@ -308,7 +308,7 @@ public class MixCardWindow : EditCardWindowBase
 						{
 							maxNum = info.manaPlusLimitTargetData.manaPlusLimit - GetManaPlusStatusLimitCount (info) +info.selectCount;
 						} else {
-							for (int i = 0; i < (int)LeaderCell.CurrentInfo.manaPlusLimitDataList.Count; i++) {
+							for (int i = 0; i < LeaderCell.CurrentInfo.manaPlusLimitDataList.Count; i++) {
 								ManaPlusLimitData manaPlusLimitTempData = LeaderCell.CurrentInfo.manaPlusLimitDataList [i];
 								if (manaPlusLimitTempData.manaPlusType == info.manaPlusLimitTargetData.manaPlusType) {
 									maxNum = manaPlusLimitTempData.ablePlusManaLimit - manaPlusLimitTempData.currentPlusMana - GetManaPlusStatusLimitCount (info) + info.selectCount;
@@ -698,7 +698,7 @@ public class MixCardWindow : EditCardWindowBase
 			return null;
 		}
 
-		for (int i = 0; i < (int)info.manaPlusLimitDataList.Count; i++) 
+		for (int i = 0; i < info.manaPlusLimitDataList.Count; i++) 
 		{
 			ManaPlusLimitData tempData = info.manaPlusLimitDataList [i];
 			if (tempData.manaPlusType == info.manaPlusLimitTargetData.manaPlusType)

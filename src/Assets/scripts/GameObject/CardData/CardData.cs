@@ -1353,11 +1353,11 @@ public class CardData : AbstractData
 	{
 		if(m_advancedSpSkillData != null && m_isAdSSActive)
 		{
-			return m_advancedSpSkillData == null ? false : (int)m_advancedSpSkillData.type == (int)SkillData.Type.COPY_MAGIC;
+			return m_advancedSpSkillData == null ? false : m_advancedSpSkillData.type == (int)SkillData.Type.COPY_MAGIC;
 		}
 		else
 		{
-			return m_baseSpSkillData == null ? false : (int)m_baseSpSkillData.type == (int)SkillData.Type.COPY_MAGIC;
+			return m_baseSpSkillData == null ? false : m_baseSpSkillData.type == (int)SkillData.Type.COPY_MAGIC;
 		}
 	}
 

@@ -852,7 +852,7 @@ public partial class Card : Character {
 		List<UserDeckData> deckData = DeckManager.GetInstance().GetDeckData();
 		foreach (UserDeckData data in deckData) {
 			// 対象属性かどうか検索
-			if(Utils.IsContainAttrBit(atkUpAttrBit, (1 << (int)data.attr))){
+			if(Utils.IsContainAttrBit(atkUpAttrBit, (1 << data.attr))){
 				int[] breedIds = skillData.breeds;
 				if (breedIds != null && breedIds.Length > 0) {
 					foreach (int breedId in breedIds) {

@@ -70,7 +70,7 @@ public class GuildPvNList : MonoBehaviour {
 		text_lv.Text = "Lv." + friend_data.level;
 
 		// ターン数
-		text_turn.Text = ((int)(score_data.turn)).ToString();
+		text_turn.Text = score_data.turn.ToString();
 
         if (obj_tounament_teamname != null && obj_tounament_teamname_text != null) {
             if (!string.IsNullOrEmpty(friend_data.teamName)) {

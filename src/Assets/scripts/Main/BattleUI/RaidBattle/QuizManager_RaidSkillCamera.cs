@@ -255,7 +255,7 @@ public partial class QuizManager
 		var ballPos = gameMan.BattleCamera.WorldToScreenPoint(new Vector3(200f, 400f, 100f));
 		ballPos = new Vector3(ballPos.x, ballPos.y, 0f);
 		ballPos = gameMan.UICamera.ScreenToWorldPoint(ballPos);
-		int SSParam = (int)_skill.removeIndexes.Length;
+		int SSParam = _skill.removeIndexes.Length;
 		bool isAllDelete = (SSParam == 3);
 		int destroy_num = !isAllDelete ? Mathf.Min(targets.Count, SSParam) : targets.Count;
 		var direction = UnityEngine.Random.Range(0, 2) != 0 ? -90f : 90f;

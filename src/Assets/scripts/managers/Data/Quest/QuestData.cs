@@ -1617,7 +1617,7 @@ public class QuestData : AbstractData
 
 	public int GetVariableTextRowNum()
 	{
-		int rownum = ((int)GetQuestLimitTurn() <= 0) ? 0 :1;		// ターンの文字
+		int rownum = (GetQuestLimitTurn() <= 0) ? 0 :1;		// ターンの文字
 
 		if (string.IsNullOrEmpty (limitStr))
 			rownum = rownum;

@@ -635,7 +635,7 @@ public class RewardGaugeScoreLine2EventResult : PointResultBase
 	/// </summary>
 	private int GetTargetGaugePoint()
 	{
-		return (Mathf.Min(m_gaugeMaxPoint, (int) m_actScoreQuestData.totalPoint));
+		return (Mathf.Min(m_gaugeMaxPoint, m_actScoreQuestData.totalPoint));
 	}
 	
 	/// <summary>

@@ -241,7 +241,7 @@ public class RaidQuizChangeChara : CustomBehaviour
 
 	private void Update()
 	{
-		Function function = (Function)(int)GameFunction;
+		Function function = (Function)GameFunction;
 		if (function == Function.Main)
 		{
 			Func_Main();
@@ -256,7 +256,7 @@ public class RaidQuizChangeChara : CustomBehaviour
 		{
 			instance2.CheckLogoutStatusForCoopQuiz();
 		}
-		switch ((ActionState)(int)GameState)
+		switch ((ActionState)GameState)
 		{
 		case ActionState.SyncWait:
 			m_sceneEffectTimer -= Time.unscaledDeltaTime;

@@ -676,8 +676,8 @@ public class AwardVoteCharaWindowControllerBase : AbstractAwardWindowController
 
 			UpdateCharaList();
 		}
-		else if((int)button.ButtonID >= 0) {	// as int
-			m_filterEventId = (int)button.ButtonID;
+		else if(button.ButtonID >= 0) {	// as int
+			m_filterEventId = button.ButtonID;
 
 			// ダイアログの破棄
 			if(m_eventFilterDialog != null) {
