@@ -416,7 +416,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 			return;
 		}
 		
-		GachaEventDisplayData eventDisplayData = (GachaEventDisplayData)m_multiEventGachaDisplayDataList[m_multiEventGachaIndex];
+		GachaEventDisplayData eventDisplayData = m_multiEventGachaDisplayDataList[m_multiEventGachaIndex];
 		
 		//１位のキャラだけ
 		if(eventDisplayData != null)
@@ -741,7 +741,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 		for(int j=0; j<m_multiEventGachaDisplayDataList.Count; j++)
 		{
-			GachaEventDisplayData eventDisplayData = (GachaEventDisplayData)m_multiEventGachaDisplayDataList[j];
+			GachaEventDisplayData eventDisplayData = m_multiEventGachaDisplayDataList[j];
 			if(eventDisplayData != null  && eventDisplayData.data.cardList.Count > 0)
 			{
 				for(int i=0; i<eventDisplayData.data.cardList.Count; i++)

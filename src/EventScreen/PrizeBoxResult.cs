@@ -394,7 +394,7 @@ public class PrizeBoxResult : MonoBehaviour
 
 	private void OnPressedAnswerSkill(EX2D_Button button)
 	{
-		UserCardData card = (UserCardData)this.resultList[0].cardData;
+		UserCardData card = this.resultList[0].cardData;
 		string skillName = (card.answerSkillData != null) ? card.answerSkillData.name : GameString.GetString("GACHA_SKILL_NONE");
 		string skillDetailText = (card.answerSkillData != null) ? card.answerSkillData.text : GameString.GetString("GACHA_SKILL_NONE");
 		Instantiate( Resources.Load("Prefabs/System/Dialog") );
@@ -403,7 +403,7 @@ public class PrizeBoxResult : MonoBehaviour
 
 	private void OnPressedSpecialSkill(EX2D_Button button)
 	{
-		UserCardData card = (UserCardData)this.resultList[0].cardData;
+		UserCardData card = this.resultList[0].cardData;
 		int turn = (card.spSkillData != null) ? (int)card.spSkillData.timing : 0;
 		string skillName       = (card.spSkillData != null) ? card.spSkillData.name : GameString.GetString("GACHA_SKILL_NONE");
 		string skillDetailText = (card.spSkillData != null) ? card.spSkillData.text : GameString.GetString("GACHA_SKILL_NONE");

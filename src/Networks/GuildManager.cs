@@ -452,7 +452,7 @@ public class GuildManager : EL_Singleton<GuildManager>
 
 	private void LoadRankingList(PvnEventRankingAction.RankingTarget target)
 	{
-		NetworkRequestManager.GetInstance().requestPvnEventRanking((PvnEventRankingAction.RankingTarget)target,
+		NetworkRequestManager.GetInstance().requestPvnEventRanking(target,
 														m_rankStart, 
 														1,
 														m_rankNum,

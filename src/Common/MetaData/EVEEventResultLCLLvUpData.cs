@@ -624,7 +624,7 @@ public class EndlessBattleData : AbstractData
 
                 for (int j = 0; j < list.Count; j++)
                 {
-                    BattleEnemyData battleEnemyData = (BattleEnemyData)list[j];
+                    BattleEnemyData battleEnemyData = list[j];
                     battleEnemyData.ReleaseAllTexture();
                 }
 

@@ -870,7 +870,7 @@ public partial class GameManager : EL_Singleton<GameManager> {
 
 		int eventGachaCount = m_multiEventGachaDisplayDataList.Count;
 		for (int i = 0; i < eventGachaCount; i++) {
-			GachaEventDisplayData eventDisplayData = (GachaEventDisplayData)m_multiEventGachaDisplayDataList[i];
+			GachaEventDisplayData eventDisplayData = m_multiEventGachaDisplayDataList[i];
 			Utils.DestroyTexture(ref eventDisplayData.ribbonTexture);
 			eventDisplayData.ribbonTexture = texArray[i];
 			eventDisplayData.ribbonTexture.wrapMode = TextureWrapMode.Clamp;
@@ -937,7 +937,7 @@ public partial class GameManager : EL_Singleton<GameManager> {
 
 		int texIdx = 0;
 		for (int i = 0; i < m_multiEventGachaDisplayDataList.Count; i++) {
-			GachaEventDisplayData eventDisplayData = (GachaEventDisplayData)m_multiEventGachaDisplayDataList[i];
+			GachaEventDisplayData eventDisplayData = m_multiEventGachaDisplayDataList[i];
 			if (!string.IsNullOrEmpty(eventDisplayData.data.titleBgImg)) {
 				Utils.DestroyTexture(ref eventDisplayData.titleBGTexture);
 				eventDisplayData.titleBGTexture = texArray[texIdx++];
@@ -953,7 +953,7 @@ public partial class GameManager : EL_Singleton<GameManager> {
 	public void RequestMultEventGachaCardTexture() {
 		List<string> reqTextureUrlList = new List<string>();
 
-		GachaEventDisplayData eventDisplayData = (GachaEventDisplayData)m_multiEventGachaDisplayDataList[m_multiEventGachaIndex];
+		GachaEventDisplayData eventDisplayData = m_multiEventGachaDisplayDataList[m_multiEventGachaIndex];
 		GachaEventData eventData = eventDisplayData.data;
 		if (eventData == null) {
 			if (m_OnFinishedMultiEventResourceDownloadDelegate != null) {
@@ -996,7 +996,7 @@ public partial class GameManager : EL_Singleton<GameManager> {
 			return;
 		}
 
-		GachaEventDisplayData eventDisplayData = (GachaEventDisplayData)m_multiEventGachaDisplayDataList[m_multiEventGachaIndex];
+		GachaEventDisplayData eventDisplayData = m_multiEventGachaDisplayDataList[m_multiEventGachaIndex];
 		if (eventDisplayData != null) {
 			Utils.DestroyTexture(ref eventDisplayData.cardTextureList);
 			eventDisplayData.cardTextureList = new Texture2D[eventDisplayData.data.cardList.Count];
@@ -1019,7 +1019,7 @@ public partial class GameManager : EL_Singleton<GameManager> {
 	public void RequestMultEventGachaCharaTexture() {
 		List<string> reqTextureUrlList = new List<string>();
 
-		GachaEventDisplayData eventDisplayData = (GachaEventDisplayData)m_multiEventGachaDisplayDataList[m_multiEventGachaIndex];
+		GachaEventDisplayData eventDisplayData = m_multiEventGachaDisplayDataList[m_multiEventGachaIndex];
 		GachaEventData eventData = eventDisplayData.data;
 		if (eventData == null) {
 			if (m_OnFinishedMultiEventResourceDownloadDelegate != null) {

@@ -271,7 +271,7 @@ public class BattleBundleManager : EL_Singleton<BattleBundleManager> {
 		// コールバック前に終了処理
 		if( m_onCompleteAllDownload != null )
 		{
-			DOWNLOAD_RESULT result = (DOWNLOAD_RESULT)(IsAllDownloadSucceeded()
+			DOWNLOAD_RESULT result = (IsAllDownloadSucceeded()
 			                                ? DOWNLOAD_RESULT.SUCCEEDED
 			                                : DOWNLOAD_RESULT.FAILED);
 			m_onCompleteAllDownload((int)result);

@@ -212,7 +212,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 		if (is_collect) {
 			Utils.DeactivateChildren(Collect, true);
 			Collect.animation.Play();
-			GameObject combo = (GameObject)Collect.transform.FindChild("renzoku").gameObject;
+			GameObject combo = Collect.transform.FindChild("renzoku").gameObject;
 			if (combo != null) {
 				combo.SetActive(false);
 			}
@@ -488,7 +488,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 		
 		if (startComboNum < questMan.comboNum) {
 			// コンボ数の表示有無
-			GameObject combo = (GameObject)Collect.transform.FindChild("renzoku").gameObject;
+			GameObject combo = Collect.transform.FindChild("renzoku").gameObject;
 			if (questMan.smComboNum > 1) {
 				combo.SetActive(true);
 				combo.transform.localScale = Vector3.zero;
@@ -509,11 +509,11 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
 				if(num > 99){
 					num = 99;
 				}
-				GameObject num1 = ((GameObject)combo.transform.FindChild("1").gameObject);
+				GameObject num1 = combo.transform.FindChild("1").gameObject;
 				exSprite num1Sprite = num1.GetComponent<exSprite>();
 				num1Sprite.SetSprite(num1Sprite.atlas, num1Sprite.atlas.GetIndexByName("q"+(num%10)), false);
 				num1Sprite.Commit();
-				GameObject num10 = ((GameObject)combo.transform.FindChild("10").gameObject);
+				GameObject num10 = combo.transform.FindChild("10").gameObject;
 				if (num >= 10) {
 					int num_value = ((num/10)%10);
 					exSprite num10Sprite = num10.GetComponent<exSprite>();

@@ -852,7 +852,7 @@ public partial class Card : Character
 					Utils.InitTransform(effectGameObject.transform);
 					Utils.AttachNotifyObject(effectGameObject, battleSkillManager.gameObject, false);
 
-					Texture2D tex = (Texture2D)_card.param.bigTexture;
+					Texture2D tex = _card.param.bigTexture;
 					// カード情報が取得出来ていれば、差し替える
 					if(tex != null)
 					{

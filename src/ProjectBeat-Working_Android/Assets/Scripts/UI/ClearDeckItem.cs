@@ -52,12 +52,12 @@ public class ClearDeckItem : MonoBehaviour
     /// <summary>
     /// コメント表示なしの際のデータのサイズ
     /// </summary>
-    private readonly Vector2 NOTHING_COMMENT_ITEM_SIZE          = (Vector3)new Vector3(380, 186.8f);
+    private readonly Vector2 NOTHING_COMMENT_ITEM_SIZE          = new Vector3(380, 186.8f);
     
     /// <summary>
     /// コメント表示なしの際のお気に入りページのデータサイズ
     /// </summary>
-    private readonly Vector2 NOTHING_COMMENT_ITEM_SIZE_BY_FAVORITE = (Vector3)new Vector3(380, 186.8f + 46.5f);
+    private readonly Vector2 NOTHING_COMMENT_ITEM_SIZE_BY_FAVORITE = new Vector3(380, 186.8f + 46.5f);
     
     /// <summary>
     /// 【選択中】のスプライトネーム

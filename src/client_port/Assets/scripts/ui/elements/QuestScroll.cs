@@ -203,7 +203,7 @@ public class QuestScroll : MonoBehaviour
 
 		this.CreateQuestListMenu();
 		this.m_clearDeckObjectList = new List<GameObject> ();
-		var clearDeckObject = (UnityEngine.Object)Resources.Load ("Prefabs/ClearDeck/ClearDeckButton");
+		var clearDeckObject = Resources.Load ("Prefabs/ClearDeck/ClearDeckButton");
 		this.m_QuestListMenu.SetupClearDeckButton(
 			this.OnPressClearDeckButton,
 			this.SetActiveQuestListMenu,

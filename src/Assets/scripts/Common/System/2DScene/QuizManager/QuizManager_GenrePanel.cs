@@ -246,7 +246,7 @@ public partial class QuizManager : EL_Singleton<QuizManager> {
     bool isPanelAllAttrMode = currentQuestData != null && currentQuestData.isPanelAllAttrMode;
     m_canDisplayQuizAccuracyRate = (m_deckAnalyzeState.analyze || isPanelAllAttrMode || m_deckAnalyzeState.analyzeAccuracy);
 
-    SetGenreTextSprite(index, quizData.genre, quizData.attr, (Quiz.Type)quizData.type, (QuizData.SubGenre)quizData.subGenre);
+    SetGenreTextSprite(index, quizData.genre, quizData.attr, (Quiz.Type)quizData.type, quizData.subGenre);
     SetGenreSphereAndCircleSprite(index, quizData.attr);
     SetQuizTypeTextSprite(index, (Quiz.Type)quizData.type);
     SetSupporterSprite(index, quizData.supporterId);
