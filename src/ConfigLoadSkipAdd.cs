@@ -194,23 +194,23 @@ public class ConfigLoadSkipAdd : ConfigBase
 		PlayersStatus instance = EL_Singleton<PlayersStatus>.GetInstance();
 		if (0f < instance.GetConfigStatus_BGMVoluem() && 0f < instance.GetConfigStatus_SEVoluem() && 0f < instance.GetConfigStatus_VOICEVoluem() && instance.GetConfigStatus_BATTLEVOICE() == 0)
 		{
-			((Component)SoundON).gameObject.SetActive(true);
-			((Component)SoundOFF).gameObject.SetActive(false);
+			SoundON.gameObject.SetActive(true);
+			SoundOFF.gameObject.SetActive(false);
 		}
 		else
 		{
-			((Component)SoundON).gameObject.SetActive(false);
-			((Component)SoundOFF).gameObject.SetActive(true);
+			SoundON.gameObject.SetActive(false);
+			SoundOFF.gameObject.SetActive(true);
 		}
 		if (instance.GetConfigStatus_NOTIFACTIONFULL() == 1 && instance.GetConfigStatus_NOTIFGRIMORE() == 1)
 		{
-			((Component)NotifyON).gameObject.SetActive(true);
-			((Component)NotifyOFF).gameObject.SetActive(false);
+			NotifyON.gameObject.SetActive(true);
+			NotifyOFF.gameObject.SetActive(false);
 		}
 		else
 		{
-			((Component)NotifyON).gameObject.SetActive(false);
-			((Component)NotifyOFF).gameObject.SetActive(true);
+			NotifyON.gameObject.SetActive(false);
+			NotifyOFF.gameObject.SetActive(true);
 		}
 		bool flag = instance.GetConfigStatus_ZOKUSEI() == 0;
 		SetOnOffButton(ZokuseiON, true, flag);
@@ -233,8 +233,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 		flag = instance.GetConfigStatus_QUEST_BUTTON_TRANSITION() == 1;
 		SetOnOffButton(m_questButton_Area, true, flag);
 		SetOnOffButton(m_questButton_World, true, !flag);
-		((Component)m_questButtonNewIcon).gameObject.SetActive(instance.GetOptionTutorial_QuestButton() == 0);
-		if (((Component)m_questButtonNewIcon).gameObject.activeSelf)
+		m_questButtonNewIcon.gameObject.SetActive(instance.GetOptionTutorial_QuestButton() == 0);
+		if (m_questButtonNewIcon.gameObject.activeSelf)
 		{
 			m_questButtonNewIcon.renderCamera = m_scrollList.ScrollCamera;
 			m_questButtonNewIcon.Commit();
@@ -242,8 +242,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 		flag = m_ReleaseAllAreaStatus == UserStatusData.RELEASE_ALLAREA_STATUS.ON;
 		SetOnOffButton(m_releaseAllAreaON, true, flag);
 		SetOnOffButton(m_releaseAllAreaOFF, false, !flag);
-		((Component)m_releaseAllAreaNewIcon).gameObject.SetActive(instance.GetOptionTutorial_ReleaseAllArea() == 0);
-		if (((Component)m_releaseAllAreaNewIcon).gameObject.activeSelf)
+		m_releaseAllAreaNewIcon.gameObject.SetActive(instance.GetOptionTutorial_ReleaseAllArea() == 0);
+		if (m_releaseAllAreaNewIcon.gameObject.activeSelf)
 		{
 			m_releaseAllAreaNewIcon.renderCamera = m_scrollList.ScrollCamera;
 			m_releaseAllAreaNewIcon.Commit();
@@ -251,8 +251,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 		flag = m_sameEvolMaterialAllocationStatus == UserStatusData.SAME_EVOL_MATERIAL_ALLOCATION_STATUS.ON;
 		SetOnOffButton(m_sameEvolMaterialAllocationON, true, flag);
 		SetOnOffButton(m_sameEvolMaterialAllocationOFF, false, !flag);
-		((Component)m_sameEvolMaterialAllocationNewIcon).gameObject.SetActive(instance.GetOption_SameEvolMaterialAllocationButton() == 0);
-		if (((Component)m_sameEvolMaterialAllocationNewIcon).gameObject.activeSelf)
+		m_sameEvolMaterialAllocationNewIcon.gameObject.SetActive(instance.GetOption_SameEvolMaterialAllocationButton() == 0);
+		if (m_sameEvolMaterialAllocationNewIcon.gameObject.activeSelf)
 		{
 			m_sameEvolMaterialAllocationNewIcon.renderCamera = m_scrollList.ScrollCamera;
 			m_sameEvolMaterialAllocationNewIcon.Commit();
@@ -261,17 +261,17 @@ public class ConfigLoadSkipAdd : ConfigBase
 		{
 			if (instance.IsHighQualityTextureMode || instance.IsLowEffectMode || instance.IsChangeFPSMode)
 			{
-				((Component)m_qualityOnButton).gameObject.SetActive(true);
-				((Component)m_qualityOffButton).gameObject.SetActive(false);
+				m_qualityOnButton.gameObject.SetActive(true);
+				m_qualityOffButton.gameObject.SetActive(false);
 			}
 			else
 			{
-				((Component)m_qualityOnButton).gameObject.SetActive(false);
-				((Component)m_qualityOffButton).gameObject.SetActive(true);
+				m_qualityOnButton.gameObject.SetActive(false);
+				m_qualityOffButton.gameObject.SetActive(true);
 			}
 			bool flag2 = instance.GetOptionTutorial_QualityButton() < 1;
-			((Component)m_qualityButtonNewIcon).gameObject.SetActive(flag2);
-			if (((Component)m_qualityButtonNewIcon).gameObject.activeSelf)
+			m_qualityButtonNewIcon.gameObject.SetActive(flag2);
+			if (m_qualityButtonNewIcon.gameObject.activeSelf)
 			{
 				m_qualityButtonNewIcon.renderCamera = m_scrollList.ScrollCamera;
 				m_qualityButtonNewIcon.Commit();
@@ -280,11 +280,11 @@ public class ConfigLoadSkipAdd : ConfigBase
 		if (m_selectGenreRoot.activeSelf)
 		{
 			bool flag3 = m_selectGenre != UserStatusData.DEFAULT_SELECT_GENRE;
-			((Component)m_selectGenreDefaultButton).gameObject.SetActive(!flag3);
-			((Component)m_selectGenreChangedButton).gameObject.SetActive(flag3);
+			m_selectGenreDefaultButton.gameObject.SetActive(!flag3);
+			m_selectGenreChangedButton.gameObject.SetActive(flag3);
 			bool flag4 = instance.GetOptionTutorial_SelectGenre() < 1;
-			((Component)m_selectGenreNewIcon).gameObject.SetActive(flag4);
-			if (((Component)m_selectGenreNewIcon).gameObject.activeSelf)
+			m_selectGenreNewIcon.gameObject.SetActive(flag4);
+			if (m_selectGenreNewIcon.gameObject.activeSelf)
 			{
 				m_selectGenreNewIcon.renderCamera = m_scrollList.ScrollCamera;
 				m_selectGenreNewIcon.Commit();
@@ -295,8 +295,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 			flag = instance.GetConfigStatus_EasyQuiz() == 2;
 			SetOnOffButton(m_easyQuizOnButton, true, flag);
 			SetOnOffButton(m_easyQuizOffButton, false, !flag);
-			((Component)m_easyQuizNewIcon).gameObject.SetActive(instance.GetOptionTutorial_EasyQuizButton() == 0);
-			if (((Component)m_easyQuizNewIcon).gameObject.activeSelf)
+			m_easyQuizNewIcon.gameObject.SetActive(instance.GetOptionTutorial_EasyQuizButton() == 0);
+			if (m_easyQuizNewIcon.gameObject.activeSelf)
 			{
 				m_easyQuizNewIcon.renderCamera = m_scrollList.ScrollCamera;
 				m_easyQuizNewIcon.Commit();
@@ -311,7 +311,7 @@ public class ConfigLoadSkipAdd : ConfigBase
 			string text = string.Empty;
 			text = ((!isEnable) ? "btn_desable" : ((!isOn) ? "btn_enable_blue" : "btn_enable_red"));
 			Utils.ReplaceSpriteByName(buttonSprite, text, true);
-			((Component)buttonSprite).GetComponent<EX2D_Button>().ButtonEnable = !isEnable;
+			buttonSprite.GetComponent<EX2D_Button>().ButtonEnable = !isEnable;
 		}
 	}
 
@@ -346,10 +346,10 @@ public class ConfigLoadSkipAdd : ConfigBase
 			gameObject.transform.localPosition = new Vector3(0f, 0f, -30f);
 			gameObject.transform.localScale = Vector3.one;
 			PlayersStatus instance = EL_Singleton<PlayersStatus>.GetInstance();
-			if (((Component)m_qualityButtonNewIcon).gameObject.activeSelf)
+			if (m_qualityButtonNewIcon.gameObject.activeSelf)
 			{
 				instance.SetOptionTutorial_QualityButton(1);
-				((Component)m_qualityButtonNewIcon).gameObject.SetActive(false);
+				m_qualityButtonNewIcon.gameObject.SetActive(false);
 			}
 		}
 	}
@@ -368,10 +368,10 @@ public class ConfigLoadSkipAdd : ConfigBase
 				component.Initialize(m_selectGenre, OnCloseSelectGenre);
 			}
 			PlayersStatus instance = EL_Singleton<PlayersStatus>.GetInstance();
-			if (((Component)m_selectGenreNewIcon).gameObject.activeSelf)
+			if (m_selectGenreNewIcon.gameObject.activeSelf)
 			{
 				instance.SetOptionTutorial_SelectGenre(1);
-				((Component)m_selectGenreNewIcon).gameObject.SetActive(false);
+				m_selectGenreNewIcon.gameObject.SetActive(false);
 			}
 		}
 	}
@@ -424,10 +424,10 @@ public class ConfigLoadSkipAdd : ConfigBase
 		if (!IsBackButtonPress && !InputDisable)
 		{
 			IsRequest = true;
-			((Component)BackButton).GetComponent<EX2D_Button>().ButtonEnable = false;
-			((Component)BackButton).GetComponent<EX2D_Button>().IsLinkedInBackButton = false;
-			((Component)StopperOFF).GetComponent<EX2D_Button>().ButtonEnable = false;
-			((Component)StopperON).GetComponent<EX2D_Button>().ButtonEnable = false;
+			BackButton.GetComponent<EX2D_Button>().ButtonEnable = false;
+			BackButton.GetComponent<EX2D_Button>().IsLinkedInBackButton = false;
+			StopperOFF.GetComponent<EX2D_Button>().ButtonEnable = false;
+			StopperON.GetComponent<EX2D_Button>().ButtonEnable = false;
 			NetworkRequestManager.GetInstance().requestSetStopperFlag(0, SetStopperOptionSettingsComplete);
 		}
 	}
@@ -459,16 +459,16 @@ public class ConfigLoadSkipAdd : ConfigBase
 	private void SetStopperOptionSettingCompleteDelegate_OK()
 	{
 		IsRequest = false;
-		((Component)BackButton).GetComponent<EX2D_Button>().ButtonEnable = true;
-		((Component)BackButton).GetComponent<EX2D_Button>().IsLinkedInBackButton = true;
+		BackButton.GetComponent<EX2D_Button>().ButtonEnable = true;
+		BackButton.GetComponent<EX2D_Button>().IsLinkedInBackButton = true;
 	}
 
 	private void OnButton_STOPPERON(EX2D_Button button)
 	{
 		if (!IsBackButtonPress && !InputDisable)
 		{
-			((Component)StopperOFF).GetComponent<EX2D_Button>().ButtonEnable = false;
-			((Component)StopperON).GetComponent<EX2D_Button>().ButtonEnable = false;
+			StopperOFF.GetComponent<EX2D_Button>().ButtonEnable = false;
+			StopperON.GetComponent<EX2D_Button>().ButtonEnable = false;
 			option_obj = (GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/Advanced/StopperManager"));
 			option_obj.transform.parent = base.gameObject.transform;
 			option_obj.transform.localPosition = new UnityEngine.Vector3(0f, 0f, -30f);
@@ -479,8 +479,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 	{
 		if (!IsBackButtonPress && !InputDisable)
 		{
-			((Component)AnshinOFF).GetComponent<EX2D_Button>().ButtonEnable = false;
-			((Component)AnshinON).GetComponent<EX2D_Button>().ButtonEnable = false;
+			AnshinOFF.GetComponent<EX2D_Button>().ButtonEnable = false;
+			AnshinON.GetComponent<EX2D_Button>().ButtonEnable = false;
 			if (EL_Singleton<PlayersStatus>.GetInstance().UserParentStatus)
 			{
 				option_obj = (GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/Advanced/SafetyCheckManager"));
@@ -494,8 +494,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 	{
 		if (!IsBackButtonPress && !InputDisable)
 		{
-			((Component)AnshinOFF).GetComponent<EX2D_Button>().ButtonEnable = false;
-			((Component)AnshinON).GetComponent<EX2D_Button>().ButtonEnable = false;
+			AnshinOFF.GetComponent<EX2D_Button>().ButtonEnable = false;
+			AnshinON.GetComponent<EX2D_Button>().ButtonEnable = false;
 			if (!EL_Singleton<PlayersStatus>.GetInstance().UserParentStatus)
 			{
 				string title = GameString.GetString("SAFETY_TITLE");
@@ -610,30 +610,30 @@ public class ConfigLoadSkipAdd : ConfigBase
 		if (!IsBackButtonPress && !InputDisable)
 		{
 			PlayersStatus instance = EL_Singleton<PlayersStatus>.GetInstance();
-			if (((Component)m_questButtonNewIcon).gameObject.activeSelf)
+			if (m_questButtonNewIcon.gameObject.activeSelf)
 			{
 				instance.SetOptionTutorial_QuestButton(1);
-				((Component)m_questButtonNewIcon).gameObject.SetActive(false);
+				m_questButtonNewIcon.gameObject.SetActive(false);
 			}
-			if (((Component)m_qualityButtonNewIcon).gameObject.activeSelf && instance.GetOptionTutorial_QualitySetting() == 1)
+			if (m_qualityButtonNewIcon.gameObject.activeSelf && instance.GetOptionTutorial_QualitySetting() == 1)
 			{
 				instance.SetOptionTutorial_QualityButton(1);
-				((Component)m_qualityButtonNewIcon).gameObject.SetActive(false);
+				m_qualityButtonNewIcon.gameObject.SetActive(false);
 			}
-			if (((Component)m_easyQuizNewIcon).gameObject.activeInHierarchy)
+			if (m_easyQuizNewIcon.gameObject.activeInHierarchy)
 			{
 				instance.SetOptionTutorial_EasyQuizButton(1);
-				((Component)m_easyQuizNewIcon).gameObject.SetActive(false);
+				m_easyQuizNewIcon.gameObject.SetActive(false);
 			}
-			if (((Component)m_releaseAllAreaNewIcon).gameObject.activeInHierarchy)
+			if (m_releaseAllAreaNewIcon.gameObject.activeInHierarchy)
 			{
 				instance.SetOptionTutorial_ReleaseAllArea(1);
-				((Component)m_releaseAllAreaNewIcon).gameObject.SetActive(false);
+				m_releaseAllAreaNewIcon.gameObject.SetActive(false);
 			}
-			if (((Component)m_sameEvolMaterialAllocationNewIcon).gameObject.activeSelf)
+			if (m_sameEvolMaterialAllocationNewIcon.gameObject.activeSelf)
 			{
 				instance.SetOption_SameEvolMaterialAllocationButton(1);
-				((Component)m_sameEvolMaterialAllocationNewIcon).gameObject.SetActive(false);
+				m_sameEvolMaterialAllocationNewIcon.gameObject.SetActive(false);
 			}
 			bool flag = m_materialBoxStatus != (UserStatusData.MATERIALBOX_STATUS)instance.getMaterialBoxStatus() && instance.getMaterialBoxStatus() != 0;
 			bool flag2 = m_selectGenre != instance.getSelectGenre();
@@ -643,8 +643,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 			if (flag || flag2 || flag3 || flag4 || flag5)
 			{
 				IsRequest = false;
-				((Component)BackButton).GetComponent<EX2D_Button>().ButtonEnable = false;
-				((Component)BackButton).GetComponent<EX2D_Button>().IsLinkedInBackButton = false;
+				BackButton.GetComponent<EX2D_Button>().ButtonEnable = false;
+				BackButton.GetComponent<EX2D_Button>().IsLinkedInBackButton = false;
 				NetworkRequestManager.ServerOptionParam paramSet = new NetworkRequestManager.ServerOptionParam();
 				if (flag2)
 				{
@@ -727,8 +727,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 		if (!IsBackButtonPress && !InputDisable)
 		{
 			m_materialBoxStatus = UserStatusData.MATERIALBOX_STATUS.CARDBOXHAVEPRIORITY;
-			((Component)AllocationOFF).GetComponent<EX2D_Button>().ButtonEnable = false;
-			((Component)AllocationON).GetComponent<EX2D_Button>().ButtonEnable = false;
+			AllocationOFF.GetComponent<EX2D_Button>().ButtonEnable = false;
+			AllocationON.GetComponent<EX2D_Button>().ButtonEnable = false;
 			ButtonItemChange();
 		}
 	}
@@ -738,8 +738,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 		if (!IsBackButtonPress && !InputDisable)
 		{
 			m_materialBoxStatus = UserStatusData.MATERIALBOX_STATUS.MATERIALBOXHAVEPRIORITY;
-			((Component)AllocationOFF).GetComponent<EX2D_Button>().ButtonEnable = false;
-			((Component)AllocationON).GetComponent<EX2D_Button>().ButtonEnable = false;
+			AllocationOFF.GetComponent<EX2D_Button>().ButtonEnable = false;
+			AllocationON.GetComponent<EX2D_Button>().ButtonEnable = false;
 			string title = GameString.GetString("MATERIALBOX_CARD_INIT_WARNING_TITLE");
 			string message = GameString.GetString("MATERIALBOX_ALLOCATION_OPTION_WARNING_MESSAGE");
 			Utils.ShowSimpleOkDialog(title, message);
@@ -752,8 +752,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 		if (!IsBackButtonPress && !InputDisable)
 		{
 			m_FollowBlockStatus = UserStatusData.FOLLOW_BLOCK_STATUS.NOTBLOCK;
-			((Component)FollowBlockOFF).GetComponent<EX2D_Button>().ButtonEnable = false;
-			((Component)FollowBlockON).GetComponent<EX2D_Button>().ButtonEnable = false;
+			FollowBlockOFF.GetComponent<EX2D_Button>().ButtonEnable = false;
+			FollowBlockON.GetComponent<EX2D_Button>().ButtonEnable = false;
 			ButtonItemChange();
 		}
 	}
@@ -763,8 +763,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 		if (!IsBackButtonPress && !InputDisable)
 		{
 			m_FollowBlockStatus = UserStatusData.FOLLOW_BLOCK_STATUS.BLOCK;
-			((Component)FollowBlockOFF).GetComponent<EX2D_Button>().ButtonEnable = false;
-			((Component)FollowBlockON).GetComponent<EX2D_Button>().ButtonEnable = false;
+			FollowBlockOFF.GetComponent<EX2D_Button>().ButtonEnable = false;
+			FollowBlockON.GetComponent<EX2D_Button>().ButtonEnable = false;
 			string title = GameString.GetString("FOLLOW_BLOCK_OPTION_WARNING_TITLE");
 			string message = GameString.GetString("FOLLOW_BLOCK_OPTION_WARNING_MESSAGE");
 			Utils.ShowSimpleOkDialog(title, message);
@@ -803,8 +803,8 @@ public class ConfigLoadSkipAdd : ConfigBase
 	private void SetAutoAllocationSettingCompleteDelegate_OK()
 	{
 		IsRequest = false;
-		((Component)BackButton).GetComponent<EX2D_Button>().ButtonEnable = true;
-		((Component)BackButton).GetComponent<EX2D_Button>().IsLinkedInBackButton = true;
+		BackButton.GetComponent<EX2D_Button>().ButtonEnable = true;
+		BackButton.GetComponent<EX2D_Button>().IsLinkedInBackButton = true;
 	}
 
 	private void OnButton_QUEST_BUTTON_TRANSITION_World(EX2D_Button button)
@@ -820,10 +820,10 @@ public class ConfigLoadSkipAdd : ConfigBase
 	{
 		if (!IsBackButtonPress && !InputDisable)
 		{
-			if (((Component)m_questButtonNewIcon).gameObject.activeSelf)
+			if (m_questButtonNewIcon.gameObject.activeSelf)
 			{
 				EL_Singleton<PlayersStatus>.GetInstance().SetOptionTutorial_QuestButton(1);
-				((Component)m_questButtonNewIcon).gameObject.SetActive(false);
+				m_questButtonNewIcon.gameObject.SetActive(false);
 			}
 			EL_Singleton<PlayersStatus>.GetInstance().SetConfigStatus_QUEST_BUTTON_TRANSITION(1);
 			ButtonItemChange();
@@ -837,10 +837,10 @@ public class ConfigLoadSkipAdd : ConfigBase
 	{
 		if (!IsBackButtonPress && !InputDisable)
 		{
-			if (((Component)m_releaseAllAreaNewIcon).gameObject.activeSelf)
+			if (m_releaseAllAreaNewIcon.gameObject.activeSelf)
 			{
 				EL_Singleton<PlayersStatus>.GetInstance().SetOptionTutorial_ReleaseAllArea(1);
-				((Component)m_releaseAllAreaNewIcon).gameObject.SetActive(false);
+				m_releaseAllAreaNewIcon.gameObject.SetActive(false);
 			}
 			string title = GameString.GetString("CONFIG_RELEASE_ALL_AREA");
 			string message = GameString.GetString("CONFIG_RELEASE_ALL_AREA_ON");
@@ -857,10 +857,10 @@ public class ConfigLoadSkipAdd : ConfigBase
 	{
 		if (!IsBackButtonPress && !InputDisable)
 		{
-			if (((Component)m_releaseAllAreaNewIcon).gameObject.activeSelf)
+			if (m_releaseAllAreaNewIcon.gameObject.activeSelf)
 			{
 				EL_Singleton<PlayersStatus>.GetInstance().SetOptionTutorial_ReleaseAllArea(1);
-				((Component)m_releaseAllAreaNewIcon).gameObject.SetActive(false);
+				m_releaseAllAreaNewIcon.gameObject.SetActive(false);
 			}
 			if (m_ReleaseAllAreaStatus != UserStatusData.RELEASE_ALLAREA_STATUS.DISABLE)
 			{
@@ -924,10 +924,10 @@ public class ConfigLoadSkipAdd : ConfigBase
 			}
 			else
 			{
-				if (((Component)m_easyQuizNewIcon).gameObject.activeInHierarchy)
+				if (m_easyQuizNewIcon.gameObject.activeInHierarchy)
 				{
 					EL_Singleton<PlayersStatus>.GetInstance().SetOptionTutorial_EasyQuizButton(1);
-					((Component)m_easyQuizNewIcon).gameObject.SetActive(false);
+					m_easyQuizNewIcon.gameObject.SetActive(false);
 				}
 				EL_Singleton<PlayersStatus>.GetInstance().SetConfigStatus_EasyQuiz((int)mode);
 				ButtonItemChange();
@@ -961,10 +961,10 @@ public class ConfigLoadSkipAdd : ConfigBase
 	{
 		if (!IsBackButtonPress && !InputDisable)
 		{
-			if (((Component)m_sameEvolMaterialAllocationNewIcon).gameObject.activeSelf)
+			if (m_sameEvolMaterialAllocationNewIcon.gameObject.activeSelf)
 			{
 				EL_Singleton<PlayersStatus>.GetInstance().SetOption_SameEvolMaterialAllocationButton(1);
-				((Component)m_sameEvolMaterialAllocationNewIcon).gameObject.SetActive(false);
+				m_sameEvolMaterialAllocationNewIcon.gameObject.SetActive(false);
 			}
 			string title = GameString.GetString("CONFIG_MATERIALBOX_SAME_EVOL_CARD_TITLE");
 			string message = GameString.GetString("CONFIG_MATERIALBOX_SAME_EVOL_CARD_BODY_ENABLE");

@@ -226,14 +226,14 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 			if(getPercent > 0)
 			{
 				StartScale = (float)getPercent*0.01f;
-				((exSpriteBase)(((Component)(gaugeIn)).GetComponentInChildren<exSpriteBorder>())).scale = new Vector2( StartScale, 1);
-				((Component)(gaugeIn)).GetComponentInChildren<exSpriteBorder>().Commit();
+				gaugeIn.GetComponentInChildren<exSpriteBorder>().scale = new Vector2( StartScale, 1);
+				gaugeIn.GetComponentInChildren<exSpriteBorder>().Commit();
 			}
 			else
 			{
 				StartScale = 0;			
-				((exSpriteBase)(((Component)(gaugeIn)).GetComponentInChildren<exSpriteBorder>())).scale = new Vector2( StartScale, 1);
-				((Component)(gaugeIn)).GetComponentInChildren<exSpriteBorder>().Commit();
+				gaugeIn.GetComponentInChildren<exSpriteBorder>().scale = new Vector2( StartScale, 1);
+				gaugeIn.GetComponentInChildren<exSpriteBorder>().Commit();
 			}
 		}
 		hasPlusStatus = newPlusStatus > 0 || newPlusLimit > oldPlusLimit;
@@ -349,25 +349,25 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 	/// </summary>
 	private void UIFirstAction()
 	{
-		((exSpriteBase)(((Component)(gaugeIn)).GetComponentInChildren<exSpriteBorder>())).scale = new Vector2( StartScale, 1);
-		((Component)(gaugeIn)).GetComponentInChildren<exSpriteBorder>().Commit();
+		gaugeIn.GetComponentInChildren<exSpriteBorder>().scale = new Vector2( StartScale, 1);
+		gaugeIn.GetComponentInChildren<exSpriteBorder>().Commit();
 		
 		SetLvNum(beforeLV);
 		
-		((Component)(exText_EXP)).GetComponentInChildren<exSpriteFont>().text = beforeEXP.ToString();
-		((Component)(exText_EXP)).GetComponentInChildren<exSpriteFont>().Commit();
+		exText_EXP.GetComponentInChildren<exSpriteFont>().text = beforeEXP.ToString();
+		exText_EXP.GetComponentInChildren<exSpriteFont>().Commit();
 		
-		((Component)(exText_NextEXP)).GetComponentInChildren<exSpriteFont>().text = string.Empty;
-		((Component)(exText_NextEXP)).GetComponentInChildren<exSpriteFont>().Commit();
+		exText_NextEXP.GetComponentInChildren<exSpriteFont>().text = string.Empty;
+		exText_NextEXP.GetComponentInChildren<exSpriteFont>().Commit();
 		
-		iTween.MoveTo(((Component)(GaugeWindow)).gameObject, iTween.Hash(new object[]
+		iTween.MoveTo(GaugeWindow.gameObject, iTween.Hash(new object[]
 																				{
 																					"x"			, Default_GaugeWindowPosition.x,
 																					"time"		, 0.2f,
 																					"easeType"	, iTween.EaseType.easeOutCirc
 																				}));
 		
-		iTween.MoveTo(((Component)(currentWindow)).gameObject, iTween.Hash(new object[]
+		iTween.MoveTo(currentWindow.gameObject, iTween.Hash(new object[]
 																				{
 																					"y"			, Default_WindowPosition.y,
 																					"time"		, 0.3f,
@@ -392,11 +392,11 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 		}
 		else
 		{
-			((Component)(exText_beforeHP)).GetComponentInChildren<exSpriteFont>().text = Utils.AdjustZeroAndLessToOne(beforeHP).ToString();
-			((Component)(exText_beforeHP)).GetComponentInChildren<exSpriteFont>().Commit();
+			exText_beforeHP.GetComponentInChildren<exSpriteFont>().text = Utils.AdjustZeroAndLessToOne(beforeHP).ToString();
+			exText_beforeHP.GetComponentInChildren<exSpriteFont>().Commit();
 			
-			((Component)(exText_beforeATK)).GetComponentInChildren<exSpriteFont>().text = Utils.AdjustZeroAndLessToOne(beforeATK).ToString();
-			((Component)(exText_beforeATK)).GetComponentInChildren<exSpriteFont>().Commit();
+			exText_beforeATK.GetComponentInChildren<exSpriteFont>().text = Utils.AdjustZeroAndLessToOne(beforeATK).ToString();
+			exText_beforeATK.GetComponentInChildren<exSpriteFont>().Commit();
 		}
 	}
 	
@@ -649,11 +649,11 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 			{
 				if(IsMaxObj == false)
 				{
-					((Behaviour)(((Component)(exSprite_L)).GetComponent<exSprite>())).enabled = false;					
-					((Behaviour)(((Component)(exSprite_V)).GetComponent<exSprite>())).enabled = false;
-					((Behaviour)(((Component)(font0)).GetComponent<exSprite>())).enabled = false;					
-					((Behaviour)(((Component)(font1)).GetComponent<exSprite>())).enabled = false;
-					((Behaviour)(((Component)(font2)).GetComponent<exSprite>())).enabled = false;
+					exSprite_L.GetComponent<exSprite>().enabled = false;					
+					exSprite_V.GetComponent<exSprite>().enabled = false;
+					font0.GetComponent<exSprite>().enabled = false;					
+					font1.GetComponent<exSprite>().enabled = false;
+					font2.GetComponent<exSprite>().enabled = false;
 																
 					IsMaxObj = true;
 					//エフェクトオブジェクト生成
@@ -895,8 +895,8 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 	/// <param name="param">パラメータ.</param>
 	private void OnUpdateGaugeWidth(float param)
 	{
-        ((exSpriteBase)(((Component)(gaugeIn)).GetComponentInChildren<exSpriteBorder>())).scale = new Vector2(param, 1);
-        ((Component)(gaugeIn)).GetComponentInChildren<exSpriteBorder>().Commit();
+        gaugeIn.GetComponentInChildren<exSpriteBorder>().scale = new Vector2(param, 1);
+        gaugeIn.GetComponentInChildren<exSpriteBorder>().Commit();
 	}
 	/// <summary>
 	/// Hpを更新.
@@ -912,8 +912,8 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 		}
 		else
 		{
-			((Component)(exText_afterHP)).GetComponentInChildren<exSpriteFont>().text = Utils.AdjustZeroAndLessToOne(setvalue).ToString();
-			((Component)(exText_afterHP)).GetComponentInChildren<exSpriteFont>().Commit();
+			exText_afterHP.GetComponentInChildren<exSpriteFont>().text = Utils.AdjustZeroAndLessToOne(setvalue).ToString();
+			exText_afterHP.GetComponentInChildren<exSpriteFont>().Commit();
 		}
 	}
 	/// <summary>
@@ -931,8 +931,8 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 		}
 		else
 		{
-			((Component)(exText_afterATK)).GetComponentInChildren<exSpriteFont>().text = Utils.AdjustZeroAndLessToOne(setvalue).ToString();
-			((Component)(exText_afterATK)).GetComponentInChildren<exSpriteFont>().Commit();
+			exText_afterATK.GetComponentInChildren<exSpriteFont>().text = Utils.AdjustZeroAndLessToOne(setvalue).ToString();
+			exText_afterATK.GetComponentInChildren<exSpriteFont>().Commit();
 		}
 	}
 	
@@ -959,8 +959,8 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 	private void OnUpdateAfterNEXPValue(float param)
 	{
         int setvalue = (int)param;
-        ((Component)(exText_NextEXP)).GetComponentInChildren<exSpriteFont>().text = setvalue.ToString();
-        ((Component)(exText_NextEXP)).GetComponentInChildren<exSpriteFont>().Commit();
+        exText_NextEXP.GetComponentInChildren<exSpriteFont>().text = setvalue.ToString();
+        exText_NextEXP.GetComponentInChildren<exSpriteFont>().Commit();
 	}
 	/// <summary>
 	/// EXPを更新.
@@ -969,8 +969,8 @@ public class CardsMov3DUI_MIX : MonoBehaviour
 	private void OnUpdateAfterEXPValue(float param)
 	{
         int setvalue = (int)param;
-        ((Component)(exText_EXP)).GetComponentInChildren<exSpriteFont>().text = setvalue.ToString();
-        ((Component)(exText_EXP)).GetComponentInChildren<exSpriteFont>().Commit();
+        exText_EXP.GetComponentInChildren<exSpriteFont>().text = setvalue.ToString();
+        exText_EXP.GetComponentInChildren<exSpriteFont>().Commit();
 	}
 #endregion
 

@@ -1264,7 +1264,7 @@ public class BattleUI : CustomBehaviour
             panelTf.parent = _continuityCollectNum.transform;
             panelTf.localPosition = new Vector3(-1.86f, 2.26f, -10f);
             panelTf.localScale = new Vector3(0.55f, 0.55f, 1.0f);
-            ((exPlane)panelSweep.GetComponent<exSprite>()).renderCamera = GameManager.GetInstance().UICamera;
+            panelSweep.GetComponent<exSprite>().renderCamera = GameManager.GetInstance().UICamera;
         }
     }
 

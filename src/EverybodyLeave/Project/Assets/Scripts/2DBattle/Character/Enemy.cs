@@ -87,8 +87,8 @@ public partial class Enemy : Character
 	}
 	private void SetHpBGRenderCamera(Camera camera)
 	{
-		((exPlane)m_fiveEnemyHpBg.GetComponent<exSpriteBorder>()).renderCamera = camera;
-		((exPlane)HpBG.GetComponent<exSprite>()).renderCamera = camera;
+		m_fiveEnemyHpBg.GetComponent<exSpriteBorder>().renderCamera = camera;
+		HpBG.GetComponent<exSprite>().renderCamera = camera;
 	}
 	private void SetHpBGPosition(Vector3 pos)
 	{
