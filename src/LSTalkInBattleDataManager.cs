@@ -75,9 +75,7 @@ public class LSTalkInBattleDataManager
 			data.assetVer = talkInBattleData.uiAssetVer;
 			
 			MsgPack.ObjectPacker packer = new MsgPack.ObjectPacker();
-			string str = packer.PackAndStringizing(data);
-			
-			return str;
+			return packer.PackAndStringizing(data);
 		}
 
 		public static LSTalkInBattleInfoData[] MakeSaveInfoData(List<TalkInBattleInfoData> infoList)

@@ -66,9 +66,7 @@ public class LSTimeAttackQuestDataManager
 		}
 
 		MsgPack.ObjectPacker packer = new MsgPack.ObjectPacker();
-		string str = packer.PackAndStringizing(data);
-
-		return str;
+		return packer.PackAndStringizing(data);
 	}
 
 	public static TimeAttackQuestData Parse(string str)

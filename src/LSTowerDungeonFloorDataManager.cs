@@ -28,9 +28,7 @@ public class LSTowerDungeonFloorDataManager
 		data.curretFloor = tmp.currentFloor;
 
 		MsgPack.ObjectPacker packer = new MsgPack.ObjectPacker();
-		string str = packer.PackAndStringizing(data);
-		
-		return str;
+		return packer.PackAndStringizing(data);
 	}
 
 	public static TowerDungeonFloorData Parse(string str)

@@ -63,9 +63,7 @@ public class LSYesNoQuizDataManager
         }
 
         ObjectPacker packer     = new ObjectPacker();
-        string strCipher        = packer.PackAndStringizing(lsymQuizData);
-
-        return strCipher;
+        return packer.PackAndStringizing(lsymQuizData);
     }
     /// <summary>
     /// 読込結果をもとにクイズデータを返す処理

@@ -52,7 +52,7 @@ public class PvnEventRankData : AbstractData, IComparable<PvnEventRankData>
 
 	public override string ToString()
 	{
-		string str = ""
+		return ""
 		+ " " + RANK_ORDER + ":" + rankOrder
 		+ " " + USER_ID + ":" + userId
 		+ " " + NAME  + ":" + name
@@ -65,7 +65,6 @@ public class PvnEventRankData : AbstractData, IComparable<PvnEventRankData>
 		+ " " + ATTR + ":" + leaderCardAttr
 		+ " " + SUBATTR + ":" + leaderCardSubAttr
 		+ " " +  RARITY + ":" + leaderCardRarity;
-		return str;
 	}
 
 	public int CompareTo(PvnEventRankData other)

@@ -28,7 +28,7 @@ public class PvnEventRankInfoData : AbstractData
     
 	public override string ToString()
 	{
-		string str = ""
+		return ""
 		+ " id:" + id
 		+ " title:" + title
 		+ " bannerImg:" + bannerImg
@@ -38,6 +38,5 @@ public class PvnEventRankInfoData : AbstractData
 		+ " rewardAndRuleUrl:" + rewardAndRuleUrl
 		+ " calculationType" + calculationType
 		+ " entryUsers" + entryCount;
-		return str;
 	}
 }

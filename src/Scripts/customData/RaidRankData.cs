@@ -41,9 +41,8 @@ public class RaidRankData : AbstractData, System.IComparable<RaidRankData> {
 	
 	public override string ToString()
 	{
-		string result = " rankOrder:" + rankOrder + " userId:" + userId + " name:" + name + " appealComment:"
+		return " rankOrder:" + rankOrder + " userId:" + userId + " name:" + name + " appealComment:"
 			 + appealComment + " eventId:" + eventId + " eventDamage:" + eventDamage + " lv:" + lv + " leaderCardImg:" + leaderCardImg + " leaderCardAttr" + leaderCardAttr;
-		return result;
 	}
 
 	public int CompareTo(RaidRankData other)

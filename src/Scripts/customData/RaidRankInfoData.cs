@@ -24,8 +24,7 @@ public class RaidRankInfoData : AbstractData
 
 	public override string ToString()
 	{
-		string result = " id:" + id + " title:" + title + " bannerImg:" + bannerImg + " rankbannerImg" + rankbannerImg + " startDate:"
+		return " id:" + id + " title:" + title + " bannerImg:" + bannerImg + " rankbannerImg" + rankbannerImg + " startDate:"
 			 + startDate  + " endDate:" + endDate + " entryUsers" + entryCount;
-		return result;
 	}
 }

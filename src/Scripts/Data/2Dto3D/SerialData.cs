@@ -72,8 +72,7 @@ public class SerialData : AbstractData
 	/// <returns>A <see cref="System.String"/> that represents the current <see cref="SerialData"/>.</returns>
 	public override string ToString ()
 	{
-		string str = " id:"+id+" title:"+title+" info:"+info+" inputLen:"+inputLen+
+		return " id:"+id+" title:"+title+" info:"+info+" inputLen:"+inputLen+
 					   " presentMsg:"+presentMsg+" endDate:"+endDate+" cardId:"+cardId+" money:"+money+" crystal:"+crystal+" friendPoint:"+friendPoint;
-		return str;
 	}
 }

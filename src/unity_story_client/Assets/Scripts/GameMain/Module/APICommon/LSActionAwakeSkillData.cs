@@ -92,9 +92,7 @@ public class LSActionAwakeSkillDataManager
         MsgPack.ObjectPacker packer;
         packer = new MsgPack.ObjectPacker();
         
-        var lsDataDict = packer.Unpack<Dictionary<int, List<LSActionAwakeSkillData>>>(packer.GetBytes(str));
-
-        return lsDataDict;
+        return packer.Unpack<Dictionary<int, List<LSActionAwakeSkillData>>>(packer.GetBytes(str));
     }
 
 }

@@ -75,8 +75,6 @@ public class LSAnswerSkillDataManager
         MsgPack.ObjectPacker packer;
         packer = new MsgPack.ObjectPacker();
         
-        var lsDataList = packer.Unpack<List<LSAnswerSkillData>>(packer.GetBytes(str));
-
-        return lsDataList;
+        return packer.Unpack<List<LSAnswerSkillData>>(packer.GetBytes(str));
     }
 }
