@@ -184,9 +184,7 @@ public class CardCellBase : MonoBehaviour {
 		IconSet.transform.position = transform.position + positionOffset;
 		IconSet.transform.localScale = new Vector3(scaleRate, scaleRate, 1);
 
-		EditCardIconSet comp = IconSet.GetComponent<EditCardIconSet>();
-
-		return comp;
+		return IconSet.GetComponent<EditCardIconSet>();
 	}
 
 	/// <summary>
@@ -201,9 +199,7 @@ public class CardCellBase : MonoBehaviour {
 		IconSet.transform.position = transform.position + positionOffset;
 		IconSet.transform.localScale = new Vector3(scaleRate, scaleRate, 1);
 
-		EditCardIconSetLarge comp = IconSet.GetComponent<EditCardIconSetLarge>();
-
-		return comp;
+		return IconSet.GetComponent<EditCardIconSetLarge>();
 	}
 
 	/// <summary>

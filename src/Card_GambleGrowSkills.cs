@@ -847,9 +847,7 @@ public partial class Card : Character
 
         private int GetOneGrowAttackCoef()
         {
-            int coef = SSParam2 + m_awakeAddSkill.param2;
-
-            return coef;
+            return SSParam2 + m_awakeAddSkill.param2;
         }
 
         private int GetMaxGrewCount()

@@ -749,9 +749,7 @@ public partial class Card : Character
 			}
 		}
 
-		Vector3 pos = em.ENEMY_POS[setNum][idx];
-
-		return pos;
+		return em.ENEMY_POS[setNum][idx];
 	}
 
 	private bool IsMissAttack()

@@ -140,9 +140,7 @@ public class EnemyLayerHp : RaidEnemyUI
 		{
 			return 1.0f;
 		}
-		float ratio = this.m_hpLockRatioList[gaugeIndex - 1] / 100.0f;
-
-		return ratio;
+		return this.m_hpLockRatioList[gaugeIndex - 1] / 100.0f;
 	}
 
 	/// <summary>

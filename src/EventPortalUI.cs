@@ -1279,9 +1279,7 @@ public class EventPortalUI : MonoBehaviour
 
         GameManager gameMgr = EL_Singleton<GameManager>.GetInstance();
         DifficultyMode mode = gameMgr.GetCurrentDifficultyMode();
-        EventPortalData.PortalInfo.TournamentUIInfo tournamentInfo = info.tournamentDict[mode];
-
-        return tournamentInfo;
+        return info.tournamentDict[mode];
     }
 
     private void OnCloseCompleteTournamentUI()

@@ -3363,9 +3363,7 @@ public class Utils
 	/// <returns>現在のシステム時間(ミリ秒数)</returns>
 	public static ulong GetTimeStamp()
 	{
-		ulong timestamp = (ulong)(System.DateTime.Now - new System.DateTime(1970, 1, 1)).TotalMilliseconds;
-
-		return timestamp;
+		return (ulong)(System.DateTime.Now - new System.DateTime(1970, 1, 1)).TotalMilliseconds;
 	}
 
 	/// <summary>
@@ -4232,9 +4230,7 @@ public class Utils
 		}
 
 		// 数字 +(0 ～ 9 を 0.0 ～ 0.9に変換する.)
-		float result = hpRatio + decimalView * (1.0f / 10.0f);
-
-		return result;
+		return hpRatio + decimalView * (1.0f / 10.0f);
 	}
 
 	private static bool CheckSkillConditionHPUpper(SkillData skillData, float hp, float hpMax)

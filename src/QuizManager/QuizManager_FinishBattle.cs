@@ -905,9 +905,7 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 
 	Vector3 GetGenrePanelOffset()
 	{
-		Vector3 offset = Vector3.zero;
-
-		return offset;
+		return Vector3.zero;
 	}
 
 	public void SetGenrePanelInitPos()

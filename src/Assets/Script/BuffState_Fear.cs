@@ -135,8 +135,7 @@ public class BuffState_Fear : BuffStateBase
 		}
 
 		// 制限する
-		int cutTypeArrayLength = ( fearAdditionalBuffCount <= m_effectPathList.Length ) ? fearAdditionalBuffCount : m_effectPathList.Length;
-		return cutTypeArrayLength;
+		return ( fearAdditionalBuffCount <= m_effectPathList.Length ) ? fearAdditionalBuffCount : m_effectPathList.Length;
 	}
 
 	private bool IsFearAdditionalBuff( Card.Buff buff )

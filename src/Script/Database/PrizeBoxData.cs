@@ -183,8 +183,7 @@ public class PrizeBoxData : AbstractData
 		}
 
 		// 開けてないアイテム個数/くじを開けた回数/所持ポイントで足りるくじ回数で一番少ない回数が残回数
-		int pullNumber = Mathf.Min( Mathf.Min( openedCount, MAX_PRIZE_BOX_COUNT ), Mathf.FloorToInt( point / cost ) );
-		return pullNumber;
+		return Mathf.Min( Mathf.Min( openedCount, MAX_PRIZE_BOX_COUNT ), Mathf.FloorToInt( point / cost ) );
 	}
 
 	// このくじの中身が空か

@@ -45,9 +45,7 @@ public class WizQuizResult : AbstractData
 
 	public List<string> GetTextureList()
 	{
-		List<string> path_list = new List<string>();
-
-		return path_list;
+		return new List<string>();
 	}
 
 	public class QuizInfo

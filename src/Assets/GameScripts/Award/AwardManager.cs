@@ -238,8 +238,6 @@ public class AwardManager : EL_Singleton<AwardManager>
 			return null;
 		}
 		
-		EvolFestivalData data = dataList[EvolFestivalCurrentDetailIndex];
-
-		return data;
+		return dataList[EvolFestivalCurrentDetailIndex];
 	}
 }

@@ -74,9 +74,7 @@ public class EnemyState
     {
         if(m_stateData==null)return -1;
 
-        int result = m_stateCondition.GetNextStateID(m_prio, m_stateData, isUsedSpSkill);
-
-        return result;
+        return m_stateCondition.GetNextStateID(m_prio, m_stateData, isUsedSpSkill);
     }
 
     // ステートを次のに変更する

@@ -164,9 +164,7 @@ private static EventData_Hagan4 GetEventData()
 		return null;
 	}
 	
-	EventData_Hagan4 eventData = questStepData.eventInfo.eventData as EventData_Hagan4;
-	
-	return eventData;
+	return questStepData.eventInfo.eventData as EventData_Hagan4;
 }
 
 private static SkillData GetHaganPanicSkillData( SkillData.Type skillDataType )

@@ -33,7 +33,7 @@ public partial class Card : Character
                 calcedAttack = attack + param1AwakePlus;
             }
             int atkAtt = isSub ? m_subAttr : m_mainAttr;
-            var param = EnemyManager.GetInstance().MakeSpSkillDamageParam(
+            return EnemyManager.GetInstance().MakeSpSkillDamageParam(
                 _card,
                 target,
                 atkAtt,
@@ -46,8 +46,6 @@ public partial class Card : Character
                 Enemy.Damage.EffectType.Invalid,
                 false
             );
-
-            return param;
         }
 
         #region compile

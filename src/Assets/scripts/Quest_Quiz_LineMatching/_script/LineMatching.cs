@@ -529,10 +529,8 @@ namespace Quiz{
             }
 
                LineMatchButton pareButton = m_ButtonObjects[pareId];
-               LineMatchButton.COLOR_ID colorId = lmButton.IsLeft ? lmButton.Convert_Int2ColorID(lmButton.GetPosId) :
+               return lmButton.IsLeft ? lmButton.Convert_Int2ColorID(lmButton.GetPosId) :
                                        pareButton.Convert_Int2ColorID(pareButton.GetPosId);
-
-               return colorId;
 
         }
 

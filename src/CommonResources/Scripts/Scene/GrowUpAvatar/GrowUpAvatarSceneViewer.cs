@@ -136,9 +136,7 @@ public class GrowUpAvatarSceneViewer : MonoBehaviour
 		copyObj.name = SUB_BOARD_NAME;
 		copyObj.transform.localPosition += obj.transform.position;
 
-		GrowUpAvatarBoard board = copyObj.AddComponent<GrowUpAvatarBoard>();
-		
-		return board;
+		return copyObj.AddComponent<GrowUpAvatarBoard>();
 	}
 	
 	public static T SafeFindChildWithAllAndGetComponent<T>(GameObject obj, string key) where T : Component

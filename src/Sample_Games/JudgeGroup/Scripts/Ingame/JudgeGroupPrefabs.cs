@@ -119,8 +119,7 @@ public class JudgeGroupPrefabs
     private int GetFontSize(string text)
     {
         // 6文字以上の場合は小さくする
-        int fontSize = DEFAULT_FONT_SIZE - 2 * (Mathf.Max(0, text.Length - 6));
-        return fontSize;
+        return DEFAULT_FONT_SIZE - 2 * (Mathf.Max(0, text.Length - 6));
     }
 
     /// <summary>

@@ -727,9 +727,7 @@ namespace Quiz {
             }
 
             UnityEngine.Object obj = Resources.Load(PATH_PREFAB_LINE);
-            GameObject instance = (GameObject)Instantiate(obj);
-
-            return instance;
+            return (GameObject)Instantiate(obj);
         }
 
         void ReleaseLineObject(GameObject line){

@@ -338,8 +338,6 @@ public class EnemyAnalyzeInfo : MonoBehaviour
 		
 		}
 
-		string text = string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY"),condition);
-
-		return text;
+		return string.Format (GameString.GetString ("ENEMY_DETAIL_ANALYZE_ANGRY"),condition);
 	}
 }

@@ -254,9 +254,7 @@ public class RequestImageAction : AbstractNetworkAction
 	
 	private string additionalInfo()
 	{
-		string versionAndOptionString = string.Empty;
-
-		return versionAndOptionString;
+		return string.Empty;
 	}
 
 	// テスト用

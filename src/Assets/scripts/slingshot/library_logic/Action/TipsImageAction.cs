@@ -146,9 +146,7 @@ public class TipsImageAction : AbstractNetworkAction
 	
 	private string additionalInfo()
 	{
-		string versionAndOptionString = string.Empty;
-
-		return versionAndOptionString;
+		return string.Empty;
 	}
 
 	// テスト用

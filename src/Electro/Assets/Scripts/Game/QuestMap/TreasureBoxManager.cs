@@ -838,9 +838,7 @@ public class TreasureBoxManager : MonoBehaviour
 		//cos = ab / |a|*|b|
 		float cos = Vector3.Dot(cpVec, toVec) / (cpVec.magnitude * toVec.magnitude);
 		float rad = Mathf.Acos(Mathf.Clamp(cos, -1, 1));
-		float ang_z = rad * Mathf.Rad2Deg;
-		
-		return ang_z;
+		return rad * Mathf.Rad2Deg;
 	}
 	/// <summary>
 	/// 宝箱クイズで起こるイベント。NextQuestでクイズ成功状態、FailedQuestでクイズ失敗状態を呼ぶ。

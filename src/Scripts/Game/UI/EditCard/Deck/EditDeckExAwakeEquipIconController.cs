@@ -242,9 +242,7 @@ public class EditDeckExAwakeEquipIconController : MonoBehaviour
             {
 				// スキルにカード情報がある場合からDBを検索
 				int CardID = m_equipExAwakeSkills [i].ExAwakeEquipCardId;
-				EditCardInfo info =  EL_Singleton<EditCardManager>.GetInstance ().SearchCardInfoByID (0, CardID);
-			
-				return info;
+				return EL_Singleton<EditCardManager>.GetInstance ().SearchCardInfoByID (0, CardID);
 			} 
 		}
 		return null;

@@ -157,9 +157,7 @@ public class EditDeckContainerBase : MonoBehaviour
 			return null;
 		}
 
-		var prefab = m_cells[0].CreateSimpleIconSetS( info );
-
-		return prefab;
+		return m_cells[0].CreateSimpleIconSetS( info );
 	}
 
 	public virtual void SetNonEquipExAwakeCardCover( EditCardInfo info )
