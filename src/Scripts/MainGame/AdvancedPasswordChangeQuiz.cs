@@ -150,7 +150,7 @@ public class AdvancedPasswordChangeQuiz : MonoBehaviour {
         if (m_TextPasswordNow.Text.Length < 6) {
 
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
                 ChangeState(STATE.MAIN);
@@ -159,7 +159,7 @@ public class AdvancedPasswordChangeQuiz : MonoBehaviour {
         } else if(m_TextPasswordNew.Text.Length < 6) {
 
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
                 ChangeState(STATE.MAIN);
@@ -168,7 +168,7 @@ public class AdvancedPasswordChangeQuiz : MonoBehaviour {
         } else if (m_PasswordNew.CompareTo(m_PasswordNew2) != 0) {
             
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
                 ChangeState(STATE.MAIN);
@@ -191,7 +191,7 @@ public class AdvancedPasswordChangeQuiz : MonoBehaviour {
         if (result < 0) {
 
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_PASSWORD_CHANGE_FAILED"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_PASSWORD_CHANGE_FAILED"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result) => {
                 ChangeState(STATE.MAIN);
@@ -200,7 +200,7 @@ public class AdvancedPasswordChangeQuiz : MonoBehaviour {
         } else {
 
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_PASSWORD_CHANGE_SUCCESS"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_PASSWORD_CHANGE_SUCCESS"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result) => {
                 Close(RESULT.COMPLETE);

@@ -99,7 +99,7 @@ public class AdvancedSecretChange : MonoBehaviour {
         if (m_SecretQuestion.SelectedIndex == -1 ) {
 
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_SECRET_Q"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_SECRET_Q"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
                 ChangeState(STATE.MAIN);
@@ -108,7 +108,7 @@ public class AdvancedSecretChange : MonoBehaviour {
         } else if (m_TextSecretAnswer.Text.Length == 0 ) {
 
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_SECRET_A"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_SECRET_A"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
                 ChangeState(STATE.MAIN);
@@ -132,7 +132,7 @@ public class AdvancedSecretChange : MonoBehaviour {
         if (result < 0) {
 
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_SECRET_Q_CHANGE_FAILED"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_SECRET_Q_CHANGE_FAILED"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result) => {
                 ChangeState(STATE.MAIN);
@@ -141,7 +141,7 @@ public class AdvancedSecretChange : MonoBehaviour {
         } else {
 
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_SECRET_Q_CHANGE_SUCCESS"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_SECRET_Q_CHANGE_SUCCESS"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result) => {
 

@@ -47,7 +47,7 @@ public class ConfirmNewGamePlus : MonoBehaviour
         } else {
 
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 2, null, GameString.GetString("START_NEW_GAME_PLUS"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString("START_NEW_GAME_PLUS"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result)=>{
 				if ( result == 1 && !isLoadingNewGamePlus )
@@ -80,7 +80,7 @@ public class ConfirmNewGamePlus : MonoBehaviour
 		if ( result == ERROR_INSUFFICIENT_CRYSTAL )
 		{
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 2, null, GameString.GetString("ERROR_INSUFFICIENT_CRYSTAL"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString("ERROR_INSUFFICIENT_CRYSTAL"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result)=>{
 				if ( _result == 1 )
@@ -98,12 +98,12 @@ public class ConfirmNewGamePlus : MonoBehaviour
         else if ( result == ERROR_OVER_LIMIT_NEW_GAME_PLUS ) {
             
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, null, GameString.GetString("ERROR_OVER_LIMIT_NEW_GAME_PLUS") );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString("ERROR_OVER_LIMIT_NEW_GAME_PLUS") );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         }
 		else if ( result < 0 )
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result )=> {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result )=> {
 				if ( _result == 1 )
 				{
 					isLoadingNewGamePlus = true;

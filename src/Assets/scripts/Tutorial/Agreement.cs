@@ -40,7 +40,7 @@ public class Agreement : MonoBehaviour
 		if( !isAgreement )
 		{
 			var obj = Instantiate( Resources.Load( "Prefabs/System/Dialog" ) ) as GameObject;
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, null, GameString.GetString( "TUTORIAL_AGREEMENT_ERROR" ) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "TUTORIAL_AGREEMENT_ERROR" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 		}
 		else

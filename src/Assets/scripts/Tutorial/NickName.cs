@@ -86,7 +86,7 @@ public class NickName : MonoBehaviour
 			ChangeState( STATE.DIALOG );
 
 			var obj = Instantiate( Resources.Load( "Prefabs/System/Dialog" ) ) as GameObject;
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, null, GameString.GetString( "TUTORIAL_NAME_ERROR" ) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "TUTORIAL_NAME_ERROR" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( ( result ) => {
 				ChangeState( STATE.MAIN );

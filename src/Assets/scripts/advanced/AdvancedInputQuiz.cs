@@ -160,7 +160,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 		if (m_TextMail.Text.Length <= 0) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_MAIL"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_MAIL"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
 				ChangeState(STATE.MAIN);
@@ -168,7 +168,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 		} else if (m_TextPassword.Text.Length < 6) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
 				ChangeState(STATE.MAIN);
@@ -176,7 +176,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 		} else if (string.CompareOrdinal(m_Password, m_Password2) != 0) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
 				ChangeState(STATE.MAIN);
@@ -184,7 +184,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 		} else if (m_SecretQuestion.SelectedIndex == -1) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_SECRET_Q"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_SECRET_Q"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
 				ChangeState(STATE.MAIN);
@@ -192,7 +192,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 		} else if (m_TextSecretAnswer.Text.Length == 0) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_SECRET_A"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_SECRET_A"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
 				ChangeState(STATE.MAIN);
@@ -207,7 +207,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 		if (result == 2) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_ALREADY"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_ALREADY"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int _result) => {
 				ChangeState(STATE.MAIN);
@@ -215,7 +215,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 		} else if (result == -4) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_INVALID_MAIL"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_INVALID_MAIL"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int _result) => {
 				ChangeState(STATE.MAIN);
@@ -223,7 +223,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 		} else if (result == -5) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_INVALID_PASSWORD"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_INVALID_PASSWORD"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int _result) => {
 				ChangeState(STATE.MAIN);
@@ -231,7 +231,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 		} else if (result == -7) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_ALREADY_MAIL"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_ALREADY_MAIL"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int _result) => {
 				ChangeState(STATE.MAIN);
@@ -239,7 +239,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 		} else if (result < 0) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int _result) => {
 				ChangeState(STATE.MAIN);
@@ -253,7 +253,7 @@ public class AdvancedInputQuiz : MonoBehaviour {
 			
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_OK"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_OK"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int _result) => {
 				Close(RESULT.COMPLETE);

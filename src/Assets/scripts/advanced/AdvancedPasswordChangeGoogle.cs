@@ -130,7 +130,7 @@ public class AdvancedPasswordChangeGoogle : MonoBehaviour {
 		if (m_TextPasswordNow.Text.Length < 6) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
 				ChangeState(STATE.MAIN);
@@ -138,7 +138,7 @@ public class AdvancedPasswordChangeGoogle : MonoBehaviour {
 		} else if (m_TextPasswordNew.Text.Length < 6) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
 				ChangeState(STATE.MAIN);
@@ -146,7 +146,7 @@ public class AdvancedPasswordChangeGoogle : MonoBehaviour {
 		} else if (string.CompareOrdinal(m_PasswordNew, m_PasswordNew2) != 0) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
 				ChangeState(STATE.MAIN);
@@ -160,7 +160,7 @@ public class AdvancedPasswordChangeGoogle : MonoBehaviour {
 		if (result < 0) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_PASSWORD_CHANGE_FAILED"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_PASSWORD_CHANGE_FAILED"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int _result) => {
 				ChangeState(STATE.MAIN);
@@ -168,7 +168,7 @@ public class AdvancedPasswordChangeGoogle : MonoBehaviour {
 		} else {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		
-			DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("ADVANCED_PASSWORD_CHANGE_SUCCESS"));
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_PASSWORD_CHANGE_SUCCESS"));
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( (int _result) => {
 				Close(RESULT.COMPLETE);

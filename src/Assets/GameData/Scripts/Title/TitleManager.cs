@@ -226,7 +226,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
 			else if (status == -60000)		// 要バージョンアップ
 			{
 				UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("NETWORK_ERROR_VERSION"));
+				DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("NETWORK_ERROR_VERSION"));
 				DialogManager.GetInstance().SetAutoDestroy(true);
 				DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) => {
 					ChangeState(State.LOGIN);
@@ -236,7 +236,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
 			else if (status == -999)
 			{
 				UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				DialogManager.GetInstance().SetDialogInfo(1, null, GameString.GetString("MAINTENANCE"));
+				DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("MAINTENANCE"));
 				DialogManager.GetInstance().SetAutoDestroy(true);
 				DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) => {
 					ChangeState(State.LOGIN);
@@ -627,7 +627,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
 				m_StateSub++;
 
 		        Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		        DialogManager.GetInstance().SetDialogInfo(2, null, GameString.GetString("SYS_NEW_VERSION"));
+		        DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("SYS_NEW_VERSION"));
 		        DialogManager.GetInstance().SetAutoDestroy(true);
 				DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate(int result){
                     if (result == 1) {
