@@ -357,7 +357,7 @@ public class PrizeBoxManager : EL_Singleton<PrizeBoxManager>
 			{
 				message = string.Format(GameString.GetString("PRIZE_BOX_ERROR_CARD_NUM"), this.execPrizeBoxNum);
 			}
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, message);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, message);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 			{
@@ -374,7 +374,7 @@ public class PrizeBoxManager : EL_Singleton<PrizeBoxManager>
 		}
 		case -4:
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("GACHA_ERROR_GACHA_UPDATED"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("GACHA_ERROR_GACHA_UPDATED"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 			{
@@ -383,7 +383,7 @@ public class PrizeBoxManager : EL_Singleton<PrizeBoxManager>
 			break;
 		case -3:
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("GACHA_ERROR_EVENT_DATE"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("GACHA_ERROR_EVENT_DATE"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 			{
@@ -392,7 +392,7 @@ public class PrizeBoxManager : EL_Singleton<PrizeBoxManager>
 			break;
 		case -1:
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, string.Format(GameString.GetString("GACHA_ERROR_EVENT_POINT"), this.prizeBoxData.pointName));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, string.Format(GameString.GetString("GACHA_ERROR_EVENT_POINT"), this.prizeBoxData.pointName));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 			{
@@ -400,7 +400,7 @@ public class PrizeBoxManager : EL_Singleton<PrizeBoxManager>
 			});
 			break;
 		default:
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, errorCode, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, errorCode, delegate(int _result)
 			{
 				EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 			}, 0);

@@ -1751,7 +1751,7 @@ public class cardStatusView : MonoBehaviour
 	private void OnButtonDecide(EX2D_Button button)
 	{
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, close_conf_text);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, close_conf_text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 		{
@@ -2214,7 +2214,7 @@ public class cardStatusView : MonoBehaviour
 			m_Mask_ButtonUIMan.setFavoriteButton(true);
 			EL_Singleton<EditCardManager>.GetInstance().SetFavorite(m_cardNo, true);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1 ,null ,GameString.GetString("CARD_FAVORITE_ATTENTION"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK ,null ,GameString.GetString("CARD_FAVORITE_ATTENTION"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		}
 		else
@@ -2589,11 +2589,11 @@ public class cardStatusView : MonoBehaviour
 		Instantiate(Resources.Load("Prefabs/System/Dialog/DialogBasic"));
 		if (isLegendViewMode)
 		{
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, m_Info.AdvancedAnswerSkillName, m_Info.AdvancedAnswerSkillDetail, true);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, m_Info.AdvancedAnswerSkillName, m_Info.AdvancedAnswerSkillDetail, true);
 		}
 		else
 		{
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, m_Info.skill_1, m_Info.skill_1_detail, true);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, m_Info.skill_1, m_Info.skill_1_detail, true);
 		}
 	}
 
@@ -2628,12 +2628,12 @@ public class cardStatusView : MonoBehaviour
 		if (!isLegendViewMode)
 		{
 			string detail = (m_Info.skill_2_timing <= 0) ? m_Info.skill_2_detail : string.Format(GameString.GetString("CARD_SKILL_DESCRIPTION"), m_Info.skill_2_detail, m_Info.skill_2_timing, true);
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, m_Info.skill_2, detail, true);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, m_Info.skill_2, detail, true);
 		}
 		else
 		{
 			string detail = (m_Info.adSpSkill_timing <= 0) ? m_Info.AdvancedSkillDetail : string.Format(GameString.GetString("CARD_SKILL_DESCRIPTION"), m_Info.AdvancedSkillDetail, m_Info.adSpSkill_timing);
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, m_Info.AdvancedSkillName, detail, true);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, m_Info.AdvancedSkillName, detail, true);
 		}
 	}
 
@@ -2781,7 +2781,7 @@ public class cardStatusView : MonoBehaviour
 
         string title = GameString.GetString("CARD_MANA_RESET_TITLE");
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, errMsg);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, errMsg);
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 
     }
@@ -2823,7 +2823,7 @@ public class cardStatusView : MonoBehaviour
                 (!isLvUpComplete) ? this.GetSetupInfo.exp_next.ToString("#,0") : MAX_LEVEL_EXP_VIEW,
                 (!isLvUpComplete) ? this.GetSetupInfo.exp_req_max.ToString("#,0") : MAX_LEVEL_EXP_VIEW
                 );
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, this.GetSetupInfo.name, detail);
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, this.GetSetupInfo.name, detail);
         }
         else
         {
@@ -2837,7 +2837,7 @@ public class cardStatusView : MonoBehaviour
                 //次の合成に必要な経験値
                 (!isLvUpComplete) ? this.GetSetupInfo.exp_next.ToString("#,0") : MAX_LEVEL_EXP_VIEW
                 );
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, this.GetSetupInfo.name, detail);
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, this.GetSetupInfo.name, detail);
         }
     }
 
@@ -2985,7 +2985,7 @@ public class cardStatusView : MonoBehaviour
     private void ShowUpdateVersionDialog()
     {
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("RECOMMEND_UPDATE_VERSION"));
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("RECOMMEND_UPDATE_VERSION"));
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
         {

@@ -79,7 +79,7 @@ public class LoginBonusCtrl : MonoBehaviour
 		}
 		if (flag)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate
 			{
 				requestLoginStamp(m_isWorld);
 			});
@@ -145,7 +145,7 @@ public class LoginBonusCtrl : MonoBehaviour
 	private void OnButtonPress(EX2D_Button button)
 	{
 		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, GameString.GetString("LOGINBONUS_TITLE"), GameString.GetString("LOGINBONUS_BODY"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("LOGINBONUS_TITLE"), GameString.GetString("LOGINBONUS_BODY"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate
 		{

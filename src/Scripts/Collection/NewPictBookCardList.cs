@@ -709,7 +709,7 @@ public class NewPictBookCardList : IPictBookScene
         string message = string.Format(GameString.GetString("COLLECT_REWARD_MESSAGE"), m_rewardList[m_rewardNo].mainText);
 
         GameObject obj = (GameObject)(GameObject.Instantiate(Resources.Load("Prefabs/System/Dialog")));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, titleText, message);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, titleText, message);
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
         {
@@ -757,7 +757,7 @@ public class NewPictBookCardList : IPictBookScene
     /// </summary>
     private void NetworkFatalError(int result, Action _retry)
     {
-        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (btnResult) =>
+        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (btnResult) =>
         {
             // 通信失敗(結果が失敗)
             if (btnResult == 0)

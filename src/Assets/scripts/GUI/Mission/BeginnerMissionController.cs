@@ -59,7 +59,7 @@ public class BeginnerMissionController : MonoBehaviour
 	{
 		if (result == BeginnerMissionManager.GET_DATA_RESULT.FAILED)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, -50002, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, -50002, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -89,7 +89,7 @@ public class BeginnerMissionController : MonoBehaviour
 	{
 		if (result == BeginnerMissionManager.DOWNLOAD_RESULT.FAILED)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, -50002, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, -50002, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -111,7 +111,7 @@ public class BeginnerMissionController : MonoBehaviour
 	{
 		if (result == BeginnerMissionManager.DOWNLOAD_RESULT.FAILED)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, -50002, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, -50002, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -205,7 +205,7 @@ public class BeginnerMissionController : MonoBehaviour
 			SetInputBlock(false);
 			if (result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 				{
 					if (_result == 1)
 					{
@@ -273,7 +273,7 @@ public class BeginnerMissionController : MonoBehaviour
 			SetInputBlock(false);
 			if (result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 				{
 					if (_result == 1)
 					{
@@ -423,7 +423,7 @@ public class BeginnerMissionController : MonoBehaviour
 	{
 		if (result < 0 || data.areaDataList == null || data.areaDataList.Count <= 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{

@@ -152,7 +152,7 @@ public class PresentEvolveMaterialFilterDialog : MonoBehaviour
         if (m_nowFilterEvolTypeList.Count <= 0)
         {
             Instantiate(Resources.Load("Prefabs/System/Dialog") );
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, GameString.GetString("PRESENT_EVOL_TITLE"), GameString.GetString("PRESENT_EVOL_BODY"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("PRESENT_EVOL_TITLE"), GameString.GetString("PRESENT_EVOL_BODY"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
                 delegate (int result) { //閉じた時に呼び出されるコールバック

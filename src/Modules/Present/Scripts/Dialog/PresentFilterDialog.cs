@@ -108,7 +108,7 @@ public class PresentFilterDialog : MonoBehaviour
         if (m_nowFilterAttrList.Count <= 0)
         {
             Instantiate(Resources.Load("Prefabs/System/Dialog") );
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, GameString.GetString("CARD_FILTER_BREED_DIALOG_WARNING_TITLE"), GameString.GetString("CARD_FILTER_BREED_DIALOG_WARNING_DESCRIPTION"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_FILTER_BREED_DIALOG_WARNING_TITLE"), GameString.GetString("CARD_FILTER_BREED_DIALOG_WARNING_DESCRIPTION"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
                 delegate (int result) { //閉じた時に呼び出されるコールバック

@@ -109,7 +109,7 @@ public class NormalMissionController : TravelJournalMissionBase {
 				text = GameString.GetString( "REWARD_NOT_FOUND" );
 			}
 			Instantiate( Resources.Load("Prefabs/System/Dialog") );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, null, text ); 	// ok/false
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, text ); 	// ok/false
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 		}else{
 			if ( m_onGetRewardTogether != null )

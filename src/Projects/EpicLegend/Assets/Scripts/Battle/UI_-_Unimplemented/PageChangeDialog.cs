@@ -74,7 +74,7 @@ public class PageChangeDialog : MonoBehaviour
 		{
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			DialogManager dm = EL_Singleton<DialogManager>.GetInstance();
-			dm.SetDialogInfo(1, null, GameString.GetString((cur <= m_data.pageMax) ? "PRESENT_PAGE_UNDER" : "PRESENT_PAGE_OVER"));
+			dm.SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString((cur <= m_data.pageMax) ? "PRESENT_PAGE_UNDER" : "PRESENT_PAGE_OVER"));
 			dm.SetAutoDestroy(true);
 			dm.SetOnCloseCompleteDelegate((int _result) => { return; });
 			return;
