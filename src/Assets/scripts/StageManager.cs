@@ -1314,7 +1314,7 @@ public class StageManager : EL_Singleton<StageManager>
 				PlayersStatus.GetInstance().SetTutorialProgress(TUTORIAL_ID.TOURNAMENT_OPEN, 1, null, false);
 			}
         } else if (error != Game.Error.Code.NONE) {
-            DialogManager.I.InvokeCommonErrorDialog(1, (int)error, ret => {
+            DialogManager.I.InvokeCommonErrorDialog(DialogManager.TYPE_OK, (int)error, ret => {
                 // シーン遷移
                 GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
             });

@@ -611,7 +611,7 @@ public class ResourceManager : EL_Singleton<ResourceManager>
             {
                 if( result < 0 )
                 {
-                    EL_Singleton<DialogManager>.I.InvokeNetworkErrorDialog( 2, result, delegate(int _result)
+                    EL_Singleton<DialogManager>.I.InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, delegate(int _result)
                     {
                         if ( _result == 0 ) 
                         {

@@ -3013,7 +3013,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     {
         string str = string.Format(GameString.GetString("SUBMISSION_REWARD_CONFIRM_STAGE"), currentAreaStage.StageName);
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1/*OK*/, null, str);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, str);
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
         {
@@ -3073,7 +3073,7 @@ public class AreaManager : EL_Singleton<AreaManager>
 
         string str = string.Format(GameString.GetString("SUBMISSION_REWARD_CONFIRM_AREA"), this.m_AreaData.name);
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1/*OK*/, null, str);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, str);
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
         {
@@ -3199,7 +3199,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     void OnEventCardMenuConfirm(TalkStoryManager manager)
     {
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2/*YESNO */, null, GameString.GetString("TUTORIAL_CARD_CONF"));
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("TUTORIAL_CARD_CONF"));
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
         {
@@ -3211,7 +3211,7 @@ public class AreaManager : EL_Singleton<AreaManager>
     void OnEventFriendMenuConfirm(TalkStoryManager manager)
     {
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2/*YESNO */, null, GameString.GetString("TUTORIAL_FRIEND_CONF"));
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("TUTORIAL_FRIEND_CONF"));
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) =>
         {

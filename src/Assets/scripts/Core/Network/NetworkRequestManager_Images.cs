@@ -88,7 +88,7 @@ public partial class NetworkRequestManager
 
 					if (result != 0) {
 						if (result == -1121) {
-							EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (1, -1121, (int _result) => {
+							EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_OK, -1121, (int _result) => {
 								requestImageStatus = 2;
 								imageRequestDelegate (requestImageStatus);
 							}, 0);
@@ -96,7 +96,7 @@ public partial class NetworkRequestManager
 							if (result == -1119 || result == -1120) {
 								EL_Singleton<AsyncManager>.GetInstance ().PostSubData (AsyncManager.PostType.IMAGE_ERROR, result.ToString () + "-1, Message:" + m_strImageRecvFailedNotFound);
 							}
-							EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (2, result, (int _result) => {
+							EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_YESNO, result, (int _result) => {
 								if (_result == 0) {
 									EL_Singleton<GameManager>.GetInstance ().ChangeScene (GameManager.SceneState.FATAL);
 								} else {
@@ -216,7 +216,7 @@ public partial class NetworkRequestManager
 
 				if (result != 0) {
 					if (result == -1121) {
-						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (1, result, (int _result) => {
+						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_OK, result, (int _result) => {
 							requestImageStatus = 2;
 							recievedAllTextures (requestImageStatus, texture2DList);
 						}, 0);
@@ -224,7 +224,7 @@ public partial class NetworkRequestManager
 						if (result == -1119 || result == -1120) {
 							EL_Singleton<AsyncManager>.GetInstance ().PostSubData (AsyncManager.PostType.IMAGE_ERROR, result.ToString () + "-2, Message:" + m_strImageRecvFailedNotFound);
 						}
-						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (2, result, (int _result) => {
+						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_YESNO, result, (int _result) => {
 							if (_result == 0) {
 								EL_Singleton<GameManager>.GetInstance ().ChangeScene (GameManager.SceneState.FATAL);
 							} else {
@@ -343,7 +343,7 @@ public partial class NetworkRequestManager
 
 				if (errorCode != 0) {
 					if (errorCode == -1121) {
-						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (1, errorCode, (int _result) => {
+						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_OK, errorCode, (int _result) => {
 							requestImageStatus = 2;
 							onFinished (errorCode);
 						}, 0);
@@ -351,7 +351,7 @@ public partial class NetworkRequestManager
 						if (errorCode == -1119 || errorCode == -1120) {
 							EL_Singleton<AsyncManager>.GetInstance ().PostSubData (AsyncManager.PostType.IMAGE_ERROR, errorCode.ToString () + "-3, Message:" + m_strImageRecvFailedNotFound);
 						}
-						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (2, errorCode, (int _result) => {
+						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_YESNO, errorCode, (int _result) => {
 							if (_result == 0) {
 								EL_Singleton<GameManager>.GetInstance ().ChangeScene (GameManager.SceneState.FATAL);
 							} else {
@@ -485,7 +485,7 @@ public partial class NetworkRequestManager
 				m_imageRetryCount--;
 				retryLoadImage ();
 			} else {
-				EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (2, -1118, (int _result) => {
+				EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_YESNO, -1118, (int _result) => {
 					if (_result == 0) {
 						EL_Singleton<GameManager>.GetInstance ().ChangeScene (GameManager.SceneState.FATAL);
 					} else {
@@ -494,7 +494,7 @@ public partial class NetworkRequestManager
 				}, 0);
 			}
 		} else if (m_isImageCacheError) {
-			EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (1, -1121, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_OK, -1121, (int _result) => {
 				requestImageStatus = 2;
 				m_receiveTextureAction (requestImageStatus, m_imageTable);
 			}, 0);
@@ -638,7 +638,7 @@ public partial class NetworkRequestManager
 
 				if (result != 0) {
 					if (result == -1121) {
-						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (1, -1121, (int _result) => {
+						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_OK, -1121, (int _result) => {
 							requestImageStatus = 2;
 							imageRequestDelegate (requestImageStatus);
 						}, 0);
@@ -646,7 +646,7 @@ public partial class NetworkRequestManager
 						if (result == -1119 || result == -1120) {
 							EL_Singleton<AsyncManager>.GetInstance ().PostSubData (AsyncManager.PostType.IMAGE_ERROR, result.ToString () + "-4, Message:" + m_strImageRecvFailedNotFound);
 						}
-						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (2, result, (int _result) => {
+						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_YESNO, result, (int _result) => {
 							if (_result == 0) {
 								EL_Singleton<GameManager>.GetInstance ().ChangeScene (GameManager.SceneState.FATAL);
 							} else {

@@ -486,7 +486,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("FATAL_ERROR"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FATAL_ERROR"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result)=> {
 			ChangeScene( SceneState.TITLE_MAIN );
@@ -582,7 +582,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	/// </summary>
 	void OnGoldDungeonAreaRequestComplete(int result) {
 		if( result < 0 ) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int retryResult) {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int retryResult) {
 				if( retryResult == 0 ) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -620,7 +620,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 
 		EL_Singleton<ResourceManager>.GetInstance().Load( commandList, delegate(Dictionary<string, ResourceHolder> res) {
 			if( res.Count <= 0 ) {
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, -20000, delegate(int result){
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, -20000, delegate(int result){
 					DownloadGoldDungeonAssets () ;
 				}, 0);
 			} else {
@@ -644,7 +644,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		if( bgmIds.Count > 0 ) {
 			EL_Singleton<SoundManager>.GetInstance().RequestDownloadBGM(bgmIds, delegate(int result) {
 				if(result < 0) {
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, delegate(int _result) {
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int _result) {
 						DownloadGoldDungeonBGM();
 					}, 0);
 				} else {

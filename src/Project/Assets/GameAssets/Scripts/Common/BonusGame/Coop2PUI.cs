@@ -309,14 +309,14 @@ public class Coop2PUI : MonoBehaviour
 		{
 			List_Obj = Instantiate (Resources.Load ("Prefabs/System/Dialog"));
 		}
-		DialogManager.GetInstance ().SetDialogInfo (2, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("RETIRE_MENU_STR1"));
+		DialogManager.GetInstance ().SetDialogInfo (DialogManager.TYPE_YESNO, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("RETIRE_MENU_STR1"));
 		DialogManager.GetInstance ().SetAutoDestroy (true);
 		DialogManager.GetInstance ().SetOnCloseCompleteDelegate ((int result) =>
 		{
 			if (result == 1)
 			{
 				List_Obj = Instantiate (Resources.Load ("Prefabs/System/Dialog"));
-				DialogManager.GetInstance ().SetDialogInfo (2, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("coop2P_RETIRE_MENU_STR"));
+				DialogManager.GetInstance ().SetDialogInfo (DialogManager.TYPE_YESNO, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("coop2P_RETIRE_MENU_STR"));
 				DialogManager.GetInstance ().SetAutoDestroy (true);
 				DialogManager.GetInstance ().SetOnCloseCompleteDelegate ((int result2) => 
 				{
