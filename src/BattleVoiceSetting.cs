@@ -162,7 +162,7 @@ public class BattleVoiceSetting : MonoBehaviour {
 			Instantiate(Resources.Load(PATH_PREFAB_DIALOG));
 			DialogManager dialogManager = EL_Singleton<DialogManager>.GetInstance();
 			dialogManager.SetDialogInfo(
-						1,
+						DialogManager.TYPE_OK,
 						GameString.GetString(KEY_WARNING_TITLE),
 						GameString.GetString(KEY_WARNING_DESCRIPTION)
 			);

@@ -1218,7 +1218,7 @@ public class EventPortalUI : MonoBehaviour
                     if (result < 0)
                     {
                         EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                            2,
+                            DialogManager.TYPE_YESNO,
                             result,
                             (int _result) =>
                             {

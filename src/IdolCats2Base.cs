@@ -1311,7 +1311,7 @@ public class IdolCats2Base : MonoBehaviour
 
                 {
                     dialogManager.InvokeNetworkErrorDialog(
-                        1,
+                        DialogManager.TYPE_OK,
                         status,
                         (result) =>
                         {

@@ -415,7 +415,7 @@ public partial class NetworkRequestManager {
 				{
 					reqRetryCnt = 0;
 					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-						2, -1113, 
+						DialogManager.TYPE_YESNO, -1113, 
 						(int first) =>
 						{
 							if (first == 0)

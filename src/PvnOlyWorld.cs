@@ -647,7 +647,7 @@ public class PvnOlyWorld : MonoBehaviour {
                 break;
                 default: {
                     EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                        2,
+                        DialogManager.TYPE_YESNO,
                         resultu,
                         (dr) => {
                             if (dr == 0) {

@@ -314,7 +314,7 @@ public class RankEventResultNew : PointResultBase
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				1 ,
+				DialogManager.TYPE_OK ,
 				null,
 				msg );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);

@@ -178,7 +178,7 @@ public class PrizeBoxPointGenerator : MonoBehaviour
 			EL_Singleton<EX2D_GUIController>.GetInstance().enable = true;
 
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				1, 
+				DialogManager.TYPE_OK, 
 				result,
 				delegate(int _result)
 				{

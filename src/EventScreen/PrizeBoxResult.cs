@@ -329,7 +329,7 @@ public class PrizeBoxResult : MonoBehaviour
 		{
 			m_isLock = false;
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				2, result,
+				DialogManager.TYPE_YESNO, result,
 				delegate(int _result)
 				{
 					if (_result == 1)

@@ -451,7 +451,7 @@ public class PresentMenu : MonoBehaviour
 			
 			DialogManager dm = DialogManager.GetInstance();
 			dm.InvokeNetworkErrorDialog(
-				2, result,
+				DialogManager.TYPE_YESNO, result,
 				(_result) => 
 				{
 					if (_result == 0)
@@ -498,7 +498,7 @@ public class PresentMenu : MonoBehaviour
 
 			DialogManager dm = DialogManager.GetInstance();
 			dm.InvokeNetworkErrorDialog(
-				1, result,
+				DialogManager.TYPE_OK, result,
 				(_result) => 
 				{ 
 					this.state = STATE.MAIN;
@@ -644,7 +644,7 @@ public class PresentMenu : MonoBehaviour
 			SoundManager.GetInstance().PlaySE(SoundManager.SE.Cancel);
 
 			DialogManager.GetInstance().InvokeNetworkErrorDialog(
-				2, result,
+				DialogManager.TYPE_YESNO, result,
 				(_result) =>
 				{
 					if (_result == 0)

@@ -255,7 +255,7 @@ public class PhoneChangeHelp : MonoBehaviour
 			this.ChangeState( STATE.DIALOG );
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				1,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString( "ADVANCED_LOGIN_PASSWORD_FORGET_ERROR" ) );
 			 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );

@@ -78,7 +78,7 @@ public class PhoneChangeInputGoogle : MonoBehaviour
 			this.ChangeState( STATE.DIALOG );
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-																1,
+																DialogManager.TYPE_OK,
 																null,
 																GameString.GetString( "ADVANCED_ERROR_MAIL" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
@@ -110,7 +110,7 @@ public class PhoneChangeInputGoogle : MonoBehaviour
 		{				
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				1,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString( "ADVANCED_LOGIN_ERROR" ) );
 
@@ -127,7 +127,7 @@ public class PhoneChangeInputGoogle : MonoBehaviour
 			
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				1,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString( "ADVANCED_LOGIN_OK" ) );
 

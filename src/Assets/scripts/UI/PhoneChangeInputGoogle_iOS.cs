@@ -131,7 +131,7 @@ public class PhoneChangeInputGoogle_iOS : MonoBehaviour
 			this.ChangeState( STATE.DIALOG );
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-																1,
+																DialogManager.TYPE_OK,
 																null,
 																GameString.GetString( "ADVANCED_ERROR_MAIL" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
@@ -146,7 +146,7 @@ public class PhoneChangeInputGoogle_iOS : MonoBehaviour
 			this.ChangeState( STATE.DIALOG );
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-																1,
+																DialogManager.TYPE_OK,
 																null,
 																GameString.GetString( "ADVANCED_ERROR_PASSWORD" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
@@ -174,7 +174,7 @@ public class PhoneChangeInputGoogle_iOS : MonoBehaviour
 		{
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				1,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString( "ADVANCED_LOGIN_ERROR" ) );
 
@@ -191,7 +191,7 @@ public class PhoneChangeInputGoogle_iOS : MonoBehaviour
 			
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				1,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString( "ADVANCED_LOGIN_OK" ) );
 

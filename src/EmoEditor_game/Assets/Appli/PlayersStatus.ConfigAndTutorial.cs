@@ -633,7 +633,7 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
                    NetworkRequestManager.GetInstance().storeFinishedTutorialStep((int)TutorialId_Temp, OnFinishedTutorialStepComplete);
                };
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                1,
+                DialogManager.TYPE_OK,
                 result,
                 retryAction,
                 0

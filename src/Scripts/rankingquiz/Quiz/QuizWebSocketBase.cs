@@ -339,7 +339,7 @@ public abstract class QuizWebSocketBase
         {
             //接続できません
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                1,-100000,
+                DialogManager.TYPE_OK,-100000,
                 (int _ret)=>{
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                 },

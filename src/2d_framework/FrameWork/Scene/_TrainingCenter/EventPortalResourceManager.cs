@@ -160,7 +160,7 @@ public class EventPortalResourceManager : MonoBehaviour
         {
             DialogManager manager = DialogManager.GetInstance();
             manager.InvokeNetworkErrorDialog(
-            1,
+            DialogManager.TYPE_OK,
             result, (_result) =>
             {
                 RequestCharaImage();
@@ -213,7 +213,7 @@ public class EventPortalResourceManager : MonoBehaviour
         {
             DialogManager manager = DialogManager.GetInstance();
             manager.InvokeNetworkErrorDialog(
-            1,
+            DialogManager.TYPE_OK,
             result, (_result) =>
             {
                 RequestBannerImage();

@@ -235,7 +235,7 @@ public class GrowUpAvatarSceneController : MonoBehaviour
         if (result < 0)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                 2,
+                 DialogManager.TYPE_YESNO,
                  result,
                  (_result) =>
                  {
@@ -274,7 +274,7 @@ public class GrowUpAvatarSceneController : MonoBehaviour
         if (result < 0)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-                2,
+                DialogManager.TYPE_YESNO,
                  result,
                  (_result) =>
                  {
