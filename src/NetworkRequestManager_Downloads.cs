@@ -418,7 +418,7 @@ public partial class NetworkRequestManager {
 						DialogManager.TYPE_YESNO, -1113, 
 						(int first) =>
 						{
-							if (first == 0)
+							if (first == DialogManager.RESULT_NO)
 							{
 								EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 							}

@@ -1368,7 +1368,7 @@ public class StageManager : EL_Singleton<StageManager>
 			);
 			DialogManager.I.SetAutoDestroy(true);
 			DialogManager.I.SetOnCloseCompleteDelegate((int result) => {
-				if (result == 1) {
+				if (result == DialogManager.RESULT_YES) {
 					GameManager.GetInstance().ChangeScene(GameManager.SceneState.CARD_MAIN);
 				}
 				else {
@@ -1429,7 +1429,7 @@ public class StageManager : EL_Singleton<StageManager>
 				// エラー表示
 				DialogManager.I.InvokeNetworkErrorDialog(
 					(int)DialogManager.ButtonType.kOKCancel, resultu, _result => {
-						if (_result == 0) {
+						if (_result == DialogManager.RESULT_NO) {
 							OnQuestConfirmComplete();
 						}
 						else {
@@ -1733,7 +1733,7 @@ public class StageManager : EL_Singleton<StageManager>
         if (result < 0) {
             DialogManager.I.InvokeNetworkErrorDialog(
                 (int)DialogManager.ButtonType.kOKCancel, result, ret => {
-                    if (ret == 1) {
+                    if (ret == DialogManager.RESULT_YES) {
                         LoadDefenceMemberIcon();
                     }
                     else {
@@ -1806,7 +1806,7 @@ public class StageManager : EL_Singleton<StageManager>
         }
         else if (result < 0) {
             DialogManager.I.InvokeNetworkErrorDialog((int)DialogManager.ButtonType.kOKCancel, result, _result => {
-                if (_result == 0) {
+                if (_result == DialogManager.RESULT_NO) {
                     OnQuestConfirmComplete();
                 }
                 else {

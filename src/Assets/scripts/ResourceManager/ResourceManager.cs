@@ -613,7 +613,7 @@ public class ResourceManager : EL_Singleton<ResourceManager>
                 {
                     EL_Singleton<DialogManager>.I.InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, delegate(int _result)
                     {
-                        if ( _result == 0 ) 
+                        if ( _result == DialogManager.RESULT_NO ) 
                         {
                             if ( onComplete != null )
                                 onComplete( result, textureArray );

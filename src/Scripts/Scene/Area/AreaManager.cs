@@ -341,7 +341,7 @@ public class AreaManager : EL_Singleton<AreaManager>
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
             {
-                if (_result == 0)
+                if (_result == DialogManager.RESULT_NO)
                 {
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                 }
@@ -3276,7 +3276,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             {
                 EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
                 {
-                    if (_result == 0)
+                    if (_result == DialogManager.RESULT_NO)
                     {
                         this.OnCloseStageComplete(-1);
                     }
@@ -3437,7 +3437,7 @@ public class AreaManager : EL_Singleton<AreaManager>
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
             {
-                if (_result == 0)
+                if (_result == DialogManager.RESULT_NO)
                 {
                     OnEventQuestCloseComplete(-1);
                 }
@@ -3517,7 +3517,7 @@ public class AreaManager : EL_Singleton<AreaManager>
             {
                 EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
                 {
-                    if (_result == 0)
+                    if (_result == DialogManager.RESULT_NO)
                     {
                         this.OnEventQuestCloseComplete(-1);
                     }
@@ -3607,7 +3607,7 @@ public class AreaManager : EL_Singleton<AreaManager>
         {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) => 
             {
-				if (_result == 0) {
+				if (_result == DialogManager.RESULT_NO) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				} else {
 					NetworkRequestManager.GetInstance ().requestAreaEventPictBook (m_AreaData.id, new NetworkRequestManager.GetAreaEventPictBookDelegate (OnCompleteGetPictBookData));
@@ -3662,7 +3662,7 @@ public class AreaManager : EL_Singleton<AreaManager>
         {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) => 
             {
-				if (_result == 0) {
+				if (_result == DialogManager.RESULT_NO) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				} else {
 					NetworkRequestManager.GetInstance().requestImagesByPath(m_pBookImagePathList, OnCompleteRequestPictBookImage);
@@ -4014,7 +4014,7 @@ public class AreaManager : EL_Singleton<AreaManager>
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
             {
-                if (_result == 0)
+                if (_result == DialogManager.RESULT_NO)
                 {
                     this.OnEventQuestCloseComplete(-1);
                 }
@@ -4433,7 +4433,7 @@ public class AreaManager : EL_Singleton<AreaManager>
         {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(NetworkErrorDialog.Type.RETRY, result, (_result) =>
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					this.SetActive(true);
 					Destroy(this.m_materialListDialog.gameObject);

@@ -97,7 +97,7 @@ public partial class NetworkRequestManager
 								EL_Singleton<AsyncManager>.GetInstance ().PostSubData (AsyncManager.PostType.IMAGE_ERROR, result.ToString () + "-1, Message:" + m_strImageRecvFailedNotFound);
 							}
 							EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_YESNO, result, (int _result) => {
-								if (_result == 0) {
+								if (_result == DialogManager.RESULT_NO) {
 									EL_Singleton<GameManager>.GetInstance ().ChangeScene (GameManager.SceneState.FATAL);
 								} else {
 									requestImageData (imageDataList, imageSizeType, createImageRequest, setImage, recieveImage, imageRequestDelegate, reqRetryCnt);
@@ -225,7 +225,7 @@ public partial class NetworkRequestManager
 							EL_Singleton<AsyncManager>.GetInstance ().PostSubData (AsyncManager.PostType.IMAGE_ERROR, result.ToString () + "-2, Message:" + m_strImageRecvFailedNotFound);
 						}
 						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_YESNO, result, (int _result) => {
-							if (_result == 0) {
+							if (_result == DialogManager.RESULT_NO) {
 								EL_Singleton<GameManager>.GetInstance ().ChangeScene (GameManager.SceneState.FATAL);
 							} else {
 								requestImagesByPath (imagePathArray, recievedAllTextures, reqRetryCnt, needReadable);
@@ -352,7 +352,7 @@ public partial class NetworkRequestManager
 							EL_Singleton<AsyncManager>.GetInstance ().PostSubData (AsyncManager.PostType.IMAGE_ERROR, errorCode.ToString () + "-3, Message:" + m_strImageRecvFailedNotFound);
 						}
 						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_YESNO, errorCode, (int _result) => {
-							if (_result == 0) {
+							if (_result == DialogManager.RESULT_NO) {
 								EL_Singleton<GameManager>.GetInstance ().ChangeScene (GameManager.SceneState.FATAL);
 							} else {
 								requestCacheImagesByPath (imagePathArray, onFinished, reqRetryCnt);
@@ -486,7 +486,7 @@ public partial class NetworkRequestManager
 				retryLoadImage ();
 			} else {
 				EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_YESNO, -1118, (int _result) => {
-					if (_result == 0) {
+					if (_result == DialogManager.RESULT_NO) {
 						EL_Singleton<GameManager>.GetInstance ().ChangeScene (GameManager.SceneState.FATAL);
 					} else {
 						retryLoadImage ();
@@ -647,7 +647,7 @@ public partial class NetworkRequestManager
 							EL_Singleton<AsyncManager>.GetInstance ().PostSubData (AsyncManager.PostType.IMAGE_ERROR, result.ToString () + "-4, Message:" + m_strImageRecvFailedNotFound);
 						}
 						EL_Singleton<DialogManager>.GetInstance ().InvokeNetworkErrorDialog (DialogManager.TYPE_YESNO, result, (int _result) => {
-							if (_result == 0) {
+							if (_result == DialogManager.RESULT_NO) {
 								EL_Singleton<GameManager>.GetInstance ().ChangeScene (GameManager.SceneState.FATAL);
 							} else {
 								requestImageData (imgContainingData, createImageRequest, setImage, imageRequestDelegate, reqRetryCnt);

@@ -583,7 +583,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 	void OnGoldDungeonAreaRequestComplete(int result) {
 		if( result < 0 ) {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int retryResult) {
-				if( retryResult == 0 ) {
+				if( retryResult == DialogManager.RESULT_NO ) {
 					ChangeScene(SceneState.FATAL);
 				} else {
 					GoldDungeonAreaAction action = new GoldDungeonAreaAction();
