@@ -487,7 +487,7 @@ public class ConfigManager : ConfigBase
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("SYS_CACHE_CLEAR_WARNING"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
-			if (result == 1)
+			if (result == DialogManager.RESULT_YES)
 			{
 				ImageCache.DeleteImageCacheAll();
 				AssetCommon.DeleteAssetBundleCacheAll();

@@ -1222,7 +1222,7 @@ public class EventPortalUI : MonoBehaviour
                             result,
                             (int _result) =>
                             {
-                                if (_result == 1)
+                                if (_result == DialogManager.RESULT_YES)
                                 {
                                     m_portalMgr.SetState(EventPortalManager.STATE.NONE);
                                     RequestQuestList(info, onComp);

@@ -361,7 +361,7 @@ public class PrizeBoxManager : EL_Singleton<PrizeBoxManager>
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 			{
-				if (_result == 1)
+				if (_result == DialogManager.RESULT_YES)
 				{
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.CARD_MAIN);
 				}

@@ -650,7 +650,7 @@ public class PvnOlyWorld : MonoBehaviour {
                         DialogManager.TYPE_YESNO,
                         resultu,
                         (dr) => {
-                            if (dr == 0) {
+                            if (dr == DialogManager.RESULT_NO) {
                                 EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                             } else {
                                 // リトライ

@@ -1755,7 +1755,7 @@ public class cardStatusView : MonoBehaviour
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 		{
-			if (result == 1)
+			if (result == DialogManager.RESULT_YES)
 			{
 				CloseAction(result);
 			}
@@ -2989,7 +2989,7 @@ public class cardStatusView : MonoBehaviour
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
         {
-            if (_result == 1)
+            if (_result == DialogManager.RESULT_YES)
             {
                 Native.launchMyselfMarket();
             }

@@ -332,7 +332,7 @@ public class PrizeBoxResult : MonoBehaviour
 				DialogManager.TYPE_YESNO, result,
 				delegate(int _result)
 				{
-					if (_result == 1)
+					if (_result == DialogManager.RESULT_YES)
 					{	// 再試行
 						this.LoadStatusTexture();
 					}

@@ -760,7 +760,7 @@ public class NewPictBookCardList : IPictBookScene
         EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (btnResult) =>
         {
             // 通信失敗(結果が失敗)
-            if (btnResult == 0)
+            if (btnResult == DialogManager.RESULT_NO)
             {
                 EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
             }

@@ -50,7 +50,7 @@ public class ConfirmNewGamePlus : MonoBehaviour
             EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString("START_NEW_GAME_PLUS"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result)=>{
-				if ( result == 1 && !isLoadingNewGamePlus )
+				if ( result == DialogManager.RESULT_YES && !isLoadingNewGamePlus )
 				{
 					isLoadingNewGamePlus = true;
 					NetworkRequestManager.GetInstance().requestUsingCrystal(6, OnUsingCrystalComplete, 0);
@@ -83,7 +83,7 @@ public class ConfirmNewGamePlus : MonoBehaviour
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString("ERROR_INSUFFICIENT_CRYSTAL"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result)=>{
-				if ( _result == 1 )
+				if ( _result == DialogManager.RESULT_YES )
 				{
                     CleanUpConfig();
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.SHOP_MAIN);
@@ -104,7 +104,7 @@ public class ConfirmNewGamePlus : MonoBehaviour
 		else if ( result < 0 )
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result )=> {
-				if ( _result == 1 )
+				if ( _result == DialogManager.RESULT_YES )
 				{
 					isLoadingNewGamePlus = true;
 					NetworkRequestManager.GetInstance().requestUsingCrystal(6, OnUsingCrystalComplete, 0);

@@ -486,7 +486,7 @@ public class ConfigVoiceAdd : ConfigBase
 		DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO,null,GameString.GetString("SYS_CACHE_CLEAR_WARNING"));
 		DialogManager.GetInstance().SetAutoDestroy(true);
 		DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate(int result){
-			if(result == 1)
+			if(result == DialogManager.RESULT_YES)
 			{
 				ImageCache.DeleteImageCacheAll();
 				AssetCommon.DeleteAssetBundleCacheAll();

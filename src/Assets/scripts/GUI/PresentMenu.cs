@@ -647,7 +647,7 @@ public class PresentMenu : MonoBehaviour
 				DialogManager.TYPE_YESNO, result,
 				(_result) =>
 				{
-					if (_result == 0)
+					if (_result == DialogManager.RESULT_NO)
 					{ // タイトルに戻す.
 						GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL); }
 					else
@@ -744,7 +744,7 @@ public class PresentMenu : MonoBehaviour
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate((_result) => 
 			{
-				if (_result == 1)
+				if (_result == DialogManager.RESULT_YES)
 				{
 					GameManager.GetInstance().ChangeScene(GameManager.SceneState.CARD_MAIN);
 				}

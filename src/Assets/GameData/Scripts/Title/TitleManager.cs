@@ -345,7 +345,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
 				AbstractDialog.ButtonType.YesNo,
 				result,
 				(int _result) => {
-					if ( _result == 0 ) {
+					if ( _result == DialogManager.RESULT_NO ) {
 						ChangeState(State.LOGIN);
 					} else {
 						NetworkRequestManager.GetInstance().requestUserMultiDeckData(AbstractNetworkAction.userId, OnUserMultiDeckDataComplete);
@@ -630,7 +630,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
 		        DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("SYS_NEW_VERSION"));
 		        DialogManager.GetInstance().SetAutoDestroy(true);
 				DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate(int result){
-                    if (result == 1) {
+                    if (result == DialogManager.RESULT_YES) {
                         Native.launchMyselfMarket();
 					}
 					ChangeState(m_State + 1);

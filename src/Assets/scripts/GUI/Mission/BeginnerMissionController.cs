@@ -61,7 +61,7 @@ public class BeginnerMissionController : MonoBehaviour
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, -50002, delegate(int _result)
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					Close();
 				}
@@ -91,7 +91,7 @@ public class BeginnerMissionController : MonoBehaviour
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, -50002, delegate(int _result)
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					Close();
 				}
@@ -113,7 +113,7 @@ public class BeginnerMissionController : MonoBehaviour
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, -50002, delegate(int _result)
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					Close();
 				}
@@ -207,7 +207,7 @@ public class BeginnerMissionController : MonoBehaviour
 			{
 				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 				{
-					if (_result == 1)
+					if (_result == DialogManager.RESULT_YES)
 					{
 						StartRequestGetReward(missionData, listIndex);
 					}
@@ -275,7 +275,7 @@ public class BeginnerMissionController : MonoBehaviour
 			{
 				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 				{
-					if (_result == 1)
+					if (_result == DialogManager.RESULT_YES)
 					{
 						StartRequestGetCompleteReward();
 					}
@@ -425,7 +425,7 @@ public class BeginnerMissionController : MonoBehaviour
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				}

@@ -239,7 +239,7 @@ public class GrowUpAvatarSceneController : MonoBehaviour
                  result,
                  (_result) =>
                  {
-                     if (_result == 0)
+                     if (_result == DialogManager.RESULT_NO)
                      {
                          EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                      }
@@ -278,7 +278,7 @@ public class GrowUpAvatarSceneController : MonoBehaviour
                  result,
                  (_result) =>
                  {
-                     if (_result == 0)
+                     if (_result == DialogManager.RESULT_NO)
                      {
                          EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                      }

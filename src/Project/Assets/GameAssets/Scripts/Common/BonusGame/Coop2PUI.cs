@@ -313,14 +313,14 @@ public class Coop2PUI : MonoBehaviour
 		DialogManager.GetInstance ().SetAutoDestroy (true);
 		DialogManager.GetInstance ().SetOnCloseCompleteDelegate ((int result) =>
 		{
-			if (result == 1)
+			if (result == DialogManager.RESULT_YES)
 			{
 				List_Obj = Instantiate (Resources.Load ("Prefabs/System/Dialog"));
 				DialogManager.GetInstance ().SetDialogInfo (DialogManager.TYPE_YESNO, GameString.GetString("RETIRE_MENU_HEAD"), GameString.GetString("coop2P_RETIRE_MENU_STR"));
 				DialogManager.GetInstance ().SetAutoDestroy (true);
 				DialogManager.GetInstance ().SetOnCloseCompleteDelegate ((int result2) => 
 				{
-					if (result2 == 1)
+					if (result2 == DialogManager.RESULT_YES)
 					{
 						QuizManager.GetInstance().RetireRaidBattle();
 					}
