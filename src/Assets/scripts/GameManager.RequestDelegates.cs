@@ -69,7 +69,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
 				{
-					if (0 == _result)
+					if (DialogManager.RESULT_NO == _result)
 						EL_Singleton<GameManager>.GetInstance().ChangeScene( SceneState.FATAL );
 					else
 						requestLoadGuildBannerImage();
@@ -145,7 +145,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
 				{
-					if (0 == _result)
+					if (DialogManager.RESULT_NO == _result)
 						EL_Singleton<GameManager>.GetInstance().ChangeScene( SceneState.FATAL );
 					else
 						requestLoadRaidBannerImage();
@@ -179,7 +179,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
 				{
-					if (0 == _result)
+					if (DialogManager.RESULT_NO == _result)
 						ChangeScene( SceneState.FATAL );
 					else
 					{
@@ -267,7 +267,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
 			    {
-					if (0 == _result)
+					if (DialogManager.RESULT_NO == _result)
 						ChangeScene( SceneState.FATAL );
 					else
 						NetworkRequestManager.GetInstance().requestPresentList(AbstractNetworkAction.userId, present_page,
@@ -346,7 +346,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
 				{
-					if (0 == _result)
+					if (DialogManager.RESULT_NO == _result)
 						ChangeScene( SceneState.FATAL );
 					else
 						EL_Singleton<PlayersStatus>.GetInstance().NetworkRequest_UserStatusData(DelegatePresentUserStatus);
@@ -368,7 +368,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
 				{
-					if( 0 == _result )
+					if( DialogManager.RESULT_NO == _result )
 						ChangeScene( GameManager.SceneState.FATAL );
 					else
 						NetworkRequestManager.GetInstance().requestTutorialChoosingCardList(DelegateTutorialChoosingCardList);
@@ -405,7 +405,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, result, delegate(int _result)
 				{
-					if( 0 == _result )
+					if( DialogManager.RESULT_NO == _result )
 						ChangeScene( GameManager.SceneState.FATAL );
 					else
 						DelegateTutorialChoosingCardList(0, tutorialChoosingCardList);
@@ -436,7 +436,7 @@ public partial class GameManager : EL_Singleton<GameManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.NETWORK_ERROR_TYPE.OTHER_IMAGES, status, delegate(int _result)
 				    {
-						if (0 == _result)
+						if (DialogManager.RESULT_NO == _result)
 							ChangeScene( GameManager.SceneState.FATAL );
 						else
 							NetworkRequestManager.GetInstance().requestSendSerialList(DelegateSerialList);

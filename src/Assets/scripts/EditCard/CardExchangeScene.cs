@@ -212,7 +212,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
                 result,
                 (_result) =>
                 {
-                    if (_result == 0)
+                    if (_result == DialogManager.RESULT_NO)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
@@ -254,7 +254,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
                 result,
                 (_result) =>
                 {
-                    if (_result == 0)
+                    if (_result == DialogManager.RESULT_NO)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
@@ -348,7 +348,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
                 result,
                 (_result) =>
                 {
-                    if (_result == 0)
+                    if (_result == DialogManager.RESULT_NO)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
@@ -465,7 +465,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
             result,
             (_result) =>
             {
-                if (_result == 0)
+                if (_result == DialogManager.RESULT_NO)
                 {
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                 }
@@ -511,7 +511,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
                 result,
                 (_result) =>
                 {
-                    if (_result == 0)
+                    if (_result == DialogManager.RESULT_NO)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
@@ -563,7 +563,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
             result,
             (_result) =>
                 {
-                    if (_result == 0)
+                    if (_result == DialogManager.RESULT_NO)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
@@ -815,7 +815,7 @@ public class CardExchangeScene : EL_Singleton<CardExchangeScene>
                 result,
                 (_result) =>
                 {
-                    if (_result == 0)
+                    if (_result == DialogManager.RESULT_NO)
                     {
                         EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }

@@ -1323,7 +1323,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
 			{
-				if (_result == 0 )
+				if (_result == DialogManager.RESULT_NO )
 				{
 					GameManager.I.ChangeScene(GameManager.SceneState.FATAL);
 				}
@@ -1431,7 +1431,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					GameManager.I.ChangeScene(GameManager.SceneState.FATAL);
 				}
@@ -1736,7 +1736,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					GameManager.I.ChangeScene(GameManager.SceneState.FATAL);
 				}
@@ -2572,7 +2572,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, status, (_result) =>
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					GameManager.I.ChangeScene(GameManager.SceneState.FATAL);
 				}
@@ -2693,7 +2693,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, status, (_result) =>
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					GameManager.I.ChangeScene(GameManager.SceneState.FATAL);
 				}
@@ -3509,7 +3509,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
              {
-                if (_result == 0 )
+                if (_result == DialogManager.RESULT_NO )
                 {
                     GameManager.I.ChangeScene(GameManager.SceneState.FATAL);
                 }
@@ -3683,7 +3683,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 	        {
 	            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, state, (result) =>
 	            {
-	                if (result != 0)
+	                if (result != DialogManager.RESULT_NO)
 	                {
 	                    RequestEvolve(baseInfo, materialInfos, onComplete, selectCardId);
 	                }
@@ -3736,7 +3736,7 @@ public class EditCardManager : EL_Singleton<EditCardManager>
 				if (result <= 0) {
 					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (r) => 
                     {
-                        if (r == 1) {
+                        if (r == DialogManager.RESULT_YES) {
 							RequestBulkEvolve(baseInfo, materialInfos, onComplete);
 						} else {
 							GameManager.I.ChangeScene(GameManager.SceneState.FATAL);

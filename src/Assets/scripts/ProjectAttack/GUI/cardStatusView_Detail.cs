@@ -264,7 +264,7 @@ public class cardStatusView_Detail : MonoBehaviour
 				DialogManager.TYPE_YESNO,
 				result,
 				(int _result) => {
-					if (_result == 0) {
+					if (_result == DialogManager.RESULT_NO) {
 						closeWindow();
 						EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 					} else {
@@ -296,7 +296,7 @@ public class cardStatusView_Detail : MonoBehaviour
 				DialogManager.TYPE_YESNO,
 				result,
 				(int _result) => {
-					if (_result == 0) {
+					if (_result == DialogManager.RESULT_NO) {
 						closeWindow();
 						EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 					} else {
@@ -453,7 +453,7 @@ public class cardStatusView_Detail : MonoBehaviour
 				DialogManager.TYPE_YESNO,
 				result,
 				(int _result) => {
-					if (_result == 0) {
+					if (_result == DialogManager.RESULT_NO) {
 						EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 					} else {
 						NetworkRequestManager.GetInstance().RequestSetReserveCard(originSetupInfo.m_userDeckData.id, m_confirmCardID, OnCompleteRequestSetReserveCard);

@@ -583,7 +583,7 @@ public class DefenceRanking : IDefenceScene
 			// ネットワークエラーを確認した後の挙動
 			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) {
 				// リトライ
-				if (_result == 1) {
+				if (_result == DialogManager.RESULT_YES) {
 					RequestPersonalRanking();
 				} else {
 					// FATALに戻る
@@ -624,7 +624,7 @@ public class DefenceRanking : IDefenceScene
 			// ネットワークエラーを確認した後の挙動
 			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) {
 				// リトライ
-				if (_result == 1) {
+				if (_result == DialogManager.RESULT_YES) {
 					RequestTotalRanking();
 				} else {
 					// FATALに戻る
@@ -666,7 +666,7 @@ public class DefenceRanking : IDefenceScene
 			// ネットワークエラーを確認した後の挙動
 			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) {
 				// リトライ
-				if (_result == 1) {
+				if (_result == DialogManager.RESULT_YES) {
 					RequestTeamRanking();
 				} else {
 					// FATALに戻る
@@ -1052,7 +1052,7 @@ public class DefenceRanking : IDefenceScene
 		if (result < 0) {
 			// ネットワークエラーを確認した後の挙動
 			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) {
-				if (_result == 0) {
+				if (_result == DialogManager.RESULT_NO) {
 					m_isBlock = false;
 					// スワイプを有効
 					EL_Singleton<EX2D_SwipeController>.GetInstance().SetEnable(true, gameObject);

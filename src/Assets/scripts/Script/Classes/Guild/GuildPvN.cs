@@ -462,7 +462,7 @@ public class GuildPvN : MonoBehaviour
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate (int result)
         {
-            if (result == 1)
+            if (result == DialogManager.RESULT_YES)
             {
                 QuestConfirm_Impl();
             }
@@ -596,7 +596,7 @@ public class GuildPvN : MonoBehaviour
                 DialogManager.TYPE_YESNO, result,
                 (int _result) =>
                 {
-                    if (_result == 0)
+                    if (_result == DialogManager.RESULT_NO)
                     {
                         GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     }
@@ -644,7 +644,7 @@ public class GuildPvN : MonoBehaviour
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate (int result)
             {
-                if (result == 1)
+                if (result == DialogManager.RESULT_YES)
                 {
                     // デッキ画面を開く
                     GameManager.GetInstance().ChangeScene(GameManager.SceneState.CARD_MAIN);

@@ -698,7 +698,7 @@ public class GuildEventQuest : MonoBehaviour
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 			{
-				if (_result == 1)
+				if (_result == DialogManager.RESULT_YES)
 				{
 					Native.launchMyselfMarket();
 				}
@@ -1764,7 +1764,7 @@ public class GuildEventQuest : MonoBehaviour
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 			{
-				if (result == 1)
+				if (result == DialogManager.RESULT_YES)
 				{
 					if (EL_Singleton<GameManager>.GetInstance().IsCoop2P())
 					{
@@ -1824,7 +1824,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, resultu, delegate(int _result)
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					OnQuestConfirmComplete();
 				}
@@ -1906,7 +1906,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					OnQuestConfirmComplete();
 				}
@@ -2160,7 +2160,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					EL_Singleton<GameManager>.I.ChangeScene(GameManager.SceneState.FATAL);
 				}
@@ -2574,7 +2574,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, res, delegate(int _result)
 			{
-				if (_result == 0)
+				if (_result == DialogManager.RESULT_NO)
 				{
 					OnQuestConfirmComplete();
 				}
