@@ -483,6 +483,11 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 		{
 			if ( state_backup == State.Quiz )
 			{
+                foreach (var card in cards)
+                {
+                    stateBackupList.Add(card.state);
+                }
+
 				int numBackupState = stateBackupList.Count;
 				// ステート保存後にアサインで生存したカードすべてにスキルボタンが付いてしまうため、
 				//  スキル発動後のデッキを復帰させる処理.見た目だけで実際のステートは変更しない	
@@ -527,11 +532,6 @@ public partial class QuizManager : EL_Singleton<QuizManager>
 			}
 			else
 			{
-                foreach (var card in cards)
-                {
-                    stateBackupList.Add(card.state);
-                }
-
 				// カードがアイドル・アクティブになるまで待つ.
                 while (deckMan.IsAllIdleOrAvtive() == false)
                 {
