@@ -128,9 +128,9 @@ public partial class Card : Character {
 						if ( target.param.HasSubAttribute && ( subAttrBit & ( 1 << target.param.GetSubAttribute() ) ) != 0 ) {
 							isSubAttrExist = true;
 
-							// Param3が副属性ダメージUP率（Param2分を差し引く）
+							// Param3が副属性ダメージUP率（自身の属性一致時はParam2分を差し引く）
 							if ( ASParam3 != 0 ) {
-								int addVal = ASParam3 - ASParam2;
+								int addVal = isSelfAttrExist ? ASParam3 - ASParam2 : ASParam3;
 								damageRatio += addVal;
 							}
 						}
