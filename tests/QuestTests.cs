@@ -64,4 +64,24 @@ public class QuestTests
 			Assert.Contains("\"questfinished\":false", game.Server.Requests.Single(r => r.Path == "/battlelog").Data);
 		}
 	}
+
+	// The skills device's time attack (its twenty-fourth quest), with 5 seconds for any quiz's right answer (its
+	// quizDifficult, given here to the controller's step data): answered right once the quiz's time is past the
+	// excellent's, the answer still adds the quiz's 5 seconds, and its timer reads 5 seconds more than when answered.
+	[Fact]
+	public void ARightAnswerAddsTheQuizsTimeToTheTimeAttackWithoutAnExcellent()
+	{
+		using (GameHost game = new GameHost(account: "skills"))
+		{
+			QuizManager quiz = QuestWay.PlayToQuiz(game, "QuestItem#24");
+			TimeAttackController timeAttack = GameHost.Shown<TimeAttackController>().Single();
+			GameHost.Field<TimeAttackQuestData>(timeAttack, "m_taQuestData").difficultScoreDict.Add("0,100", 5f);
+			Assert.True(game.RunUntil(() => quiz.GetQuizRestTime() < quiz.GetInvokeASLimitTime(), 30f));
+			QuestWay.Answer(game, true);
+			Assert.True(game.RunUntil(() => quiz.GetState() != QuizManager.State.Quiz, 5f));
+			float left = GameHost.Field<float>(timeAttack, "m_timeScore");
+			Assert.True(game.RunUntil(() => quiz.GetState() == QuizManager.State.GenreSelect, 30f));
+			Assert.Equal(TimeUtils.FloatTimeToMMSSxx(left + 5f), GameHost.Field<exSpriteFont>(timeAttack, "m_timeFont").text);
+		}
+	}
 }

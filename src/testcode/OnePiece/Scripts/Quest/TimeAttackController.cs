@@ -341,9 +341,9 @@ public class TimeAttackController : QuestEventControllerBase, IEffectTarget
 
             if (quizData.isCollect)
             {
+                addTime = m_taQuestData.GetAddTimeByQuiz(quizData.answerRatio);
                 if (quizData.isExcellent)
                 {
-                    addTime = m_taQuestData.GetAddTimeByQuiz(quizData.answerRatio);
                     addTime += m_taQuestData.GetAddTimeByExellent();
                 }
             }
