@@ -117,6 +117,6 @@ public class EffectManager : MonoBehaviour
 	/// <param name="path">リソースパス</param>
 	public EffectController CreateLowEffect( string path )
 	{
-		return CreateEffectByPriority( path, EffectPriority.FIX ) ;
+		return CreateEffectByPriority( path, EffectPriority.LOW ) ;
 	}
 }

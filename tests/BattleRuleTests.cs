@@ -8,6 +8,22 @@ using Xunit;
 
 public class BattleRuleTests
 {
+	// The fewer effects saved (PERFORMANCE_EFFECT 1): the correct answer fells an enemy, and its death effect, of low
+	// priority, is made blank rather than from its prefab.
+	[Fact]
+	public void AFelledEnemysDeathEffectIsBlankWithFewerEffects()
+	{
+		using (GameHost game = new GameHost())
+		{
+			QuestWay.PlayToQuiz(game);
+			PlayerPrefs.SetInt("PERFORMANCE_EFFECT", 1);
+			QuestWay.Answer(game, true);
+			EffectController death = null;
+			Assert.True(game.RunUntil(() => (death = Object.FindObjectsOfType<EffectController>().FirstOrDefault(e => e.GetComponentInParent<Enemy>() != null)) != null, 20f));
+			Assert.Equal("Blank", death.name);
+		}
+	}
+
 	// No answer: the quiz's time runs out on the player loop, and only then is it judged, as incorrect; no card
 	// attacks and the enemies keep their HP.
 	[Fact]
