@@ -64,6 +64,30 @@ public class BuffTests
 		}
 	}
 
+	// A buff's icon made on a card's face (Card.Buff.CreateIcon, the buff icon's base prefab) in the thirteenth quest's
+	// battle: it sits on the card's body at the place given (the first buff icon's, -30, -40, Card.EFFECT_ROOT_POS),
+	// unturned and of its own size, wherever the card stands.
+	[Fact]
+	public void ABuffsIconSitsAtItsPlaceOnTheCardsFace()
+	{
+		using (GameHost game = new GameHost(account: "skills"))
+		{
+			QuestWay.PlayToQuiz(game, "QuestItem#13");
+			Assert.All(EL_Singleton<DeckManager>.I.GetCardList(), c =>
+			{
+				Card.Buff buff = new Card.Buff();
+				buff.type = Card.BuffType.AttackBoost;
+				Vector3 place = new Vector3(-30f, -40f, Card.EFFECT_ROOT_POS);
+				buff.CreateIcon(Card.Buff.InitType.Default, c.CardBody, place, Quaternion.identity, Vector3.one, true, c, false, new[] { BuffIconCreateData.BUFF_SINGLE_ICON_BASE_PREFAB_PATH });
+				Transform icon = buff.icon.transform;
+				Assert.Same(c.CardBody.transform, icon.parent);
+				Assert.Equal(place, icon.localPosition);
+				Assert.Equal(Quaternion.identity, icon.localRotation);
+				Assert.Equal(Vector3.one, icon.localScale);
+			});
+		}
+	}
+
 	// The fourteenth quest: a field attack (enemy skill 32, fixed values: paramType 2) from the only enemy (dark, x1 on
 	// each card) after the first (wrong) answer: each card takes 40 / 2 = 20 at once, and the field holds a buff of 30
 	// for two turns, which strikes each card for 30 / 2 = 15 at each turn's end and ticks down then; after the second

@@ -244,10 +244,10 @@ public partial class Card : Character
 			}
 			
 			SetBuffIconSprite();
+			icon.transform.parent        = parent.transform;
 			icon.transform.localPosition = localPos;
 			icon.transform.localRotation = rotation;
 			icon.transform.localScale    = scale;
-			icon.transform.parent        = parent.transform;
 			
 			// extra処理
 			switch (type)
