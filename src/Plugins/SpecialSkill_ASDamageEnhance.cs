@@ -187,10 +187,10 @@ class SpecialSkill_ASDamageEnhance : SpecialSkill_Recover
 			obj.SetActive( isActive ) ;
 
 			if ( isActive ) {
-				obj.transform.localPosition = Vector3.zero ;
 				if ( parent != null ) {
 					obj.transform.parent = parent.transform ;
 				}
+				obj.transform.localPosition = Vector3.zero ;
 			}
 		}
 	}
