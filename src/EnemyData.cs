@@ -139,8 +139,8 @@ public class EnemyData : CardData
 	}
 
 	public void json2Card(JSONObject jsonObject) {
-		id = getJsonIntField( jsonObject, ID, 0 );
 		if(isShortJsonVersion()) { changeVariableNameForEnemyData(); }
+		id = getJsonIntField( jsonObject, ID, 0 );
 		json2CardData( jsonObject );
 
 		level = getJsonIntField( jsonObject, LEVEL, 0 );
