@@ -243,4 +243,14 @@ public class PvnTests
 			Assert.False(EL_Singleton<GameManager>.I.IsTournament());
 		}
 	}
+
+	// The defence event's presents answered with the daily reward (2nd place) under the key that the defence rewards
+	// read it by: the daily present is read with its place.
+	[Fact]
+	public void DefencePresentsReadTheDailyReward()
+	{
+		DefencePresentData presents = new DefencePresentData();
+		presents.json2PresentData(new JSONObject("{\"defDayRwd\":{\"order\":2,\"presentAdded\":true,\"bannerImg\":\"defence_daily\"}}"));
+		Assert.Equal(2, presents.dailyPresent.rank);
+	}
 }

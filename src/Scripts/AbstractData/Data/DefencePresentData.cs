@@ -12,10 +12,10 @@ public class DefencePresentData : AbstractData
 
 	public void json2PresentData(JSONObject jsonObject) {
 		
-		if( jsonObject.HasField( "defDatRwd" ) )
+		if( jsonObject.HasField( "defDayRwd" ) )
 		{
 			dailyPresent = new PvnEventPresent();
-			dailyPresent.json2Data(jsonObject.GetField("defDatRwd"));
+			dailyPresent.json2Data(jsonObject.GetField("defDayRwd"));
 		}
 
 		if( jsonObject.HasField( "defPsnlRwd" ) )
