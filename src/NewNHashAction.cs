@@ -21,9 +21,9 @@ public class NewNHashAction : AbstractNetworkAction
             // 新規取得
             PlayerPrefs.SetString(AbstractNetworkAction.NETWORKHASH, nHJson.str);
             PlayerPrefs.Save();
-
-            string api = jsonObject.GetField(RESULTDATA).str;
-            NetworkRequestManager.GetInstance().recieveNewNHash(System.Convert.ToInt32(api));
         }
+
+        int result = (int)jsonObject.GetField(RESULTDATA).n;
+        NetworkRequestManager.GetInstance().recieveNewNHash(result);
     }
 }

@@ -105,6 +105,20 @@ public class WorldAndAccountTests
 		}
 	}
 
+	// A new network key that the server refuses (-2, its answer without a key): the caller that asked for it is told the
+	// refusal's code.
+	[Fact]
+	public void ARefusedNetworkKeyIsToldToItsCaller()
+	{
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/register/requestnewnhash", "{\"result\":-2}")))
+		{
+			int status = 0;
+			NetworkRequestManager.GetInstance().requestNewNHash(1, result => status = result);
+			Assert.True(game.RunUntil(() => status != 0, 10f), "the caller was not told");
+			Assert.Equal(-2, status);
+		}
+	}
+
 	// a reward's dialog of the guild shows the rank given (within a few seconds)
 	static bool ShowsReward(GameHost game, int rank)
 	{
