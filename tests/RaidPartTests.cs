@@ -88,4 +88,19 @@ public class RaidPartTests
 			member.Close();
 		}, account: "raidqte");
 	}
+
+	// The raid portal's event (the raidlz device, whose portal's evInfo gives the event's points, pt 1200, and not the
+	// player's order): the points are kept, and the order is not taken from them.
+	[Fact]
+	public void RaidPortalsEventKeepsItsPointsApartFromTheOrder()
+	{
+		using (GameHost game = GameHost.StartAtWorld(account: "raidlz"))
+		{
+			Assert.True(game.Tap("Raid"));
+			Assert.True(game.RunUntil(() => EL_Singleton<GameManager>.I.GetCurrentScene() == GameManager.SceneState.RAID_BATTLE, 20f));
+			RaidAreaData.EventInfo eventInfo = EL_Singleton<GameManager>.I.RaidAreaData.eventInfo;
+			Assert.Equal(1200, eventInfo.currentPoint);
+			Assert.Equal(0, eventInfo.currentOrder);
+		}
+	}
 }

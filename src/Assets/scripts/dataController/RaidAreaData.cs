@@ -299,7 +299,7 @@ public class RaidAreaData : AbstractData
 		private string KEY_CURRENT_POINT = "pt";
 		public int currentPoint;
 
-		private string KEY_CURRENT_ORDER = "pt";
+		private string KEY_CURRENT_ORDER = "order";
 		public int currentOrder;
 		
 		// 国内APKバージョン一致判定
