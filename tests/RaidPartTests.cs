@@ -89,8 +89,8 @@ public class RaidPartTests
 		}, account: "raidqte");
 	}
 
-	// The raid portal's event (the raidlz device, whose portal's evInfo gives the event's points, pt 1200, and not the
-	// player's order): the points are kept, and the order is not taken from them.
+	// The raid portal's event (the raidlz device, whose portal's evInfo gives the event's points, pt 1200, and neither the
+	// player's order nor the app's version flag): the points are kept, and neither the order nor the flag is taken from them.
 	[Fact]
 	public void RaidPortalsEventKeepsItsPointsApartFromTheOrder()
 	{
@@ -101,6 +101,7 @@ public class RaidPartTests
 			RaidAreaData.EventInfo eventInfo = EL_Singleton<GameManager>.I.RaidAreaData.eventInfo;
 			Assert.Equal(1200, eventInfo.currentPoint);
 			Assert.Equal(0, eventInfo.currentOrder);
+			Assert.False(eventInfo.isInvalidApkVer);
 		}
 	}
 }

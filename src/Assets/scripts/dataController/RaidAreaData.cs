@@ -303,7 +303,7 @@ public class RaidAreaData : AbstractData
 		public int currentOrder;
 		
 		// 国内APKバージョン一致判定
-		private string KEY_VALID_APK_VER = "pt";
+		private string KEY_VALID_APK_VER = "grApkVer";
 		public bool isInvalidApkVer;
 		
 		private string KEY_BANNER_IMG = "bannerImg";
