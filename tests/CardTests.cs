@@ -150,6 +150,23 @@ public class CardTests
 		}
 	}
 
+	// A drawn card's marks follow its kind: an ex-awake card (race 4) shows the ex-awake mark, an experience card
+	// (race 3) the experience mark, neither the other's.
+	[Theory]
+	[InlineData(4, true, false)]
+	[InlineData(3, false, true)]
+	public void DrawnCardShowsTheMarkOfItsKind(int race, bool exAwake, bool exp)
+	{
+		string answer = File.ReadAllText(Path.Combine(GameServer.GameServer.DefaultDataFolder, "gacha", "exe.json")).Replace("\"cardId\": 3,", "\"cardId\": 3, \"race\": " + race + ",");
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/gacha/exe", answer)))
+		{
+			Draw(game, "DrawCrystal");
+			Assert.True(game.RunUntil(() => Shown<GachaResult>().Length > 0, 20f));
+			Assert.Equal(exAwake, GameHost.Field<GameObject>(Shown<GachaResult>()[0], "obj_ExAwake_mark").activeSelf);
+			Assert.Equal(exp, GameHost.Field<GameObject>(Shown<GachaResult>()[0], "obj_exp_mark").activeSelf);
+		}
+	}
+
 	// A crystal draw that the server refuses for want of crystals (result -1): the code offers the shop instead, and
 	// no draw is shown.
 	[Fact]

@@ -210,7 +210,7 @@ public class PrizeBoxResult : MonoBehaviour
 		this.evolutionMark.SetActive( card.isEvolutionCard() );	// 進化限界突破フラグを確認
 		this.awakeMark.SetActive(     card.isAwakeCard() );
 		this.expMark.SetActive(       card.isExpCard() );		// 育成限界突破フラグを確認
-		this.exAwakeMark.SetActive(   card.isExpCard() );
+		this.exAwakeMark.SetActive(   card.isExAwakeCard() );
 
 		// LobiExItemPresentAch_01_004153_手持ちカードの表示時のカード枠の追加_UNITY
 		this.evolText.text = card.evoNow.ToString() + "/" + card.evoMax.ToString();

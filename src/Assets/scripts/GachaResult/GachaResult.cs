@@ -124,7 +124,7 @@ public class GachaResult : MonoBehaviour
 		obj_evolution_mark.SetActive(cardDataEvol.isEvolutionCard());
 		obj_awake_mark.SetActive(cardDataEvol.isAwakeCard());
 		obj_exp_mark.SetActive(cardDataEvol.isExpCard());
-		obj_ExAwake_mark.SetActive(cardDataEvol.isExpCard());
+		obj_ExAwake_mark.SetActive(cardDataEvol.isExAwakeCard());
 		createEvol(result.cardData.attr, result.cardData.evoMax, result.cardData.evoNow);
 
 		Utils.DestroyTexture(ref texture_card);
