@@ -1660,12 +1660,12 @@ public class Utils
 				break;
 			case Consts.DARK:		// 闇
 
-				result += "_water";
+				result += "_dark";
 
 				break;
 			case Consts.LIGHT:		// 光
 
-				result += "_thunder";
+				result += "_light";
 
 				break;
 		}

@@ -1172,4 +1172,13 @@ public class CardTests
 			Assert.True(game.RunUntil(() => CurrentDeck().No == 1 && !GameHost.Field<GameObject>(Shown<EditDeckWindow>()[0], "m_deckNameEditor").activeSelf, 20f));
 		}
 	}
+
+	// A large card icon's sub frame is its sub attribute's: a dark card's the dark frame, a light legend's the light
+	// legend frame.
+	[Fact]
+	public void LargeSubFrameIsItsSubAttributes()
+	{
+		Assert.Equal("mid_frame_sub_dark", Utils.GetLargeSubFrameName(Consts.DARK));
+		Assert.Equal("mid_frame_sub_light_L", Utils.GetLargeSubFrameName(Consts.LIGHT, Consts.RARITY_LEGEND));
+	}
 }
