@@ -58,6 +58,27 @@ public class EventPartTests
 		}
 	}
 
+	// The event dungeons' rewards (the rewards device, its quest's boss a card): their close, pressed while they still
+	// open, is let go, and the boss's card, touched once they are open, shows its status.
+	[Fact]
+	public void RewardsClosePressedWhileTheyOpenLeavesTheirCardToBeShown()
+	{
+		string rewardsOfBoss = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "accounts", "rewards", "dungeon", "topbannereventdata.json")).Replace("\"bossCard\": {}", "\"bossCard\": {\"a\": 9, \"cardId\": 9, \"rarity\": 3, \"smallImg\": \"card_9_0\", \"middleImg\": \"card_9_1\", \"bigImg\": \"card_9_2\"}");
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/dungeon/topbannereventdata", rewardsOfBoss), "rewards"))
+		{
+			Assert.True(game.Tap("EventArea#1"));
+			Assert.True(game.Tap("Guild"));
+			Assert.True(game.Tap("Rewards"));
+			QuestRewardExplain rewards = null;
+			Assert.True(game.RunUntil(() => (rewards = GameHost.Shown<QuestRewardExplain>().SingleOrDefault()) != null, 20f), "the rewards were not shown");
+
+			Player.FindButton("QuestRewardExplain(Clone)/Close").InvokeCallBack();
+			Assert.True(game.RunUntil(() => GameHost.Field<bool>(rewards, "boolOnCompSwipeOpenFlag"), 20f), "the rewards did not open");
+			rewards.OnButton(-1);
+			Assert.True(game.RunUntil(() => GameHost.Shown<cardStatusView>().Length == 1, 20f), "the boss's card was not shown");
+		}
+	}
+
 	// The stage window's score event banner of evArType 5 (the eventareas device's Sacred World stage): it shows the
 	// server's points, the points to the next reward and that reward, and the stage's quest takes a press.
 	[Fact]

@@ -90,9 +90,6 @@ public class QuestRewardExplain : MonoBehaviour
 	/// </summary>
 	private void OnButtonPressed_Close()
 	{		
-		//スワイプを戻す
-		isCloseMove = true;
-
 		if (!boolOnCompSwipeOpenFlag || requestButtonFlag)
 		{
 			return;
@@ -102,6 +99,9 @@ public class QuestRewardExplain : MonoBehaviour
 		{
 			return;
 		}
+
+		//スワイプを戻す
+		isCloseMove = true;
 
 		//タブ非表示
 		window_left_tab.SetActive(false);
