@@ -696,6 +696,25 @@ public class OutGameTests
 		}
 	}
 
+	// The travel journal's weekly page whose missions are all taken (no reward's image left to load): the icon of one
+	// whose reward has its own image, tapped, shows that mission.
+	[Fact]
+	public void WeeklyMissionTakenIsShownWhenItsIconIsTapped()
+	{
+		using (GameHost game = GameHost.StartAtWorld(account: "journal"))
+		{
+			Play(game, "Mission");
+			Assert.True(game.RunUntil(() => Shows("Visit three areas"), 10f));
+			string taken = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.GameServer.DefaultDataFolder, "mission", "get-journal@a=Weekly.json")).Replace("\"status\": 1", "\"status\": 3").Replace("\"status\": 2", "\"status\": 3").Replace("\"iconImg\": \"wm_battle\",", "\"iconImg\": \"wm_battle\", \"rewardImg\": \"crystal\",");
+			game.Server.SetAnswer("/mission/get-journal", taken);
+			Play(game, "WeeklyTab");
+			Assert.True(game.RunUntil(() => Shows("Five badges draw the weekly gacha."), 10f));
+			Play(game, "WeeklyIcon#2");
+			JournalMissionListItem info = UnityEngine.Object.FindObjectOfType<WeeklyMissionWindow>().GetComponentInChildren<JournalMissionListItem>(true);
+			Assert.True(game.RunUntil(() => GameHost.Field<TravelJournalMissionBase.JournalMissionData>(info, "m_missionRewardData")?.missionID == 502, 10f), "the mission was not shown");
+		}
+	}
+
 	// The options' rows that the user status may hide (the material box's allocation, the follow block, the release of
 	// all areas, the same-evolve material allocation, the easy quiz): where the status has none of them (the default
 	// data) their buttons are gone with them; where it opens them (the device "options") each is turned on, the easy

@@ -522,7 +522,7 @@ public class WeeklyMissionWindow : AbstractRewardWindow
 	
 	private string[] GetRewardTextureStringArray (Texture2D[] textureArray)
 	{
-		string[]		returnString		= null;
+		string[]		returnString		= new string [0];
 		
 		if (textureArray != null && textureArray.Length >= 0) {
 			returnString			= new string [textureArray.Length];
