@@ -159,6 +159,8 @@ public class KonySketchMapScrollListManager : ScrollListManagerBase
 
             var cornerData = _dataList[i];
 
+            dvl.Initialize(null, cornerData.name);
+
             dvl.SetButtonPressedCallback((itemObj) =>
             {
                 ((KonySketchMapTouchableObject)touchableObj).SetCornerData(cornerData);
