@@ -49,6 +49,28 @@ public class EventResultKindTests
 		}
 	}
 
+	// The point reward's result (the fourth quest) whose event icon fails to load until the player retries it at the
+	// dialog: the result begins none of its parts while the dialog asks, then runs them once, to their end with its points
+	// in place.
+	[Fact]
+	public void PointRewardResultRunsOnceAfterItsIconIsRetried()
+	{
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetAnswer("/battlelog", System.IO.File.ReadAllText(System.IO.Path.Combine(server.DataFolder, "accounts", "resultkinds", "battlelog@stid=4.json")).Replace("\"topIcnImg\": \"score_event\"", "\"topIcnImg\": \"late_icon\"")), "resultkinds"))
+		{
+			foreach (string tap in new[] { "EventArea#1", "Guild", "Item#1", "Item#4", "Helper", "GuildEventQuest(Clone)/Yes", "Genre1", "\"A\"", "Screen", "OK" })
+			{
+				Assert.True(game.Tap(tap, 60f), tap);
+			}
+			Assert.True(game.RunUntil(() => EL_Singleton<DialogManager>.I.GetDialog() != null, 20f), "the icon's error was not shown");
+			PointRewardEventResult result = Object.FindObjectOfType<PointRewardEventResult>();
+			Assert.Equal("INIT", GameHost.Field<object>(result, "currentState").ToString());
+			game.Server.SetRawAnswer("/img/event/icon/late_icon.png", System.IO.File.ReadAllBytes(System.IO.Path.Combine(game.Server.DataFolder, "img", "event", "icon", "score_event.png")));
+			QuestWay.PressDialog(game, null, "Dialog(Clone)/Yes");
+			Assert.True(game.RunUntil(() => GameHost.Field<object>(result, "currentState").ToString() == "SHOW_RESULT_DIALOG", 20f), "the result stopped at " + GameHost.Field<object>(result, "currentState"));
+			Assert.Equal(Vector3.zero, GameHost.Field<GameObject>(result, "m_overKillPointParent").transform.localPosition);
+		}
+	}
+
 	// The endless battle's result (the fourteenth quest) left to run, with no tap on the screen: its counts run up to the
 	// server's points got and total (from 30 to 35).
 	[Fact]

@@ -172,7 +172,7 @@ public class PointRewardEventResult : MonoBehaviour
 		{
 			OnCompleteRequestItemImage();
 		}
-		FaderManager.GetInstance().FadeIn_Master(prepareShowPanel);
+		FaderManager.GetInstance().FadeIn_Master();
 	}
 
 	private void OnCompleteRequestItemImage()
