@@ -222,7 +222,7 @@ public class ScoreEventBanner : EventTopBannerBase
 					m_guageNew.SetActive( true );
 				}
 				
-				guageObject = GameObjectExtension.FindChildWithAll( gameObject, "Gauge", false );
+				guageObject = GameObjectExtension.FindChildWithAll( gameObject, "GaugeNew", false );
 			}
 			else
 			{
@@ -235,7 +235,7 @@ public class ScoreEventBanner : EventTopBannerBase
 				{
 					m_guageNew.SetActive( false );
 				}
-				guageObject = GameObjectExtension.FindChildWithAll( gameObject, "GaugeNew", false );
+				guageObject = GameObjectExtension.FindChildWithAll( gameObject, "Gauge", false );
 			}
 			
 			if ( guageObject != null )
