@@ -435,7 +435,7 @@ public class ScoreEventBanner : EventTopBannerBase
 		SetLayout(true);
 		List<string> targetImagePath = new List<string>();
 		targetImagePath.Add(m_actScoreEventTop.topBannerImgPath);
-		if (!string.IsNullOrEmpty(m_actScoreEventTop.shopButtonImgPath))
+		if (!string.IsNullOrEmpty(m_actScoreEventTop.shopButtonImgPath) && m_actScoreEventTop.shopID != 0)
 		{
 			targetImagePath.Add(m_actScoreEventTop.shopButtonImgPath);
 		}

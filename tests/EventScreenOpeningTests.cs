@@ -165,6 +165,24 @@ public class EventScreenOpeningTests
 		}
 	}
 
+	// The gallery's banner (designType 4, the eventbanners device's fifth event) of a shop button's image but no shop: the
+	// gallery's button shows the gallery's image (16 wide), not the shop button's (answered here as a JPEG 32 wide).
+	[Fact]
+	public void GalleryBannerWithoutShopShowsTheGallerysImage()
+	{
+		using (GameHost game = GameHost.StartAtWorld(server =>
+		{
+			server.SetAnswer("/dungeon/list", System.IO.File.ReadAllText(System.IO.Path.Combine(server.DataFolder, "accounts", "eventbanners", "dungeon", "list@evid=15.json")).Replace("\"pStoreId\": 1", "\"pStoreId\": 0"));
+			server.SetRawAnswer("/img/event/questListTop/shop_button.png", new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0x00, 0x0B, 0x08, 0x00, 0x08, 0x00, 0x20, 0x01, 0x01, 0x11, 0x00, 0xFF, 0xD9 });
+		}, "eventbanners"))
+		{
+			OpenEventDungeon(game, 5);
+			ActScoreEventTop top = EL_Singleton<GameManager>.I.getActScoreEventTop();
+			Assert.True(game.RunUntil(() => top.galleryButtonImageTexture != null, 20f), "the gallery's button was not shown");
+			Assert.Equal(16, GameHost.Field<GameObject>(UnityEngine.Object.FindObjectOfType<ScoreEventBanner>(), "m_galleryButton").renderer.material.mainTexture.width);
+		}
+	}
+
 	// The collect event's banner, on its dungeon's window (the event's banner asset): the server's points, the pieces
 	// collected and the points to the next reward (2,000 - 1,500), the special pieces that the player holds (the first
 	// and the third) and that reward.
