@@ -744,4 +744,23 @@ public class EventScreenControlTests
 			Assert.True(game.RunUntil(() => Scene() == GameManager.SceneState.EVENT_QUEST_AREA && GameHost.Shown<MarelessReverieEventAreaManager>().Length == 1, 20f), "the area was not shown again");
 		}
 	}
+
+	// The award's event vote window (which no screen of the program opens: called here) asks for all the images of an
+	// event whose series has no art (as a BGM vote's): the event's banner and its series' logo are downloaded and kept.
+	[Fact]
+	public void AwardEventVoteDownloadsTheBannerAndLogoOfASeriesWithoutArt()
+	{
+		using (GameHost game = GameHost.StartAtWorld(server => server.SetRawAnswer("/img/contest/entry/bgm_vote.png", System.IO.File.ReadAllBytes(System.IO.Path.Combine(server.DataFolder, "img", "contest", "detail", "kuro.png")))))
+		{
+			new GameObject("AwardResourceDataManager").AddComponent<AwardResourceDataManager>();
+			AwardVoteEventData.EventData vote = new AwardVoteEventData.EventData { BannerImagePath = "bgm_vote" };
+			vote.SeriesInfo.Add(new AwardVoteEventData.EventSeriesData { LogoImagePath = "kuro" });
+			bool done = false;
+			new GameObject("AwardVoteEventWindow").AddComponent<AwardVoteEventWindowControllerBase>().DownloadRequestAllImage(vote, 0, () => done = true);
+			Assert.True(game.RunUntil(() => done, 20f), "the images were not downloaded");
+
+			Assert.NotNull(EL_Singleton<AwardResourceDataManager>.I.GetTexture(AwardResourceDataManager.GetBannerPath("bgm_vote")));
+			Assert.NotNull(EL_Singleton<AwardResourceDataManager>.I.GetTexture(AwardResourceDataManager.GetLogoPath("kuro")));
+		}
+	}
 }

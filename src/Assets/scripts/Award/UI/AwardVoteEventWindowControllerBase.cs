@@ -152,12 +152,6 @@ public class AwardVoteEventWindowControllerBase : AbstractAwardWindowController
             }
             return;
         }
-        if (_dat.SeriesInfo[_index].ArtImages.Count < 1) {
-            if (_callback != null) {
-                _callback();
-            }
-            return;
-        }
         List<string> reqPaths = new List<string>();
         reqPaths.Add(AwardResourceDataManager.GetBannerPath(_dat.BannerImagePath));
         for (int i = 0, n = _dat.SeriesInfo.Count; i < n; ++i) {
