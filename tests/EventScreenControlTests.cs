@@ -763,4 +763,18 @@ public class EventScreenControlTests
 			Assert.NotNull(EL_Singleton<AwardResourceDataManager>.I.GetTexture(AwardResourceDataManager.GetLogoPath("kuro")));
 		}
 	}
+
+	// The award's event vote window (called here) whose window has no banner camera: its cameras are turned off and on
+	// again without one.
+	[Fact]
+	public void AwardEventVoteWithoutBannerCameraTurnsItsCamerasOffAndOn()
+	{
+		using (GameHost game = new GameHost())
+		{
+			AwardVoteEventWindowControllerBase window = new GameObject("AwardVoteEventWindow").AddComponent<AwardVoteEventWindowControllerBase>();
+			window.SetAllCameraDisable();
+			window.SetAllCameraEnable();
+			Assert.Null(window.EventBannerCamCtrl);
+		}
+	}
 }

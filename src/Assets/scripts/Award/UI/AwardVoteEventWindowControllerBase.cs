@@ -313,12 +313,16 @@ public class AwardVoteEventWindowControllerBase : AbstractAwardWindowController
 
     public override void SetAllCameraDisable()
     {
-        EventBannerCamCtrl.DisableCamera();
+        if (EventBannerCamCtrl != null) {
+            EventBannerCamCtrl.DisableCamera();
+        }
     }
 
     public override void SetAllCameraEnable()
     {
-        EventBannerCamCtrl.EnableCamera();
+        if (EventBannerCamCtrl != null) {
+            EventBannerCamCtrl.EnableCamera();
+        }
     }
 
     protected void SetDisableLogo()
