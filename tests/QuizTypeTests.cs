@@ -217,4 +217,32 @@ public class QuizTypeTests
 			Assert.Equal(new[] { enemyHps[0] - 700, enemyHps[1] - 2100 }, SpecialSkillTests.EnemyHp());
 		}
 	}
+
+	// A shown panel overridden to a SingleQTE panel (as QuizManager.OverrideQuizData changes it, by a QuizOverrideInfo of
+	// QTE number 1), then the app quits (OnApplicationQuit: the suspend save of the quest's quizzes, PlayersStatus's, and
+	// of the good-genre panels, QuizData.QuizDataToJson): read back as the resume reads them (PlayersStatus.LoadBattleData,
+	// QuizData.JsonToQuizData), the panel keeps its override, and its recovery gives back its own type and QTE number.
+	[Fact]
+	public void AnOverriddenPanelKeptOverASuspendRecoversItsOwnType()
+	{
+		using (GameHost game = new GameHost(account: "quizzes"))
+		{
+			QuizManager quiz = QuestWay.PlayToBattle(game, "QuestItem#1");
+			QuizData data = quiz.quizInfoList[0].data;
+			int[] own = { data.type, data.qteNo };
+			data.ChangeDataFromOverrideInfo(1, 1);
+			UnityEngine.StandIn.Host.Quit();
+
+			QuizData goodGenre = new QuizData();
+			goodGenre.JsonToQuizData(data.QuizDataToJson());
+			Assert.True(EL_Singleton<PlayersStatus>.I.LoadBattleData());
+			QuizData quest = EL_Singleton<GameManager>.I.GetCurrentQuizDataList().Cast<QuizData>().Single(q => q.id == data.id);
+			foreach (QuizData kept in new[] { goodGenre, quest })
+			{
+				Assert.Equal(new[] { (int)Quiz.Type.SingleQTE, 1 }, new[] { kept.type, kept.quizOverrideInfoID });
+				kept.RecoverQuizData();
+				Assert.Equal(own, new[] { kept.type, kept.qteNo });
+			}
+		}
+	}
 }

@@ -165,8 +165,8 @@ public class QuizData
 	public string spotPictureAnswerImgName = string.Empty;
 
 	//!< 上書き前のデータ(RecoverQuizData で戻す).
-	private int m_orgType = -1;
-	private int m_orgQteNo;
+	public int m_orgType = -1;
+	public int m_orgQteNo;
 
 	public bool HasSpecailPanel
 	{
@@ -328,6 +328,8 @@ public class QuizData
 	public void JsonToQuizData(JSONObject json)
 	{
 		json2Quiz(json);
+		m_orgType = json.GetInt("orgType", -1);
+		m_orgQteNo = json.GetInt("orgQteNo", 0);
 	}
 
 	//!< 中断データとして保存する形(json2Quiz で読める形).
@@ -358,6 +360,8 @@ public class QuizData
 		json.AddField("exAwakeSupporterId", exAwakeSupporterId);
 		json.AddField("quizOverrideInfoID", quizOverrideInfoID);
 		json.AddField("qteNo", qteNo);
+		json.AddField("orgType", m_orgType);
+		json.AddField("orgQteNo", m_orgQteNo);
 		JSONObject spJson = new JSONObject(JSONObject.Type.ARRAY);
 		foreach (int spType in spPanelTypes)
 		{

@@ -403,6 +403,9 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
         json.AddField("LIMIT" + i, tmp.timelimit);
         json.AddField("ATTR" + i, tmp.attr);
         json.AddField("ISBOOSTATTR" + i, tmp.isBoostAttr);
+        json.AddField("QUIZ_OVERRIDE_INFO_ID" + i, tmp.quizOverrideInfoID);
+        json.AddField("ORG_TYPE" + i, tmp.m_orgType);
+        json.AddField("ORG_QTE_NO" + i, tmp.m_orgQteNo);
         for (int num = 0; num < tmp.spPanelTypes.Count; num++)
         {
             string keyType = "SP_PANEL_TYPE";
@@ -453,6 +456,9 @@ public partial class PlayersStatus : EL_Singleton<PlayersStatus>
         tmp.text = JsonToString(json.GetField("TEXT" + i), string.Empty);
         tmp.attr = JsonToInt(json.GetField("ATTR" + i), 0);
         tmp.isBoostAttr = JsonToBoolean(json.GetField("ISBOOSTATTR" + i), false);
+        tmp.quizOverrideInfoID = JsonToInt(json.GetField("QUIZ_OVERRIDE_INFO_ID" + i), 0);
+        tmp.m_orgType = JsonToInt(json.GetField("ORG_TYPE" + i), -1);
+        tmp.m_orgQteNo = JsonToInt(json.GetField("ORG_QTE_NO" + i), 0);
         tmp.spPanelTypes = new List<int>();
         tmp.spPanelRatioTypeDic = new Dictionary<int, int>();
         tmp.spPanelRatioValueDic = new Dictionary<int, int>();
