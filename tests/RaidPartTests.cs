@@ -89,8 +89,9 @@ public class RaidPartTests
 		}, account: "raidqte");
 	}
 
-	// The raid portal's event (the raidlz device, whose portal's evInfo gives the event's points, pt 1200, and neither the
-	// player's order nor the app's version flag): the points are kept, and neither the order nor the flag is taken from them.
+	// The raid portal's event (the raidlz device, whose portal's evInfo gives the event's points, pt 1200, neither the
+	// player's order nor the app's version flag, and the next reward's text, psnlRwd's txt "x3"): the points are kept,
+	// neither the order nor the flag is taken from them, and the LZ portal parts show the next reward's text.
 	[Fact]
 	public void RaidPortalsEventKeepsItsPointsApartFromTheOrder()
 	{
@@ -102,6 +103,11 @@ public class RaidPartTests
 			Assert.Equal(1200, eventInfo.currentPoint);
 			Assert.Equal(0, eventInfo.currentOrder);
 			Assert.False(eventInfo.isInvalidApkVer);
+			LzPortalParts parts = null;
+			Assert.True(game.RunUntil(() => (parts = Object.FindObjectOfType<LzPortalParts>()) != null, 20f), "the LZ portal parts were not shown");
+			exSpriteFont rewardText = GameHost.Field<exSpriteFont>(parts, "m_rewardText");
+			game.RunUntil(() => rewardText.text == "x3", 10f);
+			Assert.Equal("x3", rewardText.text);
 		}
 	}
 }

@@ -645,7 +645,7 @@ public class RaidAreaData : AbstractData
 		{
 			private string KEY_NEXT_POINT = "nxtPt";
 			private string KEY_REWARD_TYPE = "tp";
-			private string KEY_REWARD_TEXT = "tp";
+			private string KEY_REWARD_TEXT = "txt";
 
 			/// <summary>
 			/// 累積獲得ポイント
